@@ -1,0 +1,6 @@
+using System;
+
+internal interface INotifyChanged
+{
+	event global::System.EventHandler Changed;
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+internal class ProfileEntry
+{
+    string name;
+    internal string Name { get { return name; } set { name = value; } }
+    List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
+    internal List<KeyValuePair<string, string>> Pairs { get { return pairs; } set { pairs = value; } }
+
+    bool matched = false;
+    internal bool Matched { get { return matched; } set { matched = value; } }
+    bool isList = false;
+    internal bool IsList { get { return isList; } set { isList = value; } }
+    List<string> items = new List<string>();
+    internal List<string> Items { get { return items; } set { items = value; } }
+}

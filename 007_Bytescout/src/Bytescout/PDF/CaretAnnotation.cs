@@ -1,0 +1,241 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+namespace Bytescout.PDF
+{
+	[ClassInterface(ClassInterfaceType.AutoDual)]
+	public class CaretAnnotation : MarkupAnnotation
+	{
+		#region Public Properties
+
+		/// <summary>
+		/// Gets the annotation type represented by this object.
+		/// </summary>
+		public override AnnotationType Type
+		{
+			get
+			{
+				return AnnotationType.Caret;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the X coordinate of this annotation's top left corner.
+		/// </summary>
+		public float Left
+		{
+			get
+			{
+				return ((Annotation)this).akih;
+			}
+			set
+			{
+				base.akih = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the Y coordinate of this annotation's top left
+		/// corner in the default user space.
+		/// </summary>
+		public float Top
+		{
+			get
+			{
+				return akii;
+			}
+			set
+			{
+				akii = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the width of the annotation.
+		/// </summary>
+		public float Width
+		{
+			get
+			{
+				return akij;
+			}
+			set
+			{
+				akij = value;
+				this.InvalidateAppearance();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the height of the annotation.
+		/// </summary>
+		public float Height
+		{
+			get
+			{
+				return akik;
+			}
+			set
+			{
+				akik = value;
+				this.InvalidateAppearance();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the annotation's inner rectangle defining the location of the
+		/// caret's text paragraph within the annotation rectangle.
+		/// </summary>
+		[ComVisible(false)]
+		public RectangleF InnerRectangle
+		{
+			get
+			{
+				PdfArray array = dictionary[StringLookup.agku("", 59664)] as PdfArray;
+				if (array != null)
+				{
+					try
+					{
+						float left = (float)((PdfNumber)array[0]).GetValue();
+						float top = (float)((PdfNumber)array[1]).GetValue();
+						float right = (float)((PdfNumber)array[2]).GetValue();
+						float bottom = (float)((PdfNumber)array[3]).GetValue();
+						return new RectangleF(left, Height - top, Width - right - left, bottom - (Height - top));
+					}
+					catch
+					{
+					}
+				}
+				return new RectangleF(0f, 0f, Width, Height);
+			}
+			set
+			{
+				PdfArray array = new PdfArray();
+				array.Add(new PdfNumber(value.Left));
+				array.Add(new PdfNumber(Height - value.Top));
+				array.Add(new PdfNumber(Width - (value.Left + value.Width)));
+				array.Add(new PdfNumber(value.Bottom));
+				dictionary.Set(StringLookup.agku("", 60706), array);
+				this.InvalidateAppearance();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the symbol associated with the caret annotation.
+		/// </summary>
+		public CaretSymbol Symbol
+		{
+			get
+			{
+				return PdfEnumMapper.PdfNameToCaretSymbol(dictionary[StringLookup.agku("", 63409)] as PdfName2);
+			}
+			set
+			{
+				dictionary.Set(StringLookup.agku("", 62860), PdfEnumMapper.CaretSymbolToPdfName(value));
+				this.InvalidateAppearance();
+			}
+		}
+
+		#endregion
+
+		#region Initialization
+
+		/// <summary>
+		/// Initializes a new instance of the CaretAnnotation class that has the
+		/// specified bounding rectangle.
+		/// </summary>
+		/// <param name="left">
+		/// The annotation's left coordinate in the default user space.
+		/// </param>
+		/// <param name="top">
+		/// The annotation's top coordinate in the default user space.
+		/// </param>
+		/// <param name="width">
+		/// The width of the annotation in the default user space. 
+		/// </param>
+		/// <param name="height">
+		/// The height of the annotation in the default user space. 
+		/// </param>
+		public CaretAnnotation(float left, float top, float width, float height)
+			: base(left, top, width, height, null)
+		{
+			dictionary.Set(StringLookup.agku("", 58653), new PdfName2(StringLookup.agku("", 62008)));
+			base.Color = new ColorRGB(0, 0, 255);
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the CaretAnnotation class that has the
+		/// specified bounding rectangle.
+		/// </summary>
+		/// <param name="boundingBox">
+		/// The rectangle defining this annotation's bounds in the default user space.
+		/// </param>
+		public CaretAnnotation(RectangleF boundingBox)
+			: this(boundingBox.Left, boundingBox.Top, boundingBox.Width, boundingBox.Height)
+		{
+		}
+
+		internal CaretAnnotation(PdfDictionary2 itemDictionary, IDocumentAccessor document)
+			: base(itemDictionary, document)
+		{
+		}
+
+		#endregion
+
+		#region Public Methods
+
+		/// <summary>
+		/// Creates a new annotation instance for the specified page that is a copy of this annotation.
+		/// </summary>
+		/// <param name="page">
+		/// Page instance where the annotation will be copied to.
+		/// </param>
+		/// <returns>	
+		/// New annotation instance for the specified page that is a copy of this annotation.
+		/// </returns>
+		internal override Annotation Duplicate(IDocumentAccessor document, Page page)
+		{
+			Annotation result;
+			if (linkedPage != null)
+			{
+				PdfDictionary2 copy = DictionaryCloner.zht(dictionary);
+				AnnotationDictionaryWriter.zlx(dictionary, copy);
+				string[] array = new string[2]
+				{
+					StringLookup.agku("", 59575),
+					StringLookup.agku("", 63209)
+				};
+				foreach (string text in array)
+				{
+					IChainNode node = dictionary[text];
+					if (node != null)
+					{
+						copy.Set(text, node.__n5faafe70f8c43d0d5bb5dee1());
+					}
+				}
+				result = new CaretAnnotation(copy, document);
+				result.zho(linkedPage, autoUpdateAnnotationAppearance: false);
+			}
+			else
+			{
+				this.__ncef64f69f5962cd606721406(document);
+				result = this;
+			}
+			result.zho(page, autoUpdateAnnotationAppearance: true);
+			return result;
+		}
+
+		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor document)
+		{
+			pageTree = document;
+		}
+
+		internal override void InvalidateAppearance()
+		{
+			dictionary.Remove(StringLookup.agku("", 57681));
+		}
+
+		#endregion
+	}
+}

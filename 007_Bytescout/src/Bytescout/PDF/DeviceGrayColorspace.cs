@@ -1,0 +1,88 @@
+using System.IO;
+using System.Text;
+using System.Runtime.InteropServices;
+
+namespace Bytescout.PDF
+{
+    /// <summary>
+    ///   An object of the DeviceGrayColorspace class that defines a device-dependent grayscale colorspace.
+    /// </summary>
+    /// <ver>2.1</ver>
+    [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]
+    public class DeviceGrayColorspace : Colorspace
+	{
+		private readonly int componentCount;
+		private readonly string colorspaceName;
+
+        /// <summary>
+        /// By default this colorspace is using one gray intensity number in a raw pixel data.
+        /// </summary>
+        public override int N
+        {
+			get
+            {
+				return componentCount;
+			}
+		}
+
+        /// <summary>
+        /// Gets the name of this colorspace, as defined in the PDF Reference.
+        /// </summary>
+        public override string Name
+        {
+			get
+            {
+				return colorspaceName;
+			}
+		}
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="DeviceGrayColorspace"/> class.
+        /// </summary>
+        public DeviceGrayColorspace()
+		{
+			componentCount = 1;
+			colorspaceName = StringLookup.GetString("", 62876);
+		}
+
+        /// <summary>
+        /// Creates a copy of this <see cref="DeviceGrayColorspace"/> object.
+        /// </summary>
+        public override object Clone()
+        {
+            return this.MemberwiseClone();
+        }
+
+        // write the stroke colorspace operator to the stream
+		internal override void Write(MemoryStream stream, AcroFormState state)
+		{
+			new SetStrokeColorSpace(colorspaceName).Deserialize(stream);
+		}
+        // write the fill colorspace operator to the stream
+		internal override void WriteReference(MemoryStream stream, AcroFormState state)
+		{
+			new SetFillColorSpace(colorspaceName).Deserialize(stream);
+		}
+
+        // compare with colorspace other and write the stroke colorspace operator when needed
+		internal override bool CompareAndWrite(Colorspace other, MemoryStream stream, AcroFormState state)
+		{
+			if (!(other is DeviceGrayColorspace))
+			{
+				Write(stream, state);
+				return true;
+			}
+			return false;
+		}
+        // compare with colorspace other and write the fill colorspace operator when needed
+		internal override bool CompareAndWriteReference(Colorspace other, MemoryStream stream, AcroFormState state)
+		{
+			if (!(other is DeviceGrayColorspace))
+			{
+				WriteReference(stream, state);
+				return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Bytescout.PDF
+{
+	public class PDFNotEqualColorspacesException : PDFException
+	{
+		public PDFNotEqualColorspacesException()
+			: base(StringLookup.agku("", 58580))
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Bytescout.PDF
+{
+	public class PDFOpacityException : PDFException
+	{
+		public PDFOpacityException()
+			: base(StringLookup.agku("", 59711))
+		{
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace Bytescout.PDF
+{
+	public class PDFUndefinedEncryptorFilterException : PDFException
+	{
+		public PDFUndefinedEncryptorFilterException()
+			: base(StringLookup.agku("", 59710))
+		{
+		}
+	}
+}

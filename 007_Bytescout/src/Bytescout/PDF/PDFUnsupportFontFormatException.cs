@@ -1,0 +1,10 @@
+namespace Bytescout.PDF
+{
+	public class PDFUnsupportFontFormatException : PDFException
+	{
+		public PDFUnsupportFontFormatException()
+			: base(StringLookup.agku("", 61274))
+		{
+		}
+	}
+}

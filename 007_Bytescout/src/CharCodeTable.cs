@@ -1,0 +1,14 @@
+internal partial class CharCodeTable : ICharClassifier
+{
+	private static readonly ushort[] codes;
+
+	public int Classify(char b)
+	{
+		// Indexes directly by code unit, so codes must hold 65536 entries.
+		return codes[(int)b];
+	}
+
+	public CharCodeTable()
+	{
+	}
+}

@@ -1,0 +1,11 @@
+internal partial class CharTable : ICharClassifier {
+    private static readonly ushort[] table;
+    /// <summary>
+    /// Indexes by char code, so table must hold all 65536 entries.
+    /// </summary>
+    public int Classify(char c) {
+        return table[c];
+    }
+    public CharTable() {
+    }
+}

@@ -1,0 +1,10 @@
+internal partial class CharValueLookup : ICharClassifier
+{
+	private static readonly ushort[] CharValues;
+
+	public int Classify(char b)
+	{
+		// Table needs 65536 entries, or higher chars throw IndexOutOfRangeException.
+		return (int)CharValueLookup.CharValues[(int)b];
+	}
+}

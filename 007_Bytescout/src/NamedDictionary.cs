@@ -1,0 +1,8 @@
+internal class NamedDictionary : PdfDictionary
+{
+	public NamedDictionary(string name)
+	{
+		Title = name;
+		Text = name;
+	}
+}

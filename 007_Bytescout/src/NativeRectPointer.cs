@@ -1,0 +1,6 @@
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential)]
+internal class NativeRectPointer
+{
+}

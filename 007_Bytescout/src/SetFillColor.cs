@@ -1,0 +1,38 @@
+using System.IO;
+
+internal struct SetFillColor : IStreamedObject
+{
+  public SetFillColor(float[] components)
+  {
+    this.components = components;
+  }
+
+  public ObjectKind Type {
+    get { return ObjectKind.SetFillColor; }
+  }
+
+
+  public float[] Components {
+    get { return this.components; }
+  }
+
+
+  public void Serialize(MemoryStream stream) {
+    for (int i = 0; i < this.components.Length; i++)
+    {
+      TextHelper.WriteDouble((double) this.components[i], stream);
+      stream.WriteByte(32);
+    }
+
+    stream.WriteByte((byte) 's');
+    stream.WriteByte((byte) 'c');
+  }
+
+
+  public void Deserialize(MemoryStream stream) {
+    ContentWriter.aaqr(stream, this);
+  }
+
+
+  private float[] components;
+}

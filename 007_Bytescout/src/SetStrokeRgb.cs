@@ -1,0 +1,56 @@
+using System.IO;
+
+internal struct SetStrokeRgb : IStreamedObject
+{
+  public SetStrokeRgb(float red, float green, float blue)
+  {
+    this.red = red;
+    this.green = green;
+    this.blue = blue;
+  }
+
+  public ObjectKind Type {
+    get { return ObjectKind.SetStrokeRgb; }
+  }
+
+
+  public float Red {
+    get { return this.red; }
+  }
+
+
+  public float Green {
+    get { return this.green; }
+  }
+
+
+  public float Blue {
+    get { return this.blue; }
+  }
+
+
+  public void Serialize(MemoryStream stream) {
+    TextHelper.WriteDouble((double) this.red, stream);
+    stream.WriteByte(32);
+    TextHelper.WriteDouble((double) this.green, stream);
+    stream.WriteByte(32);
+    TextHelper.WriteDouble((double) this.blue, stream);
+    stream.WriteByte(32);
+    stream.WriteByte((byte) 'R');
+    stream.WriteByte((byte) 'G');
+  }
+
+
+  public void Deserialize(MemoryStream stream) {
+    ContentWriter.aaqr(stream, this);
+  }
+
+
+  private float red;
+
+
+  private float green;
+
+
+  private float blue;
+}

@@ -1,0 +1,11 @@
+namespace Bytescout.PDF
+{
+    /// <summary>
+    /// Where a line annotation places its caption.
+    /// </summary>
+    enum LineCaptionType
+    {
+        Inline,
+        Top
+    }
+}

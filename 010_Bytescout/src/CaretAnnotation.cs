@@ -1,0 +1,144 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using Bytescout.PDF;
+
+internal class CaretAnnotation : AnnotationBase
+{
+	public override AnnotationType Type
+	{
+		get { return AnnotationType.Caret; }
+	}
+
+	public float X
+	{
+		get { return this.asoj; }
+		set { this.asoj = value; }
+	}
+
+	public float Y
+	{
+		get { return this.asok; }
+		set { this.asok = value; }
+	}
+
+	public float Width
+	{
+		get { return this.asol; }
+
+		set
+		{
+			this.asol = value;
+			this.RemoveAppearance();
+		}
+	}
+
+	public float Height
+	{
+		get { return this.asom; }
+
+		set
+		{
+			this.asom = value;
+			this.RemoveAppearance();
+		}
+	}
+
+	[ComVisible(false)]
+	public RectangleF Bounds
+	{
+		get
+		{
+			var margins = this.asoo[StringDecryptor.DecryptString("", 62029)] as PdfArray;
+			if (margins != null)
+			{
+				try
+				{
+					var left = (float) ((PdfNumber) margins[0]).amvh();
+					var top = (float) ((PdfNumber) margins[1]).amvh();
+					var right = (float) ((PdfNumber) margins[2]).amvh();
+					var bottom = (float) ((PdfNumber) margins[3]).amvh();
+					return new RectangleF(left, this.Height - top, this.Width - right - left, bottom - (this.Height - top));
+				}
+				catch
+				{
+				}
+			}
+
+			return new RectangleF(0f, 0f, this.Width, this.Height);
+		}
+
+		set
+		{
+			var margins = new PdfArray();
+			margins.amtj(new PdfNumber(value.Left));
+			margins.amtj(new PdfNumber(this.Height - value.Top));
+			margins.amtj(new PdfNumber(this.Width - (value.Left + value.Width)));
+			margins.amtj(new PdfNumber(value.Bottom));
+			this.asoo.amtv(StringDecryptor.DecryptString("", 57775), margins);
+			this.RemoveAppearance();
+		}
+	}
+
+	public BorderStyle Border
+	{
+		get { return PdfEnumMapper.NameToOnOffState(this.asoo[StringDecryptor.DecryptString("", 59205)] as PdfName); }
+		set
+		{
+			this.asoo.amtv(StringDecryptor.DecryptString("", 61645), PdfEnumMapper.OnOffStateToName(value));
+			this.RemoveAppearance();
+		}
+	}
+
+	public CaretAnnotation(float x, float y, float width, float height)
+		: base(x, y, width, height, null)
+	{
+		this.asoo.amtv(StringDecryptor.DecryptString("", 59002), new PdfName(StringDecryptor.DecryptString("", 61360)));
+		this.StrokeColor = new RgbColor(0, 0, 255);
+	}
+
+	public CaretAnnotation(RectangleF bounds)
+		: this(bounds.Left, bounds.Top, bounds.Width, bounds.Height)
+	{
+	}
+
+	internal CaretAnnotation(PdfDictionary dictionary, PdfDocument2 document)
+		: base(dictionary, document)
+	{
+	}
+
+	internal override Annotation CloneWithPage(PdfDocument2 document, PdfPage page)
+	{
+		if (this.asop == null)
+		{
+			this.SetParent(document);
+			this.afqj(page, true);
+			return this;
+		}
+
+		var dictionary = DictionaryCloner.afqo(this.asoo);
+		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
+		var keys = new[] {StringDecryptor.DecryptString("", 59943), StringDecryptor.DecryptString("", 61567)};
+		for (var i = 0; i < keys.Length; i++)
+		{
+			var entry = this.asoo[keys[i]];
+			if (entry != null)
+				dictionary.amtv(keys[i], entry.Clone());
+		}
+
+		var copy = new CaretAnnotation(dictionary, document);
+		copy.afqj(this.asop, false);
+		copy.afqj(page, true);
+		return copy;
+	}
+
+	internal override void SetParent(PdfDocument2 document)
+	{
+		this.asoq = document;
+	}
+
+	internal override void RemoveAppearance()
+	{
+		this.asoo.amty(StringDecryptor.DecryptString("", 57631));
+	}
+}

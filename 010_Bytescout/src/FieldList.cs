@@ -1,0 +1,111 @@
+using System;
+
+/// <summary>
+/// A list of form field entries.
+/// </summary>
+internal class FieldList
+{
+	private readonly PdfArray items;
+
+	private readonly PdfDictionary parentDictionary;
+
+	private string key;
+
+	private PdfDocument2 parent;
+
+	/// <summary>
+	/// Gets or sets the owning document.
+	/// </summary>
+	internal PdfDocument2 Parent
+	{
+		get
+		{
+			return parent;
+		}
+		set
+		{
+			parent = value;
+		}
+	}
+
+	/// <summary>
+	/// Gets the number of entries in this list.
+	/// </summary>
+	internal int Count => items.Count;
+
+	/// <summary>
+	/// Constructs an instance.
+	/// </summary>
+	internal FieldList(PdfObject value, PdfDocument2 document, PdfDictionary dictionary, string entryKey)
+	{
+		Parent = document;
+		parentDictionary = dictionary;
+		key = entryKey;
+		if (value == null)
+		{
+			items = new PdfArray();
+			parentDictionary.Set(entryKey, items);
+		}
+		else if (value is PdfArray)
+		{
+			items = value as PdfArray;
+		}
+		else
+		{
+			items = new PdfArray();
+			items.Add(value);
+			parentDictionary.Set(entryKey, items);
+		}
+	}
+
+	/// <summary>
+	/// Adds the given field to this sequence.
+	/// </summary>
+	/// <param name="field">
+	/// The specified field to add to this sequence.
+	/// </param>
+	public void Add(ConnectorShape field)
+	{
+		if (field == null)
+		{
+			throw new ArgumentNullException();
+		}
+		items.Add(((Annotation)field).Dictionary);
+	}
+
+	/// <summary>
+	/// Adds the specified field into this sequence.
+	/// </summary>
+	/// <param name="fieldName">The name of the form field to add.</param>
+	public void Add(string fieldName)
+	{
+		if (string.IsNullOrEmpty(fieldName))
+		{
+			throw new ArgumentNullException();
+		}
+		items.Add(new PdfString(fieldName, false));
+	}
+
+	/// <summary>
+	/// Removes the given field from this sequence.
+	/// </summary>
+	/// <param name="index">
+	/// The specified index to remove from this sequence.
+	/// </param>
+	internal void RemoveAt(int index)
+	{
+		if (index < 0 || index >= Count)
+		{
+			return;
+		}
+		items.RemoveAt(index);
+	}
+
+	/// <summary>
+	/// Clears all fields in this sequence.
+	/// </summary>
+	internal void Clear()
+	{
+		items.Clear();
+	}
+}

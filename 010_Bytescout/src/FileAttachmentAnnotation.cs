@@ -1,0 +1,183 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Security;
+using System.Security.Permissions;
+using Bytescout.PDF;
+
+internal class FileAttachmentAnnotation : AnnotationBase
+{
+	private FieldSource fileSpec;
+
+	public override AnnotationType Type
+	{
+		get { return AnnotationType.FileAttachment; }
+	}
+
+	public float X
+	{
+		get { return this.asoj; }
+		set { this.asoj = value; }
+	}
+
+	public float Y
+	{
+		get { return this.asok; }
+		set { this.asok = value; }
+	}
+
+	public float Width
+	{
+		get { return this.asol; }
+
+		set
+		{
+			this.asol = value;
+			this.RemoveAppearance();
+		}
+	}
+
+	public float Height
+	{
+		get { return this.asom; }
+
+		set
+		{
+			this.asom = value;
+			this.RemoveAppearance();
+		}
+	}
+
+	public FileAttachmentIcon Icon
+	{
+		get { return PdfEnumMapper.NameToOptionMode(this.asoo[StringDecryptor.DecryptString("", 62432)] as PdfName); }
+		set
+		{
+			this.asoo.amtv(StringDecryptor.DecryptString("", 58437), PdfEnumMapper.OptionModeToName(value));
+			this.RemoveAppearance();
+		}
+	}
+
+	public string FileName
+	{
+		get
+		{
+			var spec = this.FileSpec;
+			return spec == null ? "" : spec.atnp;
+		}
+	}
+
+	internal FieldSource FileSpec
+	{
+		get
+		{
+			if (this.fileSpec == null)
+			{
+				var dictionary = this.asoo[StringDecryptor.DecryptString("", 59198)] as PdfDictionary;
+				if (dictionary == null)
+					return null;
+				this.fileSpec = new FieldSource(dictionary);
+			}
+
+			return this.fileSpec;
+		}
+	}
+
+	public FileAttachmentAnnotation(string fileName, float x, float y, float width, float height)
+		: base(x, y, width, height, null)
+	{
+		this.SetFileSpec(new FileLoader(fileName));
+		this.StrokeColor = new RgbColor(0, 0, 255);
+	}
+
+	public FileAttachmentAnnotation(string fileName, RectangleF bounds)
+		: this(fileName, bounds.Left, bounds.Top, bounds.Width, bounds.Height)
+	{
+	}
+
+	public FileAttachmentAnnotation(Stream stream, string fileName, float x, float y, float width, float height)
+		: base(x, y, width, height, null)
+	{
+		this.SetFileSpec(new FileLoader(stream, fileName));
+		this.StrokeColor = new RgbColor(0, 0, 255);
+	}
+
+	public FileAttachmentAnnotation(Stream stream, string fileName, RectangleF bounds)
+		: this(stream, fileName, bounds.Left, bounds.Top, bounds.Width, bounds.Height)
+	{
+	}
+
+	internal FileAttachmentAnnotation(PdfDictionary dictionary, PdfDocument2 document)
+		: base(dictionary, document)
+	{
+	}
+
+	public void LoadFile(string path)
+	{
+		using (var output = new FileStream(path, FileMode.Create))
+		{
+			this.WriteEmbeddedFile(output);
+		}
+	}
+
+	public void LoadFromStream(Stream output)
+	{
+		this.WriteEmbeddedFile(output);
+	}
+
+	internal override Annotation CloneWithPage(PdfDocument2 document, PdfPage page)
+	{
+		if (this.asop == null)
+		{
+			this.SetParent(document);
+			this.afqj(page, true);
+			return this;
+		}
+
+		var dictionary = DictionaryCloner.afqo(this.asoo);
+		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
+		var first = this.asoo[StringDecryptor.DecryptString("", 58811)];
+		if (first != null)
+			dictionary.amtv(StringDecryptor.DecryptString("", 58811), first.Clone());
+		var second = this.asoo[StringDecryptor.DecryptString("", 58692)];
+		if (second != null)
+			dictionary.amtv(StringDecryptor.DecryptString("", 58692), second.Clone());
+		var copy = new FileAttachmentAnnotation(dictionary, document);
+		copy.afqj(this.asop, false);
+		copy.afqj(page, true);
+		return copy;
+	}
+
+	internal override void SetParent(PdfDocument2 document)
+	{
+		this.asoq = document;
+	}
+
+	internal override void RemoveAppearance()
+	{
+		this.asoo.amty(StringDecryptor.DecryptString("", 63247));
+	}
+
+	private void WriteEmbeddedFile(Stream output)
+	{
+		try
+		{
+			var spec = this.FileSpec;
+			var stream = (PdfStream) spec.atns[StringDecryptor.DecryptString("", 61493)];
+			stream.amuu();
+			var data = stream.amuv();
+			data.Position = 0;
+			data.WriteTo(output);
+		}
+		catch
+		{
+		}
+	}
+
+	private void SetFileSpec(FieldSource spec)
+	{
+		this.asoo.amtv(StringDecryptor.DecryptString("", 59304), new PdfName(StringDecryptor.DecryptString("", 57542)));
+		this.fileSpec = spec;
+		this.asoo.amtv(StringDecryptor.DecryptString("", 63648), this.fileSpec.ajlk());
+	}
+}

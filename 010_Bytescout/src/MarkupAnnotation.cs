@@ -1,0 +1,104 @@
+using System;
+using System.Drawing;
+
+internal abstract class MarkupAnnotation : AnnotationBase {
+	private Polyline vertices;
+	private FormFieldState appearance;
+	public FormFieldState Appearance {
+		get {
+			if (appearance == null) {
+				LoadAppearance();
+			}
+			return appearance;
+		}
+	}
+	public Polyline Vertices {
+		get {
+			if (vertices == null) {
+				var array = asoo[StringDecryptor.DecryptString("", 62149)] as PdfArray;
+				if (array == null) {
+					array = new PdfArray();
+					asoo.amtv(StringDecryptor.DecryptString("", 62149), array);
+				}
+				vertices = new Polyline(array, asop);
+				vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
+			}
+			return vertices;
+		}
+	}
+	public Brush2 FillColor {
+		get {
+			if (asoo[StringDecryptor.DecryptString("", 60199)] == null) {
+				return null;
+			}
+			return PdfEnumMapper.ArrayToPdfColor(asoo[StringDecryptor.DecryptString("", 60199)] as PdfArray);
+		}
+		set {
+			if (value == null) {
+				asoo.amty(StringDecryptor.DecryptString("", 63165));
+			} else {
+				asoo.amtv(StringDecryptor.DecryptString("", 63165), PdfEnumMapper.PdfColorToArray(value));
+			}
+			ResetCache();
+		}
+	}
+	internal MarkupAnnotation(Polyline points, PdfDocument2 document) : base((PdfDocument2)null) {
+		if (points == null) {
+			throw new ArgumentNullException(StringDecryptor.DecryptString("", 61496));
+		}
+		if (points.Frame != null) {
+			vertices = new Polyline();
+			vertices.AddPoints(points.ToArray());
+		} else {
+			vertices = points;
+		}
+		vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
+		asoo.amtv(StringDecryptor.DecryptString("", 62274), vertices.Coordinates);
+		base.StrokeColor = new RgbColor(0, 0, 0);
+	}
+	internal MarkupAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
+	}
+	internal static void CopyMarkupEntries(PdfDictionary source, PdfDictionary target, PdfPage sourcePage, PdfPage targetPage) {
+		string[] keys = new string[] {
+			StringDecryptor.DecryptString("", 57706),
+			StringDecryptor.DecryptString("", 63299),
+			StringDecryptor.DecryptString("", 57840),
+			StringDecryptor.DecryptString("", 58061)
+		};
+		for (int i = 0; i < keys.Length; i++) {
+			PdfObject value = source[keys[i]];
+			if (value != null) {
+				target.amtv(keys[i], value.Clone());
+			}
+		}
+		var appearanceEntries = source[StringDecryptor.DecryptString("", 58844)] as PdfDictionary;
+		if (appearanceEntries != null) {
+			target.amtv(StringDecryptor.DecryptString("", 58844), FormFieldState.CopyEntries(appearanceEntries));
+		}
+		var rectangle = source[StringDecryptor.DecryptString("", 62641)] as PdfArray;
+		if (rectangle != null) {
+			RectangleF sourceBounds = sourcePage != null ? sourcePage.Bounds : default(RectangleF);
+			target.amtv(StringDecryptor.DecryptString("", 62641), AnnotationSerializer.anmd(rectangle, sourceBounds, targetPage.Bounds, sourcePage == null));
+		}
+		var items = source[StringDecryptor.DecryptString("", 62954)] as PdfDictionary;
+		if (items != null) {
+			target.amtv(StringDecryptor.DecryptString("", 62954), ItemCollectionReader.ExtractItems(items));
+		}
+	}
+	private void LoadAppearance() {
+		var dictionary = asoo[StringDecryptor.DecryptString("", 62008)] as PdfDictionary;
+		if (dictionary == null) {
+			appearance = new FormFieldState();
+			asoo.amtv(StringDecryptor.DecryptString("", 62008), appearance.GetStore());
+		} else {
+			appearance = new FormFieldState(dictionary);
+		}
+		appearance.Modified += new BorderChangedHandler(OnAppearanceModified);
+	}
+	private void OnAppearanceModified(object sender) {
+		ResetCache();
+	}
+	private void OnVerticesChanged(object sender) {
+		ResetCache();
+	}
+}

@@ -1,0 +1,6 @@
+internal abstract class NodeItem
+{
+    public abstract csm Type { get; }
+
+    internal abstract PdfObject GetNode();
+}

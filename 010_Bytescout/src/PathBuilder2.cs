@@ -1,0 +1,309 @@
+using System;
+using System.Drawing.Drawing2D;
+using System.IO;
+using System.Text;
+
+internal class PathBuilder2
+{
+    public static PathPair BuildPathPair(ref TextRun2 run, double X1, double X2, double Y1, double Y2, double ZoomX, double ZoomY, double HeightBox, int Rotation, double TYbis)
+    {
+        TextRun2 frm = run;
+
+        // The CTM is rebuilt for this box size and rotation and written back to the run itself,
+        // because run and frm refer to the same object.
+        Matrix3 MyCTM = run.apfp.hkg(X2 - X1, Y2 - Y1, Rotation);
+
+        frm.apfp = MyCTM;
+
+        TransformMatrix y = new TransformMatrix(run.apfp[0, 0], run.apfp[0, 1], run.apfp[1, 0], run.apfp[1, 1], run.apfp[2, 0], run.apfp[2, 1]);
+
+        double width, height;
+        // Box sides swap with rotation: for 90 degrees width becomes X1 and height becomes Y1. The
+        // two results are passed in crossed order as X and Y below.
+        width = Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * Y1 + Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * X1;
+        height = Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * Y1 + Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * X1;
+
+        PointD aLast = new PointD(0, 0);
+        PointD aChang = new PointD(0, 0);
+
+        StringReader MyReader = new StringReader(run.apev);
+
+        GraphicsPath AddLineFrom = new GraphicsPath();
+        GraphicsPath AddLineTO = new GraphicsPath();
+
+        AddPathLines(ref run, ref AddLineFrom, ref AddLineTO, false, ref MyReader, y, aLast, aChang, false, TYbis, height, width, ZoomX, ZoomY, HeightBox);
+
+        MyReader.Dispose();
+
+        // AddLineTO is passed as the FROM argument and AddLineFrom as the TO argument, so the
+        // pair's first path is the full outline and its second path is the copy built only on the
+        // unfilled pass.
+        return new PathPair(AddLineTO, AddLineFrom);
+    }
+
+    #region Tools
+
+    /// <summary>
+    /// Reads one operator per line and appends to both paths; when BColoreado is true only
+    /// AddLineFROMClip grows and the segments are not recorded again.
+    /// </summary>
+    static void AddPathLines(ref TextRun2 frm, ref GraphicsPath AddLineTOClip, ref GraphicsPath AddLineFROMClip, bool BColoreado, ref StringReader bckG, TransformMatrix MyMatrix, PointD MyBeginPoint, PointD MyEndPoint,
+    bool InitAddLine, double TYbis, double X, double Y, double ZoomX, double ZoomY, double HeightBox)
+    {
+        string Text1 = "";
+        string GPathAdd = "";
+        do
+        {
+            Text1 = bckG.ReadLine();
+
+            if (Text1 == null) return;
+            if (Text1.Trim() == "") continue;
+
+            if ((PdfValueParser.gpz(Text1, "m")))
+            {
+                string[] A = Text1.Split(new char[] { ' ' });
+
+                if ((A.Length >= 3))
+                {
+                    //Get the x and y coordinates
+                    //Y is from the bottom, so we need to subtract it from the height
+                    double PointX = PdfValueParser.gov(A[(A.Length - 3)]);
+                    double PointY = PdfValueParser.gov(A[(A.Length - 2)]);
+
+                    PointD[] P = { new PointD(PointX, PointY) };
+
+                    MyMatrix.hwm(P);
+
+                    // Same device mapping for every operator: subtract the offset, flip Y against
+                    // HeightBox, add TYbis, then apply zoom.
+                    P[0] = new PointD((P[0].apfw - X) * ZoomX, (HeightBox - (P[0].apfx - Y) + TYbis) * ZoomY);
+
+                    // A new move after drawn segments first replays the recorded previous subpath
+                    // on the coloured pass, but only when frm.apfk.hio is null or holds a single
+                    // zero.
+                    if ((InitAddLine))
+                    {
+                        if ((BColoreado == false))
+                        {
+                            if ((frm.apfk.hio == null || (frm.apfk.hio.Length == 1 && frm.apfk.hio[0] == 0)))
+                            {
+                                StringReader MyReader = new StringReader(GPathAdd);
+                                AddPathLines(ref frm, ref AddLineTOClip, ref AddLineFROMClip, true, ref MyReader, MyMatrix, MyBeginPoint, MyEndPoint, true, TYbis, X, Y, ZoomX, ZoomY, HeightBox);
+                                MyReader.Close();
+                            }
+                        }
+
+                        AddLineFROMClip.StartFigure();
+                        AddLineTOClip.StartFigure();
+                    }
+
+                    // Restarts the recording buffer with this move so a replay begins at the right
+                    // point.
+                    GPathAdd = (new StringBuilder(Text1 + "\r\n")).ToString();
+
+                    InitAddLine = false;
+                    MyBeginPoint = P[0];
+                    // Keeps a separate copy of the subpath start, so h can close back to it after
+                    // MyBeginPoint has moved.
+                    MyEndPoint = new PointD(MyBeginPoint.apfw * 1, MyBeginPoint.apfx * 1);
+                }
+            }
+            else
+            {
+                if ((PdfValueParser.gpz(Text1, "v")))
+                {
+                    InitAddLine = true;
+
+                    string[] Parts = Text1.Split(new char[] { ' ' });
+
+                    if ((Parts.Length < 5))
+                    {
+                        continue;
+                    }
+
+                    double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
+                    double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
+                    double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
+                    double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
+
+                    PointD[] Points = { new PointD(Finalx, Finaly) };
+                    MyMatrix.hwm(Points);
+                    PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+
+                    Points = new PointD[] { new PointD(Primerox, Primeroy) };
+                    MyMatrix.hwm(Points);
+                    PointD FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+
+                    if (!BColoreado)
+                    {
+                        // v uses the current point as the first control point.
+                        AddLineTOClip.AddBezier(MyBeginPoint.hww(), MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww());
+                        GPathAdd += Text1 + "\r\n";
+                    }
+
+                    AddLineFROMClip.AddBezier(MyBeginPoint.hww(), MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww());
+                    MyBeginPoint = FinalPoint;
+                }
+                else
+                {
+                    if ((PdfValueParser.gpz(Text1, "y")))
+                    {
+                        InitAddLine = true;
+
+                        string[] Parts = Text1.Split(new char[] { ' ' });
+
+                        if (Parts.Length < 3)
+                        {
+                            continue;
+                        }
+
+                        double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
+                        double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
+                        // Needs five tokens to read both points, but only three are checked, so a
+                        // short y line throws on a negative index.
+                        double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
+                        double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
+
+                        PointD[] Points = { new PointD(Finalx, Finaly) };
+                        MyMatrix.hwm(Points);
+                        PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+
+                        Points = new PointD[] { new PointD(Primerox, Primeroy) };
+                        MyMatrix.hwm(Points);
+                        PointD FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+
+                        if (!BColoreado)
+                        {
+                            // y repeats the end point as the second control point.
+                            AddLineTOClip.AddBezier(MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww(), FinalPoint.hww());
+                            GPathAdd += Text1 + "\r\n";
+                        }
+
+                        AddLineFROMClip.AddBezier(MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww(), FinalPoint.hww());
+                        MyBeginPoint = FinalPoint;
+                    }
+                    else
+                    {
+                        if ((PdfValueParser.gpz(Text1, "c")))
+                        {
+                            string[] Parts = Text1.Split(new char[] { ' ' });
+
+                            if ((Parts.Length < 7))
+                                continue;
+
+                            InitAddLine = true;
+
+                            PointD P;
+                            PointD P2;
+                            PointD P3;
+
+                            double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
+                            double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
+                            double Segundox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
+                            double Segundoy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
+                            double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 7)]);
+                            double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 6)]);
+
+                            PointD[] Points = { new PointD(Finalx, Finaly) };
+                            MyMatrix.hwm(Points);
+                            PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                            P = FinalPoint;
+
+                            Points = new PointD[] { new PointD(Primerox, Primeroy) };
+                            MyMatrix.hwm(Points);
+                            PointD FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                            P2 = FirstPoint;
+
+                            Points = new PointD[] { new PointD(Segundox, Segundoy) };
+                            MyMatrix.hwm(Points);
+                            FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                            P3 = FirstPoint;
+
+                            if (!BColoreado)
+                            {
+                                AddLineTOClip.AddBezier(MyBeginPoint.hww(), P2.hww(), P3.hww(), P.hww());
+                                GPathAdd += Text1 + "\r\n";
+                            }
+
+                            AddLineFROMClip.AddBezier(MyBeginPoint.hww(), P2.hww(), P3.hww(), P.hww());
+                            MyBeginPoint = P;
+                        }
+                        else
+                        {
+                            if ((PdfValueParser.gpz(Text1, "l")))
+                            {
+                                //Agregamos una linea
+                                string[] Parts = Text1.Split(new char[] { ' ' });
+                                if (Parts.Length < 3)
+                                {
+                                    continue;
+                                }
+
+                                double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
+                                double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
+
+                                PointD[] Points = { new PointD(Finalx, Finaly) };
+                                MyMatrix.hwm(Points);
+                                PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+
+                                InitAddLine = true;
+
+                                // A zero-length line with frm.apfk.hip nonzero is drawn as two
+                                // tiny segments 0.005 above and below, so the cap can still show;
+                                // these go only to the FROM path.
+                                if (MyBeginPoint.apfw == FinalPoint.apfw && MyBeginPoint.apfx == FinalPoint.apfx && frm.apfk.hip != 0)
+                                {
+                                    PointD StartLineCap = new PointD(MyBeginPoint.apfw, MyBeginPoint.apfx);
+                                    StartLineCap.apfx -= 0.005f;
+                                    AddLineFROMClip.AddLine(StartLineCap.hww(), FinalPoint.hww());
+                                    AddLineFROMClip.StartFigure();
+                                    StartLineCap.apfx += 0.01f;
+                                    AddLineFROMClip.AddLine(StartLineCap.hww(), FinalPoint.hww());
+                                }
+                                else
+                                {
+                                    if (!BColoreado)
+                                    {
+                                        AddLineTOClip.AddLine(MyBeginPoint.hww(), FinalPoint.hww());
+                                        GPathAdd += Text1 + "\r\n";
+                                    }
+                                    AddLineFROMClip.AddLine(MyBeginPoint.hww(), FinalPoint.hww());
+                                }
+
+                                MyBeginPoint = FinalPoint;
+                            }
+                            else
+                            {
+                                if ((PdfValueParser.gpx(Text1, "h")))
+                                {
+                                    if ((InitAddLine))
+                                    {
+                                        // Adds a closing segment only when the current point
+                                        // differs from the subpath start.
+                                        if ((MyBeginPoint.apfw != MyEndPoint.apfw || (!(MyBeginPoint.apfx == MyEndPoint.apfx))))
+                                        {
+                                            if ((!BColoreado))
+                                            {
+                                                AddLineTOClip.AddLine(MyBeginPoint.hww(), MyEndPoint.hww());
+                                            }
+
+                                            AddLineFROMClip.AddLine(MyBeginPoint.hww(), MyEndPoint.hww());
+                                            MyBeginPoint.apfw = MyEndPoint.apfw * 1;
+                                            MyBeginPoint.apfx = MyEndPoint.apfx * 1;
+                                        }
+                                    }
+
+                                    AddLineFROMClip.CloseFigure();
+                                    AddLineTOClip.CloseFigure();
+                                    InitAddLine = false;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        } while ((Text1 != null));
+    }
+
+    #endregion
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Drawing;
+
+internal class PolyLineAnnotation : MarkupAnnotation {
+	private LineEndings lineEndings;
+	public override Bytescout.PDF.AnnotationType Type {
+		get {
+			return Bytescout.PDF.AnnotationType.PolyLine;
+		}
+	}
+	public Bytescout.PDF.LineEndingStyle StartLineEnding {
+		get {
+			return LineEndings.StartLineEnding;
+		}
+		set {
+			LineEndings.StartLineEnding = value;
+			ResetCache();
+		}
+	}
+	public Bytescout.PDF.LineEndingStyle EndLineEnding {
+		get {
+			return LineEndings.EndLineEnding;
+		}
+		set {
+			LineEndings.EndLineEnding = value;
+			ResetCache();
+		}
+	}
+	internal LineEndings LineEndings {
+		get {
+			if (lineEndings == null) {
+				var array = asoo[StringDecryptor.DecryptString("", 57994)] as PdfArray;
+				if (array != null) {
+					lineEndings = new LineEndings(array);
+				} else {
+					lineEndings = new LineEndings();
+					asoo.amtv(StringDecryptor.DecryptString("", 57994), lineEndings.Entries);
+				}
+			}
+			return lineEndings;
+		}
+	}
+	public PolyLineAnnotation(Polyline points) : base(points, (PdfDocument2)null) => asoo.amtv(StringDecryptor.DecryptString("", 61697), new PdfName(StringDecryptor.DecryptString("", 60185)));
+	internal PolyLineAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
+	}
+	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
+		if (asop == null) {
+			PointF[] points = base.Vertices.ToArray();
+			SetPage(document);
+			afqj(page, true);
+			base.Vertices.ClearPoints();
+			base.Vertices.Frame = page;
+			base.Vertices.AddPoints(points);
+			return this;
+		}
+		var dictionary = DictionaryCloner.afqo(asoo);
+		AnnotationCopier.CopyCommonEntries(asoo, dictionary);
+		MarkupAnnotation.CopyMarkupEntries(asoo, dictionary, asop, page);
+		var copy = new PolyLineAnnotation(dictionary, document);
+		copy.afqj(asop, false);
+		copy.afqj(page, true);
+		return copy;
+	}
+	internal override void SetPage(PdfDocument2 document) {
+		asoq = document;
+	}
+	internal override void ResetCache() {
+		asoo.amty(StringDecryptor.DecryptString("", 59360));
+	}
+}

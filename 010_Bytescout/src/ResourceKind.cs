@@ -1,0 +1,10 @@
+enum ResourceKind {
+	None,
+	Names,
+	Dests,
+	Outlines,
+	OutputIntents,
+	PrintScaling,
+	StructTreeRoot,
+	Pages,
+}

@@ -1,0 +1,7 @@
+internal enum AlignmentKind : int
+{
+	Align0 = 0,
+	Align1 = 1,
+	Align2 = 2,
+	Align3 = 3,
+}

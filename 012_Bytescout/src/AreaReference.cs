@@ -1,0 +1,145 @@
+using System;
+using System.Text;
+
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.BaseClasses;
+
+internal class AreaReference : ValueRecord
+{
+	private Worksheet[] sheets;
+
+	private uint firstRow;
+
+	private uint firstColumn;
+
+	private object cachedValue;
+
+	internal AreaReference(byte[] b, ushort c) : base(b, c)
+	{
+		base.size = 7;
+		this.firstRow = this.ReadUInt16(3);
+		this.firstColumn = (this.ReadUInt16(5) & 255u);
+	}
+
+	internal AreaReference() : base(58)
+	{
+		base.size = 7;
+		this.data = new byte[(int)this.size];
+		this.data[0] = 58;
+	}
+
+	internal AreaReference(ushort b, CellAddress c) : base(58)
+	{
+		base.size = 7;
+		this.data = new byte[(int)this.size];
+		this.data[0] = 58;
+		BitConverter.GetBytes(b).CopyTo(this.data, 1);
+		this.FirstRow = (uint)c.Row;
+		this.FirstColumn = (uint)c.Column;
+		this.IsFirstRowRelative = c.RowRelative;
+		this.IsFirstColumnRelative = c.ColumnRelative;
+	}
+
+	public ushort SheetIndex
+	{
+		get
+		{
+			return (ushort)this.ReadUInt16(1);
+		}
+		set
+		{
+			BitConverter.GetBytes(value).CopyTo(this.data, 1);
+		}
+	}
+
+	public uint FirstRow
+	{
+		get
+		{
+			return this.firstRow;
+		}
+		set
+		{
+			this.firstRow = value;
+			BitConverter.GetBytes((ushort)value).CopyTo(this.data, this.offset + 3);
+		}
+	}
+
+	public uint FirstColumn
+	{
+		get
+		{
+			return this.firstColumn;
+		}
+		set
+		{
+			this.firstColumn = value;
+			uint num = (this.ReadUInt16(5) & 65280u) + value;
+			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 5);
+		}
+	}
+
+	public bool IsFirstRowRelative
+	{
+		get
+		{
+			return (this.ReadUInt16(5) & 32768u) == 32768u;
+		}
+		set
+		{
+			uint num = (this.ReadUInt16(5) & 32767u) + (value ? 32768u : 0u);
+			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 5);
+		}
+	}
+
+	public bool IsFirstColumnRelative
+	{
+		get
+		{
+			return (this.ReadUInt16(5) & 16384u) == 16384u;
+		}
+		set
+		{
+			uint num = (this.ReadUInt16(5) & 49151u) + (value ? 16384u : 0u);
+			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 5);
+		}
+	}
+
+	public Worksheet[] Sheets
+	{
+		get
+		{
+			return this.sheets;
+		}
+		set
+		{
+			this.sheets = value;
+		}
+	}
+
+	internal override object GetValue()
+	{
+		return this.cachedValue;
+	}
+
+	internal void SetCachedValue(object b)
+	{
+		this.cachedValue = b;
+	}
+
+	public override string ToString()
+	{
+		StringBuilder stringBuilder = new StringBuilder();
+		if (!this.IsFirstColumnRelative)
+		{
+			stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("ૉ", 59794), 58239));
+		}
+		stringBuilder.Append(CellConversionHelper.ToColumnName((int)this.FirstColumn));
+		if (!this.IsFirstRowRelative)
+		{
+			stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("ૉ", 59794), 58239));
+		}
+		stringBuilder.Append((this.FirstRow + 1u).ToString());
+		return stringBuilder.ToString();
+	}
+}

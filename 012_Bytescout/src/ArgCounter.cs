@@ -1,0 +1,36 @@
+using System.Collections;
+
+/// <summary>
+/// A stack of bytes. Peek and Pop throw InvalidOperationException when it is empty.
+/// </summary>
+internal class ArgCounter
+{
+	Stack stack = new Stack();
+	
+	public ArgCounter()
+	{
+	}
+
+    public int Count
+	{
+		get
+		{
+            return stack.Count;
+        }
+    }
+
+	public void Push(byte b)
+	{
+        stack.Push(b);
+    }
+
+	public byte Peek()
+	{
+        return (byte)stack.Peek();
+    }
+
+	public byte Pop()
+	{
+        return (byte)stack.Pop();
+    }
+}

@@ -1,0 +1,9 @@
+struct ArraySeparators
+{
+    public string ColumnSeparator, RowSeparator;
+    public ArraySeparators(string columnSeparator, string rowSeparator)
+    {
+        ColumnSeparator = columnSeparator;
+        RowSeparator = rowSeparator;
+    }
+}

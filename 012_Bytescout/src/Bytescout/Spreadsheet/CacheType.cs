@@ -1,0 +1,8 @@
+namespace Bytescout.Spreadsheet
+{
+	public enum CacheType : ushort
+	{
+		Memory = 0,
+		File = 1,
+	}
+}

@@ -1,0 +1,4 @@
+namespace Bytescout.Spreadsheet
+{
+	public delegate void Progress(double val);
+}

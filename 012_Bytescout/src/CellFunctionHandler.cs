@@ -1,0 +1,3 @@
+using Bytescout.Spreadsheet;
+
+internal delegate object CellFunctionHandler(object[] args, Cell cell);

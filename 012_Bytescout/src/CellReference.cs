@@ -1,0 +1,146 @@
+using System;
+using System.Text;
+
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.BaseClasses;
+
+internal class CellReference : ValueRecord
+{
+	private Worksheet sheet;
+
+	private uint row;
+
+	private uint column;
+
+	internal object cachedValue;
+
+	internal CellReference(byte[] b, ushort c) : base(b, c)
+	{
+		base.size = 5;
+		this.row = this.ReadUInt16(1);
+		this.column = (this.ReadUInt16(3) & 255u);
+	}
+
+	internal CellReference() : base(68)
+	{
+		base.size = 5;
+		this.data = new byte[(int)this.size];
+		this.data[0] = 68;
+	}
+
+	internal CellReference(CellAddress b) : base(68)
+	{
+		base.size = 5;
+		this.data = new byte[(int)this.size];
+		this.data[0] = 68;
+		this.Row = (uint)b.Row;
+		this.Column = (uint)b.Column;
+		this.IsRowRelative = b.RowRelative;
+		this.IsColumnRelative = b.ColumnRelative;
+	}
+
+	public uint Row
+	{
+		get
+		{
+			return this.row;
+		}
+		set
+		{
+			this.row = value;
+			BitConverter.GetBytes((ushort)value).CopyTo(this.data, this.offset + 1);
+		}
+	}
+
+	public uint Column
+	{
+		get
+		{
+			return this.column;
+		}
+		set
+		{
+			this.column = value;
+			uint num = (this.ReadUInt16(3) & 65280u) + value;
+			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 3);
+		}
+	}
+
+	public bool IsRowRelative
+	{
+		get
+		{
+			return (this.ReadUInt16(3) & 32768u) == 32768u;
+		}
+		set
+		{
+			uint num = (this.ReadUInt16(3) & 32767u) + (value ? 32768u : 0u);
+			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 3);
+		}
+	}
+
+	public bool IsColumnRelative
+	{
+		get
+		{
+			return (this.ReadUInt16(3) & 16384u) == 16384u;
+		}
+		set
+		{
+			uint num = (this.ReadUInt16(3) & 49151u) + (value ? 16384u : 0u);
+			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 3);
+		}
+	}
+
+	public Worksheet Sheet
+	{
+		get
+		{
+			return this.sheet;
+		}
+		set
+		{
+			this.sheet = value;
+		}
+	}
+
+	internal override object GetValue()
+	{
+		if (this.sheet != null)
+		{
+			return this.sheet[(int)this.Row, (int)this.Column].Value;
+		}
+		return this.cachedValue;
+	}
+
+	public override byte[] GetBytes()
+	{
+		byte[] array = new byte[this.size];
+		byte[] array2 = this.data;
+		ushort srcOffset = this.offset;
+		byte[] dst = array;
+		int dstOffset = 0;
+		ushort count = this.size;
+		Buffer.BlockCopy(array2, (int)srcOffset, dst, dstOffset, (int)count);
+		BitConverter.GetBytes((ushort)this.row).CopyTo(array, 1);
+		uint num = (this.ReadUInt16(3) & 65280u) + this.column;
+		BitConverter.GetBytes((ushort)num).CopyTo(array, 3);
+		return array;
+	}
+
+	public override string ToString()
+	{
+		StringBuilder stringBuilder = new StringBuilder();
+		if (!this.IsColumnRelative)
+		{
+			stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("ૉ", 59794), 58239));
+		}
+		stringBuilder.Append(CellConversionHelper.ToColumnName((int)this.Column));
+		if (!this.IsRowRelative)
+		{
+			stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("ૉ", 59794), 58239));
+		}
+		stringBuilder.Append((this.Row + 1u).ToString());
+		return stringBuilder.ToString();
+	}
+}

@@ -1,0 +1,11 @@
+internal enum CellState : int
+{
+	StateMinus1 = -1,
+	State0 = 0,
+	State1 = 1,
+	State2 = 2,
+	State3 = 3,
+	State4 = 4,
+	State5 = 5,
+	State6 = 6,
+}

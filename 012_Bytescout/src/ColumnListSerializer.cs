@@ -1,0 +1,111 @@
+using System;
+using Bytescout.Spreadsheet;
+
+/// <summary>
+/// Read/writes cols
+/// </summary>
+internal class ColumnListSerializer
+{
+    /// <summary>
+    /// Writes cols
+    /// </summary>
+    public static void WriteColumns(PackageContext p_file, System.Xml.XmlWriter p_xmlWriter, Bytescout.Spreadsheet.Worksheet p_sheet)
+    {
+        LinkPartList mngDataList = new LinkPartList();
+        for (int num3 = 0; num3 < p_sheet.Columns.aks.igj; num3++)
+        {
+            LinkPart mngColInfo = new LinkPart(p_file, p_sheet, p_sheet.Columns[num3]);
+            if (mngColInfo.FirstIndex != -1 && mngColInfo.LastIndex != -1)
+                mngDataList.Add(mngColInfo);
+        }
+        if (p_sheet.ibc != null && p_sheet.ibd != null)
+        {
+            int num9;
+            if (mngDataList.Count > 0)
+            {
+                num9 = mngDataList[mngDataList.Count - 1].LastIndex + 1;
+            }
+            else
+            {
+                num9 = 1;
+            }
+
+            LinkPart p_item = new LinkPart(p_file, p_sheet, num9);
+            mngDataList.Add(p_item);
+        }
+        if (mngDataList.Count <= 0) return;
+
+        double num10 = p_sheet.DefaultColumnWidth / 256.0;
+        p_xmlWriter.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 57452), 60522));
+        for (int i = 0; i < mngDataList.Count; i++)
+        {
+            LinkPart mngColInfo3 = mngDataList[i];
+            if (mngDataList[mngDataList.Count - 1].LastIndex == 16384 ||
+                Math.Abs(mngColInfo3.Width - num10) > 0.0001 || mngColInfo3.Hidden)
+            {
+                mngColInfo3.WriteXml(p_xmlWriter);
+            }
+        }
+        p_xmlWriter.WriteEndElement();
+    }
+
+    /// <summary>
+    /// Reads cols
+    /// </summary>
+    public static void ReadColumns(PackageContext p_file, System.Xml.XmlReader p_xmlReader, Bytescout.Spreadsheet.Worksheet p_sheet)
+    {
+        LinkPartList mngDataList = new LinkPartList();
+        if (!p_xmlReader.IsEmptyElement)
+        {
+            int depth = p_xmlReader.Depth;
+            while (p_xmlReader.Read() && p_xmlReader.Depth > depth)
+            {
+                if (!p_xmlReader.IsStartElement() || !(p_xmlReader.LocalName == StringDecoder.Decode(XorHelper.XorString("", 62878), 59709)))
+                {
+                    continue;
+                }
+                mngDataList.Add(new LinkPart(p_file, p_xmlReader));
+            }
+        }
+        for (int num = mngDataList.Count - 1; num >= 0; num--)
+        {
+            LinkPart mngColInfo = mngDataList[num];
+
+            if (mngColInfo.LastIndex == 16384)
+            {
+                if (!mngColInfo.CustomWidth)
+                {
+                    p_sheet.DefaultColumnWidth = (uint)Math.Round(mngColInfo.Width * 256.0);
+                }
+                if (mngColInfo.StyleIndex >= 0)
+                {
+                    CellFormat format = null;
+                    try
+                    {
+                        format = p_file.isu.iuc[mngColInfo.StyleIndex];
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    if (format != null)
+                    {
+                        p_sheet.ibd = format.ExtendedFormat;
+                        p_sheet.ibc = format.Font;
+                    }
+                }
+            }
+            else
+            {
+                if (p_sheet.DefaultColumnWidth != (uint)Math.Round(mngColInfo.Width * 256.0))
+                {
+                    mngColInfo.CustomWidth = true;
+                }
+                else
+                {
+                    mngColInfo.CustomWidth = false;
+                }
+                mngColInfo.ApplyToWorksheet(p_sheet);
+            }
+        }
+    }
+}

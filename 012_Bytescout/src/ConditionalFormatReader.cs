@@ -1,0 +1,320 @@
+using Bytescout.Spreadsheet.Constants;
+using System.Collections.Generic;
+using System.Xml;
+
+internal class ConditionalFormatReader
+{
+	private ConditionStyleKey format;
+
+	internal ConditionStyleKey Format
+	{
+		get
+		{
+			return this.format;
+		}
+	}
+
+	public ConditionalFormatReader(XmlReader b)
+	{
+		if (b != null)
+		{
+			this.ReadRule(b);
+		}
+	}
+
+	private void ReadRule(XmlReader b)
+	{
+		if (b.LocalName != StringDecoder.Decode(XorHelper.XorString("", 57708), 62676))
+		{
+			return;
+		}
+		bool hasContent = !b.IsEmptyElement;
+		XlFormatConditionType xlFormatConditionTypes = XlFormatConditionType.AboveAverageCondition;
+		XlFormatConditionOperator xlFormatConditionOperator = XlFormatConditionOperator.Between;
+		string empty1 = string.Empty;
+		string empty = string.Empty;
+		int depth = b.Depth;
+		while (b.MoveToNextAttribute())
+		{
+			string name = b.Name;
+			string str = name;
+			if (name != null)
+			{
+				if (str == "operator")
+				{
+					string value = b.Value;
+					if (value != null)
+					{
+						if (LookupTables.LookupTable17 == null)
+						{
+							LookupTables.LookupTable17 = new Dictionary<string, int>(8)
+							{
+								{
+									"between",
+									0
+								},
+								{
+									"equal",
+									1
+								},
+								{
+									"greaterThan",
+									2
+								},
+								{
+									"greaterThanOrEqual",
+									3
+								},
+								{
+									"lessThan",
+									4
+								},
+								{
+									"lessThanOrEqual",
+									5
+								},
+								{
+									"notBetween",
+									6
+								},
+								{
+									"notEqual",
+									7
+								}
+							};
+						}
+						int num = 0;
+						if (!LookupTables.LookupTable17.TryGetValue(value, out num))
+						{
+							continue;
+						}
+						switch (num)
+						{
+							case 0:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.Between;
+								continue;
+							}
+							case 1:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.Equal;
+								continue;
+							}
+							case 2:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.Greater;
+								continue;
+							}
+							case 3:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.GreaterEqual;
+								continue;
+							}
+							case 4:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.Less;
+								continue;
+							}
+							case 5:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.LessEqual;
+								continue;
+							}
+							case 6:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.NotBetween;
+								continue;
+							}
+							case 7:
+							{
+								xlFormatConditionOperator = XlFormatConditionOperator.NotEqual;
+								continue;
+							}
+							default:
+							{
+								continue;
+							}
+						}
+					}
+					else
+					{
+						continue;
+					}
+				}
+				if (str == "type")
+				{
+					string value1 = b.Value;
+					if (value1 != null)
+					{
+						if (LookupTables.LookupTable18 == null)
+						{
+							LookupTables.LookupTable18 = new Dictionary<string, int>(14)
+							{
+								{
+									"aboveAverage",
+									0
+								},
+								{
+									"cellIs",
+									1
+								},
+								{
+									"colorScale",
+									2
+								},
+								{
+									"containsBlanks",
+									3
+								},
+								{
+									"containsErrors",
+									4
+								},
+								{
+									"containsText",
+									5
+								},
+								{
+									"dataBar",
+									6
+								},
+								{
+									"expression",
+									7
+								},
+								{
+									"iconSet",
+									8
+								},
+								{
+									"notContainsBlanks",
+									9
+								},
+								{
+									"notContainsErrors",
+									10
+								},
+								{
+									"timePeriod",
+									11
+								},
+								{
+									"top10",
+									12
+								},
+								{
+									"uniqueValues",
+									13
+								}
+							};
+						}
+						int num1 = 0;
+						if (LookupTables.LookupTable18.TryGetValue(value1, out num1))
+						{
+							switch (num1)
+							{
+								case 0:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.AboveAverageCondition;
+									continue;
+								}
+								case 1:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.CellValue;
+									continue;
+								}
+								case 2:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.ColorScale;
+									continue;
+								}
+								case 3:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.BlanksCondition;
+									continue;
+								}
+								case 4:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.ErrorsCondition;
+									continue;
+								}
+								case 5:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.TextString;
+									continue;
+								}
+								case 6:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.Databar;
+									continue;
+								}
+								case 7:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.Expression;
+									continue;
+								}
+								case 8:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.IconSets;
+									continue;
+								}
+								case 9:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.NoBlanksCondition;
+									continue;
+								}
+								case 10:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.NoErrorsCondition;
+									continue;
+								}
+								case 11:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.TimePeriod;
+									continue;
+								}
+								case 12:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.Top10;
+									continue;
+								}
+								case 13:
+								{
+									xlFormatConditionTypes = XlFormatConditionType.UniqueValues;
+									continue;
+								}
+								default:
+								{
+									continue;
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		if (hasContent)
+		{
+			while (b.Read() && b.Depth > depth)
+			{
+				if (!b.IsStartElement())
+				{
+					continue;
+				}
+				if (b.LocalName != "formula")
+				{
+					continue;
+				}
+				if (empty1 == string.Empty)
+				{
+					empty1 = b.ReadString();
+				}
+				else
+				{
+					empty = b.ReadString();
+				}
+			}
+		}
+		this.format = new ConditionStyleKey(xlFormatConditionTypes, xlFormatConditionOperator, empty1, empty);
+	}
+}

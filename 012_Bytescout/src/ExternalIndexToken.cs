@@ -1,0 +1,37 @@
+using System;
+
+using Bytescout.Spreadsheet.Constants;
+
+internal class ExternalIndexToken : ValueRecord
+{
+	internal ExternalIndexToken(byte[] b, ushort c) : base(b, c)
+	{
+		base.size = 5;
+	}
+
+	internal ExternalIndexToken(ushort b) : base(35)
+	{
+		base.size = 5;
+		this.data = new byte[(int)this.size];
+		this.data[0] = 35;
+		BitConverter.GetBytes(b).CopyTo(this.data, 1);
+	}
+
+	public ushort ExternalIndex
+	{
+		get
+		{
+			return (ushort)(this.ReadUInt16(1) - 1u);
+		}
+	}
+
+	internal override object GetValue()
+	{
+		return null;
+	}
+
+	public override string ToString()
+	{
+		return string.Empty;
+	}
+}

@@ -1,0 +1,19 @@
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+class FillAngleRecord : ShapePropertyBase
+{
+	public FillAngleRecord(FillFormat fill)
+	{
+		data = new byte[6];
+		data[0] = (byte)0x8B;
+		data[1] = 0x01;
+		// The gradient angle is stored through the same NumberCodec encoding as the ratio entries.
+		NumberCodec.byz(data, 2, fill.GradientAngle);
+
+	}
+}

@@ -1,0 +1,18 @@
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+class FillOpacityRecord : ShapePropertyBase
+{
+	public FillOpacityRecord(FillFormat fill)
+	{
+		data = new byte[6];
+		data[0] = (byte)0x82;
+		data[1] = (byte)0x01;
+		// Opacity is the complement of transparency: 0.3 transparency stores 0.7.
+		NumberCodec.byz(data, 2, 1 - fill.Transparency);
+	}
+}

@@ -1,0 +1,9 @@
+internal enum FlagKind : ushort
+{
+	Flag5 = 5,
+	Flag6 = 6,
+	Flag16 = 16,
+	Flag32 = 32,
+	Flag64 = 64,
+	Flag256 = 256,
+}

@@ -1,0 +1,5 @@
+internal struct GridPoint
+{
+	public int Row;
+	public int Column;
+}

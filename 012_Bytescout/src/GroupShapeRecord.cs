@@ -1,0 +1,16 @@
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+class GroupShapeRecord : ShapePropertyBase
+{
+	public GroupShapeRecord()
+	{
+
+		// Constant entry with value 2 stored in the first byte of the four-byte value.
+		data = new byte[] { 0x06, 0x01, 0x02, 0x00, 0x00, 0x00 };
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+
+using Bytescout.Spreadsheet.Constants;
+
+internal class IndexPairToken : ValueRecord
+{
+	internal IndexPairToken(byte[] b, ushort c) : base(b, c)
+	{
+		base.size = 7;
+	}
+
+	internal IndexPairToken(ushort b, ushort c) : base(57)
+	{
+		base.size = 7;
+		this.data = new byte[(int)this.size];
+		this.data[0] = 57;
+		BitConverter.GetBytes(b).CopyTo(this.data, 1);
+		BitConverter.GetBytes(c).CopyTo(this.data, 3);
+	}
+
+	public ushort FirstIndex
+	{
+		get
+		{
+			return (ushort)this.ReadUInt16(1);
+		}
+	}
+
+	public ushort LastIndex
+	{
+		get
+		{
+			return (ushort)(this.ReadUInt16(3) - 1u);
+		}
+	}
+
+	internal override object GetValue()
+	{
+		return null;
+	}
+
+	public override string ToString()
+	{
+		return string.Empty;
+	}
+}

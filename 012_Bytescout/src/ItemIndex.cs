@@ -1,0 +1,10 @@
+internal enum ItemIndex : int
+{
+	Index0 = 0,
+	Index1 = 1,
+	Index2 = 2,
+	Index3 = 3,
+	Index4 = 4,
+	Index5 = 5,
+	Index6 = 6,
+}

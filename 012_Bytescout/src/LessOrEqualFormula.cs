@@ -1,0 +1,35 @@
+using System;
+using Bytescout.Spreadsheet;
+
+internal class LessOrEqualFormula:FormulaOperator
+{
+	internal LessOrEqualFormula(byte[] bytes,ushort offset):base(bytes,offset){}
+
+	internal LessOrEqualFormula():base(0x0A)
+	{
+		m_return_size = 0x2;
+	}
+
+	internal override object Evaluate(object obj1, object obj2, Cell relativeCell)
+	{
+		object right_object = null;
+		if(obj1 is CellReference)
+			obj1 = (obj1 as CellReference).GetValue();
+
+		object left_object = obj1;
+
+
+		if(obj2 is CellReference)
+			right_object = (obj2 as CellReference).GetValue();
+		else
+			right_object = obj2;
+
+
+		return Convert.ToDouble(right_object) <= Convert.ToDouble(left_object);
+	}
+
+	public override string ToString()
+	{
+		return ResourceLookup.GetString(4426);
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+using System.Text;
+
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+class LineDashRecord : ShapePropertyBase
+{
+	public LineDashRecord(LineFormat line)
+	{
+		data = new byte[] { 0xCE, 0x01, 0x00, 0x00, 0x00, 0x00 };
+		// Only the enum's low byte is kept, zero-extended into four bytes.
+		BitConverter.GetBytes((uint)(byte)line.DashStyle).CopyTo(data, 2);
+	}
+}

@@ -1,0 +1,795 @@
+using System;
+using System.IO;
+using System.Text;
+
+internal class PropertyStreamHeader
+{
+	private byte[] data;
+
+	private string firstName;
+
+	private string secondName;
+
+	private UShortPair firstEntry;
+
+	private UShortPair secondEntry;
+
+	private UShortPair thirdEntry;
+
+	private uint totalSize;
+
+	public PropertyStreamHeader(byte[] b)
+	{
+		data = b;
+		Parse();
+	}
+
+	public PropertyStreamHeader()
+	{
+		ByteWriter vector = new ByteWriter();
+		vector.Append(BitConverter.GetBytes(1u));
+		string s = StringDecoder.Decode(XorHelper.XorString("", 59150), 59093);
+		int length = Encoding.Unicode.GetByteCount(s);
+		vector.Append(BitConverter.GetBytes((uint)length));
+		vector.Append(Encoding.Unicode.GetBytes(s));
+		if (length % 4 == 2)
+		{
+			vector.Append(BitConverter.GetBytes((ushort)0));
+		}
+		vector.Insert(0, BitConverter.GetBytes((uint)(vector.Length + 4)));
+		s = StringDecoder.Decode(XorHelper.XorString("", 59019), 59503);
+		length = Encoding.Unicode.GetByteCount(s);
+		vector.Append(BitConverter.GetBytes((uint)length));
+		vector.Append(Encoding.Unicode.GetBytes(s));
+		if (length % 4 == 2)
+		{
+			vector.Append(BitConverter.GetBytes((ushort)0));
+		}
+		vector.Append(BitConverter.GetBytes(1u));
+		vector.Append(BitConverter.GetBytes(1u));
+		vector.Append(BitConverter.GetBytes(1u));
+		vector.Append(BitConverter.GetBytes(0u));
+		vector.Append(BitConverter.GetBytes(0u));
+		vector.Append(BitConverter.GetBytes(0u));
+		totalSize = (uint)vector.Length;
+		data = vector.ToArray();
+	}
+
+	private void Parse()
+	{
+		int num = 8;
+		uint num2 = BitConverter.ToUInt32(data, num);
+		if (num2 > (uint)(data.Length - num - 4))
+		{
+			throw new ArgumentException();
+		}
+		firstName = Encoding.Unicode.GetString(data, num + 4, (int)num2);
+		num += 4 + (int)num2 + (int)(num2 % 4u);
+		num2 = BitConverter.ToUInt32(data, num);
+		if (num2 > (uint)(data.Length - num - 4))
+		{
+			throw new ArgumentException();
+		}
+		secondName = Encoding.Unicode.GetString(data, num + 4, (int)num2);
+		num += 4 + (int)num2 + (int)(num2 % 4u);
+		firstEntry = new UShortPair(data, num);
+		secondEntry = new UShortPair(data, num + 4);
+		thirdEntry = new UShortPair(data, num + 8);
+		totalSize = (uint)(num + 12);
+	}
+
+	public uint ByteOrder
+	{
+		get
+		{
+			return BitConverter.ToUInt32(data, 0);
+		}
+	}
+
+	public uint FormatVersion
+	{
+		get
+		{
+			return BitConverter.ToUInt32(data, 4);
+		}
+	}
+
+	public string FirstName
+	{
+		get
+		{
+			return firstName;
+		}
+	}
+
+	public string SecondName
+	{
+		get
+		{
+			return secondName;
+		}
+	}
+
+	public UShortPair FirstEntry
+	{
+		get
+		{
+			return firstEntry;
+		}
+	}
+
+	public UShortPair SecondEntry
+	{
+		get
+		{
+			return secondEntry;
+		}
+	}
+
+	public UShortPair ThirdEntry
+	{
+		get
+		{
+			return thirdEntry;
+		}
+	}
+
+	public uint TotalSize
+	{
+		get
+		{
+			return totalSize;
+		}
+	}
+
+	public byte[] GetTruncatedBytes()
+	{
+		byte[] array = new byte[totalSize];
+		Array.Copy(data, 0, array, 0, (int)totalSize);
+		return array;
+	}
+}
+internal class UInt32Cell
+{
+	private byte[] data;
+
+	private int offset;
+
+	public UInt32Cell(byte[] b, int c)
+	{
+		data = b;
+		offset = c;
+	}
+
+	public UInt32Cell()
+	{
+		data = new byte[4];
+		offset = 0;
+		BitConverter.GetBytes(4u).CopyTo(data, 0);
+	}
+
+	public uint Value
+	{
+		get
+		{
+			return BitConverter.ToUInt32(data, offset);
+		}
+	}
+
+	public byte[] CopyValueBytes()
+	{
+		byte[] array = new byte[4];
+		Array.Copy(data, offset, array, 0, 4);
+		return array;
+	}
+}
+internal class FatTable : IAllocationTable
+{
+	public FatTable()
+	{
+		count = 0;
+		sectors = new IntList();
+	}
+
+	public FatTable(BlockChainStream b)
+	{
+		MemoryStream memoryStream = new MemoryStream(b.ReadBlockChain());
+		BinaryReader binaryReader = new BinaryReader(memoryStream);
+		count = (int)memoryStream.Length / 4;
+		sectors = new IntList(count);
+		for (int i = 0; i < count; i++)
+		{
+			sectors.Add(binaryReader.ReadUInt32());
+		}
+		binaryReader.Close();
+		memoryStream.Close();
+	}
+
+	public override uint ReadSector(uint sector)
+	{
+		if (sectors.Count <= (long)sector)
+		{
+			throw new ArgumentOutOfRangeException(StringDecoder.Decode(XorHelper.XorString("", 63715), 60335));
+		}
+		uint num = sectors[(int)sector];
+		if (num == 4294967293u || num == 4294967292u)
+		{
+			throw new InvalidOperationException(StringDecoder.Decode(XorHelper.XorString("", 57577), 57914));
+		}
+		return num;
+	}
+
+	public override void WriteSector(uint value)
+	{
+		sectors.Add(value);
+	}
+
+	public override void WriteSector(int index, uint value)
+	{
+		while (index >= sectors.Count)
+		{
+			sectors.Add(uint.MaxValue);
+		}
+		sectors[index] = value;
+	}
+
+	public override void Clear()
+	{
+		sectors.Clear();
+	}
+
+	public override int GetSectorCount()
+	{
+		return sectors.Count;
+	}
+
+	public byte[] ToBytes()
+	{
+		ByteWriter vector = new ByteWriter();
+		for (int num = 0; num < sectors.Count; num++)
+		{
+			vector.Append(BitConverter.GetBytes(sectors[num]));
+		}
+		return vector.ToArray();
+	}
+}
+internal class DirectoryTree : BlockChainStream
+{
+	private DirectoryEntryList entries;
+
+	public DirectoryTree()
+	{
+		entries = new DirectoryEntryList();
+		DirectoryEntry root = new DirectoryEntry();
+		root.Name = StringDecoder.Decode(XorHelper.XorString("W", 61523), 58210);
+		root.ObjectType = StateKind.Root;
+		root.ColorFlag = ToggleKind.Black;
+		entries.Add(root);
+	}
+
+	public DirectoryTree(Stream s, SectorTable fcb, uint sfe, uint ss)
+		: base(s, fcb, sfe, ss)
+	{
+		entries = new DirectoryEntryList();
+		for (int i = 0; i < cachedData.Length; i += 128)
+		{
+			entries.Add(new DirectoryEntry(cachedData, i));
+		}
+		for (int j = 0; j < entries.Count; j++)
+		{
+			DirectoryEntry entry = entries[j];
+			if (entry.ChildId != uint.MaxValue)
+			{
+				entry.ChildEntry = entries[(int)entry.ChildId];
+			}
+			if (entry.LeftSiblingId != uint.MaxValue)
+			{
+				entry.LeftSiblingEntry = entries[(int)entry.LeftSiblingId];
+			}
+			if (entry.RightSiblingId != uint.MaxValue)
+			{
+				entry.RightSiblingEntry = entries[(int)entry.RightSiblingId];
+			}
+		}
+	}
+
+	public DirectoryEntry FindEntryByName(string b)
+	{
+		for (int num = 0; num < entries.Count; num++)
+		{
+			if (entries[num].Name == b)
+			{
+				return entries[num];
+			}
+		}
+		return null;
+	}
+
+	public DirectoryEntryList Entries
+	{
+		get
+		{
+			return entries;
+		}
+	}
+
+	public DirectoryEntry RootEntry
+	{
+		get
+		{
+			if (entries[0].ObjectType == StateKind.Root)
+			{
+				return entries[0];
+			}
+			for (int i = 0; i < entries.Count; i++)
+			{
+				if (entries[i].ObjectType != StateKind.Root)
+				{
+					continue;
+				}
+				return entries[i];
+			}
+			throw new Exception(StringDecoder.Decode(XorHelper.XorString("x", 63585), 62984));
+		}
+	}
+
+	public DirectoryEntry NamedEntryPrimary
+	{
+		get
+		{
+			return FindEntryByName(StringDecoder.Decode(XorHelper.XorString("", 57385), 57528));
+		}
+	}
+
+	public DirectoryEntry NamedEntrySecondary
+	{
+		get
+		{
+			return FindEntryByName(StringDecoder.Decode(XorHelper.XorString("Z", 57744), 58097));
+		}
+	}
+
+	public int AddEntry(BlockChainStream b, string c, StateKind g)
+	{
+		DirectoryEntry entry = new DirectoryEntry();
+		entry.content = b;
+		entry.Name = c;
+		entry.ObjectType = g;
+		entries[entries.Count - 1].reserved = entries.Count;
+		entries.Add(entry);
+		return entries.Count - 1;
+	}
+
+	public void AllocateStreamSectors(ref FatTable fat, uint streamSize, ushort sectorSize)
+	{
+		if (fat != null)
+		{
+			fat.Clear();
+		}
+		else
+		{
+			fat = new FatTable();
+		}
+		DirectoryEntry root = RootEntry;
+		BlockChainStream combined = new BlockChainStream();
+		int num = 0;
+		for (int num2 = 1; num2 < entries.Count; num2++)
+		{
+			if (entries[num2].ObjectType != StateKind.Stream)
+			{
+				continue;
+			}
+			BlockChainStream content = entries[num2].content;
+			if (content == null || content.Length >= (long)streamSize)
+			{
+				continue;
+			}
+			combined.WriteData(content.ReadAllData());
+			if (content.Length % sectorSize != 0)
+			{
+				byte[] b = new byte[sectorSize - content.Length % sectorSize];
+				combined.WriteData(b);
+			}
+			entries[num2].StartSector = (uint)num;
+			entries[num2].StreamSizeLow = (uint)content.Length;
+			int num3 = MathHelper.CeilingDivide((int)entries[num2].StreamSizeLow, sectorSize);
+			for (int i = 0; i < num3 - 1; i++)
+			{
+				fat.WriteSector((uint)(num + i + 1));
+			}
+			fat.WriteSector(4294967294u);
+			num += num3;
+		}
+		if (combined.Length > 0)
+		{
+			root.content = combined;
+			root.StreamSizeLow = (uint)combined.Length;
+		}
+	}
+}
+internal class NameTableStream : BlockChainStream
+{
+	private NameTable nameTable;
+
+	public NameTableStream(Stream s, IAllocationTable fat, uint sfe, uint ss)
+		: base(s, fat, sfe, ss)
+	{
+		nameTable = new NameTable(cachedData);
+	}
+
+	public NameTableStream()
+	{
+		nameTable = new NameTable();
+		cachedData = nameTable.GetData();
+	}
+
+	public NameTable NameTable
+	{
+		get
+		{
+			return nameTable;
+		}
+	}
+}
+internal class NameTable
+{
+	private byte[] data;
+
+	private string[] names;
+
+	public NameTable(byte[] b)
+	{
+		data = b;
+		ParseNames();
+	}
+
+	public NameTable()
+	{
+		ByteWriter vector = new ByteWriter();
+		vector.Append(BitConverter.GetBytes(8u));
+		vector.Append(BitConverter.GetBytes(1u));
+		string s = StringDecoder.Decode(XorHelper.XorString("", 57453), 62424);
+		int length = Encoding.Unicode.GetByteCount(s);
+		vector.Append(BitConverter.GetBytes((uint)length));
+		vector.Append(Encoding.Unicode.GetBytes(s));
+		if (length % 4 == 2)
+		{
+			vector.Append(BitConverter.GetBytes((ushort)0));
+		}
+		data = vector.ToArray();
+	}
+
+	private void ParseNames()
+	{
+		uint count = NameCount;
+		if (count > (uint)((data.Length - 8) / 4))
+		{
+			throw new ArgumentException();
+		}
+		names = new string[count];
+		int num = 8;
+		for (int num2 = 0; num2 < names.Length; num2++)
+		{
+			uint num3 = BitConverter.ToUInt32(data, num);
+			if (num3 > (uint)(data.Length - num - 4))
+			{
+				throw new ArgumentException();
+			}
+			names[num2] = Encoding.Unicode.GetString(data, num + 4, (int)num3);
+			num += 8 + (int)num3 + (int)(num3 % 4u);
+		}
+	}
+
+	public uint Signature
+	{
+		get
+		{
+			return BitConverter.ToUInt32(data, 0);
+		}
+	}
+
+	public uint NameCount
+	{
+		get
+		{
+			return BitConverter.ToUInt32(data, 4);
+		}
+	}
+
+	public string[] Names
+	{
+		get
+		{
+			return names;
+		}
+	}
+
+	public byte[] GetData()
+	{
+		return data;
+	}
+}
+internal class SummaryInformationStream : BinaryRecordReader
+{
+	public SummaryInformationStream(Stream s, IAllocationTable fat, uint sfe, uint ss)
+		: base(s, fat, sfe, ss)
+	{
+	}
+
+	public SummaryInformationStream(byte[] buf)
+		: base(buf)
+	{
+	}
+
+	public SummaryInformationStream(Bytescout.MSCompoundFile.SummaryInformation si)
+		: base(BuildSummaryBytes(si))
+	{
+	}
+
+	public Bytescout.MSCompoundFile.SummaryInformation ReadSummaryInformation()
+	{
+		Bytescout.MSCompoundFile.SummaryInformation summaryInformation = new Bytescout.MSCompoundFile.SummaryInformation();
+		uint num = BitConverter.ToUInt32(cachedData, 52);
+		ushort num2 = 1252;
+		for (int num3 = 0; num3 < num; num3++)
+		{
+			uint num4 = BitConverter.ToUInt32(cachedData, num3 * 8 + 56);
+			uint num5 = BitConverter.ToUInt32(cachedData, num3 * 8 + 60);
+			switch (num4)
+			{
+			case 1u:
+				num2 = BitConverter.ToUInt16(cachedData, (int)num5 + 48 + 4);
+				break;
+			case 2u:
+				summaryInformation.Title = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 3u:
+				summaryInformation.Subject = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 4u:
+				summaryInformation.Author = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 5u:
+				summaryInformation.Keywords = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 6u:
+				summaryInformation.Comments = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 7u:
+				summaryInformation.Template = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 8u:
+				summaryInformation.LastAuthor = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 9u:
+				summaryInformation.RevisionNumber = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 10u:
+				summaryInformation.EditTimeStamp = ReadIntPair((int)num5 + 48);
+				break;
+			case 11u:
+				summaryInformation.LastPrintedStamp = ReadIntPair((int)num5 + 48);
+				break;
+			case 12u:
+				summaryInformation.CreateDateTimeStamp = ReadIntPair((int)num5 + 48);
+				break;
+			case 13u:
+				summaryInformation.LastSavedDateTimeStamp = ReadIntPair((int)num5 + 48);
+				break;
+			case 14u:
+				summaryInformation.PageCount = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				break;
+			case 15u:
+				summaryInformation.WordCount = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				break;
+			case 16u:
+				summaryInformation.CharCount = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				break;
+			case 18u:
+				summaryInformation.ApplicationName = ReadTypedValue((int)num5 + 48, num2);
+				break;
+			case 19u:
+				summaryInformation.Security = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				break;
+			}
+		}
+		summaryInformation.Codepage = (short)num2;
+		return summaryInformation;
+	}
+
+	public static byte[] BuildSummaryBytes(Bytescout.MSCompoundFile.SummaryInformation si)
+	{
+		ByteWriter vector = new ByteWriter();
+		vector.Append(BitConverter.GetBytes((ushort)65534));
+		vector.Append(BitConverter.GetBytes((ushort)0));
+		vector.Append(BitConverter.GetBytes(131078u));
+		vector.Append(BitConverter.GetBytes(0uL));
+		vector.Append(BitConverter.GetBytes(0uL));
+		vector.Append(BitConverter.GetBytes(1u));
+		vector.Append(BitConverter.GetBytes(4070540768u));
+		vector.Append(BitConverter.GetBytes(275271673u));
+		vector.Append(BitConverter.GetBytes(561579u));
+		vector.Append(BitConverter.GetBytes(3652396843u));
+		vector.Append(BitConverter.GetBytes(48u));
+		uint num4 = 0u;
+		num4++;
+		if (si.Title != null)
+		{
+			num4++;
+		}
+		if (si.Subject != null)
+		{
+			num4++;
+		}
+		if (si.Author != null)
+		{
+			num4++;
+		}
+		if (si.Keywords != null)
+		{
+			num4++;
+		}
+		if (si.Comments != null)
+		{
+			num4++;
+		}
+		if (si.Template != null)
+		{
+			num4++;
+		}
+		if (si.LastAuthor != null)
+		{
+			num4++;
+		}
+		if (si.RevisionNumber != null)
+		{
+			num4++;
+		}
+		if (si.EditTimeStamp.Low != 0 || si.EditTimeStamp.High != 0)
+		{
+			num4++;
+		}
+		if (si.LastPrintedStamp.Low != 0 || si.LastPrintedStamp.High != 0)
+		{
+			num4++;
+		}
+		if (si.CreateDateTimeStamp.Low != 0 || si.CreateDateTimeStamp.High != 0)
+		{
+			num4++;
+		}
+		if (si.LastSavedDateTimeStamp.Low != 0 || si.LastSavedDateTimeStamp.High != 0)
+		{
+			num4++;
+		}
+		if (si.PageCount != 0)
+		{
+			num4++;
+		}
+		if (si.WordCount != 0)
+		{
+			num4++;
+		}
+		if (si.CharCount != 0)
+		{
+			num4++;
+		}
+		if (si.ApplicationName != null)
+		{
+			num4++;
+		}
+		if (si.Security != 0)
+		{
+			num4++;
+		}
+		uint num = 8u + 8u * num4;
+		ByteWriter vector2 = new ByteWriter();
+		ByteWriter vector3 = new ByteWriter();
+		if (si.Codepage != 0)
+		{
+			BinaryRecordReader.WriteShortValue(vector2, vector3, 1u, num, si.Codepage);
+		}
+		else
+		{
+			BinaryRecordReader.WriteShortValue(vector2, vector3, 1u, num, 1252);
+			si.Codepage = 1252;
+		}
+		if (si.Title != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 2u, num, si.Title, (ushort)si.Codepage);
+		}
+		if (si.Subject != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 3u, num, si.Subject, (ushort)si.Codepage);
+		}
+		if (si.Author != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 4u, num, si.Author, (ushort)si.Codepage);
+		}
+		if (si.Keywords != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 5u, num, si.Keywords, (ushort)si.Codepage);
+		}
+		if (si.Comments != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 6u, num, si.Comments, (ushort)si.Codepage);
+		}
+		if (si.Template != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 7u, num, si.Template, (ushort)si.Codepage);
+		}
+		if (si.LastAuthor != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 8u, num, si.LastAuthor, (ushort)si.Codepage);
+		}
+		if (si.RevisionNumber != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 9u, num, si.RevisionNumber, (ushort)si.Codepage);
+		}
+		if (si.ApplicationName != null)
+		{
+			BinaryRecordReader.WriteStringValue(vector2, vector3, 18u, num, si.ApplicationName, (ushort)si.Codepage);
+		}
+		if (si.EditTimeStamp.Low != 0 || si.EditTimeStamp.High != 0)
+		{
+			BinaryRecordReader.WritePairValue(vector2, vector3, 10u, num, si.EditTimeStamp);
+		}
+		if (si.LastPrintedStamp.Low != 0 || si.LastPrintedStamp.High != 0)
+		{
+			BinaryRecordReader.WritePairValue(vector2, vector3, 11u, num, si.LastPrintedStamp);
+		}
+		if (si.CreateDateTimeStamp.Low != 0 || si.CreateDateTimeStamp.High != 0)
+		{
+			BinaryRecordReader.WritePairValue(vector2, vector3, 12u, num, si.CreateDateTimeStamp);
+		}
+		if (si.LastSavedDateTimeStamp.Low != 0 || si.LastSavedDateTimeStamp.High != 0)
+		{
+			BinaryRecordReader.WritePairValue(vector2, vector3, 13u, num, si.LastSavedDateTimeStamp);
+		}
+		if (si.PageCount != 0)
+		{
+			BinaryRecordReader.WriteIntValue(vector2, vector3, 14u, num, si.PageCount);
+		}
+		if (si.WordCount != 0)
+		{
+			BinaryRecordReader.WriteIntValue(vector2, vector3, 15u, num, si.WordCount);
+		}
+		if (si.CharCount != 0)
+		{
+			BinaryRecordReader.WriteIntValue(vector2, vector3, 16u, num, si.CharCount);
+		}
+		if (si.Security != 0)
+		{
+			BinaryRecordReader.WriteIntValue(vector2, vector3, 19u, num, si.Security);
+		}
+		vector.Append(BitConverter.GetBytes((uint)(vector2.Length + vector3.Length + 8)));
+		vector.Append(BitConverter.GetBytes(num4));
+		vector.Append(vector2.ToArray());
+		vector.Append(vector3.ToArray());
+		return vector.ToArray();
+	}
+}
+internal class SpreadsheetExporter
+{
+	private ChartWriter2 writer;
+
+	public SpreadsheetExporter(Bytescout.Spreadsheet.Workbook wb)
+	{
+		writer = new ChartWriter2(wb);
+	}
+
+	public byte[] GetWorkbookBytes()
+	{
+		return writer.BuildDrawingContainer();
+	}
+
+	public byte[] GetWorksheetBytes(int idx)
+	{
+		if (idx >= writer.Workbook.Worksheets.Count)
+		{
+			throw new Bytescout.Spreadsheet.SpreadsheetException(StringDecoder.Decode(XorHelper.XorString("", 61985), 58392));
+		}
+		_ = writer.Workbook.Worksheets[idx];
+		ByteWriter vector = new ByteWriter();
+		return vector.ToArray();
+	}
+}

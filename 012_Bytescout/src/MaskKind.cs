@@ -1,0 +1,6 @@
+internal enum MaskKind : int
+{
+	Mask1 = 1,
+	Mask2 = 2,
+	Mask3 = 3,
+}

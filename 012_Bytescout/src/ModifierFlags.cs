@@ -1,0 +1,6 @@
+internal enum ModifierFlags : byte
+{
+	Modifier1 = 1,
+	Modifier2 = 2,
+	Modifier4 = 4,
+}

@@ -1,0 +1,37 @@
+using System;
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+
+internal class MultiplyFormula:FormulaOperator
+{
+	internal MultiplyFormula(byte[] bytes,ushort offset):base(bytes,offset){}
+
+	internal MultiplyFormula():base(0x5)
+	{
+		m_return_size = 0x05;
+	}
+
+	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
+	{
+		object right_object = null,left_object = Resolve(obj1,relativeCell);
+		right_object = Resolve(obj2,relativeCell);
+
+		if(left_object is FORMULAERROR)
+			return left_object;
+		if(right_object is FORMULAERROR)
+			return right_object;
+
+		// A blank operand counts as 0, so the product is then 0.
+		if(left_object is string && (left_object as string) == String.Empty)
+			left_object = 0;
+		if(right_object is string && (right_object as string) == String.Empty)
+			right_object = 0;
+		// Operands are passed in reverse order; the product is the same either way.
+		return Convert.ToDouble(right_object) * Convert.ToDouble(left_object);
+	}
+
+	public override string ToString()
+	{
+		return ResourceLookup.GetString(4415);
+	}
+}

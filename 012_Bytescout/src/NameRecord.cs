@@ -1,0 +1,40 @@
+using System;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// The name is decoded starting 2 bytes into the data; those 2 bytes are written as 0 by the
+/// builder.
+/// </summary>
+internal class NameRecord : BiffRecord2
+{
+	internal NameRecord(byte[] data) : this(data, 0u)
+	{
+	}
+
+	internal NameRecord(byte[] data, uint offset) : base(data, offset)
+	{
+	}
+
+	public string Name
+	{
+		get
+		{
+			return StringCodec.hby(this.Data, this.Offset + 2);
+		}
+	}
+
+	public static byte[] CreateNameRecord(string name)
+	{
+		byte[] array = StringCodec.hbx(name);
+		byte[] array2 = new byte[6 + array.Length];
+		byte[] bytes = BitConverter.GetBytes((ushort)0x100D);
+		bytes.CopyTo(array2, 0);
+		// The size field covers the 2 leading bytes plus the encoded name.
+		byte[] bytes2 = BitConverter.GetBytes((ushort)(2 + array.Length));
+		bytes2.CopyTo(array2, 2);
+		byte[] bytes3 = BitConverter.GetBytes((ushort)0);
+		bytes3.CopyTo(array2, 4);
+		Array.Copy(array, 0, array2, 6, array.Length);
+		return array2;
+	}
+}

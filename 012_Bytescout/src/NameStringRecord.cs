@@ -1,0 +1,28 @@
+using System.Text;
+
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+class NameStringRecord : ShapePropertyBase
+{
+	public NameStringRecord(string name)
+	{
+		data = new byte[6];
+		data[0] = (byte)0x05;
+		data[1] = (byte)0xC1;
+		// Payload counts UTF-16 bytes plus a two-byte terminator: "Pic" gives 8.
+		Payload = name.Length * 2 + 2;
+
+		ByteWriter writer = new ByteWriter();
+		writer.dar(Encoding.Unicode.GetBytes(name));
+		byte[] tmp = new byte[2];
+		// Two zero bytes append the terminator counted in Payload.
+		writer.dar(tmp);
+
+		trailer = writer.daw();
+	}
+}

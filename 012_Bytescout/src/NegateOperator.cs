@@ -1,0 +1,28 @@
+using System;
+
+internal class NegateOperator : UnaryOperator
+{
+	internal NegateOperator(byte[] b, ushort c) : base(b, c)
+	{
+	}
+
+	internal NegateOperator() : base(19)
+	{
+		base.ByteSize = 8;
+	}
+
+	internal override object Evaluate(object b)
+	{
+		if (b is ValueRecord)
+		{
+			return -(Convert.ToDouble(((ValueRecord)b).GetValue()));
+		}
+
+            return -(Convert.ToDouble(b));
+        }
+
+	public override string ToString()
+	{
+		return StringDecoder.Decode(XorHelper.XorString("᱅", 62989), 60005);
+	}
+}

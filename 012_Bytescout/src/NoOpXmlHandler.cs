@@ -1,0 +1,12 @@
+using System.Xml;
+
+class NoOpXmlHandler
+{
+    public NoOpXmlHandler()
+    {
+    }
+
+    public NoOpXmlHandler(XmlReader reader)
+    {
+    }
+}

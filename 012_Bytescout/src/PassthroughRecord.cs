@@ -1,0 +1,16 @@
+using System;
+using Bytescout.Spreadsheet;
+
+internal class PassthroughRecord : BiffRecord2
+{
+    internal PassthroughRecord(Byte[] b)
+        : this(b, (uint)0)
+    {
+
+    }
+    internal PassthroughRecord(Byte[] b, UInt32 o)
+       : base(b, o)
+    {
+
+    }
+}

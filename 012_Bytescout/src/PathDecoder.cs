@@ -1,0 +1,290 @@
+using System;
+
+internal class PathDecoder : StringRecord
+{
+ public PathDecoder(byte[] b,uint c) : base(b,c){}
+
+ public PathDecoder(byte[] b,uint c,bool g) : base(b,c,g){}
+
+ public PathDecoder(byte[] b,uint c,ushort g) : base(b,c,g){}
+
+ public string DecodedName
+ {
+  get
+  {
+   System.Text.StringBuilder stringBuilder=new System.Text.StringBuilder();
+   uint start;
+   if (this.IsUnicode)
+   {
+    start=this.offset+this.TextOffset+(uint)2;
+   }
+   else
+   {
+    start=this.offset+this.TextOffset+(uint)1;
+   }
+   ushort kind;
+   if (this.IsUnicode)
+   {
+    kind=BitConverter.ToUInt16(this.data,(int)(this.offset+this.TextOffset));
+   }
+   else
+   {
+    kind=this.data[this.offset+this.TextOffset];
+   }
+   switch (kind)
+   {
+    case 1:
+     break;
+    case 2:
+     if (this.IsUnicode)
+     {
+      stringBuilder.Append(System.Text.Encoding.Unicode.GetString(this.data,(int)start,(int)this.ByteCount-2));
+     }
+     else
+     {
+      stringBuilder.Append(System.Text.Encoding.Default.GetString(this.data,(int)start,(int)this.ByteCount-1));
+     }
+     return stringBuilder.ToString();
+    default:
+     if (this.IsUnicode)
+     {
+      stringBuilder.Append(System.Text.Encoding.Unicode.GetString(this.data,(int)(this.offset+this.TextOffset),(int)this.ByteCount));
+     }
+     else
+     {
+      stringBuilder.Append(System.Text.Encoding.Default.GetString(this.data,(int)(this.offset+this.TextOffset),(int)this.ByteCount));
+     }
+     return stringBuilder.ToString();
+   }
+   bool volumeFollows=false;
+   bool skipNext=false;
+   for (int index=0;index<(long)(ulong)(this.IsUnicode ? (this.ByteCount-2u)/2u : this.ByteCount-1u);index++)
+   {
+    int code=this.IsUnicode ? BitConverter.ToUInt16(this.data,(int)(start+index*2)) : this.data[start+index];
+    switch (code)
+    {
+     case 1:
+      volumeFollows=true;
+      break;
+     case 2:
+     case 3:
+      stringBuilder.Append('\\');
+      break;
+     case 4:
+      stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("",58648),61136));
+      break;
+     case 5:
+      skipNext=true;
+      break;
+     default:
+     {
+      string text;
+      if (this.IsUnicode)
+      {
+       text=CellConversionHelper.CodePointToString(code);
+      }
+      else
+      {
+       byte[] bytes=new byte[]
+       {
+        (byte) code
+       };
+       text=System.Text.Encoding.Default.GetString(bytes,0,bytes.Length);
+      }
+      if (volumeFollows)
+      {
+       if (text==StringDecoder.Decode(XorHelper.XorString("",60065),62289))
+       {
+        stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("",62159),60837));
+       }
+       else
+       {
+        stringBuilder.Append(text+StringDecoder.Decode(XorHelper.XorString("",62983),59019));
+       }
+       volumeFollows=false;
+       break;
+      }
+      if (skipNext)
+      {
+       skipNext=false;
+       break;
+      }
+      stringBuilder.Append(text);
+      break;
+     }
+    }
+   }
+   return stringBuilder.ToString();
+  }
+ }
+
+ public string DecodeRelative(string b)
+ {
+  System.Text.StringBuilder stringBuilder=new System.Text.StringBuilder();
+  uint start;
+  if (this.IsUnicode)
+  {
+   start=this.offset+this.TextOffset+(uint)2;
+  }
+  else
+  {
+   start=this.offset+this.TextOffset+(uint)1;
+  }
+  ushort kind;
+  if (this.IsUnicode)
+  {
+   kind=BitConverter.ToUInt16(this.data,(int)(this.offset+this.TextOffset));
+  }
+  else
+  {
+   kind=this.data[this.offset+this.TextOffset];
+  }
+  switch (kind)
+  {
+   case 1:
+    break;
+   case 2:
+    if (this.IsUnicode)
+    {
+     stringBuilder.Append(System.Text.Encoding.Unicode.GetString(this.data,(int)start,(int)this.ByteCount-2));
+    }
+    else
+    {
+     stringBuilder.Append(System.Text.Encoding.Default.GetString(this.data,(int)start,(int)this.ByteCount-1));
+    }
+    return stringBuilder.ToString();
+   default:
+    if (this.IsUnicode)
+    {
+     stringBuilder.Append(System.Text.Encoding.Unicode.GetString(this.data,(int)(this.offset+this.TextOffset),(int)this.ByteCount));
+    }
+    else
+    {
+     stringBuilder.Append(System.Text.Encoding.Default.GetString(this.data,(int)(this.offset+this.TextOffset),(int)this.ByteCount));
+    }
+    return stringBuilder.ToString();
+  }
+  bool volumeFollows=false;
+  bool skipNext=false;
+  for (int index=0;index<(long)(ulong)(this.IsUnicode ? (this.ByteCount-2u)/2u : this.ByteCount-1u);index++)
+  {
+   int code=this.IsUnicode ? BitConverter.ToUInt16(this.data,(int)(start+index*2)) : this.data[start+index];
+   switch (code)
+   {
+    case 1:
+     volumeFollows=true;
+     break;
+    case 2:
+    case 3:
+     stringBuilder.Append(b+"\\");
+     break;
+    case 4:
+     if (stringBuilder.Length > 0)
+     {
+      stringBuilder=new System.Text.StringBuilder(new System.IO.DirectoryInfo(stringBuilder.ToString()).Parent.Name);
+     }
+     else
+     {
+      stringBuilder.Append(new System.IO.DirectoryInfo(b).Parent.Name);
+     }
+     break;
+    case 5:
+     skipNext=true;
+     break;
+    default:
+    {
+     string @string;
+     if (this.IsUnicode)
+     {
+      @string=CellConversionHelper.CodePointToString(code);
+     }
+     else
+     {
+      byte[] bytes=new byte[]
+      {
+       (byte) code
+      };
+      @string=System.Text.Encoding.Default.GetString(bytes,0,bytes.Length);
+     }
+     if (volumeFollows)
+     {
+      if (@string==StringDecoder.Decode(XorHelper.XorString("",60065),62289))
+      {
+       stringBuilder.Append(StringDecoder.Decode(XorHelper.XorString("",62159),60837));
+      }
+      else
+      {
+       stringBuilder.Append(@string+StringDecoder.Decode(XorHelper.XorString("",62983),59019));
+      }
+      volumeFollows=false;
+      break;
+     }
+     if (skipNext)
+     {
+      skipNext=false;
+      break;
+     }
+     if (stringBuilder.Length > 0)
+     {
+      stringBuilder.Append(@string);
+     }
+     else
+     {
+      stringBuilder.Append(b+"\\"+@string);
+     }
+     break;
+    }
+   }
+  }
+  return stringBuilder.ToString();
+ }
+
+ public static byte[] EncodePath(string b)
+ {
+  new ByteWriter();
+  System.Text.StringBuilder stringBuilder=new System.Text.StringBuilder();
+  int num=0;
+  stringBuilder.Append('\u0001');
+  if (char.IsLetter(b[0]) && b[1]==58 && b[2]==92)
+  {
+   stringBuilder.Append('\u0001');
+   stringBuilder.Append(b[0]);
+   num=3;
+  }
+  else
+  {
+   if (b[0]=='\\' && b[1]=='\\')
+   {
+    stringBuilder.Append('\u0001');
+    num=b.IndexOf('\\',2);
+    stringBuilder.Append(b.Substring(2,num-2));
+   }
+   else
+   {
+    if (b[0]=='\\' || b[0]=='/')
+    {
+     stringBuilder.Append('\u0002');
+     num=1;
+    }
+   }
+  }
+  int num2=b.IndexOf('\\',num);
+  while (num2!=-1)
+  {
+   stringBuilder.Append(b.Substring(num,num2-num));
+   stringBuilder.Append('\u0003');
+   num=num2+1;
+   num2=b.IndexOf('\\',num);
+  }
+  num2=b.IndexOf('/',num);
+  while (num2!=-1)
+  {
+   stringBuilder.Append(b.Substring(num,num2-num));
+   stringBuilder.Append('\u0003');
+   num=num2+1;
+   num2=b.IndexOf('/',num);
+  }
+  stringBuilder.Append(b.Substring(num));
+  return StringCodec.hbz(stringBuilder.ToString());
+ }
+}

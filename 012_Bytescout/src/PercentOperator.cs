@@ -1,0 +1,27 @@
+using System;
+
+internal class PercentOperator : UnaryOperator
+{
+	internal PercentOperator(byte[] b, ushort c) : base(b, c)
+	{
+	}
+
+	internal PercentOperator() : base(20)
+	{
+		base.ByteSize = 7;
+	}
+
+	internal override object Evaluate(object b)
+	{
+		if (b is ValueRecord)
+		{
+			return Convert.ToDouble(((ValueRecord)b).GetValue()) / 100.0;
+		}
+		return Convert.ToDouble(b) / 100.0;
+	}
+
+	public override string ToString()
+	{
+		return StringDecoder.Decode(XorHelper.XorString("ᓹ", 60606), 63586);
+	}
+}

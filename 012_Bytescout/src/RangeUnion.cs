@@ -1,0 +1,194 @@
+using System;
+using Bytescout.Spreadsheet;
+
+/// <summary>
+/// Operator whose Combine keeps only the cells shared by both operands; an operand that is a
+/// RangeList is handled one item at a time.
+/// </summary>
+internal class RangeUnion : FormulaOperator
+{
+	internal RangeUnion(byte[] b , ushort c)
+		: base(b , c)
+	{
+	}
+
+	internal override object Combine(object b, object c, Cell g)
+	{
+		// Two lists on both sides are not combined; the caller gets null.
+		if (b is RangeList && c is RangeList)
+		{
+			return null;
+		}
+
+		if (b is RangeList)
+		{
+			RangeList list = (RangeList) b;
+			for (int index = 0 ; index < list.Items.Count ; index ++)
+			{
+				// Items are replaced in place, so the list passed in is changed and handed back
+				// rather than copied.
+				list.Items[index] = CombinePair(list.Items[index], c);
+			}
+
+			return list;
+		}
+
+		if (!(c is RangeList))
+		{
+			return CombinePair(b, c);
+		}
+
+		RangeList other = (RangeList) c;
+		for (int index = 0 ; index < other.Items.Count ; index ++)
+		{
+			other.Items[index] = CombinePair(b, other.Items[index]);
+		}
+
+		return other;
+	}
+
+
+	/// <summary>
+	/// Returns the overlap of two references. An empty overlap is encoded as first column 1, last
+	/// column 0, first row 1, last row 0, so its first bound exceeds its last.
+	/// </summary>
+	private object CombinePair(object b, object c)
+	{
+		if (b is SheetArea && c is SheetArea)
+		{
+			SheetArea result = new SheetArea();
+
+			SheetArea source = (SheetArea) c;
+			((ColumnSpan) result).ffj = ((ColumnSpan) source).ffj;
+			result.ffk = ((ColumnSpan) source).ffk;
+			result.FirstRow = source.FirstRow;
+			result.LastRow = source.LastRow;
+			result.fgd = source.fgd;
+
+			// The bounds taken from c are overwritten with the empty marker just below, and the
+			// overlap test then runs against those values rather than against c's bounds.
+			source = (SheetArea) b;
+			((ColumnSpan) result).ffj = 1;
+			result.ffk = 0;
+			result.FirstRow = 1;
+			result.LastRow = 0;
+
+			// Sheets are kept only when they appear in both references; if either sheet list is
+			// null or empty, the result keeps the empty bounds.
+			if (result.fgd != null && result.fgd.Length > 0 && source.fgd != null && source.fgd.Length > 0)
+			{
+				SheetSet shared = new SheetSet();
+				for (int index = 0 ; index < source.fgd.Length ; index ++)
+				{
+					if (Array.IndexOf(result.fgd, source.fgd[index]) > -1)
+					{
+						shared.bzw(source.fgd[index]);
+					}
+				}
+
+				if (shared.fjh > 0
+					&& ((ColumnSpan) result).ffj <= ((ColumnSpan) source).ffk
+					&& ((ColumnSpan) result).ffk >= ((ColumnSpan) source).ffj
+					&& result.FirstRow <= source.LastRow
+					&& result.LastRow >= source.FirstRow)
+				{
+					result.fgd = shared.gur();
+					((ColumnSpan) result).ffj = ((ColumnSpan) result).ffj > ((ColumnSpan) source).ffj ? ((ColumnSpan) result).ffj : ((ColumnSpan) source).ffj;
+					result.ffk = ((ColumnSpan) result).ffk < ((ColumnSpan) source).ffk ? ((ColumnSpan) result).ffk : ((ColumnSpan) source).ffk;
+					result.FirstRow = result.FirstRow > source.FirstRow ? result.FirstRow : source.FirstRow;
+					result.LastRow = result.LastRow < source.LastRow ? result.LastRow : source.LastRow;
+				}
+			}
+
+			return result;
+		}
+
+		// A sheet-spanning reference paired with a reference on a single sheet never overlaps it,
+		// so an empty area is returned.
+		if (b is SheetArea || c is SheetArea)
+		{
+			RangeArea empty = new RangeArea();
+			((ColumnSpan) empty).ffj = 1;
+			empty.ffk = 0;
+			empty.FirstRow = 1;
+			empty.LastRow = 0;
+
+			return empty;
+		}
+
+		RangeArea area = new RangeArea();
+
+		if (c is SingleCell)
+		{
+			SingleCell cell = (SingleCell) c;
+			((ColumnSpan) area).ffj = cell.fgv;
+			area.ffk = cell.fgv;
+			area.FirstRow = cell.fgu;
+			area.LastRow = cell.fgu;
+			area.ffv = cell.fgy;
+		}
+		else if (c is RangeArea)
+		{
+			RangeArea range = (RangeArea) c;
+			((ColumnSpan) area).ffj = ((ColumnSpan) range).ffj;
+			area.ffk = ((ColumnSpan) range).ffk;
+			area.FirstRow = range.FirstRow;
+			area.LastRow = range.LastRow;
+			area.ffv = range.ffv;
+		}
+
+		if (b is SingleCell)
+		{
+			SingleCell cell = (SingleCell) b;
+			// A single cell overlaps only when it lies inside the area on both axes; otherwise the
+			// result is the empty marker.
+			if (((ColumnSpan) area).ffj > cell.fgv || ((ColumnSpan) area).ffk < cell.fgv || area.FirstRow > cell.fgu || area.LastRow < cell.fgu)
+			{
+				((ColumnSpan) area).ffj = 1;
+				area.ffk = 0;
+				area.FirstRow = 1;
+				area.LastRow = 0;
+			}
+			else
+			{
+				((ColumnSpan) area).ffj = cell.fgv;
+				area.ffk = cell.fgv;
+				area.FirstRow = cell.fgu;
+				area.LastRow = cell.fgu;
+			}
+		}
+		else if (b is RangeArea)
+		{
+			RangeArea range = (RangeArea) b;
+			if (((ColumnSpan) area).ffj > ((ColumnSpan) range).ffk || ((ColumnSpan) area).ffk < ((ColumnSpan) range).ffj || area.FirstRow > range.LastRow || area.LastRow < range.FirstRow)
+			{
+				((ColumnSpan) area).ffj = 1;
+				area.ffk = 0;
+				area.FirstRow = 1;
+				area.LastRow = 0;
+			}
+			else
+			{
+				((ColumnSpan) area).ffj = ((ColumnSpan) area).ffj > ((ColumnSpan) range).ffj ? ((ColumnSpan) area).ffj : ((ColumnSpan) range).ffj;
+				area.ffk = ((ColumnSpan) area).ffk < ((ColumnSpan) range).ffk ? ((ColumnSpan) area).ffk : ((ColumnSpan) range).ffk;
+				area.FirstRow = area.FirstRow > range.FirstRow ? area.FirstRow : range.FirstRow;
+				area.LastRow = area.LastRow < range.LastRow ? area.LastRow : range.LastRow;
+			}
+		}
+
+		// For a cell operand with a non-empty overlap, the original cell object is returned
+		// instead of the one-cell area.
+		if ((b is SingleCell || c is SingleCell) && ((ColumnSpan) area).ffj != 1 && ((ColumnSpan) area).ffk != 0)
+		{
+			return b;
+		}
+
+		return area;
+	}
+
+
+	public override string ToString()
+	{
+		return ResourceLookup.ezs(4710);
+	}
+}

@@ -1,0 +1,21 @@
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+/// <summary>
+/// Fixed six-byte property entry: two-byte id followed by a four-byte value written by NumberCodec.
+/// </summary>
+class RatioPropertyRecord : ShapePropertyBase
+{
+	public RatioPropertyRecord(double value)
+	{
+		data = new byte[6];
+		data[0] = (byte)0x02;
+		data[1] = 0x01;
+		NumberCodec.byz(data, 2, value);
+
+	}
+}

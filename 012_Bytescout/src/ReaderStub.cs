@@ -1,0 +1,8 @@
+using System.Xml;
+
+internal class ReaderStub
+{
+	public ReaderStub(XmlReader reader)
+	{
+	}
+}

@@ -1,0 +1,76 @@
+using Bytescout.Spreadsheet.Structures;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// The fields start at odd offsets because the pane takes one byte before the active cell.
+/// </summary>
+internal class SelectionRecord : BiffRecord2
+{
+	internal SelectionRecord(byte[] data, uint offset) : base(data, offset)
+	{
+	}
+
+	internal SelectionRecord(byte[] data) : this(data, 0u)
+	{
+	}
+
+	public PaneTypes Pane
+	{
+		get
+		{
+			return (PaneTypes)ReadByte(0);
+		}
+	}
+
+	public ushort ActiveRow
+	{
+		get
+		{
+			return (ushort)this.ReadUInt16(1);
+		}
+	}
+
+	public ushort ActiveColumn
+	{
+		get
+		{
+			return (ushort)this.ReadUInt16(3);
+		}
+	}
+
+	public short ActiveIndex
+	{
+		get
+		{
+			return this.ReadInt16(5);
+		}
+	}
+
+	public ushort RangeCount
+	{
+		get
+		{
+			return (ushort)this.ReadUInt16(7);
+		}
+	}
+
+	/// <summary>
+	/// Ranges start at data offset 9 and take 6 bytes each: two 16-bit rows, then two 1-byte
+	/// columns. A count of 0 gives an empty list.
+	/// </summary>
+	public CellRangeList Ranges
+	{
+		get
+		{
+			int num = 9;
+			int num2 = (int)this.RangeCount;
+			CellRangeList list = new CellRangeList(num2);
+			for (int i = 0; i < num2; i++)
+			{
+				list.dcw(new CellsRange((int)this.ReadUInt16(num), (int)this.ReadUInt16(num + 2), (int)this.ReadByte(num + 4), (int)this.ReadByte(num + 5)));
+				num += 6;
+			}
+			return list;
+		}
+	}
+}

@@ -1,0 +1,122 @@
+using System.Xml;
+
+internal class SheetReader
+{
+	private ChartSpace header;
+
+	private SheetSettings printSetup;
+
+	private ReaderStub protection;
+
+	private bool locked;
+
+	private string title;
+
+	public ChartSpace Header
+	{
+		get
+		{
+			return this.header;
+		}
+		set
+		{
+			this.header = value;
+		}
+	}
+
+	public ReaderStub Protection
+	{
+		get
+		{
+			return this.protection;
+		}
+		set
+		{
+			this.protection = value;
+		}
+	}
+
+	public SheetSettings PrintSetup
+	{
+		get
+		{
+			return this.printSetup;
+		}
+		set
+		{
+			this.printSetup = value;
+		}
+	}
+
+	public bool Locked
+	{
+		get
+		{
+			return this.locked;
+		}
+		set
+		{
+			this.locked = value;
+		}
+	}
+
+	public string Title
+	{
+		get
+		{
+			return this.title;
+		}
+		set
+		{
+			this.title = value;
+		}
+	}
+
+	public SheetReader(XmlReader b, PackageContext c)
+	{
+		string attribute = b.GetAttribute("filterMode");
+		if (attribute != null)
+		{
+			this.locked = XlsxStyleConverter.ParseBoolean(attribute);
+		}
+		attribute = b.GetAttribute("autoFilterRef");
+		if (attribute != null)
+		{
+			this.title = attribute;
+		}
+		if (!b.IsEmptyElement)
+		{
+			int depth = b.Depth;
+			while (b.Read() && b.Depth > depth)
+			{
+				if (!b.IsStartElement())
+				{
+					continue;
+				}
+				string localName = b.LocalName;
+				string str = localName;
+				if (localName == null)
+				{
+					continue;
+				}
+				if (str == "sortState")
+				{
+					this.header = new ChartSpace(b);
+				}
+				else
+				{
+					if (str == "filterColumn")
+					{
+						this.printSetup = new SheetSettings(b, c);
+						continue;
+					}
+					if (str != "customSheetView")
+					{
+						continue;
+					}
+					this.protection = new ReaderStub(b);
+				}
+			}
+		}
+	}
+}

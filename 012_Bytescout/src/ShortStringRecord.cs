@@ -1,0 +1,25 @@
+using System.Text;
+
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Bytescout.Spreadsheet.Charts;
+using Bytescout.Spreadsheet.Constants.Formula;
+using Bytescout.Spreadsheet.MSODrawing;
+using Bytescout.Spreadsheet.QE;
+
+class ShortStringRecord : ShapePropertyBase
+{
+	public ShortStringRecord(string text)
+	{
+		data = new byte[6];
+
+		data[0] = (byte)0x81;
+		data[1] = (byte)0xC3;
+
+		// Unlike the name entry, Payload here is the character count, not bytes, and has no
+		// terminator.
+		Payload = text.Length;
+
+		trailer = Encoding.Unicode.GetBytes(text);
+	}
+}

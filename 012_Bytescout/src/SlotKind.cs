@@ -1,0 +1,15 @@
+internal enum SlotKind : int
+{
+	Slot0 = 0,
+	Slot1 = 1,
+	Slot2 = 2,
+	Slot3 = 3,
+	Slot4 = 4,
+	Slot5 = 5,
+	Slot6 = 6,
+	Slot7 = 7,
+	Slot8 = 8,
+	Slot9 = 9,
+	Slot10 = 10,
+	Slot11 = 11,
+}

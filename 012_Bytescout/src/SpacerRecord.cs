@@ -1,0 +1,27 @@
+using System;
+
+internal class SpacerRecord : BiffRecord2
+{
+	internal SpacerRecord(byte[] b)
+		: this(b, 0)
+	{
+	}
+
+	internal SpacerRecord(byte[] b, uint pos)
+		: base(b, pos)
+	{
+	}
+
+	/// <summary>
+	/// 10 content bytes left all zero.
+	/// </summary>
+	public static byte[] BuildSpacerRecord()
+	{
+		int recordContentSize = 2 + 2 + 2 + 4;
+		byte[] bytes = new byte[recordContentSize + 4];
+		BitConverter.GetBytes((ushort)4130).CopyTo(bytes, 0);
+		BitConverter.GetBytes((ushort)recordContentSize).CopyTo(bytes, 2);
+
+		return bytes;
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Text;
+
+internal class StandardEncryptionInfo : BlockChainStream
+{
+	public StandardEncryptionInfo(Stream b, IAllocationTable c, uint g, uint i) : base(b, c, g, i)
+	{
+		header = new PropertyStreamHeader(cachedData);
+		int num = (int)header.TotalSize;
+		verifier = new UInt32Cell(cachedData, num);
+		uint count = BitConverter.ToUInt32(cachedData, num + 4);
+		providerName = Encoding.UTF8.GetString(cachedData, num + 8, (int)count);
+	}
+
+	public StandardEncryptionInfo()
+	{
+		header = new PropertyStreamHeader();
+		verifier = new UInt32Cell();
+		ByteWriter byteWriter = new ByteWriter();
+		byte[] array = header.GetTruncatedBytes();
+		byteWriter.dar(array);
+		byteWriter.dar(verifier.CopyValueBytes());
+		cachedData = byteWriter.daw();
+	}
+
+	public PropertyStreamHeader Header
+	{
+		get
+		{
+			return header;
+		}
+	}
+
+	public UInt32Cell Verifier
+	{
+		get
+		{
+			return verifier;
+		}
+	}
+
+	public string ProviderName
+	{
+		get
+		{
+			return providerName;
+		}
+	}
+
+	private PropertyStreamHeader header;
+
+	private UInt32Cell verifier;
+
+	private string providerName;
+}

@@ -1,0 +1,9 @@
+internal enum StateKind : byte
+{
+	State0 = 0,
+	State1 = 1,
+	State2 = 2,
+	State3 = 3,
+	State4 = 4,
+	State5 = 5,
+}

@@ -1,0 +1,29 @@
+internal class StringToken : ValuePtgBase
+{
+	private StringRecord stringRecord;
+
+	internal StringToken(byte[] b, ushort c) : base(b, c)
+	{
+		this.stringRecord = new StringRecord(b, c + 1u, false);
+		base.size = (ushort)(this.stringRecord.TotalSize + 1u);
+	}
+
+	internal StringToken(string b) : base(23)
+	{
+		ByteWriter writer = new ByteWriter();
+		writer.WriteByte(23);
+		writer.WriteBytes(StringCodec.Encode(b));
+		base.size = (ushort)writer.Length;
+		this.data = writer.ToArray();
+	}
+
+	internal override object GetValue()
+	{
+		return this.stringRecord.Text;
+	}
+
+	public override string ToString()
+	{
+		return StringDecoder.Decode(XorHelper.XorString("\u0891", 61333), 59174) + this.stringRecord.Text + StringDecoder.Decode(XorHelper.XorString("\u0891", 61333), 59174);
+	}
+}

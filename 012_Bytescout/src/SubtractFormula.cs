@@ -1,0 +1,38 @@
+using System;
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+
+internal class SubtractFormula:FormulaOperator
+{
+	internal SubtractFormula(byte[] bytes, ushort offset):base(bytes,offset){}
+
+	internal SubtractFormula():base(0x4)
+	{
+		m_return_size = 0x4;
+	}
+
+	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
+	{
+		object right_object = null,left_object = Resolve(obj1,relativeCell);
+		right_object = Resolve(obj2,relativeCell);
+
+		if(left_object is FORMULAERROR)
+			return left_object;
+		if(right_object is FORMULAERROR)
+			return right_object;
+
+		// A blank operand counts as 0; formula errors have already been returned above.
+		if(left_object is string && (left_object as string) == String.Empty)
+			left_object = 0;
+		if(right_object is string && (right_object as string) == String.Empty)
+			right_object = 0;
+		// obj2 is the minuend and obj1 the subtrahend, so 10 and 4 give 6; swapping the arguments
+		// flips the sign.
+		return Convert.ToDouble(right_object) - Convert.ToDouble(left_object);
+	}
+
+	public override string ToString()
+	{
+		return ResourceLookup.GetString(4419);
+	}
+}

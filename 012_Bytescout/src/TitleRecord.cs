@@ -1,0 +1,23 @@
+internal class TitleRecord : FlaggedRecord
+{
+	#region Constructor
+	internal TitleRecord(byte[] data, uint offset) : base(data, offset)
+	{}
+
+
+	internal TitleRecord(byte[] data) : this(data, 0)
+	{}
+	#endregion
+
+
+	public string Title
+	{
+		get
+		{
+			if(IsEnabled)
+				return	StringCodec.hca(Data, Offset);
+			else
+				return	StringCodec.hcf(Data, (int)Offset);
+		}
+	}
+}

@@ -1,0 +1,5 @@
+internal enum ToggleKind : byte
+{
+	Off = 0,
+	On = 1,
+}

@@ -1,0 +1,20 @@
+internal enum ToneKind : int
+{
+	Tone0 = 0,
+	Tone1 = 1,
+	Tone2 = 2,
+	Tone3 = 3,
+	Tone4 = 4,
+	Tone5 = 5,
+	Tone6 = 6,
+	Tone7 = 7,
+	Tone8 = 8,
+	Tone9 = 9,
+	Tone10 = 10,
+	Tone11 = 11,
+	Tone12 = 12,
+	Tone13 = 13,
+	Tone14 = 14,
+	Tone15 = 15,
+	Tone16 = 16,
+}

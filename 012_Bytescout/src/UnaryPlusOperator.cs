@@ -1,0 +1,27 @@
+using System;
+
+internal class UnaryPlusOperator : UnaryOperator
+{
+	internal UnaryPlusOperator(byte[] b, ushort c) : base(b, c)
+	{
+	}
+
+	internal UnaryPlusOperator() : base(18)
+	{
+		base.ByteSize = 8;
+	}
+
+	internal override object Evaluate(object b)
+	{
+		if (b is ValueRecord)
+		{
+			return Convert.ToDouble(((ValueRecord)b).GetValue());
+		}
+		return b;
+	}
+
+	public override string ToString()
+	{
+		return StringDecoder.Decode(XorHelper.XorString("ᦕ", 62739), 60589);
+	}
+}

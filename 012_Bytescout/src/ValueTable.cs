@@ -1,0 +1,43 @@
+using System.Collections;
+
+internal class ValueTable
+{
+	Hashtable table;
+
+	public ValueTable()
+	{
+		table = new Hashtable();
+	}
+
+	/// <summary>
+	/// Copies only the table; the ChartFrameRecord objects are shared with f.
+	/// </summary>
+	public ValueTable(ValueTable f)
+	{
+		table = new Hashtable(f.table);
+	}
+
+    /// <summary>
+    /// Returns null for a missing key.
+    /// </summary>
+    public ChartFrameRecord this[string key]
+	{
+		get
+		{
+            return (ChartFrameRecord)table[key];
+		}
+    }
+
+    /// <summary>
+    /// Throws on a duplicate or null key.
+    /// </summary>
+    public void Add(string f, ChartFrameRecord ch)
+	{
+        table.Add(f, ch);
+	}
+
+	public bool ContainsKey(string key)
+	{
+        return table.ContainsKey(key);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Bytescout.Watermarking
+{
+	public enum ActualSizeUnits
+	{
+		inches,
+		cm,
+		mm
+	}
+}

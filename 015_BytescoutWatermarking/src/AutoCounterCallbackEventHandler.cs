@@ -1,0 +1,4 @@
+namespace Bytescout.Watermarking
+{
+	public delegate int AutoCounterCallbackEventHandler(InputImageFile inputImageFile);
+}

@@ -1,0 +1,10 @@
+namespace Bytescout.Watermarking
+{
+	public enum DateAndTimeFormat
+	{
+		ShortDate,
+		ShortDateWithTime,
+		LongDate,
+		LongDateWithTime
+	}
+}

@@ -1,0 +1,8 @@
+namespace Bytescout.Watermarking
+{
+	public enum Destinations
+	{
+		SpecifiedDirectory,
+		SameDirectory
+	}
+}

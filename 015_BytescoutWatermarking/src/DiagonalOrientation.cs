@@ -1,0 +1,8 @@
+namespace Bytescout.Watermarking
+{
+	public enum DiagonalOrientation
+	{
+		FromBottomLeftToTopRight,
+		FromTopLeftToBottomRight
+	}
+}

@@ -1,0 +1,4 @@
+namespace Bytescout.Watermarking
+{
+	public delegate void FileExistsEventHandler(string fileName, ref FileExistsAction action);
+}

@@ -1,0 +1,10 @@
+namespace Bytescout.Watermarking
+{
+	public enum FileNameFormat
+	{
+		FilenameWithExtension,
+		FileNameWithoutExtension,
+		FullPath,
+		Directory
+	}
+}

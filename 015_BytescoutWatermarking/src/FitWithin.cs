@@ -1,0 +1,10 @@
+namespace Bytescout.Watermarking
+{
+	public enum FitWithin
+	{
+		WidthOnly,
+		HeightOnly,
+		WidthAndHeight,
+		DoNotKeepAspectRatio
+	}
+}

@@ -1,0 +1,8 @@
+namespace Bytescout.Watermarking
+{
+	public enum FontSizeType
+	{
+		Percents,
+		Points
+	}
+}

@@ -1,0 +1,12 @@
+namespace Bytescout.Watermarking
+{
+	public enum OutputFormats
+	{
+		KeepOriginal,
+		JPEG,
+		PNG,
+		TIFF,
+		BMP,
+		GIF
+	}
+}

@@ -1,0 +1,26 @@
+namespace Bytescout.Watermarking.Presets
+{
+	public enum StampPresetType
+	{
+		APPROVED,
+		CENSORED,
+		CERTIFIED,
+		CONFIDENTIAL,
+		COPY,
+		COPYRIGHTED,
+		DEMO,
+		DONOTCOPY,
+		DRAFT,
+		EXAMPLE,
+		FILE_COPY,
+		FINAL,
+		ORIGINAL,
+		PRELIMINARY,
+		PREVIEW,
+		PRIVATE,
+		PROOF,
+		PROTECTED,
+		SAMPLE,
+		TOP_SECRET
+	}
+}

@@ -1,0 +1,8 @@
+namespace Bytescout.Watermarking.Presets
+{
+	public enum WatermarkRotation
+	{
+		Clockwise,
+		Counterclockwise
+	}
+}

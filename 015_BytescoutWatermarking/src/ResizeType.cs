@@ -1,0 +1,9 @@
+namespace Bytescout.Watermarking
+{
+	public enum ResizeType
+	{
+		Pixels,
+		Percentage,
+		Actual
+	}
+}

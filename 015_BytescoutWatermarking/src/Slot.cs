@@ -1,0 +1,7 @@
+internal enum Slot
+{
+   First,
+   Second,
+   Third,
+   Fourth
+}

@@ -1,0 +1,9 @@
+namespace Bytescout.Watermarking
+{
+	public enum TextAlignment
+	{
+		Left,
+		Center,
+		Right
+	}
+}

@@ -1,0 +1,11 @@
+namespace Bytescout.Watermarking
+{
+	public enum TextLocation
+	{
+		Left,
+		Top,
+		Right,
+		Bottom,
+		Center
+	}
+}

@@ -1,0 +1,15 @@
+namespace Bytescout.Watermarking
+{
+	public enum WatermarkPlacement
+	{
+		TopLeft,
+		TopCenter,
+		TopRight,
+		MiddleLeft,
+		MiddleCenter,
+		MiddleRight,
+		BottomLeft,
+		BottomCenter,
+		BottomRight
+	}
+}

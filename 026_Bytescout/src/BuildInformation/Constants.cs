@@ -1,0 +1,15 @@
+namespace BuildInformation
+{
+    internal class Constants
+    {
+        public Constants() { }
+
+        internal static string BUILD_DATE
+        {
+            get
+            {
+                return "10022017";
+            }
+        }
+    }
+}

@@ -1,0 +1,4 @@
+internal class EmptyResult : ResultBase {
+    public EmptyResult() {
+    }
+}

@@ -1,0 +1,212 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+
+namespace ByteScout.InvoiceParser.V1
+{
+	internal class Template
+	{
+		[Id]
+		[Required]
+		public string TemplateId { get; set; }
+
+		public string TemplateVersion { get; set; }
+
+		[DefaultValue(0)]
+		public int TemplatePriority { get; set; }
+
+		public string SourceId { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public string Culture { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public string DocumentStart { get; set; }
+
+		public TemplateDetectionRules DetectionRules { get; set; } = new TemplateDetectionRules();
+
+		public Dictionary<string, TemplateField> Fields { get; set; } = new Dictionary<string, TemplateField>();
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public List<TemplateTable> Tables { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public TemplateOptions Options { get; set; }
+
+		public static Template[] LoadFromString(string templateString, string templateId)
+		{
+			bool isYaml;
+			bool isArray;
+
+			if (templateString.StartsWith("["))
+			{
+				isYaml = false;
+				isArray = true;
+			}
+			else if (templateString.StartsWith("{"))
+			{
+				isYaml = false;
+				isArray = false;
+			}
+			else if (templateString.StartsWith("- "))
+			{
+				isYaml = true;
+				isArray = true;
+			}
+			else
+			{
+				isYaml = true;
+				isArray = false;
+			}
+
+			if (isYaml)
+			{
+				if (isArray)
+				{
+					return new DeserializerBuilder().WithNamingConvention(new YamlConfig()).Build().Deserialize<Template[]>(templateString);
+				}
+
+				StringReader reader = new StringReader(templateString);
+				IDeserializer deserializer = new DeserializerBuilder().WithNamingConvention(new YamlConfig()).Build();
+				YamlParser parser = new YamlParser(reader);
+				YamlParserExtensions.Consume<ParserSkipRule>(parser);
+
+				List<Template> templates = new List<Template>();
+				int index = 0;
+
+				while (YamlParserExtensions.Accept<DocumentStartEvent>(parser))
+				{
+					Template template = deserializer.Deserialize<Template>(parser);
+					index++;
+					template.TemplateId = index == 1 ? templateId : templateId + index.ToString();
+					templates.Add(template);
+				}
+
+				return templates.ToArray();
+			}
+
+			if (isArray)
+			{
+				return JsonBridge.DeserializeObject<Template[]>(templateString, new JsonSerializerSettings { ContractResolver = new JsonConverterSet() });
+			}
+
+			return new Template[] { JsonBridge.DeserializeObject<Template>(templateString, new JsonSerializerSettings { ContractResolver = new JsonConverterSet() }) };
+		}
+	}
+
+	internal class TemplateDetectionRules
+	{
+		public List<string> Keywords { get; set; } = new List<string>();
+	}
+
+	internal class TemplateField
+	{
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public string Expression { get; set; }
+
+		[SerializationMember(RequiredOption = DefaultValueMode.Ignore)]
+		[DefaultValue(false)]
+		public bool Static { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public string Type { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public string DateFormat { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public string OutputDateFormat { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public float[] Rect { get; set; }
+
+		[DefaultValue(-1)]
+		public int PageIndex { get; set; }
+	}
+
+	internal class TemplateTable
+	{
+		public string Name { get; set; }
+
+		public TemplateTableProperty Start { get; set; }
+
+		public TemplateTableProperty End { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public TemplateTableProperty ItemStart { get; set; }
+
+		public TemplateTableProperty Row { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public TemplateTableProperty ItemEnd { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		public Dictionary<string, string> Types { get; set; }
+	}
+
+	internal class TemplateTableProperty
+	{
+		public string Expression { get; set; }
+
+		public TemplateTableProperty()
+		{
+		}
+
+		public TemplateTableProperty(string expression)
+		{
+			Expression = expression;
+		}
+	}
+
+	internal class TemplateOptions
+	{
+		[SerializationMember(RequiredOption = DefaultValueMode.Ignore)]
+		[DefaultValue(false)]
+		public bool RemoveWhitespaces { get; set; }
+
+		[SerializationMember(RequiredOption = DefaultValueMode.Ignore)]
+		[DefaultValue(false)]
+		public bool Multipage { get; set; }
+
+		[SerializationMember(NameOption = NameOptionEnum.Ignore)]
+		[DefaultValue((string)null)]
+		public string OcrLanguage { get; set; }
+	}
+
+	internal class TemplateList : List<Template>
+	{
+		private bool _sorted { get; set; }
+
+		public new void Add(Template template)
+		{
+			base.Add(template);
+			_sorted = false;
+		}
+
+		public new void AddRange(IEnumerable<Template> templates)
+		{
+			base.AddRange(templates);
+			_sorted = false;
+		}
+
+		public new void Sort()
+		{
+			if (_sorted)
+			{
+				return;
+			}
+
+			base.Sort((t1, t2) =>
+			{
+				if (t1.TemplatePriority == t2.TemplatePriority)
+				{
+					return 0;
+				}
+
+				return t1.TemplatePriority < t2.TemplatePriority ? -1 : 1;
+			});
+
+			_sorted = true;
+		}
+	}
+}

@@ -1,0 +1,1046 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace Bytescout.PDF2HTML
+{
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    public class HTMLExtractor : BaseExtractor, IHTMLExtractor
+    {
+        private DisposableList<FormFieldWidgets> _mupdfPages;
+        private DisposableList<FormFieldWidgets> _oldMupdfPages;
+
+        private const float _DEFAULT_DETECT_NEW_COLUMN_BY_SPACES_RATIO = 1.2f;
+
+        private string outputFileName = "";
+        private bool _extractColumnByColumn = false;
+        private bool _extractShadowLikeText = true;
+        private bool _extractAnnotations = true;
+        private bool _unwrap = false;
+        private bool _removeHyphenation = true;
+        private float _detectNewColumnBySpacesRatio = _DEFAULT_DETECT_NEW_COLUMN_BY_SPACES_RATIO;
+        private bool _extractInvisibleText = true;
+        private bool _preserveFormattingOnTextExtraction = true;
+        private ColumnDetectionMode _columnDetectionMode = ColumnDetectionMode.ContentGroupsAndBorders;
+        private LineGroupingMode _lineGroupingMode = LineGroupingMode.None;
+        private bool _trimSpaces = true;
+        private OutputImageFormat _outputImageFormat = OutputImageFormat.PNG;
+        private bool _keepOriginalFontNames;
+        private HTMLExtractionMode _extractionMode = HTMLExtractionMode.HTMLWithCSS;
+        private bool _optimizeImages = true;
+        private ImageHandling _saveImages = ImageHandling.OuterFile;
+        private int _outputPageWidth = 1024;
+        private bool _highPrecisionTextPositioning = false;
+        private bool _addFontStyleHTMLTagsToText = true;
+        private bool _controlsAsText = false;
+        private bool _detectHyperLinks = true;
+        private bool _detectUnderlineTextStyle = false;
+        private bool _detectStrikeoutTextStyle = false;
+        private string _additionalCssStyles;
+
+        public HTMLExtractor()
+        {
+        }
+
+        public HTMLExtractor(string registrationName, string registrationKey)
+            : base(registrationName, registrationKey)
+        {
+        }
+
+        /// <summary>
+        /// Sets whether to reflow a text arranged in column layout (like a newspaper). Works only with 'Plain HTML' extraction mode.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to reflow a text arranged in column layout (like a newspaper). Works only with 'Plain HTML' extraction mode.")]
+        [DefaultValue(false)]
+        public bool ExtractColumnByColumn
+        {
+            get { return _extractColumnByColumn; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to extract shadow-like text from a PDF document (when the same text is drawn twice with small offset).
+        /// </summary>
+        [Category("Text Extraction")]
+        [Description("Sets whether to extract shadow-like text from a PDF document (when the same text is drawn twice with small offset).")]
+        [DefaultValue(true)]
+        public bool ExtractShadowLikeText
+        {
+            get { return _extractShadowLikeText; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to extract text from annotation objects. Default is 'true'.
+        /// </summary>
+        [Category("Text Extraction")]
+        [Description("Sets whether to extract text from annotation objects. Default is 'true'.")]
+        [DefaultValue(true)]
+        public bool ExtractAnnotations
+        {
+            get { return _extractAnnotations; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        public bool Unwrap
+        {
+            get { return _unwrap; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        public bool RemoveHyphenation
+        {
+            get { return _removeHyphenation; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        public float DetectNewColumnBySpacesRatio
+        {
+            get { return _detectNewColumnBySpacesRatio; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to extract invisible text from a PDF document.
+        /// </summary>
+        [Category("Text Extraction")]
+        [Description("Sets whether to extract invisible text from a PDF document.")]
+        [DefaultValue(true)]
+        public bool ExtractInvisibleText
+        {
+            get { return _extractInvisibleText; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        public bool PreserveFormattingOnTextExtraction
+        {
+            get { return _preserveFormattingOnTextExtraction; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        public ColumnDetectionMode ColumnDetectionMode
+        {
+            get { return _columnDetectionMode; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        public LineGroupingMode LineGroupingMode
+        {
+            get { return _lineGroupingMode; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [Browsable(false)]
+        [Obsolete("DetectLinesInsteadOfParagraphs property is deprecated, please use LineGroupingMode property instead.", true)]
+        public bool DetectLinesInsteadOfParagraphs
+        {
+            get
+            {
+                return LineGroupingMode == LineGroupingMode.None;
+            }
+            set
+            {
+                LineGroupingMode = value ? LineGroupingMode.None : LineGroupingMode.ParagraphsByLines;
+            }
+        }
+
+
+        [Browsable(false)]
+        public bool TrimSpaces
+        {
+            get { return _trimSpaces; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets format of extracted images.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets format of extracted images.")]
+        [DefaultValue(OutputImageFormat.PNG)]
+        public OutputImageFormat OutputImageFormat
+        {
+            get { return _outputImageFormat; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to keep original font names. By default HTMLExtractor replaces names of embedded fonts with standard (or 'descendant') fonts similar by metrics and typeface.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to keep original font names. By default HTMLExtractor replaces names of embedded fonts with standard (or 'descendant') fonts similar by metrics and typeface.")]
+        [DefaultValue(false)]
+        public bool KeepOriginalFontNames
+        {
+            get { return _keepOriginalFontNames; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Set the extraction mode: formatted HTML with CSS or plain HTML with simplified layout.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Set the extraction mode: formatted HTML with CSS or plain HTML with simplified layout.")]
+        [DefaultValue(HTMLExtractionMode.HTMLWithCSS)]
+        public HTMLExtractionMode ExtractionMode
+        {
+            get { return _extractionMode; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to optimize images. If 'true', large images will be resampled to display resolution.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to optimize images. If 'true', large images will be resampled to display resolution.")]
+        [DefaultValue(true)]
+        public bool OptimizeImages
+        {
+            get { return _optimizeImages; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets how to save images (skip, embed, or save to outer file).
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets how to save images (skip, embed, or save to outer file).")]
+        [DefaultValue(ImageHandling.OuterFile)]
+        public ImageHandling SaveImages
+        {
+            get { return _saveImages; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Set width (in pixels) of the output HTML pages.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Set width (in pixels) of the output HTML pages.")]
+        [DefaultValue(1024)]
+        public int OutputPageWidth
+        {
+            get { return _outputPageWidth; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to use the high precision text positioning. Every symbol will be positioned individually providing better look but reduce HTML parsing convenience.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to use the high precision text positioning. Every symbol will be positioned individually providing better look but reduce HTML parsing convenience.")]
+        [DefaultValue(false)]
+        public bool HighPrecisionTextPositioning
+        {
+            get { return _highPrecisionTextPositioning; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to add font style information to extracted text objects.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to add font style information to extracted text objects.")]
+        [DefaultValue(true)]
+        public bool AddFontStyleHTMLTagsToText
+        {
+            get { return _addFontStyleHTMLTagsToText; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        [ComVisible(false)]
+        [Browsable(false)]
+        public Dictionary<string, string> FontSubstitutionMap { get; private set; } = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Sets whether to extract form controls as plain text objects.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to extract form controls as plain text objects.")]
+        [DefaultValue(false)]
+        public bool ControlsAsText
+        {
+            get { return _controlsAsText; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to detect URLs and present them as clickable links.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to detect URLs and present them as clickable links.")]
+        [DefaultValue(true)]
+        public bool DetectHyperLinks
+        {
+            get { return _detectHyperLinks; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to detect the 'underline' text style.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to detect the 'underline' text style.")]
+        [DefaultValue(false)]
+        public bool DetectUnderlineTextStyle
+        {
+            get { return _detectUnderlineTextStyle; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets whether to detect the 'strikeout' text style.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets whether to detect the 'strikeout' text style.")]
+        [DefaultValue(false)]
+        public bool DetectStrikeoutTextStyle
+        {
+            get { return _detectStrikeoutTextStyle; }
+            set { LicenseChecker.LogInfo(); }
+        }
+
+        /// <summary>
+        /// Sets additional CSS styles. Works only with 'HTMLWithCSS' extraction mode.
+        /// </summary>
+        [Category("HTML Extraction")]
+        [Description("Sets additional CSS styles. Works only with 'HTMLWithCSS' extraction mode.")]
+        public string AdditionalCssStyles
+        {
+            get { return _additionalCssStyles; }
+            set
+            {
+                LicenseChecker.LogInfo();
+            }
+        }
+
+        internal override DisposableList<FormFieldWidgets> Pages
+        {
+            get
+            {
+                if (ExtractionMode == HTMLExtractionMode.PlainHTML)
+                {
+                    if (_mupdfPages == null && mupdf != null)
+                    {
+                        _mupdfPages = new DisposableList<FormFieldWidgets>(
+                            HtmlPageRenderer.CreatePages(mupdf, (PdfUtil.ImageType)this.OutputImageFormat)
+                        );
+                        _mupdfPages.OwnsItems = this.PageDataCaching == PageDataCaching.None;
+                    }
+
+                    return _mupdfPages;
+                }
+
+                if (_oldMupdfPages == null && mupdf != null)
+                {
+                    _oldMupdfPages = new DisposableList<FormFieldWidgets>(
+                        PageHtmlRenderer.CreateRenderers(mupdf, (PdfUtil.ImageType)this.OutputImageFormat)
+                    );
+                    _oldMupdfPages.OwnsItems = this.PageDataCaching == PageDataCaching.None;
+                }
+
+                return _oldMupdfPages;
+            }
+        }
+
+        public override void Reset()
+        {
+            if (_mupdfPages != null)
+            {
+                foreach (HtmlPageRenderer ppp in _mupdfPages)
+                    if (ppp != null) ppp.Dispose();
+                _mupdfPages = null;
+            }
+
+            if (_oldMupdfPages != null)
+            {
+                foreach (PageHtmlRenderer ppp in _oldMupdfPages)
+                    if (ppp != null) ppp.Dispose();
+                _oldMupdfPages = null;
+            }
+
+            base.Reset();
+        }
+
+        public void DisposePage(int pageIndex)
+        {
+            if (ExtractionMode == HTMLExtractionMode.PlainHTML)
+            {
+                if (mupdf == null || _mupdfPages == null)
+                    throw new PDF2HTMLException("No file has been loaded");
+                if (pageIndex < 0 || pageIndex > _mupdfPages.Count - 1)
+                    throw new PDF2HTMLException("Page index is out of range");
+                if (_mupdfPages[pageIndex] == null)
+                    throw new PDF2HTMLException("Page with specified index has been disposed already");
+
+                _mupdfPages[pageIndex]?.Dispose();
+                _mupdfPages[pageIndex] = null;
+            }
+            else
+            {
+                if (mupdf == null || _oldMupdfPages == null)
+                    throw new PDF2HTMLException("No file has been loaded");
+                if (pageIndex < 0 || pageIndex > _oldMupdfPages.Count - 1)
+                    throw new PDF2HTMLException("Page index is out of range");
+                if (_oldMupdfPages[pageIndex] == null)
+                    throw new PDF2HTMLException("Page with specified index has been disposed already");
+
+                FormFieldWidgets page = _oldMupdfPages[pageIndex];
+                if (page != null)
+                {
+                    page.Dispose();
+                }
+
+                _oldMupdfPages[pageIndex] = null;
+            }
+        }
+
+        internal override void ConfigurePage(FormFieldWidgets page)
+        {
+            page.checkObstacles = !ExtractInvisibleText;
+            page.CharSpacing = DetectNewColumnBySpacesRatio;
+            page.FixedColumnCount = PreserveFormattingOnTextExtraction;
+            page.emitMarkup = AddFontStyleHTMLTagsToText;
+            page.useCssStyles = true;
+            page.ForceRegenerate = this.SaveImages != 0;
+            page.PreserveOriginal = this.SaveImages != 0;
+            page.disabled = false;
+
+            if (!string.IsNullOrEmpty(outputFileName)) page.SetOutputPath(Path.GetFullPath(outputFileName));
+
+            page.OutputWidth = OutputPageWidth;
+            page.DetectLinks = DetectHyperLinks;
+            page.collapseSpaces = DetectUnderlineTextStyle;
+            page.matchStrikethrough = DetectStrikeoutTextStyle;
+            page.CompareColor = true;
+            page.CheckHorizontal = true;
+            page.CheckVertical = true;
+            page.AppearanceSetting = (AppearanceMode)ColumnDetectionMode;
+            page.Mode2 = (LayoutMode)LineGroupingMode;
+            page.UseDefaults = ExtractShadowLikeText;
+            page.ExtractAnnotations = ExtractAnnotations;
+            page.PreserveFormatting = RemoveHyphenation;
+            page.Unwrap = Unwrap;
+
+            ApplyPageArea(page, ExtractionAreaInternal);
+        }
+
+        /// <summary>
+        /// Returns HTML height of page with specified number corresponding to current settings
+        /// values (such as page resizing)
+        /// </summary>
+        public int GetOutputHTMLPageHeight(int pageIndex)
+        {
+            if (mupdf == null)
+                throw new PDF2HTMLException("No file has been loaded");
+
+            if (!TextUtils.IsOutOfRange(mupdf.Pages, pageIndex))
+                throw new IndexOutOfRangeException("Page index is out of range");
+
+            if (ExtractionMode == HTMLExtractionMode.PlainHTML)
+            {
+                HtmlPageRenderer pm = (HtmlPageRenderer)Pages[pageIndex];
+                return PdfUtil.RoundToInt(pm.Height * ((float)this.OutputPageWidth / pm.Width));
+            }
+
+            PageHtmlRenderer opm = (PageHtmlRenderer)Pages[pageIndex];
+            return PdfUtil.RoundToInt(opm.Height * ((float)this.OutputPageWidth / opm.Width));
+        }
+
+        /// <summary>
+        /// Returns height of page with specified number in points.
+        /// </summary>
+        public int GetPageHeight(int pageIndex)
+        {
+            if (mupdf == null)
+                throw new PDF2HTMLException("No file has been loaded");
+
+            if (!TextUtils.IsOutOfRange(mupdf.Pages, pageIndex))
+                throw new IndexOutOfRangeException("Page index is out of range");
+
+            if (ExtractionMode == HTMLExtractionMode.PlainHTML)
+            {
+                HtmlPageRenderer pm = (HtmlPageRenderer)Pages[pageIndex];
+                return PdfUtil.RoundToInt(pm.Height);
+            }
+
+            PageHtmlRenderer opm = (PageHtmlRenderer)Pages[pageIndex];
+            return PdfUtil.RoundToInt(opm.Height);
+        }
+
+        /// <summary>
+        /// Returns width of page with specified number in points.
+        /// </summary>
+        public int GetPageWidth(int pageIndex)
+        {
+            if (mupdf == null)
+                throw new PDF2HTMLException("No file has been loaded");
+
+            if (!TextUtils.IsOutOfRange(mupdf.Pages, pageIndex))
+                throw new IndexOutOfRangeException("Page index is out of range");
+
+            if (ExtractionMode == HTMLExtractionMode.PlainHTML)
+            {
+                HtmlPageRenderer pm = (HtmlPageRenderer)Pages[pageIndex];
+                return PdfUtil.RoundToInt(pm.Width);
+            }
+
+            PageHtmlRenderer opm = (PageHtmlRenderer)Pages[pageIndex];
+            return PdfUtil.RoundToInt(opm.Width);
+        }
+
+        /// <summary>
+        /// Returns extracted HTML for range of pages of opened PDF file
+        /// </summary>
+        public string GetHTML(int startPage, int endPage)
+        {
+            if (mupdf == null)
+                throw new PDF2HTMLException("No file has been loaded");
+
+            var pageIndexList = new List<int>();
+            if (startPage < 0)
+                startPage = 0;
+            if (endPage < 0 || endPage > Pages.Count - 1)
+                endPage = Pages.Count - 1;
+
+            if (startPage > endPage)
+                throw new PDF2HTMLException("Start page number is greater than end page number");
+
+            for (int pageIndex = startPage; pageIndex <= endPage; pageIndex++)
+                pageIndexList.Add(pageIndex);
+
+            return GetHTML(pageIndexList);
+        }
+
+        /// <summary>
+        /// Returns text converted to HTML from all currently loaded PDF pages which fit ranges,
+        /// specified in "page1,page2,page3,page4-pageN" format
+        /// </summary>
+        public string GetHTML(string ranges)
+        {
+            if (mupdf == null)
+                throw new PDF2HTMLException("No file has been loaded");
+
+            return GetHTML(TextUtils.ParseIndexList(ranges, Pages.Count));
+        }
+
+        /// <summary>
+        /// Returns text converted to HTML from all currently loaded PDF pages which fit list,
+        /// containing page indexes
+        /// </summary>
+        public string GetHTML(IList<int> pageIndices)
+        {
+            if (mupdf == null)
+                throw new PDF2HTMLException("No file has been loaded");
+
+            if (pageIndices == null)
+                throw new PDF2HTMLException("List of pages to extract from is not specified");
+
+            LicenseChecker.LogDetail();
+
+            pageIndices = new int[1];
+
+            var rnd = new Random();
+            string prefix = ExtractionMode == HTMLExtractionMode.HTMLWithCSS && HighPrecisionTextPositioning ? "" : "";
+
+            try
+            {
+                string cssTextPattern = @"(?<tagEnd>style=""[^""]+position:absolute; ?);(?<matchPrefix>[^;]{0,10})(?<withText>[^""]+)""";
+                string plainTextPattern =
+                    "<span style=\"position:absolute;(?<matchPrefix>[^:]{0,10}):(?<content>[^<]+)</span>";
+
+                StringBuilder htmlBuilder;
+
+                if (ExtractionMode == HTMLExtractionMode.PlainHTML)
+                {
+                    htmlBuilder = new StringBuilder();
+
+                    if (!Registration.IsValid)
+                    {
+                        htmlBuilder.AppendLine(
+                            Registration.BuildLicenseText());
+                        htmlBuilder.AppendLine("<style>." + prefix +
+                                                ".Page>img{height:100%;width:100%}@media (min-width:100px){.Page{position:absolute;background-color:#fff}"
+                        );
+                    }
+
+                    for (int docPageIndex = 0; docPageIndex < pageIndices.Count; docPageIndex++)
+                    {
+                        HtmlPageRenderer pageMarkup = (HtmlPageRenderer)Pages[pageIndices[docPageIndex]];
+
+                        pageMarkup.UseFlowLayout = ExtractColumnByColumn;
+                        pageMarkup.InlineImages = SaveImages == ImageHandling.Embed;
+                        pageMarkup.ResizeImages = OptimizeImages;
+                        pageMarkup.StripSubsetPrefix = KeepOriginalFontNames;
+                        pageMarkup.collapseSpaces = DetectUnderlineTextStyle;
+                        pageMarkup.matchStrikethrough = DetectStrikeoutTextStyle;
+
+                        ConfigurePage(pageMarkup);
+                        ApplyFontSubstitutions(pageMarkup);
+
+                        string html = pageMarkup.RenderPage(pageIndices[docPageIndex]);
+
+                        if (html.Length > 0 && !Registration.IsValid)
+                        {
+                            Regex re = new Regex(plainTextPattern, RegexOptions.Multiline);
+                            html = re.Replace(html, delegate(Match match)
+                            {
+                                return rnd.Next(100) >= 10
+                                    ? match.Value
+                                    : prefix + match.Value.Substring(prefix.Length);
+                            });
+                        }
+
+                        htmlBuilder.AppendLine(html);
+                        CollectFontSubstitutions(pageMarkup);
+                        if (!Registration.IsValid)
+                            htmlBuilder.AppendLine(Registration.BuildLicenseText());
+                    }
+
+                    Registration.RecordUsage(pageIndices.Count);
+                    Registration.Wait(0L);
+                    return htmlBuilder.ToString();
+                }
+
+                htmlBuilder = new StringBuilder();
+
+                if (!Registration.IsValid)
+                {
+                    htmlBuilder.AppendLine(
+                        Registration.BuildLicenseText());
+                    htmlBuilder.AppendLine("<style>." + prefix +
+                                            ".Page>img{height:100%;width:100%}@media (min-width:100px){.Page{position:absolute;background-color:#fff}");
+                }
+
+                for (int i = 0; i < pageIndices.Count; i++)
+                {
+                    PageHtmlRenderer pageMarkup =
+                        (PageHtmlRenderer)Pages[pageIndices[i]];
+
+                    pageMarkup.EnableHtml = true;
+                    pageMarkup.KeepWholeAnnotations = HighPrecisionTextPositioning;
+                    pageMarkup.UseSpanForText = ControlsAsText;
+                    pageMarkup.InlineImages = SaveImages == ImageHandling.Embed;
+                    pageMarkup.ResampleImages = OptimizeImages;
+                    pageMarkup.StripSubsetPrefix = KeepOriginalFontNames;
+                    pageMarkup.collapseSpaces = DetectUnderlineTextStyle;
+                    pageMarkup.matchStrikethrough = DetectStrikeoutTextStyle;
+
+                    ConfigurePage(pageMarkup);
+                    ApplyFontSubstitutions(pageMarkup);
+                    string s = pageMarkup.BuildPageHtml(pageIndices[i]);
+
+                    if (s.Length > 0 && !Registration.IsValid)
+                    {
+                        if (!HighPrecisionTextPositioning)
+                        {
+                            Regex re = new Regex(cssTextPattern, RegexOptions.Multiline);
+                            s = re.Replace(s, delegate(Match match)
+                            {
+                                return rnd.Next(100) >= 10
+                                    ? match.Value
+                                    : prefix + match.Value.Substring(prefix.Length);
+                            });
+                        }
+                        else
+                        {
+                            Regex r = new Regex(@"(?<openTag><span[^>]+>)(?<data>[^<]+)</span>",
+                                                  RegexOptions.Multiline);
+
+                            MatchCollection matches = r.Matches(s);
+
+                            if (matches.Count > 3)
+                            {
+                                var sb = new StringBuilder(s);
+
+                                for (int j = 0; j < matches.Count - 3; j += 3)
+                                    if (rnd.Next(100) == 1)
+                                        for (int k = 0; k < prefix.Length; k++)
+                                            sb[matches[j + k].Groups["openTag"].Index] = prefix[k];
+
+                                s = sb.ToString();
+                            }
+                        }
+                    }
+
+                    htmlBuilder.AppendLine(s);
+                    CollectFontSubstitutions(pageMarkup);
+                    if (!Registration.IsValid)
+                        htmlBuilder.AppendLine(Registration.BuildLicenseText());
+                }
+
+                Registration.RecordUsage(pageIndices.Count);
+                Registration.Wait(0L);
+                return htmlBuilder.ToString();
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException(e.Message, e);
+            }
+        }
+
+        /// <summary>
+        /// Returns HTML from all currently loaded PDF pages
+        /// </summary>
+        public string GetHTML()
+        {
+            return GetHTML(0, -1);
+        }
+
+        /// <summary>
+        /// Returns HTML from page with specified index in currently loaded PDF file
+        /// </summary>
+        public string GetHTMLPage(int pageIndex)
+        {
+            return GetHTML(pageIndex, pageIndex);
+        }
+
+        /// <summary>
+        /// Saves extracted HTML from the specified range of pages of opened PDF file into specified file
+        /// </summary>
+        public void SaveHtmlToFile(int startPage, int endPage, string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+                throw new PDF2HTMLException("No HTML file name specified");
+
+            outputFileName = fileName;
+
+            string document = BuildHtmlDocument(GetHTML(startPage, endPage));
+
+            try
+            {
+                using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
+                {
+                    sw.Write(document);
+                }
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into file", e);
+            }
+        }
+
+        /// <summary>
+        /// Saves HTML from all currently loaded PDF pages into the specified file
+        /// </summary>
+        public void SaveHtmlToFile(string fileName)
+        {
+            SaveHtmlToFile(0, -1, fileName);
+        }
+
+        /// <summary>
+        /// Saves HTML from all currently loaded PDF pages which fit ranges,
+        /// specified in "page1,page2,page3,page4-pageN" format
+        /// </summary>
+        public void SaveHtmlToFile(string ranges, string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+                throw new PDF2HTMLException("No HTML file name specified");
+
+            outputFileName = fileName;
+
+            string document = BuildHtmlDocument(GetHTML(ranges));
+
+            try
+            {
+                using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
+                {
+                    sw.Write(document);
+                }
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into file", e);
+            }
+        }
+
+        /// <summary>
+        /// Saves HTML from all currently loaded PDF pages into the specified file,
+        /// list contains page indexes
+        /// </summary>
+        public void SaveHtmlToFile(IList<int> pageIndices, string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+                throw new PDF2HTMLException("No HTML file name specified");
+
+            outputFileName = fileName;
+
+            string document = BuildHtmlDocument(GetHTML(pageIndices));
+
+            try
+            {
+                using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
+                {
+                    sw.Write(document);
+                }
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into file", e);
+            }
+        }
+
+        private string BuildHtmlDocument(string htmlBody)
+        {
+            return ExtractionMode == HTMLExtractionMode.PlainHTML
+                ? BuildPlainHtmlDocument(htmlBody)
+                : BuildCssHtmlDocument(htmlBody);
+        }
+
+        /// <summary>
+        /// Saves HTML from page with specified index in currently loaded PDF file into a specified file
+        /// </summary>
+        public void SaveHtmlPageToFile(int pageIndex, string fileName)
+        {
+            if (string.IsNullOrEmpty(fileName))
+                throw new PDF2HTMLException("No HTML file name specified");
+
+            string tempDir = Directory.GetCurrentDirectory();
+
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
+
+            try
+            {
+                outputFileName = fileName;
+
+                string document = BuildHtmlDocument(GetHTML(pageIndex, pageIndex));
+
+                try
+                {
+                    using (var sw = new StreamWriter(fileName, false, Encoding.UTF8))
+                    {
+                        sw.Write(document);
+                    }
+                }
+                catch (Exception e)
+                {
+                    throw new PDF2HTMLException("Error while writing HTML into file", e);
+                }
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(tempDir);
+            }
+        }
+
+        private string BuildCssHtmlDocument(string htmlBody)
+        {
+            return new StringBuilder()
+                   .AppendLine(
+                       @"<!doctype html public ""-//W3C//DTD HTML 4.0//EN"" ""http://www.w3.org/TR/REC-html40/strict.dtd"">")
+                   .AppendLine("<html>")
+                   .AppendLine("<head>")
+                   .AppendLine("\t<title>Document converted to HTML with Bytescout PDF2HTML</title>")
+                   .Append("\t<meta http-equiv=\"Content-Type\" content=\"text/html; charset=").Append(WebUtility.HtmlEncode(mupdf.Title))
+                   .AppendLine(@""">")
+                   .AppendLine(PageHtmlRenderer.BuildStyleSheet(AdditionalCssStyles))
+                   .AppendLine(@"</head>")
+                   .AppendLine("<body>")
+                   .AppendLine(@"<div class=""page"">")
+                   .AppendLine()
+                   .AppendLine(htmlBody)
+                   .AppendLine(@"</div>")
+                   .AppendLine("</body>")
+                   .AppendLine("</html>").ToString();
+        }
+
+        private string BuildPlainHtmlDocument(string htmlBody)
+        {
+            return new StringBuilder()
+                   .AppendLine("<!DOCTYPE html>")
+                   .AppendLine("<html>")
+                   .AppendLine(@"<head><meta name=""viewport"" content=""height=device-height, width=device-width initial-scale=1, maximum-scale=1"" />")
+                   .AppendLine("<!-- Licensed for trial use only -->")
+                   .Append("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=").Append(WebUtility.HtmlEncode(mupdf.Title))
+                   .AppendLine(@""">")
+                   .AppendLine(@"<title>Document converted to HTML with Bytescout PDF2HTML</title>")
+                   .AppendLine("")
+                   .AppendLine("</head>")
+                   .AppendLine()
+                   .AppendLine(htmlBody)
+                   .AppendLine("")
+                   .AppendLine("")
+                   .AppendLine(@"</html>").ToString();
+        }
+
+
+        /// <summary>
+        /// Saves extracted HTML from the specified range of pages of opened PDF file into specified stream
+        /// </summary>
+        public void SaveHtmlToStream(int startPage, int endPage, Stream stream)
+        {
+            if (stream == null)
+                throw new PDF2HTMLException("Stream isn't specified");
+
+            string document = BuildHtmlDocument(GetHTML(startPage, endPage));
+
+            try
+            {
+                var streamWriter = new StreamWriter(stream, Encoding.UTF8);
+                streamWriter.Write(document);
+                streamWriter.Flush();
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into stream", e);
+            }
+        }
+
+        /// <summary>
+        /// Saves HTML from all currently loaded PDF pages into the specified stream
+        /// </summary>
+        public void SaveHtmlToStream(Stream stream)
+        {
+            SaveHtmlToStream(0, -1, stream);
+        }
+
+        /// <summary>
+        /// Saves HTML from all currently loaded PDF pages which fit ranges,
+        /// specified in "page1,page2,page3,page4-pageN" format
+        /// </summary>
+        public void SaveHtmlToStream(string ranges, Stream stream)
+        {
+            if (stream == null)
+                throw new PDF2HTMLException("Stream isn't specified");
+
+            string document = BuildHtmlDocument(GetHTML(ranges));
+
+            try
+            {
+                var streamWriter = new StreamWriter(stream, Encoding.UTF8);
+                streamWriter.Write(document);
+                streamWriter.Flush();
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into stream", e);
+            }
+        }
+
+        /// <summary>
+        /// Saves HTML from all currently loaded PDF pages into the specified stream,
+        /// list contains page indexes
+        /// </summary>
+        public void SaveHtmlToStream(IList<int> pageIndices, Stream stream)
+        {
+            if (stream == null)
+                throw new PDF2HTMLException("Stream isn't specified");
+
+            string document = BuildHtmlDocument(GetHTML(pageIndices));
+
+            try
+            {
+                var streamWriter = new StreamWriter(stream, Encoding.UTF8);
+                streamWriter.Write(document);
+                streamWriter.Flush();
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into stream", e);
+            }
+        }
+
+        /// <summary>
+        /// Saves HTML from page with specified index in currently loaded PDF file into a specified stream
+        /// </summary>
+        public void SaveHtmlPageToStream(int pageIndex, Stream stream)
+        {
+            if (stream == null)
+                throw new PDF2HTMLException("Stream isn't specified");
+
+            string document = BuildHtmlDocument(GetHTML(pageIndex, pageIndex));
+
+            try
+            {
+                var streamWriter = new StreamWriter(stream, Encoding.UTF8);
+                streamWriter.Write(document);
+                streamWriter.Flush();
+            }
+            catch (Exception e)
+            {
+                throw new PDF2HTMLException("Error while writing HTML into stream", e);
+            }
+        }
+
+        private void ApplyFontSubstitutions(FormFieldWidgets page)
+        {
+            foreach (var kvp in FontSubstitutionMap)
+                page.FontNames[kvp.Key] = kvp.Value;
+        }
+
+        private void CollectFontSubstitutions(FormFieldWidgets page)
+        {
+            foreach (DictionaryEntry pair in page.FontNames)
+                FontSubstitutionMap[(string)pair.Key] = (string)pair.Value;
+        }
+
+        internal override JsonObject BuildProfileNodes()
+        {
+            var fields = base.BuildProfileNodes();
+
+            if (ExtractColumnByColumn)
+                fields.Add("extractColumnByColumn", (JsonValue)ExtractColumnByColumn);
+
+            if (!ExtractAnnotations)
+                fields.Add("extractAnnotations", (JsonValue)ExtractAnnotations);
+
+            if (!ExtractShadowLikeText)
+                fields.Add("extractShadowLikeText", (JsonValue)ExtractShadowLikeText);
+
+            if (!ExtractInvisibleText)
+                fields.Add("extractInvisibleText", (JsonValue)ExtractInvisibleText);
+
+            if (OutputImageFormat != default(OutputImageFormat))
+                fields.Add("outputImageFormat", (JsonValue)OutputImageFormat.ToString());
+
+            if (KeepOriginalFontNames)
+                fields.Add("keepOriginalFontNames", (JsonValue)KeepOriginalFontNames);
+
+            if (ExtractionMode != HTMLExtractionMode.HTMLWithCSS)
+                fields.Add("extractionMode", (JsonValue)ExtractionMode.ToString());
+
+            if (!OptimizeImages)
+                fields.Add("optimizeImages", (JsonValue)OptimizeImages);
+
+            if (SaveImages != ImageHandling.OuterFile)
+                fields.Add("saveImages", (JsonValue)SaveImages.ToString());
+
+            if (OutputPageWidth != 1024)
+                fields.Add("outputPageWidth", (JsonValue)OutputPageWidth);
+
+            if (HighPrecisionTextPositioning)
+                fields.Add("highPrecisionTextPositioning", (JsonValue)HighPrecisionTextPositioning);
+
+            if (!AddFontStyleHTMLTagsToText)
+                fields.Add("addFontStyleHTMLTagsToText", (JsonValue)AddFontStyleHTMLTagsToText);
+
+            if (ControlsAsText)
+                fields.Add("controlsAsText", (JsonValue)ControlsAsText);
+
+            if (!DetectHyperLinks)
+                fields.Add("detectHyperLinks", (JsonValue)DetectHyperLinks);
+
+            if (DetectUnderlineTextStyle)
+                fields.Add("detectUnderlineTextStyle", (JsonValue)DetectUnderlineTextStyle);
+
+            if (DetectStrikeoutTextStyle)
+                fields.Add("detectStrikeoutTextStyle", (JsonValue)DetectStrikeoutTextStyle);
+
+            return fields;
+        }
+    }
+}

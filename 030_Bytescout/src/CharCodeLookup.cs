@@ -1,0 +1,11 @@
+internal partial class CharCodeLookup : ICharClassifier
+{
+    private static readonly ushort[] codeTable;
+
+    public int Classify(char a)
+    {
+        ushort[] array = codeTable;
+        // Indexed by the char's code unit, so the table needs 65536 entries.
+        return array[a];
+    }
+}

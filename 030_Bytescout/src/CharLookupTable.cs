@@ -1,0 +1,11 @@
+using Bytescout.PDF2HTML;
+
+internal partial class CharLookupTable : ICharClassifier {
+    private static readonly ushort[] classTable;
+    public CharLookupTable() {
+    }
+    public int Classify(char c) {
+        // Indexes by UTF-16 code unit; table must cover every char value.
+        return classTable[(int)c];
+    }
+}

@@ -1,0 +1,386 @@
+using System;
+using System.Drawing.Drawing2D;
+
+/// <summary>
+/// A 3x3 matrix in row-vector form, stored row-major. Rows 0 and 1 hold the linear part and row 2
+/// holds the translation (Tx, Ty).
+/// </summary>
+internal class AffineMatrix
+{
+  private const int Size = 3;
+  private readonly double[] values = new double[9];
+
+  public AffineMatrix()
+  {
+    this[0, 0] = 1.0;
+    this[1, 1] = 1.0;
+    this[2, 2] = 1.0;
+  }
+
+  public static bool NearlyEqual(double a, double b)
+  {
+    // Equality uses an absolute tolerance of 0.00001 rather than exact comparison.
+    return Math.Abs(a - b) < 1E-05;
+  }
+
+  public static bool operator ==(AffineMatrix a, AffineMatrix b)
+  {
+    if ((object) a == (object) b)
+      return true;
+    return (object) a != null && (object) b != null && a.EqualsMatrix(b);
+  }
+
+  public static bool operator !=(AffineMatrix a, AffineMatrix b)
+  {
+    return !(a == b);
+  }
+
+  protected bool EqualsMatrix(AffineMatrix other)
+  {
+    if ((object) this == (object) other)
+      return true;
+    if ((object) other == null)
+      return false;
+    // Matrices are compared by their decomposed translation, rotation, scale and flip flags, not
+    // cell by cell.
+    return AffineMatrix.NearlyEqual(this.Tx, other.Tx)
+      && AffineMatrix.NearlyEqual(this.Ty, other.Ty)
+      && AffineMatrix.NearlyEqual(this.Rotation, other.Rotation)
+      && AffineMatrix.NearlyEqual(this.ScaleX, other.ScaleX)
+      && AffineMatrix.NearlyEqual(this.ScaleY, other.ScaleY)
+      && this.IsMirrored == other.IsMirrored
+      && this.IsFlippedVertically == other.IsFlippedVertically;
+  }
+
+  public override bool Equals(object obj)
+  {
+    if (obj == null)
+      return false;
+    return (object) this == obj || !(obj.GetType() != this.GetType()) && this.EqualsMatrix((AffineMatrix) obj);
+  }
+
+  public override int GetHashCode()
+  {
+    // The hash comes from the array reference, so two matrices that compare equal usually hash
+    // differently.
+    if (this.values != null)
+      return this.values.GetHashCode();
+    return 0;
+  }
+
+  /// <summary>
+  /// Returns the linear part only, with translation dropped. GDI+ takes the same row-vector layout.
+  /// </summary>
+  public Matrix ToLinearGdiMatrix()
+  {
+    return new Matrix((float) this[0, 0], (float) this[0, 1], (float) this[1, 0], (float) this[1, 1], 0.0f, 0.0f);
+  }
+
+  public Matrix ToGdiMatrix()
+  {
+    return new Matrix((float) this[0, 0], (float) this[0, 1], (float) this[1, 0], (float) this[1, 1], (float) this[2, 0], (float) this[2, 1]);
+  }
+
+  public double Tx
+  {
+    get
+    {
+      return this[2, 0];
+    }
+    set
+    {
+      this[2, 0] = value;
+    }
+  }
+
+  public double Ty
+  {
+    get
+    {
+      return this[2, 1];
+    }
+    set
+    {
+      this[2, 1] = value;
+    }
+  }
+
+  public double DistanceAlongX(AffineMatrix other)
+  {
+    double d = this[2, 0] - other[2, 0];
+    // When [0,1] is non-zero (rotated or skewed), the signed X difference is replaced by the
+    // unsigned straight-line distance between the two origins.
+    if (Math.Round(this[0, 1], 10) != 0.0)
+      d = Math.Sqrt(Math.Pow(d, 2.0) + Math.Pow(this[2, 1] - other[2, 1], 2.0));
+    return d;
+  }
+
+  public double DistanceAlongY(AffineMatrix other)
+  {
+    double d = this[2, 1] - other[2, 1];
+    if (Math.Round(this[1, 0], 10) != 0.0)
+      d = Math.Sqrt(Math.Pow(d, 2.0) + Math.Pow(this[2, 0] - other[2, 0], 2.0));
+    return d;
+  }
+
+  public double ScaleX
+  {
+    get
+    {
+      AffineMatrix matrix = this.Clone();
+      return Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
+    }
+  }
+
+  public double ScaleY
+  {
+    get
+    {
+      AffineMatrix matrix = this.Clone();
+      // This is a Gram-Schmidt step. Row 0 is normalised, and its projection is removed from row
+      // 1, so the result is the height of row 1 with skew excluded.
+      double num1 = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
+      // A zero row 0 returns 0 instead of dividing by zero.
+      if (num1 == 0.0)
+        return 0.0;
+      matrix[0, 0] = matrix[0, 0] / num1;
+      matrix[0, 1] = matrix[0, 1] / num1;
+      double num2 = matrix[0, 0] * matrix[1, 0] + matrix[0, 1] * matrix[1, 1];
+      matrix[1, 0] = matrix[1, 0] - matrix[0, 0] * num2;
+      matrix[1, 1] = matrix[1, 1] - matrix[0, 1] * num2;
+      return Math.Sqrt(matrix[1, 1] * matrix[1, 1] + matrix[1, 0] * matrix[1, 0]);
+    }
+  }
+
+  public int RotationDegrees
+  {
+    get
+    {
+      return (int) Math.Round(this.Rotation, 0);
+    }
+  }
+
+  public double Rotation
+  {
+    get
+    {
+      AffineMatrix matrix = this.Clone();
+      // Rotation does not guard against a zero row, so a degenerate matrix gives NaN.
+      double num1 = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
+      matrix[0, 0] = matrix[0, 0] / num1;
+      matrix[0, 1] = matrix[0, 1] / num1;
+      double num2 = matrix[0, 0] * matrix[1, 0] + matrix[0, 1] * matrix[1, 1];
+      matrix[1, 0] = matrix[1, 0] - matrix[0, 0] * num2;
+      matrix[1, 1] = matrix[1, 1] - matrix[0, 1] * num2;
+      double num3 = Math.Sqrt(matrix[1, 1] * matrix[1, 1] + matrix[1, 0] * matrix[1, 0]);
+      matrix[1, 0] = matrix[1, 0] / num3;
+      matrix[1, 1] = matrix[1, 1] / num3;
+      double num5 = matrix[0, 0] * matrix[1, 1] - matrix[0, 1] * matrix[1, 0];
+      // A negative determinant means a reflection. Both rows are negated so atan2 gives the
+      // rotation part.
+      if (num5 < 0.0)
+      {
+        matrix[0, 0] = matrix[0, 0] * -1.0;
+        matrix[0, 1] = matrix[0, 1] * -1.0;
+        matrix[1, 0] = matrix[1, 0] * -1.0;
+        matrix[1, 1] = matrix[1, 1] * -1.0;
+      }
+      // The constant converts radians to degrees. Results above 90 are shifted down by 360, so the
+      // range is (-270, 90]; 180 becomes -180.
+      double num6 = 57.295779513082323 * Math.Atan2(matrix[1, 0], matrix[0, 0]);
+      while (num6 > 90.0)
+        num6 -= 360.0;
+      return num6;
+    }
+  }
+
+  public double this[int row, int col]
+  {
+    get
+    {
+      return this.values[row * 3 + col];
+    }
+    set
+    {
+      this.values[row * 3 + col] = value;
+    }
+  }
+
+  public DoublePoint TransformPoint(DoublePoint point)
+  {
+    return new DoublePoint()
+    {
+      bkkw = point.bkkw * this[0, 0] + point.bkkx * this[1, 0] + this[2, 0],
+      bkkx = point.bkkw * this[0, 1] + point.bkkx * this[1, 1] + this[2, 1]
+    };
+  }
+
+  /// <summary>
+  /// This is a plain 3x3 product. In row-vector form, a * b applies a first, then b.
+  /// </summary>
+  public static AffineMatrix operator *(AffineMatrix a, AffineMatrix b)
+  {
+    AffineMatrix matrix = new AffineMatrix();
+    matrix[0, 0] = a[0, 0] * b[0, 0] + a[0, 1] * b[1, 0] + a[0, 2] * b[2, 0];
+    matrix[0, 1] = a[0, 0] * b[0, 1] + a[0, 1] * b[1, 1] + a[0, 2] * b[2, 1];
+    matrix[0, 2] = a[0, 0] * b[0, 2] + a[0, 1] * b[1, 2] + a[0, 2] * b[2, 2];
+    matrix[1, 0] = a[1, 0] * b[0, 0] + a[1, 1] * b[1, 0] + a[1, 2] * b[2, 0];
+    matrix[1, 1] = a[1, 0] * b[0, 1] + a[1, 1] * b[1, 1] + a[1, 2] * b[2, 1];
+    matrix[1, 2] = a[1, 0] * b[0, 2] + a[1, 1] * b[1, 2] + a[1, 2] * b[2, 2];
+    matrix[2, 0] = a[2, 0] * b[0, 0] + a[2, 1] * b[1, 0] + a[2, 2] * b[2, 0];
+    matrix[2, 1] = a[2, 0] * b[0, 1] + a[2, 1] * b[1, 1] + a[2, 2] * b[2, 1];
+    matrix[2, 2] = a[2, 0] * b[0, 2] + a[2, 1] * b[1, 2] + a[2, 2] * b[2, 2];
+    return matrix;
+  }
+
+  public AffineMatrix(string[] parts)
+    : this()
+  {
+    // Any count other than six leaves the identity matrix. The order is a b c d e f, as in a PDF
+    // cm operand.
+    if (parts.Length != 6)
+      return;
+    this[0, 0] = ImageHelper.ajhu(parts[0]);
+    this[0, 1] = ImageHelper.ajhu(parts[1]);
+    this[1, 0] = ImageHelper.ajhu(parts[2]);
+    this[1, 1] = ImageHelper.ajhu(parts[3]);
+    this[2, 0] = ImageHelper.ajhu(parts[4]);
+    this[2, 1] = ImageHelper.ajhu(parts[5]);
+  }
+
+  /// <summary>
+  /// Every cell, including [2,2], is set to a, so AffineMatrix(0.0) starts from all zeros.
+  /// </summary>
+  public AffineMatrix(double a)
+    : this()
+  {
+    this[0, 0] = a;
+    this[0, 1] = a;
+    this[0, 2] = a;
+    this[1, 0] = a;
+    this[1, 1] = a;
+    this[1, 2] = a;
+    this[2, 0] = a;
+    this[2, 1] = a;
+    this[2, 2] = a;
+  }
+
+  public AffineMatrix Clone()
+  {
+    AffineMatrix matrix = new AffineMatrix();
+    matrix[0, 0] = this[0, 0];
+    matrix[0, 1] = this[0, 1];
+    matrix[0, 2] = this[0, 2];
+    matrix[1, 0] = this[1, 0];
+    matrix[1, 1] = this[1, 1];
+    matrix[1, 2] = this[1, 2];
+    matrix[2, 0] = this[2, 0];
+    matrix[2, 1] = this[2, 1];
+    matrix[2, 2] = this[2, 2];
+    return matrix;
+  }
+
+  public AffineMatrix Translate(double a, double b)
+  {
+    AffineMatrix result = this.Clone();
+    // The offset is in the matrix's local units: it is mapped through the linear part before being
+    // added to the translation.
+    result[2, 0] = result[2, 0] + (a * result[0, 0] + b * result[1, 0]);
+    result[2, 1] = result[2, 1] + (b * result[1, 1] + a * result[0, 1]);
+    return result;
+  }
+
+  public AffineMatrix TranslateX(double a)
+  {
+    return this.Translate(a, 0.0);
+  }
+
+  public bool IsMirrored
+  {
+    get
+    {
+      if (this[1, 1] < 0.0 && this[1, 0] == 0.0 && this[0, 1] == 0.0 && this[0, 0] > 0.0)
+        return true;
+      if (this[0, 0] < 0.0 && this[0, 1] > 0.0 && this[1, 0] < 0.0 && this[1, 1] > 0.0)
+        return true;
+      if (this[0, 0] > 0.0 && this[0, 1] < 0.0 && this[1, 0] < 0.0)
+        return this[1, 1] < 0.0;
+      return false;
+    }
+  }
+
+  public bool IsFlippedVertically
+  {
+    get
+    {
+      if (this[0, 0] < 0.0 && this[0, 1] > 0.0 && this[1, 0] < 0.0)
+        return this[1, 1] > 0.0;
+      return false;
+    }
+  }
+
+  public AffineMatrix RotateInBox(double width, double height, int degrees)
+  {
+    // A zero angle returns this same instance, not a copy.
+    if (degrees == 0)
+      return this;
+    double angle = (double) degrees * 3.14159265358979 / 180.0;
+    // This is the bounding box of a width x height rectangle after rotation. For example, 100x50
+    // at 90 degrees gives 50x100.
+    double newWidth = height * Math.Abs(Math.Sin(angle)) + width * Math.Abs(Math.Cos(angle));
+    double newHeight = width * Math.Abs(Math.Sin(angle)) + height * Math.Abs(Math.Cos(angle));
+    AffineMatrix rotation = new AffineMatrix(0.0);
+    rotation[0, 0] = Math.Cos(angle);
+    rotation[0, 1] = -1.0 * Math.Sin(angle);
+    rotation[1, 0] = Math.Sin(angle);
+    rotation[1, 1] = Math.Cos(angle);
+    AffineMatrix matrix = this.Clone();
+    // The origin's offset is taken from the box centre, turned by -degrees about it, then
+    // re-centred in the new box.
+    double num3 = matrix.Tx - width / 2.0;
+    double num4 = matrix.Ty - height / 2.0;
+    if (num3 != 0.0 || num4 != 0.0)
+    {
+      double num5 = Math.Sqrt(num3 * num3 + num4 * num4);
+      double d3 = num4 == 0.0 ? 0.0 : ((num3 != 0.0 || num4 <= 0.0) ? ((num3 != 0.0 || num4 >= 0.0) ? Math.Atan(num4 / num3) : -1.57079632679489) : 1.57079632679489);
+      double degree1 = ImageHelper.ajhj(d3);
+      // Atan only covers -90 to 90 degrees, so a negative x adds 180 to reach the left half-plane.
+      if (num3 < 0.0)
+        degree1 += 180.0;
+      double degree2 = degree1 - (double) degrees;
+      double radian = ImageHelper.ajhf(degree2);
+      num3 = num5 * Math.Cos(radian);
+      num4 = num5 * Math.Sin(radian);
+    }
+    num3 += newWidth / 2.0;
+    num4 += newHeight / 2.0;
+    matrix = matrix * rotation;
+    matrix[2, 0] = num3;
+    matrix[2, 1] = num4;
+    return matrix;
+  }
+
+  public static AffineMatrix ComputeFromPoints(DoublePoint sourceStart, DoublePoint sourceEnd, DoublePoint targetStart, DoublePoint targetEnd)
+  {
+    AffineMatrix matrix1 = new AffineMatrix();
+    matrix1[2, 0] = targetStart.bkkw - sourceStart.bkkw;
+    matrix1[2, 1] = targetStart.bkkx - sourceStart.bkkx;
+    AffineMatrix matrix2 = new AffineMatrix();
+    matrix2[2, 0] = -targetStart.bkkw;
+    matrix2[2, 1] = -targetStart.bkkx;
+    AffineMatrix matrix3 = new AffineMatrix();
+    // This is the per-axis ratio of the target span to the source span. Rounding to 7 places comes
+    // before the inverse. Equal endpoints on an axis give a zero or infinite divisor.
+    matrix3[0, 0] = 1.0 / Math.Round((sourceEnd.bkkw - sourceStart.bkkw) / (targetEnd.bkkw - targetStart.bkkw), 7);
+    matrix3[1, 1] = 1.0 / Math.Round((sourceEnd.bkkx - sourceStart.bkkx) / (targetEnd.bkkx - targetStart.bkkx), 7);
+    AffineMatrix matrix4 = new AffineMatrix();
+    matrix4[2, 0] = targetStart.bkkw;
+    matrix4[2, 1] = targetStart.bkkx;
+    return matrix1 * matrix2 * matrix3 * matrix4;
+  }
+
+  public override string ToString()
+  {
+    return string.Format("X={0}; Y={1}", (object) this.Tx, (object) this.Ty);
+  }
+}

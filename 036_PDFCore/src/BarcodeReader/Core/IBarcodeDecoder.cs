@@ -1,0 +1,12 @@
+namespace BarcodeReader.Core
+{
+    using System;
+
+    /// <summary>
+    /// Extends IDisposable, so each decoder must be disposed after use.
+    /// </summary>
+    internal interface IBarcodeDecoder : IDisposable
+    {
+        SymbologyType GetBarCodeType();
+    }
+}

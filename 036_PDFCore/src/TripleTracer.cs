@@ -1,0 +1,7 @@
+internal class TripleTracer : AztecReader
+{
+	public TripleTracer() 
+	{
+		bmub = TracerMode.bmuh;
+	}
+}

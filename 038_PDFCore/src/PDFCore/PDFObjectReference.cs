@@ -1,0 +1,8 @@
+namespace PDFCore
+{
+    class PDFObjectReference
+    {
+        public int ObjectID = -1;
+        public string Name = "";
+    }
+}

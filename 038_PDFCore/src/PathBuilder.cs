@@ -1,0 +1,250 @@
+using System;
+using System.Text;
+
+internal class PathBuilder
+{
+	/// <summary>
+	/// Builds outline and fill paths for a glyph from its path-command text, in device coordinates.
+	/// </summary>
+	public static PathPair CreateGlyphPaths(ref TextRun run, double x1, double x2, double y1, double y2, double scaleX, double scaleY, double height, int rotation, double rise)
+	{
+		TextRun runCopy = run;
+		ClipPath transform = run.asgd.hpk(x2 - x1, y2 - y1, rotation);
+		runCopy.asgd = transform;
+		AffineMatrix matrix = new AffineMatrix(run.asgd[0, 0], run.asgd[0, 1], run.asgd[1, 0], run.asgd[1, 1], run.asgd[2, 0], run.asgd[2, 1]);
+		// Position offsets mixed by rotation; at 90 degrees x1 and y1 swap roles.
+		double offsetY = Math.Abs(Math.Cos(PdfUtil.gth(rotation))) * y1 + Math.Abs(Math.Sin(PdfUtil.gth(rotation))) * x1;
+		double offsetX = Math.Abs(Math.Sin(PdfUtil.gth(rotation))) * y1 + Math.Abs(Math.Cos(PdfUtil.gth(rotation))) * x1;
+		Point2D current = new Point2D(0.0, 0.0);
+		Point2D start = new Point2D(0.0, 0.0);
+		System.IO.StringReader reader = new System.IO.StringReader(run.asfj);
+		System.Drawing.Drawing2D.GraphicsPath outlinePath = new System.Drawing.Drawing2D.GraphicsPath();
+		System.Drawing.Drawing2D.GraphicsPath fillPath = new System.Drawing.Drawing2D.GraphicsPath();
+		ParsePathCommands(ref run, ref fillPath, ref outlinePath, false, ref reader, matrix, current, start, false, rise, offsetX, offsetY, scaleX, scaleY, height);
+		reader.Dispose();
+		return new PathPair(outlinePath, fillPath);
+	}
+
+	/// <summary>
+	/// Parses one operator per line, with operands before it. When the run has no dash pattern,
+	/// each finished figure is replayed into the outline only, so every figure is stroked twice.
+	/// </summary>
+	private static void ParsePathCommands(ref TextRun run, ref System.Drawing.Drawing2D.GraphicsPath fillPath, ref System.Drawing.Drawing2D.GraphicsPath outlinePath, bool isReplay, ref System.IO.StringReader reader, AffineMatrix matrix, Point2D current, Point2D start, bool hasSegments, double rise, double left, double top, double scaleX, double scaleY, double height)
+	{
+		StringBuilder figureText = new StringBuilder();
+		while (true)
+		{
+			string line = reader.ReadLine();
+			if (line == null)
+			{
+				break;
+			}
+			if (line.Trim() == "")
+			{
+				continue;
+			}
+			if (PdfUtil.guz(line, "m"))
+			{
+				string[] parts = line.Split(' ');
+				if (parts.Length < 3)
+				{
+					continue;
+				}
+				double x = PdfUtil.gtv(parts[parts.Length - 3]);
+				double y = PdfUtil.gtv(parts[parts.Length - 2]);
+				Point2D[] points = new Point2D[1]
+				{
+					new Point2D(x, y)
+				};
+				matrix.ibq(points);
+				points[0] = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				if (hasSegments)
+				{
+					// Replay happens only at the next moveto, so the last figure of the text is
+					// never replayed.
+					if (!isReplay && (run.asfy.hns == null || (run.asfy.hns.Length == 1 && run.asfy.hns[0] == 0f)))
+					{
+						System.IO.StringReader figureReader = new System.IO.StringReader(figureText.ToString());
+						ParsePathCommands(ref run, ref fillPath, ref outlinePath, true, ref figureReader, matrix, current, start, true, rise, left, top, scaleX, scaleY, height);
+						figureReader.Close();
+					}
+					outlinePath.StartFigure();
+					fillPath.StartFigure();
+				}
+				// Begins a new recorded figure holding only this moveto.
+				figureText = new StringBuilder(line + "\r\n");
+				hasSegments = false;
+				current = points[0];
+				start = new Point2D(current.asgk * 1.0, current.asgl * 1.0);
+				continue;
+			}
+			if (PdfUtil.guz(line, "v"))
+			{
+				hasSegments = true;
+				string[] parts = line.Split(' ');
+				if (parts.Length < 5)
+				{
+					continue;
+				}
+				double endX = PdfUtil.gtv(parts[parts.Length - 3]);
+				double endY = PdfUtil.gtv(parts[parts.Length - 2]);
+				double controlX = PdfUtil.gtv(parts[parts.Length - 5]);
+				double controlY = PdfUtil.gtv(parts[parts.Length - 4]);
+				Point2D[] points = new Point2D[1]
+				{
+					new Point2D(endX, endY)
+				};
+				matrix.ibq(points);
+				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				points = new Point2D[1]
+				{
+					new Point2D(controlX, controlY)
+				};
+				matrix.ibq(points);
+				Point2D controlPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				if (!isReplay)
+				{
+					// For v, the first control point equals the current point.
+					fillPath.AddBezier(current.ica(), current.ica(), controlPoint.ica(), endPoint.ica());
+					figureText.Append(line + "\r\n");
+				}
+				outlinePath.AddBezier(current.ica(), current.ica(), controlPoint.ica(), endPoint.ica());
+				current = endPoint;
+				continue;
+			}
+			if (PdfUtil.guz(line, "y"))
+			{
+				hasSegments = true;
+				string[] parts = line.Split(' ');
+				if (parts.Length < 3)
+				{
+					continue;
+				}
+				double endX = PdfUtil.gtv(parts[parts.Length - 3]);
+				double endY = PdfUtil.gtv(parts[parts.Length - 2]);
+				// Indices -5 and -4 are read after only checking for three parts, so a short y
+				// line throws.
+				double controlX = PdfUtil.gtv(parts[parts.Length - 5]);
+				double controlY = PdfUtil.gtv(parts[parts.Length - 4]);
+				Point2D[] points = new Point2D[1]
+				{
+					new Point2D(endX, endY)
+				};
+				matrix.ibq(points);
+				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				points = new Point2D[1]
+				{
+					new Point2D(controlX, controlY)
+				};
+				matrix.ibq(points);
+				Point2D controlPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				if (!isReplay)
+				{
+					// For y, the second control point equals the end point.
+					fillPath.AddBezier(current.ica(), controlPoint.ica(), endPoint.ica(), endPoint.ica());
+					figureText.Append(line + "\r\n");
+				}
+				outlinePath.AddBezier(current.ica(), controlPoint.ica(), endPoint.ica(), endPoint.ica());
+				current = endPoint;
+				continue;
+			}
+			if (PdfUtil.guz(line, "c"))
+			{
+				string[] parts = line.Split(' ');
+				if (parts.Length < 7)
+				{
+					continue;
+				}
+				hasSegments = true;
+				double endX = PdfUtil.gtv(parts[parts.Length - 3]);
+				double endY = PdfUtil.gtv(parts[parts.Length - 2]);
+				double control2X = PdfUtil.gtv(parts[parts.Length - 5]);
+				double control2Y = PdfUtil.gtv(parts[parts.Length - 4]);
+				double control1X = PdfUtil.gtv(parts[parts.Length - 7]);
+				double control1Y = PdfUtil.gtv(parts[parts.Length - 6]);
+				Point2D[] points = new Point2D[1]
+				{
+					new Point2D(endX, endY)
+				};
+				matrix.ibq(points);
+				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				points = new Point2D[1]
+				{
+					new Point2D(control1X, control1Y)
+				};
+				matrix.ibq(points);
+				Point2D control1 = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				points = new Point2D[1]
+				{
+					new Point2D(control2X, control2Y)
+				};
+				matrix.ibq(points);
+				Point2D control2 = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				if (!isReplay)
+				{
+					fillPath.AddBezier(current.ica(), control1.ica(), control2.ica(), endPoint.ica());
+					figureText.Append(line + "\r\n");
+				}
+				outlinePath.AddBezier(current.ica(), control1.ica(), control2.ica(), endPoint.ica());
+				current = endPoint;
+				continue;
+			}
+			if (PdfUtil.guz(line, "l"))
+			{
+				string[] parts = line.Split(' ');
+				if (parts.Length < 3)
+				{
+					continue;
+				}
+				double x = PdfUtil.gtv(parts[parts.Length - 3]);
+				double y = PdfUtil.gtv(parts[parts.Length - 2]);
+				Point2D[] points = new Point2D[1]
+				{
+					new Point2D(x, y)
+				};
+				matrix.ibq(points);
+				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				hasSegments = true;
+				// A zero-length line is drawn as two tiny strokes offset by 0.005 above and below,
+				// so it stays visible when hnt is set; it never reaches the fill path.
+				if (current.asgk == endPoint.asgk && current.asgl == endPoint.asgl && run.asfy.hnt != 0)
+				{
+					Point2D nudged = new Point2D(current.asgk, current.asgl);
+					nudged.asgl -= 0.004999999888241291;
+					outlinePath.AddLine(nudged.ica(), endPoint.ica());
+					outlinePath.StartFigure();
+					nudged.asgl += 0.009999999776482582;
+					outlinePath.AddLine(nudged.ica(), endPoint.ica());
+				}
+				else
+				{
+					if (!isReplay)
+					{
+						fillPath.AddLine(current.ica(), endPoint.ica());
+						figureText.Append(line + "\r\n");
+					}
+					outlinePath.AddLine(current.ica(), endPoint.ica());
+				}
+				current = endPoint;
+			}
+			else if (PdfUtil.gux(line, "h"))
+			{
+				// Adds a closing segment only when the figure does not already end at its start
+				// point.
+				if (hasSegments && (current.asgk != start.asgk || current.asgl != start.asgl))
+				{
+					if (!isReplay)
+					{
+						fillPath.AddLine(current.ica(), start.ica());
+					}
+					outlinePath.AddLine(current.ica(), start.ica());
+					current.asgk = start.asgk * 1.0;
+					current.asgl = start.asgl * 1.0;
+				}
+				outlinePath.CloseFigure();
+				fillPath.CloseFigure();
+				hasSegments = false;
+			}
+		}
+	}
+}

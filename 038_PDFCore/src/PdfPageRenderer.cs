@@ -1,0 +1,3911 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using FontType = PDFCore.Font.FontType;
+
+internal partial class PdfPageRenderer : PdfPageBase
+{
+    // Fields
+    public bool DrawOriginMarker = true;
+    public bool ForceSystemFonts = true;
+    public int MaxHeightPixels = 0x1f40;
+    public int MaxWidthPixels = 0x1f40;
+    internal bool IsFlagged;
+    internal RenderQuality Quality;
+    internal AppearanceContext PageInfo;
+    private FontContext fontContext = new FontContext();
+    private GraphicsPath textClipPath;
+    private Bitmap textMaskBitmap;
+    private Color backgroundColor;
+    private double[] transformElements;
+    private ArrayList textElements;
+    private ArrayList shapeElements;
+    internal List<TextRun> RenderElements;
+    private Hashtable imageCache = new Hashtable();
+    public Bitmap RenderedBitmap;
+    internal Dictionary<int, PdfFont> FontsByRef = new Dictionary<int, PdfFont>();
+    private static readonly Point Origin = new Point(0, 0);
+
+    [DllImport("gdi32", EntryPoint="GetEnhMetaFileBits", CallingConvention=CallingConvention.Cdecl)]
+    private static extern int GetEnhMetaFileBits(int metafileHandle, int bufferSize, byte[] buffer);
+    [DllImport("gdi32", EntryPoint="DeleteEnhMetaFile", CallingConvention=CallingConvention.Cdecl)]
+    private static extern bool DeleteEnhMetaFile(int emf);
+
+    // Methods
+    public override void Dispose()
+    {
+        this.ikr = null;
+        this.fontContext.jjn();
+        base.Dispose();
+        if (this.shapeElements != null)
+        {
+            this.shapeElements.Clear();
+        }
+        if (this.textElements != null)
+        {
+            this.textElements.Clear();
+        }
+        if (this.RenderElements != null)
+        {
+            this.RenderElements.Clear();
+        }
+        if (this.result != null)
+        {
+            this.result.Clear();
+        }
+        if (this.Lines != null)
+        {
+            this.Lines.Clear();
+        }
+        if (this.LeftWords != null)
+        {
+            this.LeftWords.Clear();
+        }
+        if (this.Widgets != null)
+        {
+            this.Widgets.Clear();
+        }
+        this.textElements = null;
+        this.shapeElements = null;
+        this.RenderElements = null;
+        this.result = null;
+        this.Lines = null;
+        this.LeftWords = null;
+        this.Widgets = null;
+        PdfUtil.gsf(ref this.textMaskBitmap);
+        foreach (DictionaryEntry entry in this.imageCache)
+        {
+            Bitmap bmp = (Bitmap) entry.Value;
+            PdfUtil.gsf(ref bmp);
+        }
+        this.imageCache.Clear();
+        string name = Assembly.GetExecutingAssembly().GetType().GUID.ToString();
+        try
+        {
+            if (Directory.Exists(Path.GetTempPath() + name))
+            {
+                Directory.Delete(Path.GetTempPath() + name, true);
+            }
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    public static PdfPageRenderer[] CreateAllPages(PdfDocument b, PdfUtil.ImageType returnType)
+    {
+        ArrayList list = new ArrayList();
+        for (int i = 0; i < b.aryy.Count; i++)
+        {
+            list.Add(CreatePage(i, b, returnType));
+        }
+        return (PdfPageRenderer[]) list.ToArray(typeof(PdfPageRenderer));
+    }
+
+    public static PdfPageRenderer CreatePage(int a, PdfDocument b, PdfUtil.ImageType c)
+    {
+        if (b.aryy[a].arzn != -1)
+        {
+            return new PdfPageRenderer(b.aryy[a].arzn, b, c);
+        }
+        if (b.aryy[a].arzo != null)
+        {
+            return new PdfPageRenderer(b.aryy[a].arzo, b, c);
+        }
+        return new PdfPageRenderer(b.aryy[a].arzn, b, c);
+    }
+
+    public static PdfPageRenderer CreateFromReference(FormFieldConverter a, PdfDocument b, PdfUtil.ImageType c)
+    {
+        if (a.asiy != -1)
+        {
+            return new PdfPageRenderer(a.asiy, b, c);
+        }
+        if (a.asiz != null)
+        {
+            return new PdfPageRenderer(a.asiz, b, c);
+        }
+        return new PdfPageRenderer(a.asiy, b, c);
+    }
+
+    public static PdfPageRenderer CreateWithBounds(int a, ref PdfDocument b, double c, double e, double[] f)
+    {
+        return new PdfPageRenderer(a, b, c, e, f);
+    }
+
+    internal PdfPageRenderer(int a, PdfDocument b, PdfUtil.ImageType c) : base(a, b)
+    {
+        this.PageIndex = -1;
+        for (int i = 0; i < b.aryy.Count; i++)
+        {
+            if (b.aryy[i].arzn == a)
+            {
+                this.PageIndex = i;
+                break;
+            }
+        }
+        this.ImageFormat = c;
+        this.asii = this.iqi / this.asiu;
+    }
+
+    private PdfPageRenderer(PdfDictionary a, PdfDocument b, PdfUtil.ImageType c) : base(a, b)
+    {
+        this.PageIndex = -1;
+        for (int i = 0; i < b.aryy.Count; i++)
+        {
+            if (b.aryy[i].arzo.GetHashCode() == a.GetHashCode())
+            {
+                this.PageIndex = i;
+                break;
+            }
+        }
+        this.ImageFormat = c;
+        this.asii = this.iqi / this.asiu;
+    }
+
+    internal TextRun[] ParseFormElements(PdfContentParser a, PdfDictionary b, int c, ref PdfDocument d, AppearanceContext e)
+    {
+        PdfDictionary group = null;
+        string key = b["/Group"];
+        int id = 0;
+        if (PdfUtil.gsl(key, out id))
+        {
+            group = d.ggf(id);
+        }
+        else
+        {
+            group = new PdfDictionary(key);
+        }
+        string fs = b["/BBox"];
+        fs = d.gii(fs);
+        double[] coords = PdfUtil.gtb(fs);
+        if ((coords[0] <= -16384.0) || (coords[0] >= 16383.0))
+        {
+            coords[0] = e.hqt;
+        }
+        if ((coords[1] <= -16384.0) || (coords[1] >= 16383.0))
+        {
+            coords[1] = e.hqu;
+        }
+        if ((coords[2] <= -16384.0) || (coords[2] >= 16383.0))
+        {
+            coords[2] = e.hqv;
+        }
+        if ((coords[3] <= -16384.0) || (coords[3] >= 16383.0))
+        {
+            coords[3] = e.hqw;
+        }
+        PdfPageRenderer cl = CreateWithBounds(c, ref d, this.ScaleX, this.ScaleY, coords);
+        cl.PageInfo = e;
+        cl.asiu = cl.asiu * e.hsi().asew;
+        cl.asiv = cl.asiv * e.hsi().asex;
+        PdfDictionary sm = null;
+        bool flag = false;
+        if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
+        {
+            int smId = 0;
+            if (PdfUtil.gsl(e.hrm.hnh, out smId))
+            {
+                sm = d.ggf(smId);
+            }
+            else
+            {
+                sm = new PdfDictionary(e.hrm.hnh);
+            }
+            if (group.Contains("/I") && (group["/I"] == "true") && group.Contains("/K") && (group["/K"] == "false") && sm.Contains("/S") && (sm["/S"] == "/Luminosity"))
+            {
+                cl.backgroundColor = Color.White;
+                flag = true;
+            }
+        }
+        cl.RenderToBytes();
+        if (cl.RenderedBitmap == null)
+        {
+            return null;
+        }
+        Bitmap bmp = cl.RenderedBitmap;
+        cl.RenderedBitmap = null;
+        if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
+        {
+            int maskId = 0;
+            PdfDictionary target = null;
+            if (PdfUtil.gsl(e.hrm.hnh, out maskId))
+            {
+                target = d.ggf(maskId);
+            }
+            else
+            {
+                target = new PdfDictionary(e.hrm.hnh);
+            }
+            if (PdfUtil.gsl(target["/G"], out maskId))
+            {
+                cl.Dispose();
+                cl = CreateWithBounds(maskId, ref d, this.ScaleX, this.ScaleY, coords);
+                cl.PageInfo = e;
+                cl.BoxLeft = Math.Min(coords[0], coords[2]);
+                cl.BoxRight = Math.Max(coords[0], coords[2]);
+                cl.BoxBottom = Math.Min(coords[1], coords[3]);
+                cl.BoxTop = Math.Max(coords[1], coords[3]);
+                cl.asiu = (cl.BoxRight - cl.BoxLeft) * e.hsi().asew;
+                cl.asiv = (cl.BoxTop - cl.BoxBottom) * e.hsi().asex;
+                cl.iuz();
+                cl.RenderToBytes();
+                Bitmap bitmap = cl.RenderedBitmap;
+                cl.RenderedBitmap = null;
+                Bitmap bitmap2 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppArgb);
+                using (Graphics g = Graphics.FromImage(bitmap2))
+                {
+                    PdfUtil.gxe(g);
+                    g.DrawImage(bitmap, 0, 0, bitmap2.Width, bitmap2.Height);
+                }
+                PdfUtil.gsf(ref bitmap);
+                bmp = ApplySoftMask(target, d, bitmap2, bmp, flag);
+            }
+            else
+            {
+                throw new Exception("found a different softmask type");
+            }
+        }
+        cl.Dispose();
+        TextRun drawPart = null;
+        string groupType = group["/S"];
+        if (groupType == "/Transparency")
+        {
+            ClipPath num2 = new ClipPath();
+            num2[0, 0] = Math.Abs(coords[0] - coords[2]) * 1.0;
+            num2[1, 1] = Math.Abs(coords[1] - coords[3]) * 1.0;
+            num2[2, 0] = Math.Min(coords[0], coords[2]) * 1.0;
+            num2[2, 1] = Math.Min(coords[1], coords[3]) * 1.0;
+            drawPart = new TextRun(num2, bmp);
+            PdfUtil.gsf(ref bmp);
+        }
+        if (drawPart != null)
+        {
+            return new TextRun[] { drawPart };
+        }
+        return null;
+    }
+
+    private static Bitmap ApplySoftMask(PdfDictionary a, PdfDocument doc, Bitmap maskBitmap, Bitmap bitmapToMask, bool useBackdrop)
+    {
+        bool flag = a["/S"] == "/Luminosity";
+        if (flag)
+        {
+            Color transparent = Color.FromArgb(0xff, Color.Black);
+            if (a["/BC"] != null)
+            {
+                string hexString = a["/BC"];
+                hexString = doc.gii(hexString);
+                double[] coloArray = PdfUtil.gtb(hexString);
+                switch (coloArray.Length)
+                {
+                    case 1:
+                        transparent = Color.FromArgb(0xff, (int) (coloArray[0] * 255.0), (int) (coloArray[0] * 255.0), (int) (coloArray[0] * 255.0));
+                        break;
+
+                    case 3:
+                        transparent = Color.FromArgb(0xff, (int) (coloArray[0] * 255.0), (int) (coloArray[1] * 255.0), (int) (coloArray[2] * 255.0));
+                        break;
+
+                    case 4:
+                    {
+                        int alpha = 0xff - ((int) (coloArray[3] * 255.0));
+                        int r = (alpha * (0xff - ((int) (coloArray[0] * 255.0)))) / 0xff;
+                        int g = (alpha * (0xff - ((int) (coloArray[1] * 255.0)))) / 0xff;
+                        int b = (alpha * (0xff - ((int) (coloArray[2] * 255.0)))) / 0xff;
+                        transparent = Color.FromArgb(0xff, r, g, b);
+                        break;
+                    }
+                }
+            }
+            Bitmap image = new Bitmap(maskBitmap.Width, maskBitmap.Height, PixelFormat.Format32bppArgb);
+            using (Graphics graphics = Graphics.FromImage(image))
+            {
+                graphics.Clear(transparent);
+                graphics.DrawImage(maskBitmap, 0, 0);
+            }
+            PdfUtil.gsf(ref maskBitmap);
+            maskBitmap = image;
+            if (useBackdrop)
+            {
+                return SoftMaskCompositor.hju(maskBitmap, bitmapToMask);
+            }
+            using (PixelAccessor maskIterator = new PixelAccessor(bitmapToMask))
+            {
+                using (PixelAccessor bitmapToMaskIterator = new PixelAccessor(maskBitmap))
+                {
+                    for (int y = 0; y < bitmapToMask.Height; y++)
+                    {
+                        for (int x = 0; x < bitmapToMask.Width; x++)
+                        {
+                            maskIterator.hap(x, y);
+                            bitmapToMaskIterator.hap(x, y);
+                            if (bitmapToMaskIterator.asar == 0xff)
+                            {
+                                maskIterator.asao = bitmapToMaskIterator.asao;
+                                maskIterator.asap = bitmapToMaskIterator.asap;
+                                maskIterator.asaq = bitmapToMaskIterator.asaq;
+                            }
+                            else if (bitmapToMaskIterator.asar == 0)
+                            {
+                                maskIterator.asao = 0xff;
+                                maskIterator.asap = 0xff;
+                                maskIterator.asaq = 0xff;
+                            }
+                            else
+                            {
+                                float opacity = bitmapToMaskIterator.asar / 255f;
+                                float revOpacity = (1f - opacity) * 255f;
+                                maskIterator.asao = (byte) (revOpacity + (opacity * bitmapToMaskIterator.asao));
+                                maskIterator.asap = (byte) (revOpacity + (opacity * bitmapToMaskIterator.asap));
+                                maskIterator.asaq = (byte) (revOpacity + (opacity * bitmapToMaskIterator.asaq));
+                            }
+                            maskIterator.asar = (byte) ((0.3f * maskIterator.asao) + (0.59f * maskIterator.asap) + (0.11f * maskIterator.asaq));
+                        }
+                    }
+                }
+            }
+            return bitmapToMask;
+        }
+        if (a["/S"] == "/Alpha")
+        {
+            using (PixelAccessor maskIterator = new PixelAccessor(bitmapToMask))
+            {
+                using (PixelAccessor bitmapToMaskIterator = new PixelAccessor(maskBitmap))
+                {
+                    for (int y = 0; y < bitmapToMask.Height; y++)
+                    {
+                        for (int x = 0; x < bitmapToMask.Width; x++)
+                        {
+                            maskIterator.hap(x, y);
+                            bitmapToMaskIterator.hap(x, y);
+                            maskIterator.asar = bitmapToMaskIterator.asar;
+                        }
+                    }
+                }
+            }
+        }
+        return bitmapToMask;
+    }
+
+    protected void RenderAnnotations(Graphics a)
+    {
+        this.RenderWidgets(a);
+        this.RenderMarkupAnnotations(a);
+    }
+
+    private void RenderHighlights(Graphics a, Bitmap b = null)
+    {
+        if (!this.imu)
+        {
+            return;
+        }
+        if (this.ipy == null)
+        {
+            return;
+        }
+        foreach (PdfDictionary annotation in this.ipy)
+        {
+            if (!annotation.gbp("/Highlight"))
+            {
+                continue;
+            }
+            double num15 = 0.0;
+            double num16 = 0.0;
+            string str = annotation["/Rect"];
+            str = str.Substring(1, str.Length - 2).Trim();
+            string[] strArray = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (annotation["/AP"] != null)
+            {
+                num15 = PdfUtil.gtv(strArray[0]);
+                num16 = PdfUtil.gtv(strArray[1]);
+                List<TextRun> aArr = this.CreateAppearance(annotation, num16, num15, null);
+                Region clip = null;
+                double ases = 1.0;
+                if (annotation["/CA"] != null)
+                {
+                    try
+                    {
+                        ases = PdfUtil.gtv(annotation["/CA"]);
+                    }
+                    catch
+                    {
+                    }
+                }
+                if (aArr == null)
+                {
+                    continue;
+                }
+                foreach (TextRun num18 in aArr)
+                {
+                    clip = new Region(a.Clip.GetRegionData());
+                    if (TrySetClip(num18, this.textClipPath, a))
+                    {
+                        if (!num18.asfu)
+                        {
+                            this.DrawText(num18, ref a, b);
+                        }
+                        else if (num18.asfw < 0)
+                        {
+                            num18.asfy.ases = num18.asfy.ases * ases;
+                            num18.asfy.aser = num18.asfy.aser * ases;
+                            this.DrawVectorElement(num18, ref a, b);
+                        }
+                        else
+                        {
+                            this.DrawImageElement(num18, ref a);
+                        }
+                        a.ResetTransform();
+                        a.Clip = clip;
+                    }
+                }
+                continue;
+            }
+            List<double[]> list = new List<double[]>();
+            if (annotation["/QuadPoints"] != null)
+            {
+                string str2 = annotation["/QuadPoints"];
+                str2 = this.ObjectStore.gii(str2);
+                double[] numArray2 = PdfUtil.gtb(str2);
+                for (int x = 0; x < numArray2.Length; x += 8)
+                {
+                    list.Add(new double[4]);
+                    list[list.Count - 1][0] = Math.Min(Math.Min(numArray2[x], numArray2[x + 2]), Math.Min(numArray2[x + 4], numArray2[x + 6]));
+                    list[list.Count - 1][1] = Math.Min(Math.Min(numArray2[x + 1], numArray2[x + 3]), Math.Min(numArray2[x + 5], numArray2[x + 7]));
+                    list[list.Count - 1][2] = Math.Max(Math.Max(numArray2[x], numArray2[x + 2]), Math.Max(numArray2[x + 4], numArray2[x + 6]));
+                    list[list.Count - 1][3] = Math.Max(Math.Max(numArray2[x + 1], numArray2[x + 3]), Math.Max(numArray2[x + 5], numArray2[x + 7]));
+                }
+            }
+            else
+            {
+                string str4 = annotation["/Rect"];
+                str4 = this.ObjectStore.gii(str4);
+                list.Add(new double[4]);
+                list[0] = PdfUtil.gtb(str4);
+            }
+            for (int k = 0; k < list.Count; k++)
+            {
+                double[] rect = list[k];
+                Color highlight = Color.FromArgb(0xff, 0xff, 0xff, 0);
+                Point2D start = new Point2D(Math.Min(rect[0], rect[2]), Math.Max(rect[1], rect[3]));
+                start.asgk -= this.BoxLeft;
+                start.asgl -= this.BoxBottom;
+                SizeF size = new SizeF((float) Math.Abs(rect[0] - rect[2]), (float) Math.Abs(rect[1] - rect[3]));
+                if (this.ips)
+                {
+                    ClipPath m = new ClipPath();
+                    m[2, 0] = start.asgk;
+                    m[2, 1] = start.asgl;
+                    m = m.hpk(this.asis, this.asit, this.asiw);
+                    start.asgk = m[2, 0];
+                    start.asgl = m[2, 1];
+                }
+                Point2D r = new Point2D(this.ScaleX * (start.asgk + this.OffsetY), (this.ScaleY * ((this.asiv - start.asgl) + this.OffsetX)) + this.asim);
+                size.Height *= (float) this.ScaleY;
+                size.Width *= (float) this.ScaleX;
+                a.FillRectangle(new SolidBrush(highlight), new RectangleF(r.ica(), size));
+            }
+        }
+    }
+
+    private void RenderMarkupAnnotations(Graphics a)
+    {
+        if (!this.imu)
+        {
+            return;
+        }
+        string str = "";
+        if (this.ipy == null)
+        {
+            return;
+        }
+        foreach (PdfDictionary num1 in this.ipy)
+        {
+            if (num1.gbp("/Link"))
+            {
+                if (num1["/BS"] == null)
+                {
+                    continue;
+                }
+                PdfDictionary num15 = new PdfDictionary(num1["/BS"]);
+                double num16 = (this.ScaleX + this.ScaleY) / 2.0;
+                if (num15["/W"] != null)
+                {
+                    num16 = (PdfUtil.gtv(num15["/W"]) * (this.ScaleX + this.ScaleY)) / 2.0;
+                }
+                if (num16 == 0.0)
+                {
+                    continue;
+                }
+                if (num15["/S"] != null)
+                {
+                    string str2 = num1["/Rect"];
+                    str2 = this.ObjectStore.gii(str2);
+                    double[] numArray = PdfUtil.gtb(str2);
+                    double num17 = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                    double num18 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                    Point2D num19 = new Point2D((Math.Min(numArray[0], numArray[2]) - num18) * this.ScaleX, (this.asiv - (Math.Min(numArray[1], numArray[3]) - num17)) * this.ScaleY);
+                    SizeF ef = new SizeF((float) (Math.Abs(numArray[0] - numArray[2]) * this.ScaleX), (float) (Math.Abs(numArray[1] - numArray[3]) * this.ScaleY));
+                    Pen p = new Pen(Brushes.Black, (float) num16);
+                    Point2D num20 = new Point2D(num19.asgk + ef.Width, num19.asgl);
+                    Point2D num21 = new Point2D(num19.asgk + ef.Width, num19.asgl + ef.Height);
+                    Point2D num22 = new Point2D(num19.asgk, num19.asgl + ef.Height);
+                    bool drawBorder = true;
+                    switch (num15["/S"])
+                    {
+                        case "/U":
+                            {
+                                a.DrawLine(p, num19.ica(), num20.ica());
+                                drawBorder = false;
+                                break;
+                            }
+                        case "/D":
+                            {
+                                float[] sourceArray;
+                                if (num15["/D"] != null)
+                                {
+                                    sourceArray = PdfUtil.gta(num15["/D"]);
+                                }
+                                else
+                                {
+                                    sourceArray = new float[] { 3f, 3f };
+                                }
+                                float[] f = sourceArray;
+                                float[] numArray3 = new float[f.Length];
+                                for (int i = 0; i < numArray3.Length; i++)
+                                {
+                                    numArray3[i] = f[i];
+                                }
+                                p.DashPattern = numArray3;
+                                p.DashOffset = 0f;
+                                break;
+                            }
+                    }
+                    if (drawBorder)
+                    {
+                        GraphicsPath path = new GraphicsPath();
+                        path.AddLine(num19.ica(), num20.ica());
+                        path.AddLine(num20.ica(), num21.ica());
+                        path.AddLine(num21.ica(), num22.ica());
+                        path.AddLine(num22.ica(), num19.ica());
+                        path.AddLine(num19.ica(), num20.ica());
+                        a.DrawPath(p, path);
+                        path.Dispose();
+                    }
+                    p.Dispose();
+                }
+            }
+            if (num1.gbp("/FreeText") && this.imu)
+            {
+                double num23 = 0.0;
+                double num24 = 0.0;
+                double num25 = 0.0;
+                double num26 = 0.0;
+                string str3 = num1["/Rect"];
+                str3 = this.ObjectStore.gii(str3).Trim();
+                str3 = PdfUtil.gsy(str3);
+                string[] strArray2 = str3.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (num1["/AP"] != null)
+                {
+                    num23 = PdfUtil.gtv(strArray2[0]);
+                    num24 = PdfUtil.gtv(strArray2[1]);
+                    List<TextRun> list = this.CreateAppearance(num1, 0.0, 0.0, null);
+                    Region region = null;
+                    double num27 = 1.0;
+                    if (num1["/CA"] != null)
+                    {
+                        try
+                        {
+                            num27 = PdfUtil.gtv(num1["/CA"]);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    foreach (TextRun num28 in list)
+                    {
+                        region = new Region(a.Clip.GetRegionData());
+                        if (TrySetClip(num28, this.textClipPath, a))
+                        {
+                            if (!num28.asfu)
+                            {
+                                this.DrawText(num28, ref a, null);
+                            }
+                            else if (num28.asfw < 0)
+                            {
+                                num28.asfy.ases = num28.asfy.ases * num27;
+                                num28.asfy.aser = num28.asfy.aser * num27;
+                                this.DrawVectorElement(num28, ref a, null);
+                            }
+                            else
+                            {
+                                this.DrawImageElement(num28, ref a);
+                            }
+                            a.ResetTransform();
+                            a.Clip = region;
+                        }
+                    }
+                }
+                else
+                {
+                    if (PdfUtil.gtv(strArray2[0]) < PdfUtil.gtv(strArray2[2]))
+                    {
+                        num23 = PdfUtil.gtv(strArray2[0]) - this.BoxLeft;
+                        num25 = (PdfUtil.gtv(strArray2[2]) - PdfUtil.gtv(strArray2[0])) * this.ScaleX;
+                    }
+                    else
+                    {
+                        num23 = PdfUtil.gtv(strArray2[2]) - this.BoxLeft;
+                        num25 = (PdfUtil.gtv(strArray2[0]) - PdfUtil.gtv(strArray2[2])) * this.ScaleX;
+                    }
+                    if (PdfUtil.gtv(strArray2[1]) < PdfUtil.gtv(strArray2[3]))
+                    {
+                        num24 = PdfUtil.gtv(strArray2[1]) - this.BoxBottom;
+                        num26 = (PdfUtil.gtv(strArray2[3]) - PdfUtil.gtv(strArray2[1])) * this.ScaleY;
+                    }
+                    else
+                    {
+                        num24 = PdfUtil.gtv(strArray2[3]) - this.BoxBottom;
+                        num26 = (PdfUtil.gtv(strArray2[1]) - PdfUtil.gtv(strArray2[3])) * this.ScaleY;
+                    }
+                    if (this.ips)
+                    {
+                        ClipPath m = new ClipPath();
+                        m[2, 0] = num23;
+                        m[2, 1] = num24;
+                        ClipPath num29 = m.hpk(this.asis, this.asit, this.asiw);
+                        num23 = num29[2, 0];
+                        num24 = num29[2, 1];
+                    }
+                    num24 = this.asiv - num24;
+                    int num30 = this.asiw;
+                    if (num30 > 90)
+                    {
+                        num30 -= 360;
+                    }
+                    double num31 = this.ComputeRotationOffsetX(num30, num25, num26);
+                    double num32 = this.ComputeRotationOffsetY(num30, num25, num26);
+                    Point2D num3 = new Point2D((this.ScaleX * (num23 + this.OffsetY)) + num31, (this.ScaleY * (num24 + this.OffsetX)) + num32 + this.asim);
+                    Pen pen2 = new Pen(Brushes.Red, (float) this.ScaleX);
+                    string str4 = num1["/RD"];
+                    if (!string.IsNullOrEmpty(str4))
+                    {
+                        str4 = this.ObjectStore.gii(str4);
+                        double[] numArray5 = PdfUtil.gtb(str4);
+                        num3.asgk += numArray5[0] * this.ScaleX;
+                        num25 -= numArray5[0] * this.ScaleX;
+                        num3.asgl += numArray5[1] * this.ScaleY;
+                        num26 -= numArray5[1] * this.ScaleX;
+                        num25 -= numArray5[2] * this.ScaleX;
+                        num26 -= numArray5[3] * this.ScaleY;
+                    }
+                    a.DrawRectangle(pen2, (float) num3.asgk, (float) num3.asgl, (float) num25, (float) num26);
+                    str4 = num1["/CL"];
+                    if (!string.IsNullOrEmpty(str4))
+                    {
+                        double num33 = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                        double num34 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                        str4 = this.ObjectStore.gii(str4);
+                        double[] numArray6 = PdfUtil.gtb(str4);
+                        Point2D start;
+                        Point2D end;
+                        if (numArray6.Length == 4)
+                        {
+                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.asiv - numArray6[1] - num33) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.asiv - numArray6[3] - num33) * this.ScaleY);
+                        }
+                        else
+                        {
+                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.asiv - numArray6[1] - num33) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.asiv - numArray6[3] - num33) * this.ScaleY);
+                            Point2D num35 = new Point2D((numArray6[4] - num34) * this.ScaleX, (this.asiv - numArray6[5] - num33) * this.ScaleY);
+                            a.DrawLine(pen2, end.ica(), num35.ica());
+                        }
+                        a.DrawLine(pen2, start.ica(), end.ica());
+                        Point2D[] first = new Point2D[] { new Point2D(start.asgk + (10.0 * this.ScaleX), start.asgl) };
+                        double angle = Math.Atan2(end.asgl - start.asgl, end.asgk - start.asgk);
+                        AffineMatrix op = new AffineMatrix();
+                        op.ibm(PdfUtil.gtl(angle), start);
+                        op.ibq(first);
+                        op.ibj();
+                        op.ibm(30.0, start);
+                        op.ibq(first);
+                        a.DrawLine(pen2, start.ica(), first[0].ica());
+                        op.ibj();
+                        op.ibm(-60.0, start);
+                        op.ibq(first);
+                        a.DrawLine(pen2, start.ica(), first[0].ica());
+                    }
+                    pen2.Dispose();
+                }
+            }
+            else if (num1.gbp("/Stamp") || num1.gbp("/RichMedia"))
+            {
+                if (this.imv || this.imu || this.imw)
+                {
+                    double num36 = 0.0;
+                    double num37 = 0.0;
+                    string jpg = num1["/Rect"];
+                    if (PdfUtil.gsk(jpg))
+                    {
+                        jpg = this.ObjectStore.gii(jpg).Trim();
+                    }
+                    jpg = jpg.Substring(1, jpg.Length - 2).Trim();
+                    string[] strArray3 = jpg.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (PdfUtil.gtv(strArray3[0]) < PdfUtil.gtv(strArray3[2]))
+                    {
+                        num36 = PdfUtil.gtv(strArray3[0]) - this.BoxLeft;
+                    }
+                    else
+                    {
+                        num36 = PdfUtil.gtv(strArray3[2]) - this.BoxLeft;
+                    }
+                    if (PdfUtil.gtv(strArray3[1]) < PdfUtil.gtv(strArray3[3]))
+                    {
+                        num37 = PdfUtil.gtv(strArray3[1]) - this.BoxBottom;
+                    }
+                    else
+                    {
+                        num37 = PdfUtil.gtv(strArray3[3]) - this.BoxBottom;
+                    }
+                    if (this.ips)
+                    {
+                        ClipPath m = new ClipPath();
+                        m[2, 0] = num36;
+                        m[2, 1] = num37;
+                        ClipPath num38 = m.hpk(this.asis, this.asit, this.asiw);
+                        num36 = num38[2, 0];
+                        num37 = num38[2, 1];
+                    }
+                    num37 = this.asiv - num37;
+                    if (num1["/AP"] != null)
+                    {
+                        num36 = PdfUtil.gtv(strArray3[0]);
+                        num37 = PdfUtil.gtv(strArray3[1]);
+                        List<TextRun> list2 = this.CreateAppearance(num1, num37, num36, null);
+                        Region region2 = null;
+                        double num40 = 1.0;
+                        if (num1["/CA"] != null)
+                        {
+                            try
+                            {
+                                num40 = PdfUtil.gtv(num1["/CA"]);
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        if (list2 != null)
+                        {
+                            foreach (TextRun num41 in list2)
+                            {
+                                region2 = new Region(a.Clip.GetRegionData());
+                                if (TrySetClip(num41, this.textClipPath, a))
+                                {
+                                    if (!num41.asfu && (num41.huw == null))
+                                    {
+                                        this.DrawText(num41, ref a, null);
+                                    }
+                                    else if ((num41.asfw < 0) && (num41.huw == null))
+                                    {
+                                        num41.asfy.ases = num41.asfy.ases * num40;
+                                        num41.asfy.aser = num41.asfy.aser * num40;
+                                        this.DrawVectorElement(num41, ref a, null);
+                                    }
+                                    else
+                                    {
+                                        a.ResetClip();
+                                        int width = Math.Abs((int) Math.Round(num41.asgd[0, 0] * this.ScaleX) + (int) Math.Round(num41.asgd[1, 0] * this.ScaleY));
+                                        int height = Math.Abs((int) Math.Round(num41.asgd[1, 1] * this.ScaleY) - (int) Math.Round(num41.asgd[0, 1] * this.ScaleX));
+                                        int left = (int) Math.Round(num41.asgd.aseu * this.ScaleX);
+                                        int y = (int) Math.Round(((this.asiv - num41.asgd.asev) * this.ScaleY) - height);
+                                        this.DrawImage(num41, ref a, true, new Rectangle(left, y, width, height));
+                                    }
+                                    a.ResetTransform();
+                                    a.Clip = region2;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            else if (num1.gbp("/Text") || num1.gbp("/Line") || num1.gbp("/Square") || num1.gbp("/Circle") || num1.gbp("/Polygon") || num1.gbp("/PolyLine") || num1.gbp("/Underline") || num1.gbp("/Squiggly") || num1.gbp("/Strikeout") || num1.gbp("/Ink") || num1.gbp("/FileAttachment"))
+            {
+                string jpg = num1["/Rect"];
+                if (PdfUtil.gsk(jpg))
+                {
+                    jpg = this.ObjectStore.gii(jpg).Trim();
+                }
+                jpg = jpg.Substring(1, jpg.Length - 2).Trim();
+                string[] strArray4 = jpg.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                double num42 = 0.0;
+                double num43 = 0.0;
+                if (PdfUtil.gtv(strArray4[0]) < PdfUtil.gtv(strArray4[2]))
+                {
+                    num42 = PdfUtil.gtv(strArray4[0]) - this.BoxLeft;
+                }
+                else
+                {
+                    num42 = PdfUtil.gtv(strArray4[2]) - this.BoxLeft;
+                }
+                if (PdfUtil.gtv(strArray4[1]) < PdfUtil.gtv(strArray4[3]))
+                {
+                    num43 = PdfUtil.gtv(strArray4[1]) - this.BoxBottom;
+                }
+                else
+                {
+                    num43 = PdfUtil.gtv(strArray4[3]) - this.BoxBottom;
+                }
+                if (this.ips)
+                {
+                    ClipPath m = new ClipPath();
+                    m[2, 0] = num42;
+                    m[2, 1] = num43;
+                    ClipPath num44 = m.hpk(this.asis, this.asit, this.asiw);
+                    num42 = num44[2, 0];
+                    num43 = num44[2, 1];
+                }
+                num43 = this.asiv - num43;
+                if (num1["/Subtype"] != null)
+                {
+                    num42 = PdfUtil.gtv(strArray4[0]);
+                    num43 = PdfUtil.gtv(strArray4[1]);
+                    string[] strArray5 = null;
+                    List<TextRun> list3 = null;
+                    if (num1["/AP"] != null)
+                    {
+                        strArray5 = new string[strArray4.Length];
+                        strArray4.CopyTo(strArray5, 0);
+                        list3 = this.CreateAppearance(num1, num43, num42, null);
+                    }
+                    else
+                    {
+                        strArray5 = new string[strArray4.Length];
+                        strArray4.CopyTo(strArray5, 0);
+                    }
+                    Region region3 = null;
+                    double num45 = 1.0;
+                    if (num1["/CA"] != null)
+                    {
+                        try
+                        {
+                            num45 = PdfUtil.gtv(num1["/CA"]);
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    if ((list3 != null) && (list3.Count > 0))
+                    {
+                        foreach (TextRun num46 in list3)
+                        {
+                            region3 = new Region(a.Clip.GetRegionData());
+                            if (TrySetClip(num46, this.textClipPath, a))
+                            {
+                                if (!num46.asfu && (num46.huw == null))
+                                {
+                                    this.DrawText(num46, ref a, null);
+                                }
+                                else if ((num46.asfw < 0) && (num46.huw == null))
+                                {
+                                    num46.asfy.ases = num46.asfy.ases * num45;
+                                    num46.asfy.aser = num46.asfy.aser * num45;
+                                    this.DrawVectorElement(num46, ref a, null);
+                                }
+                                else if (this.ExcludeHidden)
+                                {
+                                    a.ResetClip();
+                                    Point2D start = new Point2D(PdfUtil.gtv(strArray5[0]), PdfUtil.gtv(strArray5[1]));
+                                    Point2D end = new Point2D(PdfUtil.gtv(strArray5[2]), PdfUtil.gtv(strArray5[3]));
+                                    int width = (int) Math.Round(Math.Abs(end.asgk - start.asgk) * this.ScaleX);
+                                    int height = (int) Math.Round(Math.Abs(end.asgl - start.asgl) * this.ScaleY);
+                                    int left = (int) Math.Round(start.asgk * this.ScaleX);
+                                    int y = (int) Math.Round((this.asiv - end.asgl) * this.ScaleY);
+                                    this.DrawImage(num46, ref a, true, new Rectangle(left, y, width, height));
+                                }
+                                a.ResetTransform();
+                                a.Clip = region3;
+                            }
+                        }
+                    }
+                }
+            }
+            if ((str.Length > 0) && !PdfUtil.gvm(str))
+            {
+                str = str + "\r\n";
+            }
+        }
+    }
+
+    private void RenderWidgets(Graphics a)
+    {
+        if (!this.imu)
+        {
+            return;
+        }
+        string str = "";
+        if (this.ipy == null)
+        {
+            return;
+        }
+        foreach (PdfDictionary num1 in this.ipy)
+        {
+            if (num1.gbp("/Widget"))
+            {
+                if (num1["/FT"] != null)
+                {
+                    if (num1["/FT"] == "/Ch")
+                    {
+                        ArrayList list = new ArrayList();
+                        if (num1["/Opt"] != null)
+                        {
+                            string str2 = num1["/Opt"];
+                            if (!PdfUtil.guk(str2, '['))
+                            {
+                                str2 = this.ObjectStore.ghb(PdfUtil.gsr(str2.Split(new char[] { ' ', '\n' })[0]));
+                            }
+                            bool flag = false;
+                            string str3 = "";
+                            for (int j = 0; j < str2.Length; j++)
+                            {
+                                char ch = str2[j];
+                                if (!flag && (ch == '('))
+                                {
+                                    flag = true;
+                                    continue;
+                                }
+                                if (!flag)
+                                {
+                                    continue;
+                                }
+                                if (ch == ')')
+                                {
+                                    list.Add(str3);
+                                    str3 = "";
+                                    flag = false;
+                                }
+                                else if (ch == '\\')
+                                {
+                                    str3 = str3 + ch.ToString();
+                                    str3 = str3 + str2[j + 1].ToString();
+                                    j++;
+                                }
+                                else
+                                {
+                                    str3 = str3 + ch.ToString();
+                                }
+                            }
+                        }
+                        string[] strArray = new string[list.Count];
+                        for (int k = 0; k < list.Count; k++)
+                        {
+                            strArray[k] = this.ObjectStore.gfs("(" + list[k]?.ToString() + ")");
+                        }
+                        if (this.inn || this.inm || this.ino)
+                        {
+                            string jpg = num1["/Rect"];
+                            if (PdfUtil.gsk(jpg))
+                            {
+                                jpg = this.ObjectStore.gii(jpg).Trim();
+                            }
+                            jpg = jpg.Substring(1, jpg.Length - 2).Trim();
+                            string[] strArray2 = jpg.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                            double num18 = 0.0;
+                            double num19 = 0.0;
+                            int num20 = 0;
+                            int num21 = 0;
+                            if (PdfUtil.gtv(strArray2[0]) < PdfUtil.gtv(strArray2[2]))
+                            {
+                                num18 = PdfUtil.gtv(strArray2[0]) - this.BoxLeft;
+                                num20 = (int) Math.Round((PdfUtil.gtv(strArray2[2]) - PdfUtil.gtv(strArray2[0])) * this.ScaleX, 0);
+                            }
+                            else
+                            {
+                                num18 = PdfUtil.gtv(strArray2[2]) - this.BoxLeft;
+                                num20 = (int) Math.Round((PdfUtil.gtv(strArray2[0]) - PdfUtil.gtv(strArray2[2])) * this.ScaleX, 0);
+                            }
+                            if (PdfUtil.gtv(strArray2[1]) < PdfUtil.gtv(strArray2[3]))
+                            {
+                                num19 = PdfUtil.gtv(strArray2[1]) - this.BoxBottom;
+                                num21 = (int) Math.Round((PdfUtil.gtv(strArray2[3]) - PdfUtil.gtv(strArray2[1])) * this.ScaleY, 0);
+                            }
+                            else
+                            {
+                                num19 = PdfUtil.gtv(strArray2[3]) - this.BoxBottom;
+                                num21 = (int) Math.Round((PdfUtil.gtv(strArray2[1]) - PdfUtil.gtv(strArray2[3])) * this.ScaleY, 0);
+                            }
+                            if (this.ips)
+                            {
+                                ClipPath m = new ClipPath();
+                                m[2, 0] = num18;
+                                m[2, 1] = num19;
+                                ClipPath num22 = m.hpk(this.asis, this.asit, this.asiw);
+                                num18 = num22[2, 0];
+                                num19 = num22[2, 1];
+                            }
+                            num19 = this.asiv - num19;
+                            int num23 = this.asiw;
+                            if (num23 > 90)
+                            {
+                                num23 -= 360;
+                            }
+                            double num24 = this.ComputeRotationOffsetX(num23, num20, num21);
+                            double num25 = this.ComputeRotationOffsetY(num23, num20, num21);
+                            int num28 = num21 - 5;
+                            if (num28 > (int) (12.0 * this.FontScale))
+                            {
+                                num28 = (int) (10.0 * this.FontScale);
+                            }
+                            string str6 = "";
+                            if (num1["/DV"] != null)
+                            {
+                                str6 = PdfUtil.gtm(this.ObjectStore.gfs(num1["/DV"]));
+                            }
+                            if (num1["/V"] != null)
+                            {
+                                str6 = PdfUtil.gtm(this.ObjectStore.gfs(num1["/V"]));
+                            }
+                            ArrayList list2 = new ArrayList();
+                            if (num1["/I"] != null)
+                            {
+                                string str7 = num1["/I"];
+                                if (!PdfUtil.guk(str7, '['))
+                                {
+                                    str7 = this.ObjectStore.ghb(PdfUtil.gsr(str7.Split(new char[] { ' ', '\n' })[0]));
+                                }
+                                str7 = str7.Substring(1, str7.Length - 2).Trim();
+                                string[] strArray3 = str7.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                                for (int n = 0; n < strArray3.Length; n++)
+                                {
+                                    list2.Add(PdfUtil.gsr(strArray3[n]));
+                                }
+                            }
+                            if (list2.Count > 0)
+                            {
+                                int num30 = 0;
+                                foreach (string str9 in strArray)
+                                {
+                                    str = str + "  <option style=\"font-size:" + num28.ToString() + "px;\"";
+                                    if (list2.Contains(num30))
+                                    {
+                                        str = str + " selected";
+                                    }
+                                    str = str + " value=\"" + str9 + "\">" + str9 + "</option>\r\n";
+                                    num30++;
+                                }
+                            }
+                            else
+                            {
+                                foreach (string str10 in strArray)
+                                {
+                                    str = str + "  <option style=\"font-size:" + num28.ToString() + "px;\"";
+                                    if (str10 == str6)
+                                    {
+                                        str = str + " selected";
+                                    }
+                                    str = str + " value=\"" + str10 + "\">" + str10 + "</option>\r\n";
+                                }
+                            }
+                            str = str + "</select></div>\r\n";
+                        }
+                    }
+                    else if (num1["/FT"] == "/Tx")
+                    {
+                        if (this.ina || this.inb || this.inc)
+                        {
+                            string rec = num1["/Rect"];
+                            if (PdfUtil.gsk(rec))
+                            {
+                                rec = this.ObjectStore.gii(rec).Trim();
+                            }
+                            rec = rec.Substring(1, rec.Length - 2).Trim();
+                            string[] strArray4 = rec.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                            double num31 = 0.0;
+                            double num32 = 0.0;
+                            int num33 = 0;
+                            int num34 = 0;
+                            if (PdfUtil.gtv(strArray4[0]) < PdfUtil.gtv(strArray4[2]))
+                            {
+                                num31 = PdfUtil.gtv(strArray4[0]) - this.BoxLeft;
+                                num33 = (int) Math.Round((PdfUtil.gtv(strArray4[2]) - PdfUtil.gtv(strArray4[0])) * this.ScaleX, 0);
+                            }
+                            else
+                            {
+                                num31 = PdfUtil.gtv(strArray4[2]) - this.BoxLeft;
+                                num33 = (int) Math.Round((PdfUtil.gtv(strArray4[0]) - PdfUtil.gtv(strArray4[2])) * this.ScaleX, 0);
+                            }
+                            if (PdfUtil.gtv(strArray4[1]) < PdfUtil.gtv(strArray4[3]))
+                            {
+                                num32 = PdfUtil.gtv(strArray4[1]) - this.BoxBottom;
+                                num34 = (int) Math.Round((PdfUtil.gtv(strArray4[3]) - PdfUtil.gtv(strArray4[1])) * this.ScaleY, 0);
+                            }
+                            else
+                            {
+                                num32 = PdfUtil.gtv(strArray4[3]) - this.BoxBottom;
+                                num34 = (int) Math.Round((PdfUtil.gtv(strArray4[1]) - PdfUtil.gtv(strArray4[3])) * this.ScaleY, 0);
+                            }
+                            if (this.ips)
+                            {
+                                ClipPath m = new ClipPath();
+                                m[2, 0] = num31;
+                                m[2, 1] = num32;
+                                ClipPath num35 = m.hpk(this.asis, this.asit, this.asiw);
+                                num31 = num35[2, 0];
+                                num32 = num35[2, 1];
+                            }
+                            num32 = this.asiv - num32;
+                            int num36 = this.asiw;
+                            if (num36 > 90)
+                            {
+                                num36 -= 360;
+                            }
+                            double num37 = this.ComputeRotationOffsetX(num36, num33, num34);
+                            double num38 = this.ComputeRotationOffsetY(num36, num33, num34);
+                            string str11 = this.ObjectStore.gfs(num1["/DV"]);
+                            if ((str11 == null) || (str11.Trim().Length == 0))
+                            {
+                                str11 = this.ObjectStore.gfs(num1["/V"]);
+                            }
+                            if (str11 == null)
+                            {
+                                str11 = "";
+                            }
+                        }
+                    }
+                    else if (num1["/FT"] == "/Btn")
+                    {
+                        if ((num1["/Ff"] != null) && ((PdfUtil.gsr(num1["/Ff"]) & 0x10000) != 0))
+                        {
+                            if (num1["/MK"] != null)
+                            {
+                                new PdfDictionary(num1["/MK"]);
+                            }
+                            if (this.ing || this.inh || this.ini)
+                            {
+                                string err = num1["/Rect"];
+                                if (PdfUtil.gsk(err))
+                                {
+                                    err = this.ObjectStore.gii(err).Trim();
+                                }
+                                err = err.Substring(1, err.Length - 2).Trim();
+                                string[] strArray5 = err.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                                double num43 = 0.0;
+                                double num44 = 0.0;
+                                int num45 = 0;
+                                int num46 = 0;
+                                if (PdfUtil.gtv(strArray5[0]) < PdfUtil.gtv(strArray5[2]))
+                                {
+                                    num43 = PdfUtil.gtv(strArray5[0]) - this.BoxLeft;
+                                    num45 = (int) Math.Round((PdfUtil.gtv(strArray5[2]) - PdfUtil.gtv(strArray5[0])) * this.ScaleX, 0);
+                                }
+                                else
+                                {
+                                    num43 = PdfUtil.gtv(strArray5[2]) - this.BoxLeft;
+                                    num45 = (int) Math.Round((PdfUtil.gtv(strArray5[0]) - PdfUtil.gtv(strArray5[2])) * this.ScaleX, 0);
+                                }
+                                if (PdfUtil.gtv(strArray5[1]) < PdfUtil.gtv(strArray5[3]))
+                                {
+                                    num44 = PdfUtil.gtv(strArray5[1]) - this.BoxBottom;
+                                    num46 = (int) Math.Round((PdfUtil.gtv(strArray5[3]) - PdfUtil.gtv(strArray5[1])) * this.ScaleY, 0);
+                                }
+                                else
+                                {
+                                    num44 = PdfUtil.gtv(strArray5[3]) - this.BoxBottom;
+                                    num46 = (int) Math.Round((PdfUtil.gtv(strArray5[1]) - PdfUtil.gtv(strArray5[3])) * this.ScaleY, 0);
+                                }
+                                if (this.ips)
+                                {
+                                    ClipPath m = new ClipPath();
+                                    m[2, 0] = num43;
+                                    m[2, 1] = num44;
+                                    ClipPath num47 = m.hpk(this.asis, this.asit, this.asiw);
+                                    num43 = num47[2, 0];
+                                    num44 = num47[2, 1];
+                                }
+                                num44 = this.asiv - num44;
+                                int num48 = this.asiw;
+                                if (num48 > 90)
+                                {
+                                    num48 -= 360;
+                                }
+                                double num49 = this.ComputeRotationOffsetX(num48, num45, num46);
+                                double num50 = this.ComputeRotationOffsetY(num48, num45, num46);
+                            }
+                        }
+                        else if (this.ind || this.ine || this.inf)
+                        {
+                            string jpg2 = num1["/Rect"];
+                            if (PdfUtil.gsk(jpg2))
+                            {
+                                jpg2 = this.ObjectStore.gii(jpg2).Trim();
+                            }
+                            double[] numArray2 = PdfUtil.gwy(jpg2);
+                            double num55 = numArray2[0];
+                            double num56 = numArray2[1];
+                            int num57 = (int) numArray2[2];
+                            int num58 = (int) numArray2[3];
+                            if (this.ips)
+                            {
+                                ClipPath m = new ClipPath();
+                                m[2, 0] = num55;
+                                m[2, 1] = num56;
+                                ClipPath num59 = m.hpk(this.asis, this.asit, this.asiw);
+                                num55 = num59[2, 0];
+                                num56 = num59[2, 1];
+                            }
+                            num56 = this.asiv - num56;
+                            int num60 = this.asiw;
+                            if (num60 > 90)
+                            {
+                                num60 -= 360;
+                            }
+                            double num61 = this.ComputeRotationOffsetX(num60, num57, num58);
+                            double num62 = this.ComputeRotationOffsetY(num60, num57, num58);
+                            if (((num1["/AS"] != null) && (num1["/AS"] != "/Off")) || ((num1["/V"] != null) && (num1["/V"] != "/Off")))
+                            {
+                                str = str + " checked=\"true\"";
+                            }
+                            str = str + "/>";
+                        }
+                    }
+                }
+                else if (num1["/Parent"] != null)
+                {
+                    string str12 = num1["/Parent"];
+                    str12 = str12.Split(new char[] { ' ', '\n' })[0];
+                    PdfDictionary num65 = this.ObjectStore.ggf(PdfUtil.gsr(str12));
+                    if (num65["/FT"] == "/Tx")
+                    {
+                        if (this.ina || this.inb || this.inc)
+                        {
+                            string rec = num1["/Rect"];
+                            if (PdfUtil.gsk(rec))
+                            {
+                                rec = this.ObjectStore.gii(rec).Trim();
+                            }
+                            rec = rec.Substring(1, rec.Length - 2).Trim();
+                            string[] strArray6 = rec.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                            double num66 = 0.0;
+                            double num67 = 0.0;
+                            int num68 = 0;
+                            int num69 = 0;
+                            if (PdfUtil.gtv(strArray6[0]) < PdfUtil.gtv(strArray6[2]))
+                            {
+                                num66 = PdfUtil.gtv(strArray6[0]) - this.BoxLeft;
+                                num68 = (int) Math.Round((PdfUtil.gtv(strArray6[2]) - PdfUtil.gtv(strArray6[0])) * this.ScaleX, 0);
+                            }
+                            else
+                            {
+                                num66 = PdfUtil.gtv(strArray6[2]) - this.BoxLeft;
+                                num68 = (int) Math.Round((PdfUtil.gtv(strArray6[0]) - PdfUtil.gtv(strArray6[2])) * this.ScaleX, 0);
+                            }
+                            if (PdfUtil.gtv(strArray6[1]) < PdfUtil.gtv(strArray6[3]))
+                            {
+                                num67 = PdfUtil.gtv(strArray6[1]) - this.BoxBottom;
+                                num69 = (int) Math.Round((PdfUtil.gtv(strArray6[3]) - PdfUtil.gtv(strArray6[1])) * this.ScaleY, 0);
+                            }
+                            else
+                            {
+                                num67 = PdfUtil.gtv(strArray6[3]) - this.BoxBottom;
+                                num69 = (int) Math.Round((PdfUtil.gtv(strArray6[1]) - PdfUtil.gtv(strArray6[3])) * this.ScaleY, 0);
+                            }
+                            if (this.ips)
+                            {
+                                ClipPath m = new ClipPath();
+                                m[2, 0] = num66;
+                                m[2, 1] = num67;
+                                ClipPath num70 = m.hpk(this.asis, this.asit, this.asiw);
+                                num66 = num70[2, 0];
+                                num67 = num70[2, 1];
+                            }
+                            num67 = this.asiv - num67;
+                            int num71 = this.asiw;
+                            if (num71 > 90)
+                            {
+                                num71 -= 360;
+                            }
+                            double num72 = this.ComputeRotationOffsetX(num71, num68, num69);
+                            double num73 = this.ComputeRotationOffsetY(num71, num68, num69);
+                            string str14 = this.ObjectStore.gfs(num65["/DV"]);
+                            if ((str14 == null) || (str14.Trim().Length == 0))
+                            {
+                                str14 = this.ObjectStore.gfs(num65["/V"]);
+                            }
+                            if (str14 == null)
+                            {
+                                str14 = "";
+                            }
+                        }
+                    }
+                    else if ((num65["/Ff"] != null) && ((PdfUtil.gsr(num65["/Ff"]) & 0x8000) != 0))
+                    {
+                        if (num1["/MK"] != null)
+                        {
+                            new PdfDictionary(num1["/MK"]);
+                        }
+                        if (this.inj || this.ink || this.inl)
+                        {
+                            string key = num1["/Rect"];
+                            if (PdfUtil.gsk(key))
+                            {
+                                key = this.ObjectStore.gii(key).Trim();
+                            }
+                            key = key.Substring(1, key.Length - 2).Trim();
+                            string[] strArray7 = key.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                            double num77 = 0.0;
+                            double num78 = 0.0;
+                            int num79 = 0;
+                            int num80 = 0;
+                            if (PdfUtil.gtv(strArray7[0]) < PdfUtil.gtv(strArray7[2]))
+                            {
+                                num77 = PdfUtil.gtv(strArray7[0]) - this.BoxLeft;
+                                num79 = (int) Math.Round((PdfUtil.gtv(strArray7[2]) - PdfUtil.gtv(strArray7[0])) * this.ScaleX, 0);
+                            }
+                            else
+                            {
+                                num77 = PdfUtil.gtv(strArray7[2]) - this.BoxLeft;
+                                num79 = (int) Math.Round((PdfUtil.gtv(strArray7[0]) - PdfUtil.gtv(strArray7[2])) * this.ScaleX, 0);
+                            }
+                            if (PdfUtil.gtv(strArray7[1]) < PdfUtil.gtv(strArray7[3]))
+                            {
+                                num78 = PdfUtil.gtv(strArray7[1]) - this.BoxBottom;
+                                num80 = (int) Math.Round((PdfUtil.gtv(strArray7[3]) - PdfUtil.gtv(strArray7[1])) * this.ScaleY, 0);
+                            }
+                            else
+                            {
+                                num78 = PdfUtil.gtv(strArray7[3]) - this.BoxBottom;
+                                num80 = (int) Math.Round((PdfUtil.gtv(strArray7[1]) - PdfUtil.gtv(strArray7[3])) * this.ScaleY, 0);
+                            }
+                            if (this.ips)
+                            {
+                                ClipPath m = new ClipPath();
+                                m[2, 0] = num77;
+                                m[2, 1] = num78;
+                                ClipPath num81 = m.hpk(this.asis, this.asit, this.asiw);
+                                num77 = num81[2, 0];
+                                num78 = num81[2, 1];
+                            }
+                            num78 = this.asiv - num78;
+                            int num82 = this.asiw;
+                            if (num82 > 90)
+                            {
+                                num82 -= 360;
+                            }
+                            double num83 = this.ComputeRotationOffsetX(num82, num79, num80);
+                            double num84 = this.ComputeRotationOffsetY(num82, num79, num80);
+                            if (((num1["/AS"] != null) && (num1["/AS"] != "/Off")) || ((num1["/V"] != null) && (num1["/V"] != "/Off")))
+                            {
+                                str = str + " checked=\"true\"";
+                            }
+                            str = str + "/>";
+                        }
+                    }
+                }
+            }
+            if ((str.Length > 0) && !PdfUtil.gvm(str))
+            {
+                str = str + "\r\n";
+            }
+        }
+    }
+
+    public static bool TrySetClip(TextRun a, GraphicsPath b, Graphics c)
+    {
+        FieldColors asfy = a.asfy;
+        if (asfy == null)
+        {
+            return true;
+        }
+        if (b != null)
+        {
+            c.Clip = new Region(b);
+            return true;
+        }
+        for (int num1 = 0; num1 < a.asfy.hni.Count; num1++)
+        {
+            GraphicsPath path2 = a.asfy.hni[num1];
+            if (path2.PointCount == 0)
+            {
+                return false;
+            }
+            try
+            {
+                c.SetClip(path2, CombineMode.Intersect);
+            }
+            catch (Exception)
+            {
+                return true;
+            }
+        }
+        return true;
+    }
+
+    public void RenderContent(ref Graphics a, ref Bitmap b)
+    {
+        bool tunnel = this.iva();
+        double percent = 10.0;
+        this.iyw(percent);
+        this.LoadContentElements(false);
+        List<TextRun> path = null;
+        path = this.BuildWidgetList(this.ipy);
+        this.iyw(50.0);
+        FormFieldConverter.iyu(a, this.asie, this.asif, this.asig);
+        if (this.ObjectStore.gcc == DocumentState.em)
+        {
+            Bitmap image = this.ObjectStore.gik(this.PageIndex);
+            try
+            {
+                if (this.iqv)
+                {
+                    PdfUtil.gzg(ref image);
+                }
+                a.DrawImage(image, new Rectangle(0, 0, b.Width, b.Height));
+            }
+            finally
+            {
+                image.Dispose();
+            }
+        }
+        else
+        {
+            string item = null;
+            Bitmap bmp = null;
+            this.RenderElementList(a, b, this.RenderElements, ref item, bmp, tunnel);
+            this.textClipPath = null;
+            PdfUtil.gsf(ref this.textMaskBitmap);
+            if (path != null)
+            {
+                this.RenderElementList(a, b, path, ref item, bmp, tunnel);
+            }
+            this.imageCache.Clear();
+            if (item != null)
+            {
+                int num4 = 0;
+                PdfDictionary target = null;
+                if (PdfUtil.gsl(item, out num4))
+                {
+                    target = this.ObjectStore.ggf(num4);
+                }
+                else
+                {
+                    target = new PdfDictionary(item);
+                }
+                if (target.gbo("/Mask") && PdfUtil.gsl(target["/G"], out num4))
+                {
+                    double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
+                    PdfPageRenderer cl = CreateWithBounds(num4, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
+                    cl.BoxLeft = cl.BoundsLeft = Math.Min(coords[0], coords[2]);
+                    cl.BoxRight = cl.BoundsRight = Math.Max(coords[0], coords[2]);
+                    cl.BoxBottom = cl.BottomMargin = Math.Min(coords[1], coords[3]);
+                    cl.BoxTop = cl.BoundsBottom = Math.Max(coords[1], coords[3]);
+                    cl.RenderToBytes();
+                    Bitmap paramBmp = cl.RenderedBitmap;
+                    cl.RenderedBitmap = null;
+                    bmp = ApplySoftMask(target, this.ObjectStore, paramBmp, bmp, false);
+                }
+                if (this.ExcludeHidden)
+                {
+                    a.CompositingMode = CompositingMode.SourceOver;
+                    a.DrawImage(bmp, 0, 0);
+                }
+                PdfUtil.gsf(ref bmp);
+            }
+            this.RenderHighlights(a, b);
+            this.RenderAnnotations(a);
+        }
+        this.iyw(90.0);
+        if (!this.iva() && this.IsRotated)
+        {
+            double width = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX;
+            double height = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY;
+            int num5 = PdfUtil.gtr(width);
+            int num6 = PdfUtil.gtr(height);
+            Bitmap bitmap2 = new Bitmap(num5, num6, b.PixelFormat);
+            double num7 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxBottom) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxLeft);
+            double num11 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxTop);
+            int x = (this.BoundsLeft > 0.0) ? ((int) Math.Abs(Math.Floor((this.BoundsLeft - num7) * this.ScaleX))) : 0;
+            int y = (Math.Abs(this.asiw) == 180) ? ((int) Math.Abs(Math.Floor(this.BottomMargin * this.ScaleY))) : ((int) Math.Abs(Math.Floor((num11 - this.BoundsBottom) * this.ScaleY)));
+            Graphics graphics = Graphics.FromImage(bitmap2);
+            try
+            {
+                graphics.DrawImageUnscaled(b, -1 * x, -1 * y);
+            }
+            finally
+            {
+                if (graphics != null)
+                {
+                    graphics.Dispose();
+                }
+            }
+            PdfUtil.gsf(ref b);
+            b = bitmap2;
+        }
+        this.iyw(100.0);
+    }
+
+    public void RenderElementList(Graphics a, Bitmap b, List<TextRun> objectsToPaint, ref string lastSoftmask, Bitmap maskBitmap, bool useBackdrop)
+    {
+        Region clip = null;
+        for (int num = 0; num < objectsToPaint.Count; num++)
+        {
+            TextRun drawPart = objectsToPaint[num];
+            int num2 = (num / ((int) ((objectsToPaint.Count * 100f) / 40f))) % 100;
+            if (num2 == 0)
+            {
+                this.iyv(1.0, 90.0);
+            }
+            if (!useBackdrop)
+            {
+                double x = drawPart.asgd[2, 0];
+                double y = drawPart.asgd[2, 1];
+                double num6 = drawPart.asgd[2, 0];
+                double num7 = drawPart.asgd[2, 1];
+                double num8 = (PdfUtil.gtj(this.asiw) * y) + (PdfUtil.gtk(this.asiw) * x);
+                double num9 = (PdfUtil.gtj(this.asiw) * x) + (PdfUtil.gtk(this.asiw) * y);
+                if (drawPart.asfu)
+                {
+                    if ((num8 > this.BoundsRight) && (num9 > this.BoundsBottom) && (drawPart.asfw != -1))
+                    {
+                        continue;
+                    }
+                }
+                else
+                {
+                    FormFieldConverter.jaz(this.asiw, drawPart, ref num6, ref num7);
+                }
+            }
+            if (drawPart.asfy != null)
+            {
+                if ((drawPart.asfy.hnh != null) && (drawPart.asfy.hnh != "/None") && (lastSoftmask != null) && (drawPart.asfy.hnh != lastSoftmask))
+                {
+                    if (lastSoftmask != null)
+                    {
+                        int num10 = 0;
+                        PdfDictionary target = null;
+                        if (PdfUtil.gsl(lastSoftmask, out num10))
+                        {
+                            target = this.ObjectStore.ggf(num10);
+                        }
+                        else
+                        {
+                            target = new PdfDictionary(lastSoftmask);
+                        }
+                        if (PdfUtil.gsl(target["/G"], out num10))
+                        {
+                            double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
+                            PdfPageRenderer cl = CreateWithBounds(num10, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
+                            cl.BoxLeft = Math.Min(coords[0], coords[2]);
+                            cl.BoxRight = Math.Max(coords[0], coords[2]);
+                            cl.BoxBottom = Math.Min(coords[1], coords[3]);
+                            cl.BoxTop = Math.Max(coords[1], coords[3]);
+                            cl.iuz();
+                            cl.RenderToBytes();
+                            Bitmap bitmap2 = cl.RenderedBitmap;
+                            cl.RenderedBitmap = null;
+                            Bitmap bitmap3 = new Bitmap(maskBitmap.Width, maskBitmap.Height, PixelFormat.Format32bppArgb);
+                            using (Graphics graphics = Graphics.FromImage(bitmap3))
+                            {
+                                FormFieldConverter.iyu(graphics, this.asie, this.asif, this.asig);
+                                graphics.DrawImage(bitmap2, 0, 0, bitmap3.Width, bitmap3.Height);
+                            }
+                            PdfUtil.gsf(ref bitmap2);
+                            maskBitmap = ApplySoftMask(target, this.ObjectStore, bitmap3, maskBitmap, false);
+                            PdfUtil.gsf(ref bitmap3);
+                        }
+                        else
+                        {
+                            throw new Exception("found a different softmask type");
+                        }
+                        a.CompositingMode = CompositingMode.SourceOver;
+                        a.DrawImage(maskBitmap, 0, 0);
+                        PdfUtil.gsf(ref maskBitmap);
+                    }
+                    if (this.ExcludeHidden && (maskBitmap != null))
+                    {
+                        a.DrawImage(maskBitmap, 0, 0);
+                    }
+                    PdfUtil.gsf(ref maskBitmap);
+                }
+                bool applyBlend = true;
+                if ((drawPart.asfy.hnh != null) && (drawPart.asfy.hnh.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.asfy.hnh)))
+                {
+                    applyBlend = false;
+                    int num12 = 0;
+                    PdfDictionary is2 = null;
+                    if (PdfUtil.gsl(drawPart.asfy.hnh, out num12))
+                    {
+                        is2 = this.ObjectStore.ggf(num12);
+                    }
+                    else
+                    {
+                        is2 = new PdfDictionary(drawPart.asfy.hnh);
+                    }
+                    if (PdfUtil.gsl(is2["/G"], out num12))
+                    {
+                        double[] numArray2 = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
+                        PdfPageRenderer cl2 = CreateWithBounds(num12, ref this.ObjectStore, this.ScaleX, this.ScaleY, numArray2);
+                        cl2.PageInfo = this.PageInfo;
+                        cl2.iuz();
+                        cl2.RenderToBytes();
+                        Bitmap paramBmp = cl2.RenderedBitmap;
+                        cl2.RenderedBitmap = null;
+                        Bitmap image = new Bitmap(paramBmp.Width, paramBmp.Height, PixelFormat.Format32bppArgb);
+                        if (drawPart.asfv)
+                        {
+                            Graphics g = Graphics.FromImage(image);
+                            FormFieldConverter.iyu(g, this.asie, this.asif, this.asig);
+                            this.DrawVectorElement(drawPart, ref g, null);
+                        }
+                        paramBmp = ApplySoftMask(is2, this.ObjectStore, image, paramBmp, false);
+                        a.DrawImage(paramBmp, 0, 0);
+                        PdfUtil.gsf(ref image);
+                        PdfUtil.gsf(ref paramBmp);
+                        if ((is2["/S"] == "/Luminosity") && (is2["/BC"] != null))
+                        {
+                            continue;
+                        }
+                    }
+                }
+                if (applyBlend && (drawPart.asfy.aset == PDFCore.Rendering.PDFBlendModes.Overlay))
+                {
+                    this.DrawVectorElement(drawPart, ref a, null);
+                    continue;
+                }
+            }
+            if ((drawPart.asfx != null) && drawPart.asfx.hzo)
+            {
+                this.textClipPath = null;
+                PdfUtil.gsf(ref this.textMaskBitmap);
+            }
+            clip = a.Clip;
+            if (!TrySetClip(drawPart, this.textClipPath, a))
+            {
+                RestoreClip(a, clip);
+                continue;
+            }
+            if (drawPart.hux)
+            {
+                if (this.ExcludeHidden)
+                {
+                    this.DrawImageElement(drawPart, ref a);
+                }
+            }
+            else if (!drawPart.asfu)
+            {
+                if (this.IncludeHidden)
+                {
+                    this.DrawText(drawPart, ref a, b);
+                }
+            }
+            else if (drawPart.asfv)
+            {
+                if (this.ExcludeReadOnly)
+                {
+                    this.DrawVectorElement(drawPart, ref a, null);
+                }
+            }
+            else if (this.ExcludeHidden && (drawPart.asfj != "/Mask"))
+            {
+                this.DrawImageElement(drawPart, ref a);
+            }
+            RestoreClip(a, clip);
+        }
+    }
+
+    private static void RestoreClip(Graphics a, Region b)
+    {
+        a.ResetTransform();
+        try
+        {
+            a.Clip = b;
+        }
+        catch
+        {
+            a.ResetClip();
+        }
+    }
+
+    public byte[] RenderToBytes()
+    {
+        byte[] buffer = null;
+        try
+        {
+            buffer = this.RenderImageBytes();
+        }
+        catch
+        {
+            buffer = null;
+        }
+        return buffer;
+    }
+
+    internal void LoadContentElements(bool a)
+    {
+        PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.asiw, this.asis, this.asit, this.asiv, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asim, false);
+        kk.UseOptionalContent = this.imt;
+        try
+        {
+            kk.RootContext = this.PageInfo;
+            kk.ProcessTransparencyGroups = true;
+            kk.HorizontalZoom = this.ScaleX;
+            kk.VerticalZoom = this.ScaleY;
+            kk.OnProgress = new PdfContentParser.ProgressCallback(this.OnParseProgress);
+            if (this.ObjectStore.gcc == DocumentState.em)
+            {
+                this.RenderElements = null;
+            }
+            else
+            {
+                this.RenderElements = kk.ParsePage(ref this.FallbackDictionary, ref this.ObjectStore, false, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
+            }
+            if (this.PageInfo == null)
+            {
+                this.PageInfo = kk.RootContext;
+            }
+            if (a)
+            {
+                this.SplitElements(ref this.RenderElements, out this.shapeElements, out this.textElements);
+            }
+        }
+        finally
+        {
+            kk.OnProgress = null;
+        }
+    }
+
+    private void SplitElements(ref List<TextRun> a, out ArrayList b, out ArrayList c)
+    {
+        b = new ArrayList();
+        c = new ArrayList();
+        TextRun num = null;
+        double num2 = this.BoundsLeft;
+        double num3 = this.BoundsRight;
+        double num4 = this.BottomMargin;
+        double num5 = this.BoundsBottom;
+        for (int i = 0; i < a.Count; i++)
+        {
+            num = a[i];
+            if (num.asfu)
+            {
+                b.Add(num);
+                continue;
+            }
+            if ((num.asgd[2, 0] >= num2) && (num.asgd[2, 0] <= num3) && (num.asgd[2, 1] >= num4) && (num.asgd[2, 1] <= num5))
+            {
+                bool flag = true;
+                string asfj = num.asfj;
+                for (int j = 0; j < asfj.Length; j++)
+                {
+                    if (asfj[j] != ' ')
+                    {
+                        flag = false;
+                        break;
+                    }
+                }
+                if (!flag && (num.asfx.hzq != 3.0))
+                {
+                    c.Add(num);
+                }
+            }
+        }
+        a.Clear();
+        a = null;
+        num = null;
+    }
+
+    private byte[] RenderImageBytes()
+    {
+        int width = PdfUtil.gtr(this.asiu * this.ScaleX);
+        int height = PdfUtil.gtr(this.asiv * this.ScaleY);
+        if (width > this.MaxWidthPixels)
+        {
+            width = this.MaxWidthPixels;
+        }
+        if (height > this.MaxHeightPixels)
+        {
+            height = this.MaxHeightPixels;
+        }
+        if (width < 1)
+        {
+            width = 1;
+        }
+        if (height < 1)
+        {
+            height = 1;
+        }
+        if (this.ImageFormat == PdfUtil.ImageType.emf)
+        {
+            int num3 = 0;
+            byte[] emfBytes;
+            using (Graphics reference = Graphics.FromImage(new Bitmap(width, height, PixelFormat.Format32bppArgb)))
+            {
+                reference.CompositingMode = CompositingMode.SourceCopy;
+                reference.Clear(this.iqv ? Color.Black : this.backgroundColor);
+                IntPtr hdc = reference.GetHdc();
+                Metafile metafile = new Metafile(hdc, EmfType.EmfPlusDual, "PDF Page");
+                Graphics metafileGraphics = Graphics.FromImage(metafile);
+                try
+                {
+                    if (this.DrawOriginMarker)
+                    {
+                        metafileGraphics.DrawLine(Pens.Transparent, new Point(0, num3), new Point(width, num3 + height));
+                    }
+                    Bitmap placeholder = new Bitmap(1, 1);
+                    this.RenderContent(ref metafileGraphics, ref placeholder);
+                    placeholder.Dispose();
+                }
+                finally
+                {
+                    metafileGraphics.Dispose();
+                }
+                reference.ReleaseHdc(hdc);
+                IntPtr metafileHandle = metafile.GetHenhmetafile();
+                int handle = metafileHandle.ToInt32();
+                int size = GetEnhMetaFileBits(handle, 0, null);
+                byte[] buffer = new byte[size];
+                GetEnhMetaFileBits(handle, size, buffer);
+                DeleteEnhMetaFile(handle);
+                emfBytes = buffer;
+            }
+            return emfBytes;
+        }
+        Bitmap image = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+        Graphics graphics = Graphics.FromImage(image);
+        try
+        {
+            graphics.CompositingMode = CompositingMode.SourceCopy;
+            graphics.Clear(this.iqv ? Color.Black : this.backgroundColor);
+            FormFieldConverter.iyu(graphics, this.asie, this.asif, this.asig);
+            this.RenderContent(ref graphics, ref image);
+            if (this.IsRotated)
+            {
+                double num5 = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX * this.PageInfo.hsi().asew;
+                double num6 = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY * this.PageInfo.hsi().asex;
+                int num7 = PdfUtil.gtr(num5);
+                int num8 = PdfUtil.gtr(num6);
+                if (num7 < 1)
+                {
+                    num7 = 1;
+                }
+                if (num8 < 1)
+                {
+                    num8 = 1;
+                }
+                Bitmap bitmap2 = new Bitmap(num7, num8);
+                double num9 = (PdfUtil.gtj(this.asiw) * this.BoxBottom) + (PdfUtil.gtk(this.asiw) * this.BoxLeft);
+                double num10 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxLeft) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxBottom);
+                double num13 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxTop);
+                int num14 = (int) Math.Abs(Math.Floor((this.BoundsLeft - num9) * this.ScaleX));
+                int num15 = (int) Math.Abs(Math.Floor(((num13 - num10) - (this.BoundsBottom - num10)) * this.ScaleY));
+                using (Graphics graphics2 = Graphics.FromImage(bitmap2))
+                {
+                    graphics2.DrawImageUnscaled(image, -1 * num14, -1 * num15);
+                }
+                PdfUtil.gsf(ref image);
+                image = bitmap2;
+            }
+            this.RenderedBitmap = new Bitmap(image);
+        }
+        finally
+        {
+            graphics.Dispose();
+        }
+        MemoryStream ms = new MemoryStream();
+        switch (this.ImageFormat)
+        {
+            case PdfUtil.ImageType.bmp:
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                break;
+
+            case PdfUtil.ImageType.jpg:
+            {
+                ImageCodecInfo encoder = PdfUtil.gxh("image/jpeg");
+                EncoderParameters encoderParams = new EncoderParameters(1);
+                encoderParams.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 0x55L);
+                image.Save(ms, encoder, encoderParams);
+                break;
+            }
+
+            case PdfUtil.ImageType.gif:
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Gif);
+                break;
+
+            case PdfUtil.ImageType.tif:
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Tiff);
+                break;
+
+            default:
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                break;
+        }
+        PdfUtil.gsf(ref image);
+        return ms.ToArray();
+    }
+
+    private FontFamily FindFontFamily(FontFamily[] a, string FontFamilyString)
+    {
+        for (int i = 0; i < a.Length; i++)
+        {
+            if (a[i].GetName(0).ToLower() == FontFamilyString)
+            {
+                return a[i];
+            }
+        }
+        return null;
+    }
+
+    private void DrawVectorElement(TextRun a, ref Graphics b, Bitmap bmp = null)
+    {
+        this.MeasureGlyphs(ref a, ref b, bmp);
+    }
+
+    private double CombineAlpha(double x, double y)
+    {
+        return ((x + y) + (x * y));
+    }
+
+    private Bitmap BlendBitmaps(Bitmap A, Bitmap B, FieldColors op)
+    {
+        using (PixelAccessor IT_A = new PixelAccessor(A))
+        {
+            using (PixelAccessor IT_B = new PixelAccessor(B))
+            {
+                for (int iY = 0; iY < A.Height; iY++)
+                {
+                    for (int iX = 0; iX < A.Width; iX++)
+                    {
+                        IT_A.hap(iX, iY);
+                        IT_B.hap(iX, iY);
+                        double AA = IT_A.asar / 255.0;
+                        double BB = IT_B.asar / 255.0;
+                        double AB = this.CombineAlpha(AA, BB);
+                        IT_A.asao = (byte)((((1.0 - (BB / AB)) * (IT_A.asao / 255.0))
+                            + ((BB / AB) * (((1.0 - AA) * (IT_B.asao / 255.0))
+                            + (AA * this.CombineAlpha(IT_A.asao / 255.0, IT_B.asao / 255.0)))))
+                            * 255.0);
+                        IT_A.asap = (byte)((((1.0 - (BB / AB)) * (IT_A.asap / 255.0))
+                            + ((BB / AB) * (((1.0 - AA) * (IT_B.asap / 255.0))
+                            + (AA * this.CombineAlpha(IT_A.asap / 255.0, IT_B.asap / 255.0)))))
+                            * 255.0);
+                        IT_A.asaq = (byte)((((1.0 - (BB / AB)) * (IT_A.asaq / 255.0))
+                            + ((BB / AB) * (((1.0 - AA) * (IT_B.asaq / 255.0))
+                            + (AA * this.CombineAlpha(IT_A.asaq / 255.0, IT_B.asaq / 255.0)))))
+                            * 255.0);
+                        IT_A.asar = (byte)(AB * 255.0);
+                    }
+                }
+            }
+        }
+        return A;
+    }
+
+    protected RectangleF[] FillShapeElement(TextRun drawPart, Bitmap bmp, ref Graphics g)
+    {
+        bool flag = drawPart.asfj == "shading";
+        if (flag)
+        {
+            double num = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+            double num2 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+            GraphicsPath shadingPath = null;
+            if (drawPart.asfy.hni.Count > 0)
+            {
+                shadingPath = drawPart.asfy.hni[drawPart.asfy.hni.Count - 1];
+            }
+            if (shadingPath != null)
+            {
+                shadingPath.FillMode = FillMode.Winding;
+                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.asiv, num2, num, drawPart.asfy.hnq.A);
+                if (shadingBrush == null)
+                {
+                    return null;
+                }
+                if (drawPart.huv.ian != null)
+                {
+                    g.FillPath(drawPart.huv.ial, shadingPath);
+                    Region clip = g.Clip;
+                    g.SetClip(drawPart.huv.ian, CombineMode.Intersect);
+                    g.FillPath(shadingBrush, shadingPath);
+                    g.Clip = clip;
+                }
+                else
+                {
+                    g.FillPath(shadingBrush, shadingPath);
+                }
+            }
+            return null;
+        }
+        PathPair coordinate = PathBuilder.CreateGlyphPaths(ref drawPart, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asiv, this.asiw, this.asim);
+        if (((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill) || ((drawPart.asft & PaintMode.Fill) == PaintMode.Fill))
+        {
+            Brush brush = null;
+            if (PdfUtil.gui(drawPart.asfy.aseq, "/Pattern"))
+            {
+                string paramName1 = drawPart.asfy.aseq;
+                string name = paramName1.Substring(paramName1.LastIndexOf("/") + 1);
+                if (name != "")
+                {
+                    PatternBrushFactory pattern = new PatternBrushFactory(name, this.ObjectStore, drawPart.asgd, this);
+                    brush = pattern.jwz(drawPart.asfy.hnp, drawPart.asfy.hnq);
+                }
+                else
+                {
+                    brush = new SolidBrush(drawPart.asfy.hnp);
+                }
+            }
+            else
+            {
+                brush = new SolidBrush(drawPart.asfy.hnp);
+            }
+            if ((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill)
+            {
+                coordinate.Fill.FillMode = FillMode.Alternate;
+            }
+            else
+            {
+                coordinate.Fill.FillMode = FillMode.Winding;
+            }
+            int width = (int) Math.Truncate((double) g.VisibleClipBounds.Width);
+            int height = (int) Math.Truncate((double) g.VisibleClipBounds.Height);
+            Bitmap bmp2 = new Bitmap(width, height, PixelFormat.Format32bppArgb);
+            Graphics fillGraphics = Graphics.FromImage(bmp2);
+            fillGraphics.Clear(this.iqv ? Color.Black : this.backgroundColor);
+            fillGraphics.FillPath(brush, coordinate.Fill);
+            Bitmap brush2 = this.BlendBitmaps(bmp, bmp2, drawPart.asfy);
+            g = Graphics.FromImage(brush2);
+            brush.Dispose();
+        }
+        if ((drawPart.asft & PaintMode.Stroke) == PaintMode.Stroke)
+        {
+            double num29 = ((drawPart.asfy.hnv * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+            if (num29 < 1.0)
+            {
+                num29 = ((0.5109999775886536 * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+            }
+            Pen p = new Pen(drawPart.asfy.hnq, (float) num29);
+            switch (drawPart.asfy.hnt)
+            {
+                case 0:
+                    p.StartCap = LineCap.Flat;
+                    p.EndCap = LineCap.Flat;
+                    p.DashCap = DashCap.Flat;
+                    break;
+
+                case 1:
+                    p.StartCap = LineCap.Round;
+                    p.DashCap = DashCap.Round;
+                    p.EndCap = LineCap.Round;
+                    break;
+
+                case 2:
+                    p.StartCap = LineCap.Square;
+                    p.EndCap = LineCap.Square;
+                    p.DashCap = DashCap.Flat;
+                    break;
+            }
+            switch (drawPart.asfy.hnu)
+            {
+                case 0:
+                    if (drawPart.asfy.hnr == -1.0)
+                    {
+                        p.LineJoin = LineJoin.Miter;
+                        break;
+                    }
+                    p.LineJoin = LineJoin.MiterClipped;
+                    p.MiterLimit = (float) ((drawPart.asfy.hnr * (this.ScaleX + this.ScaleY)) / 2.0);
+                    break;
+
+                case 1:
+                    p.LineJoin = LineJoin.Round;
+                    break;
+
+                case 2:
+                    p.LineJoin = LineJoin.Bevel;
+                    p.EndCap = LineCap.Flat;
+                    p.StartCap = LineCap.Flat;
+                    break;
+            }
+            if ((drawPart.asfy.hns != null) && (drawPart.asfy.hns.Length > 1))
+            {
+                p.DashStyle = DashStyle.Custom;
+                float[] dashes = drawPart.asfy.hns;
+                float[] destinationArray = new float[dashes.Length - 1];
+                float dashScale = (float) drawPart.asfy.hnv;
+                if (dashScale < 0.6f)
+                {
+                    dashScale = 0.511f;
+                }
+                for (int i = 0; i < destinationArray.Length; i++)
+                {
+                    destinationArray[i] = dashes[i] / dashScale;
+                }
+                p.DashOffset = dashes[dashes.Length - 1] / dashScale;
+                if ((destinationArray[0] == 0f) && (destinationArray.Length == 2))
+                {
+                    destinationArray[0] = destinationArray[1] * 1f;
+                }
+                if ((destinationArray.Length % 2) == 1)
+                {
+                    float[] sourceArray = new float[destinationArray.Length * 2];
+                    Array.Copy(destinationArray, 0, sourceArray, 0, destinationArray.Length);
+                    Array.Copy(destinationArray, 0, sourceArray, destinationArray.Length, destinationArray.Length);
+                    destinationArray = sourceArray;
+                }
+                p.DashPattern = destinationArray;
+            }
+            else
+            {
+                p.DashPattern = new float[] { 16600000f, 0.0001f };
+                p.DashStyle = DashStyle.Solid;
+            }
+            try
+            {
+                g.DrawPath(p, coordinate.Outline);
+            }
+            catch
+            {
+            }
+            p.Dispose();
+        }
+        coordinate.Dispose();
+        return null;
+    }
+
+    private void DrawImageElement(TextRun a, ref Graphics b)
+    {
+        this.DrawImage(a, ref b, false, new Rectangle());
+    }
+
+    private void DrawImage(TextRun a, ref Graphics b, bool imageOnly, Rectangle imagePaintArea)
+    {
+        FormFieldConverter.iyu(b, this.asie, this.asif, this.asig);
+        Point2D[] bounds = this.GetRotatedCorners(a);
+        Bitmap bmp = null;
+        if (a.hux)
+        {
+            bmp = a.huw;
+        }
+        else
+        {
+            PdfObject paramFlow = a.hxz(this.ObjectStore);
+            Bitmap loaded = null;
+            try
+            {
+                if (a.asfi)
+                {
+                    int key = BitConverter.ToInt32(new MD5CryptoServiceProvider().ComputeHash(paramFlow.arzm), 0);
+                    Bitmap tempImage = (Bitmap) this.imageCache[key];
+                    if (tempImage != null)
+                    {
+                        loaded = new Bitmap(tempImage);
+                    }
+                    else
+                    {
+                        loaded = ImageLoader.jtg(paramFlow, this.ObjectStore);
+                        if (loaded == null)
+                        {
+                            return;
+                        }
+                        this.imageCache[key] = new Bitmap(loaded);
+                    }
+                    if (this.ips)
+                    {
+                        for (int i = 0; i < bounds.Length; i++)
+                        {
+                            ClipPath num9 = new ClipPath();
+                            num9[2, 0] = bounds[i].asgk;
+                            num9[2, 1] = bounds[i].asgl;
+                            num9 = num9.hpk(this.asiu, this.asiv, -this.asiw);
+                            bounds[i].asgk = num9[2, 0];
+                            bounds[i].asgl = num9[2, 1];
+                        }
+                    }
+                }
+                else
+                {
+                    loaded = ImageLoader.jtg(paramFlow, this.ObjectStore);
+                }
+                if (loaded == null)
+                {
+                    return;
+                }
+                ImageLoader.jth(paramFlow.arzl, this.ObjectStore, ref loaded, a);
+                bmp = loaded;
+            }
+            catch (Exception ex)
+            {
+                throw new PdfRenderException(ex.Message, ex);
+            }
+        }
+        if (this.iqv)
+        {
+            if (bmp.PixelFormat != PixelFormat.Format32bppArgb)
+            {
+                Bitmap image = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppArgb);
+                image.SetResolution(bmp.HorizontalResolution, bmp.VerticalResolution);
+                using (Graphics graphics2 = Graphics.FromImage(image))
+                {
+                    graphics2.DrawImage(bmp, 0, 0, bmp.Width, bmp.Height);
+                }
+                bmp.Dispose();
+                bmp = image;
+            }
+            Bitmap bitmap2 = PdfUtil.gze(bmp, 0.5f, 0.9f, 0.5f);
+            bmp.Dispose();
+            bmp = bitmap2;
+        }
+        for (int j = 0; j < 4; j++)
+        {
+            bounds[j].asgk = PdfUtil.gtr(bounds[j].asgk * this.ScaleX);
+            bounds[j].asgl = PdfUtil.gtr((bounds[j].asgl * this.ScaleY) + this.asim);
+        }
+        if (imageOnly)
+        {
+            Point2D ld = new Point2D(double.MaxValue, double.MaxValue);
+            Point2D ld2 = new Point2D(0.0, 0.0);
+            for (int k = 0; k < bounds.Length; k++)
+            {
+                if (bounds[k].asgk < ld.asgk)
+                {
+                    ld.asgk = bounds[k].asgk;
+                }
+                if (bounds[k].asgk > ld2.asgk)
+                {
+                    ld2.asgk = bounds[k].asgk;
+                }
+                if (bounds[k].asgl < ld.asgl)
+                {
+                    ld.asgl = bounds[k].asgl;
+                }
+                if (bounds[k].asgl > ld2.asgl)
+                {
+                    ld2.asgl = bounds[k].asgl;
+                }
+            }
+            Point2D ld3 = new Point2D(imagePaintArea.X, imagePaintArea.Y);
+            Point2D ld4 = new Point2D(ld3.asgk + imagePaintArea.Width, ld3.asgl + imagePaintArea.Height);
+            ClipPath num15 = ClipPath.hpl(ld, ld2, ld3, ld4);
+            for (int m = 0; m < bounds.Length; m++)
+            {
+                bounds[m] = num15.hpe(bounds[m]);
+            }
+        }
+        try
+        {
+            bool flag5 = (this.Quality != RenderQuality.em) && ((((bounds[1].asgk - bounds[0].asgk) - bmp.Width) > 1.0) || (((bounds[3].asgl - bounds[1].asgl) - bmp.Height) > 1.0));
+            if (this.textMaskBitmap != null)
+            {
+                PdfUtil.gsg(this.textMaskBitmap);
+                Bitmap nextBmp;
+                Graphics image;
+                if (flag5)
+                {
+                    nextBmp = new Bitmap((int) (bounds[1].asgk - bounds[0].asgk), (int) (bounds[3].asgl - bounds[1].asgl));
+                    image = Graphics.FromImage(nextBmp);
+                    image.DrawImage(bmp, 0, 0, nextBmp.Width, nextBmp.Height);
+                    image.DrawImage(this.textMaskBitmap, new RectangleF(0f, 0f, nextBmp.Width, nextBmp.Height), new RectangleF((float) bounds[0].asgk, (float) bounds[1].asgl, (float) (bounds[1].asgk - bounds[0].asgk), (float) (bounds[3].asgl - bounds[1].asgl)), GraphicsUnit.Pixel);
+                    nextBmp.MakeTransparent(Color.White);
+                    InterpolationMode interpolationMode = b.InterpolationMode;
+                    b.InterpolationMode = InterpolationMode.NearestNeighbor;
+                    b.ResetClip();
+                    b.DrawImage(nextBmp, new PointF[] { bounds[0].ica(), bounds[1].ica(), bounds[3].ica() });
+                    b.InterpolationMode = interpolationMode;
+                }
+                else
+                {
+                    if ((this.textMaskBitmap.Width != bmp.Width) || (this.textMaskBitmap.Height != bmp.Height))
+                    {
+                        nextBmp = new Bitmap(this.textMaskBitmap.Width, this.textMaskBitmap.Height);
+                        image = Graphics.FromImage(nextBmp);
+                        image.DrawImage(bmp, 0, 0, nextBmp.Width, nextBmp.Height);
+                    }
+                    else
+                    {
+                        nextBmp = bmp;
+                        image = Graphics.FromImage(nextBmp);
+                    }
+                    image.DrawImage(this.textMaskBitmap, 0, 0);
+                    nextBmp.MakeTransparent(Color.White);
+                    b.ResetClip();
+                    b.DrawImage(nextBmp, 0, 0);
+                }
+                PdfUtil.gsf(ref this.textMaskBitmap);
+                PdfUtil.gsf(ref nextBmp);
+            }
+            else if (flag5)
+            {
+                InterpolationMode mode2 = b.InterpolationMode;
+                b.InterpolationMode = InterpolationMode.NearestNeighbor;
+                b.DrawImage(bmp, new PointF[] { bounds[0].ica(), bounds[1].ica(), bounds[3].ica() });
+                b.InterpolationMode = mode2;
+            }
+            else
+            {
+                ImageAttributes imageAttr = new ImageAttributes();
+                imageAttr.SetWrapMode(WrapMode.Tile);
+                b.DrawImage(bmp, new PointF[] { bounds[0].ica(), bounds[1].ica(), bounds[3].ica() }, new RectangleF(0f, 0f, bmp.Width, bmp.Height), GraphicsUnit.Pixel, imageAttr);
+            }
+        }
+        catch (Exception)
+        {
+        }
+        PdfUtil.gsf(ref bmp);
+    }
+
+    private void DrawText(TextRun a, ref Graphics b, Bitmap bmp)
+    {
+        if (a.asfk == 0)
+        {
+            if (a.asge)
+            {
+                this.DrawFieldMarker(a, ref b);
+            }
+            return;
+        }
+        if (this.ObjectStore.aryc)
+        {
+            if ((a.asfx.hzq != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.asfz).arzk))
+            {
+                this.FontsByRef.Add(((PdfObject) a.asfz).arzk, a.asfz);
+            }
+        }
+        if ((a.asfx.hzq == 3.0) || ((a.asfx.hzq == 0.0) && (a.asfy.hnp.A == 0)) || ((a.asfx.hzq == 1.0) && (a.asfy.hnq.A == 0)) || ((a.asfx.hzq == 2.0) && (a.asfy.hnp.A == 0) && (a.asfy.hnq.A == 0)))
+        {
+            return;
+        }
+        FormFieldConverter.iyu(b, this.asie, this.asif, this.asig);
+        if (a.hun == ElementKind.TextField)
+        {
+            Point2D[] corners = this.GetBoxCorners(a);
+            if (((corners[0].asgk < 0.0) && (corners[1].asgk < 0.0) && (corners[3].asgk < 0.0)) || ((corners[0].asgk > this.asiu) && (corners[1].asgk > this.asiu) && (corners[3].asgk > this.asiu)) || ((corners[0].asgl < 0.0) && (corners[1].asgl < 0.0) && (corners[3].asgl < 0.0)) || ((corners[0].asgl > this.asiv) && (corners[1].asgl > this.asiv) && (corners[3].asgl > this.asiv)))
+            {
+                return;
+            }
+            for (int c = 0; c < 4; c++)
+            {
+                corners[c].asgk = PdfUtil.gtr(corners[c].asgk * this.ScaleX);
+                corners[c].asgl = PdfUtil.gtr((corners[c].asgl * this.ScaleY) + this.asim);
+            }
+            SolidBrush background = new SolidBrush(this.iqv ? Color.Black : Color.White);
+            b.FillPolygon(background, new PointF[] { corners[0].ica(), corners[1].ica(), corners[2].ica(), corners[3].ica() });
+        }
+        FontFamily fontFamily = null;
+        string fontName = null;
+        SharpFont.Library library = new SharpFont.Library();
+        SharpFont.Face face = null;
+        double sizeScale = 0.0;
+        double heightRatio = 0.0;
+        double width = 0.0;
+        double height = 0.0;
+        double fontSize = 0.0;
+        int key = 0;
+        bool flag = false;
+        string str = "";
+
+        key = a.asfz.igv();
+        if (a.asfz.Type == FontType.MMType1)
+        {
+            if (a.asfz.asgu.IndexOf("Minion") > -1)
+            {
+                fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "times new roman");
+            }
+            else if (a.asfz.asgu.IndexOf("Myriad") > -1)
+            {
+                fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "arial");
+            }
+        }
+
+        if (a.asfz.asgv && (key < 0))
+        {
+            string temp = FontNameResolver.ijw(a.asfz.asgu).ToLower();
+            if (PlatformChecker.gml() && !this.ForceSystemFonts)
+            {
+                if (library == null)
+                {
+                    library = new SharpFont.Library();
+                }
+                if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
+                {
+                    byte[] font_bytes = FontDataLoader.icb(temp);
+                    SharpFont.Face newFace = new SharpFont.Face(library, font_bytes, 0);
+                    this.fontContext.jjj.Add(((PdfObject) a.asfz).arzk, newFace);
+                }
+                face = this.fontContext.jjj.GetFont(((PdfObject) a.asfz).arzk);
+                flag = true;
+            }
+            if (this.ForceSystemFonts || ((fontFamily == null) && (face == null)))
+            {
+                if (PdfUtil.gwc(temp, "bold") > -1)
+                {
+                    str = str + "bold";
+                }
+                if ((PdfUtil.gwc(temp, "oblique") > -1) || (PdfUtil.gwc(temp, "italic") > -1))
+                {
+                    str = str + "italic";
+                }
+                if (PdfUtil.gwc(temp, "symbol") > -1)
+                {
+                    fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "symbol");
+                }
+                else if (PdfUtil.gwc(temp, "helvetica") > -1)
+                {
+                    fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "arial");
+                }
+                else if (PdfUtil.gwc(temp, "times") > -1)
+                {
+                    fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "times new roman");
+                }
+                else if (PdfUtil.gwc(temp, "courier") > -1)
+                {
+                    fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "courier new");
+                }
+                else if (PdfUtil.gwc(temp, "zapfdingbats") > -1)
+                {
+                    fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "segoe ui symbol");
+                }
+                else if (PdfUtil.gwc(temp, "zapf") > -1)
+                {
+                    fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "wingdings");
+                }
+            }
+            fontName = temp.Substring(1);
+        }
+        else
+        {
+            fontName = "";
+            if (key > 0)
+            {
+                FontType current = a.asfz.Type;
+                if ((current == FontType.Type0) && (a.asfz.ashm != null))
+                {
+                    current = a.asfz.ashm.Type;
+                }
+                if (fontFamily == null)
+                {
+                    try
+                    {
+                        if (library == null)
+                        {
+                            library = new SharpFont.Library();
+                        }
+                        if (!this.fontContext.jjj.jjq(key))
+                        {
+                            SharpFont.Face item = new SharpFont.Face(library, a.asfz.igw(), 0);
+                            this.fontContext.jjj.Add(key, item);
+                        }
+                        face = this.fontContext.jjj.GetFont(key);
+                        flag = true;
+                    }
+                    catch (Exception exx)
+                    {
+                        if (this.ObjectStore.aryc)
+                        {
+                            if (PdfUtil.gui(exx.Message, "Cannot load face:") || (exx.Message == "FreeType error: Unknown file format."))
+                            {
+                                this.ObjectStore.aryd = false;
+                                this.ObjectStore.gei(string.Format(ParseMessages.gqk, current.ToString()));
+                            }
+                        }
+                    }
+                }
+            }
+            if (face == null)
+            {
+                if ((fontFamily == null) && (a.asfz.asgu != null))
+                {
+                    string baseFontLower = a.asfz.asgu;
+                    if (PdfUtil.guk(baseFontLower, '/'))
+                    {
+                        baseFontLower = baseFontLower.Substring(1);
+                    }
+                    baseFontLower = baseFontLower.Substring(baseFontLower.IndexOf('+') + 1);
+                    string baseFontLower2 = baseFontLower.Replace(" ", "").ToLower();
+                    if (fontFamily == null)
+                    {
+                        switch (baseFontLower)
+                        {
+                            case "AdobeMyungjoStd-Medium":
+                                baseFontLower2 = "timesnewroman";
+                                break;
+
+                            case "HYGoThic-Medium":
+                                baseFontLower2 = "dotumche";
+                                break;
+
+                            case "MSung-Light":
+                                baseFontLower2 = "mingliu";
+                                break;
+
+                            case "STSong-Light":
+                                baseFontLower2 = "simsun";
+                                break;
+                        }
+                    }
+                    if (baseFontLower2.IndexOf(',') > -1)
+                    {
+                        baseFontLower2 = baseFontLower2.Substring(0, baseFontLower2.IndexOf(','));
+                        str = baseFontLower.Substring(baseFontLower.IndexOf(',') + 1).ToLower();
+                    }
+                    if (baseFontLower2.IndexOf('-') > -1)
+                    {
+                        baseFontLower2 = baseFontLower2.Substring(0, baseFontLower2.IndexOf('-'));
+                        str = baseFontLower.Substring(baseFontLower.IndexOf('-') + 1).ToLower();
+                    }
+                    if (baseFontLower2.IndexOf('~') > -1)
+                    {
+                        baseFontLower2 = baseFontLower2.Substring(0, baseFontLower2.IndexOf('~'));
+                    }
+                    if ((PdfUtil.gwc(baseFontLower2, "helvetica") > -1) && (PdfUtil.gwc(str, "condensed") > -1))
+                    {
+                        baseFontLower2 = "arial";
+                        str = "narrow";
+                    }
+                    else if (PdfUtil.gwc(baseFontLower2, "courier") > -1)
+                    {
+                        baseFontLower2 = "courier";
+                    }
+                    if (a.asfz.arzl["/Encoding"] == "/UniKS-UCS2-H")
+                    {
+                        baseFontLower2 = "Malgun Gothic";
+                    }
+                    if (key > 0)
+                    {
+                        foreach (FontFamily family1 in this.fontContext.jjl.Families)
+                        {
+                            if (PdfUtil.gwc(family1.GetName(0).ToLower().Replace(" ", ""), baseFontLower2) > -1)
+                            {
+                                fontFamily = family1;
+                                break;
+                            }
+                        }
+                        if (fontFamily == null)
+                        {
+                            foreach (FontFamily family2 in this.fontContext.jjl.Families)
+                            {
+                                if (PdfUtil.gwc(family2.GetName(0).ToLower().Replace(" ", "").Replace("mt", "").Replace("md", ""), baseFontLower2.Replace("mt", "").Replace("md", "")) > -1)
+                                {
+                                    fontFamily = family2;
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                    if (fontFamily == null)
+                    {
+                        foreach (FontFamily family6 in this.fontContext.jjl.Families)
+                        {
+                            if (family6.GetName(0).ToLower().Replace(" ", "") == baseFontLower2)
+                            {
+                                fontFamily = family6;
+                                break;
+                            }
+                        }
+                    }
+                    if (fontFamily == null)
+                    {
+                        foreach (FontFamily family3 in this.fontContext.jjl.Families)
+                        {
+                            string str3 = family3.GetName(0).ToLower();
+                            str3 = str3.Replace(" ", "");
+                            if ((PdfUtil.gwc(str3, baseFontLower2) > -1) && (PdfUtil.gwc(str3, str) > -1))
+                            {
+                                fontFamily = family3;
+                                break;
+                            }
+                        }
+                    }
+                    if (fontFamily == null)
+                    {
+                        foreach (FontFamily family4 in this.fontContext.jjl.Families)
+                        {
+                            if (PdfUtil.gwc(family4.GetName(0).ToLower().Replace(" ", ""), baseFontLower2) > -1)
+                            {
+                                fontFamily = family4;
+                                break;
+                            }
+                        }
+                    }
+                    if (fontFamily == null)
+                    {
+                        foreach (FontFamily family5 in this.fontContext.jjl.Families)
+                        {
+                            string str4 = family5.GetName(0).ToLower();
+                            str4 = str4.Replace(" ", "");
+                            if ((str4 != "") && baseFontLower2.StartsWith(str4))
+                            {
+                                fontFamily = family5;
+                                break;
+                            }
+                        }
+                    }
+                }
+                if (fontFamily == null)
+                {
+                    if (PlatformChecker.gml())
+                    {
+                        flag = true;
+                        fontName = "Helvetica";
+                    }
+                    else
+                    {
+                        if (a.asfz.arzl["/Encoding"] == "/UniKS-UCS2-H")
+                        {
+                            fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "malgun gothic");
+                        }
+                        if (fontFamily == null)
+                        {
+                            fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "arial");
+                        }
+                    }
+                }
+                if (library == null)
+                {
+                    library = new SharpFont.Library();
+                }
+                if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
+                {
+                    bool paramBold = PdfUtil.gwc(str, "bold") > -1;
+                    bool paramItalic = PdfUtil.gwc(str, "italic") > -1;
+                    string filename = PdfUtil.gsd(fontFamily.Name, paramBold, paramItalic);
+                    SharpFont.Face newFace = null;
+                    if (filename == "")
+                    {
+                        string postfix;
+                        if (paramBold && paramItalic)
+                        {
+                            postfix = ".Roboto-BoldItalic.ttf";
+                        }
+                        else if (paramBold)
+                        {
+                            postfix = ".Roboto-Bold.ttf";
+                        }
+                        else if (paramItalic)
+                        {
+                            postfix = ".Roboto-Italic.ttf";
+                        }
+                        else
+                        {
+                            postfix = ".Roboto-Regular.ttf";
+                        }
+                        string resName = Assembly.GetExecutingAssembly().GetName().Name + postfix;
+                        byte[] font_bytes = PdfUtil.gsa(resName);
+                        newFace = new SharpFont.Face(library, font_bytes, 0);
+                    }
+                    else if (File.Exists(filename))
+                    {
+                        newFace = new SharpFont.Face(library, filename, 0);
+                    }
+                    else
+                    {
+                        throw new LayoutException(string.Format("font file {0} not found", filename));
+                    }
+                    this.fontContext.jjj.Add(((PdfObject) a.asfz).arzk, newFace);
+                }
+                face = this.fontContext.jjj.GetFont(((PdfObject) a.asfz).arzk);
+            }
+        }
+        this.ComputeFontSize(a, out width, out height);
+        fontSize = width;
+        heightRatio = height / width;
+        sizeScale = 1.0;
+        FontStyle fontStyle = FontStyle.Regular;
+        if (face == null)
+        {
+            foreach (PdfUtil.FontFlag flag2 in Enum.GetValues(typeof(PdfUtil.FontFlag)))
+            {
+                if (PdfUtil.gsv(a.asfz, flag2))
+                {
+                    if (flag2 == PdfUtil.FontFlag.ForceBold)
+                    {
+                        fontStyle |= FontStyle.Bold;
+                    }
+                    if (flag2 == PdfUtil.FontFlag.Italic)
+                    {
+                        fontStyle |= FontStyle.Italic;
+                    }
+                }
+            }
+            if ((PdfUtil.gwc(str, "bold") > -1) && (PdfUtil.gwc(str, "italic") > -1))
+            {
+                fontStyle = FontStyle.Bold | FontStyle.Italic;
+            }
+            else if (PdfUtil.gwc(str, "bold") > -1)
+            {
+                fontStyle = FontStyle.Bold;
+            }
+            else if (PdfUtil.gwc(str, "italic") > -1)
+            {
+                fontStyle = FontStyle.Italic;
+            }
+            bool flag4 = fontFamily.IsStyleAvailable(FontStyle.Bold);
+            if (!fontFamily.IsStyleAvailable(fontStyle) & flag4)
+            {
+                fontStyle = FontStyle.Bold;
+            }
+            flag4 = fontFamily.IsStyleAvailable(FontStyle.Italic);
+            if (!fontFamily.IsStyleAvailable(fontStyle) & flag4)
+            {
+                fontStyle = FontStyle.Italic;
+            }
+            flag4 = fontFamily.IsStyleAvailable(FontStyle.Bold | FontStyle.Italic);
+            if (!fontFamily.IsStyleAvailable(fontStyle) & flag4)
+            {
+                fontStyle = FontStyle.Bold | FontStyle.Italic;
+            }
+            if (library == null)
+            {
+                library = new SharpFont.Library();
+            }
+            if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
+            {
+                string filename = PdfUtil.gsd(fontFamily.Name, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic);
+                SharpFont.Face newFace = new SharpFont.Face(library, filename, 0);
+                int size = (int) fontSize;
+                newFace.SetCharSize(new SharpFont.Fixed26Dot6(0), new SharpFont.Fixed26Dot6(size), 0u, 96u);
+                this.fontContext.jjj.Add(((PdfObject) a.asfz).arzk, newFace);
+            }
+            face = this.fontContext.jjj.GetFont(((PdfObject) a.asfz).arzk);
+        }
+        ClipPath source = a.asgd.hpf();
+        if (a.asfz.ashn)
+        {
+            double num6 = Math.Round(1.0 / a.asfz.ifb[0, 0], 4);
+            double num7 = ((a.asfx.hzw * (a.asfz.ashk / num6)) * (a.asfx.hzt / 100.0)) / 2.0;
+            source = source.hpg(-num7, -a.asfx.hzx * 0.7);
+        }
+        if ((Math.Abs(a.asfz.ifb[0, 0]) == 1.0) && (Math.Abs(a.asfz.ifb[1, 1]) == 1.0))
+        {
+            source = a.asfz.ifb * source;
+        }
+        if (a.asfx.hzw < 0.0)
+        {
+            ClipPath num8 = new ClipPath();
+            num8[0, 0] = -1.0;
+            num8[0, 1] = 0.0;
+            num8[1, 0] = 0.0;
+            num8[1, 1] = -1.0;
+            source = num8 * source;
+        }
+        double posY = 0.0;
+        double posX = 0.0;
+        uint glyphIndex = (uint) ((a.asfz.ashe == -1) ? 0 : (a.asfz.ashe - 1));
+        double num9 = 0.0;
+        for (int position2 = 0; position2 < a.hvq.Count; position2++)
+        {
+            num9 += a.hvq[position2];
+        }
+
+        for (int j = 0; j < a.hvq.Count; j++)
+        {
+            char ch2;
+            if (j < a.asfj.Length)
+            {
+                ch2 = flag ? Convert.ToChar(a.hvt[j]) : a.asfl[j];
+            }
+            else
+            {
+                ch2 = Convert.ToChar(a.hvt[j]);
+            }
+            ClipPath location = source.hpf();
+            double horizonalScale = (a.hvq[j] == -1.0) ? 0.0 : Math.Abs(a.hvq[j]);
+            if (((a.asfz.asgu == "/HYGoThic-Medium") && (a.hvq[j] == 0.0)) || ((a.asfz.asgu == "ZapfDingbats") && (a.hvq[j] <= 0.0)))
+            {
+                horizonalScale = a.asfz.ashk * a.asfx.hzw * a.asfz.ifb[0, 0];
+            }
+            FontType type = a.asfz.Type;
+            if ((num9 == 0.0) && (horizonalScale == 0.0) && (type != FontType.Type3))
+            {
+                horizonalScale = a.asfx.hzw;
+            }
+            double num15 = 0.0;
+            double deltaY = 0.0;
+            if (a.asfx.hzt < 0.0)
+            {
+                if (a.asfz.ashn)
+                {
+                    deltaY = horizonalScale + a.asfx.hzr;
+                }
+                else
+                {
+                    num15 = -horizonalScale - a.asfx.hzr;
+                }
+            }
+            else if (a.asfz.ashn)
+            {
+                deltaY = -horizonalScale + a.asfx.hzr;
+            }
+            else
+            {
+                num15 = horizonalScale - a.asfx.hzr;
+            }
+            source = source.hpg(num15, deltaY);
+            if (type == FontType.Type0)
+            {
+                if (a.asfz.ashm != null)
+                {
+                    type = a.asfz.ashm.Type;
+                    glyphIndex = (uint) ((a.asfz.ashm.ashe == -1) ? 0 : (a.asfz.ashm.ashe - 1));
+                }
+                else
+                {
+                    glyphIndex = 0;
+                }
+            }
+            if (fontName.Length > 0)
+            {
+                type = FontType.TrueType;
+            }
+            if ((type == FontType.CIDFontType2) || (type == FontType.CIDFontType0))
+            {
+                if ((a.hvq.Count * 2) == a.hvt.Count)
+                {
+                    byte[] bytes = new byte[] { a.hvt[j * 2], a.hvt[(j * 2) + 1] };
+                    ch2 = System.Text.Encoding.BigEndianUnicode.GetString(bytes)[0];
+                }
+            }
+            SharpFont.GlyphSlot glyph = null;
+
+            if (type == FontType.Type3)
+            {
+                if (a.asfz.asgz[Convert.ToInt32(a.hvt[j])] != null)
+                {
+                    int type3Object = (int) a.asfz.ashi[a.asfz.asgz[Convert.ToInt32(a.hvt[j])]];
+                    PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.asiw, this.asis, this.asit, this.asiv, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asim, false);
+                    PdfDictionary is2 = new PdfDictionary("<</Resources <<>>>>");
+                    is2.Add("/Contents", "[" + type3Object.ToString() + " 0 obj]");
+                    ClipPath matrix = a.asgd.hpf();
+                    ClipPath firstMatrix = a.asfz.ifb.hpf();
+                    firstMatrix[0, 0] = firstMatrix[0, 0] * (a.asfx.hzw * (a.asfx.hzt / 100.0));
+                    firstMatrix[1, 1] = firstMatrix[1, 1] * a.asfx.hzw;
+                    float[] born = a.asfz.ashj;
+                    ClipPath reflectMatrix = new ClipPath();
+                    if ((born != null) && (born[1] > born[3]) && (a.asfz.ifb.asey == -180))
+                    {
+                        reflectMatrix[0, 0] = -1.0;
+                        reflectMatrix[1, 1] = -1.0;
+                        firstMatrix = firstMatrix * reflectMatrix;
+                    }
+                    matrix = matrix * firstMatrix;
+                    if ((Math.Abs(firstMatrix[0, 0]) != 1.0) || (Math.Abs(firstMatrix[1, 1]) != 1.0) || (firstMatrix[0, 1] != 0.0) || (firstMatrix[1, 0] != 0.0))
+                    {
+                        matrix[2, 0] = firstMatrix.aseu + location.aseu;
+                        matrix[2, 1] = firstMatrix.asev + location.asev;
+                    }
+                    else
+                    {
+                        matrix[2, 0] = location.aseu;
+                        matrix[2, 1] = location.asev;
+                    }
+                    kk.IsDraftMode = true;
+                    List<TextRun> list2 = kk.ParsePageContent(ref is2, ref this.ObjectStore, false, matrix, a.asfy.hnp, a.asfy.hnq, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
+                    Region clip = null;
+                    foreach (TextRun drawPart in list2)
+                    {
+                        if ((born != null) && (born[1] > born[3]) && (a.asfz.ifb.asey == -180))
+                        {
+                            drawPart.asgd = reflectMatrix * drawPart.asgd;
+                        }
+                        clip = new Region(b.Clip.GetRegionData());
+                        if (TrySetClip(drawPart, this.textClipPath, b))
+                        {
+                            if (!drawPart.asfu)
+                            {
+                                this.DrawText(drawPart, ref b, bmp);
+                            }
+                            else if (drawPart.asfw < 0)
+                            {
+                                int srcAngle = this.asiw;
+                                this.asiw = matrix.asey;
+                                this.DrawVectorElement(drawPart, ref b, null);
+                                this.asiw = srcAngle;
+                            }
+                            else
+                            {
+                                TextRun drawPart2 = drawPart.hwv();
+                                this.DrawImageElement(drawPart2, ref b);
+                                if ((source[0, 0] * source[1, 1]) <= 0.0)
+                                {
+                                    source = source.hph(-a.hvs[j] * 2.0);
+                                }
+                            }
+                            b.ResetTransform();
+                            b.Clip = clip;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                switch (type)
+                {
+                    case FontType.Type1:
+                    case FontType.MMType1:
+                    case FontType.Type1C:
+                        {
+                            face.SetCharSize(new SharpFont.Fixed26Dot6(fontSize * sizeScale * 0.75), new SharpFont.Fixed26Dot6(fontSize * heightRatio * 0.75), 96u, 96u);
+                            int charmapCount = face.CharmapsCount;
+                            int charmapIndex = 0;
+                            SharpFont.CharMap[] charmaps = face.CharMaps;
+                            glyph = null;
+                            char ch3 = ch2;
+                            ch2 = a.asfz.iin(ch2);
+                            if ((a.hvq.Count * 2) == a.hvt.Count)
+                            {
+                                uint code = ((uint) a.hvt[j * 2]) << 8;
+                                code |= a.hvt[(j * 2) + 1];
+                                ch2 = a.asfz.iin((char) code);
+                                glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                            }
+                            else if ((a.asfz.asgy != null) && (a.asfz.asgy[Convert.ToInt32(ch3)] != null))
+                            {
+                                object value = a.asfz.asgy[Convert.ToInt32(ch3)];
+                                if (value.GetType() == typeof(byte[]))
+                                {
+                                    ch2 = System.Text.Encoding.BigEndianUnicode.GetString((byte[]) value)[0];
+                                }
+                                else
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot((string) value, face);
+                                }
+                            }
+                            if ((glyph == null) && (charmapCount > 0) && (a.asfl[j] != ' '))
+                            {
+                                if (face.CharMap == null)
+                                {
+                                    bool unicodeMapFound = false;
+                                    while ((glyph == null) && (charmapIndex < charmapCount))
+                                    {
+                                        face.SetCharmap(charmaps[charmapIndex]);
+                                        if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1))
+                                        {
+                                            charmapIndex++;
+                                            unicodeMapFound = true;
+                                            break;
+                                        }
+                                        charmapIndex++;
+                                    }
+                                    while ((glyph == null) && (charmapIndex < charmapCount) && !unicodeMapFound)
+                                    {
+                                        face.SetCharmap(charmaps[charmapIndex]);
+                                        if (charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Adobe)
+                                        {
+                                            break;
+                                        }
+                                        charmapIndex++;
+                                    }
+                                    if (charmapIndex >= charmapCount)
+                                    {
+                                        charmapIndex--;
+                                    }
+                                    if (charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Adobe)
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                    }
+                                    else
+                                    {
+                                        while ((glyph == null) && (charmapIndex < charmapCount))
+                                        {
+                                            face.SetCharmap(charmaps[charmapIndex]);
+                                            if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1))
+                                            {
+                                                break;
+                                            }
+                                            charmapIndex++;
+                                        }
+                                        if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1))
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                        }
+                                    }
+                                }
+                            }
+                            if ((face.CharMap != null) || (charmapCount == 0))
+                            {
+                                if ((glyph == null) && (a.asfl[j] != ' '))
+                                {
+                                    if (a.asfz.asgz[Convert.ToInt32(ch2)] != null)
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot((string) a.asfz.asgz[Convert.ToInt32(ch2)], face);
+                                    }
+                                    if ((face.CharMap != null) && (face.CharMap.PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (face.CharMap.EncodingId == 1))
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                    }
+                                    else
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                    }
+                                    if (glyph != null)
+                                    {
+                                        a.asfz.iez = false;
+                                    }
+                                }
+                            }
+                            if ((glyph == null) && (charmapCount > 0) && (a.asfl[j] != ' '))
+                            {
+                                charmapIndex = 0;
+                                for (; (glyph == null) && (charmapIndex < charmapCount); charmapIndex++)
+                                {
+                                    face.SetCharmap(charmaps[charmapIndex]);
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                }
+                            }
+                            break;
+                        }
+
+                    case FontType.CIDFontType0:
+                    case FontType.CIDFontType2:
+                        {
+                            face.SetCharSize(new SharpFont.Fixed26Dot6(fontSize * sizeScale * 0.75), new SharpFont.Fixed26Dot6(fontSize * heightRatio * 0.75), 96u, 96u);
+                            int num37 = face.CharmapsCount;
+                            int num38 = 0;
+                            SharpFont.CharMap[] charmapArray3 = face.CharMaps;
+                            glyph = null;
+                            uint index = 0;
+                            if ((a.hvq.Count * 2) == a.hvt.Count)
+                            {
+                                index = ((uint) a.hvt[j * 2]) << 8;
+                                index |= a.hvt[(j * 2) + 1];
+                            }
+                            else
+                            {
+                                index = a.hvt[j];
+                            }
+                            PdfObject tFont = null;
+                            tFont = a.asfz.ifr;
+                            if ((tFont == null) && (a.asfz.ashm != null))
+                            {
+                                tFont = a.asfz.ashm.ifr;
+                            }
+                            if (tFont != null)
+                            {
+                                uint num40 = 0;
+                                long offset = index * 2u;
+                                if (offset < (tFont.arzm.Length - 1))
+                                {
+                                    num40 = ((uint) a.asfz.ashm.ifr.arzm[offset]) << 8;
+                                    num40 |= a.asfz.ashm.ifr.arzm[offset + 1L];
+                                }
+                                else
+                                {
+                                    num40 = index;
+                                }
+                                glyph = FreeTypeGlyphs.getGlyphSlot(num40, face);
+                                if (glyph == null)
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot((char) index, face, null);
+                                }
+                            }
+                            else
+                            {
+                                if (index != 0)
+                                {
+                                    if ((a.asfz.asgu == "/AdobeMyungjoStd-Medium") || (a.asfz.asgu == "/HYGoThic-Medium") || (a.asfz.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == 0) || (a.asfz.arzl["/Encoding"].IndexOf("/UniKS-UCS2") == 0))
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                        if (index == 0x20)
+                                        {
+                                            a.asfl[j] = ' ';
+                                        }
+                                    }
+                                    else if (a.asfz.asgu == "/STSong-Light")
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(Convert.ToChar(index), face, null);
+                                    }
+                                    else
+                                    {
+                                        ByteBuffer c;
+                                        if ((a.hvq.Count * 2) == a.hvt.Count)
+                                        {
+                                            c = a.asfz.iii(a.hvt.GetRange(j * 2, 2).ToArray());
+                                        }
+                                        else
+                                        {
+                                            c = a.asfz.iii(a.hvt.GetRange(j, 1).ToArray());
+                                        }
+                                        if (c != null)
+                                        {
+                                            uint num42 = c.Data[0];
+                                            if (c.Data.Length > 1)
+                                            {
+                                                num42 = ((uint) c.Data[0]) << 8;
+                                                num42 |= c.Data[1];
+                                            }
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(num42, face);
+                                        }
+                                    }
+                                }
+                                if (glyph == null)
+                                {
+                                    if ((a.asfj[j] != ' ') || (a.asfz.ashb == null))
+                                    {
+                                        if ((a.asfz.asgu != "/AdobeMyungjoStd-Medium") && (a.asfz.asgu != "/HYGoThic-Medium") && (a.asfz.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == -1))
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(index, face);
+                                        }
+                                    }
+                                }
+                            }
+                            char ch10 = a.asfj[j];
+                            if ((glyph == null) && (num37 == 0) && (ch10 != ' '))
+                            {
+                                glyph = FreeTypeGlyphs.getGlyphSlot((char) index, face, null);
+                                if ((glyph == null) && (a.asfl[j] != ' '))
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                }
+                                if ((glyph == null) && (a.asfl[j] != ' '))
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(a.asfl[j], face, null);
+                                }
+                            }
+                            if ((ch10 != ' ') && (glyph == null))
+                            {
+                                if ((charmapArray3 != null) && (charmapArray3[num38].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmapArray3[num38].EncodingId == 1))
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(index, face);
+                                    if (glyph == null)
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot((char) index, face, null);
+                                    }
+                                }
+                                else
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(Convert.ToChar(index), face, null);
+                                }
+                                if ((glyph == null) && (a.asfl[j] != ' '))
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                }
+                            }
+                            if ((glyph == null) && (num37 > 0) && (ch10 != ' '))
+                            {
+                                for (; (glyph == null) && (num38 < num37); num38++)
+                                {
+                                    if (charmapArray3[num38].PlatformId != SharpFont.TrueType.PlatformId.AppleUnicode)
+                                    {
+                                        face.SetCharmap(charmapArray3[num38]);
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(Convert.ToUInt32(ch2) + glyphIndex, face);
+                                    }
+                                }
+                            }
+                            if ((glyph == null) && a.asfz.iez && (ch10 != ' '))
+                            {
+                                int num46 = face.GlyphCount;
+                                uint num47 = ch2;
+                                for (int num48 = 0; num48 < num46; num48++)
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot((uint) num48, face);
+                                    if (glyph != null)
+                                    {
+                                        num47--;
+                                    }
+                                    if (num47 == 0)
+                                    {
+                                        break;
+                                    }
+                                }
+                            }
+                            break;
+                        }
+
+                    default:
+                        {
+                            int charmapCount = face.CharmapsCount;
+                            int charmapIndex = 0;
+                            SharpFont.CharMap[] charmaps = face.CharMaps;
+                            glyph = null;
+                            charmapIndex = FreeTypeGlyphs.FaceSetCharmap(face, charmaps, charmapIndex);
+                            face.SetCharSize(new SharpFont.Fixed26Dot6(fontSize * sizeScale * 0.72f), new SharpFont.Fixed26Dot6(fontSize * heightRatio * 0.72f), 96u, 96u);
+                            char ch3 = ch2;
+                            if ((a.asfz.asgy != null) && (a.asfz.asgy.Count > 0))
+                            {
+                                int idx = 0;
+                                if (a.hvq.Count == a.hvt.Count)
+                                {
+                                    idx = a.hvt[j];
+                                }
+                                else if ((a.hvq.Count * 2) == a.hvt.Count)
+                                {
+                                    byte[] b3 = new byte[] { a.hvt[(j * 2) + 1], a.hvt[j * 2], 0, 0 };
+                                    idx = BitConverter.ToInt32(b3, 0);
+                                }
+                                object value = a.asfz.asgy[idx];
+                                if (value != null)
+                                {
+                                    if (value.GetType().Equals(typeof(byte[])))
+                                    {
+                                        ch2 = System.Text.Encoding.BigEndianUnicode.GetString((byte[]) value)[0];
+                                    }
+                                    else if (a.asfl[j] != ' ')
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot((string) value, face);
+                                    }
+                                }
+                                else
+                                {
+                                    ch2 = a.asfz.iin(ch2);
+                                }
+                            }
+                            else
+                            {
+                                ch2 = a.asfz.iin(ch2);
+                            }
+                            if ((glyph == null) && (fontName.Length > 0) && (a.asfl[j] != ' '))
+                            {
+                                for (; (glyph == null) && (charmapIndex < charmapCount); charmapIndex++)
+                                {
+                                    face.SetCharmap(charmaps[charmapIndex]);
+                                    if (((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1)) ||
+                                        ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Macintosh) && (charmaps[charmapIndex].EncodingId == 0)) ||
+                                        ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.AppleUnicode) && (charmaps[charmapIndex].EncodingId == 3)))
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                    }
+                                    else
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                    }
+                                }
+                            }
+                            if (glyph == null)
+                            {
+                                charmapIndex = 0;
+                                if (a.asfz.arzl["/ToUnicode"] != null)
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, a.asfz.arzl["/BaseFont"]);
+                                }
+                                else if ((glyph == null) && (a.asfz.arzl["/Encoding"] == "/WinAnsiEncoding") && (charmapCount > 0))
+                                {
+                                    for (; charmapIndex < charmapCount; charmapIndex++)
+                                    {
+                                        charmapIndex = FreeTypeGlyphs.FaceSetCharmap(face, charmaps, charmapIndex);
+                                        if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.AppleUnicode) && (charmaps[charmapIndex].EncodingId == 3) && ((a.asfz.iga & 0x20) == 0x20))
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                            if (glyph == null)
+                                            {
+                                                continue;
+                                            }
+                                            break;
+                                        }
+                                        if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Macintosh) && (charmaps[charmapIndex].EncodingId == 0) && (ch3 != ' '))
+                                        {
+                                            if ((a.asfz.iga & 0x20) == 0x20)
+                                            {
+                                                uint paramIndexCode = Convert.ToUInt32(ch3) + 1u;
+                                                uint paramCharCode = face.GetCharIndex(paramIndexCode);
+                                                while ((paramCharCode == 0) && (paramIndexCode < 0x100))
+                                                {
+                                                    paramIndexCode += 1u;
+                                                    paramCharCode = face.GetCharIndex(paramIndexCode);
+                                                }
+                                                if (paramCharCode == 0)
+                                                {
+                                                    paramCharCode = (uint) (face.GlyphCount - 1);
+                                                }
+                                                glyph = FreeTypeGlyphs.getGlyphSlot(paramCharCode, face);
+                                            }
+                                            else
+                                            {
+                                                glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                            }
+                                        }
+                                        else if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1))
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                        }
+                                    }
+                                    charmapIndex = 0;
+                                }
+                                if ((glyph == null) && (charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1))
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                }
+                                else if (glyph == null)
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                }
+                            }
+                            if ((glyph == null) && (charmapCount > 0) && (a.asfl[j] != ' ') && !a.asfz.asgv)
+                            {
+                                charmapIndex = 0;
+                                for (; (glyph == null) && (charmapIndex < charmapCount); charmapIndex++)
+                                {
+                                    face.SetCharmap(charmaps[charmapIndex]);
+                                    if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 1))
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
+                                    }
+                                }
+                                charmapIndex = 0;
+                                for (; (glyph == null) && (charmapIndex < charmapCount); charmapIndex++)
+                                {
+                                    face.SetCharmap(charmaps[charmapIndex]);
+                                    if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Macintosh) && (charmaps[charmapIndex].EncodingId == 0))
+                                    {
+                                        if (a.asfz.arzl["/Encoding"] == "/WinAnsiEncoding")
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(face.GetCharIndex(Convert.ToUInt32(ch3) + 1u), face);
+                                        }
+                                        else
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                        }
+                                    }
+                                    else if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 0))
+                                    {
+                                        if (a.asfz.arzl["/Encoding"] == "/WinAnsiEncoding")
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(face.GetCharIndex(Convert.ToUInt32(ch3) + 1u), face);
+                                        }
+                                        else
+                                        {
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
+                                        }
+                                    }
+                                }
+                            }
+                            if ((glyph == null) && (a.asfz.Type == FontType.TrueType))
+                            {
+                                glyph = FreeTypeGlyphs.getGlyphSlot((char) (0xf000 + ch2), face, null);
+                                if (glyph != null)
+                                {
+                                    a.asfz.ifa = true;
+                                }
+                            }
+                            if ((glyph == null) && a.asfz.iez && (a.asfl[j] != ' ') && !a.asfz.asgv)
+                            {
+                                uint num25 = 0;
+                                if (a.hvt.Count != (a.hvq.Count * 2))
+                                {
+                                    num25 = Convert.ToUInt32(a.hvt[j]);
+                                }
+                                else
+                                {
+                                    byte[] buffer25 = new byte[] { a.hvt[j * 2], a.hvt[(j * 2) + 1], 0, 0 };
+                                    Array.Reverse(buffer25);
+                                    num25 = BitConverter.ToUInt32(buffer25, 0);
+                                }
+                                uint num26 = FreeTypeGlyphs.findIndex(num25, face);
+                                if ((a.asfz.ihz() == 0) && (num26 > 0))
+                                {
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(num26, face);
+                                }
+                                else
+                                {
+                                    num26 = a.asfz.iib(ch2);
+                                    if (num26 > 0)
+                                    {
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(num26, face);
+                                    }
+                                    else
+                                    {
+                                        uint num27 = a.asfz.ihz();
+                                        if (glyph != null)
+                                        {
+                                            a.asfz.ihy(ch2, num27);
+                                        }
+                                    }
+                                }
+                            }
+                            break;
+                        }
+                }
+                if (glyph != null)
+                {
+                    Color color = a.asfy.hnp;
+                    Color strokeColor = a.asfy.hnq;
+                    if (this.iqv)
+                    {
+                        color = Color.FromArgb(color.ToArgb() ^ 0xffffff);
+                        strokeColor = Color.FromArgb(strokeColor.ToArgb() ^ 0xffffff);
+                    }
+                    double num49 = 0.0;
+                    if ((a.asfx.hzq == 4.0) || (a.asfx.hzq == 5.0) || (a.asfx.hzq == 6.0) || (a.asfx.hzq == 7.0))
+                    {
+                        color = Color.Black;
+                    }
+                    double currentSizeMatrix = a.asfx.hzp ? location.asew : location.asex;
+                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.asfx.hzq, a.asfy.hnv * currentSizeMatrix, num49);
+
+                    if (charImage != null)
+                    {
+                        double num52 = Math.Round(location.asez, 2);
+                        double num53 = (num52 * 3.141592653589793) / 180.0;
+                        double num54 = charImage.icu;
+                        double num55 = -1.0 * charImage.icv;
+                        bool flag19 = location.asfc;
+                        bool flag20 = location.asfb;
+                        if (num52 == 0.0)
+                        {
+                            if (flag19)
+                            {
+                                num54 -= charImage.icu;
+                            }
+                            if (flag20)
+                            {
+                                num55 = 0.0;
+                            }
+                        }
+                        else if ((num52 >= 0.0) && (num52 <= 90.0))
+                        {
+                            if (location.asfb)
+                            {
+                                num54 -= charImage.icu * Math.Cos(num53);
+                            }
+                            else
+                            {
+                                num54 = charImage.icv * Math.Sin(num53);
+                            }
+                            num55 = (-1.0 * charImage.icv) * Math.Cos(num53);
+                        }
+                        else if ((num52 < 0.0) && (num52 >= -90.0))
+                        {
+                            if (location.asfb)
+                            {
+                                num54 -= charImage.icu * Math.Cos(num53);
+                            }
+                            else
+                            {
+                                num54 = charImage.icv * Math.Sin(num53);
+                            }
+                            num55 = ((-1.0 * charImage.icv) * Math.Cos(num53)) + (charImage.icu * Math.Sin(num53));
+                        }
+                        else if ((num52 < -90.0) && (num52 >= -180.0))
+                        {
+                            double num59 = ((180.0 + num52) * 3.141592653589793) / 180.0;
+                            num55 = (-1.0 * charImage.icu) * Math.Sin(num59);
+                            num54 = ((-1.0 * charImage.icu) * Math.Cos(num59)) - (charImage.icv * Math.Sin(num59));
+                            if (location.asfb)
+                            {
+                                num54 += (charImage.icu * Math.Cos(num59)) + (charImage.icv * Math.Sin(num59));
+                            }
+                            if (location.asfc)
+                            {
+                                num55 += (charImage.icv * Math.Cos(num59)) - (charImage.icu * Math.Sin(num59));
+                            }
+                        }
+                        else if ((num52 < -180.0) && (num52 >= -270.0))
+                        {
+                            double num60 = ((270.0 + num52) * 3.141592653589793) / 180.0;
+                            num54 = (-1.0 * charImage.icu) * Math.Sin(num60);
+                            num55 = 0.0;
+                        }
+                        double num57 = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                        double num58 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                        posX = ((location.aseu - num58) * this.ScaleX) + num54;
+                        double y = ((this.asiv - (location.asev - num57)) * this.ScaleY) + num55 + this.asim;
+                        if (source.asey != 0)
+                        {
+                            if (a.asfx.hzw < 0.0)
+                            {
+                                b.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
+                            }
+                            else
+                            {
+                                b.RotateTransform((float) source.asey, MatrixOrder.Prepend);
+                            }
+                        }
+                        posX = PdfUtil.gtr(posX);
+                        posY = PdfUtil.gtr(y);
+                        b.TranslateTransform((float) posX, (float) posY, MatrixOrder.Append);
+                        bool drawn = false;
+                        if (((a.asfx.hzq == 4.0) || (a.asfx.hzq == 5.0) || (a.asfx.hzq == 6.0) || (a.asfx.hzq == 7.0)) && (bmp != null))
+                        {
+                            Graphics graphics = null;
+                            if (this.textMaskBitmap == null)
+                            {
+                                this.textMaskBitmap = new Bitmap(bmp.Width, bmp.Height);
+                                graphics = Graphics.FromImage(this.textMaskBitmap);
+                                graphics.Clear(Color.White);
+                            }
+                            else
+                            {
+                                graphics = Graphics.FromImage(this.textMaskBitmap);
+                            }
+                            if (source.asey != 0)
+                            {
+                                if (a.asfx.hzw < 0.0)
+                                {
+                                    graphics.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
+                                }
+                                else
+                                {
+                                    graphics.RotateTransform((float) source.asey, MatrixOrder.Prepend);
+                                }
+                            }
+                            graphics.TranslateTransform((float) posX, (float) posY, MatrixOrder.Append);
+                            graphics.DrawImage(charImage.ict, 0, 0);
+                            graphics.ResetTransform();
+                            graphics.Dispose();
+                            AffineMatrix num61 = new AffineMatrix();
+                            if (source.asey != 0)
+                            {
+                                num61.ibl(source.asez, MatrixOrder.Prepend);
+                            }
+                            num61.ibp(posX, posY + this.asim, MatrixOrder.Append);
+                            num61.ibs(sizeScale, heightRatio, MatrixOrder.Prepend);
+                            if (this.textClipPath == null)
+                            {
+                                this.textClipPath = new GraphicsPath();
+                            }
+                            GraphicsPath path = new GlyphOutlineDecomposer().Decompose(glyph);
+                            path.Transform(num61.ibt());
+                            if (path.PointCount > 0)
+                            {
+                                this.textClipPath.AddPath(path, false);
+                            }
+                            path.Dispose();
+                            drawn = true;
+                        }
+                        if (!drawn)
+                        {
+                            try
+                            {
+                                if ((a.asfz.asgu == "/HYGoThic-Medium") && (horizonalScale < charImage.ict.Width))
+                                {
+                                    double horizontalScale = (a.hvq[j] + charImage.ict.Width) / 2.0;
+                                    b.DrawImage(charImage.ict, 0f, 0f, (float) horizontalScale, (float) charImage.ict.Height);
+                                }
+                                else
+                                {
+                                    b.DrawImage(charImage.ict, 0, 0);
+                                }
+                            }
+                            catch
+                            {
+                            }
+                        }
+                        b.ResetTransform();
+                        charImage.Dispose();
+                    }
+                }
+                else
+                {
+                    glyph = null;
+                }
+            }
+            source = source.hph(a.asfx.hzr);
+            if ((a.hvs != null) && (a.hvs.Count == a.hvq.Count))
+            {
+                if (a.asfz.ashn)
+                {
+                    if ((source[0, 0] * source[1, 1]) < 0.0)
+                    {
+                        source = source.hpg(0.0, -a.hvs[j]);
+                    }
+                    else
+                    {
+                        source = source.hpg(0.0, a.hvs[j]);
+                    }
+                }
+                else if ((source[0, 0] * source[1, 1]) < 0.0)
+                {
+                    source = source.hph(a.hvs[j]);
+                }
+                else
+                {
+                    source = source.hph(-a.hvs[j]);
+                }
+            }
+        }
+        if (fontFamily != null)
+        {
+            fontFamily.Dispose();
+            fontFamily = null;
+        }
+        if (a.asge)
+        {
+            this.DrawFieldMarker(a, ref b);
+        }
+    }
+
+    public static GraphicsPath TraceBitmapOutline(Bitmap B)
+    {
+        int AlphaLimit = 100;
+        GraphicsPath RetVal = new GraphicsPath();
+        BitmapData BitmapData = B.LockBits(new Rectangle(0, 0, B.Width, B.Height), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+        byte[] Buf = new byte[(B.Width * B.Height) * 4];
+        IntPtr BitmapBuffer = BitmapData.Scan0;
+        Marshal.Copy(BitmapBuffer, Buf, 0, Buf.Length);
+        for (int y = 0; y < BitmapData.Height; y++)
+        {
+            for (int x = 0; x < BitmapData.Width; x++)
+            {
+                byte Alpha = Buf[(y * BitmapData.Stride) + (4 * x) + 3];
+                if (Alpha >= AlphaLimit)
+                {
+                    Point Start = new Point(x - 1, y - 1);
+                    do
+                    {
+                        x++;
+                        if (x < BitmapData.Width)
+                        {
+                            Alpha = Buf[(y * BitmapData.Stride) + (4 * x) + 3];
+                        }
+                        else
+                        {
+                            Alpha = 0;
+                        }
+                    }
+                    while (Alpha >= AlphaLimit);
+                    Point End = new Point(x, y);
+                    RetVal.AddRectangle(new Rectangle(Start.X, Start.Y, End.X - Start.X, End.Y - Start.Y));
+                }
+            }
+        }
+        B.UnlockBits(BitmapData);
+        return RetVal;
+    }
+
+    private void DrawFieldMarker(TextRun a, ref Graphics b)
+    {
+        string str = "";
+        if (a.hun == ElementKind.CheckBox)
+        {
+            if (a.huq != 1)
+            {
+                return;
+            }
+            str = "X";
+        }
+        else if (a.hun == ElementKind.RadioButton)
+        {
+            if (a.huq != 1)
+            {
+                return;
+            }
+            str = "*";
+        }
+        else if ((a.hun == ElementKind.PushButton) || (a.hun == ElementKind.Signature))
+        {
+            return;
+        }
+        FormFieldConverter.iyu(b, this.asie, this.asif, this.asig);
+        Point2D[] coordinate = this.GetBoxCorners(a);
+        if (((coordinate[0].asgk < 0.0) && (coordinate[1].asgk < 0.0) && (coordinate[3].asgk < 0.0)) || ((coordinate[0].asgk > this.asiu) && (coordinate[1].asgk > this.asiu) && (coordinate[3].asgk > this.asiu)) || ((coordinate[0].asgl < 0.0) && (coordinate[1].asgl < 0.0) && (coordinate[3].asgl < 0.0)) || ((coordinate[0].asgl > this.asiv) && (coordinate[1].asgl > this.asiv) && (coordinate[3].asgl > this.asiv)))
+        {
+            return;
+        }
+        for (int j = 0; j < 4; j++)
+        {
+            coordinate[j].asgk = PdfUtil.gtr(coordinate[j].asgk * this.ScaleX);
+            coordinate[j].asgl = PdfUtil.gtr((coordinate[j].asgl * this.ScaleY) + this.asim);
+        }
+        coordinate[0].asgl -= 5.0;
+        try
+        {
+            b.DrawString(str, new Font("Tahoma", (float) (a.hzf() * this.ScaleY)), Brushes.Black, coordinate[0].ica());
+        }
+        catch (Exception)
+        {
+        }
+    }
+
+    protected double GetFontScaleX(TextRun drawPart)
+    {
+        ClipPath num = drawPart.asfz.ifb.hpf();
+        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        {
+            num[0, 0] = num[0, 0] * 100.0;
+            num[1, 1] = num[1, 1] * 100.0;
+        }
+        else if (drawPart.asfz.ashk > 160.0)
+        {
+            num[0, 0] = num[0, 0] * 1000.0;
+            num[1, 1] = num[1, 1] * 1000.0;
+        }
+        num[0, 0] = num[0, 0] * (drawPart.asfx.hzw * (drawPart.asfx.hzt / 100.0));
+        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num = num * drawPart.asgd;
+        double num8 = num.asew;
+        double num9 = num.asex;
+        if (num8 == 0.0)
+        {
+            num8 = double.MaxValue;
+        }
+        if (num9 == 0.0)
+        {
+            num9 = double.MaxValue;
+        }
+        if ((num8 == num9) && (num9 == double.MaxValue))
+        {
+            num8 = num9 = 1.0;
+        }
+        return (num8 * this.ScaleX);
+    }
+
+    protected double GetFontScaleY(TextRun drawPart)
+    {
+        ClipPath num = drawPart.asfz.ifb.hpf();
+        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        {
+            num[0, 0] = num[0, 0] * 100.0;
+            num[1, 1] = num[1, 1] * 100.0;
+        }
+        else if (drawPart.asfz.ashk > 160.0)
+        {
+            num[0, 0] = num[0, 0] * 1000.0;
+            num[1, 1] = num[1, 1] * 1000.0;
+        }
+        num[0, 0] = num[0, 0] * ((drawPart.asfx.hzw * drawPart.asfx.hzt) / 100.0);
+        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num = num * drawPart.asgd;
+        double num8 = num.asew;
+        double num9 = num.asex;
+        if (num8 == 0.0)
+        {
+            num8 = double.MaxValue;
+        }
+        if (num9 == 0.0)
+        {
+            num9 = double.MaxValue;
+        }
+        if ((num8 == num9) && (num9 == double.MaxValue))
+        {
+            num8 = num9 = 1.0;
+        }
+        return (num9 * this.ScaleY);
+    }
+
+    private double ComputeGlyphY(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
+    {
+        ClipPath num = drawPart.asfz.ifb.hpf();
+        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        {
+            num[0, 0] = num[0, 0] * 100.0;
+            num[1, 1] = num[1, 1] * 100.0;
+        }
+        else if (drawPart.asfz.ashk > 160.0)
+        {
+            num[0, 0] = num[0, 0] * 1000.0;
+            num[1, 1] = num[1, 1] * 1000.0;
+        }
+        num[0, 0] = num[0, 0] * (drawPart.asfx.hzw * (drawPart.asfx.hzt / 100.0));
+        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        ClipPath num7 = num * source.hpf();
+        num7[2, 0] = source[2, 0];
+        num7[2, 1] = source[2, 1];
+        double num9 = this.GetFontScaleY(drawPart);
+        double a = this.ProjectY(num7.asey, num9);
+        return ((this.ScaleY * ((iovLocal - iouLocal) - (source[2, 1] - iouLocal))) + this.asim) + a;
+    }
+
+    private double ComputeGlyphX(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
+    {
+        ClipPath num = drawPart.asfz.ifb.hpf();
+        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        {
+            num[0, 0] = num[0, 0] * 100.0;
+            num[1, 1] = num[1, 1] * 100.0;
+        }
+        else if (drawPart.asfz.ashk > 160.0)
+        {
+            num[0, 0] = num[0, 0] * 1000.0;
+            num[1, 1] = num[1, 1] * 1000.0;
+        }
+        num[0, 0] = num[0, 0] * (drawPart.asfx.hzw * (drawPart.asfx.hzt / 100.0));
+        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        ClipPath num7 = num * source.hpf();
+        num7[2, 0] = source[2, 0];
+        num7[2, 1] = source[2, 1];
+        double num9 = this.GetFontScaleY(drawPart);
+        double a = this.ProjectX(num7.asey, num9);
+        return (this.ScaleX * (source[2, 0] - iouLocal)) + a;
+    }
+
+    protected double ProjectX(int x, double y)
+    {
+        return (y * PdfUtil.gtj(x));
+    }
+
+    protected double ProjectY(int x, double y)
+    {
+        return ((-1.0 * y) * PdfUtil.gtk(x));
+    }
+
+    private void ComputeGlyphPosition(ClipPath location, TextRun drawPart, ClipPath nextLocation, out double y, out double x, double iouLocal, double iovLocal)
+    {
+        ClipPath num = location.hpf();
+        ClipPath num2 = nextLocation.hpf();
+        num[2, 0] = num[2, 0] + this.OffsetY;
+        num[2, 1] = num[2, 1] + this.OffsetX;
+        num2[2, 0] = num2[2, 0] + this.OffsetY;
+        num2[2, 1] = num2[2, 1] + this.OffsetX;
+        TextRun drawPart2 = drawPart.hwv();
+        drawPart2.asgd[2, 0] = drawPart2.asgd[2, 0] + this.OffsetY;
+        drawPart2.asgd[2, 1] = drawPart2.asgd[2, 1] + this.OffsetX;
+        drawPart2.asgc[2, 0] = drawPart2.asgc[2, 0] + this.OffsetY;
+        drawPart2.asgc[2, 1] = drawPart2.asgc[2, 1] + this.OffsetX;
+        double angle = PdfUtil.gth(this.asiw);
+        double boxWidth = this.BoxRight - this.BoxLeft;
+        double boxHeight = this.BoxTop - this.BoxBottom;
+        double num7 = 0.0;
+        double num8 = 0.0;
+        double num9 = (boxHeight * Math.Abs(Math.Sin(angle))) + (boxWidth * Math.Abs(Math.Cos(angle)));
+        double num10 = (boxWidth * Math.Abs(Math.Sin(angle))) + (boxHeight * Math.Abs(Math.Cos(angle)));
+        x = this.ComputeGlyphX(num2, num, drawPart2, num7, num9, iouLocal, iovLocal);
+        y = this.ComputeGlyphY(num2, num, drawPart2, num8, num10, iouLocal, iovLocal);
+    }
+
+    private void ComputeFontSize(TextRun drawPart, out double renderWidth, out double renderHeight)
+    {
+        FontType type = drawPart.asfz.Type;
+        if (type == FontType.Type0)
+        {
+            PdfFont descendant = drawPart.asfz.ashm;
+            if (descendant != null)
+            {
+                type = drawPart.asfz.ashm.Type;
+            }
+        }
+        ClipPath num = drawPart.asfz.ifb.hpf();
+        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (type == FontType.Type3))
+        {
+            num[0, 0] = num[0, 0] * 100.0;
+            num[1, 1] = num[1, 1] * 100.0;
+        }
+        else
+        {
+            num[0, 0] = num[0, 0] * 1000.0;
+            num[1, 1] = num[1, 1] * 1000.0;
+        }
+        num[0, 0] = num[0, 0] * ((drawPart.asfx.hzw * drawPart.asfx.hzt) / 100.0);
+        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num = num * drawPart.asgd;
+        double width = num.asew;
+        double height = num.asex;
+        if (width == 0.0)
+        {
+            width = double.MaxValue;
+        }
+        if (height == 0.0)
+        {
+            height = double.MaxValue;
+        }
+        if ((width == height) && (height == double.MaxValue))
+        {
+            width = height = 1.0;
+        }
+        renderWidth = width * this.ScaleX;
+        renderHeight = height * this.ScaleY;
+    }
+
+    internal void RenderUnsupported(ref Graphics a, ref Bitmap b, Color c)
+    {
+        throw new LayoutException("this function can be used with PDFEXTRACTOR define only");
+    }
+
+    // Event Handlers
+    private void OnParseProgress(double n)
+    {
+        this.iyv(1.0, 50.0);
+    }
+}

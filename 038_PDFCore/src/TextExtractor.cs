@@ -1,0 +1,85 @@
+using System;
+using System.Text;
+
+internal class TextExtractor : ITextExtractor, System.IDisposable
+{
+  private readonly DocumentSource source;
+  private readonly TextEngine engine;
+
+  public TextExtractor(DocumentSource settings)
+  {
+    this.source = settings;
+    this.engine = new TextEngine();
+    this.engine.UsePageCache = false;
+    this.engine.Password = settings.Password;
+  }
+
+  public void Dispose()
+  {
+    this.engine.Dispose();
+  }
+
+  public void OpenPath(string str)
+  {
+    this.engine.LoadDocumentFromFile(str);
+  }
+
+  public void OpenStream(System.IO.Stream stream)
+  {
+    this.engine.LoadDocumentFromStream(stream);
+  }
+
+  public bool TryExtractText(int pageIndex, string text, bool bHighlightAll)
+  {
+    return this.engine.FindText(pageIndex, text, bHighlightAll);
+  }
+
+  public bool TryUnlock()
+  {
+    return this.engine.FindNext();
+  }
+
+  public System.Drawing.RectangleF GetPageBounds()
+  {
+    return this.engine.CurrentPage.Bounds;
+  }
+
+  public string ExtractTextInRegions(DocumentSource settings, int pageIndex, System.Drawing.RectangleF[] i_boundRects, bool bOnlySearchablePdf)
+  {
+    using (TextEngine csHtmlProducer = new TextEngine())
+    {
+      csHtmlProducer.Password = settings.Password;
+      csHtmlProducer.OnlySearchablePdf = bOnlySearchablePdf;
+      csHtmlProducer.UseRegionMode = true;
+      if (settings.FilePath != null)
+      {
+        csHtmlProducer.LoadDocumentFromFile(settings.FilePath);
+      }
+      else
+      {
+        if (settings.Stream != null)
+        {
+          csHtmlProducer.LoadDocumentFromStream(settings.Stream);
+        }
+      }
+      System.Text.StringBuilder sbLines = new System.Text.StringBuilder();
+      foreach (System.Drawing.RectangleF boundsRect in i_boundRects)
+      {
+        csHtmlProducer.SetExtractionArea(boundsRect);
+        sbLines.AppendLine(csHtmlProducer.GetPageText(pageIndex));
+        csHtmlProducer.ResetExtractionArea();
+      }
+      return sbLines.ToString();
+    }
+  }
+
+  public bool IsLoaded()
+  {
+    return this.engine.IsDocumentLoaded;
+  }
+
+  public void Reset()
+  {
+    this.engine.Reset();
+  }
+}

@@ -1,0 +1,26 @@
+namespace Bytescout.Spreadsheet
+{
+	internal class LessOrEqualOperator : OperatorToken
+	{
+		internal LessOrEqualOperator(byte[] data, ushort value)
+			: base(data, value)
+		{
+		}
+
+		internal LessOrEqualOperator()
+			: base(12)
+		{
+			paramCount = 2;
+		}
+
+		internal override object Evaluate(object first, object second, Cell cell)
+		{
+			return OperatorToken.CompareOperands(first, second, cell) <= 0;
+		}
+
+		public override string ToString()
+		{
+			return StringTable3.GetString("", 61681);
+		}
+	}
+}

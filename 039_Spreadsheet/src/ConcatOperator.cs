@@ -1,0 +1,38 @@
+using System;
+using Bytescout.Spreadsheet;
+
+/// <summary>
+/// Binary operator couple appends strings. 
+/// </summary>
+internal class ConcatOperator : FormulaToken
+{
+	internal ConcatOperator(byte[] bytes, ushort time) : base(bytes, time)
+	{
+	}
+
+	internal ConcatOperator() : base((byte)8)
+	{
+		yoi = 3;
+	}
+
+	/// <summary>
+	/// Expression nodes are evaluated first, and a null operand becomes an empty string. The right
+	/// operand's text comes first in the result.
+	/// </summary>
+	internal override object Evaluate(object left, object right, Cell target)
+	{
+		ExpressionNode leftNode = left as ExpressionNode;
+		object o1;
+		if(leftNode != null)
+			o1 = ((ExpressionNode)left).__nd3bff2f46df9d97c71c9e1e2();
+		else
+			o1 = left;
+		object o2 = (right is ExpressionNode) ? ((ExpressionNode)right).__nd3bff2f46df9d97c71c9e1e2() : right;
+		return Convert.ToString(o2) + Convert.ToString(o1);
+	}
+
+	public override string ToString()
+	{
+		return ResourceLookup.abeh(170370);
+	}
+}

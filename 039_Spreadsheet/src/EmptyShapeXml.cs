@@ -1,0 +1,12 @@
+using System.Xml;
+
+internal class EmptyShapeXml
+{
+	public EmptyShapeXml()
+	{
+	}
+
+	public EmptyShapeXml(XmlReader reader)
+	{
+	}
+}

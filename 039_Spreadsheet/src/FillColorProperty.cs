@@ -1,0 +1,21 @@
+using System;
+using System.Collections.Generic;
+using Bytescout.Spreadsheet.MSODrawing;
+
+class FillColorProperty : DrawingRecord
+{
+    public FillColorProperty()
+    {
+        this.ahtr = new byte[]
+            {0x81, 0x01, 0x4E, 0x00, 0x00, 0x08};
+    }
+
+    public FillColorProperty(FillFormat format)
+    {
+        this.ahtr = new byte[]
+            { 0x81, 0x01, 0, 0, 0, 0 };
+
+        byte[] color = ColorCodec.ColorToBytes(format.ForeColor);
+        color.CopyTo(this.ahtr, 2);
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using Bytescout.Spreadsheet;
+
+
+internal class NotEqualOperator : FormulaBase2
+{
+  internal NotEqualOperator(byte[] data, ushort start)
+    : base(data, start)
+  {
+  }
+
+  internal NotEqualOperator()
+    : base((byte) 14)
+  {
+    this.ypy = (byte) 2;
+  }
+
+  /// <summary>
+  /// Unlike EqualOperator, this uses plain object.Equals: no case folding, numeric widening or
+  /// blank-equals-zero rule.
+  /// </summary>
+  internal override object Evaluate(object first, object second, Cell cell)
+  {
+    object value1 = first is CellReference ? ((CellReference) first).__nd3bff2f46df9d97c71c9e1e2() : first;
+    object value2 = second is CellReference ? ((CellReference) second).__nd3bff2f46df9d97c71c9e1e2() : second;
+    return (object) !object.Equals(value2, value1);
+  }
+
+  public override string ToString()
+  {
+    return StringLookup.abga(170239);
+  }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Bytescout.Spreadsheet.MSODrawing;
+
+class PictureFlagsProperty : DrawingRecord
+{
+    public PictureFlagsProperty()
+    {
+        this.ahtr = new byte[]
+            { 0x3f, 0x03, 0x10, 0x00, 0x10, 0x00 };
+    }
+
+    public PictureFlagsProperty(PictureShape shape)
+    {
+        this.ahtr = new byte[]
+            { 0x3f, 0x03, 0x00, 0x00, 0x00, 0x00 };
+        if (shape.ahxb)
+        {
+            BitConverter.GetBytes((ushort)0x10)
+                .CopyTo(this.ahtr, 2);
+        }
+
+        BitConverter.GetBytes((ushort)0x10)
+            .CopyTo(this.ahtr, 4);
+    }
+}

@@ -1,0 +1,185 @@
+using System;
+
+/// <summary>
+/// Intersection operator for ranges. Ranges that do not overlap give an empty area, marked by a
+/// first bound greater than the last (1 to 0).
+/// </summary>
+internal class RangeIntersector : FormulaBase2 {
+    internal RangeIntersector(byte[] data, ushort offset) : base(data, offset) {
+    }
+    /// <summary>
+    /// If one side is an operand list, each item is intersected with the other side. The list is
+    /// changed in place and returned.
+    /// </summary>
+    internal override object Combine(object first, object second, Bytescout.Spreadsheet.Cell cell) {
+        object obj;
+        if (!(first is OperandList))
+        {
+            if (!(second is OperandList))
+            {
+                return Intersect(first, second);
+            }
+            OperandList list = (OperandList)second;
+            for (int i = 0; i < list.Items.Count; i++)
+            {
+                list.Items[i] = Intersect(first, list.Items[i]);
+            }
+            obj = list;
+        }
+        else
+        {
+            // Two lists on both sides are not combined; the result is null.
+            if (second is OperandList)
+            {
+                return null;
+            }
+            OperandList list2 = (OperandList)first;
+            for (int j = 0; j < list2.Items.Count; j++)
+            {
+                list2.Items[j] = Intersect(list2.Items[j], second);
+            }
+            obj = list2;
+        }
+        return obj;
+    }
+    private object Intersect(object first, object second) {
+        object result;
+        // Both sides are 3D areas. Only worksheets found in both operands are kept.
+        if (first is Area3D && second is Area3D)
+        {
+            Area3D area = new Area3D();
+            Area3D other = (Area3D)second;
+            area.afog = other.afog;
+            area.afoh = other.afoh;
+            area.FirstRow = other.FirstRow;
+            area.LastRow = other.LastRow;
+            area.aghl = other.aghl;
+            other = (Area3D)first;
+            area.afog = 1u;
+            area.afoh = 0u;
+            area.FirstRow = 1u;
+            area.LastRow = 0u;
+            if (area.aghl != null && area.aghl.Length > 0 && other.aghl != null && other.aghl.Length > 0)
+            {
+                WorksheetSet sheets = new WorksheetSet();
+                for (int i = 0; i < other.aghl.Length; i++)
+                {
+                    if (Array.IndexOf<Bytescout.Spreadsheet.Worksheet>(area.aghl, other.aghl[i]) > -1)
+                    {
+                        sheets.xlz(other.aghl[i]);
+                    }
+                }
+                // The bounds are narrowed only when at least one sheet is shared and the column
+                // and row spans overlap.
+                if (sheets.afvz > 0 && area.afog <= other.afoh && area.afoh >= other.afog && area.FirstRow <= other.LastRow && area.LastRow >= other.FirstRow)
+                {
+                    area.aghl = sheets.ahjd();
+                    // The overlap takes the larger start and the smaller end. For example, columns
+                    // 2..5 and 4..8 give 4..5.
+                    area.afog = ((area.afog > other.afog) ? area.afog : other.afog);
+                    area.afoh = ((area.afoh < other.afoh) ? area.afoh : other.afoh);
+                    area.FirstRow = ((area.FirstRow > other.FirstRow) ? area.FirstRow : other.FirstRow);
+                    area.LastRow = ((area.LastRow < other.LastRow) ? area.LastRow : other.LastRow);
+                }
+            }
+            result = area;
+        }
+        else
+        {
+            // A 3D area paired with a 2D operand gives an empty 2D area.
+            if (first is Area3D || second is Area3D)
+            {
+                Area2D empty = new Area2D();
+                empty.afog = 1u;
+                empty.afoh = 0u;
+                empty.FirstRow = 1u;
+                empty.LastRow = 0u;
+                result = empty;
+            }
+            else
+            {
+                Area2D area2 = new Area2D();
+                // The second operand sets the starting bounds; a single cell becomes a one-cell
+                // area.
+                if (second is CellReference2)
+                {
+                    CellReference2 reference = (CellReference2)second;
+                    area2.afog = reference.agid;
+                    area2.afoh = reference.agid;
+                    area2.aghd = reference.agig;
+                    area2.FirstRow = reference.agic;
+                    area2.LastRow = reference.agic;
+                }
+                else
+                {
+                    if (second is Area2D)
+                    {
+                        Area2D secondArea = (Area2D)second;
+                        area2.afog = secondArea.afog;
+                        area2.afoh = secondArea.afoh;
+                        area2.LastRow = secondArea.LastRow;
+                        area2.FirstRow = secondArea.FirstRow;
+                        area2.aghd = secondArea.aghd;
+                    }
+                }
+                if (first is CellReference2)
+                {
+                    CellReference2 reference2 = (CellReference2)first;
+                    // A cell inside the area collapses the result to that single cell; a cell
+                    // outside gives the empty marker.
+                    if (area2.afog <= reference2.agid && area2.afoh >= reference2.agid && area2.FirstRow <= reference2.agic && area2.LastRow >= reference2.agic)
+                    {
+                        area2.afog = reference2.agid;
+                        area2.afoh = reference2.agid;
+                        area2.FirstRow = reference2.agic;
+                        area2.LastRow = reference2.agic;
+                    }
+                    else
+                    {
+                        area2.afog = 1u;
+                        area2.afoh = 0u;
+                        area2.FirstRow = 1u;
+                        area2.LastRow = 0u;
+                    }
+                }
+                else
+                {
+                    if (first is Area2D)
+                    {
+                        Area2D firstArea = (Area2D)first;
+                        // Two 2D areas overlap when each one starts before the other ends on both
+                        // axes.
+                        if (area2.afog <= firstArea.afoh && area2.afoh >= firstArea.afog && area2.FirstRow <= firstArea.LastRow && area2.LastRow >= firstArea.FirstRow)
+                        {
+                            area2.afog = ((area2.afog > firstArea.afog) ? area2.afog : firstArea.afog);
+                            area2.afoh = ((area2.afoh < firstArea.afoh) ? area2.afoh : firstArea.afoh);
+                            area2.FirstRow = ((area2.FirstRow > firstArea.FirstRow) ? area2.FirstRow : firstArea.FirstRow);
+                            area2.LastRow = ((area2.LastRow < firstArea.LastRow) ? area2.LastRow : firstArea.LastRow);
+                        }
+                        else
+                        {
+                            area2.afog = 1u;
+                            area2.afoh = 0u;
+                            area2.FirstRow = 1u;
+                            area2.LastRow = 0u;
+                        }
+                    }
+                }
+                // When a cell is involved and the bounds are not the empty marker, the first
+                // operand object itself is returned.
+                if ((first is CellReference2 || second is CellReference2) && area2.afog != 1u && area2.afoh != 0u)
+                {
+                    result = first;
+                }
+                else
+                {
+                    result = area2;
+                }
+            }
+        }
+        return result;
+    }
+    public override string ToString() {
+        return StringLookup.abga(2923);
+    }
+}

@@ -1,0 +1,8 @@
+class ShapeGroupProperty : DrawingRecord
+{
+    public ShapeGroupProperty()
+    {
+        this.ahtr = new byte[]
+            { 0x3f, 0x02, 0x00, 0x00, 0x02, 0x00 };
+    }
+}

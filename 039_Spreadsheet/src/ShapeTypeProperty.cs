@@ -1,0 +1,8 @@
+class ShapeTypeProperty : DrawingRecord
+{
+    public ShapeTypeProperty()
+    {
+        this.ahtr = new byte[]
+                {0x06, 0x01, 0x02, 0x00, 0x00, 0x00 };
+    }
+}

@@ -1,0 +1,65 @@
+using System.Globalization;
+using System.Xml;
+using Bytescout.Spreadsheet;
+
+internal class SheetPropertiesSerializer
+{
+    public static void ReadFromXml(XmlReader xmlReader, Worksheet sheet)
+    {
+        if (xmlReader.IsEmptyElement == false)
+        {
+            int startDepth = xmlReader.Depth;
+
+            sheet.ahfy = new ValidationList();
+
+            while (xmlReader.MoveToNextAttribute())
+            {
+                string name = xmlReader.Name;
+
+                if (name == StringTable3.aorw("", 61591))
+                    sheet.ahfy.IsActive = StyleConverter.ParseFlag(xmlReader.Value);
+                else if (name == StringTable3.aorw("", 61839))
+                    sheet.ahfy.Offset = uint.Parse(xmlReader.Value, NumberStyles.Integer);
+                else if (name == StringTable3.aorw("", 63708))
+                    sheet.ahfy.Length = uint.Parse(xmlReader.Value, NumberStyles.Integer);
+            }
+
+            while (xmlReader.Read() && xmlReader.Depth > startDepth)
+            {
+                if (xmlReader.IsStartElement())
+                {
+                    if (xmlReader.LocalName == StringTable3.aorw("", 62385))
+                    {
+                        ChildElementSerializer.ajiv(xmlReader, sheet);
+                    }
+                }
+            }
+        }
+    }
+
+    public static void WriteToXml(WorkbookExporter exporter, XmlWriter xmlWriter, ValidationList validations)
+    {
+        if (validations != null && validations.Count != 0)
+        {
+            xmlWriter.WriteStartElement(StringTable3.aorw("", 62951));
+
+            xmlWriter.WriteAttributeString(StringTable3.aorw("", 57379), validations.Count.ToString(CultureInfo.InvariantCulture));
+
+            if (validations.IsActive)
+                xmlWriter.WriteAttributeString(StringTable3.aorw("", 58406), StringTable3.aorw("", 58558));
+
+            if (validations.Offset != 0)
+                xmlWriter.WriteAttributeString(StringTable3.aorw("", 60042), validations.Offset.ToString(CultureInfo.InvariantCulture));
+
+            if (validations.Length != 0)
+                xmlWriter.WriteAttributeString(StringTable3.aorw("", 60110), validations.Length.ToString(CultureInfo.InvariantCulture));
+
+            for (int i = 0; i < validations.Count; i++)
+            {
+                ChildElementSerializer.ajiw(exporter, xmlWriter, validations[i]);
+            }
+
+            xmlWriter.WriteEndElement();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+/// <summary>
+/// Text concatenation operator; cell references are resolved to their values before joining.
+/// </summary>
+internal class TextConcatenation : FormulaBase2 {
+    internal TextConcatenation(byte[] data, ushort offset) : base(data, offset) {
+    }
+    internal TextConcatenation() : base((byte)8) {
+        ypy = 3;
+    }
+    internal override object Combine(object first, object second, Bytescout.Spreadsheet.Cell cell) {
+        object firstValue = first is CellReference ? ((CellReference)first).__nd3bff2f46df9d97c71c9e1e2() : first;
+        object secondValue = second is CellReference ? ((CellReference)second).__nd3bff2f46df9d97c71c9e1e2() : second;
+        // The second operand's text comes before the first, so callers pass the right-hand operand
+        // as first. Convert.ToString turns null into an empty string.
+        return Convert.ToString(secondValue) + Convert.ToString(firstValue);
+    }
+    public override string ToString() {
+        return StringLookup.abga(170470);
+    }
+}
