@@ -89,7 +89,7 @@ namespace Bytescout.SwfToVideoScout
             
             // The combo index is cast to and from OutputFormat, so the item order added above must
             // match the enum order exactly.
-            cmbOutputFormat.SelectedIndex = (int)MainForm.Settings.OutputFormat;
+            cmbOutputFormat.SelectedIndex = (int)AppHost.Settings.OutputFormat;
 
             // The image-sequence formats have no case here, so the codec combos keep whatever
             // items they held before.
@@ -104,7 +104,7 @@ namespace Bytescout.SwfToVideoScout
                     // Restore the saved codec by its display name. A name that no longer matches
                     // any listed codec leaves SelectedIndex at -1.
                     for (int i = 0; i < cmbVideoCodecs.Items.Count; i++)
-                        if (cmbVideoCodecs.Items[i].ToString() == MainForm.Settings.WmvVideoCodec)
+                        if (cmbVideoCodecs.Items[i].ToString() == AppHost.Settings.WmvVideoCodec)
                         {
                             cmbVideoCodecs.SelectedIndex = i;
                             break;
@@ -115,7 +115,7 @@ namespace Bytescout.SwfToVideoScout
                     if (cmbVideoCodecs.SelectedIndex == -1)
                     {
                         cmbVideoCodecs.SelectedItem = m_SwfToVideo.CurrentWMVVideoCodecName;
-                        MainForm.Settings.WmvVideoCodec = m_SwfToVideo.CurrentWMVVideoCodecName;
+                        AppHost.Settings.WmvVideoCodec = m_SwfToVideo.CurrentWMVVideoCodecName;
                     }
 
                     // init WMV audio codecs
@@ -126,7 +126,7 @@ namespace Bytescout.SwfToVideoScout
                         cmbAudioCodecs.Items.Add(strCodecName);
                     }
                     for (int i = 0; i < cmbAudioCodecs.Items.Count; i++)
-                        if (cmbAudioCodecs.Items[i].ToString() == MainForm.Settings.WmvAudioCodec)
+                        if (cmbAudioCodecs.Items[i].ToString() == AppHost.Settings.WmvAudioCodec)
                         {
                             cmbAudioCodecs.SelectedIndex = i;
                             break;
@@ -135,12 +135,12 @@ namespace Bytescout.SwfToVideoScout
                     if (cmbAudioCodecs.SelectedIndex == -1)
                     {
                         cmbAudioCodecs.SelectedItem = m_SwfToVideo.CurrentWMVAudioCodecName;
-                        MainForm.Settings.WmvAudioCodec = m_SwfToVideo.CurrentWMVAudioCodecName;
+                        AppHost.Settings.WmvAudioCodec = m_SwfToVideo.CurrentWMVAudioCodecName;
                     }
 
                     // The chosen WMV audio codec is pushed to the converter before the audio
                     // format list below is read from it.
-                    m_SwfToVideo.CurrentWMVAudioCodecName = MainForm.Settings.WmvAudioCodec;
+                    m_SwfToVideo.CurrentWMVAudioCodecName = AppHost.Settings.WmvAudioCodec;
 
                     // init WMV audio formats
                     cmbWmvAudioFormats.Items.Clear();
@@ -154,7 +154,7 @@ namespace Bytescout.SwfToVideoScout
                     // falls back.
                     try
                     {
-                        cmbWmvAudioFormats.SelectedIndex = MainForm.Settings.WmvAudioFormat;
+                        cmbWmvAudioFormats.SelectedIndex = AppHost.Settings.WmvAudioFormat;
                     }
                     catch
                     {
@@ -165,7 +165,7 @@ namespace Bytescout.SwfToVideoScout
                     if (cmbWmvAudioFormats.SelectedIndex == -1)
                     {
                         cmbWmvAudioFormats.SelectedIndex = m_SwfToVideo.CurrentWMVAudioFormat;
-                        MainForm.Settings.WmvAudioFormat = m_SwfToVideo.CurrentWMVAudioFormat;
+                        AppHost.Settings.WmvAudioFormat = m_SwfToVideo.CurrentWMVAudioFormat;
                     }
 
                     break;
@@ -182,7 +182,7 @@ namespace Bytescout.SwfToVideoScout
                         for (int i = 0; i < m_SwfToVideo.VideoCodecsCount; i++)
                             cmbVideoCodecs.Items.Add(m_SwfToVideo.GetVideoCodecName(i));
                         for (int i = 0; i < cmbVideoCodecs.Items.Count; i++)
-                            if (cmbVideoCodecs.Items[i].ToString() == MainForm.Settings.AviVideoCodec)
+                            if (cmbVideoCodecs.Items[i].ToString() == AppHost.Settings.AviVideoCodec)
                             {
                                 cmbVideoCodecs.SelectedIndex = i;
                                 break;
@@ -191,7 +191,7 @@ namespace Bytescout.SwfToVideoScout
                         if (cmbVideoCodecs.SelectedIndex == -1)
                         {
                             cmbVideoCodecs.SelectedItem = m_SwfToVideo.CurrentVideoCodecName;
-                            MainForm.Settings.AviVideoCodec = m_SwfToVideo.CurrentVideoCodecName;
+                            AppHost.Settings.AviVideoCodec = m_SwfToVideo.CurrentVideoCodecName;
                         }
                     }
 
@@ -203,7 +203,7 @@ namespace Bytescout.SwfToVideoScout
                         cmbAudioCodecs.Items.Add(strCodecName);
                     }
                     for (int i = 0; i < cmbAudioCodecs.Items.Count; i++)
-                        if (cmbAudioCodecs.Items[i].ToString() == MainForm.Settings.AviAudioCodec)
+                        if (cmbAudioCodecs.Items[i].ToString() == AppHost.Settings.AviAudioCodec)
                         {
                             cmbAudioCodecs.SelectedIndex = i;
                             break;
@@ -212,7 +212,7 @@ namespace Bytescout.SwfToVideoScout
                     if (cmbAudioCodecs.SelectedIndex == -1)
                     {
                         cmbAudioCodecs.SelectedItem = m_SwfToVideo.CurrentAudioCodecName;
-                        MainForm.Settings.AviAudioCodec = m_SwfToVideo.CurrentAudioCodecName;
+                        AppHost.Settings.AviAudioCodec = m_SwfToVideo.CurrentAudioCodecName;
                     }
 
 
@@ -227,24 +227,24 @@ namespace Bytescout.SwfToVideoScout
             this.lblWmvAudioFormats.Visible = cmbOutputFormat.SelectedIndex == (int)OutputFormat.WMV;
             cmbWmvAudioFormats.Visible = cmbOutputFormat.SelectedIndex == (int)OutputFormat.WMV;
 
-            this.tbWidth.Text = MainForm.Settings.VideoWidth.ToString();
-            this.tbHeight.Text = MainForm.Settings.VideoHeight.ToString();
+            this.tbWidth.Text = AppHost.Settings.VideoWidth.ToString();
+            this.tbHeight.Text = AppHost.Settings.VideoHeight.ToString();
             this.cmbFPS.Items.Clear();
             // These are the preset rates offered in the drop-down. The combo stays editable, so
             // any text can be typed and is parsed on close.
             this.cmbFPS.Items.AddRange(new object[] { 5F, 7.5F, 10F, 12F, 14.985F, 15F, 19.98F, 20F, 23.976F, 24F, 25F, 29.97F, 30F, 50F, 59.94F, 60 });
             // The FPS is shown as text rather than selected, so a saved rate not in the preset
             // list still appears.
-            this.cmbFPS.Text = MainForm.Settings.VideoFPS.ToString();
+            this.cmbFPS.Text = AppHost.Settings.VideoFPS.ToString();
             this.cmbFPS.Enabled = cmbOutputFormat.SelectedIndex < (int)OutputFormat.AVIWithMatte;
             
-            cbEnableAudio.Checked = MainForm.Settings.EnableAudio;
+            cbEnableAudio.Checked = AppHost.Settings.EnableAudio;
             // The two radio buttons are set from one flag so that exactly one audio source is
             // checked.
-            rbLiveAudio.Checked = !MainForm.Settings.UseAudioFromFile; ;
+            rbLiveAudio.Checked = !AppHost.Settings.UseAudioFromFile; ;
                 
-            rbAudioFromFile.Checked = MainForm.Settings.UseAudioFromFile;
-            tbAudioTrack.Text = MainForm.Settings.AudioTrack;
+            rbAudioFromFile.Checked = AppHost.Settings.UseAudioFromFile;
+            tbAudioTrack.Text = AppHost.Settings.AudioTrack;
 
             cmbAudioDevices.Items.Clear();
             for (int i = 0; i < m_SwfToVideo.AudioDeviceCount; i++)
@@ -253,7 +253,7 @@ namespace Bytescout.SwfToVideoScout
             // The audio device handler is never detached, so selecting a device here also fills
             // the audio line list for it.
             for(int i = 0; i < cmbAudioDevices.Items.Count; i++)
-            if(cmbAudioDevices.Items[i].ToString() == MainForm.Settings.AudioDevice)
+            if(cmbAudioDevices.Items[i].ToString() == AppHost.Settings.AudioDevice)
                 {
                     cmbAudioDevices.SelectedIndex = i;
                     break;
@@ -263,29 +263,29 @@ namespace Bytescout.SwfToVideoScout
             if(cmbAudioDevices.SelectedIndex == -1)
             {
                 cmbAudioDevices.SelectedItem = m_SwfToVideo.CurrentAudioDeviceName;
-                MainForm.Settings.AudioDevice = m_SwfToVideo.CurrentAudioDeviceName;
+                AppHost.Settings.AudioDevice = m_SwfToVideo.CurrentAudioDeviceName;
             }
 
     		// Audio controls are enabled only when audio is on. The device and line pickers need
     		// live capture, and the track box and browse button need file audio. The same rules
     		// are repeated in the audio handlers and must stay in step.
-    		this.cmbAudioCodecs.Enabled = MainForm.Settings.EnableAudio;
-		    this.cmbWmvAudioFormats.Enabled = MainForm.Settings.EnableAudio;
-            this.rbLiveAudio.Enabled = MainForm.Settings.EnableAudio;
-            this.cmbAudioDevices.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
-            this.cmbAudioLines.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
-            this.rbAudioFromFile.Enabled = MainForm.Settings.EnableAudio;
-    		this.tbAudioTrack.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
-    		this.btnBrowse.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
+    		this.cmbAudioCodecs.Enabled = AppHost.Settings.EnableAudio;
+		    this.cmbWmvAudioFormats.Enabled = AppHost.Settings.EnableAudio;
+            this.rbLiveAudio.Enabled = AppHost.Settings.EnableAudio;
+            this.cmbAudioDevices.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
+            this.cmbAudioLines.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
+            this.rbAudioFromFile.Enabled = AppHost.Settings.EnableAudio;
+    		this.tbAudioTrack.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
+    		this.btnBrowse.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
             
 
             // Setting SelectedItem to a string not in the list leaves the align combo with no
             // selection.
-            this.cmbMovieAlign.SelectedItem = MainForm.Settings.MovieAlign;
+            this.cmbMovieAlign.SelectedItem = AppHost.Settings.MovieAlign;
 
-            this.cbChangeBackColor.Checked = MainForm.Settings.ChangeBackColor;
-            this.ccBackColor.ForeColor = MainForm.Settings.BackColor;
-            this.ccBackColor.Enabled = MainForm.Settings.ChangeBackColor;
+            this.cbChangeBackColor.Checked = AppHost.Settings.ChangeBackColor;
+            this.ccBackColor.ForeColor = AppHost.Settings.BackColor;
+            this.ccBackColor.Enabled = AppHost.Settings.ChangeBackColor;
 
 
 
@@ -313,7 +313,7 @@ namespace Bytescout.SwfToVideoScout
         private void cmbOutputFormat_SelectedIndexChanged(object sender, EventArgs e)
         {
             
-            MainForm.Settings.OutputFormat = (OutputFormat)cmbOutputFormat.SelectedIndex;
+            AppHost.Settings.OutputFormat = (OutputFormat)cmbOutputFormat.SelectedIndex;
             
             InitForm();
         }
@@ -324,10 +324,10 @@ namespace Bytescout.SwfToVideoScout
         /// </summary>
         private void cmbVideoCodecs_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (MainForm.Settings.OutputFormat == OutputFormat.WMV)
-                MainForm.Settings.WmvVideoCodec = cmbVideoCodecs.SelectedItem.ToString();
-            else if (MainForm.Settings.OutputFormat == OutputFormat.AVI)
-                MainForm.Settings.AviVideoCodec = cmbVideoCodecs.SelectedItem.ToString();
+            if (AppHost.Settings.OutputFormat == OutputFormat.WMV)
+                AppHost.Settings.WmvVideoCodec = cmbVideoCodecs.SelectedItem.ToString();
+            else if (AppHost.Settings.OutputFormat == OutputFormat.AVI)
+                AppHost.Settings.AviVideoCodec = cmbVideoCodecs.SelectedItem.ToString();
             InitForm();
         }
 
@@ -336,17 +336,17 @@ namespace Bytescout.SwfToVideoScout
         /// </summary>
         private void cmbAudioCodecs_SelectedIndexChanged(object sender, EventArgs e)
         {
-            if (MainForm.Settings.OutputFormat == OutputFormat.WMV)
-                MainForm.Settings.WmvAudioCodec = cmbAudioCodecs.SelectedItem.ToString();
+            if (AppHost.Settings.OutputFormat == OutputFormat.WMV)
+                AppHost.Settings.WmvAudioCodec = cmbAudioCodecs.SelectedItem.ToString();
             else
-                MainForm.Settings.AviAudioCodec = cmbAudioCodecs.SelectedItem.ToString();
+                AppHost.Settings.AviAudioCodec = cmbAudioCodecs.SelectedItem.ToString();
             // The form is rebuilt so that the WMV audio format list is reloaded for the new codec.
             InitForm();
         }
 
         private void cmbWmvAudioFormats_SelectedIndexChanged(object sender, EventArgs e)
         {
-            MainForm.Settings.WmvAudioFormat = cmbWmvAudioFormats.SelectedIndex;
+            AppHost.Settings.WmvAudioFormat = cmbWmvAudioFormats.SelectedIndex;
         }
         
         /// <summary>
@@ -355,15 +355,15 @@ namespace Bytescout.SwfToVideoScout
         /// </summary>
         private void cbEnableAudio_CheckedChanged(object sender, EventArgs e)
         {
-            MainForm.Settings.EnableAudio = cbEnableAudio.Checked;
-            this.cmbAudioCodecs.Enabled = MainForm.Settings.EnableAudio;
-            this.cmbWmvAudioFormats.Enabled = MainForm.Settings.EnableAudio;
-            this.rbLiveAudio.Enabled = MainForm.Settings.EnableAudio;
-            this.cmbAudioDevices.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
-            this.cmbAudioLines.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
-            this.rbAudioFromFile.Enabled = MainForm.Settings.EnableAudio;
-            this.tbAudioTrack.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
-            this.btnBrowse.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
+            AppHost.Settings.EnableAudio = cbEnableAudio.Checked;
+            this.cmbAudioCodecs.Enabled = AppHost.Settings.EnableAudio;
+            this.cmbWmvAudioFormats.Enabled = AppHost.Settings.EnableAudio;
+            this.rbLiveAudio.Enabled = AppHost.Settings.EnableAudio;
+            this.cmbAudioDevices.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
+            this.cmbAudioLines.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
+            this.rbAudioFromFile.Enabled = AppHost.Settings.EnableAudio;
+            this.tbAudioTrack.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
+            this.btnBrowse.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
         }
 
         /// <summary>
@@ -374,12 +374,12 @@ namespace Bytescout.SwfToVideoScout
         {
             if(rbLiveAudio.Checked)
             {
-                MainForm.Settings.UseAudioFromFile = false;
-                this.cmbAudioDevices.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
-                this.cmbAudioLines.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
+                AppHost.Settings.UseAudioFromFile = false;
+                this.cmbAudioDevices.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
+                this.cmbAudioLines.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
 
-                this.tbAudioTrack.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
-                this.btnBrowse.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
+                this.tbAudioTrack.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
+                this.btnBrowse.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
             }
         }
 
@@ -387,12 +387,12 @@ namespace Bytescout.SwfToVideoScout
         {
             if(rbAudioFromFile.Checked)
             {
-                MainForm.Settings.UseAudioFromFile = true;
-                this.cmbAudioDevices.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
-                this.cmbAudioLines.Enabled = MainForm.Settings.EnableAudio && !MainForm.Settings.UseAudioFromFile;
+                AppHost.Settings.UseAudioFromFile = true;
+                this.cmbAudioDevices.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
+                this.cmbAudioLines.Enabled = AppHost.Settings.EnableAudio && !AppHost.Settings.UseAudioFromFile;
 
-                this.tbAudioTrack.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
-                this.btnBrowse.Enabled = MainForm.Settings.EnableAudio && MainForm.Settings.UseAudioFromFile;
+                this.tbAudioTrack.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
+                this.btnBrowse.Enabled = AppHost.Settings.EnableAudio && AppHost.Settings.UseAudioFromFile;
             }
         }
 
@@ -400,18 +400,18 @@ namespace Bytescout.SwfToVideoScout
         {
             // The align combo only holds strings, so the cast holds for any selection. With no
             // selection the value is null.
-            MainForm.Settings.MovieAlign = (string)cmbMovieAlign.SelectedItem;
+            AppHost.Settings.MovieAlign = (string)cmbMovieAlign.SelectedItem;
         }
 
         private void cbChangeBackColor_CheckedChanged(object sender, EventArgs e)
         {
-            MainForm.Settings.ChangeBackColor = this.cbChangeBackColor.Checked;
-            this.ccBackColor.Enabled = MainForm.Settings.ChangeBackColor;
+            AppHost.Settings.ChangeBackColor = this.cbChangeBackColor.Checked;
+            this.ccBackColor.Enabled = AppHost.Settings.ChangeBackColor;
         }
 
         private void ccBackColor_ForeColorChanged(object sender, EventArgs e)
         {
-            MainForm.Settings.BackColor = ccBackColor.ForeColor;
+            AppHost.Settings.BackColor = ccBackColor.ForeColor;
         }
 
 
@@ -430,13 +430,13 @@ namespace Bytescout.SwfToVideoScout
 				int height = Int32.Parse(this.tbHeight.Text);
 				float fps  = float.Parse(this.cmbFPS.Text);
 
-                MainForm.Settings.VideoWidth = width;
-                MainForm.Settings.VideoHeight = height;
-                MainForm.Settings.VideoFPS = fps;
+                AppHost.Settings.VideoWidth = width;
+                AppHost.Settings.VideoHeight = height;
+                AppHost.Settings.VideoFPS = fps;
 
                 // The audio file path is stored only here, so a path typed into the box is kept
                 // only when the close succeeds.
-                MainForm.Settings.AudioTrack = tbAudioTrack.Text;
+                AppHost.Settings.AudioTrack = tbAudioTrack.Text;
 
 
 			}
@@ -575,12 +575,12 @@ namespace Bytescout.SwfToVideoScout
 		/// </summary>
 		private void btnBrowse_Click(object sender, System.EventArgs e)
 		{
-			openFileDialog1.InitialDirectory = MainForm.Settings.LastUsedFolder3;
+			openFileDialog1.InitialDirectory = AppHost.Settings.LastUsedFolder3;
 			
 			if(openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
                 tbAudioTrack.Text = openFileDialog1.FileName;
-				MainForm.Settings.LastUsedFolder3 = Path.GetDirectoryName(openFileDialog1.FileName);
+				AppHost.Settings.LastUsedFolder3 = Path.GetDirectoryName(openFileDialog1.FileName);
 			}
         }
 
@@ -591,7 +591,7 @@ namespace Bytescout.SwfToVideoScout
         private void cmbAudioDevices_SelectedIndexChanged(object sender, EventArgs e)
         {
             m_SwfToVideo.CurrentAudioDeviceName = (string)cmbAudioDevices.SelectedItem;
-            MainForm.Settings.AudioDevice = m_SwfToVideo.CurrentAudioDeviceName;
+            AppHost.Settings.AudioDevice = m_SwfToVideo.CurrentAudioDeviceName;
 
             cmbAudioLines.Items.Clear();
             for (int i = 0; i < m_SwfToVideo.CurrentAudioDeviceLineCount; i++)
@@ -600,7 +600,7 @@ namespace Bytescout.SwfToVideoScout
             // Restore the saved line by name. If it is missing, use the device's current line, or
             // an empty name when the device has no lines.
             for (int i = 0; i < cmbAudioLines.Items.Count; i++ )
-                if(cmbAudioLines.Items[i].ToString() == MainForm.Settings.AudioLine)
+                if(cmbAudioLines.Items[i].ToString() == AppHost.Settings.AudioLine)
                 {
                     cmbAudioLines.SelectedIndex = i;
                     break;
@@ -611,27 +611,25 @@ namespace Bytescout.SwfToVideoScout
                 if(m_SwfToVideo.CurrentAudioDeviceLineCount > 0)
                 {
                     cmbAudioLines.SelectedItem = m_SwfToVideo.CurrentAudioDeviceLineName;
-                    MainForm.Settings.AudioLine = m_SwfToVideo.CurrentAudioDeviceLineName;
+                    AppHost.Settings.AudioLine = m_SwfToVideo.CurrentAudioDeviceLineName;
                 }
                 else
                 {
                     cmbAudioLines.SelectedItem = "";
-                    MainForm.Settings.AudioLine = "";
+                    AppHost.Settings.AudioLine = "";
                 }
             }
             
                 
         }
 
-        /// <summary>
-        /// The value saved here is the converter's current line name, not the text of the combo.
-        /// </summary>
         private void cmbAudioLines_SelectedIndexChanged(object sender, EventArgs e)
         {
+            m_SwfToVideo.CurrentAudioDeviceLineName = (string)cmbAudioLines.SelectedItem;
             if (m_SwfToVideo.CurrentAudioDeviceLineCount > 0)
-                MainForm.Settings.AudioLine = m_SwfToVideo.CurrentAudioDeviceLineName;
+                AppHost.Settings.AudioLine = m_SwfToVideo.CurrentAudioDeviceLineName;
             else
-                MainForm.Settings.AudioLine = "";
+                AppHost.Settings.AudioLine = "";
         }
 
 		protected override void Dispose( bool disposing )

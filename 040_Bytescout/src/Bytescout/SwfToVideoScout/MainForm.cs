@@ -444,7 +444,7 @@ namespace Bytescout.SwfToVideoScout
          this.btnProfile.Text = "Load profil&e";
          this.btnProfile.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
          this.btnProfile.UseVisualStyleBackColor = true;
-         this.btnProfile.Visible = false;
+         this.btnProfile.Visible = true;
          this.btnProfile.Click += new System.EventHandler(this.btnProfile_Click);
          // 
          // linkLabel1

@@ -42,18 +42,18 @@ namespace Bytescout.SwfToVideoScout
         {
             InitializeComponent();
 
-            cbExplore.Checked = G.WizardWindow.WizardParams.ExploreOutputFolder;
-            rbRestart.Checked = G.WizardWindow.WizardParams.FinalAction == FinalActions.StartAgain;
-            rbNothing.Checked = G.WizardWindow.WizardParams.FinalAction != FinalActions.StartAgain;
+            cbExplore.Checked = AppHost.Settings.ExploreOutputFolder;
+            rbRestart.Checked = AppHost.Settings.FinalAction == FinalActions.StartAgain;
+            rbNothing.Checked = AppHost.Settings.FinalAction != FinalActions.StartAgain;
 
             lnkOutputFolder.LinkClicked += new LinkLabelLinkClickedEventHandler(lnkOutputFolder_LinkClicked);
             cbExplore.CheckedChanged += new EventHandler(cbExplore_CheckedChanged);
             rbRestart.CheckedChanged += new EventHandler(rb_CheckedChanged);
             rbNothing.CheckedChanged += new EventHandler(rb_CheckedChanged);
 
-            G.WizardWindow.Progress += new ProgressEventHandler(_WizardWindow_Progress);
-            G.WizardWindow.UserActionRequired += new UserActionRequiredEventHandler(_WizardWindow_UserActionRequired);
-			G.WizardWindow.FileExists += new FileExistsEventHandler(_WizardWindow_FileExists);
+            AppHost.Progress += new ProgressEventHandler(_WizardWindow_Progress);
+            AppHost.UserActionRequired += new UserActionRequiredEventHandler(_WizardWindow_UserActionRequired);
+			AppHost.FileExists += new FileExistsEventHandler(_WizardWindow_FileExists);
         }
 
         protected override void Dispose(bool disposing)
@@ -66,7 +66,7 @@ namespace Bytescout.SwfToVideoScout
 				{
 					// The device context was taken from _grfx in OnVisibleChanged and must be
 					// released before the Graphics object is disposed, otherwise disposing throws.
-					_grfx.ReleaseHdc(G.WizardWindow.NativeGraphicsPreviewHdc);
+					_grfx.ReleaseHdc(AppHost.NativeGraphicsPreviewHdc);
 					_grfx.Dispose();
 					_grfx = null;
 				}
@@ -78,8 +78,8 @@ namespace Bytescout.SwfToVideoScout
         {
             if(Visible)
             {
-                if(G.WizardWindow.WizardParams.SWFConversionModeType == SWFConversionModeType.SeekFrameSequenceRanged &&
-                    G.WizardWindow.WizardParams.OutputFormat < OutputFormats.AVI)
+                if(AppHost.Settings.SWFConversionModeType == SWFConversionModeType.SeekFrameSequenceRanged &&
+                    AppHost.Settings.OutputFormat < OutputFormat.AVI)
                 {
                     btnFinishCurrent.Enabled = true;
 					preview.Visible = true;
@@ -87,8 +87,8 @@ namespace Bytescout.SwfToVideoScout
 					// formats below AVI. The raw HDC and the size are handed to the wizard window
 					// so that the converter can draw directly into the picture box.
 					_grfx = preview.CreateGraphics();	
-					G.WizardWindow.NativeGraphicsPreviewHdc = _grfx.GetHdc();                    
-					G.WizardWindow.NativeGraphicsPreviewSize = preview.Size;
+					AppHost.NativeGraphicsPreviewHdc = _grfx.GetHdc();                    
+					AppHost.NativeGraphicsPreviewSize = preview.Size;
 					// Drops the placeholder label left by an earlier showing of the page. If it
 					// stayed, the docked label would cover the live preview.
 					if(_noPreview != null)
@@ -104,7 +104,7 @@ namespace Bytescout.SwfToVideoScout
                 	// The stop button stays enabled for AVI and later formats even when there is
                 	// no preview. It is disabled only for formats below AVI that are not converted
                 	// in ranged seek mode.
-                	if( G.WizardWindow.WizardParams.OutputFormat >= OutputFormats.AVI)
+                	if( AppHost.Settings.OutputFormat >= OutputFormat.AVI)
                 	{
                 		btnFinishCurrent.Enabled = true;
 					}
@@ -118,7 +118,7 @@ namespace Bytescout.SwfToVideoScout
 					{
 						// The same release-then-dispose order applies here, and clearing _grfx
 						// prevents a second release when the page is disposed.
-						_grfx.ReleaseHdc(G.WizardWindow.NativeGraphicsPreviewHdc);
+						_grfx.ReleaseHdc(AppHost.NativeGraphicsPreviewHdc);
 						_grfx.Dispose();
 						_grfx = null;
 					}
@@ -210,10 +210,11 @@ namespace Bytescout.SwfToVideoScout
         public void Done()
         {
             _stop = false;
+            AppHost.ExecuteConversion();
             grpWhatsNext.Visible = true;
             lblFinish.Visible = true;
             lnkOutputFolder.Visible = true;
-            lnkOutputFolder.Text = G.WizardWindow.WizardParams.OutputDirectory;
+            lnkOutputFolder.Text = AppHost.Settings.OutputDirectory;
         }
 
         void lnkOutputFolder_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
@@ -233,12 +234,12 @@ namespace Bytescout.SwfToVideoScout
 
         void cbExplore_CheckedChanged(object sender, EventArgs e)
         {
-            G.WizardWindow.WizardParams.ExploreOutputFolder = cbExplore.Checked;
+            AppHost.Settings.ExploreOutputFolder = cbExplore.Checked;
         }
 
         void rb_CheckedChanged(object sender, EventArgs e)
         {
-            G.WizardWindow.WizardParams.FinalAction = rbRestart.Checked ? FinalActions.StartAgain : FinalActions.Close;
+            AppHost.Settings.FinalAction = rbRestart.Checked ? FinalActions.StartAgain : FinalActions.Close;
         }
 
         public void Stop()
@@ -260,7 +261,7 @@ namespace Bytescout.SwfToVideoScout
         {
             // This only raises a flag on the wizard window. Stop is a separate path that cancels
             // through the progress callback.
-            G.WizardWindow.FinishImmediatly = true;
+            AppHost.FinishImmediatly = true;
         }
 
         void lvLog_SizeChanged(object sender, EventArgs e)

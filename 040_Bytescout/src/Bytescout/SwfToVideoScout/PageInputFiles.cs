@@ -9,7 +9,7 @@ namespace Bytescout.SwfToVideoScout
 
 	/// <summary>
 	/// Page where the user builds the list of input movies. Every row's Tag is the matching
-	/// InputFile in AppSettings.InputFiles, and every add or remove path changes both together.
+	/// InputFile in AppHost.InputFiles, and every add or remove path changes both together.
 	/// </summary>
 	public class PageInputFiles : UserControl
 	{
@@ -271,18 +271,18 @@ namespace Bytescout.SwfToVideoScout
 
             // Column widths come from the settings that lvFiles_ColumnWidthChanged keeps up to
             // date.
-            lvFiles.Columns[0].Width = AppSettings.Settings.Column1Width;
-            lvFiles.Columns[1].Width = AppSettings.Settings.Column2Width;
+            lvFiles.Columns[0].Width = AppHost.Settings.Column1Width;
+            lvFiles.Columns[1].Width = AppHost.Settings.Column2Width;
             // The saved list is rebuilt with its first item selected. With an empty list nothing
             // is selected, so Items[0] is never read.
-            if (AppSettings.InputFiles.Count > 0)
+            if (AppHost.InputFiles.Count > 0)
             {
-                for (int i = 0; i < AppSettings.InputFiles.Count; i++)
+                for (int i = 0; i < AppHost.InputFiles.Count; i++)
                 {
-                    InputFile inputFile = AppSettings.InputFiles[i];
+                    InputFile inputFile = AppHost.InputFiles[i];
                     ListViewItem item = lvFiles.Items.Add(Path.GetFileName(inputFile.Path));
                     item.SubItems.Add(GetFileSize(new FileInfo(inputFile.Path).Length));
-                    item.Tag = AppSettings.InputFiles[i];
+                    item.Tag = AppHost.InputFiles[i];
                 }
                 lvFiles.Items[0].Selected = true;
                 lvFiles.Items[0].EnsureVisible();
@@ -352,7 +352,7 @@ namespace Bytescout.SwfToVideoScout
         /// </summary>
         private void BrowseFolder(bool includeSubfolders)
 	    {
-            string lastfolder = AppSettings.Settings.LastUsedFolder1;
+            string lastfolder = AppHost.Settings.LastUsedFolder1;
 	        if (String.IsNullOrEmpty(lastfolder))
 	        {
                 folderBrowserDialog1.SelectedPath =
@@ -370,7 +370,7 @@ namespace Bytescout.SwfToVideoScout
                 string[] extensions = { ".swf",".flv" };
 			    // The picked folder is remembered as soon as the dialog returns OK, even if no
 			    // matching file is found.
-			    AppSettings.Settings.LastUsedFolder1 = folderBrowserDialog1.SelectedPath;
+			    AppHost.Settings.LastUsedFolder1 = folderBrowserDialog1.SelectedPath;
 				DirectoryInfo d = new DirectoryInfo( folderBrowserDialog1.SelectedPath );
 				ListViewItem firstItem = null;
 				this.Cursor = Cursors.WaitCursor;
@@ -427,7 +427,7 @@ namespace Bytescout.SwfToVideoScout
                         // keeps only files whose extension is exactly .swf or .flv.
                         if (String.Compare(Path.GetExtension(file.FullName), extension, StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            AppSettings.InputFiles.Add(new InputFile(file.FullName, frameworkFolder));
+                            AppHost.InputFiles.Add(new InputFile(file.FullName, frameworkFolder));
                             // Strip the root folder and the following separator so the list shows
                             // a path relative to the picked folder. For example, root C:\m and
                             // file C:\m\a\x.swf gives a\x.swf. This relies on every scanned file
@@ -437,7 +437,7 @@ namespace Bytescout.SwfToVideoScout
                             item.SubItems.Add(GetFileSize(file.Length));
                             // The InputFile just appended is the last element of the list, so it
                             // becomes this row's Tag and links the row to its settings entry.
-                            item.Tag = AppSettings.InputFiles[AppSettings.InputFiles.Count - 1];
+                            item.Tag = AppHost.InputFiles[AppHost.InputFiles.Count - 1];
 
                             if (firstItem == null)
                                 firstItem = item;
@@ -468,7 +468,7 @@ namespace Bytescout.SwfToVideoScout
 		private void btnAddFiles_Click(object sender, System.EventArgs e)
 		{
 			ListViewItem firstItem = null;
-		    string lastfolder = AppSettings.Settings.LastUsedFolder2;
+		    string lastfolder = AppHost.Settings.LastUsedFolder2;
 			if (String.IsNullOrEmpty(lastfolder))
 			{
 				openFileDialog1.InitialDirectory =
@@ -486,12 +486,12 @@ namespace Bytescout.SwfToVideoScout
 				{
 					foreach (String file in openFileDialog1.FileNames)
 					{
-						AppSettings.InputFiles.Add(new InputFile(file));
+						AppHost.InputFiles.Add(new InputFile(file));
 						ListViewItem item = lvFiles.Items.Add(Path.GetFileName(file));
 						item.SubItems.Add(GetFileSize(new FileInfo(file).Length));
 						// Same pairing as the folder scan: the row's Tag is the entry just
-						// appended to AppSettings.InputFiles.
-						item.Tag = AppSettings.InputFiles[AppSettings.InputFiles.Count - 1];
+						// appended to AppHost.InputFiles.
+						item.Tag = AppHost.InputFiles[AppHost.InputFiles.Count - 1];
 
 					    if (firstItem == null)
 					        firstItem = item;
@@ -504,7 +504,7 @@ namespace Bytescout.SwfToVideoScout
 						// The folder of the first chosen file is remembered for the next time the
 						// file dialog opens. It is separate from the folder remembered by
 						// BrowseFolder.
-						AppSettings.Settings.LastUsedFolder2 = Path.GetDirectoryName(((InputFile)firstItem.Tag).Path);
+						AppHost.Settings.LastUsedFolder2 = Path.GetDirectoryName(((InputFile)firstItem.Tag).Path);
                     }
 				}
 				finally
@@ -520,7 +520,7 @@ namespace Bytescout.SwfToVideoScout
 		{
 			if (lvFiles.SelectedItems.Count > 0)
 			{
-			    if (!AppSettings.Settings.DoNotAskRemove)
+			    if (!AppHost.Settings.DoNotAskRemove)
 			    {
                     using (CustomMessageBox2 dlg = new CustomMessageBox2("Remove", "Are you sure to remove selected files from the list?"))
                     {
@@ -528,7 +528,7 @@ namespace Bytescout.SwfToVideoScout
                         // "Do not ask" is saved whatever the answer, so later removals skip this
                         // dialog.
                         if (dlg.DoNotAsk)
-                            AppSettings.Settings.DoNotAskRemove = true;
+                            AppHost.Settings.DoNotAskRemove = true;
 
                         // Only an explicit No cancels; any other result goes on with the removal.
                         if (dlg.DialogResult == DialogResult.No)
@@ -544,8 +544,8 @@ namespace Bytescout.SwfToVideoScout
 					{
 						int itemIndex = lvFiles.SelectedIndices[i];
                         // Tag holds the same InputFile object that was added to
-                        // AppSettings.InputFiles, so the settings list and the view stay in step.
-                        AppSettings.InputFiles.Remove((InputFile) lvFiles.Items[itemIndex].Tag);
+                        // AppHost.InputFiles, so the settings list and the view stay in step.
+                        AppHost.InputFiles.Remove((InputFile) lvFiles.Items[itemIndex].Tag);
 						lvFiles.Items.RemoveAt(itemIndex);
 					} 
 					lvFiles.Select();
@@ -559,13 +559,13 @@ namespace Bytescout.SwfToVideoScout
 
 		private void btnClear_Click(object sender, System.EventArgs e)
 		{
-			if (!AppSettings.Settings.DoNotAskClear)
+			if (!AppHost.Settings.DoNotAskClear)
 			{
                 using (CustomMessageBox2 dlg = new CustomMessageBox2("Clear", "Are you sure to clear the list?"))
                 {
                     dlg.ShowDialog();
                     if (dlg.DoNotAsk)
-                        AppSettings.Settings.DoNotAskClear = true;
+                        AppHost.Settings.DoNotAskClear = true;
 
                     // Only an explicit No cancels the clear. "Do not ask" above is kept whatever
                     // the answer.
@@ -574,7 +574,7 @@ namespace Bytescout.SwfToVideoScout
                 }
 			}
 			lvFiles.Items.Clear();
-            AppSettings.InputFiles.Clear();
+            AppHost.InputFiles.Clear();
 		}
 
 		private static string GetFileSize(double size)
@@ -629,13 +629,13 @@ namespace Bytescout.SwfToVideoScout
 		/// </summary>
 		public void Reset()
 		{
-            AppSettings.InputFiles.Clear();
+            AppHost.InputFiles.Clear();
 			lvFiles.Items.Clear();
 		}
 
 		private void linkOpenOutputFolder_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
 		{
-            string folder = AppSettings.Settings.OutputDirectory;
+            string folder = AppHost.Settings.OutputDirectory;
             // With no output folder set, a fixed folder under the user's documents is opened
             // instead.
             if (String.IsNullOrEmpty(folder))
@@ -704,13 +704,13 @@ namespace Bytescout.SwfToVideoScout
                     if (!String.IsNullOrEmpty(dlg.InputText))
                     {
                         string path = dlg.InputText;
-                        AppSettings.InputFiles.Add(new InputFile(path));
+                        AppHost.InputFiles.Add(new InputFile(path));
                         ListViewItem item = lvFiles.Items.Add(path);
                         // No size can be read for a URL, so "?" stands in the size column.
                         item.SubItems.Add("?");
                         // A URL is added as typed, with no check. The full text is shown instead
                         // of a file name.
-                        item.Tag = AppSettings.InputFiles[AppSettings.InputFiles.Count - 1];
+                        item.Tag = AppHost.InputFiles[AppHost.InputFiles.Count - 1];
                     }
                 }
 
@@ -723,8 +723,8 @@ namespace Bytescout.SwfToVideoScout
 		/// </summary>
 		private void lvFiles_ColumnWidthChanged(object sender, ColumnWidthChangedEventArgs e)
 		{
-			AppSettings.Settings.Column1Width = lvFiles.Columns[0].Width;
-            AppSettings.Settings.Column2Width = lvFiles.Columns[1].Width;
+			AppHost.Settings.Column1Width = lvFiles.Columns[0].Width;
+            AppHost.Settings.Column2Width = lvFiles.Columns[1].Width;
 		}
 	}
 }
