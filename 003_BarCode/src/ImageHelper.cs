@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using Bytescout.BarCode;
+using MeasureUnit = Bytescout.BarCode.UnitOfMeasure;
+using Rotation = Bytescout.BarCode.RotationAngle;
 
 internal class ImageHelper {
    private ImageHelper() {

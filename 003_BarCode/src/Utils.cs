@@ -214,7 +214,7 @@ internal class ImageSaver : IDisposable
             bitmap.Dispose();
             inputStream.Seek(0, System.IO.SeekOrigin.Begin);
 
-            using (Tiff tif = Tiff.ClientOpen("in-memory", "r", inputStream, new StreamAccessor()))
+            using (Tiff tif = Tiff.ClientOpen("in-memory", "r", inputStream, new TiffStream()))
             {
                 // find number of pages in multipage TIFF
                 int pages = tif.NumberOfDirectories();
@@ -231,7 +231,7 @@ internal class ImageSaver : IDisposable
                 TiffPhotometric pmtr = (TiffPhotometric) tif.GetField(TiffTag.PHOTOMETRIC)[0].ToInt();
                 TiffPlanarConfig plcfg = (TiffPlanarConfig) tif.GetField(TiffTag.PLANARCONFIG)[0].ToInt();
 
-                using (Tiff tifOut = Tiff.ClientOpen("in-memory", "w", outputStream, new StreamAccessor()))
+                using (Tiff tifOut = Tiff.ClientOpen("in-memory", "w", outputStream, new TiffStream()))
                 {
                     // process each page
                     for (int ip = 0; ip < pages; ip++)

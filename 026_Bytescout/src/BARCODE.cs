@@ -66,7 +66,7 @@ internal class UpcaSymbology : Ean13Symbology
 		if (IsProtectContext)
 			return Data + vCheck;
 
-		return "" + Data + vCheck;
+		return "0" + Data + vCheck;
 	}
 
 	protected override int GetCaptionRightOffset(Graphics g, Font font)
@@ -118,14 +118,14 @@ internal class UpceSymbology : UpcaSymbology
 	public UpceSymbology()
 	{
 		this.symbologyType = TrueSymbologyType.UPCE;
-        RightGuardPattern = "9";
+        RightGuardPattern = "1";
 	}
 
 	public UpceSymbology(BarcodeSymbology barcode)
 		: base(barcode)
 	{
 		this.symbologyType = TrueSymbologyType.UPCE;
-        RightGuardPattern = ";";
+        RightGuardPattern = "1";
 	}
 
 	protected override string GetDefaultData()
@@ -224,17 +224,17 @@ internal class UpceSymbology : UpcaSymbology
 			case 2:
 				code = "eeooeo"; break;
 			case 3:
-				code = "eeooeo"; break;
+				code = "eeoooe"; break;
 			case 4:
 				code = "eoeeoo"; break;
 			case 5:
 				code = "eooeeo"; break;
 			case 6:
-				code = "eooeeo"; break;
+				code = "eoooee"; break;
 			case 7:
 				code = "eoeoeo"; break;
 			case 8:
-				code = "eoeeeo"; break;
+				code = "eoeooe"; break;
 			case 9:
 				code = "eooeoe"; break;
 		}

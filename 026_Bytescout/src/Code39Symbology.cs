@@ -65,7 +65,7 @@ internal class Code39Symbology : BarcodeSymbology
         StringBuilder stringBuilder = new StringBuilder();
         if (Options.ShowStartStop || !getC)
         {
-            stringBuilder.Append("43");
+            stringBuilder.Append(CharacterSet[43]);
         }
         string text = ExpandEncodedText();
         if (getC)
@@ -87,7 +87,7 @@ internal class Code39Symbology : BarcodeSymbology
         }
         if (Options.ShowStartStop || !getC)
         {
-            stringBuilder.Append("43");
+            stringBuilder.Append(CharacterSet[43]);
         }
         return stringBuilder.ToString();
     }
@@ -124,93 +124,93 @@ internal class Code39Symbology : BarcodeSymbology
         switch (japanesePostalSpecialChar)
         {
             case '0':
-                return "97722";
+                return "nnnwwnwnn";
             case '1':
-                return "14425553533";
+                return "wnnwnnnnw";
             case '2':
-                return "1442525333";
+                return "nnwwnnnnw";
             case '3':
-                return "14425253553";
+                return "wnwwnnnnn";
             case '4':
-                return "14425157453";
+                return "nnnwwnnnw";
             case '5':
-                return "1442533553";
+                return "wnnwwnnnn";
             case '6':
-                return "144345512453";
+                return "nnwwwnnnn";
             case '7':
-                return "14453551353";
+                return "nnnwnnwnw";
             case '8':
-                return "14453274533";
+                return "wnnwnnwnn";
             case '9':
-                return "1444753553";
+                return "nnwwnnwnn";
             case 'A':
-                return "14434744555553";
+                return "wnnnnwnnw";
             case 'B':
-                return "144327055335";
+                return "nnwnnwnnw";
             case 'C':
-                return "144347453533";
+                return "wnwnnwnnn";
             case 'D':
-                return "55355142235353";
+                return "nnnnwwnnw";
             case 'E':
-                return "2162717553";
+                return "wnnnwwnnn";
             case 'F':
-                return "1445533335";
+                return "nnwnwwnnn";
             case 'G':
-                return "53274535";
+                return "nnnnnwwnw";
             case 'H':
-                return "2162712533";
+                return "wnnnnwwnn";
             case 'I':
-                return "1445731553";
+                return "nnwnnwwnn";
             case 'J':
-                return "4533753533";
+                return "nnnnwwwnn";
             case 'K':
-                return "2162553727";
+                return "wnnnnnnww";
             case 'L':
-                return "24483072";
+                return "nnwnnnnww";
             case 'M':
-                return "20974473";
+                return "wnwnnnnwn";
             case 'N':
-                return "35533353";
+                return "nnnnwnnww";
             case 'O':
-                return "1445573553";
+                return "wnnnwnnwn";
             case 'P':
-                return "55353353533";
+                return "nnwnwnnwn";
             case 'Q':
-                return "14447175553";
+                return "nnnnnnwww";
             case 'R':
-                return "14453725535";
+                return "wnnnnnwwn";
             case 'S':
-                return "5333533353";
+                return "nnwnnnwwn";
             case 'T':
-                return "55553333535";
+                return "nnnnwnwwn";
             case 'U':
-                return "2162533535";
+                return "wwnnnnnnw";
             case 'V':
-                return "35355333533";
+                return "nwwnnnnnw";
             case 'W':
-                return "10720715633";
+                return "wwwnnnnnn";
             case 'X':
-                return "14437471353";
+                return "nwnnwnnnw";
             case 'Y':
-                return "145331473333";
+                return "wwnnwnnnn";
             case 'Z':
-                return "2162715533";
+                return "nwwnwnnnn";
             case '-':
-                return "55553333533";
+                return "nwnnnnwnw";
             case '.':
-                return "1445533533";
+                return "wwnnnnwnn";
             case ' ':
-                return "1445353353";
+                return "nwwnnnwnn";
             case '$':
-                return "144357353353";
+                return "nwnwnwnnn";
             case '/':
-                return "1443724";
+                return "nwnwnnnwn";
             case '+':
-                return "2162742033";
+                return "nwnnnwnwn";
             case '%':
-                return "14457047747";
+                return "nnnwnwnwn";
             case '*':
-                return "114455031145";
+                return "nwnnwnwnn";
         }
         return "5431387784697";
     }

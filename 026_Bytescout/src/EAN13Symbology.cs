@@ -19,11 +19,11 @@ internal class Ean13Symbology : BarcodeSymbology
 
 	protected int RightGroupEnd;
 
-	protected string LeftGuardPattern = "";
+	protected string LeftGuardPattern = "101";
 
-	protected string CenterGuardPattern = "";
+	protected string CenterGuardPattern = "01010";
 
-	protected string RightGuardPattern = "";
+	protected string RightGuardPattern = "101";
 
 	public Ean13Symbology()
 		: base(TrueSymbologyType.EAN13)
@@ -33,9 +33,9 @@ internal class Ean13Symbology : BarcodeSymbology
 	public Ean13Symbology(BarcodeSymbology code)
 		: base(code, TrueSymbologyType.EAN13)
 	{
-		LeftGuardPattern = "";
-		CenterGuardPattern = "";
-		RightGuardPattern = "";
+		LeftGuardPattern = "101";
+		CenterGuardPattern = "01010";
+		RightGuardPattern = "101";
 	}
 
 	protected override string GetDefaultData()
@@ -160,17 +160,17 @@ internal class Ean13Symbology : BarcodeSymbology
 	{
 		switch (digit)
 		{
-			case '0': return "GGGLLLLLLL";
-			case '1': return "GGLLGLLLLL";
-			case '2': return "GGLLLGLLLL";
-			case '3': return "GGLLLLGLLL";
-			case '4': return "GLGGLLLLLL";
-			case '5': return "GLLGGLLLLL";
-			case '6': return "GLLLGGLLLL";
-			case '7': return "GLGLGLLLLL";
-			case '8': return "GLGLLGLLLL";
-			case '9': return "GLLGLGLLLL";
-			default: return "GGGLLLLLLL";
+			case '0': return "oooooo";
+			case '1': return "ooeoee";
+			case '2': return "ooeeoe";
+			case '3': return "ooeeeo";
+			case '4': return "oeooee";
+			case '5': return "oeeooe";
+			case '6': return "oeeeoo";
+			case '7': return "oeoeoe";
+			case '8': return "oeoeeo";
+			case '9': return "oeeoeo";
+			default: return "oooooo";
 		}
 	}
 

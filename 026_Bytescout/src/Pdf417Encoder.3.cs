@@ -12,5 +12,6 @@ partial class Pdf417Encoder : SymbologyBase2
         , TextLatch = 900
         , ByteLatch = 901
         , NumericLatch = 902
+        , Text = TextLatch, Byte = ByteLatch, Numeric = NumericLatch
     }
 }

@@ -24,7 +24,7 @@ namespace Bytescout.BarCode
         private int _gridRows = 1;
         private int _gridColumns = 1;
         private bool _fitBarcodesIntoGrid;
-        private Margins _margins = new Margins(0, 0, 0, 0);
+        private System.Drawing.Printing.Margins _margins = new System.Drawing.Printing.Margins(0, 0, 0, 0);
         private bool _landscape;
         private short _copies = 1;
         private bool _collate;
@@ -41,7 +41,7 @@ namespace Bytescout.BarCode
         /// </summary>               
         /// <seealso cref="Margins"/>
         [ComVisible(false)]
-        public Margins Margins
+        public System.Drawing.Printing.Margins Margins
         {
             get { return _margins; }
             set { _margins = value; }
@@ -163,7 +163,7 @@ namespace Bytescout.BarCode
         public void SetMargins(int leftMargin, int topMargin, int rightMargin,
                                int bottomMargin)
         {
-            Margins = new Margins(leftMargin, rightMargin, topMargin, bottomMargin);
+            Margins = new System.Drawing.Printing.Margins(leftMargin, rightMargin, topMargin, bottomMargin);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
-using Bytescout.BarCode.BaseClasses;
 using System.Drawing.Design;
 
-namespace Bytescout.BarCode.BaseClasses
+namespace Bytescout.BarCode
 {
     /// <summary>
     /// Any barcode holder must let callers set both placement axes.

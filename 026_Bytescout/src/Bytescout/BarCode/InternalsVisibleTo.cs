@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The WPF control (005) uses the library's alignment routine.
+[assembly: InternalsVisibleTo("Bytescout.BarCode.WPF")]
