@@ -3,6 +3,13 @@ namespace Bytescout.Watermarking
 	public enum AbsoluteCoordinateUnits
 	{
 		Pixels,
-		Percents
+		Percents,
+		Pixel = Pixels,
+		RelativeInPercents = Percents,
+		// the engine places in pixels or percents only
+		Points = Pixels,
+		Inches = Pixels,
+		Centimeters = Pixels,
+		Millimeters = Pixels
 	}
 }

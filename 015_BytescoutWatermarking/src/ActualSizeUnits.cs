@@ -4,6 +4,11 @@ namespace Bytescout.Watermarking
 	{
 		inches,
 		cm,
-		mm
+		mm,
+		Inch = inches,
+		Inches = inches,
+		Centimeter = cm,
+		Centimeters = cm,
+		Millimeters = mm
 	}
 }

@@ -3,6 +3,8 @@ namespace Bytescout.Watermarking
 	public enum Destinations
 	{
 		SpecifiedDirectory,
-		SameDirectory
+		SameDirectory,
+		Directory = SpecifiedDirectory,
+		FixDetailedImage = SpecifiedDirectory
 	}
 }

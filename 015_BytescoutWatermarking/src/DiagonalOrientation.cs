@@ -3,6 +3,9 @@ namespace Bytescout.Watermarking
 	public enum DiagonalOrientation
 	{
 		FromBottomLeftToTopRight,
-		FromTopLeftToBottomRight
+		FromTopLeftToBottomRight,
+		UpRight = FromBottomLeftToTopRight,
+		TopLeftToBottomRight = FromTopLeftToBottomRight,
+		TopLeftBottomRight = FromTopLeftToBottomRight
 	}
 }

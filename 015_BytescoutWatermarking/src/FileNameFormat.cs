@@ -5,6 +5,7 @@ namespace Bytescout.Watermarking
 		FilenameWithExtension,
 		FileNameWithoutExtension,
 		FullPath,
-		Directory
+		Directory,
+		TitleOnly = FileNameWithoutExtension
 	}
 }

@@ -5,6 +5,7 @@ namespace Bytescout.Watermarking
 		WidthOnly,
 		HeightOnly,
 		WidthAndHeight,
-		DoNotKeepAspectRatio
+		DoNotKeepAspectRatio,
+		MaximalDimensionInPixels = WidthAndHeight
 	}
 }

@@ -3,6 +3,7 @@ namespace Bytescout.Watermarking
 	public enum FontSizeType
 	{
 		Percents,
-		Points
+		Points,
+		Cm = Percents
 	}
 }

@@ -18,6 +18,13 @@ namespace Bytescout.Watermarking
 		/// </summary>
 		public string Group;
 
+		/// <summary>
+		/// Start, whole form and parameter end of the counter macro, as in {{counter[0001]}}.
+		/// </summary>
+		internal static readonly string OpenFilenameMacro = Macros.Prefix + "counter";
+		internal static readonly string CloseFilenameMacro = Macros.Prefix + "counter" + Macros.Postfix;
+		internal const string CloseFilenameBracket = "]";
+
         internal Macro(string name, string group)
         {
             Name = name;

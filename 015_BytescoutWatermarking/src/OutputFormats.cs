@@ -7,6 +7,8 @@ namespace Bytescout.Watermarking
 		PNG,
 		TIFF,
 		BMP,
-		GIF
+		GIF,
+		SameAsInput = KeepOriginal,
+		Auto = KeepOriginal
 	}
 }

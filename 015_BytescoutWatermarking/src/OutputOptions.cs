@@ -3,6 +3,7 @@ namespace Bytescout.Watermarking
 	using System;
 	using System.IO;
 
+#if false // these enums stand in ResizeType.cs, ActualSizeUnits.cs and FitWithin.cs
 	/// <summary>
 	/// Resizing type - determines how exactly the settings are specified
 	/// </summary>
@@ -67,6 +68,7 @@ namespace Bytescout.Watermarking
 		/// </summary>
 		WidthAndHeight
 	}
+#endif
 
 	/// <summary>
 	/// Contains resizing, option and effect settings that will be applied to the output image

@@ -4,6 +4,7 @@ namespace Bytescout.Watermarking
 	{
 		Pixels,
 		Percentage,
-		Actual
+		Actual,
+		FitWithin = Pixels
 	}
 }

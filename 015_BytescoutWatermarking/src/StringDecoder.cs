@@ -10,6 +10,7 @@ internal sealed class StringDecoder
 
    public static string DecodeString(string text, int key)
    {
+      if (StringDecoder.GetResourceName().Length == 0) return text; // no key table is shipped: the text stays as given
       return StringDecoder.ResourceTable.Instance.Decode(text, key);
    }
 

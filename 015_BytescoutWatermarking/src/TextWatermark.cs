@@ -322,7 +322,7 @@ namespace Bytescout.Watermarking
                 };
                     graphics.TranslateTransform(drawPoint.X, drawPoint.Y);
                     graphics.RotateTransform((float)this.Angle);
-                    graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.World, pointFArray);
+                    using (System.Drawing.Drawing2D.Matrix worldTransform = graphics.Transform) worldTransform.TransformPoints(pointFArray); // libgdiplus has no Graphics.TransformPoints
                     RectangleF r = WatermarkBase.GetBounds(pointFArray);
                     boundingRect = (RectangleF)r;
                     switch (this.Alignment)

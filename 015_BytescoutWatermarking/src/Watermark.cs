@@ -658,7 +658,7 @@ namespace Bytescout.Watermarking
                     //align rect with the same transformations applied
                     g.TranslateTransform(watermarkPosition.X, watermarkPosition.Y);
                     g.RotateTransform(Angle);
-                    g.TransformPoints(CoordinateSpace.Page, CoordinateSpace.World, points);
+                    using (System.Drawing.Drawing2D.Matrix worldTransform = g.Transform) worldTransform.TransformPoints(points); // libgdiplus has no Graphics.TransformPoints
 
                     //get final rectangle representing the aligned box of rotated image
                     watermarkRect = GetBounds(points);

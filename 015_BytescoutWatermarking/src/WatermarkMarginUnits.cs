@@ -3,6 +3,8 @@ namespace Bytescout.Watermarking
 	public enum WatermarkMarginUnits
 	{
 		Pixels,
-		Percents
+		Percents,
+		Pixel = Pixels,
+		Millimeters = Pixels
 	}
 }

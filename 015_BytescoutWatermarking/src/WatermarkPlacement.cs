@@ -10,6 +10,8 @@ namespace Bytescout.Watermarking
 		MiddleRight,
 		BottomLeft,
 		BottomCenter,
-		BottomRight
+		BottomRight,
+		Top = TopCenter,
+		Bottom = BottomCenter
 	}
 }

@@ -190,7 +190,7 @@ namespace Bytescout.Watermarking
 			while(true)
 			{
 				count++;
-				result = string.Format("{0}\\{1}({2}){3}", directoryName, fileNameWoExt, count, extension);
+				result = Path.Combine(directoryName, string.Format("{0}({1}){2}", fileNameWoExt, count, extension));
 				if(!File.Exists(result))
 					break;
 			}
@@ -236,13 +236,13 @@ namespace Bytescout.Watermarking
 				string path;
 				string filename = "";
 
-				if (OutputOptions.Destination == OutputDestination.Directory)
+				if (OutputOptions.Destination == Destinations.Directory)
 					path = Path.GetFullPath(OutputOptions.OutputDirectory);
 				else
 					path = Path.GetDirectoryName(inputFile.InputFileName);
 
-				if (!path.EndsWith("\\"))
-					path += "\\";
+				if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
+					path += Path.DirectorySeparatorChar;
 
 				if (!string.IsNullOrEmpty(inputFile.OutputFileName))
 					filename = inputFile.OutputFileName;
@@ -309,6 +309,7 @@ namespace Bytescout.Watermarking
 			int originalHeight = bitmap.Height;
 			float originalHResolution = bitmap.HorizontalResolution;
 			float originalVResolution = bitmap.VerticalResolution;
+			if (originalHResolution <= 0 || originalVResolution <= 0) originalHResolution = originalVResolution = 96; // libgdiplus gives GIF frames 0 dpi
 			float ratio = 1.0f;
 			int newWidth = originalWidth;
 			int newHeight = originalHeight;
@@ -545,6 +546,7 @@ namespace Bytescout.Watermarking
 
 			float originalHResolution = bitmap.HorizontalResolution;
 			float originalVResolution = bitmap.VerticalResolution;
+			if (originalHResolution <= 0 || originalVResolution <= 0) originalHResolution = originalVResolution = 96; // libgdiplus gives GIF frames 0 dpi
 
 			// texture overlays
 			if ((OutputOptions.Effects & Effects.TextureWeaveLight) == Effects.TextureWeaveLight &&
@@ -782,7 +784,7 @@ namespace Bytescout.Watermarking
 							foreach (PropertyItem pi in inputImageFile.propertyItems)
 								resultImage.SetPropertyItem(pi);
 						}
-						catch (ArgumentException)
+						catch (Exception e) when (e is ArgumentException || e is NotSupportedException) // Mono cannot write property items
 						{
 						}
 					}
@@ -889,7 +891,7 @@ namespace Bytescout.Watermarking
 						inputImageFile.Image.SetPropertyItem(pi);
 					}
 				}
-				catch (ArgumentException)
+				catch (Exception e) when (e is ArgumentException || e is NotSupportedException) // Mono cannot write property items
 				{
 				}
 			}
@@ -1025,7 +1027,7 @@ namespace Bytescout.Watermarking
 					foreach (PropertyItem pi in inputImageFile.propertyItems)
 						inputImageFile.Image.SetPropertyItem(pi);
 				}
-				catch (ArgumentException)
+				catch (Exception e) when (e is ArgumentException || e is NotSupportedException) // Mono cannot write property items
 				{
 				}
 			}
@@ -1101,7 +1103,7 @@ namespace Bytescout.Watermarking
 			bool abort = false;
 
 			DateTime now = DateTime.Now;
-			string backupDirPart = string.Format("\\~Backup_{0:0000}{1:00}{2:00}_{3:00}{4:00}\\", "http://www.", now.Year, now.Month, now.Day, now.Hour, now.Minute);
+			string backupDirPart = Path.DirectorySeparatorChar + string.Format("~Backup_{0:0000}{1:00}{2:00}_{3:00}{4:00}", now.Year, now.Month, now.Day, now.Hour, now.Minute);
 			FileExistsAction fileExistsAction = OutputOptions.FileExistsAction;
 
 			if (imageIndex < -1)
@@ -1169,7 +1171,7 @@ namespace Bytescout.Watermarking
 								{
 									if (OutputOptions.FixOutputFileExtensionIfNeeded)
 									{
-										outputFilename = Path.GetDirectoryName(outputFilename) + "\\" + Path.GetFileNameWithoutExtension(outputFilename) + ".002" + GetFormatExtension(outputFormat);
+										outputFilename = Path.Combine(Path.GetDirectoryName(outputFilename), Path.GetFileNameWithoutExtension(outputFilename) + GetFormatExtension(outputFormat));
 									}
 
 									// replace uppercase and lowercase extensions
@@ -1206,7 +1208,7 @@ namespace Bytescout.Watermarking
 											string filename = Path.GetFileName(outputFilename);
 											if (!Directory.Exists(path + backupDirPart))
 												Directory.CreateDirectory(path + backupDirPart);
-											File.Copy(outputFilename, path + backupDirPart + "\\" + filename, true);
+											File.Copy(outputFilename, Path.Combine(path + backupDirPart, filename), true);
 										}
 										else if (fileExistsAction == FileExistsAction.Skip || fileExistsAction == FileExistsAction.SkipAll)
 										{

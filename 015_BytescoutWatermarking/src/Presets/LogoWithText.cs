@@ -182,7 +182,7 @@ namespace Bytescout.Watermarking.Presets
         {
             int leftMargin, topMargin, rightMargin, bottomMargin;
 
-			if (Margins.Units == WatermarkMeasureUnits.Pixels)
+			if (Margins.Units == WatermarkMarginUnits.Pixels)
 			{
 				leftMargin   = Margins.Left;
 				topMargin    = Margins.Top;

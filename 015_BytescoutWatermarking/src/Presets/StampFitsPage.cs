@@ -55,7 +55,7 @@ namespace Bytescout.Watermarking.Presets
             int marginBottom;
 
 		    // Convert margins to pixel if needed
-		    if (this.Margins.Units == MarginUnits.Pixels)
+		    if (this.Margins.Units == WatermarkMarginUnits.Pixels)
 		    {
                 marginLeft = this.Margins.Left;
                 marginTop = this.Margins.Top;

@@ -85,8 +85,8 @@ namespace Bytescout.Watermarking.Presets
 			// Calculate the bounding box for a rotated watermark
 			using (System.Drawing.Graphics graphics = Graphics.FromImage(canvas))
 			{
-				graphics.RotateTransform(Orientation == DiagonalOrientation.TopLeftToBottomRight ? -angle : angle);
-				graphics.TransformPoints(System.Drawing.Drawing2D.CoordinateSpace.Page, System.Drawing.Drawing2D.CoordinateSpace.World, corners);
+				graphics.RotateTransform(Orientation == DiagonalOrientation.UpRight ? -angle : angle);
+				using (System.Drawing.Drawing2D.Matrix worldTransform = graphics.Transform) worldTransform.TransformPoints(corners); // libgdiplus has no Graphics.TransformPoints
 			}
 			RectangleF rotatedRectangle = WatermarkBase.GetBounds(corners);
 
@@ -103,7 +103,7 @@ namespace Bytescout.Watermarking.Presets
 			}
 
 			// Setup the watermark
-			_watermark.Angle = (int)(Orientation == DiagonalOrientation.TopLeftToBottomRight ? -angle : angle);
+			_watermark.Angle = (int)(Orientation == DiagonalOrientation.UpRight ? -angle : angle);
 			_watermark.Scale = scale;
 		}
 

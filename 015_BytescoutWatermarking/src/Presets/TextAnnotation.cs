@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
-using Image2Image;
+
 
 namespace Bytescout.Watermarking.Presets
 {

@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Drawing2D;
-using Image2Image;
+
 
 namespace Bytescout.Watermarking.Presets
 {

@@ -124,7 +124,7 @@ namespace Bytescout.Watermarking.Presets
 			var top = Margins.Top;
 			var right = Margins.Right;
 			var bottom = Margins.Bottom;
-			if (Margins.Units != WatermarkMarginSizeType.Pixels)
+			if (Margins.Units != WatermarkMarginUnits.Pixels)
 			{
 				left = (int)(canvasImage.Width / 100f * Margins.Left);
 				top = (int)(canvasImage.Height / 100f * Margins.Top);
@@ -207,7 +207,7 @@ namespace Bytescout.Watermarking.Presets
 				graphics.RotateTransform((Orientation == DiagonalOrientation.UpRight) ? -angle : angle);
 				
 				// Calculating the relative position of the text
-				graphics.TransformPoints(CoordinateSpace.Page, CoordinateSpace.World, points);
+				using (System.Drawing.Drawing2D.Matrix worldTransform = graphics.Transform) worldTransform.TransformPoints(points); // libgdiplus has no Graphics.TransformPoints
 
 				// Calculating width and height of the text by calculating distance between points
 				// in device coordinate spcase. 

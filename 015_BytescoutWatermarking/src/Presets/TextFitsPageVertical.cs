@@ -100,7 +100,7 @@ namespace Bytescout.Watermarking.Presets
 			var right = Margins.Right;
 			var bottom = Margins.Bottom;
 
-			if (Margins.Units != WatermarkMarginSizeType.Pixels)
+			if (Margins.Units != WatermarkMarginUnits.Pixels)
 			{
 				left = (int)(canvasImage.Width / 100f * Margins.Left);
 				top = (int)(canvasImage.Height / 100f * Margins.Top);

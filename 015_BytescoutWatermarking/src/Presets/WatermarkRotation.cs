@@ -3,6 +3,7 @@ namespace Bytescout.Watermarking.Presets
 	public enum WatermarkRotation
 	{
 		Clockwise,
-		Counterclockwise
+		Counterclockwise,
+		Up = Counterclockwise
 	}
 }
