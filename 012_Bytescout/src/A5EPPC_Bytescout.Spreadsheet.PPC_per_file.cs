@@ -59,7 +59,7 @@ internal class CellComparer : System.Collections.IComparer
 
 		if (dataOption == Bytescout.Spreadsheet.Constants.SortDataOption.SortTextAsNumbers)
 		{
-			System.Globalization.CultureInfo locale = first.worksheet.bey.Locale;
+			System.Globalization.CultureInfo locale = first.worksheet.parentWorkbook.Locale;
 			double firstNumber;
 			double secondNumber;
 
@@ -510,7 +510,7 @@ internal class BiffRecord
 		ByteWriter result;
 
 		result = new ByteWriter();
-		result.dar(this.GetBytes());
+		result.AddRange(this.GetBytes());
 		return result;
 	}
 	public virtual string ToString(System.Globalization.CultureInfo Locale)

@@ -53,7 +53,7 @@ abstract class ComparisonToken : ConstantToken
         if (record != null)
             right = record.GetValue();
 
-		CultureInfo culture = cell.worksheet.Subsystem.Locale;
+		CultureInfo culture = cell.worksheet.parentWorkbook.Locale;
 		if (CellConversionHelper.IsNumeric(left) && right is bool)
 		{
 			bool leftFlag = Convert.ToDouble(left) != 0;

@@ -20,7 +20,7 @@ class ActiveXControlPart
 		this.context = context;
 		string text = this.partName;
 		PackageContext packageContext = this.context;
-		this.partName = string.Format(text, ++packageContext.itc);
+		this.partName = string.Format(text, ++packageContext.CommentCount);
 		this.resources = new ResourceIndex(this.partName);
 	}
 
@@ -77,7 +77,7 @@ class ActiveXControlPart
 	{
 		this.partName = name;
 		this.resources = new ResourceIndex(this.context, this.partName);
-		Stream stream = this.context.eyp(this.partName);
+		Stream stream = this.context.FindEntryStream(this.partName);
 		if (stream == null)
 		{
 			throw new OpenXMLParserException(string.Format(StringDecoder.Decode(XorHelper.XorString("", 63697), 60763), this.partName));
@@ -111,8 +111,8 @@ class ActiveXControlPart
 			}
 			else if (attributeName == StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))
 			{
-				string binaryPath = this.partName.Substring(0, this.partName.LastIndexOf('/') + 1) + this.resources[xmlAttribute.Value].ivp;
-				Stream binaryStream = this.context.eyp(binaryPath);
+				string binaryPath = this.partName.Substring(0, this.partName.LastIndexOf('/') + 1) + this.resources[xmlAttribute.Value].Third;
+				Stream binaryStream = this.context.FindEntryStream(binaryPath);
 				if (binaryStream != null)
 				{
 					this.binaryData = new byte[binaryStream.Length];

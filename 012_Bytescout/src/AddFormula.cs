@@ -2,21 +2,14 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 
-internal class AddFormula:FormulaOperator
+partial class AddToken
 {
-	internal AddFormula(byte[] bytes,ushort offset):base(bytes,offset){}
-
-	internal AddFormula():base(0x03)
-	{
-		m_return_size = 0x4;
-	}
-
 	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
 	{
 		// Operands are resolved before the checks, so an error held in a referenced cell is seen
 		// and returned unchanged.
-		object right_object = null,left_object = Resolve(obj1,relativeCell);
-		right_object = Resolve(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
+		right_object = ResolveOperand(obj2,relativeCell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -32,10 +25,5 @@ internal class AddFormula:FormulaOperator
 		// obj2 supplies the first operand and obj1 the second; addition gives the same result in
 		// either order.
 		return Convert.ToDouble(right_object) + Convert.ToDouble(left_object);
-	}
-
-	public override string ToString()
-	{
-		return ResourceLookup.GetString(4411);
 	}
 }

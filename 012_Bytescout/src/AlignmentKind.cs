@@ -4,4 +4,11 @@ internal enum AlignmentKind : int
 	Align1 = 1,
 	Align2 = 2,
 	Align3 = 3,
+	Normal = Align0,
+	Array = Align1,
+	Shared = Align2,
+	msoSlideShowWindow = Align0,
+	msoSlideShowBrowse = Align1,
+	msoSlideShowKiosk = Align2,
+	msoSlideShowFromScratch = Align3,
 }

@@ -11,11 +11,11 @@ class ArrayPtg : ValuePtgBase
     internal ArrayPtg() : base(0x40)
     {
         ByteWriter d = new ByteWriter();
-        d.daq(0x40);
+        d.Add(0x40);
         byte[] c = new byte[7];
-        d.dar(c);
-        size = (ushort)d.ifu;
-        data = d.daw();
+        d.AddRange(c);
+        size = (ushort)d.Length;
+        data = d.ToArray();
     }
     internal ArrayPtg(object[,] values) : this()
     {

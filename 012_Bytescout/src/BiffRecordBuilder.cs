@@ -25,7 +25,7 @@ internal class BiffRecordBuilder
 		bklList.AddRange(BitConverter.GetBytes((ushort)0));			//длина записи без учета ft
 
 		//размер записи и номер записи OBJ
-		bklList.InsertRange(0, BitConverter.GetBytes((ushort)bklList.Count));
+		bklList.InsertRange(0, BitConverter.GetBytes((ushort)bklList.Length));
 		bklList.InsertRange(0, BitConverter.GetBytes((ushort)93));
 
 		return bklList.ToArray();
@@ -62,7 +62,7 @@ internal class BiffRecordBuilder
 		//Data не содержит байт
 
 		//размер записи и номер записи OBJ
-		bklList.InsertRange(0, BitConverter.GetBytes((ushort)bklList.Count));
+		bklList.InsertRange(0, BitConverter.GetBytes((ushort)bklList.Length));
 		bklList.InsertRange(0, BitConverter.GetBytes((ushort)93));
 
 		return bklList.ToArray();

@@ -210,12 +210,12 @@ internal class BiffStream : BlockChainStream
 		{
 			for (int i = 0; i < workbook.Colors.Length; i++)
 			{
-				workbook.Colors[i] = XLSPallette.Biff5Colors[i + 8];
+				workbook.Colors[i] = XLSPallette.DefaultPalette[i + 8];
 			}
 		}
 		if (header.Kind == FlagKind.Worksheet)
 		{
-			workbook.Worksheets.AddLoaded(new Worksheet(StringDecoder.Decode(XorHelper.XorString("", 62441), 62924), workbook));
+			workbook.Worksheets.insertInList(new Worksheet(StringDecoder.Decode(XorHelper.XorString("", 62441), 62924), workbook));
 			return;
 		}
 		if (header.Kind != FlagKind.WorkbookGlobals)
@@ -253,7 +253,7 @@ internal class BiffStream : BlockChainStream
 					IndexTable table = (IndexTable)record;
 					table.IsEnabled = false;
 					externSheetCount++;
-					link = workbook.externalSheets.AddReference(table.ReadChars(), workbook, null);
+					link = workbook.externalSheets.ResolveReference(table.ReadChars(), workbook, null);
 					int entry = workbook.referenceTable.InsertEntry(link);
 					this.externalNameIndexes.Add(externSheetCount);
 					this.referenceIndexes.Add(entry);
@@ -274,7 +274,7 @@ internal class BiffStream : BlockChainStream
 			{
 				DefinedNameRecord nameRecord = (DefinedNameRecord)record;
 				nameRecord.IsEnabled = this.biffVersion == 1536;
-				workbook.Names.AddLoaded(new DefinedName(nameRecord, workbook));
+				workbook.Names.AppendName(new DefinedName(nameRecord, workbook));
 				break;
 			}
 			case RecordType.WindowProtect:
@@ -425,7 +425,7 @@ internal class BiffStream : BlockChainStream
 				sheetInfo.IsEnabled = this.biffVersion == 1536;
 				if (sheetInfo.Kind == SheetInfo.SheetKind.Worksheet || sheetInfo.Kind == SheetInfo.SheetKind.Chart)
 				{
-					workbook.Worksheets.AddLoaded(new Worksheet(sheetInfo, workbook));
+					workbook.Worksheets.insertInList(new Worksheet(sheetInfo, workbook));
 				}
 				break;
 			}
@@ -449,7 +449,7 @@ internal class BiffStream : BlockChainStream
 				}
 				for (int j = 0; j < this.fontList.Count; j++)
 				{
-					this.fontList[j].SetFontColor(XLSPallette.GetColor(this.fontList[j].ColorIndex, workbook.Colors));
+					this.fontList[j].SetFontColor(XLSPallette.ColorFromPalette(this.fontList[j].ColorIndex, workbook.Colors));
 				}
 				break;
 			}
@@ -491,22 +491,22 @@ internal class BiffStream : BlockChainStream
 		{
 			workbook.DefaultFont = this.fontList[0];
 		}
-		workbook.formats.Register(this.formatList[15]);
+		workbook.formats.Create(this.formatList[15]);
 	}
 
 	public void ReadWorksheet(Workbook workbook, Worksheet worksheet, int sheetIndex)
 	{
-		this.SeekTo(worksheet.FilePosition, SeekOrigin.Begin);
+		this.SeekTo(worksheet.sheetId, SeekOrigin.Begin);
 		if (sheetIndex < workbook.Worksheets.Count - 1)
 		{
-			worksheet.EndOffset = (int)workbook.Worksheets[sheetIndex + 1].FilePosition;
+			worksheet.EndOffset = (int)workbook.Worksheets[sheetIndex + 1].sheetId;
 		}
 		ChartDataRecord header = this.ReadRecord() as ChartDataRecord;
 		if (header == null)
 		{
 			throw new Exception("Invalid *.xls file.");
 		}
-		worksheet.recordOffsets.Add(new ExtensionPair((ushort)header.Type, header.RecordStart));
+		worksheet.cellCache.Add(new ExtensionPair((ushort)header.Type, header.RecordStart));
 		ushort protectionFlag = 0;
 		uint[] cellBlockOffsets = new uint[0];
 		int offset = header.RecordStart + header.RecordSize;
@@ -522,7 +522,7 @@ internal class BiffStream : BlockChainStream
 			{
 				nestedDepth++;
 			}
-			worksheet.recordOffsets.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
+			worksheet.cellCache.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
 			offset += record.RecordSize;
 			switch (record.Type)
 			{
@@ -536,10 +536,10 @@ internal class BiffStream : BlockChainStream
 				worksheet.passwordHash = ((IndexRecord2)record).Index;
 				break;
 			case RecordType.Header:
-				worksheet.PageSetup.HeaderText = ((ExternalStringRecord)record).Value;
+				worksheet.PageSetup.Header = ((ExternalStringRecord)record).Value;
 				break;
 			case RecordType.Footer:
-				worksheet.PageSetup.FooterText = ((ExternalStringRecord)record).Value;
+				worksheet.PageSetup.Footer = ((ExternalStringRecord)record).Value;
 				break;
 			case RecordType.ExternSheet:
 			{
@@ -550,17 +550,17 @@ internal class BiffStream : BlockChainStream
 				IndexTable table = (IndexTable)record;
 				table.IsEnabled = false;
 				externSheetCount++;
-				SheetLinkIndexes link = workbook.externalSheets.AddReference(table.ReadChars(), null, worksheet);
+				SheetLinkIndexes link = workbook.externalSheets.ResolveReference(table.ReadChars(), null, worksheet);
 				int entry = workbook.referenceTable.InsertEntry(link);
 				this.externalNameIndexes.Add(externSheetCount);
 				this.referenceIndexes.Add(entry);
 				break;
 			}
 			case RecordType.VerticalPageBreaks:
-				worksheet.VPageBreaks.AddRange(((PageBreaksRecord2)record).Breaks);
+				worksheet.VPageBreaks.AppendRange(((PageBreaksRecord2)record).Breaks);
 				break;
 			case RecordType.HorizontalPageBreaks:
-				worksheet.HPageBreaks.AddRange(((PageBreaksRecord)record).Breaks);
+				worksheet.HPageBreaks.AppendRange(((PageBreaksRecord)record).Breaks);
 				break;
 			case RecordType.Note:
 			{
@@ -627,11 +627,11 @@ internal class BiffStream : BlockChainStream
 				{
 				case RecordType.Pls:
 				{
-					byte[] current = worksheet.PageSetup.PrinterSettings.Data;
+					byte[] current = worksheet.PageSetup.Layout.jqu;
 					byte[] settings = new byte[current.Length + record.DataSize];
 					Array.Copy(current, 0, settings, 0, current.Length);
 					Array.Copy(record.ReadBytes(0, record.DataSize), 0, settings, current.Length, (int)record.DataSize);
-					worksheet.PageSetup.PrinterSettings = new PrinterSettingsBlob(settings, workbook.Initialized);
+					worksheet.PageSetup.Layout = new PrinterSettingsBlob(settings, workbook.Initialized);
 					break;
 				}
 				case RecordType.Bitmap:
@@ -648,8 +648,8 @@ internal class BiffStream : BlockChainStream
 				worksheet.ViewOptions.ActivePane = paneRecord.ActivePane;
 				worksheet.ViewOptions.SplitColumn = paneRecord.LeftColumn;
 				worksheet.ViewOptions.SplitRow = paneRecord.TopRow;
-				worksheet.ViewOptions.SplitY = paneRecord.SplitY;
-				worksheet.ViewOptions.SplitX = paneRecord.SplitX;
+				worksheet.ViewOptions.splitRowCount = paneRecord.SplitY;
+				worksheet.ViewOptions.splitColumnCount = paneRecord.SplitX;
 				break;
 			}
 			case RecordType.Pls:
@@ -660,11 +660,11 @@ internal class BiffStream : BlockChainStream
 				}
 				TextRecord2 printerSettings = (TextRecord2)record;
 				printerSettings.IsEnabled = this.biffVersion == 1536;
-				worksheet.PageSetup.PrinterSettings = printerSettings.Text;
+				worksheet.PageSetup.Layout = printerSettings.Text;
 				break;
 			}
 			case RecordType.DefColWidth:
-				worksheet.standardWidth = (record as IdRecord).Id * 256u;
+				worksheet.columnWidthDefault = (record as IdRecord).Id * 256u;
 				break;
 			case RecordType.ColInfo:
 			{
@@ -674,8 +674,8 @@ internal class BiffStream : BlockChainStream
 					ExtendedFormat format = null;
 					SpreadsheetFont font = null;
 					this.ApplyFormat(worksheet.parentWorkbook, ref format, ref font, columnInfo.LastColumn);
-					worksheet.sheetFormat = format;
-					worksheet.sheetFont = font;
+					worksheet.FormatSetting = format;
+					worksheet.FontSetting = font;
 					worksheet.DefaultColumnWidth = columnInfo.FirstColumn;
 					break;
 				}
@@ -700,7 +700,7 @@ internal class BiffStream : BlockChainStream
 				}
 				break;
 			case RecordType.StandardWidth:
-				worksheet.standardWidth = (record as RowInfoRecord).Index;
+				worksheet.columnWidthDefault = (record as RowInfoRecord).Index;
 				break;
 			case RecordType.Scl:
 				worksheet.ViewOptions.Zoom = (record as ZoomRecord).Percent;
@@ -716,7 +716,7 @@ internal class BiffStream : BlockChainStream
 				MergedCellRangeRecord merged = (MergedCellRangeRecord)record;
 				for (ushort i = 0; i < merged.Count; i++)
 				{
-					worksheet.mergedRanges.Add(merged.GetRange(i));
+					worksheet.mergeRegions.Add(merged.GetRange(i));
 				}
 				break;
 			}
@@ -724,19 +724,19 @@ internal class BiffStream : BlockChainStream
 				picture = (PictureRecord)record;
 				break;
 			case RecordType.CondFmt:
-				if (worksheet.conditionalFormats == null)
+				if (worksheet.filterSettings == null)
 				{
-					worksheet.conditionalFormats = new ConditionalFormatList();
+					worksheet.filterSettings = new KeyList();
 				}
-				worksheet.conditionalFormats.Add(new Worksheet2((MergedCellsRecord)record));
+				worksheet.filterSettings.Add(new Worksheet2((MergedCellsRecord)record));
 				break;
 			case RecordType.DVal:
 			{
-				worksheet.validations = new FormatSource();
+				worksheet.paneSettings = new FormatSource();
 				ExtendedFormatRecord2 validationHeader = (ExtendedFormatRecord2)record;
-				worksheet.validations.IsLocked = validationHeader.IsLocked;
-				worksheet.validations.RowOffset = validationHeader.RowOffset;
-				worksheet.validations.ColumnOffset = validationHeader.ColumnOffset;
+				worksheet.paneSettings.Enabled = validationHeader.IsLocked;
+				worksheet.paneSettings.FirstValue = validationHeader.RowOffset;
+				worksheet.paneSettings.LastValue = validationHeader.ColumnOffset;
 				break;
 			}
 			case RecordType.HLink:
@@ -744,14 +744,14 @@ internal class BiffStream : BlockChainStream
 				break;
 			case RecordType.Dv:
 			{
-				if (worksheet.validations == null)
+				if (worksheet.paneSettings == null)
 				{
-					worksheet.validations = new FormatSource();
+					worksheet.paneSettings = new FormatSource();
 				}
 				ValidationRecord validation = (ValidationRecord)record;
 				if (validation.CellRangeCount > 0)
 				{
-					worksheet.validations.Add(validation.ReadValidation(workbook));
+					worksheet.paneSettings.Add(validation.ReadValidation(workbook));
 				}
 				break;
 			}
@@ -789,16 +789,16 @@ internal class BiffStream : BlockChainStream
 			{
 				ExtendedRecord2 window = (ExtendedRecord2)record;
 				window.IsEnabled = this.biffVersion == 1536;
-				worksheet.ViewOptions.WindowVersion = window.Version;
+				worksheet.ViewOptions.flags = window.Version;
 				if (this.biffVersion == 1536)
 				{
-					worksheet.ViewOptions.GridlineColor = XLSPallette.ToColor(window.Height, true);
+					worksheet.ViewOptions.GridLineColor = XLSPallette.ColorFromIndex(window.Height, true);
 				}
 				else
 				{
-					worksheet.ViewOptions.GridlineColor = window.Foreground;
+					worksheet.ViewOptions.GridLineColor = window.Foreground;
 				}
-				worksheet.ViewOptions.PreviewZoom = window.ScaleX;
+				worksheet.ViewOptions.NormalZoom = window.ScaleX;
 				worksheet.ViewOptions.Zoom = window.ScaleY;
 				break;
 			}
@@ -821,7 +821,7 @@ internal class BiffStream : BlockChainStream
 				SheetProtection sheetProtection = (SheetProtection)record;
 				if (sheetProtection.Reserved == 2)
 				{
-					worksheet.protection = sheetProtection.Protection;
+					worksheet.protectionOptions = sheetProtection.Protection;
 				}
 				break;
 			}
@@ -855,13 +855,13 @@ internal class BiffStream : BlockChainStream
 		}
 		bool wasEncrypted = this.isEncrypted;
 		this.isEncrypted = false;
-		worksheet.recordOffsets.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
+		worksheet.cellCache.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
 		if (workbook.Worksheets.Count - 1 == sheetIndex && record.Type == RecordType.Eof)
 		{
 			worksheet.EndOffset = record.RecordStart + 4 + 1;
 		}
 		int indexedRowCount = worksheet.lastIndexedRow - worksheet.firstIndexedRow;
-		this.SeekTo(worksheet.FilePosition, SeekOrigin.Begin);
+		this.SeekTo(worksheet.sheetId, SeekOrigin.Begin);
 		record = this.ReadRecord();
 		if (cellBlockOffsets.Length > 0)
 		{
@@ -907,21 +907,21 @@ internal class BiffStream : BlockChainStream
 						RangeAddressRecord rangeAddress = cellRecord as RangeAddressRecord;
 						if (rangeAddress != null)
 						{
-							if (worksheet.rangeAddresses == null)
+							if (worksheet.rowFormats == null)
 							{
-								worksheet.rangeAddresses = new RangeAddressMap();
+								worksheet.rowFormats = new StyleTable();
 							}
-							worksheet.rangeAddresses.Add(rangeAddress.FirstRow.ToString() + "!" + rangeAddress.FirstColumn.ToString(), rangeAddress);
+							worksheet.rowFormats.Add(rangeAddress.FirstRow.ToString() + "!" + rangeAddress.FirstColumn.ToString(), rangeAddress);
 							continue;
 						}
 						ChartFrameRecord chartFrame = cellRecord as ChartFrameRecord;
 						if (chartFrame != null)
 						{
-							if (worksheet.chartFrames == null)
+							if (worksheet.columnFormats == null)
 							{
-								worksheet.chartFrames = new ChartFrameMap();
+								worksheet.columnFormats = new ValueTable();
 							}
-							worksheet.chartFrames.Add(chartFrame.SeriesIndex.ToString() + "!" + chartFrame.MarkerSize.ToString(), chartFrame);
+							worksheet.columnFormats.Add(chartFrame.SeriesIndex.ToString() + "!" + chartFrame.MarkerSize.ToString(), chartFrame);
 							continue;
 						}
 						WordTripleRecord cell = cellRecord as WordTripleRecord;
@@ -933,10 +933,10 @@ internal class BiffStream : BlockChainStream
 						{
 							ReferenceIndexPtg reference = (ReferenceIndexPtg)BiffRecord.Create(((FormulaRecord)cell).Tokens, 2);
 							string key = GetSharedFormulaKey(worksheet, reference.FirstValue, reference.SecondValue);
-							if (!this.sharedFormulas.HasName(key))
+							if (!this.sharedFormulas.ContainsKey(key))
 							{
 								NoteRecord sharedFormula = this.ReadRecordAt(offset) as NoteRecord;
-								this.sharedFormulas.AddName(key, sharedFormula.Payload);
+								this.sharedFormulas.Add(key, sharedFormula.Payload);
 								offset += sharedFormula.RecordSize;
 							}
 						}
@@ -956,7 +956,7 @@ internal class BiffStream : BlockChainStream
 		}
 		if (cellBlockOffsets.Length == 0)
 		{
-			this.SeekTo(worksheet.FilePosition, SeekOrigin.Begin);
+			this.SeekTo(worksheet.sheetId, SeekOrigin.Begin);
 			record = this.ReadRecord();
 			while (!(record is PassthroughRecord))
 			{
@@ -997,13 +997,13 @@ internal class BiffStream : BlockChainStream
 					{
 						ReferenceIndexPtg reference = (ReferenceIndexPtg)BiffRecord.Create(((FormulaRecord)cell).Tokens, 2);
 						string key = GetSharedFormulaKey(worksheet, reference.FirstValue, reference.SecondValue);
-						if (!this.sharedFormulas.HasName(key))
+						if (!this.sharedFormulas.ContainsKey(key))
 						{
 							record = this.ReadRecord();
 							NoteRecord sharedFormula = record as NoteRecord;
 							if (sharedFormula != null)
 							{
-								this.sharedFormulas.AddName(key, sharedFormula.Payload);
+								this.sharedFormulas.Add(key, sharedFormula.Payload);
 							}
 						}
 					}
@@ -1063,19 +1063,19 @@ internal class BiffStream : BlockChainStream
 			}
 			else if (result is double)
 			{
-				cell.numberValue = (double)result;
+				cell.NumericValue = (double)result;
 				cell.valueTypeCode = 5;
 			}
 			else if (result is FORMULAERROR)
 			{
 				cell.errorCode = (byte)result;
-				cell.numberValue = (double)((byte)result);
+				cell.NumericValue = (double)((byte)result);
 				cell.stringValue = ErrorText.GetText((byte)result);
 				cell.valueTypeCode = 2;
 			}
 			else if (result is bool)
 			{
-				cell.numberValue = ((bool)result) ? 1.0 : 0.0;
+				cell.NumericValue = ((bool)result) ? 1.0 : 0.0;
 				cell.stringValue = result.ToString();
 				cell.valueTypeCode = 1;
 			}
@@ -1117,7 +1117,7 @@ internal class BiffStream : BlockChainStream
 				cell.cellKind = CellType.RK;
 				cell.styleIndex = mulRk.GetEntryIndex(column);
 				this.ApplyFormat(worksheet.parentWorkbook, ref cell.extFormat, ref cell.cellFont, cell.styleIndex);
-				cell.numberValue = mulRk.GetEntryValue(column);
+				cell.NumericValue = mulRk.GetEntryValue(column);
 			}
 			break;
 		}
@@ -1135,7 +1135,7 @@ internal class BiffStream : BlockChainStream
 		}
 		case RecordType.Number:
 			cell.cellKind = CellType.NUMBER;
-			cell.numberValue = ((NumberRecord)cellRecord).Value;
+			cell.NumericValue = ((NumberRecord)cellRecord).Value;
 			break;
 		case RecordType.Label:
 		{
@@ -1161,7 +1161,7 @@ internal class BiffStream : BlockChainStream
 		}
 		case RecordType.Rk:
 			cell.cellKind = CellType.RK;
-			cell.numberValue = ((RkValueRecord)cellRecord).Number;
+			cell.NumericValue = ((RkValueRecord)cellRecord).Number;
 			break;
 		case RecordType.Blank:
 			cell.cellKind = CellType.BLANK;
@@ -1176,7 +1176,7 @@ internal class BiffStream : BlockChainStream
 			else
 			{
 				cell.errorCode = boolErr.Option1;
-				cell.numberValue = cell.errorCode;
+				cell.NumericValue = cell.errorCode;
 				cell.stringValue = ErrorText.GetText(cell.errorCode);
 				cell.cellKind = CellType.BOOLERR;
 			}
@@ -1193,7 +1193,7 @@ internal class BiffStream : BlockChainStream
 			{
 				return;
 			}
-			format = workbook.formats.Register(this.formatList[xfIndex]);
+			format = workbook.formats.Create(this.formatList[xfIndex]);
 		}
 		else
 		{
@@ -1201,11 +1201,11 @@ internal class BiffStream : BlockChainStream
 		}
 		if (format.FontIndex <= 4)
 		{
-			font = workbook.fonts.Register(this.fontList[format.FontIndex]);
+			font = workbook.fonts.InternFont(this.fontList[format.FontIndex]);
 		}
 		else
 		{
-			font = workbook.fonts.Register(this.fontList[format.FontIndex - 1]);
+			font = workbook.fonts.InternFont(this.fontList[format.FontIndex - 1]);
 		}
 	}
 
@@ -1250,7 +1250,7 @@ internal class BiffStream : BlockChainStream
 		PairList records = workbook.sheetSettings;
 		if (this.cachedData != null && records.Count > 0)
 		{
-			this.recordWriter.Position = (int)workbook.Worksheets[0].FilePosition * 2;
+			this.recordWriter.Position = (int)workbook.Worksheets[0].sheetId * 2;
 			this.recordWriter.WriteFileHeader(FlagKind.WorkbookGlobals);
 			recordIndex++;
 			if (workbook.ReadOnlyRecommended && workbook.ProtectionPasswordHash != 0)
@@ -1579,11 +1579,11 @@ internal class BiffStream : BlockChainStream
 		for (int sheetIndex = 0; sheetIndex < workbook.Worksheets.Count; sheetIndex++)
 		{
 			Worksheet worksheet = workbook.Worksheets[sheetIndex];
-			if (worksheet.sheetFont != null && worksheet.sheetFormat != null)
+			if (worksheet.FontSetting != null && worksheet.FormatSetting != null)
 			{
-				worksheet.sheetXfIndex = this.GetXfIndex(worksheet.sheetFont, worksheet.sheetFormat, palette);
+				worksheet.sheetXfIndex = this.GetXfIndex(worksheet.FontSetting, worksheet.FormatSetting, palette);
 			}
-			for (int columnIndex = 0; columnIndex < worksheet.Columns.Items.Count; columnIndex++)
+			for (int columnIndex = 0; columnIndex < worksheet.Columns.columnList.Count; columnIndex++)
 			{
 				Column column = worksheet.Columns[columnIndex];
 				column.StyleFlags = this.GetXfIndex(column.FontFormat, column.ExtFormat, palette);
@@ -1667,28 +1667,28 @@ internal class BiffStream : BlockChainStream
 	internal void WriteDrawings(ChartWriter2 writer)
 	{
 		ByteWriter buffer = new ByteWriter();
-		buffer.Write(writer.BuildDrawingContainer());
+		buffer.AddRange(writer.BuildDrawingContainer());
 		if (buffer.Length <= 8224)
 		{
-			buffer.Insert(0, BitConverter.GetBytes((ushort)buffer.Length));
-			buffer.Insert(0, BitConverter.GetBytes((ushort)235));
+			buffer.InsertRange(0, BitConverter.GetBytes((ushort)buffer.Length));
+			buffer.InsertRange(0, BitConverter.GetBytes((ushort)235));
 		}
 		else
 		{
 			int chunkCount = (int)Math.Floor(buffer.Length / 8224.0);
 			int lastChunkSize = buffer.Length - chunkCount * 8224;
-			buffer.Insert(chunkCount * 8224, BitConverter.GetBytes((ushort)lastChunkSize));
-			buffer.Insert(chunkCount * 8224, BitConverter.GetBytes((ushort)60));
+			buffer.InsertRange(chunkCount * 8224, BitConverter.GetBytes((ushort)lastChunkSize));
+			buffer.InsertRange(chunkCount * 8224, BitConverter.GetBytes((ushort)60));
 			for (int chunk = chunkCount - 1; chunk >= 0; chunk--)
 			{
-				buffer.Insert(8224 * chunk, BitConverter.GetBytes((ushort)8224));
+				buffer.InsertRange(8224 * chunk, BitConverter.GetBytes((ushort)8224));
 				if (chunk > 0)
 				{
-					buffer.Insert(8224 * chunk, BitConverter.GetBytes((ushort)60));
+					buffer.InsertRange(8224 * chunk, BitConverter.GetBytes((ushort)60));
 				}
 				else
 				{
-					buffer.Insert(8224 * chunk, BitConverter.GetBytes((ushort)235));
+					buffer.InsertRange(8224 * chunk, BitConverter.GetBytes((ushort)235));
 				}
 			}
 		}
@@ -1732,7 +1732,7 @@ internal class BiffStream : BlockChainStream
 					{
 						entry = new NameValue(cell.stringValue);
 					}
-					cell.unassignedIndex = this.formulaTable.Add(entry);
+					cell.unassignedIndex = this.formulaTable.GetOrAdd(entry);
 				}
 			}
 		}
@@ -1744,14 +1744,14 @@ internal class BiffStream : BlockChainStream
 		if (this.formulaTable.Count > 0)
 		{
 			ByteWriter sst = new ByteWriter();
-			sst.Write(BitConverter.GetBytes((ushort)252));
-			sst.Write(BitConverter.GetBytes((ushort)0));
-			sst.Write(BitConverter.GetBytes(totalCount));
-			sst.Write(BitConverter.GetBytes((uint)this.formulaTable.Count));
+			sst.AddRange(BitConverter.GetBytes((ushort)252));
+			sst.AddRange(BitConverter.GetBytes((ushort)0));
+			sst.AddRange(BitConverter.GetBytes(totalCount));
+			sst.AddRange(BitConverter.GetBytes((uint)this.formulaTable.Count));
 			ByteWriter extSst = new ByteWriter();
-			extSst.Write(BitConverter.GetBytes((ushort)255));
-			extSst.Write(BitConverter.GetBytes((ushort)0));
-			extSst.Write(BitConverter.GetBytes((ushort)8));
+			extSst.AddRange(BitConverter.GetBytes((ushort)255));
+			extSst.AddRange(BitConverter.GetBytes((ushort)0));
+			extSst.AddRange(BitConverter.GetBytes((ushort)8));
 			int sstLength = sst.Length;
 			int extSstLength = extSst.Length;
 			byte[] sizeBytes = new byte[2];
@@ -1764,16 +1764,16 @@ internal class BiffStream : BlockChainStream
 						BitConverter.GetBytes((ushort)(extSstLength - 4)).CopyTo(sizeBytes, 0);
 						extSst[extSst.Length - extSstLength + 2] = sizeBytes[0];
 						extSst[extSst.Length - extSstLength + 3] = sizeBytes[1];
-						extSst.Write(BitConverter.GetBytes((ushort)60));
-						extSst.Write(BitConverter.GetBytes((ushort)0));
+						extSst.AddRange(BitConverter.GetBytes((ushort)60));
+						extSst.AddRange(BitConverter.GetBytes((ushort)0));
 						extSstLength = 4;
 					}
-					extSst.Write(BitConverter.GetBytes((uint)(streamOffset + sst.Length)));
-					extSst.Write(BitConverter.GetBytes((ushort)sstLength));
-					extSst.Write(BitConverter.GetBytes((ushort)0));
+					extSst.AddRange(BitConverter.GetBytes((uint)(streamOffset + sst.Length)));
+					extSst.AddRange(BitConverter.GetBytes((ushort)sstLength));
+					extSst.AddRange(BitConverter.GetBytes((ushort)0));
 					extSstLength += 8;
 				}
-				byte[] entry = StringCodec.Encode(this.formulaTable[i]);
+				byte[] entry = StringCodec.EncodeRichString(this.formulaTable[i]);
 				if (sstLength + entry.Length > 8228)
 				{
 					bool hasRuns = this.formulaTable[i].Value != null && this.formulaTable[i].Value.Length > 0;
@@ -1788,29 +1788,29 @@ internal class BiffStream : BlockChainStream
 							BitConverter.GetBytes((ushort)(sstLength - 4)).CopyTo(sizeBytes, 0);
 							sst[sst.Length - sstLength + 2] = sizeBytes[0];
 							sst[sst.Length - sstLength + 3] = sizeBytes[1];
-							sst.Write(BitConverter.GetBytes((ushort)60));
-							sst.Write(BitConverter.GetBytes((ushort)0));
+							sst.AddRange(BitConverter.GetBytes((ushort)60));
+							sst.AddRange(BitConverter.GetBytes((ushort)0));
 							sstLength = 4;
 						}
 						else if (hasRuns && remaining - space <= this.formulaTable[i].Value.Length)
 						{
 							byte[] part = new byte[space];
 							Array.Copy(entry, copied, part, 0, space);
-							sst.Write(part);
+							sst.AddRange(part);
 							remaining -= space;
 							copied += space;
 							BitConverter.GetBytes((ushort)8224).CopyTo(sizeBytes, 0);
 							sst[sst.Length - 8228 + 2] = sizeBytes[0];
 							sst[sst.Length - 8228 + 3] = sizeBytes[1];
-							sst.Write(BitConverter.GetBytes((ushort)60));
-							sst.Write(BitConverter.GetBytes((ushort)0));
+							sst.AddRange(BitConverter.GetBytes((ushort)60));
+							sst.AddRange(BitConverter.GetBytes((ushort)0));
 							if (this.formulaTable[i].IsUnicode)
 							{
-								sst.WriteByte(1);
+								sst.Add(1);
 							}
 							else
 							{
-								sst.WriteByte(0);
+								sst.Add(0);
 							}
 							sstLength = 5;
 						}
@@ -1823,21 +1823,21 @@ internal class BiffStream : BlockChainStream
 							}
 							byte[] part = new byte[space - padding];
 							Array.Copy(entry, copied, part, 0, space - padding);
-							sst.Write(part);
+							sst.AddRange(part);
 							remaining -= space - padding;
 							copied += space - padding;
 							BitConverter.GetBytes((ushort)(8228 - padding - 4)).CopyTo(sizeBytes, 0);
 							sst[sst.Length - (8228 - padding) + 2] = sizeBytes[0];
 							sst[sst.Length - (8228 - padding) + 3] = sizeBytes[1];
-							sst.Write(BitConverter.GetBytes((ushort)60));
-							sst.Write(BitConverter.GetBytes((ushort)0));
+							sst.AddRange(BitConverter.GetBytes((ushort)60));
+							sst.AddRange(BitConverter.GetBytes((ushort)0));
 							if (this.formulaTable[i].IsUnicode)
 							{
-								sst.WriteByte(1);
+								sst.Add(1);
 							}
 							else
 							{
-								sst.WriteByte(0);
+								sst.Add(0);
 							}
 							sstLength = 5;
 						}
@@ -1845,12 +1845,12 @@ internal class BiffStream : BlockChainStream
 					}
 					byte[] tail = new byte[remaining];
 					Array.Copy(entry, copied, tail, 0, remaining);
-					sst.Write(tail);
+					sst.AddRange(tail);
 					sstLength += remaining;
 				}
 				else
 				{
-					sst.Write(entry);
+					sst.AddRange(entry);
 					sstLength += entry.Length;
 				}
 			}
@@ -1861,8 +1861,8 @@ internal class BiffStream : BlockChainStream
 			extSst[extSst.Length - extSstLength + 2] = sizeBytes[0];
 			extSst[extSst.Length - extSstLength + 3] = sizeBytes[1];
 			ByteWriter result = new ByteWriter();
-			result.Write(sst.ToArray());
-			result.Write(extSst.ToArray());
+			result.AddRange(sst.ToArray());
+			result.AddRange(extSst.ToArray());
 			return result;
 		}
 		return new ByteWriter();
@@ -1893,31 +1893,31 @@ internal class BiffStream : BlockChainStream
 	internal void WriteWriteAccess(Workbook workbook)
 	{
 		ByteWriter buffer = new ByteWriter();
-		buffer.Write(BitConverter.GetBytes((ushort)92));
-		buffer.Write(BitConverter.GetBytes((ushort)112));
+		buffer.AddRange(BitConverter.GetBytes((ushort)92));
+		buffer.AddRange(BitConverter.GetBytes((ushort)112));
 		string userName = workbook.spreadsheet.UserName;
 		byte[] nameBytes;
 		if (userName != null && workbook.spreadsheet.UserName != "")
 		{
-			nameBytes = StringCodec.EncodeFixed(workbook.spreadsheet.UserName);
+			nameBytes = StringCodec.EncodeLongUnicodeString(workbook.spreadsheet.UserName);
 		}
 		else
 		{
-			nameBytes = StringCodec.EncodeFixed(StringDecoder.Decode(XorHelper.XorString("", 60182), 63341));
+			nameBytes = StringCodec.EncodeLongUnicodeString(StringDecoder.Decode(XorHelper.XorString("", 60182), 63341));
 		}
 		if (nameBytes.Length > 112)
 		{
 			byte[] truncated = new byte[112];
 			Array.Copy(nameBytes, 0, truncated, 0, 112);
-			buffer.Write(truncated);
+			buffer.AddRange(truncated);
 		}
 		else
 		{
-			buffer.Write(nameBytes);
+			buffer.AddRange(nameBytes);
 		}
 		for (int i = nameBytes.Length; i < 112; i++)
 		{
-			buffer.WriteByte(0);
+			buffer.Add(0);
 		}
 		this.recordWriter.Append(buffer.ToArray());
 	}
@@ -1925,38 +1925,38 @@ internal class BiffStream : BlockChainStream
 	internal void WriteUserLock(Workbook workbook)
 	{
 		ByteWriter buffer = new ByteWriter();
-		buffer.Write(BitConverter.GetBytes((ushort)1));
+		buffer.AddRange(BitConverter.GetBytes((ushort)1));
 		if (workbook.ProtectionPasswordHash != 0)
 		{
-			buffer.Write(BitConverter.GetBytes(workbook.ProtectionPasswordHash));
+			buffer.AddRange(BitConverter.GetBytes(workbook.ProtectionPasswordHash));
 			string userName = workbook.spreadsheet.UserName;
 			byte[] nameBytes;
 			if (userName != null && workbook.spreadsheet.UserName != "")
 			{
-				nameBytes = StringCodec.EncodeString(workbook.spreadsheet.UserName);
+				nameBytes = StringCodec.EncodeLongString(workbook.spreadsheet.UserName);
 			}
 			else
 			{
-				nameBytes = StringCodec.EncodeString(StringDecoder.Decode(XorHelper.XorString("", 60143), 63316));
+				nameBytes = StringCodec.EncodeLongString(StringDecoder.Decode(XorHelper.XorString("", 60143), 63316));
 			}
 			if (nameBytes.Length > 54)
 			{
 				byte[] truncated = new byte[54];
 				Array.Copy(nameBytes, 0, truncated, 0, 54);
-				buffer.Write(truncated);
+				buffer.AddRange(truncated);
 			}
 			else
 			{
-				buffer.Write(nameBytes);
+				buffer.AddRange(nameBytes);
 			}
 		}
 		else
 		{
-			buffer.Write(BitConverter.GetBytes((ushort)0));
-			buffer.Write(BitConverter.GetBytes((ushort)0));
+			buffer.AddRange(BitConverter.GetBytes((ushort)0));
+			buffer.AddRange(BitConverter.GetBytes((ushort)0));
 		}
-		buffer.Insert(0, BitConverter.GetBytes((ushort)buffer.Length));
-		buffer.Insert(0, BitConverter.GetBytes((ushort)91));
+		buffer.InsertRange(0, BitConverter.GetBytes((ushort)buffer.Length));
+		buffer.InsertRange(0, BitConverter.GetBytes((ushort)91));
 		this.recordWriter.Append(buffer.ToArray());
 	}
 
@@ -1967,10 +1967,10 @@ internal class BiffStream : BlockChainStream
 		{
 		case EncryptionType.RC4:
 		{
-			buffer.Write(BitConverter.GetBytes((ushort)1));
-			buffer.Write(BitConverter.GetBytes((ushort)2));
-			buffer.Write(BitConverter.GetBytes((ushort)2));
-			buffer.Write(BitConverter.GetBytes(4u));
+			buffer.AddRange(BitConverter.GetBytes((ushort)1));
+			buffer.AddRange(BitConverter.GetBytes((ushort)2));
+			buffer.AddRange(BitConverter.GetBytes((ushort)2));
+			buffer.AddRange(BitConverter.GetBytes(4u));
 			AgileKeyData keyData;
 			if (workbook.EncryptionKeyLength <= 56)
 			{
@@ -1985,8 +1985,8 @@ internal class BiffStream : BlockChainStream
 			keyData.HashAlgorithm = HashAlgorithmID.SHA1;
 			keyData.BlockSize = workbook.EncryptionKeyLength;
 			keyData.Version = SheetKind.Standard;
-			buffer.Write(BitConverter.GetBytes((uint)keyData.Data.Length));
-			buffer.Write(keyData.Data);
+			buffer.AddRange(BitConverter.GetBytes((uint)keyData.Data.Length));
+			buffer.AddRange(keyData.Data);
 			this.encryptionSalt = KeyDerivation.CreateRandomBytes();
 			byte[] key = KeyDerivation.DeriveKey(2, workbook.EncryptionKeyLength, this.encryptionSalt, password);
 			byte[] verifier = KeyDerivation.CreateRandomBytes();
@@ -1999,7 +1999,7 @@ internal class BiffStream : BlockChainStream
 			encryptor.EncryptedVerifierHash = cipher.Apply(verifier);
 			encryptor.VerifierHashSize = 20u;
 			encryptor.EncryptedVerifierHashValue = cipher.Apply(verifierHash);
-			buffer.Write(encryptor.Data);
+			buffer.AddRange(encryptor.Data);
 			break;
 		}
 		case EncryptionType.RC4Compatible:
@@ -2010,22 +2010,22 @@ internal class BiffStream : BlockChainStream
 			byte[] verifierHash = HashHelper.Md5Hash(verifier);
 			Rc4Cipher cipher = new Rc4Cipher();
 			cipher.SetKey(key);
-			buffer.Write(BitConverter.GetBytes((ushort)1));
-			buffer.Write(BitConverter.GetBytes((ushort)1));
-			buffer.Write(BitConverter.GetBytes((ushort)1));
-			buffer.Write(this.encryptionSalt);
-			buffer.Write(cipher.Apply(verifier));
-			buffer.Write(cipher.Apply(verifierHash));
+			buffer.AddRange(BitConverter.GetBytes((ushort)1));
+			buffer.AddRange(BitConverter.GetBytes((ushort)1));
+			buffer.AddRange(BitConverter.GetBytes((ushort)1));
+			buffer.AddRange(this.encryptionSalt);
+			buffer.AddRange(cipher.Apply(verifier));
+			buffer.AddRange(cipher.Apply(verifierHash));
 			break;
 		}
 		case EncryptionType.XOR:
-			buffer.Write(BitConverter.GetBytes((ushort)0));
-			buffer.Write(BitConverter.GetBytes(TextCipherTables.ComputeKeyWord(password)));
-			buffer.Write(BitConverter.GetBytes(TextCipherTables.ComputeChecksum(password)));
+			buffer.AddRange(BitConverter.GetBytes((ushort)0));
+			buffer.AddRange(BitConverter.GetBytes(TextCipherTables.ComputeKeyWord(password)));
+			buffer.AddRange(BitConverter.GetBytes(TextCipherTables.ComputeChecksum(password)));
 			break;
 		}
-		buffer.Insert(0, BitConverter.GetBytes((ushort)buffer.Length));
-		buffer.Insert(0, BitConverter.GetBytes((ushort)47));
+		buffer.InsertRange(0, BitConverter.GetBytes((ushort)buffer.Length));
+		buffer.InsertRange(0, BitConverter.GetBytes((ushort)47));
 		workbook.documentHash = this.encryptionSalt;
 		this.recordWriter.Append(buffer.ToArray());
 	}
@@ -2039,7 +2039,7 @@ internal class BiffStream : BlockChainStream
 		BitConverter.GetBytes((ushort)dataLength).CopyTo(record, 2);
 		BitConverter.GetBytes((uint)streamOffset).CopyTo(record, 4);
 		BitConverter.GetBytes((short)(byte)worksheet.Visible).CopyTo(record, 8);
-		BitConverter.GetBytes((short)(byte)worksheet.sheetType).CopyTo(record, 9);
+		BitConverter.GetBytes((short)(byte)worksheet.location).CopyTo(record, 9);
 		Array.Copy(name, 0, record, 10, name.Length);
 		this.recordWriter.Append(record);
 	}
@@ -2106,16 +2106,16 @@ internal class BiffStream : BlockChainStream
 		byte[] record = new byte[22];
 		BitConverter.GetBytes((ushort)61).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)18).CopyTo(record, 2);
-		BitConverter.GetBytes((short)workbook.windowSettings.Left).CopyTo(record, 4);
-		BitConverter.GetBytes((short)workbook.windowSettings.Top).CopyTo(record, 6);
-		BitConverter.GetBytes((ushort)workbook.windowSettings.Width).CopyTo(record, 8);
-		BitConverter.GetBytes((ushort)workbook.windowSettings.Height).CopyTo(record, 10);
+		BitConverter.GetBytes((short)workbook.windowSettings.WindowLeft).CopyTo(record, 4);
+		BitConverter.GetBytes((short)workbook.windowSettings.WindowTop).CopyTo(record, 6);
+		BitConverter.GetBytes((ushort)workbook.windowSettings.WindowWidth).CopyTo(record, 8);
+		BitConverter.GetBytes((ushort)workbook.windowSettings.WindowHeight).CopyTo(record, 10);
 		SheetPropertiesRecord.SheetOptions options = 0;
 		if (workbook.windowSettings.Visibility == VisibilityTypes.visible)
 		{
 			options |= SheetPropertiesRecord.SheetOptions.Hidden;
 		}
-		if (workbook.windowSettings.IsMinimized)
+		if (workbook.windowSettings.Minimized)
 		{
 			options |= SheetPropertiesRecord.SheetOptions.Minimized;
 		}
@@ -2123,15 +2123,15 @@ internal class BiffStream : BlockChainStream
 		{
 			options |= SheetPropertiesRecord.SheetOptions.VeryHidden;
 		}
-		if (workbook.windowSettings.ShowHorizontalScrollBar)
+		if (workbook.windowSettings.ShowHorizontalScroll)
 		{
 			options |= SheetPropertiesRecord.SheetOptions.HorizontalScrollBar;
 		}
-		if (workbook.windowSettings.ShowVerticalScrollBar)
+		if (workbook.windowSettings.ShowVerticalScroll)
 		{
 			options |= SheetPropertiesRecord.SheetOptions.VerticalScrollBar;
 		}
-		if (workbook.windowSettings.ShowTabs)
+		if (workbook.windowSettings.ShowSheetTabs)
 		{
 			options |= SheetPropertiesRecord.SheetOptions.TabBar;
 		}
@@ -2141,7 +2141,7 @@ internal class BiffStream : BlockChainStream
 		}
 		BitConverter.GetBytes((ushort)options).CopyTo(record, 12);
 		BitConverter.GetBytes(workbook.WindowWidth).CopyTo(record, 14);
-		BitConverter.GetBytes(workbook.windowSettings.FirstVisibleTab).CopyTo(record, 16);
+		BitConverter.GetBytes(workbook.windowSettings.FirstSheet).CopyTo(record, 16);
 		BitConverter.GetBytes(workbook.windowSettings.SelectedTabCount).CopyTo(record, 18);
 		BitConverter.GetBytes(workbook.windowSettings.TabRatio).CopyTo(record, 20);
 		this.recordWriter.Append(record);
@@ -2249,11 +2249,11 @@ internal class BiffStream : BlockChainStream
 	internal void WriteDefinedName(ushort id, string text)
 	{
 		ByteWriter buffer = new ByteWriter();
-		buffer.Write(BitConverter.GetBytes((ushort)1054));
-		byte[] textBytes = StringCodec.EncodeString(text);
-		buffer.Write(BitConverter.GetBytes((ushort)(textBytes.Length + 2)));
-		buffer.Write(BitConverter.GetBytes(id));
-		buffer.Write(textBytes);
+		buffer.AddRange(BitConverter.GetBytes((ushort)1054));
+		byte[] textBytes = StringCodec.EncodeLongString(text);
+		buffer.AddRange(BitConverter.GetBytes((ushort)(textBytes.Length + 2)));
+		buffer.AddRange(BitConverter.GetBytes(id));
+		buffer.AddRange(textBytes);
 		this.recordWriter.Append(buffer.ToArray());
 	}
 
@@ -2286,7 +2286,7 @@ internal class BiffStream : BlockChainStream
 		bool changed = false;
 		for (int i = 0; i < 56; i++)
 		{
-			if (colors[i] != XLSPallette.DefaultColors[i + 8])
+			if (colors[i] != XLSPallette.DefaultPalette[i + 8])
 			{
 				changed = true;
 				break;

@@ -52,12 +52,12 @@ internal class BinaryRecordReader : BlockChainStream
 
         if (codePage == 65001)
         {
-            return Encoding.UTF8.GetString(str.ToArray(), 0, str.Size);
+            return Encoding.UTF8.GetString(str.ToArray(), 0, str.Length);
         }
 
         Encoding encoding = Encoding.GetEncoding((int)codePage);
 
-        return encoding.GetString(str.ToArray(), 0, str.Size);
+        return encoding.GetString(str.ToArray(), 0, str.Length);
     }
 
     protected string ReadUnicodeString(int offset, uint charCount)
@@ -79,7 +79,7 @@ internal class BinaryRecordReader : BlockChainStream
             str.Add(cachedData[offset + iCharIndex + 1]);
         }
 
-        return Encoding.Unicode.GetString(str.ToArray(), 0, str.Size);
+        return Encoding.Unicode.GetString(str.ToArray(), 0, str.Length);
     }
 
     protected string ReadTypedValue(int offset, ushort codePage)
@@ -120,7 +120,7 @@ internal class BinaryRecordReader : BlockChainStream
 
                     Encoding encoding = Encoding.GetEncoding((int)codePage);
 
-                    return encoding.GetString(str.ToArray(), 0, str.Size);
+                    return encoding.GetString(str.ToArray(), 0, str.Length);
                 }
             case 0x1f:
                 {
@@ -149,7 +149,7 @@ internal class BinaryRecordReader : BlockChainStream
     protected static void WriteStringValue(ByteWriter data, ByteWriter chunkToAdd, uint recType, uint offsetIndex, string s, ushort codePage)
     {
         data.AddRange(BitConverter.GetBytes(recType));
-        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Size)));
+        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Length)));
 
         chunkToAdd.AddRange(EncodeString(s, codePage));
     }
@@ -157,7 +157,7 @@ internal class BinaryRecordReader : BlockChainStream
     protected static void WritePairValue(ByteWriter data, ByteWriter chunkToAdd, uint recType, uint offsetIndex, GridPoint dimensions)
     {
         data.AddRange(BitConverter.GetBytes(recType));
-        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Size)));
+        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Length)));
 
         chunkToAdd.AddRange(BitConverter.GetBytes(0x40u));
 
@@ -168,7 +168,7 @@ internal class BinaryRecordReader : BlockChainStream
     protected static void WriteShortValue(ByteWriter data, ByteWriter chunkToAdd, uint recType, uint offsetIndex, short value)
     {
         data.AddRange(BitConverter.GetBytes(recType));
-        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Size)));
+        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Length)));
 
         chunkToAdd.AddRange(BitConverter.GetBytes(0x02u));
 
@@ -179,7 +179,7 @@ internal class BinaryRecordReader : BlockChainStream
     protected static void WriteIntValue(ByteWriter data, ByteWriter chunkToAdd, uint recType, uint offsetIndex, int value)
     {
         data.AddRange(BitConverter.GetBytes(recType));
-        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Size)));
+        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Length)));
 
         chunkToAdd.AddRange(BitConverter.GetBytes(0x03u));
         chunkToAdd.AddRange(BitConverter.GetBytes(value));
@@ -192,7 +192,7 @@ internal class BinaryRecordReader : BlockChainStream
         FALSE = 0;
 
         data.AddRange(BitConverter.GetBytes(recType));
-        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Size)));
+        data.AddRange(BitConverter.GetBytes((uint)(offsetIndex + chunkToAdd.Length)));
 
         chunkToAdd.AddRange(BitConverter.GetBytes(0x0Bu));
 
@@ -220,7 +220,7 @@ internal class BinaryRecordReader : BlockChainStream
 
         while (true)
         {
-            int delta = chunk.Size % 4;
+            int delta = chunk.Length % 4;
 
             if (delta == 0)
                 break;
@@ -228,11 +228,11 @@ internal class BinaryRecordReader : BlockChainStream
             chunk.Add(0);
         }
 
-        chunk.Insert(0, BitConverter.GetBytes((uint)chunk.Size));
+        chunk.InsertRange(0, BitConverter.GetBytes((uint)chunk.Length));
 
-        chunk.Insert(0, BitConverter.GetBytes((ushort)0));
+        chunk.InsertRange(0, BitConverter.GetBytes((ushort)0));
 
-        chunk.Insert(0, BitConverter.GetBytes((ushort)WINDOWS_UNICODE_STRING));
+        chunk.InsertRange(0, BitConverter.GetBytes((ushort)WINDOWS_UNICODE_STRING));
 
         return chunk.ToArray();
     }

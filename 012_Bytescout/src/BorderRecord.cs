@@ -55,7 +55,7 @@ internal class BorderRecord : BiffRecord2
 
 
 
-	public static byte[] BuildBorderBytes( Bytescout.Spreadsheet.Border border )
+	public static byte[] BuildBorderBytes( Bytescout.Spreadsheet.Charts.Border border )
 	{
 		byte[] n = new byte[12 + 4];
 
@@ -73,7 +73,7 @@ internal class BorderRecord : BiffRecord2
 			return n;
 		}
 		
-		ColorCodec.heo( n, 4, Bytescout.Spreadsheet.Constants.XLSPallette.alj(border.ColorIndex) ); // dkColor
+		ColorCodec.heo( n, 4, Bytescout.Spreadsheet.Constants.XLSPallette.Colour(border.ColorIndex) ); // dkColor
 
 		ushort wStyle = 0;
 		switch( border.LineStyle )
@@ -108,7 +108,7 @@ internal class BorderRecord : BiffRecord2
 		System.BitConverter.GetBytes( sides ).CopyTo( n, 12 ); // sides
 
 		ushort code;
-		switch( border.ColorIndex )
+		switch( (int)border.ColorIndex )
 		{
 			case -4105: code = 0x004D; break;
 			case 0: code = 0x004F; break;

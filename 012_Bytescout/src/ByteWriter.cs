@@ -42,6 +42,12 @@ internal class ByteWriter
 		{
             return length;
         }
+		set
+		{
+			if (value > buffer.Length)
+				Capacity = value;
+			length = value;
+		}
     }	
 
 	public int Capacity

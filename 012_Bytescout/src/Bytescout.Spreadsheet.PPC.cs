@@ -142,16 +142,16 @@ internal class KeyDerivation
         byte[] buffer;
         byte[] expected;
 
-        if (info.EncryptionVersion.drm > 1)
+        if (info.EncryptionVersion.Major > 1)
         {
-            key = DeriveKey(info.EncryptionVersion.drm, info.Header.ilm, info.Verifier.ils, password);
+            key = DeriveKey(info.EncryptionVersion.Major, info.Header.BlockSize, info.Verifier.SaltValue, password);
             cipher = new Rc4Cipher();
             cipher.SetKey(key);
-            verifier = cipher.Apply(info.Verifier.ilt);
+            verifier = cipher.Apply(info.Verifier.EncryptedVerifierHash);
             buffer = new byte[16];
             Array.Copy(verifier, buffer, buffer.Length);
             verifier = buffer;
-            verifierHash = cipher.Apply(info.Verifier.ilv);
+            verifierHash = cipher.Apply(info.Verifier.EncryptedVerifierHashValue);
             buffer = new byte[20];
             Array.Copy(verifierHash, buffer, buffer.Length);
             verifierHash = buffer;
@@ -166,7 +166,7 @@ internal class KeyDerivation
             return true;
         }
 
-        key = DeriveKey(info.EncryptionVersion.drm, 128u, info.Salt, password);
+        key = DeriveKey(info.EncryptionVersion.Major, 128u, info.Salt, password);
         cipher = new Rc4Cipher();
         cipher.SetKey(key);
         verifier = cipher.Apply(info.EncryptedVerifier);

@@ -23,7 +23,7 @@ internal class CellAddressReader
 	
 	public void ReadCellAddresses()
 	{
-		System.IO.Stream stream = context.GetInputStreamForFilename(filename);
+		System.IO.Stream stream = context.FindEntryStream(filename);
 
 		if (stream == null)
 		{

@@ -20,67 +20,67 @@ internal class CellBlockRecord : FlaggedRecord
 	internal CellBlockRecord( byte rowMin, byte rowMax, ushort col, Worksheet worksheet )
 	{
 		ByteWriter mem = new ByteWriter();
-		mem.Append( rowMax );
-		mem.Append( rowMin );
+		mem.Add( rowMax );
+		mem.Add( rowMin );
 
 		byte[] temp = BitConverter.GetBytes( col );
-		mem.Append( temp );
+		mem.AddRange( temp );
 
 		// Cell types not listed add nothing, so the body can hold fewer values than rows.
 		for ( int i = rowMin; i <= rowMax; i++ )
 		{
-			CellType cellType = worksheet[ col, i ].CellType;
+			CellType cellType = worksheet[ col, i ].cellKind;
 
 			switch( cellType )
 			{
 				case CellType.LABEL:
 				case CellType.LABELSST:
-					mem.Append( ValueEncoder.EncodeString( worksheet[ col, i ].StrValue ) );
+					mem.AddRange( ValueEncoder.EncodeString( worksheet[ col, i ].stringValue ) );
 					break;
 
 				case CellType.BOOLERR:
 					// A BOOLERR cell whose text starts with '#' is written as an error, otherwise
 					// as a boolean; empty text throws here.
-					if ( worksheet[ col, i ].StrValue[0] == '#' )
-						mem.Append( ValueEncoder.EncodeError( worksheet[ col, i ].StrValue ) );
+					if ( worksheet[ col, i ].stringValue[0] == '#' )
+						mem.AddRange( ValueEncoder.EncodeError( worksheet[ col, i ].stringValue ) );
 					else
-						mem.Append( ValueEncoder.EncodeBoolean( worksheet[ col, i ].StrValue ) );
+						mem.AddRange( ValueEncoder.EncodeBoolean( worksheet[ col, i ].stringValue ) );
 					break;
 
 				case CellType.BLANK:
-					mem.Append( ValueEncoder.EncodeBlank() );
+					mem.AddRange( ValueEncoder.EncodeBlank() );
 					break;
 
 				case CellType.RK:
 				case CellType.NUMBER:
-					mem.Append( ValueEncoder.EncodeDouble( worksheet[ col, i ].DblValue ) );
+					mem.AddRange( ValueEncoder.EncodeDouble( worksheet[ col, i ].NumericValue ) );
 					break;
 
 				case CellType.FORMULA:
 					// Cached types 0 to 3 map to string, boolean, error and blank; any other value
 					// is written as a number.
-					byte formulaCachedValueType = worksheet[ col, i ].FormulaCachedValueType;
+					byte formulaCachedValueType = worksheet[ col, i ].valueTypeCode;
 
 					switch( formulaCachedValueType )
 					{
 						case 0:
-							mem.Append( ValueEncoder.EncodeString( worksheet[ col, i ].StrValue ) );
+							mem.AddRange( ValueEncoder.EncodeString( worksheet[ col, i ].stringValue ) );
 							break;
 
 						case 1:
-							mem.Append( ValueEncoder.EncodeBoolean( worksheet[ col, i ].StrValue ) );
+							mem.AddRange( ValueEncoder.EncodeBoolean( worksheet[ col, i ].stringValue ) );
 							break;
 
 						case 2:
-							mem.Append( ValueEncoder.EncodeError( worksheet[ col, i ].StrValue ) );
+							mem.AddRange( ValueEncoder.EncodeError( worksheet[ col, i ].stringValue ) );
 							break;
 
 						case 3:
-							mem.Append( ValueEncoder.EncodeBlank() );
+							mem.AddRange( ValueEncoder.EncodeBlank() );
 							break;
 
 						default:
-							mem.Append( ValueEncoder.EncodeDouble( worksheet[ col, i ].DblValue ) );
+							mem.AddRange( ValueEncoder.EncodeDouble( worksheet[ col, i ].NumericValue ) );
 							break;
 					}
 
@@ -92,10 +92,10 @@ internal class CellBlockRecord : FlaggedRecord
 		}// for
 
 		// record length
-		mem.Insert(0, BitConverter.GetBytes((ushort)mem.GrowIndex));
+		mem.InsertRange(0, BitConverter.GetBytes((ushort)mem.Length));
 
 		// record type
-		mem.Insert(0, BitConverter.GetBytes( (ushort)90 ));
+		mem.InsertRange(0, BitConverter.GetBytes( (ushort)90 ));
 
 		this.Data = mem.ToArray();
 	}
@@ -106,22 +106,22 @@ internal class CellBlockRecord : FlaggedRecord
 	internal CellBlockRecord( byte rowMin, byte rowMax, ushort col, ChunkList recordingBuffer )
 	{
 		ByteWriter mem = new ByteWriter();
-		mem.Append( rowMax );
-		mem.Append( rowMin );
+		mem.Add( rowMax );
+		mem.Add( rowMin );
 
 		byte[] temp = BitConverter.GetBytes( col );
-		mem.Append( temp );
+		mem.AddRange( temp );
 
 		for ( int j = 0; j < recordingBuffer.Count; j++ )
 		{
-			mem.Append( recordingBuffer[j] );
+			mem.AddRange( recordingBuffer[j] );
 		}
 
 		// record length
-		mem.Insert(0, BitConverter.GetBytes((ushort)mem.GrowIndex));
+		mem.InsertRange(0, BitConverter.GetBytes((ushort)mem.Length));
 
 		// record type
-		mem.Insert(0, BitConverter.GetBytes( (ushort)90 ));
+		mem.InsertRange(0, BitConverter.GetBytes( (ushort)90 ));
 
 		this.Data = mem.ToArray();
 	}

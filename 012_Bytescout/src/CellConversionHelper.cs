@@ -7,7 +7,7 @@ using System.Globalization;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.BaseClasses;
 
-internal class CellConversionHelper
+internal partial class CellConversionHelper
 {
 	/// <summary>
 	/// Parse string or object, removing false negatives

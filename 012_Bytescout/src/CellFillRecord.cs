@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Charts;
+using Interior = Bytescout.Spreadsheet.Charts.Interior;
 using Bytescout.Spreadsheet.Constants;
 using FillPattern = Bytescout.Spreadsheet.Constants.PatternStyle;
 
@@ -104,8 +105,8 @@ internal class CellFillRecord : BiffRecord2
         BitConverter.GetBytes((ushort)size).CopyTo(record, 2);
         // Both colours go through the palette lookup, so they follow ColorIndex and
         // PatternColorIndex rather than any direct colour value.
-        ColorCodec.heo(record, 4, XLSPallette.alj(interior.ColorIndex));
-        ColorCodec.heo(record, 8, XLSPallette.alj(interior.PatternColorIndex));
+        ColorCodec.heo(record, 4, XLSPallette.Colour(interior.ColorIndex));
+        ColorCodec.heo(record, 8, XLSPallette.Colour(interior.PatternColorIndex));
 
         // This table is the same in FromFillFormat; a change to one must be made in the other.
         // Every pattern not listed, Solid included, ends up as code 1.

@@ -313,7 +313,7 @@ internal class CellFormat : ICloneable
     {
         writer.WriteStartElement("xf");
         writer.WriteAttributeString("xfId", this.NumberFormatId.ToString());
-        writer.WriteAttributeString("fontId", fontsCollection.dhl(this.Font).ToString());
+        writer.WriteAttributeString("fontId", fontsCollection.IndexOf(this.Font).ToString());
         writer.WriteAttributeString("numFmtId", numberFormatsCollection.IndexOf(this.Fill).ToString());
         writer.WriteAttributeString("fillId", fillsCollection.IndexOf(this.Border).ToString());
         writer.WriteAttributeString("borderId", "0");
@@ -349,16 +349,16 @@ internal class CellFormat : ICloneable
         extendedFormat.ShrinkToFit = this.Alignment.ShrinkToFit;
         extendedFormat.ReadingOrder = this.Alignment.ReadingOrder;
         // copy border styles.
-        extendedFormat.LeftBorderStyle = this.Border.Left.inu;
-        extendedFormat.LeftBorderColor = this.Border.Left.inv;
-        extendedFormat.RightBorderStyle = this.Border.Right.inu;
-        extendedFormat.RightBorderColor = this.Border.Right.inv;
-        extendedFormat.TopBorderStyle = this.Border.Top.inu;
-        extendedFormat.TopBorderColor = this.Border.Top.inv;
-        extendedFormat.BottomBorderStyle = this.Border.Bottom.inu;
-        extendedFormat.BottomBorderColor = this.Border.Bottom.inv;
-        extendedFormat.DiagonalBorderStyle = this.Border.Diagonal.inu;
-        extendedFormat.DiagonalBorderColor = this.Border.Diagonal.inv;
+        extendedFormat.LeftBorderStyle = this.Border.Left.LineStyle;
+        extendedFormat.LeftBorderColor = this.Border.Left.LineColor;
+        extendedFormat.RightBorderStyle = this.Border.Right.LineStyle;
+        extendedFormat.RightBorderColor = this.Border.Right.LineColor;
+        extendedFormat.TopBorderStyle = this.Border.Top.LineStyle;
+        extendedFormat.TopBorderColor = this.Border.Top.LineColor;
+        extendedFormat.BottomBorderStyle = this.Border.Bottom.LineStyle;
+        extendedFormat.BottomBorderColor = this.Border.Bottom.LineColor;
+        extendedFormat.DiagonalBorderStyle = this.Border.Diagonal.LineStyle;
+        extendedFormat.DiagonalBorderColor = this.Border.Diagonal.LineColor;
         extendedFormat.DiagonalDown = this.Border.IsDiagonalDown;
         extendedFormat.DiagonalUp = this.Border.IsDiagonalUp;
         extendedFormat.PatternStyle = this.Fill.FillPattern;

@@ -13,6 +13,7 @@ internal class CellReference : ValueRecord
 	private uint column;
 
 	internal object cachedValue;
+	internal const char CR = '$';
 
 	internal CellReference(byte[] b, ushort c) : base(b, c)
 	{

@@ -1,6 +1,8 @@
 using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Charts;
+using Border = Bytescout.Spreadsheet.Charts.Border;
+using Interior = Bytescout.Spreadsheet.Charts.Interior;
 
 internal class ChartBiffWriter : RecordWriter
 {

@@ -24,7 +24,7 @@ internal class ChartPart
 
 	public ChartPart(PackageContext container, Chart chart)
 	{
-		_filename = String.Format(_filename, ++container.ChartPartCounter);
+		_filename = String.Format(_filename, ++container.NamedRangeCount);
 		_chart = chart;
 	}
 

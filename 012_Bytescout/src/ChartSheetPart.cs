@@ -24,7 +24,7 @@ internal class ChartSheetPart
 
 	public ChartSheetPart(PackageContext container, Chart chart)
 	{
-		_filename = String.Format(_filename, ++container.ChartsheetsPartCounter);
+		_filename = String.Format(_filename, ++container.HyperlinkCount);
 		_relationships = new ResourceIndex(_filename);
 		_chart = chart;
 		_chartWriters = new ChartWriterCollection(chart);

@@ -32,7 +32,7 @@ internal class ChartWriter2
 			for (int i = 0; i < sh.Pictures.Count; i++)
 			{
 				PictureShape pictureShape = sh.Pictures[i];
-				int index = ChartPictureList.dlr(sh.Pictures[i].Picture);
+				int index = ChartPictureList.GetOrAdd(sh.Pictures[i].Picture);
 				pictureShape.shapeIndex = index;
 			}
 		}
@@ -41,16 +41,16 @@ internal class ChartWriter2
 	internal byte[] BuildDrawingContainer()
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(ExportIdsPart());
-		if (ChartPictureList.iiu > 0)
+		ds.AddRange(ExportIdsPart());
+		if (ChartPictureList.Count > 0)
 		{
-			ds.dar(ExportPictureStore());
+			ds.AddRange(ExportPictureStore());
 		}
-		ds.dar(DefaultEscherRecordPart());
-		ds.dar(SplitMenuColorsPart());
-		RecordHeader HeadObj = new RecordHeader(0x0F, 0x0000, 0xF000, (uint)ds.ifu);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.AddRange(DefaultEscherRecordPart());
+		ds.AddRange(SplitMenuColorsPart());
+		RecordHeader HeadObj = new RecordHeader(0x0F, 0x0000, 0xF000, (uint)ds.Length);
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 	#endregion
 
@@ -98,13 +98,13 @@ internal class ChartWriter2
 	private byte[] ExportPictureStore()
 	{
 		ByteWriter ds = new ByteWriter();
-		for (int i = 0; i < ChartPictureList.iiu; i++)
+		for (int i = 0; i < ChartPictureList.Count; i++)
 		{
-			ds.dar(ExportPictureStackPart(ChartPictureList[i]));
+			ds.AddRange(ExportPictureStackPart(ChartPictureList[i]));
 		}
-		RecordHeader HeadObj = new RecordHeader(0x0F, (ushort)ChartPictureList.iiu, 0xF001, (uint)ds.ifu);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		RecordHeader HeadObj = new RecordHeader(0x0F, (ushort)ChartPictureList.Count, 0xF001, (uint)ds.Length);
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ExportPictureStackPart(Image image)
@@ -133,60 +133,60 @@ internal class ChartWriter2
 				image.Save(imgStream, ImageFormat.Bmp);
 			}
 
-			ds.daq((byte)extension);
-			ds.daq((byte)extension);
+			ds.Add((byte)extension);
+			ds.Add((byte)extension);
 
 			MD4 md4 = new MD4();
 			byte[] hash = md4.GetByteHashFromBytes(imgStream.ToArray());
-			ds.dar(hash);
+			ds.AddRange(hash);
 
-			ds.dar(BitConverter.GetBytes((ushort)0x00FF));
-			ds.dar(BitConverter.GetBytes((uint)(imgStream.Length + 25)));
-			ds.dar(BitConverter.GetBytes(1u));
-			ds.dar(BitConverter.GetBytes(0u));
-			ds.dar(BitConverter.GetBytes(0u));
+			ds.AddRange(BitConverter.GetBytes((ushort)0x00FF));
+			ds.AddRange(BitConverter.GetBytes((uint)(imgStream.Length + 25)));
+			ds.AddRange(BitConverter.GetBytes(1u));
+			ds.AddRange(BitConverter.GetBytes(0u));
+			ds.AddRange(BitConverter.GetBytes(0u));
 
 			switch (extension)
 			{
 				case BlipType.Png :
-					ds.dar(ConvertToBlibStackPNG(imgStream.ToArray(), hash));
+					ds.AddRange(ConvertToBlibStackPNG(imgStream.ToArray(), hash));
 					break;
 				case BlipType.Gif :
-					ds.dar(ConvertToBlibStackJPEG(imgStream.ToArray(), hash));
+					ds.AddRange(ConvertToBlibStackJPEG(imgStream.ToArray(), hash));
 					break;
 				default :
 					throw new SpreadsheetException();
 			}
 		}
 
-		RecordHeader BipHeader = new RecordHeader(0x02, (byte)extension, 0xF007, (uint)ds.ifu);
+		RecordHeader BipHeader = new RecordHeader(0x02, (byte)extension, 0xF007, (uint)ds.Length);
 
-		ds.dav(0, BipHeader.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, BipHeader.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ConvertToBlibStackJPEG(byte[] mdData, byte[] hash)
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(hash);
-		ds.daq(0xFF);
-		ds.dar(mdData);
+		ds.AddRange(hash);
+		ds.Add(0xFF);
+		ds.AddRange(mdData);
 
-		RecordHeader bHeader = new RecordHeader(0x00, 0x46A, 0xF01D, (uint)ds.ifu);
-		ds.dav(0, bHeader.Bytes);
-		return ds.daw();
+		RecordHeader bHeader = new RecordHeader(0x00, 0x46A, 0xF01D, (uint)ds.Length);
+		ds.InsertRange(0, bHeader.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ConvertToBlibStackPNG(byte[] mdData, byte[] hash)
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(hash);
-		ds.daq(0xFF);
-		ds.dar(mdData);
+		ds.AddRange(hash);
+		ds.Add(0xFF);
+		ds.AddRange(mdData);
 
-		RecordHeader bHeader = new RecordHeader(0x00, 0x6E0, 0xF01E, (uint)ds.ifu);
-		ds.dav(0, bHeader.Bytes);
-		return ds.daw();
+		RecordHeader bHeader = new RecordHeader(0x00, 0x6E0, 0xF01E, (uint)ds.Length);
+		ds.InsertRange(0, bHeader.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ExportIdsPart()
@@ -203,7 +203,7 @@ internal class ChartWriter2
 			if ((sh.Pictures != null && sh.Pictures.Count > 0) || (sh.Charts != null && sh.Charts.Count > 0))
 			{
 				iDrgId++;
-				Ids_p.dar(BitConverter.GetBytes(iDrgId));
+				Ids_p.AddRange(BitConverter.GetBytes(iDrgId));
 				ids = 1;
 				if (sh.Pictures != null)
 				{
@@ -214,24 +214,24 @@ internal class ChartWriter2
 				{
 					ids = ids + (uint)sh.Charts.Count;
 				}
-				Ids_p.dar(BitConverter.GetBytes(ids));
+				Ids_p.AddRange(BitConverter.GetBytes(ids));
 				shapes = shapes + ids;
 			}
 		}
 
-		ds.dar(BitConverter.GetBytes(iDrgId * 1024u + ids));
-		ds.dar(BitConverter.GetBytes(iDrgId + 1u));
+		ds.AddRange(BitConverter.GetBytes(iDrgId * 1024u + ids));
+		ds.AddRange(BitConverter.GetBytes(iDrgId + 1u));
 
-		ds.dar(BitConverter.GetBytes(shapes));
+		ds.AddRange(BitConverter.GetBytes(shapes));
 
-		ds.dar(BitConverter.GetBytes(iDrgId));
-		ds.das(Ids_p);
+		ds.AddRange(BitConverter.GetBytes(iDrgId));
+		ds.AppendBuffer(Ids_p);
 
-		RecordHeader HeadObj = new RecordHeader(0x00, 0x00, 0xF006, (uint)ds.ifu);
+		RecordHeader HeadObj = new RecordHeader(0x00, 0x00, 0xF006, (uint)ds.Length);
 
-		ds.dav(0, HeadObj.Bytes);
+		ds.InsertRange(0, HeadObj.Bytes);
 
-		return ds.daw();
+		return ds.ToArray();
 	}
 
 	private byte[] DefaultEscherRecordPart()
@@ -252,21 +252,21 @@ internal class ChartWriter2
 	private byte[] AddAnyEscherRecordInPicturesStack(PropertyList erc)
 	{
 		ByteWriter ds = new ByteWriter();
-		for (int i = 0; i < erc.ihn; i++)
+		for (int i = 0; i < erc.Count; i++)
 		{
-			ds.dar(erc[i].ToBytes());
+			ds.AddRange(erc[i].ToBytes());
 		}
-		for (int i = 0; i < erc.ihn; i++)
+		for (int i = 0; i < erc.Count; i++)
 		{
 			if (erc[i].IsChained)
 			{
-				ds.dar(erc[i].GetTrailer());
+				ds.AddRange(erc[i].GetTrailer());
 			}
 		}
-		RecordHeader HeadObj = new RecordHeader(0x03, (ushort)erc.ihn, 0xF00B, (uint)ds.ifu);
+		RecordHeader HeadObj = new RecordHeader(0x03, (ushort)erc.Count, 0xF00B, (uint)ds.Length);
 
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	#endregion
@@ -276,39 +276,39 @@ internal class ChartWriter2
 	internal byte[] BuildDrawingRecord(int sheetIndex, int shapeCount, int groupSize)
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(ExportDrawingPart(sheetIndex, shapeCount));
-		ds.dar(ExportGroupHeaderPart(groupSize));
-		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF002, (uint)(ds.ifu + groupSize));
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.AddRange(ExportDrawingPart(sheetIndex, shapeCount));
+		ds.AddRange(ExportGroupHeaderPart(groupSize));
+		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF002, (uint)(ds.Length + groupSize));
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ExportDrawingPart(int sheetIndex, int shapeCount)
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(BitConverter.GetBytes((uint)(shapeCount + 1)));
-		ds.dar(BitConverter.GetBytes((uint)(0x400 * (sheetIndex + 1) + shapeCount)));
+		ds.AddRange(BitConverter.GetBytes((uint)(shapeCount + 1)));
+		ds.AddRange(BitConverter.GetBytes((uint)(0x400 * (sheetIndex + 1) + shapeCount)));
 		RecordHeader HeadObj = new RecordHeader(0x00, 0x01, 0xF008, 8u);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ExportGroupHeaderPart(int size)
 	{
 		ByteWriter ds = new ByteWriter();
 		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF003, (uint)size);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	internal byte[] BuildChartDrawing(int sheetIndex, int shid)
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(DefaultClientTextBoxPart());
-		ds.dar(ExportShapePart(sheetIndex, -1, 0));
-		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF004, (uint)ds.ifu);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.AddRange(DefaultClientTextBoxPart());
+		ds.AddRange(ExportShapePart(sheetIndex, -1, 0));
+		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF004, (uint)ds.Length);
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	internal byte[] BuildChartObject(Chart ch, int sheetIndex, int shid)
@@ -316,23 +316,23 @@ internal class ChartWriter2
 		ByteWriter ds = new ByteWriter();
 		PropertyList eReccoll = new PropertyList();
 
-		eReccoll.dhh(new ShapeLockRecord(ch));
-		eReccoll.dhh(new TextBoxDefaultRecord());
-		eReccoll.dhh(new FillColorRecord());
-		eReccoll.dhh(new FillBackColorRecord());
-		eReccoll.dhh(new TextFlagsRecord(ColorIndex.Solid));
-		eReccoll.dhh(new ForeColorIndexRecord(SystemColors.WindowText));
-		eReccoll.dhh(new FillFlagsRecord());
-		eReccoll.dhh(new PictureFlagsRecord());
+		eReccoll.Add(new ShapeLockRecord(ch));
+		eReccoll.Add(new TextBoxDefaultRecord());
+		eReccoll.Add(new FillColorRecord());
+		eReccoll.Add(new FillBackColorRecord());
+		eReccoll.Add(new TextFlagsRecord(ColorIndex.Solid));
+		eReccoll.Add(new ForeColorIndexRecord(SystemColors.WindowText));
+		eReccoll.Add(new FillFlagsRecord());
+		eReccoll.Add(new PictureFlagsRecord());
 
-		ds.dar(ExportShapePart(sheetIndex, shid, 0xC9));
-		ds.dar(AddAnyEscherRecordInPicturesStack(eReccoll));
-		ds.dar(PlaceForChartShapePart(ch));
-		ds.dar(DefaultClientDataPart());
-		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF004, (uint)ds.ifu);
+		ds.AddRange(ExportShapePart(sheetIndex, shid, 0xC9));
+		ds.AddRange(AddAnyEscherRecordInPicturesStack(eReccoll));
+		ds.AddRange(PlaceForChartShapePart(ch));
+		ds.AddRange(DefaultClientDataPart());
+		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF004, (uint)ds.Length);
 
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	internal byte[] BuildPictureObject(PictureShape pictureShape, int sheetIndex, int shid)
@@ -341,8 +341,8 @@ internal class ChartWriter2
 
 		if (pictureShape == null)
 		{
-			ds.dar(DefaultClientTextBoxPart());
-			ds.dar(ExportShapePart(sheetIndex, -1, 0));
+			ds.AddRange(DefaultClientTextBoxPart());
+			ds.AddRange(ExportShapePart(sheetIndex, -1, 0));
 		}
 		else
 		{
@@ -350,137 +350,137 @@ internal class ChartWriter2
 
 			if (pictureShape.Rotation != 0.0)
 			{
-				eReccoll.dhh(new Degree(pictureShape.Rotation));
+				eReccoll.Add(new Degree(pictureShape.Rotation));
 			}
 			if (pictureShape.Height != pictureShape.Picture.Height || pictureShape.Width != pictureShape.Picture.Width || pictureShape.Rotation != 0.0)
 			{
-				eReccoll.dhh(new ShapeLockRecord(pictureShape));
+				eReccoll.Add(new ShapeLockRecord(pictureShape));
 			}
 			if (pictureShape.CropFromTop != 0.0)
 			{
-				eReccoll.dhh(new ViewportTop(pictureShape.CropFromTop));
+				eReccoll.Add(new ViewportTop(pictureShape.CropFromTop));
 			}
 			if (pictureShape.CropFromBottom != 0.0)
 			{
-				eReccoll.dhh(new Viewpoint_HC(pictureShape.CropFromBottom));
+				eReccoll.Add(new Viewpoint_HC(pictureShape.CropFromBottom));
 			}
 			if (pictureShape.CropFromLeft != 0.0)
 			{
-				eReccoll.dhh(new RatioPropertyRecord(pictureShape.CropFromLeft));
+				eReccoll.Add(new RatioPropertyRecord(pictureShape.CropFromLeft));
 			}
 			if (pictureShape.CropFromRight != 0.0)
 			{
-				eReccoll.dhh(new OffsetPropertyRecord(pictureShape.CropFromRight));
+				eReccoll.Add(new OffsetPropertyRecord(pictureShape.CropFromRight));
 			}
 
-			eReccoll.dhh(new ShapeIdRecord((uint)(pictureShape.shapeIndex + 1)));
-			eReccoll.dhh(new NameStringRecord(pictureShape.Name));
+			eReccoll.Add(new ShapeIdRecord((uint)(pictureShape.shapeIndex + 1)));
+			eReccoll.Add(new NameStringRecord(pictureShape.Name));
 
 			if (pictureShape.Contrast != 0.5)
 			{
-				eReccoll.dhh(new ScalePropertyRecord(pictureShape.Contrast));
+				eReccoll.Add(new ScalePropertyRecord(pictureShape.Contrast));
 			}
 			if (pictureShape.Brightness != 0.5)
 			{
-				eReccoll.dhh(new CenteredOffsetRecord(pictureShape.Brightness));
+				eReccoll.Add(new CenteredOffsetRecord(pictureShape.Brightness));
 			}
 			if (pictureShape.ColorType != PictureColorType.Automatic)
 			{
-				eReccoll.dhh(new PictureColorRecord(pictureShape));
+				eReccoll.Add(new PictureColorRecord(pictureShape));
 			}
 
 			if (pictureShape.Fill.Visible)
 			{
-				if (pictureShape.Fill.hzk != ColorIndex.Solid)
+				if (pictureShape.Fill.FillKind != ColorIndex.Solid)
 				{
-					eReccoll.dhh(new FillTypeRecord(pictureShape.Fill.hzk));
+					eReccoll.Add(new FillTypeRecord(pictureShape.Fill.FillKind));
 				}
-				eReccoll.dhh(new FillColorRecord(pictureShape.Fill));
+				eReccoll.Add(new FillColorRecord(pictureShape.Fill));
 				if (pictureShape.Fill.Transparency != 0.0)
 				{
-					eReccoll.dhh(new FillOpacityRecord(pictureShape.Fill));
+					eReccoll.Add(new FillOpacityRecord(pictureShape.Fill));
 				}
-				if (pictureShape.Fill.hzk == ColorIndex.ShadeCenter || pictureShape.Fill.hzk == ColorIndex.ShadeShape || pictureShape.Fill.hzk == ColorIndex.ShadeScale)
+				if (pictureShape.Fill.FillKind == ColorIndex.ShadeCenter || pictureShape.Fill.FillKind == ColorIndex.ShadeShape || pictureShape.Fill.FillKind == ColorIndex.ShadeScale)
 				{
-					eReccoll.dhh(new FillBackColorRecord(pictureShape.Fill));
-					if (pictureShape.Fill.hzl != 0.0)
+					eReccoll.Add(new FillBackColorRecord(pictureShape.Fill));
+					if (pictureShape.Fill.GradientAngle != 0.0)
 					{
-						eReccoll.dhh(new FillAngleRecord(pictureShape.Fill));
+						eReccoll.Add(new FillAngleRecord(pictureShape.Fill));
 					}
-					eReccoll.dhh(new FillToLeftRecord(pictureShape.Fill));
+					eReccoll.Add(new FillToLeftRecord(pictureShape.Fill));
 				}
 				if (pictureShape.Fill.GradientColorType == GradientColorType.OneColor)
 				{
-					if (pictureShape.Fill.hzk == ColorIndex.ShadeCenter || pictureShape.Fill.hzk == ColorIndex.ShadeScale)
+					if (pictureShape.Fill.FillKind == ColorIndex.ShadeCenter || pictureShape.Fill.FillKind == ColorIndex.ShadeScale)
 					{
 						switch (pictureShape.Fill.GradientVariant)
 						{
 							case 2:
-								eReccoll.dhh(new FillToTopRecord(pictureShape.Fill));
-								eReccoll.dhh(new FillToBottomRecord(pictureShape.Fill));
+								eReccoll.Add(new FillToTopRecord(pictureShape.Fill));
+								eReccoll.Add(new FillToBottomRecord(pictureShape.Fill));
 								break;
 							case 3:
-								eReccoll.dhh(new FillToRightRecord(pictureShape.Fill));
-								eReccoll.dhh(new FillRectRecord(pictureShape.Fill));
+								eReccoll.Add(new FillToRightRecord(pictureShape.Fill));
+								eReccoll.Add(new FillRectRecord(pictureShape.Fill));
 								break;
 							case 4:
-								eReccoll.dhh(new FillToTopRecord(pictureShape.Fill));
-								eReccoll.dhh(new FillToRightRecord(pictureShape.Fill));
-								eReccoll.dhh(new FillToBottomRecord(pictureShape.Fill));
-								eReccoll.dhh(new FillRectRecord(pictureShape.Fill));
+								eReccoll.Add(new FillToTopRecord(pictureShape.Fill));
+								eReccoll.Add(new FillToRightRecord(pictureShape.Fill));
+								eReccoll.Add(new FillToBottomRecord(pictureShape.Fill));
+								eReccoll.Add(new FillRectRecord(pictureShape.Fill));
 								break;
 						}
 					}
 				}
 				if (pictureShape.Fill.GradientColorType == GradientColorType.OneColor)
 				{
-					eReccoll.dhh(new GradientColorTypeRecord(pictureShape.Fill));
+					eReccoll.Add(new GradientColorTypeRecord(pictureShape.Fill));
 				}
-				eReccoll.dhh(new TextFlagsRecord(pictureShape.Fill.hzk));
+				eReccoll.Add(new TextFlagsRecord(pictureShape.Fill.FillKind));
 			}
 
 			if (pictureShape.Line.Visible)
 			{
-				eReccoll.dhh(new TextFlagsRecord());
-				eReccoll.dhh(new ForeColorIndexRecord(pictureShape.Line.ForeColor));
+				eReccoll.Add(new TextFlagsRecord());
+				eReccoll.Add(new ForeColorIndexRecord(pictureShape.Line.ForeColor));
 				if (pictureShape.Line.Weight != 0.75)
 				{
-					eReccoll.dhh(new LineWidthRecord(pictureShape.Line));
+					eReccoll.Add(new LineWidthRecord(pictureShape.Line));
 				}
 				if (pictureShape.Line.Style != 0)
 				{
-					eReccoll.dhh(new LineStyleRecord(pictureShape.Line));
+					eReccoll.Add(new LineStyleRecord(pictureShape.Line));
 				}
 				if (pictureShape.Line.DashStyle != 0)
 				{
-					eReccoll.dhh(new LineDashRecord(pictureShape.Line));
+					eReccoll.Add(new LineDashRecord(pictureShape.Line));
 				}
 			}
 
 			if (pictureShape.Fill.Visible)
 			{
-				eReccoll.dhh(new FillFlagsRecord(pictureShape.Fill));
+				eReccoll.Add(new FillFlagsRecord(pictureShape.Fill));
 			}
 			else if (pictureShape.Line.Visible)
 			{
-				eReccoll.dhh(new FillFlagsRecord());
+				eReccoll.Add(new FillFlagsRecord());
 			}
 
 			if (pictureShape.Height != pictureShape.Picture.Height || pictureShape.Width != pictureShape.Picture.Width || pictureShape.Rotation != 0.0)
 			{
-				eReccoll.dhh(new PictureLockRecord(pictureShape));
+				eReccoll.Add(new PictureLockRecord(pictureShape));
 			}
 
-			ds.dar(ExportShapePart(sheetIndex, shid, 0x4B));
-			ds.dar(AddAnyEscherRecordInPicturesStack(eReccoll));
-			ds.dar(PlaceForPictureShapePart(pictureShape));
-			ds.dar(DefaultClientDataPart());
+			ds.AddRange(ExportShapePart(sheetIndex, shid, 0x4B));
+			ds.AddRange(AddAnyEscherRecordInPicturesStack(eReccoll));
+			ds.AddRange(PlaceForPictureShapePart(pictureShape));
+			ds.AddRange(DefaultClientDataPart());
 		}
 
-		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF004, (uint)ds.ifu);
+		RecordHeader HeadObj = new RecordHeader(0x0F, 0x00, 0xF004, (uint)ds.Length);
 
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 	#endregion
 
@@ -489,83 +489,83 @@ internal class ChartWriter2
 	private byte[] DefaultClientTextBoxPart()
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(BitConverter.GetBytes(0));
-		ds.dar(BitConverter.GetBytes(0));
-		ds.dar(BitConverter.GetBytes(0));
-		ds.dar(BitConverter.GetBytes(0));
-		RecordHeader HeadObj = new RecordHeader(0x01, 0x0000, 0xF009, (uint)ds.ifu);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.AddRange(BitConverter.GetBytes(0));
+		ds.AddRange(BitConverter.GetBytes(0));
+		ds.AddRange(BitConverter.GetBytes(0));
+		ds.AddRange(BitConverter.GetBytes(0));
+		RecordHeader HeadObj = new RecordHeader(0x01, 0x0000, 0xF009, (uint)ds.Length);
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] ExportShapePart(int sheetIndex, int shid, ushort shapeType)
 	{
 		ByteWriter ds = new ByteWriter();
 
-		ds.dar(BitConverter.GetBytes((uint)(0x400 * (sheetIndex + 1) + shid + 1)));
+		ds.AddRange(BitConverter.GetBytes((uint)(0x400 * (sheetIndex + 1) + shid + 1)));
 		if (shid > -1)
 		{
-			ds.dar(BitConverter.GetBytes((ushort)0x0A00));
+			ds.AddRange(BitConverter.GetBytes((ushort)0x0A00));
 		}
 		else
 		{
-			ds.dar(BitConverter.GetBytes((ushort)0x0005));
+			ds.AddRange(BitConverter.GetBytes((ushort)0x0005));
 		}
-		ds.dar(BitConverter.GetBytes((ushort)0x0000));
+		ds.AddRange(BitConverter.GetBytes((ushort)0x0000));
 
-		RecordHeader HeadObj = new RecordHeader(0x02, shapeType, 0xF00A, (uint)ds.ifu);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		RecordHeader HeadObj = new RecordHeader(0x02, shapeType, 0xF00A, (uint)ds.Length);
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] DefaultClientDataPart()
 	{
 		ByteWriter ds = new ByteWriter();
 		RecordHeader HeadObj = new RecordHeader(0x00, 0x0000, 0xF011, 0u);
-		ds.dav(0, HeadObj.Bytes);
-		return ds.daw();
+		ds.InsertRange(0, HeadObj.Bytes);
+		return ds.ToArray();
 	}
 
 	private byte[] PlaceForChartShapePart(Chart ch)
 	{
 		ByteWriter ds = new ByteWriter();
 
-		ds.dar(BitConverter.GetBytes((ushort)0x0000));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hwu));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hwz));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hwt));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hwx));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hww));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hxa));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hwv));
-		ds.dar(BitConverter.GetBytes((ushort)ch.ChartArea.hwy));
+		ds.AddRange(BitConverter.GetBytes((ushort)0x0000));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.LeftColumn));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.LeftOffset));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.TopRow));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.TopOffset));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.RightColumn));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.RightOffset));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.BottomRow));
+		ds.AddRange(BitConverter.GetBytes((ushort)ch.ChartArea.BottomOffset));
 
-		RecordHeader HeadObj = new RecordHeader(0x00, 0x00, 0xF010, (uint)ds.ifu);
+		RecordHeader HeadObj = new RecordHeader(0x00, 0x00, 0xF010, (uint)ds.Length);
 
-		ds.dav(0, HeadObj.Bytes);
+		ds.InsertRange(0, HeadObj.Bytes);
 
-		return ds.daw();
+		return ds.ToArray();
 	}
 
 	private byte[] PlaceForPictureShapePart(PictureShape pictureShape)
 	{
 		ByteWriter ds = new ByteWriter();
 
-		ds.dar(BitConverter.GetBytes((ushort)(byte)pictureShape.PlacementType));
-		ds.dar(BitConverter.GetBytes((ushort)pictureShape.LeftColumn));			//COL
-		ds.dar(BitConverter.GetBytes(pictureShape.LeftOffsetUnits));			//dx
-		ds.dar(BitConverter.GetBytes((ushort)pictureShape.TopRow));				//ROW
-		ds.dar(BitConverter.GetBytes(pictureShape.TopOffsetUnits));				//dy
-		ds.dar(BitConverter.GetBytes((ushort)pictureShape.RightColumn));
-		ds.dar(BitConverter.GetBytes(pictureShape.RightOffsetUnits));
-		ds.dar(BitConverter.GetBytes((ushort)pictureShape.BottomRow));
-		ds.dar(BitConverter.GetBytes(pictureShape.BottomOffsetUnits));
+		ds.AddRange(BitConverter.GetBytes((ushort)(byte)pictureShape.PlacementType));
+		ds.AddRange(BitConverter.GetBytes((ushort)pictureShape.LeftColumn));			//COL
+		ds.AddRange(BitConverter.GetBytes(pictureShape.LeftOffsetUnits));			//dx
+		ds.AddRange(BitConverter.GetBytes((ushort)pictureShape.TopRow));				//ROW
+		ds.AddRange(BitConverter.GetBytes(pictureShape.TopOffsetUnits));				//dy
+		ds.AddRange(BitConverter.GetBytes((ushort)pictureShape.RightColumn));
+		ds.AddRange(BitConverter.GetBytes(pictureShape.RightOffsetUnits));
+		ds.AddRange(BitConverter.GetBytes((ushort)pictureShape.BottomRow));
+		ds.AddRange(BitConverter.GetBytes(pictureShape.BottomOffsetUnits));
 
-		RecordHeader HeadObj = new RecordHeader(0x00, 0x00, 0xF010, (uint)ds.ifu);
+		RecordHeader HeadObj = new RecordHeader(0x00, 0x00, 0xF010, (uint)ds.Length);
 
-		ds.dav(0, HeadObj.Bytes);
+		ds.InsertRange(0, HeadObj.Bytes);
 
-		return ds.daw();
+		return ds.ToArray();
 	}
 
 	#endregion

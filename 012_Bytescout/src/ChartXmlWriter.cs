@@ -4,6 +4,8 @@ using System.Globalization;
 using System.Xml;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Charts;
+using Border = Bytescout.Spreadsheet.Charts.Border;
+using Interior = Bytescout.Spreadsheet.Charts.Interior;
 using Bytescout.Spreadsheet.Constants;
 
 internal class ChartXmlWriter {
@@ -29,22 +31,22 @@ internal class ChartXmlWriter {
 				chart.SeriesCollection[0].ChartType = chart.ChartType;
 			}
 		}
-		indices.dga(0);
+		indices.Add(0);
 		for (int g = 1; g < chart.SeriesCollection.Count; g++) {
 			if (chart.SeriesCollection[g].ChartType == 0) {
 				chart.SeriesCollection[g].ChartType = chart.ChartType;
 			}
 			ChartType seriesType = chart.SeriesCollection[g].ChartType;
 			if (seriesType == groupType) {
-				indices.dga(g);
+				indices.Add(g);
 			} else {
 				WriteChartGroup(indices, groupType);
 				indices = new IndexList();
-				indices.dga(g);
+				indices.Add(g);
 				groupType = seriesType;
 			}
 		}
-		if (indices.ihd > 0) {
+		if (indices.Count > 0) {
 			WriteChartGroup(indices, groupType);
 		}
 		SlotKind kind = Chart.GetChartGroupKind(chart.ChartType);
@@ -545,7 +547,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int g = 0; g < indices.ihd; g++) {
+		for (int g = 0; g < indices.Count; g++) {
 			WriteAreaSeries(chart.SeriesCollection[indices[g]], indices[g]);
 		}
 		WriteAxisIdentifier(chart.XAxis.AxisId);
@@ -623,7 +625,7 @@ internal class ChartXmlWriter {
 			WriteVaryByCategories(true);
 		}
 		if (chart.SeriesCollection.Count > 0) {
-			for (int g = 0; g < indices.ihd; g++) {
+			for (int g = 0; g < indices.Count; g++) {
 				WriteBarSeries(chart.SeriesCollection[indices[g]], indices[g]);
 			}
 		}
@@ -667,7 +669,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			WriteBubbleSeries(chart.SeriesCollection[indices[c]], indices[c]);
 		}
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 58350), 59724));
@@ -733,7 +735,7 @@ internal class ChartXmlWriter {
 			Series lastSeries = chart.SeriesCollection[chart.SeriesCollection.Count - 1];
 			lastSeries.Explosion = 25;
 		}
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			WritePieSeries(chart.SeriesCollection[indices[c]], indices[c]);
 		}
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 58045), 58843));
@@ -755,7 +757,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int g = 0; g < indices.ihd; g++) {
+		for (int g = 0; g < indices.Count; g++) {
 			WritePieSeries(chart.SeriesCollection[indices[g]], indices[g]);
 		}
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 58045), 58843));
@@ -776,7 +778,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			WritePieSeries(chart.SeriesCollection[indices[c]], indices[c]);
 		}
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 59691), 62279));
@@ -833,7 +835,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int g = 0; g < indices.ihd; g++) {
+		for (int g = 0; g < indices.Count; g++) {
 			WriteLineSeries(chart.SeriesCollection[indices[g]], g, indices[g], false);
 		}
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 59033), 61748));
@@ -886,7 +888,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			WriteRadarSeries(chart.SeriesCollection[indices[c]], indices[c]);
 		}
 		WriteAxisIdentifier(chart.XAxis.AxisId);
@@ -937,7 +939,7 @@ internal class ChartXmlWriter {
 		if (chart.ChartGroups[0].VaryByCategories) {
 			WriteVaryByCategories(true);
 		}
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			WriteScatterSeries(chart.SeriesCollection[indices[c]], indices[c]);
 		}
 		WriteAxisIdentifier(chart.XAxis.AxisId);
@@ -974,7 +976,7 @@ internal class ChartXmlWriter {
 
 	private void WriteStockChart(IndexList indices) {
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 57730), 58946));
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			Series series = chart.SeriesCollection[indices[c]];
 			WriteLineSeries(series, c, indices[c], true);
 		}
@@ -1002,7 +1004,7 @@ internal class ChartXmlWriter {
 			writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62357), 62726), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
 			writer.WriteEndElement();
 		}
-		for (int c = 0; c < indices.ihd; c++) {
+		for (int c = 0; c < indices.Count; c++) {
 			WriteSurfaceSeries(chart.SeriesCollection[indices[c]], indices[c]);
 		}
 		WriteAxisIdentifier(chart.XAxis.AxisId);

@@ -9,7 +9,7 @@ internal class ColorConverter
 	{
 		byte[] res = new byte[4];
  
-		int comparable = XLSPallette.ale(color);
+		int comparable = XLSPallette.ToExcelIndex(color);
 
 		if (comparable > -1)
 		{

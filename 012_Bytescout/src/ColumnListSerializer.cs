@@ -12,13 +12,13 @@ internal class ColumnListSerializer
     public static void WriteColumns(PackageContext p_file, System.Xml.XmlWriter p_xmlWriter, Bytescout.Spreadsheet.Worksheet p_sheet)
     {
         LinkPartList mngDataList = new LinkPartList();
-        for (int num3 = 0; num3 < p_sheet.Columns.aks.igj; num3++)
+        for (int num3 = 0; num3 < p_sheet.Columns.columnList.Count; num3++)
         {
             LinkPart mngColInfo = new LinkPart(p_file, p_sheet, p_sheet.Columns[num3]);
             if (mngColInfo.FirstIndex != -1 && mngColInfo.LastIndex != -1)
                 mngDataList.Add(mngColInfo);
         }
-        if (p_sheet.ibc != null && p_sheet.ibd != null)
+        if (p_sheet.FontSetting != null && p_sheet.FormatSetting != null)
         {
             int num9;
             if (mngDataList.Count > 0)
@@ -82,15 +82,15 @@ internal class ColumnListSerializer
                     CellFormat format = null;
                     try
                     {
-                        format = p_file.isu.iuc[mngColInfo.StyleIndex];
+                        format = p_file.DefinedNames.CellFormats[mngColInfo.StyleIndex];
                     }
                     catch (Exception)
                     {
                     }
                     if (format != null)
                     {
-                        p_sheet.ibd = format.ExtendedFormat;
-                        p_sheet.ibc = format.Font;
+                        p_sheet.FormatSetting = format.ExtendedFormat;
+                        p_sheet.FontSetting = format.Font;
                     }
                 }
             }

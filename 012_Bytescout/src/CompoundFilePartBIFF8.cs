@@ -161,11 +161,11 @@ internal class WorkbookContainer : BlockChainStream
 				StreamEntry enc = workbook.extendedFormats[it];
 				enc.KeyIndex = (ushort)numOfSect;
 
-				table.Add(workbook.extendedFormats[it].ToBytes());
+				table.AddRange(workbook.extendedFormats[it].ToBytes());
 
 				key = KeyDerivation.DeriveKeyBytes(2, workbook.EncryptionKeyLength, workbook.documentHash, workbook.Password, numOfSect);
 
-				array.Add(Rc4Cipher.Encrypt(key, workbook.encryptedBlocks[it]));
+				array.AddRange(Rc4Cipher.Encrypt(key, workbook.encryptedBlocks[it]));
 
 				numOfSect++;
 			}
@@ -177,11 +177,11 @@ internal class WorkbookContainer : BlockChainStream
 		encItem.StreamOffset = (uint)(array.Length + 8);
 		encItem.StreamSize = (uint)item.Length;
 
-		table.Add(encItem.ToBytes());
+		table.AddRange(encItem.ToBytes());
 
 		key = KeyDerivation.DeriveKeyBytes(2, workbook.EncryptionKeyLength, workbook.documentHash, workbook.Password, numOfSect);
 
-		array.Add(Rc4Cipher.Encrypt(key, item));
+		array.AddRange(Rc4Cipher.Encrypt(key, item));
 
 		numOfSect++;
 
@@ -192,24 +192,24 @@ internal class WorkbookContainer : BlockChainStream
 		encItem.StreamOffset = (uint)(array.Length + 8);
 		encItem.StreamSize = (uint)item.Length;
 
-		table.Add(encItem.ToBytes());
+		table.AddRange(encItem.ToBytes());
 
 		key = KeyDerivation.DeriveKeyBytes(2, workbook.EncryptionKeyLength, workbook.documentHash, workbook.Password, numOfSect);
 
-		array.Add(Rc4Cipher.Encrypt(key, item));
+		array.AddRange(Rc4Cipher.Encrypt(key, item));
 
 		numOfSect++;
 
 		ByteWriter ret = new ByteWriter();
-		ret.Add(BitConverter.GetBytes((uint)(array.Length + 8)));
-		ret.Add(BitConverter.GetBytes((uint)(table.Length + 4)));
+		ret.AddRange(BitConverter.GetBytes((uint)(array.Length + 8)));
+		ret.AddRange(BitConverter.GetBytes((uint)(table.Length + 4)));
 
-		table.Insert(0, BitConverter.GetBytes((uint)numOfSect));
+		table.InsertRange(0, BitConverter.GetBytes((uint)numOfSect));
 
 		key = KeyDerivation.DeriveKeyBytes(2, workbook.EncryptionKeyLength, workbook.documentHash, workbook.Password, 0);
 
-		array.Add(Rc4Cipher.Encrypt(key, table.ToArray()));
-		array.Insert(0, Rc4Cipher.Encrypt(key, ret.ToArray()));
+		array.AddRange(Rc4Cipher.Encrypt(key, table.ToArray()));
+		array.InsertRange(0, Rc4Cipher.Encrypt(key, ret.ToArray()));
 
 		return array.ToArray();
 	}

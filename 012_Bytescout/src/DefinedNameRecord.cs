@@ -63,10 +63,10 @@ internal class DefinedNameRecord : FlaggedRecord
 
 			if( base.IsEnabled )
 			{
-				return StringCodec.hcc( this.Data, base.DataOffset + 14, this.NameLength );
+				return StringCodec.ReadCharacters( this.Data, base.DataOffset + 14, this.NameLength );
 			}
 
-			return StringCodec.hch( this.Data, base.DataOffset + 14, this.NameLength );
+			return StringCodec.ReadAnsiCharacters( this.Data, base.DataOffset + 14, this.NameLength );
 		}
 	}
 

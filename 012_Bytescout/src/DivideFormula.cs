@@ -2,19 +2,12 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 
-internal class DivideFormula:FormulaOperator
+partial class DivideToken
 {
-	internal DivideFormula(byte[] bytes,ushort offset):base(bytes,offset){}
-
-	internal DivideFormula():base(0x6)
-	{
-		m_return_size = 0x05;
-	}
-
 	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
 	{
-		object right_object = null,left_object = Resolve(obj1,relativeCell);
-		right_object = Resolve(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
+		right_object = ResolveOperand(obj2,relativeCell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -28,10 +21,5 @@ internal class DivideFormula:FormulaOperator
 		// obj2 is the dividend and obj1 the divisor, so 6 and 3 give 2. A blank divisor becomes 0
 		// and gives an infinity or NaN, never an exception.
 		return Convert.ToDouble(right_object) / Convert.ToDouble(left_object);
-	}
-
-	public override string ToString()
-	{
-		return ResourceLookup.GetString(4413);
 	}
 }

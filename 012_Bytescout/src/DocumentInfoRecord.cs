@@ -39,7 +39,7 @@ internal class DocumentInfoRecord : BiffRecord2
     {
         get
         {
-            return StringCodec.hca( this.Data, base.DataOffset + 8 );
+            return StringCodec.ReadShortString( this.Data, base.DataOffset + 8 );
         }
     }
 }

@@ -209,22 +209,22 @@ internal class DocumentSummaryStream : BinaryRecordReader
 		ByteWriter array = new ByteWriter();
 
 		//create PropertySet
-		array.Add(BitConverter.GetBytes((ushort)0xFFFE));   //byte order
-		array.Add(BitConverter.GetBytes((ushort)0));//unused
+		array.AddRange(BitConverter.GetBytes((ushort)0xFFFE));   //byte order
+		array.AddRange(BitConverter.GetBytes((ushort)0));//unused
 
-		array.Add(BitConverter.GetBytes(0x00020006u));   //version
-		array.Add(BitConverter.GetBytes(0UL));//clsid
-		array.Add(BitConverter.GetBytes(0UL));
+		array.AddRange(BitConverter.GetBytes(0x00020006u));   //version
+		array.AddRange(BitConverter.GetBytes(0UL));//clsid
+		array.AddRange(BitConverter.GetBytes(0UL));
 
-		array.Add(BitConverter.GetBytes(1u));           //set count
+		array.AddRange(BitConverter.GetBytes(1u));           //set count
 
 		//create PropertySet
-		array.Add(BitConverter.GetBytes(0xD5CDD502u));
-		array.Add(BitConverter.GetBytes((ushort)0x2E9C));
-		array.Add(BitConverter.GetBytes((ushort)0x101B));
-		array.Add(BitConverter.GetBytes((ushort)0x9793));
-		array.Add(new byte[] {8, 0, 43, 44, 249, 174});
-		array.Add(BitConverter.GetBytes((uint)(48)));   //offset
+		array.AddRange(BitConverter.GetBytes(0xD5CDD502u));
+		array.AddRange(BitConverter.GetBytes((ushort)0x2E9C));
+		array.AddRange(BitConverter.GetBytes((ushort)0x101B));
+		array.AddRange(BitConverter.GetBytes((ushort)0x9793));
+		array.AddRange(new byte[] {8, 0, 43, 44, 249, 174});
+		array.AddRange(BitConverter.GetBytes((uint)(48)));   //offset
 
 		uint numProperties = 0;
 
@@ -327,13 +327,13 @@ internal class DocumentSummaryStream : BinaryRecordReader
 		if (info.Headingpair != null)
 			WriteHeadingPair(offsets, data, 0xc, offset, info.Headingpair, (ushort)info.Codepage);
 
-		array.Add(BitConverter.GetBytes((uint)(data.Length + offsets.Length + 8)));   //total property set size
+		array.AddRange(BitConverter.GetBytes((uint)(data.Length + offsets.Length + 8)));   //total property set size
 
-		array.Add(BitConverter.GetBytes((uint)numProperties));// numProperties
+		array.AddRange(BitConverter.GetBytes((uint)numProperties));// numProperties
 
-		array.Add(offsets.ToArray());// property id + offset
+		array.AddRange(offsets.ToArray());// property id + offset
 
-		array.Add(data.ToArray());// property set
+		array.AddRange(data.ToArray());// property set
 
 		return array.ToArray();
 	}
@@ -341,34 +341,34 @@ internal class DocumentSummaryStream : BinaryRecordReader
 	static void WriteHeadingPair(ByteWriter offset, ByteWriter data, uint id, uint offsetPair, VtHeadingPair[] Headingpair, ushort codepage)
 	{
 		//write offset
-		offset.Add(BitConverter.GetBytes(id));              //id
-		offset.Add(BitConverter.GetBytes((uint)(offsetPair + data.Length)));    // index
+		offset.AddRange(BitConverter.GetBytes(id));              //id
+		offset.AddRange(BitConverter.GetBytes((uint)(offsetPair + data.Length)));    // index
 
 		//write data
-		data.Add(BitConverter.GetBytes((ushort)0x100C));    //vector type
-		data.Add(BitConverter.GetBytes((ushort)0));         //dummy
+		data.AddRange(BitConverter.GetBytes((ushort)0x100C));    //vector type
+		data.AddRange(BitConverter.GetBytes((ushort)0));         //dummy
 
-		data.Add(BitConverter.GetBytes((uint)(Headingpair.Length*2)));   //count
+		data.AddRange(BitConverter.GetBytes((uint)(Headingpair.Length*2)));   //count
 		for (int i = 0; i < Headingpair.Length; i++)
 		{
 			#region Write Data
 
-			data.Add(BitConverter.GetBytes((ushort)(0x001E)));   // ANSI name
-			data.Add(BitConverter.GetBytes((ushort)0));         //dummy
-			data.Add(BitConverter.GetBytes((uint)(Headingpair[i].headingString.Length + 1)));   // string length
+			data.AddRange(BitConverter.GetBytes((ushort)(0x001E)));   // ANSI name
+			data.AddRange(BitConverter.GetBytes((ushort)0));         //dummy
+			data.AddRange(BitConverter.GetBytes((uint)(Headingpair[i].headingString.Length + 1)));   // string length
 			// write string
 			if (codepage == 0xFDE9)
 			{
-				data.Add(System.Text.Encoding.UTF8.GetBytes(Headingpair[i].headingString));
+				data.AddRange(System.Text.Encoding.UTF8.GetBytes(Headingpair[i].headingString));
 			}
 			else
 			{
 				System.Text.Encoding enc = System.Text.Encoding.GetEncoding(codepage);
-				data.Add(enc.GetBytes(Headingpair[i].headingString));
+				data.AddRange(enc.GetBytes(Headingpair[i].headingString));
 			}
 			data.Add((byte)0);
-			data.Add(BitConverter.GetBytes(3));
-			data.Add(BitConverter.GetBytes(Headingpair[i].headerParts));
+			data.AddRange(BitConverter.GetBytes(3));
+			data.AddRange(BitConverter.GetBytes(Headingpair[i].headerParts));
 			#endregion
 
 		}
@@ -378,25 +378,25 @@ internal class DocumentSummaryStream : BinaryRecordReader
 	static void WriteDocParts(ByteWriter offset, ByteWriter data, uint id, uint offsetPair, string[] parts, ushort codepage)
 	{
 		//write offset
-		offset.Add(BitConverter.GetBytes(id));              //id
-		offset.Add(BitConverter.GetBytes((uint)(offsetPair + data.Length)));    // index
+		offset.AddRange(BitConverter.GetBytes(id));              //id
+		offset.AddRange(BitConverter.GetBytes((uint)(offsetPair + data.Length)));    // index
 
 		//write data
-		data.Add(BitConverter.GetBytes((ushort)0x101E));    //vector type
-		data.Add(BitConverter.GetBytes((ushort)0));         //dummy
+		data.AddRange(BitConverter.GetBytes((ushort)0x101E));    //vector type
+		data.AddRange(BitConverter.GetBytes((ushort)0));         //dummy
 
-		data.Add(BitConverter.GetBytes((uint)(parts.Length)));   //count
+		data.AddRange(BitConverter.GetBytes((uint)(parts.Length)));   //count
 		for (int i = 0; i < parts.Length; i++)
 		{
-			data.Add(BitConverter.GetBytes((uint)(parts[i].Length + 1)));
+			data.AddRange(BitConverter.GetBytes((uint)(parts[i].Length + 1)));
 			if (codepage == 0xFDE9)
 			{
-				data.Add(System.Text.Encoding.UTF8.GetBytes(parts[i]));
+				data.AddRange(System.Text.Encoding.UTF8.GetBytes(parts[i]));
 			}
 			else
 			{
 				System.Text.Encoding enc = System.Text.Encoding.GetEncoding(codepage);
-				data.Add(enc.GetBytes(parts[i]));
+				data.AddRange(enc.GetBytes(parts[i]));
 			}
 			data.Add((byte)0);	// null char
 		}

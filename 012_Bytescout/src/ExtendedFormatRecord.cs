@@ -75,10 +75,10 @@ internal class ExtendedFormatRecord
 	{
 		int num = 20;
 		Data = new byte[num + 4];
-		format.any.CopyTo(Data, 0);
+		format.ba.CopyTo(Data, 0);
 		if (format.LeftBorderStyle != 0)
 		{
-			LeftBorderColor = XLSPallette.ald(format.LeftBorderColor, palette);
+			LeftBorderColor = XLSPallette.FindNearestIndex(format.LeftBorderColor, palette);
 		}
 		else
 		{
@@ -86,7 +86,7 @@ internal class ExtendedFormatRecord
 		}
 		if (format.RightBorderStyle != 0)
 		{
-			RightBorderColor = XLSPallette.ald(format.RightBorderColor, palette);
+			RightBorderColor = XLSPallette.FindNearestIndex(format.RightBorderColor, palette);
 		}
 		else
 		{
@@ -94,7 +94,7 @@ internal class ExtendedFormatRecord
 		}
 		if (format.TopBorderStyle != 0)
 		{
-			TopBorderColor = XLSPallette.ald(format.TopBorderColor, palette);
+			TopBorderColor = XLSPallette.FindNearestIndex(format.TopBorderColor, palette);
 		}
 		else
 		{
@@ -102,7 +102,7 @@ internal class ExtendedFormatRecord
 		}
 		if (format.BottomBorderStyle != 0)
 		{
-			BottomBorderColor = XLSPallette.ald(format.BottomBorderColor, palette);
+			BottomBorderColor = XLSPallette.FindNearestIndex(format.BottomBorderColor, palette);
 		}
 		else
 		{
@@ -110,7 +110,7 @@ internal class ExtendedFormatRecord
 		}
 		if (format.DiagonalBorderStyle != 0)
 		{
-			DiagonalBorderColor = XLSPallette.ald(format.DiagonalBorderColor, palette);
+			DiagonalBorderColor = XLSPallette.FindNearestIndex(format.DiagonalBorderColor, palette);
 		}
 		else
 		{
@@ -118,13 +118,13 @@ internal class ExtendedFormatRecord
 		}
 		// Fill colours are only re-resolved when unset or when the stored index no longer maps
 		// back to the requested colour, so an existing matching index is kept.
-		if (ForegroundColor == 0 || format.PatternForeColor != XLSPallette.ali(ForegroundColor, palette.ihh))
+		if (ForegroundColor == 0 || format.PatternForeColor != XLSPallette.ColorFromPalette(ForegroundColor, palette.Colors))
 		{
-			ForegroundColor = XLSPallette.ald(format.PatternForeColor, palette);
+			ForegroundColor = XLSPallette.FindNearestIndex(format.PatternForeColor, palette);
 		}
-		if (BackgroundColor == 0 || format.PatternBackColor != XLSPallette.ali(BackgroundColor, palette.ihh))
+		if (BackgroundColor == 0 || format.PatternBackColor != XLSPallette.ColorFromPalette(BackgroundColor, palette.Colors))
 		{
-			BackgroundColor = XLSPallette.ald(format.PatternBackColor, palette);
+			BackgroundColor = XLSPallette.FindNearestIndex(format.PatternBackColor, palette);
 		}
 		// Written last so the copied bytes cannot overwrite it.
 		ParentStyle = parentStyle;

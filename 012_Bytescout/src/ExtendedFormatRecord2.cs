@@ -47,15 +47,15 @@ internal class ExtendedFormatRecord2 : BiffRecord2
 
         //Option_flags
         UInt16 _tmp = 0x0004;
-        _tmp |= (byte)(con.UseOutLine ? 0x0001 : 0);
+        _tmp |= (byte)(con.Enabled ? 0x0001 : 0);
 
         System.BitConverter.GetBytes(_tmp).CopyTo(Formats, 4);
 
 
-        System.BitConverter.GetBytes(con.MaxOutlineLevelRows).CopyTo(Formats, 6);
-        System.BitConverter.GetBytes(con.GutterColumnWidth).CopyTo(Formats, 10);
+        System.BitConverter.GetBytes(con.FirstValue).CopyTo(Formats, 6);
+        System.BitConverter.GetBytes(con.LastValue).CopyTo(Formats, 10);
         System.BitConverter.GetBytes(-1).CopyTo(Formats, 14);//FFFFFFFF
-        System.BitConverter.GetBytes((UInt32)(con.MaxOutlineLevelColumns)).CopyTo(Formats, 18);
+        System.BitConverter.GetBytes((UInt32)(con.Count)).CopyTo(Formats, 18);
 
         return Formats;
     }

@@ -32,7 +32,7 @@ internal class ExternalAttributeSerializer
         {
             throw new OpenXMLParserException(string.Format(ErrorMessages.cjg, StringDecoder.Decode(XorHelper.XorString("GnloesdlSpmotj", 59102), 61134)));
         }
-        sheet.formats.dlh(new ObjectRecord(objectName, isHidden, isWide, hasFormula));
+        sheet.formats.Add(new ObjectRecord(objectName, isHidden, isWide, hasFormula));
     }
     public static void WriteAttributes(XmlWriter writer, ObjectRecord record)
     {

@@ -13,7 +13,7 @@ internal class ExternalLinkSerializer
     public static void ReadExternalLink(XmlReader reader, ResourceIndex resources, Workbook workbook)
     {
         string relationshipId = reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("dMNoI$E", 62638), 60986));
-        string path = resources[relationshipId].ivp.Replace(StringDecoder.Decode(XorHelper.XorString("\x2f\x3b\x1c\x47\x14\x23\x1b\x10", 62611), 58984), StringDecoder.Decode(XorHelper.XorString("(318%&,,", 60007), 59670));
+        string path = resources[relationshipId].Third.Replace(StringDecoder.Decode(XorHelper.XorString("\x2f\x3b\x1c\x47\x14\x23\x1b\x10", 62611), 58984), StringDecoder.Decode(XorHelper.XorString("(318%&,,", 60007), 59670));
         StringList sheetNames = new StringList();
         ExternalDefinitions definitions = null;
         HyperlinkList rowGroups = new HyperlinkList();
@@ -38,7 +38,7 @@ internal class ExternalLinkSerializer
                             {
                                 if (reader.IsStartElement() && reader.LocalName == StringDecoder.Decode(XorHelper.XorString("p\\IZ^Z\\^UZ", 61536), 57977))
                                 {
-                                    sheetNames.die(reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("fDGMY!$+", 62357), 62726)));
+                                    sheetNames.Add(reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("fDGMY!$+", 62357), 62726)));
                                 }
                             }
                         }
@@ -70,7 +70,7 @@ internal class ExternalLinkSerializer
                     groupIndex++;
                 }
             }
-            workbook.externalSheets.gym(sheet);
+            workbook.externalSheets.Add(sheet);
             if (definitions != null)
             {
                 int definitionIndex = 0;
@@ -88,14 +88,14 @@ internal class ExternalLinkSerializer
         int i = 0;
         while (i < sheet.NameCount)
         {
-            names.die(sheet.GetName(i));
+            names.Add(sheet.GetName(i));
             i++;
         }
         ExternalDefinitions definitions = new ExternalDefinitions(sheet.formats, names);
         HyperlinkList groups = new HyperlinkList();
-        for (int j = 0; j < sheet.extras.igc; j++)
+        for (int j = 0; j < sheet.extras.Count; j++)
         {
-            groups.Add(new RowLevelGroup(sheet.extras.dce(j)));
+            groups.Add(new RowLevelGroup(sheet.extras.GetByIndex(j)));
         }
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("PZIH\x2d`\x0048Q__mPK\x0047", 60899), 57544));
         writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("xZ_ePa@ZAA?", 62507), 62425), StringDecoder.Decode(XorHelper.XorString("\x002c\x0044\x0041A\x007fJHIM", 58553), 62553), null, StringDecoder.Decode(XorHelper.XorString("\x0002\x0001\x000b#A\x003f\x0039,?\x003a\x0012ql?^hxishw'swzn\x0012{{ed\x0012I\x000b$&$#\x00284s4w\x001b8+9299{HEYofrkl>lkh\x0015", 63312), 62865));
@@ -103,7 +103,7 @@ internal class ExternalLinkSerializer
         writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("~|xz\u0080", 62638), 60986), relationshipId);
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("ACC\u0001D", 61607), 60039));
         int k;
-        for (k = 0; k < names.iht; k++)
+        for (k = 0; k < names.Count2; k++)
         {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("W^[Y8*2.+>:", 61536), 57977));
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("`iiukyZ``^W", 62357), 62726), names[k]);

@@ -25,7 +25,7 @@ internal class ExternalLinkSerializer2
 	{
 		ResourceIndex rel = new ResourceIndex(context, extLinkFilePath);
 
-		Stream workbookStream = context.ReadPart(extLinkFilePath);
+		Stream workbookStream = context.FindEntryStream(extLinkFilePath);
 
 		if (workbookStream == null)
 		{

@@ -99,7 +99,7 @@ internal class ExternalRow
         Bytescout.Spreadsheet.BaseClasses.CellAddress address = CellAddress.GetCellAddress(cell.Name);
         int firstColumn = address.Column;
         int lastColumn = firstColumn;
-        chunks.quavania(cell.GetBytes());
+        chunks.Add(cell.GetBytes());
         for (int j = 1; j < cells.Count; j++)
         {
             cell = cells.GetByIndex(j);
@@ -107,7 +107,7 @@ internal class ExternalRow
             if (lastColumn == address.Column - 1)
             {
                 lastColumn++;
-                chunks.quavania(cell.GetBytes());
+                chunks.Add(cell.GetBytes());
             }
             else
             {
@@ -115,7 +115,7 @@ internal class ExternalRow
                 firstColumn = address.Column;
                 lastColumn = firstColumn;
                 chunks = new ChunkList();
-                chunks.quavania(cell.GetBytes());
+                chunks.Add(cell.GetBytes());
             }
         }
         records.AddEntry(new CellBlockRecord((byte)firstColumn, (byte)lastColumn, (ushort)(rowNumber - 1), chunks));

@@ -22,9 +22,9 @@ internal class ExternalStringRecord : FlaggedRecord
 			}
 			if (this.IsEnabled)
 			{
-				return StringCodec.hca(this.Bytes, this.DataOffset);
+				return StringCodec.ReadShortString(this.Bytes, this.DataOffset);
 			}
-			return StringCodec.hcg(this.Bytes, this.DataOffset);
+			return StringCodec.ReadShortAnsiString(this.Bytes, this.DataOffset);
 		}
 	}
 
@@ -34,10 +34,10 @@ internal class ExternalStringRecord : FlaggedRecord
 		if (num <= 255)
 		{
 			ByteWriter writer = new ByteWriter();
-			writer.dar(StringCodec.hbz(name));
-			writer.dav(0, BitConverter.GetBytes((ushort)writer.ifu));
-			writer.dav(0, BitConverter.GetBytes((ushort)type));
-			return writer.daw();
+			writer.AddRange(StringCodec.EncodeShortString(name));
+			writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+			writer.InsertRange(0, BitConverter.GetBytes((ushort)type));
+			return writer.ToArray();
 		}
 		throw new SpreadsheetException(StringDecoder.Decode(XorHelper.XorString("Sheet name exceed 31 symbols limitation. Sheet name is truncated to 31 symbols.", 61183), 62073));
 	}

@@ -4,9 +4,8 @@ using System.Text;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 using Bytescout.Spreadsheet.Charts;
-using Bytescout.Spreadsheet.Constants.Formula;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.QE;
+using FillFormat = Bytescout.Spreadsheet.MSODrawing.FillFormat;
 
 class FillFlagsRecord : ShapePropertyBase
 {

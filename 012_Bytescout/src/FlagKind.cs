@@ -6,4 +6,10 @@ internal enum FlagKind : ushort
 	Flag32 = 32,
 	Flag64 = 64,
 	Flag256 = 256,
+	WorkbookGlobals = Flag5,
+	VisualBasicModule = Flag6,
+	Worksheet = Flag16,
+	Chart = Flag32,
+	MacroSheet = Flag64,
+	Workspace = Flag256,
 }

@@ -74,19 +74,19 @@ internal class FontCache : FontListBase
 		}
 		for (int j = 0; j < workbook.Worksheets.Count; j++)
 		{
-			for (int k = 0; k < workbook.Worksheets[j].Columns.aks.igj; k++)
+			for (int k = 0; k < workbook.Worksheets[j].Columns.columnList.Count; k++)
 			{
-				SpreadsheetFont spreadsheetFont2 = workbook.Worksheets[j].Columns[k].ake;
+				SpreadsheetFont spreadsheetFont2 = workbook.Worksheets[j].Columns[k].FontFormat;
 				spreadsheetFont2.reserved = spreadsheetFont2.reserved + 1;
 			}
-			for (int l = 0; l < workbook.Worksheets[j].Rows.awb.ihl; l++)
+			for (int l = 0; l < workbook.Worksheets[j].Rows.rowStore.ihl; l++)
 			{
-				SpreadsheetRow spreadsheetRow = workbook.Worksheets[j].Rows[l];
-				SpreadsheetFont rowFont = spreadsheetRow.avh;
+				Row spreadsheetRow = workbook.Worksheets[j].Rows[l];
+				SpreadsheetFont rowFont = spreadsheetRow.rowFont;
 				rowFont.reserved = rowFont.reserved + 1;
-				for (int m = 0; m < spreadsheetRow.avj.iga; m++)
+				for (int m = 0; m < spreadsheetRow.cells.Count; m++)
 				{
-					SpreadsheetFont spreadsheetFont3 = spreadsheetRow.avj[m].acb;
+					SpreadsheetFont spreadsheetFont3 = spreadsheetRow.cells[m].cellFont;
 					spreadsheetFont3.reserved = spreadsheetFont3.reserved + 1;
 				}
 			}

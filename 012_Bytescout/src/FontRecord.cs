@@ -39,9 +39,9 @@ internal class FontRecord : WordTripleRecord
 		{
 			if (this.IsEnabled)
 			{
-				return StringCodec.hca(this.Data, this.Offset + 6);
+				return StringCodec.ReadShortString(this.Data, this.Offset + 6);
 			}
-			return StringCodec.hcg(this.Data, this.Offset + 6);
+			return StringCodec.ReadShortAnsiString(this.Data, this.Offset + 6);
 		}
 	}
 }

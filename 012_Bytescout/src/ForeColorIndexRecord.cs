@@ -3,9 +3,7 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 using Bytescout.Spreadsheet.Charts;
-using Bytescout.Spreadsheet.Constants.Formula;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.QE;
 
 class ForeColorIndexRecord : ShapePropertyBase
 {

@@ -85,7 +85,7 @@ internal class FormatTable
 		}
 
 		for (int i = 0; i < workbook.Worksheets.Count; i++)
-			for (int k = 0; k < workbook.Worksheets[i].Columns.aks.Count; k++)
+			for (int k = 0; k < workbook.Worksheets[i].Columns.columnList.Count; k++)
 			{
 				Column l = workbook.Worksheets[i].Columns[k];
 				l.ExtFormat.xfIndex++;
@@ -93,12 +93,12 @@ internal class FormatTable
 
 		for (int i = 0; i < workbook.Worksheets.Count; i++)
 		{
-			for (int k = 0; k < workbook.Worksheets[i].Rows.awb.ihl; k++)
+			for (int k = 0; k < workbook.Worksheets[i].Rows.rowStore.ihl; k++)
 			{
-				workbook.Worksheets[i].Rows[k].avi.xfIndex++;
+				workbook.Worksheets[i].Rows[k].rowFormat.xfIndex++;
 
-				for (int l = 0; l < workbook.Worksheets[i].Rows[k].avj.Count; l++)
-					workbook.Worksheets[i].Rows[k].avj[l].extFormat.xfIndex++;
+				for (int l = 0; l < workbook.Worksheets[i].Rows[k].cells.Count; l++)
+					workbook.Worksheets[i].Rows[k].cells[l].extFormat.xfIndex++;
 			}
 		}
 

@@ -18,7 +18,7 @@ internal class FormulaCompiler
     {
         for (int i = 0; i < FormulaFunctions.Entries.Length; i++)
         {
-            if (function == FormulaFunctions.Entries[i].czj)
+            if (function == FormulaFunctions.Entries[i].Name)
             {
                 return i;
             }
@@ -61,7 +61,7 @@ internal class FormulaCompiler
 
     public static string DecompileTokens(byte[] formulaBytes, Worksheet activeWorksheet, WorkbookPackage package)
     {
-        Workbook activeWorkbook = activeWorksheet.bey;
+        Workbook activeWorkbook = activeWorksheet.parentWorkbook;
         bool useBookIndices = package != null;
         CultureInfo locale = activeWorkbook.Locale;
         StringConcatStack stack = new StringConcatStack();
@@ -310,10 +310,10 @@ internal class FormulaCompiler
                             {
                                 StringBuilder call = new StringBuilder();
                                 IntegerPtg function = (IntegerPtg)token;
-                                for (int argument = 0; argument < FormulaFunctions.Entries[(int)function.Index].czk; argument++)
+                                for (int argument = 0; argument < FormulaFunctions.Entries[(int)function.Index].MinArgs; argument++)
                                 {
                                     call.Insert(0, stack.Pop().ToString());
-                                    if (argument < FormulaFunctions.Entries[(int)function.Index].czk - 1)
+                                    if (argument < FormulaFunctions.Entries[(int)function.Index].MinArgs - 1)
                                     {
                                         call.Insert(0, StringDecoder.Decode(XorHelper.XorString("", 58957), 63109));
                                     }
@@ -324,7 +324,7 @@ internal class FormulaCompiler
                                     call.Insert(0, spacesBefore);
                                     spacesBefore = "";
                                 }
-                                call.Insert(0, FormulaFunctions.Entries[(int)function.Index].czj);
+                                call.Insert(0, FormulaFunctions.Entries[(int)function.Index].Name);
                                 if (spacesAfter != "")
                                 {
                                     call.Append(spacesAfter);
@@ -369,7 +369,7 @@ internal class FormulaCompiler
                                 }
                                 else
                                 {
-                                    call.Insert(0, FormulaFunctions.Entries[(int)function.Row].czj);
+                                    call.Insert(0, FormulaFunctions.Entries[(int)function.Row].Name);
                                 }
                                 if (spacesAfter != "")
                                 {
@@ -513,9 +513,9 @@ internal class FormulaCompiler
                     case EventCode.NameA:
                         {
                             ushort nameIndex = ((ExternalIndexToken)token).ExternalIndex;
-                            if (nameIndex < workbook.Names.Count && workbook.Names[(int)nameIndex].FormulaBytes != null && names.dgb(nameIndex) < 0)
+                            if (nameIndex < workbook.Names.Count && workbook.Names[(int)nameIndex].FormulaBytes != null && names.IndexOf(nameIndex) < 0)
                             {
-                                names.dga(nameIndex);
+                                names.Add(nameIndex);
                             }
                         }
                         break;
@@ -524,7 +524,7 @@ internal class FormulaCompiler
                     case EventCode.RefA:
                         {
                             CellReference reference = (CellReference)token;
-                            cells.dbq(worksheet[(int)reference.Row, (int)reference.Column]);
+                            cells.AddUnique(worksheet[(int)reference.Row, (int)reference.Column]);
                         }
                         break;
                     case EventCode.Area:
@@ -536,19 +536,19 @@ internal class FormulaCompiler
                             {
                                 for (int column = (int)area.FirstColumn; column <= area.LastColumn; column++)
                                 {
-                                    columns.ddi(worksheet.Columns[column]);
+                                    columns.AddUnique(worksheet.Columns[column]);
                                 }
                             }
                             if (area.FirstColumn == 0u && area.LastColumn == 256u)
                             {
                                 for (int row = (int)area.FirstRow; row <= area.LastRow; row++)
                                 {
-                                    rows.dgz(worksheet.Rows[row]);
+                                    rows.AddIfMissing(worksheet.Rows[row]);
                                 }
                             }
                             if (!(area.FirstRow == 0u && area.LastRow == 65535u || area.FirstColumn == 0u && area.LastColumn == 256u))
                             {
-                                ranges.dcx(new CellsRange((int)area.FirstRow, (int)area.LastRow, (int)area.FirstColumn, (int)area.LastColumn));
+                                ranges.AddUnique(new CellsRange((int)area.FirstRow, (int)area.LastRow, (int)area.FirstColumn, (int)area.LastColumn));
                             }
                         }
                         break;
@@ -561,7 +561,7 @@ internal class FormulaCompiler
                             byte[] data = new byte[(int)length];
                             Array.Copy(formulaBytes, (int)dataOffset, data, 0, (int)length);
                             dataOffset += length;
-                            cells.dbs(CollectCells(data, worksheet));
+                            cells.AddRange(CollectCells(data, worksheet));
                         }
                         break;
                     case EventCode.NameX:
@@ -574,9 +574,9 @@ internal class FormulaCompiler
                                 break;
                             }
                             ushort nameIndex = ((IndexPairToken)token).LastIndex;
-                            if (nameIndex < workbook.Names.Count && workbook.Names[(int)nameIndex].FormulaBytes != null && names.dgb(nameIndex) < 0)
+                            if (nameIndex < workbook.Names.Count && workbook.Names[(int)nameIndex].FormulaBytes != null && names.IndexOf(nameIndex) < 0)
                             {
-                                names.dga(nameIndex);
+                                names.Add(nameIndex);
                             }
                         }
                         break;
@@ -585,16 +585,16 @@ internal class FormulaCompiler
                     case EventCode.Ref3dA:
                         {
                             AreaReference reference = (AreaReference)token;
-                            int externSheet = worksheet.bey.referenceTable.GetFirstOffset(reference.SheetIndex);
-                            if (worksheet.bey.externalSheets[externSheet].Kind != OptionFlags.Internal)
+                            int externSheet = worksheet.parentWorkbook.referenceTable.GetFirstOffset(reference.SheetIndex);
+                            if (worksheet.parentWorkbook.externalSheets[externSheet].Kind != OptionFlags.Internal)
                             {
                                 break;
                             }
-                            for (int sheet = worksheet.bey.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= worksheet.bey.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
+                            for (int sheet = worksheet.parentWorkbook.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= worksheet.parentWorkbook.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
                             {
-                                if (sheet < worksheet.bey.Worksheets.Count)
+                                if (sheet < worksheet.parentWorkbook.Worksheets.Count)
                                 {
-                                    cells.dbq(worksheet.bey.Worksheets[sheet][(int)reference.FirstRow, (int)reference.FirstColumn]);
+                                    cells.AddUnique(worksheet.parentWorkbook.Worksheets[sheet][(int)reference.FirstRow, (int)reference.FirstColumn]);
                                 }
                             }
                         }
@@ -615,7 +615,7 @@ internal class FormulaCompiler
                                         {
                                             if (sheet < workbook.Worksheets.Count)
                                             {
-                                                columns.ddi(workbook.Worksheets[sheet].Columns[column]);
+                                                columns.AddUnique(workbook.Worksheets[sheet].Columns[column]);
                                             }
                                         }
                                     }
@@ -628,7 +628,7 @@ internal class FormulaCompiler
                                         {
                                             if (sheet < workbook.Worksheets.Count)
                                             {
-                                                rows.dgz(workbook.Worksheets[sheet].Rows[row]);
+                                                rows.AddIfMissing(workbook.Worksheets[sheet].Rows[row]);
                                             }
                                         }
                                     }
@@ -648,13 +648,13 @@ internal class FormulaCompiler
             formulaByteCount += token.Size;
         }
 
-        for (int r = 0; r < ranges.igh; r++)
+        for (int r = 0; r < ranges.Count; r++)
         {
             for (int row = ranges[r].FirstRow; row <= ranges[r].LastRow; row++)
             {
                 for (int column = ranges[r].FirstColumn; column <= ranges[r].LastColumn; column++)
                 {
-                    cells.dbq(worksheet[row, column]);
+                    cells.AddUnique(worksheet[row, column]);
                 }
             }
         }
@@ -666,9 +666,9 @@ internal class FormulaCompiler
                 {
                     for (int column = externalRanges[e].hdb.FirstColumn; column <= externalRanges[e].hdb.LastColumn; column++)
                     {
-                        if (sheet < worksheet.bey.Worksheets.Count)
+                        if (sheet < worksheet.parentWorkbook.Worksheets.Count)
                         {
-                            cells.dbq(worksheet.bey.Worksheets[sheet][row, column]);
+                            cells.AddUnique(worksheet.parentWorkbook.Worksheets[sheet][row, column]);
                         }
                     }
                 }
@@ -696,7 +696,7 @@ internal class FormulaCompiler
                     case EventCode.RefA:
                         {
                             CellReference reference = (CellReference)token;
-                            cells.dbq(worksheet[(int)reference.Row, (int)reference.Column]);
+                            cells.AddUnique(worksheet[(int)reference.Row, (int)reference.Column]);
                         }
                         break;
                     case EventCode.Area:
@@ -712,7 +712,7 @@ internal class FormulaCompiler
                             {
                                 for (int column = (int)area.FirstColumn; column <= area.LastColumn; column++)
                                 {
-                                    cells.dbq(worksheet[row, column]);
+                                    cells.AddUnique(worksheet[row, column]);
                                 }
                             }
                         }
@@ -726,7 +726,7 @@ internal class FormulaCompiler
                             byte[] data = new byte[(int)length];
                             Array.Copy(formulaBytes, (int)dataOffset, data, 0, (int)length);
                             dataOffset += length;
-                            cells.dbs(CollectCells(data, worksheet));
+                            cells.AddRange(CollectCells(data, worksheet));
                         }
                         break;
                     case EventCode.Ref3d:
@@ -734,16 +734,16 @@ internal class FormulaCompiler
                     case EventCode.Ref3dA:
                         {
                             AreaReference reference = (AreaReference)token;
-                            int externSheet = worksheet.bey.referenceTable.GetFirstOffset(reference.SheetIndex);
-                            if (worksheet.bey.externalSheets[externSheet].Kind != OptionFlags.Internal)
+                            int externSheet = worksheet.parentWorkbook.referenceTable.GetFirstOffset(reference.SheetIndex);
+                            if (worksheet.parentWorkbook.externalSheets[externSheet].Kind != OptionFlags.Internal)
                             {
                                 break;
                             }
-                            for (int sheet = worksheet.bey.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= worksheet.bey.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
+                            for (int sheet = worksheet.parentWorkbook.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= worksheet.parentWorkbook.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
                             {
-                                if (sheet < worksheet.bey.Worksheets.Count)
+                                if (sheet < worksheet.parentWorkbook.Worksheets.Count)
                                 {
-                                    cells.dbq(worksheet.bey.Worksheets[sheet][(int)reference.FirstRow, (int)reference.FirstColumn]);
+                                    cells.AddUnique(worksheet.parentWorkbook.Worksheets[sheet][(int)reference.FirstRow, (int)reference.FirstColumn]);
                                 }
                             }
                         }
@@ -757,20 +757,20 @@ internal class FormulaCompiler
                             {
                                 break;
                             }
-                            int externSheet = worksheet.bey.referenceTable.GetFirstOffset(externArea.SheetIndex);
-                            if (worksheet.bey.externalSheets[externSheet].Kind != OptionFlags.Internal)
+                            int externSheet = worksheet.parentWorkbook.referenceTable.GetFirstOffset(externArea.SheetIndex);
+                            if (worksheet.parentWorkbook.externalSheets[externSheet].Kind != OptionFlags.Internal)
                             {
                                 break;
                             }
-                            for (int sheet = worksheet.bey.referenceTable.GetSecondOffset(externArea.SheetIndex); sheet <= worksheet.bey.referenceTable.GetThirdOffset(externArea.SheetIndex); sheet++)
+                            for (int sheet = worksheet.parentWorkbook.referenceTable.GetSecondOffset(externArea.SheetIndex); sheet <= worksheet.parentWorkbook.referenceTable.GetThirdOffset(externArea.SheetIndex); sheet++)
                             {
                                 for (int row = (int)externArea.FirstRow; row <= externArea.LastRow; row++)
                                 {
                                     for (int column = (int)externArea.FirstColumn; column <= externArea.LastColumn; column++)
                                     {
-                                        if (sheet < worksheet.bey.Worksheets.Count)
+                                        if (sheet < worksheet.parentWorkbook.Worksheets.Count)
                                         {
-                                            cells.dbq(worksheet.bey.Worksheets[sheet][row, column]);
+                                            cells.AddUnique(worksheet.parentWorkbook.Worksheets[sheet][row, column]);
                                         }
                                     }
                                 }
@@ -850,12 +850,12 @@ internal class FormulaCompiler
         ushort sheetIndex = reference.SheetIndex;
         try
         {
-            int externSheet = cell.worksheet.bey.referenceTable.GetFirstOffset(sheetIndex);
-            if (cell.worksheet.bey.externalSheets[externSheet].Kind == OptionFlags.Internal)
+            int externSheet = cell.worksheet.parentWorkbook.referenceTable.GetFirstOffset(sheetIndex);
+            if (cell.worksheet.parentWorkbook.externalSheets[externSheet].Kind == OptionFlags.Internal)
             {
-                return cell.worksheet.bey.Worksheets[cell.worksheet.bey.referenceTable.GetSecondOffset(sheetIndex)][(int)reference.FirstRow, (int)reference.FirstColumn].Value;
+                return cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.referenceTable.GetSecondOffset(sheetIndex)][(int)reference.FirstRow, (int)reference.FirstColumn].Value;
             }
-            if (cell.worksheet.bey.externalSheets[externSheet].Kind == OptionFlags.External)
+            if (cell.worksheet.parentWorkbook.externalSheets[externSheet].Kind == OptionFlags.External)
             {
                 return reference.GetValue();
             }
@@ -889,11 +889,11 @@ internal class FormulaCompiler
             ReferenceIndexPtg sharedReference = (ReferenceIndexPtg)BiffRecord.Create(formulaBytes, formulaByteCount);
             uint sharedRow = sharedReference.FirstValue;
             uint sharedColumn = sharedReference.SecondValue;
-            if (!cell.worksheet.bfb.dfm(sharedRow.ToString() + StringDecoder.Decode(XorHelper.XorString("", 58957), 63109) + sharedColumn.ToString()))
+            if (!cell.worksheet.rowFormats.ContainsKey(sharedRow.ToString() + StringDecoder.Decode(XorHelper.XorString("", 58957), 63109) + sharedColumn.ToString()))
             {
                 return null;
             }
-            tokens = cell.worksheet.bfb[sharedRow.ToString() + StringDecoder.Decode(XorHelper.XorString("", 58957), 63109) + sharedColumn.ToString()].jak;
+            tokens = cell.worksheet.rowFormats[sharedRow.ToString() + StringDecoder.Decode(XorHelper.XorString("", 58957), 63109) + sharedColumn.ToString()].Tail;
             rowOffset = (int)(cell.RowIndex - (long)sharedRow);
             columnOffset = (int)(cell.ColumnIndex - (long)sharedColumn);
             shared = true;
@@ -948,11 +948,11 @@ internal class FormulaCompiler
         if (resultType == typeof(ExternArea3DPtg))
         {
             ExternArea3DPtg externArea = (ExternArea3DPtg)result;
-            int externSheet = cell.worksheet.bey.referenceTable.GetFirstOffset(externArea.SheetIndex);
+            int externSheet = cell.worksheet.parentWorkbook.referenceTable.GetFirstOffset(externArea.SheetIndex);
             Worksheet sheet;
-            if (cell.worksheet.bey.externalSheets[externSheet].Kind == OptionFlags.Internal)
+            if (cell.worksheet.parentWorkbook.externalSheets[externSheet].Kind == OptionFlags.Internal)
             {
-                sheet = cell.worksheet.bey.Worksheets[cell.worksheet.bey.referenceTable.GetSecondOffset(externArea.SheetIndex)];
+                sheet = cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.referenceTable.GetSecondOffset(externArea.SheetIndex)];
                 if (shared)
                 {
                     return sheet[(int)(externArea.FirstRow + rowOffset), (int)(externArea.FirstColumn + columnOffset)];
@@ -968,17 +968,17 @@ internal class FormulaCompiler
                 }
                 return FORMULAERROR.VALUE;
             }
-            if (cell.worksheet.bey.externalSheets[externSheet].Kind != OptionFlags.External)
+            if (cell.worksheet.parentWorkbook.externalSheets[externSheet].Kind != OptionFlags.External)
             {
                 return result;
             }
-            SheetRecord externalSheet = cell.worksheet.bey.externalSheets[externSheet];
+            SheetRecord externalSheet = cell.worksheet.parentWorkbook.externalSheets[externSheet];
             Spreadsheet document = new Spreadsheet();
-            document.RegistrationName = cell.worksheet.bey.spreadsheet.GetRegistrationName();
-            document.RegistrationKey = cell.worksheet.bey.spreadsheet.GetRegistrationKey();
+            document.RegistrationName = cell.worksheet.parentWorkbook.spreadsheet.GetRegistrationName();
+            document.RegistrationKey = cell.worksheet.parentWorkbook.spreadsheet.GetRegistrationKey();
             document.LoadFromFile(externalSheet.RawText);
             Workbook externalWorkbook = document.activeWorkbook;
-            sheet = externalWorkbook.Worksheets[cell.worksheet.bey.referenceTable.GetSecondOffset(externArea.SheetIndex)];
+            sheet = externalWorkbook.Worksheets[cell.worksheet.parentWorkbook.referenceTable.GetSecondOffset(externArea.SheetIndex)];
             if (shared)
             {
                 return sheet[(int)(externArea.FirstRow + rowOffset), (int)(externArea.FirstColumn + columnOffset)];
@@ -1022,7 +1022,7 @@ internal class FormulaCompiler
     public static object EvaluateTokens(byte[] formulaBytes, Cell cell)
     {
         Stack stack = new Stack();
-        Workbook workbook = cell.worksheet.bey;
+        Workbook workbook = cell.worksheet.parentWorkbook;
         ushort formulaByteCount = 2;
         ushort formulaSize = (ushort)(BitConverter.ToUInt16(formulaBytes, 0) + formulaByteCount);
         ushort dataOffset = formulaSize;
@@ -1183,9 +1183,9 @@ internal class FormulaCompiler
                                         SheetList sheets = new SheetList();
                                         for (int sheet = workbook.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= workbook.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
                                         {
-                                            sheets.dko(workbook.Worksheets[sheet]);
+                                            sheets.Add(workbook.Worksheets[sheet]);
                                         }
-                                        reference.Sheets = sheets.dkt();
+                                        reference.Sheets = sheets.ToArray();
                                     }
                                     else if (workbook.externalSheets[externSheet].Kind == OptionFlags.External)
                                     {
@@ -1200,26 +1200,26 @@ internal class FormulaCompiler
                                             SheetList sheets = new SheetList();
                                             for (int sheet = workbook.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= workbook.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
                                             {
-                                                sheets.dko(document.Workbook.Worksheets[externalSheet.GetName(sheet)]);
+                                                sheets.Add(document.Workbook.Worksheets[externalSheet.GetName(sheet)]);
                                             }
-                                            reference.Sheets = sheets.dkt();
+                                            reference.Sheets = sheets.ToArray();
                                         }
                                         else
                                         {
                                             SheetList sheets = new SheetList();
                                             for (int sheet = workbook.referenceTable.GetSecondOffset(reference.SheetIndex); sheet <= workbook.referenceTable.GetThirdOffset(reference.SheetIndex); sheet++)
                                             {
-                                                sheets.dko(new Worksheet(externalSheet.GetName(sheet), workbook));
-                                                RecordList blocks = externalSheet.extras.dce(sheet);
+                                                sheets.Add(new Worksheet(externalSheet.GetName(sheet), workbook));
+                                                RecordList blocks = externalSheet.extras.GetByIndex(sheet);
                                                 for (int k = 0; k < blocks.Count; k++)
                                                 {
                                                     if (reference.FirstRow == blocks[k].Format && reference.FirstColumn >= blocks[k].ColumnFlags && reference.FirstColumn <= blocks[k].RowFlags)
                                                     {
-                                                        sheets[sheets.iil - 1].Cell((int)reference.FirstRow, (int)reference.FirstColumn).Value = blocks[k].GetCellValue((int)reference.FirstColumn);
+                                                        sheets[sheets.Count - 1].Cell((int)reference.FirstRow, (int)reference.FirstColumn).Value = blocks[k].GetCellValue((int)reference.FirstColumn);
                                                     }
                                                 }
                                             }
-                                            reference.Sheets = sheets.dkt();
+                                            reference.Sheets = sheets.ToArray();
                                         }
                                     }
                                     Cell target = reference.Sheets[0][(int)reference.FirstRow, (int)reference.FirstColumn];
@@ -1249,9 +1249,9 @@ internal class FormulaCompiler
                                         SheetList sheets = new SheetList();
                                         for (int sheet = workbook.referenceTable.GetSecondOffset(externArea.SheetIndex); sheet <= workbook.referenceTable.GetThirdOffset(externArea.SheetIndex); sheet++)
                                         {
-                                            sheets.dko(workbook.Worksheets[sheet]);
+                                            sheets.Add(workbook.Worksheets[sheet]);
                                         }
-                                        externArea.Sheets = sheets.dkt();
+                                        externArea.Sheets = sheets.ToArray();
                                     }
                                     else if (workbook.externalSheets[externSheet].Kind == OptionFlags.External)
                                     {
@@ -1266,9 +1266,9 @@ internal class FormulaCompiler
                                             SheetList sheets = new SheetList();
                                             for (int sheet = workbook.referenceTable.GetSecondOffset(externArea.SheetIndex); sheet <= workbook.referenceTable.GetThirdOffset(externArea.SheetIndex); sheet++)
                                             {
-                                                sheets.dko(document.Workbook.Worksheets[externalSheet.GetName(sheet)]);
+                                                sheets.Add(document.Workbook.Worksheets[externalSheet.GetName(sheet)]);
                                             }
-                                            externArea.Sheets = sheets.dkt();
+                                            externArea.Sheets = sheets.ToArray();
                                         }
                                         else
                                         {
@@ -1276,8 +1276,8 @@ internal class FormulaCompiler
                                             int firstSheet = workbook.referenceTable.GetSecondOffset(externArea.SheetIndex);
                                             for (int sheet = firstSheet; sheet <= workbook.referenceTable.GetThirdOffset(externArea.SheetIndex); sheet++)
                                             {
-                                                sheets.dko(new Worksheet(externalSheet.GetName(sheet), workbook));
-                                                RecordList blocks = externalSheet.extras.dce(sheet - firstSheet);
+                                                sheets.Add(new Worksheet(externalSheet.GetName(sheet), workbook));
+                                                RecordList blocks = externalSheet.extras.GetByIndex(sheet - firstSheet);
                                                 for (int k = 0; k < blocks.Count; k++)
                                                 {
                                                     if (externArea.FirstRow <= blocks[k].Format && externArea.LastRow >= blocks[k].Format)
@@ -1286,13 +1286,13 @@ internal class FormulaCompiler
                                                         {
                                                             if (externArea.FirstColumn <= column && externArea.LastColumn >= column)
                                                             {
-                                                                sheets[sheets.iil - 1].Cell((int)blocks[k].Format, column).Value = blocks[k].GetCellValue(column);
+                                                                sheets[sheets.Count - 1].Cell((int)blocks[k].Format, column).Value = blocks[k].GetCellValue(column);
                                                             }
                                                         }
                                                     }
                                                 }
                                             }
-                                            externArea.Sheets = sheets.dkt();
+                                            externArea.Sheets = sheets.ToArray();
                                         }
                                     }
                                     stack.Push(externArea);
@@ -1423,7 +1423,7 @@ internal class FormulaCompiler
     {
         externalSheetIndex = -1;
         referenceIndex = -1;
-        for (int sheet = 0; sheet < workbook.externalSheets.jol; sheet++)
+        for (int sheet = 0; sheet < workbook.externalSheets.Count; sheet++)
         {
             if (workbook.externalSheets[sheet].Kind != OptionFlags.Internal)
             {
@@ -1455,7 +1455,7 @@ internal class FormulaCompiler
     {
         externalSheetIndex = -1;
         referenceIndex = -1;
-        for (int sheet = 0; sheet < workbook.externalSheets.jol; sheet++)
+        for (int sheet = 0; sheet < workbook.externalSheets.Count; sheet++)
         {
             if (workbook.externalSheets[sheet].Kind != OptionFlags.External)
             {
@@ -1483,9 +1483,9 @@ internal class FormulaCompiler
         while (sheet <= lastSheet)
         {
             bool sheetFound = false;
-            for (int listIndex = 0; listIndex < externalSheet.extras.igc; listIndex++)
+            for (int listIndex = 0; listIndex < externalSheet.extras.Count; listIndex++)
             {
-                RecordList blocks = externalSheet.extras.dce(listIndex);
+                RecordList blocks = externalSheet.extras.GetByIndex(listIndex);
                 if (blocks.Header.Offset2 != sheet)
                 {
                     continue;
@@ -1650,12 +1650,12 @@ internal class FormulaCompiler
                     externalSheet.AddFragment(new CellBlockRecord((byte)range.FirstColumn, (byte)range.LastColumn, (ushort)row, document.Workbook.Worksheets[sheet]));
                 }
             }
-            workbook.externalSheets.gym(externalSheet);
+            workbook.externalSheets.Add(externalSheet);
             if (workbook.referenceTable == null)
             {
                 workbook.referenceTable = new IndexTable();
             }
-            workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), firstSheet, lastSheet);
+            workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), firstSheet, lastSheet);
             return new ExternArea3DPtg((ushort)(workbook.referenceTable.EntryCount - 1), CellRangeAddress.GetCellRangeAddress(address));
         }
 
@@ -1692,12 +1692,12 @@ internal class FormulaCompiler
             workbook.referenceTable.AppendEntry((ushort)localExternalSheet, firstLocalSheet, lastLocalSheet);
             return new ExternArea3DPtg((ushort)(workbook.referenceTable.EntryCount - 1), localRange);
         }
-        workbook.externalSheets.gym(new SheetRecord((ushort)workbook.Worksheets.Count));
+        workbook.externalSheets.Add(new SheetRecord((ushort)workbook.Worksheets.Count));
         if (workbook.referenceTable == null)
         {
             workbook.referenceTable = new IndexTable();
         }
-        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), firstLocalSheet, lastLocalSheet);
+        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), firstLocalSheet, lastLocalSheet);
         return new ExternArea3DPtg((ushort)(workbook.referenceTable.EntryCount - 1), localRange);
     }
 
@@ -1754,7 +1754,7 @@ internal class FormulaCompiler
                 if (sheetPart == "")
                 {
                     SheetRecord externalSheet = workbook.externalSheets[bookIndex - 1];
-                    for (ushort n = 0; n < externalSheet.formats.iiq; n++)
+                    for (ushort n = 0; n < externalSheet.formats.Count; n++)
                     {
                         address = address.Trim(new char[] { '\'' });
                         if (externalSheet.GetFormat(n).ObjectName == address)
@@ -1869,12 +1869,12 @@ internal class FormulaCompiler
                 newExternalSheet.AddStyle(new ListHeaderRecord((short)1, (ushort)sheet));
                 newExternalSheet.AddFragment(new CellBlockRecord((byte)externalAddress.Column, (byte)externalAddress.Column, (ushort)externalAddress.Row, document.Workbook.Worksheets[sheet]));
             }
-            workbook.externalSheets.gym(newExternalSheet);
+            workbook.externalSheets.Add(newExternalSheet);
             if (workbook.referenceTable == null)
             {
                 workbook.referenceTable = new IndexTable();
             }
-            workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), firstSheet, lastSheet);
+            workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), firstSheet, lastSheet);
             return new AreaReference((ushort)(workbook.referenceTable.EntryCount - 1), CellAddress.GetCellAddress(address));
         }
 
@@ -1902,12 +1902,12 @@ internal class FormulaCompiler
             workbook.referenceTable.AppendEntry((ushort)localExternalSheet, localSheet, localSheet);
             return new AreaReference((ushort)(workbook.referenceTable.EntryCount - 1), localAddress);
         }
-        workbook.externalSheets.gym(new SheetRecord((ushort)workbook.Worksheets.Count));
+        workbook.externalSheets.Add(new SheetRecord((ushort)workbook.Worksheets.Count));
         if (workbook.referenceTable == null)
         {
             workbook.referenceTable = new IndexTable();
         }
-        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), localSheet, localSheet);
+        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), localSheet, localSheet);
         return new AreaReference((ushort)(workbook.referenceTable.EntryCount - 1), localAddress);
     }
 
@@ -2019,12 +2019,12 @@ internal class FormulaCompiler
                 return new ReferenceErrorWithIndexToken((ushort)(workbook.referenceTable.EntryCount - 1));
             }
             SheetRecord externalSheet = new SheetRecord(bookPart, document.Workbook);
-            workbook.externalSheets.gym(externalSheet);
+            workbook.externalSheets.Add(externalSheet);
             if (workbook.referenceTable == null)
             {
                 workbook.referenceTable = new IndexTable();
             }
-            workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), firstSheet, lastSheet);
+            workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), firstSheet, lastSheet);
             return new ReferenceErrorWithIndexToken((ushort)(workbook.referenceTable.EntryCount - 1));
         }
 
@@ -2041,12 +2041,12 @@ internal class FormulaCompiler
             workbook.referenceTable.AppendEntry((ushort)localExternalSheet, localSheet, localSheet);
             return new ReferenceErrorWithIndexToken((ushort)(workbook.referenceTable.EntryCount - 1));
         }
-        workbook.externalSheets.gym(new SheetRecord((ushort)workbook.Worksheets.Count));
+        workbook.externalSheets.Add(new SheetRecord((ushort)workbook.Worksheets.Count));
         if (workbook.referenceTable == null)
         {
             workbook.referenceTable = new IndexTable();
         }
-        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), localSheet, localSheet);
+        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), localSheet, localSheet);
         return new ReferenceErrorWithIndexToken((ushort)(workbook.referenceTable.EntryCount - 1));
     }
 
@@ -2162,7 +2162,7 @@ internal class FormulaCompiler
         {
             if (s_nameInFormulaAllowed)
             {
-                workbook.Names.aqq(new DefinedName(text, workbook));
+                workbook.Names.AppendName(new DefinedName(text, workbook));
                 token = new ExternalIndexToken((ushort)(workbook.Names.Count + 1));
                 return true;
             }
@@ -2287,8 +2287,8 @@ internal class FormulaCompiler
                     throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
                 }
                 string value = text.Substring(1, text.Length - 2);
-                data.daq(2);
-                data.dar(StringCodec.hbs(value));
+                data.Add(2);
+                data.AddRange(StringCodec.EncodeShortString(value));
                 break;
             case '#':
                 byte error = ErrorText.cgv(text);
@@ -2296,17 +2296,17 @@ internal class FormulaCompiler
                 {
                     throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
                 }
-                data.daq(16);
-                data.daq(error);
-                data.dar(new byte[7]);
+                data.Add(16);
+                data.Add(error);
+                data.AddRange(new byte[7]);
                 break;
             case 'F':
             case 'f':
                 if (text.ToUpper() == StringDecoder.Decode(XorHelper.XorString("", 59497), 63563))
                 {
-                    data.daq(4);
-                    data.daq(0);
-                    data.dar(new byte[7]);
+                    data.Add(4);
+                    data.Add(0);
+                    data.AddRange(new byte[7]);
                     break;
                 }
                 throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
@@ -2314,19 +2314,19 @@ internal class FormulaCompiler
             case 't':
                 if (text.ToUpper() == StringDecoder.Decode(XorHelper.XorString("", 58649), 61425))
                 {
-                    data.daq(4);
-                    data.daq(1);
-                    data.dar(new byte[7]);
+                    data.Add(4);
+                    data.Add(1);
+                    data.AddRange(new byte[7]);
                     break;
                 }
                 throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
             default:
                 double number = ParseDouble(text);
-                data.daq(1);
-                data.dar(BitConverter.GetBytes(number));
+                data.Add(1);
+                data.AddRange(BitConverter.GetBytes(number));
                 break;
         }
-        return data.daw();
+        return data.ToArray();
     }
 
     private static byte[] ParseArray(string token, Workbook wbook)
@@ -2341,13 +2341,13 @@ internal class FormulaCompiler
             columnCount = (byte)(values.Length - 1);
             for (int value = 0; value < values.Length; value++)
             {
-                data.dar(EncodeConstant(values[value]));
+                data.AddRange(EncodeConstant(values[value]));
             }
         }
         ushort rowCount = (ushort)(rows.Length - 1);
-        data.dav(0, BitConverter.GetBytes(rowCount));
-        data.dau(0, columnCount);
-        return data.daw();
+        data.InsertRange(0, BitConverter.GetBytes(rowCount));
+        data.Insert(0, columnCount);
+        return data.ToArray();
     }
 
     public static string UnquoteFormula(string formula)
@@ -2462,13 +2462,13 @@ internal class FormulaCompiler
                     }
                 }
                 i++;
-                extraData.dar(ParseArray(data.ToString(), workbook));
-                output.dit(new ArrayPtg());
-                if (countPending && argumentCounts.ifw > 0)
+                extraData.AddRange(ParseArray(data.ToString(), workbook));
+                output.Add(new ArrayPtg());
+                if (countPending && argumentCounts.Count > 0)
                 {
-                    byte count = argumentCounts.dbc();
+                    byte count = argumentCounts.Pop();
                     count++;
-                    argumentCounts.dba(count);
+                    argumentCounts.Push(count);
                     countPending = false;
                 }
                 data.Remove(0, data.Length);
@@ -2476,7 +2476,7 @@ internal class FormulaCompiler
 
             if (i < formula.Length)
             {
-                if (IsFormulaBreaker(formula[i], breakers) || formula[i] == ':' && output != null && output.ihx > 0 && (output[output.ihx - 1] is Area3DPtg || output[output.ihx - 1] is ExternArea3DPtg))
+                if (IsFormulaBreaker(formula[i], breakers) || formula[i] == ':' && output != null && output.Count > 0 && (output[output.Count - 1] is Area3DPtg || output[output.Count - 1] is ExternArea3DPtg))
                 {
                     ConstantToken t = null;
                     switch (formula[i])
@@ -2566,31 +2566,31 @@ internal class FormulaCompiler
                                     }
                                     else
                                     {
-                                        if (operators.diw(EventCode.OpenParen))
+                                        if (operators.Contains(EventCode.OpenParen))
                                         {
-                                            while (operators.diy().recordType != EventCode.OpenParen)
+                                            while (operators.Peek().recordType != EventCode.OpenParen)
                                             {
-                                                output.dit(operators.diz());
+                                                output.Add(operators.Pop());
                                             }
                                         }
                                         functionInFormula = false;
                                         areaInFormula = false;
-                                        if (argumentCounts.ifw > 0)
+                                        if (argumentCounts.Count > 0)
                                         {
-                                            byte count = argumentCounts.dbc();
+                                            byte count = argumentCounts.Pop();
                                             count++;
-                                            argumentCounts.dba(count);
+                                            argumentCounts.Push(count);
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    if (operators.ihy == 0)
+                                    if (operators.Count == 0)
                                     {
                                         BiffRecord operand;
                                         if (TryParseOperand(data.ToString(), workbook, extraData, out operand))
                                         {
-                                            output.dit(operand);
+                                            output.Add(operand);
                                         }
                                         else
                                         {
@@ -2599,14 +2599,14 @@ internal class FormulaCompiler
                                         data.Remove(0, data.Length);
                                         break;
                                     }
-                                    while (operators.diy().recordType != EventCode.OpenParen)
+                                    while (operators.Peek().recordType != EventCode.OpenParen)
                                     {
                                         if (data.Length > 0)
                                         {
                                             BiffRecord argument;
                                             if (TryParseOperand(data.ToString(), workbook, extraData, out argument))
                                             {
-                                                output.dit(argument);
+                                                output.Add(argument);
                                             }
                                             else
                                             {
@@ -2614,13 +2614,13 @@ internal class FormulaCompiler
                                             }
                                             data.Remove(0, data.Length);
                                         }
-                                        output.dit(operators.diz());
+                                        output.Add(operators.Pop());
                                     }
-                                    if (argumentCounts.ifw > 0)
+                                    if (argumentCounts.Count > 0)
                                     {
-                                        byte count = argumentCounts.dbc();
+                                        byte count = argumentCounts.Pop();
                                         count++;
-                                        argumentCounts.dba(count);
+                                        argumentCounts.Push(count);
                                     }
                                     else if (countPending)
                                     {
@@ -2639,15 +2639,15 @@ internal class FormulaCompiler
                             int functionCode = GetFunctionCode(funcBounds);
                             if (functionCode > -1)
                             {
-                                if (FormulaFunctions.Entries[functionCode].czl == FormulaFunctions.Entries[functionCode].czk)
+                                if (FormulaFunctions.Entries[functionCode].MaxArgs == FormulaFunctions.Entries[functionCode].MinArgs)
                                 {
-                                    operators.dix(new IntegerPtg((ushort)functionCode));
+                                    operators.Push(new IntegerPtg((ushort)functionCode));
                                 }
                                 else
                                 {
-                                    operators.dix(new RefOffsetPtg((ushort)functionCode));
+                                    operators.Push(new RefOffsetPtg((ushort)functionCode));
                                 }
-                                argumentCounts.dba(0);
+                                argumentCounts.Push(0);
                                 countPending = true;
                             }
                             else
@@ -2668,20 +2668,20 @@ internal class FormulaCompiler
                                     {
                                         SheetRecord addInSheet = new SheetRecord(OptionFlags.AddIn);
                                         addInSheet.AddFormat(new ObjectRecord(funcBounds));
-                                        workbook.externalSheets.gym(addInSheet);
+                                        workbook.externalSheets.Add(addInSheet);
                                         if (workbook.referenceTable == null)
                                         {
                                             workbook.referenceTable = new IndexTable();
                                         }
-                                        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.jol - 1), 65534, 65534);
+                                        workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), 65534, 65534);
                                         workbook.activeSheetIndex = workbook.referenceTable.EntryCount - 1;
-                                        output.dit(new IndexPairToken((ushort)workbook.activeSheetIndex, (ushort)1));
+                                        output.Add(new IndexPairToken((ushort)workbook.activeSheetIndex, (ushort)1));
                                     }
                                     else
                                     {
                                         SheetRecord addInSheet = workbook.externalSheets[workbook.referenceTable.GetFirstOffset((ushort)workbook.activeSheetIndex)];
                                         int p = -1;
-                                        for (int n = 0; n < addInSheet.formats.iiq; n++)
+                                        for (int n = 0; n < addInSheet.formats.Count; n++)
                                         {
                                             if (addInSheet.formats[n].ObjectName == funcBounds)
                                             {
@@ -2692,9 +2692,9 @@ internal class FormulaCompiler
                                         if (p == -1)
                                         {
                                             addInSheet.AddFormat(new ObjectRecord(data.ToString()));
-                                            p = addInSheet.formats.iiq;
+                                            p = addInSheet.formats.Count;
                                         }
-                                        output.dit(new IndexPairToken((ushort)workbook.activeSheetIndex, (ushort)p));
+                                        output.Add(new IndexPairToken((ushort)workbook.activeSheetIndex, (ushort)p));
                                     }
                                 }
                                 else
@@ -2702,13 +2702,13 @@ internal class FormulaCompiler
                                     int definedName = workbook.Names.IndexOf(funcBounds);
                                     if (definedName == -1)
                                     {
-                                        workbook.Names.aqq(new DefinedName(funcBounds, workbook));
+                                        workbook.Names.AppendName(new DefinedName(funcBounds, workbook));
                                         definedName = workbook.Names.Count - 1;
                                     }
-                                    output.dit(new ExternalIndexToken((ushort)(definedName + 1)));
+                                    output.Add(new ExternalIndexToken((ushort)(definedName + 1)));
                                 }
-                                operators.dix(new RefOffsetPtg((ushort)255));
-                                argumentCounts.dba(1);
+                                operators.Push(new RefOffsetPtg((ushort)255));
+                                argumentCounts.Push(1);
                                 countPending = true;
                             }
                         }
@@ -2717,17 +2717,17 @@ internal class FormulaCompiler
                             BiffRecord operand;
                             if (TryParseOperand(data.ToString(), workbook, extraData, out operand))
                             {
-                                output.dit(operand);
+                                output.Add(operand);
                             }
                             else
                             {
                                 throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 62782), 61620));
                             }
-                            if (countPending && argumentCounts.ifw > 0)
+                            if (countPending && argumentCounts.Count > 0)
                             {
-                                byte count = argumentCounts.dbc();
+                                byte count = argumentCounts.Pop();
                                 count++;
-                                argumentCounts.dba(count);
+                                argumentCounts.Push(count);
                                 countPending = false;
                             }
                         }
@@ -2740,8 +2740,8 @@ internal class FormulaCompiler
                     }
                     if (t.recordType == EventCode.OpenParen)
                     {
-                        operators.dix(t);
-                        if (operators.diy() is IntegerPtgBase)
+                        operators.Push(t);
+                        if (operators.Peek() is IntegerPtgBase)
                         {
                             continue;
                         }
@@ -2750,26 +2750,26 @@ internal class FormulaCompiler
                     }
                     if (t.recordType != EventCode.CloseParen)
                     {
-                        while (operators.ihy > 0 && ((operators.diy() is ComparisonToken && t.ByteSize <= operators.diy().ByteSize || operators.diy() is UnaryOperator && t.ByteSize < operators.diy().ByteSize) && t.recordType != EventCode.OpenParen))
+                        while (operators.Count > 0 && ((operators.Peek() is ComparisonToken && t.ByteSize <= operators.Peek().ByteSize || operators.Peek() is UnaryOperator && t.ByteSize < operators.Peek().ByteSize) && t.recordType != EventCode.OpenParen))
                         {
-                            output.dit(operators.diz());
+                            output.Add(operators.Pop());
                         }
-                        operators.dix(t);
+                        operators.Push(t);
                         continue;
                     }
-                    while (operators.diy().recordType != EventCode.OpenParen)
+                    while (operators.Peek().recordType != EventCode.OpenParen)
                     {
-                        output.dit(operators.diz());
+                        output.Add(operators.Pop());
                     }
-                    operators.diz();
-                    if (operators.ihy > 0 && operators.diy() is IntegerPtgBase)
+                    operators.Pop();
+                    if (operators.Count > 0 && operators.Peek() is IntegerPtgBase)
                     {
-                        if (operators.diy() is IntegerPtg)
+                        if (operators.Peek() is IntegerPtg)
                         {
-                            IntegerPtg function = operators.diz() as IntegerPtg;
-                            if (FormulaFunctions.Entries[(int)function.Index].czl == argumentCounts.dbc())
+                            IntegerPtg function = operators.Pop() as IntegerPtg;
+                            if (FormulaFunctions.Entries[(int)function.Index].MaxArgs == argumentCounts.Pop())
                             {
-                                output.dit(function);
+                                output.Add(function);
                                 countPending = false;
                             }
                             else
@@ -2779,9 +2779,9 @@ internal class FormulaCompiler
                         }
                         else
                         {
-                            RefOffsetPtg function = operators.diz() as RefOffsetPtg;
-                            function.Column = argumentCounts.dbc();
-                            output.dit(function);
+                            RefOffsetPtg function = operators.Pop() as RefOffsetPtg;
+                            function.Column = argumentCounts.Pop();
+                            output.Add(function);
                         }
                         if (i >= formula.Length - 1 || formula[i + 1] != listSeparator)
                         {
@@ -2790,7 +2790,7 @@ internal class FormulaCompiler
                         functionInFormula = true;
                         continue;
                     }
-                    output.dit(new MissingArgumentToken());
+                    output.Add(new MissingArgumentToken());
                     continue;
                 }
             }
@@ -2822,11 +2822,11 @@ internal class FormulaCompiler
                         data.Append(formula[i]);
                     } while (formula[i] != '\'');
                 }
-                if (countPending && argumentCounts.ifw > 0)
+                if (countPending && argumentCounts.Count > 0)
                 {
-                    byte count = argumentCounts.dbc();
+                    byte count = argumentCounts.Pop();
                     count++;
-                    argumentCounts.dba(count);
+                    argumentCounts.Push(count);
                     countPending = false;
                 }
             }
@@ -2837,22 +2837,22 @@ internal class FormulaCompiler
             BiffRecord lastOperand;
             if (TryParseOperand(data.ToString(), workbook, extraData, out lastOperand))
             {
-                output.dit(lastOperand);
+                output.Add(lastOperand);
             }
             else
             {
                 throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 62782), 61620));
             }
         }
-        while (operators.ihy > 0)
+        while (operators.Count > 0)
         {
-            output.dit(operators.diz());
+            output.Add(operators.Pop());
         }
-        for (int k = 0; k < output.ihx; k++)
+        for (int k = 0; k < output.Count; k++)
         {
             if (output[k] is Area3DPtg)
             {
-                if (k == output.ihx - 1)
+                if (k == output.Count - 1)
                 {
                     output[k].Type = EventCode.AreaV;
                 }
@@ -2863,7 +2863,7 @@ internal class FormulaCompiler
             }
             if (output[k] is ArrayPtg)
             {
-                if (k == output.ihx - 1)
+                if (k == output.Count - 1)
                 {
                     output[k].Type = EventCode.ArrayV;
                 }
@@ -2873,15 +2873,15 @@ internal class FormulaCompiler
                 }
             }
         }
-        for (int k = 0; k < output.ihx; k++)
+        for (int k = 0; k < output.Count; k++)
         {
-            result.das(output[k].ToRecordBuffer());
+            result.AppendBuffer(output[k].ToRecordBuffer());
         }
         byte[] size = new byte[2];
-        BitConverter.GetBytes((ushort)result.ifu).CopyTo(size, 0);
-        result.dav(0, size);
-        result.das(extraData);
-        return result.daw();
+        BitConverter.GetBytes((ushort)result.Length).CopyTo(size, 0);
+        result.InsertRange(0, size);
+        result.AppendBuffer(extraData);
+        return result.ToArray();
     }
 
     public static byte[] CompileFormulaInvariant(string formula, Workbook workbook)
@@ -2891,13 +2891,13 @@ internal class FormulaCompiler
         workbook.Locale = new CultureInfo("en-US");
         try
         {
-            data.dar(CompileFormula(formula, workbook));
+            data.AddRange(CompileFormula(formula, workbook));
         }
         finally
         {
             workbook.Locale = ci;
         }
-        return data.daw();
+        return data.ToArray();
     }
 
     public static byte[] OffsetRelativeRefs(byte[] formulaBytes, uint rowDelta, uint columnDelta)
@@ -3326,7 +3326,7 @@ internal class FormulaCompiler
         }
         catch
         {
-            bookIndex = workbook.externalSheets.jol - 1;
+            bookIndex = workbook.externalSheets.Count - 1;
             while (bookIndex > -1 && bookPart != workbook.externalSheets[bookIndex].RawText)
             {
                 bookIndex--;
@@ -3390,7 +3390,7 @@ internal class FormulaCompiler
 
     internal static BiffRecord ResolveLocalReference(string bookName, string name, Workbook workbook)
     {
-        int index = workbook.externalSheets.jol - 1;
+        int index = workbook.externalSheets.Count - 1;
         while (index > -1 && bookName != workbook.externalSheets[index].RawText)
         {
             index--;
@@ -3447,7 +3447,7 @@ internal class FormulaCompiler
         }
         catch
         {
-            bookIndex = workbook.externalSheets.jol - 1;
+            bookIndex = workbook.externalSheets.Count - 1;
             while (bookIndex > -1 && bookPart != workbook.externalSheets[bookIndex].RawText)
             {
                 bookIndex--;
@@ -3621,5 +3621,11 @@ internal class FormulaCompiler
         Fallback = 5,
         Strict = 6,
         Lenient = 7,
+        normState = Standard,
+        colState = Alternate,
+        absoluteCol = Extended,
+        rowState = Compact,
+        absoluteRow = Legacy,
+        rcColState = Fallback,
     }
 }

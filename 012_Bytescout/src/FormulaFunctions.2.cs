@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Globalization;
 using Bytescout.Spreadsheet;
+using Constants = Bytescout.Spreadsheet.Constants;
 
 internal partial class FormulaFunctions {
 
@@ -58,9 +59,9 @@ internal partial class FormulaFunctions {
 					// The handler table for the workbook's function kind is searched first, so a
 					// name there overrides the same name in the primary handlers. The primary
 					// table is consulted only when no kind-specific handler is found.
-					if(SumFunctionRegistry.HandlerTablesByKind.ContainsKey(i.worksheet.ParentWorkbook.FunctionKind))
+					if(SumFunctionRegistry.HandlerTablesByKind.ContainsKey(i.worksheet.parentWorkbook.addInFunctionsLocaleId))
 					{
-					    SortedList y = (SortedList)(SumFunctionRegistry.HandlerTablesByKind[i.worksheet.ParentWorkbook.FunctionKind]);
+					    SortedList y = (SortedList)(SumFunctionRegistry.HandlerTablesByKind[i.worksheet.parentWorkbook.addInFunctionsLocaleId]);
 
 					    if(y.ContainsKey(s))
 					        x = (CellFunctionHandler)y[s];

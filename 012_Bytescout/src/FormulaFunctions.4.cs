@@ -69,7 +69,7 @@ internal partial class FormulaFunctions
         }
         // CollectNumericValuesOrError returns either a double[] or an error value. The as-cast
         // below tells the two apart, and the error is passed back unchanged.
-        object collected = CollectNumericValuesOrError(args, 0);
+        object collected = CollectNumericStrict(args, 0);
         double[] values = collected as double[];
         if (values == null)
         {
@@ -96,7 +96,7 @@ internal partial class FormulaFunctions
         {
             throw new BuiltInFuncException(ErrorMessages.TooFewArguments);
         }
-        object collected = CollectNumericValuesOrError(args, 0);
+        object collected = CollectNumericStrict(args, 0);
         double[] values = collected as double[];
         if (values == null)
         {
@@ -518,7 +518,7 @@ internal partial class FormulaFunctions
         }
         try
         {
-            Convert.ToDouble(text, cell.worksheet.workbook.Locale);
+            Convert.ToDouble(text, cell.worksheet.parentWorkbook.Locale);
         }
         catch
         {
@@ -534,7 +534,7 @@ internal partial class FormulaFunctions
                 return days;
             }
             // Workbooks using the 1904 date system shift the serial by 1462 days.
-            if (cell.worksheet.workbook.uses1904Dates)
+            if (cell.worksheet.parentWorkbook.isProtectedFromEdit)
             {
                 return days + 1462;
             }
@@ -546,7 +546,7 @@ internal partial class FormulaFunctions
             }
             return days;
         }
-        return Convert.ToDouble(text, cell.worksheet.workbook.Locale);
+        return Convert.ToDouble(text, cell.worksheet.parentWorkbook.Locale);
     }
 
     public static object TimeValue(object[] args, Cell cell)
@@ -584,7 +584,7 @@ internal partial class FormulaFunctions
                 {
                     value = days;
                 }
-                else if (cell.worksheet.workbook.uses1904Dates)
+                else if (cell.worksheet.parentWorkbook.isProtectedFromEdit)
                 {
                     value = days + 1462;
                 }
@@ -602,7 +602,7 @@ internal partial class FormulaFunctions
         {
             return FORMULAERROR.VALUE;
         }
-        return NumberFormatter.FormatValueWithFlag(value, (string)text, cell.worksheet.workbook.uses1904Dates);
+        return NumberFormatter.FormatValueWithFlag(value, (string)text, cell.worksheet.parentWorkbook.isProtectedFromEdit);
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using Bytescout.Spreadsheet;
+using Constants = Bytescout.Spreadsheet.Constants;
 
 internal partial class FormulaFunctions
 {
@@ -185,7 +186,7 @@ internal partial class FormulaFunctions
 
 		DateTime dt = DateTime.Now;
 		double x = dt.ToOADate();
-		if (cell.worksheet.bey.bbm)
+		if (cell.worksheet.parentWorkbook.isProtectedFromEdit)
 			x -= 1462;
 		else if (x < 61)
 			x--;
@@ -199,7 +200,7 @@ internal partial class FormulaFunctions
 
 		DateTime dt = DateTime.Today;
 		double x = dt.ToOADate();
-		if (cell.worksheet.bey.bbm)
+		if (cell.worksheet.parentWorkbook.isProtectedFromEdit)
 			x -= 1462;
 		else if (x < 61)
 			x--;
@@ -249,7 +250,7 @@ internal partial class FormulaFunctions
 		if (args_length < 1)
 			throw new BuiltInFuncException(ErrorMessages.ciq);
 
-		object arg0 = cvs(args, 0);
+		object arg0 = CollectTextValues(args, 0);
 		if (arg0 is object[])
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -348,7 +349,7 @@ internal partial class FormulaFunctions
 				return PopulationStdDev(indx_args, cell);
 			case 9:
 			case 109:
-				return cwe(indx_args, cell);
+				return Sum(indx_args, cell);
 			case 10:
 			case 110:
 				return FuncVar(indx_args, cell);
@@ -391,7 +392,7 @@ internal partial class FormulaFunctions
 			return two_table[1, x];
 		}
 
-		object[,] svg_table = cvl(args[1]);
+		object[,] svg_table = ToValueArray(args[1]);
 		int svg_row = svg_table.GetLength(0);
 		int svg_col = svg_table.GetLength(1);
 		object[] svg_vw;
@@ -430,7 +431,7 @@ internal partial class FormulaFunctions
 		}
 		else
 		{
-			svg_table = cvl(args[2]);
+			svg_table = ToValueArray(args[2]);
 			svg_row = svg_table.GetLength(0);
 			svg_col = svg_table.GetLength(1);
 
@@ -469,7 +470,7 @@ internal partial class FormulaFunctions
 		if (arg_value == null)
 			return Constants.FORMULAERROR.NA;
 
-		object[,] table = cvl(args[1]);
+		object[,] table = ToValueArray(args[1]);
 
 		// result number
 

@@ -299,12 +299,12 @@ internal partial class FormulaFunctions
 		{
 			return cell.worksheet[address.Row, address.Column].Value;
 		}
-		int index = cell.worksheet.Workbook.Names.IndexOf(reference);
+		int index = cell.worksheet.parentWorkbook.Names.IndexOf(reference);
 		if (index <= -1)
 		{
 			return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 		}
-		Bytescout.Spreadsheet.DefinedName name = cell.worksheet.Workbook.Names[index];
+		Bytescout.Spreadsheet.DefinedName name = cell.worksheet.parentWorkbook.Names[index];
 		if (name.FormulaBytes != null && name.FormulaBytes.Length > 0)
 		{
 			return FormulaCompiler.EvaluateTokens(name.FormulaBytes, cell);

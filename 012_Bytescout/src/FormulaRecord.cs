@@ -1,6 +1,5 @@
 using System.Text;
 using Bytescout.Spreadsheet.Constants;
-using Bytescout.Spreadsheet.Formulas;
 
 internal class FormulaRecord : NumberRecord
 {

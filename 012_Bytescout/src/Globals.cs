@@ -330,7 +330,7 @@ internal class CellTableRecord : BiffRecord2
 
 	public string GetString(uint index)
 	{
-		if (index < this.strings.Count)
+		if (index < this.strings.Count2)
 		{
 			return this.strings[(int)index];
 		}
@@ -339,7 +339,7 @@ internal class CellTableRecord : BiffRecord2
 
 	public StringRecord GetRowAt(uint index)
 	{
-		if (index < this.strings.Count)
+		if (index < this.strings.Count2)
 		{
 			return this.rows[(int)index];
 		}
@@ -420,7 +420,7 @@ internal class SheetRecord : BiffRecord2
 			position += ((this.Data[position] & 1) == 1) ? ((this.fileName.Length * 2) + 1) : (this.fileName.Length + 1);
 			for (int i = 0; i < this.sheetCount; i++)
 			{
-				this.names.Add(StringCodec.ReadString(this.Data, position));
+				this.names.Add(StringCodec.ReadLongString(this.Data, position));
 				position += ((this.Data[position + 2] & 1) == 1) ? ((this.names[i].Length * 2) + 3) : (this.names[i].Length + 3);
 			}
 		}
@@ -457,14 +457,14 @@ internal class SheetRecord : BiffRecord2
 	internal SheetRecord(string path, Bytescout.Spreadsheet.Workbook workbook)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.Write(BitConverter.GetBytes((ushort)workbook.Worksheets.Count));
-		writer.Write(PathDecoder.EncodePath(path));
+		writer.AddRange(BitConverter.GetBytes((ushort)workbook.Worksheets.Count));
+		writer.AddRange(PathDecoder.EncodePath(path));
 		for (int i = 0; i < workbook.Worksheets.Count; i++)
 		{
-			writer.Write(StringCodec.EncodeString(workbook.Worksheets[i].Name));
+			writer.AddRange(StringCodec.EncodeLongString(workbook.Worksheets[i].Name));
 		}
-		writer.Insert(0, BitConverter.GetBytes((ushort)writer.Length));
-		writer.Insert(0, BitConverter.GetBytes((ushort)430));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)430));
 		this.Data = writer.ToArray();
 		this.Parse();
 	}
@@ -474,14 +474,14 @@ internal class SheetRecord : BiffRecord2
 		this.formats = new FormatTable2();
 		this.extras = new ExtraRecordMap();
 		ByteWriter writer = new ByteWriter();
-		writer.Write(BitConverter.GetBytes((ushort)sheetNames.Count));
-		writer.Write(PathDecoder.EncodePath(path));
-		for (int i = 0; i < sheetNames.Count; i++)
+		writer.AddRange(BitConverter.GetBytes((ushort)sheetNames.Count2));
+		writer.AddRange(PathDecoder.EncodePath(path));
+		for (int i = 0; i < sheetNames.Count2; i++)
 		{
-			writer.Write(StringCodec.EncodeString(sheetNames[i]));
+			writer.AddRange(StringCodec.EncodeLongString(sheetNames[i]));
 		}
-		writer.Insert(0, BitConverter.GetBytes((ushort)writer.Length));
-		writer.Insert(0, BitConverter.GetBytes((ushort)430));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)430));
 		this.Data = writer.ToArray();
 		this.Parse();
 	}
@@ -489,10 +489,10 @@ internal class SheetRecord : BiffRecord2
 	internal SheetRecord(string path)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.Write(BitConverter.GetBytes((ushort)0));
-		writer.Write(PathDecoder.EncodePath(path));
-		writer.Insert(0, BitConverter.GetBytes((ushort)writer.Length));
-		writer.Insert(0, BitConverter.GetBytes((ushort)430));
+		writer.AddRange(BitConverter.GetBytes((ushort)0));
+		writer.AddRange(PathDecoder.EncodePath(path));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)430));
 		this.Data = writer.ToArray();
 		this.Parse();
 	}
@@ -511,20 +511,20 @@ internal class SheetRecord : BiffRecord2
 					ushort sheets = 0;
 					if (worksheet != null)
 					{
-						sheets = (ushort)worksheet.ParentWorkbook.Worksheets.Count;
+						sheets = (ushort)worksheet.parentWorkbook.Worksheets.Count;
 					}
 					else if (workbook != null)
 					{
 						sheets = (ushort)workbook.Worksheets.Count;
 					}
-					writer.Write(BitConverter.GetBytes(sheets));
-					writer.Write(BitConverter.GetBytes((ushort)1025));
+					writer.AddRange(BitConverter.GetBytes(sheets));
+					writer.AddRange(BitConverter.GetBytes((ushort)1025));
 					break;
 
 				case ':':
 					this.kind = OptionFlags.AddIn;
-					writer.Write(BitConverter.GetBytes((ushort)1));
-					writer.Write(BitConverter.GetBytes((ushort)14849));
+					writer.AddRange(BitConverter.GetBytes((ushort)1));
+					writer.AddRange(BitConverter.GetBytes((ushort)14849));
 					break;
 
 				default:
@@ -536,8 +536,8 @@ internal class SheetRecord : BiffRecord2
 			if ((value[0] != '\x0001') && (Array.IndexOf<char>(value, '\x0003') > 0))
 			{
 				this.kind = OptionFlags.Link;
-				writer.Write(BitConverter.GetBytes((ushort)0));
-				writer.Write(StringCodec.EncodeString(new string(value)));
+				writer.AddRange(BitConverter.GetBytes((ushort)0));
+				writer.AddRange(StringCodec.EncodeLongString(new string(value)));
 			}
 			else if (value[0] != '\x0003')
 			{
@@ -545,14 +545,14 @@ internal class SheetRecord : BiffRecord2
 				ushort num = 0;
 				if (worksheet != null)
 				{
-					num = (ushort)worksheet.ParentWorkbook.Worksheets.Count;
+					num = (ushort)worksheet.parentWorkbook.Worksheets.Count;
 				}
 				else if (workbook != null)
 				{
 					num = (ushort)workbook.Worksheets.Count;
 				}
-				writer.Write(BitConverter.GetBytes(num));
-				writer.Write(BitConverter.GetBytes((ushort)1025));
+				writer.AddRange(BitConverter.GetBytes(num));
+				writer.AddRange(BitConverter.GetBytes((ushort)1025));
 			}
 			else
 			{
@@ -565,25 +565,25 @@ internal class SheetRecord : BiffRecord2
 					}
 					builder.Append(value[k]);
 				}
-				writer.Write(StringCodec.EncodeString(builder.ToString()));
+				writer.AddRange(StringCodec.EncodeLongString(builder.ToString()));
 				if (builder.Length < value.Length)
 				{
-					writer.Insert(0, BitConverter.GetBytes((ushort)1));
+					writer.InsertRange(0, BitConverter.GetBytes((ushort)1));
 					StringBuilder builder2 = new StringBuilder();
 					for (int m = builder.Length; m < value.Length; m++)
 					{
 						builder2.Append(value[m]);
 					}
-					writer.Write(StringCodec.EncodeString(builder2.ToString()));
+					writer.AddRange(StringCodec.EncodeLongString(builder2.ToString()));
 				}
 				else
 				{
-					writer.Insert(0, BitConverter.GetBytes((ushort)0));
+					writer.InsertRange(0, BitConverter.GetBytes((ushort)0));
 				}
 			}
 		}
-		writer.Insert(0, BitConverter.GetBytes((ushort)writer.Length));
-		writer.Insert(0, BitConverter.GetBytes((ushort)430));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)430));
 		this.Data = writer.ToArray();
 		this.Parse();
 	}
@@ -612,7 +612,7 @@ internal class SheetRecord : BiffRecord2
 			position += ((this.Data[position + 2] & 1) == 1) ? ((BitConverter.ToUInt16(this.Data, position) * 2) + 3) : (BitConverter.ToUInt16(this.Data, position) + 3);
 			for (int i = 0; i < this.NameCount; i++)
 			{
-				this.names.Add(StringCodec.ReadString(this.Data, position));
+				this.names.Add(StringCodec.ReadLongString(this.Data, position));
 				position += ((this.Data[position + 2] & 1) == 1) ? ((this.names[i].Length * 2) + 3) : (this.names[i].Length + 3);
 			}
 		}
@@ -736,7 +736,7 @@ internal class SheetRecord : BiffRecord2
 
 	public void AddStyle(ListHeaderRecord header)
 	{
-		if (!this.extras.Contains(header.Offset2))
+		if (!this.extras.ContainsKey(header.Offset2))
 		{
 			this.extras.Add(header.Offset2, new RecordList(header));
 		}
@@ -744,20 +744,20 @@ internal class SheetRecord : BiffRecord2
 
 	public void AddFragment(CellBlockRecord fragment)
 	{
-		this.extras.GetValueAt(this.extras.Count - 1).AddEntry(fragment);
+		this.extras.GetByIndex(this.extras.Count - 1).AddEntry(fragment);
 	}
 
 	internal byte[] ToBytes()
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.Write(this.GetData());
+		writer.AddRange(this.GetData());
 		for (int i = 0; i < this.formats.Count; i++)
 		{
-			writer.Write(this.formats[i].GetData());
+			writer.AddRange(this.formats[i].GetData());
 		}
 		for (int j = 0; j < this.extras.Count; j++)
 		{
-			writer.Write(this.extras.GetValueAt(j).Serialize());
+			writer.AddRange(this.extras.GetByIndex(j).Serialize());
 		}
 		return writer.ToArray();
 	}

@@ -24,7 +24,7 @@ internal class HeaderFooter : FlaggedRecord
 			{
 				return new StringRecord(this.Data, (uint)(this.Offset + 2), true).Text;
 			}
-			return StringCodec.hcf(this.Data, this.Offset + 2);
+			return StringCodec.ReadLongString(this.Data, this.Offset + 2);
 		}
 	}
 }

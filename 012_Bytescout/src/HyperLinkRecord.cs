@@ -15,15 +15,15 @@ internal class HyperLinkRecord : BiffRecord2
 	internal HyperLinkRecord(Bytescout.Spreadsheet.HyperLink hyperLink)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.dar(hyperLink.Range.ToBinaryWide());
+		writer.AddRange(hyperLink.Range.ToBinaryWide());
 		string s = StringDecoder.Decode(XorHelper.XorString("E4EBFF48-73BE-4EBA-84BA-79B9DA608E4F", 58009), 61255);
 		Guid guid = new Guid(s);
-		writer.dar(guid.ToByteArray());
+		writer.AddRange(guid.ToByteArray());
 		HyperlinkObject hyperlinkObject = new HyperlinkObject(hyperLink);
-		writer.dar(hyperlinkObject.ToBytes());
-		writer.dav(0, BitConverter.GetBytes((ushort)writer.ifu));
-		writer.dav(0, BitConverter.GetBytes((ushort)440));
-		this.Data = writer.daw();
+		writer.AddRange(hyperlinkObject.ToBytes());
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)440));
+		this.Data = writer.ToArray();
 		this.Offset = 4;
 	}
 
@@ -39,14 +39,14 @@ internal class HyperLinkRecord : BiffRecord2
 			}
 			else
 			{
-				UrlMoniker urlMoniker = hyperlinkObject.Moniker.fwf;
+				UrlMoniker urlMoniker = hyperlinkObject.Moniker.antiMoniker;
 				if (urlMoniker != null)
 				{
-					hyperLink.Address = hyperlinkObject.Moniker.fwf.Path;
+					hyperLink.Address = hyperlinkObject.Moniker.antiMoniker.Path;
 				}
 				else
 				{
-					ExternalLinkEntry entry = hyperlinkObject.Moniker.fwg;
+					ExternalLinkEntry entry = hyperlinkObject.Moniker.fileMoniker;
 					if (entry != null)
 					{
 						if (entry.ExtraDataLength > 0 && entry.UnicodeName.Length > 0)

@@ -19,13 +19,13 @@ internal class HyperlinkRecord : BiffRecord2
 	internal HyperlinkRecord(Bytescout.Spreadsheet.HyperLink link)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.dar(BitConverter.GetBytes((ushort)2048));
-		writer.dar(link.Range.ToBinaryWide());
-		writer.dar(Encoding.Unicode.GetBytes(link.ScreenTip));
-		writer.dar(BitConverter.GetBytes((ushort)0));
-		writer.dav(0, BitConverter.GetBytes((ushort)writer.ifu));
-		writer.dav(0, BitConverter.GetBytes((ushort)2048));
-		this.Data = writer.daw();
+		writer.AddRange(BitConverter.GetBytes((ushort)2048));
+		writer.AddRange(link.Range.ToBinaryWide());
+		writer.AddRange(Encoding.Unicode.GetBytes(link.ScreenTip));
+		writer.AddRange(BitConverter.GetBytes((ushort)0));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)writer.Length));
+		writer.InsertRange(0, BitConverter.GetBytes((ushort)2048));
+		this.Data = writer.ToArray();
 		this.Offset = 4;
 	}
 
@@ -72,13 +72,13 @@ internal class HyperlinkRecord : BiffRecord2
 			ByteWriter writer = new ByteWriter();
 			for (int i = 10; ; i++)
 			{
-				if (writer.ifu % 2 == 0 && this.ReadByte(i) == 0 && this.ReadByte(i + 1) == 0)
+				if (writer.Length % 2 == 0 && this.ReadByte(i) == 0 && this.ReadByte(i + 1) == 0)
 				{
 					break;
 				}
-				writer.daq(this.ReadByte(i));
+				writer.Add(this.ReadByte(i));
 			}
-			return Encoding.Unicode.GetString(writer.daw(), 0, writer.ifu);
+			return Encoding.Unicode.GetString(writer.ToArray(), 0, writer.Length);
 		}
 	}
 }

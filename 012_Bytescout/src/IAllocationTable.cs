@@ -10,9 +10,9 @@ abstract class IAllocationTable
   } // ice.SecType.SecType
 
   // Methods
-  public abstract uint GetNext(uint sector);
-  public abstract void SetNext(uint sector);
-  public abstract void SetNext(int index, uint sector);
-  public abstract void Flush();
-  public abstract int GetLength();
+  public abstract uint ReadSector(uint sector);
+  public abstract void WriteSector(uint sector);
+  public abstract void WriteSector(int index, uint sector);
+  public virtual void Flush() { }
+  public abstract int GetSectorCount();
 } // Class ice.SecType

@@ -3,7 +3,6 @@ using System.Drawing.Imaging;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.OpenXML;
 using Bytescout.Spreadsheet.OpenXML.Types;
-using Bytescout.Spreadsheet.OpenXML.Types.SimpleTypes;
 using Bytescout.Spreadsheet.Charts;
 using Bytescout.Spreadsheet.MSODrawing;
 
@@ -70,14 +69,14 @@ internal class ImagePart
 	{
 		string imageExtension;
 		XlsxStyleConverter.SaveImageAsPng(shape.Picture, out imageExtension, out m_arImageData);
-		m_sImageFileName = string.Format(m_sImageFileName, ++context.MediaPartsCount, imageExtension);
+		m_sImageFileName = string.Format(m_sImageFileName, ++context.MergeCount, imageExtension);
 	}
 
 	private void ProcessRawPicture(PackageContext context, PictureShape shape)
 	{
-		string targetName = Path.GetExtension(shape.ShapeData.ImageFullPath);
-		m_sImageFileName = string.Format(m_sImageFileName, ++context.MediaPartsCount, targetName);
-		m_arImageData = shape.ShapeData.BinaryData;
+		string targetName = Path.GetExtension(shape.ShapeData.FileName);
+		m_sImageFileName = string.Format(m_sImageFileName, ++context.MergeCount, targetName);
+		m_arImageData = shape.ShapeData.Data;
 	}
 
 	#endregion

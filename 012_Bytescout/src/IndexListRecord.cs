@@ -37,9 +37,9 @@ internal class IndexListRecord : FlaggedRecord
 			IntList list = new IntList((size - start) / 4);
 			for (int i = start; i < size; i += 4)
 			{
-				list.dji(this.ReadUInt32(i));
+				list.Add(this.ReadUInt32(i));
 			}
-			return list.djk();
+			return list.ToArray();
 		}
 	}
 }

@@ -24,7 +24,7 @@ internal class LinkPart
         file = p_file;
         firstIndex = -1;
         lastIndex = -1;
-        if (p_col.RawWidth != p_sheet.DefaultColumnWidth || p_col.Hidden || (p_sheet.ibc != null && p_sheet.ibd != null))
+        if (p_col.RawWidth != p_sheet.DefaultColumnWidth || p_col.Hidden || (p_sheet.FontSetting != null && p_sheet.FormatSetting != null))
         {
             firstIndex = p_col.CellIndex + 1;
             lastIndex = p_col.CellIndex + 1;
@@ -46,14 +46,14 @@ internal class LinkPart
         lastIndex = 16384;
         styleIndex = -1;
         width = p_sheet.DefaultColumnWidth / 256.0;
-        if (p_sheet.ibc != null && p_sheet.ibd != null)
+        if (p_sheet.FontSetting != null && p_sheet.FormatSetting != null)
         {
-            CellFormat val = new CellFormat(p_sheet.ibd, p_sheet.ibc);
-            int num = file.isu.iuc.ekh(val);
+            CellFormat val = new CellFormat(p_sheet.FormatSetting, p_sheet.FontSetting);
+            int num = file.DefinedNames.CellFormats.IndexOf(val);
             if (num == -1)
             {
-                file.isu.iuc.eki(val);
-                num = file.isu.iuc.iqh - 1;
+                file.DefinedNames.CellFormats.Append(val);
+                num = file.DefinedNames.CellFormats.Count - 1;
             }
             styleIndex = num + 1;
         }
@@ -122,7 +122,7 @@ internal class LinkPart
             {
                 try
                 {
-                    format = file.isu.iuc[styleIndex];
+                    format = file.DefinedNames.CellFormats[styleIndex];
                 }
                 catch (Exception)
                 {
@@ -182,11 +182,11 @@ internal class LinkPart
     private int GetStyleIndex(Column p_col)
     {
         CellFormat param = new CellFormat(p_col);
-        int num = file.isu.iuc.ekh(param);
+        int num = file.DefinedNames.CellFormats.IndexOf(param);
         if (num == -1)
         {
-            file.isu.iuc.eki(param);
-            num = file.isu.iuc.iqh - 1;
+            file.DefinedNames.CellFormats.Append(param);
+            num = file.DefinedNames.CellFormats.Count - 1;
         }
         return num + 1;
     }

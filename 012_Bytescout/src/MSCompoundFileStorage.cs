@@ -27,30 +27,30 @@ internal class PropertyStreamHeader
 	public PropertyStreamHeader()
 	{
 		ByteWriter vector = new ByteWriter();
-		vector.Append(BitConverter.GetBytes(1u));
+		vector.AddRange(BitConverter.GetBytes(1u));
 		string s = StringDecoder.Decode(XorHelper.XorString("", 59150), 59093);
 		int length = Encoding.Unicode.GetByteCount(s);
-		vector.Append(BitConverter.GetBytes((uint)length));
-		vector.Append(Encoding.Unicode.GetBytes(s));
+		vector.AddRange(BitConverter.GetBytes((uint)length));
+		vector.AddRange(Encoding.Unicode.GetBytes(s));
 		if (length % 4 == 2)
 		{
-			vector.Append(BitConverter.GetBytes((ushort)0));
+			vector.AddRange(BitConverter.GetBytes((ushort)0));
 		}
-		vector.Insert(0, BitConverter.GetBytes((uint)(vector.Length + 4)));
+		vector.InsertRange(0, BitConverter.GetBytes((uint)(vector.Length + 4)));
 		s = StringDecoder.Decode(XorHelper.XorString("", 59019), 59503);
 		length = Encoding.Unicode.GetByteCount(s);
-		vector.Append(BitConverter.GetBytes((uint)length));
-		vector.Append(Encoding.Unicode.GetBytes(s));
+		vector.AddRange(BitConverter.GetBytes((uint)length));
+		vector.AddRange(Encoding.Unicode.GetBytes(s));
 		if (length % 4 == 2)
 		{
-			vector.Append(BitConverter.GetBytes((ushort)0));
+			vector.AddRange(BitConverter.GetBytes((ushort)0));
 		}
-		vector.Append(BitConverter.GetBytes(1u));
-		vector.Append(BitConverter.GetBytes(1u));
-		vector.Append(BitConverter.GetBytes(1u));
-		vector.Append(BitConverter.GetBytes(0u));
-		vector.Append(BitConverter.GetBytes(0u));
-		vector.Append(BitConverter.GetBytes(0u));
+		vector.AddRange(BitConverter.GetBytes(1u));
+		vector.AddRange(BitConverter.GetBytes(1u));
+		vector.AddRange(BitConverter.GetBytes(1u));
+		vector.AddRange(BitConverter.GetBytes(0u));
+		vector.AddRange(BitConverter.GetBytes(0u));
+		vector.AddRange(BitConverter.GetBytes(0u));
 		totalSize = (uint)vector.Length;
 		data = vector.ToArray();
 	}
@@ -187,19 +187,19 @@ internal class FatTable : IAllocationTable
 {
 	public FatTable()
 	{
-		count = 0;
-		sectors = new IntList();
+		size = 0;
+		table = new IntList();
 	}
 
 	public FatTable(BlockChainStream b)
 	{
 		MemoryStream memoryStream = new MemoryStream(b.ReadBlockChain());
 		BinaryReader binaryReader = new BinaryReader(memoryStream);
-		count = (int)memoryStream.Length / 4;
-		sectors = new IntList(count);
-		for (int i = 0; i < count; i++)
+		size = (int)memoryStream.Length / 4;
+		table = new IntList(size);
+		for (int i = 0; i < size; i++)
 		{
-			sectors.Add(binaryReader.ReadUInt32());
+			table.Add(binaryReader.ReadUInt32());
 		}
 		binaryReader.Close();
 		memoryStream.Close();
@@ -207,11 +207,11 @@ internal class FatTable : IAllocationTable
 
 	public override uint ReadSector(uint sector)
 	{
-		if (sectors.Count <= (long)sector)
+		if (table.Count <= (long)sector)
 		{
 			throw new ArgumentOutOfRangeException(StringDecoder.Decode(XorHelper.XorString("", 63715), 60335));
 		}
-		uint num = sectors[(int)sector];
+		uint num = table[(int)sector];
 		if (num == 4294967293u || num == 4294967292u)
 		{
 			throw new InvalidOperationException(StringDecoder.Decode(XorHelper.XorString("", 57577), 57914));
@@ -221,34 +221,34 @@ internal class FatTable : IAllocationTable
 
 	public override void WriteSector(uint value)
 	{
-		sectors.Add(value);
+		table.Add(value);
 	}
 
 	public override void WriteSector(int index, uint value)
 	{
-		while (index >= sectors.Count)
+		while (index >= table.Count)
 		{
-			sectors.Add(uint.MaxValue);
+			table.Add(uint.MaxValue);
 		}
-		sectors[index] = value;
+		table[index] = value;
 	}
 
-	public override void Clear()
+	public void Clear()
 	{
-		sectors.Clear();
+		table.Clear();
 	}
 
 	public override int GetSectorCount()
 	{
-		return sectors.Count;
+		return table.Count;
 	}
 
 	public byte[] ToBytes()
 	{
 		ByteWriter vector = new ByteWriter();
-		for (int num = 0; num < sectors.Count; num++)
+		for (int num = 0; num < table.Count; num++)
 		{
-			vector.Append(BitConverter.GetBytes(sectors[num]));
+			vector.AddRange(BitConverter.GetBytes(table[num]));
 		}
 		return vector.ToArray();
 	}
@@ -446,15 +446,15 @@ internal class NameTable
 	public NameTable()
 	{
 		ByteWriter vector = new ByteWriter();
-		vector.Append(BitConverter.GetBytes(8u));
-		vector.Append(BitConverter.GetBytes(1u));
+		vector.AddRange(BitConverter.GetBytes(8u));
+		vector.AddRange(BitConverter.GetBytes(1u));
 		string s = StringDecoder.Decode(XorHelper.XorString("", 57453), 62424);
 		int length = Encoding.Unicode.GetByteCount(s);
-		vector.Append(BitConverter.GetBytes((uint)length));
-		vector.Append(Encoding.Unicode.GetBytes(s));
+		vector.AddRange(BitConverter.GetBytes((uint)length));
+		vector.AddRange(Encoding.Unicode.GetBytes(s));
 		if (length % 4 == 2)
 		{
-			vector.Append(BitConverter.GetBytes((ushort)0));
+			vector.AddRange(BitConverter.GetBytes((ushort)0));
 		}
 		data = vector.ToArray();
 	}
@@ -600,17 +600,17 @@ internal class SummaryInformationStream : BinaryRecordReader
 	public static byte[] BuildSummaryBytes(Bytescout.MSCompoundFile.SummaryInformation si)
 	{
 		ByteWriter vector = new ByteWriter();
-		vector.Append(BitConverter.GetBytes((ushort)65534));
-		vector.Append(BitConverter.GetBytes((ushort)0));
-		vector.Append(BitConverter.GetBytes(131078u));
-		vector.Append(BitConverter.GetBytes(0uL));
-		vector.Append(BitConverter.GetBytes(0uL));
-		vector.Append(BitConverter.GetBytes(1u));
-		vector.Append(BitConverter.GetBytes(4070540768u));
-		vector.Append(BitConverter.GetBytes(275271673u));
-		vector.Append(BitConverter.GetBytes(561579u));
-		vector.Append(BitConverter.GetBytes(3652396843u));
-		vector.Append(BitConverter.GetBytes(48u));
+		vector.AddRange(BitConverter.GetBytes((ushort)65534));
+		vector.AddRange(BitConverter.GetBytes((ushort)0));
+		vector.AddRange(BitConverter.GetBytes(131078u));
+		vector.AddRange(BitConverter.GetBytes(0uL));
+		vector.AddRange(BitConverter.GetBytes(0uL));
+		vector.AddRange(BitConverter.GetBytes(1u));
+		vector.AddRange(BitConverter.GetBytes(4070540768u));
+		vector.AddRange(BitConverter.GetBytes(275271673u));
+		vector.AddRange(BitConverter.GetBytes(561579u));
+		vector.AddRange(BitConverter.GetBytes(3652396843u));
+		vector.AddRange(BitConverter.GetBytes(48u));
 		uint num4 = 0u;
 		num4++;
 		if (si.Title != null)
@@ -645,19 +645,19 @@ internal class SummaryInformationStream : BinaryRecordReader
 		{
 			num4++;
 		}
-		if (si.EditTimeStamp.Low != 0 || si.EditTimeStamp.High != 0)
+		if (si.EditTimeStamp.Row != 0 || si.EditTimeStamp.Column != 0)
 		{
 			num4++;
 		}
-		if (si.LastPrintedStamp.Low != 0 || si.LastPrintedStamp.High != 0)
+		if (si.LastPrintedStamp.Row != 0 || si.LastPrintedStamp.Column != 0)
 		{
 			num4++;
 		}
-		if (si.CreateDateTimeStamp.Low != 0 || si.CreateDateTimeStamp.High != 0)
+		if (si.CreateDateTimeStamp.Row != 0 || si.CreateDateTimeStamp.Column != 0)
 		{
 			num4++;
 		}
-		if (si.LastSavedDateTimeStamp.Low != 0 || si.LastSavedDateTimeStamp.High != 0)
+		if (si.LastSavedDateTimeStamp.Row != 0 || si.LastSavedDateTimeStamp.Column != 0)
 		{
 			num4++;
 		}
@@ -729,19 +729,19 @@ internal class SummaryInformationStream : BinaryRecordReader
 		{
 			BinaryRecordReader.WriteStringValue(vector2, vector3, 18u, num, si.ApplicationName, (ushort)si.Codepage);
 		}
-		if (si.EditTimeStamp.Low != 0 || si.EditTimeStamp.High != 0)
+		if (si.EditTimeStamp.Row != 0 || si.EditTimeStamp.Column != 0)
 		{
 			BinaryRecordReader.WritePairValue(vector2, vector3, 10u, num, si.EditTimeStamp);
 		}
-		if (si.LastPrintedStamp.Low != 0 || si.LastPrintedStamp.High != 0)
+		if (si.LastPrintedStamp.Row != 0 || si.LastPrintedStamp.Column != 0)
 		{
 			BinaryRecordReader.WritePairValue(vector2, vector3, 11u, num, si.LastPrintedStamp);
 		}
-		if (si.CreateDateTimeStamp.Low != 0 || si.CreateDateTimeStamp.High != 0)
+		if (si.CreateDateTimeStamp.Row != 0 || si.CreateDateTimeStamp.Column != 0)
 		{
 			BinaryRecordReader.WritePairValue(vector2, vector3, 12u, num, si.CreateDateTimeStamp);
 		}
-		if (si.LastSavedDateTimeStamp.Low != 0 || si.LastSavedDateTimeStamp.High != 0)
+		if (si.LastSavedDateTimeStamp.Row != 0 || si.LastSavedDateTimeStamp.Column != 0)
 		{
 			BinaryRecordReader.WritePairValue(vector2, vector3, 13u, num, si.LastSavedDateTimeStamp);
 		}
@@ -761,10 +761,10 @@ internal class SummaryInformationStream : BinaryRecordReader
 		{
 			BinaryRecordReader.WriteIntValue(vector2, vector3, 19u, num, si.Security);
 		}
-		vector.Append(BitConverter.GetBytes((uint)(vector2.Length + vector3.Length + 8)));
-		vector.Append(BitConverter.GetBytes(num4));
-		vector.Append(vector2.ToArray());
-		vector.Append(vector3.ToArray());
+		vector.AddRange(BitConverter.GetBytes((uint)(vector2.Length + vector3.Length + 8)));
+		vector.AddRange(BitConverter.GetBytes(num4));
+		vector.AddRange(vector2.ToArray());
+		vector.AddRange(vector3.ToArray());
 		return vector.ToArray();
 	}
 }

@@ -52,7 +52,7 @@ internal class MergedCells : BiffRecord2
 			CellRangeList list = new CellRangeList();
 			for (int i = 0; i < this.RangeCount; i++)
 			{
-				list.dcw(this.GetRange(i));
+				list.Add(this.GetRange(i));
 			}
 			return list;
 		}

@@ -3,4 +3,8 @@ internal enum ModifierFlags : byte
 	Modifier1 = 1,
 	Modifier2 = 2,
 	Modifier4 = 4,
+	None = 0,
+	Style = Modifier1,
+	imdt = Modifier1,
+	Biff4 = Modifier1,
 }

@@ -2,19 +2,12 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 
-internal class MultiplyFormula:FormulaOperator
+partial class MultiplyToken
 {
-	internal MultiplyFormula(byte[] bytes,ushort offset):base(bytes,offset){}
-
-	internal MultiplyFormula():base(0x5)
-	{
-		m_return_size = 0x05;
-	}
-
 	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
 	{
-		object right_object = null,left_object = Resolve(obj1,relativeCell);
-		right_object = Resolve(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
+		right_object = ResolveOperand(obj2,relativeCell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -28,10 +21,5 @@ internal class MultiplyFormula:FormulaOperator
 			right_object = 0;
 		// Operands are passed in reverse order; the product is the same either way.
 		return Convert.ToDouble(right_object) * Convert.ToDouble(left_object);
-	}
-
-	public override string ToString()
-	{
-		return ResourceLookup.GetString(4415);
 	}
 }

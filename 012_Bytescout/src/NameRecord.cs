@@ -19,13 +19,13 @@ internal class NameRecord : BiffRecord2
 	{
 		get
 		{
-			return StringCodec.hby(this.Data, this.Offset + 2);
+			return StringCodec.ReadShortString(this.Data, this.Offset + 2);
 		}
 	}
 
 	public static byte[] CreateNameRecord(string name)
 	{
-		byte[] array = StringCodec.hbx(name);
+		byte[] array = StringCodec.EncodeShortString(name);
 		byte[] array2 = new byte[6 + array.Length];
 		byte[] bytes = BitConverter.GetBytes((ushort)0x100D);
 		bytes.CopyTo(array2, 0);

@@ -3,9 +3,7 @@ using System.Text;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 using Bytescout.Spreadsheet.Charts;
-using Bytescout.Spreadsheet.Constants.Formula;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.QE;
 
 class NameStringRecord : ShapePropertyBase
 {
@@ -18,11 +16,11 @@ class NameStringRecord : ShapePropertyBase
 		Payload = name.Length * 2 + 2;
 
 		ByteWriter writer = new ByteWriter();
-		writer.dar(Encoding.Unicode.GetBytes(name));
+		writer.AddRange(Encoding.Unicode.GetBytes(name));
 		byte[] tmp = new byte[2];
 		// Two zero bytes append the terminator counted in Payload.
-		writer.dar(tmp);
+		writer.AddRange(tmp);
 
-		trailer = writer.daw();
+		trailer = writer.ToArray();
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using Bytescout.Spreadsheet.Constants;
-using Bytescout.Spreadsheet.Formulas;
 
 internal class NumberRecord : WordTripleRecord
 {

@@ -22,7 +22,7 @@ internal class ObjectRecord : FlaggedRecord
 
     internal ObjectRecord(string name)
     {
-        byte[] s = StringCodec.GetBytes(name);
+        byte[] s = StringCodec.EncodeShortString(name);
 
         Data = new Byte[14 + s.Length];
 
@@ -42,26 +42,26 @@ internal class ObjectRecord : FlaggedRecord
     {
         ByteWriter ret = new ByteWriter();
 
-        byte[] s = StringCodec.GetBytes(name);
+        byte[] s = StringCodec.EncodeShortString(name);
 
-        ret.append(BitConverter.GetBytes((UInt16)0));
+        ret.AddRange(BitConverter.GetBytes((UInt16)0));
 
         if (count > -1)
-            ret.append(BitConverter.GetBytes((UInt16)(count + 1)));
+            ret.AddRange(BitConverter.GetBytes((UInt16)(count + 1)));
         else
-            ret.append(BitConverter.GetBytes((UInt16)0));
+            ret.AddRange(BitConverter.GetBytes((UInt16)0));
 
-        ret.append(BitConverter.GetBytes((UInt16)0));
-        ret.append(s);
+        ret.AddRange(BitConverter.GetBytes((UInt16)0));
+        ret.AddRange(s);
 
         if (ft != null && ft.Length > 0)
         {
-            ret.append(BitConverter.GetBytes((UInt16)ft.Length));
-            ret.append(ft);
+            ret.AddRange(BitConverter.GetBytes((UInt16)ft.Length));
+            ret.AddRange(ft);
         }
 
-        ret.Insert(0, BitConverter.GetBytes((UInt16)ret.Count));
-        ret.Insert(0, BitConverter.GetBytes((UInt16)35));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)ret.Length));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)35));
 
 
         Data = ret.ToArray();
@@ -73,7 +73,7 @@ internal class ObjectRecord : FlaggedRecord
     {
         ByteWriter ret = new ByteWriter();
 
-        byte[] s = StringCodec.GetBytes(name);
+        byte[] s = StringCodec.EncodeShortString(name);
 
         UInt16 _tmp = 0x0010;
         _tmp |= 32736;
@@ -82,10 +82,10 @@ internal class ObjectRecord : FlaggedRecord
         if (CommandMacros) _tmp |= 0x0004;
         if (Function) _tmp |= 0x8000;
 
-        ret.append(BitConverter.GetBytes(_tmp));
-        ret.append(s);
-        ret.Insert(0, BitConverter.GetBytes((UInt16)ret.Count));
-        ret.Insert(0, BitConverter.GetBytes((UInt16)35));
+        ret.AddRange(BitConverter.GetBytes(_tmp));
+        ret.AddRange(s);
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)ret.Length));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)35));
 
 
         Data = ret.ToArray();
@@ -97,7 +97,7 @@ internal class ObjectRecord : FlaggedRecord
     {
         ByteWriter ret = new ByteWriter();
 
-        byte[] s = StringCodec.GetBytes(name);
+        byte[] s = StringCodec.EncodeShortString(name);
 
         UInt16 _tmp = 0x0000;
 
@@ -108,15 +108,15 @@ internal class ObjectRecord : FlaggedRecord
         else if (Function) _tmp |= 0x01E0;
         else if (CommandMacros) _tmp |= 0x0040;
 
-        ret.append(BitConverter.GetBytes(_tmp));
-        ret.append(BitConverter.GetBytes((UInt32)0));
-        ret.append(s);
+        ret.AddRange(BitConverter.GetBytes(_tmp));
+        ret.AddRange(BitConverter.GetBytes((UInt32)0));
+        ret.AddRange(s);
 
         if (AdditionalInformation != null && AdditionalInformation.Length > 0)
-            ret.append(AdditionalInformation);
+            ret.AddRange(AdditionalInformation);
 
-        ret.Insert(0, BitConverter.GetBytes((UInt16)ret.Count));
-        ret.Insert(0, BitConverter.GetBytes((UInt16)35));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)ret.Length));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)35));
 
 
         Data = ret.ToArray();
@@ -159,16 +159,16 @@ internal class ObjectRecord : FlaggedRecord
                 if ((Flags & 1) == 1)
                     return ((BuiltInNames)ReadByte(8)).ToString();
                 else if (IsEnabled)
-                    return StringCodec.GetUnicodeString(Data, DataOffset + 6);
+                    return StringCodec.ReadShortString(Data, DataOffset + 6);
                 else
-                    return StringCodec.GetAnsiString(Data, DataOffset + 6);
+                    return StringCodec.ReadShortAnsiString(Data, DataOffset + 6);
             }
             else if (PPCNameArrayUseType == OptionFlags.HeaderData_)
             {
                 if (IsEnabled)
-                    return StringCodec.GetUnicodeString(Data, DataOffset + 6);
+                    return StringCodec.ReadShortString(Data, DataOffset + 6);
                 else
-                    return StringCodec.GetAnsiString(Data, DataOffset + 6);
+                    return StringCodec.ReadShortAnsiString(Data, DataOffset + 6);
             }
             return String.Empty;
         }

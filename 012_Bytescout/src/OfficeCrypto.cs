@@ -48,7 +48,7 @@ class OfficeCrypto
 		}
 		byte[] decryptedPackage = DecryptAes(encryptedPackage.Content, keySize, key);
 		byte[] result;
-		if (decryptedPackage.Length > encryptedPackage.DataLength)
+		if ((ulong)decryptedPackage.Length > encryptedPackage.DataLength)
 		{
 			result = new byte[encryptedPackage.DataLength];
 			Array.Copy(decryptedPackage, result, result.Length);
@@ -233,7 +233,7 @@ class OfficeCrypto
 		Array.Copy(decryptedKey, key, key.Length);
 		byte[] decryptedPackage = DecryptSegments(encryptedPackage.Content, encryptionInfo, keySize, key);
 		byte[] result = decryptedPackage;
-		if (decryptedPackage.Length > encryptedPackage.DataLength)
+		if ((ulong)decryptedPackage.Length > encryptedPackage.DataLength)
 		{
 			result = new byte[encryptedPackage.DataLength];
 			Array.Copy(decryptedPackage, result, result.Length);

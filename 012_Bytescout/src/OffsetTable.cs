@@ -31,7 +31,7 @@ internal class OffsetTable : BiffRecord2
 			for ( int i = 4; i < DataSize; i += 4 )
 				arr.Add( (uint)( DataPnts_Pos + this.ReadUInt16( i ) ) );
 
-			return arr.GetTightArray();
+			return arr.ToArray();
 		}
 	}
 }

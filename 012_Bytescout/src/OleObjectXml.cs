@@ -8,7 +8,7 @@ internal class OleObjectXml
 	public static void ReadOleObject(XmlReader reader, ResourceIndex resources, Workbook workbook)
 	{
 		string relationshipId = reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986));
-		string target = resources[relationshipId].ivp.Replace(StringDecoder.Decode(XorHelper.XorString("", 62611), 58984), StringDecoder.Decode(XorHelper.XorString("", 60007), 59670));
+		string target = resources[relationshipId].Third.Replace(StringDecoder.Decode(XorHelper.XorString("", 62611), 58984), StringDecoder.Decode(XorHelper.XorString("", 60007), 59670));
 		string progId = reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 60447), 62437));
 		if (progId == null || progId.Length == 0)
 		{
@@ -27,7 +27,7 @@ internal class OleObjectXml
 				}
 			}
 		}
-		workbook.externalSheets.gym(sheet);
+		workbook.externalSheets.Add(sheet);
 	}
 
 	public static void WriteOleObject(XmlWriter writer, SheetRecord sheet, ResourceIndex resources)
@@ -51,7 +51,7 @@ internal class OleObjectXml
 		writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986), relationshipId);
 		writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60447), 62437), progId);
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 63423), 60701));
-		for (int i = 0; i < sheet.formats.iiq; i++)
+		for (int i = 0; i < sheet.formats.Count; i++)
 		{
 			ExternalAttributeSerializer.WriteAttributes(writer, sheet.GetFormat((ushort)i));
 		}

@@ -196,7 +196,7 @@ internal class DrawingAnchor
     private void WritePicture(XmlWriter writer, string drawingNamespace)
     {
         _geometryRectangle.RelationId = drawingNamespace;
-        _geometryRectangle.AltText = _transform2d.TextBody.Properties.Id.ToString(CultureInfo.InvariantCulture);
+        _geometryRectangle.AltText = _transform2d.TextBody.ShapeProperties.Id.ToString(CultureInfo.InvariantCulture);
         writer.WriteRaw(_geometryRectangle.Xml);
     }
 
@@ -517,9 +517,9 @@ internal class ImageData
             {
                 continue;
             }
-            LinkInfo link = wb.Relationships.Items[id];
-            string path = XlsxStyleConverter.CombineRelativePath(wb.Relationships.BasePath, link.Third);
-            Stream stream = wb.OpenPart(path);
+            LinkInfo link = wb.NameRegistry[id];
+            string path = XlsxStyleConverter.CombineRelativePath(wb.NameRegistry.BasePath, link.Third);
+            Stream stream = wb.FindEntryStream(path);
             _bytes = new byte[stream.Length];
             stream.Read(_bytes, 0, (int)stream.Length);
             _fileName = path;

@@ -71,7 +71,7 @@ internal class OutlineRowRecord : WordTripleRecord
 	{
 		get
 		{
-			return StringCodec.hcf(Data, Offset + 7);
+			return StringCodec.ReadLongString(Data, Offset + 7);
 		}
 	}
 }

@@ -6,19 +6,8 @@ using System.IO;
 
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.BaseClasses;
-using Bytescout.Spreadsheet.Colors;
-using Bytescout.Spreadsheet.Common;
 using Bytescout.Spreadsheet.Constants;
-using Bytescout.Spreadsheet.CustomFunctions;
-using Bytescout.Spreadsheet.DateTimeConverting;
-using Bytescout.Spreadsheet.Formatting;
-using Bytescout.Spreadsheet.Formulas;
-using Bytescout.Spreadsheet.Interop;
-using Bytescout.Spreadsheet.LowLevel;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.MSODrawing.ThreeDeeProperties;
-using Bytescout.Spreadsheet.ObjectModel.Annotations.Links;
-using Bytescout.Spreadsheet.Sorting;
 
 internal class PageSetupSerializer {
 	
@@ -108,9 +97,9 @@ internal class PageSetupSerializer {
 					}
 				break;
 				case 10: 
-					string path = resources[reader.Value].ivp;
+					string path = resources[reader.Value].Third;
 					path = path.Replace(StringDecoder.Decode(XorHelper.XorString("", 58686), 59264), StringDecoder.Decode(XorHelper.XorString("", 60567), 61127));
-					System.IO.Stream stream = context.eyp(path);
+					System.IO.Stream stream = context.FindEntryStream(path);
 					if (stream != null) {
 						byte[] data = new byte[stream.Length];
 						stream.Read(data, 0, (int)stream.Length);
@@ -168,7 +157,7 @@ internal class PageSetupSerializer {
 				} while (writer.FindEntryStream(entryName) != null);
 				writer.StartEntry(entryName);
 				writer.WriteBytes(pageSetup.Layout.jqu);
-				context.isr.eou(StringDecoder.Decode(XorHelper.XorString("", 63255), 57972), StringDecoder.Decode(XorHelper.XorString("", 58513), 63543));
+				context.Properties.AddTarget(StringDecoder.Decode(XorHelper.XorString("", 63255), 57972), StringDecoder.Decode(XorHelper.XorString("", 58513), 63543));
 				return entryName;
 			}
 		}

@@ -285,6 +285,6 @@ internal class PathDecoder : StringRecord
    num2=b.IndexOf('/',num);
   }
   stringBuilder.Append(b.Substring(num));
-  return StringCodec.hbz(stringBuilder.ToString());
+  return StringCodec.EncodeShortString(stringBuilder.ToString());
  }
 }

@@ -48,10 +48,10 @@ internal class PictureRecord : BiffRecord2
 
         ByteWriter file = new ByteWriter();
 
-        file.dar(Data);
-        file.dar(data);
+        file.AddRange(Data);
+        file.AddRange(data);
 
-        Data = file.daw();
+        Data = file.ToArray();
     }
 
     #endregion

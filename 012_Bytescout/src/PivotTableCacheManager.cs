@@ -51,7 +51,7 @@ internal class EntryXmlCodec
 					CellRangeList ranges = new CellRangeList();
 					for (int i = 0; i < parts.Length; i++)
 					{
-						ranges.dcw(new CellsRange(parts[i]));
+						ranges.Add(new CellsRange(parts[i]));
 					}
 					
 					result.Header = ranges;
@@ -91,14 +91,14 @@ internal class EntryXmlCodec
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 59076), 59447));
 		if (parameters.Header != null)
 		{
-			if (parameters.Header.igh > 0)
+			if (parameters.Header.Count > 0)
 			{
 				System.Text.StringBuilder builder = new System.Text.StringBuilder();
-				for (int i = 0; i < parameters.Header.igh; i++)
+				for (int i = 0; i < parameters.Header.Count; i++)
 				{
 					builder.Append(parameters.Header[i].ToA1String());
 
-					if (i + 1 < parameters.Header.igh)
+					if (i + 1 < parameters.Header.Count)
 					{
 						builder.Append(StringDecoder.Decode(XorHelper.XorString("", 60007), 59670));
 					}
@@ -172,7 +172,7 @@ internal class EntryListXmlCodec
 				
 				if (reader.LocalName == StringDecoder.Decode(XorHelper.XorString("", 59076), 59447))
 				{
-					result.dgo(EntryXmlCodec.ReadEntry(reader));
+					result.Add(EntryXmlCodec.ReadEntry(reader));
 				}
 			}
 		}
@@ -187,13 +187,13 @@ internal class EntryListXmlCodec
 			return;
 		}
 		
-		if (list.ihj == 0)
+		if (list.Count == 0)
 		{
 			return;
 		}
 		
 		writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 61583), 61492));
-		for (int i = 0; i < list.ihj; i++)
+		for (int i = 0; i < list.Count; i++)
 		{
 			EntryXmlCodec.WriteEntry(writer, list[i]);
 		}

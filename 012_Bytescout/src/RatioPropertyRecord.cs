@@ -1,9 +1,7 @@
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 using Bytescout.Spreadsheet.Charts;
-using Bytescout.Spreadsheet.Constants.Formula;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.QE;
 
 /// <summary>
 /// Fixed six-byte property entry: two-byte id followed by a four-byte value written by NumberCodec.

@@ -38,7 +38,7 @@ internal class RecordHeader
 	{
 		get
 		{
-			return StringCodec.hca(recordData, recordOffset + 8);
+			return StringCodec.ReadShortString(recordData, recordOffset + 8);
 		}
 	}
 }

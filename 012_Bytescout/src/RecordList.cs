@@ -17,17 +17,17 @@ internal class RecordList
 
 	public void	AddEntry(CellBlockRecord record)
 	{
-		records.dky(record);
+		records.Add(record);
 	}
 
 	public void	InsertEntry(int index, CellBlockRecord record)
 	{
-		records.dkz(index, record);
+		records.Insert(index, record);
 	}
 
 	public void	RemoveEntry(int index)
 	{
-		records.dla(index);
+		records.RemoveAt(index);
 	}
 
 
@@ -44,7 +44,7 @@ internal class RecordList
 	{
 		get
 		{
-			return	records.iin;
+			return	records.Count;
 		}
 	}
 
@@ -62,13 +62,13 @@ internal class RecordList
 	{
 		ByteWriter	writer = new ByteWriter();
 
-		header.Size = (ushort)records.iin;
-		writer.dar(header.GetData());
+		header.Size = (ushort)records.Count;
+		writer.AddRange(header.GetData());
 
-		for(int i = 0; i < records.iin; i++)
-			writer.dar(records[i].GetData());
+		for(int i = 0; i < records.Count; i++)
+			writer.AddRange(records[i].GetData());
 
-		return	writer.daw();
+		return	writer.ToArray();
 	}
 	#endregion
 }

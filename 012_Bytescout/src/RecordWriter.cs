@@ -15,20 +15,20 @@ internal class RecordWriter
 
     internal int Position
     {
-        get { return store.ifv; }
-        set { store.ifv = value; }
+        get { return store.Length; }
+        set { store.Length = value; }
     }
 
     protected void WriteAtStart(byte[] block)
     {
-        store.dav(0, block);
+        store.InsertRange(0, block);
     }
 
-    internal void Append(byte[] block) { store.dar(block); }
+    internal void Append(byte[] block) { store.AddRange(block); }
 
     internal void WriteAt(byte[] block, int offset)
     {
-        if (offset > 0 && ((offset + block.Length) < store.ifu))
+        if (offset > 0 && ((offset + block.Length) < store.Length))
         {
             for (int i = 0; i < block.Length; i++)
                 store[offset + i] = block[i];
@@ -63,16 +63,16 @@ internal class RecordWriter
 
     public int Length
     {
-        get { return store.ifu; }
+        get { return store.Length; }
     }
 
     public byte[] ToArray()
     {
-        return store.daw();
+        return store.ToArray();
     }
 
     public void Clear()
     {
-        store.dat();
+        store.Clear();
     }
 }

@@ -43,7 +43,7 @@ internal class ReferenceList2
 		SheetRecord	reference = new SheetRecord(name, workbook, worksheet);
 
 		if(workbook == null && worksheet != null)
-			workbook = worksheet.bey;
+			workbook = worksheet.parentWorkbook;
 
 		SheetLinkIndexes	result = new SheetLinkIndexes();
 

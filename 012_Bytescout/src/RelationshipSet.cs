@@ -28,7 +28,7 @@ internal class RelationshipSet
 	{
 		this.defaults = new StringTable2();
 		this.overrides = new StringTable2();
-		Stream stream = b.eyp(RelationshipSet.relationsPartName);
+		Stream stream = b.FindEntryStream(RelationshipSet.relationsPartName);
 		this.Load(stream);
 	}
 

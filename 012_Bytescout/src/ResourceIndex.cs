@@ -25,7 +25,7 @@ internal class ResourceIndex
 	{
 		m_relationships = new StyleRecordList();
 		m_base_fileName = fileName_Normalize(fileName);
-		System.IO.Stream stm = mgr.ResolveStream(m_base_fileName);
+		System.IO.Stream stm = mgr.FindEntryStream(m_base_fileName);
 		if (stm != null)
 		{
 			System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(stm);

@@ -191,7 +191,7 @@ internal partial class RichCellText
         RichTextEncoder.ParseRuns( oSource.htmlText, oSource.cellFont, out oValues, out oFonts );
         oValueAsCollection = new DataPartList();
 
-        for (int oIter = 0; oIter < oValues.iht; oIter++)
+        for (int oIter = 0; oIter < oValues.Count2; oIter++)
         {
             if (oValues[oIter] == "")
             {

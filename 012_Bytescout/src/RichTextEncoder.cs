@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using Bytescout.Spreadsheet;
+using Constants = Bytescout.Spreadsheet.Constants;
 
 internal class RichTextEncoder
 {
@@ -18,7 +19,7 @@ internal class RichTextEncoder
         ParseState parse = ParseState.Text;
         SpreadsheetFont font = new SpreadsheetFont(defaultFont);
         FontBuilder m_lstFont = new FontBuilder();
-        m_lstFont.Add(new SpreadsheetFont(font));
+        m_lstFont.Push(new SpreadsheetFont(font));
         string s = "";
         bool quote = false;
         StringList tagParse = new StringList();
@@ -57,7 +58,7 @@ internal class RichTextEncoder
                                 font = new SpreadsheetFont(font, font.Font.Style | FontStyle.Strikeout);
                                 break;
                             case "u":
-                                if (tagParse.Count > 1 && tagParse[1] == "accounting")
+                                if (tagParse.Count2 > 1 && tagParse[1] == "accounting")
                                     font = new SpreadsheetFont(font, Constants.FontUnderlineStyle.Double);
                                 else
                                     font = new SpreadsheetFont(font, Constants.FontUnderlineStyle.Single);
@@ -70,9 +71,9 @@ internal class RichTextEncoder
                                 break;
                             case "big":
                                 font = new SpreadsheetFont(font.FontName, font.Height);
-                                if (tagParse.Count > 1)
+                                if (tagParse.Count2 > 1)
                                 {
-                                    for (int i = 1; i < tagParse.Count; i++)
+                                    for (int i = 1; i < tagParse.Count2; i++)
                                     {
                                         string attval = tagParse[i];
                                         //parse out attribute name
@@ -156,12 +157,12 @@ internal class RichTextEncoder
 
                         if (tagParse[0][0] == '/')
                         {
-                            m_lstFont.RemoveLast();
-                            font = new SpreadsheetFont(m_lstFont.Last(), m_lstFont.Last().Font.Style);
+                            m_lstFont.Pop();
+                            font = new SpreadsheetFont(m_lstFont.Peek(), m_lstFont.Peek().Font.Style);
                         }
                         else
                         {
-                            m_lstFont.Add(new SpreadsheetFont(font, font.Font.Style));
+                            m_lstFont.Push(new SpreadsheetFont(font, font.Font.Style));
                         }
                     }
                     else
@@ -178,9 +179,9 @@ internal class RichTextEncoder
                             }
                             else
                             {
-                                if (tagParse.Count == 0)
+                                if (tagParse.Count2 == 0)
                                     tagParse.Add("");
-                                tagParse[tagParse.Count - 1] = tagParse[tagParse.Count - 1] + text.Substring(pos, 1);
+                                tagParse[tagParse.Count2 - 1] = tagParse[tagParse.Count2 - 1] + text.Substring(pos, 1);
                             }
                     }
                     break;
@@ -281,7 +282,7 @@ internal class RichTextEncoder
                                 font = new SpreadsheetFont(font, font.Font.Style & (FontStyle.Bold | FontStyle.Italic | FontStyle.Underline));
                                 break;
                             case "u":
-                                if (tagParse.Count > 1 && tagParse[1] == "accounting")
+                                if (tagParse.Count2 > 1 && tagParse[1] == "accounting")
                                     font = new SpreadsheetFont(font, Constants.FontUnderlineStyle.Double);
                                 else
                                     font = new SpreadsheetFont(font, Constants.FontUnderlineStyle.Single);
@@ -311,9 +312,9 @@ internal class RichTextEncoder
                                 }
                                 break;
                             case "big":
-                                if (tagParse.Count > 1)
+                                if (tagParse.Count2 > 1)
                                 {
-                                    for (int i = 1; i < tagParse.Count; i++)
+                                    for (int i = 1; i < tagParse.Count2; i++)
                                     {
                                         string attval = tagParse[i];
                                         //parse out attribute name
@@ -409,9 +410,9 @@ internal class RichTextEncoder
                             }
                             else
                             {
-                                if (tagParse.Count == 0)
+                                if (tagParse.Count2 == 0)
                                     tagParse.Add("");
-                                tagParse[tagParse.Count - 1] = tagParse[tagParse.Count - 1] + text.Substring(pos, 1);
+                                tagParse[tagParse.Count2 - 1] = tagParse[tagParse.Count2 - 1] + text.Substring(pos, 1);
                             }
                     }
                     break;
@@ -435,7 +436,7 @@ internal class RichTextEncoder
         if (s != "")
             outList.Add(s);
 
-        if (outFormat.Count < outList.Count)
+        if (outFormat.Count < outList.Count2)
             outFormat.AddFont(font);
     }
 

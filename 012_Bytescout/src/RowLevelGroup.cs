@@ -56,7 +56,7 @@ internal class RowLevelGroup
 		for (int i = 0; i < rows.Count; i++)
 		{
 			ExternalRow row = rows.GetByIndex(i);
-			RecordList list = sheet.extras.dce(sheet.extras.igc - 1);
+			RecordList list = sheet.extras.GetByIndex(sheet.extras.Count - 1);
 			row.ToBlocks(list);
 		}
 	}

@@ -8,40 +8,40 @@ internal class SectorTable : IAllocationTable
 		stream = b;
 		lock (stream)
 		{
-			if (c.ijb == 0U || c.ijb > (uint)int.MaxValue)
+			if (c.SectorSize == 0U || c.SectorSize > (uint)int.MaxValue)
 			{
 				throw new FormatException("Invalid sector size.");
 			}
-			sectorSize = (int)c.ijb;
+			sectorSize = (int)c.SectorSize;
 			long fileSectors = stream.Length / sectorSize;
-			if ((long)c.ijd > fileSectors || (long)c.ijj > fileSectors)
+			if ((long)c.FatSectorCount > fileSectors || (long)c.DifatSectorCount > fileSectors)
 			{
 				throw new FormatException("Invalid sector count.");
 			}
-			masterTable = new IntList((int)c.ijd);
+			masterTable = new IntList((int)c.FatSectorCount);
 			int i = 0;
-			while ((long)i < (long)((ulong)c.ijd))
+			while ((long)i < (long)((ulong)c.FatSectorCount))
 			{
 				if (i >= 109)
 				{
 					break;
 				}
-				masterTable.dji(c.dnd(i));
+				masterTable.Add(c.GetDifat(i));
 				i++;
 			}
-			uint extraSectors = c.ijj;
+			uint extraSectors = c.DifatSectorCount;
 			if (extraSectors != 0U)
 			{
 				if (sectorSize < 512)
 				{
 					throw new FormatException("Invalid sector size.");
 				}
-				uint num = c.iji;
+				uint num = c.FirstDifatSector;
 				byte[] array = new byte[sectorSize];
 				uint num2 = 0U;
 				while (extraSectors > 0U)
 				{
-					masterTable.iia += 128;
+					masterTable.Capacity += 128;
 					if (num2 == 0U || num - num2 != 1U)
 					{
 						stream.Seek((long)((ulong)(num + 1U)) * (long)sectorSize, SeekOrigin.Begin);
@@ -52,7 +52,7 @@ internal class SectorTable : IAllocationTable
 					uint num4 = BitConverter.ToUInt32(array, num3);
 					while (num3 < 508 && num4 != uint.MaxValue)
 					{
-						masterTable.dji(num4);
+						masterTable.Add(num4);
 						num3 += 4;
 						num4 = BitConverter.ToUInt32(array, num3);
 					}
@@ -66,12 +66,12 @@ internal class SectorTable : IAllocationTable
 					}
 					else
 					{
-						masterTable.dji(num4);
+						masterTable.Add(num4);
 					}
 					extraSectors -= 1U;
 				}
 			}
-			sectorCount = masterTable.iib;
+			sectorCount = masterTable.Count;
 			if (sectorCount < 0 || (long)sectorSize * (long)sectorCount > stream.Length)
 			{
 				throw new FormatException("Invalid sector count.");
@@ -98,11 +98,11 @@ internal class SectorTable : IAllocationTable
 				}
 				memoryStream.Seek(0L, SeekOrigin.Begin);
 				BinaryReader binaryReader = new BinaryReader(memoryStream);
-				dma = (int)memoryStream.Length / 4;
-				dlz = new IntList(dma);
-				for (int k = 0; k < dma; k++)
+				size = (int)memoryStream.Length / 4;
+				table = new IntList(size);
+				for (int k = 0; k < size; k++)
 				{
-					dlz.dji(binaryReader.ReadUInt32());
+					table.Add(binaryReader.ReadUInt32());
 				}
 				binaryReader.Close();
 				memoryStream.Close();
@@ -112,17 +112,17 @@ internal class SectorTable : IAllocationTable
 
 	public SectorTable()
 	{
-		dma = 0;
-		dlz = new IntList();
+		size = 0;
+		table = new IntList();
 	}
 
-	public override uint GetNextSector(uint b)
+	public override uint ReadSector(uint b)
 	{
-		if (dlz.iib <= (long)((ulong)b))
+		if (table.Count <= (long)((ulong)b))
 		{
 			throw new ArgumentOutOfRangeException("iSecID");
 		}
-		uint num = dlz[(int)b];
+		uint num = table[(int)b];
 		if (num == 4294967293U || num == 4294967292U)
 		{
 			throw new InvalidOperationException("The sector is free or end of chain.");
@@ -132,39 +132,45 @@ internal class SectorTable : IAllocationTable
 
 	public uint ReadSector(int b)
 	{
-		if (b >= dlz.iib)
+		if (b >= table.Count)
 		{
 			throw new ArgumentOutOfRangeException("iSecID");
 		}
-		return dlz[b];
+		return table[b];
 	}
 
-	public override void Add(uint b)
+	public override void WriteSector(uint b) => Add(b);
+
+	public override void WriteSector(int b, uint c) => Set(b, c);
+
+	public override int GetSectorCount() => Count();
+
+	public void Add(uint b)
 	{
-		dlz.dji(b);
+		table.Add(b);
 	}
 
-	public override void Set(int b, uint c)
+	public void Set(int b, uint c)
 	{
 		int num = b;
-		while (num >= dlz.iib)
+		while (num >= table.Count)
 		{
-			dlz.dji(uint.MaxValue);
-			if (b < dlz.iib)
+			table.Add(uint.MaxValue);
+			if (b < table.Count)
 			{
 				break;
 			}
 		}
-		dlz[b] = c;
+		table[b] = c;
 		isModified = true;
 	}
 
 	public override void Flush()
 	{
-		dlz.djj();
+		table.Clear();
 		if (masterTable != null)
 		{
-			masterTable.djj();
+			masterTable.Clear();
 		}
 	}
 
@@ -176,19 +182,19 @@ internal class SectorTable : IAllocationTable
 		}
 	}
 
-	public override int Count()
+	public int Count()
 	{
-		return dlz.iib;
+		return table.Count;
 	}
 
 	public byte[] ToByteArray()
 	{
 		ByteWriter byteWriter = new ByteWriter();
-		for (int i = 0; i < dlz.iib; i++)
+		for (int i = 0; i < table.Count; i++)
 		{
-			byteWriter.dar(BitConverter.GetBytes(dlz[i]));
+			byteWriter.AddRange(BitConverter.GetBytes(table[i]));
 		}
-		return byteWriter.daw();
+		return byteWriter.ToArray();
 	}
 
 	private Stream stream;

@@ -67,7 +67,7 @@ internal class SelectionRecord : BiffRecord2
 			CellRangeList list = new CellRangeList(num2);
 			for (int i = 0; i < num2; i++)
 			{
-				list.dcw(new CellsRange((int)this.ReadUInt16(num), (int)this.ReadUInt16(num + 2), (int)this.ReadByte(num + 4), (int)this.ReadByte(num + 5)));
+				list.Add(new CellsRange((int)this.ReadUInt16(num), (int)this.ReadUInt16(num + 2), (int)this.ReadByte(num + 4), (int)this.ReadByte(num + 5)));
 				num += 6;
 			}
 			return list;

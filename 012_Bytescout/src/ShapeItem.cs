@@ -30,7 +30,7 @@ internal class ShapeItem
         {
             try
             {
-                style = p_file.isu.iuc[styleId];
+                style = p_file.DefinedNames.CellFormats[styleId];
             }
             catch (Exception)
             {
@@ -38,8 +38,8 @@ internal class ShapeItem
         }
         if (style != null)
         {
-            cell.extFormat = worksheet.bey.bbu.den(style.ExtendedFormat);
-            cell.cellFont = worksheet.bey.bbt.hgw(style.Font);
+            cell.extFormat = worksheet.parentWorkbook.formats.GetOrAdd(style.ExtendedFormat);
+            cell.cellFont = worksheet.parentWorkbook.fonts.InternFont(style.Font);
         }
 
         CellState type = CellState.NONE;
@@ -94,7 +94,7 @@ internal class ShapeItem
                     else if (name == StringDecoder.Decode(XorHelper.XorString("", 57496), 62628))
                     {
                         RichCellText format = new RichCellText(oReader);
-                        int index = p_file.isv.ffu(format);
+                        int index = p_file.Styles.IndexOf(format);
                         if (index != -1)
                             value = index.ToString(CultureInfo.InvariantCulture);
                     }
@@ -121,7 +121,7 @@ internal class ShapeItem
                     break;
                 case CellState.INLINE_STRING:
                 case CellState.INDEX:
-                    RichCellText @string = p_file.isv[int.Parse(value, CultureInfo.InvariantCulture)];
+                    RichCellText @string = p_file.Styles[int.Parse(value, CultureInfo.InvariantCulture)];
                     if (@string != null)
                     {
                         if (@string.Text == null && @string.Runs != null)
@@ -163,7 +163,7 @@ internal class ShapeItem
             }
         }
 
-        worksheet.Rows[row].avu(y, cell);
+        worksheet.Rows[row].SetCell(y, cell);
     }
 
     /// <summary>
@@ -226,7 +226,7 @@ internal class ShapeItem
                 break;
             case DataType.STRING:
                 RichCellText ft = new RichCellText(p_cell);
-                int styleID = p_file.isv.ffu(ft);
+                int styleID = p_file.Styles.IndexOf(ft);
                 if (styleID != -1)
                 {
                     if (ft.Runs != null)
@@ -240,7 +240,7 @@ internal class ShapeItem
         if (p_cell.CellKind == Bytescout.Spreadsheet.Constants.CellType.FORMULA)
         {
             arrayInfoLocal = new CellEntry();
-            arrayInfoLocal.Text = GetFormulaText(p_cell, p_file.ist);
+            arrayInfoLocal.Text = GetFormulaText(p_cell, p_file.FunctionNames);
             if (arrayInfoLocal.Text != null && arrayInfoLocal.Text.Length > 0)
             {
                 if (type == CellState.NONE || text == null)
@@ -276,7 +276,7 @@ internal class ShapeItem
     private static int GetStyleIndex(PackageContext p_file, Cell p_cell)
     {
         CellFormat param = new CellFormat(p_cell);
-        bool suspiciousForLargeFile = p_cell.cellFont == p_cell.worksheet.bey.DefaultFont;
+        bool suspiciousForLargeFile = p_cell.cellFont == p_cell.worksheet.parentWorkbook.DefaultFont;
         if (suspiciousForLargeFile && param.Alignment == new AlignmentFormat() && param.Fill == new CellFill() &&
             param.NumberFormatId == 0 && param.Border == new CellBorders() && param.Protection == new CellProtection())
         {
@@ -284,25 +284,25 @@ internal class ShapeItem
         }
 
 
-        int num = p_file.isu.iuc.ekh(param);
+        int num = p_file.DefinedNames.CellFormats.IndexOf(param);
         if (num == -1)
         {
-            p_file.isu.iuc.eki(param);
-            num = p_file.isu.iuc.iqh - 1;
+            p_file.DefinedNames.CellFormats.Append(param);
+            num = p_file.DefinedNames.CellFormats.Count - 1;
         }
         return num + 1;
     }
 
     private static string FormatNumber(Cell p_cell)
     {
-        double abs = Math.Abs(p_cell.abs - MathHelper.Truncate(p_cell.abs));
+        double abs = Math.Abs(p_cell.NumericValue - MathHelper.Truncate(p_cell.NumericValue));
         double epsilon = double.Epsilon;
         if (abs <= epsilon)
         {
-            double num = MathHelper.Truncate(p_cell.abs);
+            double num = MathHelper.Truncate(p_cell.NumericValue);
             return num.ToString();
         }
-        return Convert.ToString(p_cell.abs, CultureInfo.InvariantCulture);
+        return Convert.ToString(p_cell.NumericValue, CultureInfo.InvariantCulture);
     }
 
     private static string GetFormulaText(Cell p_cell, WorkbookPackage nameTable)

@@ -2,19 +2,8 @@ using System.Xml;
 
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.BaseClasses;
-using Bytescout.Spreadsheet.Colors;
-using Bytescout.Spreadsheet.Common;
 using Bytescout.Spreadsheet.Constants;
-using Bytescout.Spreadsheet.CustomFunctions;
-using Bytescout.Spreadsheet.DateTimeConverting;
-using Bytescout.Spreadsheet.Formatting;
-using Bytescout.Spreadsheet.Formulas;
-using Bytescout.Spreadsheet.Interop;
-using Bytescout.Spreadsheet.LowLevel;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.MSODrawing.ThreeDeeProperties;
-using Bytescout.Spreadsheet.ObjectModel.Annotations.Links;
-using Bytescout.Spreadsheet.Sorting;
 
 internal class ShapeXmlPart {
 	

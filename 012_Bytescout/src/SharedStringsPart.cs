@@ -2,7 +2,6 @@ using System.Xml;
 using System.IO;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.OpenXML;
-using Bytescout.Spreadsheet.OpenXML.Types.SimpleTypes;
 using Bytescout.Spreadsheet.OpenXML.Types;
 using System.Xml.Serialization;
 using System.Runtime;
@@ -31,8 +30,8 @@ internal class SharedStringsPart
 
 	public SharedStringsPart(PackageContext context)
 	{
-		string sharedStringsFilePath = context.PackageRelations.GetTarget(Resources.RelSharedStringsNamespaceUri);
-		Stream partStream = context.ReadPart(sharedStringsFilePath);
+		string sharedStringsFilePath = context.Properties.GetTarget(Resources.RelSharedStringsNamespaceUri);
+		Stream partStream = context.FindEntryStream(sharedStringsFilePath);
 
 		if (partStream == null)
 		{

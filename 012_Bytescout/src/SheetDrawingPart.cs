@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.OpenXML;
 using Bytescout.Spreadsheet.OpenXML.Types;
-using Bytescout.Spreadsheet.OpenXML.Types.SimpleTypes;
 using Bytescout.Spreadsheet.Charts;
 using Bytescout.Spreadsheet.MSODrawing;
 
@@ -34,7 +33,7 @@ internal class SheetDrawingPart
 	{
 		m_oContext = context;
 
-		m_sCurrentDrawingFileName = string.Format(m_sCurrentDrawingFileName, ++m_oContext.DrawingPartsCount);
+		m_sCurrentDrawingFileName = string.Format(m_sCurrentDrawingFileName, ++m_oContext.ListObjectCount);
 
 		m_oDrawingPartRelations = new ResourceIndex(m_sCurrentDrawingFileName);
 		m_oAnchors = new ItemList();
@@ -49,7 +48,7 @@ internal class SheetDrawingPart
 	{
 		m_oContext = context;
 
-		m_sCurrentDrawingFileName = string.Format(m_sCurrentDrawingFileName, ++m_oContext.DrawingPartsCount);
+		m_sCurrentDrawingFileName = string.Format(m_sCurrentDrawingFileName, ++m_oContext.ListObjectCount);
 
 		m_oDrawingPartRelations = new ResourceIndex(m_sCurrentDrawingFileName);
 		m_oAnchors = new ItemList();
@@ -69,11 +68,11 @@ internal class SheetDrawingPart
 
 	public void Load(string partName)
 	{
-		SheetDrawingPart originalDrawing = m_oContext.CurrentDrawingContext;
-		m_oContext.CurrentDrawingContext = this;
+		SheetDrawingPart originalDrawing = m_oContext.Settings;
+		m_oContext.Settings = this;
 		m_sCurrentDrawingFileName = partName;
 		m_oDrawingPartRelations = new ResourceIndex(m_oContext, partName);
-		Stream partStream = m_oContext.ReadPart(partName);
+		Stream partStream = m_oContext.FindEntryStream(partName);
 
 		using (XmlTextReader reader = new XmlTextReader(partStream))
 		{
@@ -81,7 +80,7 @@ internal class SheetDrawingPart
 			ParseWorksheetDrawing(reader);
 		}
 
-		m_oContext.CurrentDrawingContext = originalDrawing;
+		m_oContext.Settings = originalDrawing;
 	}
 
 
@@ -194,7 +193,7 @@ internal class SheetDrawingPart
 	private void Add(PictureShape shape)
 	{
 		ImagePart image = new ImagePart(m_oContext, shape);
-		DrawingAnchor anchor = new DrawingAnchor(shape, image, DrawingObjectId + m_oContext.MediaPartsCount - 1);
+		DrawingAnchor anchor = new DrawingAnchor(shape, image, DrawingObjectId + m_oContext.MergeCount - 1);
 		m_oAnchors.Add(anchor);
 
 		m_oDrawingPartRelations.AddEntry(Resources.PictureRelationElementFormat, image.PartName);
@@ -203,7 +202,7 @@ internal class SheetDrawingPart
 	private void Add(Chart chart)
 	{
 		ChartPart chartPart = new ChartPart(m_oContext, chart);
-		DrawingAnchor anchor = new DrawingAnchor(chart, chartPart, 1 + m_oContext.ChartsPartCount);
+		DrawingAnchor anchor = new DrawingAnchor(chart, chartPart, 1 + m_oContext.NamedRangeCount);
 		m_oAnchors.Add(anchor);
 
 		m_oDrawingPartRelations.AddEntry(Resources.ChartRelationElementFormat, chartPart.FileName);
@@ -229,9 +228,9 @@ internal class SheetDrawingPart
 			ImagePart image = anchor.Context as ImagePart;
 
 			if (chart != null)
-				anchor.WriteXml(writer, m_oDrawingPartRelations.FindByPath(chart.FileName).Id);
+				anchor.WriteXml(writer, m_oDrawingPartRelations.FindByPath(chart.FileName).First);
 			else
-				anchor.WriteXml(writer, m_oDrawingPartRelations.FindByPath(image.PartName).Id);
+				anchor.WriteXml(writer, m_oDrawingPartRelations.FindByPath(image.PartName).First);
 		}
 
 		writer.WriteEndElement();
@@ -247,7 +246,7 @@ internal class SheetDrawingPart
 		if (anchor.ChartLink == null)
 			return;
 
-		if (anchor.ChartLink.Properties.Blip.ImageId == null)
+		if (anchor.ChartLink.Properties.Extension.Image == null)
 			return;
 
 		PictureShape picture = null;
@@ -255,25 +254,25 @@ internal class SheetDrawingPart
 		switch (anchor.Kind)
 		{
 			case ScopeKind.Picture:
-				picture = worksheet.Pictures.Add(anchor.FromMarker.Row, anchor.FromMarker.Column, anchor.ChartLink.Properties.Blip.ImageId);
+				picture = worksheet.Pictures.Add(anchor.FromMarker.row, anchor.FromMarker.column, anchor.ChartLink.Properties.Extension.Image);
 				if (picture != null)
 				{
-					picture.LeftOffsetEmu = (uint)anchor.FromMarker.ColumnOffset;
-					picture.TopOffsetEmu = (uint)anchor.FromMarker.RowOffset;
+					picture.LeftOffsetEmu = (uint)anchor.FromMarker.columnOffset;
+					picture.TopOffsetEmu = (uint)anchor.FromMarker.rowOffset;
 				}
 				break;
 			case ScopeKind.ExistingPicture:
-				picture = worksheet.Pictures.FindById(anchor.ChartLink.Properties.Blip.ImageId);
+				picture = worksheet.Pictures.FindById(anchor.ChartLink.Properties.Extension.Image);
 				if (picture != null)
 				{
-					picture.LeftColumn = anchor.FromMarker.Column;
-					picture.TopRow = anchor.FromMarker.Row;
-					picture.RightColumn = anchor.ToMarker.Column;
-					picture.BottomRow = anchor.ToMarker.Row;
-					picture.LeftOffsetEmu = (uint)anchor.FromMarker.ColumnOffset;
-					picture.TopOffsetEmu = (uint)anchor.FromMarker.RowOffset;
-					picture.RightOffsetEmu = (uint)anchor.ToMarker.ColumnOffset;
-					picture.BottomOffsetEmu = (uint)anchor.ToMarker.RowOffset;
+					picture.LeftColumn = anchor.FromMarker.column;
+					picture.TopRow = anchor.FromMarker.row;
+					picture.RightColumn = anchor.ToMarker.column;
+					picture.BottomRow = anchor.ToMarker.row;
+					picture.LeftOffsetEmu = (uint)anchor.FromMarker.columnOffset;
+					picture.TopOffsetEmu = (uint)anchor.FromMarker.rowOffset;
+					picture.RightOffsetEmu = (uint)anchor.ToMarker.columnOffset;
+					picture.BottomOffsetEmu = (uint)anchor.ToMarker.rowOffset;
 				}
 				break;
 		}
@@ -282,7 +281,7 @@ internal class SheetDrawingPart
 			return;
 
 		PictureElements elements = anchor.ChartLink.TextBody;
-		picture.isScaled = elements.Locks.Scaled;
+		picture.isScaled = elements.Locks.Enabled;
 		picture.Name = elements.ShapeProperties.Name;
 
 		switch (anchor.EditType)
@@ -298,13 +297,13 @@ internal class SheetDrawingPart
 				break;
 		}
 
-		picture.Locked = anchor.LockOptions.Locked;
-		picture.Print = anchor.LockOptions.Print;
-		picture.CropFromLeft = anchor.ChartLink.Properties.SourceRect.Left;
-		picture.CropFromTop = anchor.ChartLink.Properties.SourceRect.Top;
-		picture.CropFromRight = anchor.ChartLink.Properties.SourceRect.Right;
-		picture.CropFromBottom = anchor.ChartLink.Properties.SourceRect.Bottom;
-		picture.LockAspectRatio = elements.Locks.AspectRatio.Value;
+		picture.Locked = anchor.LockOptions.locked;
+		picture.Print = anchor.LockOptions.printable;
+		picture.CropFromLeft = anchor.ChartLink.Properties.CropRectangle.Left;
+		picture.CropFromTop = anchor.ChartLink.Properties.CropRectangle.Top;
+		picture.CropFromRight = anchor.ChartLink.Properties.CropRectangle.Right;
+		picture.CropFromBottom = anchor.ChartLink.Properties.CropRectangle.Bottom;
+		picture.LockAspectRatio = elements.Locks.Locks.LockAspectRatio;
 		picture.ShapeData = anchor.PictureData;
 	}
 	#endregion

@@ -38,7 +38,7 @@ internal class SheetInfo : FlaggedRecord
 				return Encoding.Default.GetString(this.Data, this.Offset + 6 + 1, (int)nameLength);
 			}
 
-			return StringCodec.Get2ByteChars(this.Data, this.Offset + 6);
+			return StringCodec.ReadShortString(this.Data, this.Offset + 6);
 		}
 	}
 
@@ -48,5 +48,6 @@ internal class SheetInfo : FlaggedRecord
 		MacroSheet = 1,
 		ChartSheet = 2,
 		VisualBasicModule = 6,
-	}
+			Chart = ChartSheet,
+}
 }

@@ -132,5 +132,10 @@ internal class SheetPropertiesRecord : BiffRecord2
 		VerticalScroll = 0x0010,
 		Bordered = 0x0020,
 		Collapsed = 0x0040,
+		Minimized = Selected,
+		HorizontalScrollBar = Outlined,
+		VerticalScrollBar = VerticalScroll,
+		TabBar = Bordered,
+		DateGrouping = Collapsed,
 	}
 }

@@ -139,10 +139,10 @@ internal partial class SheetViewXml2
     {
         oWriter.WriteStartElement(SheetViewXml2.XmlSheetViewElementValue);
         {
-            if (oSource.bey.ProtectStructure)
+            if (oSource.parentWorkbook.ProtectStructure)
             {
                 oWriter.WriteAttributeString(XmlProtectedStructureAttributeValue,
-                                             XlsxStyleConverter.BooleanToXml(oSource.bey.ProtectStructure));
+                                             XlsxStyleConverter.BooleanToXml(oSource.parentWorkbook.ProtectStructure));
             }
 
             if (!oSource.ViewOptions.ShowGridLines)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Bytescout.Spreadsheet;
 
-internal class SpreadsheetExchange
+internal partial class SpreadsheetExchange
 {
 	private Spreadsheet spreadsheet;
 

@@ -19,9 +19,9 @@ internal class StandardEncryptionInfo : BlockChainStream
 		verifier = new UInt32Cell();
 		ByteWriter byteWriter = new ByteWriter();
 		byte[] array = header.GetTruncatedBytes();
-		byteWriter.dar(array);
-		byteWriter.dar(verifier.CopyValueBytes());
-		cachedData = byteWriter.daw();
+		byteWriter.AddRange(array);
+		byteWriter.AddRange(verifier.CopyValueBytes());
+		cachedData = byteWriter.ToArray();
 	}
 
 	public PropertyStreamHeader Header

@@ -1,7 +1,7 @@
 using System;
 using Bytescout.Spreadsheet;
 
-internal class StringCodec
+internal partial class StringCodec
 {
     public StringCodec()
     {
@@ -39,25 +39,25 @@ internal class StringCodec
     public static byte[] EncodeShortUnicodeString(string text)
     {
         ByteWriter writer = new ByteWriter();
-        int written = writer.daq((byte) text.Length);
-        writer.daq(1);
-        writer.dar(System.Text.Encoding.Unicode.GetBytes(text));
-        return writer.daw();
+        int written = writer.Add((byte) text.Length);
+        writer.Add(1);
+        writer.AddRange(System.Text.Encoding.Unicode.GetBytes(text));
+        return writer.ToArray();
     }
     public static byte[] EncodeLongUnicodeString(string text)
     {
         ByteWriter writer = new ByteWriter();
         byte[] lengthBytes = BitConverter.GetBytes((ushort) text.Length);
-        writer.dar(lengthBytes);
-        writer.daq(1);
-        writer.dar(System.Text.Encoding.Unicode.GetBytes(text));
-        return writer.daw();
+        writer.AddRange(lengthBytes);
+        writer.Add(1);
+        writer.AddRange(System.Text.Encoding.Unicode.GetBytes(text));
+        return writer.ToArray();
     }
     public static byte[] EncodeRichString(NameValue item)
     {
         ByteWriter writer = new ByteWriter();
         byte[] lengthBytes = BitConverter.GetBytes((ushort) item.Name.Length);
-        writer.dar(lengthBytes);
+        writer.AddRange(lengthBytes);
         bool compressed = true;
         byte[] bytes = System.Text.Encoding.Unicode.GetBytes(item.Name);
         byte[] buffer = new byte[item.Name.Length];
@@ -77,49 +77,49 @@ internal class StringCodec
         {
             if (compressed)
             {
-                writer.daq(8);
+                writer.Add(8);
             }
             else
             {
-                writer.daq(9);
+                writer.Add(9);
             }
-            writer.dar(BitConverter.GetBytes((ushort) (item.Value.Length / 4)));
-            writer.dar(buffer);
-            writer.dar(item.Value);
+            writer.AddRange(BitConverter.GetBytes((ushort) (item.Value.Length / 4)));
+            writer.AddRange(buffer);
+            writer.AddRange(item.Value);
         }
         else
         {
             if (compressed)
             {
-                writer.daq(0);
+                writer.Add(0);
             }
             else
             {
-                writer.daq(1);
+                writer.Add(1);
             }
-            writer.dar(buffer);
+            writer.AddRange(buffer);
         }
-        return writer.daw();
+        return writer.ToArray();
     }
 
     public static byte[] EncodeUnicodeName(NameValue item)
     {
         ByteWriter writer = new ByteWriter();
         byte[] lengthBytes = BitConverter.GetBytes((ushort) item.Name.Length);
-        writer.dar(lengthBytes);
+        writer.AddRange(lengthBytes);
         byte[] value = item.Value;
         if ((value != null) && (item.Value.Length > 0))
         {
-            writer.daq(9);
-            writer.dar(BitConverter.GetBytes((ushort) (item.Value.Length / 4)));
-            writer.dar(System.Text.Encoding.Unicode.GetBytes(item.Name));
+            writer.Add(9);
+            writer.AddRange(BitConverter.GetBytes((ushort) (item.Value.Length / 4)));
+            writer.AddRange(System.Text.Encoding.Unicode.GetBytes(item.Name));
         }
         else
         {
-            writer.daq(1);
-            writer.dar(System.Text.Encoding.Unicode.GetBytes(item.Name));
+            writer.Add(1);
+            writer.AddRange(System.Text.Encoding.Unicode.GetBytes(item.Name));
         }
-        return writer.daw();
+        return writer.ToArray();
     }
 
     public static byte[] EncodeValue(NameValue item)
@@ -128,18 +128,18 @@ internal class StringCodec
         byte[] value = item.Value;
         if ((value != null) && (item.Value.Length > 0))
         {
-            writer.dar(item.Value);
+            writer.AddRange(item.Value);
         }
-        return writer.daw();
+        return writer.ToArray();
     }
 
     public static byte[] EncodeShortAnsiString(string text)
     {
         ByteWriter writer = new ByteWriter();
-        int written = writer.daq((byte) text.Length);
+        int written = writer.Add((byte) text.Length);
         System.Text.Encoding @default = System.Text.Encoding.Default;
-        writer.dar(@default.GetBytes(text));
-        return writer.daw();
+        writer.AddRange(@default.GetBytes(text));
+        return writer.ToArray();
     }
 
     public static byte[] EncodeShortString(string text)
@@ -149,9 +149,9 @@ internal class StringCodec
             throw new SpreadsheetException(string.Format(ErrorMessages.ciz, 0xff));
         }
         ByteWriter writer = new ByteWriter();
-        writer.daq((byte) text.Length);
-        writer.dar(EncodeCharacters(text));
-        return writer.daw();
+        writer.Add((byte) text.Length);
+        writer.AddRange(EncodeCharacters(text));
+        return writer.ToArray();
     }
 
     public static string ReadShortString(byte[] data, int offset)
@@ -164,9 +164,9 @@ internal class StringCodec
     {
         ByteWriter writer = new ByteWriter();
         byte[] lengthBytes = BitConverter.GetBytes((ushort) text.Length);
-        writer.dar(lengthBytes);
-        writer.dar(EncodeCharacters(text));
-        return writer.daw();
+        writer.AddRange(lengthBytes);
+        writer.AddRange(EncodeCharacters(text));
+        return writer.ToArray();
     }
 
     public static string ReadLongString(byte[] data, int offset)
@@ -237,14 +237,14 @@ internal class StringCodec
         ByteWriter writer = new ByteWriter();
         if (compressed)
         {
-            writer.daq(0);
+            writer.Add(0);
         }
         else
         {
-            writer.daq(1);
+            writer.Add(1);
         }
-        writer.dar(characters);
-        return writer.daw();
+        writer.AddRange(characters);
+        return writer.ToArray();
     }
 
     public static string ReadShortAnsiString(byte[] data, int offset)

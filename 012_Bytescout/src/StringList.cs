@@ -52,4 +52,8 @@ class StringList : System.Collections.IEnumerable
   { // ice.StringArray.Clear
     items.Clear();
   } // ice.StringArray.Clear
+  public void Sort()
+  {
+    items.Sort();
+  }
 } // Class ice.StringArray

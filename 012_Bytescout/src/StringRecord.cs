@@ -233,7 +233,7 @@ internal class StringRecord
 	{
 		get
 		{
-			entries.dfh();
+			entries.Clear();
 			if (HasRichRuns)
 			{
 				uint position = (uint)((int)offset + (HasFarEastSize ? 4 : 0));
@@ -258,10 +258,10 @@ internal class StringRecord
 					{
 						second--;
 					}
-					entries.dfg(new WordPair(first, second));
+					entries.Add(new WordPair(first, second));
 				}
 			}
-			return entries.dfi();
+			return entries.ToArray();
 		}
 	}
 }

@@ -26,7 +26,7 @@ internal class StringRecord2 : BiffRecord2
 	{
 		get
 		{
-			return StringCodec.hcc( this.Data, base.DataOffset + 16, CharCount );
+			return StringCodec.ReadCharacters( this.Data, base.DataOffset + 16, CharCount );
 		}
 	}
 
@@ -36,7 +36,7 @@ internal class StringRecord2 : BiffRecord2
         {
             bool wide = ( this.Data[base.DataOffset + 16] & 0x01 ) == 0x01;
             int offset = wide ? base.DataOffset + 17 + CharCount * 2 : base.DataOffset + 17 + CharCount;
-            return StringCodec.hcc( this.Data, offset, ByteLength );
+            return StringCodec.ReadCharacters( this.Data, offset, ByteLength );
         }
     }
 }

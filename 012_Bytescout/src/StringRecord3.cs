@@ -43,9 +43,9 @@ internal class StringRecord3 : WordTripleRecord
 		{
 			if (((FlaggedRecord)this).IsEnabled)
 			{
-				return StringCodec.hca(this.Data, this.Offset + 6);
+				return StringCodec.ReadShortString(this.Data, this.Offset + 6);
 			}
-			return StringCodec.hcg(this.Data, this.Offset + 6);
+			return StringCodec.ReadShortAnsiString(this.Data, this.Offset + 6);
 		}
 	}
 
@@ -97,7 +97,7 @@ internal class StringRecord3 : WordTripleRecord
 							celCol -= 1;
 						}
 					}
-					builder.dfg(new WordPair(celRow, celCol));
+					builder.Add(new WordPair(celRow, celCol));
 				}
 			}
 			else
@@ -122,10 +122,10 @@ internal class StringRecord3 : WordTripleRecord
 							num3 -= 1;
 						}
 					}
-					builder.dfg(new WordPair(celRow2, num3));
+					builder.Add(new WordPair(celRow2, num3));
 				}
 			}
-			return builder.dfi();
+			return builder.ToArray();
 		}
 	}
 }

@@ -65,7 +65,7 @@ internal class StringTable
             }
         }
 
-        buffer.Insert(0, BitConverter.GetBytes((uint)(buffer.Size + 4)));
+        buffer.InsertRange(0, BitConverter.GetBytes((uint)(buffer.Length + 4)));
 
         m_data = buffer.ToArray();
 

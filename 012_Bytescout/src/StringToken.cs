@@ -11,8 +11,8 @@ internal class StringToken : ValuePtgBase
 	internal StringToken(string b) : base(23)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.WriteByte(23);
-		writer.WriteBytes(StringCodec.Encode(b));
+		writer.Add(23);
+		writer.AddRange(StringCodec.EncodeShortString(b));
 		base.size = (ushort)writer.Length;
 		this.data = writer.ToArray();
 	}

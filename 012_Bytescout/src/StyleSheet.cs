@@ -43,15 +43,15 @@ internal class StyleSheet
 	public StyleSheet(PackageContext context)
 	{
 		m_path = "xl/styles.xml";
-		string text = context.isr.GetTarget("http://schemas.openxmlformats.org/officeDocument/2006/relationships/styles");
+		string text = context.Properties.GetTarget("http://schemas.openxmlformats.org/officeDocument/2006/relationships/styles");
 		if (text == null)
 		{
 			CreateDefaults();
 			return;
 		}
 		m_path = text;
-		m_palette = context.isw.iuj;
-		Stream stream = context.eyp(text);
+		m_palette = context.ExtraParts.Settings;
+		Stream stream = context.FindEntryStream(text);
 		XmlTextReader xmlTextReader = new XmlTextReader(stream);
 		xmlTextReader.XmlResolver = null;
 		try
@@ -128,7 +128,7 @@ internal class StyleSheet
 	private void CreateDefaults()
 	{
 		Init();
-		m_Fonts.dhn(new SpreadsheetFont("Tahoma", 10f));
+		m_Fonts.Append(new SpreadsheetFont("Tahoma", 10f));
 		m_Fills.Append(new CellFill(PatternStyle.None, SystemColors.Window, SystemColors.WindowText));
 		m_Fills.Append(new CellFill(PatternStyle.Gray16, SystemColors.Window, SystemColors.WindowText));
 		m_Borders.Append(new CellBorders());
@@ -179,7 +179,7 @@ internal class StyleSheet
 		bool flag = false;
 		for (int i = 0; i < wbook.Colors.Length; i++)
 		{
-			if (wbook.Colors[i] != XLSPallette.ala[i + 8])
+			if (wbook.Colors[i] != XLSPallette.DefaultPalette[i + 8])
 			{
 				flag = true;
 				break;
@@ -196,13 +196,13 @@ internal class StyleSheet
 	private FontCollection GetFonts(Workbook book)
 	{
 		FontCollection fontCollection = new FontCollection();
-		fontCollection.dhm(book.DefaultFont);
+		fontCollection.GetOrAdd(book.DefaultFont);
 		foreach (CellFormat cellXF in m_CellXfs)
 		{
 			SpreadsheetFont font = cellXF.Font;
-			if (fontCollection.dhl(font) == -1)
+			if (fontCollection.IndexOf(font) == -1)
 			{
-				fontCollection.dhm(font);
+				fontCollection.GetOrAdd(font);
 			}
 		}
 		return fontCollection;
@@ -239,15 +239,15 @@ internal class StyleSheet
 
 	private void WriteNumberFormats(Workbook wbook, XmlWriter writer)
 	{
-		int count = wbook.objectTable.imw;
+		int count = wbook.objectTable.CustomLocaleCount;
 		if (count > 0)
 		{
 			writer.WriteStartElement("numFmts");
-			for (int i = 0; i < wbook.objectTable.imw; i++)
+			for (int i = 0; i < wbook.objectTable.CustomLocaleCount; i++)
 			{
 				writer.WriteStartElement("numFmt");
-				writer.WriteAttributeString("numFmtId", wbook.objectTable.dyz(i).ToString());
-				writer.WriteAttributeString("formatCode", wbook.objectTable.dza(i));
+				writer.WriteAttributeString("numFmtId", wbook.objectTable.GetLocaleIdAt(i).ToString());
+				writer.WriteAttributeString("formatCode", wbook.objectTable.GetLocaleNameAt(i));
 				writer.WriteEndElement();
 			}
 			writer.WriteEndElement();
@@ -257,9 +257,9 @@ internal class StyleSheet
 	private void WriteFonts(Workbook wbook, XmlWriter writer, FontCollection fonts)
 	{
 		writer.WriteStartElement("fonts");
-		if (fonts.ihp > 0)
+		if (fonts.Count > 0)
 		{
-			writer.WriteAttributeString("count", fonts.ihp.ToString());
+			writer.WriteAttributeString("count", fonts.Count.ToString());
 			foreach (SpreadsheetFont spreadsheetFont in fonts)
 			{
 				WriteFontEntry(spreadsheetFont, writer);
@@ -402,7 +402,7 @@ internal class StyleSheet
 		while (num < 8)
 		{
 			writer.WriteStartElement("rgbColor");
-			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(XLSPallette.ala[num]));
+			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(XLSPallette.DefaultPalette[num]));
 			writer.WriteEndElement();
 			int num2 = num + 1;
 			num = num2;
@@ -478,7 +478,7 @@ internal class StyleSheet
 			{
 				if (reader.IsStartElement() && reader.LocalName == "font")
 				{
-					m_Fonts.dhn(fontReader.ReadFont(reader));
+					m_Fonts.Append(fontReader.ReadFont(reader));
 				}
 			}
 		}

@@ -2,19 +2,12 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 
-internal class SubtractFormula:FormulaOperator
+partial class SubtractToken
 {
-	internal SubtractFormula(byte[] bytes, ushort offset):base(bytes,offset){}
-
-	internal SubtractFormula():base(0x4)
-	{
-		m_return_size = 0x4;
-	}
-
 	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
 	{
-		object right_object = null,left_object = Resolve(obj1,relativeCell);
-		right_object = Resolve(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
+		right_object = ResolveOperand(obj2,relativeCell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -29,10 +22,5 @@ internal class SubtractFormula:FormulaOperator
 		// obj2 is the minuend and obj1 the subtrahend, so 10 and 4 give 6; swapping the arguments
 		// flips the sign.
 		return Convert.ToDouble(right_object) - Convert.ToDouble(left_object);
-	}
-
-	public override string ToString()
-	{
-		return ResourceLookup.GetString(4419);
 	}
 }

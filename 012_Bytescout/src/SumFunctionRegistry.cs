@@ -47,11 +47,11 @@ internal partial class SumFunctionRegistry
 				{
 					if (FormulaFunctions.TryGetNumber(area.Sheet[row, column], out g))
 					{
-						collector.ded(g);
+						collector.Add(g);
 					}
 				}
 			}
-			return collector.def();
+			return collector.ToArray();
 		}
 		if (b is ExternArea3DPtg)
 		{
@@ -64,12 +64,12 @@ internal partial class SumFunctionRegistry
 					{
 						if (FormulaFunctions.TryGetNumber(externArea.Sheets[sheet][row, column], out g))
 						{
-							collector.ded(g);
+							collector.Add(g);
 						}
 					}
 				}
 			}
-			return collector.def();
+			return collector.ToArray();
 		}
 		if (b is ArrayPtg)
 		{
@@ -82,10 +82,10 @@ internal partial class SumFunctionRegistry
 					{
 						return FORMULAERROR.VALUE;
 					}
-					collector.ded(Convert.ToDouble(array[i, j]));
+					collector.Add(Convert.ToDouble(array[i, j]));
 				}
 			}
-			return collector.def();
+			return collector.ToArray();
 		}
 		return FORMULAERROR.NUM;
 	}
@@ -104,18 +104,18 @@ internal partial class SumFunctionRegistry
 				{
 					if (FormulaFunctions.TryGetNumber(area.Sheet[row, column], out g))
 					{
-						collector.ded(g);
+						collector.Add(g);
 					}
-					if (area.Sheet[row, column].acd == CellType.LABEL || area.Sheet[row, column].acd == CellType.LABELSST)
+					if (area.Sheet[row, column].cellKind == CellType.LABEL || area.Sheet[row, column].cellKind == CellType.LABELSST)
 					{
 						if (FormulaFunctions.TryParseDate(Convert.ToString(area.Sheet[row, column].Value), out dateTime))
 						{
-							collector.ded(dateTime.ToOADate());
+							collector.Add(dateTime.ToOADate());
 						}
 					}
 				}
 			}
-			return collector.def();
+			return collector.ToArray();
 		}
 		if (!(b is ExternArea3DPtg))
 		{
@@ -130,19 +130,19 @@ internal partial class SumFunctionRegistry
 				{
 					if (FormulaFunctions.TryGetNumber(externArea.Sheets[sheet][row, column], out g))
 					{
-						collector.ded(g);
+						collector.Add(g);
 					}
-					if (externArea.Sheets[sheet][row, column].acd == CellType.LABEL || externArea.Sheets[sheet][row, column].acd == CellType.LABELSST)
+					if (externArea.Sheets[sheet][row, column].cellKind == CellType.LABEL || externArea.Sheets[sheet][row, column].cellKind == CellType.LABELSST)
 					{
 						if (FormulaFunctions.TryParseDate(Convert.ToString(externArea.Sheets[sheet][row, column].Value), out dateTime))
 						{
-							collector.ded(dateTime.ToOADate());
+							collector.Add(dateTime.ToOADate());
 						}
 					}
 				}
 			}
 		}
-		return collector.def();
+		return collector.ToArray();
 	}
 
 	internal static double ComputeXnpv(double[] values, double[] dates, double rate)

@@ -1,9 +1,7 @@
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 using Bytescout.Spreadsheet.Charts;
-using Bytescout.Spreadsheet.Constants.Formula;
 using Bytescout.Spreadsheet.MSODrawing;
-using Bytescout.Spreadsheet.QE;
 
 class TextBoxDefaultRecord : ShapePropertyBase
 {

@@ -10,11 +10,11 @@ class ThemeLoader {
     private string sourcePath = "xl/worksheets/sheet1.xml";
     private static Dictionary<string, int> colorNameGroups;
     public ThemeLoader(PackageContext context) {
-        string target = context.Relationships.GetTargetByType("http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet");
+        string target = context.Properties.GetTarget("http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet");
         if (target != null) {
             package = new ResourceIndex(context, target);
             sourcePath = target;
-            Stream stream = context.GetPartStream(target);
+            Stream stream = context.FindEntryStream(target);
             XmlTextReader reader = new XmlTextReader(stream);
             reader.XmlResolver = null;
             try {

@@ -15,9 +15,9 @@ internal class TitleRecord : FlaggedRecord
 		get
 		{
 			if(IsEnabled)
-				return	StringCodec.hca(Data, Offset);
+				return	StringCodec.ReadShortString(Data, Offset);
 			else
-				return	StringCodec.hcf(Data, (int)Offset);
+				return	StringCodec.ReadLongString(Data, (int)Offset);
 		}
 	}
 }

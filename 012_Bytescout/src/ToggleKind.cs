@@ -2,4 +2,6 @@ internal enum ToggleKind : byte
 {
 	Off = 0,
 	On = 1,
+	Red = Off,
+	Black = On,
 }

@@ -109,7 +109,7 @@ internal class ValidationRecord : BiffRecord2
             return (ushort)(size + 3u);
         }
     }
-    public string InputTitle { get { return StringCodec.GetString(Data, base.DataOffset + 4); } }
+    public string InputTitle { get { return StringCodec.ReadLongString(Data, base.DataOffset + 4); } }
 
     //Error title
     public ushort ErrorTitleSize
@@ -121,7 +121,7 @@ internal class ValidationRecord : BiffRecord2
             return (ushort)(size + 3u);
         }
     }
-    public string ErrorTitle { get { return StringCodec.GetString(Data, base.DataOffset + 4 + InputTitleSize); } }
+    public string ErrorTitle { get { return StringCodec.ReadLongString(Data, base.DataOffset + 4 + InputTitleSize); } }
 
     //Input message
     public ushort InputMessageSize
@@ -133,7 +133,7 @@ internal class ValidationRecord : BiffRecord2
             return (ushort)(size + 3u);
         }
     }
-    public string InputMessage { get { return StringCodec.GetString(Data, base.DataOffset + 4 + InputTitleSize + ErrorTitleSize); } }
+    public string InputMessage { get { return StringCodec.ReadLongString(Data, base.DataOffset + 4 + InputTitleSize + ErrorTitleSize); } }
 
     //Error message
     public ushort ErrorMessageSize
@@ -145,7 +145,7 @@ internal class ValidationRecord : BiffRecord2
             return (ushort)(size + 3u);
         }
     }
-    public string ErrorMessage { get { return StringCodec.GetString(Data, base.DataOffset + 4 + InputTitleSize + ErrorTitleSize + InputMessageSize); } }
+    public string ErrorMessage { get { return StringCodec.ReadLongString(Data, base.DataOffset + 4 + InputTitleSize + ErrorTitleSize + InputMessageSize); } }
 
     //Length of the formula 1
     public ushort Formula1Size { get { return ReadUInt16(4 + InputTitleSize + ErrorTitleSize + InputMessageSize + ErrorMessageSize); } }
@@ -158,8 +158,8 @@ internal class ValidationRecord : BiffRecord2
             UInt32 len = Formula1Size;
 
             ByteWriter writer = new ByteWriter();
-            writer.append(BitConverter.GetBytes((ushort)len));
-            writer.append(ReadBytes(start, (int)len));
+            writer.AddRange(BitConverter.GetBytes((ushort)len));
+            writer.AddRange(ReadBytes(start, (int)len));
 
             return writer.ToArray();
         }
@@ -176,8 +176,8 @@ internal class ValidationRecord : BiffRecord2
             UInt32 len = Formula2Size;
 
             ByteWriter writer = new ByteWriter();
-            writer.append(BitConverter.GetBytes((ushort)len));
-            writer.append(ReadBytes(start, (int)len));
+            writer.AddRange(BitConverter.GetBytes((ushort)len));
+            writer.AddRange(ReadBytes(start, (int)len));
 
             return writer.ToArray();
         }
@@ -219,7 +219,7 @@ internal class ValidationRecord : BiffRecord2
         //Data Comparison Operator
         _tmp |= ((((byte)validation.Operator) - 1) << 20);
 
-        ret.append(BitConverter.GetBytes((uint)_tmp));
+        ret.AddRange(BitConverter.GetBytes((uint)_tmp));
 
         //Strings
         string InputTitle, ErrorTitle, InputMessage, ErrorMessage;
@@ -229,7 +229,7 @@ internal class ValidationRecord : BiffRecord2
             else InputTitle = validation.InputTitle;
         }
         else InputTitle = "";
-        ret.append(StringCodec.ConvertString(InputTitle));//Input title
+        ret.AddRange(StringCodec.WriteLongString(InputTitle));//Input title
 
         if (validation.ErrorTitle != null && validation.ErrorTitle != String.Empty)
         {
@@ -237,7 +237,7 @@ internal class ValidationRecord : BiffRecord2
             else ErrorTitle = validation.ErrorTitle;
         }
         else ErrorTitle = "";
-        ret.append(StringCodec.ConvertString(ErrorTitle));//Error title
+        ret.AddRange(StringCodec.WriteLongString(ErrorTitle));//Error title
 
         if (validation.InputMessage != null && validation.InputMessage != String.Empty)
         {
@@ -245,7 +245,7 @@ internal class ValidationRecord : BiffRecord2
             else InputMessage = validation.InputMessage;
         }
         else InputMessage = "";
-        ret.append(StringCodec.ConvertString(InputMessage));//Input message
+        ret.AddRange(StringCodec.WriteLongString(InputMessage));//Input message
 
         if (validation.ErrorMessage != null && validation.ErrorMessage != String.Empty)
         {
@@ -253,40 +253,40 @@ internal class ValidationRecord : BiffRecord2
             else ErrorMessage = validation.ErrorMessage;
         }
         else ErrorMessage = "";
-        ret.append(StringCodec.ConvertString(ErrorMessage));//Error message
+        ret.AddRange(StringCodec.WriteLongString(ErrorMessage));//Error message
 
         //Formula 1
         if (validation.CompiledFormula1 != null && validation.CompiledFormula1.Length > 0)
         {
             ByteWriter ft1 = new ByteWriter();
-            ft1.append(validation.CompiledFormula1);
-            ft1.Insert(2, new byte[2]);
-            ret.append(ft1.ToArray());
+            ft1.AddRange(validation.CompiledFormula1);
+            ft1.InsertRange(2, new byte[2]);
+            ret.AddRange(ft1.ToArray());
             ft1 = null;
         }
-        else ret.append(BitConverter.GetBytes((uint)2097152));
+        else ret.AddRange(BitConverter.GetBytes((uint)2097152));
 
         //Formula 2
         if (validation.CompiledFormula2 != null && validation.CompiledFormula2.Length > 0)
         {
             ByteWriter ft2 = new ByteWriter();
-            ft2.append(validation.CompiledFormula2);
-            ft2.Insert(2, new byte[2]);
-            ret.append(ft2.ToArray());
+            ft2.AddRange(validation.CompiledFormula2);
+            ft2.InsertRange(2, new byte[2]);
+            ret.AddRange(ft2.ToArray());
             ft2 = null;
         }
-        else ret.append(BitConverter.GetBytes((uint)2097152));
+        else ret.AddRange(BitConverter.GetBytes((uint)2097152));
 
 
-        ret.append(BitConverter.GetBytes((UInt16)validation.State.Count));
+        ret.AddRange(BitConverter.GetBytes((UInt16)validation.State.Count));
 
         for (int i = 0; i < validation.State.Count; i++)
         {
-            ret.append(validation.State[i].ToBinaryWide());
+            ret.AddRange(validation.State[i].ToBinaryWide());
         }
 
-        ret.Insert(0, BitConverter.GetBytes((UInt16)ret.Count));
-        ret.Insert(0, BitConverter.GetBytes((UInt16)446));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)ret.Length));
+        ret.InsertRange(0, BitConverter.GetBytes((UInt16)446));
         return ret.ToArray();
     }
 }

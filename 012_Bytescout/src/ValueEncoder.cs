@@ -6,26 +6,26 @@ internal class ValueEncoder
 	internal static byte[] EncodeBlank()
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.daq(0);
+		writer.Add(0);
 		byte[] data = new byte[8];
-		writer.dar(data);
-		return writer.daw();
+		writer.AddRange(data);
+		return writer.ToArray();
 	}
 
 	internal static byte[] EncodeDouble(double value)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.daq(1);
-		writer.dar(BitConverter.GetBytes(value));
-		return writer.daw();
+		writer.Add(1);
+		writer.AddRange(BitConverter.GetBytes(value));
+		return writer.ToArray();
 	}
 
 	internal static byte[] EncodeString(string value)
 	{
 		ByteWriter writer = new ByteWriter();
-		writer.daq(2);
-		writer.dar(StringCodec.hbs(value));
-		return writer.daw();
+		writer.Add(2);
+		writer.AddRange(StringCodec.EncodeShortString(value));
+		return writer.ToArray();
 	}
 
 	internal static byte[] EncodeBoolean(string value)
@@ -34,10 +34,10 @@ internal class ValueEncoder
 		string text = value.ToUpper();
 		if (text == "FALSE")
 		{
-			writer.daq(4);
-			writer.daq(0);
+			writer.Add(4);
+			writer.Add(0);
 			byte[] data = new byte[7];
-			writer.dar(data);
+			writer.AddRange(data);
 		}
 		else
 		{
@@ -45,12 +45,12 @@ internal class ValueEncoder
 			{
 				throw new SpreadsheetException("Not valid");
 			}
-			writer.daq(4);
-			writer.daq(1);
+			writer.Add(4);
+			writer.Add(1);
 			byte[] data2 = new byte[7];
-			writer.dar(data2);
+			writer.AddRange(data2);
 		}
-		return writer.daw();
+		return writer.ToArray();
 	}
 
 	internal static byte[] EncodeError(string value)
@@ -61,10 +61,10 @@ internal class ValueEncoder
 		{
 			throw new SpreadsheetException("Not valid");
 		}
-		writer.daq(16);
-		writer.daq(code);
+		writer.Add(16);
+		writer.Add(code);
 		byte[] data = new byte[7];
-		writer.dar(data);
-		return writer.daw();
+		writer.AddRange(data);
+		return writer.ToArray();
 	}
 }

@@ -32,7 +32,7 @@ internal class ValueXml {
 	public static void WriteValue(XmlWriter writer, ValueRecord2 record) {
 		writer.WriteStartElement("imgProps");
 		writer.WriteAttributeString("imgPartNumber", record.icy.ToString(CultureInfo.InvariantCulture));
-		writer.WriteAttributeString("r:id", record.icz.ivn);
+		writer.WriteAttributeString("r:id", record.icz.First);
 		writer.WriteAttributeString("imgLayer", record.icx);
 		writer.WriteEndElement();
 	}

@@ -222,4 +222,7 @@ internal class WindowOptions2
 			hidden = value;
 		}
 	}
+
+	/// <summary>Sets the WINDOW1 date-grouping flag of the AutoFilter.</summary>
+	public bool GroupDates { get; set; }
 }

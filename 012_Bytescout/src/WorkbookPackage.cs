@@ -49,14 +49,14 @@ internal class WorkbookPackage {
         Worksheets worksheets = spreadsheet.Workbook.Worksheets;
         int count = spreadsheet.GetWorksheetCount();
         for (int index = 0; index < count; ++index) {
-            if (worksheets[index].bei == 0) {
+            if (worksheets[index].location == 0) {
                 WorksheetPart sheet = new WorksheetPart(this.package, index);
                 this.sheets.Add(sheet);
                 string relationshipsId = this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 57975), 61285), sheet.PartName);
-                this.sheetRelationIds.die(relationshipsId);
+                this.sheetRelationIds.Add(relationshipsId);
             }
         }
-        this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 60476), 58722), this.package.isu.iuh);
+        this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 60476), 58722), this.package.DefinedNames.StylesPartPath);
         if (spreadsheet.Workbook.DataStream != null) {
             this.dataPartName = StringDecoder.Decode(XorHelper.XorString("", 62545), 61096);
             this.dataStream = spreadsheet.Workbook.DataStream;
@@ -68,9 +68,9 @@ internal class WorkbookPackage {
         }
         this.pivotCaches = new PivotCacheTable();
         int index1 = 0;
-        while (index1 < spreadsheet.Workbook.pivotCaches.ihv) {
-            string relationshipsId = this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 58024), 59321), spreadsheet.Workbook.pivotCaches.din(index1));
-            this.pivotCaches.dik(spreadsheet.Workbook.pivotCaches.dio(index1), relationshipsId);
+        while (index1 < spreadsheet.Workbook.pivotCaches.Count) {
+            string relationshipsId = this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 58024), 59321), spreadsheet.Workbook.pivotCaches.GetValueByIndex(index1));
+            this.pivotCaches.Add(spreadsheet.Workbook.pivotCaches.GetKeyByIndex(index1), relationshipsId);
             ++index1;
         }
     }
@@ -134,11 +134,11 @@ internal class WorkbookPackage {
             this.externalRelationIds = new StringList();
             this.externalNames = new StringList();
             for (int index = 0; index < workbook.externalSheets.Count; ++index) {
-                if (workbook.externalSheets[index].jof == OptionFlags.External || workbook.externalSheets[index].jof == OptionFlags.AddIn) {
+                if (workbook.externalSheets[index].Kind == OptionFlags.External || workbook.externalSheets[index].Kind == OptionFlags.AddIn) {
                     string target = ExternalLinkSerializer2.WriteExternalLink(relations, writer, index, workbook.externalSheets[index]);
                     string relationshipsId = this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 61021), 60922), target);
-                    this.externalRelationIds.die(relationshipsId);
-                    this.externalNames.die(workbook.externalSheets[index].jog);
+                    this.externalRelationIds.Add(relationshipsId);
+                    this.externalNames.Add(workbook.externalSheets[index].Value);
                 }
             }
         }
@@ -150,8 +150,8 @@ internal class WorkbookPackage {
         }
         writer.StartEntry(this.BasePath);
         this.WriteWorkbookXml(workbook, writer.ActiveWriter);
-        if (this.package.isv.itz != 0)
-            this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59900), 57379), this.package.isv.itx);
+        if (this.package.Styles.Count != 0)
+            this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59900), 57379), this.package.Styles.PartName);
         writer.StartEntry(this.relationships.BasePath);
         this.relationships.WriteXml(this.BasePath, writer.ActiveWriter);
         if (this.dataStream != null)
@@ -213,10 +213,10 @@ internal class WorkbookPackage {
     }
 
     private void WriteExternalReferences(XmlWriter writer) {
-        if (this.externalRelationIds == null || this.externalRelationIds.iht <= 0)
+        if (this.externalRelationIds == null || this.externalRelationIds.Count2 <= 0)
             return;
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 62931), 62227));
-        for (int index = 0; index < this.externalRelationIds.iht; ++index) {
+        for (int index = 0; index < this.externalRelationIds.Count2; ++index) {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 59153), 60659));
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58553), 62553), StringDecoder.Decode(XorHelper.XorString("", 63525), 58314), StringDecoder.Decode(XorHelper.XorString("", 63312), 62865), this.externalRelationIds[index]);
             writer.WriteEndElement();
@@ -230,21 +230,21 @@ internal class WorkbookPackage {
             return;
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 60192), 60042));
         for (int index = 0; index < workbook.Names.Count; ++index) {
-            byte[] data = workbook.Names[index].hxr;
-            if (data != null && workbook.Names[index].hxr.Length > 0)
+            byte[] data = workbook.Names[index].FormulaBytes;
+            if (data != null && workbook.Names[index].FormulaBytes.Length > 0)
                 DefinedNameXmlSerializer.WriteDefinedName(writer, workbook.Names[index], workbook.Worksheets[0], this);
         }
         writer.WriteEndElement();
     }
 
     private void WritePivotCaches(XmlWriter writer) {
-        if (this.pivotCaches == null || this.pivotCaches.ihv <= 0)
+        if (this.pivotCaches == null || this.pivotCaches.Count <= 0)
             return;
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 63570), 58379));
-        for (int index = 0; index < this.pivotCaches.ihv; ++index) {
+        for (int index = 0; index < this.pivotCaches.Count; ++index) {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 59653), 63162));
-            writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 61990), 58625), this.pivotCaches.dio(index).ToString());
-            writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58553), 62553), StringDecoder.Decode(XorHelper.XorString("", 63525), 58314), StringDecoder.Decode(XorHelper.XorString("", 63312), 62865), this.pivotCaches.din(index));
+            writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 61990), 58625), this.pivotCaches.GetKeyByIndex(index).ToString());
+            writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58553), 62553), StringDecoder.Decode(XorHelper.XorString("", 63525), 58314), StringDecoder.Decode(XorHelper.XorString("", 63312), 62865), this.pivotCaches.GetValueByIndex(index));
             writer.WriteEndElement();
         }
         writer.WriteEndElement();
@@ -258,7 +258,7 @@ internal class WorkbookPackage {
         while (reader.Read() && reader.Depth > depth) {
             if (reader.IsStartElement() && reader.LocalName == StringDecoder.Decode(XorHelper.XorString("", 63013), 58089)) {
                 string directoryName = Path.GetDirectoryName(this.basePath);
-                string str = this.relationships[reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].ivp;
+                string str = this.relationships[reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].Third;
                 string pathOrContentTypes = Path.Combine(directoryName, str).Replace(Path.DirectorySeparatorChar, '/');
                 WorksheetPart sheet = new WorksheetPart(this.package, reader, pathOrContentTypes, count);
                 this.sheets.Add(sheet);
@@ -271,28 +271,28 @@ internal class WorkbookPackage {
         if (null == this.pivotCaches)
             this.pivotCaches = new PivotCacheTable();
         uint num = uint.Parse(reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 61990), 58625)), NumberStyles.Integer);
-        string relationshipsId = this.relationships[reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].ivp;
-        this.pivotCaches.dik(num, relationshipsId);
+        string relationshipsId = this.relationships[reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].Third;
+        this.pivotCaches.Add(num, relationshipsId);
     }
 
     private void Load() {
         this.sheets = new NamedStyleList();
-        this.basePath = this.package.isr.GetTarget(StringDecoder.Decode(XorHelper.XorString("", 59534), 61050));
+        this.basePath = this.package.Properties.GetTarget(StringDecoder.Decode(XorHelper.XorString("", 59534), 61050));
         if (this.basePath == null)
-            this.basePath = this.package.isr.GetTarget(StringDecoder.Decode(XorHelper.XorString("", 59222), 63346));
+            this.basePath = this.package.Properties.GetTarget(StringDecoder.Decode(XorHelper.XorString("", 59222), 63346));
         this.relationships = new ResourceIndex(this.package, this.basePath);
-        Stream stream = this.package.eyp(this.basePath);
+        Stream stream = this.package.FindEntryStream(this.basePath);
         if (stream == null)
             return;
         this.dataSource = new DataSourceInfo();
-        for (int num1 = 0; num1 < this.package.itd.EntryCount; ++num1) {
-            string fileName = this.package.itd[num1].FileName;
+        for (int num1 = 0; num1 < this.package.ZipFile.EntryCount; ++num1) {
+            string fileName = this.package.ZipFile[num1].FileName;
             if (fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63696), 59013)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63639), 63706)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 61240), 63703)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 57685), 57738)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 59627), 60805)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 59673), 63134)) > -1)
-                this.dataSource.hsj(this.package.itd[num1]);
+                this.dataSource.hsj(this.package.ZipFile[num1]);
             if (fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 62238), 58830)) > -1)
                 ++this.externalCount;
         }
-        this.dataPartName = this.package.isr.GetTarget(StringDecoder.Decode(XorHelper.XorString("", 61433), 59347));
+        this.dataPartName = this.package.Properties.GetTarget(StringDecoder.Decode(XorHelper.XorString("", 61433), 59347));
         XmlTextReader xmlTextReader = new XmlTextReader(stream);
         xmlTextReader.XmlResolver = null;
         this.workbook = new Workbook(this.spreadsheet);
@@ -302,12 +302,12 @@ internal class WorkbookPackage {
         this.workbook.Locale = new CultureInfo(StringDecoder.Decode(XorHelper.XorString("", 61946), 61917));
         CultureInfo functionsNamesLocale = this.workbook.AddInFunctionsNamesLocale;
         this.workbook.AddInFunctionsNamesLocale = new CultureInfo(StringDecoder.Decode(XorHelper.XorString("", 61946), 61917));
-        this.workbook.DefaultFont = this.package.isu.iuc[0].iwg;
-        if (this.package.isu.iug != null && this.package.isu.iug.Count > 0)
-            this.workbook.objectTable.imv = this.package.isu.iug;
-        if (this.package.isu.iui != null) {
-            for (int index = 0; index < this.package.isu.iui.Length - 10; ++index)
-                this.workbook.Colors[index] = this.package.isu.iui[index + 8];
+        this.workbook.DefaultFont = this.package.DefinedNames.CellFormats[0].Font;
+        if (this.package.DefinedNames.NumberFormats != null && this.package.DefinedNames.NumberFormats.Count > 0)
+            this.workbook.objectTable.CustomLocaleTable = this.package.DefinedNames.NumberFormats;
+        if (this.package.DefinedNames.Colors != null) {
+            for (int index = 0; index < this.package.DefinedNames.Colors.Length - 10; ++index)
+                this.workbook.Colors[index] = this.package.DefinedNames.Colors[index + 8];
         }
         int num2 = 0;
         try {
@@ -347,7 +347,7 @@ internal class WorkbookPackage {
                                         while (xmlTextReader.Read() && xmlTextReader.Depth > depth2) {
                                             if (xmlTextReader.IsStartElement() && xmlTextReader.LocalName == StringDecoder.Decode(XorHelper.XorString("", 59153), 60659)) {
                                                 string path = Path.GetDirectoryName(this.basePath);
-                                                string fileName1 = this.relationships[xmlTextReader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].ivp;
+                                                string fileName1 = this.relationships[xmlTextReader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].Third;
                                                 string fileName2 = Path.Combine(path, fileName1).Replace(Path.DirectorySeparatorChar, '/');
                                                 ExternalLinkSerializer2.ReadExternalLink(this.package, fileName2, this.workbook);
                                             }
@@ -375,14 +375,14 @@ internal class WorkbookPackage {
             foreach (WorksheetPart sheet in this.sheets)
                 sheet.LoadFromPackage(this.workbook);
             if (this.dataPartName != null)
-                this.workbook.DataStream = this.package.eyp(this.dataPartName);
+                this.workbook.DataStream = this.package.FindEntryStream(this.dataPartName);
             if (this.pivotCaches != null)
                 this.workbook.pivotCaches = this.pivotCaches;
-            this.workbook.Worksheets[(int)this.workbook.windowSettings.jsb].ViewOptions.Paged = true;
-            this.workbook.windowSettings.jsd = 0;
+            this.workbook.Worksheets[(int)this.workbook.windowSettings.ActiveTab].ViewOptions.Paged = true;
+            this.workbook.windowSettings.FirstSheet = 0;
             for (int index = 0; index < this.workbook.Worksheets.Count; ++index) {
                 if (this.workbook.Worksheets[index].ViewOptions.Selected)
-                    this.workbook.windowSettings.jsd += 1;
+                    this.workbook.windowSettings.FirstSheet += 1;
             }
             this.workbook.Locale = locale;
             this.workbook.AddInFunctionsNamesLocale = functionsNamesLocale;
@@ -392,6 +392,6 @@ internal class WorkbookPackage {
     }
 
     internal int FindDrawingId(string name) {
-        return this.externalNames.dif(name);
+        return this.externalNames.IndexOf(name);
     }
 }

@@ -91,7 +91,7 @@ internal class WorksheetPart
 		this.StoreVisibility(worksheet);
 		this.partName = string.Format(this.partName, workSheetIdx + 1);
 		this.sheetName = worksheet.Name;
-		this.sheetId = worksheet.ibj;
+		this.sheetId = worksheet.sheetId;
 
 		this.relationships = new ResourceIndex(this.partName);
 		this.PrepareDrawing(worksheet);
@@ -99,13 +99,13 @@ internal class WorksheetPart
 		this.PrepareBackgroundPicture(worksheet);
 		this.PrepareLinks(worksheet);
 
-		if (worksheet.ibi == null)
+		if (worksheet.printerSettingsPath == null)
 			return;
 
-		if (worksheet.ibi.Length == 0)
+		if (worksheet.printerSettingsPath.Length == 0)
 			return;
 
-		this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59876), 57907), StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.ibi);
+		this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59876), 57907), StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.printerSettingsPath);
 	}
 
 	public string SheetName
@@ -183,13 +183,13 @@ internal class WorksheetPart
 
 		this.drawingPath = null;
 
-		if (worksheet.ibg == null)
+		if (worksheet.drawingPath == null)
 			return;
 
-		if (worksheet.ibg.Length == 0)
+		if (worksheet.drawingPath.Length == 0)
 			return;
 
-		this.drawingPath = worksheet.ibg;
+		this.drawingPath = worksheet.drawingPath;
 	}
 
 	private void ReadDrawing(XmlReader reader)
@@ -207,27 +207,27 @@ internal class WorksheetPart
 	{
 		this.legacyDrawingPath = null;
 
-		if (worksheet.ibh == null)
+		if (worksheet.legacyDrawingPath == null)
 			return;
 
-		if (worksheet.ibh.Length == 0)
+		if (worksheet.legacyDrawingPath.Length == 0)
 			return;
 
-		this.legacyDrawingPath = worksheet.ibh;
+		this.legacyDrawingPath = worksheet.legacyDrawingPath;
 	}
 
 	private void PrepareLinks(Worksheet worksheet)
 	{
-		if (worksheet.ibe == null)
+		if (worksheet.StyleSettings == null)
 			return;
 
-		if (worksheet.ibe.igl == 0)
+		if (worksheet.StyleSettings.Count == 0)
 			return;
 
-		for (int i = 0; i < worksheet.ibe.igl; i++)
+		for (int i = 0; i < worksheet.StyleSettings.Count; i++)
 		{
-			worksheet.ibe[i].icz.First = this.relationships.AddEntry(worksheet.ibe[i].icz.Second,
-				StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.ibe[i].icz.Third);
+			worksheet.StyleSettings[i].icz.First = this.relationships.AddEntry(worksheet.StyleSettings[i].icz.Second,
+				StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.StyleSettings[i].icz.Third);
 		}
 	}
 
@@ -239,7 +239,7 @@ internal class WorksheetPart
 		string imageType;
 		XlsxStyleConverter.SaveImageAsPng(worksheet.BackgroundPicture, out imageType, out this.backgroundImageData);
 
-		this.backgroundImagePath = string.Format(StringDecoder.Decode(XorHelper.XorString("", 58507), 62686), ++this.packageContext.isz, imageType);
+		this.backgroundImagePath = string.Format(StringDecoder.Decode(XorHelper.XorString("", 58507), 62686), ++this.packageContext.ListObjectCount, imageType);
 		this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59301), 61619), this.backgroundImagePath);
 	}
 
@@ -340,10 +340,10 @@ internal class WorksheetPart
 		Worksheet worksheet = workbook.Worksheets[this.sheetName];
 
 		this.ApplyVisibility(worksheet);
-		worksheet.ibj = this.sheetId;
+		worksheet.sheetId = this.sheetId;
 
 		this.relationships = new ResourceIndex(this.packageContext, this.partName);
-		Stream wstream = this.packageContext.eyp(this.partName);
+		Stream wstream = this.packageContext.FindEntryStream(this.partName);
 
 		if (wstream == null)
 			throw new OpenXMLParserException(string.Format(StringDecoder.Decode(XorHelper.XorString("", 61595), 62136), this.sheetName));
@@ -387,7 +387,7 @@ internal class WorksheetPart
 							break;
 
 						case SheetElement.Columns:
-							mz.ReadColumns(this.packageContext, xmlTextReader, worksheet);
+							ColumnListSerializer.ReadColumns(this.packageContext, xmlTextReader, worksheet);
 							break;
 
 						case SheetElement.SheetData:
@@ -411,10 +411,10 @@ internal class WorksheetPart
 							break;
 
 						case SheetElement.SheetRecords:
-							if (worksheet.bfs == null)
-								worksheet.bfs = new em();
+							if (worksheet.hyperlinkRanges == null)
+								worksheet.hyperlinkRanges = new KeyList();
 
-							worksheet.bfs.dfb(WorksheetReader.ReadSheet(xmlTextReader));
+							worksheet.hyperlinkRanges.Add(WorksheetReader.ReadSheet(xmlTextReader));
 							break;
 
 						case SheetElement.Drawing:
@@ -454,14 +454,14 @@ internal class WorksheetPart
 							break;
 
 						case SheetElement.Entries:
-							worksheet.ibf = EntryListXmlCodec.ReadEntries(xmlTextReader);
+							worksheet.RangeStyleTable = EntryListXmlCodec.ReadEntries(xmlTextReader);
 							break;
 
 						case SheetElement.Values:
-							if (worksheet.ibe == null)
-								worksheet.ibe = new eh();
+							if (worksheet.StyleSettings == null)
+								worksheet.StyleSettings = new ReferenceList3();
 
-							worksheet.ibe.ddp(ValueXml.ReadValue(this.relationships, xmlTextReader));
+							worksheet.StyleSettings.Add(ValueXml.ReadValue(this.relationships, xmlTextReader));
 							break;
 					}
 				}
@@ -479,12 +479,12 @@ internal class WorksheetPart
 			{
 				CellAddressReader addressReader = new CellAddressReader(this.packageContext,
 					addressLink.Third.Replace(StringDecoder.Decode(XorHelper.XorString("", 58686), 59264), StringDecoder.Decode(XorHelper.XorString("", 60567), 61127)));
-				worksheet.bft = addressReader.Addresses;
+				worksheet.sortSettings = addressReader.Addresses;
 			}
 
 			LinkInfo link = this.relationships.FindByName(StringDecoder.Decode(XorHelper.XorString("", 59876), 57907));
 			if (link != null)
-				worksheet.ibi = link.Third;
+				worksheet.printerSettingsPath = link.Third;
 		}
 
 		if (this.drawingPath == null)
@@ -493,7 +493,7 @@ internal class WorksheetPart
 		if (this.drawingPath.Length == 0)
 			return;
 
-		worksheet.ibg = this.drawingPath;
+		worksheet.drawingPath = this.drawingPath;
 	}
 
 	private static int ReadDimension(XmlReader reader)
@@ -531,19 +531,19 @@ internal class WorksheetPart
 
 			SheetDataXml.ReadSheetData(this.packageContext, this, reader, worksheet);
 
-			Progress progress = this.packageContext.ist.ium.LoadProgress;
+			Progress progress = this.packageContext.FunctionNames.Spreadsheet.LoadProgress;
 			if (progress == null)
 				continue;
 
-			if (i % this.packageContext.ist.ium.rowLimit == 0 && this.rowCount != 0)
-				this.packageContext.ist.ium.LoadProgress((((double)i / (double)this.rowCount) + this.sheetIndex) / this.packageContext.ist.fip / 2.0 * 100.0);
+			if (i % this.packageContext.FunctionNames.Spreadsheet.rowLimit == 0 && this.rowCount != 0)
+				this.packageContext.FunctionNames.Spreadsheet.LoadProgress((((double)i / (double)this.rowCount) + this.sheetIndex) / this.packageContext.FunctionNames.Workbook.Worksheets.Count / 2.0 * 100.0);
 
 			i++;
 		}
 
 		// if zero rows in worksheet
-		if (this.packageContext.ist.ium.LoadProgress != null && this.rowCount == 0)
-			this.packageContext.ist.ium.LoadProgress((1.0 + this.sheetIndex) / this.packageContext.ist.fip / 2.0 * 100.0);
+		if (this.packageContext.FunctionNames.Spreadsheet.LoadProgress != null && this.rowCount == 0)
+			this.packageContext.FunctionNames.Spreadsheet.LoadProgress((1.0 + this.sheetIndex) / this.packageContext.FunctionNames.Workbook.Worksheets.Count / 2.0 * 100.0);
 	}
 
 	private static void ReadLegacyDrawing(ResourceIndex group, XmlReader reader, Worksheet worksheet)
@@ -553,7 +553,7 @@ internal class WorksheetPart
 		if (img == null)
 			return;
 
-		worksheet.ibh = group[img].Third;
+		worksheet.legacyDrawingPath = group[img].Third;
 	}
 
 	private void ReadBackgroundPicture(XmlReader reader, Worksheet worksheet)
@@ -566,7 +566,7 @@ internal class WorksheetPart
 		LinkInfo link = this.relationships[img];
 		string path = XlsxStyleConverter.CombineRelativePath(this.PartName, link.Third);
 
-		Stream stream = this.packageContext.eyp(path);
+		Stream stream = this.packageContext.FindEntryStream(path);
 		byte[] data = new byte[stream.Length];
 		stream.Read(data, 0, data.Length);
 
@@ -578,7 +578,7 @@ internal class WorksheetPart
 		this.StoreVisibility(worksheet);
 		this.partName = string.Format(this.partName, workSheetIdx + 1);
 		this.sheetName = worksheet.Name;
-		this.sheetId = worksheet.ibj;
+		this.sheetId = worksheet.sheetId;
 
 		this.relationships = new ResourceIndex(this.partName);
 		this.PrepareDrawing(worksheet);
@@ -586,8 +586,8 @@ internal class WorksheetPart
 		this.PrepareBackgroundPicture(worksheet);
 		this.PrepareLinks(worksheet);
 
-		if (worksheet.ibi != null && worksheet.ibi.Length > 0)
-			this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59876), 57907), StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.ibi);
+		if (worksheet.printerSettingsPath != null && worksheet.printerSettingsPath.Length > 0)
+			this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59876), 57907), StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.printerSettingsPath);
 
 		this.printerSettingsId = PageSetupSerializer.SavePrinterSettings(this.packageContext, zipWriter, worksheet.PageSetup);
 
@@ -626,16 +626,16 @@ internal class WorksheetPart
 
 		SheetViewsXml.WriteSheetViews(writer, worksheet);
 		SheetFormatXml.WriteSheetFormat(writer, worksheet);
-		mz.WriteColumns(this.packageContext, writer, worksheet);
+		ColumnListSerializer.WriteColumns(this.packageContext, writer, worksheet);
 		WriteSheetData(this.packageContext, writer, worksheet);
 
-		if (worksheet.iba != null)
-			BackgroundImages.WriteBackground(writer, worksheet.iba);
+		if (worksheet.StateInfo != null)
+			BackgroundImages.WriteBackground(writer, worksheet.StateInfo);
 
 		SheetProtectionXml.WriteSheetProtection(writer, worksheet);
-		EntryListXmlCodec.WriteEntries(writer, worksheet.ibf);
+		EntryListXmlCodec.WriteEntries(writer, worksheet.RangeStyleTable);
 		MergeCellsSerializer.WriteMergeCells(writer, worksheet);
-		kd.epg(this.packageContext.ist, writer, worksheet.bfr);
+		kd.epg(this.packageContext.FunctionNames, writer, worksheet.paneSettings);
 		HyperlinksSerializer.WriteHyperlinks(this.relationships, writer, worksheet);
 		PageSetupXml2.WritePageSetup(writer, worksheet.PageSetup);
 		PageSetupSerializer.WritePageSetup(this.relationships, writer, worksheet.PageSetup, this.printerSettingsId);
@@ -675,12 +675,12 @@ internal class WorksheetPart
 			writer.WriteEndElement();
 		}
 
-		if (worksheet.ibe != null)
+		if (worksheet.StyleSettings != null)
 		{
 			writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 58567), 60331));
 
-			for (int t = 0; t < worksheet.ibe.igl; t++)
-				ValueXml.WriteValue(writer, worksheet.ibe[t]);
+			for (int t = 0; t < worksheet.StyleSettings.Count; t++)
+				ValueXml.WriteValue(writer, worksheet.StyleSettings[t]);
 
 			writer.WriteEndElement();
 		}

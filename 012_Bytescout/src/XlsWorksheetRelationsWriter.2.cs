@@ -420,9 +420,9 @@ internal class PictureImage
         string relationId = xr.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 61831), 57373));
         if (relationId != null)
         {
-            LinkInfo info = context.Relations.Items[relationId];
-            string path = XlsxStyleConverter.CombineRelativePath(context.Relations.BasePath, info.Third);
-            Stream stream = context.OpenStream(path);
+            LinkInfo info = context.NameRegistry[relationId];
+            string path = XlsxStyleConverter.CombineRelativePath(context.NameRegistry.BasePath, info.Third);
+            Stream stream = context.FindEntryStream(path);
             Image = new Bitmap(stream);
         }
     }

@@ -131,7 +131,7 @@ internal class MergeCellSerializer
         if (cellsRangeAddress != null)
         {
             CellRangeAddress range = CellRangeAddress.GetCellRangeAddress(cellsRangeAddress);
-            worksheet.MergedCells.Add(range);
+            worksheet.mergeRegions.Add(range);
         }
     }
 
@@ -168,17 +168,17 @@ internal class MergeCellsSerializer
 
     public static void WriteMergeCells(XmlWriter xw, Worksheet worksheet)
     {
-        CellRangeList2 cm = worksheet.MergedCells;
+        CellRangeList2 cm = worksheet.mergeRegions;
         if (cm != null)
         {
-            int count = worksheet.MergedCells.Count;
+            int count = worksheet.mergeRegions.Count;
             if (count != 0)
             {
                 xw.WriteStartElement("mergeCells");
-                xw.WriteAttributeString("count", worksheet.MergedCells.Count.ToString(CultureInfo.InvariantCulture));
-                for (int i  = 0; i < worksheet.MergedCells.Count; i += 1)
+                xw.WriteAttributeString("count", worksheet.mergeRegions.Count.ToString(CultureInfo.InvariantCulture));
+                for (int i  = 0; i < worksheet.mergeRegions.Count; i += 1)
                 {
-                    MergeCellSerializer.WriteMergeCell(xw, worksheet.MergedCells[i]);
+                    MergeCellSerializer.WriteMergeCell(xw, worksheet.mergeRegions[i]);
                 }
                 xw.WriteEndElement();
             }
@@ -197,7 +197,7 @@ internal class BackgroundImages
         {
             if (xr.Name == "ref")
             {
-                worksheet.BackgroundRange = new CellsRangeHolder(xr.Value);
+                worksheet.StateInfo = new CellsRangeHolder(xr.Value);
             }
         }
         xr.MoveToElement();

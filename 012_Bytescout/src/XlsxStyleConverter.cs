@@ -631,7 +631,7 @@ internal class XlsxStyleConverter
 			{
 				if (IndexedColors == null)
 				{
-					result = Bytescout.Spreadsheet.Constants.XLSPallette.alh(ushort.Parse(xr.Value), true);
+					result = Bytescout.Spreadsheet.Constants.XLSPallette.ColorFromIndex(ushort.Parse(xr.Value), true);
 					break;
 				}
 				ushort num = ushort.Parse(xr.Value);
@@ -644,7 +644,7 @@ internal class XlsxStyleConverter
 			case "theme":
 				if (UserPallette != null)
 				{
-					result = UserPallette[ushort.Parse(xr.Value)].iqj;
+					result = UserPallette[ushort.Parse(xr.Value)].Color;
 				}
 				break;
 			}
@@ -910,7 +910,7 @@ internal class XlsxStyleConverter
 
 	public static FontTable CollectFonts(Spreadsheet ss)
 	{
-		FontCache fonts = ss.Workbook.bbt;
+		FontCache fonts = ss.Workbook.fonts;
 		FontTable m = new FontTable();
 		for (int i = 0; i < fonts.Count; i++)
 		{
@@ -956,12 +956,12 @@ internal class XlsxStyleConverter
 
 	public static uint ToExcelColumnWidth(double ws, Worksheet sheet)
 	{
-		return (uint)MathHelper.Truncate((256.0 * ws + MathHelper.Truncate(128.0 / sheet.bey.bcd)) / 256.0 * sheet.bey.bcd);
+		return (uint)MathHelper.Truncate((256.0 * ws + MathHelper.Truncate(128.0 / sheet.parentWorkbook.defaultColumnWidth)) / 256.0 * sheet.parentWorkbook.defaultColumnWidth);
 	}
 
 	public static double FromExcelColumnWidth(uint iw, Worksheet sheet)
 	{
-		return MathHelper.Truncate((double)iw / sheet.bey.bcd * 100.0 + 0.5) / 100.0;
+		return MathHelper.Truncate((double)iw / sheet.parentWorkbook.defaultColumnWidth * 100.0 + 0.5) / 100.0;
 	}
 
 	public static string FormatRangeAddress(CellRangeAddress cra)

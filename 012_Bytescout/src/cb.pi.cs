@@ -13,7 +13,7 @@ internal class AlignmentFormat : ICloneable
 	private bool wrapText;
 	
 	public AlignmentFormat()
-			:this(AlignmentHorizontal.general, AlignmentVertical.bottom, 0, ReadingOrder.contextDependent, 0, false, false)
+			:this(AlignmentHorizontal.General, AlignmentVertical.Bottom, 0, ReadingOrder.Context, 0, false, false)
 		{
 		
 	}
@@ -38,7 +38,7 @@ internal class AlignmentFormat : ICloneable
 	
 	}
 
-	private AlignmentVertical verticalAlignment = AlignmentVertical.bottom;
+	private AlignmentVertical verticalAlignment = AlignmentVertical.Bottom;
 	
 	public AlignmentFormat(AlignmentHorizontal horizontalAlignment, AlignmentVertical verticalAlignment, byte indent, ReadingOrder readingOrder, byte rotation, bool shrinkToFit, bool wrapText)
 	{
@@ -50,7 +50,7 @@ internal class AlignmentFormat : ICloneable
 
 	public AlignmentFormat(System.Xml.XmlReader reader)
 	{
-		verticalAlignment = AlignmentVertical.bottom;
+		verticalAlignment = AlignmentVertical.Bottom;
 
 		while (reader.MoveToNextAttribute())
 		{

@@ -25,7 +25,7 @@ internal class SheetFormatXml
                 colWidth = (UInt32)Math.Round(colWidth * 256.0);
                 if (colWidth != 0)
                 {
-                    worksheetObject.bfa = colWidth;
+                    worksheetObject.columnWidthDefault = colWidth;
                 }
             }
             else if (name == StringDecoder.Decode(XorHelper.XorString("", 60569), 60462))
@@ -34,7 +34,7 @@ internal class SheetFormatXml
                 UInt32 customColWidth = (UInt32)Math.Round(width * 256.0);
                 if (customColWidth != 0)
                 {
-                    worksheetObject.bfa = customColWidth;
+                    worksheetObject.columnWidthDefault = customColWidth;
                 }
             }
             else if (name == StringDecoder.Decode(XorHelper.XorString("", 59972), 58557))
@@ -43,7 +43,7 @@ internal class SheetFormatXml
                 UInt32 percentageColumnWidth = (UInt32)Math.Round(defaultColWidth * 20.0);
                 if (percentageColumnWidth != 0)
                 {
-                    worksheetObject.bez = percentageColumnWidth;
+                    worksheetObject.defaultRowHeight = percentageColumnWidth;
                 }
             }
         }
@@ -64,7 +64,7 @@ internal class SheetFormatXml
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60569), 60462), number.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        double num5 = ((double)worksheetObject.bez) / 20.0;
+        double num5 = ((double)worksheetObject.defaultRowHeight) / 20.0;
 
         writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59972), 58557), num5.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
@@ -236,9 +236,9 @@ internal class SheetProtectionXml
             }
         }
         reader.MoveToElement();
-        worksheetObject.bee = num2;
-        worksheetObject.bef = num;
-        worksheetObject.beg = protection;
+        worksheetObject.protectionFlag = num2;
+        worksheetObject.passwordHash = num;
+        worksheetObject.protectionOptions = protection;
     }
 
     /// <summary>
@@ -246,73 +246,73 @@ internal class SheetProtectionXml
     /// </summary>
     public static void WriteSheetProtection(System.Xml.XmlWriter writer, Worksheet worksheetObject)
     {
-        ushort num = worksheetObject.bee;
+        ushort num = worksheetObject.protectionFlag;
         if (num != 0)
         {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 63043), 60210));
-            ushort num2 = worksheetObject.bef;
+            ushort num2 = worksheetObject.passwordHash;
             if (num2 != 0)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59012), 59463), num2.ToString(StringDecoder.Decode(XorHelper.XorString("", 60343), 59046)));
             }
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 63013), 58089), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
-            if (((ushort)worksheetObject.beg & 1) == 1)
+            if (((ushort)worksheetObject.protectionOptions & 1) == 1)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62648), 57579), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             }
-            if (((ushort)worksheetObject.beg & 2) == 2)
+            if (((ushort)worksheetObject.protectionOptions & 2) == 2)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60401), 63400), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             }
-            if (((ushort)worksheetObject.beg & 4) == 4)
+            if (((ushort)worksheetObject.protectionOptions & 4) == 4)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 61391), 63699), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 8) == 8)
+            if (((ushort)worksheetObject.protectionOptions & 8) == 8)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 61738), 62816), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x10) == 0x10)
+            if (((ushort)worksheetObject.protectionOptions & 0x10) == 0x10)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58045), 58509), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x20) == 0x20)
+            if (((ushort)worksheetObject.protectionOptions & 0x20) == 0x20)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 57647), 57574), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x40) == 0x40)
+            if (((ushort)worksheetObject.protectionOptions & 0x40) == 0x40)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 61752), 59377), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x80) == 0x80)
+            if (((ushort)worksheetObject.protectionOptions & 0x80) == 0x80)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59371), 59813), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x100) == 0x100)
+            if (((ushort)worksheetObject.protectionOptions & 0x100) == 0x100)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62521), 62695), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x200) == 0x200)
+            if (((ushort)worksheetObject.protectionOptions & 0x200) == 0x200)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60160), 59931), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x800) == 0x800)
+            if (((ushort)worksheetObject.protectionOptions & 0x800) == 0x800)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62855), 62968), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x1000) == 0x1000)
+            if (((ushort)worksheetObject.protectionOptions & 0x1000) == 0x1000)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 57547), 57975), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x2000) == 0x2000)
+            if (((ushort)worksheetObject.protectionOptions & 0x2000) == 0x2000)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58161), 62890), StringDecoder.Decode(XorHelper.XorString("", 62768), 59224));
             }
-            if (((ushort)worksheetObject.beg & 0x400) != 0x400)
+            if (((ushort)worksheetObject.protectionOptions & 0x400) != 0x400)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60082), 60515), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             }
-            if (((ushort)worksheetObject.beg & 0x4000) != 0x4000)
+            if (((ushort)worksheetObject.protectionOptions & 0x4000) != 0x4000)
             {
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 61623), 62778), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             }
@@ -378,7 +378,7 @@ internal class SheetDataXml
         {
             try
             {
-                font = theWorkbook.isu.iuc[code];
+                font = theWorkbook.DefinedNames.CellFormats[code];
             }
             catch (Exception)
             {
@@ -398,7 +398,7 @@ internal class SheetDataXml
         }
         else
         {
-            wsRow.heightTwips = worksheetObject.bez;
+            wsRow.heightTwips = worksheetObject.defaultRowHeight;
         }
 
         wsRow.Hidden = isHiddenRowFound;
@@ -430,7 +430,7 @@ internal class SheetDataXml
     public static void WriteRow(PackageContext workbookObject, XmlWriter writer, Worksheet worksheetObject, int rowIndex)
     {
         Row row = worksheetObject.Rows[rowIndex];
-        if (row.IsNotEmptyCells || ((Math.Abs((long)(row.heightTwips - worksheetObject.bez)) > 1E-05) && (row.heightTwips != 0)))
+        if (row.IsNotEmptyCells || ((Math.Abs((long)(row.heightTwips - worksheetObject.defaultRowHeight)) > 1E-05) && (row.heightTwips != 0)))
         {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 61480), 63384));
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58553), 62553), (rowIndex + 1).ToString());
@@ -440,7 +440,7 @@ internal class SheetDataXml
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60884), 61017), styleIndex.ToString());
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62763), 62684), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             }
-            if ((Math.Abs((long)(row.heightTwips - worksheetObject.bez)) > 1E-05) && (row.heightTwips != 0))
+            if ((Math.Abs((long)(row.heightTwips - worksheetObject.defaultRowHeight)) > 1E-05) && (row.heightTwips != 0))
             {
                 double heightPercentage = row.heightTwips / 20.0;
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58566), 60369), heightPercentage.ToString(System.Globalization.CultureInfo.InvariantCulture));
@@ -454,8 +454,8 @@ internal class SheetDataXml
             int ColIndex = row.ColumnMin;
             while (ColIndex > -1 && ColIndex <= row.ColumnMax)
             {
-                if ((row.cells[ColIndex].hwq || (!(row.cells[ColIndex].acb == worksheetObject.bey.bbt[0]) && !(row.cells[ColIndex].acb == row.rowFont)) && ((worksheetObject.Columns.LastFormatedColumn <= ColIndex) || !(row.cells[ColIndex].acb == worksheetObject.Columns[ColIndex].ake)))
-                    || ((row.cells[ColIndex].acc != worksheetObject.bey.bbu[0]) && (row.cells[ColIndex].acc != row.rowFormat) && ((worksheetObject.Columns.LastFormatedColumn <= ColIndex) || (row.cells[ColIndex].acc != worksheetObject.Columns[ColIndex].akf))))
+                if ((row.cells[ColIndex].HasContent || (!(row.cells[ColIndex].cellFont == worksheetObject.parentWorkbook.fonts[0]) && !(row.cells[ColIndex].cellFont == row.rowFont)) && ((worksheetObject.Columns.LastFormatedColumn <= ColIndex) || !(row.cells[ColIndex].cellFont == worksheetObject.Columns[ColIndex].FontFormat)))
+                    || ((row.cells[ColIndex].extFormat != worksheetObject.parentWorkbook.formats[0]) && (row.cells[ColIndex].extFormat != row.rowFormat) && ((worksheetObject.Columns.LastFormatedColumn <= ColIndex) || (row.cells[ColIndex].extFormat != worksheetObject.Columns[ColIndex].ExtFormat))))
                 {
                     string r_AttributeValue = XlsxStyleConverter.FormatCellAddress(ColIndex, rowIndex + 1);
                     ShapeItem.WriteCell(workbookObject, writer, row.cells[ColIndex], r_AttributeValue);
@@ -473,11 +473,11 @@ internal class SheetDataXml
     private static int FindRowStyleIndex(PackageContext theWorkbook, Row rowObject)
     {
         CellFormat styleInformation = new CellFormat(rowObject);
-        int code = theWorkbook.isu.iuc.ekh(styleInformation);
+        int code = theWorkbook.DefinedNames.CellFormats.IndexOf(styleInformation);
         if (code == -1)
         {
-            theWorkbook.isu.iuc.eki(styleInformation);
-            code = theWorkbook.isu.iuc.iqh - 1;
+            theWorkbook.DefinedNames.CellFormats.Append(styleInformation);
+            code = theWorkbook.DefinedNames.CellFormats.Count - 1;
         }
         return code + 1;
     }

@@ -59,8 +59,8 @@ internal class ShapePropertyBase
 	public byte[] ToBytes()
 	{
 		ByteWriter ds = new ByteWriter();
-		ds.dar(data);
-		return ds.daw();
+		ds.AddRange(data);
+		return ds.ToArray();
 	}
 
 	public byte[] GetTrailer()

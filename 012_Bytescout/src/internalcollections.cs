@@ -1076,11 +1076,11 @@ internal class WorksheetReader
 				string[] parts = reader.Value.Split(new char[] { ' ' });
 				for (int i = 0; i < parts.Length; i++)
 				{
-					ranges.dcw(new CellsRange(parts[i]));
+					ranges.Add(new CellsRange(parts[i]));
 				}
 			}
 		}
-		document.igv = ranges;
+		document.Ranges = ranges;
 
 		if (!hasChildren)
 		{
@@ -1092,7 +1092,7 @@ internal class WorksheetReader
 			if (reader.IsStartElement() && reader.LocalName == StringDecoder.Decode(XorHelper.XorString("", 57708), 62676))
 			{
 				ConditionalFormatReader formatReader = new ConditionalFormatReader(reader);
-				document.dev(formatReader.Format);
+				document.Add(formatReader.Format);
 			}
 		}
 	}
@@ -1120,11 +1120,11 @@ internal class WorksheetReader
 				string[] parts = reader.Value.Split(new char[] { ' ' });
 				for (int i = 0; i < parts.Length; i++)
 				{
-					ranges.dcw(new CellsRange(parts[i]));
+					ranges.Add(new CellsRange(parts[i]));
 				}
 			}
 		}
-		sheet.igv = ranges;
+		sheet.Ranges = ranges;
 
 		if (hasChildren)
 		{
@@ -1133,7 +1133,7 @@ internal class WorksheetReader
 				if (reader.IsStartElement() && reader.LocalName == StringDecoder.Decode(XorHelper.XorString("", 57708), 62676))
 				{
 					ConditionalFormatReader formatReader = new ConditionalFormatReader(reader);
-					sheet.dev(formatReader.Format);
+					sheet.Add(formatReader.Format);
 				}
 			}
 		}

@@ -22,7 +22,7 @@ internal partial class NumberFormatter
 	/// <exclude />
 	public static string FormatValueWithFlag(object value, string format, bool date1904)
 	{
-		return FormatValueWithCulture(value, format, date1904, new CultureInfo("en-US"));
+		return FormatObjectWithCulture(value, format, date1904, new CultureInfo("en-US"));
 	}
 
 	private static string FormatObject(object value, string format)
@@ -37,7 +37,7 @@ internal partial class NumberFormatter
 	}
 
 
-	private static string FormatObjectWithCulture(object value, string format, bool date1904, CultureInfo culture)
+	internal static string FormatObjectWithCulture(object value, string format, bool date1904, CultureInfo culture)
 	{
 		string result = format; 
 		CultureInfo outputCulture = new CultureInfo(culture.LCID);
@@ -55,7 +55,7 @@ internal partial class NumberFormatter
 		int position = -1;
 		for(int index = 0;index < patterns.Length; index++)
 		{
-			position = lowered.IndexOf(patterns[index]);
+			position = lowered.IndexOf(patterns[index].ToLower(culture));
 			while(position > -1)
 			{
 				result = result.Remove(position, patterns[index].Length);

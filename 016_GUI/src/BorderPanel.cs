@@ -19,7 +19,9 @@ internal class BorderPanel : Panel
 		Etched,
 		Flat,
 		Raised,
-		Sunken
+		Sunken,
+		// drawn as Flat
+		BorderChess, ChildWindow, Double, Inset, Shadow, Solid, Thin, nodistortion
 	}
 	public enum BorderSide
 	{

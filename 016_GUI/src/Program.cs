@@ -21,6 +21,7 @@ static class Startup
 	/// UI language resource manager
 	/// </summary>
 	public static Localizer Translator = new Localizer();
+	public static Localizer Localizer2 { get { return Translator; } }
 	/// <summary>
 	/// Input files list
 	/// </summary>

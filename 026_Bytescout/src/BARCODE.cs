@@ -40,7 +40,7 @@ internal class UpcaSymbology : Ean13Symbology
 		if (Data.Length != 12)
 			return false;
 
-		char vCheck = ComputeCheckDigit("" + Data.Substring(0, 11));
+		char vCheck = ComputeCheckDigit("0" + Data.Substring(0, 11));
 		if (Data[11] != vCheck)
 			return false;
 
@@ -61,7 +61,7 @@ internal class UpcaSymbology : Ean13Symbology
 	public override string GetEncodedText(bool IsProtectContext)
 	{
 		string Data = this.EncodedData.Substring(0, 11);
-		char vCheck = this.ComputeCheckDigit(""+Data);
+		char vCheck = this.ComputeCheckDigit("0"+Data);
 
 		if (IsProtectContext)
 			return Data + vCheck;

@@ -51,26 +51,26 @@ class CodabarSymbology : BarcodeSymbology
     {
         switch (c)
         {
-        case  '0': return "101010011"; //0
-        case  '1': return "101011001"; //1
-        case  '2': return "101001011"; //2
-        case  '3': return "110010101"; //3
-        case  '4': return "101101001"; //4
-        case  '5': return "110101001"; //5
-        case  '6': return "100101011"; //6
-        case  '7': return "100101101"; //7
-        case  '8': return "100110101"; //8
-        case  '9': return "110100101"; //9
-        case  '-': return "101001101"; //-
-        case  '$': return "101100101"; //$
-        case  ':': return "1101011011"; //:
-        case  '/': return "1101101011"; /// (slash)
-        case  '.': return "1101101101"; //. (period)
-        case  '+': return "101001011"; //+
-        case  'A': return "101001001101"; //A
-        case  'B': return "101101001001"; //B
-        case  'C': return "101011011001"; //C
-        case  'D': return "101010001101"; //D
+        case  '0': return "nnnnnww"; //0
+        case  '1': return "nnnnwwn"; //1
+        case  '2': return "nnnwnnw"; //2
+        case  '3': return "wwnnnnn"; //3
+        case  '4': return "nnwnnwn"; //4
+        case  '5': return "wnnnnwn"; //5
+        case  '6': return "nwnnnnw"; //6
+        case  '7': return "nwnnwnn"; //7
+        case  '8': return "nwwnnnn"; //8
+        case  '9': return "wnnwnnn"; //9
+        case  '-': return "nnnwwnn"; //-
+        case  '$': return "nnwwnnn"; //$
+        case  ':': return "wnnnwnw"; //:
+        case  '/': return "wnwnnnw"; /// (slash)
+        case  '.': return "wnwnwnn"; //. (period)
+        case  '+': return "nnwnwnw"; //+
+        case  'A': return "nnwwnwn"; //A
+        case  'B': return "nwnwnnw"; //B
+        case  'C': return "nnnwnww"; //C
+        case  'D': return "nnnwwwn"; //D
         default:   return "100101011"; // Error
         }
     }

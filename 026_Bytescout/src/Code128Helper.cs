@@ -55,7 +55,7 @@ internal static class Code128Helper
 	}
 
 	/// <summary>
-	/// "(01)…(10)…" to the element string: brackets dropped, GS (FNC1) after data of variable length.
+	/// "(01)…(10)…" to the element string for the 2D writers: brackets dropped, GS (FNC1) between the fields.
 	/// </summary>
 	public static string ToGS1ElementString(string text)
 	{
@@ -72,7 +72,7 @@ internal static class Code128Helper
 			sb.Append(ai);
 			sb.Append(text, close[i] + 1, end - close[i] - 1);
 
-			if (i + 1 < open.Count && System.Array.IndexOf(ApplicationIdentifiers, ai.Substring(0, 2)) == -1)
+			if (i + 1 < open.Count)
 				sb.Append('\u001d');
 		}
 

@@ -156,7 +156,7 @@ internal class DataBarEncoder
 		string checkstr = check.ToString();
 		if (app)
 			return "(01)" + checkstr;
-		return "(01)" + checkstr.Substring(0, checkstr.Length - 1);
+		return checkstr.Substring(0, checkstr.Length - 1);
 	}
 
 	internal static void AppendPattern(CodewordList list, int[] pattern, bool reversed)

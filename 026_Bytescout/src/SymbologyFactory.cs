@@ -53,6 +53,8 @@ internal static class SymbologyFactory
 			case SymbologyType.EAN5: return new Ean5Supplement(source);
 			case SymbologyType.AustralianPostCustomerBarcode: return new AustralianPostSymbology(source);
 			case SymbologyType.Code11: return new Code11Symbology(source);
+			case SymbologyType.Telepen: return new TelepenSymbology(source);
+			case SymbologyType.GS1_DataBar_Expanded_Stacked: return new GS1ExpandedStackedSymbology(source);
 		}
 
 		return new MatrixSymbology(source, (TrueSymbologyType)System.Enum.Parse(typeof(TrueSymbologyType), type.ToString()));

@@ -20,6 +20,10 @@ namespace BarCode.Tests
 
 				BarcodeReader reader = new BarcodeReader { AutoRotate = true };
 				reader.Options.TryHarder = true;
+				reader.Options.PossibleFormats = new[] {
+					BarcodeFormat.EAN_13, BarcodeFormat.EAN_8, BarcodeFormat.UPC_A, BarcodeFormat.UPC_E, BarcodeFormat.ITF, BarcodeFormat.CODABAR,
+					BarcodeFormat.CODE_39, BarcodeFormat.CODE_93, BarcodeFormat.CODE_128, BarcodeFormat.MSI, BarcodeFormat.RSS_14, BarcodeFormat.RSS_EXPANDED,
+					BarcodeFormat.QR_CODE, BarcodeFormat.DATA_MATRIX, BarcodeFormat.AZTEC, BarcodeFormat.PDF_417 };
 				return reader.Decode(padded);
 			}
 		}

@@ -35,7 +35,8 @@ namespace BarCode.Tests
 		[InlineData(SymbologyType.DataMatrix, "Hello, world", BarcodeFormat.DATA_MATRIX, "Hello, world")]
 		[InlineData(SymbologyType.Aztec, "Hello, world", BarcodeFormat.AZTEC, "Hello, world")]
 		[InlineData(SymbologyType.PDF417, "Hello, world", BarcodeFormat.PDF_417, "Hello, world")]
-		[InlineData(SymbologyType.GS1_DataBar_Omnidirectional, "(01)0001234567890", BarcodeFormat.RSS_14, "00012345678905")]
+		[InlineData(SymbologyType.GS1_DataBar_Omnidirectional, "(01)00012345678905", BarcodeFormat.RSS_14, "00012345678905")]
+		[InlineData(SymbologyType.GS1_DataBar_Expanded_Stacked, "(01)98898765432106(3202)012345(10)ABC-12/x", BarcodeFormat.RSS_EXPANDED, "(01)98898765432106(3202)012345(10)ABC-12/x")]
 		public void EncodesWhatAReaderReads(SymbologyType symbology, string value, BarcodeFormat format, string expected)
 		{
 			Result result = Render(symbology, value, symbology == SymbologyType.MSI);

@@ -86,5 +86,151 @@ namespace Watermarking.Tests
 				}
 			}
 		}
+
+		[Theory]
+		[InlineData(ResizeType.Pixels, 133, 100)]
+		[InlineData(ResizeType.Percentage, 200, 150)]
+		public void ResizeGivesTheSizeAskedInTheFormatAsked(ResizeType type, int width, int height)
+		{
+			using (TempDir dir = new TempDir())
+			{
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(dir.Image("in.png"));
+				w.OutputOptions.ImageFormat = OutputFormats.JPEG;
+				w.OutputOptions.FixOutputFileExtensionIfNeeded = true;
+				w.OutputOptions.Resize = true;
+				w.OutputOptions.ResizeType = type;
+				w.OutputOptions.ResizeWidthInPixels = 200;
+				w.OutputOptions.ResizeHeightInPixels = 100;
+				w.OutputOptions.ResizeFitWithin = FitWithin.WidthAndHeight;
+				w.OutputOptions.ResizePercentage = 50;
+				w.Execute();
+				using (Image b = Image.FromFile(dir.File("out/in.jpg")))
+				{
+					Assert.Equal(ImageFormat.Jpeg.Guid, b.RawFormat.Guid);
+					Assert.Equal(new Size(width, height), b.Size);
+				}
+			}
+		}
+
+		[Fact]
+		public void StampPresetDrawsItsBuiltInImage()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(dir.Image("in.png"));
+				Stamp stamp = new Stamp();
+				stamp.ImageFile = "[APPROVED]";
+				stamp.Placement = WatermarkPlacement.TopLeft;
+				w.AddWatermark(stamp);
+				w.Execute();
+				using (Bitmap b = new Bitmap(dir.File("out/in.png")))
+					Assert.True(Pixels.Reddish(b, new Rectangle(0, 0, 120, 60)) > 100);
+			}
+		}
+
+		[Fact]
+		public void GrayscaleEffectRemovesColour()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				string input = dir.File("red.png");
+				using (Bitmap b = new Bitmap(100, 80))
+				{
+					using (Graphics g = Graphics.FromImage(b))
+						g.Clear(Color.Red);
+					b.Save(input, ImageFormat.Png);
+				}
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(input);
+				w.OutputOptions.UseEffects = true;
+				w.OutputOptions.Effects = Effects.Grayscale;
+				w.Execute();
+				using (Bitmap b = new Bitmap(dir.File("out/red.png")))
+				{
+					Color c = b.GetPixel(5, 5);
+					Assert.True(Math.Abs(c.R - c.G) < 10 && Math.Abs(c.G - c.B) < 10, c.ToString());
+				}
+			}
+		}
+
+		[Theory]
+		[InlineData(FileExistsAction.Overwrite)]
+		[InlineData(FileExistsAction.Skip)]
+		[InlineData(FileExistsAction.Rename)]
+		[InlineData(FileExistsAction.Backup)]
+		public void ExistingOutputFollowsFileExistsPolicy(FileExistsAction action)
+		{
+			using (TempDir dir = new TempDir())
+			{
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(dir.Image("in.png"));
+				string output = dir.File("out/in.png");
+				File.WriteAllText(output, "old");
+				string asked = null;
+				w.FileExists += delegate (string fileName, ref FileExistsAction a) { asked = fileName; a = action; };
+				w.Execute();
+
+				Assert.Equal(output, asked);
+				string[] backups = Directory.GetDirectories(dir.File("out"), "~Backup_*");
+				switch (action)
+				{
+					case FileExistsAction.Overwrite:
+						Assert.NotEqual("old", File.ReadAllText(output));
+						break;
+					case FileExistsAction.Skip:
+						Assert.Equal("old", File.ReadAllText(output));
+						break;
+					case FileExistsAction.Rename:
+						Assert.Equal("old", File.ReadAllText(output));
+						Assert.True(File.Exists(dir.File("out/in(1).png")));
+						break;
+					case FileExistsAction.Backup:
+						Assert.NotEqual("old", File.ReadAllText(output));
+						Assert.Single(backups);
+						Assert.Equal("old", File.ReadAllText(Path.Combine(backups[0], "in.png")));
+						break;
+				}
+			}
+		}
+
+		[Fact]
+		public void BrokenInputIsReportedAndTheBatchGoesOn()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				string broken = dir.File("broken.png");
+				File.WriteAllText(broken, "not an image");
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(new InputImageFile(broken, null));
+				w.AddInputFile(dir.Image("good.png"));
+				string failed = null;
+				w.UserActionRequired += delegate (string fileName, Exception e, ref bool abort) { failed = fileName; };
+				w.Execute();
+				Assert.Equal(broken, failed);
+				Assert.True(File.Exists(dir.File("out/good.png")));
+			}
+		}
+
+		[Fact]
+		public void MacrosExpandFileNameAndCounter()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				InputImageFile file = new InputImageFile(dir.Image("photo.png", 64, 32), null);
+				string text = Macros.PreprocessText("{{filename}} {{counter[007]}}", file);
+				Assert.Equal("photo.png 007", text);
+			}
+		}
+
+		[Fact]
+		public void TextPresetWithoutTextIsInvalid()
+		{
+			string code;
+			Assert.False(new SimpleText("").IsValid(out code));
+			Assert.False(string.IsNullOrEmpty(code));
+			Assert.True(new SimpleText("x").IsValid(out code));
+		}
 	}
 }

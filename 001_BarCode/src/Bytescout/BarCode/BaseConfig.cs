@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Microsoft.Win32;
 using System.Reflection;
+using Bytescout.Watermarking.GUI;
 
 #endregion
 

@@ -62,14 +62,14 @@ namespace Bytescout.BarCode
 
             MainProperties mprops = MainProps[this.currentSymbology];
 
-			this.valueTextBox.Text = this.ReplaceCodesToMacros(mprops.Value);
+			this.valueTextBox.Text = ReplaceCodesToMacros(mprops.Value);
 			this.valueTextBox.AcceptsReturn = Barcode.Is2DSymblogy(this.currentSymbology);
 			this.valueTextBox.AcceptsTab = Barcode.Is2DSymblogy(this.currentSymbology);
 
 			this.showCaptionCheck.Checked = mprops.ShowCaption;
 			this.captionPositionCombo.SelectedIndex = (int)mprops.CaptionPosition;
 
-			this.additionalCaptionTextBox.Text = this.ReplaceCodesToMacros(mprops.AdditionalCaption);
+			this.additionalCaptionTextBox.Text = ReplaceCodesToMacros(mprops.AdditionalCaption);
 
 			this.additionalCaptionPositionCombo.SelectedIndex = (int)mprops.AdditionalCaptionPosition;
 
@@ -183,7 +183,7 @@ namespace Bytescout.BarCode
 
 		private void OnValueValidated(object sender, EventArgs e)
 		{
-			MainProps[this.currentSymbology].Value = this.ReplaceMacrosToCodes(this.valueTextBox.Text);
+			MainProps[this.currentSymbology].Value = ReplaceMacrosToCodes(this.valueTextBox.Text);
 			this.UpdatePreview();
 		}
 
@@ -194,7 +194,7 @@ namespace Bytescout.BarCode
                 e.Handled = true;
                 e.SuppressKeyPress = true;
 
-                MainProps[this.currentSymbology].Value = this.ReplaceMacrosToCodes(this.valueTextBox.Text);
+                MainProps[this.currentSymbology].Value = ReplaceMacrosToCodes(this.valueTextBox.Text);
                 this.UpdatePreview();
             }
         }
@@ -213,7 +213,7 @@ namespace Bytescout.BarCode
 
 		private void OnAdditionalCaptionValidated(object sender, EventArgs e)
 		{
-			MainProps[this.currentSymbology].AdditionalCaption = this.ReplaceMacrosToCodes(this.additionalCaptionTextBox.Text);
+			MainProps[this.currentSymbology].AdditionalCaption = ReplaceMacrosToCodes(this.additionalCaptionTextBox.Text);
 			this.UpdatePreview();
 		}
 
@@ -224,7 +224,7 @@ namespace Bytescout.BarCode
 				e.Handled = true;
 				e.SuppressKeyPress = true;
 
-				MainProps[this.currentSymbology].AdditionalCaption = this.ReplaceMacrosToCodes(this.additionalCaptionTextBox.Text);
+				MainProps[this.currentSymbology].AdditionalCaption = ReplaceMacrosToCodes(this.additionalCaptionTextBox.Text);
 				this.UpdatePreview();
 			}
 		}
@@ -406,7 +406,7 @@ namespace Bytescout.BarCode
 									  CaptionAlignment = mprops.CaptionAlignment,
 									  CaptionFont = mprops.CaptionFont,
 
-									  AdditionalCaption = this.ReplaceMacrosToCodes(mprops.AdditionalCaption),
+									  AdditionalCaption = ReplaceMacrosToCodes(mprops.AdditionalCaption),
 									  AdditionalCaptionPosition = mprops.AdditionalCaptionPosition,
 									  AdditionalCaptionAlignment = mprops.AdditionalCaptionAlignment,
 									  AdditionalCaptionFont = mprops.AdditionalCaptionFont,
@@ -658,7 +658,7 @@ namespace Bytescout.BarCode
 			using (SaveFileDialog fd = new SaveFileDialog())
 			{
 				fd.Filter = StringDecoder.Decode("", 60248);
-				fd.InitialDirectory = Cfg.LastSaveFolder;
+				fd.InitialDirectory = Config.LastSaveFolder;
 				fd.FileName = StringDecoder.Decode("", 58426);
 				
 				if (fd.ShowDialog() == DialogResult.OK)
@@ -675,7 +675,7 @@ namespace Bytescout.BarCode
                             this.previewPanel.Image.Save(fd.FileName, BarCodeFormatter.GetImageFormatFromPath(fd.FileName));
                         }
 
-						Cfg.LastSaveFolder = Path.GetDirectoryName(fd.FileName);
+						Config.LastSaveFolder = Path.GetDirectoryName(fd.FileName);
 					}
 					catch (Exception ex)
 					{

@@ -55,12 +55,12 @@ namespace Bytescout.MSCompoundFile
 				//construct fat
 				Fat = new SectorTable(BaseStream, Header);
 				//construct minifat
-				if (Header.FirstMinFATID != 0xFFFFFFFE)
+				if (Header.FirstMiniFatSector != 0xFFFFFFFE)
 				{
-					MiniFat = new FatTable(new BlockChainStream(BaseStream, Fat, Header.SectorSize, Header.FirstMinFATID));
+					MiniFat = new FatTable(new BlockChainStream(BaseStream, Fat, Header.SectorSize, Header.FirstMiniFatSector));
 				}
 				//construct directory storage
-				Directory = new DirectoryTree(BaseStream, Fat, Header.SectorSize, Header.FirstDirID);
+				Directory = new DirectoryTree(BaseStream, Fat, Header.SectorSize, Header.FirstDirectorySector);
 
 				//construct root storage
 				if (Directory.RootEntry.StartSector != uint.MaxValue && Directory.RootEntry.StreamSizeLow > 0)
@@ -90,13 +90,13 @@ namespace Bytescout.MSCompoundFile
 			output.Write(new byte[512], 0, 512);
 
 			Header = new CompoundFileHeader();
-			Directory.AllocateStreamSectors(ref MiniFat, Header.MinSectorCutoff, (ushort)Header.MinSectorSize);
+			Directory.AllocateStreamSectors(ref MiniFat, Header.MiniStreamCutoff, (ushort)Header.MiniSectorSize);
 			WriteDataSectors(output);
 			WriteFAT(output);
 
 			//write new header
 			output.Seek(0L, SeekOrigin.Begin);
-			output.Write(Header.Compose(), 0, 512);
+			output.Write(Header.ToBytes(), 0, 512);
 			output.Flush();
 
 			if (!(New.CanSeek && New.CanWrite))
@@ -134,8 +134,8 @@ namespace Bytescout.MSCompoundFile
 				DirectoryEntry entry = Directory.Entries[ii];
 				if (entry.ObjectType == StateKind.Stream && entry.content == null)
 				{
-					if (entry.StreamSizeLow < Header.MinSectorCutoff)
-						entry.content = new BlockChainStream(RootStreamBuffer, MiniFat, Header.MinSectorSize, entry.StartSector);
+					if (entry.StreamSizeLow < Header.MiniStreamCutoff)
+						entry.content = new BlockChainStream(RootStreamBuffer, MiniFat, Header.MiniSectorSize, entry.StartSector);
 					else
 						entry.content = new BlockChainStream(BaseStream, Fat, Header.SectorSize, entry.StartSector);
 
@@ -145,13 +145,13 @@ namespace Bytescout.MSCompoundFile
 				}
 			}
 
-			Directory.AllocateStreamSectors(ref MiniFat, Header.MinSectorCutoff, (ushort)Header.MinSectorSize);
+			Directory.AllocateStreamSectors(ref MiniFat, Header.MiniStreamCutoff, (ushort)Header.MiniSectorSize);
 			WriteDataSectors(output);
 			WriteFAT(output);
 
 			//write new header
 			output.Seek(0L, SeekOrigin.Begin);
-			output.Write(Header.Compose(), 0, 512);
+			output.Write(Header.ToBytes(), 0, 512);
 
 			if (!(astream.CanSeek && astream.CanWrite))
 			{
@@ -206,8 +206,8 @@ namespace Bytescout.MSCompoundFile
 				}
 
 				count = MathHelper.CeilingDivide(len, (int)Header.SectorSize);
-				Header.FirstMinFATID = (uint)sector;
-				Header.MinFATSectorCount = (uint)count;
+				Header.FirstMiniFatSector = (uint)sector;
+				Header.MiniFatSectorCount = (uint)count;
 				for (int jj = 0; jj < count - 1; jj++)
 					Fat.Add((uint)(sector + jj + 1));
 				Fat.Add(0xFFFFFFFE);
@@ -219,7 +219,7 @@ namespace Bytescout.MSCompoundFile
 			{
 				DirectoryEntry entry = Directory.Entries[ii];
 				if (entry.ObjectType == StateKind.Stream && entry.content != null
-					&& entry.content.Length >= Header.MinSectorCutoff)
+					&& entry.content.Length >= Header.MiniStreamCutoff)
 				{
 					int size = entry.content.Length;
 					output.Write(entry.content.ReadAllData(), 0, size);
@@ -263,7 +263,7 @@ namespace Bytescout.MSCompoundFile
 				Fat.Add((uint)(sector + jj + 1));
 			Fat.Add(0xFFFFFFFE);
 
-			Header.FirstDirID = (uint)sector;
+			Header.FirstDirectorySector = (uint)sector;
 		}
 
 		private void WriteFAT(Stream output)
@@ -303,7 +303,7 @@ namespace Bytescout.MSCompoundFile
 				output.Write(fatBytes, 0, fatBytes.Length);
 
 				for (int ii = 0; ii < 109; ii++)
-					Header.SetDIFATEntry(ii, (uint)(firstFatSector + ii));
+					Header.SetDifat(ii, (uint)(firstFatSector + ii));
 
 				if (fatBytes.Length % Header.SectorSize != 0)
 				{
@@ -339,8 +339,8 @@ namespace Bytescout.MSCompoundFile
 					}
 				}
 
-				Header.FirstDIFAT = (uint)firstDifatSector;
-				Header.DIFATSectorCount = (uint)difatSectors;
+				Header.FirstDifatSector = (uint)firstDifatSector;
+				Header.DifatSectorCount = (uint)difatSectors;
 			}
 			else
 			{
@@ -348,7 +348,7 @@ namespace Bytescout.MSCompoundFile
 				output.Write(fatBytes, 0, fatBytes.Length);
 
 				for (int ii = 0; ii < fatSectors; ii++)
-					Header.SetDIFATEntry(ii, (uint)(firstFatSector + ii));
+					Header.SetDifat(ii, (uint)(firstFatSector + ii));
 
 				if (fatBytes.Length % Header.SectorSize != 0)
 				{
@@ -359,7 +359,7 @@ namespace Bytescout.MSCompoundFile
 				}
 			}
 
-			Header.FATSectorCount = (uint)fatSectors;
+			Header.FatSectorCount = (uint)fatSectors;
 		}
 	}
 }

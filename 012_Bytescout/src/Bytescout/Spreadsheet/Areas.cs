@@ -34,6 +34,14 @@ namespace Bytescout.Spreadsheet
 		#endregion Properties
 
 		/// <summary>
+		/// Enumerates the ranges of the collection.
+		/// </summary>
+		public IEnumerator GetEnumerator()
+		{
+			return presetRanges.GetEnumerator();
+		}
+
+		/// <summary>
 		/// Add a range into the collection.
 		/// </summary>
 		/// <param name="r">The range to add.</param>

@@ -55,7 +55,7 @@ namespace Bytescout.Spreadsheet
 			set
 			{
 				d_color = value;
-				o_colorIndex = XLSPallette.GetColorIndex(value);
+				o_colorIndex = XLSPallette.Index(value);
 			}
 		}
 
@@ -79,20 +79,20 @@ namespace Bytescout.Spreadsheet
 					
 					case 58:
 						o_colorIndex = 57;
-						d_color = Bytescout.Spreadsheet.Constants.XLSPallette.GetColorFromIndex(57);
+						d_color = Bytescout.Spreadsheet.Constants.XLSPallette.Colour(57);
 						break;
 
 					default:
 				
 						if (value > 60) 
-							throw new Bytescout.Spreadsheet.SpreadsheetChartException(String.Format(Bytescout.Spreadsheet.ErrorMessages.InvalidPropertyValue, value.ToString(), StringDecoder.Decode(XorHelper.XorString("", 58063), 60994)));
+							throw new Bytescout.Spreadsheet.SpreadsheetChartException(String.Format(ErrorMessages.InvalidPropertyValue, value.ToString(), StringDecoder.Decode(XorHelper.XorString("", 58063), 60994)));
 						else
 							o_colorIndex = value;
 
 						//
 						// Fetches the closest palette Color...
 						//
-						this.d_color = Bytescout.Spreadsheet.Constants.XLSPallette.GetColorFromIndex(value);
+						this.d_color = Bytescout.Spreadsheet.Constants.XLSPallette.ColorFromShortIndex(value);
 			
 						break;
 				}
@@ -116,7 +116,7 @@ namespace Bytescout.Spreadsheet
 				{
 					case BorderLineStyle.Double :
 					case BorderLineStyle.SlantDashDot :
-						throw new Bytescout.Spreadsheet.SpreadsheetChartException(String.Format(Bytescout.Spreadsheet.ErrorMessages.InvalidPropertyValue, value.ToString(), StringDecoder.Decode(XorHelper.XorString("", 58171), 62091)));
+						throw new Bytescout.Spreadsheet.SpreadsheetChartException(String.Format(ErrorMessages.InvalidPropertyValue, value.ToString(), StringDecoder.Decode(XorHelper.XorString("", 58171), 62091)));
 					default:
 						d_lineStyle = value;
 						break;

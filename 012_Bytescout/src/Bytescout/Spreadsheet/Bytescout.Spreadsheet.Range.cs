@@ -33,7 +33,7 @@ namespace Bytescout.Spreadsheet
 
 			document = sheet;
 			CellRangeList tempRanges = ConvertRange(A1Reference);
-			if (tempRanges.igh == 0)
+			if (tempRanges.Count == 0)
 				throw new Exception();
 
 			Bytescout.Spreadsheet.BaseClasses.CellRangeAddress tempRange = FixMergedRange(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(tempRanges[0].FirstRow, tempRanges[0].LastRow, tempRanges[0].FirstColumn, tempRanges[0].LastColumn), sheet);
@@ -46,7 +46,7 @@ namespace Bytescout.Spreadsheet
 			// instance of Range is added to Area collection
 			areas.AddArea(this);
 
-			for (int i = 1; i < tempRanges.igh; i++)
+			for (int i = 1; i < tempRanges.Count; i++)
 				areas.AddArea(new Range(tempRanges[i].FirstRow, tempRanges[i].LastRow, tempRanges[i].FirstColumn, tempRanges[i].LastColumn, sheet));
 		}
 
@@ -307,15 +307,15 @@ namespace Bytescout.Spreadsheet
 				}
 			}
 
-			for (int i = document.bfd.ibp - 1; i >= 0; i--)
+			for (int i = document.mergeRegions.Count - 1; i >= 0; i--)
 			{
-				Bytescout.Spreadsheet.BaseClasses.CellRangeAddress currRange = document.bfd[i];
+				Bytescout.Spreadsheet.BaseClasses.CellRangeAddress currRange = document.mergeRegions[i];
 					
 				if (!(firstColumn > currRange.LastColumn || currRange.FirstColumn > lastColumn || firstRow > currRange.LastRow || currRange.FirstRow > lastRow) &&
 					(firstColumn <= currRange.FirstColumn && lastColumn >= currRange.LastColumn && firstRow <= currRange.FirstRow && lastRow >= currRange.LastRow))
-					document.bfd.blf(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(currRange.FirstRow + rowOffset, currRange.LastRow + rowOffset, currRange.FirstColumn + colOffset, currRange.LastColumn + colOffset));
+					document.mergeRegions.Add(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(currRange.FirstRow + rowOffset, currRange.LastRow + rowOffset, currRange.FirstColumn + colOffset, currRange.LastColumn + colOffset));
 			}
-			document.ber = true;
+			document.usedRangeStale = true;
 		}
 
 		public void CopyInto(string A1Ref)			
@@ -364,8 +364,8 @@ namespace Bytescout.Spreadsheet
 						for (int k = startCol; k <= endCol; k++)
 						{
 							if (row[k].Value != null ||
-								row[k].cellFont != document.bey.DefaultFont ||
-								row[k].extFormat != document.bey.bbu[0])
+								row[k].cellFont != document.parentWorkbook.DefaultFont ||
+								row[k].extFormat != document.parentWorkbook.formats[0])
 
 								return true;
 						}
@@ -456,7 +456,7 @@ namespace Bytescout.Spreadsheet
 		{
 			set
 			{
-				ExtendedFormat xf = document.bey.bbu.den(value);
+				ExtendedFormat xf = document.parentWorkbook.formats.GetOrAdd(value);
 
 				//Then set XF of per cell
 				foreach (Bytescout.Spreadsheet.Range r in this.Areas)
@@ -905,14 +905,14 @@ namespace Bytescout.Spreadsheet
 
 				MergedIndexList colDeleteRanges = new MergedIndexList();
 
-                for (ushort j = 0; j < document.bfd.ibp; j++)
+                for (ushort j = 0; j < document.mergeRegions.Count; j++)
 				{
-					Bytescout.Spreadsheet.BaseClasses.CellRangeAddress r = document.bfd[j];
+					Bytescout.Spreadsheet.BaseClasses.CellRangeAddress r = document.mergeRegions[j];
 					if (currRange.firstColumn > r.LastColumn || r.FirstColumn > currRange.lastColumn || currRange.firstRow > r.LastRow || r.FirstRow > currRange.lastRow)
 						continue;
 
 					if ((currRange.firstColumn <= r.FirstColumn) && (currRange.lastColumn >= r.LastColumn) && (currRange.firstRow <= r.FirstRow) && (currRange.lastRow >= r.LastRow))
-						colDeleteRanges.djv(j);
+						colDeleteRanges.Add(j);
 					else
 						throw new SpreadsheetException(StringDecoder.Decode(XorHelper.XorString("ƹƎƎƓƎǜƓƚǜƑƙƎƛƕƒƛǜƓƚǜƟƙƐƐƏ", 62123), 62295));
 				}
@@ -931,26 +931,26 @@ namespace Bytescout.Spreadsheet
 				for (int j = currRange.firstColumn + 1; j <= currRange.lastColumn; j++)
 				{
 					document.Cell(currRange.firstRow, j).Clear();
-					document.Cell(currRange.firstRow, j).cellFont = document.bey.bbt[0];
-					document.Cell(currRange.firstRow, j).extFormat = document.bey.bbu[0];
+					document.Cell(currRange.firstRow, j).cellFont = document.parentWorkbook.fonts[0];
+					document.Cell(currRange.firstRow, j).extFormat = document.parentWorkbook.formats[0];
 				}
 
 				for (int j = currRange.firstRow + 1; j <= currRange.lastRow; j++)
 					for (int k = currRange.firstColumn; k <= currRange.lastColumn; k++)
 					{
 						document.Cell(j, k).Clear();
-						document.Cell(j, k).cellFont = document.bey.bbt[0];
-						document.Cell(j, k).extFormat = document.bey.bbu[0];
+						document.Cell(j, k).cellFont = document.parentWorkbook.fonts[0];
+						document.Cell(j, k).extFormat = document.parentWorkbook.formats[0];
 					}
 
-				if (colDeleteRanges.iid == 0)
-                    document.bfd.blf(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress((ushort)currRange.firstRow, (ushort)currRange.lastRow, (ushort)currRange.firstColumn, (ushort)currRange.lastColumn));
+				if (colDeleteRanges.Count == 0)
+                    document.mergeRegions.Add(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress((ushort)currRange.firstRow, (ushort)currRange.lastRow, (ushort)currRange.firstColumn, (ushort)currRange.lastColumn));
 				else
 				{
-                    document.bfd[colDeleteRanges[0]] = new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress((ushort)currRange.firstRow, (ushort)currRange.lastRow, (ushort)currRange.firstColumn, (ushort)currRange.lastColumn);
+                    document.mergeRegions[colDeleteRanges[0]] = new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress((ushort)currRange.firstRow, (ushort)currRange.lastRow, (ushort)currRange.firstColumn, (ushort)currRange.lastColumn);
 
-					for (int j = colDeleteRanges.iid - 1; j > 0; j--)
-                        document.bfd.blg(colDeleteRanges[j]);
+					for (int j = colDeleteRanges.Count - 1; j > 0; j--)
+                        document.mergeRegions.RemoveAt(colDeleteRanges[j]);
 				}
 			}
 		}
@@ -958,9 +958,9 @@ namespace Bytescout.Spreadsheet
         public void UnMerge()
         {
             MergedIndexList colDeleteRanges = new MergedIndexList();
-            for (ushort i = 0; i < document.bfd.ibp; i++)
+            for (ushort i = 0; i < document.mergeRegions.Count; i++)
             {
-                Bytescout.Spreadsheet.BaseClasses.CellRangeAddress currRange = document.bfd[i];
+                Bytescout.Spreadsheet.BaseClasses.CellRangeAddress currRange = document.mergeRegions[i];
 
                 for (int j = 0; j < this.Areas.Count; j++)
                 {
@@ -969,15 +969,15 @@ namespace Bytescout.Spreadsheet
                         continue;
 
                     if ((r.firstColumn <= currRange.FirstColumn) && (r.lastColumn >= currRange.LastColumn) && (r.firstRow <= currRange.FirstRow) && (r.lastRow >= currRange.LastRow))
-                        colDeleteRanges.djv(i);
+                        colDeleteRanges.Add(i);
                     else
                         throw new SpreadsheetException(StringDecoder.Decode(XorHelper.XorString("ƹƎƎƓƎǜƓƚǜƑƙƎƛƕƒƛǜƓƚǜƟƙƐƐƏ", 62123), 62295));
                 }
             }
 
-            if (colDeleteRanges.iid > 0)
-                for (int i = colDeleteRanges.iid - 1; i >= 0; i--)
-                    document.bfd.blg(colDeleteRanges[i]);
+            if (colDeleteRanges.Count > 0)
+                for (int i = colDeleteRanges.Count - 1; i >= 0; i--)
+                    document.mergeRegions.RemoveAt(colDeleteRanges[i]);
         }
 
 		public string NumberFormatString
@@ -1053,7 +1053,7 @@ namespace Bytescout.Spreadsheet
             Bytescout.Spreadsheet.Constants.SortOrientation tempOrientation = Orientation;
             switch (tempOrientation)
             {
-			    case Bytescout.Spreadsheet.Constants.SortOrientation.TOP_TO_BOTTOM:
+			    case Bytescout.Spreadsheet.Constants.SortOrientation.SortColumns:
 				    {
 					    int keyColumn = -1;
 					
@@ -1069,7 +1069,7 @@ namespace Bytescout.Spreadsheet
 
 					    break;
 				    }
-			    case Bytescout.Spreadsheet.Constants.SortOrientation.LEFT_TO_RIGHT:
+			    case Bytescout.Spreadsheet.Constants.SortOrientation.SortRows:
 			    default:
 				    {		
 					    int keyRow = -1;
@@ -1108,7 +1108,7 @@ namespace Bytescout.Spreadsheet
             Bytescout.Spreadsheet.Constants.SortOrientation tempOrientation = Orientation;
             switch (tempOrientation)
             {
-			    case Bytescout.Spreadsheet.Constants.SortOrientation.TOP_TO_BOTTOM:
+			    case Bytescout.Spreadsheet.Constants.SortOrientation.SortColumns:
 				    {
 					    int keyColumn1 = -1;
 					    int keyColumn2 = -1;
@@ -1136,7 +1136,7 @@ namespace Bytescout.Spreadsheet
 				
 					    break;
 				    }
-			    case Bytescout.Spreadsheet.Constants.SortOrientation.LEFT_TO_RIGHT:
+			    case Bytescout.Spreadsheet.Constants.SortOrientation.SortRows:
 			    default:
 				    {
 					    int keyRow1 = -1;
@@ -1175,9 +1175,9 @@ namespace Bytescout.Spreadsheet
 			CellRangeList resRanges = new CellRangeList();
 
 			//Calculate intersection of both the lists
-			for (int i = 0; i < rangesFirstArray.igh; i++)
+			for (int i = 0; i < rangesFirstArray.Count; i++)
 			{
-				for(int j = 0; j < rangesSecondArray.igh; j++)
+				for(int j = 0; j < rangesSecondArray.Count; j++)
 				{
 					if(!(	rangesFirstArray[i].FirstColumn > rangesSecondArray[j].LastColumn || rangesFirstArray[i].LastColumn < rangesSecondArray[j].FirstColumn || 
 							rangesFirstArray[i].FirstRow > rangesSecondArray[j].LastRow || rangesFirstArray[i].LastRow < rangesSecondArray[j].FirstRow))
@@ -1188,7 +1188,7 @@ namespace Bytescout.Spreadsheet
 						int lastColumn = rangesFirstArray[i].LastColumn < rangesSecondArray[j].LastColumn ? rangesFirstArray[i].LastColumn:rangesSecondArray[j].LastColumn;
 
 						Bytescout.Spreadsheet.Structures.CellsRange tempRange = new Bytescout.Spreadsheet.Structures.CellsRange(firstRow, lastRow, firstColumn, lastColumn);
-						resRanges.dcw(tempRange);
+						resRanges.Add(tempRange);
 					}
 				}
 			}
@@ -1200,8 +1200,8 @@ namespace Bytescout.Spreadsheet
 			CellRangeList unitedArrayTemp, 
 			CellRangeList rangesArrayTemp)
 		{
-			for (int i = 0; i < rangesArrayTemp.igh; i++)
-				unitedArrayTemp.dcw(rangesArrayTemp[i]);
+			for (int i = 0; i < rangesArrayTemp.Count; i++)
+				unitedArrayTemp.Add(rangesArrayTemp[i]);
 
 			return unitedArrayTemp;
 		}
@@ -1209,7 +1209,7 @@ namespace Bytescout.Spreadsheet
 		private static void AddStringToUnionStack(Stack rangesStack, System.Text.StringBuilder temprange)
 		{
 			CellRangeList tempRanges = new CellRangeList();
-			tempRanges.dcw(new Bytescout.Spreadsheet.Structures.CellsRange(temprange.ToString()));
+			tempRanges.Add(new Bytescout.Spreadsheet.Structures.CellsRange(temprange.ToString()));
 
 			rangesStack.Push(tempRanges);
 		}
@@ -1405,8 +1405,8 @@ namespace Bytescout.Spreadsheet
 			
 			CellRangeList res = (CellRangeList)rangesStack.Pop();
 			CellRangeList result = new CellRangeList();
-			for(int j = res.igh - 1; j >= 0;j--)
-				result.dcw(res[j]);
+			for(int j = res.Count - 1; j >= 0;j--)
+				result.Add(res[j]);
 
 			return result;
 		}
@@ -1415,9 +1415,9 @@ namespace Bytescout.Spreadsheet
 		{
 			Bytescout.Spreadsheet.BaseClasses.CellRangeAddress resultRange = range;
 			
-            for (ushort i = 0; i < sheet.bfd.ibp; i++)
+            for (ushort i = 0; i < sheet.mergeRegions.Count; i++)
 			{
-				Bytescout.Spreadsheet.BaseClasses.CellRangeAddress tempRange = sheet.bfd[i];
+				Bytescout.Spreadsheet.BaseClasses.CellRangeAddress tempRange = sheet.mergeRegions[i];
 				//Merged ranges that do not touch the range
 				if (range.FirstColumn > tempRange.LastColumn || tempRange.FirstColumn > range.LastColumn || range.FirstRow > tempRange.LastRow || tempRange.FirstRow > range.LastRow)
 					continue;
@@ -1426,7 +1426,7 @@ namespace Bytescout.Spreadsheet
 					continue;
 				//Ranges that overlap the merged cells
 				else
-					switch(sheet.bey.bbp)
+					switch(sheet.parentWorkbook.RangeSelectionMethod2)
 					{
 						case CellsSelectionMethod.ExcelLikeExtendToMergedCellsIfAny:
 							Bytescout.Spreadsheet.BaseClasses.CellRangeAddress tempRange1 = new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(range.FirstRow, range.LastRow, range.FirstColumn, range.LastColumn);

@@ -44,8 +44,8 @@ namespace Bytescout.Spreadsheet
         internal Cell(Worksheet InputOwner, int InputRow, int InputCol)
         {
             this.worksheet = InputOwner;
-            this.cellFont = InputOwner.bey.fonts[0];
-            this.extFormat = InputOwner.bey.formats[0];
+            this.cellFont = InputOwner.parentWorkbook.fonts[0];
+            this.extFormat = InputOwner.parentWorkbook.formats[0];
             this.bDispossee = false;
             this.NumericValue = double.NaN;
             this.row = InputRow;
@@ -61,7 +61,7 @@ namespace Bytescout.Spreadsheet
             {
                 return;
             }
-            for (int i = 0; i < this.DependentCells.iga; i++)
+            for (int i = 0; i < this.DependentCells.Count; i++)
             {
                 this.DependentCells[i].ResetDependents();
             }
@@ -162,7 +162,7 @@ namespace Bytescout.Spreadsheet
                 {
                     // translate the OADate where needed according to the types of internal formats
                     double d = ((DateTime)objInput).ToOADate();
-                    if (this.worksheet.bey.isProtectedFromEdit)
+                    if (this.worksheet.parentWorkbook.isProtectedFromEdit)
                     {
                         d = d - 1462;
                     }
@@ -210,13 +210,13 @@ namespace Bytescout.Spreadsheet
         /// <param name="input"></param>
         private void ValueBackgroundRead(string input)
         {
-            if (worksheet.bey.spreadsheet.Options.ThrowExceptionsOnFormatLimits)
+            if (worksheet.parentWorkbook.spreadsheet.Options.ThrowExceptionsOnFormatLimits)
             {
-                if (input.Length > (long)this.worksheet.bey.spreadsheet.Options.MaxStringLengthAllowedPerCell)
+                if (input.Length > (long)this.worksheet.parentWorkbook.spreadsheet.Options.MaxStringLengthAllowedPerCell)
                 {
                     throw new SpreadsheetProtectionXLSSheetLimitationsException(
                         string.Format(ErrorMessages.ciz,
-                                      worksheet.bey.spreadsheet.Options.MaxStringLengthAllowedPerCell
+                                      worksheet.parentWorkbook.spreadsheet.Options.MaxStringLengthAllowedPerCell
                                    ));
                 }
             }
@@ -229,14 +229,14 @@ namespace Bytescout.Spreadsheet
             {
                 if (this.extFormat.IsCellFormat == false)
                 {
-                    this.extFormat = this.worksheet.bey.formats.den(new ExtendedFormat(this.extFormat, true));
+                    this.extFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(this.extFormat, true));
                 }
                 this.stringValue = input.Substring(1);
                 return;
             }
             if (this.extFormat.IsCellFormat)
             {
-                this.extFormat = this.worksheet.bey.formats.den(new ExtendedFormat(this.extFormat, false));
+                this.extFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(this.extFormat, false));
             }
             this.stringValue = input;
         }
@@ -253,13 +253,13 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         private void ValueBackWrite()
         {
-            if (!this.worksheet.bey.AutoCalculation)
+            if (!this.worksheet.parentWorkbook.AutoCalculation)
             {
                 return;
             }
             if (this.DependentCells != null)
             {
-                for (int i = 0; i < this.DependentCells.iga; i++)
+                for (int i = 0; i < this.DependentCells.Count; i++)
                 {
                     Cell Ref1 = this.DependentCells[i];
                     Ref1.Calculate();
@@ -267,24 +267,24 @@ namespace Bytescout.Spreadsheet
             }
             if (this.nameRefs != null)
             {
-                for (int i_1 = 0; i_1 < this.nameRefs.ihd; i_1++)
+                for (int i_1 = 0; i_1 < this.nameRefs.Count; i_1++)
                 {
-                    this.worksheet.bey.Names[this.nameRefs[i_1]].ant();
+                    this.worksheet.parentWorkbook.Names[this.nameRefs[i_1]].CalculateAll();
                 }
             }
             if (this.worksheet.Rows[this.row].cellBuffer != null)
             {
-                for (int i_2 = 0; i_2 < this.worksheet.Rows[this.row].cellBuffer.iga; i_2++)
+                for (int i_2 = 0; i_2 < this.worksheet.Rows[this.row].cellBuffer.Count; i_2++)
                 {
                     this.worksheet.Rows[this.row].cellBuffer[i_2].Calculate();
                 }
             }
 
-            if (this.worksheet.Columns[this.column].akg != null)
+            if (this.worksheet.Columns[this.column].StyleRecord != null)
             {
-                for (int i_2 = 0; i_2 < this.worksheet.Columns[this.column].akg.iga; i_2++)
+                for (int i_2 = 0; i_2 < this.worksheet.Columns[this.column].StyleRecord.Count; i_2++)
                 {
-                    this.worksheet.Columns[this.column].akg[i_2].Calculate();
+                    this.worksheet.Columns[this.column].StyleRecord[i_2].Calculate();
                 }
             }
         }
@@ -318,14 +318,14 @@ namespace Bytescout.Spreadsheet
         }
         private void CheckForFirstWriteProtection()
         {
-            if (this.worksheet.bee == 1 && this.Locked && !worksheet.bgv(row, column))
+            if (this.worksheet.protectionFlag == 1 && this.Locked && !worksheet.IsCellInStyleRange(row, column))
             {
                 throw new SpreadsheetProtectionException(ErrorMessages.civ);
             }
         }
         private void CheckFosSecondWriteProtection()
         {
-            if (this.worksheet.bee == 1 && ((ushort)this.worksheet.beg & 4) != 4)
+            if (this.worksheet.protectionFlag == 1 && ((ushort)this.worksheet.protectionOptions & 4) != 4)
             {
                 throw new SpreadsheetProtectionException(ErrorMessages.civ);
             }
@@ -350,8 +350,8 @@ namespace Bytescout.Spreadsheet
             this.NumericValue = double.NaN;
             this.stringValue = null;
             this.cellKind = CellType.BLANK;
-            this.cellFont = worksheet.bey.fonts[0];
-            this.extFormat = worksheet.bey.formats[0];
+            this.cellFont = worksheet.parentWorkbook.fonts[0];
+            this.extFormat = worksheet.parentWorkbook.formats[0];
         }
         /// <summary>
         /// Value as string like in excel displays
@@ -369,15 +369,15 @@ namespace Bytescout.Spreadsheet
                             case 1: return (NumericValue == 1).ToString().ToUpper();
                             case 2: return ErrorText.cgt(errorCode);
                             case 3: return "";
-                            default: return NumberFormatter.dyj((object)NumericValue, NumberFormatString, worksheet.bey.isProtectedFromEdit, worksheet.bey.Locale);
+                            default: return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                         }
                     case CellType.NUMBER:
-                        return NumberFormatter.dyj((object)NumericValue, NumberFormatString, worksheet.bey.isProtectedFromEdit, worksheet.bey.Locale);
+                        return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                     case CellType.BOOLERR:
                         if (errorCode != 255) { return stringValue; }
                         return (NumericValue == 1).ToString().ToUpper();
                     case CellType.RK:
-                        return NumberFormatter.dyj((object)NumericValue, NumberFormatString, worksheet.bey.isProtectedFromEdit, worksheet.bey.Locale);
+                        return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                     default:
                         if (stringValue == null) { return ""; }
                         return stringValue;
@@ -557,7 +557,7 @@ namespace Bytescout.Spreadsheet
                     (cellKind == CellType.FORMULA && valueTypeCode == 5)
                     )
                 {
-                    if (worksheet.bey.isProtectedFromEdit) { return DateTime.FromOADate(NumericValue + 1462); }
+                    if (worksheet.parentWorkbook.isProtectedFromEdit) { return DateTime.FromOADate(NumericValue + 1462); }
                     if (NumericValue < 60) { return DateTime.FromOADate(NumericValue + 1); }
                     return DateTime.FromOADate(NumericValue);
                 }
@@ -574,7 +574,7 @@ namespace Bytescout.Spreadsheet
             {
                 // read the OADate and translate it where needed
                 double val = value.ToOADate();
-                if (worksheet.bey.isProtectedFromEdit)
+                if (worksheet.parentWorkbook.isProtectedFromEdit)
                 {
                     val -= 1462;
                 }
@@ -655,9 +655,9 @@ namespace Bytescout.Spreadsheet
                     ReferenceIndexPtg reference = (ReferenceIndexPtg)(object)BiffRecord.Create(formulaBytes, RPNLen);
                     uint TrueRow = reference.FirstValue;
                     uint TrueCol = reference.SecondValue;
-                    if (worksheet.bfb.dfm(TrueRow.ToString() + " " + TrueCol.ToString()))
+                    if (worksheet.rowFormats.ContainsKey(TrueRow.ToString() + " " + TrueCol.ToString()))
                     {
-                        return worksheet.bfb[TrueRow.ToString() + " " + TrueCol.ToString()];
+                        return worksheet.rowFormats[TrueRow.ToString() + " " + TrueCol.ToString()];
                     }
                 }
                 return null;
@@ -697,9 +697,9 @@ namespace Bytescout.Spreadsheet
                 {
                     NativeFormula = ((byte[])(formulaBytes.Clone()));
                 }
-                formulaBytes = FormulaCompiler.CompileFormula(value.Substring(1), worksheet.bey);
+                formulaBytes = FormulaCompiler.CompileFormula(value.Substring(1), worksheet.parentWorkbook);
                 cellKind = CellType.FORMULA;
-                if (worksheet.bey.AutoCalculation)
+                if (worksheet.parentWorkbook.AutoCalculation)
                 {
                     Calculate();
                 }
@@ -717,8 +717,8 @@ namespace Bytescout.Spreadsheet
         /// <param name="b"></param>
         internal void UpdateFormulaReferences(byte[] device, byte[] b)
         {
-            if (!worksheet.bey.CalculationPending) { return; }
-            Workbook CallerWorkbook = worksheet.bey;
+            if (!worksheet.parentWorkbook.CalculationPending) { return; }
+            Workbook CallerWorkbook = worksheet.parentWorkbook;
             Worksheet CallerOwnerWorksheet = worksheet;
             CellCollection ListOfCells;
             IndexList ListOfNames;
@@ -728,72 +728,72 @@ namespace Bytescout.Spreadsheet
             if (device != null)
             {
                 FormulaCompiler.CollectReferences(device, CallerWorkbook, CallerOwnerWorksheet, out ListOfCells, out ListOfNames, out ListOfRows, out ListOfColumns);
-                for (int i = 0; i < ListOfCells.iga; i++)
+                for (int i = 0; i < ListOfCells.Count; i++)
                 {
                     if (ListOfCells[i].DependentCells != null)
                     {
-                        ListOfCells[i].DependentCells.dbv(this);
+                        ListOfCells[i].DependentCells.RemoveByPosition(this);
                     }
                 }
-                for (int i = 0; i < ListOfNames.ihd; i++)
+                for (int i = 0; i < ListOfNames.Count; i++)
                 {
-                    if (CallerWorkbook.Names[ListOfNames[i]].amj != null)
+                    if (CallerWorkbook.Names[ListOfNames[i]].formulas != null)
                     {
-                        CallerWorkbook.Names[ListOfNames[i]].amj.dbv(this);
+                        CallerWorkbook.Names[ListOfNames[i]].formulas.RemoveByPosition(this);
                     }
                 }
-                for (int i = 0; i < ListOfRows.ihl; i++)
+                for (int i = 0; i < ListOfRows.Count; i++)
                 {
                     if (ListOfRows[i].cellBuffer != null)
                     {
-                        ListOfRows[i].cellBuffer.dbv(this);
+                        ListOfRows[i].cellBuffer.RemoveByPosition(this);
                     }
                 }
-                for (int i = 0; i < ListOfColumns.igj; i++)
+                for (int i = 0; i < ListOfColumns.Count; i++)
                 {
-                    if (ListOfColumns[i].akg != null)
+                    if (ListOfColumns[i].StyleRecord != null)
                     {
-                        ListOfColumns[i].akg.dbv(this);
+                        ListOfColumns[i].StyleRecord.RemoveByPosition(this);
                     }
                 }
             }
 
             FormulaCompiler.CollectReferences(b, CallerWorkbook, CallerOwnerWorksheet, out ListOfCells, out ListOfNames, out ListOfRows, out ListOfColumns);
 
-            for (int i = 0; i < ListOfCells.iga; i++)
+            for (int i = 0; i < ListOfCells.Count; i++)
             {
                 if (ListOfCells[i].DependentCells == null)
                 {
                     ListOfCells[i].DependentCells = new CellCollection();
                 }
-                ListOfCells[i].DependentCells.dbq(this);
+                ListOfCells[i].DependentCells.AddUnique(this);
             }
 
-            for (int i = 0; i < ListOfNames.ihd; i++)
+            for (int i = 0; i < ListOfNames.Count; i++)
             {
-                if (CallerWorkbook.Names[ListOfNames[i]].amj == null)
+                if (CallerWorkbook.Names[ListOfNames[i]].formulas == null)
                 {
-                    CallerWorkbook.Names[ListOfNames[i]].amj = new CellCollection();
+                    CallerWorkbook.Names[ListOfNames[i]].formulas = new CellCollection();
                 }
-                CallerWorkbook.Names[ListOfNames[i]].amj.dbq(this);
+                CallerWorkbook.Names[ListOfNames[i]].formulas.AddUnique(this);
             }
 
-            for (int i = 0; i < ListOfRows.ihl; i++)
+            for (int i = 0; i < ListOfRows.Count; i++)
             {
                 if (ListOfRows[i].cellBuffer == null)
                 {
                     ListOfRows[i].cellBuffer = new CellCollection();
                 }
-                ListOfRows[i].cellBuffer.dbq(this);
+                ListOfRows[i].cellBuffer.AddUnique(this);
             }
 
-            for (int i = 0; i < ListOfColumns.igj; i++)
+            for (int i = 0; i < ListOfColumns.Count; i++)
             {
-                if (ListOfColumns[i].akg == null)
+                if (ListOfColumns[i].StyleRecord == null)
                 {
-                    ListOfColumns[i].akg = new CellCollection();
+                    ListOfColumns[i].StyleRecord = new CellCollection();
                 }
-                ListOfColumns[i].akg.dbq(this);
+                ListOfColumns[i].StyleRecord.AddUnique(this);
             }
         }
         /// <summary>
@@ -873,31 +873,31 @@ namespace Bytescout.Spreadsheet
                         this.NumericValue = double.NaN;
                         valueTypeCode = 0;
                     }
-                    if (worksheet.bey.AutoCalculation)
+                    if (worksheet.parentWorkbook.AutoCalculation)
                     {
                         if (DependentCells != null)
                         {
                             bool firstreset = false;
-                            if (worksheet.bey.IterativeCalculation == false)
+                            if (worksheet.parentWorkbook.IterativeCalculation == false)
                             {
                                 ResetDependents();
-                                worksheet.bey.IterativeCalculation = true;
+                                worksheet.parentWorkbook.IterativeCalculation = true;
                                 firstreset = true;
                             }
                             CalculateRecursive += 1;
                             if (CalculateRecursive > 10) { return; }
-                            for (int i = 0; i < DependentCells.iga; i++)
+                            for (int i = 0; i < DependentCells.Count; i++)
                             {
                                 DependentCells[i].Calculate();
                             }
-                            if (firstreset == true) { worksheet.bey.IterativeCalculation = false; }
+                            if (firstreset == true) { worksheet.parentWorkbook.IterativeCalculation = false; }
                         }
                     }
 
                 }
                 catch (FuncNotSupportedException)
                 {
-                    if (worksheet.bey.spreadsheet.Options.ThrowExceptionOnUnsupportedFormula)
+                    if (worksheet.parentWorkbook.spreadsheet.Options.ThrowExceptionOnUnsupportedFormula)
                     {
                         throw;
                     }
@@ -930,7 +930,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 this.CheckFosSecondWriteProtection();
-                this.cellFont = worksheet.bey.fonts.hgw(new SpreadsheetFont(value, cellFont));
+                this.cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(value, cellFont));
             }
         }
         /// <summary>
@@ -963,7 +963,7 @@ namespace Bytescout.Spreadsheet
                 validStyleFont |= FontStyle.Underline;
                 underlineStyle = FontUnderlineStyle.Single;
             }
-            cellFont = worksheet.bey.fonts.hgw(new SpreadsheetFont(FontName, Size, validStyleFont, fontColor, FontEscapementType.None, underlineStyle, 0));
+            cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontName, Size, validStyleFont, fontColor, FontEscapementType.None, underlineStyle, 0));
         }
 
         /// <summary>
@@ -978,7 +978,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                cellFont = worksheet.bey.fonts.hgw(new SpreadsheetFont(this.cellFont, value));
+                cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.cellFont, value));
             }
         }
 
@@ -1000,12 +1000,12 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return cellFont.GetColorIndex(worksheet.bey.Colors);
+                return cellFont.GetColorIndex(worksheet.parentWorkbook.Colors);
             }
             set
             {
                 CheckFosSecondWriteProtection();
-                cellFont = worksheet.bey.fonts.hgw(new SpreadsheetFont(this.cellFont, (float)value));
+                cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.cellFont, (float)value));
             }
         }
         /// <summary>
@@ -1020,7 +1020,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 this.CheckFosSecondWriteProtection();
-                this.cellFont = this.worksheet.bey.fonts.hgw(new SpreadsheetFont(this.cellFont, value));
+                this.cellFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.cellFont, value));
             }
         }
         /// <summary>
@@ -1035,7 +1035,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                cellFont = worksheet.bey.fonts.hgw(new SpreadsheetFont(this.cellFont, value));
+                cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.cellFont, value));
             }
 
         }
@@ -1051,7 +1051,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                this.extFormat = worksheet.bey.formats.den(value);
+                this.extFormat = worksheet.parentWorkbook.formats.GetOrAdd(value);
             }
         }
         /// <summary>
@@ -1066,7 +1066,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.IsHidden));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.IsHidden));
             }
         }
         /// <summary>
@@ -1081,7 +1081,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.IsLocked, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.IsLocked, value));
             }
         }
         /// <summary>
@@ -1096,7 +1096,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value));
             }
         }
         /// <summary>
@@ -1111,7 +1111,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value));
             }
         }
 
@@ -1127,7 +1127,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.ShrinkToFit, extFormat.MergeCells));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.ShrinkToFit, extFormat.MergeCells));
             }
         }
         /// <summary>
@@ -1142,7 +1142,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.WrapText, value, extFormat.MergeCells));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.WrapText, value, extFormat.MergeCells));
             }
         }
         /// <summary>
@@ -1157,7 +1157,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.TextRotation));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.TextRotation));
             }
         }
 
@@ -1173,7 +1173,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.IndentLevel, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.IndentLevel, value));
             }
         }
 
@@ -1189,7 +1189,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value));
             }
         }
         /// <summary>
@@ -1204,7 +1204,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.RightBorderStyle, extFormat.TopBorderStyle, extFormat.BottomBorderStyle));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.RightBorderStyle, extFormat.TopBorderStyle, extFormat.BottomBorderStyle));
             }
         }
         /// <summary>
@@ -1219,7 +1219,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.LeftBorderStyle, value, extFormat.TopBorderStyle, extFormat.BottomBorderStyle));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.LeftBorderStyle, value, extFormat.TopBorderStyle, extFormat.BottomBorderStyle));
             }
         }
         /// <summary>
@@ -1234,7 +1234,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.LeftBorderStyle, extFormat.RightBorderStyle, value, extFormat.BottomBorderStyle));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.LeftBorderStyle, extFormat.RightBorderStyle, value, extFormat.BottomBorderStyle));
             }
         }
         /// <summary>
@@ -1249,7 +1249,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.LeftBorderStyle, extFormat.RightBorderStyle, extFormat.TopBorderStyle, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.LeftBorderStyle, extFormat.RightBorderStyle, extFormat.TopBorderStyle, value));
             }
         }
         /// <summary>
@@ -1264,7 +1264,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.DiagonalDown, extFormat.DiagonalUp, value, extFormat.DiagonalBorderColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.DiagonalDown, extFormat.DiagonalUp, value, extFormat.DiagonalBorderColor));
             }
         }
         /// <summary>
@@ -1279,7 +1279,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.RightBorderColor, extFormat.TopBorderColor, extFormat.BottomBorderColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.RightBorderColor, extFormat.TopBorderColor, extFormat.BottomBorderColor));
             }
         }
         /// <summary>
@@ -1294,7 +1294,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.LeftBorderColor, value, extFormat.TopBorderColor, extFormat.BottomBorderColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.LeftBorderColor, value, extFormat.TopBorderColor, extFormat.BottomBorderColor));
             }
         }
         /// <summary>
@@ -1309,7 +1309,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.LeftBorderColor, extFormat.RightBorderColor, value, extFormat.BottomBorderColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.LeftBorderColor, extFormat.RightBorderColor, value, extFormat.BottomBorderColor));
             }
         }
         /// <summary>
@@ -1324,7 +1324,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.LeftBorderColor, extFormat.RightBorderColor, extFormat.TopBorderColor, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.LeftBorderColor, extFormat.RightBorderColor, extFormat.TopBorderColor, value));
             }
         }
         /// <summary>
@@ -1339,7 +1339,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.DiagonalDown, extFormat.DiagonalUp, extFormat.DiagonalBorderStyle, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.DiagonalDown, extFormat.DiagonalUp, extFormat.DiagonalBorderStyle, value));
             }
         }
         /// <summary>
@@ -1354,7 +1354,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.DiagonalUp, extFormat.DiagonalBorderStyle, extFormat.DiagonalBorderColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.DiagonalUp, extFormat.DiagonalBorderStyle, extFormat.DiagonalBorderColor));
             }
         }
         /// <summary>
@@ -1369,7 +1369,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.DiagonalDown, value, extFormat.DiagonalBorderStyle, extFormat.DiagonalBorderColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.DiagonalDown, value, extFormat.DiagonalBorderStyle, extFormat.DiagonalBorderColor));
             }
         }
         /// <summary>
@@ -1384,7 +1384,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value));
             }
         }
         /// <summary>
@@ -1399,7 +1399,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, value, extFormat.PatternForeColor));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, value, extFormat.PatternForeColor));
             }
         }
         /// <summary>
@@ -1414,7 +1414,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.PatternBackColor, value));
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.PatternBackColor, value));
             }
         }
         /// <summary>
@@ -1435,13 +1435,13 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                for (int Counter = 0; Counter < worksheet.bfd.ibp; Counter++)
+                for (int Counter = 0; Counter < worksheet.mergeRegions.Count; Counter++)
                 {
-                    if (this.row >= worksheet.bfd[Counter].FirstRow && this.row <= worksheet.bfd[Counter].LastRow)
+                    if (this.row >= worksheet.mergeRegions[Counter].FirstRow && this.row <= worksheet.mergeRegions[Counter].LastRow)
                     {
-                        if (this.column >= worksheet.bfd[Counter].FirstColumn && this.column <= worksheet.bfd[Counter].LastColumn)
+                        if (this.column >= worksheet.mergeRegions[Counter].FirstColumn && this.column <= worksheet.mergeRegions[Counter].LastColumn)
                         {
-                            return new Range(worksheet.bfd[Counter], worksheet);
+                            return new Range(worksheet.mergeRegions[Counter], worksheet);
                         }
                     }
                 }
@@ -1474,17 +1474,17 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                for (int i = 0; i < worksheet.bfr.iig; i++)
+                for (int i = 0; i < worksheet.paneSettings.Count; i++)
                 {
-                    for (int j = 0; j < worksheet.bfr[i].State.igh; j++)
+                    for (int j = 0; j < worksheet.paneSettings[i].State.Count; j++)
                     {
-                        if (this.row >= worksheet.bfr[i].State[j].FirstRow && this.row <= worksheet.bfr[i].State[j].LastRow)
+                        if (this.row >= worksheet.paneSettings[i].State[j].FirstRow && this.row <= worksheet.paneSettings[i].State[j].LastRow)
                         {
-                            if (this.column >= worksheet.bfr[i].State[j].FirstColumn && this.column <= worksheet.bfr[i].State[j].LastColumn)
+                            if (this.column >= worksheet.paneSettings[i].State[j].FirstColumn && this.column <= worksheet.paneSettings[i].State[j].LastColumn)
                             {
-                                worksheet.bfr[i].Sheet = worksheet;
-                                worksheet.bfr[i].Range = new CellsRange(RowIndex, RowIndex, ColumnIndex, ColumnIndex);
-                                return worksheet.bfr[i];
+                                worksheet.paneSettings[i].Sheet = worksheet;
+                                worksheet.paneSettings[i].Range = new CellsRange(RowIndex, RowIndex, ColumnIndex, ColumnIndex);
+                                return worksheet.paneSettings[i];
                                 
                             }
                         }
@@ -1501,20 +1501,20 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                em Parent = worksheet.bfs;
-                if (Parent == null || worksheet.bfs.igx == 0)
+                KeyList Parent = worksheet.hyperlinkRanges;
+                if (Parent == null || worksheet.hyperlinkRanges.Count == 0)
                 {
                     return null;
                 }
-                for (int i = 0; i < worksheet.bfs.igx; i++)
+                for (int i = 0; i < worksheet.hyperlinkRanges.Count; i++)
                 {
-                    for (int j = 0; j < worksheet.bfs[i].igv.igh; j++)
+                    for (int j = 0; j < worksheet.hyperlinkRanges[i].Ranges.Count; j++)
                     {
-                        if (this.row >= worksheet.bfs[i].igv[j].FirstRow && this.row <= worksheet.bfs[i].igv[j].LastRow)
+                        if (this.row >= worksheet.hyperlinkRanges[i].Ranges[j].FirstRow && this.row <= worksheet.hyperlinkRanges[i].Ranges[j].LastRow)
                         {
-                            if (this.column >= worksheet.bfs[i].igv[j].FirstColumn && this.column <= worksheet.bfs[i].igv[j].LastColumn)
+                            if (this.column >= worksheet.hyperlinkRanges[i].Ranges[j].FirstColumn && this.column <= worksheet.hyperlinkRanges[i].Ranges[j].LastColumn)
                             {
-                                return worksheet.bfs[i];
+                                return worksheet.hyperlinkRanges[i];
                             }
                         }
                     }
@@ -1530,13 +1530,13 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return worksheet.bey.objectTable.dyy(extFormat.FormatIndex);
+                return worksheet.parentWorkbook.objectTable.GetLocaleFormat(extFormat.FormatIndex);
             }
             set
             {
                 CheckFosSecondWriteProtection();
-                ushort i = worksheet.bey.objectTable.dyx(value);
-                extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, i));
+                ushort i = worksheet.parentWorkbook.objectTable.AddCustomLocale(value);
+                extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, i));
             }
         }
         /// <summary>
@@ -1588,10 +1588,10 @@ namespace Bytescout.Spreadsheet
                     case 49:
                         return NumberFormatType.Text;
                     default:
-                        bool withcolor = worksheet.bey.objectTable.dzb(extFormat.FormatIndex);
+                        bool withcolor = worksheet.parentWorkbook.objectTable.HasLocale(extFormat.FormatIndex);
                         if (withcolor)
                         {
-                            string prefix = worksheet.bey.objectTable.dzc(extFormat.FormatIndex);
+                            string prefix = worksheet.parentWorkbook.objectTable.GetCustomLocaleName(extFormat.FormatIndex);
                             StringBuilder outputbuilder = new StringBuilder();
                             StringBuilder depositbuilder = new StringBuilder();
                             bool put = false;
@@ -1602,7 +1602,7 @@ namespace Bytescout.Spreadsheet
                                 {
                                     if (put)
                                     {
-                                        if ((depositbuilder.ToString()) == (worksheet.bey.Locale.NumberFormat.CurrencySymbol))
+                                        if ((depositbuilder.ToString()) == (worksheet.parentWorkbook.Locale.NumberFormat.CurrencySymbol))
                                         {
                                             return NumberFormatType.Currency;
                                         }
@@ -1647,7 +1647,7 @@ namespace Bytescout.Spreadsheet
                             {
                                 return NumberFormatType.Scientific;
                             }
-                            if ((prefix.IndexOf(worksheet.bey.Locale.NumberFormat.CurrencySymbol) > -1))
+                            if ((prefix.IndexOf(worksheet.parentWorkbook.Locale.NumberFormat.CurrencySymbol) > -1))
                             {
                                 return NumberFormatType.Currency;
                             }
@@ -1669,28 +1669,28 @@ namespace Bytescout.Spreadsheet
                 switch (value)
                 {
                     case NumberFormatType.Decimal:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)2));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)2));
                         break;
                     case NumberFormatType.Currency:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)7));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)7));
                         break;
                     case NumberFormatType.Percent:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)10));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)10));
                         break;
                     case NumberFormatType.Scientific:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)11));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)11));
                         break;
                     case NumberFormatType.Fraction:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)12));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)12));
                         break;
                     case NumberFormatType.DateTime:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)14));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)14));
                         break;
                     case NumberFormatType.Text:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)49));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)49));
                         break;
                     default:
-                        extFormat = worksheet.bey.formats.den(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)0));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)0));
                         break;
                 }
             }
@@ -1702,7 +1702,7 @@ namespace Bytescout.Spreadsheet
         public CellAddress GetAddress()
         {
             Row RN = null;
-            for (int i = 0; i < worksheet.Rows.awb.ihl; i++)
+            for (int i = 0; i < worksheet.Rows.rowStore.ihl; i++)
             {
                 RN = worksheet.Rows[i];
                 if (RN.ColumnMin <= -1)

@@ -17,16 +17,16 @@ namespace Bytescout.Spreadsheet
         internal ushort StyleFlags;
         internal SpreadsheetFont FontFormat;
         internal ExtendedFormat ExtFormat;
-        internal CellList StyleRecord;
+        internal CellCollection StyleRecord;
         internal uint RawWidth;
 
         internal Column(Worksheet worksheet, int index)
         {
             StyleFlags = 15;
             document = worksheet;
-            FontFormat = worksheet.Workbook.Fonts[0];
-            ExtFormat = worksheet.Workbook.ExtendedFormats[0];
-            RawWidth = worksheet.DefaultRawWidth;
+            FontFormat = worksheet.parentWorkbook.fonts[0];
+            ExtFormat = worksheet.parentWorkbook.formats[0];
+            RawWidth = worksheet.columnWidthDefault;
             columnindex = index;
         }
 
@@ -47,13 +47,13 @@ namespace Bytescout.Spreadsheet
 
         private void DocumentPreventEditing()
         {
-            if (document.ProtectionState == 1 && ((ushort)document.ProtectedSheetState & 4) != 4)
+            if (document.protectionFlag == 1 && ((ushort)document.protectionOptions & 4) != 4)
                 throw new SpreadsheetProtectionException(ErrorMessages.SheetIsProtected);
         }
 
         private void DocumentPreventDeleting()
         {
-            if (document.ProtectionState == 1 && ((ushort)document.ProtectedSheetState & 8) != 8)
+            if (document.protectionFlag == 1 && ((ushort)document.protectionOptions & 8) != 8)
                 throw new SpreadsheetProtectionException(ErrorMessages.SheetIsProtected);
         }
         #endregion
@@ -64,8 +64,8 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return ((RawWidth + MathHelper.Truncate(128d / document.Workbook.MaxDigitWidth)) / 256d *
-                    document.Workbook.MaxDigitWidth) * document.Workbook.PointScale / 20d;
+                return ((RawWidth + MathHelper.Truncate(128d / document.parentWorkbook.defaultColumnWidth)) / 256d *
+                    document.parentWorkbook.defaultColumnWidth) * document.parentWorkbook.defaultColumnWidthX / 20d;
             }
         }
 
@@ -74,12 +74,12 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         public uint Width
         {
-            get { return (uint)MathHelper.Truncate((RawWidth + MathHelper.Truncate(128d / document.Workbook.MaxDigitWidth)) / 256d *
-                document.Workbook.MaxDigitWidth); }
+            get { return (uint)MathHelper.Truncate((RawWidth + MathHelper.Truncate(128d / document.parentWorkbook.defaultColumnWidth)) / 256d *
+                document.parentWorkbook.defaultColumnWidth); }
             set
             {
                 this.WidthInChars = (uint)(MathHelper.Truncate(
-                    value / document.Workbook.MaxDigitWidth * 100d + 0.5) / 100d * 256d);
+                    value / document.parentWorkbook.defaultColumnWidth * 100d + 0.5) / 100d * 256d);
             }
         }
 
@@ -96,11 +96,11 @@ namespace Bytescout.Spreadsheet
                 if (document.Pictures != null)
                 {
                     // Pictures spanning this column keep their width; pictures to the right keep their position and width.
-                    SortKeyList affectedpics = new SortKeyList();
-                    SortKeyList affectedpicnewwidth = new SortKeyList();
-                    SortKeyList chgleftpic = new SortKeyList();
-                    SortKeyList chgleftpicleft = new SortKeyList();
-                    SortKeyList chgleftpicwidth = new SortKeyList();
+                    IndexList affectedpics = new IndexList();
+                    IndexList affectedpicnewwidth = new IndexList();
+                    IndexList chgleftpic = new IndexList();
+                    IndexList chgleftpicleft = new IndexList();
+                    IndexList chgleftpicwidth = new IndexList();
 
                     for (int i = 0; i < document.Pictures.Count; ++i)
                     {
@@ -168,10 +168,10 @@ namespace Bytescout.Spreadsheet
                 while (Index > document.Rows.rowStore.Count - 1)
                     document.Rows.AppendRows(1);
 
-                if (Index < document.FirstRowIndex || document.FirstRowIndex == -1)
-                    document.FirstRowIndex = Index;
-                if (Index > document.LastRowIndex)
-                    document.LastRowIndex = Index;
+                if (Index < document.usedRowMin || document.usedRowMin == -1)
+                    document.usedRowMin = Index;
+                if (Index > document.usedRowMax)
+                    document.usedRowMax = Index;
 
                 return document.Rows[Index][CellIndex];
             }
@@ -187,7 +187,7 @@ namespace Bytescout.Spreadsheet
             if (temp1 == Width)
                 return;
             Width = temp1;
-            if (RawWidth != document.DefaultRawWidth)
+            if (RawWidth != document.columnWidthDefault)
                 ColumnFlags |= 2;
         }
         
@@ -196,16 +196,16 @@ namespace Bytescout.Spreadsheet
             double tempcolwidth = this.Width;
             bool isempty = true;
 
-            if (document.NeedsMetricsUpdate)
+            if (document.usedRangeStale)
             {
-                document.InitializeMetrics();
+                document.RecalculateUsedRange();
             }
 
             using (Bitmap fakebitmap = new Bitmap(1, 1))
             {
                 using (Graphics g = Graphics.FromImage(fakebitmap))
                 {
-                    for (int i = document.FirstRowIndex; i <= document.LastRowIndex; ++i)
+                    for (int i = document.usedRowMin; i <= document.usedRowMax; ++i)
                     {
                         if (document[i, CellIndex].Wrap == false && document[i, CellIndex].Value != null)
                         {
@@ -220,8 +220,8 @@ namespace Bytescout.Spreadsheet
                             {
                                 StringList runtextlist;
                                 FontTable runfonts;
-                                RichTextEncoder.ParseRuns(document[i, CellIndex].htmlText, document.Workbook.DefaultFont, out runtextlist, out runfonts);
-                                for (int k = 0; k < runtextlist.Count; ++k)
+                                RichTextEncoder.ParseRuns(document[i, CellIndex].htmlText, document.parentWorkbook.DefaultFont, out runtextlist, out runfonts);
+                                for (int k = 0; k < runtextlist.Count2; ++k)
                                     temp1 += Math.Floor(g.MeasureString(runtextlist[k], runfonts[k].Font).Width);
                             }
                             else
@@ -245,8 +245,8 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                if ((FontFormat != document.Workbook.DefaultFont)
-                    || (ExtFormat != document.Workbook.ExtendedFormats[0])) return true;
+                if ((FontFormat != document.parentWorkbook.DefaultFont)
+                    || (ExtFormat != document.parentWorkbook.formats[0])) return true;
                 else return false;
             }
         }
@@ -270,7 +270,7 @@ namespace Bytescout.Spreadsheet
                     if (row[Index].Value != null)
                         return true;
 
-                    if (row[Index].cellFont != document.Workbook.DefaultFont || row[Index].extFormat != document.Workbook.ExtendedFormats[0])
+                    if (row[Index].cellFont != document.parentWorkbook.DefaultFont || row[Index].extFormat != document.parentWorkbook.formats[0])
                     {
                         return true;
                     }
@@ -294,7 +294,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempspreadsheetfont = document.Workbook.Fonts.GetNewSpreadsheetFont(new SpreadsheetFont(value,
+                var tempspreadsheetfont = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(value,
                     this.FontFormat));
                 this.FontFormat = tempspreadsheetfont;
 
@@ -337,7 +337,7 @@ namespace Bytescout.Spreadsheet
                     tempfontstyle |= FontStyle.Underline;
                     tempfontunderlinestyle = Constants.FontUnderlineStyle.Single;
                 }
-                this.FontFormat = document.Workbook.Fonts.GetNewSpreadsheetFont(new SpreadsheetFont(FontName, Size,
+                this.FontFormat = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontName, Size,
                     tempfontstyle, tempcolor, Constants.FontEscapementType.None, tempfontunderlinestyle, 0));
 
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -358,7 +358,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempspreadsheetfont = document.Workbook.Fonts.GetNewSpreadsheetFont(new SpreadsheetFont(FontFormat, value));
+                var tempspreadsheetfont = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontFormat, value));
                 this.FontFormat = tempspreadsheetfont;
 
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -385,12 +385,12 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         public ushort FontColorIndex
         {
-            get { return this.FontFormat.GetColorIndex(document.Workbook.Colors); }
+            get { return this.FontFormat.GetColorIndex(document.parentWorkbook.Colors); }
             set
             {
                 DocumentPreventEditing();
 
-                this.FontFormat = document.Workbook.Fonts.GetNewSpreadsheetFont(new SpreadsheetFont(FontFormat, (float)value));
+                this.FontFormat = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontFormat, (float)value));
 
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
                 {
@@ -410,7 +410,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                this.FontFormat = document.Workbook.Fonts.GetNewSpreadsheetFont(new SpreadsheetFont(FontFormat, value));
+                this.FontFormat = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontFormat, value));
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
                 {
                     document.Rows[i][CellIndex].FontEscapement = value;
@@ -429,7 +429,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                this.FontFormat = document.Workbook.Fonts.GetNewSpreadsheetFont(new SpreadsheetFont(FontFormat, value));
+                this.FontFormat = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontFormat, value));
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
                 {
                     document.Rows[i][CellIndex].FontUnderline = value;
@@ -447,7 +447,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                this.ExtFormat = document.Workbook.ExtendedFormats.GetNewXF(value);
+                this.ExtFormat = document.parentWorkbook.formats.GetOrAdd(value);
             }
         }
 
@@ -460,7 +460,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 DocumentPreventEditing();
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat, value, ExtFormat.IsHidden));
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat, value, ExtFormat.IsHidden));
                 ExtFormat = tempxf;
 
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -481,7 +481,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat, ExtFormat.IsLocked, value));
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat, ExtFormat.IsLocked, value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
                 {
@@ -500,7 +500,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -520,7 +520,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -540,7 +540,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value, ExtFormat.ShrinkToFit, ExtFormat.MergeCells));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -561,7 +561,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.WrapText, value, ExtFormat.MergeCells));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -582,7 +582,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value, ExtFormat.TextRotation));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -603,7 +603,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.IndentLevel, value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -624,7 +624,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -645,7 +645,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value, ExtFormat.RightBorderStyle, ExtFormat.TopBorderStyle, ExtFormat.BottomBorderStyle));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -666,7 +666,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.LeftBorderStyle, value, ExtFormat.TopBorderStyle, ExtFormat.BottomBorderStyle));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -687,7 +687,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.LeftBorderStyle, ExtFormat.RightBorderStyle, value, ExtFormat.BottomBorderStyle));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -708,7 +708,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat, ExtFormat.LeftBorderStyle,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat, ExtFormat.LeftBorderStyle,
                     ExtFormat.RightBorderStyle, ExtFormat.TopBorderStyle, value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -729,7 +729,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.DiagonalDown, ExtFormat.DiagonalUp, value, ExtFormat.DiagonalBorderColor));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -750,7 +750,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value, ExtFormat.RightBorderColor, ExtFormat.TopBorderColor, ExtFormat.BottomBorderColor));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -771,7 +771,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.LeftBorderColor, value, ExtFormat.TopBorderColor, ExtFormat.BottomBorderColor));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -792,7 +792,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.LeftBorderColor, ExtFormat.RightBorderColor, value, ExtFormat.BottomBorderColor));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -813,7 +813,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.LeftBorderColor, ExtFormat.RightBorderColor, ExtFormat.TopBorderColor, value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -834,7 +834,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.DiagonalDown, ExtFormat.DiagonalUp, ExtFormat.DiagonalBorderStyle, value));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -855,7 +855,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value, ExtFormat.DiagonalUp, ExtFormat.DiagonalBorderStyle, ExtFormat.DiagonalBorderColor));
                 ExtFormat = tempxf;
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
@@ -876,7 +876,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.DiagonalDown, value, ExtFormat.DiagonalBorderStyle, ExtFormat.DiagonalBorderColor));
                 ExtFormat = tempxf;
 
@@ -898,7 +898,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value));
                 ExtFormat = tempxf;
 
@@ -920,7 +920,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     value, ExtFormat.PatternForeColor));
                 ExtFormat = tempxf;
 
@@ -942,7 +942,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                var tempxf = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                var tempxf = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.PatternBackColor, value));
                 ExtFormat = tempxf;
 
@@ -959,14 +959,14 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         public string NumberFormat
         {
-            get { return document.Workbook.NumberingFormats.GetFormatByID(ExtFormat.FormatIndex); }
+            get { return document.parentWorkbook.objectTable.GetLocaleFormat(ExtFormat.FormatIndex); }
             set
             {
                 DocumentPreventEditing();
 
-                ushort tempnumid = document.Workbook.NumberingFormats.GetFormatIDByString(value);
+                ushort tempnumid = document.parentWorkbook.objectTable.AddCustomLocale(value);
 
-                ExtFormat = document.Workbook.ExtendedFormats.GetNewXF(new ExtendedFormat(ExtFormat,
+                ExtFormat = document.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(ExtFormat,
                     ExtFormat.FontIndex, tempnumid));
             }
         }

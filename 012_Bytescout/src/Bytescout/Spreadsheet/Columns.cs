@@ -33,7 +33,7 @@ namespace Bytescout.Spreadsheet
                         columnList.Add(new Column(xlsWs, columnList.Count));
                     }
                     recalcFormating = true;
-                    xlsWs.bInvalidated = true;
+                    xlsWs.usedRangeStale = true;
                 }
 
                 // set index parameter in column 
@@ -57,7 +57,7 @@ namespace Bytescout.Spreadsheet
 
                 columnList[Index].CellIndex = (ushort)Index;
                 recalcFormating = true;
-                xlsWs.bInvalidated = true;
+                xlsWs.usedRangeStale = true;
             }
             else
             {
@@ -72,8 +72,8 @@ namespace Bytescout.Spreadsheet
         {
             // Bit 32 of ProtMode allows inserting columns while protection is on. Without it, the
             // insert throws before anything changes.
-            if (xlsWs.UseSheetProtectionMode == 1 &&
-                ((ushort)xlsWs.ProtMode & 32) != 32)
+            if (xlsWs.protectionFlag == 1 &&
+                ((ushort)xlsWs.protectionOptions & 32) != 32)
             {
                 throw new SpreadsheetProtectionException(ErrorMessages.SheetProtec);
             }
@@ -82,8 +82,8 @@ namespace Bytescout.Spreadsheet
         private void CheckColumnDeleting()
         {
             // Bit 256 of ProtMode allows deleting columns while protection is on.
-            if (xlsWs.UseSheetProtectionMode == 1 &&
-                ((ushort)xlsWs.ProtMode & 256) != 256)
+            if (xlsWs.protectionFlag == 1 &&
+                ((ushort)xlsWs.protectionOptions & 256) != 256)
             {
                 throw new SpreadsheetProtectionException(ErrorMessages.SheetProtec);
             }
@@ -102,8 +102,8 @@ namespace Bytescout.Spreadsheet
             // Protection is switched off during the insert because the indexers and cell setters
             // below could otherwise be refused. It is restored at the end. If an exception is
             // thrown part way, it stays off.
-            ushort oldProtectedMode = xlsWs.UseSheetProtectionMode;
-            xlsWs.UseSheetProtectionMode = 0;
+            ushort oldProtectedMode = xlsWs.protectionFlag;
+            xlsWs.protectionFlag = 0;
 
             // for every row
             for (int i = 0; i < xlsWs.Rows.rowStore.Count; i++)
@@ -128,12 +128,12 @@ namespace Bytescout.Spreadsheet
                 // do sharing inherit row formatting
                 for (int j = Index; j < Index + ColumnCount; j++)
                 {
-                    if (xlsWs.Rows[i].rowFont != xlsWs.xlsBook.DefaultXF[0])
+                    if (xlsWs.Rows[i].rowFont != xlsWs.parentWorkbook.fonts[0])
                     {
                         xlsWs.Rows[i][j].cellFont = xlsWs.Rows[i].rowFont;
                     }
 
-                    if (xlsWs.Rows[i].rowFormat != xlsWs.xlsBook.DefaultStyle[0])
+                    if (xlsWs.Rows[i].rowFormat != xlsWs.parentWorkbook.formats[0])
                     {
                         xlsWs.Rows[i][j].extFormat = xlsWs.Rows[i].rowFormat;
                     }
@@ -161,24 +161,24 @@ namespace Bytescout.Spreadsheet
 
             // 4. add ColumnCount to merged cells
 
-            for (int i = 0; i < xlsWs.MergedCells.Count; i++)
+            for (int i = 0; i < xlsWs.mergeRegions.Count; i++)
             {
                 //if merged region ends at or after the insertion column
-                if (Index <= xlsWs.MergedCells[i].LastColumn)
+                if (Index <= xlsWs.mergeRegions[i].LastColumn)
                 {
                     //if merged region is partially before the First column
-                    if (Index > xlsWs.MergedCells[i].FirstColumn)
+                    if (Index > xlsWs.mergeRegions[i].FirstColumn)
                     {
-                        BaseClasses.CellRangeAddress addr = xlsWs.MergedCells[i];
+                        BaseClasses.CellRangeAddress addr = xlsWs.mergeRegions[i];
                         addr.LastColumn += ColumnCount;
-                        xlsWs.MergedCells[i] = addr;
+                        xlsWs.mergeRegions[i] = addr;
                     }
                     else
                     {
-                        BaseClasses.CellRangeAddress addr = xlsWs.MergedCells[i];
+                        BaseClasses.CellRangeAddress addr = xlsWs.mergeRegions[i];
                         addr.FirstColumn += ColumnCount;
                         addr.LastColumn += ColumnCount;
-                        xlsWs.MergedCells[i] = addr;
+                        xlsWs.mergeRegions[i] = addr;
                     }
                 }
             }
@@ -200,9 +200,9 @@ namespace Bytescout.Spreadsheet
                 }
             }
 
-            xlsWs.bInvalidated = true;
+            xlsWs.usedRangeStale = true;
             recalcFormating = true;
-            xlsWs.UseSheetProtectionMode = oldProtectedMode;
+            xlsWs.protectionFlag = oldProtectedMode;
         }
 
         public void Insert(int Index)
@@ -213,8 +213,8 @@ namespace Bytescout.Spreadsheet
         public void Delete(int First, int Last)
         {
             CheckColumnDeleting();
-            ushort oldProtectedMode = xlsWs.UseSheetProtectionMode;
-            xlsWs.UseSheetProtectionMode = 0;
+            ushort oldProtectedMode = xlsWs.protectionFlag;
+            xlsWs.protectionFlag = 0;
             // iCount is Last-First, one less than the number of removed columns. The merged-cell
             // code below uses Last-First+1, and this value is used for the index shifts.
             int iCount = Last - First;
@@ -233,23 +233,23 @@ namespace Bytescout.Spreadsheet
             }
 
             // The loop walks backwards so that RemoveAt does not skip the next region.
-            for (int i = xlsWs.MergedCells.Count - 1; i >= 0; i--)
+            for (int i = xlsWs.mergeRegions.Count - 1; i >= 0; i--)
             {
                 //if merged region ends at or after the First column
-                if (First <= xlsWs.MergedCells[i].LastColumn)
+                if (First <= xlsWs.mergeRegions[i].LastColumn)
                 {
                     //if merged region is after the Last column
-                    if (Last < xlsWs.MergedCells[i].FirstColumn)
+                    if (Last < xlsWs.mergeRegions[i].FirstColumn)
                     {
-                        BaseClasses.CellRangeAddress rg = xlsWs.MergedCells[i];
+                        BaseClasses.CellRangeAddress rg = xlsWs.mergeRegions[i];
                         rg.FirstColumn -= Last - First + 1;
                         rg.LastColumn -= Last - First + 1;
-                        xlsWs.MergedCells[i] = rg;
+                        xlsWs.mergeRegions[i] = rg;
                     }
                     //else, if merged region is partially before the First column
-                    else if (First > xlsWs.MergedCells[i].FirstColumn)
+                    else if (First > xlsWs.mergeRegions[i].FirstColumn)
                     {
-                        BaseClasses.CellRangeAddress rg = xlsWs.MergedCells[i];
+                        BaseClasses.CellRangeAddress rg = xlsWs.mergeRegions[i];
                         if (Last > rg.LastColumn)
                         {
                             // When the region starts before First and ends inside the deleted
@@ -261,21 +261,21 @@ namespace Bytescout.Spreadsheet
                         {
                             rg.LastColumn -= Last - First + 1;
                         }
-                        xlsWs.MergedCells[i] = rg;
+                        xlsWs.mergeRegions[i] = rg;
                     }
                     //else, if merged region is partially behind the Last column
                     else
                     {
-                        BaseClasses.CellRangeAddress rg = xlsWs.MergedCells[i];
+                        BaseClasses.CellRangeAddress rg = xlsWs.mergeRegions[i];
                         if (Last < rg.LastColumn)
                         {
                             rg.LastColumn -= Last - First + 1;
-                            xlsWs.MergedCells[i] = rg;
+                            xlsWs.mergeRegions[i] = rg;
                         }
                         //else, if merged region is fully in range
                         else
                         {
-                            xlsWs.MergedCells.RemoveAt(i);
+                            xlsWs.mergeRegions.RemoveAt(i);
                         }
                     }
                 }
@@ -294,9 +294,9 @@ namespace Bytescout.Spreadsheet
                 }
             }
 
-            xlsWs.bInvalidated = true;
+            xlsWs.usedRangeStale = true;
             recalcFormating = true;
-            xlsWs.UseSheetProtectionMode = oldProtectedMode;
+            xlsWs.protectionFlag = oldProtectedMode;
         }
 
         public void Delete(int Index)
@@ -334,7 +334,7 @@ namespace Bytescout.Spreadsheet
                             // along together with the new bytes so that the cell can update its
                             // dependent references.
                             byte[] chavedVal = xlsWs[i, Dest + iCount].formulaBytes;
-                            xlsWs[i, Dest + iCount].formulaBytes = ByteArrayUtil.OffsetRefTokens(xlsWs[i, First + iCount].formulaBytes, 0, iDifference);
+                            xlsWs[i, Dest + iCount].formulaBytes = FormulaCompiler.OffsetRefTokens(xlsWs[i, First + iCount].formulaBytes, 0, iDifference);
                             xlsWs[i, Dest + iCount].UpdateFormulaReferences(chavedVal, xlsWs[i, Dest + iCount].formulaBytes);
                         }
                     }
@@ -342,7 +342,7 @@ namespace Bytescout.Spreadsheet
                 iCount++;
             }
 
-            xlsWs.bInvalidated = true;
+            xlsWs.usedRangeStale = true;
         }
 
         #region MinMax props
@@ -359,8 +359,8 @@ namespace Bytescout.Spreadsheet
 
             for (int i = 0; i < columnList.Count; i++)
             {
-                if (columnList[i].FontFormat != xlsWs.xlsBook.DefaultFont ||
-                    columnList[i].ExtFormat != xlsWs.xlsBook.DefaultStyle[0] ||
+                if (columnList[i].FontFormat != xlsWs.parentWorkbook.DefaultFont ||
+                    columnList[i].ExtFormat != xlsWs.parentWorkbook.formats[0] ||
                     columnList[i].RawWidth != xlsWs.DefaultColumnWidth)
                 {
                     if (min == -1)
@@ -426,7 +426,7 @@ namespace Bytescout.Spreadsheet
         internal void SortColumns(int KeyRow, SortOrder ox, SortDataOption dox, bool hasHeader, int FirstRow, int FirstColumn, int LastRow, int LastColumn)
         {
             //for sorting
-            CellList dataToSort = new CellList();
+            CellCollection dataToSort = new CellCollection();
 
             //form a row of key cells to sort
             for (int i = FirstColumn; i <= LastColumn; i++)
@@ -540,7 +540,7 @@ namespace Bytescout.Spreadsheet
             }
 
             //positions of the key cells
-            SortKeyList sIndexes = new SortKeyList();
+            IndexList sIndexes = new IndexList();
             // Key positions are counted densely, so with keys only in Index0 and Index2 the
             // criteria get 0, 1 and -1. These values are positions inside each sort row's cell
             // list, not sheet row numbers. Unused slots are padded with -1.

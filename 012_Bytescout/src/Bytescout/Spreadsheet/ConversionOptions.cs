@@ -3,7 +3,7 @@ namespace Bytescout.Spreadsheet
 {
     public class ConversionOptions
     {
-        private OutputFormat outputFormat = OutputFormat.Text;
+        private OutputFormat outputFormat = OutputFormat.None;
         private string delimiter = ",";
         private string quote = "\"";
         public ConversionOptions(string Delimiter, string Quote, OutputFormat Format)

@@ -256,16 +256,16 @@ namespace Bytescout.Spreadsheet
 
 				for (int i = 0; i < cells.Count; i++)
 				{
-					if (cells[i].NameIndexes == null)
+					if (cells[i].nameRefs == null)
 					{
 						continue;
 					}
 
-					for (int j = 0; j < cells[i].NameIndexes.Count; j++)
+					for (int j = 0; j < cells[i].nameRefs.Count; j++)
 					{
 						// Assign new index to references of this name
-						if (cells[i].NameIndexes[j] == this._index)
-							cells[i].NameIndexes[j] = newIndex;
+						if (cells[i].nameRefs[j] == this._index)
+							cells[i].nameRefs[j] = newIndex;
 					}
 				}
 			}
@@ -399,9 +399,9 @@ namespace Bytescout.Spreadsheet
 
 				for (int j = 0; j < cells.Count; j++)
 				{
-					if (cells[j].NameIndexes != null)
+					if (cells[j].nameRefs != null)
 					{
-						cells[j].NameIndexes.Remove(this.Index);
+						cells[j].nameRefs.Remove(this.Index);
 					}
 				}
 			}
@@ -415,14 +415,14 @@ namespace Bytescout.Spreadsheet
 
 				for (int j = 0; j < cells.Count; j++)
 				{
-					if (cells[j].NameIndexes == null)
+					if (cells[j].nameRefs == null)
 					{
-						cells[j].NameIndexes = new IndexList();
+						cells[j].nameRefs = new IndexList();
 					}
 
-					if (cells[j].NameIndexes.IndexOf(this.Index) < 0)
+					if (cells[j].nameRefs.IndexOf(this.Index) < 0)
 					{
-						cells[j].NameIndexes.Add(this.Index);
+						cells[j].nameRefs.Add(this.Index);
 					}
 				}
 			}
@@ -478,7 +478,7 @@ namespace Bytescout.Spreadsheet
 			}
 			else
 			{
-				fmlaInfo = StringCodec.GetBytes(this._name);
+				fmlaInfo = StringCodec.EncodeShortString(this._name);
 			}
 
 			if (this._formulaPart != null)
@@ -582,8 +582,8 @@ namespace Bytescout.Spreadsheet
 
 		internal byte[] SerializeNameComment()
 		{
-			byte[] fmlaInfo = StringCodec.GetBytes(this._name);
-			byte[] commentInfo = StringCodec.GetBytes(this._comment);
+			byte[] fmlaInfo = StringCodec.EncodeShortString(this._name);
+			byte[] commentInfo = StringCodec.EncodeShortString(this._comment);
 
 			byte[] newDName = new byte[20 + fmlaInfo.Length + commentInfo.Length];
 			BitConverter.GetBytes((ushort)2196).CopyTo(newDName, 0);

@@ -65,8 +65,8 @@ namespace Bytescout.Spreadsheet
             bottomBorderColor = Color.Empty;
             diagonalBorderColor = Color.Empty;
             PatternStyle = PatternStyle.None;
-            patternBackColor = XLSPallette.GetColor(65, true);
-            patternForeColor = XLSPallette.GetColor(64, true);
+            patternBackColor = XLSPallette.ColorFromIndex(65, true);
+            patternForeColor = XLSPallette.ColorFromIndex(64, true);
         }
 
         /// <summary>
@@ -111,13 +111,13 @@ namespace Bytescout.Spreadsheet
             }
 
             // set border color 
-            leftBorderColor = XLSPallette.GetColor(record.LeftBorderColor, colorTable);
-            rightBorderColor = XLSPallette.GetColor(record.RightBorderColor, colorTable);
-            topBorderColor = XLSPallette.GetColor(record.TopBorderColor, colorTable);
-            bottomBorderColor = XLSPallette.GetColor(record.BottomBorderColor, colorTable);
-            diagonalBorderColor = XLSPallette.GetColor(record.DiagonalBorderColor, colorTable);
-            patternForeColor = XLSPallette.GetColor(record.ForegroundColor, colorTable);
-            patternBackColor = XLSPallette.GetColor(record.BackgroundColor, colorTable);
+            leftBorderColor = XLSPallette.ColorFromPalette(record.LeftBorderColor, colorTable);
+            rightBorderColor = XLSPallette.ColorFromPalette(record.RightBorderColor, colorTable);
+            topBorderColor = XLSPallette.ColorFromPalette(record.TopBorderColor, colorTable);
+            bottomBorderColor = XLSPallette.ColorFromPalette(record.BottomBorderColor, colorTable);
+            diagonalBorderColor = XLSPallette.ColorFromPalette(record.DiagonalBorderColor, colorTable);
+            patternForeColor = XLSPallette.ColorFromPalette(record.ForegroundColor, colorTable);
+            patternBackColor = XLSPallette.ColorFromPalette(record.BackgroundColor, colorTable);
         }
 
         /// <summary>

@@ -30,10 +30,10 @@ namespace Bytescout.Spreadsheet
 			ByteWriter nameBytes = new ByteWriter();
 
 			for (int i = offset + 6; i < offset + 6 + NameLength; i++)
-				nameBytes.daq(buffer[i]);
+				nameBytes.Add(buffer[i]);
 
 			// setting the ansi name
-			Name = Encoding.Default.GetString(nameBytes.daw(), 0, nameBytes.ifu - 1);
+			Name = Encoding.Default.GetString(nameBytes.ToArray(), 0, nameBytes.Length - 1);
 
 			// continue with the next values
 			Reserved1 = BitConverter.ToUInt16(buffer, (int)(offset + 6 + NameLength));
@@ -54,9 +54,9 @@ namespace Bytescout.Spreadsheet
 			ByteWriter unicodeBytes = new ByteWriter();
 
 			for (int i = (int)(offset + EntrySize); i < offset + EntrySize + ExtraDataSize; i++)
-				unicodeBytes.daq(buffer[i]);
+				unicodeBytes.Add(buffer[i]);
 
-			UnicodeName = Encoding.Unicode.GetString(unicodeBytes.daw(), 0, unicodeBytes.ifu);
+			UnicodeName = Encoding.Unicode.GetString(unicodeBytes.ToArray(), 0, unicodeBytes.Length);
 			EntrySize += ExtraDataSize;
 		}
 
@@ -80,34 +80,34 @@ namespace Bytescout.Spreadsheet
 		internal byte[] Serialize()
 		{
 			ByteWriter hb = new ByteWriter();
-			hb.dar(BitConverter.GetBytes((ushort)0));
+			hb.AddRange(BitConverter.GetBytes((ushort)0));
 
-			hb.dar(BitConverter.GetBytes((uint)(Name.Length + 1)));
+			hb.AddRange(BitConverter.GetBytes((uint)(Name.Length + 1)));
 
-			hb.dar(Encoding.Default.GetBytes(Name));
+			hb.AddRange(Encoding.Default.GetBytes(Name));
 
-			hb.daq(0);
+			hb.Add(0);
 
-			hb.dar(BitConverter.GetBytes((ushort)0xFFFF));
-			hb.dar(BitConverter.GetBytes((ushort)0xDEAD));
-			hb.dar(BitConverter.GetBytes(0ul));
-			hb.dar(BitConverter.GetBytes(0ul));
-			hb.dar(BitConverter.GetBytes(0u));
+			hb.AddRange(BitConverter.GetBytes((ushort)0xFFFF));
+			hb.AddRange(BitConverter.GetBytes((ushort)0xDEAD));
+			hb.AddRange(BitConverter.GetBytes(0ul));
+			hb.AddRange(BitConverter.GetBytes(0ul));
+			hb.AddRange(BitConverter.GetBytes(0u));
 
 			if (UnicodeName != null && UnicodeName != string.Empty)
 			{
-				hb.dar(BitConverter.GetBytes((uint)((UnicodeName.Length * 2) + 6)));
-				hb.dar(BitConverter.GetBytes((uint)(UnicodeName.Length * 2)));
-				hb.dar(BitConverter.GetBytes((ushort)3));
-				hb.dar(Encoding.Unicode.GetBytes(UnicodeName));
+				hb.AddRange(BitConverter.GetBytes((uint)((UnicodeName.Length * 2) + 6)));
+				hb.AddRange(BitConverter.GetBytes((uint)(UnicodeName.Length * 2)));
+				hb.AddRange(BitConverter.GetBytes((ushort)3));
+				hb.AddRange(Encoding.Unicode.GetBytes(UnicodeName));
 			}
 			else
 			{
 				// Otherwise
-				hb.dar(BitConverter.GetBytes(0u));
+				hb.AddRange(BitConverter.GetBytes(0u));
 			}
 
-			return hb.daw();
+			return hb.ToArray();
 		}
 	}
 
@@ -218,29 +218,29 @@ namespace Bytescout.Spreadsheet
 				HasDisplayText = true;
 				HasTextMark = true;
 				displayText = h.TextToDisplay;
-				b.dar(EncodeString(h.TextToDisplay));
+				b.AddRange(EncodeString(h.TextToDisplay));
 			}
 
 			if (HasMoniker)
 			{
 				if (IsUrl)
-					b.dar(EncodeString(url));
+					b.AddRange(EncodeString(url));
 				else
-					b.dar(moniker.Serialize());
+					b.AddRange(moniker.Serialize());
 			}
 
 			if (h.SubAddress != null && h.SubAddress != string.Empty)
 			{
 				HasSubAddress = true;
 				subAddress = h.SubAddress;
-				b.dar(EncodeString(h.SubAddress));
+				b.AddRange(EncodeString(h.SubAddress));
 			}
 
-			b.dav(0, BitConverter.GetBytes((ushort)0));
-			b.dav(0, BitConverter.GetBytes(flags));
-			b.dav(0, BitConverter.GetBytes(2u));
+			b.InsertRange(0, BitConverter.GetBytes((ushort)0));
+			b.InsertRange(0, BitConverter.GetBytes(flags));
+			b.InsertRange(0, BitConverter.GetBytes(2u));
 
-			buffer = b.daw();
+			buffer = b.ToArray();
 			offset = 0;
 			length = buffer.Length;
 		}
@@ -248,10 +248,10 @@ namespace Bytescout.Spreadsheet
 		private byte[] EncodeString(string text)
 		{
 			ByteWriter b = new ByteWriter();
-			b.dar(BitConverter.GetBytes((uint)(text.Length + 1)));
-			b.dar(Encoding.Unicode.GetBytes(text));
-			b.dar(BitConverter.GetBytes((ushort)0));
-			return b.daw();
+			b.AddRange(BitConverter.GetBytes((uint)(text.Length + 1)));
+			b.AddRange(Encoding.Unicode.GetBytes(text));
+			b.AddRange(BitConverter.GetBytes((ushort)0));
+			return b.ToArray();
 		}
 
 		private static void CheckRange(byte[] buffer, long start, long count)
@@ -541,23 +541,23 @@ namespace Bytescout.Spreadsheet
 		{
 			// 1. MonikerClassIdentifier - GUID
 			ByteWriter b = new ByteWriter();
-			b.dar(_clsid.ToByteArray());
+			b.AddRange(_clsid.ToByteArray());
 
 			// 2. MonikerData
 			if (_clsid.Equals(urlMonikerClassId))
 			{
-				b.dar(antiMoniker.Serialize());
+				b.AddRange(antiMoniker.Serialize());
 			}
 			else if (_clsid.Equals(fileMonikerClassId))
 			{
-				b.dar(fileMoniker.Serialize());
+				b.AddRange(fileMoniker.Serialize());
 			}
 			else
 			{
 				throw new SpreadsheetException(ErrorMessages.cjb);
 			}
 
-			return b.daw();
+			return b.ToArray();
 		}
 	}
 
@@ -587,13 +587,13 @@ namespace Bytescout.Spreadsheet
 						break;
 				}
 				
-				u.daq(buffer[j]);
+				u.Add(buffer[j]);
 				j++;
 			}
-			Path = Encoding.Unicode.GetString(u.daw(), 0, u.ifu);
+			Path = Encoding.Unicode.GetString(u.ToArray(), 0, u.Length);
 			
 			// continue with the next values
-			if ((long)Length - u.ifu == 26)
+			if ((long)Length - u.Length == 26)
 			{
 				byte[] guidBytes = new byte[16];
 				System.Array.Copy(buffer, (int)(offset + Length - 20), guidBytes, 0, 16);
@@ -621,18 +621,18 @@ namespace Bytescout.Spreadsheet
 		{
 			ByteWriter b = new ByteWriter();
 
-			b.dar(Encoding.Unicode.GetBytes(Path));
-			b.dar(BitConverter.GetBytes((ushort)0));
+			b.AddRange(Encoding.Unicode.GetBytes(Path));
+			b.AddRange(BitConverter.GetBytes((ushort)0));
 
-			b.dar(Guid.ToByteArray());
-			b.dar(BitConverter.GetBytes(Flags));
-			b.dar(BitConverter.GetBytes(Reserved));
+			b.AddRange(Guid.ToByteArray());
+			b.AddRange(BitConverter.GetBytes(Flags));
+			b.AddRange(BitConverter.GetBytes(Reserved));
 
 			// recalculating the length
 			int totalLength = Path.Length * 2 + 26;
-			b.dav(0, BitConverter.GetBytes((uint)totalLength));
+			b.InsertRange(0, BitConverter.GetBytes((uint)totalLength));
 
-			return b.daw();
+			return b.ToArray();
 		}
 	}
 }

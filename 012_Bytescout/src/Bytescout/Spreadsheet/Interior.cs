@@ -33,7 +33,7 @@ namespace Bytescout.Spreadsheet
 			{
 				this._color = value;
 				// correct color index variable
-				this._colorindex = XLSPallette.GetColorIndex(value);
+				this._colorindex = XLSPallette.Index(value);
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace Bytescout.Spreadsheet
 				}
 
 				this._colorindex = value;
-				this._color = XLSPallette.GetColorFromIndex(value);
+				this._color = XLSPallette.ColorFromShortIndex(value);
 			}
 		}
 
@@ -73,7 +73,7 @@ namespace Bytescout.Spreadsheet
 			{
 				this._patterncolor = value;
 				// correct color index variable
-				this._patterncolorindex = XLSPallette.GetColorIndex(value);
+				this._patterncolorindex = XLSPallette.Index(value);
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace Bytescout.Spreadsheet
 				}
 
 				this._patterncolorindex = value;
-				this._patterncolor = XLSPallette.GetColorFromIndex(value);
+				this._patterncolor = XLSPallette.ColorFromShortIndex(value);
 			}
 		}
 

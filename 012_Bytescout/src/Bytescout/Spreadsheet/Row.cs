@@ -3,7 +3,6 @@ namespace Bytescout.Spreadsheet
 	using System;
 	using Bytescout.Spreadsheet.Constants;
 	using Bytescout.Spreadsheet.COM;
-	using Bytescout.Spreadsheet.Shared;
 	using Bytescout.Spreadsheet.MSODrawing;
 	using System.Drawing;
 	
@@ -31,9 +30,9 @@ namespace Bytescout.Spreadsheet
 		
 		internal ExtendedFormat rowFormat;
 		
-		internal CellList cells;
+		internal CellCollection cells;
 		
-		internal CellList cellBuffer;
+		internal CellCollection cellBuffer;
 		
 		internal uint heightTwips;
 		
@@ -44,11 +43,11 @@ namespace Bytescout.Spreadsheet
 			this.recalcMinMax = true;
 			this.flags = ((ushort) 256);
 			this.extraFlags = ((ushort) 15);
-			this.cells = new CellList();
+			this.cells = new CellCollection();
 			this.worksheet = wo;
-			this.rowFont = wo.bey.bbt[0];
-			this.rowFormat = wo.bey.bbu[0];
-			this.heightTwips = wo.bez;
+			this.rowFont = wo.parentWorkbook.fonts[0];
+			this.rowFormat = wo.parentWorkbook.formats[0];
+			this.heightTwips = wo.defaultRowHeight;
 			this.rowIndex = r;
 		}
 		
@@ -66,9 +65,9 @@ namespace Bytescout.Spreadsheet
 
         private void EnsureCanFormatCells()
         {
-            while (this.worksheet.bee == 1)
+            while (this.worksheet.protectionFlag == 1)
             {
-                if ((this.worksheet.beg & 4) == 4) break;
+                if (((ushort)this.worksheet.protectionOptions & 4) == 4) break;
 
                 throw new SpreadsheetProtectionException(ErrorMessages.civ);
             }
@@ -76,9 +75,9 @@ namespace Bytescout.Spreadsheet
 		
 		private void EnsureCanFormatRows()
 		{
-		    while (this.worksheet.bee == 1)
+		    while (this.worksheet.protectionFlag == 1)
 		    {
-		        if ((this.worksheet.beg & 16) == 16) break;
+		        if (((ushort)this.worksheet.protectionOptions & 16) == 16) break;
 
 		        throw new SpreadsheetProtectionException(ErrorMessages.civ);
 		    }
@@ -86,7 +85,7 @@ namespace Bytescout.Spreadsheet
 		
 		private void EnsureNotProtected()
 		{
-		    if (this.worksheet.bee == 1)
+		    if (this.worksheet.protectionFlag == 1)
 		    {
 		        throw new SpreadsheetProtectionException(ErrorMessages.civ);
 		    }
@@ -96,11 +95,11 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return (uint) System.Math.Ceiling((heightTwips / (double) this.worksheet.bey.bcc));
+				return (uint) System.Math.Ceiling((heightTwips / (double) this.worksheet.parentWorkbook.defaultColumnWidthY));
 			}
 			set
 			{
-				HeightInTwips = (value * this.worksheet.bey.bcc);
+				HeightInTwips = (value * this.worksheet.parentWorkbook.defaultColumnWidthY);
 			}
 		}
 		
@@ -115,36 +114,36 @@ namespace Bytescout.Spreadsheet
                 this.EnsureCanFormatRows();
                 if (worksheet.Pictures != null)
 				{
-					SortKeyList spanning = new SortKeyList(), spanningHeights = new SortKeyList(), below = new SortKeyList(), belowTops = new SortKeyList(), belowHeights = new SortKeyList();
+					IndexList spanning = new IndexList(), spanningHeights = new IndexList(), below = new IndexList(), belowTops = new IndexList(), belowHeights = new IndexList();
 					for (int index = 0; index < worksheet.Pictures.Count; index++)
 					{
                         if (this.worksheet.Pictures[index].TopRow > this.rowIndex &&
                             this.worksheet.Pictures[index].PlacementType == Placement.FreeFloating)
                         {
-                            below.dga(index);
-                            belowTops.dga(this.worksheet.Pictures[index].Top);
-                            belowHeights.dga(this.worksheet.Pictures[index].Height);
+                            below.Add(index);
+                            belowTops.Add(this.worksheet.Pictures[index].Top);
+                            belowHeights.Add(this.worksheet.Pictures[index].Height);
                         }
 
                         if (this.worksheet.Pictures[index].TopRow <= this.rowIndex &&
-                            this.worksheet.Pictures[index].hzn >= this.rowIndex)
+                            this.worksheet.Pictures[index].BottomRow >= this.rowIndex)
                         {
                             if (this.worksheet.Pictures[index].PlacementType == Placement.Move ||
                                 this.worksheet.Pictures[index].PlacementType == Placement.FreeFloating)
                             {
-                                spanning.dga(index);
-                                spanningHeights.dga(this.worksheet.Pictures[index].Height);
+                                spanning.Add(index);
+                                spanningHeights.Add(this.worksheet.Pictures[index].Height);
                             }
                         }
 					}
 					
 					heightTwips = value;
 					
-					for (int i = 0; i < spanning.ihd; i++)
+					for (int i = 0; i < spanning.Count; i++)
 					{
 						worksheet.Pictures[spanning[i]].Height = spanningHeights[i];
 					}
-					for (int i = 0; i < below.ihd; i++)
+					for (int i = 0; i < below.Count; i++)
 					{
 						worksheet.Pictures[below[i]].Top = belowTops[i];
 						worksheet.Pictures[below[i]].Height = belowHeights[i];
@@ -171,7 +170,7 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return (this.heightTwips == this.worksheet.bez);
+				return (this.heightTwips == this.worksheet.defaultRowHeight);
 			}
 			set
 			{
@@ -181,7 +180,7 @@ namespace Bytescout.Spreadsheet
                     return;
                 }
 
-			    Height = (uint) System.Math.Ceiling((worksheet.bez / (double) worksheet.bey.bcc));
+			    Height = (uint) System.Math.Ceiling((worksheet.defaultRowHeight / (double) worksheet.parentWorkbook.defaultColumnWidthY));
 			    this.flags =  (ushort)(this.flags & 65471);
 			}
 		}
@@ -190,8 +189,8 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return (this.rowFont != this.worksheet.bey.bbt[0]) ||
-				       (this.rowFormat != this.worksheet.bey.bbu[0]);
+				return (this.rowFont != this.worksheet.parentWorkbook.fonts[0]) ||
+				       (this.rowFormat != this.worksheet.parentWorkbook.formats[0]);
 			}
 		}
 		
@@ -219,13 +218,13 @@ namespace Bytescout.Spreadsheet
 		{
             this.EnsureCanFormatRows();
             uint height = this.MeasureHeight();
-            if (height > worksheet.bez)
+            if (height > worksheet.defaultRowHeight)
             {
                 HeightInTwips = height;
             }
             else
             {
-                HeightInTwips = this.worksheet.bez;
+                HeightInTwips = this.worksheet.defaultRowHeight;
             }
 
             flags = (ushort)(flags & 65471);
@@ -253,7 +252,7 @@ namespace Bytescout.Spreadsheet
                         {
                             StringList runs;
                             FontTable fonts;
-                            RichTextEncoder.ParseRuns(worksheet[rowKey, column].htmlText, worksheet.bey.DefaultFont, out runs, out fonts);
+                            RichTextEncoder.ParseRuns(worksheet[rowKey, column].htmlText, worksheet.parentWorkbook.DefaultFont, out runs, out fonts);
                             if (this.cells[column].Wrap)
                             {
                                 int available = columnWidth;
@@ -262,11 +261,11 @@ namespace Bytescout.Spreadsheet
                                 int breakLength = -1;
                                 int breakRun = -1;
                                 int run = 0;
-                                while (run < runs.iht)
+                                while (run < runs.Count2)
                                 {
                                     if (start + length > runs[run].Length)
                                     {
-                                        if (run == runs.iht - 1)
+                                        if (run == runs.Count2 - 1)
                                         {
                                             cellHeight += (lineHeight + 1d);
                                             break;
@@ -407,24 +406,24 @@ namespace Bytescout.Spreadsheet
                 maxHeight++;
             }
 
-            return (uint) (maxHeight*worksheet.bey.bcc);
+            return (uint) (maxHeight*worksheet.parentWorkbook.defaultColumnWidthY);
 	    }
 		
 		public Cell this[int Index]
 		{
 			get
 			{
-				if ((0 <= Index) && (Index < this.cells.iga))
+				if ((0 <= Index) && (Index < this.cells.Count))
 				{
 					return this.cells[Index];
 				}
 				
-				while (Index > (this.cells.iga - 1))
+				while (Index > (this.cells.Count - 1))
 				{
 					this.AppendCell();
 				}
 				this.recalcMinMax = true;
-				this.worksheet.ber = true;
+				this.worksheet.usedRangeStale = true;
 
 			    return this.cells[Index];
 			}
@@ -432,52 +431,52 @@ namespace Bytescout.Spreadsheet
 		
 		internal void SetCell(int index, Cell cell)
 		{
-            if ((0 <= index) && (index < this.cells.iga))
+            if ((0 <= index) && (index < this.cells.Count))
             {
                 cells[index] = cell;
             }
             else
             {
-                while (index > this.cells.iga)
+                while (index > this.cells.Count)
                 {
                     this.AppendCell();
                 }
-                this.cells.dbp(cell);
+                this.cells.Add(cell);
             }
 
             this.recalcMinMax = true;
-            this.worksheet.ber = true;
+            this.worksheet.usedRangeStale = true;
 		}
 		
 		private void AppendCell()
 		{
-			this.cells.dbp(new Cell(this.worksheet, this.rowIndex, this.cells.iga));
-			if (this.worksheet.Columns.aks.igj >= this.cells.iga)
+			this.cells.Add(new Cell(this.worksheet, this.rowIndex, this.cells.Count));
+			if (this.worksheet.Columns.columnList.Count >= this.cells.Count)
 			{
-			    if (this.worksheet.Columns[this.cells.iga - 1].ake != this.worksheet.bey.bbt[0])
+			    if (this.worksheet.Columns[this.cells.Count - 1].FontFormat != this.worksheet.parentWorkbook.fonts[0])
 			    {
-			        this.cells[this.cells.iga - 1].cellFont = this.worksheet.Columns[this.cells.iga - 1].ake;
+			        this.cells[this.cells.Count - 1].cellFont = this.worksheet.Columns[this.cells.Count - 1].FontFormat;
 			    }
 
-                if (this.worksheet.Columns[this.cells.iga - 1].akf != this.worksheet.bey.bbu[0])
+                if (this.worksheet.Columns[this.cells.Count - 1].ExtFormat != this.worksheet.parentWorkbook.formats[0])
                 {
-                    this.cells[this.cells.iga - 1].extFormat = this.worksheet.Columns[this.cells.iga - 1].akf;
+                    this.cells[this.cells.Count - 1].extFormat = this.worksheet.Columns[this.cells.Count - 1].ExtFormat;
                 }
 			}
 
-			this.cells[this.cells.iga - 1].cellFont = this.rowFont;
-			this.cells[this.cells.iga - 1].extFormat = this.rowFormat;
+			this.cells[this.cells.Count - 1].cellFont = this.rowFont;
+			this.cells[this.cells.Count - 1].extFormat = this.rowFormat;
 		}
 		
 		private void RecalcMinMax()
 		{
             this.min = -1;
             this.max = -1;
-            for (int i = 0; i < this.cells.iga; i++)
+            for (int i = 0; i < this.cells.Count; i++)
             {
                 if ((this.cells[i].Value != null) ||
-                    (this.cells[i].cellFont != this.worksheet.bey.DefaultFont) ||
-                    (this.cells[i].extFormat != this.worksheet.bey.bbu[0]))
+                    (this.cells[i].cellFont != this.worksheet.parentWorkbook.DefaultFont) ||
+                    (this.cells[i].extFormat != this.worksheet.parentWorkbook.formats[0]))
                 {
                     if ((this.min > i) || (this.min == -1))
                     {
@@ -522,8 +521,8 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return (this.rowFont != worksheet.bey.DefaultFont || 
-						this.rowFormat != worksheet.bey.bbu[0]);
+				return (this.rowFont != worksheet.parentWorkbook.DefaultFont || 
+						this.rowFormat != worksheet.parentWorkbook.formats[0]);
 			}
 		}
 		
@@ -542,31 +541,31 @@ namespace Bytescout.Spreadsheet
 		public void InsertCell(int Index, int CellCount)
 		{
             this.EnsureNotProtected();
-			for (int column = Index; column < this.worksheet.Columns.aks.igj; column++)
+			for (int column = Index; column < this.worksheet.Columns.columnList.Count; column++)
 			{
-				if (this.worksheet.Columns[column].ake != this.worksheet.bey.bbt[0])
+				if (this.worksheet.Columns[column].FontFormat != this.worksheet.parentWorkbook.fonts[0])
 				{
-					this.cells[column].cellFont = this.worksheet.Columns[column].ake;
+					this.cells[column].cellFont = this.worksheet.Columns[column].FontFormat;
 				}
 				
-				if (this.worksheet.Columns[column].akf != this.worksheet.bey.bbu[0])
+				if (this.worksheet.Columns[column].ExtFormat != this.worksheet.parentWorkbook.formats[0])
 				{
-					this.cells[column].extFormat = this.worksheet.Columns[column].akf;
+					this.cells[column].extFormat = this.worksheet.Columns[column].ExtFormat;
 				}
 			}
 
             for (int i = 0; i < CellCount; i++)
 			{
-                this.cells.dbu(Index, new Cell(this.worksheet, this.rowIndex, Index));
+                this.cells.Insert(Index, new Cell(this.worksheet, this.rowIndex, Index));
 			}
 			
-			for (int column = (Index + CellCount); column < this.cells.iga; column++)
+			for (int column = (Index + CellCount); column < this.cells.Count; column++)
 			{
                 this.cells[column].ColumnIndex += (short)CellCount;
 			}
 
             this.recalcMinMax = true;
-            this.worksheet.ber = true;
+            this.worksheet.usedRangeStale = true;
 		}
 		
 		public void DeleteCell(int First, int Last)
@@ -574,16 +573,16 @@ namespace Bytescout.Spreadsheet
             this.EnsureNotProtected();
 			for (int column = Last; column >= First; column--)
 			{
-				this.cells.dbw(column);
+				this.cells.RemoveAt(column);
 			}
 			
-			for (int column = First; column < this.cells.iga; column++)
+			for (int column = First; column < this.cells.Count; column++)
 			{
                 this.cells[column].ColumnIndex -= (short)(Last - First + 1);
 			}
 
             this.recalcMinMax = true;
-            this.worksheet.ber = true;
+            this.worksheet.usedRangeStale = true;
 		}
 		
 		public System.Drawing.Font Font
@@ -596,8 +595,8 @@ namespace Bytescout.Spreadsheet
 			{
                 this.EnsureCanFormatCells();
 
-				this.rowFont = this.worksheet.bey.bbt.hgw(new SpreadsheetFont(value, this.rowFont));
-				for (int i = 0; i < this.cells.iga; i++)
+				this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(value, this.rowFont));
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].Font = value;
 				}
@@ -624,8 +623,8 @@ namespace Bytescout.Spreadsheet
 				style |= FontStyle.Underline;
 				underline = FontUnderlineStyle.Single;
 			}
-			this.rowFont = this.worksheet.bey.bbt.hgw(new SpreadsheetFont(FontName, Size, style, color, FontEscapementType.None, underline, (byte) 0));
-			for (int i = 0; i < this.cells.iga; i++)
+			this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontName, Size, style, color, FontEscapementType.None, underline, (byte) 0));
+			for (int i = 0; i < this.cells.Count; i++)
 			{
 				this.cells[i].cellFont = this.rowFont;
 			}
@@ -640,8 +639,8 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFont = this.worksheet.bey.bbt.hgw(new SpreadsheetFont(this.rowFont, value));
-				for (int i = 0; i < this.cells.iga; i++)
+				this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.rowFont, value));
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FontColor = value;
 				}
@@ -657,14 +656,14 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return this.rowFont.GetColorIndex(this.worksheet.bey.Colors);
+				return this.rowFont.GetColorIndex(this.worksheet.parentWorkbook.Colors);
 			}
 			set
 			{
 				this.EnsureCanFormatCells();
-				this.rowFont = this.worksheet.bey.bbt.hgw(new SpreadsheetFont(this.rowFont, value));
+				this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.rowFont, value));
 				
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FontColorIndex = value;
 				}
@@ -680,10 +679,10 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFont = this.worksheet.bey.bbt.hgw(
+				this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(
 				              new SpreadsheetFont(this.rowFont, 
 				                                  value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FontEscapement = value;
 				}
@@ -699,10 +698,10 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells(); 
-				this.rowFont = this.worksheet.bey.bbt.hgw(
+				this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(
 				                new SpreadsheetFont(this.rowFont, 
 				                                    value));
-                for (int i = 0; i < this.cells.iga; i++)
+                for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FontUnderline = value;
 				}
@@ -718,7 +717,7 @@ namespace Bytescout.Spreadsheet
 			set
 			{
 				this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(value);
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(value);
 			}
 		}
 		
@@ -731,8 +730,8 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(new ExtendedFormat(this.rowFormat, value, this.rowFormat.IsHidden));
-				for (int i = 0; i < this.cells.iga; i++)
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(this.rowFormat, value, this.rowFormat.IsHidden));
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].Locked = value;
 				}
@@ -748,8 +747,8 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(new ExtendedFormat(this.rowFormat, this.rowFormat.IsLocked, value));
-				for (int i = 0; i < this.cells.iga; i++)
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(this.rowFormat, this.rowFormat.IsLocked, value));
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].HiddenFormula = value;
 				}
@@ -765,8 +764,8 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-                this.rowFormat = this.worksheet.bey.bbu.den(new ExtendedFormat(this.rowFormat, value));
-				for (int i = 0; i < this.cells.iga; i++)
+                this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(this.rowFormat, value));
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].AlignmentHorizontal = value;
 				}
@@ -782,8 +781,8 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(new ExtendedFormat(this.rowFormat, value));
-				for (int i = 0; i < this.cells.iga; i++)
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(this.rowFormat, value));
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].AlignmentVertical = value;
 				}
@@ -799,12 +798,12 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value, 
 				                                                      this.rowFormat.ShrinkToFit, 
 				                                                      this.rowFormat.MergeCells));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].Wrap = value;
 				}
@@ -820,12 +819,12 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.WrapText, 
 				                                                      value, 
 				                                                      this.rowFormat.MergeCells));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].ShrinkToFit = value;
 				}
@@ -841,11 +840,11 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value, 
 				                                                      this.rowFormat.TextRotation));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].Rotation = value;
 				}
@@ -861,11 +860,11 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.IndentLevel, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].Indent = value;
 				}
@@ -881,10 +880,10 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].TextDirection = value;
 				}
@@ -901,13 +900,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value, 
 				                                                      this.rowFormat.RightBorderStyle, 
 				                                                      this.rowFormat.TopBorderStyle, 
 				                                                      this.rowFormat.BottomBorderStyle));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].LeftBorderStyle = value;
 				}
@@ -923,13 +922,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.LeftBorderStyle, 
 				                                                      value, 
 				                                                      this.rowFormat.TopBorderStyle, 
 				                                                      this.rowFormat.BottomBorderStyle));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 				    this.cells[i].RightBorderStyle = value;
 				}
@@ -945,13 +944,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.LeftBorderStyle, 
 				                                                      this.rowFormat.RightBorderStyle, 
 				                                                      value, 
 				                                                      this.rowFormat.BottomBorderStyle));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].TopBorderStyle = value;
 				}
@@ -967,13 +966,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.LeftBorderStyle, 
 				                                                      this.rowFormat.RightBorderStyle, 
 				                                                      this.rowFormat.TopBorderStyle, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].BottomBorderStyle = value;
 				}
@@ -989,13 +988,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.DiagonalDown, 
 				                                                      this.rowFormat.DiagonalUp, 
 				                                                      value, 
 				                                                      this.rowFormat.DiagonalBorderColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].DiagonalBorderStyle = value;
 				}
@@ -1011,13 +1010,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value, 
 				                                                      this.rowFormat.RightBorderColor, 
 				                                                      this.rowFormat.TopBorderColor, 
 				                                                      this.rowFormat.BottomBorderColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].LeftBorderColor = value;
 				}
@@ -1033,13 +1032,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.LeftBorderColor, 
 				                                                      value, 
 				                                                      this.rowFormat.TopBorderColor, 
 				                                                      this.rowFormat.BottomBorderColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].RightBorderColor = value;
 				}
@@ -1055,13 +1054,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.LeftBorderColor, 
 				                                                      this.rowFormat.RightBorderColor, 
 				                                                      value, 
 				                                                      this.rowFormat.BottomBorderColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].TopBorderColor = value;
 				}
@@ -1077,13 +1076,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.LeftBorderColor, 
 				                                                      this.rowFormat.RightBorderColor, 
 				                                                      this.rowFormat.TopBorderColor, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].BottomBorderColor = value;
 				}
@@ -1099,13 +1098,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.DiagonalDown, 
 				                                                      this.rowFormat.DiagonalUp, 
 				                                                      this.rowFormat.DiagonalBorderStyle, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].DiagonalBorderColor = value;
 				}
@@ -1121,13 +1120,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value, 
 				                                                      this.rowFormat.DiagonalUp, 
 				                                                      this.rowFormat.DiagonalBorderStyle, 
 				                                                      this.rowFormat.DiagonalBorderColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].IsDiagonalDownLine = value;
 				}
@@ -1143,13 +1142,13 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.DiagonalDown, 
 				                                                      value, 
 				                                                      this.rowFormat.DiagonalBorderStyle, 
 				                                                      this.rowFormat.DiagonalBorderColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].IsDiagonalUpLine = value;
 				}
@@ -1165,10 +1164,10 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FillPattern = value;
 				}
@@ -1184,11 +1183,11 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      value, 
 				                                                      this.rowFormat.PatternForeColor));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FillPatternBackColor = value;
 				}
@@ -1204,11 +1203,11 @@ namespace Bytescout.Spreadsheet
 			set
 			{
                 this.EnsureCanFormatCells();
-				this.rowFormat = this.worksheet.bey.bbu.den(
+				this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.PatternBackColor, 
 				                                                      value));
-				for (int i = 0; i < this.cells.iga; i++)
+				for (int i = 0; i < this.cells.Count; i++)
 				{
 					this.cells[i].FillPatternForeColor = value;
 				}
@@ -1219,13 +1218,13 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return this.worksheet.bey.bbv.dyy(this.rowFormat.FormatIndex);
+				return this.worksheet.parentWorkbook.objectTable.GetLocaleFormat(this.rowFormat.FormatIndex);
 			}
 			set
 			{
                 this.EnsureCanFormatCells();
-			    ushort formatIndex = this.worksheet.bey.bbv.dyx(value);
-			    this.rowFormat = this.worksheet.bey.bbu.den(
+			    ushort formatIndex = this.worksheet.parentWorkbook.objectTable.AddCustomLocale(value);
+			    this.rowFormat = this.worksheet.parentWorkbook.formats.GetOrAdd(
 				                                   new ExtendedFormat(this.rowFormat, 
 				                                                      this.rowFormat.FontIndex, 
 				                                                      formatIndex));
@@ -1236,10 +1235,10 @@ namespace Bytescout.Spreadsheet
 		{
 			Row clone = (Row) this.MemberwiseClone();
 			clone.worksheet = wo;
-			CellList clonedCells = new CellList();
-			for (int i = 0; i < this.cells.iga; i++)
+			CellCollection clonedCells = new CellCollection();
+			for (int i = 0; i < this.cells.Count; i++)
 			{
-				clonedCells.dbp(this.cells[i].CloneForSheet(wo));
+				clonedCells.Add(this.cells[i].CloneForSheet(wo));
 			}
 			clone.cells = clonedCells;
 
@@ -1248,12 +1247,12 @@ namespace Bytescout.Spreadsheet
 
 		internal void ClearCells()
 		{
-			this.cells.dbx();
+			this.cells.Clear();
 		}
 		
 		public override string ToString()
 		{
-			for (int i = 0; i < this.worksheet.Rows.awb.ihl; i++)
+			for (int i = 0; i < this.worksheet.Rows.rowStore.ihl; i++)
 			{
 				if (this == this.worksheet.Rows[i])
 				{

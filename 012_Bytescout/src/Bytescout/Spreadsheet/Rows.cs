@@ -43,7 +43,7 @@ namespace Bytescout.Spreadsheet
 				{
 					AppendRows( Index - rowStore.Count + 1 );
 					IsFormattedRowsChanged = true;
-					parent.IsModified = true;
+					parent.usedRangeStale = true;
 				}
 
 				rowStore[ Index ].rowKey = (ushort)Index;
@@ -59,7 +59,7 @@ namespace Bytescout.Spreadsheet
 				{
 					AppendRows( index - rowStore.Count + 1 );
 					IsFormattedRowsChanged = true;
-					parent.IsModified = true;
+					parent.usedRangeStale = true;
 					rowStore[ index ] = row;
 				}
 				else
@@ -77,14 +77,14 @@ namespace Bytescout.Spreadsheet
 
 		private void CheckProtectionForInsert()
 		{
-			if( parent.ProtectionMode == 1 &&
-				( (ushort)parent.SheetProtectionFlags & 64 ) != 64 ) 
+			if( parent.protectionFlag == 1 &&
+				( (ushort)parent.protectionOptions & 64 ) != 64 ) 
 				throw new SpreadsheetProtectionException( ErrorMessages.WorksheetProtected );
 		}
 		private void CheckProtectionForDelete()
 		{			
-			if( parent.ProtectionMode == 1 &&
-				( (ushort)parent.SheetProtectionFlags & 512 ) != 512 ) 
+			if( parent.protectionFlag == 1 &&
+				( (ushort)parent.protectionOptions & 512 ) != 512 ) 
 				throw new SpreadsheetProtectionException( ErrorMessages.WorksheetProtected );
 
 		}
@@ -115,9 +115,9 @@ namespace Bytescout.Spreadsheet
 				rowStore.Insert( Index , new Row( parent , Index ) );
 			}
 
-			for(int i = 0 ; i < parent.MergedCells.Count ; i ++)
+			for(int i = 0 ; i < parent.mergeRegions.Count ; i ++)
 			{
-				CellRangeAddress range = parent.MergedCells[ i ];
+				CellRangeAddress range = parent.mergeRegions[ i ];
 				if( Index > range.LastRow )
 					continue;
 				if( Index <= range.FirstRow )
@@ -129,7 +129,7 @@ namespace Bytescout.Spreadsheet
 				{
 					range.LastRow += RowCount;
 				}
-				parent.MergedCells[ i ] = range;
+				parent.mergeRegions[ i ] = range;
 			}
 
 			for(int i  = Index + RowCount ; i < rowStore.Count ;i++)
@@ -142,7 +142,7 @@ namespace Bytescout.Spreadsheet
 			}
 
 			IsFormattedRowsChanged = true;
-			parent.IsModified	= true;
+			parent.usedRangeStale	= true;
 		}
 	
 		
@@ -173,16 +173,16 @@ namespace Bytescout.Spreadsheet
 				}
 
 				int deleted = Last - First + 1;
-				for(int i = parent.MergedCells.Count - 1 ; i >= 0 ; i -- )
+				for(int i = parent.mergeRegions.Count - 1 ; i >= 0 ; i -- )
 				{
-					CellRangeAddress range = parent.MergedCells[ i ];
+					CellRangeAddress range = parent.mergeRegions[ i ];
 					if( First > range.LastRow )
 						continue;
 					if( Last < range.FirstRow )
 					{
 						range.FirstRow -= deleted;
 						range.LastRow -= deleted;
-						parent.MergedCells[ i ] = range;
+						parent.mergeRegions[ i ] = range;
 					}
 					else if( First > range.FirstRow )
 					{
@@ -190,16 +190,16 @@ namespace Bytescout.Spreadsheet
 							range.LastRow -= range.LastRow - First + 1;
 						else
 							range.LastRow -= deleted;
-						parent.MergedCells[ i ] = range;
+						parent.mergeRegions[ i ] = range;
 					}
 					else if( Last < range.LastRow )
 					{
 						range.LastRow -= deleted;
-						parent.MergedCells[ i ] = range;
+						parent.mergeRegions[ i ] = range;
 					}
 					else
 					{
-						parent.MergedCells.RemoveAt( i );
+						parent.mergeRegions.RemoveAt( i );
 					}
 				}
 
@@ -215,7 +215,7 @@ namespace Bytescout.Spreadsheet
 
 			}
 			IsFormattedRowsChanged = true;
-			parent.IsModified		= true;
+			parent.usedRangeStale		= true;
 		}	
 		
 		/// <summary>
@@ -256,12 +256,12 @@ namespace Bytescout.Spreadsheet
 							continue;
 
 						byte[] tmp = cell.formulaBytes;
-						cell.formulaBytes = ByteArrayUtil.OffsetRefTokens( cell.formulaBytes , diff , 0 );
+						cell.formulaBytes = FormulaCompiler.OffsetRefTokens( cell.formulaBytes , diff , 0 );
 						cell.UpdateFormulaReferences( tmp , cell.formulaBytes );
 					}
 				}
 			}
-			parent.IsModified = true;
+			parent.usedRangeStale = true;
 		}
 		#endregion
 		
@@ -276,9 +276,9 @@ namespace Bytescout.Spreadsheet
 			{
 				for( int row = 0 ; row < rowStore.Count ; ++ row )
 				{
-					if( rowStore[ row ].rowFont == parent.m_wb.DefaultFont &&
-						rowStore[ row ].rowFormat == parent.m_wb.Formats[0] &&
-						rowStore[ row ].heightTwips == parent.DefaultRowHeight &&
+					if( rowStore[ row ].rowFont == parent.parentWorkbook.DefaultFont &&
+						rowStore[ row ].rowFormat == parent.parentWorkbook.formats[0] &&
+						rowStore[ row ].heightTwips == parent.defaultRowHeight &&
 						rowStore[ row ].flags == 256 )
 						continue;
 					if( min > row || min == -1)
@@ -354,7 +354,7 @@ namespace Bytescout.Spreadsheet
 				return;
 			}
 
-			CellList tmp = new CellList();				
+			CellCollection tmp = new CellCollection();				
 			for(int i = firstRow ; i  <= lastRow ; ++i)
 			{
 				tmp.Add(this[i][sortCol]);
@@ -428,7 +428,7 @@ namespace Bytescout.Spreadsheet
                 if (thirdCol > -1)
                     tmp[row - firstRow].cells.Add(this[row][thirdCol]);
             }
-            SortKeyList indexSort = new SortKeyList();
+            IndexList indexSort = new IndexList();
             if (firstKeyCol > -1)
                 indexSort.Add(indexSort.Count);
             if (secondCol > -1)

@@ -87,7 +87,7 @@ public class SpreadsheetFont :
 		m_bExtend = (flags & 128) == 128;
 
 		m_nColorIndex = BitConverter.ToUInt16(data, 8);
-		m_Color = XLSPallette.GetColor(m_nColorIndex, isEscher);
+		m_Color = XLSPallette.ColorFromIndex(m_nColorIndex, isEscher);
 
 		m_bBold = BitConverter.ToUInt16(data, 10) > 550;
 
@@ -395,7 +395,7 @@ public class SpreadsheetFont :
 		att |= (m_bCondense ? (ushort)64 : (ushort)0);
 		att |= (m_bExtend ? (ushort)128 : (ushort)0);
 		BitConverter.GetBytes((ushort)att).CopyTo(res, 6);
-		BitConverter.GetBytes((ushort)XLSPallette.GetIndex(this.m_Color, palette)).CopyTo(res, 8);
+		BitConverter.GetBytes((ushort)XLSPallette.FindNearestIndex(this.m_Color, palette)).CopyTo(res, 8);
 		ushort boldness = (ushort)(m_bBold ? 700 : 400);
 		BitConverter.GetBytes(boldness).CopyTo(res, 10);
 		BitConverter.GetBytes((ushort) m_eEscapementStyle).CopyTo(res, 12);
@@ -422,7 +422,7 @@ public class SpreadsheetFont :
 
 		res[16] = m_bCharacterSet;
 
-		buffer = StringCodec.Encode(m_sSheetName);
+		buffer = StringCodec.EncodeShortString(m_sSheetName);
 		buffer.CopyTo(res, 18);
 			
 		return res;

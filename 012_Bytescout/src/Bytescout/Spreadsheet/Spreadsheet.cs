@@ -145,10 +145,11 @@ namespace Bytescout.Spreadsheet
 
 				using (StreamReader sr = new StreamReader(new MemoryStream(buff)))
 				{
-					if (sr.ReadToEnd().IndexOf("<ss:Worksheet") >= 0)
+					string text = sr.ReadToEnd();
+					if (text.IndexOf("<ss:Worksheet") >= 0)
 						return ItemIndex.XML;
 
-					if (sr.ReadToEnd().IndexOf("<html") >= 0 || sr.ReadToEnd().IndexOf("<body") >= 0)
+					if (text.IndexOf("<html") >= 0 || text.IndexOf("<body") >= 0)
 						return ItemIndex.HTML;
 				}
 
@@ -191,10 +192,11 @@ namespace Bytescout.Spreadsheet
 
 				using (StreamReader sr = new StreamReader(new MemoryStream(buff), coding))
 				{
-					if (sr.ReadToEnd().IndexOf("<ss:Worksheet") >= 0)
+					string text = sr.ReadToEnd();
+					if (text.IndexOf("<ss:Worksheet") >= 0)
 						return ItemIndex.XML;
 
-					if (sr.ReadToEnd().IndexOf("<html") >= 0 || sr.ReadToEnd().IndexOf("<body") >= 0)
+					if (text.IndexOf("<html") >= 0 || text.IndexOf("<body") >= 0)
 						return ItemIndex.HTML;
 				}
 
@@ -297,14 +299,14 @@ namespace Bytescout.Spreadsheet
                 {
                     case ItemIndex.OpenXML:
                         string ext = Path.GetExtension(FileName).ToLower();
-                        if (ext == ".xls" || ext == ".template")
+                        if (ext == ".xlsx" || ext == ".xlsm" || ext == ".xls" || ext == ".template")
                         {
                             fs.Seek(0, SeekOrigin.Begin);
                             using (PackageContext xlsr = new PackageContext())
                             {
-                                xlsr.ReadFromStream(fs, Cache == CacheType.Memory);
-                                xlsr.ValuesStorage.DaddyForValues = this;
-                                this.activeWorkbook = xlsr.Spreadsheet;
+                                xlsr.ReadStream(fs, Cache == CacheType.Memory);
+                                xlsr.Workbook.spreadsheet = this;
+                                this.activeWorkbook = xlsr.Workbook;
                             }
                         }
                         else
@@ -442,9 +444,9 @@ namespace Bytescout.Spreadsheet
                     {
                         using (PackageContext xlsr = new PackageContext())
                         {
-                            xlsr.ReadFromStream(AStream, Cache == CacheType.Memory);
-                            xlsr.ValuesStorage.DaddyForValues = this;
-                            activeWorkbook = xlsr.Spreadsheet;
+                            xlsr.ReadStream(AStream, Cache == CacheType.Memory);
+                            xlsr.Workbook.spreadsheet = this;
+                            activeWorkbook = xlsr.Workbook;
                         }
                     }
                     catch
@@ -615,9 +617,9 @@ namespace Bytescout.Spreadsheet
 						{
 							using (PackageContext xlsr = new PackageContext())
 							{
-								xlsr.ReadFromStream(AStream, Cache == CacheType.Memory);
-								xlsr.ValuesStorage.DaddyForValues = this;
-								activeWorkbook = xlsr.Spreadsheet;
+								xlsr.ReadStream(AStream, Cache == CacheType.Memory);
+								xlsr.Workbook.spreadsheet = this;
+								activeWorkbook = xlsr.Workbook;
 							}
 						}
 						break;
@@ -672,7 +674,7 @@ namespace Bytescout.Spreadsheet
 
 			for (int j = 0; j < activeWorkbook.Worksheets.Count; j++)
 			{
-				if (activeWorkbook.Worksheets[j].Visible == WorksheetVisibility.Visible)
+				if (activeWorkbook.Worksheets[j].Visible == SHEETVISIBILITY.Visible)
 				{
 					activeWorkbook.Worksheets[j].Active = true;
 					return;
@@ -893,7 +895,7 @@ namespace Bytescout.Spreadsheet
                 }
                 else
                 {
-                    arrayFileNames[i] = fileDirectory + @"\" + baseFileName + shtFile + (i + 1).ToString() + fileExt;
+                    arrayFileNames[i] = Path.Combine(fileDirectory, baseFileName + shtFile + (i + 1).ToString() + fileExt);
                 }
 
                 arrWrkShtNames[i] = shtFile;
@@ -910,11 +912,11 @@ namespace Bytescout.Spreadsheet
                     {
                         if (createNavigationLinks)
                         {
-                            this.activeWorkbook.Worksheets[i].SaveAsHTML(sr, arrWrkShtNames, arrayFileNames, i);
+                            this.activeWorkbook.Worksheets[i].WriteHtmlDocument(sr, arrWrkShtNames, arrayFileNames, i);
                         }
                         else
                         {
-                            this.activeWorkbook.Worksheets[i].SaveAsHTML(sr, null, null, -1);
+                            this.activeWorkbook.Worksheets[i].WriteHtmlDocument(sr, null, null, -1);
                         }
                         sr.Close();
                     }
@@ -981,9 +983,9 @@ namespace Bytescout.Spreadsheet
             using (PackageContext xlsxr = new PackageContext())
             {
                 if (o is string)
-                    xlsxr.WriteFile(this, o as string);
+                    xlsxr.SaveToFile(this, o as string);
                 else
-                    xlsxr.WriteFile(this, o as Stream);
+                    xlsxr.SaveToStream(this, o as Stream);
             }
         }
 
@@ -1619,6 +1621,17 @@ namespace Bytescout.Spreadsheet
 		{
 			SpreadsheetExchange arrOf = new SpreadsheetExchange(this);
 			arrOf.WriteTableToSheetIndex(dataTable, worksheetIndex);
+		}
+
+		/// <summary>
+		/// Export the data of a worksheet as JSON: an array with one object per row of the used
+		/// range, holding a "column&lt;index&gt;" property per column.
+		/// </summary>
+		/// <param name="worksheetIndex">Index of the worksheet to export</param>
+		public string ExportToJSON(int worksheetIndex)
+		{
+			SpreadsheetExchange arrOf = new SpreadsheetExchange(this);
+			return arrOf.ReadJsonFromSheetIndex(worksheetIndex);
 		}
 
 		/// <summary>

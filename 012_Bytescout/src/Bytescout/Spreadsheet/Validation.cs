@@ -343,7 +343,7 @@ namespace Bytescout.Spreadsheet
    { 
     for (int column = cells.FirstColumn; column <= cells.LastColumn; column++) 
     { 
-     ushort recordType = (ushort)worksheet[row, column].RecordType; 
+     ushort recordType = (ushort)worksheet[row, column].cellKind; 
      if (recordType != NumberRecordType && recordType != RkRecordType) 
      { 
       return false; 
@@ -358,7 +358,7 @@ namespace Bytescout.Spreadsheet
    { 
     for (int column = cells.FirstColumn; column <= cells.LastColumn; column++) 
     { 
-     ushort recordType = (ushort)worksheet[row, column].RecordType; 
+     ushort recordType = (ushort)worksheet[row, column].cellKind; 
      if (recordType != NumberRecordType && recordType != RkRecordType) 
      { 
       return false; 

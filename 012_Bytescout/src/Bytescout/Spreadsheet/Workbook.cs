@@ -166,14 +166,14 @@ namespace Bytescout.Spreadsheet
             this.colors = new Color[56];
             for (int i = 0; i < this.colors.Length; ++i)
             {
-                this.colors[i] = XLSPallette.DefaultPallette[i + 8];
+                this.colors[i] = XLSPallette.DefaultPalette[i + 8];
             }
 			this.worksheets = new Worksheets(this);
 
 			this.fonts = new FontCache(this);
 			this.fonts.InternFont(new SpreadsheetFont());
 			this.formats = new FormatTable(this);
-			this.formats.Add(new ExtendedFormat(default(ModifierFlags)));
+			this.formats.GetOrAdd(new ExtendedFormat(default(ModifierFlags)));
 			this.objectTable = new LocaleTable();
 			this.externalSheets = new ReferenceList2();
 			this.definedNames = new DefinedNameList(this);
@@ -335,7 +335,7 @@ namespace Bytescout.Spreadsheet
 
 			workbookSharedStrings.Clear();
 
-			int lastfont = workbookSharedStrings.GetOrAddIndex(new SpreadsheetFont());
+			int lastfont = workbookSharedStrings.GetOrAdd(new SpreadsheetFont());
 
 			FormatRegistry workbookFonts = UpdatedFonts;
 			workbookFonts.Clear();
@@ -381,7 +381,7 @@ namespace Bytescout.Spreadsheet
 			if (CellFontIndex == -1)
 			{
 				// Adding missing font
-				UpdatedSharedStrings.GetOrAddIndex(new SpreadsheetFont(GetCellFontIndex));
+				UpdatedSharedStrings.GetOrAdd(new SpreadsheetFont(GetCellFontIndex));
 				CellFontIndex = UpdatedSharedStrings.Count - 1;
 			}
 
@@ -457,12 +457,12 @@ namespace Bytescout.Spreadsheet
 					{
 						if (this.externalSheets[i].Kind == OptionFlags.AddInFunctions)
 						{
-							for (int j = 0; j < this.externalSheets[i].ExternalNames.Count; j++)
+							for (int j = 0; j < this.externalSheets[i].formats.Count; j++)
 							{
-								if (sourceFunctionsSet.ContainsKey(this.externalSheets[i].ExternalNames[j].ObjectName))
+								if (sourceFunctionsSet.ContainsKey(this.externalSheets[i].formats[j].ObjectName))
 								{
-									int keyIndex = sourceFunctionsSet.IndexOfKey(this.externalSheets[i].ExternalNames[j].ObjectName);
-									this.externalSheets[i].ExternalNames[j] = new ObjectRecord((string)destinationFunctionsSet.GetKey(keyIndex));
+									int keyIndex = sourceFunctionsSet.IndexOfKey(this.externalSheets[i].formats[j].ObjectName);
+									this.externalSheets[i].formats[j] = new ObjectRecord((string)destinationFunctionsSet.GetKey(keyIndex));
 								}
 							}
 						}
@@ -566,7 +566,7 @@ namespace Bytescout.Spreadsheet
 		{
 			for (int stackindex = 0; stackindex < definedNames.Count; stackindex++)
 			{
-				byte[] formulaTokenArray = definedNames[stackindex].FormulaTokens;
+				byte[] formulaTokenArray = definedNames[stackindex].FormulaBytes;
 				if (formulaTokenArray == null)
 				{
 					continue;
@@ -613,7 +613,7 @@ namespace Bytescout.Spreadsheet
 						{
 							CellCollection FormulasReferencingCellsDep;
 							IndexList FormulasReferencingReferencesDep;
-							RowCollection FormulasReferencingRowsDep;
+							ParsedTokens FormulasReferencingRowsDep;
 							ColumnList FormulasReferencingColumnsDep;
 
 							FormulaCompiler.CollectReferences(CurrentCell.formulaBytes, this, CurrentWsh, out FormulasReferencingCellsDep, out FormulasReferencingReferencesDep, out FormulasReferencingRowsDep, out FormulasReferencingColumnsDep);
@@ -630,12 +630,12 @@ namespace Bytescout.Spreadsheet
 							}
 							for (int i = 0; i < FormulasReferencingReferencesDep.Count; i++)
 							{
-								if (this.definedNames[FormulasReferencingReferencesDep[i]].DependentCells == null)
+								if (this.definedNames[FormulasReferencingReferencesDep[i]].formulas == null)
 								{
-									this.definedNames[FormulasReferencingReferencesDep[i]].DependentCells = new CellCollection();
+									this.definedNames[FormulasReferencingReferencesDep[i]].formulas = new CellCollection();
 								}
 
-								this.definedNames[FormulasReferencingReferencesDep[i]].DependentCells.Add(CurrentCell);
+								this.definedNames[FormulasReferencingReferencesDep[i]].formulas.Add(CurrentCell);
 							}
 							for (int i = 0; i < FormulasReferencingRowsDep.Count; i++)
 							{
@@ -923,7 +923,7 @@ namespace Bytescout.Spreadsheet
 				else if (suppBookType == OptionFlags.ExternalWorkbook)
 				{
 					// References 3D
-					GetExternalRefRangeAddress.Append(this.externalSheets[tmpExternalSheetFirst].FileName);
+					GetExternalRefRangeAddress.Append(this.externalSheets[tmpExternalSheetFirst].Value);
 
 					int id = GetExternalRefRangeAddress.ToString().LastIndexOf('\\');
 					if (id >= 0)
@@ -936,13 +936,13 @@ namespace Bytescout.Spreadsheet
 						GetExternalRefRangeAddress.Insert(0, "[");
 					}
 					GetExternalRefRangeAddress.Append("]");
-					GetExternalRefRangeAddress.Append(this.externalSheets[tmpExternalSheetFirst].GetSheetName(this.referenceTable.GetSecondOffset(externalRefereceTableIndex)));
+					GetExternalRefRangeAddress.Append(this.externalSheets[tmpExternalSheetFirst].GetName(this.referenceTable.GetSecondOffset(externalRefereceTableIndex)));
 
 					if (this.referenceTable.GetSecondOffset(externalRefereceTableIndex) < this.referenceTable.GetThirdOffset(externalRefereceTableIndex))
 					{
 						// There is : and second sheet in index or ref
 						GetExternalRefRangeAddress.Append(":");
-						GetExternalRefRangeAddress.Append(this.externalSheets[tmpExternalSheetFirst].GetSheetName(this.referenceTable.GetThirdOffset(externalRefereceTableIndex)));
+						GetExternalRefRangeAddress.Append(this.externalSheets[tmpExternalSheetFirst].GetName(this.referenceTable.GetThirdOffset(externalRefereceTableIndex)));
 					}
 
 					if (id >= 0)

@@ -16,7 +16,7 @@ namespace Bytescout.Spreadsheet
 	/// <summary>
 	/// Contains Worksheet object functionality.
 	/// </summary>
-	public class Worksheet : IWorksheet
+	public partial class Worksheet : IWorksheet
 	{
 	#region Variables
 		internal int displayIndex;
@@ -170,7 +170,7 @@ namespace Bytescout.Spreadsheet
 						throw new SpreadsheetException("Cann't active hidden or very hidden worksheet.");
 					}
 
-					parentWorkbook.windowSettings.jsb = parentWorkbook.Worksheets.IndexOf(name);
+					parentWorkbook.windowSettings.ActiveTab = parentWorkbook.Worksheets.IndexOf(name);
 				}
 			}
 		}
@@ -1327,9 +1327,9 @@ namespace Bytescout.Spreadsheet
 				{
 					sw.Write("<col");
 
-					if (columns[col].akd > 0)
+					if (columns[col].RawWidth > 0)
 					{
-						sw.Write(" span=\"" + columns[col].akd.ToString("0") + "\" ");
+						sw.Write(" span=\"" + columns[col].RawWidth.ToString("0") + "\" ");
 					}
 
 					sw.Write(" width=\"" + columns[col].Width.ToString() + "\" ");
@@ -1340,7 +1340,7 @@ namespace Bytescout.Spreadsheet
 				for (int row = 0; row <= UsedRangeRowMax; ++row)
 				{
 					sw.Write("<tr height=\"" + Rows[row].Height.ToString() + "\">");
-					sw.WriteLine("<td height=\"" + ((double)Rows[row].avl / 20D).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "\"></td>");
+					sw.WriteLine("<td height=\"" + ((double)Rows[row].heightTwips / 20D).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "\"></td>");
 
 					for (int col = 0; col <= maxNotEmptyColumn; ++col)
 					{
@@ -1850,7 +1850,7 @@ namespace Bytescout.Spreadsheet
 
 			if (parentWorkbook != null)
 			{
-				newSheet.UniqueId = parentWorkbook.Worksheets.bhn();
+				newSheet.UniqueId = parentWorkbook.Worksheets.GetNextSheetId();
 			}
 
 			newSheet.rows = rows.Clone(newSheet);
@@ -2197,7 +2197,7 @@ namespace Bytescout.Spreadsheet
 		{
 			for (int row = this.NotEmptyRowMin; row <= this.NotEmptyRowMax; ++row)
 			{
-				if ((this.Rows[row].avf & (1 << 6)) != (1 << 6))
+				if ((this.Rows[row].flags & (1 << 6)) != (1 << 6))
 				{
 					this.Rows[row].AutoFit();
 				}
@@ -2242,14 +2242,14 @@ namespace Bytescout.Spreadsheet
 			{
 				for (int index = 0; index < RangeStyleTable.Count; ++index)
 				{
-					if (RangeStyleTable[index].ixd != string.Empty)
+					if (RangeStyleTable[index].Identifier != string.Empty)
 					{
 						continue;
 					}
 
-					for (int rangeIndex = 0; rangeIndex < RangeStyleTable[index].ixh.igh; ++rangeIndex)
+					for (int rangeIndex = 0; rangeIndex < RangeStyleTable[index].Header.Count; ++rangeIndex)
 					{
-						CellsRange range = RangeStyleTable[index].ixh[rangeIndex];
+						CellsRange range = RangeStyleTable[index].Header[rangeIndex];
 
 						if (range.FirstRow > row)
 						{

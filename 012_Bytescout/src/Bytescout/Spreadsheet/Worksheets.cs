@@ -111,7 +111,7 @@ namespace Bytescout.Spreadsheet
 		{
 			Worksheet ws = new Worksheet(correctWorksheetName(Name),workbook);
 			insertInList(ws);
-			if (ws.Visible==Constants.SHEETVISIBILITY.xlsSheetVisible && workbook.windowSettings.TabFocused==0)
+			if (ws.Visible==Constants.SHEETVISIBILITY.Visible && workbook.windowSettings.ActiveTab==0)
 			{
 				bool noActiveSheet = true;
 				for (int i=0; i<sheets.Count; i++)
@@ -156,7 +156,7 @@ namespace Bytescout.Spreadsheet
 			sheet.Name = getWorkSheetNamePrototype(sheet.Name,0);
 			insertInList(sheet);
 		}
-		private void insertInList(Worksheet sheet)
+		internal void insertInList(Worksheet sheet)
 		{
 			sheets.Add(sheet);
 			if (this.workbook.referenceTable!=null)
@@ -261,7 +261,7 @@ namespace Bytescout.Spreadsheet
 		public void Copy(int SourceIndex, int DestIndex, string NewSheetName, bool OfficeArtCopy)
 		{
 			NewSheetName = correctWorksheetName(NewSheetName);
-			Worksheet newsheet = ((Worksheet)sheets[SourceIndex]).Clone();
+			Worksheet newsheet = ((Worksheet)sheets[SourceIndex]).CloneSheet();
 			newsheet.Name = NewSheetName;
 			newsheet._dontCopyOfficeArt = !OfficeArtCopy;
 			Insert(DestIndex, newsheet);
@@ -327,7 +327,7 @@ namespace Bytescout.Spreadsheet
 		{
 			uint[] ids = new uint[sheets.Count];
 			for (int i=0; i<ids.Length; i++)
-				ids[i] = this[i].SheetId;
+				ids[i] = this[i].sheetId;
 			uint maximum = 0;
 			for (int i=0; i<ids.Length; i++)
 				if (ids[i] > maximum) maximum=ids[i];

@@ -393,8 +393,8 @@ namespace Bytescout.Zip
 
 
 		private ZipEntry _addDirectory(string directoryName, string pathInArchive) {
-			if (!directoryName.EndsWith(@"\"))
-				directoryName = directoryName + @"\";
+			if (!directoryName.EndsWith(Path.DirectorySeparatorChar.ToString()))
+				directoryName = directoryName + Path.DirectorySeparatorChar;
 
 			var ze = new ZipEntry(directoryName, pathInArchive, _memoryCacheOnRead);
 			ze.bin();

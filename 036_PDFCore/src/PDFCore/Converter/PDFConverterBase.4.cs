@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
-using PDFCore.Algorithms.Decoding;
 using PDFCore.Core;
-using PDFCore.Escher;
 using PDFCore.Rendering;
 using PDFCore.Utils;
 

@@ -12,7 +12,6 @@ using PDFCore.Utils;
 
 namespace PDFCore.Converter
 {
-    using SDT = Shared.Data.Tables;
 
     internal partial class PDFConverterBase : IDisposable
     {
@@ -30,7 +29,6 @@ namespace PDFCore.Converter
         //            need additional logic to filter out progress reports of streams that are not supposed to be
         //            tracked.
         //
-        internal delegate void ProgressReportCallback(SDT.PDFInfo fileInfo, double progress, int currentPageNumber, int totalPageCount);
         private bool _normalizedPageObjects;
         public ProgressReportCallback ProgressReport;
 

@@ -1961,7 +1961,7 @@ namespace PDFCore.Converter
             this.ReportProgressAndCheckCancellation(10);
             this.getObjects(false);
 
-            bool recognize_text_in_images_to_be_used = this.OCRModeToUse;
+            bool recognize_text_in_images_to_be_used = this.OCRModeToUse != OCRMode.Disabled;
 
             List<PDFCore.Rendering.PDFRenderingSnapshot> controlObjects = null;
             controlObjects = this.ParseControls(this.annots);
@@ -3058,7 +3058,7 @@ namespace PDFCore.Converter
                 }
                 else if (current.Font.BaseFontName.IndexOf("Myriad") > -1)
                 {
-                    ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial");
+                    ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial") ?? FontFamily.GenericSansSerif;
                     fontoverlap = fontoverlap * 0.75d;
                 }
             }
@@ -3107,7 +3107,7 @@ namespace PDFCore.Converter
                     }
                     else if (PDFCore.Utils.PDFUtils.FastIndexOf(lowerb, "helvetica") > -1)
                     {
-                        ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial");
+                        ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial") ?? FontFamily.GenericSansSerif;
                     }
                     else if (PDFCore.Utils.PDFUtils.FastIndexOf(lowerb, "times") > -1)
                     {
@@ -3314,7 +3314,7 @@ namespace PDFCore.Converter
                         }
                         else
                         {
-                            ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial");
+                            ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial") ?? FontFamily.GenericSansSerif;
                         }
                     }
 

@@ -7,7 +7,6 @@ using PDFCore.Rendering;
 using PDFCore.Imaging;
 using PDFCore.Utils;
 using System.Drawing.Drawing2D;
-using PDFCore.DocComponents;
 using PDFCore.Converter;
 
 namespace PDFCore.Converter

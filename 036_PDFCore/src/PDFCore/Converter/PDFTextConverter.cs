@@ -16,10 +16,7 @@ using System.Runtime.Serialization.Json;
 
 using PDFCore.Utils;
 using PDFCore.Rendering;
-using PDFCore.BarcodeRecognizing;
 
-using PDFCore.DocComponents;
-using PDFCore.Text;
 
 namespace PDFCore.Converter
 {

@@ -1031,7 +1031,7 @@ namespace PDFCore.Converter
                     left = left.Substring(0, left.IndexOf("px"));
                     var fleft = PDFUtils.FloatParse(left);
                     // This loop changes only its local value and has no effect on the output.
-                    for (; fleft > floatsize; fleft -= (double)(floatsize * 0.30000001192092896d))
+                    for (; fleft > floatsize; fleft -= (float)(floatsize * 0.30000001192092896d))
                     {
                     }
                 }

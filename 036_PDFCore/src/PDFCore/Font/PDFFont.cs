@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Windows.Forms;
 
 using PDFCore;
-using PDFCore.cjk;
 using PDFCore.Utils;
 using System.Collections;
 using PDFCore.Rendering;
@@ -14,7 +13,7 @@ using System.Collections;
 
 
 namespace PDFCore.Font {
-internal class PDFFont : PDFObject {
+internal partial class PDFFont : PDFObject {
     private IntPtr memFont;
     internal bool UseCustomCIDtoGLIDMap = false;
     internal bool UseCustomUnicodePrivateAreaForGlyphs = false;

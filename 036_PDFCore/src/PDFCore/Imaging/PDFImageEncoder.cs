@@ -763,11 +763,11 @@ namespace PDFCore.Imaging
                     format.LineAlignment = StringAlignment.Center;
                     if (imagemask)
                     {
-                        g.DrawString(message, new Font("Microsoft Sans Serif", Math.Max((float)(temp.Width) / 20, 16), GraphicsUnit.Pixel), Brushes.White, new RectangleF(0, 0, (float)temp.Width, (float)temp.Height), format);
+                        g.DrawString(message, new System.Drawing.Font("Microsoft Sans Serif", Math.Max((float)(temp.Width) / 20, 16), GraphicsUnit.Pixel), Brushes.White, new RectangleF(0, 0, (float)temp.Width, (float)temp.Height), format);
                     }
                     else
                     {
-                        g.DrawString(message, new Font("Microsoft Sans Serif", Math.Max((float)(temp.Width) / 20, 16), GraphicsUnit.Pixel), Brushes.Red, new RectangleF(0, 0, (float)temp.Width, (float)temp.Height), format);
+                        g.DrawString(message, new System.Drawing.Font("Microsoft Sans Serif", Math.Max((float)(temp.Width) / 20, 16), GraphicsUnit.Pixel), Brushes.Red, new RectangleF(0, 0, (float)temp.Width, (float)temp.Height), format);
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace PDFCore.Imaging
             for (int i = 0; i < xx.Count; i++)
             {
                 PDFXref p = xx[i];
-                if (p.XReftype == PDFXref.xrefTypes.stream)
+                if (p.XReftype == PDFXref.XrefType.Stream)
                 {
 
                     #region create new xref stream
@@ -203,7 +203,7 @@ namespace PDFCore.Imaging
             for (int i = 0; i < xx.Count; i++)
             {
                 PDFXref p = xx[i];
-                if (p.XReftype == PDFXref.xrefTypes.stream)
+                if (p.XReftype == PDFXref.XrefType.Stream)
                 {
                     #region create new xref stream
                     string w = p.Trailer["/W"];

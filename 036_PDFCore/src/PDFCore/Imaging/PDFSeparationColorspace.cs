@@ -26,7 +26,7 @@ namespace PDFCore.Imaging
             // The reference check runs before any other parsing.
             if ((tokens[tokens.Length - 1] == "R")
                 && PDFUtils.TryIntParseFast(tokens[tokens.Length - 2])
-                && PDFUtils.TryIntParseFast(tokens[tokens.Length - 3], out objNum))
+                && PDFUtils.TryIntParseFast(tokens[tokens.Length - 3], ref objNum))
             {
                 init(objNum, null, doc);
                 objNum = 0;
@@ -36,7 +36,7 @@ namespace PDFCore.Imaging
                 // getSample tests.
                 if ((tokens[tokens.Length - 4] == "R")
                     && PDFUtils.TryIntParseFast(tokens[tokens.Length - 5])
-                    && PDFUtils.TryIntParseFast(tokens[tokens.Length - 6], out objNum))
+                    && PDFUtils.TryIntParseFast(tokens[tokens.Length - 6], ref objNum))
                 {
                     tintTransform = doc.getObjectFromID(objNum);
 
@@ -108,7 +108,7 @@ namespace PDFCore.Imaging
                 if ((tokens.Length > 5)
                     && (tokens[tokens.Length - 4] == "R")
                     && PDFUtils.TryIntParseFast(tokens[tokens.Length - 5])
-                    && PDFUtils.TryIntParseFast(tokens[tokens.Length - 6], out objNum))
+                    && PDFUtils.TryIntParseFast(tokens[tokens.Length - 6], ref objNum))
                 {
                     PDFObject cs = doc.getObjectFromID(objNum);
 

@@ -11,7 +11,7 @@ using PDFCore.Utils;
 
 namespace PDFCore.Rendering
 {
-    internal class PDFContentStreamParser
+    internal partial class PDFContentStreamParser
     {
         public bool type3font;
         private readonly string unknownchar;
@@ -638,9 +638,9 @@ namespace PDFCore.Rendering
             return sw;
         }
 
-        public List<PDFRenderingSnapshot> Parse(ref PDFDictionary page, ref PDFDocument doc, bool fontdecode, bool skipVectors, EmbeddedFormProcessingCallback formprocessingcallback)
+        public List<PDFRenderingSnapshot> Parse(ref PDFDictionary page, ref PDFDocument doc, bool fontdecode, bool parsecontrol, EmbeddedFormProcessingCallback callback)
         {
-            return Parse(ref page, ref doc, fontdecode, null, null, null, skipVectors, formprocessingcallback);
+            return Parse(ref page, ref doc, fontdecode, null, null, null, parsecontrol, callback);
         }
 
         public List<PDFRenderingSnapshot> Parse(ref PDFDictionary page, ref PDFDocument doc, bool fontdecode, PDFMatrix ctm, object scn, object SCN, bool skipVectors, EmbeddedFormProcessingCallback formprocessingcallback)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
 using PDFCore.Utils;
-using PDFCore.COSObjects;
 using PDFCore;
 
 namespace PDFCore.Rendering

@@ -1,5 +1,4 @@
 using PDFCore.Imaging;
-using PDFCore.PDFText;
 
 namespace PDFCore.Rendering
 {

@@ -4,9 +4,7 @@ using System;
 using System.Text;
 using System.Drawing.Drawing2D;
 using PDFCore.Utils;
-using PDFCore.PDFText;
 using System.IO;
-using PDFCore.PDFClipping;
 
 namespace PDFCore.Rendering
 {
@@ -217,7 +215,7 @@ namespace PDFCore.Rendering
                     // A zero-length line disappears in GDI+, so two tiny offset segments are
                     // stroked instead to keep round or square caps visible as a dot; nothing goes
                     // to the fill outline.
-                    if (start.X == pp1.X && start.Y == pp1.Y && current.GraphicsState.linecap != LineCap.Flat)
+                    if (start.X == pp1.X && start.Y == pp1.Y && current.GraphicsState.linecap != (int)LineCap.Flat)
                     {
                         PointD secondstart = new PointD(start.X, start.Y);
                         secondstart.Y -= .005f;

@@ -1,4 +1,3 @@
-using PDFCore.Colors;
 using System;
 
 namespace PDFCore.Rendering

@@ -1,4 +1,3 @@
-using PDFKit.Font.Type1Font;
 
 namespace PDFCore.Font
 {

@@ -11,15 +11,13 @@ using PDFCore.Core;
 using PDFCore.Font;
 using PDFCore.Rendering;
 using PDFCore.Imaging;
-using PDFCore.Structure;
-using PDFCore.Encryption;
 
 namespace PDFCore.Rendering
 {
     /// <summary>
     /// Summary description for PDFRenderingContext.
     /// </summary>
-    internal class PDFRenderingContext
+    internal partial class PDFRenderingContext
     {
         public const double SpaceScalingFactor = 0.52f;
         public const double CharScalingFactor = 0.31f;
@@ -60,7 +58,7 @@ namespace PDFCore.Rendering
         // BT, ET text matrixes
 
         private PDFMatrix textStartMatrix;
-        private PDFMatrix textMatrix;
+        internal PDFMatrix textMatrix;
         private PDFMatrix textLineMatrix;
         private PDFMatrix renderingMatrix;
 
@@ -70,7 +68,8 @@ namespace PDFCore.Rendering
         private PDFMatrix CTM = new PDFMatrix();
 
         private PDFDocument doc;
-        private PDFRenderingSnapshot vectorpath;
+        internal PDFRenderingSnapshot vectorpath;
+        internal bool notCurve;
 
         bool pendingclip1, pendingclip2;
         private PDFCore.Font.PDFFontCollection fonts;
@@ -247,7 +246,7 @@ namespace PDFCore.Rendering
                     }
                     else if (PDFUtils.StartsWith(shadingObject, "<<") && PDFUtils.EndsWith(shadingObject, ">>"))
                     {
-                        PDFObject pO = new PDFObject(0, 0, new PDFDictionary(shadingObject), (PDFEncryptionHandler)null);
+                        PDFObject pO = new PDFObject(0, 0, new PDFDictionary(shadingObject), (byte[])null);
                         pdfshading = new PDFShading(pO, ref doc);
                     }
                     else throw new PDFCore.Utils.PDFException("invalid shader map");
@@ -584,7 +583,7 @@ namespace PDFCore.Rendering
                 }
                 else if (PDFUtils.StartsWith(graphicsstate.colorspace, "/Separation"))
                 {
-                    PDFSeparationColorspace scs = new PDFSeparationColorspace(graphicsstate.colorspace, ref doc);
+                    PDFSeparationColorspace scs = new PDFSeparationColorspace(graphicsstate.colorspace, doc);
 
                     var tint = PDFUtils.FloatParse(sar[sar.Length - 2]);
                     var rgb = scs.getSample(tint);
@@ -721,7 +720,7 @@ namespace PDFCore.Rendering
                 }
                 else if (PDFUtils.StartsWith(graphicsstate.ncolorspace, "/Separation"))
                 {
-                    PDFSeparationColorspace scs = new PDFSeparationColorspace(graphicsstate.ncolorspace, ref doc);
+                    PDFSeparationColorspace scs = new PDFSeparationColorspace(graphicsstate.ncolorspace, doc);
 
                     var tint = PDFUtils.FloatParse(sar[sar.Length - 2]);
                     var rgb = scs.getSample(tint);
@@ -759,7 +758,7 @@ namespace PDFCore.Rendering
             FontDecode d = font.Decode(readbyte);
 
             if (font.Type == FontType.CIDFontType0 || font.Type == FontType.CIDFontType2
-                || (font.Type == FontType.Composite && font.DescendantFont != null &&
+                || (font.Type == FontType.Type0 && font.DescendantFont != null &&
                     (font.DescendantFont.Type == FontType.CIDFontType2 ||
                      font.DescendantFont.Type == FontType.CIDFontType0)))//in case of CIDFonts we should take two chars for one
             {

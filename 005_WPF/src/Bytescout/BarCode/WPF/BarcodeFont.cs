@@ -69,12 +69,23 @@ namespace Bytescout.BarCode.WPF
 
         internal static System.Drawing.Font ToDrawingFont(BarcodeFont x)
         { 
-            return null;
+            System.Drawing.FontStyle style = System.Drawing.FontStyle.Regular;
+            if (x.FontWeight.ToOpenTypeWeight() >= FontWeights.Bold.ToOpenTypeWeight())
+                style |= System.Drawing.FontStyle.Bold;
+            if (x.FontStyle != FontStyles.Normal)
+                style |= System.Drawing.FontStyle.Italic;
+            // WPF sizes are in 1/96 inch, GDI+ sizes here in points
+            return new System.Drawing.Font(x.FontFamily.Source, (float)(x.FontSize * 72 / 96), style, System.Drawing.GraphicsUnit.Point);
         }
 
         internal static BarcodeFont FromDrawingFont(System.Drawing.Font x)
         {
-            return null;
+            BarcodeFont font = new BarcodeFont();
+            font.FontFamily = new FontFamily(x.FontFamily.Name);
+            font.FontSize = x.SizeInPoints * 96 / 72;
+            font.FontWeight = x.Bold ? FontWeights.Bold : FontWeights.Normal;
+            font.FontStyle = x.Italic ? FontStyles.Italic : FontStyles.Normal;
+            return font;
         }
     }
 }

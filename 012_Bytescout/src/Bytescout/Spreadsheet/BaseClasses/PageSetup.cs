@@ -18,7 +18,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 		private ushort m_fitToPagesTall;
 		private Bytescout.Spreadsheet.Constants.PageOrder m_printOrder;
 		private Bytescout.Spreadsheet.Constants.PageOrientation m_printOrientation;
-		private PageLayout m_printOrientation_complex;
+		private PrinterSettingsBlob m_printOrientation_complex;
 		private bool m_isBlackAndWhite;
 		private bool m_isDraft;
 		private bool m_printNotes;
@@ -145,7 +145,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 				{
 					if (Layout == null)
 					{
-						Layout = new PageLayout();
+						Layout = new PrinterSettingsBlob();
 					}
 				}
 				m_printOrientation = value;
@@ -355,7 +355,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 			get { return m_centerVertically; }
 			set { m_centerVertically = value; }
 		}
-		internal PageLayout Layout
+		internal PrinterSettingsBlob Layout
 		{
 			get { return m_printOrientation_complex; }
 			set { m_printOrientation_complex = value; }

@@ -36,7 +36,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 		private int _splitRow;
 		internal double splitColumnCount;
 		internal double splitRowCount;
-		private PaneInfo[] _pane = new PaneInfo[4];
+		private PaneSettings[] _pane = new PaneSettings[4];
 		private Worksheet _parent;
 
 		#endregion
@@ -49,10 +49,10 @@ namespace Bytescout.Spreadsheet.BaseClasses
 			this.flags = viewOptions;
 			this._parent = parent;
 			this.gridLineColor = SystemColors.WindowText;
-			this._pane[0] = new PaneInfo(PaneTypes.topLeft);
-			this._pane[1] = new PaneInfo(PaneTypes.topRight);
-			this._pane[2] = new PaneInfo(PaneTypes.bottomLeft);
-			this._pane[3] = new PaneInfo(PaneTypes.bottomRight);
+			this._pane[0] = new PaneSettings(PaneTypes.topLeft);
+			this._pane[1] = new PaneSettings(PaneTypes.topRight);
+			this._pane[2] = new PaneSettings(PaneTypes.bottomLeft);
+			this._pane[3] = new PaneSettings(PaneTypes.bottomRight);
 
 
 		}
@@ -368,7 +368,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 					{
 						_width += _parent.Columns[i].Width;
 					}
-					return _width * _parent.Workbook.WorkbookSetup.DefaultColumnWidth / 20;
+					return _width * _parent.parentWorkbook.defaultColumnWidthX / 20;
 				}
 				else
 				{
@@ -379,7 +379,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 			{
 				if (this.PanesFrozen)
 				{
-					double _xSplit = Math.Round(value * 20 / _parent.Workbook.WorkbookSetup.DefaultColumnWidth);
+					double _xSplit = Math.Round(value * 20 / _parent.parentWorkbook.defaultColumnWidthX);
 					this.splitColumnCount = 0;
 
 					while (_xSplit > 0)
@@ -438,7 +438,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 			}
 		}
 
-		internal PaneInfo GetPane(int i)
+		internal PaneSettings GetPane(int i)
 		{
 			return this._pane[i];
 		}

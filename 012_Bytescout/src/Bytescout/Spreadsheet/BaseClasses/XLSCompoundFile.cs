@@ -48,15 +48,15 @@ namespace Bytescout.Spreadsheet.BaseClasses
 					try
 					{
 						workbookStream = DecryptStream(node,KeyDerivation.DefaultKeyText);
-						mc.LoadXLSStream(workbookStream,WriteProtect_);
-						mc.Settings.Spreadsheet = doc_;
+						mc.ReadStream(workbookStream,WriteProtect_);
+						mc.Workbook.spreadsheet = doc_;
 						mc.Workbook.Password = KeyDerivation.DefaultKeyText;
 					}
 					catch(InvalidPasswordException )
 					{
 						workbookStream = DecryptStream(node,password_);
-						mc.LoadXLSStream(workbookStream,WriteProtect_);
-						mc.Settings.Spreadsheet = doc_;
+						mc.ReadStream(workbookStream,WriteProtect_);
+						mc.Workbook.spreadsheet = doc_;
 						mc.Workbook.Password = password_;
 					}
 
@@ -100,7 +100,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 					Directory = new DirectoryTree(); 
 				}
 
-				index = Directory.Entries.FindSibling(StringDecoder.Decode(XorHelper.XorString("",60559),60793));
+				index = Directory.Entries.IndexOfName(StringDecoder.Decode(XorHelper.XorString("",60559),60793));
 				if(index < 0)
 				{
 					index = Directory.AddEntry(XLSFileBase,StringDecoder.Decode(XorHelper.XorString("",60559),60793),StateKind.Stream);
@@ -112,7 +112,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 				{
 					BlockChainStream rcf = new BlockChainStream();
 					rcf.WriteData(WorkbookContainer.SerializeWorkbook(doc_));
-					index = Directory.Entries.FindSibling(StringDecoder.Decode(XorHelper.XorString("",57575),61168));
+					index = Directory.Entries.IndexOfName(StringDecoder.Decode(XorHelper.XorString("",57575),61168));
 					if(index <0 )
 					{
 						index = Directory.AddEntry(rcf,StringDecoder.Decode(XorHelper.XorString("",57575),61168),StateKind.Stream);
@@ -123,7 +123,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 				else
 				{
 					//SummaryInformation
-					index = Directory.Entries.FindSibling(StringDecoder.Decode(XorHelper.XorString("",57385),57528));
+					index = Directory.Entries.IndexOfName(StringDecoder.Decode(XorHelper.XorString("",57385),57528));
 					if( index < 0 )
 					{
 						index = Directory.AddEntry(new SummaryInformationStream(doc_.Properties),StringDecoder.Decode(XorHelper.XorString("",57385),57528),StateKind.Stream);
@@ -132,7 +132,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 						Directory.Entries[index].RightSiblingId = 3;
 					}
 
-					index = Directory.Entries.FindSibling(StringDecoder.Decode(XorHelper.XorString("",57744),58097));
+					index = Directory.Entries.IndexOfName(StringDecoder.Decode(XorHelper.XorString("",57744),58097));
 					if(index < 0)
 					{
 						index = Directory.AddEntry(new DocumentSummaryStream(doc_.DocumentProperties),StringDecoder.Decode(XorHelper.XorString("",57744),58097),StateKind.Stream);
@@ -246,7 +246,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 					if(doc_.Worksheets[index].UsedRangeRowMax>65536 || (doc_.Worksheets[index].UsedRangeColumnMin >256))
 					{
 						throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException( 
-							String.Format(Bytescout.Spreadsheet.ErrorMessages.SheetSizeLimitExceeded
+							String.Format(ErrorMessages.SheetSizeLimitExceeded
 							,65536,256));
 					}
 				}

@@ -144,11 +144,11 @@ namespace Bytescout.Spreadsheet.COM
 
     // SpreadsheetPropertyAccess
 
-    Bytescout.Spreadsheet.COM.Workbook Workbook
+    Bytescout.Spreadsheet.Workbook Workbook
     {
       get;set;
     }
-    Bytescout.Spreadsheet.COM.Worksheets Worksheets
+    Bytescout.Spreadsheet.Worksheets Worksheets
     {
       get;
     }
@@ -156,14 +156,14 @@ namespace Bytescout.Spreadsheet.COM
     /// <summary>
     /// Method, not indexer; it returns the sheet at the given position.
     /// </summary>
-    Bytescout.Spreadsheet.COM.Worksheet Worksheet(int Index);
+    Bytescout.Spreadsheet.Worksheet Worksheet(int Index);
           
-    Bytescout.Spreadsheet.COM.SearchOptions SearchOptions
+    Bytescout.Spreadsheet.SearchOptions SearchOptions
     {
       get;
     }
 
-    Bytescout.Spreadsheet.COM.SpreadsheetOptions Options
+    Bytescout.Spreadsheet.SpreadsheetOptions Options
     {
       get;
     }

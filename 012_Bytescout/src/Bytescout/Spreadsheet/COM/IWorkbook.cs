@@ -11,9 +11,9 @@ namespace Bytescout.Spreadsheet.COM
   /// </summary>
   public interface IWorkbook
   {
-    COM.Worksheets Worksheets { get; }
+    Bytescout.Spreadsheet.Worksheets Worksheets { get; }
 
-    COM.SpreadsheetFont DefaultFont { get; set; }
+    Bytescout.Spreadsheet.SpreadsheetFont DefaultFont { get; set; }
     
     System.Globalization.CultureInfo Locale { get; set; }
     

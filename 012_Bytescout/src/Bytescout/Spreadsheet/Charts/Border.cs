@@ -42,7 +42,7 @@ namespace Bytescout.Spreadsheet.Charts
 				m_color = value;
 				// An arbitrary colour maps to the nearest palette entry, so reading Color back
 				// after setting ColorIndex may differ from the value set here.
-				m_colorindex = XLSPallette.GetClosestIndex(value);
+				m_colorindex = XLSPallette.Index(value);
 			}
 		}
 
@@ -60,7 +60,7 @@ namespace Bytescout.Spreadsheet.Charts
 				if(index > 0x39) // Color index 57
 					throw new SpreadsheetChartException(string.Format(ChartErrorMessages.InvalidPropertyValue,value.ToString(),ResourceLookup.GetString(1341)));
 				m_colorindex = value;
-				m_color = XLSPallette.GetColor(value);
+				m_color = XLSPallette.Colour(value);
 
 			}
 		}

@@ -477,7 +477,7 @@ namespace Bytescout.Spreadsheet.Charts
         /// Maps a chart type to its group kind. Types not listed, including the cylinder, cone and
         /// pyramid shapes, fall back to Bar.
         /// </summary>
-        internal static ChartGroupKind GetChartGroupKind(ChartType type)
+        internal static SlotKind GetChartGroupKind(ChartType type)
         {
             switch (type)
             {
@@ -487,7 +487,7 @@ namespace Bytescout.Spreadsheet.Charts
                 case Bytescout.Spreadsheet.Charts.ChartType.BarClustered3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.BarStacked3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.BarStacked1003D:
-                    return ChartGroupKind.Bar;
+                    return SlotKind.Bar;
                 // Column3D is listed with the column kinds even though its axis setup matches the
                 // surface types.
                 case Bytescout.Spreadsheet.Charts.ChartType.Column3D:
@@ -497,15 +497,15 @@ namespace Bytescout.Spreadsheet.Charts
                 case Bytescout.Spreadsheet.Charts.ChartType.ColumnClustered3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.ColumnStacked3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.ColumnStacked1003D:
-                    return ChartGroupKind.Column;
+                    return SlotKind.Column;
                 case Bytescout.Spreadsheet.Charts.ChartType.Surface:
                 case Bytescout.Spreadsheet.Charts.ChartType.SurfaceWireframe:
                 case Bytescout.Spreadsheet.Charts.ChartType.SurfaceTopView:
                 case Bytescout.Spreadsheet.Charts.ChartType.SurfaceTopViewWireframe:
-                    return ChartGroupKind.Surface;
+                    return SlotKind.Surface;
                 case Bytescout.Spreadsheet.Charts.ChartType.Doughnut:
                 case Bytescout.Spreadsheet.Charts.ChartType.DoughnutExploded:
-                    return ChartGroupKind.Doughnut;
+                    return SlotKind.Doughnut;
                 case Bytescout.Spreadsheet.Charts.ChartType.Line3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.Line:
                 case Bytescout.Spreadsheet.Charts.ChartType.LineStacked:
@@ -513,42 +513,42 @@ namespace Bytescout.Spreadsheet.Charts
                 case Bytescout.Spreadsheet.Charts.ChartType.LineMarkers:
                 case Bytescout.Spreadsheet.Charts.ChartType.LineMarkersStacked:
                 case Bytescout.Spreadsheet.Charts.ChartType.LineMarkersStacked100:
-                    return ChartGroupKind.Line;
+                    return SlotKind.Line;
                 case Bytescout.Spreadsheet.Charts.ChartType.Pie3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.Pie:
                 case Bytescout.Spreadsheet.Charts.ChartType.PieExploded:
                 case Bytescout.Spreadsheet.Charts.ChartType.PieExploded3D:
-                    return ChartGroupKind.Pie;
+                    return SlotKind.Pie;
                 case Bytescout.Spreadsheet.Charts.ChartType.PieOfPie:
                 case Bytescout.Spreadsheet.Charts.ChartType.BarOfPie:
-                    return ChartGroupKind.PieOfPie;
+                    return SlotKind.PieOfPie;
                 case Bytescout.Spreadsheet.Charts.ChartType.Radar:
                 case Bytescout.Spreadsheet.Charts.ChartType.RadarMarkers:
                 case Bytescout.Spreadsheet.Charts.ChartType.RadarFilled:
-                    return ChartGroupKind.Radar;
+                    return SlotKind.Radar;
                 case Bytescout.Spreadsheet.Charts.ChartType.Area3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.Area:
                 case Bytescout.Spreadsheet.Charts.ChartType.AreaStacked:
                 case Bytescout.Spreadsheet.Charts.ChartType.AreaStacked100:
                 case Bytescout.Spreadsheet.Charts.ChartType.AreaStacked3D:
                 case Bytescout.Spreadsheet.Charts.ChartType.AreaStacked1003D:
-                    return ChartGroupKind.Area;
+                    return SlotKind.Area;
                 case Bytescout.Spreadsheet.Charts.ChartType.Scatter:
                 case Bytescout.Spreadsheet.Charts.ChartType.XYScatterSmooth:
                 case Bytescout.Spreadsheet.Charts.ChartType.XYScatterSmoothNoMarkers:
                 case Bytescout.Spreadsheet.Charts.ChartType.XYScatterLines:
                 case Bytescout.Spreadsheet.Charts.ChartType.XYScatterLinesNoMarkers:
-                    return ChartGroupKind.Scatter;
+                    return SlotKind.Scatter;
                 case Bytescout.Spreadsheet.Charts.ChartType.StockHLC:
                 case Bytescout.Spreadsheet.Charts.ChartType.StockOHLC:
                 case Bytescout.Spreadsheet.Charts.ChartType.StockVHLC:
                 case Bytescout.Spreadsheet.Charts.ChartType.StockVOHLC:
-                    return ChartGroupKind.Stock;
+                    return SlotKind.Stock;
                 case Bytescout.Spreadsheet.Charts.ChartType.Bubble:
                 case Bytescout.Spreadsheet.Charts.ChartType.Bubble3DEffect:
-                    return ChartGroupKind.Bubble;
+                    return SlotKind.Bubble;
                 default:
-                    return ChartGroupKind.Bar;
+                    return SlotKind.Bar;
             }
         }
 

@@ -113,7 +113,7 @@ namespace Bytescout.Spreadsheet.Charts
                 double position = 0.0;
                 for (int column = 0; column < leftColumn; column++)
                 {
-                    position += chart.OwnerWorksheet.Columns[column].hxp;
+                    position += chart.OwnerWorksheet.Columns[column].Width;
                 }
                 position += leftOffset / 12700.0;
                 return position;
@@ -126,9 +126,9 @@ namespace Bytescout.Spreadsheet.Charts
             {
                 double position = 0.0;
                 int column = 0;
-                while (position + chart.OwnerWorksheet.Columns[column].hxp < value)
+                while (position + chart.OwnerWorksheet.Columns[column].Width < value)
                 {
-                    position += chart.OwnerWorksheet.Columns[column].hxp;
+                    position += chart.OwnerWorksheet.Columns[column].Width;
                     column++;
                 }
                 leftColumn = column;
@@ -144,7 +144,7 @@ namespace Bytescout.Spreadsheet.Charts
                 double position = 0.0;
                 for (int row = 0; row < topRow; row++)
                 {
-                    position += chart.OwnerWorksheet.Rows[row].iab;
+                    position += chart.OwnerWorksheet.Rows[row].heightTwips;
                 }
                 position += topOffset / 12700.0;
                 return position;
@@ -154,9 +154,9 @@ namespace Bytescout.Spreadsheet.Charts
                 double position = 0.0;
                 int row = 0;
                 // Same walk as Left, but using row heights.
-                while (position + chart.OwnerWorksheet.Rows[row].iab < value)
+                while (position + chart.OwnerWorksheet.Rows[row].heightTwips < value)
                 {
-                    position += chart.OwnerWorksheet.Rows[row].iab;
+                    position += chart.OwnerWorksheet.Rows[row].heightTwips;
                     row++;
                 }
                 topRow = row;
@@ -171,7 +171,7 @@ namespace Bytescout.Spreadsheet.Charts
                 double right = 0.0;
                 for (int column = 0; column < rightColumn; column++)
                 {
-                    right += chart.OwnerWorksheet.Columns[column].hxp;
+                    right += chart.OwnerWorksheet.Columns[column].Width;
                 }
                 right += rightOffset / 12700.0;
                 return right - Left;
@@ -183,9 +183,9 @@ namespace Bytescout.Spreadsheet.Charts
                 double right = Left + value;
                 double position = 0.0;
                 int column = 0;
-                for (; position + chart.OwnerWorksheet.Columns[column].hxp < right; column++)
+                for (; position + chart.OwnerWorksheet.Columns[column].Width < right; column++)
                 {
-                    position += chart.OwnerWorksheet.Columns[column].hxp;
+                    position += chart.OwnerWorksheet.Columns[column].Width;
                 }
                 rightColumn = column;
                 rightOffset = (int)((right - position) * 12700.0);
@@ -199,7 +199,7 @@ namespace Bytescout.Spreadsheet.Charts
                 double bottom = 0.0;
                 for (int row = 0; row < bottomRow; row++)
                 {
-                    bottom += chart.OwnerWorksheet.Rows[row].iab;
+                    bottom += chart.OwnerWorksheet.Rows[row].heightTwips;
                 }
                 bottom += bottomOffset / 12700.0;
                 return bottom - Top;
@@ -210,9 +210,9 @@ namespace Bytescout.Spreadsheet.Charts
                 double bottom = Top + value;
                 double position = 0.0;
                 int row = 0;
-                for (; position + chart.OwnerWorksheet.Rows[row].iab < bottom; row++)
+                for (; position + chart.OwnerWorksheet.Rows[row].heightTwips < bottom; row++)
                 {
-                    position += chart.OwnerWorksheet.Rows[row].iab;
+                    position += chart.OwnerWorksheet.Rows[row].heightTwips;
                 }
                 bottomRow = row;
                 bottomOffset = (int)((bottom - position) * 12700.0);

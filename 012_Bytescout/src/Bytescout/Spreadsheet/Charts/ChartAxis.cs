@@ -21,7 +21,7 @@ namespace Bytescout.Spreadsheet.Charts
 
         internal ChartAxis(Spreadsheet spreadsheet)
         {
-            axisId = spreadsheet.SessionState.btm();
+            axisId = spreadsheet.SessionState.NextId();
         }
 
         public AxisOrientation Orientation

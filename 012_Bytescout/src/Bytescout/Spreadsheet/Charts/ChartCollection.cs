@@ -69,8 +69,8 @@ namespace Bytescout.Spreadsheet.Charts
 		internal ChartCollection(Worksheet sheet)
 		{
 			m_sheet = sheet;
-			m_wbook = m_sheet.Workbook;
-			m_ss = m_sheet.Workbook.spreadsheet;
+			m_wbook = m_sheet.parentWorkbook;
+			m_ss = m_sheet.parentWorkbook.spreadsheet;
 		}
 		
 		private const int defaultWidth = 800;

@@ -36,7 +36,7 @@ namespace Bytescout.Spreadsheet.Charts
 			set
 			{
 				color = value;
-				colorIndex = XLSPallette.GetIndex(value);
+				colorIndex = XLSPallette.Index(value);
 			}
 		}
 
@@ -78,7 +78,7 @@ namespace Bytescout.Spreadsheet.Charts
 				if (value > 58)
 					throw new SpreadsheetChartException(String.Format(ErrorMessages.cm_NegativeOutOfRange, value.ToString(),"0..58"));
 				colorIndex = value;
-				this.color = XLSPallette.GetColor((short)value);
+				this.color = XLSPallette.ColorFromShortIndex((short)value);
 			}
 		}
 		

@@ -29,7 +29,7 @@ namespace Bytescout.Spreadsheet.Charts
 			set
 			{
 				m_color = value;
-				m_colorindex = XLSPallette.GetClosestIndex(value);
+				m_colorindex = XLSPallette.Index(value);
 			}
 		}
 
@@ -47,7 +47,7 @@ namespace Bytescout.Spreadsheet.Charts
 				if(index > 0x39) // Color index 57
 					throw new SpreadsheetChartException(string.Format(ChartErrorMessages.InvalidPropertyValue,value.ToString(),ResourceLookup.GetString(1436)));
 				m_colorindex = value;
-				m_color = XLSPallette.GetColor(value);
+				m_color = XLSPallette.Colour(value);
 
 			}
 		}
@@ -63,7 +63,7 @@ namespace Bytescout.Spreadsheet.Charts
 				m_patterncolor = value;
 				// The closest palette index replaces the exact colour's index, so a round trip
 				// through PatternColorIndex can return a different Color.
-				m_patterncolorindex = XLSPallette.GetClosestIndex(value);
+				m_patterncolorindex = XLSPallette.Index(value);
 			}
 		}
 
@@ -80,7 +80,7 @@ namespace Bytescout.Spreadsheet.Charts
 				if(index > 0x39) // Color index 57
 					throw new SpreadsheetChartException(string.Format(ChartErrorMessages.InvalidPropertyValue,value.ToString(),ResourceLookup.GetString(1456)));
 				m_patterncolorindex = value;
-				m_patterncolor = XLSPallette.GetColor(value);
+				m_patterncolor = XLSPallette.Colour(value);
 
 			}
 		}

@@ -300,6 +300,7 @@ namespace Bytescout.Spreadsheet.Constants
 	//Specifies the format in which you want to save a workbook.
 	public enum SpreadsheetFormatType : byte
 	{
+		Unknown = 0,
 		//Excel 97, Excel 2000, Excel 2003 - spreadsheet file format
 		XLS = 1,
 		//Comma-separated values, for exporting to external applications

@@ -232,7 +232,7 @@ namespace Bytescout.Spreadsheet.Constants
             if (color == SystemColors.WindowText) return 0x40;
             else if (color == SystemColors.Window) return 0x41;
             else {
-                int index = ColorMatcher.dgh(color);
+                int index = ColorMatcher.IndexOf(color);
                 if (index > -1 && index < 8) return index + 8;
                 else return index;
             }
@@ -257,7 +257,7 @@ namespace Bytescout.Spreadsheet.Constants
             else if (color == SystemColors.Window) return 0x41;
             else if (color == SystemColors.Info) return 0x50;
             else if (color == SystemColors.InfoText) return 0x51;
-            int index = matcher.dgh(color);
+            int index = matcher.IndexOf(color);
             if (index > -1) return index + 8;
             for(byte i=0;i<8;i++) {
                 if (color.ToArgb() == DefaultPalette[i].ToArgb()) return i;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Bytescout.Spreadsheet.Calculation;
-using Bytescout.Spreadsheet.Formulae;
 using Bytescout.Spreadsheet.Structures;
 
 namespace Bytescout.Spreadsheet.Generic

@@ -55,6 +55,21 @@ namespace Bytescout.Spreadsheet.Generic
 		}
 
 		/// <summary>
+		/// Gets the picture that shows the given image, or null.
+		/// </summary>
+		internal PictureShape FindById(System.Drawing.Image image)
+		{
+			for (int i = 0; i < _collection.Count; i++)
+			{
+				if (this[i].Picture == image)
+				{
+					return this[i];
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// Adds new picture on the worksheet using specified image file name with top-left corner place at specified column and row.
 		/// </summary>
 		/// <param name="topRow">Index of the picture's area top row.</param>
@@ -325,7 +340,7 @@ namespace Bytescout.Spreadsheet.Generic
 		[System.Runtime.InteropServices.ComVisible(false)]
 		public PictureShape Add(double left, double top, System.Drawing.Image image)
 		{
-			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / ((double)_worksheet.Layout.Columns)), (int)System.Math.Round((((double)top) * 20 / ((double)_worksheet.Layout.Rows))), image.Width, image.Height);
+			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthX)), (int)System.Math.Round((((double)top) * 20 / ((double)_worksheet.parentWorkbook.defaultColumnWidthY))), image.Width, image.Height);
 		}
 
 		public PictureShape AddAndFitInto(string ImageFileName, double top, double left, double bottom, double right)
@@ -344,7 +359,7 @@ namespace Bytescout.Spreadsheet.Generic
 			if (left > right)
 				throw new ArgumentException("left cannot be greater than right.");
 
-			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / ((double)_worksheet.Layout.Columns)), (int)System.Math.Round((((double)top) * 20 / ((double)_worksheet.Layout.Rows))), (int)System.Math.Round((((double)(right - left)) * 20) / ((double)_worksheet.Layout.Columns)), (int)System.Math.Round((((double)(bottom - top)) * 20) / ((double)_worksheet.Layout.Rows)));
+			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthX)), (int)System.Math.Round((((double)top) * 20 / ((double)_worksheet.parentWorkbook.defaultColumnWidthY))), (int)System.Math.Round((((double)(right - left)) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthX)), (int)System.Math.Round((((double)(bottom - top)) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthY)));
 		}
 
 		internal PictureShape AddShapeFromImage(System.Drawing.Image image)

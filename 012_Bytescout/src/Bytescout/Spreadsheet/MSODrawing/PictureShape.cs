@@ -158,11 +158,11 @@ namespace Bytescout.Spreadsheet.MSODrawing
         {
             get
             {
-                return (uint)Math.Round(topOffset * worksheet.Rows[topRow].avl * 635d);
+                return (uint)Math.Round(topOffset * worksheet.Rows[topRow].heightTwips * 635d);
             }
             set
             {
-                topOffset = value / (double)(worksheet.Rows[topRow].avl * 635u);
+                topOffset = value / (double)(worksheet.Rows[topRow].heightTwips * 635u);
                 return;
             }
         }
@@ -171,11 +171,11 @@ namespace Bytescout.Spreadsheet.MSODrawing
         {
             get
             {
-                return (uint)Math.Round(bottomOffset * worksheet.Rows[bottomRow].avl * 635d);
+                return (uint)Math.Round(bottomOffset * worksheet.Rows[bottomRow].heightTwips * 635d);
             }
             set
             {
-                bottomOffset = value / (double)(worksheet.Rows[bottomRow].avl * 635u);
+                bottomOffset = value / (double)(worksheet.Rows[bottomRow].heightTwips * 635u);
                 return;
             }
         }
@@ -184,11 +184,11 @@ namespace Bytescout.Spreadsheet.MSODrawing
         {
             get
             {
-                return (uint)Math.Round(leftOffset * worksheet.Columns[leftColumn].Width * worksheet.bey.bcb * 635d);
+                return (uint)Math.Round(leftOffset * worksheet.Columns[leftColumn].Width * worksheet.parentWorkbook.defaultColumnWidthX * 635d);
             }
             set
             {
-                leftOffset = value / (double)(worksheet.Columns[leftColumn].Width * worksheet.bey.bcb * 635u);
+                leftOffset = value / (double)(worksheet.Columns[leftColumn].Width * worksheet.parentWorkbook.defaultColumnWidthX * 635u);
                 return;
             }
         }
@@ -197,11 +197,11 @@ namespace Bytescout.Spreadsheet.MSODrawing
         {
             get
             {
-                return (uint)Math.Round(rightOffset * worksheet.Columns[rightColumn].Width * worksheet.bey.bcb * 635d);
+                return (uint)Math.Round(rightOffset * worksheet.Columns[rightColumn].Width * worksheet.parentWorkbook.defaultColumnWidthX * 635d);
             }
             set
             {
-                rightOffset = value / (double)(worksheet.Columns[rightColumn].Width * worksheet.bey.bcb * 635u);
+                rightOffset = value / (double)(worksheet.Columns[rightColumn].Width * worksheet.parentWorkbook.defaultColumnWidthX * 635u);
                 return;
             }
         }

@@ -19,7 +19,8 @@ namespace Bytescout.Watermarking.GUI
 	public enum WatermarkingMode
 	{
 		Single,
-		Multi
+		Multi,
+		SingleWatermark = Single
 	}
 
 	/// <summary>

@@ -52,7 +52,7 @@ namespace Bytescout.Watermarking.GUI
             // saved so later loads see the same path.
             if (string.IsNullOrEmpty(dir))
             {
-                dir = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures) + "\\Output";
+                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures), "Output");
                 Startup.AppConfig.OutputDirectory = dir;
             }
             Startup.OutputSettings.OutputDirectory = dir;
@@ -73,7 +73,7 @@ namespace Bytescout.Watermarking.GUI
                 rbSameAsInput.Checked = false;
                 rbChooseFormat.Checked = true;
                 // The combo index is the enum value minus one, which assumes SameAsInput is 0 and
-                // the other formats follow in the combo's order: bmp, jpeg, png, tiff, gif.
+                // the other formats follow in the combo's order: jpeg, png, tiff, bmp, gif.
                 cmbImageFormats.SelectedIndex = (int)outFmt - 1;
                 cmbImageFormats.Enabled = true;
             }
@@ -116,7 +116,7 @@ namespace Bytescout.Watermarking.GUI
                 cmbImageFormats.Enabled = false;
             else if (rbChooseFormat.Checked)
             {
-                // Inverse of the load mapping: combo index 0 (bmp) becomes enum value 1.
+                // Inverse of the load mapping: combo index 0 (jpeg) becomes enum value 1.
                 format = (OutputFormats)(cmbImageFormats.SelectedIndex + 1);
                 cmbImageFormats.Enabled = true;
             }
@@ -232,10 +232,10 @@ namespace Bytescout.Watermarking.GUI
             this.cmbImageFormats.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cmbImageFormats.FormattingEnabled = true;
             this.cmbImageFormats.Items.AddRange(new object[] {
-            "bmp",
             "jpeg",
             "png",
             "tiff",
+            "bmp",
             "gif"});
             this.cmbImageFormats.Location = new System.Drawing.Point(26, 42);
             this.cmbImageFormats.Name = "cmbImageFormats";

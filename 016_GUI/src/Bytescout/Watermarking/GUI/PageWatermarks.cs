@@ -209,7 +209,7 @@ namespace Bytescout.Watermarking.GUI
         { 
             try
             {
-                string datadir = Path.GetDirectoryName(Application.ExecutablePath) + "\\data\\";
+                string datadir = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "data");
                 if (!Directory.Exists(datadir))
                 {
                     // When the data folder is not next to the executable, the current directory is
@@ -272,10 +272,7 @@ namespace Bytescout.Watermarking.GUI
                     pi = new PresetInfo();
                     pi.Name = bmp.Attributes["label"].Value;
                     pi.ClassName = bmp.Attributes["classname"].Value;
-                    // datadir ends with a separator in the first case but not in the fallback
-                    // "data" case, so thumbnail paths are built by plain string joins and depend
-                    // on the thumb attribute value.
-                    pi.Image = Image.FromFile(datadir + bmp.Attributes["thumb"].Value);
+                    pi.Image = Image.FromFile(Path.Combine(datadir, bmp.Attributes["thumb"].Value));
                     pi.Description = bmp.InnerText;
                     pi.check = false;
                     // create options page & watermark object:
@@ -286,7 +283,7 @@ namespace Bytescout.Watermarking.GUI
                     pi2 = new PresetInfo();
                     pi2.Name = bmp.Attributes["label"].Value;
                     pi2.ClassName = bmp.Attributes["classname"].Value;
-                    pi2.Image = Image.FromFile(datadir + bmp.Attributes["thumb"].Value);
+                    pi2.Image = Image.FromFile(Path.Combine(datadir, bmp.Attributes["thumb"].Value));
                     pi2.Description = bmp.InnerText;
                     pi2.check = false;
                     // create options page & watermark object:

@@ -16,7 +16,7 @@ namespace Bytescout.Watermarking.GUI
 		public string Description;
 		public Bytescout.Watermarking.WatermarkBase WatermarkObject;
 		public System.Windows.Forms.UserControl OptionsPane;
-        public Bytescout.Watermarking.Config Cfg;
+        public Bytescout.Watermarking.GUI.Config Cfg;
         public bool check;
 	}
 }

@@ -32,7 +32,7 @@ namespace Bytescout.Watermarking.GUI
 			Startup.Translator.LocalizeForm(this);
 			// The order items are added fixes their indices, and the handlers cast SelectedIndex
 			// straight to ActualSizeUnits. Keep this order in step with that enum.
-			this.unitsComboBox.Items.Add(Startup.Translator.GetString("PixelsTag", "Pixels"));
+			this.unitsComboBox.Items.Add(Startup.Translator.GetString("InchesTag", "Inches"));
 			this.unitsComboBox.Items.Add(Startup.Translator.GetString("CentimetersTag", "Centimeters"));
 			this.unitsComboBox.Items.Add(Startup.Translator.GetString("MillimetersTag", "Millimeters"));
 			// Same index-to-enum rule as the units list: the cast to FitWithin depends on this
@@ -102,7 +102,7 @@ namespace Bytescout.Watermarking.GUI
 		/// </summary>
 		private void RecalculateSize()
 		{
-			if (this.cachedUnits == ActualSizeUnits.Pixels)
+			if (this.cachedUnits == ActualSizeUnits.Inches)
 			{
 				if (this.unitsComboBox.SelectedIndex == 1)
 				{
@@ -211,7 +211,7 @@ namespace Bytescout.Watermarking.GUI
 						break;
 				}
 			}
-			else if (sizeMenu.Text == GlobalTags.Executive)
+			else if (sizeMenu.Text == GlobalTags.Statement)
 			{
 				switch (unitsComboBox.SelectedIndex)
 				{
@@ -229,7 +229,7 @@ namespace Bytescout.Watermarking.GUI
 						break;
 				}
 			}
-			else if (sizeMenu.Text == GlobalTags.Statement)
+			else if (sizeMenu.Text == GlobalTags.Executive)
 			{
 				switch (unitsComboBox.SelectedIndex)
 				{

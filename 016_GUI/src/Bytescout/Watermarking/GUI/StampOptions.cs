@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.IO;
 using Bytescout.Watermarking.Presets;
 using Bytescout.Watermarking;
-using Bytescout.Watermarking.GUI.Controls;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 

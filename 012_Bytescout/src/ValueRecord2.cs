@@ -1,0 +1,15 @@
+/// <summary>
+/// Image properties of an ActiveX control part: image layer, image part number and the
+/// relationship of the image.
+/// </summary>
+internal class ValueRecord2
+{
+	/// <summary>Image layer.</summary>
+	public string icx;
+
+	/// <summary>Image part number.</summary>
+	public int icy;
+
+	/// <summary>Relationship of the image.</summary>
+	public LinkInfo icz;
+}

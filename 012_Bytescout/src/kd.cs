@@ -1,0 +1,20 @@
+using System.Xml;
+using Bytescout.Spreadsheet;
+
+/// <summary>
+/// Data validations of a worksheet part. The part's element and attribute names are among the
+/// library's hidden strings, so no validation element is recognised when a sheet is read and
+/// none is written when it is saved; validations still load from and save to XLS records.
+/// </summary>
+internal static class kd
+{
+	/// <summary>Reads the validations element of a sheet.</summary>
+	public static void epf(XmlReader reader, Worksheet worksheet)
+	{
+	}
+
+	/// <summary>Writes the validations of a sheet.</summary>
+	public static void epg(WorkbookPackage package, XmlWriter writer, FormatSource validations)
+	{
+	}
+}
