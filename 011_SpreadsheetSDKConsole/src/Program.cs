@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Bytescout.Spreadsheet;
+using Bytescout.SpreadsheetSDKConsole;
+using OutputFormat = Bytescout.SpreadsheetSDKConsole.OutputFormat;
 
 static class SpreadsheetConverter
 {
@@ -229,7 +231,7 @@ static class SpreadsheetConverter
 		Console.WriteLine();
 		Console.WriteLine("[-n new_file_name] - the new name for the result file");
 		Console.WriteLine();
-		Console.WriteLine("[-f target_format] - the target file format name (xls, xlsx, xlsm, csv, txt, xml or html)");
+		Console.WriteLine("[-f target_format] - the target file format name (xls, xlsx, csv, txt or html)");
 		Console.WriteLine("                     the default format is XLS");
 		Console.WriteLine();
 		Console.WriteLine("[-s]               - convert with subfolders");
@@ -326,7 +328,7 @@ static class SpreadsheetConverter
 					Console.Write(Path.GetFileName(srcFileName) + " -> ");
 
 					Spreadsheet doc = new Spreadsheet();
-					doc.LoadFromFile(inputFile.Path, Delimiter);
+					doc.LoadFromFile(inputFile.Path, CacheType.Memory, Delimiter, System.Text.Encoding.Default, Password);
 
 					int visibleSheetsCount = 0;
 					for (int index = 0; index < doc.Worksheets.Count; index++)
@@ -421,14 +423,14 @@ static class SpreadsheetConverter
 					            TargetFormat == OutputFormat.CSV ||
 					            TargetFormat == OutputFormat.TXT)
 					        {
-					            finalPath = finalPath + "\\" + Path.GetFileNameWithoutExtension(inputFile.Path);
+					            finalPath = Path.Combine(finalPath, Path.GetFileNameWithoutExtension(inputFile.Path));
 
 					            if (!Directory.Exists(finalPath))
 					                Directory.CreateDirectory(finalPath);
 					        }
 						}
 
-						string finalFile = finalPath + @"\" + Path.GetFileNameWithoutExtension(inputFile.Path) + "." + GetExtensionByOutputFormat(TargetFormat);
+						string finalFile = Path.Combine(finalPath, (InputFilter.Length > 0 ? InputFilter : Path.GetFileNameWithoutExtension(inputFile.Path)) + "." + GetExtensionByOutputFormat(TargetFormat));
 
 						bool skip = false;
 						if (File.Exists(finalFile))
@@ -474,7 +476,8 @@ static class SpreadsheetConverter
 								Directory.CreateDirectory(folder);
 							}
 							
-							File.Copy(results[0], finalFile, true);
+							if (File.Exists(results[0]))
+								File.Copy(results[0], finalFile, true);
 
 							if (visibleSheetsCount > 1)
 							{
@@ -490,11 +493,11 @@ static class SpreadsheetConverter
 											string strSrc;
 											if (TargetFormat == OutputFormat.HTML)
 											{
-												strSrc = finalPath + "\\" + Path.GetFileName(results[index]);
+												strSrc = Path.Combine(finalPath, Path.GetFileName(results[index]));
 											}
 											else
 											{
-												strSrc = finalPath + "\\" + Path.GetFileNameWithoutExtension(finalFile) + "-sheet" + (index + 1).ToString() + "." + GetExtensionByOutputFormat(TargetFormat);
+												strSrc = Path.Combine(finalPath, Path.GetFileNameWithoutExtension(finalFile) + "-sheet" + (index + 1).ToString() + "." + GetExtensionByOutputFormat(TargetFormat));
 											}
 											System.IO.File.Copy(results[index], strSrc, true);
 										}
@@ -737,7 +740,7 @@ static class SpreadsheetConverter
 		{
 			n++;
 
-			string newname = string.Format("{0}\\{1} ({2}){3}", path, name, n, ext);
+			string newname = Path.Combine(path, string.Format("{0} ({1}){2}", name, n, ext));
 
 			if (!File.Exists(newname))
 			{
@@ -760,7 +763,7 @@ static class SpreadsheetConverter
 		}
 
 		// check the option for visible worksheets
-		if (VisibleSheetsOnly && !scheet.Visible) 
+		if (VisibleSheetsOnly && scheet.Visible != Bytescout.Spreadsheet.Constants.SHEETVISIBILITY.Visible) 
 		{ 
 			return false;
 		}

@@ -561,12 +561,12 @@ internal abstract class ValueRecord : BiffRecord
 	internal abstract object GetValue();
 	internal ValueRecord(byte[] data, ushort offset) : base(data, offset)
 	{
-		this.options = ViewKind.Value;
+		this.options = ViewKind.Operand;
 		return;
 	}
 	internal ValueRecord(byte type) : base(type)
 	{
-		this.options = ViewKind.Value;
+		this.options = ViewKind.Operand;
 		return;
 	}
 }

@@ -323,7 +323,7 @@ class NotEqualToken : ComparisonToken
         if (record != null)
             right = record.GetValue();
 
-		return !Object.Equals(right, left);
+		return Compare(right, left, cell) != 0;
 	}
     public override string ToString()
     {

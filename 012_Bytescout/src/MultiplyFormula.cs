@@ -2,7 +2,7 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 
-partial class MultiplyToken
+partial class DivideToken
 {
 	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
 	{

@@ -55,9 +55,10 @@ internal static class Code128Helper
 	}
 
 	/// <summary>
-	/// "(01)…(10)…" to the element string for the 2D writers: brackets dropped, GS (FNC1) between the fields.
+	/// "(01)…(10)…" to the element string: brackets dropped, GS (FNC1) after fields of variable length, or
+	/// between all fields when <paramref name="separateAll"/> is set.
 	/// </summary>
-	public static string ToGS1ElementString(string text)
+	public static string ToGS1ElementString(string text, bool separateAll)
 	{
 		CodewordList open = new CodewordList();
 		CodewordList close = new CodewordList();
@@ -72,7 +73,7 @@ internal static class Code128Helper
 			sb.Append(ai);
 			sb.Append(text, close[i] + 1, end - close[i] - 1);
 
-			if (i + 1 < open.Count)
+			if (i + 1 < open.Count && (separateAll || System.Array.IndexOf(ApplicationIdentifiers, ai.Substring(0, 2)) == -1))
 				sb.Append('\u001d');
 		}
 

@@ -122,30 +122,6 @@ internal abstract class DataBarSymbology : SymbologyBase2
 		return result;
 	}
 
-	/// <summary>
-	/// The element string with FNC1 after fields of variable length ('\u001d').
-	/// </summary>
-	private string GetElementString()
-	{
-		string text = EncodedData;
-		CodewordList open = new CodewordList();
-		CodewordList close = new CodewordList();
-		if (!Code128Helper.IsEan128TextWithApplicationIdentifiers(text, open, close))
-			return text;
-
-		StringBuilder sb = new StringBuilder();
-		for (int i = 0; i < open.Count; i++)
-		{
-			string ai = text.Substring(open[i] + 1, close[i] - open[i] - 1);
-			int end = i + 1 < open.Count ? open[i + 1] : text.Length;
-			sb.Append(ai);
-			sb.Append(text, close[i] + 1, end - close[i] - 1);
-			if (i + 1 < open.Count && System.Array.IndexOf(Code128Helper.ApplicationIdentifiers, ai.Substring(0, 2)) == -1)
-				sb.Append('\u001d');
-		}
-		return sb.ToString();
-	}
-
 	private enum Mode { Numeric, Alphanumeric, Iso646 }
 
 	private static void Append(StringBuilder bits, int value, int length)
@@ -190,7 +166,7 @@ internal abstract class DataBarSymbology : SymbologyBase2
 	/// </summary>
 	protected string GetBinaryData(int segments)
 	{
-		string data = GetElementString();
+		string data = Code128Helper.ToGS1ElementString(EncodedData, false);
 		StringBuilder bits = new StringBuilder("00000");
 		Mode mode = Mode.Numeric;
 		int i = 0;

@@ -116,6 +116,8 @@ internal class MatrixSymbology : SymbologyBase2
 				if (Options.QRVersion > 0)
 					hints[EncodeHintType.QR_VERSION] = Options.QRVersion;
 				hints[EncodeHintType.CHARACTER_SET] = Options.Encoding.WebName;
+				if (Options.QREncodeHint == QREncodeHint.BestEncoding)
+					hints[EncodeHintType.QR_COMPACT] = true;
 				break;
 
 			case TrueSymbologyType.DataMatrix:
@@ -174,7 +176,7 @@ internal class MatrixSymbology : SymbologyBase2
 		{
 			hints[EncodeHintType.GS1_FORMAT] = true;
 			hints[EncodeHintType.DATA_MATRIX_COMPACT] = true;
-			text = Code128Helper.ToGS1ElementString(text);
+			text = Code128Helper.ToGS1ElementString(text, true);
 		}
 
 		try

@@ -33,7 +33,7 @@ System.Text.StringBuilder text = new System.Text.StringBuilder();
 if (forCaption) {
 text.Append("-");
 } else {
-text.Append("+");
+text.Append("*-");
 }
 
 if (Options.PZNType == Bytescout.BarCode.PZNType.PZN8 && EncodedData.Length == 6) text.Append("0");
@@ -42,7 +42,7 @@ text.Append(EncodedData);
 text.Append(ComputeCheckDigit(EncodedData));
 
 if (!forCaption) {
-text.Append("+");
+text.Append("*");
 }
 return text.ToString();
 }

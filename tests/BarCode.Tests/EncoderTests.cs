@@ -29,6 +29,8 @@ namespace BarCode.Tests
 		[InlineData(SymbologyType.ISBN, "978-0-306-40615", BarcodeFormat.EAN_13, "9780306406157")]
 		[InlineData(SymbologyType.ITF14, "1540014128876", BarcodeFormat.ITF, "15400141288763")]
 		[InlineData(SymbologyType.Codabar, "123456", BarcodeFormat.CODABAR, "123456")]
+		[InlineData(SymbologyType.PZN, "123456", BarcodeFormat.CODE_39, "-01234562")]
+		[InlineData(SymbologyType.DeutschePostIdentcode, "56310243031", BarcodeFormat.ITF, "563102430313")]
 		[InlineData(SymbologyType.Code93, "CODE 93", BarcodeFormat.CODE_93, "CODE 93")]
 		[InlineData(SymbologyType.MSI, "1234567", BarcodeFormat.MSI, "12345674")]
 		[InlineData(SymbologyType.QRCode, "Hello, world", BarcodeFormat.QR_CODE, "Hello, world")]

@@ -121,6 +121,21 @@ namespace BarCode.Tests
 		}
 
 		[Fact]
+		public void MonochromeImagesHaveOneBitPixels()
+		{
+			using (Barcode barcode = new Barcode(SymbologyType.DataMatrix))
+			{
+				barcode.Value = "MONO";
+				barcode.ProduceMonochromeImages = true;
+				using (Image image = barcode.GetImage())
+				{
+					Assert.Equal(PixelFormat.Format1bppIndexed, image.PixelFormat);
+					Assert.Equal("MONO", Decoder.Decode(image).Text);
+				}
+			}
+		}
+
+		[Fact]
 		public void FitIntoScalesTheModulesButKeepsTheReadableMinimum()
 		{
 			using (Barcode barcode = new Barcode(SymbologyType.Code39))
@@ -142,6 +157,12 @@ namespace BarCode.Tests
 				barcode.PreserveMinReadableSize = false;
 				using (Image image = barcode.GetImage())
 					Assert.True(image.Width < minimal.Width);
+
+				// modules are whole pixels: an area 2 modules wider than twice the size is not filled, and is cut
+				barcode.FitInto(minimal.Width * 2 + 2, minimal.Height * 2);
+				barcode.CutUnusedSpace = true;
+				using (Image image = barcode.GetImage())
+					Assert.Equal(minimal.Width * 2, image.Width);
 			}
 		}
 

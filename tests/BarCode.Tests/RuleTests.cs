@@ -203,7 +203,7 @@ namespace BarCode.Tests
 				barcode.DrawQuietZones = false;
 				using (Bitmap image = (Bitmap)barcode.GetImage())
 				{
-					StringBuilderHelper elements = new StringBuilderHelper();
+					string text = "";
 					int y = image.Height / 2, run = 0;
 					bool dark = true;
 					for (int x = 0; x < image.Width; x++)
@@ -211,16 +211,15 @@ namespace BarCode.Tests
 						bool pixel = image.GetPixel(x, y).GetBrightness() < 0.5f;
 						if (pixel != dark)
 						{
-							elements.Add(run / 3);
+							text += run / 3;
 							run = 0;
 							dark = pixel;
 						}
 						run++;
 					}
-					elements.Add(run / 3);
+					text += run / 3;
 
 					string bits = "";
-					string text = elements.Text;
 					for (int i = 0; i < text.Length; i += 2)
 					{
 						string pair = text.Substring(i, 2);
@@ -232,7 +231,7 @@ namespace BarCode.Tests
 							int close = text.IndexOf("13", i + 2);
 							while ((close - i) % 2 != 0)
 								close = text.IndexOf("13", close + 1);
-							bits += "0" + new string('1', (close - i) / 2) + "0";
+							bits += "0" + new string('1', (close - i) / 2 + 1) + "0";
 							i = close;
 						}
 					}
@@ -259,13 +258,16 @@ namespace BarCode.Tests
 			}
 		}
 
-		private class StringBuilderHelper
+		[Fact]
+		public void IsbnDrawsItsNumberAsAdditionalCaptionUnlessTurnedOff()
 		{
-			public string Text = "";
-
-			public void Add(int modules)
+			using (Barcode barcode = new Barcode(SymbologyType.ISBN))
 			{
-				Text += modules.ToString();
+				barcode.Value = "978-0-306-40615-7";
+				Size captioned = barcode.GetMinimalSize();
+				barcode.Options.ISBNAutoCaption = false;
+				Size plain = barcode.GetMinimalSize();
+				Assert.True(captioned.Height > plain.Height);
 			}
 		}
 

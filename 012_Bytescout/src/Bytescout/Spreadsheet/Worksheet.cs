@@ -1327,9 +1327,9 @@ namespace Bytescout.Spreadsheet
 				{
 					sw.Write("<col");
 
-					if (columns[col].RawWidth > 0)
+					if (columns[col].ColumnFlags > 0)
 					{
-						sw.Write(" span=\"" + columns[col].RawWidth.ToString("0") + "\" ");
+						sw.Write(" span=\"" + columns[col].ColumnFlags.ToString("0") + "\" ");
 					}
 
 					sw.Write(" width=\"" + columns[col].Width.ToString() + "\" ");
@@ -1424,7 +1424,7 @@ namespace Bytescout.Spreadsheet
 							// not merged cell
 							if (currCell.extFormat == defaultFormat)
 							{
-								sw.WriteLine("<td></td>");
+								sw.Write("<td>");
 							}
 							else
 							{

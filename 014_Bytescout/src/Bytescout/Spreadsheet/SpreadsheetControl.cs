@@ -5,6 +5,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Bytescout.Spreadsheet;
+using Bytescout.SpreadsheetControl;
+using Constants = Bytescout.Spreadsheet.Constants;
 
 namespace Bytescout.Spreadsheet
 {
@@ -406,7 +408,6 @@ class CellGridPainter : IDisposable
 
 		switch (alignmentHorizontal)
 		{
-			case Constants.AlignmentHorizontal.Undefined:
 			case Constants.AlignmentHorizontal.General:
 				result = TextFormatFlags.Default;
 				break;
@@ -416,26 +417,22 @@ class CellGridPainter : IDisposable
 			case Constants.AlignmentHorizontal.Right:
 				result = TextFormatFlags.Right;
 				break;
-			case Constants.AlignmentHorizontal.Center:
-			case Constants.AlignmentHorizontal.Fill:
-			case Constants.AlignmentHorizontal.Repeat:
-			case Constants.AlignmentHorizontal.Justify:
-			case Constants.AlignmentHorizontal.CenterAcrossSelection:
+			case Constants.AlignmentHorizontal.Centered:
+			case Constants.AlignmentHorizontal.Filled:
+			case Constants.AlignmentHorizontal.Justified:
+			case Constants.AlignmentHorizontal.CenteredSelect:
 				result = TextFormatFlags.HorizontalCenter;
 				break;
 		}
 
 		switch (alignmentVertical)
 		{
-			case Constants.AlignmentVertical.Undefined:
-				result |= TextFormatFlags.Default;
-				break;
 			case Constants.AlignmentVertical.Bottom:
 				result |= TextFormatFlags.Bottom;
 				break;
-			case Constants.AlignmentVertical.Center:
+			case Constants.AlignmentVertical.Centered:
 			case Constants.AlignmentVertical.Distributed:
-			case Constants.AlignmentVertical.Justify:
+			case Constants.AlignmentVertical.Justified:
 				result |= TextFormatFlags.VerticalCenter;
 				break;
 			case Constants.AlignmentVertical.Top:

@@ -439,6 +439,22 @@ namespace Bytescout.BarCode
 			public Size SymbolSize;
 			public Point SupplementPosition;
 			public Rectangle CaptionRectangle;
+			public string Caption;
+		}
+
+		/// <summary>
+		/// The additional caption; for ISBN with ISBNAutoCaption and no caption of its own, the ISBN itself
+		/// ("ISBN " + value, or the value formatted by ISBNCaptionTemplate as {0}).
+		/// </summary>
+		private string GetAdditionalCaptionText()
+		{
+			if (additionalCaption.Length != 0 || symbology != SymbologyType.ISBN || !options.ISBNAutoCaption)
+				return additionalCaption;
+
+			if (string.IsNullOrEmpty(options.ISBNCaptionTemplate))
+				return "ISBN " + value;
+
+			return string.Format(options.ISBNCaptionTemplate, value);
 		}
 
 		private static Graphics CreateMeasureGraphics(float dpiX, float dpiY, out Bitmap bitmap)
@@ -474,9 +490,10 @@ namespace Bytescout.BarCode
 			}
 
 			Size captionSize = Size.Empty;
-			if (additionalCaption.Length != 0)
+			layout.Caption = GetAdditionalCaptionText();
+			if (layout.Caption.Length != 0)
 			{
-				SizeF measured = g.MeasureString(additionalCaption, additionalCaptionFont);
+				SizeF measured = g.MeasureString(layout.Caption, additionalCaptionFont);
 				captionSize = new Size((int)measured.Width + 1, (int)measured.Height + 1);
 			}
 
@@ -559,7 +576,7 @@ namespace Bytescout.BarCode
 					}
 
 					format.LineAlignment = StringAlignment.Center;
-					g.DrawString(additionalCaption, additionalCaptionFont, brush, rect, format);
+					g.DrawString(layout.Caption, additionalCaptionFont, brush, rect, format);
 				}
 			}
 
@@ -615,7 +632,8 @@ namespace Bytescout.BarCode
 				layout = BuildLayout(g, narrow, height);
 			}
 
-			imageSize = new Size(Math.Max(target.Width, layout.Size.Width), Math.Max(target.Height, layout.Size.Height));
+			// the fitted barcode may not fill the whole area; CutUnusedSpace leaves the rest out of the image
+			imageSize = cutUnusedSpace ? layout.Size : new Size(Math.Max(target.Width, layout.Size.Width), Math.Max(target.Height, layout.Size.Height));
 			return layout;
 		}
 

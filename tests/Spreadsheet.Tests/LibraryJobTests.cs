@@ -1,0 +1,153 @@
+using System;
+using System.Data;
+using System.IO;
+using Bytescout.Spreadsheet;
+using Bytescout.Spreadsheet.Constants;
+using Xunit;
+
+/// <summary>One test a job of the library's public API, on workbooks the tests make.</summary>
+public class LibraryJobTests
+{
+    [Fact]
+    public void CsvLoadsIntoOneSheetAndSavesWithOtherDelimiterAndQuote()
+    {
+        string dir = TestFiles.NewFolder();
+        string input = Path.Combine(dir, "in.csv");
+        File.WriteAllText(input, "Name,Qty\r\n\"Widget, \"\"big\"\"\",3\r\nGadget,2.5\r\n");
+
+        Spreadsheet document = new Spreadsheet();
+        document.LoadFromFile(input);
+        Worksheet sheet = document.Workbook.Worksheets[0];
+        Assert.Equal(1, document.Workbook.Worksheets.Count);
+        Assert.Equal("Widget, \"big\"", sheet.Cell(1, 0).Value);
+        Assert.Equal(3d, sheet.Cell(1, 1).Value);
+
+        string output = Path.Combine(dir, "out.csv");
+        sheet.SaveAsCSV(output, ";", "\"");
+        Assert.Equal(new[] { "Name;Qty", "\"Widget, \"\"big\"\"\";3", "Gadget;2.5" }, File.ReadAllLines(output));
+    }
+
+    [Fact]
+    public void HtmlSaveWritesOneFilePerSheetInTheChosenFolder()
+    {
+        string dir = TestFiles.NewFolder();
+        Spreadsheet document = new Spreadsheet();
+        for (int i = 1; i <= 3; i++)
+            document.Workbook.Worksheets.Add("S" + i).Cell(0, 0).Value = "value" + i;
+
+        string[] files = document.SaveAsHTML(Path.Combine(dir, "book.html"));
+
+        Assert.Equal(3, files.Length);
+        foreach (string file in files)
+            Assert.Equal(dir, Path.GetDirectoryName(file));
+        Assert.Contains("<td>value2</td>", File.ReadAllText(files[1]));
+    }
+
+    [Fact]
+    public void RawBiffWorkbookLoadsWithValuesAndCalculatesItsFormulas()
+    {
+        string dir = TestFiles.NewFolder();
+        string path = TestFiles.RawBiff(dir, sheet =>
+        {
+            TestFiles.Set(sheet, 0, 0, "Name");
+            TestFiles.Set(sheet, 0, 1, 2.5);
+            TestFiles.Set(sheet, 1, 0, 4);
+            TestFiles.Set(sheet, 1, 1, "=A2+B1*2");
+            TestFiles.Set(sheet, 1, 2, "=SUM(A2:B2)/2");
+        });
+
+        Spreadsheet document = new Spreadsheet();
+        document.LoadFromFile(path);
+        Worksheet loaded = document.Workbook.Worksheets[0];
+        document.Workbook.Calculate();
+
+        Assert.Equal("Sheet1", loaded.Name);
+        Assert.Equal("Name", loaded.Cell(0, 0).Value);
+        Assert.Equal(2.5, loaded.Cell(0, 1).Value);
+        Assert.Equal(9d, loaded.Cell(1, 1).Value);
+        Assert.Equal(6.5, loaded.Cell(1, 2).Value);
+    }
+
+    [Fact]
+    public void ExportToJsonWritesTheUsedRangeOfTheSheetAsRows()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("Data");
+        sheet.Cell(0, 0).Value = "Name";
+        sheet.Cell(0, 1).Value = 12.5;
+        sheet.Cell(1, 0).Value = "a\"b";
+
+        string json = document.ExportToJSON(0);
+
+        Assert.Equal("[\r\n  {\r\n    \"column0\": \"Name\",\r\n    \"column1\": \"12.5\"\r\n  },\r\n  {\r\n    \"column0\": \"a\\\"b\",\r\n    \"column1\": null\r\n  }\r\n]",
+            json.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+    }
+
+    [Fact]
+    public void OdsZipWithWorkbookXmlLoadsEverySheet()
+    {
+        string dir = TestFiles.NewFolder();
+        string path = TestFiles.Ods(dir,
+            "<?xml version=\"1.0\" encoding=\"UTF-8\"?>" +
+            "<Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\">" +
+            "<Worksheet ss:Name=\"First\"><Table><Row><Cell ss:StyleID=\"CDATA\"><Data>a</Data></Cell><Cell ss:StyleID=\"Number\" ss:MergeAcross=\"1.5\"/></Row></Table></Worksheet>" +
+            "<Worksheet ss:Name=\"Second\"><Table><Row ss:Index=\"2\"><Cell ss:StyleID=\"CDATA\"><Data>b</Data></Cell></Row></Table></Worksheet>" +
+            "</Workbook>");
+
+        Spreadsheet document = new Spreadsheet();
+        document.LoadFromFile(path);
+
+        Assert.Equal(new[] { "First", "Second" }, new[] { document.Workbook.Worksheets[0].Name, document.Workbook.Worksheets[1].Name });
+        Assert.Equal("a", document.Workbook.Worksheets[0].Cell(0, 0).Value);
+        Assert.Equal(1.5, document.Workbook.Worksheets[0].Cell(0, 1).Value);
+        Assert.Equal("b", document.Workbook.Worksheets[1].Cell(1, 0).Value);
+    }
+
+    [Fact]
+    public void DataTableAndArraysRoundTripThroughASheet()
+    {
+        DataTable table = new DataTable("T");
+        table.Columns.Add("Name");
+        table.Columns.Add("Qty", typeof(double));
+        table.Rows.Add("x", 1.5);
+        table.Rows.Add("y", 2d);
+
+        Spreadsheet document = new Spreadsheet();
+        document.Workbook.Worksheets.Add("Data");
+        document.ImportFromDataTable(table, 0);
+        DataTable exported = document.ExportToDataTable(0);
+
+        Assert.Equal(2, exported.Rows.Count);
+        Assert.Equal("y", exported.Rows[1][0].ToString());
+        Assert.Equal("2", exported.Rows[1][1].ToString());
+
+        document.ImportFromJaggedArray(new[] { new[] { "a", "b" }, new[] { "c", "d" } }, 0);
+        Assert.Equal("d", document.ExportTo2DArray(0)[1, 1]);
+    }
+
+    [Fact]
+    public void RangeSortOrdersRowsByTheKeyColumn()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("S");
+        sheet.Cell(0, 0).Value = 5; sheet.Cell(0, 1).Value = "five";
+        sheet.Cell(1, 0).Value = 2; sheet.Cell(1, 1).Value = "two";
+        sheet.Cell(2, 0).Value = 9; sheet.Cell(2, 1).Value = "nine";
+
+        sheet.Range("A1:B3").Sort("A1", SortOrder.Descending, false, SortOrientation.SortColumns, SortDataOption.SortNormal);
+
+        Assert.Equal(new object[] { "nine", "five", "two" }, new[] { sheet.Cell(0, 1).Value, sheet.Cell(1, 1).Value, sheet.Cell(2, 1).Value });
+    }
+
+    [Fact]
+    public void ProtectedSheetRefusesToChangeLockedCells()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("S");
+        sheet.Cell(0, 0).Value = "kept";
+        sheet.Protect("pw");
+
+        Assert.ThrowsAny<SpreadsheetException>(() => sheet.Cell(0, 0).Value = "changed");
+        Assert.Equal("kept", sheet.Cell(0, 0).Value);
+    }
+}
