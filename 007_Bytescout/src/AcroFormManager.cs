@@ -36,7 +36,7 @@ class AcroFormManager {
       return;
     }
 
-    (formDictionary[StringLookup.agku("", 60319)] as PdfArray).Add(field.akim);
+    (formDictionary[StringLookup.agku("", 60319)] as PdfArray).Add(field.BaseDictionary);
   }
 
   internal void UnregisterField(PdfDictionary2 fieldDictionary) {
@@ -74,7 +74,7 @@ class AcroFormManager {
     } else {
       acroForm = new AcroFormState(false);
 
-      formDictionary.Set(StringLookup.agku("", 57481), acroForm.akth);
+      formDictionary.Set(StringLookup.agku("", 57481), acroForm.Dictionary);
     }
   }
 
@@ -96,10 +96,10 @@ class AcroFormManager {
       group.Set(StringLookup.agku("", 62698), new PdfName2((field as Bytescout.PDF.RadioButton).ExportValue));
     }
 
-    kids.Add(field.akim);
-    field.akim.Set(StringLookup.agku("", 58792), group);
+    kids.Add(field.BaseDictionary);
+    field.BaseDictionary.Set(StringLookup.agku("", 58792), group);
 
-    field.akim.Remove(StringLookup.agku("", 57964));
+    field.BaseDictionary.Remove(StringLookup.agku("", 57964));
   }
 
   private PdfDictionary2 CreateRadioGroup(string name) {

@@ -4,7 +4,6 @@ using System.Linq;
 
 internal static partial class AliasLookup
 {
-	private static readonly Dictionary<string, string> aliasTable;
 
 	public static IEnumerable<string> GetKeysByValue(string chr)
 	{

@@ -170,7 +170,7 @@ internal class AnnotationMetadata
 			IChainNode node = b[keys[i]];
 			if (node != null)
 			{
-				result.Set(keys[i], node.__n5faafe70f8c43d0d5bb5dee1());
+				result.Set(keys[i], node.Clone());
 			}
 		}
 		string[] streamKeys = new string[]

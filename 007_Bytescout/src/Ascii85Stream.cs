@@ -10,12 +10,12 @@ internal class Ascii85Stream : BufferedDecodeStream
 	{
 		this.baseStream = baseStream;
 		finished = false;
-		acvw = new byte[4];
+		DecodeBuffer = new byte[4];
 	}
 
-	protected override int __na0b9a6f6d8532fafbee09228()
+	protected override int DecodeNextBlock()
 	{
-		return DecodeGroup(acvw);
+		return DecodeGroup(DecodeBuffer);
 	}
 
 	private int DecodeGroup(byte[] buffer)

@@ -27,7 +27,7 @@ internal struct BeginMarkedContent : IStreamedObject
 
 
   public void Deserialize(MemoryStream stream) {
-    ContentWriter.aaqr(stream, this);
+    ContentWriter.Serialize(stream, this);
   }
 
 

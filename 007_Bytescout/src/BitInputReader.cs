@@ -36,14 +36,14 @@ internal class BitInputReader
 		return true;
 	}
 
-	internal static void Start(int length)
+	internal static void Begin(int length)
 	{
 		bitCount = 0;
 		lastWasFF = false;
 		remaining = length;
 	}
 
-	internal static int Finish(Stream stream)
+	internal static int End(Stream stream)
 	{
 		if (lastWasFF)
 		{

@@ -71,7 +71,7 @@ class BitmapCanvas : PdfStream
                 break;
         }
 
-        Color[] pal = bmp.Palette.Entries;
+        System.Drawing.Color[] pal = bmp.Palette.Entries;
         byte[] palette = new byte[pal.Length * 3];
         for (int j = 0; j < pal.Length; j++)
         {

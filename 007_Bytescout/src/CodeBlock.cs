@@ -2,49 +2,49 @@ using System;
 
 internal class CodeBlock : ICloneable
 {
-	public int ImageOffsetX { get; set; }
+	public int X0 { get; set; }
 
-	public int ImageOffsetY { get; set; }
+	public int Y0 { get; set; }
 
-	public int TileOffsetX { get; set; }
+	public int X1 { get; set; }
 
-	public int TileOffsetY { get; set; }
+	public int Y1 { get; set; }
 
-	public bool UseColorTransform { get; set; }
+	public bool Included { get; set; }
 
-	public int ComponentCount { get; set; }
+	public int Inclusion { get; set; }
 
-	public LevelMode CodingStyle { get; set; }
+	public LevelMode Pass { get; set; }
 
-	public int DecompositionLevels { get; set; }
+	public int ZeroBitPlanes { get; set; }
 
-	public ImageSize[] Components { get; set; }
+	public ImageSize[] Coefficients { get; set; }
 
-	public int CodeBlockWidth { get; set; }
+	public int PassCount { get; set; }
 
-	public int CodeBlockHeight { get; set; }
+	public int LengthBits { get; set; }
 
-	public int CodeBlockStyle { get; set; }
+	public int DataLength { get; set; }
 
-	public ArithmeticDecoder Quantization { get; set; }
+	public ArithmeticDecoder Decoder { get; set; }
 
-	public ContextStates Progression { get; set; }
+	public ContextStates Contexts { get; set; }
 
 	public object Clone()
 	{
 		CodeBlock copy = new CodeBlock();
-		copy.ImageOffsetX = ImageOffsetX;
-		copy.ImageOffsetY = ImageOffsetY;
-		copy.TileOffsetX = TileOffsetX;
-		copy.TileOffsetY = TileOffsetY;
-		copy.Components = (ImageSize[])Components.Clone();
-		copy.CodeBlockWidth = CodeBlockWidth;
-		copy.CodeBlockHeight = CodeBlockHeight;
-		copy.CodeBlockStyle = CodeBlockStyle;
-		copy.DecompositionLevels = DecompositionLevels;
-		copy.CodingStyle = CodingStyle;
-		copy.ComponentCount = ComponentCount;
-		copy.UseColorTransform = UseColorTransform;
+		copy.X0 = X0;
+		copy.Y0 = Y0;
+		copy.X1 = X1;
+		copy.Y1 = Y1;
+		copy.Coefficients = (ImageSize[])Coefficients.Clone();
+		copy.PassCount = PassCount;
+		copy.LengthBits = LengthBits;
+		copy.DataLength = DataLength;
+		copy.ZeroBitPlanes = ZeroBitPlanes;
+		copy.Pass = Pass;
+		copy.Inclusion = Inclusion;
+		copy.Included = Included;
 		return copy;
 	}
 }

@@ -8,7 +8,7 @@ internal class CodestreamHeader
 		header = new ImageHeader();
 	}
 
-	public ImageHeader Header
+	public ImageHeader ColourSpecification
 	{
 		get
 		{
@@ -16,21 +16,21 @@ internal class CodestreamHeader
 		}
 	}
 
-	public int ImageX1 { get; set; }
+	public int Width { get; set; }
 
-	public int ImageY1 { get; set; }
+	public int Height { get; set; }
 
-	public int ImageX0 { get; set; }
+	public int XOffset { get; set; }
 
-	public int ImageY0 { get; set; }
+	public int YOffset { get; set; }
 
 	public int TileWidth { get; set; }
 
 	public int TileHeight { get; set; }
 
-	public int TileX0 { get; set; }
+	public int TileXOffset { get; set; }
 
-	public int TileY0 { get; set; }
+	public int TileYOffset { get; set; }
 
 	public int ComponentCount { get; set; }
 
@@ -38,7 +38,7 @@ internal class CodestreamHeader
 	{
 		get
 		{
-			return (ImageX1 - TileX0 + TileWidth - 1) / TileWidth;
+			return (Width - TileXOffset + TileWidth - 1) / TileWidth;
 		}
 	}
 
@@ -46,7 +46,7 @@ internal class CodestreamHeader
 	{
 		get
 		{
-			return (ImageY1 - TileY0 + TileHeight - 1) / TileHeight;
+			return (Height - TileYOffset + TileHeight - 1) / TileHeight;
 		}
 	}
 
@@ -58,20 +58,20 @@ internal class CodestreamHeader
 		}
 	}
 
-	public void SetLayout(int imageX1, int imageY1, int imageX0, int imageY0, int tileWidth, int tileHeight, int tileX0, int tileY0, int componentCount)
+	public void SetSize(int imageX1, int imageY1, int imageX0, int imageY0, int tileWidth, int tileHeight, int tileX0, int tileY0, int componentCount)
 	{
-		ImageX1 = imageX1;
-		ImageY1 = imageY1;
-		ImageX0 = imageX0;
-		ImageY0 = imageY0;
+		Width = imageX1;
+		Height = imageY1;
+		XOffset = imageX0;
+		YOffset = imageY0;
 		TileWidth = tileWidth;
 		TileHeight = tileHeight;
-		TileX0 = tileX0;
-		TileY0 = tileY0;
+		TileXOffset = tileX0;
+		TileYOffset = tileY0;
 		ComponentCount = componentCount;
 	}
 
-	public void AllocateTiles(int count)
+	public void CreateTiles(int count)
 	{
 		tiles = new Pool[count];
 		for (int i = 0; i < count; i++)

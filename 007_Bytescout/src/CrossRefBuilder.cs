@@ -288,7 +288,7 @@ class CrossRefBuilder {
     }
 
     ObjectEntry entry = new ObjectEntry(0, 0);
-    encrypt.Index2 = entries.Count;
+    encrypt.Index = entries.Count;
     entry.Value = encrypt;
 
     entries.Add(entry);

@@ -73,7 +73,7 @@ using System.Runtime.CompilerServices;
         /// <summary>
         /// Unused.
         /// </summary>
-		public int ObjectNumber
+		public int Index
 		{
 			get
 			{
@@ -169,7 +169,7 @@ using System.Runtime.CompilerServices;
         {
             return val;
         }
-        public int ObjectNumber
+        public int Index
         {
             get
             {

@@ -22,7 +22,7 @@ internal class DictionaryCopier
 			IChainNode node = b[keys[i]];
 			if (node != null)
 			{
-				result.Set(keys[i], node.__n5faafe70f8c43d0d5bb5dee1());
+				result.Set(keys[i], node.Clone());
 			}
 		}
 		return result;

@@ -319,7 +319,7 @@ internal class DocumentCatalog
 			return;
 		}
 		_viewerPreferences = new ViewerPreferences();
-		_dictionary.Set(StringLookup.agku("𕧁\udb58\udc8e\uda73\udeb3\uda38\udc6a\udb63\udea2\ud8c0\udd0b\ud9da\udfe2\ud940\udc9e", 62456), _viewerPreferences.abow());
+		_dictionary.Set(StringLookup.agku("𕧁\udb58\udc8e\uda73\udeb3\uda38\udc6a\udb63\udea2\ud8c0\udd0b\ud9da\udfe2\ud940\udc9e", 62456), _viewerPreferences.GetDictionary());
 	}
 
 	private void LoadOutlines()

@@ -1,3 +1,4 @@
+using Bytescout.PDF;
 using System.Drawing;
 using System.IO;
 using System.Text;
@@ -37,14 +38,14 @@ internal class EmbeddedFont : FontBackend
 		builder.Append(StringLookup.agku("", 58785));
 		builder.Append(StringLookup.agku("", 63714));
 		builder.Append(StringLookup.agku("", 57682));
-		builder.Append(charMap.albn.Count.ToString() + StringLookup.agku("", 59141));
-		for (int n = 0; n < charMap.albn.Count; n++)
+		builder.Append(charMap.Chars.Count.ToString() + StringLookup.agku("", 59141));
+		for (int n = 0; n < charMap.Chars.Count; n++)
 		{
 			builder.Append(StringLookup.agku("", 60775));
-			builder.Append(TextHelper.FormatBytePair(charMap.aeng(charMap.albn[n])));
+			builder.Append(TextHelper.FormatBytePair(charMap.GetGlyph(charMap.Chars[n])));
 			builder.Append(StringLookup.agku("", 61020));
 			builder.Append(StringLookup.agku("", 60775));
-			builder.Append(TextHelper.FormatBytePair(charMap.albn[n]));
+			builder.Append(TextHelper.FormatBytePair(charMap.Chars[n]));
 			builder.Append(StringLookup.agku("", 61020));
 			builder.Append(StringLookup.agku("", 62466));
 		}
@@ -62,15 +63,15 @@ internal class EmbeddedFont : FontBackend
 
 	internal override PdfString CreateGlyphString(string text)
 	{
-		return charMap.aenj(text);
+		return charMap.Encode(text);
 	}
 
 	internal override string ToPlainText(PdfString value)
 	{
-		return charMap.aenk(value);
+		return charMap.Decode(value);
 	}
 
-	internal override float __n6893e7f6ad0cd6f8addeb1e7(float size)
+	internal override float GetTextHeight(float size)
 	{
 		float ascent = font.Ascent;
 		return ascent * size / 1000f;
@@ -96,7 +97,7 @@ internal class EmbeddedFont : FontBackend
 		return width * size / 1000f;
 	}
 
-	internal override float __n68ceed516e8c7cf3d575f60c(char c, float size)
+	internal override float GetCharWidth(char c, float size)
 	{
 		float width = font.GetCharWidth(c);
 		return width * size / 1000f;
@@ -104,7 +105,7 @@ internal class EmbeddedFont : FontBackend
 
 	internal override bool HasGlyph(char c)
 	{
-		return charMap.aeni(c);
+		return charMap.Contains(c);
 	}
 
 	internal override void Release()
@@ -118,18 +119,18 @@ internal class EmbeddedFont : FontBackend
 		dictionary.Set(StringLookup.agku("", 62609), BuildToUnicodeStream());
 	}
 
-	internal override void __n4643cfadde2003194a84ce2b(string text)
+	internal override void RegisterText(string text)
 	{
 		for (int n = 0; n < text.Length; n++)
 		{
-			if (!charMap.aeni(text[n]))
+			if (!charMap.Contains(text[n]))
 			{
 				ushort[] glyphs = font.GetGlyphData(text[n]);
 				if (glyphs != null)
 				{
 					charMap.Add(text[n], glyphs[0]);
 					for (int m = 1; m < glyphs.Length; m++)
-						charMap.aenh(glyphs[m]);
+						charMap.AddGlyph(glyphs[m]);
 				}
 			}
 		}
@@ -138,10 +139,10 @@ internal class EmbeddedFont : FontBackend
 	private IChainNode BuildWidths()
 	{
 		PdfArray widths = new PdfArray();
-		for (int n = 0; n < charMap.albn.Count; n++)
+		for (int n = 0; n < charMap.Chars.Count; n++)
 		{
-			char c = charMap.albn[n];
-			int glyph = charMap.aeng(c);
+			char c = charMap.Chars[n];
+			int glyph = charMap.GetGlyph(c);
 			widths.Add(new PdfNumber(glyph));
 			PdfArray width = new PdfArray();
 			width.Add(new PdfNumber(font.GetGlyphWidth(glyph)));
@@ -191,7 +192,7 @@ internal class EmbeddedFont : FontBackend
 		descriptor.Set(StringLookup.agku("", 61494), bounds);
 		PdfDictionary2 streamDictionary = new PdfDictionary2();
 		MemoryStream stream = new MemoryStream();
-		font.WriteFontTables(stream, charMap.aenf(), charMap);
+		font.WriteFontTables(stream, charMap.GetGlyphs(), charMap);
 		streamDictionary.Set(StringLookup.agku("", 63439), new PdfNumber(stream.Length));
 		descriptor.Set(StringLookup.agku("", 61900), new PdfStream(streamDictionary, stream));
 		return descriptor;

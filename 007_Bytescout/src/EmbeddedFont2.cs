@@ -1,3 +1,4 @@
+using Bytescout.PDF;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -79,7 +80,7 @@ internal class EmbeddedFont2 : FontBackend
 		}
 		return 0f;
 	}
-	internal override float GetHeight(float size)
+	internal override float GetTextHeight(float size)
 	{
 		Rectangle box = BoundingBox;
 		float height = (float)box.Height;

@@ -92,7 +92,7 @@ internal class EncryptDictionaryBase
 
             if ((value is PdfDictionary2) || (value is PdfStream))
             {
-                if (!context.inlineObjects)
+                if (!context.RawKeys)
                 {
                     TextHelper.WriteDouble(value.Index, output);
                     output.WriteByte((byte)' ');

@@ -25,14 +25,14 @@ using System.IO;
  {
  this.input=input ;
  endOfData=false;
- encodingK=parameters.aktz;
- endOfLine=parameters.akua;
- byteAlign=parameters.akub;
- columns=parameters.akuc;
+ encodingK=parameters.K;
+ endOfLine=parameters.EndOfLine;
+ byteAlign=parameters.EncodedByteAlign;
+ columns=parameters.Columns;
  if(columns<1)columns=1;
- rows=parameters.akud;
- endOfBlock=parameters.akue;
- blackIs1=parameters.akuf;
+ rows=parameters.Rows;
+ endOfBlock=parameters.EndOfBlock;
+ blackIs1=parameters.BlackIs1;
  codingLine=new int[columns+1];
  referenceLine=new int[columns+2];
  row=0;
@@ -134,7 +134,7 @@ using System.IO;
  {
  if((code=LookBits(7))!=-1)
  {
-  entry=FaxCodeTables.abyc[code];
+  entry=FaxCodeTables.TwoDimensional[code];
   if((short)entry>0)
   {
    EatBits((short)entry);
@@ -149,7 +149,7 @@ using System.IO;
  {
   if((code=LookBits(length))==-1)break;
   if(length<7)code<<=7-length;
-  entry=FaxCodeTables.abyc[code];
+  entry=FaxCodeTables.TwoDimensional[code];
   if((short)entry==length)
   {
    EatBits(length);
@@ -167,7 +167,7 @@ using System.IO;
  if(endOfBlock)
  {
   if((code=LookBits(12))==-1)return 1;
-  entry=(code>>5==0)?FaxCodeTables.abyd[code]:FaxCodeTables.abye[code>>3];
+  entry=(code>>5==0)?FaxCodeTables.WhiteLong[code]:FaxCodeTables.WhiteShort[code>>3];
   if((short)entry>0)
   {
    EatBits((short)entry);
@@ -181,7 +181,7 @@ using System.IO;
   {
    if((code=LookBits(length))==-1)return 1;
    if(length<9)code<<=9-length;
-   entry=FaxCodeTables.abye[code];
+   entry=FaxCodeTables.WhiteShort[code];
    if((short)entry==length)
    {
     EatBits(length);
@@ -194,7 +194,7 @@ using System.IO;
   {
    if((code=LookBits(length))==-1)return 1;
    if(length<12)code<<=12-length;
-   entry=FaxCodeTables.abyd[code];
+   entry=FaxCodeTables.WhiteLong[code];
    if((short)entry==length)
    {
     EatBits(length);
@@ -213,7 +213,7 @@ using System.IO;
   if (endOfBlock)
   {
    if ((code = LookBits(13)) == -1) return 1;
-   entry=(code>>7==0)?FaxCodeTables.abyf[code]:(code>>9==0&&code>>7!=0)?FaxCodeTables.abyg[(code>>1)-64]:FaxCodeTables.abyh[code>>7];
+   entry=(code>>7==0)?FaxCodeTables.BlackLong[code]:(code>>9==0&&code>>7!=0)?FaxCodeTables.BlackMedium[(code>>1)-64]:FaxCodeTables.BlackShort[code>>7];
    if((short)entry>0)
    {
     EatBits((short)entry);
@@ -227,7 +227,7 @@ using System.IO;
    {
     if((code=LookBits(length))==-1)return 1;
     if(length<6)code<<=6-length;
-    entry=FaxCodeTables.abyh[code];
+    entry=FaxCodeTables.BlackShort[code];
     if((short)entry==length)
     {
      EatBits(length);
@@ -242,7 +242,7 @@ using System.IO;
     if(length<12)code<<=12-length;
     if(code>=64)
     {
-     entry=FaxCodeTables.abyg[code-64];
+     entry=FaxCodeTables.BlackMedium[code-64];
      if((short)entry==length)
      {
       EatBits(length);
@@ -256,7 +256,7 @@ using System.IO;
    {
     if((code=LookBits(length))==-1)return 1;
     if(length<13)code<<=13-length;
-    entry=FaxCodeTables.abyf[code];
+    entry=FaxCodeTables.BlackLong[code];
     if((short)entry==length)
     {
      EatBits(length);

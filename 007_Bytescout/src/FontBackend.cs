@@ -1,3 +1,4 @@
+using Bytescout.PDF;
 using System.Drawing;
 
 internal abstract class FontBackend

@@ -649,6 +649,7 @@ class FontShapingChecks
 			catch (System.Exception exception)
 			{
 				Console.WriteLine(exception.Message);
+				result = 1;
 			}
 			break;
 		}

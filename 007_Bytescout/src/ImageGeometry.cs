@@ -1,10 +1,10 @@
 internal class ImageGeometry
 {
-	public int Left;
-	public int Top;
-	public int Right;
-	public int Bottom;
-	public int Depth;
-	public int Step;
-	public int Flags;
+	public int RangeL;
+	public int OffsetL;
+	public int RangeA;
+	public int OffsetA;
+	public int RangeB;
+	public int OffsetB;
+	public int Illuminant;
 }

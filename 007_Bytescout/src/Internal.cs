@@ -90,7 +90,7 @@ internal interface IStyleResolver
 
 internal interface IRecordBuilder
 {
-	BuiltRecord Build(PdfName name, BitFlag flag, byte[] data);
+	BuiltRecord Build(PdfName2 name, BitFlag flag, byte[] data);
 }
 
 internal interface IDescribed
@@ -216,7 +216,7 @@ internal interface IDocumentAccessor
 	PdfArray GetAnnotation(string name);
 	void AddField(Bytescout.PDF.Field field);
 	void RemoveField(Bytescout.PDF.Field field);
-	string GetFontName(Bytescout.PDF.Font font);
+	string RegisterFont(Bytescout.PDF.Font font);
 	PdfDictionary2 FindPage(string name);
 	PdfString GetForm();
 }
@@ -227,35 +227,35 @@ internal delegate void ReportCallback(object sender);
 
 internal enum DecodeStep
 {
-	Initial = 0,
-	Header = 1,
-	Body = 2,
-	Trailer = 3,
-	Checksum = 4,
-	Complete = 5,
-	Failed = 6,
+	Unknown = 0,
+	Markup = 1,
+	Highlight = 2,
+	Underline = 3,
+	Squiggly = 4,
+	StrikeOut = 5,
+	RC = 6,
 }
 
 internal interface IRanked
 {
 	string Name { get; }
-	int Rank { get; }
+	int ComponentCount { get; }
 }
 
 internal enum EncodingKind
 {
-	Ascii = 0,
-	Utf8 = 1,
-	Utf16 = 2,
-	Latin1 = 3,
+	Input = 0,
+	Display = 1,
+	Output = 2,
+	ColorSpace = 3,
 }
 
 internal enum SortOrder
 {
-	Unsorted = 0,
-	Ascending = 1,
-	Descending = 2,
-	Random = 3,
+	Gray = 0,
+	Rgb = 1,
+	Cmyk = 2,
+	Lab = 3,
 }
 
 /// <summary>
@@ -281,10 +281,10 @@ internal enum AccessMode
 /// </summary>
 internal enum MarkerKind
 {
-	None = 0,
-	Start = 2,
-	Data = 3,
-	End = 4,
+	Sampled = 0,
+	Exponential = 2,
+	Stitching = 3,
+	PostScript = 4,
 }
 
 /// <summary>
@@ -293,77 +293,91 @@ internal enum MarkerKind
 /// </summary>
 internal enum ObjectKind
 {
-	Kind0 = 0,
-	Kind1 = 1,
-	Kind2 = 2,
-	Kind3 = 3,
-	Kind4 = 4,
-	Kind5 = 5,
-	Kind6 = 6,
-	Kind7 = 7,
-	Kind8 = 8,
-	Kind9 = 9,
-	Kind10 = 10,
-	Kind11 = 11,
-	Kind12 = 12,
-	Kind13 = 13,
-	Kind14 = 14,
-	Kind15 = 15,
-	Kind16 = 16,
-	Kind17 = 17,
-	Kind18 = 18,
-	Kind19 = 19,
-	Kind20 = 20,
-	Kind21 = 21,
-	Kind22 = 22,
-	Kind23 = 23,
-	Kind24 = 24,
-	Kind25 = 25,
-	Kind26 = 26,
-	Kind27 = 27,
-	Kind28 = 28,
-	Kind29 = 29,
-	Kind30 = 30,
-	Kind31 = 31,
-	Kind32 = 32,
-	Kind33 = 33,
-	Kind34 = 34,
-	Kind35 = 35,
-	Kind36 = 36,
-	Kind37 = 37,
-	Kind38 = 38,
-	Kind39 = 39,
-	Kind40 = 40,
-	Kind41 = 41,
-	Kind42 = 42,
-	Kind43 = 43,
-	Kind44 = 44,
-	Kind45 = 45,
-	Kind46 = 46,
-	Kind47 = 47,
-	Kind48 = 48,
-	Kind49 = 49,
-	Kind50 = 50,
-	Kind51 = 51,
-	Kind52 = 52,
-	Kind53 = 53,
-	Kind54 = 54,
-	Kind55 = 55,
-	Kind56 = 56,
-	Kind57 = 57,
-	Kind58 = 58,
-	Kind59 = 59,
-	Kind60 = 60,
-	Kind61 = 61,
-	Kind62 = 62,
-	Kind63 = 63,
-	Kind64 = 64,
-	Kind65 = 65,
-	Kind66 = 66,
-	Kind67 = 67,
-	Kind68 = 68,
-	Kind69 = 69,
-	Kind70 = 70,
+	BeginCompatibility = 0,
+	BeginMarkedContent = 1,
+	BeginMarkedContentWithProperties = 2,
+	BeginText = 3,
+	CharSpacing = 4,
+	Clip = 5,
+	ClipEvenOdd = 6,
+	CloseFillStroke = 7,
+	CloseFillStrokeEvenOdd = 8,
+	ClosePath = 9,
+	CloseStroke = 10,
+	CurveToY = 11,
+	EndCompatibility = 12,
+	EndMarkedContent = 13,
+	EndPath = 14,
+	EndText = 15,
+	Fill = 16,
+	FillEvenOdd = 17,
+	FillStroke = 18,
+	FillStrokeEvenOdd = 19,
+	Font = 20,
+	GlyphWidth = 21,
+	HorizontalScaling = 22,
+	InlineImage = 23,
+	Leading = 24,
+	MarkedPoint = 25,
+	MarkedPointWithProperties = 26,
+	MoveText = 27,
+	MoveTextLeading = 28,
+	MoveTextSetLeading = 29,
+	NextLine = 30,
+	NextLineShowText = 31,
+	NextLineShowTextSpacing = 32,
+	OperationBezierCurve = 33,
+	OperationBezierCurveV = 34,
+	OperationCurveTo = 35,
+	OperationDashPattern = 36,
+	OperationFlatness = 37,
+	OperationGraphicsState = 38,
+	OperationGraphicsStateRestore = 39,
+	OperationGraphicsStateSave = 40,
+	OperationLine = 41,
+	OperationLineCap = 42,
+	OperationLineJoin = 43,
+	OperationLineWidth = 44,
+	OperationMiterLimit = 45,
+	OperationMove = 46,
+	OperationPath = 47,
+	OperationRenderingIntent = 48,
+	Rectangle = 49,
+	RenderMode = 50,
+	RestoreState = 51,
+	Rise = 52,
+	SaveState = 53,
+	SetCharSpacing = 54,
+	SetFillCmyk = 55,
+	SetFillColor = 56,
+	SetFillColorN = 57,
+	SetFillColorSpace = 58,
+	SetFillGray = 59,
+	SetFillRgb = 60,
+	SetFont = 61,
+	SetHorizontalScale = 62,
+	SetLeading = 63,
+	SetRenderMode = 64,
+	SetRise = 65,
+	SetStrokeCmyk = 66,
+	SetStrokeColor = 67,
+	SetStrokeColorN = 68,
+	SetStrokeColorSpace = 69,
+	SetStrokeGray = 70,
+	SetStrokeRgb = 71,
+	SetTextMatrix = 72,
+	SetWordSpacing = 73,
+	ShadingOperator = 74,
+	ShowText = 75,
+	ShowTextArray = 76,
+	Stroke = 77,
+	TextMatrix = 78,
+	Type3GlyphMetrics = 79,
+	Unknown = 80,
+	WordSpacing = 81,
+	XObject = 82,
+	XObjectOperator = 83,
+	ConcatMatrix = 35,
 }
 
 /// <summary>
@@ -386,27 +400,31 @@ internal enum ConnectionKind
 
 internal enum ScaleLevel
 {
-	Level1 = 1,
-	Level2 = 2,
-	Level3 = 3,
-	Level4 = 4,
-	Level5 = 5,
-	Level6 = 6,
-	Level7 = 7,
+	ExtGState = 1,
+	ColorSpace = 2,
+	Pattern = 3,
+	Shading = 4,
+	XObject = 5,
+	Font = 6,
+	Properties = 7,
 }
 
 internal enum ReadMode
 {
-	Default = 0,
-	Mode1 = 1,
-	Mode2 = 2,
-	Mode3 = 3,
+	None = 0,
+	RC4 = 1,
+	AESV2 = 2,
+	AESV3 = 3,
 }
 
 internal enum ToggleState
 {
 	Off = 0,
 	On = 1,
+	String = 0,
+	strings = 0,
+	Content = 1,
+	contents = 1,
 }
 
 internal delegate void EventCallback(object sender, TextHolder text);
@@ -423,11 +441,12 @@ internal delegate void DataCallback(object sender, ItemEventArgs args);
 
 internal enum LoadState
 {
-	Pending = 0,
-	Loading = 1,
-	Loaded = 2,
-	Failed = 3,
-	Cancelled = 4,
+	Unspecified = 0,
+	NextPage = 1,
+	PreviousPage = 2,
+	FirstPage = 3,
+	LastPage = 4,
+	Go = 5,
 }
 
 /// <summary>
@@ -437,17 +456,17 @@ internal struct ByteBuffer
 {
 	public byte[] Data;
 	public int Offset;
-	public int Count;
+	public int Column;
 	public int index;
 }
 
 internal enum SlotKind
 {
-	Slot0 = 0,
-	Slot1 = 1,
-	Slot2 = 2,
-	Slot3 = 3,
-	Slot4 = 4,
+	None = 0,
+	SymbolDictionary = 1,
+	Bitmap = 2,
+	BitmapArray = 3,
+	Components = 4,
 }
 
 /// <summary>
@@ -456,34 +475,35 @@ internal enum SlotKind
 /// </summary>
 internal enum TagKind
 {
-	Tag1 = 1783636000,
-	Tag2 = 1718909296,
-	Tag3 = 1785737832,
-	Tag4 = 1768449138,
+	Signature = 1783636000,
+	FileType = 1718909296,
+	Jp2Header = 1785737832,
+	ImageHeader = 1768449138,
 	Tag5 = 1651532643,
-	Tag6 = 1668246642,
+	ColourSpecification = 1668246642,
 	Tag7 = 1885564018,
 	Tag8 = 1668112752,
 	Tag9 = 1667523942,
-	Tag10 = 1919251232,
+	Resolution = 1919251232,
 	Tag11 = 1919251299,
-	Tag12 = 1919251300,
-	Tag13 = 1785737827,
+	DisplayResolution = 1919251300,
+	ContiguousCodestream = 1785737827,
 	Tag14 = 1785737833,
 	Tag15 = 2020437024,
 	Tag16 = 1970628964,
-	Tag17 = 1969843814,
+	UuidInfo = 1969843814,
 	Tag18 = 1969451892,
 	Tag19 = 1970433056,
 	Tag20 = 1,
+	Codestream = 1785737827,
 	Tag21 = 2,
 }
 
 internal enum LevelMode
 {
-	None = 0,
-	Low = 1,
-	High = 2,
+	SignificancePropagation = 0,
+	MagnitudeRefinement = 1,
+	Cleanup = 2,
 }
 
 /// <summary>
@@ -521,30 +541,30 @@ internal enum Flags
 internal struct ImageSize
 {
 	public short Width;
-	public short Height;
+	public short Planes;
 	public int Size;
 }
 
 internal enum RecordTag
 {
-	Value0 = 0,
-	Value1 = 1,
-	Value3 = 3,
-	Value4 = 4,
-	Value9 = 9,
-	Value11 = 11,
-	Value12 = 12,
-	Value13 = 13,
-	Value14 = 14,
-	Value16 = 16,
-	Value17 = 17,
-	Value18 = 18,
+	Bilevel = 0,
+	YCbCr1 = 1,
+	YCbCr2 = 3,
+	YCbCr3 = 4,
+	PhotoYcc = 9,
+	Cmy = 11,
+	Cmyk = 12,
+	Ycck = 13,
+	CieLab = 14,
+	Srgb = 16,
+	Greyscale = 17,
+	Sycc = 18,
 	Value19 = 19,
-	Value20 = 20,
-	Value21 = 21,
-	Value22 = 22,
-	Value23 = 23,
-	Value24 = 24,
+	ESrgb = 20,
+	RommRgb = 21,
+	YPbPr112560 = 22,
+	YPbPr125050 = 23,
+	ESycc = 24,
 }
 
 internal struct ValidityInfo
@@ -588,16 +608,16 @@ internal struct NativeRecord
 
 internal enum StepKind
 {
-	Step0 = 0,
-	Step1 = 1,
-	Step2 = 2,
-	Step3 = 3,
-	Step4 = 4,
-	Step5 = 5,
-	Step6 = 6,
-	Step7 = 7,
-	Step8 = 8,
-	Step9 = 9,
+	Unknown = 0,
+	FlateDecode = 1,
+	FlateEncode = 2,
+	LZWDecode = 3,
+	LZWEncode = 4,
+	ASCIIHexDecode = 5,
+	RLEEncode = 6,
+	DCTDecode = 7,
+	PNGEncode = 8,
+	TIFFEncode = 9,
 }
 
 internal interface IChainNode

@@ -589,9 +589,9 @@ internal class Jpeg2000Decoder
 		if (!(StreamHelpers.TryReadByte(box.Content,ref method)&&StreamHelpers.TryReadByte(box.Content,ref precedence))
 			||!StreamHelpers.TryReadByte(box.Content,ref approximation))
 			return false;
-		header.ColourSpecification.Method=method;
-		header.ColourSpecification.Precedence=precedence;
-		if (header.ColourSpecification.Method==1)
+		header.ColourSpecification.Width=method;
+		header.ColourSpecification.Height=precedence;
+		if (header.ColourSpecification.Width==1)
 		{
 			if (!readEnumeratedColourSpace(box))
 				return false;
@@ -607,8 +607,8 @@ internal class Jpeg2000Decoder
 		int value=0;
 		if (!StreamHelpers.TryReadUInt32(box.Content,ref value))
 			return false;
-		header.ColourSpecification.EnumeratedSpace.Type=(RecordTag)value;
-		switch (header.ColourSpecification.EnumeratedSpace.Type)
+		header.ColourSpecification.Info.Type=(RecordTag)value;
+		switch (header.ColourSpecification.Info.Type)
 		{
 			case RecordTag.Bilevel:
 			case RecordTag.YCbCr1:
@@ -630,25 +630,25 @@ internal class Jpeg2000Decoder
 			case RecordTag.CieLab:
 				if (box.Length==35)
 				{
-					if (!(StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.RangeL)
-						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.OffsetL)
-						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.RangeA)
-						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.OffsetA)
-						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.RangeB)
-						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.OffsetB))
-						||!StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.EnumeratedSpace.LabParameters.Illuminant))
+					if (!(StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.RangeL)
+						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.OffsetL)
+						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.RangeA)
+						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.OffsetA)
+						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.RangeB)
+						&&StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.OffsetB))
+						||!StreamHelpers.TryReadUInt32(box.Content,ref header.ColourSpecification.Info.Geometry.Illuminant))
 						return false;
 					return true;
 				}
 				if (box.Length!=7)
 					return false;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.RangeL=100;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.OffsetL=0;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.RangeA=255;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.OffsetA=128;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.RangeB=255;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.OffsetB=96;
-				header.ColourSpecification.EnumeratedSpace.LabParameters.Illuminant=4470064;
+				header.ColourSpecification.Info.Geometry.RangeL=100;
+				header.ColourSpecification.Info.Geometry.OffsetL=0;
+				header.ColourSpecification.Info.Geometry.RangeA=255;
+				header.ColourSpecification.Info.Geometry.OffsetA=128;
+				header.ColourSpecification.Info.Geometry.RangeB=255;
+				header.ColourSpecification.Info.Geometry.OffsetB=96;
+				header.ColourSpecification.Info.Geometry.Illuminant=4470064;
 				return true;
 			default:
 				return false;

@@ -12,7 +12,7 @@ internal class KeyFilter
 			IChainNode node = source[key];
 			if (node != null)
 			{
-				result.Set(key, node.__n5faafe70f8c43d0d5bb5dee1());
+				result.Set(key, node.Clone());
 			}
 		}
 		return result;

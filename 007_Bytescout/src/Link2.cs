@@ -15,9 +15,9 @@ internal class Link2 : ICloneable
 		levels = new int[3];
 	}
 
-	public int Precision { get; set; }
+	public int PrecinctWidth { get; set; }
 
-	public int Shift { get; set; }
+	public int PrecinctHeight { get; set; }
 
 	public int X0 { get; set; }
 
@@ -27,7 +27,7 @@ internal class Link2 : ICloneable
 
 	public int Y1 { get; set; }
 
-	public int[] Lengths
+	public int[] BandX0
 	{
 		get
 		{
@@ -35,7 +35,7 @@ internal class Link2 : ICloneable
 		}
 	}
 
-	public int[] Offsets
+	public int[] BandX1
 	{
 		get
 		{
@@ -43,7 +43,7 @@ internal class Link2 : ICloneable
 		}
 	}
 
-	public int[] Weights
+	public int[] BandY0
 	{
 		get
 		{
@@ -51,7 +51,7 @@ internal class Link2 : ICloneable
 		}
 	}
 
-	public int[] Levels
+	public int[] BandY1
 	{
 		get
 		{
@@ -59,13 +59,13 @@ internal class Link2 : ICloneable
 		}
 	}
 
-	public SubbandSet Parameters { get; set; }
+	public SubbandSet Bands { get; set; }
 
 	public object Clone()
 	{
 		Link2 copy = new Link2();
-		copy.Precision = Precision;
-		copy.Shift = Shift;
+		copy.PrecinctWidth = PrecinctWidth;
+		copy.PrecinctHeight = PrecinctHeight;
 		copy.X0 = X0;
 		copy.Y0 = Y0;
 		copy.X1 = X1;
@@ -74,8 +74,8 @@ internal class Link2 : ICloneable
 		copy.offsets = offsets;
 		copy.weights = weights;
 		copy.levels = levels;
-		if (Parameters != null)
-			copy.Parameters = (SubbandSet)Parameters.Clone();
+		if (Bands != null)
+			copy.Bands = (SubbandSet)Bands.Clone();
 		return copy;
 	}
 }

@@ -7,7 +7,7 @@ internal class MarkerReader
 	private MemoryStream data;
 	private TagKind type;
 
-	public bool ReadHeader(Stream stream)
+	public bool ReadBox(Stream stream)
 	{
 		dataLength = 0;
 		data = null;
@@ -51,7 +51,7 @@ internal class MarkerReader
 		}
 	}
 
-	public MemoryStream Data
+	public MemoryStream Content
 	{
 		get
 		{
@@ -59,7 +59,7 @@ internal class MarkerReader
 		}
 	}
 
-	public int DataLength
+	public int Length
 	{
 		get
 		{

@@ -45,7 +45,7 @@ internal struct TextBlock : IStreamedObject
 
 	public void Deserialize(MemoryStream stream)
 	{
-		ContentWriter.aaqr(stream, this);
+		ContentWriter.Serialize(stream, this);
 	}
 }
 
@@ -69,7 +69,7 @@ internal struct DataBlock2 : IStreamedObject
 
 	public void Deserialize(MemoryStream stream)
 	{
-		ContentWriter.aaqr(stream, this);
+		ContentWriter.Serialize(stream, this);
 	}
 }
 
@@ -92,7 +92,7 @@ internal struct ShortBlock : IStreamedObject
 
 	public void Deserialize(MemoryStream stream)
 	{
-		ContentWriter.aaqr(stream, this);
+		ContentWriter.Serialize(stream, this);
 	}
 }
 
@@ -115,6 +115,6 @@ internal struct ExtendedBlock : IStreamedObject
 
 	public void Deserialize(MemoryStream stream)
 	{
-		ContentWriter.aaqr(stream, this);
+		ContentWriter.Serialize(stream, this);
 	}
 }

@@ -8,7 +8,7 @@ class PageAccessor : IDocumentAccessor {
   }
 
   public Bytescout.PDF.Page GetPage(PdfDictionary2 pageDictionary) {
-    return catalog.Pages.zga(pageDictionary);
+    return catalog.Pages.FindPage(pageDictionary);
   }
 
   public Bytescout.PDF.Page GetPage(int index) {
@@ -25,7 +25,7 @@ class PageAccessor : IDocumentAccessor {
   }
 
   public PdfArray GetAnnotation(string name) {
-    IChainNode node = catalog.Names.akhu.zcr(name);
+    IChainNode node = catalog.Names.NameTree.Lookup(name);
 
     while(node != null) {
       if(node is PdfArray)
@@ -52,15 +52,15 @@ class PageAccessor : IDocumentAccessor {
   }
 
   public void RemoveField(Bytescout.PDF.Field field) {
-    catalog.Destinations.UnregisterField(field.akim);
+    catalog.Destinations.UnregisterField(field.BaseDictionary);
   }
 
   public string RegisterFont(Bytescout.PDF.Font font) {
-    return catalog.Destinations.AcroForm.abol(ScaleLevel.Font, font.Backend.aelv());
+    return catalog.Destinations.AcroForm.AddResource(ScaleLevel.Font, font.Backend.GetDictionary());
   }
 
   public PdfDictionary2 FindPage(string name) {
-    return catalog.Destinations.AcroForm.abom(name, ScaleLevel.Font) as PdfDictionary2;
+    return catalog.Destinations.AcroForm.GetResource(name, ScaleLevel.Font) as PdfDictionary2;
   }
 
   public PdfString GetForm() {

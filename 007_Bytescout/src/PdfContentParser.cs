@@ -931,7 +931,7 @@ internal class PdfContentParser
                 if (token == StringLookup.agku("", 60167)) return flags.AllowGraphicsStateOperator ? CreateGraphicsState() : null;
                 if (token == StringLookup.agku("", 62832))
                 {
-                    uint hash = NameHasher.agkt(token);
+                    uint hash = NameHasher.Compute(token);
                     if (hash == 1680451373u) return flags.AllowCurveToOperator ? CreateCurveTo() : null;
                     if (hash == 2267815133u) return flags.AllowLeading ? CreateBottomCode() : null;
                     return null;

@@ -33,7 +33,7 @@ using Bytescout.PDF;
             }
         }
 
-        public int Index2
+        public int Index
         {
             get
             {
@@ -219,12 +219,12 @@ using Bytescout.PDF;
         /// </summary>
         public void Bind(CrossRefBuilder builder)
         {
-            if (Index2 != -1)
+            if (Index != -1)
                 return;
             ObjectEntry entry = new ObjectEntry(0, 0);
             entry.Value = this;
             builder.Entries.Add(entry);
-            Index2 = builder.Entries.Count - 1;
+            Index = builder.Entries.Count - 1;
             List<int> failed = new List<int>();
             int count = dictionary.Count;
             for (int i = 0; i < count; i++)

@@ -4,7 +4,7 @@ using System.Text;
 internal class PdfName2 : IChainNode {
     private readonly string value;
 
-    public int ItemIndex {
+    public int Index {
         get { return -1; }
         set { }
     }

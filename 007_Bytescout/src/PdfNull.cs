@@ -1,5 +1,5 @@
 internal class PdfNull : IChainNode {
-    public int IndexInParent {
+    public int Index {
         get { return -1; }
         set { }
     }

@@ -1,7 +1,7 @@
 internal class PdfNumber : IChainNode {
     private readonly double value;
 
-    public int ItemIndex {
+    public int Index {
         get { return -1; }
         set { }
     }

@@ -5,7 +5,7 @@ internal class PdfReference : IChainNode {
 
     private CrossRefBuilder builder;
 
-    public int ParentIndex {
+    public int Index {
         get { return -1; }
         set { }
     }

@@ -6,9 +6,9 @@ internal class PdfStream : IChainNode {
 
     private MemoryStream streamData;
 
-    public int LastIndex {
-        get { return streamDictionary.Index2; }
-        set { streamDictionary.Index2 = value; }
+    public int Index {
+        get { return streamDictionary.Index; }
+        set { streamDictionary.Index = value; }
     }
 
     public PdfDictionary2 Dictionary {
@@ -153,10 +153,10 @@ internal class PdfStream : IChainNode {
     }
 
     public void Bind(CrossRefBuilder common) {
-        if (LastIndex == -1) {
+        if (Index == -1) {
             ObjectEntry item = new ObjectEntry(0, 0) { Value = this };
             common.Entries.Add(item);
-            LastIndex = common.Entries.Count - 1;
+            Index = common.Entries.Count - 1;
             string[] array = streamDictionary.GetKeys();
             for (int i = 0; i < array.Length; i++) {
                 IChainNode node = streamDictionary[array[i]];

@@ -7,7 +7,7 @@ internal class PdfString : IChainNode {
 
     private readonly bool hexForm;
 
-    public int IndexInParent {
+    public int Index {
         get { return -1; }
         set { }
     }

@@ -1,3 +1,7 @@
+using ProfileParser = Org.BouncyCastle.Pkcs.Pkcs12Store;
+using ProfileRecord = Org.BouncyCastle.Pkcs.X509CertificateEntry;
+using ProfileSource = Org.BouncyCastle.Crypto.AsymmetricKeyParameter;
+using ProfileTable = Org.BouncyCastle.X509.X509Certificate;
 using System.Collections;
 using System.IO;
 
@@ -40,21 +44,21 @@ internal class ProfileDocument
 	private void load()
 	{
 		var parser = new ProfileParser(new FileStream(_path, FileMode.Open, FileAccess.Read), _password.ToCharArray());
-		IEnumerator names = parser.ahmn.GetEnumerator();
+		IEnumerator names = parser.Aliases.GetEnumerator();
 		string name = null;
 		while (names.MoveNext())
 		{
 			name = (string)names.Current;
-			if (parser.jfq(name))
+			if (parser.IsKeyEntry(name))
 				break;
 		}
 
-		_profile = parser.jfo(name).ahmj;
-		ProfileRecord[] records = parser.jfw(name);
+		_profile = parser.GetKey(name).Key;
+		ProfileRecord[] records = parser.GetCertificateChain(name);
 		_tables = new ProfileTable[records.Length];
 		for (int i = 0; i < records.Length; i++)
 		{
-			_tables[i] = records[i].ahmt;
+			_tables[i] = records[i].Certificate;
 		}
 	}
 }

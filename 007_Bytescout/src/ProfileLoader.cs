@@ -1,3 +1,9 @@
+using ConfigDocument = Newtonsoft.Json.Linq.JObject;
+using ConfigNode = Newtonsoft.Json.Linq.JToken;
+using ConfigNodes = Newtonsoft.Json.Linq.Extensions;
+using ConfigValue = Newtonsoft.Json.Linq.JValue;
+using JsonArray = Newtonsoft.Json.Linq.JArray;
+using NamedNode = Newtonsoft.Json.Linq.JProperty;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -297,7 +303,7 @@ internal class ProfileLoader : IDisposable
 
 		try
 		{
-			paramJsonArray = JsonArray.gbt(paramArray.Trim());
+			paramJsonArray = JsonArray.Parse(paramArray.Trim());
 		}
 		catch (Newtonsoft.Json.JsonReaderException jse)
 		{
@@ -330,7 +336,7 @@ internal class ProfileLoader : IDisposable
 		for (int i = 0; i < targetArgumentInfos.Length; i++)
 		{
 			var argtypeconv = TypeDescriptor.GetConverter(targetArgumentInfos[i].ParameterType);
-			arrArgumentValues[i] = argtypeconv.ConvertFromInvariantString(ConfigNodes.fzt<string>(paramJsonArray[i]));
+			arrArgumentValues[i] = argtypeconv.ConvertFromInvariantString(ConfigNodes.Value<string>(paramJsonArray[i]));
 		}
 
 		//Ok, now we can call the function
@@ -461,23 +467,23 @@ internal class ProfileLoader : IDisposable
     /// <exception cref="ProfileException"></exception>
 	private void initFromCommandString(string data)
 	{
-		var root = ConfigDocument.gef(data);
-		NodeList2<ConfigNode> commands = ConfigNodes.gaa(root.gej(@"commands"));
+		var root = ConfigDocument.Parse(data);
+		Newtonsoft.Json.Linq.IJEnumerable<ConfigNode> commands = ConfigNodes.Children(root.GetValue(@"commands"));
 		if (commands == null)
 		{
-			initCommands(ConfigNodes.gaa(root), StringLookup.agku("", 57892));
+			initCommands(root.Children(), StringLookup.agku("", 57892));
 		}
 		else
 		{
 			foreach (ConfigNode t in commands)
 			{
-				var command = (NamedNode)t.ahbg;
-				initCommands(ConfigNodes.gaa(command.ahar), command.Name);
+				var command = (NamedNode)t.First;
+				initCommands(ConfigNodes.Children(command.Value), command.Name);
 			}
 		}
 	}
 
-	private void initCommands(NodeList2<ConfigNode> arr, string name)
+	private void initCommands(Newtonsoft.Json.Linq.IJEnumerable<ConfigNode> arr, string name)
 	{
 		var cmd = new ProfileEntry();
 		cmd.Name = name;
@@ -488,7 +494,7 @@ internal class ProfileLoader : IDisposable
 			string key = prop.Name;
 			if (key.ToLower() == StringLookup.agku("", 57489))
 			{
-				NodeList2<ConfigNode> items = ConfigNodes.gaa(prop.ahar);
+				Newtonsoft.Json.Linq.IJEnumerable<ConfigNode> items = ConfigNodes.Children(prop.Value);
 				foreach (ConfigNode item in items)
 				{
 					cmd.Items.Add(item.ToString());
@@ -498,7 +504,7 @@ internal class ProfileLoader : IDisposable
 			}
 			else
 			{
-				ConfigNode node = prop.ahar;
+				ConfigNode node = prop.Value;
 				string text;
 				if (node is ConfigValue)
 					text = ((ConfigValue)node).ToString(CultureInfo.InvariantCulture);

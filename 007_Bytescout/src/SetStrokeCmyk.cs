@@ -49,7 +49,7 @@ internal struct SetStrokeCmyk : IStreamedObject
 
 
   public void Deserialize(MemoryStream stream) {
-    ContentWriter.aaqr(stream, this);
+    ContentWriter.Serialize(stream, this);
   }
 
 

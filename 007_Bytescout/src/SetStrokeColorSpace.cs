@@ -26,7 +26,7 @@ internal struct SetStrokeColorSpace : IStreamedObject
 
 
   public void Deserialize(MemoryStream stream) {
-    ContentWriter.aaqr(stream, this);
+    ContentWriter.Serialize(stream, this);
   }
 
 

@@ -25,7 +25,7 @@ internal struct SetStrokeGray : IStreamedObject
 
 
   public void Deserialize(MemoryStream stream) {
-    ContentWriter.aaqr(stream, this);
+    ContentWriter.Serialize(stream, this);
   }
 
 

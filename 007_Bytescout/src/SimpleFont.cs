@@ -53,7 +53,7 @@ internal class SimpleFont : FontBackend
 		return result;
 	}
 
-	internal override void __n4643cfadde2003194a84ce2b(string text)
+	internal override void RegisterText(string text)
 	{
 	}
 
@@ -97,7 +97,7 @@ internal class SimpleFont : FontBackend
 				string text = _toUnicode.GetStringForCode(array[i]);
 				if (text == null)
 				{
-					c = _decoder.aeob(array[i]);
+					c = _decoder.Decode(array[i]);
 					if (c != 0)
 					{
 						stringBuilder.Append(c);
@@ -120,7 +120,7 @@ internal class SimpleFont : FontBackend
 	{
 	}
 
-	internal override float __n6893e7f6ad0cd6f8addeb1e7(float size)
+	internal override float GetTextHeight(float size)
 	{
 		return (float)BoundingBox.Height * size / 1000f;
 	}
@@ -132,7 +132,7 @@ internal class SimpleFont : FontBackend
 		{
 			for (int i = 0; i < text.Length; i++)
 			{
-				num += __n68ceed516e8c7cf3d575f60c(text[i], size);
+				num += GetCharWidth(text[i], size);
 			}
 		}
 		else
@@ -183,7 +183,7 @@ internal class SimpleFont : FontBackend
 		return 0f;
 	}
 
-	internal override float __n68ceed516e8c7cf3d575f60c(char c, float size)
+	internal override float GetCharWidth(char c, float size)
 	{
 		PdfArray widths = GetDictionary()["Widths"] as PdfArray;
 		if (widths != null)
@@ -236,7 +236,7 @@ internal class SimpleFont : FontBackend
 		}
 		if (TryGetStandardFont(out StandardFonts font))
 		{
-			return StandardFontBounds.advw(font);
+			return StandardFontBounds.GetBounds(font);
 		}
 		return default(Rectangle);
 	}
@@ -329,33 +329,33 @@ internal class SimpleFont : FontBackend
 		switch (font)
 		{
 		case StandardFonts.TimesItalic:
-			return StandardFontMetrics.akzf;
+			return StandardFontMetrics.TimesItalic;
 		case StandardFonts.TimesBoldItalic:
-			return StandardFontMetrics.akze;
+			return StandardFontMetrics.TimesBoldItalic;
 		case StandardFonts.TimesBold:
-			return StandardFontMetrics.akzd;
+			return StandardFontMetrics.TimesBold;
 		case StandardFonts.Times:
-			return StandardFontMetrics.akzc;
+			return StandardFontMetrics.Times;
 		case StandardFonts.Symbol:
-			return StandardFontMetrics.akzb;
+			return StandardFontMetrics.Symbol;
 		case StandardFonts.HelveticaOblique:
-			return StandardFontMetrics.akza;
+			return StandardFontMetrics.HelveticaOblique;
 		case StandardFonts.HelveticaBoldOblique:
-			return StandardFontMetrics.akyz;
+			return StandardFontMetrics.HelveticaBoldOblique;
 		case StandardFonts.HelveticaBold:
-			return StandardFontMetrics.akyy;
+			return StandardFontMetrics.HelveticaBold;
 		case StandardFonts.Helvetica:
-			return StandardFontMetrics.akyx;
+			return StandardFontMetrics.Helvetica;
 		case StandardFonts.CourierOblique:
-			return StandardFontMetrics.akyw;
+			return StandardFontMetrics.CourierOblique;
 		case StandardFonts.CourierBoldOblique:
-			return StandardFontMetrics.akyv;
+			return StandardFontMetrics.CourierBoldOblique;
 		case StandardFonts.CourierBold:
-			return StandardFontMetrics.akyu;
+			return StandardFontMetrics.CourierBold;
 		case StandardFonts.Courier:
-			return StandardFontMetrics.akyt;
+			return StandardFontMetrics.Courier;
 		default:
-			return StandardFontMetrics.akyx;
+			return StandardFontMetrics.Helvetica;
 		}
 	}
 
@@ -374,7 +374,7 @@ internal class SimpleFont : FontBackend
 		ushort num = _toUnicode.GetCodeForChar(c);
 		if (num == 0)
 		{
-			num = _decoder.aeoc(c);
+			num = _decoder.Encode(c);
 		}
 		return (byte)num;
 	}

@@ -2,24 +2,24 @@ using System;
 
 internal class SubbandSet : ICloneable
 {
-	public int OriginX { get; set; }
+	public int X0 { get; set; }
 
-	public int OriginY { get; set; }
+	public int Y0 { get; set; }
 
-	public int Width { get; set; }
+	public int X1 { get; set; }
 
-	public int Height { get; set; }
+	public int Y1 { get; set; }
 
-	public Subband[] Resolutions { get; set; }
+	public Subband[] Subbands { get; set; }
 
 	public object Clone()
 	{
 		SubbandSet copy = new SubbandSet();
-		copy.Resolutions = (Subband[])Resolutions.Clone();
-		copy.OriginX = OriginX;
-		copy.OriginY = OriginY;
-		copy.Width = Width;
-		copy.Height = Height;
+		copy.Subbands = (Subband[])Subbands.Clone();
+		copy.X0 = X0;
+		copy.Y0 = Y0;
+		copy.X1 = X1;
+		copy.Y1 = Y1;
 		return copy;
 	}
 }

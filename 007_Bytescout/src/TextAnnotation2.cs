@@ -12,23 +12,23 @@ internal class TextAnnotation2 : Annotation
 
 	internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 	{
-		PdfDictionary2 a = DictionaryCloner.zht(dictionary);
+		PdfDictionary2 a = DictionaryCloner.Clone(dictionary);
 		IChainNode node = dictionary[StringLookup.agku("", 60640)];
 		if (node != null)
 		{
-			a.Set(StringLookup.agku("", 60640), node.__n5faafe70f8c43d0d5bb5dee1());
+			a.Set(StringLookup.agku("", 60640), node.Clone());
 		}
 		TextAnnotation2 annotation = new TextAnnotation2(a, document);
-		annotation.zho(linkedPage, false);
-		annotation.zho(page, true);
+		annotation.SetPage(linkedPage, false);
+		annotation.SetPage(page, true);
 		return annotation;
 	}
 
-	internal override void ClearState()
+	internal override void RefreshAppearance()
 	{
 	}
 
-	internal override void __ncef64f69f5962cd606721406(IDocumentAccessor document)
+	internal override void SetDocument(IDocumentAccessor document)
 	{
 		pageTree = document;
 	}

@@ -722,7 +722,7 @@ internal class TextBlock2
         int[] counts = SpreadFillers(slotCount, ref fillerCount, slots);
         string filled = InsertAtSlots(itemText, filler, counts);
         shapedText = shapedText.Substring(0, items[itemIndex].CharPosition) + filled + shapedText.Substring(items[itemIndex + 1].CharPosition);
-        font.Backend.AddUsedChars(new string(new char[] { filler }));
+        font.Backend.RegisterText(new string(new char[] { filler }));
         ShiftItemPositions(itemIndex, charCount, filled.Length);
     }
     private void FindFillerSlots(char filler, int charCount, string itemText, out bool[] slots, out int slotCount)
@@ -1004,7 +1004,7 @@ internal class TextBlock2
         int charCount;
         string itemText = GetItemText(itemIndex, out charCount);
         string shaped = TextUtil.ApplyLigatures(itemText, true);
-        font.Backend.AddUsedChars(shaped);
+        font.Backend.RegisterText(shaped);
         shapedText = shapedText.Substring(0, items[itemIndex].CharPosition) + shaped + shapedText.Substring(items[itemIndex + 1].CharPosition);
         ShiftItemPositions(itemIndex, charCount, shaped.Length);
     }

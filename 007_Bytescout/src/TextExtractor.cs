@@ -1,3 +1,4 @@
+using Bytescout.PDF;
 using System;
 using System.Text;
 using System.Drawing;
@@ -102,7 +103,7 @@ internal class TextExtractor
 					}
 				case ObjectKind.XObject:
 					{
-						PdfStream form = resources.abom(((XObjectOperator)obj).Name, ScaleLevel.XObject) as PdfStream;
+						PdfStream form = resources.GetResource(((XObjectOperator)obj).Name, ScaleLevel.XObject) as PdfStream;
 						if (form != null && !activeForms.Contains(form))
 						{
 							PdfName2 subtype = form.Dictionary[StringLookup.agku("Subtype", 62575)] as PdfName2;
@@ -557,7 +558,7 @@ internal class TextExtractor
 	{
 		StringBuilder builder = new StringBuilder();
 		float scale = GetScale(matrix);
-		float height = state.Font.__n6893e7f6ad0cd6f8addeb1e7(state.FontSize) * scale;
+		float height = state.Font.GetTextHeight(state.FontSize) * scale;
 		float totalWidth = 0f;
 		for (int i = 0; i < segment.Items.Length; i++)
 		{
@@ -612,7 +613,7 @@ internal class TextExtractor
 		float charSpacing = ApplyCharSpacing(state, builder);
 		float scale = GetScale(matrix);
 		float totalWidth = (width + wordSpacing + charSpacing) * state.HorizontalScale * scale / 100f;
-		float height = state.Font.__n6893e7f6ad0cd6f8addeb1e7(state.FontSize) * scale;
+		float height = state.Font.GetTextHeight(state.FontSize) * scale;
 		if (!append)
 		{
 			elements.Add(new TextElement(GetLocation(matrix), builder, state.Font, state.FontSize, totalWidth, height, index, scale));
@@ -637,7 +638,7 @@ internal class TextExtractor
 		float charSpacing = ApplyCharSpacing(state, builder);
 		float scale = GetScale(matrix);
 		float totalWidth = (width + wordSpacing + charSpacing) * state.HorizontalScale * scale / 100f;
-		float height = state.Font.__n6893e7f6ad0cd6f8addeb1e7(state.FontSize) * scale;
+		float height = state.Font.GetTextHeight(state.FontSize) * scale;
 		elements.Add(new TextElement(GetLocation(matrix), builder, state.Font, state.FontSize, totalWidth, height, index, scale));
 	}
 
@@ -650,7 +651,7 @@ internal class TextExtractor
 		float charSpacing = ApplyCharSpacing(state, builder);
 		float scale = GetScale(matrix);
 		float totalWidth = (width + wordSpacing + charSpacing) * state.HorizontalScale * scale / 100f;
-		float height = state.Font.__n6893e7f6ad0cd6f8addeb1e7(state.FontSize) * scale;
+		float height = state.Font.GetTextHeight(state.FontSize) * scale;
 		elements.Add(new TextElement(GetLocation(matrix), builder, state.Font, state.FontSize, totalWidth, height, index, scale));
 	}
 
@@ -690,7 +691,7 @@ internal class TextExtractor
 
 	private static float GetSpaceWidth(GraphicsState state)
 	{
-		float width = state.Font.__n68ceed516e8c7cf3d575f60c(' ', state.FontSize);
+		float width = state.Font.GetCharWidth(' ', state.FontSize);
 		if (width == 0f)
 		{
 			width = 0.4f * state.FontSize;
@@ -735,7 +736,7 @@ internal class TextExtractor
 
 	private static void SetFont(ref GraphicsState state, AcroFormState resources, LabelWeightSegment segment)
 	{
-		IChainNode font = resources.abom(segment.Label, ScaleLevel.Font);
+		IChainNode font = resources.GetResource(segment.Label, ScaleLevel.Font);
 		if (font is PdfDictionary2)
 		{
 			state.Font = FontBackend.FromDictionary(font as PdfDictionary2);

@@ -1,3 +1,4 @@
+using Bytescout.PDF;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;

@@ -66,7 +66,7 @@ internal struct Type3GlyphMetrics : IStreamedObject
 
 
   public void Deserialize(MemoryStream stream) {
-    ContentWriter.aaqr(stream, this);
+    ContentWriter.Serialize(stream, this);
   }
 
 

@@ -15,7 +15,7 @@ internal struct WriteContext {
 
     public Bytescout.PDF.Compression compression;
 
-    public bool enabled;
+    public bool RawKeys;
 
     internal WriteContext(Stream stream) {
         output = stream;
@@ -25,6 +25,6 @@ internal struct WriteContext {
         objectNumber = 0;
         generation = 0;
         compression = Bytescout.PDF.Compression.None;
-        enabled = true;
+        RawKeys = true;
     }
 }

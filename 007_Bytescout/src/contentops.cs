@@ -80,7 +80,7 @@ internal struct FourValueSegment : IStreamedObject
         // Deserialize does not read anything. It passes this segment to ContentWriter.WriteObject
         // along with the stream, and every segment type repeats this same call. Because these are
         // structs, the call receives a boxed copy of the segment.
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -106,7 +106,7 @@ internal struct ClosePathSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -186,7 +186,7 @@ internal struct RoundSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -212,7 +212,7 @@ internal struct SmoothCubicSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -237,7 +237,7 @@ internal struct SmoothCubicRelSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -262,7 +262,7 @@ internal struct FlipSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -289,7 +289,7 @@ internal struct CharCodeSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -315,7 +315,7 @@ internal struct BoundarySegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -341,7 +341,7 @@ internal struct BoundaryCodeSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -366,7 +366,7 @@ internal struct BottomSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -392,7 +392,7 @@ internal struct BottomCodeSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -417,7 +417,7 @@ internal struct NoneSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -442,7 +442,7 @@ internal struct WideSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -468,7 +468,7 @@ internal struct WideCodeSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -495,7 +495,7 @@ internal struct TerminalSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -521,7 +521,7 @@ internal class TerminalClassSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -564,7 +564,7 @@ internal struct RadiusSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -607,7 +607,7 @@ internal struct ScaleSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -650,7 +650,7 @@ internal struct AngleSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -694,7 +694,7 @@ internal struct SweepSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -750,7 +750,7 @@ internal struct LabelWeightSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -797,7 +797,7 @@ internal struct CountSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -840,7 +840,7 @@ internal struct SizeSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -895,7 +895,7 @@ internal struct RadiusPairSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -951,7 +951,7 @@ internal struct OffsetPairSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1055,7 +1055,7 @@ internal struct SixValueSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1081,7 +1081,7 @@ internal struct TopSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1125,7 +1125,7 @@ internal struct BlockSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1168,7 +1168,7 @@ internal struct InnerBlockSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1236,7 +1236,7 @@ internal struct TargetSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1308,7 +1308,7 @@ internal struct ItemsSegment : IStreamedObject
     /// </summary>
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }
 
@@ -1364,6 +1364,6 @@ internal struct FactorSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        ContentWriter.WriteObject(stream, this);
+        ContentWriter.Serialize(stream, this);
     }
 }

@@ -1,24 +1,24 @@
 using System;
 using System.Collections.Generic;
 
-class AcroFormManager :System. ICloneable {
-	private ItemList<ImageSaver>widgets;
-	private readonly PdfDictionary root;
+class AcroFormState :System. ICloneable {
+	private System.Collections.Generic.List<Bytescout.PDF.Image>widgets;
+	private readonly PdfDictionary2 root;
 	public bool HideAnnotations { set { hideAnnotations=value; } }
-	public PdfDictionary Root { get { return root; } }
+	public PdfDictionary2 Dictionary { get { return root; } }
 
-	public ItemList<ImageSaver> Widgets {
+	public System.Collections.ObjectModel.ReadOnlyCollection<Bytescout.PDF.Image> Images {
 		get {
 			if (widgets == null)
 				LoadWidgets();
-			return widgets;
+			return widgets.AsReadOnly();
 		}
 	}
 
-	public AcroFormManager() : this(true) { }
+	public AcroFormState() : this(true) { }
 	private bool hideAnnotations=false;
-	public AcroFormManager(bool addProcSet) {
-		root=new PdfDictionary();
+	public AcroFormState(bool addProcSet) {
+		root=new PdfDictionary2();
 
 		if (addProcSet) {
 			AddProcSet();
@@ -26,10 +26,10 @@ class AcroFormManager :System. ICloneable {
 		LoadWidgets();
 	}
 
-	public AcroFormManager(PdfDictionary dictionary) : this(dictionary, true) { }
+	public AcroFormState(PdfDictionary2 dictionary) : this(dictionary, true) { }
 
-	public AcroFormManager(PdfDictionary dictionary, bool addProcSet) {
-		if (dictionary == null) throw new InvalidMatrixException();
+	public AcroFormState(PdfDictionary2 dictionary, bool addProcSet) {
+		if (dictionary == null) throw new System.ArgumentNullException();
 		root=dictionary;
 		LoadWidgets();
 		if (addProcSet) {
@@ -37,60 +37,60 @@ class AcroFormManager :System. ICloneable {
 			AddProcSet();
 		}
 	}
-	public string AddObject(ResourceKind kind,PdfObject value) {
+	public string AddResource(ScaleLevel kind,IChainNode value) {
 		var categoryKey = GetCategoryKey(kind);
 		EnsureCategory(categoryKey);
-		var category = (root[categoryKey] as PdfDictionary);
+		var category = (root[categoryKey] as PdfDictionary2);
 		string name;
-		if (category.TryFindKey(value, out name)) return name;
+		if (category.TryGetKey(value, out name)) return name;
 		name = GetUniqueName(category, kind);
 		category.Set(name, value);
-		if (kind == ResourceKind.PrintScaling) {
+		if (kind == ScaleLevel.XObject) {
 			var stream = value as PdfStream;
 			if (stream != null) {
-				var subtype = stream.Dictionary[StringDecryptor.DecryptString("", 57897)] as PdfName;
-				if (subtype != null && subtype.GetValue() == StringDecryptor.DecryptString("", 60950)) {
-					widgets.Add(new ImageSaver(stream));
+				var subtype = stream.Dictionary[StringLookup.Get("", 57897)] as PdfName2;
+				if (subtype != null && subtype.GetValue() == StringLookup.Get("", 60950)) {
+					widgets.Add(new Bytescout.PDF.Image(stream));
 				}
 			}
 		}
 		return name;
 	}
-	public PdfObject GetObject(string name,ResourceKind kind) {
-		var category = (root[GetCategoryKey(kind)] as PdfDictionary);
+	public IChainNode GetResource(string name,ScaleLevel kind) {
+		var category = (root[GetCategoryKey(kind)] as PdfDictionary2);
 		if (category != null) {
 			return category[name];
 		}
 		return null;
 	}
 
-	private string GetCategoryKey(ResourceKind kind) { 
+	private string GetCategoryKey(ScaleLevel kind) { 
 		switch (kind) {
-			case ResourceKind.Dests: return StringDecryptor.DecryptString("", 59832);
-			case ResourceKind.Names: return StringDecryptor.DecryptString("", 57735);
-			case ResourceKind.StructTreeRoot: return StringDecryptor.DecryptString("", 63732);
-			case ResourceKind.Outlines: return StringDecryptor.DecryptString("", 61346);
-			case ResourceKind.Pages: return StringDecryptor.DecryptString("", 60300);
-			case ResourceKind.OutputIntents: return StringDecryptor.DecryptString("", 59331);
-			case ResourceKind.PrintScaling: return StringDecryptor.DecryptString("", 57617);
+			case ScaleLevel.ExtGState: return StringLookup.Get("", 59832);
+			case ScaleLevel.ColorSpace: return StringLookup.Get("", 57735);
+			case ScaleLevel.Font: return StringLookup.Get("", 63732);
+			case ScaleLevel.Pattern: return StringLookup.Get("", 61346);
+			case ScaleLevel.Shading: return StringLookup.Get("", 60300);
+			case ScaleLevel.Properties: return StringLookup.Get("", 59331);
+			case ScaleLevel.XObject: return StringLookup.Get("", 57617);
 			default: return "";
 		}
 	}
 
-	private string GetNamePrefix(ResourceKind kind) {
+	private string GetNamePrefix(ScaleLevel kind) {
 		switch (kind) {
-			case ResourceKind.Dests: return StringDecryptor.DecryptString("", 59978);
-			case ResourceKind.Names: return StringDecryptor.DecryptString("", 63564);
-			case ResourceKind.StructTreeRoot: return hideAnnotations ? StringDecryptor.DecryptString("", 60132) : StringDecryptor.DecryptString("", 63496);
-			case ResourceKind.Outlines: return StringDecryptor.DecryptString("", 61168);
-			case ResourceKind.Pages: return StringDecryptor.DecryptString("", 63559);
-			case ResourceKind.OutputIntents: return StringDecryptor.DecryptString("", 59709);
-			case ResourceKind.PrintScaling: return StringDecryptor.DecryptString("", 63244);
+			case ScaleLevel.ExtGState: return StringLookup.Get("", 59978);
+			case ScaleLevel.ColorSpace: return StringLookup.Get("", 63564);
+			case ScaleLevel.Font: return hideAnnotations ? StringLookup.Get("", 60132) : StringLookup.Get("", 63496);
+			case ScaleLevel.Pattern: return StringLookup.Get("", 61168);
+			case ScaleLevel.Shading: return StringLookup.Get("", 63559);
+			case ScaleLevel.Properties: return StringLookup.Get("", 59709);
+			case ScaleLevel.XObject: return StringLookup.Get("", 63244);
 			default: return "";
 		}
 	}
 
-	private string GetUniqueName(PdfDictionary category,ResourceKind kind) {
+	private string GetUniqueName(PdfDictionary2 category,ScaleLevel kind) {
 		var prefix = GetNamePrefix(kind);
 		for (int index = 0; index < 10000; index++) if (category[prefix + index] == null) return prefix + index;
 		return "";
@@ -98,40 +98,40 @@ class AcroFormManager :System. ICloneable {
 
 	private void AddProcSet() {
 		var procSet = new PdfArray();
-		procSet.Add(new PdfName(StringDecryptor.DecryptString("", 63631)));
-		procSet.Add(new PdfName(StringDecryptor.DecryptString("", 63258)));
-		procSet.Add(new PdfName(StringDecryptor.DecryptString("", 59032)));
-		procSet.Add(new PdfName(StringDecryptor.DecryptString("", 61362)));
-		procSet.Add(new PdfName(StringDecryptor.DecryptString("", 59323)));
-		root.Set(StringDecryptor.DecryptString("", 60727), procSet);
+		procSet.Add(new PdfName2(StringLookup.Get("", 63631)));
+		procSet.Add(new PdfName2(StringLookup.Get("", 63258)));
+		procSet.Add(new PdfName2(StringLookup.Get("", 59032)));
+		procSet.Add(new PdfName2(StringLookup.Get("", 61362)));
+		procSet.Add(new PdfName2(StringLookup.Get("", 59323)));
+		root.Set(StringLookup.Get("", 60727), procSet);
 	}
 
 	public object Clone() {
-		var clone = PdfCloner.CloneDictionary(root);
-		var value = new AcroFormManager(clone, false);
+		var clone = DictionaryCloner.Clone(root);
+		var value = new AcroFormState(clone, false);
 		return value;
 	}
 
 	private void EnsureCategory(string key) {
 		if (root[key] == null) {
-			var category = new PdfDictionary();
+			var category = new PdfDictionary2();
 			root.Set(key, category);
 		}
 	}
 
 	private void LoadWidgets() {
-		widgets = new ItemList<ImageSaver>();
-		var objects = (root[StringDecryptor.DecryptString("", 63276)] as PdfDictionary);
+		widgets = new System.Collections.Generic.List<Bytescout.PDF.Image>();
+		var objects = (root[StringLookup.Get("", 63276)] as PdfDictionary2);
 		if (objects != null) {
 			var keys = objects.GetKeys();
 			for (int i = 0; i < keys.Length; i++) {
 				var stream = (objects[keys[i]] as PdfStream);
 				if (stream != null) {
-					var subtype = (stream.Dictionary[StringDecryptor.DecryptString("", 57370)] as PdfName);
+					var subtype = (stream.Dictionary[StringLookup.Get("", 57370)] as PdfName2);
 					if (subtype != null) {
-						if (subtype.GetValue() == StringDecryptor.DecryptString("", 57752)) {
+						if (subtype.GetValue() == StringLookup.Get("", 57752)) {
 							try {
-								widgets.Add(new ImageSaver(stream));
+								widgets.Add(new Bytescout.PDF.Image(stream));
 							}
 							catch (Exception) {
 

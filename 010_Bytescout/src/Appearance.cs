@@ -1,13 +1,15 @@
 using System;
 using System.Drawing;
 using System.Text;
+namespace Bytescout.PDF
+{
 
 /// <summary>
 /// A class for creating a 1.7 dictionary that defines destination.
 /// </summary>
-internal class Appearance
+public class Destination
 {
-	private PdfPage page;
+	private Page page;
 
 	private float offsetX = 0f;
 
@@ -19,7 +21,7 @@ internal class Appearance
 
 	private int percent = -1;
 
-	private MarkerKind2 style;
+	private ZoomMode style;
 
 	private PdfArray operands;
 
@@ -28,7 +30,7 @@ internal class Appearance
 	/// <summary>
 	/// Gets the page reference of this destination.
 	/// </summary>
-	public PdfPage Page => page;
+	public Page Page => page;
 
 	/// <summary>
 	/// Gets the horizontal location of this destination in unscaled user space.
@@ -58,7 +60,7 @@ internal class Appearance
 	/// <summary>
 	/// Gets the DefType of this destination.
 	/// </summary>
-	public MarkerKind2 Style => style;
+	public ZoomMode Style => style;
 
 	/// <summary>
 	/// Constructs an instance.
@@ -66,14 +68,14 @@ internal class Appearance
 	/// <param name="page">
 	/// The page reference.
 	/// </param>
-	public Appearance(PdfPage page)
+	public Destination(Page page)
 	{
 		if (page == null)
 		{
-			throw new ArgumentNullException(StringDecryptor.DecryptString("KX\n\nKTKQWKKUT[\\KK\tK\\KU\tKKKKQK\tR\nQ", 59504));
+			throw new ArgumentNullException(StringLookup.Get("KX\n\nKTKQWKKUT[\\KK\tK\\KU\tKKKKQK\tR\nQ", 59504));
 		}
 		this.page = page;
-		style = MarkerKind2.XYZ;
+		style = ZoomMode.FitXYZ;
 		BuildOperands();
 	}
 
@@ -89,24 +91,24 @@ internal class Appearance
 	/// <param name="normaled">
 	/// Indicates whether the location is adjusted to the page rotation.
 	/// </param>
-	public Appearance(PdfPage page, float top, bool normaled = true)
+	public Destination(Page page, float top, bool normaled = true)
 	{
 		if (page == null)
 		{
-			throw new ArgumentNullException(StringDecryptor.DecryptString("KX\n\nKTKQWKKUT[\\KK\tK\\KU\tKKKKQK\tR\nQ", 60967));
+			throw new ArgumentNullException(StringLookup.Get("KX\n\nKTKQWKKUT[\\KK\tK\\KU\tKKKKQK\tR\nQ", 60967));
 		}
 		this.page = page;
 		offsetY = top;
-		style = MarkerKind2.XYZ;
+		style = ZoomMode.FitXYZ;
 		normalized = normaled;
 		BuildOperands();
 	}
 
-	internal Appearance(PdfObject source, PdfDocument2 document)
+	internal Destination(IChainNode source, IDocumentAccessor document)
 	{
 		if (source is PdfString)
 		{
-			source = document.FindNamedDestination((source as PdfString).DecodeText());
+			source = document.GetAnnotation((source as PdfString).GetText());
 			if (source == null)
 			{
 				source = new PdfArray();
@@ -139,7 +141,7 @@ internal class Appearance
 	/// </param>
 	public void SetSolid(float left, float top, int zoomFactor)
 	{
-		Update(left, top, -1f, -1f, zoomFactor, MarkerKind2.XYZ);
+		Update(left, top, -1f, -1f, zoomFactor, ZoomMode.FitXYZ);
 	}
 
 	/// <summary>
@@ -147,7 +149,7 @@ internal class Appearance
 	/// </summary>
 	public void SetNone()
 	{
-		Update(0f, 0f, -1f, -1f, -1, MarkerKind2.Fit);
+		Update(0f, 0f, -1f, -1f, -1, ZoomMode.FitPage);
 	}
 
 	/// <summary>
@@ -158,7 +160,7 @@ internal class Appearance
 	/// </param>
 	public void SetBottom(float top)
 	{
-		Update(0f, top, -1f, -1f, -1, MarkerKind2.FitH);
+		Update(0f, top, -1f, -1f, -1, ZoomMode.FitHorizontal);
 	}
 
 	/// <summary>
@@ -169,7 +171,7 @@ internal class Appearance
 	/// </param>
 	public void SetLeft(float left)
 	{
-		Update(left, 0f, -1f, -1f, -1, MarkerKind2.FitV);
+		Update(left, 0f, -1f, -1f, -1, ZoomMode.FitVertical);
 	}
 
 	/// <summary>
@@ -191,13 +193,13 @@ internal class Appearance
 	{
 		if (width < 0f)
 		{
-			throw new ArgumentOutOfRangeException(StringDecryptor.DecryptString("PTK\tKURTUKKRQ \nK\n\nPTPU[PUUQKQPTKPUP[K KQK\tKKQVK\nP\tK", 57630));
+			throw new ArgumentOutOfRangeException(StringLookup.Get("PTK\tKURTUKKRQ \nK\n\nPTPU[PUUQKQPTKPUP[K KQK\tKKQVK\nP\tK", 57630));
 		}
 		if (height < 0f)
 		{
-			throw new ArgumentOutOfRangeException(StringDecryptor.DecryptString("PTKTPQKQK\tKKQVK\nP\tK", 60407));
+			throw new ArgumentOutOfRangeException(StringLookup.Get("PTKTPQKQK\tKKQVK\nP\tK", 60407));
 		}
-		Update(left, bottom, width, height, -1, MarkerKind2.FitR);
+		Update(left, bottom, width, height, -1, ZoomMode.FitRectangle);
 	}
 
 	/// <summary>
@@ -205,7 +207,7 @@ internal class Appearance
 	/// </summary>
 	public void SetFrame()
 	{
-		Update(0f, 0f, -1f, -1f, -1, MarkerKind2.FitB);
+		Update(0f, 0f, -1f, -1f, -1, ZoomMode.FitBounding);
 	}
 
 	/// <summary>
@@ -216,7 +218,7 @@ internal class Appearance
 	/// </param>
 	public void SetBottomInset(float top)
 	{
-		Update(0f, top, -1f, -1f, -1, MarkerKind2.FitBH);
+		Update(0f, top, -1f, -1f, -1, ZoomMode.FitBoundingHorizontal);
 	}
 
 	/// <summary>
@@ -227,7 +229,7 @@ internal class Appearance
 	/// </param>
 	public void SetLeftInset(float left)
 	{
-		Update(left, 0f, -1f, -1f, -1, MarkerKind2.FitBV);
+		Update(left, 0f, -1f, -1f, -1, ZoomMode.FitBoundingVertical);
 	}
 
 	/// <summary>
@@ -239,36 +241,36 @@ internal class Appearance
 	public override string ToString()
 	{
 		StringBuilder stringBuilder = new StringBuilder(128);
-		stringBuilder.Append(StringDecryptor.DecryptString("KTSUY[QQ\nP\tK\nU\n", 63150));
+		stringBuilder.Append(StringLookup.Get("KTSUY[QQ\nP\tK\nU\n", 63150));
 		stringBuilder.Append(style);
 		switch (style)
 		{
-		case MarkerKind2.FitH:
-		case MarkerKind2.FitBH:
-			stringBuilder.Append(StringDecryptor.DecryptString("\\QWQ\nU\n", 61468));
+		case ZoomMode.FitHorizontal:
+		case ZoomMode.FitBoundingHorizontal:
+			stringBuilder.Append(StringLookup.Get("\\QWQ\nU\n", 61468));
 			stringBuilder.Append(offsetY);
 			break;
-		case MarkerKind2.FitV:
-		case MarkerKind2.FitBV:
-			stringBuilder.Append(StringDecryptor.DecryptString("ZTW ], ^[S\\UQSRQPQP[", 58950));
+		case ZoomMode.FitVertical:
+		case ZoomMode.FitBoundingVertical:
+			stringBuilder.Append(StringLookup.Get("ZTW ], ^[S\\UQSRQPQP[", 58950));
 			stringBuilder.Append(offsetX);
 			break;
-		case MarkerKind2.FitR:
-			stringBuilder.Append(StringDecryptor.DecryptString("ZTW ], ^[S\\UQSRQPQP[", 58950));
+		case ZoomMode.FitRectangle:
+			stringBuilder.Append(StringLookup.Get("ZTW ], ^[S\\UQSRQPQP[", 58950));
 			stringBuilder.Append(offsetX);
-			stringBuilder.Append(StringDecryptor.DecryptString("\\QWQ\nU\n", 61468));
+			stringBuilder.Append(StringLookup.Get("\\QWQ\nU\n", 61468));
 			stringBuilder.Append(offsetY);
-			stringBuilder.Append(StringDecryptor.DecryptString("\\QWQUQ\n[\nQ\\PR", 61128));
+			stringBuilder.Append(StringLookup.Get("\\QWQUQ\n[\nQ\\PR", 61128));
 			stringBuilder.Append(boxWidth);
-			stringBuilder.Append(StringDecryptor.DecryptString("RTP\\WTU\t", 58283));
+			stringBuilder.Append(StringLookup.Get("RTP\\WTU\t", 58283));
 			stringBuilder.Append(boxHeight);
 			break;
-		case MarkerKind2.XYZ:
-			stringBuilder.Append(StringDecryptor.DecryptString("ZTW ], ^[S\\UQSRQPQP[", 58950));
+		case ZoomMode.FitXYZ:
+			stringBuilder.Append(StringLookup.Get("ZTW ], ^[S\\UQSRQPQP[", 58950));
 			stringBuilder.Append(offsetX);
-			stringBuilder.Append(StringDecryptor.DecryptString("\\QWQ\nU\n", 61468));
+			stringBuilder.Append(StringLookup.Get("\\QWQ\nU\n", 61468));
 			stringBuilder.Append(offsetY);
-			stringBuilder.Append(StringDecryptor.DecryptString("W\nQU\tKU[QU[Q[P[", 58179));
+			stringBuilder.Append(StringLookup.Get("W\nQU\tKU[QU[Q[P[", 58179));
 			stringBuilder.Append(percent);
 			stringBuilder.Append('%');
 			break;
@@ -276,7 +278,7 @@ internal class Appearance
 		return stringBuilder.ToString();
 	}
 
-	internal PdfArray GetOperands()
+	internal PdfArray ToPdfObject()
 	{
 		return operands;
 	}
@@ -287,7 +289,7 @@ internal class Appearance
 		float num2 = 0f;
 		if (page != null)
 		{
-			RectangleF bounds = page.Bounds;
+			RectangleF bounds = page.PageBox;
 			num = bounds.Left;
 			num2 = bounds.Bottom;
 		}
@@ -301,7 +303,7 @@ internal class Appearance
 		}
 		if (page != null)
 		{
-			operands.Add(page.GetDictionary());
+			operands.Add(page.GetPageDictionary());
 		}
 		else
 		{
@@ -309,50 +311,50 @@ internal class Appearance
 		}
 		switch (style)
 		{
-		case MarkerKind2.FitB:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("SPK", 61408)));
+		case ZoomMode.FitBounding:
+			operands.Add(new PdfName2(StringLookup.Get("SPK", 61408)));
 			return;
-		case MarkerKind2.FitBH:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("RRK", 62520)));
+		case ZoomMode.FitBoundingHorizontal:
+			operands.Add(new PdfName2(StringLookup.Get("RRK", 62520)));
 			operands.Add(new PdfNumber(num2 - offsetY));
 			return;
-		case MarkerKind2.FitBV:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("SKG", 61272)));
+		case ZoomMode.FitBoundingVertical:
+			operands.Add(new PdfName2(StringLookup.Get("SKG", 61272)));
 			operands.Add(new PdfNumber(offsetX + num));
 			return;
-		case MarkerKind2.FitH:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("RPK", 62607)));
+		case ZoomMode.FitHorizontal:
+			operands.Add(new PdfName2(StringLookup.Get("RPK", 62607)));
 			operands.Add(new PdfNumber(num2 - offsetY));
 			return;
-		case MarkerKind2.Fit:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("RTP", 59237)));
+		case ZoomMode.FitPage:
+			operands.Add(new PdfName2(StringLookup.Get("RTP", 59237)));
 			return;
-		case MarkerKind2.FitR:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("QKP", 61598)));
+		case ZoomMode.FitRectangle:
+			operands.Add(new PdfName2(StringLookup.Get("QKP", 61598)));
 			operands.Add(new PdfNumber(offsetX + num));
 			operands.Add(new PdfNumber(num2 - offsetY - boxHeight));
 			operands.Add(new PdfNumber(offsetX + num + boxWidth));
 			operands.Add(new PdfNumber(num2 - offsetY));
 			return;
-		case MarkerKind2.FitV:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("SKG", 61272)));
+		case ZoomMode.FitVertical:
+			operands.Add(new PdfName2(StringLookup.Get("SKG", 61272)));
 			operands.Add(new PdfNumber(offsetX + num));
 			return;
-		case MarkerKind2.XYZ:
-			operands.Add(new PdfName(StringDecryptor.DecryptString("QUV", 58089)));
+		case ZoomMode.FitXYZ:
+			operands.Add(new PdfName2(StringLookup.Get("QUV", 58089)));
 			if (normalized && page != null)
 			{
-				if (page.Rotation == ShapeType.Rotate90)
+				if (page.RotationAngle == RotationAngle.Rotate90)
 				{
 					operands.Add(new PdfNumber(offsetX + num));
 					operands.Add(new PdfNumber(num2 - offsetY));
 				}
-				else if (page.Rotation == ShapeType.Rotate180)
+				else if (page.RotationAngle == RotationAngle.Rotate180)
 				{
 					operands.Add(new PdfNumber(offsetX + num));
 					operands.Add(new PdfNumber(num2 - offsetY));
 				}
-				else if (page.Rotation == ShapeType.Rotate270)
+				else if (page.RotationAngle == RotationAngle.Rotate270)
 				{
 					operands.Add(new PdfNumber(num2 - offsetY));
 					operands.Add(new PdfNumber(offsetX + num));
@@ -382,7 +384,7 @@ internal class Appearance
 		}
 	}
 
-	private void Update(float left, float top, float width, float height, int zoom, MarkerKind2 kind)
+	private void Update(float left, float top, float width, float height, int zoom, ZoomMode kind)
 	{
 		offsetX = left;
 		offsetY = top;
@@ -393,18 +395,18 @@ internal class Appearance
 		BuildOperands();
 	}
 
-	private void ReadPage(PdfArray array, PdfDocument2 document)
+	private void ReadPage(PdfArray array, IDocumentAccessor document)
 	{
-		PdfObject value = array[0];
+		IChainNode value = array[0];
 		if (value != null)
 		{
 			if (value is PdfNumber)
 			{
-				page = document.GetPage((int)(value as PdfNumber).ToDouble());
+				page = document.GetPage((int)(value as PdfNumber).GetValue());
 			}
-			else if (value is PdfDictionary)
+			else if (value is PdfDictionary2)
 			{
-				page = document.GetPage(value as PdfDictionary);
+				page = document.GetPage(value as PdfDictionary2);
 			}
 			else
 			{
@@ -413,7 +415,7 @@ internal class Appearance
 			array.RemoveAt(0);
 			if (page != null)
 			{
-				array.Insert(0, page.GetDictionary());
+				array.Insert(0, page.GetPageDictionary());
 			}
 			else
 			{
@@ -424,84 +426,86 @@ internal class Appearance
 
 	private void ReadStyle(PdfArray array)
 	{
-		style = PdfEnumMapper.NameToCapStyle(array[1] as PdfName);
+		style = PdfEnumMapper.PdfNameToZoomMode(array[1] as PdfName2);
 	}
 
-	private void ReadPosition(PdfArray array, PdfDocument2 document)
+	private void ReadPosition(PdfArray array, IDocumentAccessor document)
 	{
 		float num = 0f;
 		float num2 = 0f;
 		if (page != null)
 		{
-			RectangleF bounds = page.Bounds;
+			RectangleF bounds = page.PageBox;
 			num = bounds.Left;
 			num2 = bounds.Bottom;
 		}
 		switch (style)
 		{
-		case MarkerKind2.FitV:
-		case MarkerKind2.FitBV:
+		case ZoomMode.FitVertical:
+		case ZoomMode.FitBoundingVertical:
 		{
 			PdfNumber left = array[2] as PdfNumber;
 			if (left != null)
 			{
-				offsetX = (float)left.ToDouble() - num;
+				offsetX = (float)left.GetValue() - num;
 			}
 			break;
 		}
-		case MarkerKind2.FitH:
-		case MarkerKind2.FitBH:
+		case ZoomMode.FitHorizontal:
+		case ZoomMode.FitBoundingHorizontal:
 		{
 			PdfNumber top = array[2] as PdfNumber;
 			if (top != null)
 			{
-				offsetY = num2 - (float)top.ToDouble();
+				offsetY = num2 - (float)top.GetValue();
 			}
 			break;
 		}
-		case MarkerKind2.FitR:
+		case ZoomMode.FitRectangle:
 		{
 			PdfNumber left = array[2] as PdfNumber;
 			if (left != null)
 			{
-				offsetX = (float)left.ToDouble() - num;
+				offsetX = (float)left.GetValue() - num;
 			}
 			PdfNumber top = array[5] as PdfNumber;
 			if (top != null)
 			{
-				offsetY = num2 - (float)top.ToDouble();
+				offsetY = num2 - (float)top.GetValue();
 			}
 			PdfNumber bottom = array[3] as PdfNumber;
 			PdfNumber right = array[4] as PdfNumber;
 			if (bottom != null)
 			{
-				boxHeight = num2 - offsetY - (float)bottom.ToDouble();
+				boxHeight = num2 - offsetY - (float)bottom.GetValue();
 			}
 			if (right != null)
 			{
-				boxWidth = (float)right.ToDouble() - (offsetX + num);
+				boxWidth = (float)right.GetValue() - (offsetX + num);
 			}
 			break;
 		}
-		case MarkerKind2.XYZ:
+		case ZoomMode.FitXYZ:
 		{
 			PdfNumber left = array[2] as PdfNumber;
 			if (left != null)
 			{
-				offsetX = (float)left.ToDouble() - num;
+				offsetX = (float)left.GetValue() - num;
 			}
 			PdfNumber top = array[3] as PdfNumber;
 			if (top != null)
 			{
-				offsetY = num2 - (float)top.ToDouble();
+				offsetY = num2 - (float)top.GetValue();
 			}
 			PdfNumber zoom = array[4] as PdfNumber;
 			if (zoom != null)
 			{
-				percent = (int)(zoom.ToDouble() * 100.0);
+				percent = (int)(zoom.GetValue() * 100.0);
 			}
 			break;
 		}
 		}
 	}
+}
+
 }

@@ -1,10 +1,12 @@
 using System;
+namespace Bytescout.PDF
+{
 
 /// <summary>
 /// Base class for colors. This type can't be used by you, only the derived
 /// classes.
 /// </summary>
-internal abstract class ColorSpace : ICloneable
+public abstract class Color : ICloneable
 {
 	/// <summary>
 	/// Gets the color space of this color.
@@ -20,4 +22,6 @@ internal abstract class ColorSpace : ICloneable
 	/// Returns the color's components as a float array.
 	/// </summary>
 	internal abstract float[] ToArray();
+}
+
 }

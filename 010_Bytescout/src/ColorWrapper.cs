@@ -1,24 +1,26 @@
 using System;
-internal class ColorWrapper : ColorSpace
+namespace Bytescout.PDF
+{
+public class ColorICC : Color
 {
     //
     // Методы
     //
-    public ColorWrapper(ColorspaceDescriptor descriptor, Brush2 color)
+    public ColorICC(ICCBasedColorspace descriptor, DeviceColor color)
     {
         bool flag = descriptor.N != color.Colorspace.N;
         if (flag)
         {
-            throw new ColorspaceMismatchException();
+            throw new PDFNotEqualColorspacesException();
         }
         this.descriptor = descriptor;
         this.color = color;
     }
     public override object Clone()
     {
-        ColorWrapper clone = base.MemberwiseClone() as ColorWrapper;
-        clone.descriptor = (this.descriptor.Clone() as ColorspaceDescriptor);
-        clone.color = (this.color.Clone() as Brush2);
+        ColorICC clone = base.MemberwiseClone() as ColorICC;
+        clone.descriptor = (this.descriptor.Clone() as ICCBasedColorspace);
+        clone.color = (this.color.Clone() as DeviceColor);
         return clone;
     }
     public override string ToString()
@@ -27,7 +29,7 @@ internal class ColorWrapper : ColorSpace
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is ColorWrapper);
+        Boolean flag = !(obj is ColorICC);
         bool result;
         if (flag)
         {
@@ -35,7 +37,7 @@ internal class ColorWrapper : ColorSpace
         }
         else
         {
-            ColorWrapper other = obj as ColorWrapper;
+            ColorICC other = obj as ColorICC;
             result = this.color.Equals(other.color);
         }
         return result;
@@ -65,6 +67,8 @@ internal class ColorWrapper : ColorSpace
     //
     // Поля
     //
-    private ColorspaceDescriptor descriptor;
-    private Brush2 color;
+    private ICCBasedColorspace descriptor;
+    private DeviceColor color;
+}
+
 }

@@ -1,27 +1,29 @@
 using System;
-internal class GrayColor : Brush2
+namespace Bytescout.PDF
+{
+public class ColorGray : DeviceColor
 {
     //
     // Методы
     //
-    public GrayColor(byte level)
+    public ColorGray(byte level)
     {
         this.level = level;
-        this.colorspace = new GrayColorspace();
+        this.colorspace = new DeviceGrayColorspace();
     }
     public override object Clone()
     {
-        GrayColor clone = base.MemberwiseClone() as GrayColor;
+        ColorGray clone = base.MemberwiseClone() as ColorGray;
         clone.colorspace = (this.colorspace.Clone() as Colorspace);
         return clone;
     }
     public override string ToString()
     {
-        return TextHelpers.FormatInvariant(this.level * 1f / 255f);
+        return TextHelper.FormatDecimal(this.level * 1f / 255f);
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is GrayColor);
+        Boolean flag = !(obj is ColorGray);
         bool result;
         if (flag)
         {
@@ -29,7 +31,7 @@ internal class GrayColor : Brush2
         }
         else
         {
-            GrayColor other = obj as GrayColor;
+            ColorGray other = obj as ColorGray;
             bool flag2 = other.level != this.level;
             result = !flag2;
         }
@@ -51,7 +53,7 @@ internal class GrayColor : Brush2
     //
     // Свойства
     //
-    public byte Level
+    public byte G
     {
         get
         {
@@ -72,4 +74,6 @@ internal class GrayColor : Brush2
     //
     private readonly byte level;
     private Colorspace colorspace;
+}
+
 }

@@ -1,13 +1,15 @@
 using System;
-
-class ImageNode : FormNode
+namespace Bytescout.PDF
 {
-	private readonly PdfDictionary dictionary;
-	private SoundFile image;
 
-	public override FieldType Type { get { return FieldType.Image; } }
+public class SoundAction : Action
+{
+	private readonly PdfDictionary2 dictionary;
+	private Sound image;
 
-	public SoundFile Image
+	public override ActionType Type { get { return ActionType.Sound; } }
+
+	public Sound Image
 	{
 		get
 		{
@@ -23,17 +25,17 @@ class ImageNode : FormNode
 	{
 		get
 		{
-			PdfNumber number = dictionary[StringDecryptor.DecryptString("", 59568)] as PdfNumber;
+			PdfNumber number = dictionary[StringLookup.Get("", 59568)] as PdfNumber;
 			if (number == null)
 			{
 				return 1f;
 			}
-			return (float)number.amvh();
+			return (float)number.GetValue();
 		}
 		set
 		{
-			if (value < -1f || value > 1f) throw new RangeException();
-			dictionary.amtv(StringDecryptor.DecryptString("", 57588), new PdfNumber(value));
+			if (value < -1f || value > 1f) throw new PDFVolumeException();
+			dictionary.Set(StringLookup.Get("", 57588), new PdfNumber(value));
 		}
 	}
 
@@ -41,90 +43,92 @@ class ImageNode : FormNode
 	{
 		get
 		{
-			PdfBoolean flag = dictionary[StringDecryptor.DecryptString("", 60171)] as PdfBoolean;
+			PdfBoolean flag = dictionary[StringLookup.Get("", 60171)] as PdfBoolean;
 			if (flag == null)
 			{
 				return false;
 			}
-			return flag.amtq();
+			return flag.GetValue();
 		}
-		set { dictionary.amtv(StringDecryptor.DecryptString("", 63519), new PdfBoolean(value)); }
+		set { dictionary.Set(StringLookup.Get("", 63519), new PdfBoolean(value)); }
 	}
 
 	public bool Bordered
 	{
 		get
 		{
-			PdfBoolean flag = dictionary[StringDecryptor.DecryptString("", 60705)] as PdfBoolean;
+			PdfBoolean flag = dictionary[StringLookup.Get("", 60705)] as PdfBoolean;
 			if (flag == null)
 			{
 				return false;
 			}
-			return flag.amtq();
+			return flag.GetValue();
 		}
-		set { dictionary.amtv(StringDecryptor.DecryptString("", 59586), new PdfBoolean(value)); }
+		set { dictionary.Set(StringLookup.Get("", 59586), new PdfBoolean(value)); }
 	}
 
 	public bool Smooth
 	{
 		get
 		{
-			PdfBoolean flag = dictionary[StringDecryptor.DecryptString("", 60021)] as PdfBoolean;
+			PdfBoolean flag = dictionary[StringLookup.Get("", 60021)] as PdfBoolean;
 			if (flag == null)
 			{
 				return false;
 			}
-			return flag.amtq();
+			return flag.GetValue();
 		}
-		set { dictionary.amtv(StringDecryptor.DecryptString("", 60922), new PdfBoolean(value)); }
+		set { dictionary.Set(StringLookup.Get("", 60922), new PdfBoolean(value)); }
 	}
 
-	public ImageNode(SoundFile image) : base(null)
+	public SoundAction(Sound image) : base(null)
 	{
 		if (image == null) throw new System.ArgumentNullException();
-		dictionary = new PdfDictionary();
-		dictionary.amtv(StringDecryptor.DecryptString("", 60403), new PdfName(StringDecryptor.DecryptString("", 61687)));
-		dictionary.amtv(StringDecryptor.DecryptString("", 61920), new PdfName(StringDecryptor.DecryptString("", 63680)));
-		dictionary.amtv(StringDecryptor.DecryptString("", 63680), image.GetStore());
+		dictionary = new PdfDictionary2();
+		dictionary.Set(StringLookup.Get("", 60403), new PdfName2(StringLookup.Get("", 61687)));
+		dictionary.Set(StringLookup.Get("", 61920), new PdfName2(StringLookup.Get("", 63680)));
+		dictionary.Set(StringLookup.Get("", 63680), image.GetSoundData());
 		this.image = image;
 	}
 
-	internal ImageNode(PdfDictionary dictionary, PdfDocument2 document) : base(document) { this.dictionary = dictionary; }
+	internal SoundAction(PdfDictionary2 dictionary, IDocumentAccessor document) : base(document) { this.dictionary = dictionary; }
 
-	internal override FormNode CopyFor(PdfDocument2 document)
+	internal override Action CloneFor(IDocumentAccessor document)
 	{
-		PdfDictionary w = new PdfDictionary();
-		w.amtv(StringDecryptor.DecryptString("", 60540), new PdfName(StringDecryptor.DecryptString("", 58569)));
-		w.amtv(StringDecryptor.DecryptString("", 57735), new PdfName(StringDecryptor.DecryptString("", 62488)));
-		PdfObject content = dictionary[StringDecryptor.DecryptString("", 62488)];
-		if (content != null) w.amtv(StringDecryptor.DecryptString("", 62488), content);
+		PdfDictionary2 w = new PdfDictionary2();
+		w.Set(StringLookup.Get("", 60540), new PdfName2(StringLookup.Get("", 58569)));
+		w.Set(StringLookup.Get("", 57735), new PdfName2(StringLookup.Get("", 62488)));
+		IChainNode content = dictionary[StringLookup.Get("", 62488)];
+		if (content != null) w.Set(StringLookup.Get("", 62488), content);
 		string[] keys = new string[]
 		{
-			StringDecryptor.DecryptString("", 63168),
-			StringDecryptor.DecryptString("", 59586),
-			StringDecryptor.DecryptString("", 63083),
-			StringDecryptor.DecryptString("", 57714)
+			StringLookup.Get("", 63168),
+			StringLookup.Get("", 59586),
+			StringLookup.Get("", 63083),
+			StringLookup.Get("", 57714)
 		};
 		for (int k = 0; k < keys.Length; k++)
 		{
-			PdfObject value = dictionary[keys[k]];
-			if (value != null) w.amtv(keys[k], value.Clone());
+			IChainNode value = dictionary[keys[k]];
+			if (value != null) w.Set(keys[k], value.Clone());
 		}
-		ImageNode ul = new ImageNode(w, document);
-		if (dictionary[StringDecryptor.DecryptString("", 61233)] != null)
+		SoundAction ul = new SoundAction(w, document);
+		if (dictionary[StringLookup.Get("", 61233)] != null)
 		{
-			for (int iq = 0; iq < Children.asao; iq++)
-				ul.Children.Add(Children[iq]);
+			for (int iq = 0; iq < Next.Count; iq++)
+				ul.Next.Add(Next[iq]);
 		}
 		return ul;
 	}
 
-	internal override PdfDictionary GetDictionary() { return dictionary; }
+	internal override PdfDictionary2 GetDictionary() { return dictionary; }
 
 	private void LoadImage()
 	{
-		PdfStream c = dictionary[StringDecryptor.DecryptString("", 59751)] as PdfStream;
+		PdfStream c = dictionary[StringLookup.Get("", 59751)] as PdfStream;
 		if (c == null) return;
-		image = new SoundFile(c);
+		image = new Sound(c);
 	}
+}
+
 }

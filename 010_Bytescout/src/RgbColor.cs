@@ -1,34 +1,36 @@
 using System;
-internal class RgbColor : Brush2
+namespace Bytescout.PDF
+{
+public class ColorRGB : DeviceColor
 {
     //
     // Методы
     //
-    public RgbColor(byte red, byte green, byte blue)
+    public ColorRGB(byte red, byte green, byte blue)
     {
         this.red = red;
         this.green = green;
         this.blue = blue;
-        this.colorspace = new RgbColorspace();
+        this.colorspace = new DeviceRGBColorspace();
     }
     public override object Clone()
     {
-        RgbColor clone = base.MemberwiseClone() as RgbColor;
+        ColorRGB clone = base.MemberwiseClone() as ColorRGB;
         clone.colorspace = (this.colorspace.Clone() as Colorspace);
         return clone;
     }
     public override string ToString()
     {
-        String text = TextHelpers.FormatInvariant(this.red * 1f / 255f)
-            + StringDecryptor.DecryptString("", 59680)
-            + TextHelpers.FormatInvariant(this.green * 1f / 255f)
-            + StringDecryptor.DecryptString("", 59680)
-            + TextHelpers.FormatInvariant(this.blue * 1f / 255f);
+        String text = TextHelper.FormatDecimal(this.red * 1f / 255f)
+            + StringLookup.Get("", 59680)
+            + TextHelper.FormatDecimal(this.green * 1f / 255f)
+            + StringLookup.Get("", 59680)
+            + TextHelper.FormatDecimal(this.blue * 1f / 255f);
         return text;
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is RgbColor);
+        Boolean flag = !(obj is ColorRGB);
         bool result;
         if (flag)
         {
@@ -36,7 +38,7 @@ internal class RgbColor : Brush2
         }
         else
         {
-            RgbColor other = obj as RgbColor;
+            ColorRGB other = obj as ColorRGB;
             bool flag2 = other.red != this.red;
             if (flag2)
             {
@@ -76,21 +78,21 @@ internal class RgbColor : Brush2
     //
     // Свойства
     //
-    public byte Red
+    public byte R
     {
         get
         {
             return this.red;
         }
     }
-    public byte Green
+    public byte G
     {
         get
         {
             return this.green;
         }
     }
-    public byte Blue
+    public byte B
     {
         get
         {
@@ -113,4 +115,6 @@ internal class RgbColor : Brush2
     private readonly byte green;
     private readonly byte blue;
     private Colorspace colorspace;
+}
+
 }

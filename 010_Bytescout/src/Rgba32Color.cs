@@ -1,37 +1,39 @@
 using System;
-internal class Rgba32Color : Brush2
+namespace Bytescout.PDF
+{
+public class ColorCMYK : DeviceColor
 {
     //
     // Методы
     //
-    public Rgba32Color(byte red, byte green, byte blue, byte alpha)
+    public ColorCMYK(byte red, byte green, byte blue, byte alpha)
     {
         this.red = red;
         this.green = green;
         this.blue = blue;
         this.alpha = alpha;
-        this.colorspace = new RgbaColorspace();
+        this.colorspace = new DeviceCMYKColorspace();
     }
     public override object Clone()
     {
-        Rgba32Color clone = base.MemberwiseClone() as Rgba32Color;
+        ColorCMYK clone = base.MemberwiseClone() as ColorCMYK;
         clone.colorspace = (this.colorspace.Clone() as Colorspace);
         return clone;
     }
     public override string ToString()
     {
-        String text = TextHelpers.FormatInvariant(this.red * 1f / 255f)
-            + StringDecryptor.DecryptString("", 59467)
-            + TextHelpers.FormatInvariant(this.green * 1f / 255f)
-            + StringDecryptor.DecryptString("", 59467)
-            + TextHelpers.FormatInvariant(this.blue * 1f / 255f)
-            + StringDecryptor.DecryptString("", 59467)
-            + TextHelpers.FormatInvariant(this.alpha * 1f / 255f);
+        String text = TextHelper.FormatDecimal(this.red * 1f / 255f)
+            + StringLookup.Get("", 59467)
+            + TextHelper.FormatDecimal(this.green * 1f / 255f)
+            + StringLookup.Get("", 59467)
+            + TextHelper.FormatDecimal(this.blue * 1f / 255f)
+            + StringLookup.Get("", 59467)
+            + TextHelper.FormatDecimal(this.alpha * 1f / 255f);
         return text;
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is Rgba32Color);
+        Boolean flag = !(obj is ColorCMYK);
         bool result;
         if (flag)
         {
@@ -39,7 +41,7 @@ internal class Rgba32Color : Brush2
         }
         else
         {
-            Rgba32Color other = obj as Rgba32Color;
+            ColorCMYK other = obj as ColorCMYK;
             bool result2;
             if (other.red != red)
             {
@@ -89,28 +91,28 @@ internal class Rgba32Color : Brush2
     //
     // Свойства
     //
-    public byte Red
+    public byte C
     {
         get
         {
             return this.red;
         }
     }
-    public byte Green
+    public byte M
     {
         get
         {
             return this.green;
         }
     }
-    public byte Blue
+    public byte Y
     {
         get
         {
             return this.blue;
         }
     }
-    public byte Alpha
+    public byte K
     {
         get
         {
@@ -134,4 +136,6 @@ internal class Rgba32Color : Brush2
     private readonly byte blue;
     private readonly byte alpha;
     private Colorspace colorspace;
+}
+
 }

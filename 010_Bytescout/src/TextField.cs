@@ -1,18 +1,20 @@
 using System;
 using System.Text;
-
-internal class TextField : FormNode
+namespace Bytescout.PDF
 {
-	private readonly PdfDictionary dictionary;
+
+public class URIAction : Action
+{
+	private readonly PdfDictionary2 dictionary;
 
 	/// <summary>
 	/// Gets the type of this object.
 	/// </summary>
-	public override FieldType Type
+	public override ActionType Type
 	{
 		get
 		{
-			return FieldType.Text;
+			return ActionType.URI;
 		}
 	}
 
@@ -23,10 +25,10 @@ internal class TextField : FormNode
 	{
 		get
 		{
-			PdfString text = dictionary[StringDecryptor.DecryptString("KTSVU QUKKKW", 58314)] as PdfString;
+			PdfString text = dictionary[StringLookup.Get("KTSVU QUKKKW", 58314)] as PdfString;
 			if (text != null)
 			{
-				return text.DecodeText();
+				return text.GetText();
 			}
 			return "";
 		}
@@ -36,7 +38,7 @@ internal class TextField : FormNode
 			{
 				value = "";
 			}
-			dictionary.Set(StringDecryptor.DecryptString("PRQPWTQTPQPPTU ", 61085), new PdfString(Encoding.ASCII.GetBytes(value), false));
+			dictionary.Set(StringLookup.Get("PRQPWTQTPQPPTU ", 61085), new PdfString(Encoding.ASCII.GetBytes(value), false));
 		}
 	}
 
@@ -46,17 +48,17 @@ internal class TextField : FormNode
 	/// <param name="nameUri">
 	/// The URI value.
 	/// </param>
-	public TextField(Uri nameUri)
-		: base((PdfDocument2)null)
+	public URIAction(Uri nameUri)
+		: base((IDocumentAccessor)null)
 	{
 		if (nameUri == null)
 		{
 			throw new ArgumentNullException();
 		}
-		dictionary = new PdfDictionary();
-		dictionary.Set(StringDecryptor.DecryptString("KRQPWT ", 61370), new PdfName(StringDecryptor.DecryptString("KRQPWQ", 62007)));
-		dictionary.Set(StringDecryptor.DecryptString("KQX", 57874), new PdfName(StringDecryptor.DecryptString("KRQPWQ\\[", 61551)));
-		dictionary.Set(StringDecryptor.DecryptString("KRQPWQ\\[", 61551), new PdfString(Encoding.ASCII.GetBytes(nameUri.AbsoluteUri), false));
+		dictionary = new PdfDictionary2();
+		dictionary.Set(StringLookup.Get("KRQPWT ", 61370), new PdfName2(StringLookup.Get("KRQPWQ", 62007)));
+		dictionary.Set(StringLookup.Get("KQX", 57874), new PdfName2(StringLookup.Get("KRQPWQ\\[", 61551)));
+		dictionary.Set(StringLookup.Get("KRQPWQ\\[", 61551), new PdfString(Encoding.ASCII.GetBytes(nameUri.AbsoluteUri), false));
 	}
 
 	/// <summary>
@@ -65,57 +67,59 @@ internal class TextField : FormNode
 	/// <param name="nameString">
 	/// The string value.
 	/// </param>
-	public TextField(string nameString)
-		: base((PdfDocument2)null)
+	public URIAction(string nameString)
+		: base((IDocumentAccessor)null)
 	{
 		if ((object)nameString == null)
 		{
 			throw new ArgumentNullException();
 		}
-		dictionary = new PdfDictionary();
-		dictionary.Set(StringDecryptor.DecryptString("POQPY", 60597), new PdfName(StringDecryptor.DecryptString("KRQPWP", 59873)));
-		dictionary.Set(StringDecryptor.DecryptString("KQX\tKQ\n", 62665), new PdfName(StringDecryptor.DecryptString("KRQPWR", 62815)));
-		dictionary.Set(StringDecryptor.DecryptString("KRQPWR", 62815), new PdfString(Encoding.ASCII.GetBytes(nameString), false));
+		dictionary = new PdfDictionary2();
+		dictionary.Set(StringLookup.Get("POQPY", 60597), new PdfName2(StringLookup.Get("KRQPWP", 59873)));
+		dictionary.Set(StringLookup.Get("KQX\tKQ\n", 62665), new PdfName2(StringLookup.Get("KRQPWR", 62815)));
+		dictionary.Set(StringLookup.Get("KRQPWR", 62815), new PdfString(Encoding.ASCII.GetBytes(nameString), false));
 	}
 
-	internal TextField(PdfDictionary dictionary, PdfDocument2 document)
+	internal URIAction(PdfDictionary2 dictionary, IDocumentAccessor document)
 		: base(document)
 	{
 		this.dictionary = dictionary;
 	}
 
-	internal override FormNode CopyFor(PdfDocument2 document)
+	internal override Action CloneFor(IDocumentAccessor document)
 	{
-		PdfDictionary copy = new PdfDictionary();
-		copy.Set(StringDecryptor.DecryptString("ORR\\S", 63313), new PdfName(StringDecryptor.DecryptString("KP\n\nTVR", 62746)));
-		copy.Set(StringDecryptor.DecryptString("PUPV\n", 58128), new PdfName(StringDecryptor.DecryptString("KP\n\nUVP", 62132)));
+		PdfDictionary2 copy = new PdfDictionary2();
+		copy.Set(StringLookup.Get("ORR\\S", 63313), new PdfName2(StringLookup.Get("KP\n\nTVR", 62746)));
+		copy.Set(StringLookup.Get("PUPV\n", 58128), new PdfName2(StringLookup.Get("KP\n\nUVP", 62132)));
 		string[] array = new string[2]
 		{
-			StringDecryptor.DecryptString("KP\n\nUVP", 62132),
-			StringDecryptor.DecryptString("ORR`Y", 61630)
+			StringLookup.Get("KP\n\nUVP", 62132),
+			StringLookup.Get("ORR`Y", 61630)
 		};
 		foreach (string text in array)
 		{
-			PdfObject entry = dictionary[text];
+			IChainNode entry = dictionary[text];
 			if (entry != null)
 			{
 				copy.Set(text, entry.Clone());
 			}
 		}
-		TextField field = new TextField(copy, document);
-		PdfObject children = dictionary[StringDecryptor.DecryptString("KRQPWU ", 62863)];
+		URIAction field = new URIAction(copy, document);
+		IChainNode children = dictionary[StringLookup.Get("KRQPWU ", 62863)];
 		if (children != null)
 		{
-			for (int j = 0; j < Children.Count; j++)
+			for (int j = 0; j < Next.Count; j++)
 			{
-				field.Children.Add(Children[j]);
+				field.Next.Add(Next[j]);
 			}
 		}
 		return field;
 	}
 
-	internal override PdfDictionary GetDictionary()
+	internal override PdfDictionary2 GetDictionary()
 	{
 		return dictionary;
 	}
+}
+
 }

@@ -137,7 +137,7 @@ namespace Bytescout.PDF
 				IChainNode node = b[keys[i]];
 				if (node != null)
 				{
-					result.Set(keys[i], node.__n5faafe70f8c43d0d5bb5dee1());
+					result.Set(keys[i], node.Clone());
 				}
 			}
 			PdfArray array = b[StringLookup.agku("\0\0\0\0", 59901)] as PdfArray;
@@ -146,7 +146,7 @@ namespace Bytescout.PDF
 				PdfArray copy = new PdfArray();
 				for (int j = 0; j < array.Count; j++)
 				{
-					copy.Add(array[j].__n5faafe70f8c43d0d5bb5dee1());
+					copy.Add(array[j].Clone());
 				}
 				result.Set(StringLookup.agku("\0\0\0\0", 59901), copy);
 			}

@@ -145,7 +145,7 @@ namespace Bytescout.PDF
 		{
 			for (int i = 0; i < pages.Count; i++)
 			{
-				if (pages[i].aktf == name)
+				if (pages[i].UniqueId == name)
 				{
 					return pages[i];
 				}
@@ -163,10 +163,10 @@ namespace Bytescout.PDF
 			{
 				throw new IndexOutOfRangeException();
 			}
-			Page added = page.abmt(context);
-			((PdfArray)pageTreeDictionary[StringLookup.agku("笼籾碀ᣂ", 61478)]).Insert(index, added.abms());
+			Page added = page.CreateCopy(context);
+			((PdfArray)pageTreeDictionary[StringLookup.agku("笼籾碀ᣂ", 61478)]).Insert(index, added.GetPageDictionary());
 			pages.Insert(index, added);
-			added.aksw = this;
+			added.ParentCollection = this;
 			pageTreeDictionary.Set(StringLookup.agku("貃鳅㯇䳉窋硍烏Ꮡᇓ", 59827), new PdfNumber(Count));
 		}
 
@@ -176,13 +176,13 @@ namespace Bytescout.PDF
 			{
 				throw new ArgumentNullException(StringLookup.agku("苼賸䒺嵼績签符⍂♄ⵆ泈耊⇌翎翐㍒礔", 62798));
 			}
-			AnnotationCollections.MergePageFields(this, source, document.akgp, flag);
+			AnnotationCollections.MergePageFields(this, source, document.Form, flag);
 			for (int i = 0; i < source.Count; i++)
 			{
 				Page page = source[i];
-				((PdfArray)pageTreeDictionary[StringLookup.agku("笸籦少橊", 58808)]).Insert(Count, page.abms());
+				((PdfArray)pageTreeDictionary[StringLookup.agku("笸籦少橊", 58808)]).Insert(Count, page.GetPageDictionary());
 				pages.Insert(Count, page);
-				page.aksw = this;
+				page.ParentCollection = this;
 				pageTreeDictionary.Set(StringLookup.agku("笚篜␞廠橢橤", 60519), new PdfNumber(Count));
 			}
 		}
@@ -285,11 +285,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akih;
+				return base.Left;
 			}
 			set
 			{
-				akih = value;
+				base.Left = value;
 			}
 		}
 
@@ -297,11 +297,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akii;
+				return base.Top;
 			}
 			set
 			{
-				akii = value;
+				base.Top = value;
 			}
 		}
 
@@ -309,11 +309,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akij;
+				return base.Width;
 			}
 			set
 			{
-				akij = value;
+				base.Width = value;
 			}
 		}
 
@@ -321,11 +321,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akik;
+				return base.Height;
 			}
 			set
 			{
-				akik = value;
+				base.Height = value;
 			}
 		}
 
@@ -407,15 +407,15 @@ namespace Bytescout.PDF
 		{
 		}
 
-		internal override Annotation DuplicateFor(IDocumentAccessor context, Page page)
+		internal override Annotation CloneForPage(IDocumentAccessor context, Page page)
 		{
 			if (linkedPage == null)
 			{
-				__ncef64f69f5962cd606721406(context);
-				zho(page, true);
+				SetDocument(context);
+				SetPage(page, true);
 				return this;
 			}
-			PdfDictionary2 copy = DictionaryCloner.zht(dictionary);
+			PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
 			IChainNode data = dictionary[StringLookup.agku("扈檈", 62165)];
 			if (data != null)
 			{
@@ -433,21 +433,21 @@ namespace Bytescout.PDF
 				IChainNode value = dictionary[keys[i]];
 				if (value != null)
 				{
-					copy.Set(keys[i], value.__n5faafe70f8c43d0d5bb5dee1());
+					copy.Set(keys[i], value.Clone());
 				}
 			}
 			ThreeDAnnotation annotation = new ThreeDAnnotation(copy, context);
-			annotation.zho(linkedPage, false);
-			annotation.zho(page, true);
+			annotation.SetPage(linkedPage, false);
+			annotation.SetPage(page, true);
 			return annotation;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor context)
+		internal override void SetDocument(IDocumentAccessor context)
 		{
 			pageTree = context;
 		}
 
-		internal override void OnAttach()
+		internal override void RefreshAppearance()
 		{
 		}
 	}

@@ -39,7 +39,7 @@ namespace Bytescout.PDF
 				result.SetPage(page, true);
 				return result;
 			}
-			this.AttachDocument(document);
+			this.SetDocument(document);
 			this.SetPage(page, true);
 			float left = this.Left;
 			float top = this.Top;
@@ -54,11 +54,11 @@ namespace Bytescout.PDF
 			this.Bounds.Angle = angle;
 			return this;
 		}
-		internal override void AttachDocument(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			this.pageTree = document;
 		}
-		internal override void Invalidate()
+		internal override void RefreshAppearance()
 		{
 			this.dictionary.Remove(StringLookup.Get("", 62048));
 		}
@@ -103,7 +103,7 @@ namespace Bytescout.PDF
 				result.SetPage(page, true);
 				return result;
 			}
-			this.AttachDocument(document);
+			this.SetDocument(document);
 			this.SetPage(page, true);
 			float left = this.Left;
 			float top = this.Top;
@@ -118,11 +118,11 @@ namespace Bytescout.PDF
 			this.Bounds.Angle = angle;
 			return this;
 		}
-		internal override void AttachDocument(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			this.pageTree = document;
 		}
-		internal override void Invalidate()
+		internal override void RefreshAppearance()
 		{
 			this.dictionary.Remove(StringLookup.Get("", 57969));
 		}
@@ -143,7 +143,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.Bounds.Left = value;
-				this.Invalidate();
+				this.RefreshAppearance();
 			}
 		}
 		public float Top
@@ -155,7 +155,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.Bounds.Top = value;
-				this.Invalidate();
+				this.RefreshAppearance();
 			}
 		}
 		public float Width
@@ -167,7 +167,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.Bounds.Width = value;
-				this.Invalidate();
+				this.RefreshAppearance();
 			}
 		}
 		public float Height
@@ -179,7 +179,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.Bounds.Height = value;
-				this.Invalidate();
+				this.RefreshAppearance();
 			}
 		}
 		public float RotationAngle
@@ -191,7 +191,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.Bounds.Angle = value;
-				this.Invalidate();
+				this.RefreshAppearance();
 			}
 		}
 		internal AnnotationGeometry Bounds
@@ -221,7 +221,7 @@ namespace Bytescout.PDF
 		{
 			if (source[StringLookup.Get("", 58246)] is PdfArray points)
 			{
-				target.Set(StringLookup.Get("", 58246), PathLayout.LayoutPoints(points, (sourcePage != null) ? sourcePage.PageBounds : new System.Drawing.RectangleF(), targetPage.PageBounds, sourcePage == null));
+				target.Set(StringLookup.Get("", 58246), PathLayout.LayoutPoints(points, (sourcePage != null) ? sourcePage.PageBox : new System.Drawing.RectangleF(), targetPage.PageBox, sourcePage == null));
 			}
 		}
 		internal TextMarkupAnnotation(AnnotationGeometry geometry, IDocumentAccessor document) : base(null)
@@ -285,7 +285,7 @@ namespace Bytescout.PDF
 				result.SetPage(page, true);
 				return result;
 			}
-			this.AttachDocument(document);
+			this.SetDocument(document);
 			this.SetPage(page, true);
 			float left = this.Left;
 			float top = this.Top;
@@ -300,11 +300,11 @@ namespace Bytescout.PDF
 			this.Bounds.Angle = angle;
 			return this;
 		}
-		internal override void AttachDocument(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			this.pageTree = document;
 		}
-		internal override void Invalidate()
+		internal override void RefreshAppearance()
 		{
 			this.dictionary.Remove(StringLookup.Get("", 61394));
 		}
@@ -326,22 +326,22 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return base.PositionLeft;
+				return base.Left;
 			}
 			set
 			{
-				base.PositionLeft = value;
+				base.Left = value;
 			}
 		}
 		public float Top
 		{
 			get
 			{
-				return this.PositionTop;
+				return base.Top;
 			}
 			set
 			{
-				this.PositionTop = value;
+				base.Top = value;
 			}
 		}
 		public bool Open
@@ -368,7 +368,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.dictionary.Set(StringLookup.Get("", 63399), PdfEnumMapper.TextAnnotationIconToPdfName(value));
-				this.Invalidate();
+				this.RefreshAppearance();
 			}
 		}
 		public TextAnnotation(float left, float top) : base(left, top, 1f, 1f, null)
@@ -395,15 +395,15 @@ namespace Bytescout.PDF
 				result.SetPage(page, true);
 				return result;
 			}
-			this.AttachDocument(document);
+			this.SetDocument(document);
 			this.SetPage(page, true);
 			return this;
 		}
-		internal override void AttachDocument(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			this.pageTree = document;
 		}
-		internal override void Invalidate()
+		internal override void RefreshAppearance()
 		{
 			this.dictionary.Remove(StringLookup.Get("", 60064));
 		}

@@ -44,7 +44,7 @@ namespace Bytescout.PDF
 			return GetGlyphWidth(GetGlyphCode(c)) * fontSize / 1000f;
 		}
 
-		internal override float GetHeight(float fontSize)
+		internal override float GetTextHeight(float fontSize)
 		{
 			Rectangle box = BoundingBox;
 			float num = box.Height;
@@ -81,7 +81,7 @@ namespace Bytescout.PDF
 			return width * fontSize / 1000f;
 		}
 
-		internal override void AddUsedChars(string text)
+		internal override void RegisterText(string text)
 		{
 		}
 
@@ -312,7 +312,7 @@ namespace Bytescout.PDF
 		internal static bool IsValidTrueTypeHeader(byte[] data)
 		{
 			ByteTextReader reader = new ByteTextReader(data);
-			uint version = reader.ReadUInt32();
+			uint version = (uint)reader.ReadUInt32();
 			if (version == 65536 || version == 1953784678)
 			{
 				return true;
@@ -413,7 +413,7 @@ namespace Bytescout.PDF
 		{
 			_platformId = (ushort)reader.ReadUInt16();
 			_encodingId = (ushort)reader.ReadUInt16();
-			_offset = reader.ReadUInt32();
+			_offset = (uint)reader.ReadUInt32();
 			int position = reader.Position;
 			reader.Position = (int)(tableOffset + _offset);
 			_subtable = new CmapSubtable();

@@ -349,16 +349,16 @@ namespace Bytescout.PDF
             PdfDictionary2 result = new PdfDictionary2();
             PdfName2 typeName = pageLabelDict[StringLookup.agku("", 57669)] as PdfName2;
             if (null != typeName)
-                result.Set(StringLookup.agku("", 57669), typeName.__n5faafe70f8c43d0d5bb5dee1());
+                result.Set(StringLookup.agku("", 57669), typeName.Clone());
             PdfName2 styleName = pageLabelDict[StringLookup.agku("", 60127)] as PdfName2;
             if (null != styleName)
-                result.Set(StringLookup.agku("", 60127), styleName.__n5faafe70f8c43d0d5bb5dee1());
+                result.Set(StringLookup.agku("", 60127), styleName.Clone());
             PdfString prefix = pageLabelDict[StringLookup.agku("", 59369)] as PdfString;
             if (null != prefix)
-                result.Set(StringLookup.agku("", 59369), prefix.__n5faafe70f8c43d0d5bb5dee1());
+                result.Set(StringLookup.agku("", 59369), prefix.Clone());
             PdfNumber startPortion = pageLabelDict[StringLookup.agku("", 58926)] as PdfNumber;
             if (null != startPortion)
-                result.Set(StringLookup.agku("", 58926), startPortion.__n5faafe70f8c43d0d5bb5dee1());
+                result.Set(StringLookup.agku("", 58926), startPortion.Clone());
             return result;
         }
         internal PdfDictionary2 GetLabelDictionary()

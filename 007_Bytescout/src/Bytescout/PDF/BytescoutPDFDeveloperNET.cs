@@ -157,7 +157,7 @@ public class SoundAnnotation : MarkupAnnotation
 		:base(annot, doc)
 	{}
 
-	internal override Annotation CloneToPage(IDocumentAccessor doc, Page page)
+	internal override Annotation CloneForPage(IDocumentAccessor doc, Page page)
 	{
 		if (linkedPage == null)
 		{
@@ -255,7 +255,7 @@ public class CircleAnnotation : SquareCircleAnnotation
 	}
 	
 
-	internal override Annotation CloneToPage(IDocumentAccessor doc, Page page)
+	internal override Annotation CloneForPage(IDocumentAccessor doc, Page page)
 	{
 		if (linkedPage == null)
 		{
@@ -563,7 +563,7 @@ public class SquareAnnotation : SquareCircleAnnotation
 		: base(annot, doc)
 	{}
 
-	internal override Annotation CloneToPage(IDocumentAccessor doc, Page page)
+	internal override Annotation CloneForPage(IDocumentAccessor doc, Page page)
 	{
 		if (linkedPage == null)
 		{
@@ -708,7 +708,7 @@ public class RubberStampAnnotation : MarkupAnnotation
 		: base(annot, doc)
 	{}
 
-	internal override Annotation CloneToPage(IDocumentAccessor doc, Page page)
+	internal override Annotation CloneForPage(IDocumentAccessor doc, Page page)
 	{
 		if (linkedPage == null)
 		{
@@ -801,7 +801,7 @@ public class HighlightAnnotation : TextMarkupAnnotation
 		:base(annot, doc)
 	{}
 
-	internal override Annotation CloneToPage(IDocumentAccessor doc, Page page)
+	internal override Annotation CloneForPage(IDocumentAccessor doc, Page page)
 	{
 		if (linkedPage == null)
 		{

@@ -27,11 +27,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return ((Annotation)this).akih;
+				return ((Annotation)this).Left;
 			}
 			set
 			{
-				base.akih = value;
+				base.Left = value;
 			}
 		}
 
@@ -43,11 +43,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akii;
+				return Top;
 			}
 			set
 			{
-				akii = value;
+				Top = value;
 			}
 		}
 
@@ -58,12 +58,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akij;
+				return Width;
 			}
 			set
 			{
-				akij = value;
-				this.InvalidateAppearance();
+				Width = value;
+				this.RefreshAppearance();
 			}
 		}
 
@@ -74,12 +74,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akik;
+				return Height;
 			}
 			set
 			{
-				akik = value;
-				this.InvalidateAppearance();
+				Height = value;
+				this.RefreshAppearance();
 			}
 		}
 
@@ -117,7 +117,7 @@ namespace Bytescout.PDF
 				array.Add(new PdfNumber(Width - (value.Left + value.Width)));
 				array.Add(new PdfNumber(value.Bottom));
 				dictionary.Set(StringLookup.agku("", 60706), array);
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace Bytescout.PDF
 			set
 			{
 				dictionary.Set(StringLookup.agku("", 62860), PdfEnumMapper.CaretSymbolToPdfName(value));
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -194,13 +194,13 @@ namespace Bytescout.PDF
 		/// <returns>	
 		/// New annotation instance for the specified page that is a copy of this annotation.
 		/// </returns>
-		internal override Annotation Duplicate(IDocumentAccessor document, Page page)
+		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
 			Annotation result;
 			if (linkedPage != null)
 			{
-				PdfDictionary2 copy = DictionaryCloner.zht(dictionary);
-				AnnotationDictionaryWriter.zlx(dictionary, copy);
+				PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
+				AnnotationDictionaryWriter.CopyCommon(dictionary, copy);
 				string[] array = new string[2]
 				{
 					StringLookup.agku("", 59575),
@@ -211,27 +211,27 @@ namespace Bytescout.PDF
 					IChainNode node = dictionary[text];
 					if (node != null)
 					{
-						copy.Set(text, node.__n5faafe70f8c43d0d5bb5dee1());
+						copy.Set(text, node.Clone());
 					}
 				}
 				result = new CaretAnnotation(copy, document);
-				result.zho(linkedPage, autoUpdateAnnotationAppearance: false);
+				result.SetPage(linkedPage, autoUpdateAnnotationAppearance: false);
 			}
 			else
 			{
-				this.__ncef64f69f5962cd606721406(document);
+				this.SetDocument(document);
 				result = this;
 			}
-			result.zho(page, autoUpdateAnnotationAppearance: true);
+			result.SetPage(page, autoUpdateAnnotationAppearance: true);
 			return result;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			pageTree = document;
 		}
 
-		internal override void InvalidateAppearance()
+		internal override void RefreshAppearance()
 		{
 			dictionary.Remove(StringLookup.agku("", 57681));
 		}

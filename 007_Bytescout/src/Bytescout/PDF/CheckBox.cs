@@ -180,31 +180,31 @@ namespace Bytescout.PDF
     {
       Characteristics.BorderColor = new ColorRGB(0, 0, 0);
       Checked = false;
-      Initialize();
+      RefreshAppearance();
     }
 
     public CheckBox(System.Drawing.RectangleF boundingBox, string name) : this(boundingBox.Left, boundingBox.Top, boundingBox.Width, boundingBox.Height, name) { }
 
     internal CheckBox(PdfDictionary2 dictionary, IDocumentAccessor document) : base(dictionary, document) { }
 
-    internal override Annotation Duplicate(IDocumentAccessor document, Page page)
+    internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
     {
       if (linkedPage == null)
       {
-        AttachDocument(document);
-        LinkPage(page, true);
+        SetDocument(document);
+        SetPage(page, true);
         return this;
       }
       PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
       Field.CopyFieldEntries(dictionary, copy);
       CheckBox checkBox = new CheckBox(copy, document);
-      checkBox.LinkPage(linkedPage, false);
-      checkBox.LinkPage(page, true);
+      checkBox.SetPage(linkedPage, false);
+      checkBox.SetPage(page, true);
       Field.CopyFieldActions(this, checkBox);
       return checkBox;
     }
 
-    internal override void AttachDocument(IDocumentAccessor document)
+    internal override void SetDocument(IDocumentAccessor document)
     {
       pageTree = document;
       if (OnMouseEnter != null)
@@ -267,7 +267,7 @@ namespace Bytescout.PDF
         OnActivated.PropagateDocument(document);
     }
 
-    internal override void Initialize()
+    internal override void RefreshAppearance()
     {
       PdfDictionary2 appearance = new PdfDictionary2();
       PdfDictionary2 normal = new PdfDictionary2();

@@ -63,11 +63,11 @@ namespace Bytescout.PDF
 				ApplyColorAndFontToDA();
 				m_font.SizeChanged += new ProgressCallback(m_font_FontDataChanged);
 				for(int i = 0; i < this.Items.Count; i++)
-					m_font.Backend.Add(this.Items[i]);
+					m_font.Backend.RegisterText(this.Items[i]);
 
 				if(this is ComboBox)
 				{
-					m_font.Backend.Add(((ComboBox)this).Text);
+					m_font.Backend.RegisterText(((ComboBox)this).Text);
 				}
 
 				BuildAppearance();
@@ -183,7 +183,7 @@ namespace Bytescout.PDF
 
 			if(m_font != null)
 			{
-				string DAFontName = pageTree.GetFontResourceName(m_font);
+				string DAFontName = pageTree.RegisterFont(m_font);
 				string daString = "/" + DAFontName + " " + TextHelper.FormatDecimal(m_font.Size) + " Tf" + m_fontColor?.ToString();
 
 				switch(m_fontColor.Colorspace.N)
@@ -202,18 +202,18 @@ namespace Bytescout.PDF
 
 		private bool GetFlag(byte value)
 		{
-			return ((this.Flags >> (value - 1)) % 2) != 0;
+			return ((this.FieldFlags >> (value - 1)) % 2) != 0;
 		}
 
 		private void SetFlag(byte value, bool state)
 		{
 			if(state)
 			{
-				this.Flags = (uint)(this.Flags | (1 << (value - 1)));
+				this.FieldFlags = (uint)(this.FieldFlags | (1 << (value - 1)));
 			}
 			else
 			{
-				this.Flags = (uint)(this.Flags & ~(uint)(1 << (value - 1)));
+				this.FieldFlags = (uint)(this.FieldFlags & ~(uint)(1 << (value - 1)));
 			}
 		}
 
@@ -249,7 +249,7 @@ namespace Bytescout.PDF
 
 		private void items_ValueInserted(object sender, TextHolder e)
 		{
-			m_font.Backend.Add(e.Text);
+			m_font.Backend.RegisterText(e.Text);
 		}
 
 		private void ParseFontData()

@@ -1,4 +1,6 @@
 using System;
+using JsonFormatting = Newtonsoft.Json.Formatting;
+using JsonSerializer = Newtonsoft.Json.JsonConvert;
 using System.Text;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -148,7 +150,7 @@ namespace Bytescout.PDF
 			AppendOutlines(document.Outlines, "", builder, pageUrlBase);
 			string bookmarks = builder.ToString();
 
-			bool isEncrypted = security.EncryptionAlgorithm != EncryptionAlgorithm.RC4_40;
+			bool isEncrypted = security.EncryptionAlgorithm != EncryptionAlgorithm.RC4_40bit;
 			bool isPasswordProtected = !(security.UserPassword == "" && security.OwnerPassword == "");
 
 
@@ -157,7 +159,7 @@ namespace Bytescout.PDF
 
 			foreach (Page page in document.Pages)
 			{
-				rects.Add(page.PageRectangle);
+				rects.Add(page.PageBox);
 			}
 
 			var customProperties = new List<KeyValuePair<string, string>>();
@@ -224,7 +226,7 @@ namespace Bytescout.PDF
 
 			if (summary == null) return "";
 
-			string result = JsonSerializer.Serialize(summary, JsonFormatting.Indented);
+			string result = JsonSerializer.SerializeObject(summary, JsonFormatting.Indented);
 
 			result
 				.Replace(@"""/Author""", @"""Author""")

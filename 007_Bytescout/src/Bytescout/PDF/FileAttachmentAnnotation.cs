@@ -30,11 +30,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return ((Annotation)this).akih;
+				return ((Annotation)this).Left;
 			}
 			set
 			{
-				base.akih = value;
+				base.Left = value;
 			}
 		}
 
@@ -46,11 +46,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akii;
+				return base.Top;
 			}
 			set
 			{
-				akii = value;
+				base.Top = value;
 			}
 		}
 
@@ -61,12 +61,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akij;
+				return base.Width;
 			}
 			set
 			{
-				akij = value;
-				this.InvalidateAppearance();
+				base.Width = value;
+				this.RefreshAppearance();
 			}
 		}
 
@@ -77,12 +77,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akik;
+				return base.Height;
 			}
 			set
 			{
-				akik = value;
-				this.InvalidateAppearance();
+				base.Height = value;
+				this.RefreshAppearance();
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace Bytescout.PDF
 			set
 			{
 				dictionary.Set(StringLookup.agku("", 60478), PdfEnumMapper.FileAttachmentIconToPdfName(value));
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -266,41 +266,41 @@ namespace Bytescout.PDF
 		/// <returns>	
 		/// New annotation instance for the specified page that is a copy of this annotation.
 		/// </returns>
-		internal override Annotation Duplicate(IDocumentAccessor document, Page page)
+		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
 			Annotation result;
 			if (linkedPage != null)
 			{
-				PdfDictionary2 copy = DictionaryCloner.zht(dictionary);
-				AnnotationDictionaryWriter.zlx(dictionary, copy);
+				PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
+				AnnotationDictionaryWriter.CopyCommon(dictionary, copy);
 				IChainNode node = dictionary[StringLookup.agku("", 59437)];
 				if (node != null)
 				{
-					copy.Set(StringLookup.agku("", 59437), node.__n5faafe70f8c43d0d5bb5dee1());
+					copy.Set(StringLookup.agku("", 59437), node.Clone());
 				}
 				IChainNode node2 = dictionary[StringLookup.agku("", 62291)];
 				if (node2 != null)
 				{
-					copy.Set(StringLookup.agku("", 62291), node2.__n5faafe70f8c43d0d5bb5dee1());
+					copy.Set(StringLookup.agku("", 62291), node2.Clone());
 				}
 				result = new FileAttachmentAnnotation(copy, document);
-				result.zho(linkedPage, autoUpdateAnnotationAppearance: false);
+				result.SetPage(linkedPage, autoUpdateAnnotationAppearance: false);
 			}
 			else
 			{
-				this.__ncef64f69f5962cd606721406(document);
+				this.SetDocument(document);
 				result = this;
 			}
-			result.zho(page, autoUpdateAnnotationAppearance: true);
+			result.SetPage(page, autoUpdateAnnotationAppearance: true);
 			return result;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			pageTree = document;
 		}
 
-		internal override void InvalidateAppearance()
+		internal override void RefreshAppearance()
 		{
 			dictionary.Remove(StringLookup.agku("", 62648));
 		}

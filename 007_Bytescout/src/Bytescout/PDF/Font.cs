@@ -127,9 +127,9 @@ namespace Bytescout.PDF
       public Font(string fontName, float emSize, bool bold, bool italic, bool underline, bool strikeout)
       {
          if (emSize < 0) throw new System.ArgumentOutOfRangeException(StringLookup.agku("", 63727));
-         var found = FontFactory.aens(fontName);
+         var found = FontFactory.FindFont(fontName);
          if (found is null)
-            backend = FontFactory.aenp(fontName, bold, italic);
+            backend = FontFactory.CreateSystemFont(fontName, bold, italic);
          else backend = found;
          this.strikeout = strikeout;
          this.underline = underline;
@@ -146,7 +146,7 @@ namespace Bytescout.PDF
       public Font(StandardFonts standardFont, float emSize, bool underline, bool strikeout)
       {
          if (emSize < 0) throw new System.ArgumentOutOfRangeException(StringLookup.agku("", 59331));
-         backend = FontFactory.aenq(standardFont, underline, strikeout);
+         backend = FontFactory.CreateStandardFont(standardFont, underline, strikeout);
          size = emSize;
          bold = backend.IsBold;
          italic = backend.IsItalic;
@@ -172,7 +172,7 @@ namespace Bytescout.PDF
       public static Font FromFile(string fileName, float emSize, bool underline, bool strikeout)
       {
          if (emSize < 0) throw new System.ArgumentOutOfRangeException(StringLookup.agku("", 61532));
-         var loaded = FontFactory.aent(fileName);
+         var loaded = FontFactory.LoadFromFile(fileName);
          return new Font(loaded)
                     {
                        strikeout = strikeout,
@@ -186,7 +186,7 @@ namespace Bytescout.PDF
       public static Font FromStream(System.IO.Stream stream, float emSize, bool underline, bool strikeout)
       {
          if (emSize < 0) throw new System.ArgumentOutOfRangeException(StringLookup.agku("", 63470));
-         var loaded = FontFactory.aenu(stream);
+         var loaded = FontFactory.LoadFromStream(stream);
          return new Font(loaded)
                     {
                        strikeout = strikeout,
@@ -199,7 +199,7 @@ namespace Bytescout.PDF
 
       internal void WriteObject(System.IO.MemoryStream stream, AcroFormState state)
       {
-         var name = state.abol(ScaleLevel.__n82c2a6c713645493702f3f1e, backend.GetDictionary());
+         var name = state.AddResource(ScaleLevel.Font, backend.GetDictionary());
          IStreamedObject segment = new LabelWeightSegment(name, Size);
          segment.Deserialize(stream);
       }

@@ -37,11 +37,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return ((Annotation)this).akih;
+				return ((Annotation)this).Left;
 			}
 			set
 			{
-				base.akih = value;
+				base.Left = value;
 			}
 		}
 
@@ -53,11 +53,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akii;
+				return Top;
 			}
 			set
 			{
-				akii = value;
+				Top = value;
 			}
 		}
 
@@ -68,12 +68,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akij;
+				return Width;
 			}
 			set
 			{
-				akij = value;
-				this.InvalidateAppearance();
+				Width = value;
+				this.RefreshAppearance();
 			}
 		}
 
@@ -84,12 +84,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akik;
+				return Height;
 			}
 			set
 			{
-				akik = value;
-				this.InvalidateAppearance();
+				Height = value;
+				this.RefreshAppearance();
 			}
 		}
 
@@ -114,9 +114,9 @@ namespace Bytescout.PDF
 				}
 				font = value;
 				UpdateAppearanceString();
-				font.Backend.__n4643cfadde2003194a84ce2b(Contents);
+				font.Backend.RegisterText(Contents);
 				font.SizeChanged += OnFontChanged;
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace Bytescout.PDF
 				}
 				fontColor = value;
 				UpdateAppearanceString();
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -158,7 +158,7 @@ namespace Bytescout.PDF
 			set
 			{
 				dictionary.Set(StringLookup.agku("", 57398), new PdfNumber((int)value));
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -244,7 +244,7 @@ namespace Bytescout.PDF
 				array.Add(new PdfNumber(Width - (value.Left + value.Width)));
 				array.Add(new PdfNumber(value.Bottom));
 				dictionary.Set(StringLookup.agku("", 62154), array);
-				this.InvalidateAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -316,16 +316,16 @@ namespace Bytescout.PDF
 		/// <returns>	
 		/// New annotation instance for the specified page that is a copy of this annotation.
 		/// </returns>
-		internal override Annotation Duplicate(IDocumentAccessor document, Page page)
+		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
 			if (linkedPage == null)
 			{
-				this.__ncef64f69f5962cd606721406(document);
-				zho(page, autoUpdateAnnotationAppearance: true);
+				this.SetDocument(document);
+				SetPage(page, autoUpdateAnnotationAppearance: true);
 				return this;
 			}
-			PdfDictionary2 copy = DictionaryCloner.zht(dictionary);
-			AnnotationDictionaryWriter.zlx(dictionary, copy);
+			PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
+			AnnotationDictionaryWriter.CopyCommon(dictionary, copy);
 			string[] array = new string[8]
 			{
 				StringLookup.agku("", 57938),
@@ -342,20 +342,20 @@ namespace Bytescout.PDF
 				IChainNode node = dictionary[text];
 				if (node != null)
 				{
-					copy.Set(text, node.__n5faafe70f8c43d0d5bb5dee1());
+					copy.Set(text, node.Clone());
 				}
 			}
 			if (dictionary[StringLookup.agku("", 61453)] is PdfArray points)
 			{
-				copy.Set(StringLookup.agku("", 61453), PathLayout.LayoutPoints(points, linkedPage?.aksy ?? default(RectangleF), page.aksy, linkedPage == null));
+				copy.Set(StringLookup.agku("", 61453), PathLayout.LayoutPoints(points, linkedPage?.PageBox ?? default(RectangleF), page.PageBox, linkedPage == null));
 			}
 			if (dictionary[StringLookup.agku("", 63674)] is PdfDictionary2 styleDictionary)
 			{
 				copy.Set(StringLookup.agku("", 63674), AnnotationBorderStyle.CloneKeys(styleDictionary));
 			}
 			FreeTextAnnotation freeTextAnnotation = new FreeTextAnnotation(copy, document, parseAppearance: false);
-			freeTextAnnotation.zho(linkedPage, autoUpdateAnnotationAppearance: false);
-			freeTextAnnotation.zho(page, autoUpdateAnnotationAppearance: true);
+			freeTextAnnotation.SetPage(linkedPage, autoUpdateAnnotationAppearance: false);
+			freeTextAnnotation.SetPage(page, autoUpdateAnnotationAppearance: true);
 			freeTextAnnotation.font = font;
 			freeTextAnnotation.font.SizeChanged += freeTextAnnotation.OnFontChanged;
 			freeTextAnnotation.fontColor = fontColor;
@@ -363,13 +363,13 @@ namespace Bytescout.PDF
 			return freeTextAnnotation;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			pageTree = document;
 			UpdateAppearanceString();
 		}
 
-		internal override void InvalidateAppearance()
+		internal override void RefreshAppearance()
 		{
 			dictionary.Remove(StringLookup.agku("", 59756));
 		}
@@ -386,7 +386,7 @@ namespace Bytescout.PDF
 			}
 			if (font != null && fontColor != null)
 			{
-				string text = pageTree.__n280f7b1168d8dcee198b7c84(font);
+				string text = pageTree.RegisterFont(font);
 				string text2 = StringLookup.agku("", 57922) + text + StringLookup.agku("", 61676) + TextHelper.FormatDecimal(font.Size) + StringLookup.agku("", 63678) + fontColor;
 				switch (fontColor.Colorspace.N)
 				{
@@ -400,14 +400,14 @@ namespace Bytescout.PDF
 					text2 += StringLookup.agku("", 58401);
 					break;
 				}
-				dictionary.Set(StringLookup.agku("", 60901), new PdfString(Encoding.ASCII.GetBytes(text2), writeValueToStream: false));
+				dictionary.Set(StringLookup.agku("", 60901), new PdfString(Encoding.ASCII.GetBytes(text2), forced: false));
 			}
 		}
 
 		private void OnFontChanged(object sender)
 		{
 			UpdateAppearanceString();
-			InvalidateAppearance();
+			RefreshAppearance();
 		}
 
 		private void ParseAppearanceString()
@@ -469,12 +469,12 @@ namespace Bytescout.PDF
 
 		private void OnBorderStyleChanged(object sender)
 		{
-			InvalidateAppearance();
+			RefreshAppearance();
 		}
 
 		private void OnBorderEffectChanged(object sender)
 		{
-			InvalidateAppearance();
+			RefreshAppearance();
 		}
 
 		#endregion

@@ -33,7 +33,7 @@ namespace Bytescout.PDF
 
         internal void SaveToStream(MemoryStream output, AcroFormState output_resources)
         {
-            string name = output_resources.abol(ScaleLevel.XObject, dict);
+            string name = output_resources.AddResource(ScaleLevel.XObject, dict);
             IStreamedObject op = new XObjectOperator(name);
             op.Deserialize(output);
         }
@@ -71,12 +71,12 @@ namespace Bytescout.PDF
             {
                 var resoucre_value = resources_dict[key];
                 if (resoucre_value != null)
-                    new_resources.Set(key, resoucre_value.__n5faafe70f8c43d0d5bb5dee1());                    
+                    new_resources.Set(key, resoucre_value.Clone());                    
             }
             var d  = resources_dict["Matrix"] as PdfDictionary2;
             if (d != null)
             {
-                new_resources.Set("Matrix", PdfValueConverter.abot(d));
+                new_resources.Set("Matrix", DictionaryCloner.Clone(d));
             }
 
             var r = resources_dict["Resources"] as PdfDictionary2;
@@ -88,13 +88,13 @@ namespace Bytescout.PDF
             var j = resources_dict["Filter"];
             if (j != null)
             {
-                new_resources.Set("Filter", j.__n5faafe70f8c43d0d5bb5dee1());
+                new_resources.Set("Filter", j.Clone());
             }
 
             var q = resources_dict["DecodeParms"];
             if (q!= null)
             {
-                new_resources.Set("DecodeParms", q.__n5faafe70f8c43d0d5bb5dee1());
+                new_resources.Set("DecodeParms", q.Clone());
             }
 
             return new PdfStream(new_resources, stream);
@@ -108,7 +108,7 @@ namespace Bytescout.PDF
 
         void init(float[] matrix = null)
         {
-            dict = new PdfStream(new PdfDictionary2(), akla);
+            dict = new PdfStream(new PdfDictionary2(), ContentStream);
 
             dict.Dictionary.Set("Type", new PdfName2("XObject"));
             dict.Dictionary.Set("Subtype", new PdfName2("Form"));
@@ -120,7 +120,7 @@ namespace Bytescout.PDF
                 bbox.Add(new PdfNumber(Width));
                 bbox.Add(new PdfNumber(Height));
                 dict.Dictionary.Set("BBox", bbox);
-                dict.Dictionary.Set("Resources", PdfOperatorSet.akth);
+                dict.Dictionary.Set("Resources", Resources.Dictionary);
                 var mType = new PdfArray();
                 if (matrix == null)
                     return;

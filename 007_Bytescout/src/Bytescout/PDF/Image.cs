@@ -238,7 +238,7 @@ namespace Bytescout.PDF
 		{
 			if (pdfStream != null)
 			{
-				string value = state.abol(ScaleLevel.XObject, pdfStream);
+				string value = state.AddResource(ScaleLevel.XObject, pdfStream);
 				IStreamedObject streamedObject = new XObjectOperator(value);
 				streamedObject.Deserialize(stream);
 			}
@@ -470,8 +470,8 @@ namespace Bytescout.PDF
 			colorSpace.Add(new PdfName2(StringLookup.agku("", 62017)));
 			if (bitmap.PixelFormat == System.Drawing.Imaging.PixelFormat.Format1bppIndexed)
 			{
-				Color[] entries = bitmap.Palette.Entries;
-				bool firstIsBlack = entries[0].ToArgb() == Color.Black.ToArgb();
+				System.Drawing.Color[] entries = bitmap.Palette.Entries;
+				bool firstIsBlack = entries[0].ToArgb() == System.Drawing.Color.Black.ToArgb();
 				byte[] paletteData = new byte[2]
 				{
 					(byte)((!firstIsBlack) ? 255 : 0),
@@ -483,7 +483,7 @@ namespace Bytescout.PDF
 			}
 			else
 			{
-				Color[] entries = bitmap.Palette.Entries;
+				System.Drawing.Color[] entries = bitmap.Palette.Entries;
 				byte[] paletteData = new byte[entries.Length * 3];
 				for (int i = 0; i < entries.Length; i++)
 				{
@@ -646,7 +646,7 @@ namespace Bytescout.PDF
 				break;
 			}
 			byte[] paletteData;
-			Color[] entries = bitmap.Palette.Entries;
+			System.Drawing.Color[] entries = bitmap.Palette.Entries;
 			if (profile.ComponentCount == 4)
 			{
 				paletteData = new byte[entries.Length * 4];

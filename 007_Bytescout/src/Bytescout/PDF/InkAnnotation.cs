@@ -72,12 +72,12 @@ namespace Bytescout.PDF
             : base(b, i)
         {
         }
-        internal override Annotation __n95130cef1a7d8a40ed1fbcb9(IDocumentAccessor owner, Page page)
+        internal override Annotation CloneForPage(IDocumentAccessor owner, Page page)
         {
             if (this.linkedPage == null)
             {
-                this.__ncef64f69f5962cd606721406(owner);
-                this.zho(page, true);
+                this.SetDocument(owner);
+                this.SetPage(page, true);
                 InkList list = this.InkList;
                 for (int arrayIndex = 0; arrayIndex < list.Count; arrayIndex++)
                 {
@@ -91,8 +91,8 @@ namespace Bytescout.PDF
             }
             else
             {
-                PdfDictionary2 copy = DictionaryCloner.zht(this.dictionary);
-                AnnotationDictionaryWriter.zlx(this.dictionary, copy);
+                PdfDictionary2 copy = DictionaryCloner.Clone(this.dictionary);
+                AnnotationDictionaryWriter.CopyCommon(this.dictionary, copy);
                 PdfDictionary2 border = this.dictionary["BS"] as PdfDictionary2;
                 if (border != null)
                     copy.Set("BS", AnnotationBorderStyle.CloneKeys(border));
@@ -104,21 +104,21 @@ namespace Bytescout.PDF
                     {
                         PdfArray segment = path[pathIndex] as PdfArray;
                         if (segment != null)
-                            layout.Add(PathLayout.LayoutPoints(segment, (this.linkedPage == null ? new RectangleF() : this.linkedPage.aksy), page.aksy, this.linkedPage == null));
+                            layout.Add(PathLayout.LayoutPoints(segment, (this.linkedPage == null ? new RectangleF() : this.linkedPage.PageBox), page.PageBox, this.linkedPage == null));
                     }
                     copy.Set("Path", layout);
                 }
                 InkAnnotation clone = new InkAnnotation(copy, owner);
-                clone.zho(this.linkedPage, false);
-                clone.zho(page, true);
+                clone.SetPage(this.linkedPage, false);
+                clone.SetPage(page, true);
                 return clone;
             }
         }
-        internal override void __ncef64f69f5962cd606721406(IDocumentAccessor b)
+        internal override void SetDocument(IDocumentAccessor b)
         {
             this.pageTree = b;
         }
-        internal override void __n7c3a1167f25ddd38b5aaa7bd()
+        internal override void RefreshAppearance()
         {
             this.dictionary.Remove("AP");
         }
@@ -138,11 +138,11 @@ namespace Bytescout.PDF
         }
         private void OnBorderStyleChanged(object sender)
         {
-            this.__n7c3a1167f25ddd38b5aaa7bd();
+            this.RefreshAppearance();
         }
         private void OnInkListChanged(object sender)
         {
-            this.__n7c3a1167f25ddd38b5aaa7bd();
+            this.RefreshAppearance();
         }
     }
 }

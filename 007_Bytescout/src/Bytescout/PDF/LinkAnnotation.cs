@@ -23,11 +23,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.akih;
+				return this.Left;
 			}
 			set
 			{
-				this.akih = value;
+				this.Left = value;
 			}
 		}
 
@@ -35,11 +35,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.akii;
+				return this.Top;
 			}
 			set
 			{
-				this.akii = value;
+				this.Top = value;
 			}
 		}
 
@@ -47,11 +47,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.akij;
+				return this.Width;
 			}
 			set
 			{
-				this.akij = value;
+				this.Width = value;
 			}
 		}
 
@@ -59,11 +59,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.akik;
+				return this.Height;
 			}
 			set
 			{
-				this.akik = value;
+				this.Height = value;
 			}
 		}
 
@@ -193,15 +193,15 @@ namespace Bytescout.PDF
 		{
 			if (this.linkedPage == null)
 			{
-				this.__ncef64f69f5962cd606721406(b);
-				this.zho(i, true);
+				this.SetDocument(b);
+				this.SetPage(i, true);
 				return this;
 			}
-			PdfDictionary2 clone = DictionaryCloner.zht(this.dictionary);
+			PdfDictionary2 clone = DictionaryCloner.Clone(this.dictionary);
 			IChainNode node = this.dictionary[StringLookup.agku("\0\0\0\0", 60073)];
 			if (node != null)
 			{
-				clone.Set(StringLookup.agku("\0\0\0\0", 60073), node.__n5faafe70f8c43d0d5bb5dee1());
+				clone.Set(StringLookup.agku("\0\0\0\0", 60073), node.Clone());
 			}
 			PdfArray array = this.dictionary[StringLookup.agku("\0\0\0\0", 60337)] as PdfArray;
 			if (array != null)
@@ -213,14 +213,14 @@ namespace Bytescout.PDF
 				}
 				else
 				{
-					rectangleF = this.linkedPage.aksy;
+					rectangleF = this.linkedPage.PageBox;
 				}
-				clone.Set(StringLookup.agku("\0\0\0\0", 60337), PathLayout.LayoutPoints(array, rectangleF, i.aksy, this.linkedPage == null));
+				clone.Set(StringLookup.agku("\0\0\0\0", 60337), PathLayout.LayoutPoints(array, rectangleF, i.PageBox, this.linkedPage == null));
 			}
 			IChainNode node2 = this.dictionary[StringLookup.agku("\0\0\0\0", 57748)];
 			if (node2 != null)
 			{
-				clone.Set(StringLookup.agku("\0\0\0\0", 57748), node2.__n5faafe70f8c43d0d5bb5dee1());
+				clone.Set(StringLookup.agku("\0\0\0\0", 57748), node2.Clone());
 			}
 			LinkAnnotation linkAnnotation = new LinkAnnotation(clone, b);
 			if (this._destination != null)
@@ -231,12 +231,12 @@ namespace Bytescout.PDF
 			{
 				linkAnnotation.Action = this._action;
 			}
-			linkAnnotation.zho(this.linkedPage, false);
-			linkAnnotation.zho(i, true);
+			linkAnnotation.SetPage(this.linkedPage, false);
+			linkAnnotation.SetPage(i, true);
 			return linkAnnotation;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor b)
+		internal override void SetDocument(IDocumentAccessor b)
 		{
 			this.pageTree = b;
 			if (this._action != null)
@@ -245,7 +245,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal override void ReleaseResources()
+		internal override void RefreshAppearance()
 		{
 		}
 
@@ -258,7 +258,7 @@ namespace Bytescout.PDF
 				return;
 			}
 			this._destination = b;
-			this.dictionary.Set(StringLookup.agku("\0\0\0\0", 60995), this._destination.yuw());
+			this.dictionary.Set(StringLookup.agku("\0\0\0\0", 60995), this._destination.ToPdfObject());
 			this.Action = null;
 		}
 

@@ -69,7 +69,7 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				IChainNode obj = fieldDictionary[StringLookup.agku("", 63653)];
+				IChainNode obj = dictionary[StringLookup.agku("", 63653)];
 				if (obj != null && obj is PdfArray)
 				{
 					PdfArray arr = (PdfArray) obj;
@@ -85,9 +85,9 @@ namespace Bytescout.PDF
 			{
 				if (value == null)
 				{
-					fieldDictionary.Remove(StringLookup.agku("", 61164));
-					fieldDictionary.Remove(StringLookup.agku("", 63546));
-					UpdateAppearance();
+					dictionary.Remove(StringLookup.agku("", 61164));
+					dictionary.Remove(StringLookup.agku("", 63546));
+					RefreshAppearance();
 					return;
 				}
 
@@ -101,9 +101,9 @@ namespace Bytescout.PDF
 						arrText.Add(new PdfString(Items[value[i]], false));
 					}
 				}
-				fieldDictionary.Set(StringLookup.agku("", 61164), arr);
-				fieldDictionary.Set(StringLookup.agku("", 63546), arrText);
-				UpdateAppearance();
+				dictionary.Set(StringLookup.agku("", 61164), arr);
+				dictionary.Set(StringLookup.agku("", 63546), arrText);
+				RefreshAppearance();
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				IChainNode obj = fieldDictionary[StringLookup.agku("", 60296)];
+				IChainNode obj = dictionary[StringLookup.agku("", 60296)];
 				if (obj != null && obj is PdfArray)
 				{
 					PdfArray arr = (PdfArray) obj;
@@ -134,9 +134,9 @@ namespace Bytescout.PDF
 			{
 				if (value == null)
 				{
-					fieldDictionary.Remove(StringLookup.agku("", 59604));
-					fieldDictionary.Remove(StringLookup.agku("", 57875));
-					UpdateAppearance();
+					dictionary.Remove(StringLookup.agku("", 59604));
+					dictionary.Remove(StringLookup.agku("", 57875));
+					RefreshAppearance();
 					return;
 				}
 
@@ -176,9 +176,9 @@ namespace Bytescout.PDF
 						arrText.Add(new PdfString(Items[inds[i]], false));
 					}
 				}
-				fieldDictionary.Set(StringLookup.agku("", 59604), arr);
-				fieldDictionary.Set(StringLookup.agku("", 57875), arrText);
-				UpdateAppearance();
+				dictionary.Set(StringLookup.agku("", 59604), arr);
+				dictionary.Set(StringLookup.agku("", 57875), arrText);
+				RefreshAppearance();
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				IChainNode obj = fieldDictionary[StringLookup.agku("", 63469)];
+				IChainNode obj = dictionary[StringLookup.agku("", 63469)];
 				if (obj != null && obj is PdfArray)
 				{
 					PdfArray arr = (PdfArray) obj;
@@ -209,9 +209,9 @@ namespace Bytescout.PDF
 			{
 				if (value == null)
 				{
-					fieldDictionary.Remove(StringLookup.agku("", 58019));
-					fieldDictionary.Remove(StringLookup.agku("", 59756));
-					UpdateAppearance();
+					dictionary.Remove(StringLookup.agku("", 58019));
+					dictionary.Remove(StringLookup.agku("", 59756));
+					RefreshAppearance();
 					return;
 				}
 
@@ -240,70 +240,70 @@ namespace Bytescout.PDF
 						arrText.Add(new PdfString(Items[inds[i]], false));
 					}
 				}
-				fieldDictionary.Set(StringLookup.agku("", 58019), arr);
-				fieldDictionary.Set(StringLookup.agku("", 59756), arrText);
-				UpdateAppearance();
+				dictionary.Set(StringLookup.agku("", 58019), arr);
+				dictionary.Set(StringLookup.agku("", 59756), arrText);
+				RefreshAppearance();
 			}
 		}
 
-		internal override void UpdateAppearance()
+		internal override void RefreshAppearance()
 		{
 			PdfDictionary2 ap = new PdfDictionary2();
 			GraphicsTemplate t = new GraphicsTemplate(Width, Height, new float[] { 1, 0, 0, 1, 0, 0 });
-			zty(t);
-			ztz(t);
+			DrawBackground(t);
+			DrawBorder(t);
 			DrawItems(t);
 			ap.Set(StringLookup.agku("", 59559), t.GetContent());
-			fieldDictionary.Set(StringLookup.agku("", 57825), ap);
+			dictionary.Set(StringLookup.agku("", 57825), ap);
 		}
 
-		internal override Annotation CreateAnnotation(IDocumentAccessor b, Page i)
+		internal override Annotation CloneForPage(IDocumentAccessor b, Page i)
 		{
-			if (normalAppearance != null)
+			if (linkedPage != null)
 			{
-				PdfDictionary2 field = DictionaryCloner.zht(fieldDictionary);
-				Field.ztx(fieldDictionary, field);
-				ChoiceField.CopyDictionaryEntries(fieldDictionary, field);
+				PdfDictionary2 field = DictionaryCloner.Clone(dictionary);
+				Field.CopyFieldEntries(dictionary, field);
+				ChoiceField.CopyDictionaryEntries(dictionary, field);
 
 				ListBox widget = new ListBox(field, b);
-				widget.zho(normalAppearance, false);
-				widget.zho(i, true);
+				widget.SetPage(linkedPage, false);
+				widget.SetPage(i, true);
 				widget.SetFontAndColor(Font, FontColor);
 
-				Field.zua(this, widget);
+				Field.CopyFieldActions(this, widget);
 				return widget;
 			}
-			zho(i, true);
-			__ncef64f69f5962cd606721406(b);
+			SetPage(i, true);
+			SetDocument(b);
 			return this;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor b)
+		internal override void SetDocument(IDocumentAccessor b)
 		{
-			eventContext = b;
+			pageTree = b;
 			SetFontAndColor(Font, FontColor);
-			if (OnMouseEnter != null) OnMouseEnter.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnMouseExit != null) OnMouseExit.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnMouseDown != null) OnMouseDown.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnMouseUp != null) OnMouseUp.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnReceiveFocus != null) OnReceiveFocus.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnLoseFocus != null) OnLoseFocus.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnPageOpen != null) OnPageOpen.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnPageClose != null) OnPageClose.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnPageVisible != null) OnPageVisible.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnPageInvisible != null) OnPageInvisible.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnKeyPressed != null) OnKeyPressed.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnBeforeFormatting != null) OnBeforeFormatting.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnChange != null) OnChange.__n1ec9b4bd0d7c51780333c93c(b);
-			if (OnOtherFieldChanged != null) OnOtherFieldChanged.__n1ec9b4bd0d7c51780333c93c(b);
+			if (OnMouseEnter != null) OnMouseEnter.PropagateDocument(b);
+			if (OnMouseExit != null) OnMouseExit.PropagateDocument(b);
+			if (OnMouseDown != null) OnMouseDown.PropagateDocument(b);
+			if (OnMouseUp != null) OnMouseUp.PropagateDocument(b);
+			if (OnReceiveFocus != null) OnReceiveFocus.PropagateDocument(b);
+			if (OnLoseFocus != null) OnLoseFocus.PropagateDocument(b);
+			if (OnPageOpen != null) OnPageOpen.PropagateDocument(b);
+			if (OnPageClose != null) OnPageClose.PropagateDocument(b);
+			if (OnPageVisible != null) OnPageVisible.PropagateDocument(b);
+			if (OnPageInvisible != null) OnPageInvisible.PropagateDocument(b);
+			if (OnKeyPressed != null) OnKeyPressed.PropagateDocument(b);
+			if (OnBeforeFormatting != null) OnBeforeFormatting.PropagateDocument(b);
+			if (OnChange != null) OnChange.PropagateDocument(b);
+			if (OnOtherFieldChanged != null) OnOtherFieldChanged.PropagateDocument(b);
 			if (OnActivated == null)
 				return;
-			OnActivated.__n1ec9b4bd0d7c51780333c93c(b);
+			OnActivated.PropagateDocument(b);
 		}
 
 		private void DrawItems(GraphicsTemplate b)
 		{
-			float flPadding = akkv.Width * 2;
+			float flPadding = BorderStyle.Width * 2;
 
 			System.Text.StringBuilder items = new System.Text.StringBuilder();
 			for (int i = 0; i < Items.Count; i++)
@@ -322,9 +322,9 @@ namespace Bytescout.PDF
 			else if (this.TextAlign == TextAlign.Right)
 				fmt.HorizontalAlign = HorizontalAlign.Right;
 
-			b.zwz();
-			b.zww(1, 0, 0, 1, 0, Height);
-			IChainNode obj = fieldDictionary[StringLookup.agku("", 62171)];
+			b.SaveState();
+			b.Transform(1, 0, 0, 1, 0, Height);
+			IChainNode obj = dictionary[StringLookup.agku("", 62171)];
 			if (obj != null && obj is PdfArray)
 			{
 				PdfArray arr = (PdfArray) obj;
@@ -337,7 +337,7 @@ namespace Bytescout.PDF
 					{
 						int ind = (int) ((arr[i] as PdfNumber).GetValue());
 						b.DrawRectangle(brush,
-							akkv.Width,
+							BorderStyle.Width,
 							flTop + (flHeight + 1.2f) * ind,
 							Width - flPadding,
 							flHeight);
@@ -349,7 +349,7 @@ namespace Bytescout.PDF
 				new SolidBrush(FontColor),
 				new System.Drawing.RectangleF(flPadding, flPadding + 2.5f, Width - 2 * flPadding, Height - 2 * flPadding),
 				fmt);
-			b.zxa();
+			b.RestoreState();
 		}
 	}
 }

@@ -40,7 +40,7 @@ namespace Bytescout.PDF
       _dictionary = new PdfDictionary2();
       _dictionary.Set(StringLookup.GetString("", 61276), new PdfName2(StringLookup.GetString("", 61484)));
       _dictionary.Set(StringLookup.GetString("", 58037), new PdfName2(StringLookup.GetString("", 60288)));
-      _dictionary.Set(StringLookup.GetString("", 59658), annotation.Dictionary);
+      _dictionary.Set(StringLookup.GetString("", 59658), annotation.BaseDictionary);
       Operation = operation;
     }
 

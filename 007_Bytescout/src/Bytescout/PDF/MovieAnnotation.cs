@@ -33,11 +33,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akih;
+				return base.Left;
 			}
 			set
 			{
-				akih = value;
+				base.Left = value;
 			}
 		}
 
@@ -50,11 +50,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akii;
+				return base.Top;
 			}
 			set
 			{
-				akii = value;
+				base.Top = value;
 			}
 		}
 
@@ -67,11 +67,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akij;
+				return base.Width;
 			}
 			set
 			{
-				akij = value;
+				base.Width = value;
 			}
 		}
 
@@ -84,11 +84,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return akik;
+				return base.Height;
 			}
 			set
 			{
-				akik = value;
+				base.Height = value;
 			}
 		}
 		///
@@ -194,15 +194,15 @@ namespace Bytescout.PDF
 		{
 			if (linkedPage == null)
 			{
-				this.__ncef64f69f5962cd606721406(document);
-				zho(page, true);
+				this.SetDocument(document);
+				SetPage(page, true);
 				return this;
 			}
-			PdfDictionary2 copy = DictionaryCloner.zht(dictionary);
+			PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
 			IChainNode movieNode = dictionary[StringLookup.agku("", 59857)];
 			if (movieNode != null)
 			{
-				copy.Set(StringLookup.agku("", 59857), movieNode.__n5faafe70f8c43d0d5bb5dee1());
+				copy.Set(StringLookup.agku("", 59857), movieNode.Clone());
 			}
 			PdfDictionary2 activation = dictionary[StringLookup.agku("", 58664)] as PdfDictionary2;
 			if (activation != null)
@@ -214,7 +214,7 @@ namespace Bytescout.PDF
 			{
 				if (entry is PdfBoolean)
 				{
-					copy.Set(StringLookup.agku("", 58999), entry.__n5faafe70f8c43d0d5bb5dee1());
+					copy.Set(StringLookup.agku("", 58999), entry.Clone());
 				}
 				else if (entry is PdfDictionary2)
 				{
@@ -222,17 +222,17 @@ namespace Bytescout.PDF
 				}
 			}
 			MovieAnnotation movieAnnotation = new MovieAnnotation(copy, document);
-			movieAnnotation.zho(linkedPage, false);
-			movieAnnotation.zho(page, true);
+			movieAnnotation.SetPage(linkedPage, false);
+			movieAnnotation.SetPage(page, true);
 			return movieAnnotation;
 		}
 
-		internal override void __ncef64f69f5962cd606721406(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			pageTree = document;
 		}
 
-		internal override void ClearState()
+		internal override void RefreshAppearance()
 		{
 		}
 

@@ -27,10 +27,10 @@ namespace Bytescout.PDF
 				fs.Position=(long)ranges[i+0];
 				stream.Read(b, 0, ranges[i+1]);
 
-				cc.afjb(b, 0, b.Length);
+				cc.Update(b, 0, b.Length);
 			}
 
-            byte[] data = cc.afje(null, System.DateTime.Now, null);
+            byte[] data = cc.Compute(null, System.DateTime.Now, null);
             
             PdfString pars = new PdfString(data, true);
 			WriteContext bs = new WriteContext(stream);

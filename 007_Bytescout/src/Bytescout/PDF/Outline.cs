@@ -19,9 +19,9 @@ namespace Bytescout.PDF
 	[ClassInterface(ClassInterfaceType.AutoDual)]
 	public  class Outline
 	{
-		private readonly ObjectDictionary dictionary;
+		private readonly PdfDictionary2 dictionary;
 
-		private readonly DocumentContext context;
+		private readonly IDocumentAccessor context;
 
 		private OutlinesCollection kids;
 
@@ -250,11 +250,11 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal ObjectDictionary Parent
+		internal PdfDictionary2 Parent
 		{
 			get
 			{
-				return this.dictionary[PdfKeyNames.Get("", 58383)] as ObjectDictionary;
+				return this.dictionary[PdfKeyNames.Get("", 58383)] as PdfDictionary2;
 			}
 			set
 			{
@@ -262,11 +262,11 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal ObjectDictionary Prev
+		internal PdfDictionary2 Prev
 		{
 			get
 			{
-				return this.dictionary[PdfKeyNames.Get("", 60004)] as ObjectDictionary;
+				return this.dictionary[PdfKeyNames.Get("", 60004)] as PdfDictionary2;
 			}
 			set
 			{
@@ -274,11 +274,11 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal ObjectDictionary Next
+		internal PdfDictionary2 Next
 		{
 			get
 			{
-				return this.dictionary[PdfKeyNames.Get("", 63125)] as ObjectDictionary;
+				return this.dictionary[PdfKeyNames.Get("", 63125)] as PdfDictionary2;
 			}
 			set
 			{
@@ -286,11 +286,11 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal ObjectDictionary First
+		internal PdfDictionary2 First
 		{
 			get
 			{
-				return this.dictionary[PdfKeyNames.Get("", 61355)] as ObjectDictionary;
+				return this.dictionary[PdfKeyNames.Get("", 61355)] as PdfDictionary2;
 			}
 			set
 			{
@@ -298,11 +298,11 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal ObjectDictionary Last
+		internal PdfDictionary2 Last
 		{
 			get
 			{
-				return this.dictionary[PdfKeyNames.Get("", 58199)] as ObjectDictionary;
+				return this.dictionary[PdfKeyNames.Get("", 58199)] as PdfDictionary2;
 			}
 			set
 			{
@@ -321,7 +321,7 @@ namespace Bytescout.PDF
 			{
 				title = "";
 			}
-			dictionary = new ObjectDictionary();
+			dictionary = new PdfDictionary2();
 			dictionary.Set(PdfKeyNames.Get("", 61236), new PdfString(title, false));
 		}
 
@@ -341,7 +341,7 @@ namespace Bytescout.PDF
 			{
 				title = "";
 			}
-			dictionary = new ObjectDictionary();
+			dictionary = new PdfDictionary2();
 			dictionary.Set(PdfKeyNames.Get("", 61183), new PdfString(title, false));
 			Destination = dest;
 		}
@@ -362,12 +362,12 @@ namespace Bytescout.PDF
 			{
 				title = "";
 			}
-			dictionary = new ObjectDictionary();
+			dictionary = new PdfDictionary2();
 			dictionary.Set(PdfKeyNames.Get("", 61089), new PdfString(title, false));
 			Action = action;
 		}
 
-		internal Outline(ObjectDictionary dictionary, DocumentContext context)
+		internal Outline(PdfDictionary2 dictionary, IDocumentAccessor context)
 		{
 			this.dictionary = dictionary;
 			this.context = context;
@@ -384,12 +384,12 @@ namespace Bytescout.PDF
 			return Title;
 		}
 
-		internal ObjectDictionary GetDictionary()
+		internal PdfDictionary2 GetDictionary()
 		{
 			return dictionary;
 		}
 
-		internal Outline CloneWithContext(DocumentContext context)
+		internal Outline CloneWithContext(IDocumentAccessor context)
 		{
 			Outline copy = new Outline(CopyDictionary(GetDictionary()), context);
 			copy.Destination = Destination;
@@ -401,10 +401,10 @@ namespace Bytescout.PDF
 			return copy;
 		}
 
-		internal static ObjectDictionary CopyDictionary(ObjectDictionary source)
+		internal static PdfDictionary2 CopyDictionary(PdfDictionary2 source)
 		{
-			ObjectDictionary copy = new ObjectDictionary();
-			PdfName name = source[PdfKeyNames.Get("", 60187)] as PdfName;
+			PdfDictionary2 copy = new PdfDictionary2();
+			PdfName2 name = source[PdfKeyNames.Get("", 60187)] as PdfName2;
 			if (name != null)
 			{
 				copy.Set(PdfKeyNames.Get("", 60187), name.Clone());
@@ -475,7 +475,7 @@ namespace Bytescout.PDF
 
 		private void LoadDestination()
 		{
-			PdfObjectReference destinationObject = this.dictionary[PdfKeyNames.Get("", 62425)];
+			IChainNode destinationObject = this.dictionary[PdfKeyNames.Get("", 62425)];
 			if (destinationObject == null)
 			{
 				return;
@@ -485,7 +485,7 @@ namespace Bytescout.PDF
 
 		private void LoadAction()
 		{
-			ObjectDictionary actionDictionary = this.dictionary[PdfKeyNames.Get("", 62701)] as ObjectDictionary;
+			PdfDictionary2 actionDictionary = this.dictionary[PdfKeyNames.Get("", 62701)] as PdfDictionary2;
 			if (actionDictionary == null)
 			{
 				return;

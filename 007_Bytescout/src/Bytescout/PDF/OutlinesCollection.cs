@@ -117,7 +117,7 @@ namespace Bytescout.PDF
 			{
 				throw new IndexOutOfRangeException();
 			}
-			Outline outline2 = outline.AttachTo(dataProvider);
+			Outline outline2 = outline.CloneWithContext(dataProvider);
 			if (index == 0)
 			{
 				dictionary.Set(StringLookup.GetString("", 58041), outline2.GetDictionary());

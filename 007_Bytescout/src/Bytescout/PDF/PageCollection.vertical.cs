@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 
 namespace Bytescout.PDF
 {
@@ -802,7 +803,7 @@ namespace Bytescout.PDF
                 {
                     for (int i = 0; i < Annotations.Count; i++)
                     {
-                        Annotations[i].PropagateDocument(nm);
+                        Annotations[i].SetDocument(nm);
                         if (Annotations[i] is Field)
                             document.AddField(Annotations[i] as Field);
                     }
@@ -812,7 +813,7 @@ namespace Bytescout.PDF
             }
             else
             {
-                PdfDictionary2 dictionary = PdfCopier.CopyDictionary(GetPageDictionary());
+                PdfDictionary2 dictionary = DictionaryCopier.CopyDictionary(GetPageDictionary());
                 Page page = new Page(dictionary, nm);
                 if (this.dictionary[StringLookup.GetString("㽔澐Ⅴῳ\u071e", 61764)] is PdfArray)
                     page.Annotations = Annotations.CloneForPage(nm, this);
@@ -982,57 +983,57 @@ namespace Bytescout.PDF
             {
                 if (annotation is LinkAnnotation)
                 {
-                    var beforeX = annotation.BoundsLeft;
-                    var beforeY = annotation.BoundsTop;
-                    var beforeW = annotation.BoundsWidth;
-                    var beforeH = annotation.BoundsHeight;
+                    var beforeX = annotation.Left;
+                    var beforeY = annotation.Top;
+                    var beforeW = annotation.Width;
+                    var beforeH = annotation.Height;
 
                     var kW = pWidth / Width;
                     var kH = pHeight / Height;
-                    float tlx = pLeft + (annotation.BoundsLeft * kW);
-                    float tly = pTop + (annotation.BoundsTop * kH);
-                    float brx = tlx + (annotation.BoundsWidth * kW);
-                    float bry = tly + (annotation.BoundsHeight * kH);
+                    float tlx = pLeft + (annotation.Left * kW);
+                    float tly = pTop + (annotation.Top * kH);
+                    float brx = tlx + (annotation.Width * kW);
+                    float bry = tly + (annotation.Height * kH);
 
                     switch (pAngle)
                     {
                         case RotationAngle.Rotate0:
-                            annotation.BoundsLeft = tlx;
-                            annotation.BoundsTop = tly;
-                            annotation.BoundsWidth = brx - tlx;
-                            annotation.BoundsHeight = bry - tly;
+                            annotation.Left = tlx;
+                            annotation.Top = tly;
+                            annotation.Width = brx - tlx;
+                            annotation.Height = bry - tly;
                             break;
                         case RotationAngle.Rotate90:
-                            annotation.BoundsLeft = Height - bry;
-                            annotation.BoundsTop = tlx;
-                            annotation.BoundsWidth = bry - tly;
-                            annotation.BoundsHeight = brx - tlx;
+                            annotation.Left = Height - bry;
+                            annotation.Top = tlx;
+                            annotation.Width = bry - tly;
+                            annotation.Height = brx - tlx;
                             break;
                         case RotationAngle.Rotate180:
-                            annotation.BoundsLeft = Width - brx;
-                            annotation.BoundsTop = Height - bry;
-                            annotation.BoundsWidth = brx - tlx;
-                            annotation.BoundsHeight = bry - tly;
+                            annotation.Left = Width - brx;
+                            annotation.Top = Height - bry;
+                            annotation.Width = brx - tlx;
+                            annotation.Height = bry - tly;
                             break;
                         case RotationAngle.Rotate270:
-                            annotation.BoundsLeft = tly;
-                            annotation.BoundsTop = Width - brx;
-                            annotation.BoundsWidth = bry - tly;
-                            annotation.BoundsHeight = brx - tlx;
+                            annotation.Left = tly;
+                            annotation.Top = Width - brx;
+                            annotation.Width = bry - tly;
+                            annotation.Height = brx - tlx;
                             break;
                         default:
-                            annotation.BoundsLeft = tlx;
-                            annotation.BoundsTop = tly;
-                            annotation.BoundsWidth = brx - tlx;
-                            annotation.BoundsHeight = bry - tly;
+                            annotation.Left = tlx;
+                            annotation.Top = tly;
+                            annotation.Width = brx - tlx;
+                            annotation.Height = bry - tly;
                             break;
                     }
 
                     destPage.Annotations.Add(annotation);
-                    annotation.BoundsLeft = beforeX;
-                    annotation.BoundsTop = beforeY;
-                    annotation.BoundsWidth = beforeW;
-                    annotation.BoundsHeight = beforeH;
+                    annotation.Left = beforeX;
+                    annotation.Top = beforeY;
+                    annotation.Width = beforeW;
+                    annotation.Height = beforeH;
                 }
             }
 

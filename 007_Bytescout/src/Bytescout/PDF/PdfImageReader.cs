@@ -77,7 +77,7 @@ namespace Bytescout.PDF
             byte[] sig = new byte[4];
             stream.Position = 12;
             stream.Read(sig, 0, sig.Length);
-            string chunkType = ByteStringConverter.abvy(sig);
+            string chunkType = ByteStringConverter.GetString(sig);
 
             if ("IHDR" == chunkType)
             {
@@ -134,7 +134,7 @@ namespace Bytescout.PDF
                 stream.Read(sig, 0, sig.Length);
                 count = this.ReadBigEndianInt32(sig);
                 stream.Read(sig, 0, sig.Length);
-                chunkType = ByteStringConverter.abvy(sig);
+                chunkType = ByteStringConverter.GetString(sig);
                 this.CheckChunkLength(stream, count);
 
                 byte[] data = null;
@@ -418,7 +418,7 @@ namespace Bytescout.PDF
                 input.Read(buffer, 0, buffer.Length);
                 int num1 = this.ReadBigEndianInt32(buffer);
                 input.Read(buffer, 0, buffer.Length);
-                chunkType = ByteStringConverter.abvy(buffer);
+                chunkType = ByteStringConverter.GetString(buffer);
                 this.CheckChunkLength(input, num1);
                 if (chunkType == "IDAT")
                 {

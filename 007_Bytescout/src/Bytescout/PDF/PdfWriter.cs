@@ -62,7 +62,7 @@ namespace Bytescout.PDF
 			{
 				crossRef.Entries[i].Value.Index = -1;
 			}
-			string s = "xref" + bno.aeht;
+			string s = "xref" + "\n";
 			stream.Write(Encoding.ASCII.GetBytes(s), 0, s.Length);
 			if (linearizedPage <= 0 || Document == null)
 			{
@@ -106,12 +106,12 @@ namespace Bytescout.PDF
 		private void WriteObjects(Stream stream)
 		{
 			int count = crossRef.Entries.Count;
-			byte[] endObject = Encoding.ASCII.GetBytes("endobj" + bno.aeht);
+			byte[] endObject = Encoding.ASCII.GetBytes("endobj" + "\n");
 			WriteContext context = default(WriteContext);
 			context.output = stream;
-			context.afge = false;
-			context.affx = new MemoryStream(4096);
-			context.affy = new MemoryStream(1024);
+			context.RawKeys = false;
+			context.streamBuffer = new MemoryStream(4096);
+			context.stringBuffer = new MemoryStream(1024);
 			context.compression = compression;
 			context.encryptor = crossRef.Security;
 			if (crossRef.Security != null)
@@ -122,7 +122,7 @@ namespace Bytescout.PDF
 			{
 				ObjectEntry entry = crossRef.Entries[i];
 				entry.StreamNumber = (int)stream.Position;
-				string s = i.ToString() + " 0 obj" + bno.aeht;
+				string s = i.ToString() + " 0 obj" + "\n";
 				stream.Write(Encoding.ASCII.GetBytes(s), 0, s.Length);
 				context.objectNumber = i;
 				if (entry.Value.Index == linearizedPage)
@@ -138,22 +138,22 @@ namespace Bytescout.PDF
 			if (crossRef.Security != null)
 			{
 				context.encryptor = null;
-				context.afge = true;
+				context.RawKeys = true;
 				ObjectEntry entry = crossRef.Entries[count];
 				entry.StreamNumber = (int)stream.Position;
-				string s = count.ToString() + " 0 obj" + bno.aeht;
+				string s = count.ToString() + " 0 obj" + "\n";
 				stream.Write(Encoding.ASCII.GetBytes(s), 0, s.Length);
 				entry.Value.Subscribe(context);
 				stream.Write(endObject, 0, endObject.Length);
 			}
-			context.affx.Dispose();
-			context.affy.Dispose();
+			context.streamBuffer.Dispose();
+			context.stringBuffer.Dispose();
 		}
 
 		private void WriteCrossRefTable(Stream stream)
 		{
 			startXref = stream.Position;
-			string s = "xref" + bno.aeht + "0 " + crossRef.Entries.Count.ToString() + " " + bno.aeht;
+			string s = "xref" + "\n" + "0 " + crossRef.Entries.Count.ToString() + " " + "\n";
 			byte[] bytes = Encoding.ASCII.GetBytes(s);
 			stream.Write(bytes, 0, s.Length);
 			int count = crossRef.Entries.Count;
@@ -182,18 +182,18 @@ namespace Bytescout.PDF
 
 		private void WriteTrailer(Stream stream, PdfDictionary2 trailer)
 		{
-			string s = "trailer" + bno.aeht;
+			string s = "trailer" + "\n";
 			byte[] bytes = Encoding.ASCII.GetBytes(s);
 			stream.Write(bytes, 0, s.Length);
 			WriteContext context = new WriteContext(stream);
-			context.afge = false;
+			context.RawKeys = false;
 			trailer.Subscribe(context);
 			stream.Write(Encoding.ASCII.GetBytes(StringLookup.agku("", 62935)), 0, 1);
 		}
 
 		private void WriteStartXref(Stream stream)
 		{
-			string s = "startxref" + bno.aeht + startXref.ToString() + bno.aeht + "%%EOF" + bno.aeht;
+			string s = "startxref" + "\n" + startXref.ToString() + "\n" + "%%EOF" + "\n";
 			stream.Write(Encoding.ASCII.GetBytes(s), 0, s.Length);
 		}
 

@@ -237,7 +237,7 @@ namespace Bytescout.PDF
 		internal override void WriteStrokeColor(MemoryStream ms, AcroFormState document)
 		{
 			if(color is ColorICC)
-				color.Colorspace.WriteColorSpace(ms,document);
+				color.Colorspace.Write(ms,document);
 			IStreamedObject op = new ColorSpaceOperator(color);
 			op.Deserialize(ms);
 		}
@@ -275,7 +275,7 @@ namespace Bytescout.PDF
 			{
 				PdfDictionary2 dictp = new PdfDictionary2();
 				dictp.Set("ca",new PdfNumber(p.Opacity/100));
-				string s = document.RegisterGeneralObjectInResourceIfNotRegistered
+				string s = document.AddResource
 					(ScaleLevel.ExtGState,dictp);
 				IStreamedObject op = new GraphicsStateOperator(s);
 				op.Deserialize(ms);
@@ -293,7 +293,7 @@ namespace Bytescout.PDF
 				if(!color.Equals((p as SolidPen).Color))
 				{
 					if((p as SolidPen).Color is ColorICC)
-						(p as SolidPen).Color.Colorspace.WriteColorSpace(ms,document);
+						(p as SolidPen).Color.Colorspace.Write(ms,document);
 					p.WriteStrokeColor(ms,document);
 				}
 			}
@@ -557,7 +557,7 @@ namespace Bytescout.PDF
 			{
 				PdfDictionary2 dictp = new PdfDictionary2();
 				dictp.Set("ca",new PdfNumber(p.Opacity/100));
-				string s = document.RegisterGeneralObjectInResourceIfNotRegistered(ScaleLevel.ExtGState,dictp);
+				string s = document.AddResource(ScaleLevel.ExtGState,dictp);
 				IStreamedObject op = new GraphicsStateOperator(s);
 				op.Deserialize(ms);
 			}

@@ -30,8 +30,8 @@ namespace Bytescout.PDF
         float y = (float)yNumber.GetValue();
         if (this.ownerPage != null)
         {
-          x -= this.ownerPage.aksy.Left;
-          y = this.ownerPage.aksy.Bottom - y;
+          x -= this.ownerPage.PageBox.Left;
+          y = this.ownerPage.PageBox.Bottom - y;
         }
         return new PointF(x, y);
       }
@@ -41,8 +41,8 @@ namespace Bytescout.PDF
           throw new IndexOutOfRangeException();
         if (this.ownerPage != null)
         {
-          value.X = value.X + this.ownerPage.aksy.Left;
-          value.Y = this.ownerPage.aksy.Bottom - value.Y;
+          value.X = value.X + this.ownerPage.PageBox.Left;
+          value.Y = this.ownerPage.PageBox.Bottom - value.Y;
         }
         this.coordinates.RemoveAt(index * 2);
         this.coordinates.RemoveAt(index * 2);

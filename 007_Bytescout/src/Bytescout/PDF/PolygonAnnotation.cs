@@ -21,7 +21,7 @@ namespace Bytescout.PDF
 		{
 		}
 
-		internal override Annotation CopyToPage(IDocumentAccessor document, Page page)
+		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
 			bool flag = this.linkedPage != null;
 			Annotation result;
@@ -31,15 +31,15 @@ namespace Bytescout.PDF
 				AnnotationDictionaryWriter.CopyCommon(this.dictionary, pdfDictionary);
 				PolygonPolylineAnnotation.CopyAnnotationData(this.dictionary, pdfDictionary, this.linkedPage, page);
 				PolygonAnnotation polygonAnnotation = new PolygonAnnotation(pdfDictionary, document);
-				polygonAnnotation.InternalSetPage(this.linkedPage, false);
-				polygonAnnotation.InternalSetPage(page, true);
+				polygonAnnotation.SetPage(this.linkedPage, false);
+				polygonAnnotation.SetPage(page, true);
 				result = polygonAnnotation;
 			}
 			else
 			{
 				PointF[] vertices = this.Vertices.ToArray();
-				this.InternalSetDocument(document);
-				this.InternalSetPage(page, true);
+				this.SetDocument(document);
+				this.SetPage(page, true);
 				this.Vertices.Clear();
 				this.Vertices.OwnerPage = page;
 				this.Vertices.AddRange(vertices);
@@ -48,12 +48,12 @@ namespace Bytescout.PDF
 			return result;
 		}
 
-		internal override void InternalSetDocument(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			this.pageTree = document;
 		}
 
-		internal override void ResetAppearance()
+		internal override void RefreshAppearance()
 		{
 			this.dictionary.Remove(StringLookup.Get("", 59506));
 		}
@@ -76,7 +76,7 @@ namespace Bytescout.PDF
 
 		private void borderEffect__Changed(object sender)
 		{
-			this.ResetAppearance();
+			this.RefreshAppearance();
 		}
 
 		/// <summary>

@@ -65,14 +65,14 @@ namespace Bytescout.PDF
 			bool flag3 = pdfArray != null;
 			if (flag3)
 			{
-				RectangleF srcBounds = (srcPage == null) ? default(RectangleF) : srcPage.Bounds;
-				dst.Set(StringLookup.Get("", 63212), PathLayout.LayoutPoints(pdfArray, srcBounds, dstPage.Bounds, srcPage == null));
+				RectangleF srcBounds = (srcPage == null) ? default(RectangleF) : srcPage.PageBox;
+				dst.Set(StringLookup.Get("", 63212), PathLayout.LayoutPoints(pdfArray, srcBounds, dstPage.PageBox, srcPage == null));
 			}
 			PdfDictionary2 pdfDictionary2 = src[StringLookup.Get("", 59629)] as PdfDictionary2;
 			bool flag4 = pdfDictionary2 == null;
 			if (!flag4)
 			{
-				dst.Set(StringLookup.Get("", 59629), NestedCopier.Copy(pdfDictionary2));
+				dst.Set(StringLookup.Get("", 59629), NestedCopier.CopyDictionary(pdfDictionary2));
 			}
 		}
 
@@ -94,12 +94,12 @@ namespace Bytescout.PDF
 
 		private void borderStyle__Changed(object sender)
 		{
-			this.ResetAppearance();
+			this.RefreshAppearance();
 		}
 
 		private void vertices__Changed(object sender)
 		{
-			this.ResetAppearance();
+			this.RefreshAppearance();
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace Bytescout.PDF
 				{
 					this.dictionary.Set(StringLookup.Get("", 60620), PdfEnumMapper.DeviceColorToPdfArray(value));
 				}
-				this.ResetAppearance();
+				this.RefreshAppearance();
 			}
 		}
 

@@ -42,7 +42,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.LineEndings.StartLineEnding = value;
-				this.ResetAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace Bytescout.PDF
 			set
 			{
 				this.LineEndings.EndLineEnding = value;
-				this.ResetAppearance();
+				this.RefreshAppearance();
 			}
 		}
 
@@ -85,7 +85,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		internal override Annotation CopyToPage(IDocumentAccessor document, Page page)
+		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
 			bool flag = this.linkedPage != null;
 			Annotation result;
@@ -95,15 +95,15 @@ namespace Bytescout.PDF
 				AnnotationDictionaryWriter.CopyCommon(this.dictionary, pdfDictionary);
 				PolygonPolylineAnnotation.CopyAnnotationData(this.dictionary, pdfDictionary, this.linkedPage, page);
 				PolylineAnnotation polylineAnnotation = new PolylineAnnotation(pdfDictionary, document);
-				polylineAnnotation.InternalSetPage(this.linkedPage, false);
-				polylineAnnotation.InternalSetPage(page, true);
+				polylineAnnotation.SetPage(this.linkedPage, false);
+				polylineAnnotation.SetPage(page, true);
 				result = polylineAnnotation;
 			}
 			else
 			{
 				PointF[] vertices = this.Vertices.ToArray();
-				this.InternalSetDocument(document);
-				this.InternalSetPage(page, true);
+				this.SetDocument(document);
+				this.SetPage(page, true);
 				this.Vertices.Clear();
 				this.Vertices.OwnerPage = page;
 				this.Vertices.AddRange(vertices);
@@ -112,12 +112,12 @@ namespace Bytescout.PDF
 			return result;
 		}
 
-		internal override void InternalSetDocument(IDocumentAccessor document)
+		internal override void SetDocument(IDocumentAccessor document)
 		{
 			this.pageTree = document;
 		}
 
-		internal override void ResetAppearance()
+		internal override void RefreshAppearance()
 		{
 			this.dictionary.Remove(StringLookup.Get("", 62334));
 		}

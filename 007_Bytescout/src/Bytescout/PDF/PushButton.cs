@@ -35,8 +35,8 @@ namespace Bytescout.PDF
         /// </summary>
         public string Caption
         {
-            get { return _widgetAnnot.Caption; }
-            set { _widgetAnnot.Caption = value; RebuildAppearance(); }
+            get { return Characteristics.NormalCaption; }
+            set { Characteristics.NormalCaption = value; RefreshAppearance(); }
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace Bytescout.PDF
                 this.font = value;
                 this.font.SizeChanged += new ProgressCallback(OnFontChanged);
 
-                RebuildAppearance();
+                RefreshAppearance();
             }
         }
 
@@ -69,7 +69,7 @@ namespace Bytescout.PDF
 
                 this.fontColor = value;
 
-                RebuildAppearance();
+                RefreshAppearance();
             }
         }
 
@@ -85,12 +85,12 @@ namespace Bytescout.PDF
             : base(left, top, width, height, name, null)
         {
             PushButton2 = true;
-            _widgetAnnot.BackgroundColor = new ColorGray(153);
-            _widgetAnnot.BorderColor = new ColorRGB(0, 0, 0);
+            Characteristics.BackgroundColor = new ColorGray(153);
+            Characteristics.BorderColor = new ColorRGB(0, 0, 0);
             font = new Font(StandardFonts.Helvetica, 12);
             font.SizeChanged += new ProgressCallback(OnFontChanged);
             fontColor = new ColorRGB(0, 0, 0);
-            RebuildAppearance();
+            RefreshAppearance();
         }
 
         /// <summary>
@@ -118,70 +118,70 @@ namespace Bytescout.PDF
             fontColor = new ColorRGB(0, 0, 0);
         }
 
-        internal override Annotation CopyToPage(IDocumentAccessor newdoc, Page newpage)
+        internal override Annotation CloneForPage(IDocumentAccessor newdoc, Page newpage)
         {
             if (linkedPage == null)
             {
-                initEvents(newdoc);
-                createNewPage(newpage, true);
+                SetDocument(newdoc);
+                SetPage(newpage, true);
                 return this;
             }
 
             PdfDictionary2 pdfDictionary = DictionaryCloner.CloneWithChild(dictionary);
-            Field.appendFieldToFormTree(dictionary, pdfDictionary);
+            Field.CopyFieldEntries(dictionary, pdfDictionary);
 
             PushButton clone = new PushButton(pdfDictionary, newdoc, false);
-            clone.createNewPage(linkedPage, false);
-            clone.createNewPage(newpage, true);
+            clone.SetPage(linkedPage, false);
+            clone.SetPage(newpage, true);
             clone.fontColor = fontColor;
             clone.font = font;
             clone.font.SizeChanged += new ProgressCallback(clone.OnFontChanged);
 
-            Field.basicInit(this, clone);
+            Field.CopyFieldActions(this, clone);
 
             return clone;
         }
 
         #region event handlers
 
-        internal override void initEvents(IDocumentAccessor doc)
+        internal override void SetDocument(IDocumentAccessor doc)
         {
             pageTree = doc;
 
             if (OnMouseEnter != null)
-                OnMouseEnter.Attach(doc);
+                OnMouseEnter.PropagateDocument(doc);
             if (OnMouseExit != null)
-                OnMouseExit.Attach(doc);
+                OnMouseExit.PropagateDocument(doc);
             if (OnMouseDown != null)
-                OnMouseDown.Attach(doc);
+                OnMouseDown.PropagateDocument(doc);
             if (OnMouseUp != null)
-                OnMouseUp.Attach(doc);
+                OnMouseUp.PropagateDocument(doc);
             if (OnReceiveFocus != null)
-                OnReceiveFocus.Attach(doc);
+                OnReceiveFocus.PropagateDocument(doc);
             if (OnLoseFocus != null)
-                OnLoseFocus.Attach(doc);
+                OnLoseFocus.PropagateDocument(doc);
             if (OnPageOpen != null)
-                OnPageOpen.Attach(doc);
+                OnPageOpen.PropagateDocument(doc);
             if (OnPageClose != null)
-                OnPageClose.Attach(doc);
+                OnPageClose.PropagateDocument(doc);
             if (OnPageVisible != null)
-                OnPageVisible.Attach(doc);
+                OnPageVisible.PropagateDocument(doc);
             if (OnPageInvisible != null)
-                OnPageInvisible.Attach(doc);
+                OnPageInvisible.PropagateDocument(doc);
             if (OnKeyPressed != null)
-                OnKeyPressed.Attach(doc);
+                OnKeyPressed.PropagateDocument(doc);
             if (OnBeforeFormatting != null)
-                OnBeforeFormatting.Attach(doc);
+                OnBeforeFormatting.PropagateDocument(doc);
             if (OnChange != null)
-                OnChange.Attach(doc);
+                OnChange.PropagateDocument(doc);
             if (OnOtherFieldChanged != null)
-                OnOtherFieldChanged.Attach(doc);
+                OnOtherFieldChanged.PropagateDocument(doc);
             if (OnActivated != null)
-                OnActivated.Attach(doc);
+                OnActivated.PropagateDocument(doc);
         }
         #endregion
 
-        internal override void RebuildAppearance()
+        internal override void RefreshAppearance()
         {
             PdfDictionary2 ap = new PdfDictionary2();
             GraphicsTemplate normalAppearance = new GraphicsTemplate(Width, Height, new float[] { 1, 0, 0, 1, 0, 0 });
@@ -199,7 +199,7 @@ namespace Bytescout.PDF
             StringFormat f = new StringFormat();
 
             f.HorizontalAlign = HorizontalAlign.Center;
-            f.VerticalAlign = VerticalAlign.Middle;
+            f.VerticalAlign = VerticalAlign.Center;
 
             g.DrawString(Caption, font,
                 new SolidBrush((Color)fontColor),
@@ -208,7 +208,7 @@ namespace Bytescout.PDF
 
         private void OnFontChanged(object sender)
         {
-            RebuildAppearance();
+            RefreshAppearance();
         }
     }
 }

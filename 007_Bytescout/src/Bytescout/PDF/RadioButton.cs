@@ -112,10 +112,10 @@ namespace Bytescout.PDF
             if (String.IsNullOrEmpty(exportValue))
                 throw new System.ArgumentNullException("exportValue");
 
-            _widgetAnnot.BorderColor = new ColorRGB(0, 0, 0);
+            Characteristics.BorderColor = new ColorRGB(0, 0, 0);
             Radio = true;
             this.exportValue = exportValue;
-            RebuildAppearance();
+            RefreshAppearance();
             NoToggleToOff = true;
             Checked = false;
         }
@@ -164,68 +164,68 @@ namespace Bytescout.PDF
             exportValue = a[0] == "Off" ? a[1] : a[0];
         }
 
-        internal override Annotation CopyToPage(IDocumentAccessor newdoc, Page newpage)
+        internal override Annotation CloneForPage(IDocumentAccessor newdoc, Page newpage)
         {
             if (linkedPage == null)
             {
-                initEvents(newdoc);
-                createNewPage(newpage, true);
+                SetDocument(newdoc);
+                SetPage(newpage, true);
                 return this;
             }
 
             PdfDictionary2 newacroField = DictionaryCloner.CloneWithChild(dictionary);
-            Field.appendFieldToFormTree(dictionary, newacroField);
+            Field.CopyFieldEntries(dictionary, newacroField);
 
             RadioButton clone = new RadioButton(newacroField, newdoc);
-            clone.createNewPage(linkedPage, false);
-            clone.createNewPage(newpage, true);
+            clone.SetPage(linkedPage, false);
+            clone.SetPage(newpage, true);
 
-            Field.basicInit(this, clone);
+            Field.CopyFieldActions(this, clone);
 
             return clone;
         }
 
         #region event handlers
 
-        internal override void initEvents(IDocumentAccessor doc)
+        internal override void SetDocument(IDocumentAccessor doc)
         {
             pageTree = doc;
 
             if (OnMouseEnter != null)
-                OnMouseEnter.Attach(doc);
+                OnMouseEnter.PropagateDocument(doc);
             if (OnMouseExit != null)
-                OnMouseExit.Attach(doc);
+                OnMouseExit.PropagateDocument(doc);
             if (OnMouseDown != null)
-                OnMouseDown.Attach(doc);
+                OnMouseDown.PropagateDocument(doc);
             if (OnMouseUp != null)
-                OnMouseUp.Attach(doc);
+                OnMouseUp.PropagateDocument(doc);
             if (OnReceiveFocus != null)
-                OnReceiveFocus.Attach(doc);
+                OnReceiveFocus.PropagateDocument(doc);
             if (OnLoseFocus != null)
-                OnLoseFocus.Attach(doc);
+                OnLoseFocus.PropagateDocument(doc);
             if (OnPageOpen != null)
-                OnPageOpen.Attach(doc);
+                OnPageOpen.PropagateDocument(doc);
             if (OnPageClose != null)
-                OnPageClose.Attach(doc);
+                OnPageClose.PropagateDocument(doc);
             if (OnPageVisible != null)
-                OnPageVisible.Attach(doc);
+                OnPageVisible.PropagateDocument(doc);
             if (OnPageInvisible != null)
-                OnPageInvisible.Attach(doc);
+                OnPageInvisible.PropagateDocument(doc);
             if (OnKeyPressed != null)
-                OnKeyPressed.Attach(doc);
+                OnKeyPressed.PropagateDocument(doc);
             if (OnBeforeFormatting != null)
-                OnBeforeFormatting.Attach(doc);
+                OnBeforeFormatting.PropagateDocument(doc);
             if (OnChange != null)
-                OnChange.Attach(doc);
+                OnChange.PropagateDocument(doc);
             if (OnOtherFieldChanged != null)
-                OnOtherFieldChanged.Attach(doc);
+                OnOtherFieldChanged.PropagateDocument(doc);
             if (OnActivated != null)
-                OnActivated.Attach(doc);
+                OnActivated.PropagateDocument(doc);
         }
 
         #endregion
 
-        internal override void RebuildAppearance()
+        internal override void RefreshAppearance()
         {
             PdfDictionary2 ap = new PdfDictionary2();
             PdfDictionary2 ap2 = new PdfDictionary2();

@@ -98,7 +98,7 @@ namespace Bytescout.PDF
 		{
 			base.PropagateDocument(target);
 			if (_fields != null)
-	      _fields.targetPage = target;
+	      _fields.Document = target;
 		}
 
     internal override PdfDictionary2 GetDictionary()

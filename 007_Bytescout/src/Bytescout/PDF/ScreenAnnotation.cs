@@ -185,12 +185,12 @@ namespace Bytescout.PDF
 
     internal ScreenAnnotation(PdfDictionary2 dictionary, IDocumentAccessor document) : base(dictionary, document) { }
 
-    internal override Annotation Duplicate(IDocumentAccessor document, Page page)
+    internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
     {
       if (linkedPage == null)
       {
-        AttachDocument(document);
-        LinkPage(page, true);
+        SetDocument(document);
+        SetPage(page, true);
         return this;
       }
       PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
@@ -199,10 +199,10 @@ namespace Bytescout.PDF
         copy.Set(StringLookup.Get("", 61978), entry.Clone());
       PdfDictionary2 metadata = dictionary[StringLookup.Get("", 61800)] as PdfDictionary2;
       if (metadata != null)
-        copy.Set(StringLookup.Get("", 61800), AnnotationMetadata.Copy(metadata));
+        copy.Set(StringLookup.Get("", 61800), AnnotationMetadata.CloneKeys(metadata));
       ScreenAnnotation annotation = new ScreenAnnotation(copy, document);
-      annotation.LinkPage(linkedPage, false);
-      annotation.LinkPage(page, true);
+      annotation.SetPage(linkedPage, false);
+      annotation.SetPage(page, true);
       annotation.OnMouseEnter = OnMouseEnter;
       annotation.OnMouseUp = OnMouseUp;
       annotation.OnMouseExit = OnMouseExit;
@@ -215,7 +215,7 @@ namespace Bytescout.PDF
       return annotation;
     }
 
-    internal override void AttachDocument(IDocumentAccessor document)
+    internal override void SetDocument(IDocumentAccessor document)
     {
       pageTree = document;
       if (onMouseEnterAction != null)
@@ -254,7 +254,7 @@ namespace Bytescout.PDF
         onPageVisibleAction.PropagateDocument(document);
     }
 
-    internal override void Initialize() { }
+    internal override void RefreshAppearance() { }
 
     private void LoadAdditionalAction(string key)
     {

@@ -1,0 +1,102 @@
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Bytescout.PDF;
+using Xunit;
+
+namespace PDF.Tests
+{
+	/// <summary>
+	/// Rules the jobs rest on: the cross-reference table of a saved file points at its objects, the
+	/// security handler's encryption round-trips and checks the user password, and stream data
+	/// (Flate, ASCII85, ASCIIHex, RunLength, LZW, JPEG 2000) decodes to its bytes.
+	/// </summary>
+	public class RuleTests
+	{
+		[Fact]
+		public void CrossReferenceOffsetsPointAtObjects()
+		{
+			Document document = new Document();
+			MemoryStream stream = new MemoryStream();
+			document.Save(stream);
+			string pdf = Encoding.ASCII.GetString(stream.ToArray());
+			MatchCollection entries = Regex.Matches(pdf.Substring(pdf.IndexOf("xref\n0 ")), @"(\d{10}) 00000 n");
+			Assert.Equal(2, entries.Count);
+			for (int i = 0; i < entries.Count; i++)
+			{
+				int offset = int.Parse(entries[i].Groups[1].Value);
+				Assert.StartsWith((i + 1) + " 0 obj", pdf.Substring(offset));
+			}
+		}
+
+		[Theory]
+		[InlineData(40, 1, 2)]
+		[InlineData(128, 2, 3)]
+		[InlineData(128, 4, 4)]
+		[InlineData(256, 5, 5)]
+		public void EncryptedStreamDecryptsWithTheUserPassword(int keyLength, int version, int revision)
+		{
+			byte[] documentId = Encoding.ASCII.GetBytes("0123456789abcdef");
+			SecurityHandler writer = new SecurityHandler();
+			writer.UserPassword = "user";
+			writer.OwnerPassword = "owner";
+			writer.Permissions = -4;
+			writer.SetEncryptionKey(documentId);
+			writer.KeyLength = keyLength;
+			writer.Version = version;
+			writer.Revision = revision;
+			writer.DeterministicIds = true;
+			writer.GenerateKeys();
+
+			byte[] data = Encoding.ASCII.GetBytes("BT /F1 12 Tf (Hello) Tj ET");
+			writer.ComputeObjectKey(7, 0, ToggleState.Content);
+			MemoryStream encrypted = new MemoryStream();
+			writer.EncryptStreamForObject(data, 0, data.Length, encrypted, ToggleState.Content);
+			Assert.NotEqual(data, encrypted.ToArray());
+
+			writer.ComputeObjectKey(7, 0, ToggleState.Content);
+			MemoryStream decrypted = new MemoryStream();
+			encrypted.Position = 0;
+			writer.DecryptStream(encrypted, (int)encrypted.Length, decrypted, ToggleState.Content);
+			Assert.Equal(data, decrypted.ToArray());
+
+			Assert.True(writer.TryAuthenticate("user"));
+			Assert.False(writer.TryAuthenticate("wrong"));
+		}
+
+		[Theory]
+		[InlineData("flate", "eJzzSM3JyVfwQCcBYQMIMQ==", "Hello Hello Hello Hello")]
+		[InlineData("ascii85", "ODdjVVJEXWksIkVibzgwfj4=", "Hello World!")]
+		[InlineData("asciihex", "NDg2NTZDNkM2Rj4=", "Hello")]
+		[InlineData("runlength", "BEhlbGxv/iGA", "Hello!!!")]
+		[InlineData("lzw", "gAtgUCIMDIUB", "-----A---B")]
+		public void EncodedStreamDecodes(string filter, string encoded, string expected)
+		{
+			MemoryStream data = new MemoryStream(System.Convert.FromBase64String(encoded));
+			MemoryStream decoded;
+			switch (filter)
+			{
+				case "flate": decoded = StreamHelper.DecompressToMemory(data, null); break;
+				case "ascii85": decoded = Ascii85Copier.CopyToMemory(data); break;
+				case "asciihex": decoded = AsciiHexCopier.CopyToMemory(data); break;
+				case "runlength": decoded = RunLengthDecodeHelper.DecodeRunLengthToMemory(data); break;
+				default: decoded = LzwDecodeHelper.DecodeLzwToMemory(data, null); break;
+			}
+			Assert.Equal(expected, Encoding.ASCII.GetString(decoded.ToArray()));
+		}
+
+		[Fact]
+		public void Jpeg2000ImageDecodesToItsPixels()
+		{
+			// A 16 x 8 grey gradient: each row one level (0, 36, 72 ... 255), losslessly coded.
+			const string jp2 = "AAAADGpQICANCocKAAAAFGZ0eXBqcDIgAAAAAGpwMiAAAAAtanAyaAAAABZpaGRyAAAACAAAABAAAQcHAAAAAAAPY29scgEAAAAAABEAAACwanAyY/9P/1EAKQAAAAAAEAAAAAgAAAAAAAAAAAAAABAAAAAIAAAAAAAAAAAAAQcBAf9SAAwAAAABAAMEBAAB/1wADUBASEhQSEhQSEhQ/2QAJQABQ3JlYXRlZCBieSBPcGVuSlBFRyB2ZXJzaW9uIDIuNS4w/5AACgAAAAAANQAB/5PH1AYJA3+n4AgCRUB/o+0HAAtBW6ePzV+h9QWAA4So1uLisi5uit//2Q==";
+			byte[] levels = { 0, 36, 72, 109, 145, 182, 218, 255 };
+			byte[] expected = new byte[128];
+			for (int i = 0; i < expected.Length; i++)
+				expected[i] = levels[i / 16];
+
+			MemoryStream image = DecodeHelper.DecodeToMemory(new MemoryStream(System.Convert.FromBase64String(jp2)));
+			Assert.Equal(expected, image.ToArray());
+		}
+	}
+}
