@@ -25,7 +25,7 @@ public class MainFormTests
 	{
 		using (var driver = new FormDriver())
 		{
-			driver.Choose(SymbologyType.DataMatrix);
+			driver.Choose(SymbologyType.PDF417);
 			driver.Type("SAVE ME 42");
 			string folder = Path.Combine(Path.GetTempPath(), "barcodegui-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
@@ -108,6 +108,47 @@ public class SettingsTests
 
 			Assert.Equal(new Size(minimal.Width * 2, minimal.Height * 2), driver.Preview.Size);
 			Assert.Equal("HELLO", FormDriver.Decode(driver.Preview));
+		}
+	}
+
+	[Fact]
+	public void SymbologyOptionFrameChangesTheOptionsAndThePreview()
+	{
+		using (var driver = new FormDriver())
+		{
+			driver.Choose(SymbologyType.PDF417);
+			driver.Type("OPTIONS");
+			var frame = driver.Get<Panel>("extraPropsPanel").Controls.OfType<ExtraPropsPDF417>().Single();
+			var levelCombo = frame.Controls.OfType<ComboBox>().First();
+			levelCombo.SelectedItem = PDF417ErrorCorrectionLevel.Level1;
+			Size before = driver.Preview.Size;
+
+			levelCombo.SelectedItem = PDF417ErrorCorrectionLevel.Level8;
+
+			Assert.Equal(PDF417ErrorCorrectionLevel.Level8, MainForm2.ExtraProps[SymbologyType.PDF417].PDF417ErrorCorrectionLevel);
+			Assert.True(driver.Preview.Width * driver.Preview.Height > before.Width * before.Height);
+			Assert.Equal("OPTIONS", FormDriver.Decode(driver.Preview));
+		}
+	}
+
+	[Fact]
+	public void SettingsAreKeptFromOneSessionToTheNext()
+	{
+		string value = "KEEP " + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+		using (var driver = new FormDriver())
+		{
+			driver.Choose(SymbologyType.Code93);
+			driver.Type(value);
+			driver.Get<NumericUpDown>("barHeightNumeric").Value = 77;
+			driver.Form.Close();
+		}
+
+		Assert.Equal(value, new SymbologyConfig("Code93").Value);
+		using (var driver = new FormDriver())
+		{
+			driver.Choose(SymbologyType.Code93);
+			Assert.Equal(value, driver.Get<TextBox>("valueTextBox").Text);
+			Assert.Equal(77, driver.Get<NumericUpDown>("barHeightNumeric").Value);
 		}
 	}
 

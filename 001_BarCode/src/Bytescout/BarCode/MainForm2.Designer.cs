@@ -514,15 +514,19 @@ namespace Bytescout.BarCode
 			this.extraPropsPanel.Dock = DockStyle.Fill;
 			optionsGroup.Controls.Add(this.extraPropsPanel);
 
-			// preview
+			// preview, at its real size (scrolls when larger than the window)
 			this.previewPanel = new PictureBox();
-			this.previewPanel.BackColor = SystemColors.Window;
-			this.previewPanel.BorderStyle = BorderStyle.Fixed3D;
-			this.previewPanel.Dock = DockStyle.Fill;
-			this.previewPanel.SizeMode = PictureBoxSizeMode.CenterImage;
+			this.previewPanel.Location = new Point(10, 10);
+			this.previewPanel.SizeMode = PictureBoxSizeMode.AutoSize;
+			Panel previewHost = new Panel();
+			previewHost.AutoScroll = true;
+			previewHost.BackColor = SystemColors.Window;
+			previewHost.BorderStyle = BorderStyle.Fixed3D;
+			previewHost.Dock = DockStyle.Fill;
+			previewHost.Controls.Add(this.previewPanel);
 
 			this.barcodeTab = new TabPage("Barcode");
-			this.barcodeTab.Controls.Add(this.previewPanel);
+			this.barcodeTab.Controls.Add(previewHost);
 			this.barcodeTab.Controls.Add(this.settingsPanel);
 
 			// code
