@@ -309,7 +309,7 @@ namespace Bytescout.Watermarking
 			int originalHeight = bitmap.Height;
 			float originalHResolution = bitmap.HorizontalResolution;
 			float originalVResolution = bitmap.VerticalResolution;
-			if (originalHResolution <= 0 || originalVResolution <= 0) originalHResolution = originalVResolution = 96; // libgdiplus gives GIF frames 0 dpi
+			if (originalHResolution <= 0 || originalVResolution <= 0) originalHResolution = originalVResolution = 96; // libgdiplus reads 0 dpi from GIF, JPEG, BMP and TIFF files
 			float ratio = 1.0f;
 			int newWidth = originalWidth;
 			int newHeight = originalHeight;
@@ -546,7 +546,7 @@ namespace Bytescout.Watermarking
 
 			float originalHResolution = bitmap.HorizontalResolution;
 			float originalVResolution = bitmap.VerticalResolution;
-			if (originalHResolution <= 0 || originalVResolution <= 0) originalHResolution = originalVResolution = 96; // libgdiplus gives GIF frames 0 dpi
+			if (originalHResolution <= 0 || originalVResolution <= 0) originalHResolution = originalVResolution = 96; // libgdiplus reads 0 dpi from GIF, JPEG, BMP and TIFF files
 
 			// texture overlays
 			if ((OutputOptions.Effects & Effects.TextureWeaveLight) == Effects.TextureWeaveLight &&

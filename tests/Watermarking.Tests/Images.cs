@@ -26,6 +26,43 @@ namespace Watermarking.Tests
 			return path;
 		}
 
+		// A JPEG as a camera writes it: an Exif block (APP1) right after the start marker, here
+		// holding one ImageDescription entry.
+		public string ExifJpeg(string name)
+		{
+			byte[] jpeg;
+			using (Bitmap b = new Bitmap(200, 100))
+			using (MemoryStream ms = new MemoryStream())
+			{
+				using (Graphics g = Graphics.FromImage(b))
+					g.Clear(Color.White);
+				b.Save(ms, ImageFormat.Jpeg);
+				jpeg = ms.ToArray();
+			}
+			byte[] text = System.Text.Encoding.ASCII.GetBytes("camera test\0");
+			MemoryStream tiff = new MemoryStream();
+			BinaryWriter w = new BinaryWriter(tiff);
+			w.Write(new byte[] { (byte)'I', (byte)'I', 42, 0 });
+			w.Write(8u);
+			w.Write((ushort)1);
+			w.Write((ushort)0x010E);
+			w.Write((ushort)2);
+			w.Write((uint)text.Length);
+			w.Write(26u);
+			w.Write(0u);
+			w.Write(text);
+			byte[] block = tiff.ToArray();
+			int length = 2 + 6 + block.Length;
+			using (FileStream f = new FileStream(File(name), FileMode.Create))
+			{
+				f.Write(jpeg, 0, 2);
+				f.Write(new byte[] { 0xFF, 0xE1, (byte)(length >> 8), (byte)length, (byte)'E', (byte)'x', (byte)'i', (byte)'f', 0, 0 }, 0, 10);
+				f.Write(block, 0, block.Length);
+				f.Write(jpeg, 2, jpeg.Length - 2);
+			}
+			return File(name);
+		}
+
 		public void Dispose() { try { Directory.Delete(Path, true); } catch (IOException) { } }
 	}
 

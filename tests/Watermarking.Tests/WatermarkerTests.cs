@@ -90,6 +90,7 @@ namespace Watermarking.Tests
 		[Theory]
 		[InlineData(ResizeType.Pixels, 133, 100)]
 		[InlineData(ResizeType.Percentage, 200, 150)]
+		[InlineData(ResizeType.Actual, 128, 96)] // 2 x 1 inches at 96 dpi
 		public void ResizeGivesTheSizeAskedInTheFormatAsked(ResizeType type, int width, int height)
 		{
 			using (TempDir dir = new TempDir())
@@ -104,6 +105,9 @@ namespace Watermarking.Tests
 				w.OutputOptions.ResizeHeightInPixels = 100;
 				w.OutputOptions.ResizeFitWithin = FitWithin.WidthAndHeight;
 				w.OutputOptions.ResizePercentage = 50;
+				w.OutputOptions.ResizeActualUnits = ActualSizeUnits.Inches;
+				w.OutputOptions.ResizeWidthInUnits = 2;
+				w.OutputOptions.ResizeHeightInUnits = 1;
 				w.Execute();
 				using (Image b = Image.FromFile(dir.File("out/in.jpg")))
 				{
@@ -231,6 +235,25 @@ namespace Watermarking.Tests
 			Assert.False(new SimpleText("").IsValid(out code));
 			Assert.False(string.IsNullOrEmpty(code));
 			Assert.True(new SimpleText("x").IsValid(out code));
+		}
+
+		[Fact]
+		public void CameraJpegWithExifIsWatermarked()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				string input = dir.ExifJpeg("camera.jpg");
+				using (Image image = Image.FromFile(input))
+					Assert.NotEmpty(image.PropertyItems);
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(input);
+				Exception error = null;
+				w.UserActionRequired += delegate (string fileName, Exception e, ref bool abort) { error = e; };
+				w.Execute();
+				Assert.Null(error);
+				using (Bitmap b = new Bitmap(dir.File("out/camera.jpg")))
+					Assert.True(Pixels.Reddish(b, new Rectangle(50, 20, 100, 60)) > 20);
+			}
 		}
 	}
 }

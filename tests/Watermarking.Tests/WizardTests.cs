@@ -1,43 +1,32 @@
 using System;
-using System.Collections;
+using System.Diagnostics;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
-using System.Windows.Forms;
-using Bytescout.Watermarking.GUI;
 using Xunit;
 
 namespace Watermarking.Tests
 {
-	// Drives the wizard's main form as a user would, under Xvfb. The program keeps its settings
-	// in Mono's registry under HOME, so each run gets a fresh HOME.
+	// The wizard runs in a child process (WizardDriver) under the same display, with a fresh
+	// HOME, since the program keeps its settings in Mono's registry there.
 	public class WizardTests
 	{
-		private const BindingFlags Member = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-
-		static WizardTests()
+		private static string RunWizard(TempDir dir, string arguments)
 		{
-			string home = Path.Combine(Path.GetTempPath(), "wmhome_" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(home);
-			Environment.SetEnvironmentVariable("HOME", home);
-			Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(MainForm).Assembly.Location));
-		}
-
-		private static T Get<T>(object owner, string field)
-		{
-			return (T)owner.GetType().GetField(field, Member).GetValue(owner);
-		}
-
-		[Fact]
-		public void WizardStartsUnregisteredWithEveryPreset()
-		{
-			using (MainForm form = new MainForm())
+			ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + new Uri(typeof(WizardDriver).Assembly.CodeBase).LocalPath + "\" " + arguments);
+			start.UseShellExecute = false;
+			start.RedirectStandardOutput = true;
+			start.RedirectStandardError = true;
+			start.EnvironmentVariables["HOME"] = Directory.CreateDirectory(dir.File("home")).FullName;
+			using (Process p = Process.Start(start))
 			{
-				Assert.EndsWith("(Unregistered Evaluation Version)", form.Text);
-				PageWatermarks page = Get<PageWatermarks>(form, "pageWatermarks");
-				Assert.Equal(22, page.presetList.Count);
-				Assert.All(page.presetList, p => Assert.NotNull(p.WatermarkObject));
+				System.Text.StringBuilder errors = new System.Text.StringBuilder();
+				p.ErrorDataReceived += delegate (object sender, DataReceivedEventArgs e) { errors.AppendLine(e.Data); };
+				p.BeginErrorReadLine();
+				string output = p.StandardOutput.ReadToEnd();
+				if (!p.WaitForExit(120000))
+					p.Kill();
+				Assert.True(p.ExitCode == 0, output + errors);
+				return output;
 			}
 		}
 
@@ -45,36 +34,52 @@ namespace Watermarking.Tests
 		public void BatchThroughTheWizardWritesWatermarkedFiles()
 		{
 			using (TempDir dir = new TempDir())
-			using (MainForm form = new MainForm())
 			{
 				Directory.CreateDirectory(dir.File("in/sub"));
 				Directory.CreateDirectory(dir.File("out"));
 				dir.Image("in/a.png");
 				dir.Image("in/sub/b.png");
-				Config config = (Config)typeof(MainForm).Assembly.GetType("Startup").GetField("AppConfig").GetValue(null);
-				config.ExploreOutputFolder = false;
-				form.Show();
-				Application.DoEvents();
-				Button next = Get<Button>(form, "btnext");
+				dir.Image("in/c.png");
+				File.WriteAllText(dir.File("out/c.jpg"), "old"); // asked about, and skipped
 
-				Get<PageInputFiles>(form, "pageFiles").AddFolder(dir.File("in"), true);
-				next.PerformClick();
-				ListBox presets = Get<PageWatermarks>(form, "pageWatermarks").lbPresets;
-				presets.SelectedIndex = 1; // Simple Text
-				Application.DoEvents();
-				next.PerformClick();
-				next.PerformClick();
-				PageOutputOptions output = Get<PageOutputOptions>(form, "pageOutputOptions");
-				output.tbOutputFolder.Text = dir.File("out");
-				next.PerformClick();
+				string output = RunWizard(dir, "\"" + dir.File("in") + "\" \"" + dir.File("out") + "\" 1"); // 1: Simple Text
 
+				Assert.Contains("(Unregistered Evaluation Version)", output);
+				Assert.Contains("presets: 22", output);
+				Assert.Contains("done", output);
+				string preview = output.Substring(output.IndexOf("preview: ") + 9).Split('\n')[0].Trim();
+				using (Bitmap b = new Bitmap(preview))
+					Assert.Equal(new Size(400, 300), b.Size);
+				File.Delete(preview);
+				Assert.Equal("old", File.ReadAllText(dir.File("out/c.jpg")));
+				File.Delete(dir.File("out/c.jpg"));
 				string[] files = Directory.GetFiles(dir.File("out"), "*", SearchOption.AllDirectories);
+				Array.Sort(files);
 				Assert.Equal(2, files.Length);
-				Assert.True(File.Exists(Path.Combine(dir.File("out/sub"), Path.GetFileName(files[1]))) || File.Exists(Path.Combine(dir.File("out/sub"), Path.GetFileName(files[0]))));
+				Assert.Equal(dir.File("out/sub"), Path.GetDirectoryName(files[1]));
 				foreach (string file in files)
+				{
+					Assert.Equal(".jpg", Path.GetExtension(file));
 					using (Bitmap b = new Bitmap(file))
-						Assert.True(Pixels.Reddish(b, new Rectangle(100, 60, 100, 80)) > 30, file + ": TRIAL mark");
-				form.Close();
+					{
+						Assert.Equal(System.Drawing.Imaging.ImageFormat.Jpeg.Guid, b.RawFormat.Guid);
+						Assert.Equal(new Size(200, 150), b.Size);
+						Assert.True(Pixels.Reddish(b, new Rectangle(75, 50, 50, 50)) > 10, file + ": TRIAL mark");
+					}
+				}
+			}
+		}
+
+		[Fact]
+		public void SavedWizardSettingsLoadBack()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				string output = RunWizard(dir, "settings \"" + dir.File("settings.xml") + "\"");
+				Assert.True(File.Exists(dir.File("settings.xml")), output);
+				Assert.Contains("text: saved text", output);
+				Assert.Contains("percent: 37", output);
+				Assert.Contains("quality: 55", output);
 			}
 		}
 	}

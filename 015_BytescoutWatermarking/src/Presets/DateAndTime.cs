@@ -186,16 +186,16 @@ namespace Bytescout.Watermarking.Presets
 			switch (Format)
 			{
 				case DateAndTimeFormat.ShortDate:
-					_annotation.Text = "%shortdate%";
+					_annotation.Text = "{{date}}";
 					break;
 				case DateAndTimeFormat.ShortDateWithTime:
-					_annotation.Text = "%shortdate% %shorttime%";
+					_annotation.Text = "{{date}} {{time}}";
 					break;
 				case DateAndTimeFormat.LongDate:
-					_annotation.Text = "%longdate%";
+					_annotation.Text = "{{datelong}}";
 					break;
 				case DateAndTimeFormat.LongDateWithTime:
-					_annotation.Text = "%longdate%, %shorttime%";
+					_annotation.Text = "{{datelong}}, {{time}}";
 					break;
 				default:
 					break;

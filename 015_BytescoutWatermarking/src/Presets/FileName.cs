@@ -177,19 +177,19 @@ namespace Bytescout.Watermarking.Presets
 			switch (Format)
 			{
 				case FileNameFormat.FilenameWithExtension:
-					_annotation.Text = "%filename%";
+					_annotation.Text = "{{filename}}";
 					break;
 				case FileNameFormat.FileNameWithoutExtension:
-					_annotation.Text = "%filename_noext%";
+					_annotation.Text = "{{filenamenoext}}";
 					break;
 				case FileNameFormat.FullPath:
-					_annotation.Text = "%fullname%";
+					_annotation.Text = "{{filepath}}";
 					break;
 				case FileNameFormat.Directory:
-					_annotation.Text = "%directory%";
+					_annotation.Text = "{{filedir}}";
 					break;
 				default:
-					_annotation.Text = "%filename%";
+					_annotation.Text = "{{filename}}";
 					break;
 			}
 

@@ -14,6 +14,8 @@ namespace Bytescout.Watermarking.GUI
 		private CustomBorderStyle borderStyle;
 		private WatermarkFont font = new WatermarkFont();
 		private bool ignoreFontSize;
+		// shown text; kept off the native window text, which cannot take every font name
+		private string displayText = "";
 
 		public FontControl()
 		{
@@ -61,7 +63,7 @@ namespace Bytescout.Watermarking.GUI
 		private void UpdateText()
 		{
 			string size = font.SizeType == FontSizeType.Points ? string.Format(" [{0:0.#} pt]", font.Size) : string.Format(" [{0:0.#}%]", font.Size);
-			Text = font.Name + (ignoreFontSize ? "" : size);
+			displayText = font.Name + (ignoreFontSize ? "" : size);
 			Invalidate();
 		}
 
@@ -70,7 +72,7 @@ namespace Bytescout.Watermarking.GUI
 			base.OnPaint(e);
 			using (Brush back = new SolidBrush(BackColor))
 				e.Graphics.FillRectangle(back, ClientRectangle);
-			TextRenderer.DrawText(e.Graphics, Text, base.Font, ClientRectangle, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+			TextRenderer.DrawText(e.Graphics, displayText, base.Font, ClientRectangle, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
 			ColorControl.DrawBorder(e.Graphics, ClientRectangle, BorderStyle);
 			if (Focused)
 				ControlPaint.DrawFocusRectangle(e.Graphics, new Rectangle(ClientRectangle.X + 2, ClientRectangle.Y + 2, ClientRectangle.Width - 4, ClientRectangle.Height - 4));

@@ -669,36 +669,36 @@ namespace Bytescout.Watermarking.GUI {
 								// Global and shared-settings values go into Startup.AppConfig;
 								// each value name is also the key in cfg.options, so it must be
 								// the key the config property reads.
-								restoreSingle<WatermarkingMode>(d, e, "mode", Startup.AppConfig);
-								restoreSingle<int>(d, e, "currentWatermarkTab", Startup.AppConfig);
-								restoreSingle<int[]>(d, e, "selectedPresets", Startup.AppConfig);
+								restoreSingle<WatermarkingMode>(d, e, "mode", Startup.AppConfig, "WatermarkingMode");
+								restoreSingle<int>(d, e, "currentWatermarkTab", Startup.AppConfig, "SelectedWatermark");
+								restoreSingle<int[]>(d, e, "selectedPresets", Startup.AppConfig, "CheckedWatermarks");
 								break;
 							// PlainText holds the shared defaults saved from Startup.AppConfig,
 							// not one preset; it is restored into AppConfig under the same names a
 							// preset uses.
 							case "PlainText":
-								restoreSingle<string>(d, e, "Text", Startup.AppConfig);
+								restoreSingle<string>(d, e, "Text", Startup.AppConfig, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", Startup.AppConfig);
 								restoreSingle<Color>(d, e, "TextColor", Startup.AppConfig);
-								restoreSingle<int>(d, e, "TextTransparency", Startup.AppConfig);
+								restoreSingle<int>(d, e, "TextTransparency", Startup.AppConfig, "TextFitsPageTransparency");
 								restoreSingle<int>(d, e, "LeftMargin", Startup.AppConfig);
 								restoreSingle<int>(d, e, "TopMargin", Startup.AppConfig);
 								restoreSingle<int>(d, e, "RightMargin", Startup.AppConfig);
 								restoreSingle<int>(d, e, "BottomMargin", Startup.AppConfig);
 								restoreSingle<bool>(d, e, "Antialiasing", Startup.AppConfig);
-								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForTextThatFitsPage", Startup.AppConfig);
+								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForTextThatFitsPage", Startup.AppConfig, "TextFitsPageDiagonalOrientation");
 								restoreSingle<Bytescout.Watermarking.Presets.TextRotation>(d, e, "VerticalTextRotation", Startup.AppConfig);
 								restoreSingle<TextAlignment>(d, e, "TextAlignment", Startup.AppConfig);
 								restoreSingle<int>(d, e, "FillRate", Startup.AppConfig);
-								restoreSingle<string>(d, e, "Filename", Startup.AppConfig);
+								restoreSingle<string>(d, e, "Filename", Startup.AppConfig, "StampImage");
 								restoreSingle<int>(d, e, "Transparency", Startup.AppConfig);
 								restoreSingle<WatermarkPlacement>(d, e, "Placement", Startup.AppConfig);
 								restoreSingle<int>(d, e, "ImageRotation", Startup.AppConfig);
-								restoreSingle<float>(d, e, "Scale", Startup.AppConfig);
+								restoreSingle<float>(d, e, "Scale", Startup.AppConfig, "ImageScale");
 								restoreSingle<int>(d, e, "ColorizeRed", Startup.AppConfig);
 								restoreSingle<int>(d, e, "ColorizeGreen", Startup.AppConfig);
 								restoreSingle<int>(d, e, "ColorizeBlue", Startup.AppConfig);
-								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForDiagonalsThatFit", Startup.AppConfig);
+								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForDiagonalsThatFit", Startup.AppConfig, "StampFitsPageDiagonalOrientation");
 								restoreSingle<Bytescout.Watermarking.Presets.WatermarkRotation>(d, e, "VerticalRotationDirection", Startup.AppConfig);
 								restoreSingle<Color>(d, e, "BackgroundColor", Startup.AppConfig);
 								restoreSingle<int>(d, e, "BackgroundTransparency", Startup.AppConfig);
@@ -988,19 +988,19 @@ namespace Bytescout.Watermarking.GUI {
 								restoreSingle<int>(d, e, "PaddingBetweenLogoAndText", p.Cfg);
 								break;
 							case "global_image_output":
-								restoreSingle<bool>(d, e, "useResize", Startup.AppConfig);
-								restoreSingle<ResizeType>(d, e, "resizeType", Startup.AppConfig);
-								restoreSingle<int>(d, e, "resizeWidth_Pixels", Startup.AppConfig);
-								restoreSingle<int>(d, e, "resizeHeight_Pixels", Startup.AppConfig);
-								restoreSingle<int>(d, e, "resizePercent", Startup.AppConfig);
-								restoreSingle<FitWithin>(d, e, "resizeFitWithin", Startup.AppConfig);
+								restoreSingle<bool>(d, e, "useResize", Startup.AppConfig, "UseResize");
+								restoreSingle<ResizeType>(d, e, "resizeType", Startup.AppConfig, "ResizeType");
+								restoreSingle<int>(d, e, "resizeWidth_Pixels", Startup.AppConfig, "ResizeWidthInPixels");
+								restoreSingle<int>(d, e, "resizeHeight_Pixels", Startup.AppConfig, "ResizeHeightInPixels");
+								restoreSingle<int>(d, e, "resizePercent", Startup.AppConfig, "ResizePercent");
+								restoreSingle<FitWithin>(d, e, "resizeFitWithin", Startup.AppConfig, "ResizeFitWithin");
 								restoreSingle<bool>(d, e, "DontEnlargeSmallImages", Startup.AppConfig);
-								restoreSingle<ActualSizeUnits>(d, e, "resizeActualUnits", Startup.AppConfig);
-								restoreSingle<float>(d, e, "resizeWidth_Units", Startup.AppConfig);
-								restoreSingle<float>(d, e, "resizeHeight_Units", Startup.AppConfig);
-								restoreSingle<bool>(d, e, "overrideResolution", Startup.AppConfig);
-								restoreSingle<int>(d, e, "resolutionHorizontal", Startup.AppConfig);
-								restoreSingle<int>(d, e, "resolutionVertical", Startup.AppConfig);
+								restoreSingle<ActualSizeUnits>(d, e, "resizeActualUnits", Startup.AppConfig, "ResizeActualUnits");
+								restoreSingle<float>(d, e, "resizeWidth_Units", Startup.AppConfig, "ResizeWidthInUnits");
+								restoreSingle<float>(d, e, "resizeHeight_Units", Startup.AppConfig, "ResizeHeightInUnits");
+								restoreSingle<bool>(d, e, "overrideResolution", Startup.AppConfig, "OverrideResolution");
+								restoreSingle<int>(d, e, "resolutionHorizontal", Startup.AppConfig, "HorizontalResolution");
+								restoreSingle<int>(d, e, "resolutionVertical", Startup.AppConfig, "VerticalResolution");
 								restoreSingle<bool>(d, e, "UseEffects", Startup.AppConfig);
 								restoreSingle<Effects>(d, e, "Effects", Startup.AppConfig);
 								restoreSingle<bool>(d, e, "RemoveExif", Startup.AppConfig);
@@ -1048,7 +1048,7 @@ namespace Bytescout.Watermarking.GUI {
 		/// leaves the option as it is, and a value that FromStr cannot convert to T is dropped
 		/// without notice, so one bad entry never stops the rest of the load.
 		/// </summary>
-		private void restoreSingle<T>(XmlDocument doc, XmlElement e, string prop, Config cfg)
+		private void restoreSingle<T>(XmlDocument doc, XmlElement e, string prop, Config cfg, string key = null)
 		{
 			// prop is put into the XPath as it stands; every caller passes a fixed name without
 			// quotes, which keeps the expression well formed.
@@ -1057,7 +1057,7 @@ namespace Bytescout.Watermarking.GUI {
 			try {
 				// T must be the type the config expects for this key, because the converted value
 				// is stored as object without a check.
-				cfg.options[prop] = (object)Utils.FromStr<T>(n.InnerText);
+				cfg.options[key ?? prop] = (object)Utils.FromStr<T>(n.InnerText); // key: the config name where it differs from the file's
 			} catch {}
 		}
 

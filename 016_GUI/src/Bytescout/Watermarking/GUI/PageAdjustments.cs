@@ -40,6 +40,8 @@ namespace Bytescout.Watermarking.GUI
 		private CheckBox[] chkExif;
 		private TextBox[] txtExif;
 		private bool updating;
+		private int pendingEffect = -1;
+		private bool pendingChecked;
 
 		public PageAdjustments()
 		{
@@ -154,7 +156,7 @@ namespace Bytescout.Watermarking.GUI
 
 			Effects effects = Effects.None;
 			for (int i = 0; i < EffectValues.Length; i++)
-				if (lstEffects.GetItemChecked(i))
+				if (i == pendingEffect ? pendingChecked : lstEffects.GetItemChecked(i))
 					effects |= EffectValues[i];
 			cfg.UseEffects = o.UseEffects = chkEffects.Checked;
 			cfg.Effects = o.Effects = effects;
@@ -176,8 +178,11 @@ namespace Bytescout.Watermarking.GUI
 
 		private void lstEffects_ItemCheck(object sender, ItemCheckEventArgs e)
 		{
-			// the checked state changes after this event: read it once the list has it
-			BeginInvoke(new EventHandler(Changed), sender, EventArgs.Empty);
+			// the list takes the new state only after this event
+			pendingEffect = e.Index;
+			pendingChecked = e.NewValue == CheckState.Checked;
+			Changed(sender, e);
+			pendingEffect = -1;
 		}
 
 		private static NumericUpDown NewNumber(int x, int y, int max)

@@ -83,10 +83,10 @@ namespace Bytescout.Watermarking.GUI
             this.config = defaultTemplate;
             this.InitializeComponent();
             Startup.Translator.LocalizeForm(this);
-            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.1", "Filename as text"));
-            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.2", "Filename part (after '-')"));
-            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.3", "Filename part (before '-')"));
-            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.4", "Custom filename replacement"));
+            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.1", Constants.FileNameWithExtension));
+            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.2", Constants.FileNameWithoutExtension));
+            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.3", Constants.FullPath));
+            this.comboFileNameFormat.Items.Add(Startup.Translator.GetString("FileNameFormat.4", Constants.Directory));
             this.comboAlignment.Items.Add(Startup.Translator.GetString("QS.TextAlignment.1", "Left"));
             this.comboAlignment.Items.Add(Startup.Translator.GetString("QS.TextAlignment.2", "Center"));
             this.comboAlignment.Items.Add(Startup.Translator.GetString("QS.TextAlignment.3", "Right"));
