@@ -11,8 +11,8 @@ namespace PDFCore
     /// <summary>
     /// Standard security handler of encrypted files: the file key is made from the password
     /// (user password, or owner password) and the /Encrypt dictionary (revisions 2 to 4 with RC4 or
-    /// AES-128, revisions 5 and 6 with AES-256); streams and the strings of plain objects are
-    /// decrypted as they are read.
+    /// AES-128, revisions 5 and 6 with AES-256); streams and strings are decrypted as they are read
+    /// (strings are handed on as hex strings).
     /// </summary>
     internal partial class PDFDocument
     {
@@ -28,6 +28,16 @@ namespace PDFCore
         private bool encryptMetadata = true;
         private int encryptionRevision;
         private int encryptObjectId = -1;
+        private long permissions;
+
+        /// <summary>
+        /// Whether the permissions of an encrypted document allow copying text and graphics
+        /// (bit 5 of /P); always true for documents that are not encrypted.
+        /// </summary>
+        public bool CanCopy
+        {
+            get { return !Encrypted || (permissions & 16L) == 16L; }
+        }
 
         /// <summary>
         /// Set when the file is encrypted and the password given opens it.
@@ -37,8 +47,29 @@ namespace PDFCore
             get { return encryptionKey != null; }
         }
 
+        /// <summary>
+        /// An encrypted document whose content is not open (no password matched); the
+        /// constructor refuses such a document with InvalidPasswordException.
+        /// </summary>
+        public bool IsPasswordProtected
+        {
+            get { return Encrypted && encryptionKey == null; }
+        }
+
+        public bool PasswordRejected
+        {
+            get { return IsPasswordProtected && UserPasswords.Count > 0; }
+        }
+
+        /// <summary>
+        /// The passwords given to open the document.
+        /// </summary>
+        public List<string> UserPasswords = new List<string>();
+
         private void InitEncryption(string password)
         {
+            if (!string.IsNullOrEmpty(password))
+                UserPasswords.Add(password);
             string encrypt = trailer["/Encrypt"];
             encryptObjectId = PDFUtils.getObjectID(encrypt);
             PDFDictionary e = getDictionaryFromString(encrypt);
@@ -61,6 +92,7 @@ namespace PDFCore
             byte[] o = StringBytes(e["/O"]);
             byte[] u = StringBytes(e["/U"]);
             int p = (int)long.Parse(getObjectAsStringFromString(e["/P"]).Trim(), CultureInfo.InvariantCulture);
+            permissions = p;
             byte[] id = new byte[0];
             if (trailer["/ID"] != null)
             {
@@ -73,7 +105,7 @@ namespace PDFCore
             {
                 encryptionKey = AuthenticateAes256(pw, o, u, StringBytes(e["/OE"]), StringBytes(e["/UE"]));
                 if (encryptionKey == null)
-                    throw new PDFException("Invalid password.");
+                    throw new InvalidPasswordException("The password is invalid or missing.");
                 return;
             }
             pw = Encoding.GetEncoding(28591).GetBytes(password ?? "");
@@ -86,7 +118,7 @@ namespace PDFCore
             byte[] user = UserPasswordFromOwner(pw, o, length);
             key = FileKey(user, o, p, id, length);
             if (!CheckUserKey(key, u, id))
-                throw new PDFException("Invalid password.");
+                throw new InvalidPasswordException("The password is invalid or missing.");
             encryptionKey = key;
         }
 

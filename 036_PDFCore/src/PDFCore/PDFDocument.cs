@@ -78,7 +78,7 @@ namespace PDFCore
                 image = Image.FromStream(docstream);
                 int frames = image.GetFrameCount(FrameDimension.Page);
                 for (int i = 0; i < frames; i++)
-                    Pages.Add(new PDFPage(this));
+                    Pages.Add(new PDFPage(i, this));
                 return;
             }
             ReadFooter();
@@ -88,6 +88,26 @@ namespace PDFCore
                 InitEncryption(password);
             ReadPages();
             ReadImageObjects();
+        }
+
+        /// <summary>
+        /// The trailer entries (/Root, /Info, /Encrypt, /ID...), newest section first.
+        /// </summary>
+        internal PDFDictionary Trailer
+        {
+            get { return trailer; }
+        }
+
+        /// <summary>
+        /// The /Title of the document information dictionary, "" when there is none.
+        /// </summary>
+        public string Title
+        {
+            get
+            {
+                PDFDictionary info = trailer == null ? null : getDictionaryFromString(trailer["/Info"]);
+                return info == null ? string.Empty : StringReader(info["/Title"]) ?? string.Empty;
+            }
         }
 
         public int ObjectCount
@@ -267,7 +287,7 @@ namespace PDFCore
             docstream.Seek(0, SeekOrigin.Begin);
             docstream.Read(data, 0, data.Length);
             string text = Encoding.GetEncoding(28591).GetString(data);
-            string root = null, info = null, encrypt = null, id = null;
+            string root = null;
             List<int> xrefStreams = new List<int>();
             int position = 0;
             while ((position = text.IndexOf("obj", position, StringComparison.Ordinal)) > -1)
@@ -323,15 +343,12 @@ namespace PDFCore
                 if (root != null)
                     trailerDictionary.Add("/Root", root);
             }
-            info = trailerDictionary["/Info"];
-            encrypt = trailerDictionary["/Encrypt"];
-            id = trailerDictionary["/ID"];
             table.Trailer = trailerDictionary;
             if (table.Trailer["/Size"] == null)
                 table.Trailer.Add("/Size", objectCount.ToString(CultureInfo.InvariantCulture));
             xrefs.Add(table);
             if (xrefs[0].XRefs.Count == 0)
-                throw new PDFException("Damaged PDF document: no objects found.");
+                throw new DocumentParseException("Damaged PDF document: no objects found.");
         }
 
         private PDFDictionary GetTrailerEntries()
@@ -427,7 +444,7 @@ namespace PDFCore
         {
             PDFDictionary catalog = getDictionaryFromString(trailer["/Root"]);
             if (catalog == null || catalog["/Pages"] == null)
-                throw new PDFException("Damaged PDF document: can not read pages information.");
+                throw new DocumentParseException("Damaged PDF document: can not read pages information.");
             int root = PDFUtils.getObjectID(catalog["/Pages"]);
             PDFDictionary pages = getDictionaryFromID(root);
             if (pages["/Rotate"] != null)
@@ -536,7 +553,6 @@ namespace PDFCore
         /// </summary>
         private byte[] ReadStreamData(int offset, PDFDictionary dict, int id)
         {
-            int end = (int)docstream.Position;
             if (!HasStreamKeyword())
                 return null;
             int length = findLength(dict);
@@ -732,7 +748,10 @@ namespace PDFCore
                     docstream.Seek(-2, SeekOrigin.Current);
                     if (next == '<')
                     {
-                        dictionary = new PDFDictionary(ReadBrackets());
+                        string dictionaryText = ReadBrackets();
+                        dictionary = new PDFDictionary(DecryptStringsIn(dictionaryText, objectNumber));
+                        if (encryptionKey != null && dictionary.IsType("/XRef"))
+                            dictionary = new PDFDictionary(dictionaryText);
                         return null;
                     }
                     docstream.Seek(1, SeekOrigin.Current);
@@ -1038,9 +1057,11 @@ namespace PDFCore
                         if (!resolvedBase.StartsWith("/Device"))
                             resolvedBase = "/DeviceRGB";
                         int components = resolvedBase == "/DeviceCMYK" ? 4 : resolvedBase == "/DeviceRGB" ? 3 : 1;
-                        string[] hiTokens = PDFUtils.SplitStringIntoTokens(afterBase);
-                        int hival = hiTokens.Length > 0 ? PDFUtils.IntParseFast(hiTokens[0]) : 0;
-                        string lookup = afterBase.Substring(hiTokens.Length > 0 ? hiTokens[0].Length : 0).Trim();
+                        int digits = 0;
+                        while (digits < afterBase.Length && char.IsDigit(afterBase[digits]))
+                            digits++;
+                        int hival = PDFUtils.IntParseFast(afterBase);
+                        string lookup = afterBase.Substring(digits).Trim();
                         byte[] palette = ReadLookup(lookup);
                         byte[] exact = new byte[(hival + 1) * components];
                         Array.Copy(palette, exact, Math.Min(palette.Length, exact.Length));

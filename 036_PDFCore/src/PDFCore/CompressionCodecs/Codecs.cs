@@ -304,9 +304,8 @@ namespace PDFCore.CompressionCodecs
                 tiff.WriteDirectory();
                 tiff.Flush();
             }
-            ms.Position = 0;
             byte[] result = new byte[rowBytes * rows];
-            using (Tiff tiff = Tiff.ClientOpen("ccitt", "r", ms, new TiffStream()))
+            using (Tiff tiff = Tiff.ClientOpen("ccitt", "r", new MemoryStream(ms.ToArray()), new TiffStream()))
             {
                 byte[] line = new byte[tiff.ScanlineSize()];
                 for (int row = 0; row < rows; row++)
@@ -339,8 +338,7 @@ namespace PDFCore.CompressionCodecs
                 tiff.WriteDirectory();
                 tiff.Flush();
             }
-            ms.Position = 0;
-            using (Tiff tiff = Tiff.ClientOpen("ccitt", "r", ms, new TiffStream()))
+            using (Tiff tiff = Tiff.ClientOpen("ccitt", "r", new MemoryStream(ms.ToArray()), new TiffStream()))
             {
                 int size = (int)tiff.RawStripSize(0);
                 byte[] raw = new byte[size];

@@ -2576,7 +2576,8 @@ namespace PDFCore.Converter
                 }
             }
 
-            return null;
+            // not installed under this name: the system's substitute for it (fontconfig's on Mono), if any
+            try { return new FontFamily(font); } catch (ArgumentException) { return null; }
         }
 
         /// <summary>
@@ -2936,6 +2937,8 @@ namespace PDFCore.Converter
                     // upscaled images are drawn with nearest neighbour interpolation,
                     // except when rendering for OCR
                     bool usedrawimage = RenderingPurpose != RenderingPurpose.OCR && ((cp[1].X - cp[0].X - tmpimg.Width > 1) || (cp[3].Y - cp[1].Y - tmpimg.Height > 1));
+                    // GDI+ refuses a flat parallelogram with an exception; libgdiplus aborts the process instead
+                    if ((cp[1].X - cp[0].X) * (cp[3].Y - cp[0].Y) == (cp[1].Y - cp[0].Y) * (cp[3].X - cp[0].X)) throw new ArgumentException("empty image area");
                     if (usedrawimage)
                     {
                         InterpolationMode im = g.InterpolationMode;
@@ -3058,7 +3061,7 @@ namespace PDFCore.Converter
                 }
                 else if (current.Font.BaseFontName.IndexOf("Myriad") > -1)
                 {
-                    ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial") ?? FontFamily.GenericSansSerif;
+                    ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial");
                     fontoverlap = fontoverlap * 0.75d;
                 }
             }
@@ -3107,7 +3110,7 @@ namespace PDFCore.Converter
                     }
                     else if (PDFCore.Utils.PDFUtils.FastIndexOf(lowerb, "helvetica") > -1)
                     {
-                        ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial") ?? FontFamily.GenericSansSerif;
+                        ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial");
                     }
                     else if (PDFCore.Utils.PDFUtils.FastIndexOf(lowerb, "times") > -1)
                     {
@@ -3314,7 +3317,7 @@ namespace PDFCore.Converter
                         }
                         else
                         {
-                            ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial") ?? FontFamily.GenericSansSerif;
+                            ffm = this.findInstalledFont(this.fontcache.installedfonts.Families, "arial");
                         }
                     }
 

@@ -478,7 +478,7 @@ namespace PDFCore.Utils
 
         internal static string RemoveDoubleSpaces(string s)
         {
-            return ShrinkContinuousSpacesAndNewLines(s);
+            return ShrinkContinuousSpaces(s);
         }
 
         /// <summary>
@@ -882,30 +882,35 @@ namespace PDFCore.Utils
         }
 
         /// <summary>
-        /// Adds a piece of text to the output: a line break or a space before it as the layout
-        /// asks, joining a word hyphenated at the end of the previous line when asked.
+        /// Adds a piece of text to the output. A new line (newLine, or newRow for a layout row)
+        /// starts with a line break, or with a space when it continues the paragraph; a word
+        /// hyphenated at the end of the previous line is joined when autoRemoveHyphens is set.
+        /// Otherwise a space is put before the text when addSpace is set.
         /// </summary>
         internal static void OutputTextAddElement(ref StringBuilder result, string text, bool sameParagraph, bool autoRemoveHyphens, string punctuationMarks, bool newLine, bool addSpace)
         {
-            OutputTextAddElement(ref result, text, sameParagraph, autoRemoveHyphens, true, punctuationMarks, newLine, addSpace);
+            OutputTextAddElement(ref result, text, sameParagraph, autoRemoveHyphens, false, punctuationMarks, newLine, addSpace);
         }
 
-        internal static void OutputTextAddElement(ref StringBuilder result, string text, bool sameParagraph, bool autoRemoveHyphens, bool joinWords, string punctuationMarks, bool newLine, bool addSpace)
+        internal static void OutputTextAddElement(ref StringBuilder result, string text, bool sameParagraph, bool autoRemoveHyphens, bool newRow, string punctuationMarks, bool newLine, bool addSpace)
         {
             if (result.Length > 0)
             {
-                if (newLine && !sameParagraph)
-                {
-                    if (!result.EndsWithCRLF())
-                        result.Append("\r\n");
-                }
-                else if (newLine || sameParagraph)
+                if (newLine || newRow)
                 {
                     int hyphen = FindIndexOfTrailingHyphen(result);
-                    if (autoRemoveHyphens && joinWords && hyphen > 0 && IsValidCharForWord(result[hyphen - 1], punctuationMarks))
+                    if (autoRemoveHyphens && hyphen > 0 && IsValidCharForWord(result[hyphen - 1], punctuationMarks))
+                    {
                         result.Length = hyphen;
-                    else if (!EndsWith(result, ' '))
-                        result.Append(' ');
+                        text = text.TrimStart();
+                    }
+                    else if (sameParagraph)
+                    {
+                        if (!EndsWith(result, ' '))
+                            result.Append(' ');
+                    }
+                    else if (!result.EndsWithCRLF())
+                        result.Append("\r\n");
                 }
                 else if (addSpace && !EndsWith(result, ' '))
                     result.Append(' ');
@@ -953,7 +958,7 @@ namespace PDFCore.Utils
         internal static string PrepareFileName(string s)
         {
             if (string.IsNullOrEmpty(s))
-                return "document";
+                return string.Empty;
             foreach (char c in Path.GetInvalidFileNameChars())
                 s = s.Replace(c, '_');
             return s;

@@ -1,0 +1,124 @@
+using System;
+using System.Drawing;
+using System.IO;
+using PDFCore.Converter;
+using PDFCore.Utils;
+using Xunit;
+
+namespace PDFCore.Tests
+{
+    /// <summary>
+    /// One test a job, through the converters the engine's callers use, on PDFs made by
+    /// Ghostscript (Data/) or written by TestPdf.
+    /// </summary>
+    public class JobTests
+    {
+        private static PDFDocument OpenData(string name, string password = "")
+        {
+            return new PDFDocument(new MemoryStream(File.ReadAllBytes(Path.Combine("Data", name))), password);
+        }
+
+        [Fact]
+        public void ExtractsTextOfAPdfMadeElsewhere()
+        {
+            PDFDocument doc = OpenData("ghostscript.pdf");
+            Assert.Equal(2, doc.Pages.Count);
+            string[] lines = PDFTextConverter.getTextPage(doc.Pages[0].Id, doc).Parse().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal("Invoice 2024", lines[0].Trim());
+            Assert.Equal("Total amount: 42.50 EUR", lines[1].Trim());
+            Assert.Contains("Second page text", PDFTextConverter.getTextPage(doc.Pages[1].Id, doc).Parse());
+        }
+
+        [Fact]
+        public void RendersPageWithTextAndShapes()
+        {
+            PDFDocument doc = OpenData("ghostscript.pdf");
+            byte[] png = PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse();
+            using (Bitmap bmp = new Bitmap(new MemoryStream(png)))
+            {
+                // The page is 300 x 200 pt; the text sits at y 140 (from the bottom), the blue
+                // rectangle at x 200..260, y 20..60.
+                double sx = bmp.Width / 300.0, sy = bmp.Height / 200.0;
+                Assert.True(CountDark(bmp, (int)(20 * sx), (int)(40 * sy), (int)(130 * sx), (int)(60 * sy)) > 100);
+                Assert.Equal(0, CountDark(bmp, (int)(20 * sx), (int)(160 * sy), (int)(180 * sx), (int)(195 * sy)));
+                Color blue = bmp.GetPixel((int)(230 * sx), (int)(160 * sy));
+                Assert.True(blue.B > 200 && blue.R < 50 && blue.G < 50);
+            }
+        }
+
+        private static int CountDark(Bitmap bmp, int x0, int y0, int x1, int y1)
+        {
+            int n = 0;
+            for (int y = y0; y < y1; y++)
+                for (int x = x0; x < x1; x++)
+                {
+                    Color c = bmp.GetPixel(x, y);
+                    if (c.A > 128 && c.R < 100 && c.G < 100 && c.B < 100)
+                        n++;
+                }
+            return n;
+        }
+
+        [Fact]
+        public void ConvertsPageToHtml()
+        {
+            PDFDocument doc = OpenData("ghostscript.pdf");
+            Assert.Contains("Invoice 2024", PDFHTMLConverter.getHTMLPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+            Assert.Contains("Total amount: 42.50 EUR", PDFCSSConverter.getCSSPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+            Assert.Contains("Invoice 2024", PDFWordHTMLConverter.getWordHTMLPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+        }
+
+        [Fact]
+        public void SearchFindsTextWithItsBounds()
+        {
+            PDFDocument doc = OpenData("ghostscript.pdf");
+            PDFTextConverter converter = PDFTextConverter.getTextPage(doc.Pages[0].Id, doc);
+            SearchResult found = converter.FindNew("Total", true, false);
+            Assert.NotNull(found);
+            Assert.Equal("Total", found.FoundText);
+            // "Total" is set in 12 pt Helvetica at x 20, baseline 110.
+            Assert.InRange(found.Left, 18, 22);
+            Assert.InRange(found.Right, 45, 55);
+            Assert.InRange(found.Bottom, 100, 125);
+            Assert.Null(converter.FindNext(true));
+            Assert.Null(converter.FindNew("missing", true, false));
+        }
+
+        [Fact]
+        public void OpensEncryptedDocumentWithUserOrOwnerPassword()
+        {
+            foreach (string password in new[] { "secret", "owner" })
+            {
+                PDFDocument doc = OpenData("encrypted.pdf", password);
+                Assert.Contains("Invoice 2024", PDFTextConverter.getTextPage(doc.Pages[0].Id, doc).Parse());
+                PDFDictionary info = doc.getDictionaryFromString(doc.Trailer["/Info"]);
+                Assert.Contains("Ghostscript", doc.StringReader(info["/Producer"]));
+                Assert.True(doc.CanCopy);
+            }
+            Assert.Throws<InvalidPasswordException>(() => OpenData("encrypted.pdf", "wrong"));
+            Assert.Throws<InvalidPasswordException>(() => OpenData("encrypted.pdf"));
+        }
+
+        [Fact]
+        public void OptimizerReplacesUnusedImagesAndOutputReopens()
+        {
+            TestPdf pdf = TestPdf.WithPages(false, "q 10 0 0 10 50 50 cm /Im1 Do Q BT /F1 12 Tf 20 20 Td (Kept text) Tj ET");
+            int used = pdf.AddStream("<</Type/XObject/Subtype/Image/Width 2/Height 1/ColorSpace/DeviceGray/BitsPerComponent 8>>", new byte[] { 0, 255 });
+            pdf.AddStream("<</Type/XObject/Subtype/Image/Width 2/Height 1/ColorSpace/DeviceGray/BitsPerComponent 8>>", new byte[] { 9, 9 });
+            pdf.SetPageResources(0, "<</Font<</F1 3 0 R>>/XObject<</Im1 " + used + " 0 R>>>>");
+            PDFDocument doc = TestPdf.Open(pdf.Build());
+            Assert.Equal(2, doc.PDFImageObjects.Count);
+
+            PDFOptimizer optimizer = new PDFOptimizer(doc);
+            optimizer.Optimize();
+            MemoryStream output = new MemoryStream();
+            optimizer.SaveOptimizedDocumentToStream(output);
+
+            // The unused image is replaced by a small dummy image; the used one stays.
+            PDFDocument optimized = new PDFDocument(new MemoryStream(output.ToArray()));
+            Assert.Equal(2, optimized.findWidth(optimized.getObjectFromID(used).Dictionary));
+            Assert.Equal(5, optimized.findWidth(optimized.getObjectFromID(used + 1).Dictionary));
+            Assert.Contains("Kept text", PDFTextConverter.getTextPage(optimized.Pages[0].Id, optimized).Parse());
+        }
+    }
+}
