@@ -43,6 +43,18 @@ namespace PDF2XLAutoconverter
         {
             Debug.AutoFlush = true;
 
+            if (PdfFilename == string.Empty)
+            {
+                Form?.Invoke(new MethodInvoker(() => { Form?.SetStep("Missing input file"); }));
+                return (int)ExitCode.ParamError;
+            }
+
+            if (OutFilename == string.Empty)
+            {
+                Form?.Invoke(new MethodInvoker(() => { Form?.SetStep("Missing output file"); }));
+                return (int)ExitCode.ParamError;
+            }
+
             bool scanned = false;
             Pdf2Stream.GetPdfInfo(PdfFilename, Password, out PageCount, out scanned);
 
@@ -74,19 +86,6 @@ namespace PDF2XLAutoconverter
                 }).Start();
 
                 Thread.Sleep(500);
-            }
-
-            // The filename checks come after GetPdfInfo, which already used the name.
-            if (PdfFilename == string.Empty)
-            {
-                Form?.Invoke(new MethodInvoker(() => { Form?.SetStep("Missing input file"); }));
-                return (int)ExitCode.ParamError;
-            }
-
-            if (OutFilename == string.Empty)
-            {
-                Form?.Invoke(new MethodInvoker(() => { Form?.SetStep("Missing output file"); }));
-                return (int)ExitCode.ParamError;
             }
 
             ExitCode code = ExitCode.Success;

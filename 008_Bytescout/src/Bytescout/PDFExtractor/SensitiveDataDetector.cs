@@ -129,7 +129,7 @@ namespace Bytescout.PDFExtractor
         {
             get
             {
-                return ((BaseExtractor)m_TextExtractor).apiState.GetLicenseInfo();
+                return ((BaseExtractor)m_TextExtractor).licenseManager.GetLicenseInfo();
             }
         }
 
@@ -687,7 +687,7 @@ namespace Bytescout.PDFExtractor
 
             SensitiveDataDetectionResults results = new SensitiveDataDetectionResults
             {
-                FileName = m_TextExtractor.m_Document.Source,
+                FileName = m_TextExtractor.Document.filename,
                 NumberOfPagesInDocument = pageCount,
                 NumberOfProcessedPages = (endPage - startPage) + 1
             };
@@ -775,7 +775,7 @@ namespace Bytescout.PDFExtractor
                             // hide detected text for Trial version so its real value 
                             // cannot be used after application restart
                             if (detectedItem.Text.Length > 0
-                                && !((BaseExtractor)this.m_TextExtractor).apiState.isRegistered
+                                && !((BaseExtractor)this.m_TextExtractor).licenseManager.IsRegistered
                                 && rnd.Next(100) < 30)
                             {
                                 const string dot = "...";
@@ -794,8 +794,8 @@ namespace Bytescout.PDFExtractor
                 percentOfSensitiveDataByPage.Add(pageDataItemsCount > 0 ? Math.Round((double)pageDetectedDataItemsCount/pageDataItemsCount*100, 2) : 0);
             }
 
-            ((BaseExtractor)this.m_TextExtractor).apiState.SetRemainingPagesCounter((endPage - startPage) + 1);
-            ((BaseExtractor)this.m_TextExtractor).apiState.SetRemainingMillisecondsCounter(0);
+            ((BaseExtractor)this.m_TextExtractor).licenseManager.SetRemainingPagesCounter((endPage - startPage) + 1);
+            ((BaseExtractor)this.m_TextExtractor).licenseManager.SetRemainingMillisecondsCounter(0);
 
             results.DetectedItems = detectedItems.ToArray();
             results.PercentOfSensitiveDataByPage = percentOfSensitiveDataByPage.ToArray();

@@ -11,7 +11,7 @@ namespace Bytescout.PDFExtractor
     /// <summary>
     /// Decides whether objects only partly inside the extraction area are included or skipped.
     /// </summary>
-    enum ExtractionAreaTreatmentMode
+    public enum ExtractionAreaUsageMode
     {
         UseAllIntersectingObjects,
         UseObjectsCompetelyInsideAreaOnly
@@ -21,7 +21,7 @@ namespace Bytescout.PDFExtractor
     /// Disposable, so callers should wrap it in using or call Dispose when finished with it.
     /// </summary>
     [ComVisible(false)]
-    interface IBaseExtractor : IDisposable
+    public interface IBaseExtractor : IDisposable
     {
         event EventHandler PasswordRequired;
 
@@ -51,12 +51,15 @@ namespace Bytescout.PDFExtractor
 
         PDFContentType ContentType { get; }
 
+#if OLD_EXTRACTOR_INTERFACE
         int EmbeddedFileCount { get; }
+#endif
 
         bool IsEncrypted();
 
         bool CheckPermissions { get; set; }
 
+#if OLD_EXTRACTOR_INTERFACE
         /// <summary>
         /// Hidden from COM; COM clients use the four-float overload instead.
         /// </summary>
@@ -67,14 +70,29 @@ namespace Bytescout.PDFExtractor
 
         void ResetExtractionArea();
 
-        ExtractionAreaTreatmentMode ExtractionAreaUsageMode { get; set; }
+        ExtractionAreaUsageMode ExtractionAreaUsageMode { get; set; }
+#endif
+
+        ComHelpers ComHelpers { get; }
+
+        event BaseExtractor.ProgressEventHandler ProgressChanged;
+
+        PageDataCaching PageDataCaching { get; set; }
+
+        int GetPageRotationAngle(int pageIndex);
+
+        [ComVisible(false)]
+        RectangleF GetPageRectangle(int pageIndex);
+
+        [ComVisible(false)]
+        RectangleF GetPageRectangle(int pageIndex, bool ignoreCropBox);
     }
 
     /// <summary>
     /// Does not extend IBaseExtractor or IDisposable; DisposePage is its only release hook, and it
     /// works one page index at a time.
     /// </summary>
-    interface IBaseTextExtractor
+    public interface IBaseTextExtractor
     {
         double XCoordinateToleranceFactor { get; set; }
 
@@ -128,7 +146,7 @@ namespace Bytescout.PDFExtractor
     /// A separate PDFContentType with the same members exists in Bytescout.PDFRenderer; the two are
     /// distinct types and need a cast to convert.
     /// </summary>
-    enum PDFContentType
+    public enum PDFContentType
     {
         Document,
         Portfolio,
@@ -138,7 +156,7 @@ namespace Bytescout.PDFExtractor
     /// <summary>
     /// Explicit values make None the default, so an unset field means no word matching.
     /// </summary>
-    enum WordMatchingMode
+    public enum WordMatchingMode
     {
         None = 0,
         SmartMatch = 1,
@@ -148,7 +166,7 @@ namespace Bytescout.PDFExtractor
     /// <summary>
     /// Off is 0, so default(OCRMode) and any field left unset is Off.
     /// </summary>
-    enum OCRMode
+    public enum OCRMode
     {
         Off = 0,
         Auto = 1,
@@ -159,9 +177,13 @@ namespace Bytescout.PDFExtractor
         TextFromImagesAndFonts = 6,
         TextFromImagesOnly = 7,
         TextFromVectorsOnly = 8,
-        TextFromImagesAndVectorsOnly  = 9
+        TextFromImagesAndVectorsOnly  = 9,
+        AutoRepairFonts = 10,
+        TextFromVectorsAndRepairedFonts = 11,
+        TextFromVectorsAndFonts = 12
     }
 
+#if OLD_SEARCH_RESULT_INTERFACES
     [ComVisible(false)]
     interface ISearchResult
     {
@@ -211,8 +233,10 @@ namespace Bytescout.PDFExtractor
         RectangleF Bounds { get; }
     }
 
+#endif
+
     [ComVisible(false)] 
-    interface ITextExtractor
+    public interface ITextExtractor
     {
         ISearchResult FoundText { get; }
 

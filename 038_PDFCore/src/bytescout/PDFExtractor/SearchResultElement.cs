@@ -6,7 +6,7 @@ namespace Bytescout.PDFExtractor
 	/// <summary>
 	/// Text search result element.
 	/// </summary>
-	internal class SearchResultElement : ISearchResultElement
+	internal partial class SearchResultElement : ISearchResultElement
 	{
 		/// <summary>
 		/// Immutable value holder. Every field is set once in the constructor and exposed through

@@ -5,17 +5,6 @@ using System.Resources;
 using System.IO;
 using PDFCore;
 using PDFCore.Utils;
-using PDFCore.Fonts;
-using PDFCore.Content.Operators;
-using PDFCore.Content;
-using PDFCore.BaseTypes;
-using PDFCore.Encryption;
-using PDFCore.Embedded;
-using PDFCore.Structure.CrossReference;
-using PDFCore.Structure.XFAForm;
-using PDFCore.Structure.Attachments;
-using PDFCore.GraphicObjects.SourceColorSpaces;
-using PDFCore.ColorSpaces;
 using SD = System.Drawing;
 using PDFCore.Converter;
 using Bytescout.Utils;
@@ -25,7 +14,7 @@ namespace Bytescout.PDFExtractor
 	/// <summary>
 	/// Used to extract text from PDF documents.
 	/// </summary>
-	internal class TextExtractor : BaseTextExtractor, ITextExtractor
+	public partial class TextExtractor : BaseTextExtractor, ITextExtractor
 	{
 		/// <summary>
 		/// Use <b>RegexSearch</b> property to enable regular expression search.
