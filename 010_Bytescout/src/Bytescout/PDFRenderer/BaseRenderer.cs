@@ -13,6 +13,9 @@ namespace Bytescout.PDFRenderer
 	using System.Reflection;
 	using System.Text;
 	using System.Threading;
+	using PDFCore;
+	using PDFCore.Converter;
+	using PDFCore.Utils;
 
 	/// <summary>
 	/// Designated base class for PDF renderers without UI dependencies.
@@ -176,7 +179,7 @@ namespace Bytescout.PDFRenderer
 		[Browsable(false)]
         public LicenseInfo LicenseInfo => Registration.GetLicenseInfo();
 
-        internal PdfDocument3 document = null;
+        internal PDFDocument document = null;
 
         private Stream _cachedStream = null;
 
@@ -218,8 +221,7 @@ namespace Bytescout.PDFRenderer
 		{
             if(document != null)
             {
-                document.ProgressChanged = null;
-                document.ParsingErrorOccurred = null;
+                document.ParsingError = null;
                 document.Dispose();
                 document = null;
             }
@@ -238,7 +240,7 @@ namespace Bytescout.PDFRenderer
                 var fileStream = File.OpenRead(fileName);
                 _cachedStream = fileStream;
                 LoadDocumentFromStream(fileStream);
-                document.fileName = fileName;
+                document.filename = fileName;
             }
             catch (PDFRendererException)
             {
@@ -266,71 +268,44 @@ namespace Bytescout.PDFRenderer
                 bool cancel = false;
                 FireProgressChanged(OngoingOperation.DocumentLoading, 1, ref cancel);
                 if (cancel) throw new PDFRendererCancellationException();
-                document = new PdfDocument3();
-                document.ProgressChanged = new PdfDocument3.ProgressCallback(OnDocumentProgress);
-                document.ParsingErrorOccurred = new PdfDocument3.ParsingErrorCallback(OnDocumentParsingError);
-                document.LoadDocumentFromStream(documentFileStream, false);
-                // load encrypted document from memory stream
-                if (document.IsEncrypted)
+                try
                 {
-                    PdfDocument encryptedDocumentBackup = null;
-                    Stream newStream;
-                    try
+                    document = new PDFDocument(documentFileStream, Password);
+                }
+                catch (InvalidPasswordException)
+                {
+                    var invalidPasswordMessage = "The password is invalid or missing.";
+                    if(_passwordRequired != null)
                     {
-                        documentFileStream.Position = 0;
-                        encryptedDocumentBackup = new PdfDocument(documentFileStream, Password);
-                    }
-                    catch (InvalidPasswordException)
-                    {
-                        var invalidPasswordMessage = "The password is invalid or missing.";
-                        if(_passwordRequired != null)
+                        _passwordRequired(this, EventArgs.Empty);
+                        // user can fail again but it sets the new password value
+                        try
                         {
-                            _passwordRequired(this, EventArgs.Empty);
-                            documentFileStream.Position = 0;
-                            encryptedDocumentBackup?.Dispose();
-                            // user can fail again but it sets the new password value
-                            try
-                            {
-                                encryptedDocumentBackup = new PdfDocument(documentFileStream, Password);
-                            }
-                            catch (InvalidPasswordException)
-                            {
-                                throw new PDFRendererInvalidPasswordException(invalidPasswordMessage);
-                            }
+                            document = new PDFDocument(documentFileStream, Password);
                         }
-                        else
+                        catch (InvalidPasswordException)
                         {
                             throw new PDFRendererInvalidPasswordException(invalidPasswordMessage);
                         }
-                        
                     }
-                    encryptedDocumentBackup.Options.EncryptionVersion = FillRule2.NotEncrypted;  // To decompress streams
-                    newStream = new MemoryStream();
-                    // create new unencrypted pdf
-                    encryptedDocumentBackup.WriteTo(newStream);
-                    encryptedDocumentBackup.Dispose();
-
-                    // save file path
-                    string signedFile = document.FileName;
-                    // and create alternate shared document with decompressed streams
-                    Reset();
-                    document = new PdfDocument3();
-                    document.ProgressChanged = new PdfDocument3.ProgressCallback(OnDocumentProgress);
-                    document.LoadDocumentFromStream(newStream, false);
-                    document.SetFileName(signedFile);
-                } 
+                    else
+                    {
+                        throw new PDFRendererInvalidPasswordException(invalidPasswordMessage);
+                    }
+                }
+                document.ParsingError = new PDFDocument.ParsingErrorCallback(OnDocumentParsingError);
                 FireProgressChanged(OngoingOperation.DocumentLoading, 100, ref cancel);
 			}
-            catch(AbortException)
+            catch(CancellationException)
             {
                 Reset();
                 throw new PDFRendererCancellationException();
             }
-            catch (DamagedDocumentException dle)
+            catch (DocumentParseException dle)
             {
                 throw new PDFRendererDamagedDocumentException("Error loading document: " + dle.Message, dle);
             }
-            catch (CorruptDocumentException pe)
+            catch (PDFException pe)
             {
                 throw new PDFRendererDamagedDocumentException("Error loading document: " + pe.Message, pe);
             }
@@ -376,7 +351,7 @@ namespace Bytescout.PDFRenderer
 			{
 				throw new ArgumentOutOfRangeException("pageIndex", "The specifed page does not exist in the document.");
 			}
-            using (var proc = PageImageRenderer.Create(pageIndex, document, PdfValueParser.ImageType.png))
+            using (var proc = PDFImageConverter.getImagePage(document.Pages[pageIndex].Id, document, PDFUtils.ImageType.png))
 			{
                 var pageRect = proc.GetScaledPageRect(ignoreCropBox);
 				return new RectangleF(0, 0, (float)Math.Round(pageRect.Width, 2), (float)Math.Round(pageRect.Height, 2));
@@ -479,18 +454,18 @@ namespace Bytescout.PDFRenderer
 		/// <summary>
 		/// Applies the extraction area to the layout
 		/// </summary>
-		internal void ApplyExtractionArea(TextLayout layout, RectangleF clipRectangle)
+		internal void ApplyExtractionArea(PDFConverterBase layout, RectangleF clipRectangle)
 		{
 			if (clipRectangle != Rectangle.Empty)
 			{
-				layout.PushClip(clipRectangle.Left, clipRectangle.Top, clipRectangle.Width, clipRectangle.Height);
-				layout.AutoSize = true;
+				layout.PageSetExtractionArea(clipRectangle.Left, clipRectangle.Top, clipRectangle.Width, clipRectangle.Height);
+				layout.CropExtractionRectangle = true;
 				return;
 			}
-			layout.ResetClip();
-			if (!layout.HasClip)
+			layout.PageResetExtractionArea();
+			if (layout.IsExtractingWholePage())
 			{
-				layout.AutoSize = false;
+				layout.CropExtractionRectangle = false;
 			}
 		}
 
@@ -590,11 +565,11 @@ namespace Bytescout.PDFRenderer
         {
             var obj = new ProfileSettings();
 
-            if (renderingOptions.TextSmoothingMode != TextSmoothingMode.HighSpeed)
+            if (renderingOptions.TextSmoothingMode != GraphicsTransformationQuality.HighQuality)
                 obj.Add("TextSmoothingMode", renderingOptions.TextSmoothingMode.ToString());
-            if (renderingOptions.VectorSmoothingMode != VectorSmoothingMode.HighSpeed)
+            if (renderingOptions.VectorSmoothingMode != GraphicsTransformationQuality.HighQuality)
                 obj.Add("VectorSmoothingMode", renderingOptions.VectorSmoothingMode.ToString());
-            if (renderingOptions.ImageInterpolationMode != ImageInterpolationMode.NearestNeighbor)
+            if (renderingOptions.ImageInterpolationMode != GraphicsTransformationQuality.HighQuality)
                 obj.Add("ImageInterpolationMode", renderingOptions.ImageInterpolationMode.ToString());
             if (renderingOptions.RenderTextObjects != true)
                 obj.Add("RenderTextObjects", (ProfileValue)renderingOptions.RenderTextObjects);
@@ -612,9 +587,9 @@ namespace Bytescout.PDFRenderer
                 obj.Add("RotateFlipType", renderingOptions.RotateFlipType.ToString());
             if (renderingOptions.ImageBitsPerPixel != ImageBitsPerPixel.BPP24)
                 obj.Add("ImageBitsPerPixel", renderingOptions.ImageBitsPerPixel.ToString());
-            if (renderingOptions.OneBitConversionAlgorithm != OneBitConversionAlgorithm.FloydSteinberg)
+            if (renderingOptions.OneBitConversionAlgorithm != OneBitConversionAlgorithm.OtsuThreshold)
                 obj.Add("OneBitConversionAlgorithm", renderingOptions.OneBitConversionAlgorithm.ToString());
-            if (renderingOptions.FontHintingMode != FontHintingMode.Off)
+            if (renderingOptions.FontHintingMode != FontHintingMode.Default)
                 obj.Add("FontHintingMode", renderingOptions.FontHintingMode.ToString());
             if (renderingOptions.ResolutionOverride > 0)
                 obj.Add("Resolution", (ProfileValue)renderingOptions.ResolutionOverride);

@@ -131,7 +131,7 @@ internal class ProfileLoader : IDisposable
 	{
 		ProfileSettings o = ProfileSettings.Parse( json );
 
-		var setups = ProfileExtensions.Children( o.GetValue( "setups" ) );
+		var setups = ProfileExtensions.Children( o.GetValue( "Profiles" ) );
 		if ( setups != null )
 		{
 			foreach ( ProfileValue jsetup in setups )
@@ -143,7 +143,7 @@ internal class ProfileLoader : IDisposable
 
 	internal void ApplyNames( string setupNames, object hostObject )
 	{
-		string[] names = setupNames.Split( new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries );
+		string[] names = setupNames.Split( new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries );
 		foreach ( string name in names )
 			ApplyEntry( name.Trim( ), hostObject );
 	}

@@ -12,7 +12,9 @@ namespace Bytescout.PDFRenderer
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using System.Text;
-    using LibTiff.Classic;
+    using BitMiracle.LibTiff.Classic;
+    using PDFCore.Converter;
+    using PDFCore.Utils;
 
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public class RasterRenderer : BaseRenderer, IRasterRenderer
@@ -70,61 +72,60 @@ namespace Bytescout.PDFRenderer
             this.PrepareRenderingOptions(renderingOptions);
             try
             {
-                using (PageImageRenderer renderer = PageImageRenderer.Create(pageIndex, this.document, PdfValueParser.ImageType.png))
+                using (PDFImageConverter renderer = PDFImageConverter.getImagePage(this.document.Pages[pageIndex].Id, this.document, PDFUtils.ImageType.png))
                 {
-                    renderer.ProgressCallback = new TextLayout.ProgressHandler(this.OnProgress);
-                    renderer.EnableClipping = true;
+                    renderer.ProgressReport = new PDFConverterBase.ProgressReportCallback(this.OnProgress);
+                    renderer.FilterByExtractionAreaOnParsing = true;
                     this.ApplyExtractionArea(renderer, base.ExtractionAreaInternal);
                     int pixelWidth = 0;
                     int pixelHeight = 0;
-                    double aspectRatio = (renderer.BoundWidth / renderer.BoundHeight);
+                    double aspectRatio = (renderer.Width / renderer.Height);
                     float resolution = 0f;
                     if (width > 0)
                     {
                         pixelWidth = width;
                         pixelHeight = (height > 0) ? height : BitmapFilters.RoundToInt(width / aspectRatio);
-                        resolution = (float) (((width / renderer.BoundWidth) * 72.0) * 1.0);
+                        resolution = (float) (((width / renderer.Width) * 72.0) * 1.0);
                     }
                     else if (height > 0)
                     {
                         pixelWidth = (width > 0) ? width : BitmapFilters.RoundToInt(height * aspectRatio);
                         pixelHeight = height;
-                        resolution = (float) (((pixelHeight / renderer.BoundHeight) * 72.0) * 1.0);
+                        resolution = (float) (((pixelHeight / renderer.Height) * 72.0) * 1.0);
                     }
                     else
                     {
-                        pixelWidth = BitmapFilters.RoundToInt((renderer.BoundWidth / 72.0) * renderingResolution);
-                        pixelHeight = BitmapFilters.RoundToInt((renderer.BoundHeight / 72.0) * renderingResolution);
+                        pixelWidth = BitmapFilters.RoundToInt((renderer.Width / 72.0) * renderingResolution);
+                        pixelHeight = BitmapFilters.RoundToInt((renderer.Height / 72.0) * renderingResolution);
                         resolution = renderingResolution;
                     }
                     Bitmap image = new Bitmap(pixelWidth, pixelHeight, PixelFormat.Format24bppRgb);
                     Graphics graphics = Graphics.FromImage(image);
                     try
                     {
-                        graphics.Clear(renderingOptions.NightMode ? Color.Black : Color.White);
-                        renderer.ClipToPage = renderingOptions.RenderTextObjects;
-                        renderer.ShowAnnotations = renderingOptions.RenderImageObjects;
-                        renderer.PrintAnnotations = renderingOptions.RenderVectorObjects;
-                        renderer.IsExtracting = !renderingOptions.RenderCurveVectorObjects;
-                        renderer.PageHeight = pixelWidth;
-                        renderer.CropRegion = ((Switch) renderingOptions.VectorSmoothingMode);
-                        renderer.TrimRegion = ((Switch) renderingOptions.ImageInterpolationMode);
-                        renderer.ClipRegion = ((Switch) renderingOptions.TextSmoothingMode);
-                        renderer.InvertColors = renderingOptions.NightMode;
+                        graphics.Clear(Color.White);
+                        renderer.EnableTextLayer = renderingOptions.RenderTextObjects;
+                        renderer.EnableImagesLayer = renderingOptions.RenderImageObjects;
+                        renderer.EnableVectorImagesLayer = renderingOptions.RenderVectorObjects;
+                        renderer.notCurve = !renderingOptions.RenderCurveVectorObjects;
+                        renderer.OutputPageWidth = pixelWidth;
+                        renderer.VectorSmoothingMode = ((PDFCore.Converter.GraphicsTransformationQuality) renderingOptions.VectorSmoothingMode);
+                        renderer.ImageInterpolationMode = ((PDFCore.Converter.GraphicsTransformationQuality) renderingOptions.ImageInterpolationMode);
+                        renderer.TextSmoothingMode = ((PDFCore.Converter.GraphicsTransformationQuality) renderingOptions.TextSmoothingMode);
                         if (renderingOptions.TextSmoothingMode == GraphicsTransformationQuality.HighSpeed)
                         {
-                            GlyphLoader.loadMode = Choice.Disabled;
+                            PDFCore.Font.FTWrapper.FontSmoothingMode = PDFCore.Font.FontSmoothingMode.Mono;
                         }
                         else
                         {
                             switch (renderingOptions.FontHintingMode)
                             {
                                 case FontHintingMode.Default:
-                                    GlyphLoader.loadMode = Choice.Normal;
+                                    PDFCore.Font.FTWrapper.FontSmoothingMode = PDFCore.Font.FontSmoothingMode.Default;
                                     break;
 
                                 case FontHintingMode.Stronger:
-                                    GlyphLoader.loadMode = Choice.Strong;
+                                    PDFCore.Font.FTWrapper.FontSmoothingMode = PDFCore.Font.FontSmoothingMode.Stronger;
                                     break;
                             }
                         }
@@ -153,13 +154,21 @@ namespace Bytescout.PDFRenderer
                         }
                         else
                         {
-                            renderer.Render(ref graphics, ref image);
+                            renderer.Parse(ref graphics, ref image);
+                            if (renderingOptions.NightMode)
+                            {
+                                InvertColors(image);
+                            }
                         }
                     }
                     finally
                     {
                         graphics.Dispose();
                     }
+                    // Mono's libgdiplus corrupts its heap when it turns by 90 or 270 degrees a 24 bpp bitmap that a Graphics has drawn on; a copy turns safely
+                    Bitmap drawnImage = image;
+                    image = drawnImage.Clone(new Rectangle(0, 0, drawnImage.Width, drawnImage.Height), drawnImage.PixelFormat);
+                    drawnImage.Dispose();
                     image.RotateFlip(renderingOptions.RotateFlipType);
                     ImageBitsPerPixel imageBitsPerPixel = renderingOptions.ImageBitsPerPixel;
                     if ((renderingOptions.TIFFCompression == TIFFCompression.CCITT3) || (renderingOptions.TIFFCompression == TIFFCompression.CCITT4))
@@ -239,7 +248,7 @@ namespace Bytescout.PDFRenderer
                     return image;
                 }
             }
-            catch (AbortException)
+            catch (CancellationException)
             {
                 throw new PDFRendererCancellationException();
             }
@@ -447,7 +456,7 @@ namespace Bytescout.PDFRenderer
             if (renderingOptions.TIFFCompression == TIFFCompression.JPEG)
             {
                 int pageTotal = endPageIndex - startPageIndex + 1;
-                using (ArrayByteConverter tiff = ArrayByteConverter.ClientOpen(StringDecryptor.DecryptString("\x1714\x275b\x2340\xc541", 60696), StringDecryptor.DecryptString("\x1716", 57393), destStream, new StreamAdapter()))
+                using (Tiff tiff = Tiff.ClientOpen(StringDecryptor.DecryptString("\x1714\x275b\x2340\xc541", 60696), StringDecryptor.DecryptString("\x1716", 57393), destStream, new TiffStream()))
                 {
                     int pageNumber = 0;
                     for (int i = startPageIndex; i <= endPageIndex; i++)
@@ -462,13 +471,13 @@ namespace Bytescout.PDFRenderer
                             tiff.SetField(TiffTag.BITSPERSAMPLE, new object[] { 8 });
                             tiff.SetField(TiffTag.XRESOLUTION, new object[] { (renderingOptions.ResolutionOverride <= 0f) ? renderingResolution : renderingOptions.ResolutionOverride });
                             tiff.SetField(TiffTag.YRESOLUTION, new object[] { (renderingOptions.ResolutionOverride <= 0f) ? renderingResolution : renderingOptions.ResolutionOverride });
-                            tiff.SetField(TiffTag.PHOTOMETRIC, new object[] { Filter.YCbCr });
-                            tiff.SetField(TiffTag.PLANARCONFIG, new object[] { Orientation2.Contig });
-                            tiff.SetField(TiffTag.COMPRESSION, new object[] { NativeCode.Jpeg });
-                            tiff.SetField(TiffTag.JPEGCOLORMODE, new object[] { Toggle3.Rgb });
-                            tiff.SetField(TiffTag.JPEGTABLESMODE, new object[] { Bias.None });
+                            tiff.SetField(TiffTag.PHOTOMETRIC, new object[] { Photometric.YCBCR });
+                            tiff.SetField(TiffTag.PLANARCONFIG, new object[] { PlanarConfig.CONTIG });
+                            tiff.SetField(TiffTag.COMPRESSION, new object[] { Compression.JPEG });
+                            tiff.SetField(TiffTag.JPEGCOLORMODE, new object[] { JpegColorMode.RGB });
+                            tiff.SetField(TiffTag.JPEGTABLESMODE, new object[] { JpegTablesMode.NONE });
                             tiff.SetField(TiffTag.JPEGQUALITY, new object[] { renderingOptions.JPEGQuality });
-                            tiff.SetField(TiffTag.SUBFILETYPE, new object[] { Usage.Page });
+                            tiff.SetField(TiffTag.SUBFILETYPE, new object[] { FileType.PAGE });
                             tiff.SetField(TiffTag.PAGENUMBER, new object[] { pageNumber, pageTotal });
                             SwapRedAndBlue(buffer, pageBitmap.Width, pageBitmap.Height);
                             RemoveRowPadding(buffer, pageBitmap.Width, pageBitmap.Height);
@@ -477,7 +486,7 @@ namespace Bytescout.PDFRenderer
                         }
                         pageNumber++;
                     }
-                    tiff.Close();
+                    tiff.Flush();
                     destStream.Flush();
                 }
             }
@@ -526,6 +535,22 @@ namespace Bytescout.PDFRenderer
                 destStream.Flush();
                 image.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Night mode: inverts the colours of the rendered page (white paper becomes black, black text white).
+        /// </summary>
+        private static void InvertColors(Bitmap image)
+        {
+            BitmapData data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+            byte[] pixels = new byte[data.Stride * data.Height];
+            Marshal.Copy(data.Scan0, pixels, 0, pixels.Length);
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                pixels[i] = (byte) (255 - pixels[i]);
+            }
+            Marshal.Copy(pixels, 0, data.Scan0, pixels.Length);
+            image.UnlockBits(data);
         }
 
         private static byte[] GetBitmapBytes(Bitmap image, PixelFormat pixelFormat)

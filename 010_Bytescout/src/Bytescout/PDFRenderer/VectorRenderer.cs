@@ -5,6 +5,8 @@ using System.Drawing.Imaging;
 using File = System.IO.File;
 using FileStream = System.IO.FileStream;
 using Stream = System.IO.Stream;
+using PDFCore.Converter;
+using PDFCore.Utils;
 
 namespace Bytescout.PDFRenderer
 {
@@ -57,15 +59,15 @@ namespace Bytescout.PDFRenderer
 
 			try
 			{
-				using (PageImageRenderer renderer = PageImageRenderer.Create(index, document, PdfValueParser.ImageType.emf))
+				using (PDFImageConverter renderer = PDFImageConverter.getImagePage(document.Pages[index].Id, document, PDFUtils.ImageType.emf))
 				{
-					renderer.ProgressCallback = new TextLayout.ProgressHandler(ReportProgressHandler);
-					renderer.EnableClipping = true;
+					renderer.ProgressReport = new PDFConverterBase.ProgressReportCallback(ReportProgressHandler);
+					renderer.FilterByExtractionAreaOnParsing = true;
 
 					ApplyExtractionArea(renderer, ExtractionAreaInternal);
 
 					int width, height;
-					double aspectRatio = renderer.PageWidth / renderer.PageHeight;
+					double aspectRatio = renderer.Width / renderer.Height;
 					if (renderWidth > 0)
 					{
 						width = renderWidth;
@@ -78,8 +80,8 @@ namespace Bytescout.PDFRenderer
 					}
 					else
 					{
-						width = BitmapFilters.RoundToInt(renderer.PageWidth / 72.0 * renderingResolution);
-						height = BitmapFilters.RoundToInt(renderer.PageHeight / 72.0 * renderingResolution);
+						width = BitmapFilters.RoundToInt(renderer.Width / 72.0 * renderingResolution);
+						height = BitmapFilters.RoundToInt(renderer.Height / 72.0 * renderingResolution);
 					}
 
 					Bitmap targetBitmap = new Bitmap(width, height, PixelFormat.Format32bppArgb);
@@ -93,18 +95,17 @@ namespace Bytescout.PDFRenderer
 						Graphics mfgraph = Graphics.FromImage(metafile);
 						try
 						{
-							renderer.Scale = width / renderer.PageWidth;
-							renderer.FillBackground = false;
-							renderer.TextSmoothing = Switch.Default;
-							renderer.LineSmoothing = Switch.Default;
-							renderer.ImageSmoothing = Switch.Default;
+							renderer.ScaleFactor = width / renderer.Width;
+							renderer.TextSmoothingMode = PDFCore.Converter.GraphicsTransformationQuality.High;
+							renderer.VectorSmoothingMode = PDFCore.Converter.GraphicsTransformationQuality.High;
+							renderer.ImageInterpolationMode = PDFCore.Converter.GraphicsTransformationQuality.High;
 
-							renderer.PrintAnnotations = renderingOptions.RenderVectorObjects;
-							renderer.ClipToPage = renderingOptions.RenderTextObjects;
-							renderer.ShowAnnotations = renderingOptions.RenderImageObjects;
-							renderer.SkipCurves = !renderingOptions.RenderCurveVectorObjects;
+							renderer.EnableVectorImagesLayer = renderingOptions.RenderVectorObjects;
+							renderer.EnableTextLayer = renderingOptions.RenderTextObjects;
+							renderer.EnableImagesLayer = renderingOptions.RenderImageObjects;
+							renderer.notCurve = !renderingOptions.RenderCurveVectorObjects;
 
-							renderer.Render(ref mfgraph, ref targetBitmap);
+							renderer.Parse(ref mfgraph, ref targetBitmap);
 
 							if (!Registration.IsRegistered)
 							{
@@ -142,7 +143,7 @@ namespace Bytescout.PDFRenderer
 					}
 				}
 			}
-			catch (AbortException)
+			catch (CancellationException)
 			{
 				throw new PDFRendererCancellationException();
 			}
