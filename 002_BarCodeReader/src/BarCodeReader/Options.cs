@@ -432,7 +432,7 @@ namespace BarCodeReader
 
 			e.PDFReadingMode = (Bytescout.BarCodeReader.PDFReadingMode)cbPDFReadingMode.SelectedIndex;
 			e.PDFRenderText = chbPDFRenderText.Checked;
-			e.PDFRenderingResolution = int.Parse(cbPDFRes.Text);
+			e.PDFRenderingResolution = int.Parse(cbPDFRes.Text.Split(' ')[0]);
 
 			e.ColorConversionMode = (Bytescout.BarCodeReader.ColorConversionMode)cbColorConversion.SelectedIndex;
 

@@ -80,7 +80,8 @@ namespace BarCodeReader
             this.lastDecodingTime = lastDecodingTime;
             InitializeComponent();
 
-            _label6.Text = string.Format(_label6.Text, foundBarcodes.Length);
+            _label2.Text = string.Format(_label2.Text, foundBarcodes.Length);
+            _label6.Visible = foundBarcodes.Length == 0;
 
             dataBarcodes.CellValueNeeded += DataBarcodes_CellValueNeeded;
 

@@ -1,6 +1,7 @@
 namespace BarcodeReader.Core
 {
     using System;
+    using Bytescout.BarCodeReader;
 
     /// <summary>
     /// Extends IDisposable, so each decoder must be disposed after use.

@@ -69,6 +69,7 @@ namespace Bytescout.BarCodeReader
             Metadata = f.Metadata;
         }
 
+#if READER_ENGINE
         internal FoundBarcode(ContourResult src)
         {
             Value = src.bmsp;
@@ -79,6 +80,7 @@ namespace Bytescout.BarCodeReader
             Confidence = src.bmsv;
             Tag = src.Tag;
         }
+#endif
 
         /// <summary>
         /// Barcode value

@@ -10,7 +10,7 @@ namespace Bytescout.BarCodeReader
     /// Serves as image preprocessing filter collection for an image that's being resized
     /// </summary>
     [ClassInterface(ClassInterfaceType.AutoDual)]
-    public class ImagePreprocessingFiltersCollection
+    public partial class ImagePreprocessingFiltersCollection
     {
         private readonly List<FilterStep> list;
 

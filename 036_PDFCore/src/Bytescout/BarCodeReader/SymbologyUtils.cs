@@ -56,6 +56,7 @@ namespace Bytescout.BarCodeReader
 				symbologyType == SymbologyType.AustralianPostCode;
 		}
 
+#if READER_ENGINE
 		/// <summary>
 		/// Classifies a recognizer by its exact runtime type, not by inheritance, so a subclass of
 		/// any listed type returns false.
@@ -93,6 +94,7 @@ namespace Bytescout.BarCodeReader
 				symbologyProcessorType == typeof(Barcode1DItem27) ||
 				symbologyProcessorType == typeof(Barcode1DItem28);
 		}
+#endif
 
 		/// <summary>
 		/// Check if specified symbology is 2D barcode symbology.
@@ -116,6 +118,7 @@ namespace Bytescout.BarCodeReader
 				symbologyType == SymbologyType.MicroPDF;
 		}
 
+#if READER_ENGINE
 		/// <summary>
 		/// Exact type match only; derived recognizer classes are not counted as two-dimensional
 		/// recognizers.
@@ -135,6 +138,7 @@ namespace Bytescout.BarCodeReader
 				symbologyProcessorType == typeof(Barcode2DItem08) ||
 				symbologyProcessorType == typeof(Barcode2DItem09);
 		}
+#endif
 
 		/// <summary>
 		/// Check if specified symbology is OMR symbology.
@@ -156,6 +160,7 @@ namespace Bytescout.BarCodeReader
 				symbologyType == SymbologyType.Table;
 		}
 
+#if READER_ENGINE
 		/// <summary>
 		/// Exact type match, as in the other recognizer checks; a null type returns false.
 		/// </summary>
@@ -170,5 +175,6 @@ namespace Bytescout.BarCodeReader
 				symbologyProcessorType == typeof(SecondaryRegionDetector) ||
 				symbologyProcessorType == typeof(OmrItem07);
 		}
+#endif
 	}
 }

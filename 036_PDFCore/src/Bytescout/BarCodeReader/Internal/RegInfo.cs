@@ -3,6 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using Bytescout.LicenseUtils;
+using Bytescout.BarCode.Internal;
 
 namespace Bytescout.BarCodeReader.Internal
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using Bytescout.BarCodeReader.Internal.Barcelona.Datamatrix;
 
 namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
 {

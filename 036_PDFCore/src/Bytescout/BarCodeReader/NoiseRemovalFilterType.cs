@@ -1,0 +1,10 @@
+namespace Bytescout.BarCodeReader
+{
+    /// <summary>
+    /// Noise removal filters.
+    /// </summary>
+    public enum NoiseRemovalFilterType
+    {
+        Disperse
+    }
+}

@@ -1,0 +1,6 @@
+using System.Reflection;
+
+// Shown by the About box.
+[assembly: AssemblyTitle("BarCode Reader")]
+[assembly: AssemblyProduct("BarCode Reader")]
+[assembly: AssemblyCompany("Bytescout")]
