@@ -4,7 +4,7 @@ using System.IO;
 using System.Reflection;
 using ByteScout.TextRecognition;
 
-internal class LicenseState
+internal partial class LicenseState
 {
 	internal enum LicenseKind
 	{

@@ -372,7 +372,7 @@ namespace ByteScout.TextRecognition
 
 		internal Bitmap RenderPage(int pageIndex)
 		{
-			var rendetingOptions = new RecognitionOptions
+			var rendetingOptions = new RenderingOptions
 			{
 				TextSmoothingMode = (GraphicsTransformationQuality)PDFRenderingOptions.TextSmoothingMode,
 				ImageInterpolationMode = (GraphicsTransformationQuality)PDFRenderingOptions.ImageInterpolationMode,

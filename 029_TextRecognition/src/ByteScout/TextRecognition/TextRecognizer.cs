@@ -18,7 +18,7 @@ namespace ByteScout.TextRecognition
     /// The text recognizer.
     /// </summary>
     [ClassInterface(ClassInterfaceType.AutoDual)]
-    public class TextRecognizer : BaseRecognizer
+    public partial class TextRecognizer : BaseRecognizer
     {
         /// <summary>
         /// Gets or sets the COM helpers.
@@ -286,7 +286,7 @@ namespace ByteScout.TextRecognition
 
                         try
                         {
-                            foreach (var filter in this.ImagePreprocessingFilters)
+                            foreach (ImageFilter filter in this.ImagePreprocessingFilters)
                             {
                                 switch (filter.Type)
                                 {
@@ -904,7 +904,7 @@ namespace ByteScout.TextRecognition
 
         private Bitmap GetAreaBitmap(Image img, RecognitionArea recognitionArea)
         {
-            Bitmap tmpBitmap = new Bitmap(recognitionArea.Width, recognitionArea.Height, PixelFormat.Format24bppRgb);
+            Bitmap tmpBitmap = new Bitmap(recognitionArea.Width, recognitionArea.Height, PixelFormat.Format32bppArgb);
             Bitmap result = tmpBitmap;
             float resolution = img.HorizontalResolution;
             float verticalResolution = img.VerticalResolution;
@@ -968,7 +968,7 @@ namespace ByteScout.TextRecognition
 
             Bitmap pageBitmap = this.RenderPage(pageIndex);
 
-            foreach (var filter in this.ImagePreprocessingFilters)
+            foreach (ImageFilter filter in this.ImagePreprocessingFilters)
             {
                 switch (filter.Type)
                 {
