@@ -24,10 +24,9 @@ internal static class SingleInstance
                 // only succeed if a semaphore with this name is already created 
                 // by another instance of a program, otherwise (semaphore doesn't exist) 
                 // exception is thrown
-                _semaphore = System.Threading.Semaphore.OpenExisting(semaphoreName);
                 // we successfully opened the semaphore, that means 
                 // that there is another instance of a program running
-                ReleaseInstanceLock();
+                System.Threading.Semaphore.OpenExisting(semaphoreName).Close();
                 return true;
             }
             catch (UnauthorizedAccessException)

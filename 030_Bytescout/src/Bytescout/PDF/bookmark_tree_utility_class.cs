@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 
+#if PDF2HTML_ENGINE
 internal interface ICipherTransform
 {
 	int GetInputBlockSize();
@@ -333,6 +334,7 @@ internal enum ActionKind
 	Action4 = 4,
 	Action5 = 5,
 }
+#endif
 /// <summary>
 /// Implementations must release the loaded document in Dispose, since this contract inherits
 /// IDisposable.
@@ -415,6 +417,7 @@ internal interface IPdfExtractor : System.IDisposable
 		set;
 	}
 }
+#if PDF2HTML_ENGINE
 internal interface IObjectFactory
 {
 	LoadContext Create(ElementNode p0);
@@ -1173,6 +1176,7 @@ internal enum CharsetKind
 	Charset18 = 18,
 	Charset19 = 19,
 }
+#endif
 namespace Bytescout.PDF
 {
 	internal enum LineCaptionType

@@ -6,6 +6,9 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Reflection;
+using PDFCore;
+using PDFCore.Converter;
+using PDFCore.Utils;
 
 namespace Bytescout.PDF2HTML
 {
@@ -13,7 +16,7 @@ namespace Bytescout.PDF2HTML
 	{
         private readonly LicenseChecker licenseChecker = new LicenseChecker();
         private string passwordField = string.Empty;
-        internal PdfDocument2 parser = null;
+        internal PDFDocument parser = null;
         private Stream parsedDocStream = null;
         private PageDataCaching pageDataCachingField = PageDataCaching.KeepAllPages;
         protected internal RectangleF ExtractionAreaInternal = RectangleF.Empty;
@@ -96,7 +99,7 @@ namespace Bytescout.PDF2HTML
         [System.ComponentModel.Browsable(false)]
         public bool IsDocumentLoaded
         {
-            get { return parser != null && parser.baseStream != null; }
+            get { return parser != null && parser.docstream != null; }
         }
 
         [System.ComponentModel.Browsable(false)]
@@ -150,7 +153,7 @@ namespace Bytescout.PDF2HTML
 		{
 			if (parser != null)
 			{
-				parser.exceptionCallback = null;
+				parser.ParsingError = null;
 				parser.Dispose();
 				parser = null;
 			}
@@ -182,7 +185,7 @@ namespace Bytescout.PDF2HTML
                 FileStream fileStream = File.OpenRead(fileName);
                 parsedDocStream = fileStream;
                 LoadDocumentFromStream(fileStream);
-                parser.FilePath = Path.GetFileName(fileName);
+                parser.filename = Path.GetFileName(fileName);
             }
             catch (PDF2HTMLException)
             {
@@ -202,63 +205,49 @@ namespace Bytescout.PDF2HTML
 
             try
             {
-                parser = new PdfDocument2();
-                parser.exceptionCallback = new PdfDocument2.ExceptionHandler(OnParsingErrorCallback);
-                parser.LoadStream(documentFileStream, false);
-                if (parser.IsEncrypted)
+                PDFDocument document = null;
+                try
                 {
-                    if (CheckPermissions && !parser.CanCopy)
-                        throw new PDF2HTMLPermissionsException(ResourceKeys.akuy("", 63705));
+                    documentFileStream.Position = 0;
+                    document = new PDFDocument(documentFileStream, Password);
+                }
+                catch (InvalidPasswordException)
+                {
+                    string strInvalidPasswordException = ResourceKeys.akuy("", 62018);
 
-                    string tempFileName = Path.GetTempFileName();
-                    PdfDocument document = null;
-                    try
+                    if (PasswordRequired != null)
                     {
+                        PasswordRequired(this, EventArgs.Empty);
                         documentFileStream.Position = 0;
-                        document = new PdfDocument(documentFileStream, Password);
-                    }
-                    catch (PasswordException)
-                    {
-                        string strInvalidPasswordException = ResourceKeys.akuy("", 62018);
-
-                        if (PasswordRequired != null)
+                        if (document != null)
+                            document.Dispose();
+                        try
                         {
-                            PasswordRequired(this, EventArgs.Empty);
-                            documentFileStream.Position = 0;
-                            if (document != null)
-                                document.Dispose();
-                            try
-                            {
-                                document = new PdfDocument(documentFileStream, Password);
-                            }
-                            catch (PasswordException)
-                            {
-                                throw new PDF2HTMLInvalidPasswordException(strInvalidPasswordException);
-                            }
+                            document = new PDFDocument(documentFileStream, Password);
                         }
-                        else
+                        catch (InvalidPasswordException)
                         {
                             throw new PDF2HTMLInvalidPasswordException(strInvalidPasswordException);
                         }
                     }
-
-                    document.Metadata.Source = SourceFlag.Raw;
-
-                    using (Stream fileStream = new FileStream(tempFileName, FileMode.Create))
-                        document.Save(fileStream);
-
-                    string originalFileName = parser.FileName;
-                    Reset();
-                    LoadDocumentFromFile(tempFileName);
-                    parser.SetFileName(originalFileName);
-                    tempFilesList.Add(tempFileName);
+                    else
+                    {
+                        throw new PDF2HTMLInvalidPasswordException(strInvalidPasswordException);
+                    }
+                }
+                parser = document;
+                parser.ParsingError = new PDFDocument.ParsingErrorCallback(OnParsingErrorCallback);
+                if (parser.Encrypted)
+                {
+                    if (CheckPermissions && !parser.CanCopy)
+                        throw new PDF2HTMLPermissionsException(ResourceKeys.akuy("", 63705));
                 }
             }
             catch (DocumentParseException ex)
             {
                 throw new PDF2HTMLDamagedDocumentException(ResourceKeys.akuy("", 57689) + ex.Message, ex);
             }
-            catch (DocumentFormatException ex)
+            catch (PDFException ex)
             {
                 throw new PDF2HTMLDamagedDocumentException(ResourceKeys.akuy("", 57689) + ex.Message, ex);
             }
@@ -304,11 +293,11 @@ namespace Bytescout.PDF2HTML
             if (parser == null)
                 throw new PDF2HTMLException(ResourceKeys.akuy("", 63276));
 
-            if (TextUtils.IsOutOfRange(parser.Pages, pageIndex))
+            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
                 throw new ArgumentOutOfRangeException(ResourceKeys.akuy("", 59941), ResourceKeys.akuy("", 59043));
-            FormFieldWidgets dps = Pages[pageIndex];
+            PDFConverterBase dps = Pages[pageIndex];
 
-            RectangleF cb = dps.ActualBox(ignoreCropBox);
+            RectangleF cb = new RectangleF(0, 0, (float)dps.Width, (float)dps.Height);
             return new RectangleF(0, 0, (float)Math.Round(cb.Width, 2), (float)Math.Round(cb.Height, 2));
         }
 
@@ -473,15 +462,15 @@ namespace Bytescout.PDF2HTML
             ExtractionAreaInternal = RectangleF.Empty;
         }
 
-        internal void ApplyPageArea(FormFieldWidgets page, RectangleF area)
+        internal void ApplyPageArea(PDFConverterBase page, RectangleF area)
         {
             if (area != (RectangleF)Rectangle.Empty)
-                page.SetArea(area.Left, area.Top, area.Width, area.Height);
+                page.PageSetExtractionArea(area.Left, area.Top, area.Width, area.Height);
             else
-                page.ApplySettings();
+                page.PageResetExtractionArea();
         }
 
-        internal virtual void ConfigurePage(FormFieldWidgets page)
+        internal virtual void ConfigurePage(PDFConverterBase page)
         {
 
         }
@@ -609,11 +598,11 @@ namespace Bytescout.PDF2HTML
                 {
                     if (pageData == null)
                     {
-                        using (PageContentExtractor extractor = PageContentExtractor.Create(parser.Pages[0].Contents, parser))
+                        using (PDFTextConverter extractor = PDFTextConverter.getTextPage(parser.Pages[0].Id, parser))
                         {
                             ConfigurePage(extractor);
-                            extractor.FixedColumnCount = false;
-                            pageData = extractor.GetText();
+                            extractor.PreserveFormattingOnTextExtraction = false;
+                            pageData = extractor.Parse();
                         }
                     }
 

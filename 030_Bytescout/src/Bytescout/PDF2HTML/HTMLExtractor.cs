@@ -8,14 +8,16 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using PDFCore.Converter;
+using PDFCore.Utils;
 
 namespace Bytescout.PDF2HTML
 {
     [ClassInterface(ClassInterfaceType.AutoDual)]
     public class HTMLExtractor : BaseExtractor, IHTMLExtractor
     {
-        private DisposableList<FormFieldWidgets> _mupdfPages;
-        private DisposableList<FormFieldWidgets> _oldMupdfPages;
+        private DisposableList<PDFConverterBase> _mupdfPages;
+        private DisposableList<PDFConverterBase> _oldMupdfPages;
 
         private const float _DEFAULT_DETECT_NEW_COLUMN_BY_SPACES_RATIO = 1.2f;
 
@@ -154,7 +156,7 @@ namespace Bytescout.PDF2HTML
             }
             set
             {
-                LineGroupingMode = value ? LineGroupingMode.None : LineGroupingMode.ParagraphsByLines;
+                LineGroupingMode = value ? LineGroupingMode.None : LineGroupingMode.GroupByRows;
             }
         }
 
@@ -328,16 +330,16 @@ namespace Bytescout.PDF2HTML
             }
         }
 
-        internal override DisposableList<FormFieldWidgets> Pages
+        internal override DisposableList<PDFConverterBase> Pages
         {
             get
             {
                 if (ExtractionMode == HTMLExtractionMode.PlainHTML)
                 {
-                    if (_mupdfPages == null && mupdf != null)
+                    if (_mupdfPages == null && parser != null)
                     {
-                        _mupdfPages = new DisposableList<FormFieldWidgets>(
-                            HtmlPageRenderer.CreatePages(mupdf, (PdfUtil.ImageType)this.OutputImageFormat)
+                        _mupdfPages = new DisposableList<PDFConverterBase>(
+                            PDFHTMLConverter.getHTMLPages(parser, ToImageType(this.OutputImageFormat))
                         );
                         _mupdfPages.OwnsItems = this.PageDataCaching == PageDataCaching.None;
                     }
@@ -345,10 +347,10 @@ namespace Bytescout.PDF2HTML
                     return _mupdfPages;
                 }
 
-                if (_oldMupdfPages == null && mupdf != null)
+                if (_oldMupdfPages == null && parser != null)
                 {
-                    _oldMupdfPages = new DisposableList<FormFieldWidgets>(
-                        PageHtmlRenderer.CreateRenderers(mupdf, (PdfUtil.ImageType)this.OutputImageFormat)
+                    _oldMupdfPages = new DisposableList<PDFConverterBase>(
+                        PDFCSSConverter.getCSSPages(parser, ToImageType(this.OutputImageFormat))
                     );
                     _oldMupdfPages.OwnsItems = this.PageDataCaching == PageDataCaching.None;
                 }
@@ -361,14 +363,14 @@ namespace Bytescout.PDF2HTML
         {
             if (_mupdfPages != null)
             {
-                foreach (HtmlPageRenderer ppp in _mupdfPages)
+                foreach (PDFHTMLConverter ppp in _mupdfPages)
                     if (ppp != null) ppp.Dispose();
                 _mupdfPages = null;
             }
 
             if (_oldMupdfPages != null)
             {
-                foreach (PageHtmlRenderer ppp in _oldMupdfPages)
+                foreach (PDFCSSConverter ppp in _oldMupdfPages)
                     if (ppp != null) ppp.Dispose();
                 _oldMupdfPages = null;
             }
@@ -380,7 +382,7 @@ namespace Bytescout.PDF2HTML
         {
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                if (mupdf == null || _mupdfPages == null)
+                if (parser == null || _mupdfPages == null)
                     throw new PDF2HTMLException("No file has been loaded");
                 if (pageIndex < 0 || pageIndex > _mupdfPages.Count - 1)
                     throw new PDF2HTMLException("Page index is out of range");
@@ -392,14 +394,14 @@ namespace Bytescout.PDF2HTML
             }
             else
             {
-                if (mupdf == null || _oldMupdfPages == null)
+                if (parser == null || _oldMupdfPages == null)
                     throw new PDF2HTMLException("No file has been loaded");
                 if (pageIndex < 0 || pageIndex > _oldMupdfPages.Count - 1)
                     throw new PDF2HTMLException("Page index is out of range");
                 if (_oldMupdfPages[pageIndex] == null)
                     throw new PDF2HTMLException("Page with specified index has been disposed already");
 
-                FormFieldWidgets page = _oldMupdfPages[pageIndex];
+                PDFConverterBase page = _oldMupdfPages[pageIndex];
                 if (page != null)
                 {
                     page.Dispose();
@@ -409,32 +411,34 @@ namespace Bytescout.PDF2HTML
             }
         }
 
-        internal override void ConfigurePage(FormFieldWidgets page)
+        internal override void ConfigurePage(PDFConverterBase page)
         {
-            page.checkObstacles = !ExtractInvisibleText;
-            page.CharSpacing = DetectNewColumnBySpacesRatio;
-            page.FixedColumnCount = PreserveFormattingOnTextExtraction;
-            page.emitMarkup = AddFontStyleHTMLTagsToText;
-            page.useCssStyles = true;
-            page.ForceRegenerate = this.SaveImages != 0;
-            page.PreserveOriginal = this.SaveImages != 0;
-            page.disabled = false;
+            page.skipinvisibletext = !ExtractInvisibleText;
+            page.SpaceWidthMultipleNewColumn = DetectNewColumnBySpacesRatio;
+            page.PreserveFormattingOnTextExtraction = PreserveFormattingOnTextExtraction;
+            page.AddFontStyleHTMLTagsToText = AddFontStyleHTMLTagsToText;
+            page.UseCSSStyles = true;
+            page.EnableImagesLayer = this.SaveImages != 0;
+            page.EnableVectorImagesLayer = this.SaveImages != 0;
+            page.GroupingObjectsSkipImages = false;
 
-            if (!string.IsNullOrEmpty(outputFileName)) page.SetOutputPath(Path.GetFullPath(outputFileName));
+            if (!string.IsNullOrEmpty(outputFileName)) page.SetFileName(Path.GetFullPath(outputFileName));
 
-            page.OutputWidth = OutputPageWidth;
-            page.DetectLinks = DetectHyperLinks;
+            page.OutputPageWidth = OutputPageWidth;
+            page.DetectHyperlinks = DetectHyperLinks;
+#if PDF2HTML_ENGINE
             page.collapseSpaces = DetectUnderlineTextStyle;
             page.matchStrikethrough = DetectStrikeoutTextStyle;
-            page.CompareColor = true;
-            page.CheckHorizontal = true;
-            page.CheckVertical = true;
-            page.AppearanceSetting = (AppearanceMode)ColumnDetectionMode;
-            page.Mode2 = (LayoutMode)LineGroupingMode;
-            page.UseDefaults = ExtractShadowLikeText;
+#endif
+            page.ConsiderFontNames = true;
+            page.ConsiderFontSizes = true;
+            page.ConsiderFontColors = true;
+            page.ColumnDetectionMode = (PDFCore.Converter.ColumnDetectionMode)ColumnDetectionMode;
+            page.LineGroupingMode = (PDFCore.Converter.LineGroupingMode)LineGroupingMode;
+            page.ExtractShadowLikeText = ExtractShadowLikeText;
             page.ExtractAnnotations = ExtractAnnotations;
-            page.PreserveFormatting = RemoveHyphenation;
-            page.Unwrap = Unwrap;
+            page.AutoRemoveHyphenation = RemoveHyphenation;
+            page.UnwrapText = Unwrap;
 
             ApplyPageArea(page, ExtractionAreaInternal);
         }
@@ -445,20 +449,20 @@ namespace Bytescout.PDF2HTML
         /// </summary>
         public int GetOutputHTMLPageHeight(int pageIndex)
         {
-            if (mupdf == null)
+            if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
-            if (!TextUtils.IsOutOfRange(mupdf.Pages, pageIndex))
+            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
                 throw new IndexOutOfRangeException("Page index is out of range");
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                HtmlPageRenderer pm = (HtmlPageRenderer)Pages[pageIndex];
-                return PdfUtil.RoundToInt(pm.Height * ((float)this.OutputPageWidth / pm.Width));
+                PDFHTMLConverter pm = (PDFHTMLConverter)Pages[pageIndex];
+                return PDFUtils.PDFCoordinateRound(pm.Height * ((float)this.OutputPageWidth / pm.Width));
             }
 
-            PageHtmlRenderer opm = (PageHtmlRenderer)Pages[pageIndex];
-            return PdfUtil.RoundToInt(opm.Height * ((float)this.OutputPageWidth / opm.Width));
+            PDFCSSConverter opm = (PDFCSSConverter)Pages[pageIndex];
+            return PDFUtils.PDFCoordinateRound(opm.Height * ((float)this.OutputPageWidth / opm.Width));
         }
 
         /// <summary>
@@ -466,20 +470,20 @@ namespace Bytescout.PDF2HTML
         /// </summary>
         public int GetPageHeight(int pageIndex)
         {
-            if (mupdf == null)
+            if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
-            if (!TextUtils.IsOutOfRange(mupdf.Pages, pageIndex))
+            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
                 throw new IndexOutOfRangeException("Page index is out of range");
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                HtmlPageRenderer pm = (HtmlPageRenderer)Pages[pageIndex];
-                return PdfUtil.RoundToInt(pm.Height);
+                PDFHTMLConverter pm = (PDFHTMLConverter)Pages[pageIndex];
+                return PDFUtils.PDFCoordinateRound(pm.Height);
             }
 
-            PageHtmlRenderer opm = (PageHtmlRenderer)Pages[pageIndex];
-            return PdfUtil.RoundToInt(opm.Height);
+            PDFCSSConverter opm = (PDFCSSConverter)Pages[pageIndex];
+            return PDFUtils.PDFCoordinateRound(opm.Height);
         }
 
         /// <summary>
@@ -487,20 +491,20 @@ namespace Bytescout.PDF2HTML
         /// </summary>
         public int GetPageWidth(int pageIndex)
         {
-            if (mupdf == null)
+            if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
-            if (!TextUtils.IsOutOfRange(mupdf.Pages, pageIndex))
+            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
                 throw new IndexOutOfRangeException("Page index is out of range");
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                HtmlPageRenderer pm = (HtmlPageRenderer)Pages[pageIndex];
-                return PdfUtil.RoundToInt(pm.Width);
+                PDFHTMLConverter pm = (PDFHTMLConverter)Pages[pageIndex];
+                return PDFUtils.PDFCoordinateRound(pm.Width);
             }
 
-            PageHtmlRenderer opm = (PageHtmlRenderer)Pages[pageIndex];
-            return PdfUtil.RoundToInt(opm.Width);
+            PDFCSSConverter opm = (PDFCSSConverter)Pages[pageIndex];
+            return PDFUtils.PDFCoordinateRound(opm.Width);
         }
 
         /// <summary>
@@ -508,7 +512,7 @@ namespace Bytescout.PDF2HTML
         /// </summary>
         public string GetHTML(int startPage, int endPage)
         {
-            if (mupdf == null)
+            if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
             var pageIndexList = new List<int>();
@@ -532,7 +536,7 @@ namespace Bytescout.PDF2HTML
         /// </summary>
         public string GetHTML(string ranges)
         {
-            if (mupdf == null)
+            if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
             return GetHTML(TextUtils.ParseIndexList(ranges, Pages.Count));
@@ -544,7 +548,7 @@ namespace Bytescout.PDF2HTML
         /// </summary>
         public string GetHTML(IList<int> pageIndices)
         {
-            if (mupdf == null)
+            if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
             if (pageIndices == null)
@@ -580,19 +584,23 @@ namespace Bytescout.PDF2HTML
 
                     for (int docPageIndex = 0; docPageIndex < pageIndices.Count; docPageIndex++)
                     {
-                        HtmlPageRenderer pageMarkup = (HtmlPageRenderer)Pages[pageIndices[docPageIndex]];
+                        PDFHTMLConverter pageMarkup = (PDFHTMLConverter)Pages[pageIndices[docPageIndex]];
 
+#if PDF2HTML_ENGINE
                         pageMarkup.UseFlowLayout = ExtractColumnByColumn;
                         pageMarkup.InlineImages = SaveImages == ImageHandling.Embed;
                         pageMarkup.ResizeImages = OptimizeImages;
-                        pageMarkup.StripSubsetPrefix = KeepOriginalFontNames;
+#endif
+                        pageMarkup.KeepOriginalFontNames = KeepOriginalFontNames;
+#if PDF2HTML_ENGINE
                         pageMarkup.collapseSpaces = DetectUnderlineTextStyle;
                         pageMarkup.matchStrikethrough = DetectStrikeoutTextStyle;
+#endif
 
                         ConfigurePage(pageMarkup);
                         ApplyFontSubstitutions(pageMarkup);
 
-                        string html = pageMarkup.RenderPage(pageIndices[docPageIndex]);
+                        string html = pageMarkup.Parse();
 
                         if (html.Length > 0 && !Registration.IsValid)
                         {
@@ -628,21 +636,25 @@ namespace Bytescout.PDF2HTML
 
                 for (int i = 0; i < pageIndices.Count; i++)
                 {
-                    PageHtmlRenderer pageMarkup =
-                        (PageHtmlRenderer)Pages[pageIndices[i]];
+                    PDFCSSConverter pageMarkup =
+                        (PDFCSSConverter)Pages[pageIndices[i]];
 
+#if PDF2HTML_ENGINE
                     pageMarkup.EnableHtml = true;
-                    pageMarkup.KeepWholeAnnotations = HighPrecisionTextPositioning;
-                    pageMarkup.UseSpanForText = ControlsAsText;
-                    pageMarkup.InlineImages = SaveImages == ImageHandling.Embed;
-                    pageMarkup.ResampleImages = OptimizeImages;
-                    pageMarkup.StripSubsetPrefix = KeepOriginalFontNames;
+#endif
+                    pageMarkup.HighPrecisionTextCSSPositioning = HighPrecisionTextPositioning;
+                    pageMarkup.controlAsText = ControlsAsText;
+                    pageMarkup.EmbedImagesInDataURI = SaveImages == ImageHandling.Embed;
+                    pageMarkup.OptimizeImages = OptimizeImages;
+                    pageMarkup.KeepOriginalFontNames = KeepOriginalFontNames;
+#if PDF2HTML_ENGINE
                     pageMarkup.collapseSpaces = DetectUnderlineTextStyle;
                     pageMarkup.matchStrikethrough = DetectStrikeoutTextStyle;
+#endif
 
                     ConfigurePage(pageMarkup);
                     ApplyFontSubstitutions(pageMarkup);
-                    string s = pageMarkup.BuildPageHtml(pageIndices[i]);
+                    string s = pageMarkup.Parse();
 
                     if (s.Length > 0 && !Registration.IsValid)
                     {
@@ -845,9 +857,9 @@ namespace Bytescout.PDF2HTML
                    .AppendLine("<html>")
                    .AppendLine("<head>")
                    .AppendLine("\t<title>Document converted to HTML with Bytescout PDF2HTML</title>")
-                   .Append("\t<meta http-equiv=\"Content-Type\" content=\"text/html; charset=").Append(WebUtility.HtmlEncode(mupdf.Title))
+                   .Append("\t<meta http-equiv=\"Content-Type\" content=\"text/html; charset=").Append(WebUtility.HtmlEncode(parser.Title))
                    .AppendLine(@""">")
-                   .AppendLine(PageHtmlRenderer.BuildStyleSheet(AdditionalCssStyles))
+                   .AppendLine(PDFCSSConverter.GetStaticStyles() + AdditionalCssStyles)
                    .AppendLine(@"</head>")
                    .AppendLine("<body>")
                    .AppendLine(@"<div class=""page"">")
@@ -865,7 +877,7 @@ namespace Bytescout.PDF2HTML
                    .AppendLine("<html>")
                    .AppendLine(@"<head><meta name=""viewport"" content=""height=device-height, width=device-width initial-scale=1, maximum-scale=1"" />")
                    .AppendLine("<!-- Licensed for trial use only -->")
-                   .Append("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=").Append(WebUtility.HtmlEncode(mupdf.Title))
+                   .Append("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=").Append(WebUtility.HtmlEncode(parser.Title))
                    .AppendLine(@""">")
                    .AppendLine(@"<title>Document converted to HTML with Bytescout PDF2HTML</title>")
                    .AppendLine("")
@@ -976,15 +988,15 @@ namespace Bytescout.PDF2HTML
             }
         }
 
-        private void ApplyFontSubstitutions(FormFieldWidgets page)
+        private void ApplyFontSubstitutions(PDFConverterBase page)
         {
             foreach (var kvp in FontSubstitutionMap)
-                page.FontNames[kvp.Key] = kvp.Value;
+                page.FontSubstitutionMap[kvp.Key] = kvp.Value;
         }
 
-        private void CollectFontSubstitutions(FormFieldWidgets page)
+        private void CollectFontSubstitutions(PDFConverterBase page)
         {
-            foreach (DictionaryEntry pair in page.FontNames)
+            foreach (DictionaryEntry pair in page.FontSubstitutionMap)
                 FontSubstitutionMap[(string)pair.Key] = (string)pair.Value;
         }
 

@@ -1649,8 +1649,8 @@ namespace PDFCore.Converter
 				}
 			}
 
-			// done with pageobjects, free up the memory
-			pageobjects.Clear();
+			// done with pageobjects (the list is the base's cache of normalized objects)
+			pageobjects = null;
 
 			// write target objects to html canvas
 			PDFRenderingSnapshot previousTarget = null;
