@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Threading;
 using System.Security.AccessControl;
 
-internal static class SingleInstanceGuard2
+internal static class EnvironmentGuard
 {
     private static readonly object
         syncRoot = new object();

@@ -1,0 +1,25 @@
+// Stand-in for the template editor's hidden-string accessors (their decoder and data are not in the sources).
+// StringTable.tq returns a placeholder made from the id ("#" + id); LanguageCatalog lists no OCR language and
+// shows a language code as it is. Nothing is decoded: cultures, OCR modes and labels show as placeholders.
+using System.Collections.Generic;
+
+internal static class StringTable
+{
+	internal static string tq(int id)
+	{
+		return "#" + id;
+	}
+}
+
+internal static class LanguageCatalog
+{
+	internal static List<string> ks()
+	{
+		return new List<string>();
+	}
+
+	internal static string kq(string code)
+	{
+		return code;
+	}
+}
