@@ -32,6 +32,67 @@ namespace Bytescout.PDFExtractor
 		public event ProgressEventHandler ProgressChanged;
 
 		internal DocumentFinisher licenseManager = new DocumentFinisher();
+
+		internal DocumentFinisher OcrSessionState { get { return licenseManager; } }
+
+		/// <summary>
+		/// The loaded document as the detectors read it.
+		/// </summary>
+		internal Document _sourceDocument { get { return Document == null ? null : new Document(Document); } }
+
+		/// <summary>
+		/// Page layouts an extractor keeps for its pages (the line detector's).
+		/// </summary>
+		internal virtual DisposableList<GraphLayout> Lines { get { return null; } }
+
+		internal virtual DisposableList<GraphLayout> PageItems { get { return null; } }
+
+		internal RectangleF ExtractionAreaInternal { get { return ExtractionArea; } }
+
+		/// <summary>
+		/// Sets a page layout up with the extractor's settings (the text extractors' ones).
+		/// </summary>
+		internal virtual void PrepareReader(ContentReader reader)
+		{
+		}
+
+		internal bool ApplyExtractionArea(PDFConverterBase page, RectangleF area)
+		{
+			if (area != RectangleF.Empty)
+			{
+				page.PageSetExtractionArea(area.Left, area.Top, area.Width, area.Height);
+				return true;
+			}
+			if (!page.IsExtractingWholePage())
+			{
+				page.PageResetExtractionArea();
+				return true;
+			}
+			return false;
+		}
+
+		internal bool ApplyExtractionArea(ContentReader reader, RectangleF area)
+		{
+			if (!ApplyExtractionArea(reader.Page, area))
+				return false;
+			reader.Page.FilterByExtractionAreaOnParsing = true;
+			reader.NeedsRefresh = true;
+			return true;
+		}
+
+		/// <summary>
+		/// The pages are shared by every setting of the extractor, so their grouping is redone for each extraction.
+		/// </summary>
+		internal bool RequiresProcessing()
+		{
+			return true;
+		}
+
+		internal void ThrowOnEvaluationExpired()
+		{
+			if (licenseManager.isTimeoutRestrictionsEnabled)
+				throw new PDFExtractorException("The evaluation period has expired.");
+		}
 		internal PDFDocument Document;
 		private Stream _documentStream;
 		private string _password = string.Empty;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using PDFCore;
 using PDFCore.Converter;
@@ -83,8 +84,100 @@ namespace Bytescout.PDFExtractor
 			}
 		}
 
+		// The layout-layer view of the pages and the state the JSON extractor reads and writes.
+		internal List<ContentReader> _cachedTextPages;
+		internal bool EnableTextAnalysis;
+		internal bool ConsiderBackgroundColors;
+		internal bool NormalizeText;
+		internal bool ExtractAnnotations;
+		internal float[] CustomExtractionColumns;
+		internal float[] ExtractionColumns;
+		internal string OCREngineErrorMessage;
+		internal int OCRPageCount;
+		internal float OCROverallConfidence;
+		internal TextAnalysisResults TextAnalysisResults = new TextAnalysisResults();
+
+		internal virtual ExtractorKind FormatKind { get { return ExtractorKind.Text; } }
+
+		internal PDFDocument DocumentInternal { get { return Document; } }
+
+		internal DocumentFinisher RegInformation { get { return licenseManager; } }
+
+		internal List<ContentReader> PagesInternal
+		{
+			get
+			{
+				if (_cachedTextPages == null)
+				{
+					_cachedTextPages = new List<ContentReader>();
+					foreach (PDFConverterBase page in Pages)
+						_cachedTextPages.Add(new ContentReader(page));
+				}
+				return _cachedTextPages;
+			}
+		}
+
+		internal void PrepareForOperation()
+		{
+			CheckDocumentLoaded();
+		}
+
+		internal void ResetBaseExtractionData()
+		{
+			_cachedTextPages = null;
+			ExtractionColumns = null;
+			OCREngineErrorMessage = null;
+		}
+
+		internal virtual ParameterCollection BuildSettingsInfo()
+		{
+			return new ParameterCollection();
+		}
+
+		internal void FireProgressChanged(OngoingOperation operation, double progress, ref bool cancel)
+		{
+			try
+			{
+				FireProgress(operation, progress);
+			}
+			catch (PDFExtractorCancellationException)
+			{
+				cancel = true;
+			}
+		}
+
+		/// <summary>
+		/// Checks the extracted text: too short to judge, or corrupted when most of its letters are no
+		/// letters, digits, punctuation or spaces (broken font encodings), and whether it is English (Latin letters).
+		/// </summary>
+		internal void PerformTextAnalysis(string text)
+		{
+			int letters = 0, latin = 0, bad = 0;
+			foreach (char c in text)
+			{
+				if (char.IsLetterOrDigit(c))
+				{
+					letters++;
+					if (c < 0x80)
+						latin++;
+				}
+				else if (!char.IsWhiteSpace(c) && !char.IsPunctuation(c) && !char.IsSymbol(c))
+					bad++;
+			}
+			TextAnalysisResults = new TextAnalysisResults();
+			if (letters + bad < 10)
+			{
+				TextAnalysisResults.AnalysisStatus = TextAnalysisStatus.TextIsTooShort;
+				return;
+			}
+			TextAnalysisResults.AnalysisStatus = TextAnalysisStatus.Valid;
+			TextAnalysisResults.IsTextCorrupted = bad > letters;
+			TextAnalysisResults.IsEnglishText = latin * 2 > letters;
+		}
+
 		public override void Reset()
 		{
+			_cachedTextPages = null;
 			if (_pages != null)
 			{
 				foreach (PDFConverterBase page in _pages)
@@ -104,6 +197,7 @@ namespace Bytescout.PDFExtractor
 				_pages[pageIndex].Dispose();
 				_pages[pageIndex] = PDFTextConverter.getTextPage(Document.Pages[pageIndex].Id, Document);
 				_pages[pageIndex].ScaleFactor = 1.0;
+				_cachedTextPages = null;
 			}
 		}
 
@@ -117,6 +211,11 @@ namespace Bytescout.PDFExtractor
 		/// <summary>
 		/// Pushes the extractor's options onto the page converter.
 		/// </summary>
+		internal override void PrepareReader(ContentReader reader)
+		{
+			SetupExtractor(reader.Page);
+		}
+
 		internal virtual void SetupExtractor(PDFConverterBase page)
 		{
 			page.XCoordinateComparisionTolerance = 20 * XCoordinateToleranceFactor;
@@ -168,19 +267,5 @@ namespace Bytescout.PDFExtractor
 		/// Limits the page to the area (top-left origin, points); returns true when the page's
 		/// area changed and its grouped objects must be rebuilt.
 		/// </summary>
-		internal bool ApplyExtractionArea(PDFConverterBase page, RectangleF area)
-		{
-			if (area != RectangleF.Empty)
-			{
-				page.PageSetExtractionArea(area.Left, area.Top, area.Width, area.Height);
-				return true;
-			}
-			if (!page.IsExtractingWholePage())
-			{
-				page.PageResetExtractionArea();
-				return true;
-			}
-			return false;
-		}
 	}
 }

@@ -34,6 +34,55 @@ namespace Bytescout.PDFExtractor
             get { return false; }
         }
 
+        // The names the JSON extractor and the detectors use for this state.
+        internal bool IsLicensed { get { return IsRegistered; } }
+        internal bool IsLicenseValid { get { return IsRegistered; } }
+        internal string RegistrationErrorMessage { get { return "The registration key is not valid."; } }
+
+        /// <summary>An operation of this licence is running (none is tracked here).</summary>
+        internal bool IsActive { get { return false; } }
+        internal bool IsReentrant { get { return true; } }
+
+        internal void AddUsage(long count)
+        {
+            addPages(count);
+        }
+
+        internal void SetPending(long count)
+        {
+            SetRemainingPagesCounter(count);
+        }
+
+        internal long ProcessedBytes;
+
+        internal void AddProcessedPages(long count)
+        {
+            addPages(count);
+        }
+
+        internal void AddProcessedBytes(long count)
+        {
+            ProcessedBytes += count;
+        }
+
+        internal void RegisterProcessedPages(long count)
+        {
+            addPages(count);
+        }
+
+        internal void SetRemainingPages(long count)
+        {
+            SetRemainingPagesCounter(count);
+        }
+
+        /// <summary>
+        /// The notice that unregistered output carries.
+        /// </summary>
+        internal string GetInfo()
+        {
+            return new RegInfo().GetDemoWarningString();
+        }
+
         internal void addPages(long count)
         {
             ProcessedPages += count;

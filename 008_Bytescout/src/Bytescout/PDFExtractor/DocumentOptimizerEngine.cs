@@ -67,6 +67,37 @@ namespace Bytescout.PDFExtractor
 			return ms;
 		}
 
+		/// <summary>
+		/// A view of a document the extractor has loaded already (not disposed with this object's owner).
+		/// </summary>
+		internal Document(PDFDocument document)
+		{
+			doc = document;
+		}
+
+		internal DocumentKind sourceType
+		{
+			get { return DocumentKind.Pdf; }
+		}
+
+		internal List<PDFPage> pages
+		{
+			get { return doc.Pages; }
+		}
+
+		internal PDFDocument Source
+		{
+			get { return doc; }
+		}
+
+		/// <summary>
+		/// The page of a document loaded from an image; PDF documents only here.
+		/// </summary>
+		internal Bitmap pageAsImage(int pageIndex)
+		{
+			throw EngineStandIn.NotAvailable();
+		}
+
 		internal bool Encrypted
 		{
 			get { return passwordMissing || doc.Encrypted; }
@@ -206,13 +237,69 @@ namespace Bytescout.PDFExtractor
 			throw EngineStandIn.NotAvailable();
 		}
 
+		internal static PageImages[] LoadAll(PDFCore.PDFDocument document, Geometry.ImageType type)
+		{
+			throw EngineStandIn.NotAvailable();
+		}
+
+		internal void SelectArea(float left, float top, float width, float height) { throw EngineStandIn.NotAvailable(); }
+		internal void SelectAll() { throw EngineStandIn.NotAvailable(); }
+		internal Bitmap GetImage(int index, bool rotated) { throw EngineStandIn.NotAvailable(); }
+		internal RectangleF GetImageRect(int index, bool rotated) { throw EngineStandIn.NotAvailable(); }
+		internal void Dispose() { }
 		internal int GetImageCount() { throw EngineStandIn.NotAvailable(); }
 		internal Xref GetImageRef(int index) { throw EngineStandIn.NotAvailable(); }
 		internal RectangleF GetDrawSizeOfImage(int index, bool rotated) { throw EngineStandIn.NotAvailable(); }
 	}
 
-	internal class PageImage
+	internal enum DocumentKind { Pdf, Page }
+
+	internal enum LineStyle { None, Solid }
+
+	internal enum PageRotation { None, Rotate90, Rotate180, Rotate270 }
+
+	internal class PageImage : IDisposable
 	{
+		private PDFCore.Converter.PDFImageConverter page;
+		internal bool saveMarkup;
+		internal bool NeedsRefresh;
+		internal double pageWidth;
+		internal double pageHeight;
+		/// <summary>Width in pixels the page is drawn at.</summary>
+		internal int Zoom;
+		internal LineStyle Secondary;
+		internal LineStyle Tertiary;
+		internal PageRotation Kind;
+
+		/// <summary>
+		/// A page to draw, rendered by PDFCore.
+		/// </summary>
+		internal static PageImage create(int pageIndex, Document document, Geometry.ImageType type)
+		{
+			PageImage image = new PageImage();
+			image.page = PDFCore.Converter.PDFImageConverter.getImagePage(document.pages[pageIndex].Id, document.Source,
+				type == Geometry.ImageType.png ? PDFUtils.ImageType.png : PDFUtils.ImageType.bmp);
+			image.pageWidth = image.page.Width;
+			image.pageHeight = image.page.Height;
+			return image;
+		}
+
+		/// <summary>
+		/// Draws the page over the whole bitmap.
+		/// </summary>
+		internal void drawPage(ref Graphics graphics, ref Bitmap bitmap)
+		{
+			page.ScaleFactor = Zoom / pageWidth;
+			using (Bitmap rendered = new Bitmap(new MemoryStream(page.Parse())))
+				graphics.DrawImage(rendered, 0, 0, bitmap.Width, bitmap.Height);
+		}
+
+		public void Dispose()
+		{
+			if (page != null)
+				page.Dispose();
+		}
+
 		internal float width;
 		internal float height;
 		internal bool overwriteColor;
@@ -367,6 +454,41 @@ namespace Bytescout.PDFExtractor
 		internal static object PdfGetVariantFromBuffer(byte[] data)
 		{
 			return ToVariant(data);
+		}
+
+		/// <summary>
+		/// 0-based indices of the pages a ranges definition names ("1-5, 8, 11-", page numbers from 1).
+		/// </summary>
+		internal static List<int> ConvertPageIndexRangesToPageIndices(string ranges, int pageCount)
+		{
+			List<int> indices = new List<int>();
+			foreach (string part in (ranges ?? "").Split(','))
+			{
+				string range = part.Trim();
+				if (range.Length == 0)
+					continue;
+				int dash = range.IndexOf('-');
+				string from = dash < 0 ? range : range.Substring(0, dash).Trim();
+				string to = dash < 0 ? range : range.Substring(dash + 1).Trim();
+				int first, last;
+				if (!int.TryParse(from.Length == 0 ? "1" : from, out first) || !int.TryParse(to.Length == 0 ? pageCount.ToString() : to, out last))
+					throw new PDFExtractorException("Invalid page ranges: " + ranges);
+				for (int page = Math.Max(first, 1); page <= Math.Min(last, pageCount); page++)
+					if (!indices.Contains(page - 1))
+						indices.Add(page - 1);
+			}
+			indices.Sort();
+			return indices;
+		}
+
+		internal static bool IsValidIndex(System.Collections.ICollection items, int index)
+		{
+			return index >= 0 && index < items.Count;
+		}
+
+		internal static string NormalizeString(string text)
+		{
+			return text.Normalize(NormalizationForm.FormKC);
 		}
 	}
 

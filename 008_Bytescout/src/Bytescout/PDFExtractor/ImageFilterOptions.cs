@@ -84,6 +84,30 @@ namespace Bytescout.PDFExtractor
         {
             Add(new KeyValuePair<string, object>(name, value));
         }
+
+        internal void Add(JsonEntry entry)
+        {
+            Add(entry.Name, entry.Value);
+        }
+
+        internal Newtonsoft.Json.Linq.JObject ToJson()
+        {
+            var result = new Newtonsoft.Json.Linq.JObject();
+            foreach (KeyValuePair<string, object> pair in this)
+            {
+                var nested = pair.Value as ParameterCollection;
+                result.Add(pair.Key, nested != null ? nested.ToJson() : pair.Value == null ? Newtonsoft.Json.Linq.JValue.CreateNull() : Newtonsoft.Json.Linq.JToken.FromObject(pair.Value));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The tokens the JSONPath expression selects.
+        /// </summary>
+        internal object JsonSelect(string path)
+        {
+            return new Newtonsoft.Json.Linq.JArray(ToJson().SelectTokens(path));
+        }
     }
 
     /// <summary>
@@ -93,5 +117,10 @@ namespace Bytescout.PDFExtractor
     {
         internal JsonArray() { }
         internal JsonArray(params object[] content) : base(content) { }
+        internal JsonArray(IEnumerable<ParameterCollection> items)
+        {
+            foreach (ParameterCollection item in items)
+                Add(item.ToJson());
+        }
     }
 }

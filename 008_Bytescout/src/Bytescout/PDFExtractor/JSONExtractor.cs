@@ -23,7 +23,7 @@ namespace Bytescout.PDFExtractor
         private bool m_cleanJSON = true;
         private bool m_indentedJSON = true;
         private OutputStructure m_outputStructure;
-        private readonly Random m_rand = ByteArrayConverter.Shared.CreateRandom();
+        private readonly Random m_rand = ByteArrayConverter.Instance.GetRandom();
         /// <summary>
         /// Sets the method for saving document images to the generated JSON. 
         /// </summary>
@@ -151,7 +151,7 @@ namespace Bytescout.PDFExtractor
             ImageFolder = "";
             m_cleanJSON = true;
             m_indentedJSON = true;
-            m_rand = ByteArrayConverter.Shared.CreateRandom();
+            m_rand = ByteArrayConverter.Instance.GetRandom();
         }
         /// <summary>
         /// Frees up all the resources and returns to clean state.
@@ -467,7 +467,7 @@ namespace Bytescout.PDFExtractor
             using (MemoryStream mem = new MemoryStream())
             {
                 SaveJSONToStream(mem);
-                return ByteArrayConverter.ConvertByteArray(mem.ToArray());
+                return ByteArrayConverter.ToVariant(mem.ToArray());
             }
         }
         /// <summary>
@@ -481,7 +481,7 @@ namespace Bytescout.PDFExtractor
             using (MemoryStream mem = new MemoryStream())
             {
                 SaveJSONToStream(startPage, endPage, mem);
-                return ByteArrayConverter.ConvertByteArray(mem.ToArray());
+                return ByteArrayConverter.ToVariant(mem.ToArray());
             }
         }
         /// <summary>
@@ -494,7 +494,7 @@ namespace Bytescout.PDFExtractor
             using (MemoryStream mem = new MemoryStream())
             {
                 SaveJSONToStream(ranges, mem);
-                return ByteArrayConverter.ConvertByteArray(mem.ToArray());
+                return ByteArrayConverter.ToVariant(mem.ToArray());
             }
         }
         XmlDocument GetJSONDataLegacy(IList<Int32> pageIndices)

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Drawing;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace Bytescout.PDFExtractor
 {
@@ -20,9 +22,9 @@ namespace Bytescout.PDFExtractor
         if (pageItemsCache == null)
         {
 
-          if (ahrs != null)
+          if (_sourceDocument != null)
           {            
-            pageItemsCache = new DisposableList<GraphLayout>(ContentReader.xgi(ahrs));
+            pageItemsCache = new DisposableList<GraphLayout>(ContentReader.ReadPages(_sourceDocument));
             pageItemsCache.OwnsItems = (PageDataCaching == PageDataCaching.None);
           }
         }
@@ -68,7 +70,7 @@ namespace Bytescout.PDFExtractor
     /// <remarks>Page indices are zero-based</remarks>
     public DetectedTableList FindTables(int startPage, int endPage)
     {
-      while (ahrs == null)
+      while (_sourceDocument == null)
         throw new PDFExtractorException("No document is opened");
 
       var pageIndices = new List<int>();
@@ -94,10 +96,10 @@ namespace Bytescout.PDFExtractor
     /// <remarks>Page indices are zero-based</remarks>
     public DetectedTableList FindTables(string ranges)
     {
-      while (ahrs == null)
+      while (_sourceDocument == null)
         throw new PDFExtractorException("No document is opened");
 
-      var pageIndices = ByteArrayConverter.ahen(ranges, this.PageItems.Count);
+      var pageIndices = ByteArrayConverter.ConvertPageIndexRangesToPageIndices(ranges, this.PageItems.Count);
 
       return FindTables(pageIndices);
     }
@@ -109,10 +111,10 @@ namespace Bytescout.PDFExtractor
     [ComVisible(false)]
     public DetectedTableList FindTables(IList<int> pageIndices)
     {
-      if (OcrSessionState.bims && !OcrSessionState.bimu)
-        throw new PDFExtractorException(Messages.beri("", 59635));
+      if (OcrSessionState.IsLicensed && !OcrSessionState.IsLicenseValid)
+        throw new PDFExtractorException(Messages.GetString("", 59635));
 
-      while (ahrs == null)
+      while (_sourceDocument == null)
         throw new PDFExtractorException("No document is opened");
 
       while (pageIndices == null)
@@ -121,25 +123,25 @@ namespace Bytescout.PDFExtractor
       var detectedTables = new DetectedTableList();
       for (var i = 0; i < pageIndices.Count; i++)
       {
-        if (!ByteArrayConverter.ahel(PageItems, pageIndices[i]))
+        if (!ByteArrayConverter.IsValidIndex(PageItems, pageIndices[i]))
           throw new PDFExtractorException("Document has no page with specified index");
 
-        var tableDetector = new TableAnalyzer(GetTextCells(pageIndices[i])) { bikz = 4f, bila = true };
-        tableDetector.ahno();
+        var tableDetector = new TableAnalyzer(GetTextCells(pageIndices[i])) { Tolerance = 4f, EndTableOnSingleCellRow = true };
+        tableDetector.Detect();
 
-        foreach (var foundTable in tableDetector.ahne)
+        foreach (var foundTable in tableDetector.Tables)
         {
           var arrColumns = new List<float>();
-          for (var m = 1; m < foundTable.ahmm.Count; m++)
-            arrColumns.Add((foundTable.ahmm[m - 1].ahjz + foundTable.ahmm[m].ahjy) / 2f);
+          for (var m = 1; m < foundTable.Columns.Count; m++)
+            arrColumns.Add((foundTable.Columns[m - 1].Right + foundTable.Columns[m].Left) / 2f);
 
-          detectedTables.Add(pageIndices[i], foundTable.ahml, arrColumns.ToArray());
+          detectedTables.Add(pageIndices[i], foundTable.Bounds, arrColumns.ToArray());
         }
       }
       detectedTables.Sort();
 
-      OcrSessionState.aipu(1);
-      OcrSessionState.aipv(0);
+      OcrSessionState.RegisterProcessedPages(1);
+      OcrSessionState.SetRemainingPages(0);
 
       return detectedTables;
     }
@@ -149,18 +151,18 @@ namespace Bytescout.PDFExtractor
       var q = new List<TextCell>();
       var bn = (ContentReader)PageItems[pageIndex];
 
-      this.__na1a08137da112f8a37cc0bd5(bn);
+      this.PrepareReader(bn);
 
       if (this.ExtractionAreaInternal != RectangleF.Empty)
       {
-        this.ahsi(bn, this.ExtractionAreaInternal);
+        this.ApplyExtractionArea(bn, this.ExtractionAreaInternal);
       }
       else
       {
-        var rectangleF = new RectangleF(0f, 0f, (float)(bn.Right - bn.Left), (float)(bn.win - bn.Bottom));
-        this.ahsi(bn, rectangleF);
+        var rectangleF = new RectangleF(0f, 0f, (float)(bn.Right - bn.Left), (float)(bn.Top - bn.Bottom));
+        this.ApplyExtractionArea(bn, rectangleF);
       }
-      if (this.ahsh())
+      if (this.RequiresProcessing())
         bn.NeedsRefresh = true;
       bn.TryDetectTable(false);
 
@@ -170,27 +172,27 @@ namespace Bytescout.PDFExtractor
         for (var j = 0; j < rowsCount; j++)
         {
           var cell = bn.GetItem(i, j);
-          var textInCell = bn.wri(cell, false, false) ?? "";
+          var textInCell = bn.GetVerticalGroupText(cell, false, false) ?? "";
           textInCell = textInCell.Trim();
 
-          if (cell != null && cell.Sheet.bhds == false && textInCell.Length > 0)
+          if (cell != null && cell.Sheet.IsControl == false && textInCell.Length > 0)
           {
             var box = cell.Target;
 
-            var x = box.bgyt;
-            var y = box.bgyw;
+            var x = box.X;
+            var y = box.Y;
 
             if (this.ExtractionAreaInternal != RectangleF.Empty)
             {
               x += this.ExtractionAreaInternal.X + bn.MinGap - bn.Left;
               if (bn.MaxGap >= 0)
-                y += this.ExtractionAreaInternal.Y - bn.MaxGap + bn.win - bn.bhhj;
+                y += this.ExtractionAreaInternal.Y - bn.MaxGap + bn.Top - bn.PageHeightPoints;
             }
             else
             {
               x += bn.MinGap - bn.Left;
               if (bn.MaxGap < 0)
-                y += bn.bhhj + bn.MaxGap - bn.Bottom;
+                y += bn.PageHeightPoints + bn.MaxGap - bn.Bottom;
               else
                 y += bn.MaxGap - bn.Bottom;
             }
@@ -198,13 +200,13 @@ namespace Bytescout.PDFExtractor
             if (x < 0 || y < 0)
               continue;
 
-            var width = box.bgyx;
-            var height = box.bgyy;
+            var width = box.Width;
+            var height = box.Height;
 
             var dt = new TextCell
             {
-              ahkg = textInCell,
-              ahkf = new RectangleF((float)x, (float)y, (float)width, (float)height),
+              Text = textInCell,
+              Rect = new RectangleF((float)x, (float)y, (float)width, (float)height),
             };
 
             q.Add(dt);
@@ -255,17 +257,17 @@ namespace Bytescout.PDFExtractor
     string SerializeTables(DetectedTableList tables)
     {
       var z = new ParameterCollection();
-      z.Add(new JsonEntry("tables", JsonArray.aeex(tables)));
+      z.Add(new JsonEntry("tables", JsonArray.FromObject(tables)));
 
       var jsonSerializerSettings = new JsonOptions();
-      jsonSerializerSettings.bhoe = Formatting.Indented;
-      jsonSerializerSettings.bhnu = new ExcludingContractResolver(new[] { "parent" });
+      jsonSerializerSettings.Formatting = Formatting.Indented;
+      jsonSerializerSettings.ContractResolver = new ExcludingContractResolver(new[] { "parent" });
 
-      return JsonSerializer.aaxk(z, jsonSerializerSettings);
+      return JsonSerializer.Serialize(z, jsonSerializerSettings);
     }
 
     /// <summary>Alters the default contract resolver to ignore properties.</summary>
-    private class ExcludingContractResolver : ContractResolverBase
+    private class ExcludingContractResolver : ContractResolver
     {
       private readonly HashSet<string> ignoredPropertyNames;
 
@@ -284,7 +286,7 @@ namespace Bytescout.PDFExtractor
       {
         var p = base.CreateProperty(member, memberSerialization);
 
-        if (this.ignoredPropertyNames.Contains(p.bhub))
+        if (this.ignoredPropertyNames.Contains(p.PropertyName))
           p.ShouldSerialize = instance => false;
 
         return p;

@@ -6,6 +6,12 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Web;
 using DiffChangeType = DiffPlex.DiffBuilder.Model.ChangeType;
+using DiffLine = DiffPlex.DiffBuilder.Model.DiffPiece;
+using DiffOptions = DiffPlex.Differ;
+using LineDiffer = DiffPlex.DiffBuilder.InlineDiffBuilder;
+using LineDiffResult = DiffPlex.DiffBuilder.Model.DiffPaneModel;
+using PageDiffResult = DiffPlex.DiffBuilder.Model.SideBySideDiffModel;
+using SideBySideDiffer = DiffPlex.DiffBuilder.SideBySideDiffBuilder;
 
 namespace Bytescout.PDFExtractor
 {
@@ -276,7 +282,7 @@ namespace Bytescout.PDFExtractor
 
             if (string.IsNullOrEmpty(this.FirstFileName))
             {
-                this.FirstFileName = firstDocument.DocumentData.FileName;
+                this.FirstFileName = firstDocument.Document.filename;
             }
             if (string.IsNullOrEmpty(this.FirstFileName))
             {
@@ -284,7 +290,7 @@ namespace Bytescout.PDFExtractor
             }
             if (string.IsNullOrEmpty(this.SecondFileName))
             {
-                this.SecondFileName = secondDocument.DocumentData.FileName;
+                this.SecondFileName = secondDocument.Document.filename;
             }
             if (string.IsNullOrEmpty(this.SecondFileName))
             {

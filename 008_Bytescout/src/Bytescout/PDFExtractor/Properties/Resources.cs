@@ -10,6 +10,7 @@ namespace Bytescout.PDFExtractor.Properties
         internal const string FilterValue = " ({0})";
         internal const string DoubleFormat = "0.###";
         internal const string Comma = ", ";
+        internal const string FoundLineFormat = "({0}, {1}) - ({2}, {3}), width {4}";
     }
 
     namespace Camera
