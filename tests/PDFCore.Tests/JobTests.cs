@@ -64,7 +64,11 @@ namespace PDFCore.Tests
         {
             PDFDocument doc = OpenData("ghostscript.pdf");
             Assert.Contains("Invoice 2024", PDFHTMLConverter.getHTMLPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
-            Assert.Contains("Total amount: 42.50 EUR", PDFCSSConverter.getCSSPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+            PDFCSSConverter css = PDFCSSConverter.getCSSPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png);
+            Assert.Contains("Total amount: 42.50 EUR", css.Parse());
+            // a converter kept between calls gives the page again
+            Assert.Contains("Total amount: 42.50 EUR", css.Parse());
+            Assert.Contains("Total amount: 42.50 EUR", css.Parse());
             Assert.Contains("Invoice 2024", PDFWordHTMLConverter.getWordHTMLPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
         }
 
