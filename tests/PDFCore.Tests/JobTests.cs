@@ -86,6 +86,13 @@ namespace PDFCore.Tests
             Assert.InRange(found.Bottom, 100, 125);
             Assert.Null(converter.FindNext(true));
             Assert.Null(converter.FindNew("missing", true, false));
+            // after the grouping is reset (the extraction area changed) the search text is built again
+            converter.PageSetExtractionArea(0, 0, 300, 60);
+            converter.ResetGroupedObjects();
+            Assert.Null(converter.FindNew("Total", true, false));
+            converter.PageResetExtractionArea();
+            converter.ResetGroupedObjects();
+            Assert.NotNull(converter.FindNew("Total", true, false));
         }
 
         [Fact]

@@ -143,7 +143,7 @@ internal class Band
 }
 
 /// <summary>The text or form field a cell shows.</summary>
-internal class Grid
+internal partial class Grid
 {
 	internal readonly PDFRenderingSnapshotGroup Group;
 

@@ -7,7 +7,7 @@ namespace Bytescout.PDFExtractor
     /// part of this source: it never registers a key, so every caller runs in demo mode
     /// (demo restrictions on, no timeout), and its usage counters only count.
     /// </summary>
-    internal class DocumentFinisher
+    internal partial class DocumentFinisher
     {
         internal string RegistrationName = "";
         internal string RegistrationKey = "";

@@ -393,9 +393,10 @@ namespace Bytescout.PDFExtractor
 	}
 
 	/// <summary>
-	/// The V3 document writer the optimizer saves through (stand-in).
+	/// The V3 document writer the optimizer saves through: opening a stream is a stand-in; the writer
+	/// over a loaded extractor document is in RemoverDocument.cs.
 	/// </summary>
-	internal class PdfDocument : IDisposable
+	internal partial class PdfDocument : IDisposable
 	{
 		internal PdfSecurity Security = new PdfSecurity();
 
@@ -408,7 +409,7 @@ namespace Bytescout.PDFExtractor
 
 		internal void Save(Stream stream)
 		{
-			throw EngineStandIn.NotAvailable();
+			SaveToStream(stream);
 		}
 
 		public void Dispose()

@@ -119,7 +119,7 @@ namespace Bytescout.PDFExtractor
 		{
 			get
 			{
-				return ((BaseExtractor) m_TextExtractor).LicenseManager.GetLicenseInfo();
+				return ((BaseExtractor) m_TextExtractor).licenseManager.GetLicenseInfo();
 			}
 		}
 
@@ -365,7 +365,7 @@ namespace Bytescout.PDFExtractor
 		{
 			extractor.RegexSearch = true;
 
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			extractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 			extractor.ResetExtractionArea();
@@ -448,7 +448,7 @@ namespace Bytescout.PDFExtractor
 
 			TextExtractor extractor = this.m_TextExtractor;
 			extractor.RegexSearch = false;
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			this.m_TextExtractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 			this.m_TextExtractor.ResetExtractionArea();
@@ -481,7 +481,7 @@ namespace Bytescout.PDFExtractor
 
 			TextExtractor extractor = this.m_TextExtractor;
 			extractor.RegexSearch = false;
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			this.m_TextExtractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 			this.m_TextExtractor.ResetExtractionArea();
@@ -585,7 +585,7 @@ namespace Bytescout.PDFExtractor
 
 			TextExtractor extractor = this.m_TextExtractor;
 			extractor.RegexSearch = true;
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			this.m_TextExtractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 			this.m_TextExtractor.ResetExtractionArea();
@@ -622,7 +622,7 @@ namespace Bytescout.PDFExtractor
 
 			TextExtractor extractor = this.m_TextExtractor;
 			extractor.RegexSearch = true;
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			this.m_TextExtractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 
@@ -735,7 +735,7 @@ namespace Bytescout.PDFExtractor
 
 			TextExtractor extractor = this.m_TextExtractor;
 			extractor.RegexSearch = true;
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			this.m_TextExtractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 			this.m_TextExtractor.ResetExtractionArea();
@@ -772,7 +772,7 @@ namespace Bytescout.PDFExtractor
 
 			TextExtractor extractor = this.m_TextExtractor;
 			extractor.RegexSearch = true;
-			extractor.WordMatchingMode = WordMatchingMode.WholeWords;
+			extractor.WordMatchingMode = WordMatchingMode.ExactMatch;
 
 			this.m_TextExtractor.ExtractionAreaUsageMode = ExtractionAreaUsageMode.UseAllIntersectingObjects;
 
@@ -904,9 +904,9 @@ namespace Bytescout.PDFExtractor
 
 		private void ApplyLicenseLimits(PdfDocument doc, long pageCount)
 		{
-			((BaseExtractor) m_TextExtractor).LicenseManager.SetMomentalConversionNeeds(pageCount);
-			((BaseExtractor) m_TextExtractor).LicenseManager.SetMomentalExtraNeeds(0L);
-			if (!((BaseExtractor) m_TextExtractor).LicenseManager.IsDemo)
+			((BaseExtractor) m_TextExtractor).licenseManager.SetMomentalConversionNeeds(pageCount);
+			((BaseExtractor) m_TextExtractor).licenseManager.SetMomentalExtraNeeds(0L);
+			if (!((BaseExtractor) m_TextExtractor).licenseManager.IsDemo)
 				DocumentFinisher.Complete(doc);
 		}
 

@@ -733,7 +733,7 @@ namespace Bytescout.PDFExtractor
                     bmpWriter.Load(_te.RawDocument);
                     for (int i = 0; i < _te.GetPageCount(); i++)
                         if (_textToRemove.ContainsKey(i) || _areasToRemove.ContainsKey(i))
-                            using (PageImage image = PageImage.Render(i, _te.RenderedPages, Geometry.ImageType.png))
+                            using (PageImage image = PageImage.create(i, _te.RenderedPages, Geometry.ImageType.png))
                             using (Image img = UnsearchablePDFMaker.RenderPageImage(image, RenderingResolution, false))
                             {
                                 Brush mask = MaskRemovedText ? new SolidBrush(MaskColor) : Brushes.White;
@@ -765,9 +765,9 @@ namespace Bytescout.PDFExtractor
                                         }
                                 if (MaskRemovedText)
                                     mask.Dispose();
-                                var page = new PdfPage(image.Width, image.Height);
-                                ImageResource ia = ImageFormat == EmbeddedImageFormat.jpeg ? new ImageResource(img, ImageCompression.Jpeg, JPEGQuality) : new ImageResource(img);
-                                page.Graphics.AddImage(ia, 0, 0, image.Width, image.Height);
+                                var page = new PdfPage(image.pageWidth, image.pageHeight);
+                                ImageResource ia = ImageFormat == EmbeddedImageFormat.JPEG ? new ImageResource(img, ImageCompression.Jpeg, JPEGQuality) : new ImageResource(img);
+                                page.Graphics.AddImage(ia, 0, 0, image.pageWidth, image.pageHeight);
                                 bmpWriter.Pages.RemoveAt(i);
                                 bmpWriter.Pages.Insert(i, page);
                             }

@@ -47,9 +47,11 @@ namespace Bytescout.PDFExtractor
 			get { return new RectangleF((float)Left, (float)Top, (float)Width, (float)Height); }
 		}
 
+		/// <summary>
+		/// A result holds no resources: one that a caller keeps (the removers' lists) keeps its elements.
+		/// </summary>
 		public void Dispose()
 		{
-			_elements.Clear();
 		}
 	}
 

@@ -423,6 +423,9 @@ namespace PDFCore.Converter
 			}
 			
 			this.groupedpageobjects = null;
+			// the search text of the old grouping (extraction area) is rebuilt by the next FindNew
+			if (search_fullPageText != null)
+				search_fullPageText.Length = 0;
 		}
 
 		/// <summary>

@@ -479,7 +479,7 @@ namespace Bytescout.PDFExtractor
 		{
 			SearchResult sr = new SearchResult(
 				foundResult.FoundText, foundResult.Left, foundResult.Top,
-				foundResult.Width, foundResult.Height);
+				foundResult.Width, foundResult.Height) { PageIndex = this._searchPageIndex };
 			int i = 0;
 			foreach (PDFCore.Converter.SearchResultElement coreElem in foundResult.Elements)
 			{
@@ -493,6 +493,7 @@ namespace Bytescout.PDFExtractor
 					coreElem.FontName, coreElem.FontSize,
 					coreElem.FontColor
 				);
+				e.SetSource(this.Document, this._searchPageIndex);
 				sr.Elements.Add(e);
 			}
 			return sr;
