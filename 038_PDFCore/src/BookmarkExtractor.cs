@@ -19,7 +19,7 @@ internal class BookmarkExtractor : IBookmarkExtractor, System.IDisposable
     this.cs.Dispose();
   }
 
-  public System.Collections.Generic.List<RecentDocument> GetBookmarks()
+  public System.Collections.Generic.List<RecentDocument> GetAttachments()
   {
     System.Collections.Generic.List<RecentDocument> info = null;
     try
@@ -62,7 +62,7 @@ internal class BookmarkExtractor : IBookmarkExtractor, System.IDisposable
     this.cs.AddBookmark(pageNo, outputFilePath);
   }
 
-  public void ClearState()
+  public void Reset()
   {
     this.cs.Reset();
   }

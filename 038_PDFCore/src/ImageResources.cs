@@ -49,7 +49,7 @@ internal static class ImageResources
 				continue;
 			}
 
-			var key = nameForMark.Substring(nameForMark.IndexOf(partNeedDrop) + partNeedDrop.Length);
+			var key = Path.GetFileNameWithoutExtension(nameForMark.Substring(nameForMark.IndexOf(partNeedDrop) + partNeedDrop.Length));
 			Images.Add(key, Image.FromStream(resourceStream));
 			
 		}

@@ -26,22 +26,22 @@ internal class RecentDocumentsForm : System.Windows.Forms.Form
   {
     this.viewer = pdfv;
     this.InitializeComponent();
-    this.grid.RowCount = this.viewer.InfoCache.Count;
+    this.grid.RowCount = this.viewer.attachments.Count;
   }
 
   private void Grid_CellValueNeeded(System.Object sender, System.Windows.Forms.DataGridViewCellValueEventArgs e)
   {
     if (e.ColumnIndex == this.DataGridViewTextBoxColumn1.Index)
     {
-      e.Value = !string.IsNullOrEmpty(this.viewer.InfoCache[e.RowIndex].Title) ? this.viewer.InfoCache[e.RowIndex].Title : this.viewer.InfoCache[e.RowIndex].FilePath;
+      e.Value = !string.IsNullOrEmpty(this.viewer.attachments[e.RowIndex].Title) ? this.viewer.attachments[e.RowIndex].Title : this.viewer.attachments[e.RowIndex].FilePath;
     }
     else if (e.ColumnIndex == this.DataGridViewTextBoxColumn3.Index)
     {
-      e.Value = this.viewer.InfoCache[e.RowIndex].OpenedOn;
+      e.Value = this.viewer.attachments[e.RowIndex].OpenedOn;
     }
     else if (e.ColumnIndex == this.DataGridViewTextBoxColumn2.Index)
     {
-      e.Value = this.viewer.InfoCache[e.RowIndex].PageNumber;
+      e.Value = this.viewer.attachments[e.RowIndex].PageNumber;
     }
     else if (e.ColumnIndex == this.linkColumn.Index)
     {

@@ -19,32 +19,32 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
     this.engine.Dispose();
   }
 
-  public void OpenPath(string str)
+  public void LoadFile(string str)
   {
     this.engine.LoadDocumentFromFile(str);
   }
 
-  public void OpenStream(System.IO.Stream stream)
+  public void LoadStream(System.IO.Stream stream)
   {
     this.engine.LoadDocumentFromStream(stream);
   }
 
-  public bool TryExtractText(int pageIndex, string text, bool bHighlightAll)
+  public bool Find(int pageIndex, string text, bool bHighlightAll)
   {
     return this.engine.FindText(pageIndex, text, bHighlightAll);
   }
 
-  public bool TryUnlock()
+  public bool FindNext()
   {
     return this.engine.FindNext();
   }
 
-  public System.Drawing.RectangleF GetPageBounds()
+  public System.Drawing.RectangleF GetFoundRectangle()
   {
     return this.engine.CurrentPage.Bounds;
   }
 
-  public string ExtractTextInRegions(DocumentSource settings, int pageIndex, System.Drawing.RectangleF[] i_boundRects, bool bOnlySearchablePdf)
+  public string GetText(DocumentSource settings, int pageIndex, System.Drawing.RectangleF[] i_boundRects, bool bOnlySearchablePdf)
   {
     using (TextEngine csHtmlProducer = new TextEngine())
     {

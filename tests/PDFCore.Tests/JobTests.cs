@@ -27,6 +27,11 @@ namespace PDFCore.Tests
             Assert.Equal("Invoice 2024", lines[0].Trim());
             Assert.Equal("Total amount: 42.50 EUR", lines[1].Trim());
             Assert.Contains("Second page text", PDFTextConverter.getTextPage(doc.Pages[1].Id, doc).Parse());
+
+            // an extraction area (from the top left, in points) keeps only the text inside it
+            PDFTextConverter area = PDFTextConverter.getTextPage(doc.Pages[0].Id, doc);
+            area.PageSetExtractionArea(10, 70, 280, 30);
+            Assert.Equal("Total amount: 42.50 EUR", area.Parse().Trim());
         }
 
         [Fact]

@@ -64,13 +64,14 @@ namespace PDFCore.Converter
     }
 
     /// <summary>
-    /// Which objects an extraction area keeps.
+    /// Which objects an extraction area keeps: those crossing it (callers use two names for
+    /// this one value) or those completely inside it.
     /// </summary>
     internal enum ExtractionAreaUsageMode
     {
-        ProcessAnyObjectIntersectingWithArea,
-        ProcessObjectsCompletelyInsideAreaOnly,
-        ProcessObjectsCrossingOrOverlappingAreaOnly
+        ProcessObjectsCrossingOrOverlappingAreaOnly,
+        ProcessAnyObjectIntersectingWithArea = ProcessObjectsCrossingOrOverlappingAreaOnly,
+        ProcessObjectsCompletelyInsideAreaOnly
     }
 
     internal enum FilterType
