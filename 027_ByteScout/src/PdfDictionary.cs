@@ -2,8 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
+using PDFCore.Utils;
 
-internal class PdfDictionary : Hashtable
+namespace PDFCore
+{
+internal class PDFDictionary : Hashtable
 {
     private int firstOffset;
     private int predictor = -1;
@@ -11,7 +14,7 @@ internal class PdfDictionary : Hashtable
     private int colors = -1;
     private string name = null;
     private string alternateName = null;
-    private PdfDictionary[] decodeParams = null;
+    private PDFDictionary[] decodeParams = null;
     private string colorSpace = null;
     private int previous = -1;
     private int isTransparencyGroup = -1;
@@ -30,7 +33,7 @@ internal class PdfDictionary : Hashtable
     {
         get { return this["/Encrypt"] != null; }
     }
-    public int FirstOffset
+    public int First
     {
         get
         {
@@ -41,7 +44,7 @@ internal class PdfDictionary : Hashtable
                 string s = this["/First"] ?? this["/F"];
                 if (s == null)
                     return -1;
-                ImageKinds.aevs(s, ref firstOffset);
+                PDFUtils.TryIntParseFast(s, ref firstOffset);
             }
             return firstOffset;
         }
@@ -68,17 +71,17 @@ internal class PdfDictionary : Hashtable
             return alternateName;
         }
     }
-    public PdfDictionary[] DecodeParams
+    public PDFDictionary[] DecodeParms
     {
         get
         {
             if (decodeParams == null)
             {
-                List<PdfDictionary> list = new List<PdfDictionary>();
+                List<PDFDictionary> list = new List<PDFDictionary>();
                 string s = this["/DecodeParms"] ?? this["/DP"];
                 if (s == null)
                     return null;
-                if (ImageKinds.aexh(s, '['))
+                if (PDFUtils.StartsWith(s, '['))
                 {
                     // The array brackets are stripped and each contained dictionary is read in
                     // turn. Parsing resumes after the closing '>' returned in d.
@@ -87,7 +90,7 @@ internal class PdfDictionary : Hashtable
                     {
                         int d;
                         string text = ReadDictionary(s, out d);
-                        list.Add(new PdfDictionary(text));
+                        list.Add(new PDFDictionary(text));
                         // Stops when the closing bracket is the last character, so no empty entry
                         // is parsed.
                         if (d >= s.Length - 1)
@@ -96,7 +99,7 @@ internal class PdfDictionary : Hashtable
                     }
                 }
                 else
-                    list.Add(new PdfDictionary(s));
+                    list.Add(new PDFDictionary(s));
                 decodeParams = list.ToArray();
             }
             return decodeParams;
@@ -111,7 +114,7 @@ internal class PdfDictionary : Hashtable
                 string s = this["/Predictor"] ?? (this["/P"]);
                 if (s == null)
                     return -1;
-                ImageKinds.aevs(s, ref predictor);
+                PDFUtils.TryIntParseFast(s, ref predictor);
             }
             return predictor;
         }
@@ -129,7 +132,7 @@ internal class PdfDictionary : Hashtable
                     bitsPerComponent = 8;
                     return bitsPerComponent;
                 }
-                ImageKinds.aevs(s, ref bitsPerComponent);
+                PDFUtils.TryIntParseFast(s, ref bitsPerComponent);
             }
             return bitsPerComponent;
         }
@@ -143,7 +146,7 @@ internal class PdfDictionary : Hashtable
                 string s = this["/Colors"] ?? this["/C"];
                 if (s == null)
                     return -1;
-                ImageKinds.aevs(s, ref colors);
+                PDFUtils.TryIntParseFast(s, ref colors);
             }
             return colors;
         }
@@ -171,7 +174,7 @@ internal class PdfDictionary : Hashtable
                 string s = this["/Prev"] ?? this["/Previous"];
                 if (s == null)
                     return -1;
-                ImageKinds.aevs(s, ref previous);
+                PDFUtils.TryIntParseFast(s, ref previous);
             }
             return previous;
         }
@@ -182,7 +185,7 @@ internal class PdfDictionary : Hashtable
         {
             // The tri-state fields use -1 for not computed, 0 for false and 1 for true.
             if (isTransparencyGroup == -1)
-                isTransparencyGroup = HasType("/Group") && HasSubtype("/Transparency") ? 1 : 0;
+                isTransparencyGroup = IsType("/Group") && IsSubtype("/Transparency") ? 1 : 0;
             return isTransparencyGroup == 1;
         }
     }
@@ -191,7 +194,7 @@ internal class PdfDictionary : Hashtable
         get
         {
             if (isForm == -1)
-                isForm = HasSubtype("/Form") ? 1 : 0;
+                isForm = IsSubtype("/Form") ? 1 : 0;
             return isForm == 1;
         }
     }
@@ -200,7 +203,7 @@ internal class PdfDictionary : Hashtable
         get
         {
             if (isImage == -1)
-                isImage = HasSubtype("/Image") ? 1 : 0;
+                isImage = IsSubtype("/Image") ? 1 : 0;
             return isImage == 1;
         }
     }
@@ -209,7 +212,7 @@ internal class PdfDictionary : Hashtable
         get
         {
             if (isEmbeddedFile == -1)
-                isEmbeddedFile = HasType("/EmbeddedFile") ? 1 : 0;
+                isEmbeddedFile = IsType("/EmbeddedFile") ? 1 : 0;
             return isEmbeddedFile == 1;
         }
     }
@@ -218,7 +221,7 @@ internal class PdfDictionary : Hashtable
         get
         {
             if (isCatalog == -1)
-                isCatalog = HasType("/Catalog") ? 1 : 0;
+                isCatalog = IsType("/Catalog") ? 1 : 0;
             return isCatalog == 1;
         }
     }
@@ -227,7 +230,7 @@ internal class PdfDictionary : Hashtable
         get
         {
             if (isFileSpec == -1)
-                isFileSpec = HasType("/Filespec") ? 1 : 0;
+                isFileSpec = IsType("/Filespec") ? 1 : 0;
             return isFileSpec == 1;
         }
     }
@@ -235,14 +238,14 @@ internal class PdfDictionary : Hashtable
     /// The short key "/T" is checked when "/Type" is absent. The comparison is an exact,
     /// case-sensitive match.
     /// </summary>
-    public bool HasType(string a)
+    public bool IsType(string a)
     {
         string s = this["/Type"] ?? this["/T"];
         if (s == null)
             return false;
         return s == a;
     }
-    public bool HasSubtype(string a)
+    public bool IsSubtype(string a)
     {
         string s = this["/Subtype"] ?? this["/S"];
         if (s == null)
@@ -260,12 +263,12 @@ internal class PdfDictionary : Hashtable
                 if (s == null)
                     earlyChange = 1;
                 else
-                    ImageKinds.aevs(s, ref earlyChange);
+                    PDFUtils.TryIntParseFast(s, ref earlyChange);
             }
             return earlyChange == 1;
         }
     }
-    public PdfDictionary(string a)
+    public PDFDictionary(string a)
     {
         Parse(a);
     }
@@ -282,7 +285,7 @@ internal class PdfDictionary : Hashtable
             {
                 // Values that start with '/' are written straight after the key, as in
                 // "/Type/Page"; other values are separated from the key by a space.
-                if (ImageKinds.aexh((string)entry.Value, '/'))
+                if (PDFUtils.StartsWith((string)entry.Value, '/'))
                     sb.Append((string)entry.Key + (string)entry.Value);
                 else
                     sb.Append((string)entry.Key + " " + (string)entry.Value);
@@ -364,7 +367,7 @@ internal class PdfDictionary : Hashtable
                 if (c != '<')
                 {
                     prefix += c;
-                    if (ImageKinds.aexu(prefix, "null"))
+                    if (PDFUtils.EndsWith(prefix, "null"))
                     {
                         return "<<>>";
                     }
@@ -459,13 +462,13 @@ internal class PdfDictionary : Hashtable
     /// Returns the value from the first position of the Hashtable's enumeration, which follows hash
     /// order and not insertion order. An empty dictionary gives null.
     /// </summary>
-    internal string FirstValue()
+    internal string GetFirstOrDefaultValue()
     {
         IEnumerator e = base.Values.GetEnumerator();
         e.MoveNext();
         return e.Current as string;
     }
-    internal string FirstKey()
+    internal string GetFirstKey()
     {
         IEnumerator e = base.Keys.GetEnumerator();
         e.MoveNext();
@@ -716,4 +719,5 @@ internal class PdfDictionary : Hashtable
             value.Append(a[j]);
         }
     }
+}
 }
