@@ -48,6 +48,19 @@ namespace PdfSdks.Tests
         }
 
         [Fact]
+        public void Remover2RemovesTextInArea()
+        {
+            using (Remover2 remover = new Remover2())
+            {
+                remover.LoadDocumentFromStream(new MemoryStream(Invoice));
+                Assert.True(remover.AddTextToRemove(0, new[] { new RectangleF(180, 20, 100, 30) }));
+                MemoryStream output = new MemoryStream();
+                remover.PerformRemoval(output);
+                Assert.Equal(new[] { "Name Total 120.00", "Total 7" }, PageTexts(output.ToArray()));
+            }
+        }
+
+        [Fact]
         public void MasksRemovedTextWithRectangle()
         {
             using (Remover2 remover = new Remover2 { MaskRemovedText = true, MaskColor = Color.Red })

@@ -436,7 +436,7 @@ namespace Bytescout.PDFExtractor
                 _te.ResetExtractionArea();
                 _te.SetExtractionArea(rect);
 
-                if (_te.Find(pageIndex, "(?âš™.)+", false) && _te.FoundText.Elements.Count > 0)
+                if (_te.Find(pageIndex, "(?s).+", false) && _te.FoundText.Elements.Count > 0)
                 {
                     ret = true;
                     _textToRemove[pageIndex].Add(_te.FoundText);
@@ -504,7 +504,7 @@ namespace Bytescout.PDFExtractor
             {
                 _te.ResetExtractionArea();
                 _te.SetExtractionArea(new RectangleF(point, new SizeF(1, 1)));
-                if (_te.Find(pageIndex, "(?âš™.)+", false) && _te.FoundText.Elements.Count > 0)
+                if (_te.Find(pageIndex, "(?s).+", false) && _te.FoundText.Elements.Count > 0)
                 {
                     ret = true;
                     _textToRemove[pageIndex].Add(_te.FoundText);
