@@ -1,3 +1,5 @@
+using Bytescout.Spreadsheet;
+
 /// <summary>
 /// Read-only list of cells; only internal code can add to it.
 /// </summary>

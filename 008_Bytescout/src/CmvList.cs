@@ -1,3 +1,5 @@
+using Bytescout.Spreadsheet;
+
 /// <summary>
 /// List of ranges.
 /// </summary>

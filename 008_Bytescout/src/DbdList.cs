@@ -1,3 +1,5 @@
+using Bytescout.Spreadsheet;
+
 /// <summary>
 /// Read-only list of rows; only internal code adds.
 /// </summary>
