@@ -5,12 +5,12 @@ internal class ProfileEntry
     string name;
     internal string Name { get { return name; } set { name = value; } }
     List<KeyValuePair<string, string>> pairs = new List<KeyValuePair<string, string>>();
-    internal List<KeyValuePair<string, string>> Pairs { get { return pairs; } set { pairs = value; } }
+    internal List<KeyValuePair<string, string>> Properties { get { return pairs; } set { pairs = value; } }
 
     bool matched = false;
-    internal bool Matched { get { return matched; } set { matched = value; } }
+    internal bool IsEnabled { get { return matched; } set { matched = value; } }
     bool isList = false;
-    internal bool IsList { get { return isList; } set { isList = value; } }
+    internal bool IsGroup { get { return isList; } set { isList = value; } }
     List<string> items = new List<string>();
-    internal List<string> Items { get { return items; } set { items = value; } }
+    internal List<string> IncludedNames { get { return items; } set { items = value; } }
 }

@@ -2,18 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
-/// A named set of barcode settings read from a JSON profile (or a group naming other profiles).
-/// </summary>
-internal class ProfileEntry
-{
-	public string Name;
-	public readonly List<string> IncludedNames = new List<string>();
-	public bool IsEnabled;
-	public bool IsGroup;
-	public readonly List<KeyValuePair<string, string>> Properties = new List<KeyValuePair<string, string>>();
-}
-
-/// <summary>
 /// JSON node of a profile document (over Newtonsoft.Json tokens).
 /// </summary>
 internal class Node
