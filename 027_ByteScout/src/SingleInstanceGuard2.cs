@@ -20,8 +20,7 @@ internal static class EnvironmentGuard
         {
             try
             {
-                semaphore = Semaphore.OpenExisting(name, SemaphoreRights.Synchronize);
-                Release();
+                Semaphore.OpenExisting(name, SemaphoreRights.Synchronize).Close();
                 return true;
             }
             catch (UnauthorizedAccessException)

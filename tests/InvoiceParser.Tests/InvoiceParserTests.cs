@@ -108,6 +108,14 @@ fields:
     }
 
     [Fact]
+    public void SecondParserIsRefusedUntilFirstIsDisposed()
+    {
+        using (new InvoiceParser())
+            Assert.Throws<ParserException>(() => new InvoiceParser());
+        new InvoiceParser().Dispose();
+    }
+
+    [Fact]
     public void PasswordEventIsAskedAndWrongPasswordFails()
     {
         using (var parser = new InvoiceParser())
