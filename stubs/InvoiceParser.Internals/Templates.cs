@@ -19,19 +19,4 @@ namespace ByteScout.InvoiceParser
 			return text;
 		}
 	}
-
-	/// <summary>
-	/// The built-in macros ({{name}} in template expressions) are not in the sources: the table is empty,
-	/// and the pattern that finds them is a hidden string.
-	/// </summary>
-	internal static class FormatTable
-	{
-		internal class FormatEntry
-		{
-			public string First { get; set; }
-		}
-
-		internal static readonly System.Collections.Generic.Dictionary<string, FormatEntry> Formats =
-			new System.Collections.Generic.Dictionary<string, FormatEntry>();
-	}
 }

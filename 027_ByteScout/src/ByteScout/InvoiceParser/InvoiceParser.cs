@@ -1349,8 +1349,8 @@ namespace ByteScout.InvoiceParser
             match = Regex.Replace(match, StringDecoder.DecodeString("", 57962), x =>
             {
                 var name = x.Groups[StringDecoder.DecodeString("", 59295)].Value.ToUpper(CultureInfo.InvariantCulture);
-                FormatTable.FormatEntry item;
-                if (!FormatTable.Formats.TryGetValue(name, out item))
+                LookupTables.LookupEntry item;
+                if (!LookupTables.Entries.TryGetValue(name, out item))
                 {
                     Log("Could not evaluate macro " + x.Value + ".");
                     return x.Value;
