@@ -1,4 +1,4 @@
-internal class ObjectIdRecord : RecordBase
+internal class ObjectIdRecord : BiffRecord2
 {
 	private RecordHeader header;
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-internal class SeriesCollectionRecord : RecordBase
+internal class SeriesCollectionRecord : BiffRecord2
 {
     private RecordHeader g_ID;
     private List<UShortPair2> g_shapes;
