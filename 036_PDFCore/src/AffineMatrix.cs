@@ -1,16 +1,20 @@
 using System;
 using System.Drawing.Drawing2D;
+using PDFCore.Core;
+using PDFCore.Utils;
 
+namespace PDFCore.Rendering
+{
 /// <summary>
 /// A 3x3 matrix in row-vector form, stored row-major. Rows 0 and 1 hold the linear part and row 2
-/// holds the translation (Tx, Ty).
+/// holds the translation (X, Y).
 /// </summary>
-internal class AffineMatrix
+internal class PDFMatrix
 {
   private const int Size = 3;
-  private readonly double[] values = new double[9];
+  private readonly double[][] values = new double[][] { new double[3], new double[3], new double[3] };
 
-  public AffineMatrix()
+  public PDFMatrix()
   {
     this[0, 0] = 1.0;
     this[1, 1] = 1.0;
@@ -23,19 +27,19 @@ internal class AffineMatrix
     return Math.Abs(a - b) < 1E-05;
   }
 
-  public static bool operator ==(AffineMatrix a, AffineMatrix b)
+  public static bool operator ==(PDFMatrix a, PDFMatrix b)
   {
     if ((object) a == (object) b)
       return true;
     return (object) a != null && (object) b != null && a.EqualsMatrix(b);
   }
 
-  public static bool operator !=(AffineMatrix a, AffineMatrix b)
+  public static bool operator !=(PDFMatrix a, PDFMatrix b)
   {
     return !(a == b);
   }
 
-  protected bool EqualsMatrix(AffineMatrix other)
+  protected bool EqualsMatrix(PDFMatrix other)
   {
     if ((object) this == (object) other)
       return true;
@@ -43,20 +47,20 @@ internal class AffineMatrix
       return false;
     // Matrices are compared by their decomposed translation, rotation, scale and flip flags, not
     // cell by cell.
-    return AffineMatrix.NearlyEqual(this.Tx, other.Tx)
-      && AffineMatrix.NearlyEqual(this.Ty, other.Ty)
-      && AffineMatrix.NearlyEqual(this.Rotation, other.Rotation)
-      && AffineMatrix.NearlyEqual(this.ScaleX, other.ScaleX)
-      && AffineMatrix.NearlyEqual(this.ScaleY, other.ScaleY)
-      && this.IsMirrored == other.IsMirrored
-      && this.IsFlippedVertically == other.IsFlippedVertically;
+    return PDFMatrix.NearlyEqual(this.X, other.X)
+      && PDFMatrix.NearlyEqual(this.Y, other.Y)
+      && PDFMatrix.NearlyEqual(this.RotationAngle, other.RotationAngle)
+      && PDFMatrix.NearlyEqual(this.HScale, other.HScale)
+      && PDFMatrix.NearlyEqual(this.VScale, other.VScale)
+      && this.FlipX == other.FlipX
+      && this.FlipY == other.FlipY;
   }
 
   public override bool Equals(object obj)
   {
     if (obj == null)
       return false;
-    return (object) this == obj || !(obj.GetType() != this.GetType()) && this.EqualsMatrix((AffineMatrix) obj);
+    return (object) this == obj || !(obj.GetType() != this.GetType()) && this.EqualsMatrix((PDFMatrix) obj);
   }
 
   public override int GetHashCode()
@@ -76,12 +80,12 @@ internal class AffineMatrix
     return new Matrix((float) this[0, 0], (float) this[0, 1], (float) this[1, 0], (float) this[1, 1], 0.0f, 0.0f);
   }
 
-  public Matrix ToGdiMatrix()
+  public Matrix toDotNetMatrix()
   {
     return new Matrix((float) this[0, 0], (float) this[0, 1], (float) this[1, 0], (float) this[1, 1], (float) this[2, 0], (float) this[2, 1]);
   }
 
-  public double Tx
+  public double X
   {
     get
     {
@@ -93,7 +97,7 @@ internal class AffineMatrix
     }
   }
 
-  public double Ty
+  public double Y
   {
     get
     {
@@ -105,7 +109,7 @@ internal class AffineMatrix
     }
   }
 
-  public double DistanceAlongX(AffineMatrix other)
+  public double XDifference(PDFMatrix other)
   {
     double d = this[2, 0] - other[2, 0];
     // When [0,1] is non-zero (rotated or skewed), the signed X difference is replaced by the
@@ -115,7 +119,7 @@ internal class AffineMatrix
     return d;
   }
 
-  public double DistanceAlongY(AffineMatrix other)
+  public double YDifference(PDFMatrix other)
   {
     double d = this[2, 1] - other[2, 1];
     if (Math.Round(this[1, 0], 10) != 0.0)
@@ -123,20 +127,20 @@ internal class AffineMatrix
     return d;
   }
 
-  public double ScaleX
+  public double HScale
   {
     get
     {
-      AffineMatrix matrix = this.Clone();
+      PDFMatrix matrix = this.newCopy();
       return Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
     }
   }
 
-  public double ScaleY
+  public double VScale
   {
     get
     {
-      AffineMatrix matrix = this.Clone();
+      PDFMatrix matrix = this.newCopy();
       // This is a Gram-Schmidt step. Row 0 is normalised, and its projection is removed from row
       // 1, so the result is the height of row 1 with skew excluded.
       double num1 = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
@@ -152,20 +156,20 @@ internal class AffineMatrix
     }
   }
 
-  public int RotationDegrees
+  public int RotationAnglei
   {
     get
     {
-      return (int) Math.Round(this.Rotation, 0);
+      return (int) Math.Round(this.RotationAngle, 0);
     }
   }
 
-  public double Rotation
+  public double RotationAngle
   {
     get
     {
-      AffineMatrix matrix = this.Clone();
-      // Rotation does not guard against a zero row, so a degenerate matrix gives NaN.
+      PDFMatrix matrix = this.newCopy();
+      // RotationAngle does not guard against a zero row, so a degenerate matrix gives NaN.
       double num1 = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
       matrix[0, 0] = matrix[0, 0] / num1;
       matrix[0, 1] = matrix[0, 1] / num1;
@@ -198,29 +202,40 @@ internal class AffineMatrix
   {
     get
     {
-      return this.values[row * 3 + col];
+      return this.values[row][col];
     }
     set
     {
-      this.values[row * 3 + col] = value;
+      this.values[row][col] = value;
     }
   }
 
-  public DoublePoint TransformPoint(DoublePoint point)
+  /// <summary>
+  /// One row of the matrix, for callers that index it as m[row][col].
+  /// </summary>
+  public double[] this[int row]
   {
-    return new DoublePoint()
+    get
     {
-      bkkw = point.bkkw * this[0, 0] + point.bkkx * this[1, 0] + this[2, 0],
-      bkkx = point.bkkw * this[0, 1] + point.bkkx * this[1, 1] + this[2, 1]
+      return this.values[row];
+    }
+  }
+
+  public PointD CoordinateTransformation(PointD point)
+  {
+    return new PointD()
+    {
+      X = point.X * this[0, 0] + point.Y * this[1, 0] + this[2, 0],
+      Y = point.X * this[0, 1] + point.Y * this[1, 1] + this[2, 1]
     };
   }
 
   /// <summary>
   /// This is a plain 3x3 product. In row-vector form, a * b applies a first, then b.
   /// </summary>
-  public static AffineMatrix operator *(AffineMatrix a, AffineMatrix b)
+  public static PDFMatrix operator *(PDFMatrix a, PDFMatrix b)
   {
-    AffineMatrix matrix = new AffineMatrix();
+    PDFMatrix matrix = new PDFMatrix();
     matrix[0, 0] = a[0, 0] * b[0, 0] + a[0, 1] * b[1, 0] + a[0, 2] * b[2, 0];
     matrix[0, 1] = a[0, 0] * b[0, 1] + a[0, 1] * b[1, 1] + a[0, 2] * b[2, 1];
     matrix[0, 2] = a[0, 0] * b[0, 2] + a[0, 1] * b[1, 2] + a[0, 2] * b[2, 2];
@@ -233,25 +248,25 @@ internal class AffineMatrix
     return matrix;
   }
 
-  public AffineMatrix(string[] parts)
+  public PDFMatrix(string[] parts)
     : this()
   {
     // Any count other than six leaves the identity matrix. The order is a b c d e f, as in a PDF
     // cm operand.
     if (parts.Length != 6)
       return;
-    this[0, 0] = ImageHelper.ajhu(parts[0]);
-    this[0, 1] = ImageHelper.ajhu(parts[1]);
-    this[1, 0] = ImageHelper.ajhu(parts[2]);
-    this[1, 1] = ImageHelper.ajhu(parts[3]);
-    this[2, 0] = ImageHelper.ajhu(parts[4]);
-    this[2, 1] = ImageHelper.ajhu(parts[5]);
+    this[0, 0] = PDFUtils.FloatParse(parts[0]);
+    this[0, 1] = PDFUtils.FloatParse(parts[1]);
+    this[1, 0] = PDFUtils.FloatParse(parts[2]);
+    this[1, 1] = PDFUtils.FloatParse(parts[3]);
+    this[2, 0] = PDFUtils.FloatParse(parts[4]);
+    this[2, 1] = PDFUtils.FloatParse(parts[5]);
   }
 
   /// <summary>
-  /// Every cell, including [2,2], is set to a, so AffineMatrix(0.0) starts from all zeros.
+  /// Every cell, including [2,2], is set to a, so PDFMatrix(0.0) starts from all zeros.
   /// </summary>
-  public AffineMatrix(double a)
+  public PDFMatrix(double a)
     : this()
   {
     this[0, 0] = a;
@@ -265,9 +280,9 @@ internal class AffineMatrix
     this[2, 2] = a;
   }
 
-  public AffineMatrix Clone()
+  public PDFMatrix newCopy()
   {
-    AffineMatrix matrix = new AffineMatrix();
+    PDFMatrix matrix = new PDFMatrix();
     matrix[0, 0] = this[0, 0];
     matrix[0, 1] = this[0, 1];
     matrix[0, 2] = this[0, 2];
@@ -280,9 +295,9 @@ internal class AffineMatrix
     return matrix;
   }
 
-  public AffineMatrix Translate(double a, double b)
+  public PDFMatrix updateMatrix(double a, double b)
   {
-    AffineMatrix result = this.Clone();
+    PDFMatrix result = this.newCopy();
     // The offset is in the matrix's local units: it is mapped through the linear part before being
     // added to the translation.
     result[2, 0] = result[2, 0] + (a * result[0, 0] + b * result[1, 0]);
@@ -290,12 +305,12 @@ internal class AffineMatrix
     return result;
   }
 
-  public AffineMatrix TranslateX(double a)
+  public PDFMatrix updateMatrix(double a)
   {
-    return this.Translate(a, 0.0);
+    return this.updateMatrix(a, 0.0);
   }
 
-  public bool IsMirrored
+  public bool FlipX
   {
     get
     {
@@ -309,7 +324,7 @@ internal class AffineMatrix
     }
   }
 
-  public bool IsFlippedVertically
+  public bool FlipY
   {
     get
     {
@@ -319,7 +334,7 @@ internal class AffineMatrix
     }
   }
 
-  public AffineMatrix RotateInBox(double width, double height, int degrees)
+  public PDFMatrix PageRotate(double width, double height, int degrees)
   {
     // A zero angle returns this same instance, not a copy.
     if (degrees == 0)
@@ -329,26 +344,26 @@ internal class AffineMatrix
     // at 90 degrees gives 50x100.
     double newWidth = height * Math.Abs(Math.Sin(angle)) + width * Math.Abs(Math.Cos(angle));
     double newHeight = width * Math.Abs(Math.Sin(angle)) + height * Math.Abs(Math.Cos(angle));
-    AffineMatrix rotation = new AffineMatrix(0.0);
+    PDFMatrix rotation = new PDFMatrix(0.0);
     rotation[0, 0] = Math.Cos(angle);
     rotation[0, 1] = -1.0 * Math.Sin(angle);
     rotation[1, 0] = Math.Sin(angle);
     rotation[1, 1] = Math.Cos(angle);
-    AffineMatrix matrix = this.Clone();
+    PDFMatrix matrix = this.newCopy();
     // The origin's offset is taken from the box centre, turned by -degrees about it, then
     // re-centred in the new box.
-    double num3 = matrix.Tx - width / 2.0;
-    double num4 = matrix.Ty - height / 2.0;
+    double num3 = matrix.X - width / 2.0;
+    double num4 = matrix.Y - height / 2.0;
     if (num3 != 0.0 || num4 != 0.0)
     {
       double num5 = Math.Sqrt(num3 * num3 + num4 * num4);
       double d3 = num4 == 0.0 ? 0.0 : ((num3 != 0.0 || num4 <= 0.0) ? ((num3 != 0.0 || num4 >= 0.0) ? Math.Atan(num4 / num3) : -1.57079632679489) : 1.57079632679489);
-      double degree1 = ImageHelper.ajhj(d3);
+      double degree1 = PDFUtils.Rad2Deg(d3);
       // Atan only covers -90 to 90 degrees, so a negative x adds 180 to reach the left half-plane.
       if (num3 < 0.0)
         degree1 += 180.0;
       double degree2 = degree1 - (double) degrees;
-      double radian = ImageHelper.ajhf(degree2);
+      double radian = PDFUtils.Deg2Rad(degree2);
       num3 = num5 * Math.Cos(radian);
       num4 = num5 * Math.Sin(radian);
     }
@@ -360,27 +375,28 @@ internal class AffineMatrix
     return matrix;
   }
 
-  public static AffineMatrix ComputeFromPoints(DoublePoint sourceStart, DoublePoint sourceEnd, DoublePoint targetStart, DoublePoint targetEnd)
+  public static PDFMatrix GetMatrix(PointD sourceStart, PointD sourceEnd, PointD targetStart, PointD targetEnd)
   {
-    AffineMatrix matrix1 = new AffineMatrix();
-    matrix1[2, 0] = targetStart.bkkw - sourceStart.bkkw;
-    matrix1[2, 1] = targetStart.bkkx - sourceStart.bkkx;
-    AffineMatrix matrix2 = new AffineMatrix();
-    matrix2[2, 0] = -targetStart.bkkw;
-    matrix2[2, 1] = -targetStart.bkkx;
-    AffineMatrix matrix3 = new AffineMatrix();
+    PDFMatrix matrix1 = new PDFMatrix();
+    matrix1[2, 0] = targetStart.X - sourceStart.X;
+    matrix1[2, 1] = targetStart.Y - sourceStart.Y;
+    PDFMatrix matrix2 = new PDFMatrix();
+    matrix2[2, 0] = -targetStart.X;
+    matrix2[2, 1] = -targetStart.Y;
+    PDFMatrix matrix3 = new PDFMatrix();
     // This is the per-axis ratio of the target span to the source span. Rounding to 7 places comes
     // before the inverse. Equal endpoints on an axis give a zero or infinite divisor.
-    matrix3[0, 0] = 1.0 / Math.Round((sourceEnd.bkkw - sourceStart.bkkw) / (targetEnd.bkkw - targetStart.bkkw), 7);
-    matrix3[1, 1] = 1.0 / Math.Round((sourceEnd.bkkx - sourceStart.bkkx) / (targetEnd.bkkx - targetStart.bkkx), 7);
-    AffineMatrix matrix4 = new AffineMatrix();
-    matrix4[2, 0] = targetStart.bkkw;
-    matrix4[2, 1] = targetStart.bkkx;
+    matrix3[0, 0] = 1.0 / Math.Round((sourceEnd.X - sourceStart.X) / (targetEnd.X - targetStart.X), 7);
+    matrix3[1, 1] = 1.0 / Math.Round((sourceEnd.Y - sourceStart.Y) / (targetEnd.Y - targetStart.Y), 7);
+    PDFMatrix matrix4 = new PDFMatrix();
+    matrix4[2, 0] = targetStart.X;
+    matrix4[2, 1] = targetStart.Y;
     return matrix1 * matrix2 * matrix3 * matrix4;
   }
 
   public override string ToString()
   {
-    return string.Format("X={0}; Y={1}", (object) this.Tx, (object) this.Ty);
+    return string.Format("X={0}; Y={1}", (object) this.X, (object) this.Y);
   }
+}
 }
