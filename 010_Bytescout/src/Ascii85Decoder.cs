@@ -1,11 +1,13 @@
 using System;
 using System.IO;
 
+namespace PDFCore.CompressionCodecs
+{
 /// <summary>
 /// Converts between bytes and base-85 text, four bytes to five characters. Encoded output gets a
 /// newline after every 65 characters and has no end marker. Decoding stops at the first '~'.
 /// </summary>
-internal class Ascii85Decoder
+internal class ASCII85Codec
 {
     /// <summary>
     /// 85 ^ 4, 85 ^ 3, 85 ^ 2, 85 ^ 1, 85 ^ 0
@@ -41,10 +43,10 @@ internal class Ascii85Decoder
 
     public static byte[] Encode(byte[] input)
     {
-        Ascii85Decoder asciiFilter = new Ascii85Decoder(input);
+        ASCII85Codec asciiFilter = new ASCII85Codec(input);
         return asciiFilter.AsciiEncode();
     }
-    private Ascii85Decoder(byte[] input)
+    private ASCII85Codec(byte[] input)
     {
         this.originalBuffer = input;
     }
@@ -129,7 +131,7 @@ internal class Ascii85Decoder
 
     public static byte[] Decode(byte[] input)
     {
-        Ascii85Decoder asciiFilter = new Ascii85Decoder(input);
+        ASCII85Codec asciiFilter = new ASCII85Codec(input);
         return asciiFilter.AsciiDecode();
     }
     private byte[] AsciiDecode()
@@ -217,4 +219,5 @@ internal class Ascii85Decoder
         }
         return dataBuffer.ToArray();
     }
+}
 }
