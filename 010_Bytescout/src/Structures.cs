@@ -1,503 +1,506 @@
 using System;
 using System.Diagnostics;
 
+namespace PDFCore.Rendering
+{
 /// <summary>
-/// Each TextMember struct carries one string plus a Type that never changes for that struct.
+/// Each operator struct carries one string plus a Type that never changes for that struct.
 /// Because these are value types, assignment, passing by value and returning from a method all copy
-/// the struct. Setting Text on a copy leaves the original untouched, so an instance read out of a
+/// the struct. Setting Str on a copy leaves the original untouched, so an instance read out of a
 /// collection or a readonly field must be written back after it is changed. Storing one in an
-/// IDescribable variable boxes it into a separate copy on the heap, and later changes to the
+/// IPDFContentOperator variable boxes it into a separate copy on the heap, and later changes to the
 /// unboxed original do not reach it.
 /// </summary>
-internal struct TextMember14 : IDescribable
+internal struct RestoreGraphicsState : IPDFContentOperator
 {
     /// <summary>
     /// Never hides the backing field in the debugger's variable windows, so an instance shows its
-    /// string once, through Text, instead of twice.
+    /// string once, through Str, instead of twice.
     /// </summary>
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
     /// <summary>
     /// The setter stores the value exactly as given, with no check. Null and empty strings are both
-    /// kept. default(TextMember14), and any new array of these structs, starts with Text null.
+    /// kept. default(RestoreGraphicsState), and any new array of these structs, starts with Str null.
     /// </summary>
-    public string Text { get => text; set => text = value; }
+    public string Str { get => text; set => text = value; }
     /// <summary>
-    /// Type is a constant per struct and does not read Text. It is therefore valid on a default
+    /// Type is a constant per struct and does not read Str. It is therefore valid on a default
     /// instance and costs nothing to call repeatedly.
     /// </summary>
-    public Status Type => Status.TextMember14;
+    public ContentOperators Type => ContentOperators.RestoreGraphicsState;
 }
 
-internal struct TextMember15 : IDescribable
+internal struct Transform : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember15;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.Transform;
 }
 
-internal struct TextMember16 : IDescribable
+internal struct ColorSpaceForStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember16;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ColorSpaceForStroking;
 }
 
-internal struct TextMember17 : IDescribable
+internal struct ColorSpaceForNonStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember17;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ColorSpaceForNonStroking;
 }
 
-internal struct TextMember18 : IDescribable
+internal struct ColorForStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember18;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ColorForStroking;
 }
 
-internal struct TextMember19 : IDescribable
+internal struct ColorForStrokingEx : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember19;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ColorForStrokingEx;
 }
 
-internal struct TextMember20 : IDescribable
+internal struct ColorForNonStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember20;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ColorForNonStroking;
 }
 
-internal struct TextMember21 : IDescribable
+internal struct ColorForNonStrokingEx : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember21;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ColorForNonStrokingEx;
 }
 
-internal struct TextMember22 : IDescribable
+internal struct GrayColorSpaceForStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember22;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.GrayColorSpaceForStroking;
 }
 
-internal struct TextMember23 : IDescribable
+internal struct GrayColorSpaceForNonStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember23;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.GrayColorSpaceForNonStroking;
 }
 
-internal struct TextMember24 : IDescribable
+internal struct RGBColorSpaceForStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember24;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.RGBColorSpaceForStroking;
 }
 
-internal struct TextMember25 : IDescribable
+internal struct RGBColorSpaceForNonStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember25;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.RGBColorSpaceForNonStroking;
 }
 
-internal struct TextMember26 : IDescribable
+internal struct CMYKColorSpaceForStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember26;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.CMYKColorSpaceForStroking;
 }
 
-internal struct TextMember27 : IDescribable
+internal struct CMYKColorSpaceForNonStroking : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember27;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.CMYKColorSpaceForNonStroking;
 }
 
-internal struct TextMember28 : IDescribable
+internal struct StrokePath : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember28;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.StrokePath;
 }
 
-internal struct TextMember29 : IDescribable
+internal struct CloseStrokePath : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember29;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.CloseStrokePath;
 }
 
-internal struct TextMember30 : IDescribable
+internal struct FillPathNonZero : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember30;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.FillPathNonZero;
 }
 
-internal struct TextMember31 : IDescribable
+internal struct FillPathEvenOdd : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember31;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.FillPathEvenOdd;
 }
 
-internal struct TextMember32 : IDescribable
+internal struct FillStrokePathNonZero : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember32;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.FillStrokePathNonZero;
 }
 
-internal struct TextMember33 : IDescribable
+internal struct FillStrokePathEvenOdd : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember33;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.FillStrokePathEvenOdd;
 }
 
-internal struct TextMember34 : IDescribable
+internal struct CloseFillStrokePathNonZero : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember34;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.CloseFillStrokePathNonZero;
 }
 
-internal struct TextMember35 : IDescribable
+internal struct CloseFillStrokePathEvenOdd : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember35;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.CloseFillStrokePathEvenOdd;
 }
 
-internal struct TextMember36 : IDescribable
+internal struct EndPath : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember36;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.EndPath;
 }
 
-internal struct TextMember37 : IDescribable
+internal struct ClipPathNonZero : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember37;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ClipPathNonZero;
 }
 
-internal struct TextMember38 : IDescribable
+internal struct ClipPathEvenOdd : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember38;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ClipPathEvenOdd;
 }
 
-internal struct TextMember39 : IDescribable
+internal struct LineWidth : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember39;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.LineWidth;
 }
 
-internal struct TextMember40 : IDescribable
+internal struct LineCapStyle : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember40;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.LineCap;
 }
 
-internal struct TextMember41 : IDescribable
+internal struct LineJoinStyle : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember41;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.LineJoin;
 }
 
-internal struct TextMember42 : IDescribable
+internal struct MiterLimit : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember42;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.MiterLimit;
 }
 
 /// <summary>
-/// TextMember43 is a class, unlike every other entry here, so it has reference semantics. Two
-/// variables can point at one instance, and setting Text through either is seen by both. An
-/// unassigned field or array slot of this type is null rather than an object with null Text, so it
-/// must be created with new before Type or Text is read. Turning it back into a struct would change
+/// LineDash is a class, unlike every other entry here, so it has reference semantics. Two
+/// variables can point at one instance, and setting Str through either is seen by both. An
+/// unassigned field or array slot of this type is null rather than an object with null Str, so it
+/// must be created with new before Type or Str is read. Turning it back into a struct would change
 /// what callers see after a copy.
 /// </summary>
-internal class TextMember43 : IDescribable
+internal class LineDash : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
     /// <summary>
-    /// Text starts null on a new TextMember43 as well. The setter accepts null and empty strings
+    /// Str starts null on a new LineDash as well. The setter accepts null and empty strings
     /// unchanged, the same as in the structs.
     /// </summary>
-    public string Text
+    public string Str
     {
         get => text; set => text = value;
     }
     /// <summary>
-    /// Type does not depend on Text, so it is the same for every TextMember43 instance.
+    /// Type does not depend on Str, so it is the same for every LineDash instance.
     /// </summary>
-    public Status Type => Status.TextMember43;
+    public ContentOperators Type => ContentOperators.LineDash;
 }
 
-internal struct TextMember44 : IDescribable
+internal struct RenderingIntent : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember44;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.RenderingIntent;
 }
 
-internal struct TextMember45 : IDescribable
+internal struct FlatnessTolerance : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember45;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.FlatnessTolerance;
 }
 
-internal struct TextMember46 : IDescribable
+internal struct GraphicsState : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember46;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.GraphicsState;
 }
 
-internal struct TextMember47 : IDescribable
+internal struct MarkedContentPoint : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember47;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.MarkedContentPoint;
 }
 
-internal struct TextMember48 : IDescribable
+internal struct MarkedContentPointWithProperties : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember48;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.MarkedContentPointWithProperties;
 }
 
-internal struct TextMember51 : IDescribable
+internal struct EndMarkedContentSequence : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember51;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.EndMarkedContentSequence;
 }
 
-internal struct TextMember52 : IDescribable
+internal struct Shading : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember52;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.Shading;
 }
 
-internal struct TextMember53 : IDescribable
+internal struct SetWidthForType3 : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember53;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.SetWidthForType3;
 }
 
-internal struct TextMember54 : IDescribable
+internal struct SetWidthAndBBoxForType3 : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember54;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.SetWidthAndBBoxForType3;
 }
 
-internal struct TextMember55 : IDescribable
+internal struct DoXObject : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember55;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.DoXObject;
 }
 
-internal struct TextMember56 : IDescribable
+internal struct CharacterSpacing : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember56;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.CharacterSpacing;
 }
 
-internal struct TextMember57 : IDescribable
+internal struct WordSpacing : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember57;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.WordSpacing;
 }
 
-internal struct TextMember58 : IDescribable
+internal struct HorizontalScaling : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember58;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.HorizontalScaling;
 }
 
-internal struct TextMember59 : IDescribable
+internal struct TextLeading : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember59;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.TextLeading;
 }
 
-internal struct TextMember60 : IDescribable
+internal struct TextFont : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember60;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.TextFont;
 }
 
-internal struct TextMember61 : IDescribable
+internal struct TextRenderingMode : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember61;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.TextRenderingMode;
 }
 
-internal struct TextMember62 : IDescribable
+internal struct TextRise : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember62;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.TextRise;
 }
 
-internal struct TextMember63 : IDescribable
+internal struct MoveTextPos : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember63;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.MoveTextPos;
 }
 
-internal struct TextMember64 : IDescribable
+internal struct MoveTextPosWithLeading : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember64;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.MoveTextPosWithLeading;
 }
 
-internal struct TextMember65 : IDescribable
+internal struct TextMatrix : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember65;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.TextMatrix;
 }
 
-internal struct TextMember66 : IDescribable
+internal struct MoveTextPosToNextLine : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember66;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.MoveTextPosToNextLine;
 }
 
-internal struct TextMember67 : IDescribable
+internal struct ShowText : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember67;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ShowText;
 }
 
-internal struct TextMember68 : IDescribable
+internal struct ShowTextStrings : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember68;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ShowTextStrings;
 }
 
-internal struct TextMember69 : IDescribable
+internal struct ShowTextFromNewLine : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember69;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ShowTextFromNewLine;
 }
 
-internal struct TextMember70 : IDescribable
+internal struct TextMember70 : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember70;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ShowTextFromNewLineWithSpacing;
 }
 
 /// <summary>
-/// Type returns Status.TextMember69, the same value TextMember69 reports. Code that branches on
+/// Type returns ContentOperators.ShowTextFromNewLine, the same value ShowTextFromNewLine reports. Code that branches on
 /// Type treats the two alike. Only a type test such as "is TextMember69Alt" tells them apart.
 /// </summary>
-internal struct TextMember69Alt : IDescribable
+internal struct TextMember69Alt : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember69;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ShowTextFromNewLine;
 }
 
 /// <summary>
-/// Type returns Status.TextMember70, shared with TextMember70. As with TextMember69Alt, only the
+/// Type returns ContentOperators.ShowTextFromNewLineWithSpacing, shared with TextMember70. As with TextMember69Alt, only the
 /// CLR type distinguishes the pair.
 /// </summary>
-internal struct TextMember70Alt : IDescribable
+internal struct TextMember70Alt : IPDFContentOperator
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string text;
-    public string Text { get => text; set => text = value; }
-    public Status Type => Status.TextMember70;
+    public string Str { get => text; set => text = value; }
+    public ContentOperators Type => ContentOperators.ShowTextFromNewLineWithSpacing;
+}
 }
