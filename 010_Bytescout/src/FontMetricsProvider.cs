@@ -1,11 +1,13 @@
-internal partial class FontMetricsProvider
+namespace PDFCore.Font
+{
+internal partial class Base14Fonts
 {
     /// <summary>
     /// Lazily built glyph table for one italic serif text font. Each glyph has an advance width, a
     /// character code and a glyph name, and letter pairs can carry a kerning adjustment. Callers
     /// get the same instance on every read once it has been built.
     /// </summary>
-    public GlyphTable Metrics
+    public PDFFontMetrics TimesItalic
     {
         get
         {
@@ -16,7 +18,7 @@ internal partial class FontMetricsProvider
             {
                 // The field is assigned before it is filled. The entries below are added to the
                 // instance that is already stored.
-                metrics = new GlyphTable();
+                metrics = new PDFFontMetrics();
 
                 // Each call passes the advance width, then the character code, then the glyph name
                 // with a leading slash. The kerning keys below are built by joining two of these
@@ -367,7 +369,7 @@ internal partial class FontMetricsProvider
 
                 // The kerning pairs live in the same table instance as the widths. They are filled
                 // after every glyph has been added.
-                var aFMWidthKerning = metrics.kerningPairs;
+                var aFMWidthKerning = metrics.kpx;
 
                 // Each key is the left glyph name followed directly by the right glyph name, with
                 // both slashes kept. The value is the adjustment between that ordered pair, in the
@@ -2743,4 +2745,5 @@ internal partial class FontMetricsProvider
             return metrics;
         }
     }
+}
 }

@@ -390,63 +390,6 @@ namespace PDFCore.Font
 			"556 -1 uhungarumlaut 556 -1 umacron 556 -1 uogonek 556 -1 uring 500 -1 yacute 500 -1 ydieresis 444 -1 zacute " +
 			"444 -1 zcaron 444 -1 zdotaccent ";
 
-		private PDFFontMetrics timesitalic;
-		public PDFFontMetrics TimesItalic
-		{
-			get
-			{
-				if (timesitalic == null)
-					timesitalic = Build(TimesItalicData);
-				return timesitalic;
-			}
-		}
-		private const string TimesItalicData =
-			"250 32 space 333 33 exclam 420 34 quotedbl 500 35 numbersign 500 36 dollar 833 37 percent 778 38 ampersand " +
-			"333 39 quoteright 333 40 parenleft 333 41 parenright 500 42 asterisk 675 43 plus 250 44 comma 333 45 hyphen " +
-			"250 46 period 278 47 slash 500 48 zero 500 49 one 500 50 two 500 51 three 500 52 four 500 53 five 500 54 six " +
-			"500 55 seven 500 56 eight 500 57 nine 333 58 colon 333 59 semicolon 675 60 less 675 61 equal 675 62 greater " +
-			"500 63 question 920 64 at 611 65 A 611 66 B 667 67 C 722 68 D 611 69 E 611 70 F 722 71 G 722 72 H 333 73 I " +
-			"444 74 J 667 75 K 556 76 L 833 77 M 667 78 N 722 79 O 611 80 P 722 81 Q 611 82 R 500 83 S 556 84 T 722 85 U " +
-			"611 86 V 833 87 W 611 88 X 556 89 Y 556 90 Z 389 91 bracketleft 278 92 backslash 389 93 bracketright " +
-			"422 94 asciicircum 500 95 underscore 333 96 quoteleft 500 97 a 500 98 b 444 99 c 500 100 d 444 101 e 278 102 f " +
-			"500 103 g 500 104 h 278 105 i 278 106 j 444 107 k 278 108 l 722 109 m 500 110 n 500 111 o 500 112 p 500 113 q " +
-			"389 114 r 389 115 s 278 116 t 500 117 u 444 118 v 667 119 w 444 120 x 444 121 y 389 122 z 400 123 braceleft " +
-			"275 124 bar 400 125 braceright 541 126 asciitilde 389 161 exclamdown 500 162 cent 500 163 sterling " +
-			"167 164 fraction 500 165 yen 500 166 florin 500 167 section 500 168 currency 214 169 quotesingle " +
-			"556 170 quotedblleft 500 171 guillemotleft 333 172 guilsinglleft 333 173 guilsinglright 500 174 fi 500 175 fl " +
-			"500 177 endash 500 178 dagger 500 179 daggerdbl 250 180 periodcentered 523 182 paragraph 350 183 bullet " +
-			"333 184 quotesinglbase 556 185 quotedblbase 556 186 quotedblright 500 187 guillemotright 889 188 ellipsis " +
-			"1000 189 perthousand 500 191 questiondown 333 193 grave 333 194 acute 333 195 circumflex 333 196 tilde " +
-			"333 197 macron 333 198 breve 333 199 dotaccent 333 200 dieresis 333 202 ring 333 203 cedilla " +
-			"333 205 hungarumlaut 333 206 ogonek 333 207 caron 889 208 emdash 889 225 AE 276 227 ordfeminine 556 232 Lslash " +
-			"722 233 Oslash 944 234 OE 310 235 ordmasculine 667 241 ae 278 245 dotlessi 278 248 lslash 500 249 oslash " +
-			"667 250 oe 500 251 germandbls 611 -1 Aacute 611 -1 Abreve 611 -1 Acircumflex 611 -1 Adieresis 611 -1 Agrave " +
-			"611 -1 Amacron 611 -1 Aogonek 611 -1 Aring 611 -1 Atilde 667 -1 Cacute 667 -1 Ccaron 667 -1 Ccedilla " +
-			"722 -1 Dcaron 722 -1 Dcroat 667 -1 Delta 611 -1 Eacute 611 -1 Ecaron 611 -1 Ecircumflex 611 -1 Edieresis " +
-			"611 -1 Edotaccent 611 -1 Egrave 611 -1 Emacron 611 -1 Eogonek 722 -1 Eth 500 -1 Euro 722 -1 Gbreve " +
-			"722 -1 Gcommaaccent 333 -1 Iacute 333 -1 Icircumflex 333 -1 Idieresis 333 -1 Idotaccent 333 -1 Igrave " +
-			"333 -1 Imacron 333 -1 Iogonek 667 -1 Kcommaaccent 556 -1 Lacute 556 -1 Lcaron 556 -1 Lcommaaccent " +
-			"667 -1 Nacute 667 -1 Ncaron 667 -1 Ncommaaccent 667 -1 Ntilde 722 -1 Oacute 722 -1 Ocircumflex " +
-			"722 -1 Odieresis 722 -1 Ograve 722 -1 Ohungarumlaut 722 -1 Omacron 722 -1 Otilde 611 -1 Racute 611 -1 Rcaron " +
-			"611 -1 Rcommaaccent 500 -1 Sacute 500 -1 Scaron 500 -1 Scedilla 500 -1 Scommaaccent 556 -1 Tcaron " +
-			"556 -1 Tcommaaccent 611 -1 Thorn 722 -1 Uacute 722 -1 Ucircumflex 722 -1 Udieresis 722 -1 Ugrave " +
-			"722 -1 Uhungarumlaut 722 -1 Umacron 722 -1 Uogonek 722 -1 Uring 556 -1 Yacute 556 -1 Ydieresis 556 -1 Zacute " +
-			"556 -1 Zcaron 556 -1 Zdotaccent 500 -1 aacute 500 -1 abreve 500 -1 acircumflex 500 -1 adieresis 500 -1 agrave " +
-			"500 -1 amacron 500 -1 aogonek 500 -1 aring 500 -1 atilde 275 -1 brokenbar 444 -1 cacute 444 -1 ccaron " +
-			"444 -1 ccedilla 760 -1 copyright 584 -1 dcaron 500 -1 dcroat 400 -1 degree 675 -1 divide 444 -1 eacute " +
-			"444 -1 ecaron 444 -1 ecircumflex 444 -1 edieresis 444 -1 edotaccent 444 -1 egrave 444 -1 emacron " +
-			"444 -1 eogonek 500 -1 eth 500 -1 gbreve 500 -1 gcommaaccent 1000 -1 greaterequal 278 -1 iacute " +
-			"278 -1 icircumflex 278 -1 idieresis 278 -1 igrave 278 -1 imacron 278 -1 iogonek 444 -1 kcommaaccent " +
-			"278 -1 lacute 320 -1 lcaron 278 -1 lcommaaccent 1000 -1 lessequal 675 -1 logicalnot 574 -1 lozenge " +
-			"675 -1 minus 500 -1 mu 675 -1 multiply 500 -1 nacute 500 -1 ncaron 500 -1 ncommaaccent 1000 -1 notequal " +
-			"500 -1 ntilde 500 -1 oacute 500 -1 ocircumflex 500 -1 odieresis 500 -1 ograve 500 -1 ohungarumlaut " +
-			"500 -1 omacron 750 -1 onehalf 750 -1 onequarter 500 -1 otilde 500 -1 partialdiff 675 -1 plusminus " +
-			"389 -1 racute 722 -1 radical 389 -1 rcaron 389 -1 rcommaaccent 760 -1 registered 389 -1 sacute 389 -1 scaron " +
-			"389 -1 scedilla 389 -1 scommaaccent 1000 -1 summation 326 -1 tcaron 278 -1 tcommaaccent 500 -1 thorn " +
-			"750 -1 threequarters 980 -1 trademark 500 -1 uacute 500 -1 ucircumflex 500 -1 udieresis 500 -1 ugrave " +
-			"500 -1 uhungarumlaut 500 -1 umacron 500 -1 uogonek 500 -1 uring 444 -1 yacute 444 -1 ydieresis 389 -1 zacute " +
-			"389 -1 zcaron 389 -1 zdotaccent ";
-
 		private PDFFontMetrics timesbolditalic;
 		public PDFFontMetrics TimesBoldItalic
 		{
@@ -544,6 +487,8 @@ namespace PDFCore.Font
 		private PDFFontMetrics courier;
 		private PDFFontMetrics courierboldoblique;
 		private PDFFontMetrics symbol;
+		// Times-Italic's table, filled by TimesItalic (010 FontMetricsProvider.cs)
+		private PDFFontMetrics metrics;
 
 		private static PDFFontMetrics Build(string data)
 		{
