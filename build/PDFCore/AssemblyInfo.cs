@@ -5,4 +5,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("ByteScout.TextRecognition")]
 [assembly: InternalsVisibleTo("Bytescout.PDF2HTML")]
 [assembly: InternalsVisibleTo("Bytescout.PDFViewer")]
+[assembly: InternalsVisibleTo("Bytescout.BarCodeReader")]
 [assembly: InternalsVisibleTo("PDFCore.Tests")]

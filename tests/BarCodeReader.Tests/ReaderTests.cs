@@ -66,7 +66,10 @@ namespace BarCodeReader.Tests
                 Assert.Empty(reader.Decode(barcode));
 
                 reader.Orientation = OrientationType.AllOrientations;
-                Assert.Equal("VERTICAL" + Mark, Assert.Single(reader.Decode(barcode)).Value);
+                FoundBarcode found = Assert.Single(reader.Decode(barcode));
+                Assert.Equal("VERTICAL" + Mark, found.Value);
+                // Its position on the image as given, not on a turned copy: a column down the 150 x 400 image.
+                Assert.True(found.Rect.Height > 200 && found.Rect.Width < 10 && found.Rect.Right <= 150, found.Rect.ToString());
 
                 reader.Orientation = 0;
                 Assert.Empty(reader.Decode(barcode));
@@ -125,7 +128,7 @@ namespace BarCodeReader.Tests
         }
 
         [Fact]
-        public void Decode_PdfDocument_RendersEachPage_UnlessOnlyEmbeddedImagesAreAsked()
+        public void Decode_PdfDocument_RendersEachPage_OrReadsTheImagesItHolds()
         {
             string file = Path.Combine(Path.GetTempPath(), "bcr-tests-two-pages.pdf");
             // Away from the page centre, where the renderer draws its trial mark.
@@ -135,8 +138,9 @@ namespace BarCodeReader.Tests
             {
                 Assert.Equal(new[] { "0:pdf one" + Mark, "1:PDF-TWO" + Mark }, reader.Decode(file).Select(f => f.Page + ":" + f.Value));
 
+                // The same from the images the pages hold.
                 reader.PDFReadingMode = PDFReadingMode.EmbeddedImagesOnly;
-                Assert.Throws<BarcodeException>(() => reader.Decode(file));
+                Assert.Equal(new[] { "0:pdf one" + Mark, "1:PDF-TWO" + Mark }, reader.Decode(file).Select(f => f.Page + ":" + f.Value));
             }
         }
 

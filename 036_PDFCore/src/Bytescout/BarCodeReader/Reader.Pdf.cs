@@ -1,16 +1,44 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using Bytescout.PDFRenderer;
+using PDFCore;
+using PDFCore.Imaging;
+using PDFCore.Rendering;
 
 namespace Bytescout.BarCodeReader
 {
-    // PDF input through the PDF renderer library.
+    // PDF input through the PDF renderer library and its engine (PDFCore).
     public partial class Reader
     {
         // AutoDetect renders every page at PDFRenderingResolution (text objects as PDFRenderText says).
-        // EmbeddedImagesOnly needs the extraction of embedded images, which is not built: pages stay null.
-        partial void LoadPdfPages(string fileName, ref List<Bitmap> pages)
+        // EmbeddedImagesOnly decodes the images each page draws, as PDFCore does for rendering; pageIndexes gets their pages.
+        partial void LoadPdfPages(string fileName, ref List<Bitmap> pages, List<int> pageIndexes)
         {
+            if (PDFReadingMode == PDFReadingMode.EmbeddedImagesOnly)
+            {
+                using (PDFDocument doc = new PDFDocument(new MemoryStream(File.ReadAllBytes(fileName))))
+                {
+                    pages = new List<Bitmap>();
+                    for (int i = 0; i < doc.Pages.Count; i++)
+                    {
+                        PDFDictionary dict = doc.Pages[i].Dictionary;
+                        PDFDocument source = doc;
+                        PDFContentStreamParser parser = new PDFContentStreamParser("", false, 0, 0, 0, 0, 0, 0, 0, 0, 1.0, 1.0, 0);
+                        foreach (PDFRenderingSnapshot s in parser.Parse(ref dict, ref source, false, false, null))
+                        {
+                            using (Bitmap image = s.IsImage && !s.IsVector ? PDFImageDecoder.ImageDecode(s.IsImageInline ? s.inlineimage : doc.getObjectFromID(s.ImageID), doc) : null)
+                            {
+                                if (image == null)
+                                    continue;
+                                pages.Add(ImageFilters.ToArgb(image));
+                                pageIndexes.Add(i);
+                            }
+                        }
+                    }
+                }
+                return;
+            }
             if (PDFReadingMode != PDFReadingMode.AutoDetect)
                 return;
             using (RasterRenderer renderer = new RasterRenderer())

@@ -102,21 +102,23 @@ namespace Bytescout.BarCodeReader
             if (!StartDecoding())
                 return Finish(new List<FoundBarcode>(), total);
             Stopwatch load = Stopwatch.StartNew();
-            List<Bitmap> pages = LoadPages(fileName);
+            List<int> pageIndexes = new List<int>();
+            List<Bitmap> pages = LoadPages(fileName, pageIndexes);
             LastDecodingTime.ElapsedPreparations += load.Elapsed;
-            return DecodePages(pages, fileName, total);
+            return DecodePages(pages, fileName, total, pageIndexes);
         }
 
         /// <summary>
-        /// The pages of an image (one per frame) or of a PDF document, as 32 bpp bitmaps.
+        /// The pages of an image (one per frame) or of a PDF document, as 32 bpp bitmaps;
+        /// pageIndexes gets the page of each bitmap where they are not the pages themselves (a PDF's images).
         /// </summary>
-        internal List<Bitmap> LoadPages(string fileName)
+        internal List<Bitmap> LoadPages(string fileName, List<int> pageIndexes = null)
         {
             List<Bitmap> pages = new List<Bitmap>();
             if (string.Equals(Path.GetExtension(fileName), ".pdf", StringComparison.OrdinalIgnoreCase))
             {
                 pages = null;
-                LoadPdfPages(fileName, ref pages);
+                LoadPdfPages(fileName, ref pages, pageIndexes ?? new List<int>());
                 if (pages == null)
                     throw new BarcodeException("PDF documents can not be read in " + PDFReadingMode + " mode.");
                 return pages;
@@ -141,8 +143,8 @@ namespace Bytescout.BarCodeReader
             return pages;
         }
 
-        // Renders the pages of a PDF document (Reader.Pdf.cs); leaves pages null where the document can't be read.
-        partial void LoadPdfPages(string fileName, ref List<Bitmap> pages);
+        // Renders the pages of a PDF document or decodes its images (Reader.Pdf.cs); leaves pages null where the document can't be read.
+        partial void LoadPdfPages(string fileName, ref List<Bitmap> pages, List<int> pageIndexes);
 
         /// <summary>
         /// Decodes a single image.
@@ -167,7 +169,7 @@ namespace Bytescout.BarCodeReader
             return true;
         }
 
-        private FoundBarcode[] DecodePages(List<Bitmap> pages, string fileName, Stopwatch total)
+        private FoundBarcode[] DecodePages(List<Bitmap> pages, string fileName, Stopwatch total, List<int> pageIndexes = null)
         {
             List<FoundBarcode> result = new List<FoundBarcode>();
             try
@@ -184,7 +186,7 @@ namespace Bytescout.BarCodeReader
                             found.RemoveRange(MaxNumberOfBarcodesPerPage, found.Count - MaxNumberOfBarcodesPerPage);
                         foreach (FoundBarcode barcode in found)
                         {
-                            barcode.Page = page;
+                            barcode.Page = pageIndexes != null && pageIndexes.Count == pages.Count ? pageIndexes[page] : page;
                             barcode.File = fileName;
                         }
                         result.AddRange(found);
@@ -244,7 +246,8 @@ namespace Bytescout.BarCodeReader
             List<float> angles = new List<float> { 0 };
             if ((Orientation & ~(OrientationType.BottomLeft | OrientationType.BottomRight)) != 0)
             {
-                zxing.AutoRotate = true;
+                angles.Add(90);
+                angles.Add(270);
                 angles.Add(45);
                 angles.Add(-45);
             }
