@@ -21,11 +21,13 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
 
   public void LoadFile(string str)
   {
+    this.engine.Password = this.source.Password;
     this.engine.LoadDocumentFromFile(str);
   }
 
   public void LoadStream(System.IO.Stream stream)
   {
+    this.engine.Password = this.source.Password;
     this.engine.LoadDocumentFromStream(stream);
   }
 

@@ -127,6 +127,16 @@ namespace PDFViewer.Tests
         }
 
         [Fact]
+        public void FindsTextInAPasswordProtectedDocument()
+        {
+            // No attachments worker: started inside a test its completion would go to xunit's context.
+            viewer.DisplayAttachments = false;
+            viewer.PasswordRequired += (s, e) => viewer.DocumentPassword = "secret";
+            viewer.InputFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "encrypted.pdf");
+            Assert.True(viewer.Find("Invoice", TextSearchFeedbackType.None));
+        }
+
+        [Fact]
         public void MouseSelectionAtAZoomGivesDocumentPointsAndItsText()
         {
             viewer.Scale = 200;
