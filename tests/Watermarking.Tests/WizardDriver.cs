@@ -10,7 +10,7 @@ namespace Watermarking.Tests
 	// folder beside the running executable, which under the test host is not this one.
 	// Usage: Watermarking.Tests.exe <input folder> <output folder> <preset index>
 	// It also asks for a resize to 50% on the adjustments page and for JPEG output, and answers
-	// Skip when asked about an existing output file.
+	// Skip when asked about an existing output file; it prints the failed rows of the log.
 	// Or: Watermarking.Tests.exe settings <file>: saves the wizard settings to the file, changes
 	// them, loads the file again and prints what the settings are then.
 	public static class WizardDriver
@@ -88,16 +88,22 @@ namespace Watermarking.Tests
 				config.WatermarkText = "saved text";
 				config.ResizePercent = 37;
 				config.JpegQuality = 55;
+				Config preset = Get<PageWatermarks>(form, "pageWatermarks").presetList2[4].Cfg; // TextFitsPage, of the multi list
+				preset.WatermarkText = "preset text";
+				preset.TextFitsPageTransparency = 33;
 				AnswerFileDialog(file);
 				typeof(MainForm).GetMethod("SaveSettings", Member).Invoke(form, null);
 				config.WatermarkText = "changed";
 				config.ResizePercent = 80;
 				config.JpegQuality = 90;
+				preset.WatermarkText = "changed";
+				preset.TextFitsPageTransparency = 70;
 				AnswerFileDialog(file);
 				typeof(MainForm).GetMethod("LoadSettings", Member).Invoke(form, null);
 				Console.WriteLine("text: " + config.WatermarkText);
 				Console.WriteLine("percent: " + config.ResizePercent);
 				Console.WriteLine("quality: " + config.JpegQuality);
+				Console.WriteLine("preset: " + preset.WatermarkText + ", " + preset.TextFitsPageTransparency);
 				form.Close();
 			}
 			return 0;
@@ -136,6 +142,9 @@ namespace Watermarking.Tests
 				Get<ComboBox>(output, "cmbImageFormats").SelectedItem = "jpeg";
 				AnswerDialog("Skip");
 				next.PerformClick();
+				foreach (ListViewItem row in Get<ListView>(Get<PageFinish>(form, "pageFinish"), "lvLog").Items)
+					if (row.ForeColor == System.Drawing.Color.Red)
+						Console.WriteLine("failed: " + Path.GetFileName(row.Text) + ": " + row.SubItems[1].Text);
 				Console.WriteLine("done");
 				form.Close();
 			}

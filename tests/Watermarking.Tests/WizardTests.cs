@@ -41,12 +41,15 @@ namespace Watermarking.Tests
 				dir.Image("in/sub/b.png");
 				dir.Image("in/c.png");
 				File.WriteAllText(dir.File("out/c.jpg"), "old"); // asked about, and skipped
+				File.WriteAllText(dir.File("in/broken.png"), "no image"); // fails; its row keeps the reason
 
-				string output = RunWizard(dir, "\"" + dir.File("in") + "\" \"" + dir.File("out") + "\" 1"); // 1: Simple Text
+				string output = RunWizard(dir, "\"" + dir.File("in") + "\" \"" + dir.File("out") + "\" 1"); // 1: SimpleText
 
 				Assert.Contains("(Unregistered Evaluation Version)", output);
 				Assert.Contains("presets: 22", output);
 				Assert.Contains("done", output);
+				Assert.Contains("failed: broken.png: ", output);
+				Assert.NotEqual("Skipping...", output.Substring(output.IndexOf("failed: broken.png: ") + 20).Split('\n')[0].Trim());
 				string preview = output.Substring(output.IndexOf("preview: ") + 9).Split('\n')[0].Trim();
 				using (Bitmap b = new Bitmap(preview))
 					Assert.Equal(new Size(400, 300), b.Size);
@@ -80,6 +83,7 @@ namespace Watermarking.Tests
 				Assert.Contains("text: saved text", output);
 				Assert.Contains("percent: 37", output);
 				Assert.Contains("quality: 55", output);
+				Assert.Contains("preset: preset text, 33", output);
 			}
 		}
 	}

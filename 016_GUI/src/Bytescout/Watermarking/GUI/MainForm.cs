@@ -715,13 +715,13 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Text":
 								// Preset sections are applied only when a preset with that
-								// ClassName exists; an unknown or missing preset skips the whole
+								// Name exists; an unknown or missing preset skips the whole
 								// section rather than failing the load.
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
-								restoreSingle<int>(d, e, "TextTransparency", p.Cfg);
+								restoreSingle<int>(d, e, "TextTransparency", p.Cfg, "TextFitsPageTransparency");
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
 								restoreSingle<int>(d, e, "RightMargin", p.Cfg);
@@ -730,23 +730,23 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Text that fits the page":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
-								restoreSingle<int>(d, e, "TextTransparency", p.Cfg);
+								restoreSingle<int>(d, e, "TextTransparency", p.Cfg, "TextFitsPageTransparency");
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
 								restoreSingle<int>(d, e, "RightMargin", p.Cfg);
 								restoreSingle<int>(d, e, "BottomMargin", p.Cfg);
 								restoreSingle<bool>(d, e, "Antialiasing", p.Cfg);
-								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForTextThatFitsPage", p.Cfg);
+								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForTextThatFitsPage", p.Cfg, "TextFitsPageDiagonalOrientation");
 								break;
 							case "Watermark from Vertical Text":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
-								restoreSingle<int>(d, e, "TextTransparency", p.Cfg);
+								restoreSingle<int>(d, e, "TextTransparency", p.Cfg, "TextFitsPageTransparency");
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
 								restoreSingle<int>(d, e, "RightMargin", p.Cfg);
@@ -756,7 +756,7 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Outlined Text":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
@@ -766,18 +766,18 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Vertical Text that fits the page":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
 								restoreSingle<int>(d, e, "RightMargin", p.Cfg);
 								restoreSingle<int>(d, e, "BottomMargin", p.Cfg);
 								restoreSingle<bool>(d, e, "Antialiasing", p.Cfg);
-								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForTextThatFitsPage", p.Cfg);
+								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForTextThatFitsPage", p.Cfg, "TextFitsPageDiagonalOrientation");
 								break;
 							case "Watermark from Vertical Outlined Text":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
@@ -788,20 +788,20 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from RTF Text":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
-								restoreSingle<int>(d, e, "TextTransparency", p.Cfg);
+								restoreSingle<int>(d, e, "TextTransparency", p.Cfg, "TextFitsPageTransparency");
 								restoreSingle<TextAlignment>(d, e, "TextAlignment", p.Cfg);
 								restoreSingle<bool>(d, e, "Antialiasing", p.Cfg);
 								restoreSingle<int>(d, e, "FillRate", p.Cfg);
 								break;
 							case "Watermark from RTF Text that fits the page":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
-								restoreSingle<int>(d, e, "TextTransparency", p.Cfg);
+								restoreSingle<int>(d, e, "TextTransparency", p.Cfg, "TextFitsPageTransparency");
 								restoreSingle<TextAlignment>(d, e, "TextAlignment", p.Cfg);
 								restoreSingle<bool>(d, e, "Antialiasing", p.Cfg);
 								restoreSingle<Bytescout.Watermarking.Presets.TextRotation>(d, e, "VerticalTextRotation", p.Cfg);
@@ -809,10 +809,10 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Vertical RTF Text":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
-								restoreSingle<int>(d, e, "TextTransparency", p.Cfg);
+								restoreSingle<int>(d, e, "TextTransparency", p.Cfg, "TextFitsPageTransparency");
 								restoreSingle<TextAlignment>(d, e, "TextAlignment", p.Cfg);
 								restoreSingle<bool>(d, e, "Antialiasing", p.Cfg);
 								restoreSingle<Bytescout.Watermarking.Presets.TextRotation>(d, e, "VerticalTextRotation", p.Cfg);
@@ -820,7 +820,7 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Stamp File":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Filename", p.Cfg);
+								restoreSingle<string>(d, e, "Filename", p.Cfg, "StampImage");
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
 								restoreSingle<WatermarkPlacement>(d, e, "Placement", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
@@ -828,14 +828,14 @@ namespace Bytescout.Watermarking.GUI {
 								restoreSingle<int>(d, e, "RightMargin", p.Cfg);
 								restoreSingle<int>(d, e, "BottomMargin", p.Cfg);
 								restoreSingle<int>(d, e, "ImageRotation", p.Cfg);
-								restoreSingle<float>(d, e, "Scale", p.Cfg);
+								restoreSingle<float>(d, e, "Scale", p.Cfg, "ImageScale");
 								restoreSingle<int>(d, e, "ColorizeRed", p.Cfg);
 								restoreSingle<int>(d, e, "ColorizeGreen", p.Cfg);
 								restoreSingle<int>(d, e, "ColorizeBlue", p.Cfg);
 								break;
 							case "Watermark from Stamp File that fits page":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Filename", p.Cfg);
+								restoreSingle<string>(d, e, "Filename", p.Cfg, "StampImage");
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
@@ -847,7 +847,7 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Stamp File that fits page, rotates diagonally":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Filename", p.Cfg);
+								restoreSingle<string>(d, e, "Filename", p.Cfg, "StampImage");
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
@@ -856,11 +856,11 @@ namespace Bytescout.Watermarking.GUI {
 								restoreSingle<int>(d, e, "ColorizeRed", p.Cfg);
 								restoreSingle<int>(d, e, "ColorizeGreen", p.Cfg);
 								restoreSingle<int>(d, e, "ColorizeBlue", p.Cfg);
-								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForDiagonalsThatFit", p.Cfg);
+								restoreSingle<DiagonalOrientation>(d, e, "DiagonalOrientationForDiagonalsThatFit", p.Cfg, "StampFitsPageDiagonalOrientation");
 								break;
 							case "Watermark from Stamp File that fits page, rotates vertically":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Filename", p.Cfg);
+								restoreSingle<string>(d, e, "Filename", p.Cfg, "StampImage");
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
@@ -873,7 +873,7 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Background Image":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
@@ -887,7 +887,7 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from Background Image with Vertical Text":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
@@ -902,7 +902,7 @@ namespace Bytescout.Watermarking.GUI {
 								break;
 							case "Watermark from TextBox":
 								if ((p = findPreset(id)) == null) break;
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
 								restoreSingle<Color>(d, e, "BackgroundColor", p.Cfg);
@@ -967,16 +967,16 @@ namespace Bytescout.Watermarking.GUI {
 								restoreSingle<int>(d, e, "RightMargin", p.Cfg);
 								restoreSingle<int>(d, e, "BottomMargin", p.Cfg);
 								restoreSingle<int>(d, e, "ImageRotation", p.Cfg);
-								restoreSingle<float>(d, e, "Scale", p.Cfg);
+								restoreSingle<float>(d, e, "Scale", p.Cfg, "ImageScale");
 								break;
 							case "Draw Text Over Background Image":
 								if ((p = findPreset(id)) == null) break;
 								restoreSingle<string>(d, e, "ImageFile", p.Cfg);
-								restoreSingle<string>(d, e, "Text", p.Cfg);
+								restoreSingle<string>(d, e, "Text", p.Cfg, "WatermarkText");
 								restoreSingle<WatermarkFont>(d, e, "Font", p.Cfg);
 								restoreSingle<Color>(d, e, "TextColor", p.Cfg);
 								restoreSingle<int>(d, e, "Transparency", p.Cfg);
-								restoreSingle<float>(d, e, "Scale", p.Cfg);
+								restoreSingle<float>(d, e, "Scale", p.Cfg, "ImageScale");
 								restoreSingle<WatermarkPlacement>(d, e, "Placement", p.Cfg);
 								restoreSingle<int>(d, e, "LeftMargin", p.Cfg);
 								restoreSingle<int>(d, e, "TopMargin", p.Cfg);
@@ -1030,14 +1030,14 @@ namespace Bytescout.Watermarking.GUI {
 		}
 
 		/// <summary>
-		/// Returns the first preset in presetList2 whose ClassName equals the given name exactly,
+		/// Returns the first preset in presetList2 whose Name (its label in data/) equals the given name exactly,
 		/// or null if none does; later presets with the same name are never found.
 		/// </summary>
 		private PresetInfo findPreset(string className)
 		{
 			// Find matching preset
 			foreach (PresetInfo p in pageWatermarks.presetList2) {
-				if (p.ClassName != className) continue;
+				if (p.Name != className) continue;
 				return p;
 			}
 			return null;
@@ -1162,7 +1162,7 @@ namespace Bytescout.Watermarking.GUI {
 				// --- custom presets ---
 
 				foreach (PresetInfo preset in pageWatermarks.presetList2) {
-					if (preset.ClassName == "Watermark from Text") {
+					if (preset.Name == "Watermark from Text") {
 						// Watermark from Text
 
 						propContainer = d.CreateElement("property");
@@ -1178,7 +1178,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "RightMargin", preset.Cfg.RightMargin);
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
-					} else if (preset.ClassName == "Watermark from Text that fits the page") {
+					} else if (preset.Name == "Watermark from Text that fits the page") {
 						// Watermark from Text that fits the page
 
 						propContainer = d.CreateElement("property");
@@ -1195,7 +1195,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "DiagonalOrientationForTextThatFitsPage", preset.Cfg.TextFitsPageDiagonalOrientation);
-					} else if (preset.ClassName == "Watermark from Vertical Text") {
+					} else if (preset.Name == "Watermark from Vertical Text") {
 						// Watermark from Vertical Text
 
 						propContainer = d.CreateElement("property");
@@ -1212,7 +1212,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "VerticalTextRotation", preset.Cfg.VerticalTextRotation);
-					} else if (preset.ClassName == "Watermark from Outlined Text") {
+					} else if (preset.Name == "Watermark from Outlined Text") {
 						// Watermark from Outlined Text
 
 						propContainer = d.CreateElement("property");
@@ -1226,7 +1226,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "RightMargin", preset.Cfg.RightMargin);
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
-					} else if (preset.ClassName == "Watermark from Vertical Text that fits the page") {
+					} else if (preset.Name == "Watermark from Vertical Text that fits the page") {
 						// Watermark from Vertical Text that fits the page
 
 						propContainer = d.CreateElement("property");
@@ -1241,7 +1241,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "DiagonalOrientationForTextThatFitsPage", preset.Cfg.TextFitsPageDiagonalOrientation);
-					} else if (preset.ClassName == "Watermark from Vertical Outlined Text") {
+					} else if (preset.Name == "Watermark from Vertical Outlined Text") {
 						// Watermark from Vertical Outlined Text
 
 						propContainer = d.CreateElement("property");
@@ -1256,7 +1256,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "VerticalTextRotation", preset.Cfg.VerticalTextRotation);
-					} else if (preset.ClassName == "Watermark from RTF Text") {
+					} else if (preset.Name == "Watermark from RTF Text") {
 						// Watermark from RTF Text
 
 						propContainer = d.CreateElement("property");
@@ -1270,7 +1270,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "TextAlignment", preset.Cfg.TextAlignment);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "FillRate", preset.Cfg.FillRate);
-					} else if (preset.ClassName == "Watermark from RTF Text that fits the page") {
+					} else if (preset.Name == "Watermark from RTF Text that fits the page") {
 						// Watermark from RTF Text that fits the page
 
 						propContainer = d.CreateElement("property");
@@ -1285,7 +1285,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "VerticalTextRotation", preset.Cfg.VerticalTextRotation);
 						appendProperty(d, propContainer, "FillRate", preset.Cfg.FillRate);
-					} else if (preset.ClassName == "Watermark from Vertical RTF Text") {
+					} else if (preset.Name == "Watermark from Vertical RTF Text") {
 						// Watermark from Vertical RTF Text
 
 						propContainer = d.CreateElement("property");
@@ -1300,7 +1300,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "VerticalTextRotation", preset.Cfg.VerticalTextRotation);
 						appendProperty(d, propContainer, "FillRate", preset.Cfg.FillRate);
-					} else if (preset.ClassName == "Watermark from Stamp File") {
+					} else if (preset.Name == "Watermark from Stamp File") {
 						// Watermark from Stamp File
 
 						propContainer = d.CreateElement("property");
@@ -1319,7 +1319,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "ColorizeRed", preset.Cfg.ColorizeRed);
 						appendProperty(d, propContainer, "ColorizeGreen", preset.Cfg.ColorizeGreen);
 						appendProperty(d, propContainer, "ColorizeBlue", preset.Cfg.ColorizeBlue);
-					} else if (preset.ClassName == "Watermark from Stamp File that fits page") {
+					} else if (preset.Name == "Watermark from Stamp File that fits page") {
 						// Watermark from Stamp File that fits page
 
 						propContainer = d.CreateElement("property");
@@ -1335,7 +1335,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "ColorizeRed", preset.Cfg.ColorizeRed);
 						appendProperty(d, propContainer, "ColorizeGreen", preset.Cfg.ColorizeGreen);
 						appendProperty(d, propContainer, "ColorizeBlue", preset.Cfg.ColorizeBlue);
-					} else if (preset.ClassName == "Watermark from Stamp File that fits page, rotates diagonally") {
+					} else if (preset.Name == "Watermark from Stamp File that fits page, rotates diagonally") {
 						// Watermark from Stamp File that fits page and rotates diagonally
 
 						propContainer = d.CreateElement("property");
@@ -1352,7 +1352,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "ColorizeGreen", preset.Cfg.ColorizeGreen);
 						appendProperty(d, propContainer, "ColorizeBlue", preset.Cfg.ColorizeBlue);
 						appendProperty(d, propContainer, "DiagonalOrientationForDiagonalsThatFit", preset.Cfg.StampFitsPageDiagonalOrientation);
-					} else if (preset.ClassName == "Watermark from Stamp File that fits page, rotates vertically") {
+					} else if (preset.Name == "Watermark from Stamp File that fits page, rotates vertically") {
 						// Watermark from Stamp File that fits page and rotates vertically
 
 						propContainer = d.CreateElement("property");
@@ -1369,7 +1369,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "ColorizeGreen", preset.Cfg.ColorizeGreen);
 						appendProperty(d, propContainer, "ColorizeBlue", preset.Cfg.ColorizeBlue);
 						appendProperty(d, propContainer, "VerticalRotationDirection", preset.Cfg.VerticalRotationDirection);
-					} else if (preset.ClassName == "Watermark from Background Image") {
+					} else if (preset.Name == "Watermark from Background Image") {
 						// Watermark from Background Image
 
 						propContainer = d.CreateElement("property");
@@ -1387,7 +1387,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "TextAlignment", preset.Cfg.TextAlignment);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
-					} else if (preset.ClassName == "Watermark from Background Image with Vertical Text") {
+					} else if (preset.Name == "Watermark from Background Image with Vertical Text") {
 						// Watermark from Background Image with Vertical Text
 
 						propContainer = d.CreateElement("property");
@@ -1406,7 +1406,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "TextAlignment", preset.Cfg.TextAlignment);
 						appendProperty(d, propContainer, "Antialiasing", preset.Cfg.Antialiasing);
 						appendProperty(d, propContainer, "VerticalTextRotation", preset.Cfg.VerticalTextRotation);
-					} else if (preset.ClassName == "Watermark from TextBox") {
+					} else if (preset.Name == "Watermark from TextBox") {
 						// Watermark from TextBox
 
 						propContainer = d.CreateElement("property");
@@ -1429,7 +1429,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "TopPadding", preset.Cfg.TopPadding);
 						appendProperty(d, propContainer, "RightPadding", preset.Cfg.RightPadding);
 						appendProperty(d, propContainer, "BottomPadding", preset.Cfg.BottomPadding);
-					} else if (preset.ClassName == "Watermark from Date and Time") {
+					} else if (preset.Name == "Watermark from Date and Time") {
 						// Watermark from Date and Time
 
 						propContainer = d.CreateElement("property");
@@ -1452,7 +1452,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "TopPadding", preset.Cfg.TopPadding);
 						appendProperty(d, propContainer, "RightPadding", preset.Cfg.RightPadding);
 						appendProperty(d, propContainer, "BottomPadding", preset.Cfg.BottomPadding);
-					} else if (preset.ClassName == "Watermark from File Name/Info") {
+					} else if (preset.Name == "Watermark from File Name/Info") {
 						// Watermark from File Name/Info
 
 						propContainer = d.CreateElement("property");
@@ -1475,7 +1475,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "TopPadding", preset.Cfg.TopPadding);
 						appendProperty(d, propContainer, "RightPadding", preset.Cfg.RightPadding);
 						appendProperty(d, propContainer, "BottomPadding", preset.Cfg.BottomPadding);
-					} else if (preset.ClassName == "Watermark from query code") {
+					} else if (preset.Name == "Watermark from query code") {
 						// Watermark from query code
 
 						propContainer = d.CreateElement("property");
@@ -1491,7 +1491,7 @@ namespace Bytescout.Watermarking.GUI {
 						appendProperty(d, propContainer, "BottomMargin", preset.Cfg.BottomMargin);
 						appendProperty(d, propContainer, "ImageRotation", preset.Cfg.ImageRotation);
 						appendProperty(d, propContainer, "Scale", preset.Cfg.ImageScale);
-					} else if (preset.ClassName == "Draw Text Over Background Image") {
+					} else if (preset.Name == "Draw Text Over Background Image") {
 						// Draw Text Over Background Image
 
 						propContainer = d.CreateElement("property");

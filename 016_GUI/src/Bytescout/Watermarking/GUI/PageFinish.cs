@@ -58,7 +58,7 @@ namespace Bytescout.Watermarking.GUI
 			{
 				ListViewItem found = null;
 				foreach (ListViewItem lvi in lvLog.Items)
-					if ((string)lvi.Tag == fileName)
+					if ((string)lvi.Tag == fileName && lvi.ForeColor != Color.Red) // a failed row keeps its reason
 						found = lvi;
 				if (found == null)
 				{
