@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -24,16 +25,26 @@ namespace Bytescout.BarCodeReader
                     {
                         PDFDictionary dict = doc.Pages[i].Dictionary;
                         PDFDocument source = doc;
-                        PDFContentStreamParser parser = new PDFContentStreamParser("", false, 0, 0, 0, 0, 0, 0, 0, 0, 1.0, 1.0, 0);
+                        // Forms are parsed into their objects (not rasterized), so the images they draw are found too.
+                        PDFContentStreamParser parser = new PDFContentStreamParser("", false, 0, 0, 0, 0, 0, 0, 0, 0, 1.0, 1.0, 0) { rasterizeforms = false };
                         foreach (PDFRenderingSnapshot s in parser.Parse(ref dict, ref source, false, false, null))
                         {
-                            using (Bitmap image = s.IsImage && !s.IsVector ? PDFImageDecoder.ImageDecode(s.IsImageInline ? s.inlineimage : doc.getObjectFromID(s.ImageID), doc) : null)
+                            if (!s.IsImage || s.IsVector)
+                                continue;
+                            Bitmap image = null;
+                            try
                             {
-                                if (image == null)
-                                    continue;
-                                pages.Add(ImageFilters.ToArgb(image));
-                                pageIndexes.Add(i);
+                                image = PDFImageDecoder.ImageDecode(s.IsImageInline ? s.inlineimage : doc.getObjectFromID(s.ImageID), doc);
                             }
+                            catch (Exception)
+                            {
+                                // an image PDFCore can't decode is skipped, as its converters skip it
+                            }
+                            if (image == null)
+                                continue;
+                            pages.Add(ImageFilters.ToArgb(image));
+                            pageIndexes.Add(i);
+                            image.Dispose();
                         }
                     }
                 }
