@@ -26,6 +26,7 @@ internal class BookmarkExtractor : IBookmarkExtractor, System.IDisposable
     {
       if (!this.cs.IsDocumentLoaded)
       {
+        this.cs.Password = this.settings.Password;
         if (this.settings.FilePath != null)
         {
           this.cs.LoadDocumentFromFile(this.settings.FilePath);

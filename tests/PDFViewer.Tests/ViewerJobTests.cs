@@ -127,13 +127,15 @@ namespace PDFViewer.Tests
         }
 
         [Fact]
-        public void FindsTextInAPasswordProtectedDocument()
+        public void FindsTextAndAttachmentsInAPasswordProtectedDocument()
         {
             // No attachments worker: started inside a test its completion would go to xunit's context.
             viewer.DisplayAttachments = false;
             viewer.PasswordRequired += (s, e) => viewer.DocumentPassword = "secret";
-            viewer.InputFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "encrypted.pdf");
+            // Made with qpdf: Ghostscript's invoice page, one attached file, AES-128, user password "secret".
+            viewer.InputFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "attached-encrypted.pdf");
             Assert.True(viewer.Find("Invoice", TextSearchFeedbackType.None));
+            Assert.Single(viewer.attachmentReader.GetAttachments());
         }
 
         [Fact]
