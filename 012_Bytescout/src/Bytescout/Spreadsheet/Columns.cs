@@ -436,7 +436,7 @@ namespace Bytescout.Spreadsheet
                 dataToSort.Add(xlsWs.Rows[KeyRow][i]);
             }
 
-            SortComparer comparer = new SortComparer(ox, dox, hasHeader);
+            CellComparer comparer = new CellComparer(ox, dox, hasHeader);
             dataToSort.Sort(comparer);
 
             int _FirstRow = FirstRow;

@@ -360,7 +360,7 @@ namespace Bytescout.Spreadsheet
 				tmp.Add(this[i][sortCol]);
 			}
 
-			SortComparer comparer = new SortComparer( Direction , Cmp , withHeader );
+			CellComparer comparer = new CellComparer( Direction , Cmp , withHeader );
 			tmp.Sort( comparer );
 
 			for(int j = 0 ; j < tmp.Count ; j ++)
