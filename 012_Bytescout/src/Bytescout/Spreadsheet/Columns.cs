@@ -560,7 +560,7 @@ namespace Bytescout.Spreadsheet
             {
                 sIndexes.Add(-1);
             }
-            SortCriteria helper = new SortCriteria(sIndexes[0], ox, dataOption, sIndexes[1], ox1, dox1, sIndexes[2], ox2, dox2, hasheader);
+            RowComparer helper = new RowComparer(sIndexes[0], ox, dataOption, sIndexes[1], ox1, dox1, sIndexes[2], ox2, dox2, hasheader);
             dataToSort.rowStore.Sort(0, dataToSort.rowStore.Count, helper);
 
             int _FirstRow = FirstRow;

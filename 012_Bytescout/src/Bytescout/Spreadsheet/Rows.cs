@@ -341,7 +341,7 @@ namespace Bytescout.Spreadsheet
 		{
 			if (IsWholeRowRange(firstCol, lastCol))
 			{
-				SortCriteria swaper = new SortCriteria(sortCol, Direction, Cmp, withHeader);
+				RowComparer swaper = new RowComparer(sortCol, Direction, Cmp, withHeader);
 				rowStore.Sort(firstRow, lastRow - firstRow + 1, swaper);
 				for (int i = firstRow; i <= lastRow; i++)
 				{
@@ -399,7 +399,7 @@ namespace Bytescout.Spreadsheet
             int row, col;
             if (IsWholeRowRange(firstCol, lastCol))
             {
-                SortCriteria swaper = new SortCriteria(firstKeyCol, Direction0, Cmp0, secondCol, Direction1, Cmp1,
+                RowComparer swaper = new RowComparer(firstKeyCol, Direction0, Cmp0, secondCol, Direction1, Cmp1,
                     thirdCol, Direction2, Cmp2, withHeader);
                 rowStore.Sort(firstRow, lastRow - firstRow + 1, swaper);
                 for (row = firstRow; row <= lastRow; row++)
@@ -440,7 +440,7 @@ namespace Bytescout.Spreadsheet
                 indexSort.Add(-1);
             }
 
-            SortCriteria swaper2 = new SortCriteria(indexSort[0], Direction0, Cmp0, indexSort[1], Direction1, Cmp1,
+            RowComparer swaper2 = new RowComparer(indexSort[0], Direction0, Cmp0, indexSort[1], Direction1, Cmp1,
                 indexSort[2], Direction2, Cmp2, withHeader);
 
             tmp.rowStore.Sort(0, tmp.rowStore.Count, swaper2);
