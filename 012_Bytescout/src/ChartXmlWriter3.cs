@@ -3,7 +3,7 @@ using Bytescout.Spreadsheet.Charts;
 
 internal class ChartXmlWriter3
 {
-    private ChartLayout layout;
+    private ChartPositionWriter layout;
 
     private ChartOffset offset;
 
@@ -11,7 +11,7 @@ internal class ChartXmlWriter3
     /// <param name="chart">The chart.</param>
     public ChartXmlWriter3(Chart chart)
     {
-        layout = new ChartLayout(chart);
+        layout = new ChartPositionWriter(chart);
         offset = new ChartOffset(chart);
     }
 
@@ -19,7 +19,7 @@ internal class ChartXmlWriter3
     {
         xmlWriter.WriteStartElement("c:shape");
         offset.Write(xmlWriter);
-        layout.epl(xmlWriter);
+        layout.WriteChartPosition(xmlWriter);
         xmlWriter.WriteEndElement();
     }
 }
