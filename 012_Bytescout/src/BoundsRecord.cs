@@ -18,7 +18,7 @@ internal class BoundsRecord : BiffRecord2
 	{
 		get
 		{
-			return NumberCodec.byy(this.Data, this.DataOffset);
+			return NumberCodec.GetDouble(this.Data, this.DataOffset);
 		}
 	}
 
@@ -26,7 +26,7 @@ internal class BoundsRecord : BiffRecord2
 	{
 		get
 		{
-			return NumberCodec.byy(this.Data, this.DataOffset + 4);
+			return NumberCodec.GetDouble(this.Data, this.DataOffset + 4);
 		}
 	}
 
@@ -41,8 +41,8 @@ internal class BoundsRecord : BiffRecord2
 		bytes.CopyTo(array, 0);
 		byte[] bytes2 = BitConverter.GetBytes((ushort)8);
 		bytes2.CopyTo(array, 2);
-		NumberCodec.byz(array, 4, lower);
-		NumberCodec.byz(array, 8, upper);
+		NumberCodec.SetDouble(array, 4, lower);
+		NumberCodec.SetDouble(array, 8, upper);
 		return array;
 	}
 }

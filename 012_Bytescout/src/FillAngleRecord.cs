@@ -12,7 +12,7 @@ class FillAngleRecord : ShapePropertyBase
 		data[0] = (byte)0x8B;
 		data[1] = 0x01;
 		// The gradient angle is stored through the same NumberCodec encoding as the ratio entries.
-		NumberCodec.byz(data, 2, fill.GradientAngle);
+		NumberCodec.SetDouble(data, 2, fill.GradientAngle);
 
 	}
 }

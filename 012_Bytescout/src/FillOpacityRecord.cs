@@ -12,6 +12,6 @@ class FillOpacityRecord : ShapePropertyBase
 		data[0] = (byte)0x82;
 		data[1] = (byte)0x01;
 		// Opacity is the complement of transparency: 0.3 transparency stores 0.7.
-		NumberCodec.byz(data, 2, 1 - fill.Transparency);
+		NumberCodec.SetDouble(data, 2, 1 - fill.Transparency);
 	}
 }

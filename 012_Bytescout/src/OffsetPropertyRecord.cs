@@ -11,7 +11,7 @@ class OffsetPropertyRecord : ShapePropertyBase
 		data = new byte[6];
 		data[0] = (byte)0x03;
 		data[1] = 0x01;
-		NumberCodec.byz(data, 2, value);
+		NumberCodec.SetDouble(data, 2, value);
 
 	}
 }

@@ -13,7 +13,7 @@ class RatioPropertyRecord : ShapePropertyBase
 		data = new byte[6];
 		data[0] = (byte)0x02;
 		data[1] = 0x01;
-		NumberCodec.byz(data, 2, value);
+		NumberCodec.SetDouble(data, 2, value);
 
 	}
 }

@@ -77,7 +77,7 @@ internal class Degree : ShapePropertyBase
 	{ 
 		data =  new byte[6] {0x04, 0, 0, 0, 0, 0};
 	
-		NumberCodec.byz(this.data, 2, val);
+		NumberCodec.SetDouble(this.data, 2, val);
 	}
 }
 
@@ -88,7 +88,7 @@ internal class ViewportTop : ShapePropertyBase
 	{
 		data = new byte[6] { 0x00, 0x01, 0, 0, 0, 0 };
 
-		NumberCodec.byz(this.data, 2, val);
+		NumberCodec.SetDouble(this.data, 2, val);
 	}
 
 }
@@ -100,6 +100,6 @@ internal class Viewpoint_HC : ShapePropertyBase
 	{
 		data = new byte[6] { 0x01, 0x01, 0, 0, 0, 0 };
 
-		NumberCodec.byz(this.data, 2, val);
+		NumberCodec.SetDouble(this.data, 2, val);
 	}
 }

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 /// <summary>
 /// Fixed-point (16.16) value utilities.
 /// </summary>
-internal class  FixedPointConverter
+internal class  NumberCodec
 {
-	public static double ReadFixedPoint(byte[] data, int offset)
+	public static double GetDouble(byte[] data, int offset)
 	{
 		double value;
 		
@@ -18,7 +18,7 @@ internal class  FixedPointConverter
 		return value = (double)integer + (double)fraction / (double)65536;
 	}
 	
-	public static void WriteFixedPoint(byte[] data, int offset, double value)
+	public static void SetDouble(byte[] data, int offset, double value)
 	{
 		 short  integer = (short)System.Math.Floor(value );
 		
