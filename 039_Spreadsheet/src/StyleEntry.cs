@@ -20,5 +20,5 @@ class StyleEntry
 	/// <summary>
 	/// The tint occupies bytes 4..7, making the entry 8 bytes long.
 	/// </summary>
-	public Color Tint => ColorCodec.hen(this.data, (int)this.offset + 4);
+	public Color Tint => ColorCodec2.ReadColor(this.data, (int)this.offset + 4);
 }
