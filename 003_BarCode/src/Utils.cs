@@ -98,7 +98,7 @@ internal class ByteList
     #endregion
 }
 
-internal class Crc8Calculator
+internal class Crc8Table
 {
     #region Private fields
 
@@ -112,7 +112,7 @@ internal class Crc8Calculator
     /// Creates new checksum calculator
     /// </summary>
     /// <param name="prim_gen"></param>
-    public Crc8Calculator(int prim_gen)
+    public Crc8Table(int prim_gen)
     {
         _expTable = BuildExpTable(prim_gen);
     }
@@ -159,7 +159,7 @@ internal class Crc8Calculator
     /// </summary>
     /// <param name="buffer"></param>
     /// <returns></returns>
-    public byte Compute(byte[] buffer)
+    public byte ComputeChecksum(byte[] buffer)
     {
         if (buffer == null)
             throw new BarcodeException(StringDecoder.DecodeString("", 61364));
