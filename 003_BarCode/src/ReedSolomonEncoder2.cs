@@ -1,7 +1,7 @@
 //
 // Summary:
 //     QR code galois field.
-internal class ReedSolomonEncoder2
+internal class ReedSolomonEncoder
 {
     private int primitive;
     private int bitCount;
@@ -9,7 +9,7 @@ internal class ReedSolomonEncoder2
     private int[] logTable;
     private int[] expTable;
 
-    public ReedSolomonEncoder2(int primitive)
+    public ReedSolomonEncoder(int primitive)
     {
         this.primitive = primitive;
         BuildTables();
@@ -64,7 +64,7 @@ internal class ReedSolomonEncoder2
         return generator;
     }
 
-    public int[] ComputeRemainder(byte[] data, int eccCount)
+    public int[] zpd(byte[] data, int eccCount)
     {
         int[] generator = BuildGenerator(eccCount, 1);
         int[] remainder = new int[eccCount];
