@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-internal class GammaParameter : FilterParameter
+internal class GammaOptions : FilterOptions
 {
     public const double DefaultGamma = 0.4;
 
@@ -20,16 +20,16 @@ internal class GammaParameter : FilterParameter
         }
     }
 
-    public GammaParameter()
+    public GammaOptions()
     {
     }
 
-    public GammaParameter(double gamma)
+    public GammaOptions(double gamma)
     {
         Gamma = gamma;
     }
 
-    public object[] GetArguments()
+    public object[] GetParameters()
     {
         // Any value that differs from 0.4 by more than double.Epsilon counts as custom. For
         // example, 0.5 gives { 0.5 } and 0.4 gives an empty array. The literal here must stay
@@ -45,8 +45,8 @@ internal class GammaParameter : FilterParameter
         return new object[0];
     }
 
-    public FilterParameter CreateCopy()
+    public FilterOptions Clone()
     {
-        return new GammaParameter(Gamma);
+        return new GammaOptions(Gamma);
     }
 }

@@ -2,13 +2,13 @@ using System;
 using System.Diagnostics;
 using PDFCore.Converter;
 
-internal class ImageFilter
+internal class FilterEntry
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private ImageProcessingFilterType type;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private FilterParameter parameter;
+    private FilterOptions parameter;
 
     public ImageProcessingFilterType Type
     {
@@ -22,7 +22,7 @@ internal class ImageFilter
         }
     }
 
-    public FilterParameter Parameter
+    public FilterOptions Params
     {
         get
         {
@@ -36,11 +36,11 @@ internal class ImageFilter
 
     /// <summary>
     /// The parameter is stored as given, not copied, so later changes to it show through this
-    /// filter. Use CreateCopy on the parameter to get an independent one.
+    /// filter. Use Clone on the parameter to get an independent one.
     /// </summary>
-    public ImageFilter(ImageProcessingFilterType type, FilterParameter parameter)
+    public FilterEntry(ImageProcessingFilterType type, FilterOptions parameter)
     {
         Type = type;
-        Parameter = parameter;
+        Params = parameter;
     }
 }

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-internal class LevelParameter : FilterParameter
+internal class MedianOptions : FilterOptions
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private int level = 3;
@@ -17,17 +17,17 @@ internal class LevelParameter : FilterParameter
         }
     }
 
-    public LevelParameter()
+    public MedianOptions()
     {
     }
 
-    public LevelParameter(int level) => Level = level;
+    public MedianOptions(int level) => Level = level;
 
     /// <summary>
     /// The default level 3 produces no arguments. Any other level is passed on its own; for
     /// example, Level 5 gives { 5 }.
     /// </summary>
-    public object[] GetArguments()
+    public object[] GetParameters()
     {
         bool isCustom = !(Level == 3);
         if (isCustom)
@@ -40,5 +40,5 @@ internal class LevelParameter : FilterParameter
         return new object[0];
     }
 
-    public FilterParameter CreateCopy() => new LevelParameter(Level);
+    public FilterOptions Clone() => new MedianOptions(Level);
 }

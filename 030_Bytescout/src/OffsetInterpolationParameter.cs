@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.Drawing.Drawing2D;
 
-internal class OffsetInterpolationParameter : FilterParameter
+internal class FitOptions : FilterOptions
 {
     /// <summary>
     /// Starts as HighQualityBicubic until Mode is set.
@@ -12,7 +12,7 @@ internal class OffsetInterpolationParameter : FilterParameter
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private int offset;
 
-    public int Offset
+    public int MaxSize
     {
         get
         {
@@ -36,19 +36,19 @@ internal class OffsetInterpolationParameter : FilterParameter
         }
     }
 
-    public OffsetInterpolationParameter(int offset)
+    public FitOptions(int offset)
     {
-        Offset = offset;
+        MaxSize = offset;
     }
 
     /// <summary>
-    /// Only Offset is passed. Mode is not part of the arguments.
+    /// Only MaxSize is passed. Mode is not part of the arguments.
     /// </summary>
-    public object[] GetArguments()
+    public object[] GetParameters()
     {
         return new object[1]
         {
-            Offset
+            MaxSize
         };
     }
 
@@ -56,9 +56,9 @@ internal class OffsetInterpolationParameter : FilterParameter
     /// The constructor takes only the offset, so Mode has to be copied separately, or the copy
     /// falls back to HighQualityBicubic.
     /// </summary>
-    public FilterParameter CreateCopy()
+    public FilterOptions Clone()
     {
-        OffsetInterpolationParameter copy = new OffsetInterpolationParameter(Offset);
+        FitOptions copy = new FitOptions(MaxSize);
         copy.Mode = Mode;
         return copy;
     }

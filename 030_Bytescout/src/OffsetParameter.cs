@@ -1,11 +1,11 @@
 using System.Diagnostics;
 
-internal class OffsetParameter : FilterParameter
+internal class ContrastOptions : FilterOptions
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private int offset = 0;
 
-    public int Offset
+    public int Contrast
     {
         get
         {
@@ -17,24 +17,24 @@ internal class OffsetParameter : FilterParameter
         }
     }
 
-    public OffsetParameter(int offset)
+    public ContrastOptions(int offset)
     {
-        Offset = offset;
+        Contrast = offset;
     }
 
     /// <summary>
-    /// Offset is always passed, even when it is zero.
+    /// Contrast is always passed, even when it is zero.
     /// </summary>
-    public object[] GetArguments()
+    public object[] GetParameters()
     {
         return new object[1]
         {
-            Offset
+            Contrast
         };
     }
 
-    public FilterParameter CreateCopy()
+    public FilterOptions Clone()
     {
-        return new OffsetParameter(Offset);
+        return new ContrastOptions(Contrast);
     }
 }

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using System.Drawing.Drawing2D;
 
-internal class ScaledInterpolationParameter : FilterParameter
+internal class ScaleOptions : FilterOptions
 {
     /// <summary>
     /// Starts as HighQualityBicubic until Mode is set.
@@ -12,7 +12,7 @@ internal class ScaledInterpolationParameter : FilterParameter
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private double scale;
 
-    public double Scale
+    public double ScaleFactor
     {
         get
         {
@@ -36,19 +36,19 @@ internal class ScaledInterpolationParameter : FilterParameter
         }
     }
 
-    public ScaledInterpolationParameter(double scale)
+    public ScaleOptions(double scale)
     {
-        Scale = scale;
+        ScaleFactor = scale;
     }
 
     /// <summary>
-    /// Only Scale is passed. Mode is not part of the arguments.
+    /// Only ScaleFactor is passed. Mode is not part of the arguments.
     /// </summary>
-    public object[] GetArguments()
+    public object[] GetParameters()
     {
         return new object[1]
         {
-            Scale
+            ScaleFactor
         };
     }
 
@@ -56,9 +56,9 @@ internal class ScaledInterpolationParameter : FilterParameter
     /// The constructor takes only the scale, so Mode has to be copied separately, or the copy falls
     /// back to HighQualityBicubic.
     /// </summary>
-    public FilterParameter CreateCopy()
+    public FilterOptions Clone()
     {
-        ScaledInterpolationParameter copy = new ScaledInterpolationParameter(Scale);
+        ScaleOptions copy = new ScaleOptions(ScaleFactor);
         copy.Mode = Mode;
         return copy;
     }

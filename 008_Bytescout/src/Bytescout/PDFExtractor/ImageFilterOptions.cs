@@ -1,78 +1,25 @@
 using System.Collections.Generic;
-using PDFCore.Converter;
+
+/// <summary>
+/// Options of a preprocessing filter (the first commit's 030 parameter classes implement it; their
+/// filter entry is 030's ImageFilter.cs): <see cref="GetParameters"/> lists them for a profile.
+/// </summary>
+internal interface FilterOptions
+{
+    object[] GetParameters();
+
+    FilterOptions Clone();
+}
 
 namespace Bytescout.PDFExtractor
 {
-    /// <summary>
-    /// One image preprocessing filter of an OCR filter chain and its options (null when it has none).
-    /// </summary>
-    internal class FilterEntry
-    {
-        internal FilterEntry(ImageProcessingFilterType type, FilterOptions parameters)
-        {
-            Type = type;
-            Params = parameters;
-        }
-
-        internal ImageProcessingFilterType Type { get; private set; }
-        internal FilterOptions Params { get; private set; }
-    }
-
-    /// <summary>
-    /// Options of a preprocessing filter; <see cref="GetParameters"/> lists them for a profile.
-    /// </summary>
-    internal abstract class FilterOptions
-    {
-        internal abstract object[] GetParameters();
-
-        internal FilterOptions Clone()
-        {
-            return (FilterOptions)MemberwiseClone();
-        }
-    }
-
     internal class DeskewOptions : FilterOptions
     {
         internal DeskewOptions() : this(0.5) { }
         internal DeskewOptions(double minAngle) { MinAngle = minAngle; }
         internal double MinAngle { get; set; }
-        internal override object[] GetParameters() { return new object[] { MinAngle }; }
-    }
-
-    internal class MedianOptions : FilterOptions
-    {
-        internal MedianOptions() : this(3) { }
-        internal MedianOptions(int blockSize) { BlockSize = blockSize; }
-        internal int BlockSize { get; set; }
-        internal override object[] GetParameters() { return new object[] { BlockSize }; }
-    }
-
-    internal class GammaOptions : FilterOptions
-    {
-        internal GammaOptions(double gamma) { Gamma = gamma; }
-        internal double Gamma { get; set; }
-        internal override object[] GetParameters() { return new object[] { Gamma }; }
-    }
-
-    internal class ContrastOptions : FilterOptions
-    {
-        internal ContrastOptions(int contrast) { Contrast = contrast; }
-        internal int Contrast { get; set; }
-        internal override object[] GetParameters() { return new object[] { Contrast }; }
-    }
-
-    internal class ScaleOptions : FilterOptions
-    {
-        internal ScaleOptions(double scaleFactor) { ScaleFactor = scaleFactor; }
-        internal double ScaleFactor { get; set; }
-        internal override object[] GetParameters() { return new object[] { ScaleFactor }; }
-    }
-
-    internal class FitOptions : FilterOptions
-    {
-        internal FitOptions(int maxSize) { MaxSize = maxSize; }
-        internal int MaxSize { get; set; }
-        internal override object[] GetParameters() { return new object[] { MaxSize }; }
+        public object[] GetParameters() { return new object[] { MinAngle }; }
+        public FilterOptions Clone() { return new DeskewOptions(MinAngle); }
     }
 
     /// <summary>
