@@ -25,63 +25,6 @@ namespace ByteScout.TextRecognition
 		}
 	}
 
-	internal class DeskewFilter
-	{
-		internal double minAngle = DeskewFilterOptions.TILT_CORRECTION_ANGLE_THRESHOLD;
-
-		public DeskewFilter()
-		{
-		}
-
-		public DeskewFilter(double minAngle)
-		{
-			this.minAngle = minAngle;
-		}
-
-		/// <summary>The smallest skew angle, degrees, that is corrected.</summary>
-		public double Threshold => minAngle;
-	}
-
-	internal class MedianFilter
-	{
-		internal int blockSize = 3;
-
-		public MedianFilter()
-		{
-		}
-
-		public MedianFilter(int blockSize)
-		{
-			this.blockSize = blockSize;
-		}
-
-		public int Size => blockSize;
-	}
-
-	internal class GammaFilter
-	{
-		internal double gamma;
-
-		public GammaFilter(double gamma)
-		{
-			this.gamma = gamma;
-		}
-
-		public double Gamma => gamma;
-	}
-
-	internal class ContrastFilter
-	{
-		internal int contrast;
-
-		public ContrastFilter(int contrast)
-		{
-			this.contrast = contrast;
-		}
-
-		public int Contrast => contrast;
-	}
-
 	internal class ScaleFilter
 	{
 		internal double scaleFactor;

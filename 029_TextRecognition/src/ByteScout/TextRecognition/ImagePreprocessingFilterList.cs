@@ -57,7 +57,7 @@ namespace ByteScout.TextRecognition
 		public void AddDeskew()
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Deskew);
-			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Deskew, new DeskewFilter()));
+			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Deskew, new DeskewFilterOptions()));
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace ByteScout.TextRecognition
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Deskew);
 			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Deskew,
-				new DeskewFilter(minAngle)));
+				new DeskewFilterOptions(minAngle)));
 		}
 
 		/// <summary>
@@ -105,7 +105,7 @@ namespace ByteScout.TextRecognition
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Median);
 			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Median,
-				new MedianFilter()));
+				new MedianFilterOptions()));
 		}
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace ByteScout.TextRecognition
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Median);
 			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Median,
-				new MedianFilter(blockSize)));
+				new MedianFilterOptions(blockSize)));
 		}
 
 		/// <summary>
@@ -126,7 +126,7 @@ namespace ByteScout.TextRecognition
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Gamma);
 			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Gamma, 
-				new GammaFilter(1.4)));
+				new GammaFilterOptions(1.4)));
 		}
 
 		/// <summary>
@@ -137,7 +137,7 @@ namespace ByteScout.TextRecognition
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Gamma);
 			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Gamma,
-				new GammaFilter(gamma)));
+				new GammaFilterOptions(gamma)));
 		}
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace ByteScout.TextRecognition
 		{
 			RemoveExistingFilter(ImageProcessingFilterType.Contrast);
 			_filterList.Add(new ImageFilter(ImageProcessingFilterType.Contrast,
-				new ContrastFilter(contrast)));
+				new ContrastFilterOptions(contrast)));
 		}
 
 		/// <summary>
@@ -237,12 +237,12 @@ namespace ByteScout.TextRecognition
 				if (filter.Type == ImageProcessingFilterType.Gamma)
 				{
 					builder.AppendFormat(" ({0})",
-						((GammaFilter)filter.Parameters).gamma.ToString("0.0", CultureInfo.InvariantCulture));
+						((GammaFilterOptions)filter.Parameters).Gamma.ToString("0.0", CultureInfo.InvariantCulture));
 				}
 				else if (filter.Type == ImageProcessingFilterType.Contrast)
 				{
 					builder.AppendFormat(" ({0})",
-						((ContrastFilter)filter.Parameters).contrast.ToString(CultureInfo.InvariantCulture));
+						((ContrastFilterOptions)filter.Parameters).Contrast.ToString(CultureInfo.InvariantCulture));
 				}
 				else if (filter.Type == ImageProcessingFilterType.Scale)
 				{

@@ -291,7 +291,7 @@ namespace ByteScout.TextRecognition
                                 switch (filter.Type)
                                 {
                                 case ImageProcessingFilterType.Deskew:
-                                    DeskewTool.DeskewImage(ref bitmap, ((DeskewFilter)filter.Parameters).Threshold);
+                                    DeskewTool.DeskewImage(ref bitmap, ((DeskewFilterOptions)filter.Parameters).MinAngle);
                                     break;
 
                                 case ImageProcessingFilterType.Dilate:
@@ -307,17 +307,17 @@ namespace ByteScout.TextRecognition
                                     break;
 
                                 case ImageProcessingFilterType.Median:
-                                    var size = ((MedianFilter)filter.Parameters).Size;
+                                    var size = ((MedianFilterOptions)filter.Parameters).BlockSize;
                                     MedianTool.Median(ref bitmap, size, size);
                                     break;
 
                                 case ImageProcessingFilterType.Gamma:
-                                    var gamma = ((GammaFilter)filter.Parameters).Gamma;
+                                    var gamma = ((GammaFilterOptions)filter.Parameters).Gamma;
                                     GammaTool.Gamma(ref bitmap, gamma);
                                     break;
 
                                 case ImageProcessingFilterType.Contrast:
-                                    var contrast = ((ContrastFilter)filter.Parameters).Contrast;
+                                    var contrast = ((ContrastFilterOptions)filter.Parameters).Contrast;
                                     ContrastTool.Contrast(ref bitmap, contrast);
                                     break;
 
@@ -973,7 +973,7 @@ namespace ByteScout.TextRecognition
                 switch (filter.Type)
                 {
                 case ImageProcessingFilterType.Deskew:
-                    DeskewTool.DeskewImage(ref pageBitmap, ((DeskewFilter)filter.Parameters).Threshold);
+                    DeskewTool.DeskewImage(ref pageBitmap, ((DeskewFilterOptions)filter.Parameters).MinAngle);
                     break;
 
                 case ImageProcessingFilterType.Dilate:
@@ -989,17 +989,17 @@ namespace ByteScout.TextRecognition
                     break;
 
                 case ImageProcessingFilterType.Median:
-                    var size = ((MedianFilter)filter.Parameters).Size;
+                    var size = ((MedianFilterOptions)filter.Parameters).BlockSize;
                     MedianTool.Median(ref pageBitmap, size, size);
                     break;
 
                 case ImageProcessingFilterType.Gamma:
-                    var gamma = ((GammaFilter)filter.Parameters).Gamma;
+                    var gamma = ((GammaFilterOptions)filter.Parameters).Gamma;
                     GammaTool.Gamma(ref pageBitmap, gamma);
                     break;
 
                 case ImageProcessingFilterType.Contrast:
-                    var contrast = ((ContrastFilter)filter.Parameters).Contrast;
+                    var contrast = ((ContrastFilterOptions)filter.Parameters).Contrast;
                     ContrastTool.Contrast(ref pageBitmap, contrast);
                     break;
 
