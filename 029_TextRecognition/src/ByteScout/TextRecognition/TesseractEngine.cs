@@ -18,20 +18,6 @@ namespace ByteScout.TextRecognition
 	}
 
 	/// <summary>
-	/// A word (or other object) recognized by the OCR engine.
-	/// </summary>
-	internal class RecognizedWord
-	{
-		public string Text { get; set; }
-
-		public float Confidence { get; set; }
-
-		public Rectangle ObjectRectangle { get; set; }
-
-		public Color LetterColor { get; set; }
-	}
-
-	/// <summary>
 	/// OCR engine over the OCR adapter <see cref="ImageOCR_T4"/>.
 	/// </summary>
 	internal abstract class TesseractEngine : IDisposable
@@ -61,15 +47,9 @@ namespace ByteScout.TextRecognition
 			rotation = (PageRotation)orientation;
 		}
 
-		protected RecognizedWord[] Process(Image image, string language, Tesseract4.PageSegMode pageSegMode, Tesseract4.PageIteratorLevel level)
+		protected OCRData[] Process(Image image, string language, Tesseract4.PageSegMode pageSegMode, Tesseract4.PageIteratorLevel level)
 		{
-			var words = new List<RecognizedWord>();
-			foreach (OCRData data in ocr.RecognizeText(image, language, pageSegMode, level))
-			{
-				words.Add(new RecognizedWord { Text = data.Text, Confidence = data.Confidence, ObjectRectangle = data.Bounds, LetterColor = data.Color });
-			}
-
-			return words.ToArray();
+			return ocr.RecognizeText(image, language, pageSegMode, level);
 		}
 
 		public void Dispose()
@@ -87,7 +67,7 @@ namespace ByteScout.TextRecognition
 		{
 		}
 
-		public RecognizedWord[] ProcessBitmap(Bitmap bitmap, string language, Tesseract4.PageSegMode pageSegMode, Tesseract4.PageIteratorLevel level)
+		public OCRData[] ProcessBitmap(Bitmap bitmap, string language, Tesseract4.PageSegMode pageSegMode, Tesseract4.PageIteratorLevel level)
 		{
 			return Process(bitmap, language, pageSegMode, level);
 		}
@@ -102,7 +82,7 @@ namespace ByteScout.TextRecognition
 		{
 		}
 
-		public RecognizedWord[] ProcessBitmap(Bitmap bitmap, string language, Tesseract.PageSegMode pageSegMode, Tesseract.PageIteratorLevel level)
+		public OCRData[] ProcessBitmap(Bitmap bitmap, string language, Tesseract.PageSegMode pageSegMode, Tesseract.PageIteratorLevel level)
 		{
 			return Process(bitmap, language, (Tesseract4.PageSegMode)pageSegMode, (Tesseract4.PageIteratorLevel)level);
 		}

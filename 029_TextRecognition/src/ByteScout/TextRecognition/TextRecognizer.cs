@@ -388,7 +388,7 @@ namespace ByteScout.TextRecognition
                                 }
                             }
 
-                            RecognizedWord[] recognizedObjects = null;
+                            Bytescout.PDFExtractor.OCRExtension.OCRData[] recognizedObjects = null;
                             if (engineVersion == 3)
                             {
                                 var pageIterationLevel = Tesseract.PageIteratorLevel.Symbol;
@@ -519,17 +519,17 @@ namespace ByteScout.TextRecognition
                                         text = referenceText;
                                 }
 
-                                recognizedObject.LetterColor = BaseRecognizer.GetDominantColor(verticalDistribution, recognizedObject.ObjectRectangle, autoRotationAngle);
+                                recognizedObject.Color = BaseRecognizer.GetDominantColor(verticalDistribution, recognizedObject.Bounds, autoRotationAngle);
 
                                 result.Add(
                                     objectType,
-                                    recognizedObject.ObjectRectangle.X,
-                                    recognizedObject.ObjectRectangle.Y,
-                                    recognizedObject.ObjectRectangle.Width,
-                                    recognizedObject.ObjectRectangle.Height,
+                                    recognizedObject.Bounds.X,
+                                    recognizedObject.Bounds.Y,
+                                    recognizedObject.Bounds.Width,
+                                    recognizedObject.Bounds.Height,
                                     text,
                                     recognizedObject.Confidence,
-                                    recognizedObject.LetterColor);
+                                    recognizedObject.Color);
                             }
                         }
                         finally
