@@ -278,13 +278,6 @@ namespace Bytescout.PDFExtractor
 		}
 	}
 
-	/// <summary>
-	/// Text drawing state (plain fill).
-	/// </summary>
-	internal class RenderState
-	{
-	}
-
 	internal enum ImageCompression { Flate, Jpeg }
 
 	/// <summary>
