@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
+using RenderState = PDFCore.Rendering.PDFRenderingState;
 
 namespace Bytescout.PDFExtractor
 {

@@ -8,6 +8,7 @@ using System.Text;
 using PDFCore;
 using PDFCore.CompressionCodecs.Zlib;
 using PDFCore.Utils;
+using RenderState = PDFCore.Rendering.PDFRenderingState;
 
 namespace Bytescout.PDFExtractor
 {
