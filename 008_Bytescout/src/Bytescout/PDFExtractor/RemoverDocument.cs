@@ -8,6 +8,7 @@ using System.Text;
 using PDFCore;
 using PDFCore.CompressionCodecs.Zlib;
 using PDFCore.Utils;
+using RenderState = PDFCore.Rendering.PDFRenderingState;
 
 namespace Bytescout.PDFExtractor
 {
@@ -276,13 +277,6 @@ namespace Bytescout.PDFExtractor
 			Name = name;
 			Size = size;
 		}
-	}
-
-	/// <summary>
-	/// Text drawing state (plain fill).
-	/// </summary>
-	internal class RenderState
-	{
 	}
 
 	internal enum ImageCompression { Flate, Jpeg }

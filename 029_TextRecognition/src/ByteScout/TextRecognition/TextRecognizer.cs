@@ -291,7 +291,7 @@ namespace ByteScout.TextRecognition
                                 switch (filter.Type)
                                 {
                                 case ImageProcessingFilterType.Deskew:
-                                    DeskewTool.DeskewImage(ref bitmap, ((DeskewFilter)filter.Parameters).Threshold);
+                                    DeskewTool.DeskewImage(ref bitmap, ((DeskewFilterOptions)filter.Parameters).MinAngle);
                                     break;
 
                                 case ImageProcessingFilterType.Dilate:
@@ -307,17 +307,17 @@ namespace ByteScout.TextRecognition
                                     break;
 
                                 case ImageProcessingFilterType.Median:
-                                    var size = ((MedianFilter)filter.Parameters).Size;
+                                    var size = ((MedianFilterOptions)filter.Parameters).BlockSize;
                                     MedianTool.Median(ref bitmap, size, size);
                                     break;
 
                                 case ImageProcessingFilterType.Gamma:
-                                    var gamma = ((GammaFilter)filter.Parameters).Gamma;
+                                    var gamma = ((GammaFilterOptions)filter.Parameters).Gamma;
                                     GammaTool.Gamma(ref bitmap, gamma);
                                     break;
 
                                 case ImageProcessingFilterType.Contrast:
-                                    var contrast = ((ContrastFilter)filter.Parameters).Contrast;
+                                    var contrast = ((ContrastFilterOptions)filter.Parameters).Contrast;
                                     ContrastTool.Contrast(ref bitmap, contrast);
                                     break;
 
@@ -388,7 +388,7 @@ namespace ByteScout.TextRecognition
                                 }
                             }
 
-                            RecognizedWord[] recognizedObjects = null;
+                            Bytescout.PDFExtractor.OCRExtension.OCRData[] recognizedObjects = null;
                             if (engineVersion == 3)
                             {
                                 var pageIterationLevel = Tesseract.PageIteratorLevel.Symbol;
@@ -519,17 +519,17 @@ namespace ByteScout.TextRecognition
                                         text = referenceText;
                                 }
 
-                                recognizedObject.LetterColor = BaseRecognizer.GetDominantColor(verticalDistribution, recognizedObject.ObjectRectangle, autoRotationAngle);
+                                recognizedObject.Color = BaseRecognizer.GetDominantColor(verticalDistribution, recognizedObject.Bounds, autoRotationAngle);
 
                                 result.Add(
                                     objectType,
-                                    recognizedObject.ObjectRectangle.X,
-                                    recognizedObject.ObjectRectangle.Y,
-                                    recognizedObject.ObjectRectangle.Width,
-                                    recognizedObject.ObjectRectangle.Height,
+                                    recognizedObject.Bounds.X,
+                                    recognizedObject.Bounds.Y,
+                                    recognizedObject.Bounds.Width,
+                                    recognizedObject.Bounds.Height,
                                     text,
                                     recognizedObject.Confidence,
-                                    recognizedObject.LetterColor);
+                                    recognizedObject.Color);
                             }
                         }
                         finally
@@ -973,7 +973,7 @@ namespace ByteScout.TextRecognition
                 switch (filter.Type)
                 {
                 case ImageProcessingFilterType.Deskew:
-                    DeskewTool.DeskewImage(ref pageBitmap, ((DeskewFilter)filter.Parameters).Threshold);
+                    DeskewTool.DeskewImage(ref pageBitmap, ((DeskewFilterOptions)filter.Parameters).MinAngle);
                     break;
 
                 case ImageProcessingFilterType.Dilate:
@@ -989,17 +989,17 @@ namespace ByteScout.TextRecognition
                     break;
 
                 case ImageProcessingFilterType.Median:
-                    var size = ((MedianFilter)filter.Parameters).Size;
+                    var size = ((MedianFilterOptions)filter.Parameters).BlockSize;
                     MedianTool.Median(ref pageBitmap, size, size);
                     break;
 
                 case ImageProcessingFilterType.Gamma:
-                    var gamma = ((GammaFilter)filter.Parameters).Gamma;
+                    var gamma = ((GammaFilterOptions)filter.Parameters).Gamma;
                     GammaTool.Gamma(ref pageBitmap, gamma);
                     break;
 
                 case ImageProcessingFilterType.Contrast:
-                    var contrast = ((ContrastFilter)filter.Parameters).Contrast;
+                    var contrast = ((ContrastFilterOptions)filter.Parameters).Contrast;
                     ContrastTool.Contrast(ref pageBitmap, contrast);
                     break;
 
