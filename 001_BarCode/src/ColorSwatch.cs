@@ -6,11 +6,12 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Bytescout.BarCode;
-using Bytescout.BarCode.Properties;
 
 #endregion
 
-sealed class ColorSwatch : Control
+namespace Bytescout.Watermarking.GUI;
+
+public sealed class ColorControl : Control
 {
 	#region Private Fields & Constructors / Закрытые поля и конструкторы
 
@@ -21,7 +22,7 @@ sealed class ColorSwatch : Control
 
 	private CustomBorderStyle frameStyle;
 
-	public ColorSwatch()
+	public ColorControl()
 	{
 		InitializeComponent();
 
@@ -36,7 +37,7 @@ sealed class ColorSwatch : Control
 	#endregion
 
 	[DefaultValue(CustomBorderStyle.None)]
-	public CustomBorderStyle FrameStyle
+	public CustomBorderStyle BorderStyle
 	{
 		get { return frameStyle; }
 		set
@@ -50,10 +51,10 @@ sealed class ColorSwatch : Control
 	{
 		base.OnPaint(e);
 
-		if (this.ForeColor == Color.Transparent)
+		if (this.ForeColor == Color.Transparent && this.BackgroundImage != null)
 		{
 			// Draw transparency pattern as background
-			using (Brush brush = new TextureBrush(Resources.Image06))
+			using (Brush brush = new TextureBrush(this.BackgroundImage))
 				e.Graphics.FillRectangle(brush, this.ClientRectangle);
 		}
 		else
@@ -63,18 +64,18 @@ sealed class ColorSwatch : Control
 		}
 
 		// Обработка стиля границы
-		if (FrameStyle == CustomBorderStyle.Dotted)
+		if (BorderStyle == CustomBorderStyle.Dotted)
 		{
 			ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, SystemColors.ControlDarkDark, ButtonBorderStyle.Dotted);
 		}
-		else if (FrameStyle == CustomBorderStyle.Dashed)
+		else if (BorderStyle == CustomBorderStyle.Dashed)
 		{
 			ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, SystemColors.ControlDarkDark, ButtonBorderStyle.Dashed);
 		}
-		else if (FrameStyle != CustomBorderStyle.None)
+		else if (BorderStyle != CustomBorderStyle.None)
 		{
 			Border3DStyle bs = Border3DStyle.Flat;
-			switch (FrameStyle)
+			switch (BorderStyle)
 			{
 				case CustomBorderStyle.Bump: bs = Border3DStyle.Bump; break;
 				case CustomBorderStyle.Etched: bs = Border3DStyle.Etched; break;
@@ -124,7 +125,7 @@ sealed class ColorSwatch : Control
 		else if (e.Button == MouseButtons.Right)
 		{
 			ContextMenu cm = new ContextMenu();
-			MenuItem mi = new MenuItem(Language.Current.CpTransparent, new EventHandler(transparentColor));
+			MenuItem mi = new MenuItem(Bytescout.BarCode.Language.Current.CpTransparent, new EventHandler(transparentColor));
 			cm.MenuItems.Add(mi);
 			cm.Show(this, e.Location);
 		}
@@ -181,7 +182,7 @@ sealed class ColorSwatch : Control
 		this.toolTip = new ToolTip(components);
 		this.SuspendLayout();
 
-		this.toolTip.SetToolTip(this, Language.Current.CpTChoose);
+		this.toolTip.SetToolTip(this, Bytescout.BarCode.Language.Current.CpTChoose);
 		
 		this.ResumeLayout(false);
 	}

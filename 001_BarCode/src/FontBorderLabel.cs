@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Bytescout.BarCode;
+using Bytescout.Watermarking.GUI;
 
 /// <summary>
 /// A usability control for interactive font selection.

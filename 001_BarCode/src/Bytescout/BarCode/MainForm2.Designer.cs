@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Bytescout.Watermarking.GUI;
 
 namespace Bytescout.BarCode
 {
@@ -305,8 +306,8 @@ namespace Bytescout.BarCode
 		private NumericUpDown narrowBarWidthNumeric;
 		private NumericUpDown wideToNarrowNumeric;
 		private CheckBox roundDotsCheck;
-		private ColorSwatch backColorSwatch;
-		private ColorSwatch foreColorSwatch;
+		private ColorControl backColorSwatch;
+		private ColorControl foreColorSwatch;
 		private ComboBox smoothingModeCombo;
 		private ComboBox renderingHintCombo;
 		private ComboBox rotationCombo;
@@ -467,13 +468,15 @@ namespace Bytescout.BarCode
 			this.wideToNarrowNumeric = Place(appearanceGroup, CreateNumeric(10), 130, 100, 70);
 			this.roundDotsCheck = Place(appearanceGroup, CreateCheck("Round dots"), 210, 100, 120);
 			AddLabel(appearanceGroup, "Back color:", 8, 128);
-			this.backColorSwatch = Place(appearanceGroup, new ColorSwatch(), 130, 128, 70);
+			this.backColorSwatch = Place(appearanceGroup, new ColorControl(), 130, 128, 70);
 			this.backColorSwatch.Height = 20;
-			this.backColorSwatch.FrameStyle = CustomBorderStyle.Sunken;
+			this.backColorSwatch.BorderStyle = CustomBorderStyle.Sunken;
+			this.backColorSwatch.BackgroundImage = Properties.Resources.Image06;
 			AddLabel(appearanceGroup, "Fore color:", 210, 128);
-			this.foreColorSwatch = Place(appearanceGroup, new ColorSwatch(), 290, 128, 70);
+			this.foreColorSwatch = Place(appearanceGroup, new ColorControl(), 290, 128, 70);
 			this.foreColorSwatch.Height = 20;
-			this.foreColorSwatch.FrameStyle = CustomBorderStyle.Sunken;
+			this.foreColorSwatch.BorderStyle = CustomBorderStyle.Sunken;
+			this.foreColorSwatch.BackgroundImage = Properties.Resources.Image06;
 			AddLabel(appearanceGroup, "Smoothing:", 8, 156);
 			this.smoothingModeCombo = Place(appearanceGroup, CreateCombo(SmoothingMode.Default, SmoothingMode.HighSpeed,
 				SmoothingMode.HighQuality, SmoothingMode.None, SmoothingMode.AntiAlias), 80, 156, 120);
