@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using Bytescout.PDF;
 
-static partial class PageGeometry {
+static partial class PaperSizes {
 	private const float PointsPerPoint = 1f;
 	private const float PointsPerCentimeter = 28.346457f;
 	private const float PointsPerInch = 72f;
@@ -12,74 +13,74 @@ static partial class PageGeometry {
 
 	private static readonly Dictionary<string, float> unitFactors = new Dictionary<string, float>
 	{
-		{ StringDecryptor.DecryptString("", 59484), PointsPerPoint },
-		{ StringDecryptor.DecryptString("", 58610), PointsPerCentimeter },
-		{ StringDecryptor.DecryptString("", 62608), PointsPerInch },
-		{ StringDecryptor.DecryptString("", 59416), PointsPerMillimeter },
-		{ StringDecryptor.DecryptString("", 61866), PointsPerPica },
-		{ StringDecryptor.DecryptString("", 58379), PointsPerPixel },
+		{ StringLookup.Get("", 59484), PointsPerPoint },
+		{ StringLookup.Get("", 58610), PointsPerCentimeter },
+		{ StringLookup.Get("", 62608), PointsPerInch },
+		{ StringLookup.Get("", 59416), PointsPerMillimeter },
+		{ StringLookup.Get("", 61866), PointsPerPica },
+		{ StringLookup.Get("", 58379), PointsPerPixel },
 	};
 
-	public static RectangleF GetPaperBounds(ErrorCode paperSize, PageMargins orientation) {
+	public static RectangleF GetRect(PaperFormat paperSize, PaperOrientation orientation) {
 		var rect = new RectangleF();
 
 		switch (paperSize) {
 		   
-			case ErrorCode.A0:
+			case PaperFormat.A0:
 				rect.Size = new SizeF(2383.94f, 3370.39f);
 				break;
-			case ErrorCode.A1:
+			case PaperFormat.A1:
 				rect.Size = new SizeF(1683.78f, 2383.94f);
 				break;
-			case ErrorCode.A2:
+			case PaperFormat.A2:
 				rect.Size = new SizeF(1190.55f, 1683.78f);
 				break;
-			case ErrorCode.A3:
+			case PaperFormat.A3:
 				rect.Size = new SizeF(841.89f, 1190.55f);
 				break;
-			case ErrorCode.A4:
+			case PaperFormat.A4:
 				rect.Size = new SizeF(595.28f, 841.89f);
 				break;
-			case ErrorCode.A5:
+			case PaperFormat.A5:
 				rect.Size = new SizeF(419.53f, 595.28f);
 				break;
-			case ErrorCode.A6:
+			case PaperFormat.A6:
 				rect.Size = new SizeF(297.64f, 419.53f);
 				break;
-			case ErrorCode.B4:
-			case ErrorCode.JISB4:
+			case PaperFormat.B4:
+			case PaperFormat.JISB4:
 				rect.Size = new SizeF(708.66f, 1000.63f);
 				break;
-			case ErrorCode.B5:
-			case ErrorCode.JISB5:
+			case PaperFormat.B5:
+			case PaperFormat.JISB5:
 				rect.Size = new SizeF(498.9f, 708.66f);
 				break;
-			case ErrorCode.Executive:
+			case PaperFormat.Executive:
 				rect.Size = new SizeF(323.15f, 459.21f);
 				break;
-			case ErrorCode.Folio:
+			case PaperFormat.Folio:
 				rect.Size = new SizeF(311.81f, 623.62f);
 				break;
-			case ErrorCode.Statement:
+			case PaperFormat.Statement:
 				rect.Size = new SizeF(522f, 756f);
 				break;
-			case ErrorCode.Ledger:
+			case PaperFormat.Ledger:
 				rect.Size = new SizeF(612f, 936f);
 				break;
-			case ErrorCode.Legal:
+			case PaperFormat.Legal:
 				rect.Size = new SizeF(612f, 1008f);
 				break;
-			case ErrorCode.Letter:
+			case PaperFormat.Letter:
 				rect.Size = new SizeF(612f, 792f);
 				break;
-			case ErrorCode.Monarch:
+			case PaperFormat.Monarch:
 				rect.Size = new SizeF(279f, 540f);
 				break;
-			case ErrorCode.Tabloid:
+			case PaperFormat.Tabloid:
 				rect.Size = new SizeF(396f, 612f);
 				break;
 		}
-		if (orientation == PageMargins.Landscape)
+		if (orientation == PaperOrientation.Landscape)
 			rect.Size = new SizeF(rect.Height, rect.Width);
 		return rect;
 
@@ -97,13 +98,13 @@ static partial class PageGeometry {
 				}
 			}
 			if (throwOnError)
-				throw new System.ArgumentException(StringDecryptor.DecryptString("", 60028) + value + StringDecryptor.DecryptString("", 58071));
+				throw new System.ArgumentException(StringLookup.Get("", 60028) + value + StringLookup.Get("", 58071));
 		}
 		catch (System.ArgumentException x) {
 			if (throwOnError) throw x;
 		}
 		catch (Exception) {
-			if (throwOnError) throw new System.ArgumentException(StringDecryptor.DecryptString("", 60028) + value + StringDecryptor.DecryptString("", 58071));
+			if (throwOnError) throw new System.ArgumentException(StringLookup.Get("", 60028) + value + StringLookup.Get("", 58071));
 		}
 		width=height=0;
 		return false;

@@ -1,37 +1,48 @@
+using System;
+using System.Globalization;
+
 namespace Bytescout.PDF
 {
 	/// <summary>
-	/// The paper format of a new page; PaperSizes gives its size in points.
+	/// The paper format of a new page; PaperSizes (010's PageGeometry.cs) gives its size in points. The
+	/// 19 formats of its switch, numbered from 1 as V3's ErrorCode placeholder enum (Value1..Value19)
+	/// in the switch's order.
 	/// </summary>
 	public enum PaperFormat
 	{
-		A4 = 0,
-		A3 = 1,
-		A5 = 2,
-		B4 = 3,
-		B5 = 4,
-		Letter = 5,
-		Legal = 6,
+		A0 = 1,
+		A1 = 2,
+		A2 = 3,
+		A3 = 4,
+		A4 = 5,
+		A5 = 6,
+		A6 = 7,
+		B4 = 8,
+		JISB4 = 9,
+		B5 = 10,
+		JISB5 = 11,
+		Executive = 12,
+		Folio = 13,
+		Statement = 14,
+		Ledger = 15,
+		Legal = 16,
+		Letter = 17,
+		Monarch = 18,
+		Tabloid = 19,
 	}
+}
 
-	internal static class PaperSizes
+/// <summary>
+/// The missing piece of 010's partial PageGeometry (PaperSizes): a length with an optional unit
+/// suffix (the keys of unitFactors) in points.
+/// </summary>
+static partial class PaperSizes
+{
+	private static float ParseLength(string value)
 	{
-		internal static System.Drawing.RectangleF GetRect(PaperFormat format, PaperOrientation orientation)
-		{
-			float width, height;
-			switch (format)
-			{
-				case PaperFormat.A3: width = 842; height = 1191; break;
-				case PaperFormat.A5: width = 420; height = 595; break;
-				case PaperFormat.B4: width = 709; height = 1001; break;
-				case PaperFormat.B5: width = 499; height = 709; break;
-				case PaperFormat.Letter: width = 612; height = 792; break;
-				case PaperFormat.Legal: width = 612; height = 1008; break;
-				default: width = 595; height = 842; break;
-			}
-			if (orientation == PaperOrientation.Landscape)
-				return new System.Drawing.RectangleF(0, 0, height, width);
-			return new System.Drawing.RectangleF(0, 0, width, height);
-		}
+		foreach (var unit in unitFactors)
+			if (unit.Key.Length > 0 && value.EndsWith(unit.Key, StringComparison.OrdinalIgnoreCase))
+				return float.Parse(value.Substring(0, value.Length - unit.Key.Length).Trim(), CultureInfo.InvariantCulture) * unit.Value;
+		return float.Parse(value, CultureInfo.InvariantCulture);
 	}
 }
