@@ -1,15 +1,17 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+namespace Bytescout.PDF
+{
 
-internal class Settings : ICloneable
+public class StringFormat : ICloneable
 {
     #region Variables
     /// <summary>
     /// Created lazily on first access with no locking, so concurrent first access could create more
     /// than one instance.
     /// </summary>
-    private static Settings instance;
+    private static StringFormat instance;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private bool isEnabled;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -23,15 +25,15 @@ internal class Settings : ICloneable
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private float offset;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private HorizontalAlignment direction;
+    private HorizontalAlign direction;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private VerticalAlignment fill;
+    private VerticalAlign fill;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private bool isDirty;
     #endregion
 
     #region Constructors
-    public Settings()
+    public StringFormat()
     {
         origin = 0.0f;
         minValue = 0.0f;
@@ -40,32 +42,32 @@ internal class Settings : ICloneable
         // Starts at 1.2 while origin, limits and offset start at zero or 100; WriteChanges does
         // not compare scale, so it never emits an operation for it.
         scale = 1.2f;
-        direction = default(HorizontalAlignment);
-        fill = default(VerticalAlignment);
+        direction = default(HorizontalAlign);
+        fill = default(VerticalAlign);
         isEnabled = false;
         isDirty = false;
     }
     #endregion
 
     #region Properties
-    public bool IsEnabled { get => isEnabled; set => isEnabled = value; }
-    public float Scale { get => scale; set => scale = value; }
-    public float Origin { get => origin; set => origin = value; }
-    public float MinValue { get => minValue; set => minValue = value; }
-    public float MaxValue { get => maxValue; set => maxValue = value; }
+    public bool DirectionRightToLeft { get => isEnabled; set => isEnabled = value; }
+    public float Leading { get => scale; set => scale = value; }
+    public float CharacterSpacing { get => origin; set => origin = value; }
+    public float WordSpacing { get => minValue; set => minValue = value; }
+    public float Scaling { get => maxValue; set => maxValue = value; }
     public float Offset { get => offset; set => offset = value; }
-    public HorizontalAlignment Direction { get => direction; set => direction = value; }
-    public VerticalAlignment Fill { get => fill; set => fill = value; }
-    public bool IsDirty { get => isDirty; set => isDirty = value; }
+    public HorizontalAlign HorizontalAlign { get => direction; set => direction = value; }
+    public VerticalAlign VerticalAlign { get => fill; set => fill = value; }
+    public bool DisableLigatures { get => isDirty; set => isDirty = value; }
     #endregion
     #region Gets
-    internal static Settings Instance
+    internal static StringFormat Instance
     {
         get
         {
             if (instance == null)
             {
-                instance = new Settings();
+                instance = new StringFormat();
             }
             return instance;
         }
@@ -80,7 +82,7 @@ internal class Settings : ICloneable
     #endregion
     #region Methods
 
-    internal void WriteChanges(Settings target, MemoryStream stream, AcroFormManager manager)
+    internal void WriteChanges(StringFormat target, MemoryStream stream, AcroFormState manager)
     {
         // Float Equals treats NaN as equal to NaN, so a pair of NaN values counts as unchanged;
         // 0.0 and -0.0 are treated as equal too.
@@ -91,17 +93,18 @@ internal class Settings : ICloneable
         // Operations take their values from target and are written in a fixed order: origin,
         // offset, max, min; only fields that differ are written.
         if (originChanged == true)
-            WriteOperation(new StartEntry(target.origin), stream);
+            WriteOperation(new RadiusSegment(target.origin), stream);
         if (offsetChanged == true)
-            WriteOperation(new OffsetEntry(target.offset), stream);
+            WriteOperation(new SizeSegment(target.offset), stream);
         if (maxValueChanged == true)
-            WriteOperation(new MaxEntry(target.maxValue), stream);
+            WriteOperation(new AngleSegment(target.maxValue), stream);
         if (minValueChanged == true)
-            WriteOperation(new MinEntry(target.minValue), stream);
+            WriteOperation(new ScaleSegment(target.minValue), stream);
     }
-    private void WriteOperation(ContentOperation operation, MemoryStream stream)
+    private void WriteOperation(IStreamedObject operation, MemoryStream stream)
     {
-        operation.WriteTo(stream);
+        operation.Deserialize(stream);
     }
     #endregion
+}
 }
