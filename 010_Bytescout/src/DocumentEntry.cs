@@ -1,8 +1,14 @@
+using BindingAttribute = Newtonsoft.Json.JsonConverterAttribute;
+using StyleTarget = Newtonsoft.Json.Converters.StringEnumConverter;
+using SerializationAttribute = Newtonsoft.Json.JsonPropertyAttribute;
+using SerializationMode = Newtonsoft.Json.NullValueHandling;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 
-internal class DocumentEntry
+namespace Bytescout.PDF
+{
+public class DocumentSummary
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private int id;
@@ -47,7 +53,7 @@ internal class DocumentEntry
     private int order;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private FillRule2 style;
+    private EncryptionAlgorithm style;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private bool isEnabled;
@@ -77,9 +83,9 @@ internal class DocumentEntry
     private List<KeyValuePair<string, string>> attributes;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private EntryGroup group;
+    private FieldsSummary group;
 
-    public int Id
+    public int PageCount
     {
         get
         {
@@ -115,7 +121,7 @@ internal class DocumentEntry
         }
     }
 
-    public string Publisher
+    public string Producer
     {
         get
         {
@@ -151,7 +157,7 @@ internal class DocumentEntry
         }
     }
 
-    public string Language
+    public string CreationDate
     {
         get
         {
@@ -163,7 +169,7 @@ internal class DocumentEntry
         }
     }
 
-    public string Version
+    public string Bookmarks
     {
         get
         {
@@ -175,7 +181,7 @@ internal class DocumentEntry
         }
     }
 
-    public string Path
+    public string Creator
     {
         get
         {
@@ -187,7 +193,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsVisible
+    public bool Encrypted
     {
         get
         {
@@ -199,7 +205,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsLocked
+    public bool PasswordProtected
     {
         get
         {
@@ -211,7 +217,7 @@ internal class DocumentEntry
         }
     }
 
-    public RectangleF Bounds
+    public RectangleF PageRectangle
     {
         get
         {
@@ -223,7 +229,7 @@ internal class DocumentEntry
         }
     }
 
-    public string Label
+    public string ModificationDate
     {
         get
         {
@@ -235,7 +241,7 @@ internal class DocumentEntry
         }
     }
 
-    public int Order
+    public int AttachmentCount
     {
         get
         {
@@ -248,7 +254,7 @@ internal class DocumentEntry
     }
 
     [BindingAttribute(typeof(StyleTarget))]
-    public FillRule2 Style
+    public EncryptionAlgorithm EncryptionAlgorithm
     {
         get
         {
@@ -260,7 +266,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsEnabled
+    public bool PermissionPrinting
     {
         get
         {
@@ -272,7 +278,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsHidden
+    public bool PermissionModifyDocument
     {
         get
         {
@@ -284,7 +290,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsSelected
+    public bool PermissionContentExtraction
     {
         get
         {
@@ -296,7 +302,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsReadOnly
+    public bool PermissionModifyAnnotations
     {
         get
         {
@@ -308,7 +314,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsDirty
+    public bool PermissionFillForms
     {
         get
         {
@@ -320,7 +326,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsCollapsed
+    public bool PermissionAccessibility
     {
         get
         {
@@ -332,7 +338,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsPinned
+    public bool PermissionAssemble
     {
         get
         {
@@ -344,7 +350,7 @@ internal class DocumentEntry
         }
     }
 
-    public bool IsExpanded
+    public bool PermissionHighQualityPrint
     {
         get
         {
@@ -356,8 +362,8 @@ internal class DocumentEntry
         }
     }
 
-    [SerializationAttribute(apnb = SerializationMode.Optional)]
-    public List<KeyValuePair<string, string>> Attributes
+    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    public List<KeyValuePair<string, string>> CustomProperties
     {
         get
         {
@@ -369,8 +375,8 @@ internal class DocumentEntry
         }
     }
 
-    [SerializationAttribute(apnb = SerializationMode.Optional)]
-    public EntryGroup Group
+    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    public FieldsSummary FieldsInfo
     {
         get
         {
@@ -381,4 +387,5 @@ internal class DocumentEntry
             this.group = value;
         }
     }
+}
 }

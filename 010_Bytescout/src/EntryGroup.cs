@@ -1,17 +1,19 @@
 using System.Collections.Generic;
 using System.Diagnostics;
 
-internal class EntryGroup
+namespace Bytescout.PDF
 {
-    public EntryGroup()
+public class FieldsSummary
+{
+    public FieldsSummary()
     {
-        this.Items = new List<EntryItem>();
+        this.Fields = new List<FormFieldSummary>();
     }
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private List<EntryItem> items;
+    private List<FormFieldSummary> items;
 
-    public List<EntryItem> Items
+    public List<FormFieldSummary> Fields
     {
         get
         {
@@ -22,4 +24,5 @@ internal class EntryGroup
             this.items = value;
         }
     }
+}
 }

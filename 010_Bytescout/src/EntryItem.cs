@@ -1,6 +1,10 @@
+using SerializationAttribute = Newtonsoft.Json.JsonPropertyAttribute;
+using SerializationMode = Newtonsoft.Json.NullValueHandling;
 using System.Diagnostics;
 
-internal class EntryItem
+namespace Bytescout.PDF
+{
+public class FormFieldSummary
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private int index;
@@ -38,7 +42,7 @@ internal class EntryItem
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string[] aliases;
 
-    public int Index
+    public int PageIndex
     {
         get
         {
@@ -62,7 +66,7 @@ internal class EntryItem
         }
     }
 
-    public string Name
+    public string FieldName
     {
         get
         {
@@ -74,7 +78,7 @@ internal class EntryItem
         }
     }
 
-    public string Unit
+    public string AltFieldName
     {
         get
         {
@@ -86,7 +90,7 @@ internal class EntryItem
         }
     }
 
-    public string Format
+    public string Value
     {
         get
         {
@@ -98,8 +102,8 @@ internal class EntryItem
         }
     }
 
-    [SerializationAttribute(apnb = SerializationMode.Optional)]
-    public string Note
+    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    public string AltValue
     {
         get
         {
@@ -111,7 +115,7 @@ internal class EntryItem
         }
     }
 
-    public double Minimum
+    public double Left
     {
         get
         {
@@ -123,7 +127,7 @@ internal class EntryItem
         }
     }
 
-    public double Maximum
+    public double Top
     {
         get
         {
@@ -135,7 +139,7 @@ internal class EntryItem
         }
     }
 
-    public double Step
+    public double Width
     {
         get
         {
@@ -147,7 +151,7 @@ internal class EntryItem
         }
     }
 
-    public double DefaultValue
+    public double Height
     {
         get
         {
@@ -159,8 +163,8 @@ internal class EntryItem
         }
     }
 
-    [SerializationAttribute(apnb = SerializationMode.Optional)]
-    public string[] Tags
+    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    public string[] Items
     {
         get
         {
@@ -172,8 +176,8 @@ internal class EntryItem
         }
     }
 
-    [SerializationAttribute(apnb = SerializationMode.Optional)]
-    public string[] Aliases
+    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    public string[] AltItems
     {
         get
         {
@@ -184,4 +188,5 @@ internal class EntryItem
             this.aliases = value;
         }
     }
+}
 }
