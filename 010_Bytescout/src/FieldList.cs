@@ -1,22 +1,24 @@
 using System;
+namespace Bytescout.PDF
+{
 
 /// <summary>
 /// A list of form field entries.
 /// </summary>
-internal class FieldList
+public class FieldCollection
 {
 	private readonly PdfArray items;
 
-	private readonly PdfDictionary parentDictionary;
+	private readonly PdfDictionary2 parentDictionary;
 
 	private string key;
 
-	private PdfDocument2 parent;
+	private IDocumentAccessor parent;
 
 	/// <summary>
 	/// Gets or sets the owning document.
 	/// </summary>
-	internal PdfDocument2 Parent
+	internal IDocumentAccessor Document
 	{
 		get
 		{
@@ -36,9 +38,9 @@ internal class FieldList
 	/// <summary>
 	/// Constructs an instance.
 	/// </summary>
-	internal FieldList(PdfObject value, PdfDocument2 document, PdfDictionary dictionary, string entryKey)
+	internal FieldCollection(IChainNode value, IDocumentAccessor document, PdfDictionary2 dictionary, string entryKey)
 	{
-		Parent = document;
+		Document = document;
 		parentDictionary = dictionary;
 		key = entryKey;
 		if (value == null)
@@ -64,13 +66,13 @@ internal class FieldList
 	/// <param name="field">
 	/// The specified field to add to this sequence.
 	/// </param>
-	public void Add(ConnectorShape field)
+	public void Add(Field field)
 	{
 		if (field == null)
 		{
 			throw new ArgumentNullException();
 		}
-		items.Add(((Annotation)field).Dictionary);
+		items.Add(((Annotation)field).BaseDictionary);
 	}
 
 	/// <summary>
@@ -108,4 +110,5 @@ internal class FieldList
 	{
 		items.Clear();
 	}
+}
 }
