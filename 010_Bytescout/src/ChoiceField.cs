@@ -1,61 +1,64 @@
-internal class ChoiceField : FormNode
+namespace Bytescout.PDF
 {
-	private PdfDictionary dictionary;
+public class ThreadAction : Action
+{
+	private PdfDictionary2 dictionary;
 
 	/// <summary>
 	/// Gets the type of this object.
 	/// </summary>
-	public override FieldType Type
+	public override ActionType Type
 	{
 		get
 		{
-			return FieldType.Choice;
+			return ActionType.Thread;
 		}
 	}
 
-	internal ChoiceField(PdfDictionary dictionary, PdfDocument2 document)
+	internal ThreadAction(PdfDictionary2 dictionary, IDocumentAccessor document)
 		: base(document)
 	{
 		this.dictionary = dictionary;
 	}
 
-	internal override FormNode CopyFor(PdfDocument2 document)
+	internal override Action CloneFor(IDocumentAccessor document)
 	{
-		PdfDictionary copy = new PdfDictionary();
-		copy.Set(StringDecryptor.DecryptString("ORR\\\nQTTQU", 58053), new PdfName(StringDecryptor.DecryptString("ORR`W", 59988)));
-		copy.Set(StringDecryptor.DecryptString("OSTP", 62972), new PdfName(StringDecryptor.DecryptString("ORR`V", 59157)));
-		PdfObject value = dictionary[StringDecryptor.DecryptString("ORR`U\tKU", 60500)];
+		PdfDictionary2 copy = new PdfDictionary2();
+		copy.Set(StringLookup.Get("ORR\\\nQTTQU", 58053), new PdfName2(StringLookup.Get("ORR`W", 59988)));
+		copy.Set(StringLookup.Get("OSTP", 62972), new PdfName2(StringLookup.Get("ORR`V", 59157)));
+		IChainNode value = dictionary[StringLookup.Get("ORR`U\tKU", 60500)];
 		if (value != null)
 		{
-			copy.Set(StringDecryptor.DecryptString("ORR`U\tKU", 60500), value);
+			copy.Set(StringLookup.Get("ORR`U\tKU", 60500), value);
 		}
 		string[] array = new string[2]
 		{
-			StringDecryptor.DecryptString("ORR`UQ\nTQT", 57787),
-			StringDecryptor.DecryptString("ORR`U KQQ", 62166)
+			StringLookup.Get("ORR`UQ\nTQT", 57787),
+			StringLookup.Get("ORR`U KQQ", 62166)
 		};
 		foreach (string text in array)
 		{
-			PdfObject entry = dictionary[text];
+			IChainNode entry = dictionary[text];
 			if (entry != null)
 			{
 				copy.Set(text, entry.Clone());
 			}
 		}
-		ChoiceField field = new ChoiceField(copy, document);
-		PdfObject children = dictionary[StringDecryptor.DecryptString("ORR`\tKU\n\nRQ", 62898)];
+		ThreadAction field = new ThreadAction(copy, document);
+		IChainNode children = dictionary[StringLookup.Get("ORR`\tKU\n\nRQ", 62898)];
 		if (children != null)
 		{
-			for (int j = 0; j < Children.Count; j++)
+			for (int j = 0; j < Next.Count; j++)
 			{
-				field.Children.Add(Children[j]);
+				field.Next.Add(Next[j]);
 			}
 		}
 		return field;
 	}
 
-	internal override PdfDictionary GetDictionary()
+	internal override PdfDictionary2 GetDictionary()
 	{
 		return dictionary;
 	}
+}
 }

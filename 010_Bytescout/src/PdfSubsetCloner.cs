@@ -1,14 +1,14 @@
 class PdfSubsetCloner {
-	internal static PdfDictionary CloneSubset(PdfDictionary original) {
-		var result=new PdfDictionary();
+	internal static PdfDictionary2 CloneSubset(PdfDictionary2 original) {
+		var result=new PdfDictionary2();
 		string[] keys=new string[]
 		{
-			StringDecryptor.DecryptString("", 63197), StringDecryptor.DecryptString("", 61909),StringDecryptor.DecryptString("", 57863), StringDecryptor.DecryptString("", 59305),
-			StringDecryptor.DecryptString("", 57797),StringDecryptor.DecryptString("", 60957),StringDecryptor.DecryptString("", 59506),StringDecryptor.DecryptString("", 61183)
+			StringLookup.Get("", 63197), StringLookup.Get("", 61909),StringLookup.Get("", 57863), StringLookup.Get("", 59305),
+			StringLookup.Get("", 57797),StringLookup.Get("", 60957),StringLookup.Get("", 59506),StringLookup.Get("", 61183)
 		};
 		for (int i = 0; i < keys.Length; i++) {
 			var entry = original[keys[i]];
-			if (entry != null) result.Set(keys[i], entry.Copy());
+			if (entry != null) result.Set(keys[i], entry.Clone());
 		}
 		return result;
 	}

@@ -1,48 +1,51 @@
-internal class SignatureField : FormNode
+namespace Bytescout.PDF
 {
-	private readonly PdfDictionary dictionary;
+public class TransitionAction : Action
+{
+	private readonly PdfDictionary2 dictionary;
 
 	/// <summary>
 	/// Gets the type of this object.
 	/// </summary>
-	public override FieldType Type
+	public override ActionType Type
 	{
 		get
 		{
-			return FieldType.Signature;
+			return ActionType.Transition;
 		}
 	}
 
-	internal SignatureField(PdfDictionary dictionary, PdfDocument2 document)
+	internal TransitionAction(PdfDictionary2 dictionary, IDocumentAccessor document)
 		: base(document)
 	{
 		this.dictionary = dictionary;
 	}
 
-	internal override FormNode CopyFor(PdfDocument2 document)
+	internal override Action CloneFor(IDocumentAccessor document)
 	{
-		PdfDictionary copy = new PdfDictionary();
-		copy.Set(StringDecryptor.DecryptString("ORRR", 59292), new PdfName(StringDecryptor.DecryptString("KRQPP", 61370)));
-		copy.Set(StringDecryptor.DecryptString("OUT ", 61935), new PdfName(StringDecryptor.DecryptString("KRQPQ", 57514)));
-		PdfDictionary value = dictionary[StringDecryptor.DecryptString("KRQPQ", 57514)] as PdfDictionary;
+		PdfDictionary2 copy = new PdfDictionary2();
+		copy.Set(StringLookup.Get("ORRR", 59292), new PdfName2(StringLookup.Get("KRQPP", 61370)));
+		copy.Set(StringLookup.Get("OUT ", 61935), new PdfName2(StringLookup.Get("KRQPQ", 57514)));
+		PdfDictionary2 value = dictionary[StringLookup.Get("KRQPQ", 57514)] as PdfDictionary2;
 		if (value != null)
 		{
-			copy.Set(StringDecryptor.DecryptString("KRQPQ", 57514), PdfSubsetCloner.CloneSubset(value));
+			copy.Set(StringLookup.Get("KRQPQ", 57514), PdfSubsetCloner.CloneSubset(value));
 		}
-		SignatureField field = new SignatureField(copy, document);
-		PdfObject children = dictionary[StringDecryptor.DecryptString("KRQPK", 63079)];
+		TransitionAction field = new TransitionAction(copy, document);
+		IChainNode children = dictionary[StringLookup.Get("KRQPK", 63079)];
 		if (children != null)
 		{
-			for (int j = 0; j < Children.Count; j++)
+			for (int j = 0; j < Next.Count; j++)
 			{
-				field.Children.Add(Children[j]);
+				field.Next.Add(Next[j]);
 			}
 		}
 		return field;
 	}
 
-	internal override PdfDictionary GetDictionary()
+	internal override PdfDictionary2 GetDictionary()
 	{
 		return dictionary;
 	}
+}
 }
