@@ -1,34 +1,36 @@
 using System;
-
-internal class FormField : FormNode
+namespace Bytescout.PDF
 {
-	private readonly PdfDictionary dictionary;
 
-	private FieldList options;
+public class SubmitFormAction : Action
+{
+	private readonly PdfDictionary2 dictionary;
 
-	private FieldSource source;
+	private FieldCollection options;
+
+	private PdfDictionary source;
 
 	/// <summary>
 	/// Gets the type of this object.
 	/// </summary>
-	public override FieldType Type
+	public override ActionType Type
 	{
 		get
 		{
-			return FieldType.Form;
+			return ActionType.SubmitForm;
 		}
 	}
 
 	/// <summary>
 	/// Gets the list of fields held by this object.
 	/// </summary>
-	public FieldList Options
+	public FieldCollection Options
 	{
 		get
 		{
 			if (options == null)
 			{
-				options = new FieldList(dictionary[StringDecryptor.DecryptString("TK\n\nK\n\nLKLQV\nKK\nKU", 63675)], base.Owner, dictionary, StringDecryptor.DecryptString("TK\nK\n\nLKLQV\nKK\nKU", 63675));
+				options = new FieldCollection(dictionary[StringLookup.Get("TK\n\nK\n\nLKLQV\nKK\nKU", 63675)], base.Document, dictionary, StringLookup.Get("TK\nK\n\nLKLQV\nKK\nKU", 63675));
 			}
 			return options;
 		}
@@ -43,14 +45,14 @@ internal class FormField : FormNode
 		{
 			if (source == null)
 			{
-				PdfDictionary sourceDictionary = dictionary[StringDecryptor.DecryptString("KQ\n\nQKQWTU\nKVTUUQWTUUQ\nUQWTUUPTKT\n\nKT\nPKUQQ[Q", 59480)] as PdfDictionary;
+				PdfDictionary2 sourceDictionary = dictionary[StringLookup.Get("KQ\n\nQKQWTU\nKVTUUQWTUUQ\nUQWTUUPTKT\n\nKT\nPKUQQ[Q", 59480)] as PdfDictionary2;
 				if (sourceDictionary == null)
 				{
 					return "";
 				}
-				source = new FieldSource(sourceDictionary);
+				source = new PdfDictionary(sourceDictionary);
 			}
-			return source.Url;
+			return source.Title;
 		}
 	}
 
@@ -162,19 +164,19 @@ internal class FormField : FormNode
 	/// <summary>
 	/// Gets or sets the orientation, stored in flag bit 4.
 	/// </summary>
-	public Alignment2 Orientation
+	public SubmitMethod Orientation
 	{
 		get
 		{
 			if (GetFlag(4))
 			{
-				return Alignment2.Horizontal;
+				return SubmitMethod.Get;
 			}
-			return Alignment2.Vertical;
+			return SubmitMethod.Post;
 		}
 		set
 		{
-			if (value == Alignment2.Horizontal)
+			if (value == SubmitMethod.Get)
 			{
 				SetFlag(4, true);
 			}
@@ -188,44 +190,44 @@ internal class FormField : FormNode
 	/// <summary>
 	/// Gets or sets the button style, stored in flag bits 3, 6 and 9.
 	/// </summary>
-	public ButtonType ButtonStyle
+	public SubmitDataFormat ButtonStyle
 	{
 		get
 		{
 			if (GetFlag(9))
 			{
-				return ButtonType.Pdf;
+				return SubmitDataFormat.PDF;
 			}
 			if (GetFlag(6))
 			{
-				return ButtonType.Xfdf;
+				return SubmitDataFormat.XFDF;
 			}
 			if (GetFlag(3))
 			{
-				return ButtonType.Html;
+				return SubmitDataFormat.HTML;
 			}
-			return ButtonType.Fdf;
+			return SubmitDataFormat.FDF;
 		}
 		set
 		{
 			switch (value)
 			{
-			case ButtonType.Fdf:
+			case SubmitDataFormat.FDF:
 				SetFlag(3, false);
 				SetFlag(6, false);
 				SetFlag(9, false);
 				break;
-			case ButtonType.Html:
+			case SubmitDataFormat.HTML:
 				SetFlag(3, true);
 				SetFlag(6, false);
 				SetFlag(9, false);
 				break;
-			case ButtonType.Pdf:
+			case SubmitDataFormat.PDF:
 				SetFlag(3, false);
 				SetFlag(6, false);
 				SetFlag(9, true);
 				break;
-			case ButtonType.Xfdf:
+			case SubmitDataFormat.XFDF:
 				SetFlag(3, false);
 				SetFlag(6, true);
 				SetFlag(9, false);
@@ -241,11 +243,11 @@ internal class FormField : FormNode
 	{
 		get
 		{
-			return (uint)((dictionary[StringDecryptor.DecryptString("KP\n\nTUPQKKK\tQK\nKQUO\n", 58373)] as PdfNumber)?.ToDouble() ?? 0.0);
+			return (uint)((dictionary[StringLookup.Get("KP\n\nTUPQKKK\tQK\nKQUO\n", 58373)] as PdfNumber)?.GetValue() ?? 0.0);
 		}
 		set
 		{
-			dictionary.Set(StringDecryptor.DecryptString("KQ\n\nORTPQPKTPQP[U\\QR\tKQUO\n", 59772), new PdfNumber(value));
+			dictionary.Set(StringLookup.Get("KQ\n\nORTPQPKTPQP[U\\QR\tKQUO\n", 59772), new PdfNumber(value));
 		}
 	}
 
@@ -255,71 +257,71 @@ internal class FormField : FormNode
 	/// <param name="url">
 	/// The target URI.
 	/// </param>
-	public FormField(Uri url)
-		: base((PdfDocument2)null)
+	public SubmitFormAction(Uri url)
+		: base((IDocumentAccessor)null)
 	{
 		if (url == null)
 		{
 			throw new ArgumentNullException();
 		}
-		dictionary = new PdfDictionary();
-		dictionary.Set(StringDecryptor.DecryptString("KQ\n\nQKQ\nR", 61856), new PdfName(StringDecryptor.DecryptString("KP\n\nVQURP", 60003)));
-		dictionary.Set(StringDecryptor.DecryptString("KQ\n\nQ\n\nKQ\nK\tKU", 60491), new PdfName(StringDecryptor.DecryptString("KP\n\nUSRVQ", 60967)));
-		source = new UriSource(url);
-		dictionary.Set(StringDecryptor.DecryptString("KQ\n\nQ\n\nKQ\nK\tKU", 59272), source.ToPdfObject());
+		dictionary = new PdfDictionary2();
+		dictionary.Set(StringLookup.Get("KQ\n\nQKQ\nR", 61856), new PdfName2(StringLookup.Get("KP\n\nVQURP", 60003)));
+		dictionary.Set(StringLookup.Get("KQ\n\nQ\n\nKQ\nK\tKU", 60491), new PdfName2(StringLookup.Get("KP\n\nUSRVQ", 60967)));
+		source = new UriAction(url);
+		dictionary.Set(StringLookup.Get("KQ\n\nQ\n\nKQ\nK\tKU", 59272), source.GetDictionary());
 	}
 
-	internal FormField(PdfDictionary dictionary, PdfDocument2 document)
+	internal SubmitFormAction(PdfDictionary2 dictionary, IDocumentAccessor document)
 		: base(document)
 	{
 		this.dictionary = dictionary;
 	}
 
-	internal override FormNode CopyFor(PdfDocument2 document)
+	internal override Action CloneFor(IDocumentAccessor document)
 	{
-		PdfDictionary copy = new PdfDictionary();
-		copy.Set(StringDecryptor.DecryptString("KQUO\n\\KKKKT", 60927), new PdfName(StringDecryptor.DecryptString("KP\n\nVT ", 60730)));
-		copy.Set(StringDecryptor.DecryptString("KQUO", 59024), new PdfName(StringDecryptor.DecryptString("KP\n\nPT\\", 62770)));
-		PdfObject value = dictionary[StringDecryptor.DecryptString("KP\n\nUQTQVTPTPPQ", 60358)];
+		PdfDictionary2 copy = new PdfDictionary2();
+		copy.Set(StringLookup.Get("KQUO\n\\KKKKT", 60927), new PdfName2(StringLookup.Get("KP\n\nVT ", 60730)));
+		copy.Set(StringLookup.Get("KQUO", 59024), new PdfName2(StringLookup.Get("KP\n\nPT\\", 62770)));
+		IChainNode value = dictionary[StringLookup.Get("KP\n\nUQTQVTPTPPQ", 60358)];
 		if (value != null)
 		{
-			copy.Set(StringDecryptor.DecryptString("KP\n\nUQTQVTPTPPQ", 60358), value);
+			copy.Set(StringLookup.Get("KP\n\nUQTQVTPTPPQ", 60358), value);
 		}
 		string[] array = new string[2]
 		{
-			StringDecryptor.DecryptString("KP\n\nRKTUVQ", 58707),
-			StringDecryptor.DecryptString("KP\n\nURTQVQ", 59397)
+			StringLookup.Get("KP\n\nRKTUVQ", 58707),
+			StringLookup.Get("KP\n\nURTQVQ", 59397)
 		};
 		foreach (string text in array)
 		{
-			PdfObject entry = dictionary[text];
+			IChainNode entry = dictionary[text];
 			if (entry != null)
 			{
 				copy.Set(text, entry.Clone());
 			}
 		}
-		FormField field = new FormField(copy, document);
-		PdfObject children = dictionary[StringDecryptor.DecryptString("KP\n\nTUREOU", 61210)];
+		SubmitFormAction field = new SubmitFormAction(copy, document);
+		IChainNode children = dictionary[StringLookup.Get("KP\n\nTUREOU", 61210)];
 		if (children != null)
 		{
-			for (int j = 0; j < Children.Count; j++)
+			for (int j = 0; j < Next.Count; j++)
 			{
-				field.Children.Add(Children[j]);
+				field.Next.Add(Next[j]);
 			}
 		}
 		return field;
 	}
 
-	internal override void SetOwner(PdfDocument2 document)
+	internal override void PropagateDocument(IDocumentAccessor document)
 	{
-		base.SetOwner(document);
+		base.PropagateDocument(document);
 		if (options != null)
 		{
-			options.Parent = document;
+			options.Document = document;
 		}
 	}
 
-	internal override PdfDictionary GetDictionary()
+	internal override PdfDictionary2 GetDictionary()
 	{
 		return dictionary;
 	}
@@ -340,4 +342,5 @@ internal class FormField : FormNode
 			FieldFlags &= (uint)(-1 ^ (1 << bit - 1));
 		}
 	}
+}
 }
