@@ -1,18 +1,18 @@
-internal static class AnnotationCopier {
-	internal static void CopyCommonEntries(PdfDictionary source, PdfDictionary target) {
+internal static class AnnotationDictionaryWriter {
+	internal static void CopyEntries(PdfDictionary2 source, PdfDictionary2 target) {
 		string[] keys = new string[] {
-			StringDecryptor.DecryptString("", 63570),
-			StringDecryptor.DecryptString("", 63076),
-			StringDecryptor.DecryptString("", 61519),
-			StringDecryptor.DecryptString("", 57653),
-			StringDecryptor.DecryptString("", 62090),
-			StringDecryptor.DecryptString("", 58885),
-			StringDecryptor.DecryptString("", 57978)
+			StringLookup.Get("", 63570),
+			StringLookup.Get("", 63076),
+			StringLookup.Get("", 61519),
+			StringLookup.Get("", 57653),
+			StringLookup.Get("", 62090),
+			StringLookup.Get("", 58885),
+			StringLookup.Get("", 57978)
 		};
 		for (int i = 0; i < keys.Length; i++) {
-			PdfObject value = source[keys[i]];
+			IChainNode value = source[keys[i]];
 			if (value != null) {
-				target.amtv(keys[i], value.Clone());
+				target.Set(keys[i], value.Clone());
 			}
 		}
 	}

@@ -168,7 +168,7 @@ public class SoundAnnotation : MarkupAnnotation
 		}
 		
 		PdfDictionary2 dict = DictionaryCloner.Clone(dictionary);
-		AnnotationDictionaryWriter.CopyName(dictionary, dict);
+		AnnotationDictionaryWriter.CopyEntries(dictionary, dict);
 		
 		IChainNode n = dictionary[StringLookup.Get("", 59475)];
 		if (n != null)
@@ -266,7 +266,7 @@ public class CircleAnnotation : SquareCircleAnnotation
 		}
 		
 		PdfDictionary2 dict = DictionaryCloner.Clone(dictionary);
-		AnnotationDictionaryWriter.CopyName(dictionary, dict);
+		AnnotationDictionaryWriter.CopyEntries(dictionary, dict);
 		SquareCircleAnnotation.CopyBorderSettings(dictionary, dict);
 
 		CircleAnnotation annot = new CircleAnnotation(dict, doc);
@@ -574,7 +574,7 @@ public class SquareAnnotation : SquareCircleAnnotation
 		}
 		
 		PdfDictionary2 dict = DictionaryCloner.Clone(dictionary);
-		AnnotationDictionaryWriter.CopyName(dictionary, dict);
+		AnnotationDictionaryWriter.CopyEntries(dictionary, dict);
 		SquareCircleAnnotation.CopyBorderSettings(dictionary, dict);
 
 		SquareAnnotation annot = new SquareAnnotation(dict, doc);
@@ -719,7 +719,7 @@ public class RubberStampAnnotation : MarkupAnnotation
 		}
 		
 		PdfDictionary2 dict = DictionaryCloner.Clone(dictionary);
-		AnnotationDictionaryWriter.CopyName(dictionary, dict);
+		AnnotationDictionaryWriter.CopyEntries(dictionary, dict);
 		
 		IChainNode n = dictionary[StringLookup.Get("", 57779)];
 		if (n != null)
@@ -824,7 +824,7 @@ public class HighlightAnnotation : TextMarkupAnnotation
 		}
 
 		PdfDictionary2 dict = DictionaryCloner.Clone(dictionary);
-		AnnotationDictionaryWriter.CopyName(dictionary, dict);
+		AnnotationDictionaryWriter.CopyEntries(dictionary, dict);
 		
 		TextMarkupAnnotation.CopyPopup(dictionary, dict, linkedPage, page);
 

@@ -200,7 +200,7 @@ namespace Bytescout.PDF
 			if (linkedPage != null)
 			{
 				PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
-				AnnotationDictionaryWriter.CopyCommon(dictionary, copy);
+				AnnotationDictionaryWriter.CopyEntries(dictionary, copy);
 				string[] array = new string[2]
 				{
 					StringLookup.agku("", 59575),

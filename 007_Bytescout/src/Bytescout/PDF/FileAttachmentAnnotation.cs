@@ -272,7 +272,7 @@ namespace Bytescout.PDF
 			if (linkedPage != null)
 			{
 				PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
-				AnnotationDictionaryWriter.CopyCommon(dictionary, copy);
+				AnnotationDictionaryWriter.CopyEntries(dictionary, copy);
 				IChainNode node = dictionary[StringLookup.agku("", 59437)];
 				if (node != null)
 				{

@@ -325,7 +325,7 @@ namespace Bytescout.PDF
 				return this;
 			}
 			PdfDictionary2 copy = DictionaryCloner.Clone(dictionary);
-			AnnotationDictionaryWriter.CopyCommon(dictionary, copy);
+			AnnotationDictionaryWriter.CopyEntries(dictionary, copy);
 			string[] array = new string[8]
 			{
 				StringLookup.agku("", 57938),

@@ -92,7 +92,7 @@ namespace Bytescout.PDF
             else
             {
                 PdfDictionary2 copy = DictionaryCloner.Clone(this.dictionary);
-                AnnotationDictionaryWriter.CopyCommon(this.dictionary, copy);
+                AnnotationDictionaryWriter.CopyEntries(this.dictionary, copy);
                 PdfDictionary2 border = this.dictionary["BS"] as PdfDictionary2;
                 if (border != null)
                     copy.Set("BS", AnnotationBorderStyle.CloneKeys(border));

@@ -28,7 +28,7 @@ namespace Bytescout.PDF
 			if (flag)
 			{
 				PdfDictionary2 pdfDictionary = DictionaryCloner.Clone(this.dictionary);
-				AnnotationDictionaryWriter.CopyCommon(this.dictionary, pdfDictionary);
+				AnnotationDictionaryWriter.CopyEntries(this.dictionary, pdfDictionary);
 				PolygonPolylineAnnotation.CopyAnnotationData(this.dictionary, pdfDictionary, this.linkedPage, page);
 				PolygonAnnotation polygonAnnotation = new PolygonAnnotation(pdfDictionary, document);
 				polygonAnnotation.SetPage(this.linkedPage, false);

@@ -92,7 +92,7 @@ namespace Bytescout.PDF
 			if (flag)
 			{
 				PdfDictionary2 pdfDictionary = DictionaryCloner.Clone(this.dictionary);
-				AnnotationDictionaryWriter.CopyCommon(this.dictionary, pdfDictionary);
+				AnnotationDictionaryWriter.CopyEntries(this.dictionary, pdfDictionary);
 				PolygonPolylineAnnotation.CopyAnnotationData(this.dictionary, pdfDictionary, this.linkedPage, page);
 				PolylineAnnotation polylineAnnotation = new PolylineAnnotation(pdfDictionary, document);
 				polylineAnnotation.SetPage(this.linkedPage, false);
