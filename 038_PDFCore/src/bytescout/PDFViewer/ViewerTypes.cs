@@ -278,13 +278,4 @@ namespace Bytescout.PDFRenderer
 		Rotate180FlipNone = 2,
 		Rotate270FlipNone = 3
 	}
-
-	/// <summary>
-	/// Rendering quality of the engine, value for value the viewer's GraphicsTransformationQuality.
-	/// </summary>
-	internal enum GraphicsTransformationQuality
-	{
-		HighQuality,
-		HighSpeed
-	}
 }
