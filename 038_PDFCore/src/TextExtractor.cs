@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using TextEngine = Bytescout.PDFExtractor.TextExtractor;
 
 internal class TextExtractor : ITextExtractor, System.IDisposable
 {
@@ -10,7 +11,7 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
   {
     this.source = settings;
     this.engine = new TextEngine();
-    this.engine.UsePageCache = false;
+    this.engine.PageDataCaching = Bytescout.PDFExtractor.PageDataCaching.None;
     this.engine.Password = settings.Password;
   }
 
@@ -33,7 +34,7 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
 
   public bool Find(int pageIndex, string text, bool bHighlightAll)
   {
-    return this.engine.FindText(pageIndex, text, bHighlightAll);
+    return this.engine.Find(pageIndex, text, bHighlightAll);
   }
 
   public bool FindNext()
@@ -43,7 +44,7 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
 
   public System.Drawing.RectangleF GetFoundRectangle()
   {
-    return this.engine.CurrentPage.Bounds;
+    return this.engine.FoundText.Bounds;
   }
 
   public string GetText(DocumentSource settings, int pageIndex, System.Drawing.RectangleF[] i_boundRects, bool bOnlySearchablePdf)
@@ -51,8 +52,8 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
     using (TextEngine csHtmlProducer = new TextEngine())
     {
       csHtmlProducer.Password = settings.Password;
-      csHtmlProducer.OnlySearchablePdf = bOnlySearchablePdf;
-      csHtmlProducer.UseRegionMode = true;
+      csHtmlProducer.PreserveFormattingOnTextExtraction = bOnlySearchablePdf;
+      csHtmlProducer.ExtractionAreaUsageMode = Bytescout.PDFExtractor.ExtractionAreaUsageMode.UseAllIntersectingObjects;
       if (settings.FilePath != null)
       {
         csHtmlProducer.LoadDocumentFromFile(settings.FilePath);
@@ -68,7 +69,7 @@ internal class TextExtractor : ITextExtractor, System.IDisposable
       foreach (System.Drawing.RectangleF boundsRect in i_boundRects)
       {
         csHtmlProducer.SetExtractionArea(boundsRect);
-        sbLines.AppendLine(csHtmlProducer.GetPageText(pageIndex));
+        sbLines.AppendLine(csHtmlProducer.GetTextFromPage(pageIndex));
         csHtmlProducer.ResetExtractionArea();
       }
       return sbLines.ToString();
