@@ -8,17 +8,7 @@ using Bytescout.PDFViewer.Properties;
 using PDFCore;
 using PDFCore.Converter;
 using PDFCore.Utils;
-
-/// <summary>
-/// Operation reported by the document source's progress event (same values as OngoingOperation).
-/// </summary>
-internal enum ProgressOperation
-{
-	DocumentLoading,
-	DocumentProcessing
-}
-
-internal delegate void DocumentProgressEventHandler(object sender, ProgressOperation operation, double progress, ref bool cancel);
+using ProgressOperation = Bytescout.PDFRenderer.OngoingOperation;
 
 internal delegate void DocumentWarningEventHandler(object sender, string message, ref bool allow);
 
@@ -47,7 +37,7 @@ internal class DocumentSource : IDisposable
 	/// </summary>
 	public event EventHandler ViewChanged;
 
-	public event DocumentProgressEventHandler ProgressChanged;
+	public event Bytescout.PDFRenderer.BaseRenderer.ProgressEventHandler ProgressChanged;
 
 	public event DocumentWarningEventHandler Warning;
 

@@ -9,6 +9,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Bytescout.PDFViewer.Properties;
 using Bytescout.PDFViewer.Serialization;
+using ProgressOperation = Bytescout.PDFRenderer.OngoingOperation;
 
 namespace Bytescout.PDFViewer
 {
