@@ -1,7 +1,9 @@
-// The editor's document-parser library: the invoice parser (027), whose template classes the screens edit
+// The editor's document-parser library: the invoice parser (027), whose template and result-table classes the screens use
 // under these names.
 global using Template = ByteScout.InvoiceParser.Template;
 global using TemplateOptions = ByteScout.InvoiceParser.TemplateOptions;
+global using ResultTable = ByteScout.InvoiceParser.ResultTable;
+global using ResultTableCell = ByteScout.InvoiceParser.ResultEntry;
 
 using System;
 using System.Collections.Generic;
@@ -20,18 +22,6 @@ namespace ByteScout.DocumentParser
         public object Value { get; set; }
     }
 
-    internal class ResultTableCell
-    {
-        public object Value { get; set; }
-    }
-
-    internal class ResultTable
-    {
-        public string Name { get; set; }
-
-        public List<Dictionary<string, ResultTableCell>> Rows { get; set; } = new List<Dictionary<string, ResultTableCell>>();
-    }
-
     /// <summary>
     /// One parsed document: its fields and tables, and the parsing time in milliseconds.
     /// </summary>
@@ -42,11 +32,7 @@ namespace ByteScout.DocumentParser
             Source = result;
             Elapsed = elapsed;
             Fields = result.Fields.Select(f => new ResultField { Name = f.Key, Value = f.Value.Value }).ToArray();
-            Tables = (result.Tables ?? new List<InvoiceParser.ResultTable>()).Select(t => new ResultTable
-            {
-                Name = t.Name,
-                Rows = t.Rows.Select(r => r.ToDictionary(c => c.Key, c => new ResultTableCell { Value = c.Value.Value })).ToList()
-            }).ToArray();
+            Tables = (result.Tables ?? new List<ResultTable>()).ToArray();
         }
 
         internal Result Source { get; }
