@@ -159,7 +159,7 @@ internal class DocumentSource : IDisposable
 
 	public Image RenderPage(int pageIndex, RenderOptions options)
 	{
-		string optionsKey = options.ToString();
+		string optionsKey = string.Join(",", options.RotateFlipType, options.TextSmoothingMode, options.ImageInterpolationMode, options.VectorSmoothingMode, options.RenderTextObjects, options.RenderImageObjects, options.RenderVectorObjects, options.NightMode);
 		if (optionsKey != cachedOptions)
 		{
 			pageCache.Clear();
@@ -181,9 +181,9 @@ internal class DocumentSource : IDisposable
 			try
 			{
 				canvas.Clear(Color.White);
-				converter.EnableTextLayer = options.ShowTextObjects;
-				converter.EnableImagesLayer = options.ShowImageObjects;
-				converter.EnableVectorImagesLayer = options.ShowVectorObjects;
+				converter.EnableTextLayer = options.RenderTextObjects;
+				converter.EnableImagesLayer = options.RenderImageObjects;
+				converter.EnableVectorImagesLayer = options.RenderVectorObjects;
 				converter.OutputPageWidth = width;
 				converter.TextSmoothingMode = (PDFCore.Converter.GraphicsTransformationQuality)options.TextSmoothingMode;
 				converter.VectorSmoothingMode = (PDFCore.Converter.GraphicsTransformationQuality)options.VectorSmoothingMode;
@@ -196,7 +196,7 @@ internal class DocumentSource : IDisposable
 			}
 		}
 
-		image = Rotate(image, (RotateFlipType)options.Rotation);
+		image = Rotate(image, options.RotateFlipType);
 
 		if (options.NightMode)
 			image = Invert(image);

@@ -1922,13 +1922,13 @@ namespace Bytescout.PDFViewer
 		{
 			var renderOptions = new RenderOptions
 			{
-				Rotation = (Bytescout.PDFRenderer.RotateFlipType) Rotation,
+				RotateFlipType = Rotation,
 				TextSmoothingMode = (Bytescout.PDFRenderer.GraphicsTransformationQuality) TextSmoothingMode,
 				ImageInterpolationMode = (Bytescout.PDFRenderer.GraphicsTransformationQuality) ImageInterpolationMode,
 				VectorSmoothingMode = (Bytescout.PDFRenderer.GraphicsTransformationQuality) VectorSmoothingMode,
-				ShowTextObjects = ShowTextObjects,
-				ShowImageObjects = ShowImageObjects,
-				ShowVectorObjects = ShowVectorObjects,
+				RenderTextObjects = ShowTextObjects,
+				RenderImageObjects = ShowImageObjects,
+				RenderVectorObjects = ShowVectorObjects,
 				NightMode = NightMode
 			};
 

@@ -1,3 +1,5 @@
+global using RenderOptions = Bytescout.PDFRenderer.RenderingOptions;
+
 using System;
 using System.Drawing;
 using System.Reflection;
@@ -243,39 +245,8 @@ namespace Bytescout.PDFViewer.Serialization
 	}
 }
 
+// The control's rendering options are the renderer's own (010 Bytescout.PDFRenderer.RenderingOptions);
+// the control imports this namespace, which held them under the name RenderOptions.
 namespace Bytescout.PDFViewer.Properties
 {
-	/// <summary>
-	/// Rendering options the control hands to its document source for each page image.
-	/// </summary>
-	internal class RenderOptions
-	{
-		public Bytescout.PDFRenderer.RotateFlipType Rotation;
-		public Bytescout.PDFRenderer.GraphicsTransformationQuality TextSmoothingMode;
-		public Bytescout.PDFRenderer.GraphicsTransformationQuality ImageInterpolationMode;
-		public Bytescout.PDFRenderer.GraphicsTransformationQuality VectorSmoothingMode;
-		public bool ShowTextObjects;
-		public bool ShowImageObjects;
-		public bool ShowVectorObjects;
-		public bool NightMode;
-
-		public override string ToString()
-		{
-			return string.Join(",", Rotation, TextSmoothingMode, ImageInterpolationMode, VectorSmoothingMode, ShowTextObjects, ShowImageObjects, ShowVectorObjects, NightMode);
-		}
-	}
-}
-
-namespace Bytescout.PDFRenderer
-{
-	/// <summary>
-	/// Page rotation of the rendering engine (same values as System.Drawing.RotateFlipType).
-	/// </summary>
-	internal enum RotateFlipType
-	{
-		RotateNoneFlipNone = 0,
-		Rotate90FlipNone = 1,
-		Rotate180FlipNone = 2,
-		Rotate270FlipNone = 3
-	}
 }
