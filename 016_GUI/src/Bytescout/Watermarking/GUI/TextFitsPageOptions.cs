@@ -141,7 +141,7 @@ namespace Bytescout.Watermarking.GUI
         {
             // The margins dialog may change the watermark or config directly, so the controls are
             // refreshed after it closes, whatever the result.
-            using (WatermarkTextForm5 marginsDialog = new WatermarkTextForm5(_watermark, _cfg))
+            using (WatermarkTextForm marginsDialog = new WatermarkTextForm(_watermark, _cfg))
             {
                 marginsDialog.ShowDialog();
                 UpdateControls();
