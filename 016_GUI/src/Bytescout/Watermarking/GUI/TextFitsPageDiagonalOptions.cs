@@ -157,7 +157,7 @@ namespace Bytescout.Watermarking.GUI
 
 		private void btnAdvanced_Click(object sender, EventArgs e)
 		{
-			using (TextWatermarkForm2 dlg = new TextWatermarkForm2(watermark, cfg))
+			using (DiagonalWatermarkDialog dlg = new DiagonalWatermarkDialog(watermark, cfg))
 			{
 				dlg.ShowDialog();
 				// The advanced dialog edits the same watermark and config objects, so the controls
