@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
 using BytescoutSWFToVideoLib;
+using CustomBorderStyle = NicePanels.NicePanel.NicePanelBorderStyle;
 
 namespace Bytescout.SwfToVideoScout
 {

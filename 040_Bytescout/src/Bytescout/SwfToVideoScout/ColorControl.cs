@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using CustomBorderStyle = NicePanels.NicePanel.NicePanelBorderStyle;
 
 namespace Bytescout.SwfToVideoScout
 {
@@ -9,7 +10,7 @@ namespace Bytescout.SwfToVideoScout
 	/// Colour swatch: paints its ForeColor inside the chosen border. A click opens a colour dialog
 	/// and the picked colour becomes ForeColor, so ForeColorChanged reports it.
 	/// </summary>
-	public class ColorControl : Control
+	internal class ColorControl : Control
 	{
 		private CustomBorderStyle borderStyle;
 

@@ -26,18 +26,6 @@ namespace Bytescout.SwfToVideoScout
 		Abort
 	}
 
-	public enum CustomBorderStyle
-	{
-		None,
-		Dashed,
-		Dotted,
-		Bump,
-		Etched,
-		Flat,
-		Raised,
-		Sunken
-	}
-
 	public delegate void ProgressEventHandler(double total, double percent, string status, string fileName, ref bool cancel);
 
 	public delegate void UserActionRequiredEventHandler(string fileName, Exception error, ref bool cancel);
