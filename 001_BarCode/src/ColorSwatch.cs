@@ -63,32 +63,40 @@ public sealed class ColorControl : Control
 				e.Graphics.FillRectangle(brush, this.ClientRectangle);
 		}
 
+		DrawBorder(e.Graphics, this.ClientRectangle, BorderStyle);
+
+		if (this.Focused)
+		{
+			Rectangle focusrectangle = new Rectangle(ClientRectangle.X + 2, ClientRectangle.Y + 2, ClientRectangle.Width - 4, ClientRectangle.Height - 4);
+			ControlPaint.DrawFocusRectangle(e.Graphics, focusrectangle);
+		}
+	}
+
+	/// <summary>
+	/// Draws the frame of the given style around r (FontControl draws its frame with it too).
+	/// </summary>
+	internal static void DrawBorder(Graphics g, Rectangle r, CustomBorderStyle style)
+	{
 		// Обработка стиля границы
-		if (BorderStyle == CustomBorderStyle.Dotted)
+		if (style == CustomBorderStyle.Dotted)
 		{
-			ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, SystemColors.ControlDarkDark, ButtonBorderStyle.Dotted);
+			ControlPaint.DrawBorder(g, r, SystemColors.ControlDarkDark, ButtonBorderStyle.Dotted);
 		}
-		else if (BorderStyle == CustomBorderStyle.Dashed)
+		else if (style == CustomBorderStyle.Dashed)
 		{
-			ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, SystemColors.ControlDarkDark, ButtonBorderStyle.Dashed);
+			ControlPaint.DrawBorder(g, r, SystemColors.ControlDarkDark, ButtonBorderStyle.Dashed);
 		}
-		else if (BorderStyle != CustomBorderStyle.None)
+		else if (style != CustomBorderStyle.None)
 		{
 			Border3DStyle bs = Border3DStyle.Flat;
-			switch (BorderStyle)
+			switch (style)
 			{
 				case CustomBorderStyle.Bump: bs = Border3DStyle.Bump; break;
 				case CustomBorderStyle.Etched: bs = Border3DStyle.Etched; break;
 				case CustomBorderStyle.Raised: bs = Border3DStyle.Raised; break;
 				case CustomBorderStyle.Sunken: bs = Border3DStyle.Sunken; break;
 			}
-			ControlPaint.DrawBorder3D(e.Graphics, this.ClientRectangle, bs);
-		}
-
-		if (this.Focused)
-		{
-			Rectangle focusrectangle = new Rectangle(ClientRectangle.X + 2, ClientRectangle.Y + 2, ClientRectangle.Width - 4, ClientRectangle.Height - 4);
-			ControlPaint.DrawFocusRectangle(e.Graphics, focusrectangle);
+			ControlPaint.DrawBorder3D(g, r, bs);
 		}
 	}
 

@@ -73,29 +73,9 @@ namespace Bytescout.Watermarking.GUI
 			using (Brush back = new SolidBrush(BackColor))
 				e.Graphics.FillRectangle(back, ClientRectangle);
 			TextRenderer.DrawText(e.Graphics, displayText, base.Font, ClientRectangle, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
-			DrawBorder(e.Graphics, ClientRectangle, BorderStyle);
+			ColorControl.DrawBorder(e.Graphics, ClientRectangle, BorderStyle);
 			if (Focused)
 				ControlPaint.DrawFocusRectangle(e.Graphics, new Rectangle(ClientRectangle.X + 2, ClientRectangle.Y + 2, ClientRectangle.Width - 4, ClientRectangle.Height - 4));
-		}
-
-		private static void DrawBorder(Graphics g, Rectangle r, CustomBorderStyle style)
-		{
-			if (style == CustomBorderStyle.Dotted)
-				ControlPaint.DrawBorder(g, r, SystemColors.ControlDarkDark, ButtonBorderStyle.Dotted);
-			else if (style == CustomBorderStyle.Dashed)
-				ControlPaint.DrawBorder(g, r, SystemColors.ControlDarkDark, ButtonBorderStyle.Dashed);
-			else if (style != CustomBorderStyle.None)
-			{
-				Border3DStyle bs = Border3DStyle.Flat;
-				switch (style)
-				{
-					case CustomBorderStyle.Bump: bs = Border3DStyle.Bump; break;
-					case CustomBorderStyle.Etched: bs = Border3DStyle.Etched; break;
-					case CustomBorderStyle.Raised: bs = Border3DStyle.Raised; break;
-					case CustomBorderStyle.Sunken: bs = Border3DStyle.Sunken; break;
-				}
-				ControlPaint.DrawBorder3D(g, r, bs);
-			}
 		}
 
 		protected override void OnGotFocus(EventArgs e)
