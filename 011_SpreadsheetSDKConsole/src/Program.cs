@@ -79,7 +79,7 @@ static class SpreadsheetConverter
 					return 2;
 				}
 			}
-			else if (String.Compare(p, "-n", true) == 0) // input filter
+			else if (String.Compare(p, "-n", true) == 0) // new file name
 			{
 				if (i + 1 < args.Length)
 				{

@@ -67,7 +67,7 @@ internal partial class FormulaFunctions
         {
             throw new BuiltInFuncException(ErrorMessages.TooFewArguments);
         }
-        // CollectNumericValuesOrError returns either a double[] or an error value. The as-cast
+        // CollectNumericStrict returns either a double[] or an error value. The as-cast
         // below tells the two apart, and the error is passed back unchanged.
         object collected = CollectNumericStrict(args, 0);
         double[] values = collected as double[];

@@ -70,7 +70,7 @@ namespace Bytescout.Spreadsheet
 
         private void CheckColumnInserting()
         {
-            // Bit 32 of ProtMode allows inserting columns while protection is on. Without it, the
+            // Bit 32 of protectionOptions allows inserting columns while protection is on. Without it, the
             // insert throws before anything changes.
             if (xlsWs.protectionFlag == 1 &&
                 ((ushort)xlsWs.protectionOptions & 32) != 32)
@@ -81,7 +81,7 @@ namespace Bytescout.Spreadsheet
 
         private void CheckColumnDeleting()
         {
-            // Bit 256 of ProtMode allows deleting columns while protection is on.
+            // Bit 256 of protectionOptions allows deleting columns while protection is on.
             if (xlsWs.protectionFlag == 1 &&
                 ((ushort)xlsWs.protectionOptions & 256) != 256)
             {
