@@ -288,7 +288,7 @@ internal enum MarkerKind
 }
 
 /// <summary>
-/// Members name only their numeric values; Type selects the kind, and values must stay stable once
+/// Members name content operators; Type selects the kind, and values must stay stable once
 /// serialized.
 /// </summary>
 internal enum ObjectKind
@@ -449,9 +449,6 @@ internal enum LoadState
 	Go = 5,
 }
 
-/// <summary>
-/// Offset and Count describe a window into Data and must stay within its length.
-/// </summary>
 internal struct ByteBuffer
 {
 	public byte[] Data;
@@ -536,7 +533,7 @@ internal enum Flags
 }
 
 /// <summary>
-/// Width and Height are 16-bit, so dimensions above 32767 do not fit.
+/// Width and Planes are 16-bit, so values above 32767 do not fit.
 /// </summary>
 internal struct ImageSize
 {

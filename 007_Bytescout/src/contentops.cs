@@ -77,7 +77,7 @@ internal struct FourValueSegment : IStreamedObject
 
     public void Deserialize(System.IO.MemoryStream stream)
     {
-        // Deserialize does not read anything. It passes this segment to ContentWriter.WriteObject
+        // Deserialize does not read anything. It passes this segment to ContentWriter.Serialize
         // along with the stream, and every segment type repeats this same call. Because these are
         // structs, the call receives a boxed copy of the segment.
         ContentWriter.Serialize(stream, this);
@@ -1304,7 +1304,7 @@ internal struct ItemsSegment : IStreamedObject
     }
 
     /// <summary>
-    /// The same hand-off to ContentWriter.WriteObject as in the other segments.
+    /// The same hand-off to ContentWriter.Serialize as in the other segments.
     /// </summary>
     public void Deserialize(System.IO.MemoryStream stream)
     {
