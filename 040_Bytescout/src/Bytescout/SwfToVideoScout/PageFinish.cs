@@ -84,7 +84,7 @@ namespace Bytescout.SwfToVideoScout
                     btnFinishCurrent.Enabled = true;
 					preview.Visible = true;
 					// The preview surface is only wired up for ranged seek-frame conversion to
-					// formats below AVI. The raw HDC and the size are handed to the wizard window
+					// formats below AVI. The raw HDC and the size are handed to AppHost
 					// so that the converter can draw directly into the picture box.
 					_grfx = preview.CreateGraphics();	
 					AppHost.NativeGraphicsPreviewHdc = _grfx.GetHdc();                    
@@ -146,7 +146,7 @@ namespace Bytescout.SwfToVideoScout
 
 
         /// <summary>
-        /// This is raised by the wizard window during conversion. DoEvents runs before and after
+        /// This is raised by AppHost during conversion. DoEvents runs before and after
         /// the updates so the page repaints and the stop button can be clicked. Any click that sets
         /// _stop turns into cancel on the way out.
         /// </summary>
@@ -259,7 +259,7 @@ namespace Bytescout.SwfToVideoScout
 
         void btnFinishCurrent_Click(object sender, EventArgs e)
         {
-            // This only raises a flag on the wizard window. Stop is a separate path that cancels
+            // This only raises a flag on AppHost. Stop is a separate path that cancels
             // through the progress callback.
             AppHost.FinishImmediatly = true;
         }

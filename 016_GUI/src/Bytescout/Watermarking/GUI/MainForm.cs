@@ -666,9 +666,9 @@ namespace Bytescout.Watermarking.GUI {
 							// every value name must match its appendProperty key, or that value is
 							// silently never restored.
 							case "global":
-								// Global and shared-settings values go into Startup.AppConfig;
-								// each value name is also the key in cfg.options, so it must be
-								// the key the config property reads.
+								// Global and shared-settings values go into Startup.AppConfig,
+								// under the key the config property reads (restoreSingle's key
+								// argument where it differs from the value name).
 								restoreSingle<WatermarkingMode>(d, e, "mode", Startup.AppConfig, "WatermarkingMode");
 								restoreSingle<int>(d, e, "currentWatermarkTab", Startup.AppConfig, "SelectedWatermark");
 								restoreSingle<int[]>(d, e, "selectedPresets", Startup.AppConfig, "CheckedWatermarks");
@@ -1125,7 +1125,7 @@ namespace Bytescout.Watermarking.GUI {
 				appendProperty(d, propContainer, "Font", Startup.AppConfig.Font);
 				appendProperty(d, propContainer, "TextColor", Startup.AppConfig.TextColor);
 				// The TextTransparency key is filled from TextFitsPageTransparency here and in the
-				// presets below; load puts it back under the key TextTransparency.
+				// presets below; load puts it back into TextFitsPageTransparency.
 				appendProperty(d, propContainer, "TextTransparency", Startup.AppConfig.TextFitsPageTransparency);
 				appendProperty(d, propContainer, "LeftMargin", Startup.AppConfig.LeftMargin);
 				appendProperty(d, propContainer, "TopMargin", Startup.AppConfig.TopMargin);
