@@ -107,8 +107,11 @@ namespace PDF.Tests
 			CircleAnnotation circle = new CircleAnnotation(10, 20, 30, 40);
 			page.Annotations.Add(circle);
 			page.Annotations.Add(new EditBox(50, 60, 100, 20, "name"));
-			Assert.Equal(2, page.Annotations.Count);
+			LinkAnnotation link = new LinkAnnotation(new Destination(page, 0), 70, 80, 90, 10);
+			page.Annotations.Add(link);
+			Assert.Equal(3, page.Annotations.Count);
 			Assert.Equal(new RectangleF(10, 20, 30, 40), new RectangleF(circle.Left, circle.Top, circle.Width, circle.Height));
+			Assert.Equal(new RectangleF(70, 80, 90, 10), new RectangleF(link.Left, link.Top, link.Width, link.Height));
 		}
 
 		[Fact]

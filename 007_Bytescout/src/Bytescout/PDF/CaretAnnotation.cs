@@ -43,11 +43,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return Top;
+				return base.Top;
 			}
 			set
 			{
-				Top = value;
+				base.Top = value;
 			}
 		}
 
@@ -58,11 +58,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return Width;
+				return base.Width;
 			}
 			set
 			{
-				Width = value;
+				base.Width = value;
 				this.RefreshAppearance();
 			}
 		}
@@ -74,11 +74,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return Height;
+				return base.Height;
 			}
 			set
 			{
-				Height = value;
+				base.Height = value;
 				this.RefreshAppearance();
 			}
 		}

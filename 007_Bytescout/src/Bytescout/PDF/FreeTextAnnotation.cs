@@ -53,11 +53,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return Top;
+				return base.Top;
 			}
 			set
 			{
-				Top = value;
+				base.Top = value;
 			}
 		}
 
@@ -68,11 +68,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return Width;
+				return base.Width;
 			}
 			set
 			{
-				Width = value;
+				base.Width = value;
 				this.RefreshAppearance();
 			}
 		}
@@ -84,11 +84,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return Height;
+				return base.Height;
 			}
 			set
 			{
-				Height = value;
+				base.Height = value;
 				this.RefreshAppearance();
 			}
 		}

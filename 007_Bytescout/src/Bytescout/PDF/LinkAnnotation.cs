@@ -23,11 +23,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.Left;
+				return base.Left;
 			}
 			set
 			{
-				this.Left = value;
+				base.Left = value;
 			}
 		}
 
@@ -35,11 +35,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.Top;
+				return base.Top;
 			}
 			set
 			{
-				this.Top = value;
+				base.Top = value;
 			}
 		}
 
@@ -47,11 +47,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.Width;
+				return base.Width;
 			}
 			set
 			{
-				this.Width = value;
+				base.Width = value;
 			}
 		}
 
@@ -59,11 +59,11 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				return this.Height;
+				return base.Height;
 			}
 			set
 			{
-				this.Height = value;
+				base.Height = value;
 			}
 		}
 
