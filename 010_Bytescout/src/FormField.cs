@@ -162,7 +162,7 @@ public class SubmitFormAction : Action
 	}
 
 	/// <summary>
-	/// Gets or sets the orientation, stored in flag bit 4.
+	/// Gets or sets the submit method, stored in flag bit 4.
 	/// </summary>
 	public SubmitMethod Orientation
 	{
@@ -188,7 +188,7 @@ public class SubmitFormAction : Action
 	}
 
 	/// <summary>
-	/// Gets or sets the button style, stored in flag bits 3, 6 and 9.
+	/// Gets or sets the submit data format, stored in flag bits 3, 6 and 9.
 	/// </summary>
 	public SubmitDataFormat ButtonStyle
 	{

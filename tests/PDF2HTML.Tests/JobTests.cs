@@ -30,6 +30,17 @@ namespace PDF2HTML.Tests
         }
 
         [Fact]
+        public void PageRectangleIsTheCropBoxUnlessIgnored()
+        {
+            using (var extractor = new HTMLExtractor())
+            {
+                extractor.LoadDocumentFromStream(new MemoryStream(TestPdf.Build(ThreePages, boxes: "/MediaBox[0 0 595 842]/CropBox[50 50 300 400]")));
+                Assert.Equal(new RectangleF(0, 0, 250, 350), extractor.GetPageRectangle(0, false));
+                Assert.Equal(new RectangleF(0, 0, 595, 842), extractor.GetPageRectangle(0, true));
+            }
+        }
+
+        [Fact]
         public void PasswordRequiredEventSuppliesThePassword()
         {
             int asked = 0;

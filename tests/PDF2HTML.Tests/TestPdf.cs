@@ -7,7 +7,7 @@ using System.Text;
 namespace PDF2HTML.Tests
 {
     /// <summary>
-    /// Writes small PDF files for the tests: pages of Helvetica text (300 x 200 pt), an optional grey image on the
+    /// Writes small PDF files for the tests: pages of Helvetica text (300 x 200 pt by default), an optional grey image on the
     /// first page, and optional standard encryption (revision 2, 40-bit RC4) with a user password and permissions.
     /// </summary>
     internal static class TestPdf
@@ -21,7 +21,7 @@ namespace PDF2HTML.Tests
         /// <summary>
         /// One page per text; each page shows its text at (20, 150) and, on the first page, "Bottom note" at (20, 20).
         /// </summary>
-        public static byte[] Build(string[] pageTexts, bool image = false, string userPassword = null, int permissions = -4)
+        public static byte[] Build(string[] pageTexts, bool image = false, string userPassword = null, int permissions = -4, string boxes = "/MediaBox[0 0 300 200]")
         {
             var objects = new List<string>();
             var streams = new Dictionary<int, byte[]>();
@@ -38,7 +38,7 @@ namespace PDF2HTML.Tests
                     content += " BT /F1 10 Tf 20 20 Td (Bottom note) Tj ET" + (image ? " q 60 0 0 60 200 80 cm /Im1 Do Q" : "");
                 objects.Add("<</Length " + content.Length + ">>");
                 streams[objects.Count] = Encoding.ASCII.GetBytes(content);
-                objects.Add("<</Type/Page/Parent 2 0 R/MediaBox[0 0 300 200]/Resources<</Font<</F1 3 0 R>>/XObject<</Im1 4 0 R>>>>/Contents " + (objects.Count) + " 0 R>>");
+                objects.Add("<</Type/Page/Parent 2 0 R" + boxes + "/Resources<</Font<</F1 3 0 R>>/XObject<</Im1 4 0 R>>>>/Contents " + (objects.Count) + " 0 R>>");
                 kids.Add(objects.Count + " 0 R");
             }
             objects[1] = "<</Type/Pages/Kids[" + string.Join(" ", kids) + "]/Count " + kids.Count + ">>";

@@ -353,7 +353,7 @@ namespace Bytescout.PDFRenderer
 			}
             using (var proc = PDFImageConverter.getImagePage(document.Pages[pageIndex].Id, document, PDFUtils.ImageType.png))
 			{
-                var pageRect = proc.GetScaledPageRect(ignoreCropBox);
+                var pageRect = proc.ActualBox(ignoreCropBox);
 				return new RectangleF(0, 0, (float)Math.Round(pageRect.Width, 2), (float)Math.Round(pageRect.Height, 2));
             }
 		}

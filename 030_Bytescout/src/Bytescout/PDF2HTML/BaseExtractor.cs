@@ -297,7 +297,7 @@ namespace Bytescout.PDF2HTML
                 throw new ArgumentOutOfRangeException(ResourceKeys.akuy("", 59941), ResourceKeys.akuy("", 59043));
             PDFConverterBase dps = Pages[pageIndex];
 
-            RectangleF cb = new RectangleF(0, 0, (float)dps.Width, (float)dps.Height);
+            RectangleF cb = dps.ActualBox(ignoreCropBox);
             return new RectangleF(0, 0, (float)Math.Round(cb.Width, 2), (float)Math.Round(cb.Height, 2));
         }
 

@@ -567,6 +567,16 @@ namespace PDFCore.Converter
             }
         }
 
+        /// <summary>
+        /// The page's crop box, or its media box (rotated Width by Height) when the crop box is ignored or not used.
+        /// </summary>
+        internal RectangleF ActualBox(bool ignoreCropBox)
+        {
+            if (!ignoreCropBox && UseCropBox && cropbox != null && cropbox.Length == 4)
+                return new RectangleF((float)cropbox[0], (float)cropbox[1], (float)(cropbox[2] - cropbox[0]), (float)(cropbox[3] - cropbox[1]));
+            return new RectangleF((float)boundingx0, (float)boundingy0, (float)Width, (float)Height);
+        }
+
 
         //startX e startY misurati dall'alto (da usare con estrattori di testo)
         //startX startY dal boundingpoint

@@ -15,21 +15,8 @@ namespace PDFCore.Converter
 
     internal partial class PDFConverterBase : IDisposable
     {
-        // This delegate is used to report conversion progress (called in the end of each page), where:
-        //  - progress        : overall converting progress in percents [0..100], -1 if progress cannot be calculated
-        //  - currentPageNumber: the 1-based index of page currently being processed, -1 if cannot be calculated
-        //  - totalPageCount  : total number of pages in the converted document, -1 if cannot be calculated
-        //
-        // progress is calculated according to the following formula:
-        //
-        //      progress = (currentPageNumber * 100) / totalPagesCount
-        //
-        // IMPORTANT: ProgressReportCallback does not distinguish streams, therefore it makes sense to use it for 
-        //            consequentive converting of a single stream (e.g., a document or a file). Otherwise, you will
-        //            need additional logic to filter out progress reports of streams that are not supposed to be
-        //            tracked.
-        //
         private bool _normalizedPageObjects;
+        // ProgressReport gets the page's progress in percent [0..100]; setting cancel stops the conversion.
         public ProgressReportCallback ProgressReport;
 
         private double _currentProgress;
