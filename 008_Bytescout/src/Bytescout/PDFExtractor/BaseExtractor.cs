@@ -340,14 +340,11 @@ namespace Bytescout.PDFExtractor
 			CheckDocumentLoaded();
 			if (pageIndex < 0 || pageIndex >= Document.Pages.Count)
 				throw new ArgumentOutOfRangeException("pageIndex", "Invalid page index.");
-			PDFDictionary page = Document.Pages[pageIndex].Dictionary;
-			string box = (ignoreCropBox ? null : InheritedValue(page, "/CropBox")) ?? InheritedValue(page, "/MediaBox");
-			if (box == null)
-				return new RectangleF(0, 0, 612, 792);
-			string[] v = PDFUtils.PDFArrayToStringArray(Document.getObjectAsStringFromString(box));
-			float x0 = PDFUtils.FloatParse(v[0]), y0 = PDFUtils.FloatParse(v[1]);
-			float x1 = PDFUtils.FloatParse(v[2]), y1 = PDFUtils.FloatParse(v[3]);
-			return new RectangleF(0, 0, (float)Math.Round(Math.Abs(x1 - x0), 2), (float)Math.Round(Math.Abs(y1 - y0), 2));
+			using (PDFTextConverter page = PDFTextConverter.getTextPage(Document.Pages[pageIndex].Id, Document))
+			{
+				RectangleF box = page.ActualBox(ignoreCropBox);
+				return new RectangleF(0, 0, (float)Math.Round(box.Width, 2), (float)Math.Round(box.Height, 2));
+			}
 		}
 
 		private string InheritedValue(PDFDictionary page, string key)

@@ -16,7 +16,6 @@ namespace PDFCore.Converter
     internal partial class PDFConverterBase : IDisposable
     {
         private bool _normalizedPageObjects;
-        // ProgressReport gets the page's progress in percent [0..100]; setting cancel stops the conversion.
         public ProgressReportCallback ProgressReport;
 
         private double _currentProgress;
