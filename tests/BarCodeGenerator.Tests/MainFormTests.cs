@@ -30,6 +30,9 @@ public class MainFormTests
 			string folder = Path.Combine(Path.GetTempPath(), "barcodegui-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			string file = Path.Combine(folder, "saved.png");
+			// Mono's file dialog deadlocks when Save is pressed while it still makes thumbnails of the images in its
+			// folder, so it opens in an empty one
+			MainForm2.Config.LastSaveFolder = Directory.CreateDirectory(Path.Combine(folder, "start")).FullName;
 
 			// answers the Save As dialog: types the file name and presses Save
 			FormDriver.Answering(dialog =>
