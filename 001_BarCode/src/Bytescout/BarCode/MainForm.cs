@@ -763,7 +763,7 @@ namespace Bytescout.BarCode
 
 			try
 			{
-				if (Path.GetExtension(saveFileDialog.FileName).ToLowerInvariant() == ".png")
+				if (Path.GetExtension(saveFileDialog.FileName).ToLowerInvariant() != ".png")
 					throw new BarcodeException("Only PNG format is supported currently.");
 
 				if (checkBoxCutUnusedSpace.Checked)
