@@ -205,7 +205,7 @@ internal class BitMatrix : Element
 
 		int shift = x & 7;
 		int inverseShift = 8 - shift;
-		uint keepMask = (uint)(0xFF >> (endX & 7));
+		uint keepMask = (uint)((endX & 7) == 0 ? 0 : 0xFF >> (endX & 7));
 		uint lastMask = (uint)(0xFF << ((endX & 7) == 0 ? 0 : 8 - (endX & 7)));
 		uint singleMask = (0xFFu >> shift) & lastMask;
 		bool singleByte = startX == ((endX - 1) & ~7);
