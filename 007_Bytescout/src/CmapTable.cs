@@ -57,7 +57,7 @@ internal class CmapTable : FontTable
 		// Start of the format 4 subtable header: format, length, language. The length field is
 		// 16-bit, so a subtable over 65535 bytes would be truncated.
 		stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)4), 0, 2);
-		stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)(subtable.Length)), 0, 2);
+		stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)(subtable.Length + 6)), 0, 2);
 		stream.Write(BigEndianConverter.GetBytesUInt16(0), 0, 2);
 		stream.Write(subtable, 0, subtable.Length);
 		byte[] result = new byte[stream.Length];
