@@ -78,10 +78,15 @@ internal class HorizontalMetricsTable : FontTable
 		if ((bearingCount > 0) && (leftSideBearings.Count > 0)) {
 			int firstBearing = GetFirstBearingIndex(glyphs);
 			for (int n = 0; n < bearingCount; n++) {
-				if (!(n + firstBearing < leftSideBearings.Count)) {
+				int glyph = metricsCount + n;
+				if (glyph < metrics.Count) {
+					stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)(metrics[glyph].LeftSideBearing)), 0, 2);
+					continue;
+				}
+				if (!(glyph - numberOfHMetrics < leftSideBearings.Count)) {
 					break;
 				}
-				stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)(leftSideBearings[firstBearing + n])), 0, 2);
+				stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)(leftSideBearings[glyph - numberOfHMetrics])), 0, 2);
 			}
 		}
 		int size = Convert.ToInt32(stream.Length);
