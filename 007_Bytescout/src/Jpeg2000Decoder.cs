@@ -73,14 +73,24 @@ internal class Jpeg2000Decoder
 	private MemoryStream decodeJP2FromStream()
 	{
 		MemoryStream outputStream=new MemoryStream();
+		byte[] pixels=new byte[header.Width*header.Height*header.ComponentCount];
 		foreach (Pool tile in header.Tiles)
 		{
-			for (int pixel=0;pixel<header.Width*header.Height;pixel++)
+			for (int y=tile.Used;y<tile.Free;y++)
 			{
-				for (int component=0;component<header.ComponentCount;component++)
-					outputStream.WriteByte((byte)tile.Nodes[component].Samples[pixel]);
+				for (int x=tile.Tail;x<tile.Capacity;x++)
+				{
+					for (int component=0;component<header.ComponentCount;component++)
+					{
+						Node2 node=tile.Nodes[component];
+						int sampleX=Math.Min(Math.Max(x/node.Kind,node.Start),node.End-1)-node.Start;
+						int sampleY=Math.Min(Math.Max(y/node.Flags,node.Lap),node.Phase-1)-node.Lap;
+						pixels[(y*header.Width+x)*header.ComponentCount+component]=(byte)node.Samples[sampleY*(node.End-node.Start)+sampleX];
+					}
+				}
 			}
 		}
+		outputStream.Write(pixels,0,pixels.Length);
 		return outputStream;
 	}
 
@@ -783,6 +793,37 @@ internal class Jpeg2000Decoder
 					}
 				}
 				break;
+			case 2:
+				tile.Epoch++;
+				if (tile.Epoch==tile.Limit)
+				{
+					tile.Epoch=0;
+					tile.Peak++;
+					if (tile.Peak==header.ComponentCount)
+					{
+						tile.Peak=0;
+						tile.Total++;
+						if (tile.Total==tile.Spare+1)
+							tile.Total=0;
+					}
+				}
+				break;
+			case 3:
+			case 4:
+				tile.Epoch++;
+				if (tile.Epoch==tile.Limit)
+				{
+					tile.Epoch=0;
+					tile.Total++;
+					if (tile.Total==tile.Spare+1)
+					{
+						tile.Total=0;
+						tile.Peak++;
+						if (tile.Peak==header.ComponentCount)
+							tile.Peak=0;
+					}
+				}
+				break;
 		}
 	}
 
@@ -1331,7 +1372,7 @@ internal class Jpeg2000Decoder
 	{
 		Pool tile=header.Tiles[tileIndex];
 		int row=tileIndex/header.TilesAcross;
-		int column=tileIndex%header.TilesDown;
+		int column=tileIndex%header.TilesAcross;
 		tile.Tail=Math.Max(header.TileXOffset+column*header.TileWidth,header.XOffset);
 		tile.Used=Math.Max(header.TileYOffset+row*header.TileHeight,header.YOffset);
 		tile.Capacity=Math.Min(header.TileXOffset+(column+1)*header.TileWidth,header.Width);
