@@ -70,10 +70,10 @@ internal class Link2 : ICloneable
 		copy.Y0 = Y0;
 		copy.X1 = X1;
 		copy.Y1 = Y1;
-		copy.lengths = lengths;
-		copy.offsets = offsets;
-		copy.weights = weights;
-		copy.levels = levels;
+		copy.lengths = (int[])lengths.Clone();
+		copy.offsets = (int[])offsets.Clone();
+		copy.weights = (int[])weights.Clone();
+		copy.levels = (int[])levels.Clone();
 		if (Bands != null)
 			copy.Bands = (SubbandSet)Bands.Clone();
 		return copy;
