@@ -1274,11 +1274,16 @@ internal struct ItemsSegment : IStreamedObject
         // every element, or the array operand never closes.
         stream.WriteByte((byte)91);
 
-        // Items are written back to back in array order, and the loop adds no byte between them.
+        // Items are written in array order, and the loop adds one space between adjacent items.
         // The order matters because each number adjusts the position of the text that follows it.
         // An empty array still yields "[] TJ".
         for (int i = 0; i < items.Length; i++)
         {
+            if (i > 0)
+            {
+                stream.WriteByte((byte)32);
+            }
+
             // The "is" test is false for a null element, so a null entry falls to the float
             // unboxing below and throws NullReferenceException.
             bool isString = items[i] is PdfString;
