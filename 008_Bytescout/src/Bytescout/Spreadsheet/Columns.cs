@@ -277,6 +277,7 @@ namespace Bytescout.Spreadsheet
 						BaseClasses.CellRangeAddress range = this.worksheet.mergedCells[i];
 						if (Last < range.LastColumn)
 						{
+							range.FirstColumn = First;
 							range.LastColumn = range.LastColumn - (Last - First + 1);
 							this.worksheet.mergedCells[i] = range;
 						}
@@ -288,21 +289,13 @@ namespace Bytescout.Spreadsheet
 				}
 			}
 
-			// move is Last - First, which is one less than the number of columns removed. For
-			// example, deleting 3..5 gives move = 2.
-			int move = Last - First;
+			// move is Last - First + 1, the number of columns removed. For
+			// example, deleting 3..5 gives move = 3. Row.DeleteCell has already shifted the cells.
+			int move = Last - First + 1;
 			for (int i = First; i < columns.Count; i++)
 			{
 				columns[i].column -= move;
 			}
-
-            for (int r = 0; r < this.worksheet.Rows.rows.Count; r++)
-            {
-                for (int i = First; i < this.worksheet.Rows[r].cells.Count; i++)
-                {
-                    this.worksheet.Rows[r].cells[i].column_index -= move;
-                }
-            }
 
             this.worksheet.cur_proj = (ushort)cur_proj;
             need_calc_cols = true;
@@ -330,8 +323,9 @@ namespace Bytescout.Spreadsheet
 			// = 2 and Dest = 7 gives 5.
 			int move = Dest - First;
 
-            for (int i = 0; i <= Last - First; i++)
+            for (int n = 0; n <= Last - First; n++)
             {
+                int i = move > 0 ? Last - First - n : n;
                 int index = Dest + i;
                 Column col = this[First + i].Clone(this.worksheet);
 				this.PutAt(index, col);
