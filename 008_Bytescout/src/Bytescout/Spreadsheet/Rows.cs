@@ -110,6 +110,9 @@ namespace Bytescout.Spreadsheet
 		{
 			CheckWP ();
 
+			if (Index > rows.Count)
+				Resize (Index - rows.Count);
+
 			for(int t = 0; t < RowCount; t++)
 			{
 				// Each insert goes at the same index, so RowCount new rows end up in a block
@@ -211,6 +214,7 @@ namespace Bytescout.Spreadsheet
 						// is dropped if the block covers it entirely.
 						if (Last < cr.LastRow)
 						{
+							cr.FirstRow = First;
 							cr.LastRow -= Last - First + 1;
 							sheet.CellRangeAddresses [i] = cr;
 						}
@@ -256,8 +260,9 @@ namespace Bytescout.Spreadsheet
 			// destination. For example, copying rows 2..4 to 10 gives a shift of 8.
 			int Shift = Dest - First;
 
-			for (int i = 0; i <= Last - First; i ++)
+			for (int k = 0; k <= Last - First; k ++)
 			{
+				int i = Dest > First ? Last - First - k : k;
 				int index = Dest + i;
 				// The source row is cloned before being written, so the copy does not share cell
 				// objects with the original; a destination past the end grows the sheet through
@@ -285,6 +290,7 @@ namespace Bytescout.Spreadsheet
 				}
 			}
 
+			formatRecalc = true;
             sheet.HasGridChanged = true;
 		}
 
