@@ -55,6 +55,7 @@ class DefinedNameList : dgy
             item = new DefinedName(name);
             item.bjaz = book;
             item.bjbr = formula;
+            item.akps(names.Count);
             names.Add(item);
         }
         else
