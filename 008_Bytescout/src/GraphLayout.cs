@@ -406,7 +406,7 @@ internal partial class GraphLayout : IDisposable
                 int stop = groups.Count;
                 int step = 1;
                 // Forward scans from the anchor upward to groups.Count. Backward scans down to,
-                // but not including, group 0.
+                // and including, group 0.
                 if (direction == Direction.Forward)
                 {
                     start = anchorIndex;
@@ -415,7 +415,7 @@ internal partial class GraphLayout : IDisposable
                 else if (direction == Direction.Backward)
                 {
                     start = anchorIndex;
-                    stop = 0;
+                    stop = -1;
                     step = -1;
                 }
                 for (int groupIndex = start; groupIndex != stop; groupIndex += step)
