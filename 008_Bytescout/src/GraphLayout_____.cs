@@ -289,7 +289,7 @@ internal partial class GraphLayout : IDisposable
 				{
 					// A stroke that lies within 1 unit of one of its own clip paths is skipped
 					// entirely.
-					if (element.State.ClipPaths.Count > 0)
+					if (element.State.ClipPaths != null && element.State.ClipPaths.Count > 0)
 					{
 						bool clipped = false;
 						Band bounds = Geometry.UnionOfRects(rects);
@@ -1043,7 +1043,7 @@ internal partial class GraphLayout : IDisposable
 				int position = 0;
 				int rowCells = rows[r].Count;
 				List<double> edges;
-				if (this.Method == DetectionMode.Basic || this.Method == DetectionMode.Auto)
+				if (this.Method == DetectionMode.Basic || this.Method == DetectionMode.Auto || ((this.Method == DetectionMode.Partitioned || this.Method == DetectionMode.Regions) && partition == null))
 				{
 					edges = this.ColumnEdges;
 				}
