@@ -191,7 +191,7 @@ internal static class OcrEngine {
                             textSpanLine.format = FormFieldType.Line;
                             textSpanLine.ocrConfidence = item.Confidence;
                             if (job.ExtractColors) {
-                                item.Color = RecognizeWordColor(pixelsLocks, item.Bounds, rotated);
+                                item.Color = RecognizeWordColor(pixelsLocks, MapToPixelGrid(item.Bounds, pixelsLocks, bitmap, rotated), rotated);
                                 textSpanLine.fore.color = item.Color;
                             }
                             textSpanLine.SetYBoundsToFont(wordHeight);
@@ -210,6 +210,12 @@ internal static class OcrEngine {
         } finally {
             bitmap?.Dispose();
         }
+    }
+    private static Rectangle MapToPixelGrid(Rectangle bounds, uint[][] pixels, Bitmap bitmap, int rotation) {
+        bool turned = rotation == 90 || rotation == 270;
+        int gridWidth = turned ? pixels.Length : pixels[0].Length;
+        int gridHeight = turned ? pixels[0].Length : pixels.Length;
+        return Rectangle.FromLTRB(bounds.Left * gridWidth / bitmap.Width, bounds.Top * gridHeight / bitmap.Height, bounds.Right * gridWidth / bitmap.Width, bounds.Bottom * gridHeight / bitmap.Height);
     }
     /// <summary>
     /// Copies the bitmap into rows of packed 32-bit values, reading each pixel as three bytes of
@@ -374,8 +380,8 @@ internal static class OcrEngine {
                     ImageLineRemover.TextRegion region = words[iRegion];
                     double pdfRectLeft = job.Left + region.point.X / bm.HorizontalResolution * 72f;
                     double pdfRectTop = height - job.Bottom + region.point.Y / bm.VerticalResolution * 72f;
-                    double pdfRectWidth = region.height / bm.HorizontalResolution * 72f;
-                    double pdfRectHeight = Math.Max(1.0, region.width / bm.VerticalResolution * 72f);
+                    double pdfRectWidth = region.width / bm.HorizontalResolution * 72f;
+                    double pdfRectHeight = Math.Max(1.0, region.height / bm.VerticalResolution * 72f);
                     job.WordBounds.Add(new Band(pdfRectLeft, pdfRectTop, pdfRectLeft + pdfRectWidth, pdfRectTop + pdfRectHeight));
                 }
             }
@@ -527,11 +533,12 @@ internal static class OcrEngine {
                     ImageLineRemover.TextRegion region = words[iRegion];
                     double pdfRectLeft = job.Left + region.point.X / job.Resolution * 72f;
                     double pdfRectTop = height - job.Bottom + region.point.Y / job.Resolution * 72f;
-                    double pdfRectWidth = region.height / job.Resolution * 72f;
-                    double pdfRectHeight = Math.Max(1.0, region.width / job.Resolution * 72f);
+                    double pdfRectWidth = region.width / job.Resolution * 72f;
+                    double pdfRectHeight = Math.Max(1.0, region.height / job.Resolution * 72f);
                     job.WordBounds.Add(new Band(pdfRectLeft, pdfRectTop, pdfRectLeft + pdfRectWidth, pdfRectTop + pdfRectHeight));
                 }
             }
+            int unfilteredWidth = bm.Width, unfilteredHeight = bm.Height;
             foreach (FilterEntry item in job.Filters) {
                 switch (item.Type) {
                 case ImageProcessingFilterType.Dilate :
@@ -581,9 +588,9 @@ internal static class OcrEngine {
                     break;
                 }
             }
-            // Resolution is stamped after filters so Recognize's pixel-to-point conversion uses
-            // job.Resolution even if scaling changed the pixel count.
-            bm.SetResolution(job.Resolution, job.Resolution);
+            // Resolution is stamped after filters, adjusted for any change in pixel count, so
+            // Recognize's pixel-to-point conversion matches job.Resolution on the page.
+            bm.SetResolution(job.Resolution * bm.Width / unfilteredWidth, job.Resolution * bm.Height / unfilteredHeight);
             graphics.Dispose();
         }
         return bm;
