@@ -499,7 +499,7 @@ internal partial class AnnotationFactory {
         if (dictionary["/ML"] != null) state.FlatnessTolerance = PdfValueParser.gov(dictionary["/ML"]);
         if (dictionary["/D"] != null) {
             string dash = dictionary["/D"];
-            dash = dash.Substring(0, dash.Length - 2).Trim();
+            dash = dash.Substring(1, dash.Length - 2).Trim();
             double phase = PdfValueParser.gov(dash.Substring(dash.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
             dash = dash.Substring(1, dash.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
             string[] lengths = dash.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
@@ -741,8 +741,10 @@ internal partial class AnnotationFactory {
                         TextRun2[] groupRuns = callback.Invoke(this, form.aoyx, form.aoyw, ref document, parser);
                         if (groupRuns != null) {
                             int order = runs.Count;
+                            Matrix3 savedTransform = parser.GetCurrentTransform();
                             foreach (TextRun2 groupRun in groupRuns) {
                                 if (groupRun.Paint == null) groupRun.Paint = savedState.Clone();
+                                parser.SetCurrentTransform(savedTransform);
                                 if (form.aoyx["/Matrix"] != null) {
                                     string matrix = form.aoyx["/Matrix"];
                                     if (matrix.Length > 2) {
@@ -758,6 +760,7 @@ internal partial class AnnotationFactory {
                                 order++;
                                 AddRun(runs, groupRun);
                             }
+                            parser.SetCurrentTransform(savedTransform);
                         }
                     }
                 } else {
