@@ -695,7 +695,7 @@ internal partial class TextLayout : System.IDisposable
 				if (item.Type == ActionKind.Pagefilter) {
 					ConditionalAction condition = (ConditionalAction)item;
 					if (condition.Kind == ConditionKind.Deny) {
-						bool denied = false;
+						bool denied = condition.FontSize > - 1 || !condition.Color.IsEmpty || !string.IsNullOrEmpty(condition.FontFamily);
 						if (condition.FontSize > - 1) denied = GetRoundedFontSize(run) == condition.FontSize;
 						if (!condition.Color.IsEmpty) denied = denied && run.GetFillColor() == condition.Color;
 						if (!string.IsNullOrEmpty(condition.FontFamily)) denied = denied && GetFontFamily(run.Font) == condition.FontFamily;
@@ -704,7 +704,7 @@ internal partial class TextLayout : System.IDisposable
 						// Allow rules are combined with OR: the run passes if at least one of them
 						// matches. Conditions inside one rule are combined with AND.
 						allowRules++;
-						bool matched = false;
+						bool matched = condition.FontSize > - 1 || !condition.Color.IsEmpty || !string.IsNullOrEmpty(condition.FontFamily);
 						if (condition.FontSize > - 1) matched = GetRoundedFontSize(run) == condition.FontSize;
 						if (!condition.Color.IsEmpty) matched = matched && run.GetFillColor() == condition.Color;
 						if (!string.IsNullOrEmpty(condition.FontFamily)) matched = matched && GetFontFamily(run.Font) == condition.FontFamily;
