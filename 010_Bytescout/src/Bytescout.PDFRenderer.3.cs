@@ -621,8 +621,8 @@ internal partial class TextLayout : IDisposable
 			}
 		}
 
-		// A single input run has no previous run to flush, so it is returned on its own.
-		if (previousRectangle == null && rectangle != null && sourceRectangles.Count == 1)
+		// A final run with no previous run to flush is returned on its own.
+		if (previousRectangle == null && rectangle != null)
 		{
 			rectangles.Add(rectangle);
 			return rectangles;
@@ -804,7 +804,7 @@ internal partial class TextLayout : IDisposable
 				double nextTextWidth = Math.Abs(rect.Widths[i]) + rect.CharSpacing;
 
 				// Markup placeholder widths are meant to be skipped here, not added as movement.
-				if (nextTextWidth != double.MinValue)
+				if (rect.Widths[i] != double.MinValue)
 					leftIndentTemplate = leftIndentTemplate.Translate(nextTextWidth);
 			}
 		}
