@@ -73,7 +73,16 @@ internal class GlyphOutlineDecomposer
         outline.Transform(this._flipMatrix);
         outline.Translate(0, bbox.Top);
         // The callbacks reach this instance through their delegates and ignore the user pointer.
-        outline.Decompose(this._callbacks, (System.IntPtr)System.Runtime.InteropServices.GCHandle.Alloc((object)this));
+        System.Runtime.InteropServices.GCHandle handle;
+        handle = System.Runtime.InteropServices.GCHandle.Alloc((object)this);
+        try
+        {
+            outline.Decompose(this._callbacks, (System.IntPtr)handle);
+        }
+        finally
+        {
+            handle.Free();
+        }
         return this.path;
     }
     internal int MoveToFunc(ref SharpFont.FTVector to, System.IntPtr user)
