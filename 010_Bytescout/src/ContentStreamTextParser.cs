@@ -594,13 +594,13 @@ internal class ContentStreamTextParser
         Status type = operation.Type;
         if (type == Status.SetStrokeColor || type == Status.SetStrokeColorN || type == Status.SetStrokeRgb || type == Status.SetStrokeGray || type == Status.SetStrokeCmyk)
         {
-            TextState.StrokeColorSpace = ResolveColor(operation.Label, TextState.StrokeColorSpace, TextState.StrokeAlpha, ref TextState.FillColor);
+            TextState.StrokeColorSpace = ResolveColor(operation.Label, TextState.StrokeColorSpace, TextState.StrokeAlpha, ref TextState.StrokeColor);
             return;
         }
 
         if (type == Status.SetFillColor || type == Status.SetFillColorN || type == Status.SetFillRgb || type == Status.SetFillGray || type == Status.SetFillCmyk)
         {
-            TextState.FillColorSpace = ResolveColor(operation.Label, TextState.FillColorSpace, TextState.FillAlpha, ref TextState.StrokeColor);
+            TextState.FillColorSpace = ResolveColor(operation.Label, TextState.FillColorSpace, TextState.FillAlpha, ref TextState.FillColor);
         }
     }
 
@@ -944,6 +944,8 @@ internal class ContentStreamTextParser
                 text.Append(decoded);
             }
 
+            textRenderMatrix = textRenderMatrix.Advance(width * (mapped.Data.Length / 2));
+            textLineMatrix = textLineMatrix.Advance(width * (mapped.Data.Length / 2));
             sourceBytes.AddRange(codeBytes.ToArray());
             codeBytes.Clear();
             return true;
@@ -1610,7 +1612,7 @@ internal class ContentStreamTextParser
                     else
                     {
                         decodedText.Append(character);
-                        byteIndex += 2;
+                        byteIndex += 1;
                     }
                 }
 
