@@ -35,18 +35,26 @@ internal class Jpeg2000Decoder
 	private System.IO.MemoryStream BuildOutput()
 	{
 		System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
+		byte[] pixels = new byte[this.header.atph * this.header.atpi * this.header.atpp];
 		Tile[] tiles = this.header.atps;
 		for (int i = 0; i < tiles.Length; i++)
 		{
 			Tile tile = tiles[i];
-			for (int k = 0; k < this.header.atph * this.header.atpi; k++)
+			for (int y = tile.atqz; y < tile.atra; y++)
 			{
-				for (int l = 0; l < this.header.atpp; l++)
+				for (int x = tile.atqx; x < tile.atqy; x++)
 				{
-					memoryStream.WriteByte((byte)tile.atqt[l].atrw[k]);
+					for (int l = 0; l < this.header.atpp; l++)
+					{
+						TileComponent component = tile.atqt[l];
+						int row = Math.Min(Math.Max(y / component.atri - component.atru, 0), component.atrv - component.atru - 1);
+						int column = Math.Min(Math.Max(x / component.atrh - component.atrs, 0), component.atrt - component.atrs - 1);
+						pixels[(y * this.header.atph + x) * this.header.atpp + l] = (byte)component.atrw[row * (component.atrt - component.atrs) + column];
+					}
 				}
 			}
 		}
+		memoryStream.Write(pixels, 0, pixels.Length);
 		return memoryStream;
 	}
 
@@ -1403,7 +1411,7 @@ internal class Jpeg2000Decoder
 	{
 		Tile tile = this.header.atps[tileIndex];
 		int tileRow = tileIndex / this.header.atpq;
-		int tileColumn = tileIndex % this.header.atpr;
+		int tileColumn = tileIndex % this.header.atpq;
 		tile.atqx = Math.Max(this.header.atpn + tileColumn * this.header.atpl, this.header.atpj);
 		tile.atqz = Math.Max(this.header.atpo + tileRow * this.header.atpm, this.header.atpk);
 		tile.atqy = Math.Min(this.header.atpn + (tileColumn + 1) * this.header.atpl, this.header.atph);
@@ -1601,6 +1609,7 @@ internal class Jpeg2000Decoder
 		case 65377:
 		case 65425:
 		case 65426:
+			this.SkipSegment(stream, length);
 			break;
 		case 65380:
 			this.SkipSegment(stream, length);
@@ -1716,7 +1725,7 @@ internal class Jpeg2000Decoder
 		{
 			array[i] = new Resolution();
 		}
-		for (int j = 0; j < levels; j++)
+		for (int j = 0; j <= levels; j++)
 		{
 			if ((style & 1) != 0)
 			{
