@@ -99,11 +99,18 @@ class NonNegativeVector
 	}
 
 	/// <summary>
-	/// Return the base hash code of this instance
+	/// Return a hash code built from the scale and the operands
 	/// </summary>
 	/// <returns></returns>
 	public override int GetHashCode() {
-		return base.GetHashCode();
+		unchecked
+		{
+			// Zero is hashed as 0 so that -0 and 0, which compare equal, share a hash code.
+			int hash = _m_patternId == 0 ? 0 : _m_patternId.GetHashCode();
+			foreach (float operand in _m_operands)
+				hash = hash * 31 + (operand == 0 ? 0 : operand.GetHashCode());
+			return hash;
+		}
 	}
 
 	#endregion
