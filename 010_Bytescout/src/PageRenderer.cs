@@ -413,7 +413,7 @@ internal class PageRenderer : TextLayout
                         }
                         stream.Dispose();
                         suc = true;
-                        data = new object[] {"file:///" + fname , rp, new Size(imb.Width, imb.Height)};
+                        data = new object[] {EmbedImagesAsData ? fname : "file:///" + fname , rp, new Size(imb.Width, imb.Height)};
                     }
                     finally
                     {
@@ -796,7 +796,7 @@ internal class PageRenderer : TextLayout
                     {
                         if (xlist.IsPinned) WordEnds.Add(xlist.ZOrder);
                         else WordStarts.Add(xlist.Index);
-                        xlist.Text = BuildImageHtml(xlist, xlist.Tag);
+                        xlist.Text = BuildImageElementHtml(xlist, xlist.Tag, imfile);
                         str += xlist.Text;
                     }
                 }
@@ -883,15 +883,25 @@ internal class PageRenderer : TextLayout
                     else
                         acc = Source.gbf(PdfValueParser.gnr(link.Split(new[] { ' ', '\n' })[0]));
 
-                    if (acc["/URI"] != null)
+                    if (acc["/URI"] != null && !IsScriptUri(Source.gas(acc["/URI"])))
                     {
                         double[] rect = ParseRectangle(bfm["/Rect"]);
-                        sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], rect[2], rect[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"{4}\" /></div>", PdfValueParser.gom(Source.gas(acc["/URI"])), HttpUtility.JavaScriptStringEncode(Source.gas(acc["/URI"])), PdfValueParser.gor(rect[2]), PdfValueParser.gor(rect[3]), "data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==").AppendLine();
+                        sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], rect[2], rect[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"{4}\" /></div>", PdfValueParser.gom(Source.gas(acc["/URI"])), HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Source.gas(acc["/URI"]))), PdfValueParser.gor(rect[2]), PdfValueParser.gor(rect[3]), "data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==").AppendLine();
                     }
                 }
             }
         }
         return sb.ToString();
+    }
+
+    private static bool IsScriptUri(string uri)
+    {
+        if (uri == null) return false;
+        StringBuilder sb = new StringBuilder();
+        foreach (char ch in uri)
+            if (!char.IsWhiteSpace(ch) && !char.IsControl(ch)) sb.Append(ch);
+        string s = sb.ToString().ToLowerInvariant();
+        return s.StartsWith("javascript:") || s.StartsWith("vbscript:") || s.StartsWith("data:");
     }
 
     private string BuildFormFieldsHtml()
@@ -1475,7 +1485,7 @@ internal class PageRenderer : TextLayout
                 {
                     bool fb = (PdfValueParser.grc(fh, "bold") > -1);
                     bool fi = (PdfValueParser.grc(fh, "italic") > -1);
-                    string fontfile = PdfValueParser.gnd(ff.Name, fb, fi);
+                    string fontfile = ff != null ? PdfValueParser.gnd(ff.Name, fb, fi) : "";
                     Face face2 = null;
                     if (fontfile == "")
                     {
@@ -2318,6 +2328,7 @@ internal class PageRenderer : TextLayout
             Region gh = bg.Clip;
             if (!ApplyClip(a, clipPath, bg))
             {
+                RestoreClip(bg, gh);
                 continue;
             }
             if (a.IsBitmap)
@@ -2368,6 +2379,8 @@ internal class PageRenderer : TextLayout
             }
             RestoreClip(bg, gh);
         }
+        bg.Dispose();
+        bem.Dispose();
 
         for (int i = 0; i < pageItems.Count; i++)
         {
@@ -2396,7 +2409,7 @@ internal class PageRenderer : TextLayout
                             {
                                 if (a.IsPinned) WordEnds.Add(a.ZOrder);
                                 else WordStarts.Add(a.Index);
-                                xlist3.Add(new KeyValuePair<TextRun2, string>(a, "file:///" + imfile));
+                                xlist3.Add(new KeyValuePair<TextRun2, string>(a, EmbedImagesAsData ? imfile : "file:///" + imfile));
                             }
                         }
                     }
@@ -2677,6 +2690,7 @@ internal class PageRenderer : TextLayout
     private Bitmap ScaleImage(TextRun2 a)
     {
         Bitmap yje = RenderImage(a);
+        if (yje == null) return null;
 
         Matrix3 ctm = a.Transform.hkb();
         double scale = 1;
