@@ -47,7 +47,7 @@ internal class PageTextLayout : TextLayout
         {
             // Pages are matched by dictionary hash code. The first match wins, and Identity stays
             // -1 when no page matches.
-            if (document.Pages[i].PageDictionary.GetHashCode() == dictionary.GetHashCode())
+            if (document.Pages[i].PageDictionary != null && document.Pages[i].PageDictionary.GetHashCode() == dictionary.GetHashCode())
             {
                 Identity = i;
                 break;
