@@ -152,15 +152,14 @@ internal class PathBuilder2
 
                         string[] Parts = Text1.Split(new char[] { ' ' });
 
-                        if (Parts.Length < 3)
+                        if (Parts.Length < 5)
                         {
                             continue;
                         }
 
                         double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
                         double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
-                        // Needs five tokens to read both points, but only three are checked, so a
-                        // short y line throws on a negative index.
+                        // Needs five tokens to read both points.
                         double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
                         double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
 
