@@ -125,11 +125,11 @@ internal class PatternColorSpace
             // example, with apih 800, a matrix y offset of 100, a tile height of 50 and a y scale
             // of 1, yOffs is 800 - 100 - 50 = 650.
             double yOffs = aenCrop.apih - Matrix.apeh - Math.Min(BBox.Height, cniMaxImgSize) * Matrix.apej;
-            // This writes the cached matrix field directly. Matrix returns a copy, so the change
-            // is seen by the Matrix read on the next line and by every later read on this
-            // instance.
-            aenNMatrix.apeh = yOffs;
-            myBrush.Transform = (Matrix * myMatrix).hjn();
+            // This writes a copy of the matrix. Matrix returns a copy, so the cached matrix
+            // keeps its original offset for later reads on this instance.
+            Matrix3 patMat = Matrix;
+            patMat.apeh = yOffs;
+            myBrush.Transform = (patMat * myMatrix).hjn();
             return myBrush;
         }
         // Type 1 and type 6 shadings are drawn as plain white fills, not evaluated.
@@ -495,11 +495,11 @@ internal class PatternColorSpace
 							for (int m = 0; m < dashValsTemp.Length; m++) dashValsTemp[m] = dashVals[m] / gR.apfk.TextScale;
 							//There's an offset for some reason in dashvalues sent back...
 							mp.DashOffset = dashVals[dashVals.Length - 1] / gR.apfk.TextScale;
-							mp.DashPattern = dashValsTemp; // The dash pattern we need to use
 							// A pattern of {0, n} is changed to {n, n} because GDI+ does not
-							// accept a zero dash length. The change affects the same array already
-							// given to DashPattern only through its reference.
+							// accept a zero dash length. The change is made before the array is
+							// given to DashPattern.
 							if (dashValsTemp[0] == 0 && dashValsTemp.Length == 2) dashValsTemp[0] = dashValsTemp[1] * 1;
+							mp.DashPattern = dashValsTemp; // The dash pattern we need to use
 							// An odd-length dash list is repeated once to make an even cycle. For
 							// example, {3} becomes {3, 3} and {2, 1, 3} becomes {2, 1, 3, 2, 1,
 							// 3}.
