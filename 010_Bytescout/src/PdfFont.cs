@@ -2337,6 +2337,8 @@ internal class PdfFont : PdfDictionary3
                 {
                     byte[] buf1;
                     buf1 = this.unicodeCMap.LookupBytes(buf);
+                    if (buf1 == null)
+                        return null;
                     return new ByteBuffer(buf1, buf1.Length / 2);
                 }
 
