@@ -533,6 +533,7 @@ internal class PdfFunction {
         }
         case 4: {
             double[] ev = EvaluatePostScript(t);
+            for (int idx = 0; idx < ev.Length; idx++) ev[idx] *= 255d;
             switch (outputCount) {
             case 1:
                 a = (int)ev[0];
@@ -661,10 +662,8 @@ internal class PdfFunction {
             case 1:
                 RequireSampleBytes(lowByte, 1);
                 f = sampleData[lowByte];
-                if (lowBit != 0) {
-                    f >>= 8 - lowBit;
-                    lowBit++;
-                }
+                f >>= 7 - lowBit;
+                lowBit++;
                 if (lowBit == 8) {
                     lowByte++;
                     lowBit = 0;
@@ -672,10 +671,8 @@ internal class PdfFunction {
                 low[pos] = f & 1u;
                 if (!(highByte < sampleData.Length)) high[pos] = 2u * low[pos]; else {
                     f = sampleData[highByte];
-                    if (highBit != 0) {
-                        f >>= 8 - highBit;
-                        highBit++;
-                    }
+                    f >>= 7 - highBit;
+                    highBit++;
                     if (highBit == 8) {
                         highByte++;
                         highBit = 0;
@@ -704,22 +701,20 @@ internal class PdfFunction {
                 break;
             case 16:
                 RequireSampleBytes(lowByte, 2);
-                // BitConverter reads in the machine's byte order, given by
-                // BitConverter.IsLittleEndian.
-                low[pos] = System.BitConverter.ToUInt16(sampleData, lowByte);
+                low[pos] = (uint)(sampleData[lowByte] << 8 | sampleData[lowByte + 1]);
                 lowByte += 2;
-                if (!(highByte + 1 < sampleData.Length)) high[pos] = 2u * low[pos]; else high[pos] = System.BitConverter.ToUInt16(sampleData, highByte);
+                if (!(highByte + 1 < sampleData.Length)) high[pos] = 2u * low[pos]; else high[pos] = (uint)(sampleData[highByte] << 8 | sampleData[highByte + 1]);
                 highByte += 2;
                 break;
             case 24:
                 RequireSampleBytes(lowByte, 3);
-                low[pos] = System.BitConverter.ToUInt16(sampleData, lowByte);
+                low[pos] = (uint)(sampleData[lowByte] << 8 | sampleData[lowByte + 1]);
                 low[pos] <<= 8;
                 lowByte += 2;
                 low[pos] |= sampleData[lowByte];
                 lowByte++;
                 if (!(highByte + 2 < sampleData.Length)) high[pos] = 2u * low[pos]; else {
-                    high[pos] = System.BitConverter.ToUInt16(sampleData, highByte);
+                    high[pos] = (uint)(sampleData[highByte] << 8 | sampleData[highByte + 1]);
                     high[pos] <<= 8;
                     highByte += 2;
                     high[pos] |= sampleData[highByte];
@@ -728,9 +723,9 @@ internal class PdfFunction {
                 break;
             case 32:
                 RequireSampleBytes(lowByte, 4);
-                low[pos] = System.BitConverter.ToUInt32(sampleData, lowByte);
+                low[pos] = (uint)(sampleData[lowByte] << 24 | sampleData[lowByte + 1] << 16 | sampleData[lowByte + 2] << 8 | sampleData[lowByte + 3]);
                 lowByte += 4;
-                if (!(highByte + 3 < sampleData.Length)) high[pos] = 2u * low[pos]; else high[pos] = System.BitConverter.ToUInt32(sampleData, highByte);
+                if (!(highByte + 3 < sampleData.Length)) high[pos] = 2u * low[pos]; else high[pos] = (uint)(sampleData[highByte] << 24 | sampleData[highByte + 1] << 16 | sampleData[highByte + 2] << 8 | sampleData[highByte + 3]);
                 highByte += 4;
                 break;
             }
@@ -745,11 +740,11 @@ internal class PdfFunction {
             }
         }
         double[] result = new double[outputs];
-        double step = (domain[1] - domain[0]) / (encode[1] - encode[0]);
+        double step = 1d;
         double lowerPosition = (int)(position / step) * step;
         // Largest raw sample value, e.g. 8 bits gives 255 and 16 bits gives 65535. Results are
         // then mapped from [0, maxValue] onto Decode and clamped to Range.
-        int maxValue = (int)System.Math.Pow(2d, bitsPerSample) - 1;
+        double maxValue = System.Math.Pow(2d, bitsPerSample) - 1;
         for (int h = 0; h < outputs; h++) {
             result[h] = Interpolate(position, lowerPosition, lowerPosition + step, low[h], high[h]);
             result[h] = Interpolate(result[h], 0d, maxValue, decode[h * 2], decode[h * 2 + 1]);
@@ -813,10 +808,8 @@ internal class PdfFunction {
             case 1:
                 RequireSampleBytes(byteIndex, 1);
                 bur = sampleData[byteIndex];
-                if (bitIndex != 0) {
-                    bur >>= 8 - bitIndex;
-                    bitIndex++;
-                }
+                bur >>= 7 - bitIndex;
+                bitIndex++;
                 if (bitIndex == 8) {
                     byteIndex++;
                     bitIndex = 0;
@@ -828,12 +821,12 @@ internal class PdfFunction {
                 break;
             case 16:
                 RequireSampleBytes(byteIndex, 2);
-                samples[bor] = System.BitConverter.ToUInt16(sampleData, byteIndex);
+                samples[bor] = (uint)(sampleData[byteIndex] << 8 | sampleData[byteIndex + 1]);
                 byteIndex += 2;
                 break;
             case 24:
                 RequireSampleBytes(byteIndex, 3);
-                samples[bor] = System.BitConverter.ToUInt16(sampleData, byteIndex);
+                samples[bor] = (uint)(sampleData[byteIndex] << 8 | sampleData[byteIndex + 1]);
                 samples[bor] <<= 8;
                 byteIndex += 2;
                 samples[bor] |= sampleData[byteIndex];
@@ -841,7 +834,7 @@ internal class PdfFunction {
                 break;
             case 32:
                 RequireSampleBytes(byteIndex, 4);
-                samples[bor] = System.BitConverter.ToUInt32(sampleData, byteIndex);
+                samples[bor] = (uint)(sampleData[byteIndex] << 24 | sampleData[byteIndex + 1] << 16 | sampleData[byteIndex + 2] << 8 | sampleData[byteIndex + 3]);
                 byteIndex += 4;
                 break;
             case 8:
@@ -859,7 +852,7 @@ internal class PdfFunction {
             }
         }
         double[] result = new double[outputs];
-        int maxValue = (int)System.Math.Pow(2d, bitsPerSample) - 1;
+        double maxValue = System.Math.Pow(2d, bitsPerSample) - 1;
         for (int gip = 0; gip < outputs; gip++) {
             result[gip] = Interpolate(samples[gip], 0d, maxValue, decode[gip * 2], decode[gip * 2 + 1]);
             if (result[gip] < range[gip * 2]) result[gip] = range[gip * 2];
