@@ -38,9 +38,9 @@ internal class PdfShading
             if ((ExtendValues == null))
             {
                 ExtendValues = new bool[] {false, false};
-                if (((Functions != null) && (Functions.Count > 0) && (Functions[0].apdv["/Extend"] != null)))
+                if ((ShadingDictionary.aoyx["/Extend"] != null))
                 {
-                    string str = Functions[0].apdv["/Extend"];
+                    string str = ShadingDictionary.aoyx["/Extend"];
                     str = str.Substring(1, (str.Length - 2)).Trim().ToLower();
                     // Collapses runs of spaces so the second flag is found after the first single
                     // space.
@@ -211,10 +211,6 @@ internal class PdfShading
                 if ((StartPoint.X == EndPoint.X && StartPoint.Y == EndPoint.Y))
                     return null;
 
-                // Pushes the end point 30 units to the right, so the returned brush never has the
-                // exact start-to-end geometry of the shading axis.
-                EndPoint.X = EndPoint.X + 30;
-
                 LinearGradientBrush LGB = new LinearGradientBrush(StartPoint, EndPoint, startColor, endColor);
 
                 // The top edge of the shading band lies a quarter turn from the axis angle; the
@@ -297,7 +293,12 @@ internal class PdfShading
                 // radius; when the second circle is larger, the ratio of the radii becomes the
                 // focus scale. For example radii 10 and 40 give Scale 0.25.
                 if ((Coords[2] > Coords[5]))
+                {
                     MyPoint = new PointD[] { new PointD(Coords[0] - Coords[2], Coords[1] - Coords[2]), new PointD(Coords[0] + Coords[2], Coords[1] + Coords[2]) };
+                    Color swap = startColor;
+                    startColor = endColor;
+                    endColor = swap;
+                }
                 else
                 {
                     MyPoint = new PointD[] { new PointD(Coords[3] - Coords[5], Coords[4] - Coords[5]), new PointD(Coords[3] + Coords[5], Coords[4] + Coords[5]) };
