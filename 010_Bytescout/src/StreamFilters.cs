@@ -61,7 +61,7 @@ class StreamFilters
 
         for (int index = 0; index < f.Length; index++)
         {
-            if (g != null && index < g.Length) _decodeDictionary = g[index];
+            if (g != null) _decodeDictionary = index < g.Length ? g[index] : new PdfDictionary2("<<>>");
 
             string o = f[index].Trim();
 
@@ -553,7 +553,7 @@ class StreamFilters
             
             long ofsetReverse = BitConverter.ToInt32(PadToInt32(b1), 0);
             int number = BitConverter.ToInt32(PadToInt32(data), 0);
-            int atype = BitConverter.ToInt32(PadToInt32(type), 0);
+            int atype = _fieldSize[0] == 0 ? 1 : BitConverter.ToInt32(PadToInt32(type), 0);
 
             char c = 'n';
 
@@ -605,7 +605,7 @@ class StreamFilters
     {
         MemoryStream f = new MemoryStream(a);
         MemoryStream g = new MemoryStream(a.Length);
-        int bpp = c * e / 8;
+        int bpp = (c * e + 7) / 8;
         int h = (c * b * e + 7) / 8;
         byte[] i = new byte[h];
         byte[] n = new byte[h];
