@@ -12,6 +12,7 @@ internal partial class TextLayout : IDisposable
     {
         // Type4 or fxd On always yields an empty list rebuilt on every call. Otherwise the factory
         // result is kept in Annotations and reused by later calls.
+        bool reused = this.Annotations != null && !(this.Alignment == FieldType2.Type4 || this.Source.fxd == Toggle2.On);
         if (this.Alignment == FieldType2.Type4 || this.Source.fxd == Toggle2.On)
         {
             if (this.Annotations != null)
@@ -76,7 +77,7 @@ internal partial class TextLayout : IDisposable
             // Detaches hfu from the factory once extraction is done.
             factory.hfu = null;
         }
-        List<TextRun2> fieldRuns = this.CollectFieldAnnotations(this.fieldDictionaries);
+        List<TextRun2> fieldRuns = reused ? null : this.CollectFieldAnnotations(this.fieldDictionaries);
         if (fieldRuns != null)
         {
             this.Annotations.AddRange(fieldRuns);
