@@ -502,6 +502,10 @@ internal partial class TextLayout : IDisposable
 
         // Caching Result as InputRuns is what makes the next call with the same flags return
         // early.
+        this.cachedFirst = includeAll;
+        this.cachedSecond = sortWords;
+        this.cachedThird = splitWords;
+        this.cachedFourth = keepDuplicates;
         this.InputRuns = this.Result;
     }
 
@@ -854,6 +858,10 @@ internal partial class TextLayout : IDisposable
         }
         this.Result.AddRange(this.Images);
 
+        this.cachedFirst = includeAll;
+        this.cachedSecond = sortWords;
+        this.cachedThird = splitWords;
+        this.cachedFourth = keepDuplicates;
         this.InputRuns = this.Result;
     }
 
@@ -927,8 +935,8 @@ internal partial class TextLayout : IDisposable
                                 string word = run.apev.Substring(wordStart, len - spaces);
                                 word = word.Trim();
                                 // A short word that matches the start pattern is not split off;
-                                // continue skips the position update for this character.
-                                if (MatchesStartPattern(word) && !KeepShortWords) continue;
+                                // its characters stay with the next word.
+                                if (MatchesStartPattern(word) && !KeepShortWords) goto countSpace;
                                 TextRun2 part = run.hrr();
                                 part.hrj(wordStart, len - spaces);
                                 part.apfp = start.hkb();
@@ -947,6 +955,7 @@ internal partial class TextLayout : IDisposable
                             wordStart = i + 1; // skip space
                         }
                     }
+                    countSpace:
                     spaces += 1;
                     hasStrikethrough += run.hqm[i];
                 }
@@ -986,7 +995,7 @@ internal partial class TextLayout : IDisposable
 
                 if (Mirrored)
                 {
-                    if (i < run.hqo.Count)
+                    if (run.hqo != null && i < run.hqo.Count)
                     {
                         pos = pos.hkd(Math.Abs(run.hqm[i] - run.hqo[i]));
                     }
