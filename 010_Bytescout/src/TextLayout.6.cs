@@ -245,6 +245,10 @@ internal partial class TextLayout : System.IDisposable
 							rect1.Y = 0;
 							rect1.Height += rect.Y;
 						}
+						if (rect1.Right > bkg.Width)
+							rect1.Width = bkg.Width - rect1.X;
+						if (rect1.Bottom > bkg.Height)
+							rect1.Height = bkg.Height - rect1.Y;
 						Bitmap mat = bkg.Clone(rect1, bkg.PixelFormat);
 						Bitmap i_mat = new Bitmap(mat.Width, mat.Height);
 
