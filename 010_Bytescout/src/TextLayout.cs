@@ -70,7 +70,8 @@ internal partial class TextLayout : IDisposable
                     text.Append(" ");
                     text.Append(Source.gas(field["/T"]));
                 }
-                text.Append("]");
+                if (AllowForms || AllowCharts || AllowMarks)
+                    text.Append("]");
                 if (AllowForms && field["/V"] != null)
                 {
                     text.Append(" ");
