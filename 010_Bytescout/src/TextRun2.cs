@@ -1246,9 +1246,9 @@ internal class TextRun2 : System.IComparable
     {
         if (totalLengthCache > -0.01f)
             return totalLengthCache;
-        Matrix3 m = Transform;
+        Matrix3 m = Transform.hkb();
         foreach (double w in CharWidths)
-            m.hkd(w);
+            m = m.hkd(w);
         totalLengthCache = m.apeg - Transform.apeg;
         return totalLengthCache;
     }
@@ -1312,7 +1312,7 @@ internal class TextRun2 : System.IComparable
 
         if (!ret && IsVertical && r.IsVertical)
         {
-            ret = PdfValueParser.gti(y1, y2, oldY1, oldX2, true) >= MatchThreshold;
+            ret = PdfValueParser.gti(y1, y2, oldY1, oldY2, true) >= MatchThreshold;
             if (!ret)
                 ret = PdfValueParser.gti(x1, y2, oldY1, oldY2, true) >= MatchThreshold;
         }
