@@ -68,6 +68,9 @@ internal class TgaReader
 		uint _bcolor = ( _color << _layout.BlueShift ) | ( _color >> ( 32 - _layout.BlueShift ) );
 		uint _acolor = ( _color << _layout.AlphaShift ) | ( _color >> ( 32 - _layout.AlphaShift ) );
 		uint _mixColor = _rcolor & _layout.RedMask | _gcolor & _layout.GreenMask | _bcolor & _layout.BlueMask | _acolor & _layout.AlphaMask | _layout.OpaqueValue;
+		// A single alpha bit means fully opaque.
+		if ( _layout.AlphaMask == 0x80000000 && ( _mixColor & 0x80000000 ) != 0 )
+			_mixColor |= 0xFF000000;
 
 		return _mixColor;
 	}
@@ -197,7 +200,7 @@ internal class TgaReader
 
 
 	/// <summary>
-	/// Renders 16 bits per pixel files with 4 bits per channel and alpha.
+	/// Renders 16 bits per pixel files with 5 bits per channel and 1 bit of alpha.
 	/// </summary>
 	/// <param name="_bitmapData">Bitmap to manipulate.</param>
 	/// <param name="_tga">TGA header.</param>
@@ -207,16 +210,16 @@ internal class TgaReader
 		PixelLayout _layout = new PixelLayout();
 		// Setup some masks and shifts.
 		// Red
-		_layout.RedMask = 0x00F00000;
-		_layout.RedShift = 12;
+		_layout.RedMask = 0x00F80000;
+		_layout.RedShift = 9;
 		// Green
-		_layout.GreenMask = 0x0000F000;
-		_layout.GreenShift = 8;
+		_layout.GreenMask = 0x0000F800;
+		_layout.GreenShift = 6;
 		// Blue
-		_layout.BlueMask = 0x000000F0;
-		_layout.BlueShift = 4;
+		_layout.BlueMask = 0x000000F8;
+		_layout.BlueShift = 3;
 		// Alpha
-		_layout.AlphaMask = 0xF0000000;
+		_layout.AlphaMask = 0x80000000;
 		_layout.AlphaShift = 16;
 		_layout.OpaqueValue = 0x00000000;
 
@@ -232,7 +235,7 @@ internal class TgaReader
 	}
 
 	/// <summary>
-	/// Renders 16 bits per pixel files with 5, 6 and 5 bits per channel and no alpha.
+	/// Renders 16 bits per pixel files with 5 bits per channel and no alpha.
 	/// </summary>
 	/// <param name="_bitmapData">Bitmap to manipulate.</param>
 	/// <param name="_tga">TGA header.</param>
@@ -243,10 +246,10 @@ internal class TgaReader
 		// Setup some masks and shifts.
 		// Red
 		_layout.RedMask = 0x00F80000;
-		_layout.RedShift = 8;
+		_layout.RedShift = 9;
 		// Green
-		_layout.GreenMask = 0x0000FC00;
-		_layout.GreenShift = 5;
+		_layout.GreenMask = 0x0000F800;
+		_layout.GreenShift = 6;
 		// Blue
 		_layout.BlueMask = 0x000000F8;
 		_layout.BlueShift = 3;
@@ -277,18 +280,18 @@ internal class TgaReader
 		PixelLayout _layout = new PixelLayout();
 		// Setup some masks and shifts.
 		// Red
-		_layout.RedMask = 0x00F80000;
-		_layout.RedShift = 8;
+		_layout.RedMask = 0x00ff0000;
+		_layout.RedShift = 0;
 		// Green
-		_layout.GreenMask = 0x0000FC00;
-		_layout.GreenShift = 5;
+		_layout.GreenMask = 0x0000ff00;
+		_layout.GreenShift = 0;
 		// Blue
-		_layout.BlueMask = 0x000000F8;
-		_layout.BlueShift = 3;
+		_layout.BlueMask = 0x000000ff;
+		_layout.BlueShift = 0;
 		// Alpha
-		_layout.AlphaMask = 0xFF000000;
-		_layout.AlphaShift = 8;
-		_layout.OpaqueValue = 0x00000000;
+		_layout.AlphaMask = 0x00000000;
+		_layout.AlphaShift = 0;
+		_layout.OpaqueValue = 0xff000000;
 
 		bool topDown = _tga.ImageSpec.IsTopDown;
 		if ( _tga.IsRunLength ) 
@@ -419,7 +422,7 @@ internal class TgaReader
 			{
 				// Enable alpha.
 				_outputImage = new Bitmap(_tga.ImageSpec.Width, _tga.ImageSpec.Height, PixelFormat.Format32bppArgb);
-				_bitmapData = _outputImage.LockBits(new Rectangle(0, 0, _outputImage.Width, _outputImage.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppPArgb);
+				_bitmapData = _outputImage.LockBits(new Rectangle(0, 0, _outputImage.Width, _outputImage.Height), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
 			}
 			else
 			{
@@ -698,6 +701,9 @@ internal class TgaReader
 			ImageSpec = default(ImageSpec);
 			ColorMap.Read(_binReader);
 			ImageSpec.Read(_binReader);
+			_binReader.ReadBytes(IdLength);
+			if (ColorMapType != 0)
+				_binReader.ReadBytes(ColorMap.Length * ((ColorMap.EntrySize + 7) / 8));
 		}
 
 		public bool IsRunLength
