@@ -275,6 +275,8 @@ class Bitmap2
             GreenData = null;
             BlueData = null;
         }
+        if ((flags & ChannelFlags.Single) != 0 && RedData == null)
+            RedData = new byte[size];
 
         // An added alpha channel starts at 255, unlike the constructor's 0.
         if ((added & ChannelFlags.Alpha) != 0)
