@@ -290,10 +290,12 @@ namespace Bytescout.Spreadsheet
 		{
 			int rowOffset = row - firstRow;
 			int colOffset = col - firstColumn;
-			for (int i = 0; i <= lastRow - firstRow; i++)
+			for (int ri = 0; ri <= lastRow - firstRow; ri++)
 			{
-				for (int j = 0; j <= lastColumn - firstColumn;  j++)
+				int i = rowOffset > 0 ? lastRow - firstRow - ri : ri;
+				for (int cj = 0; cj <= lastColumn - firstColumn;  cj++)
 				{
+					int j = colOffset > 0 ? lastColumn - firstColumn - cj : cj;
 					Bytescout.Spreadsheet.Row r = document.Rows[row + i];
 					int currCol = col + j;
 					Cell currFormat = this.document[firstRow + i, firstColumn + j].CloneForSheet(document);
@@ -347,10 +349,10 @@ namespace Bytescout.Spreadsheet
 				{
 					Range currRange = this.Areas[i];
 					if (currRange.lastRow < document.NotEmptyRowMin || currRange.firstRow > document.NotEmptyRowMax)
-						return false;
+						continue;
 
 					if (currRange.lastColumn < document.NotEmptyColumnMin || currRange.firstColumn > document.NotEmptyColumnMax)
-						return false;
+						continue;
 
 					for(int j = currRange.firstRow; j <= currRange.lastRow; j++)
 					{
@@ -1353,7 +1355,7 @@ namespace Bytescout.Spreadsheet
 								rangesStack.Push(IntersectRanges((CellRangeList)rangesStack.Pop(), (CellRangeList)rangesStack.Pop()));
 								break;
 							}
-							if (currentOperator == '(' || currentOperator == ',')
+							if (currentOperator == '(' || (currentOperator == ',' && range[i - 1] != ','))
 								operatorsStack.Push(' ');
 							break;
 						}
