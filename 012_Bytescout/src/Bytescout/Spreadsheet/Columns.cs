@@ -215,9 +215,10 @@ namespace Bytescout.Spreadsheet
             CheckColumnDeleting();
             ushort oldProtectedMode = xlsWs.protectionFlag;
             xlsWs.protectionFlag = 0;
-            // iCount is Last-First, one less than the number of removed columns. The merged-cell
-            // code below uses Last-First+1, and this value is used for the index shifts.
-            int iCount = Last - First;
+            // iCount is Last-First+1, the number of removed columns. The merged-cell code below
+            // uses the same amount, and this value is used for the column index shifts; Row.DeleteCell
+            // already shifts the cells.
+            int iCount = Last - First + 1;
 
             for (int i = 0; i < xlsWs.Rows.rowStore.Count; i++)
             {
@@ -269,6 +270,7 @@ namespace Bytescout.Spreadsheet
                         BaseClasses.CellRangeAddress rg = xlsWs.mergeRegions[i];
                         if (Last < rg.LastColumn)
                         {
+                            rg.FirstColumn = First;
                             rg.LastColumn -= Last - First + 1;
                             xlsWs.mergeRegions[i] = rg;
                         }
@@ -281,17 +283,14 @@ namespace Bytescout.Spreadsheet
                 }
             }
 
+            for (int i = Math.Min(Last, columnList.Count - 1); i >= First; i--)
+            {
+                columnList.RemoveAt(i);
+            }
+
             for (int i = First; i < columnList.Count; i++)
             {
                 columnList[i].Index -= iCount;
-            }
-
-            for (int i = 0; i < xlsWs.Rows.rowStore.Count; i++)
-            {
-                for (int j = First; j < xlsWs.Rows[i].cells.Count; j++)
-                {
-                    xlsWs.Rows[i].cells[j].ColumnIndex -= iCount;
-                }
             }
 
             xlsWs.usedRangeStale = true;
@@ -309,9 +308,10 @@ namespace Bytescout.Spreadsheet
             // The offset is applied to the reference tokens of the copied formulas. For example,
             // copying from column 2 to column 7 shifts the references by 5.
             int iDifference = Dest - First;
-            int iCount = 0;
+            int iStep = Dest > First ? -1 : 1;
+            int iCount = Dest > First ? Last - First : 0;
 
-            while (iCount <= Last - First)
+            while (iCount >= 0 && iCount <= Last - First)
             {
                 int savingIndex = Dest + iCount;
                 Column savingColumn = this[First + iCount].CloneForWorksheet(xlsWs);
@@ -339,7 +339,7 @@ namespace Bytescout.Spreadsheet
                         }
                     }
                 }
-                iCount++;
+                iCount += iStep;
             }
 
             xlsWs.usedRangeStale = true;
