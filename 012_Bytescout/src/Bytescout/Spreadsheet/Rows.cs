@@ -110,9 +110,12 @@ namespace Bytescout.Spreadsheet
 			CheckProtectionForInsert();			
 			
 			
+			if( Index > rowStore.Count )
+				AppendRows( Index - rowStore.Count );
+
 			for(int i = 0 ; i < RowCount ; ++ i)
 			{
-				rowStore.Insert( Index , new Row( parent , Index ) );
+				rowStore.Insert( Index , new Row( parent , Index + RowCount - 1 - i ) );
 			}
 
 			for(int i = 0 ; i < parent.mergeRegions.Count ; i ++)
@@ -194,6 +197,7 @@ namespace Bytescout.Spreadsheet
 					}
 					else if( Last < range.LastRow )
 					{
+						range.FirstRow = First;
 						range.LastRow -= deleted;
 						parent.mergeRegions[ i ] = range;
 					}
@@ -241,7 +245,7 @@ namespace Bytescout.Spreadsheet
 			{
 				int diff = Dest - First;
 				
-				for(int R = 0 ; R <= Last - First; ++ R)
+				for(int R = ( Dest > First ? Last - First : 0 ) ; R >= 0 && R <= Last - First; R += ( Dest > First ? -1 : 1 ))
 				{
 											
 					SetRow( Dest + R , rowStore[ First + R ].CloneForSheet(parent) );
