@@ -198,11 +198,11 @@ internal class CellBlockRecord : FlaggedRecord
 					}
 					else
 					{
-						// This branch reads the length and text at fixed record offsets rather
-						// than at pos.
-						ushortLen = this.ReadByte( 2 );
-						val = Encoding.Default.GetString( Data, Offset + 3, (int)ushortLen );
-						pos += (ushort)(ushortLen + 1);
+						// This branch reads the length byte and the text that follows it at
+						// pos.
+						ushortLen = Data[ pos + 1 ];
+						val = Encoding.Default.GetString( Data, pos + 2, (int)ushortLen );
+						pos += (ushort)(ushortLen + 2);
 					}
 					break;
 
