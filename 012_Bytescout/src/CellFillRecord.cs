@@ -19,9 +19,9 @@ using FillPattern = Bytescout.Spreadsheet.Constants.PatternStyle;
 /// <tr style="valign: top;"><td bgcolor="#CCC">0</td><td>ForeColor</td><td>4</td><td>Foreground color.</td></tr>
 /// <tr style="valign: top;"><td bgcolor="#CCC">4</td><td>BackColor</td><td>4</td><td>Background color.</td></tr>
 /// <tr style="valign: top;"><td bgcolor="#CCC">8</td><td>PatternStyle</td><td>2</td><td>Fill pattern.</td></tr>
-/// <tr style="valign: top;"><td bgcolor="#CCC">10</td><td>ForeColorIndex</td><td>2</td><td>Index to foreground color.</td></tr>
-/// <tr style="valign: top;"><td bgcolor="#CCC">12</td><td>BackColorIndex</td><td>2</td><td>Index to background color.</td></tr>
-/// <tr style="valign: top;"><td bgcolor="#CCC">14</td><td>ReservedFlags</td><td>2</td><td>Index to chart background</td></tr>
+/// <tr style="valign: top;"><td bgcolor="#CCC">10</td><td>ReservedFlags</td><td>2</td><td>Index to chart background</td></tr>
+/// <tr style="valign: top;"><td bgcolor="#CCC">12</td><td>ForeColorIndex</td><td>2</td><td>Index to foreground color.</td></tr>
+/// <tr style="valign: top;"><td bgcolor="#CCC">14</td><td>BackColorIndex</td><td>2</td><td>Index to background color.</td></tr>
 /// </tbody>
 /// </table>
 /// </remarks>
@@ -52,13 +52,13 @@ internal class CellFillRecord : BiffRecord2
     public ushort PatternStyle { get { return ReadUInt16(8); } }
 
     /// <summary> Возвращает индекс до цвета переднего плана для типа заливок 0x0001 и 0x0002. </summary> 
-    public ushort ForeColorIndex { get { return ReadUInt16(10); } }
+    public ushort ForeColorIndex { get { return ReadUInt16(12); } }
 
     /// <summary> Возвращает индекс до цвета заднего плана для типа заливок 0x0001 и 0x0002. </summary> 
-    public ushort BackColorIndex { get { return ReadUInt16(12); } }
+    public ushort BackColorIndex { get { return ReadUInt16(14); } }
 
     /// <summary> Возвращает индекс до цвета заднего плана графика. </summary> 
-    public ushort ReservedFlags { get { return ReadUInt16(14); } }
+    public ushort ReservedFlags { get { return ReadUInt16(10); } }
 
     #endregion
 
