@@ -636,10 +636,12 @@ internal class ChartBiffWriter : RecordWriter
 				break;
 		}
 
-		// Pie-of-pie and bar-of-pie can reach this line as well as the identical lines in the
-		// switch above, so their identifier and border may be written twice.
-		if (charttype == ChartType.BarOfPie ||
-			charttype == ChartType.PieOfPie) 
+		// Pie-of-pie and bar-of-pie series reach this line only when the switch above has not
+		// already written their identifier and border.
+		if ((charttype == ChartType.BarOfPie ||
+			charttype == ChartType.PieOfPie) &&
+			chart.ChartType != ChartType.BarOfPie &&
+			chart.ChartType != ChartType.PieOfPie) 
 		{
 			Append(IdentifierRecord.BuildIdentifierRecord(2));
 			Append(BorderRecord.BuildBorderBytes(null));
@@ -753,12 +755,14 @@ internal class ChartBiffWriter : RecordWriter
 	internal void WriteSeriesData(Chart chart)
 	{
 		int count = chart.SeriesCollection.Count;
-		// maxrow counts only the row span of each values range. Column spans do not raise it.
+		// maxrow counts the longer side (row or column span) of each values range.
 		uint maxrow = 0;//Number of points
 		for (int j = 0; j < chart.SeriesCollection.Count; j++)
 		{
-			if (chart.SeriesCollection[j].Values.BottomRowIndex - chart.SeriesCollection[j].Values.TopRowIndex + 1 > maxrow)
-				maxrow =  (uint) (chart.SeriesCollection[j].Values.BottomRowIndex - chart.SeriesCollection[j].Values.TopRowIndex + 1);
+			Range values = chart.SeriesCollection[j].Values;
+			uint points = (uint) Math.Max(values.BottomRowIndex - values.TopRowIndex + 1, values.RightColumnIndex - values.LeftColumnIndex + 1);
+			if (points > maxrow)
+				maxrow = points;
 		}
 		Append( VersionedRecord.BuildVersionedRecord(0, maxrow, 0, (ushort)count));
 		Append( SharedStringRecord2.BuildRecord(2));
@@ -766,8 +770,16 @@ internal class ChartBiffWriter : RecordWriter
 
 		for (int i1 = 0; i1 <= chart.SeriesCollection.Count - 1; i1++)
 		{
-			// Cached values come from each series' left column, one per row. Rows 5..9 are stored
-			// at point indexes 0..4 under the series index i1.
+			// Cached values come from each series' left column, one per row, or from its top row
+			// when the column span is longer. Rows 5..9 are stored at point indexes 0..4 under the
+			// series index i1.
+			Range values = chart.SeriesCollection[i1].Values;
+			if (values.RightColumnIndex - values.LeftColumnIndex > values.BottomRowIndex - values.TopRowIndex)
+			{
+				for (int j = values.LeftColumnIndex; j <= values.RightColumnIndex; j++)
+					Append( NumberRecord.CreateRecord((ushort)(j - values.LeftColumnIndex), (ushort)i1, chart.OwnerWorksheet[values.TopRowIndex, j].ValueAsDouble));
+			}
+			else
 			for (int j = chart.SeriesCollection[i1].Values.TopRowIndex; j <= chart.SeriesCollection[i1].Values.BottomRowIndex; j++)
 			{
 				Append( NumberRecord.CreateRecord((ushort)(j - chart.SeriesCollection[i1].Values.TopRowIndex), (ushort)i1, chart.OwnerWorksheet[j ,chart.SeriesCollection[i1].Values.LeftColumnIndex].ValueAsDouble));
