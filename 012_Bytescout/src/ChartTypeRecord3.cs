@@ -4,8 +4,8 @@ internal class ChartTypeRecord3 : BiffRecord2
 	internal ChartTypeRecord3( byte[] buffer, uint offset ) : base( buffer, offset ) {}
 
 	public bool IsStacked { get { return ( this.ReadUInt16( 0 ) & 0x0001 ) == 0x0001; } }
-	public bool HasMarkers { get { return ( this.ReadUInt16( 0 ) & 0x0002 ) == 0x0002; } }
-	public bool IsPercentStacked { get { return ( this.ReadUInt16( 0 ) & 0x0004 ) == 0x0004; } }
+	public bool HasMarkers { get { return ( this.ReadUInt16( 0 ) & 0x0004 ) == 0x0004; } }
+	public bool IsPercentStacked { get { return ( this.ReadUInt16( 0 ) & 0x0002 ) == 0x0002; } }
 
 
 	public static byte[] BuildChartTypeBytes( Bytescout.Spreadsheet.Charts.ChartType chartType )
