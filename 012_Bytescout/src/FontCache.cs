@@ -21,9 +21,10 @@ internal class FontCache : FontListBase
 		{
 			if (fonts.Count > 0)
 			{
-				// Replaces slot 0 without updating fontIndexes, so the old font still maps to
-				// index 0.
+				// Replaces slot 0 and remaps fontIndexes so the new font maps to index 0.
+				fontIndexes.Remove((SpreadsheetFont)fonts[0]);
 				fonts[0] = value;
+				fontIndexes[value] = 0;
 			}
 			else
 			{
@@ -52,6 +53,11 @@ internal class FontCache : FontListBase
 		{
 			RemoveUnusedFonts();
 			addedSinceCleanup = 0;
+			if (!fontIndexes.ContainsKey(font))
+			{
+				fontIndexes.Add(font, fonts.Count);
+				fonts.Add(font);
+			}
 		}
 		return font;
 	}
