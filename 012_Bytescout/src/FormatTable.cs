@@ -54,6 +54,12 @@ internal class FormatTable
 		{
             Compact();
             addCount = 0;
+
+            if (!lookup.ContainsKey(b))
+            {
+                lookup.Add(b, formats.Count);
+                formats.Add(b);
+            }
         }
 
 		return b;
