@@ -541,7 +541,7 @@ internal partial class FormulaFunctions {
         else if(b is Area3DPtg)
         {
             Area3DPtg i = (Area3DPtg)b;
-            if(i.FirstRow != i.LastRow && i.FirstColumn != i.LastRow)
+            if(i.FirstRow != i.LastRow || i.FirstColumn != i.LastColumn)
                 return Constants.FORMULAERROR.VALUE;
 
             // Only the first cell of the area is read.
