@@ -66,8 +66,9 @@ internal class RangeUnion : FormulaOperator
 			result.fgd = source.fgd;
 
 			// The bounds taken from c are overwritten with the empty marker just below, and the
-			// overlap test then runs against those values rather than against c's bounds.
+			// overlap test reads c's bounds directly.
 			source = (SheetArea) b;
+			SheetArea bounds = (SheetArea) c;
 			((ColumnSpan) result).ffj = 1;
 			result.ffk = 0;
 			result.FirstRow = 1;
@@ -87,16 +88,16 @@ internal class RangeUnion : FormulaOperator
 				}
 
 				if (shared.fjh > 0
-					&& ((ColumnSpan) result).ffj <= ((ColumnSpan) source).ffk
-					&& ((ColumnSpan) result).ffk >= ((ColumnSpan) source).ffj
-					&& result.FirstRow <= source.LastRow
-					&& result.LastRow >= source.FirstRow)
+					&& ((ColumnSpan) bounds).ffj <= ((ColumnSpan) source).ffk
+					&& ((ColumnSpan) bounds).ffk >= ((ColumnSpan) source).ffj
+					&& bounds.FirstRow <= source.LastRow
+					&& bounds.LastRow >= source.FirstRow)
 				{
 					result.fgd = shared.gur();
-					((ColumnSpan) result).ffj = ((ColumnSpan) result).ffj > ((ColumnSpan) source).ffj ? ((ColumnSpan) result).ffj : ((ColumnSpan) source).ffj;
-					result.ffk = ((ColumnSpan) result).ffk < ((ColumnSpan) source).ffk ? ((ColumnSpan) result).ffk : ((ColumnSpan) source).ffk;
-					result.FirstRow = result.FirstRow > source.FirstRow ? result.FirstRow : source.FirstRow;
-					result.LastRow = result.LastRow < source.LastRow ? result.LastRow : source.LastRow;
+					((ColumnSpan) result).ffj = ((ColumnSpan) bounds).ffj > ((ColumnSpan) source).ffj ? ((ColumnSpan) bounds).ffj : ((ColumnSpan) source).ffj;
+					result.ffk = ((ColumnSpan) bounds).ffk < ((ColumnSpan) source).ffk ? ((ColumnSpan) bounds).ffk : ((ColumnSpan) source).ffk;
+					result.FirstRow = bounds.FirstRow > source.FirstRow ? bounds.FirstRow : source.FirstRow;
+					result.LastRow = bounds.LastRow < source.LastRow ? bounds.LastRow : source.LastRow;
 				}
 			}
 
@@ -180,7 +181,7 @@ internal class RangeUnion : FormulaOperator
 		// instead of the one-cell area.
 		if ((b is SingleCell || c is SingleCell) && ((ColumnSpan) area).ffj != 1 && ((ColumnSpan) area).ffk != 0)
 		{
-			return b;
+			return b is SingleCell ? b : c;
 		}
 
 		return area;
