@@ -14,7 +14,7 @@ internal class VersionedRecord : FlaggedRecord
 
 	/// <summary>
 	/// Layout depends on the flag: 16-bit fields at 0, 2, 4, 6 when clear, wider fields at 0, 4, 8,
-	/// 16 when set.
+	/// 10 when set.
 	/// </summary>
 	public uint Position
 	{
@@ -56,14 +56,14 @@ internal class VersionedRecord : FlaggedRecord
 			if ( !IsEnabled )
 				return this.ReadUInt16(6);
 			else
-				return this.ReadUInt16(16);
+				return this.ReadUInt16(10);
 		}
 	}
 
 	public static byte[] BuildVersionedRecord(uint val1, uint val2, ushort val3, ushort val4)
 	{
-		// Builder writes the wide 32-bit form, 14 bytes; the final 2 bytes stay zero, which is
-		// where the wide reader's Flags at 16 would fall outside.
+		// Builder writes the wide 32-bit form, 14 bytes; the final 2 bytes stay zero, after
+		// the wide reader's Flags at 10.
 		int recordContentSize = 4 + 4 + 2 + 2 + 2;
 		byte[] bytes = new byte[recordContentSize + 4];
 		BitConverter.GetBytes((ushort)512).CopyTo(bytes, 0);
