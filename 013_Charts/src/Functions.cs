@@ -172,6 +172,8 @@ internal class GreaterOrEqualOperator : FormulaToken
 
 		CellVariable rightcell = rightValue as CellVariable;
 		object r = rightcell != null ? rightcell.GetValue() : rightValue;
+		if (i is string && r is string)
+			return string.Compare((string)r, (string)i, true) >= 0;
 		return (double)System.Convert.ToDouble(r) >= (double)System.Convert.ToDouble(i);
 	}
 
@@ -470,7 +472,7 @@ internal class IntersectionOperator : FormulaToken
 		}
 
 		if ((leftValue is CellRef || rightValue is CellRef) && area.FirstColumn != 1 && area.LastColumn != 0)
-			return leftValue;
+			return leftValue is CellRef ? leftValue : rightValue;
 
 		return area;
     }
