@@ -97,7 +97,7 @@ internal static unsafe partial class BitmapFilters
 
 
         BitmapData bitmapData = monoBitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
-        int scan0 = bitmapData.Scan0.ToInt32();
+        long scan0 = bitmapData.Scan0.ToInt64();
 
         for (int j = 0; j < bitmap.Height; j++)
         {
@@ -246,7 +246,7 @@ internal static unsafe partial class BitmapFilters
                 // The weights 117 + 601 + 306 add up to 1024, so >> 10 divides by 1024 and white
                 // stays at 255: 255 * 1024 >> 10 = 255. The three i++ reads run left to right over
                 // R, G, B.
-                res = (clrRGB[i++] & 0xff) * 117 + (clrRGB[i++] & 0xff) * 601 + (clrRGB[i++] & 0xff) * 306;
+                res = (clrRGB[i++] & 0xff) * 306 + (clrRGB[i++] & 0xff) * 601 + (clrRGB[i++] & 0xff) * 117;
                 res >>= 10;
 
                 clrByteData[cnt++] = (byte)res;
@@ -260,7 +260,7 @@ internal static unsafe partial class BitmapFilters
 
             // set the bitmap Raw Data
             BitmapData bitmapData = grayBitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
-            int scan0 = bitmapData.Scan0.ToInt32();
+            long scan0 = bitmapData.Scan0.ToInt64();
 
             for (int j = 0; j < bitmap.Height; ++j)
             {
@@ -318,7 +318,7 @@ internal static unsafe partial class BitmapFilters
             {
                 // These are the same weights and the same shift as the in-memory path, so both
                 // paths give the same gray values.
-                int resF = ((fsFirst.ReadByte() & 0xff) * 117 + (fsFirst.ReadByte() & 0xff) * 601 + (fsFirst.ReadByte() & 0xff) * 306) >> 10;
+                int resF = ((fsFirst.ReadByte() & 0xff) * 306 + (fsFirst.ReadByte() & 0xff) * 601 + (fsFirst.ReadByte() & 0xff) * 117) >> 10;
                 fsFirstInt.WriteByte((byte)resF);
             }
 
@@ -339,7 +339,7 @@ internal static unsafe partial class BitmapFilters
 
             // set the bitmap Raw Data
             BitmapData bitmapData = grayBitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
-            int scan0 = bitmapData.Scan0.ToInt32();
+            long scan0 = bitmapData.Scan0.ToInt64();
 
             // One row buffer is reused. The temp file holds exactly Width bytes per row, with no
             // stride padding.
@@ -587,6 +587,7 @@ internal static unsafe partial class BitmapFilters
         // unlock both bitmaps
         bitmap.UnlockBits(bmData);
         workingBitmap.UnlockBits(srcData);
+        workingBitmap.Dispose();
 
         return true;
     }
