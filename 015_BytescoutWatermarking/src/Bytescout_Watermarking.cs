@@ -338,6 +338,11 @@ namespace Bytescout.Watermarking
                 // ArgumentException: File does not have a valid image format, or GDI+ does not support pixel format of the file. -OR- Image stream is null.
                 throw new WatermarkingException("Invalid image file.", ex);
             }
+            catch (OutOfMemoryException ex)
+            {
+                // OutOfMemoryException: File does not have a valid image format, or GDI+ does not support pixel format of the file.
+                throw new WatermarkingException("Invalid image file.", ex);
+            }
         }
 
         internal void LoadFromCopy()
@@ -397,6 +402,7 @@ namespace Bytescout.Watermarking
             GIFLoopCount = 0;
             GIFTransparentColor = Color.Empty;
             OriginalExtension = null;
+            _frameCount = -1;
         }
 
         public int GetIndex()
