@@ -652,9 +652,9 @@ namespace Bytescout.Watermarking
 				PropertyItem prop = _inputFile.GetPropertyItem(0x9003);
 				if (prop != null)
 				{
-					// gotValue is set before parsing. A tag that exists but fails with an
-					// ArgumentException, such as a month of 13, therefore gives an empty result
-					// instead of the file time.
+					// gotValue is set before parsing. A tag that exists but cannot be parsed, such
+					// as a month of 13 or a blank date, therefore gives an empty result instead of
+					// the file time.
 					gotValue = true;
 					string strDate = Encoding.ASCII.GetString(prop.Value).Trim(new char[] { '\0' });
 					// The limit of 6 keeps any text after the seconds inside the last part instead
@@ -669,7 +669,7 @@ namespace Bytescout.Watermarking
 					date = fileDate.ToShortTimeString();
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 
@@ -719,7 +719,7 @@ namespace Bytescout.Watermarking
 					date = fileDate.ToShortDateString();
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 
@@ -767,7 +767,7 @@ namespace Bytescout.Watermarking
 					date = fileDate.ToLongDateString();
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 
@@ -854,7 +854,7 @@ namespace Bytescout.Watermarking
 					month = Int32.Parse(parts[1]).ToString();
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -895,7 +895,7 @@ namespace Bytescout.Watermarking
 					month = parts[1];
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -936,7 +936,7 @@ namespace Bytescout.Watermarking
 					day = Int32.Parse(parts[2]).ToString();
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -977,7 +977,7 @@ namespace Bytescout.Watermarking
 					day = parts[2];
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1018,7 +1018,7 @@ namespace Bytescout.Watermarking
 					mon = CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(Int32.Parse(parts[1]));
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1059,7 +1059,7 @@ namespace Bytescout.Watermarking
 					mon = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(Int32.Parse(parts[1]));
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1106,7 +1106,7 @@ namespace Bytescout.Watermarking
 					day = CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(fileDate.DayOfWeek);
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 
@@ -1155,7 +1155,7 @@ namespace Bytescout.Watermarking
 					hour = fileDate.ToString("%h");
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1197,7 +1197,7 @@ namespace Bytescout.Watermarking
 					hour = parts[3];
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1238,7 +1238,7 @@ namespace Bytescout.Watermarking
 					minute = parts[4];
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1279,7 +1279,7 @@ namespace Bytescout.Watermarking
 					second = parts[5];
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 			}
@@ -1326,7 +1326,7 @@ namespace Bytescout.Watermarking
 					ampm = fileDate.Hour >= 12 ? "PM" : "AM";
 				}
 			}
-			catch (ArgumentException)
+			catch (System.Exception)
 			{
 				// do nothing
 
@@ -2001,7 +2001,7 @@ namespace Bytescout.Watermarking
 					Rational val = new Rational(num, den);
 					// The bias is formatted in the current culture, so its decimal separator may
 					// be a comma.
-					bias = val.ToDouble().ToString();
+					bias = ((double)unchecked((int)num) / unchecked((int)den)).ToString();
 				}
 			}
 			catch (ArgumentException)
@@ -2273,7 +2273,8 @@ namespace Bytescout.Watermarking
 			{
 				PropertyItem prop = _inputFile.GetPropertyItem(0x9286);
 				if (prop != null)
-					usercomment = Encoding.ASCII.GetString(prop.Value).Trim(new char[] { '\0' });
+					// The first 8 bytes name the character code, so the comment text follows them.
+					usercomment = prop.Value.Length > 8 ? Encoding.ASCII.GetString(prop.Value, 8, prop.Value.Length - 8).Trim(new char[] { '\0' }) : "";
 			}
 			catch (ArgumentException)
 			{
@@ -2334,11 +2335,11 @@ namespace Bytescout.Watermarking
 					Array.Copy(prop.Value, 20, ss2, 0, 4);
 
 					// The value holds three 8-byte rationals, each a numerator followed by a
-					// denominator, for degrees, minutes and seconds. Degrees and minutes use their
-					// numerators alone. Seconds are divided by their denominator. For example,
+					// denominator, for degrees, minutes and seconds. Degrees use their numerator
+					// alone. Minutes and seconds are divided by their denominators. For example,
 					// 51/1, 30/1 and 2615/100 with direction "N" give 51°30'26.15"N.
 					double hh = ConvertToInt32U(h1);
-					double mm = ConvertToInt32U(s1);
+					double mm = (double)ConvertToInt32U(s1) / ConvertToInt32U(ss1);
 					double ss = ConvertToInt32U(s2);
 					double ssss = ConvertToInt32U(ss2);
 
@@ -2392,7 +2393,7 @@ namespace Bytescout.Watermarking
 					Array.Copy(prop.Value, 20, ss2, 0, 4);
 
 					double hh = ConvertToInt32U(h1);
-					double mm = ConvertToInt32U(s1);
+					double mm = (double)ConvertToInt32U(s1) / ConvertToInt32U(ss1);
 					double ss = ConvertToInt32U(s2);
 					double ssss = ConvertToInt32U(ss2);
 
@@ -2677,7 +2678,7 @@ namespace Bytescout.Watermarking
 			if (arr.Length != 2)
 				return 0;
 
-			return Convert.ToInt16((arr[1] << 8) | arr[0]);
+			return unchecked((Int16)((arr[1] << 8) | arr[0]));
 		}
 
 		// convert the Caller-supplied byte array of length 4 from INTEL to MOTOROLA representation
@@ -2688,7 +2689,7 @@ namespace Bytescout.Watermarking
 
 			// The bytes are little-endian, so {0x01, 0, 0, 0} gives 1 and {0, 0x01, 0, 0} gives
 			// 256. Any length other than 4 returns 0.
-			return Convert.ToUInt32((arr[3] << 24) | (arr[2] << 16) | (arr[1] << 8) | arr[0]);
+			return unchecked((UInt32)((arr[3] << 24) | (arr[2] << 16) | (arr[1] << 8) | arr[0]));
 		}
 
 		// convert the Caller-supplied byte array of length 4 from INTEL to MOTOROLA representation
