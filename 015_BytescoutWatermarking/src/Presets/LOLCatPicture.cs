@@ -389,6 +389,7 @@ namespace Bytescout.Watermarking.Presets
 
 					using (Font font = new Font(Font1.Name, fontSizeInPixels1, Font1.Style, GraphicsUnit.Pixel))
 					{
+						textDrawPoint1 = GetTextDrawPoint(canvasSize, g.MeasureString(text, font), TextPlacement1, TextAlignment1);
 						if (Outline1)
 						{
 							DrawOutlineText (g, text, font, textDrawPoint1, new SolidBrush (TextColor1), Brushes.Black, sf);
@@ -419,6 +420,7 @@ namespace Bytescout.Watermarking.Presets
 
                     using (Font font = new Font(Font2.Name, fontSizeInPixels2, Font2.Style, GraphicsUnit.Pixel))
                     {
+                        textDrawPoint2 = GetTextDrawPoint(canvasSize, g.MeasureString(text, font), TextPlacement2, TextAlignment2);
                         if (Outline2)
                         {
 							DrawOutlineText (g, text, font, textDrawPoint2, new SolidBrush (TextColor2), Brushes.Black, sf);
