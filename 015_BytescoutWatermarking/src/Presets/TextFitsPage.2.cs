@@ -22,6 +22,7 @@ namespace Bytescout.Watermarking.Presets
 
         private WatermarkMargins _margins = new WatermarkMargins(10, 10, 10, 10);
         private bool _embossedText = false;
+        private int _layoutWidth;
         public WatermarkMargins Margins
         {
             get { return _margins; }
@@ -122,6 +123,7 @@ namespace Bytescout.Watermarking.Presets
             // gives a 640 x 480 area at (80, 60).
             pageRect.Width = canvasImage.Width - marginLeft - marginRight;
             pageRect.Height = canvasImage.Height - marginTop - marginBottom;
+            _layoutWidth = (int)pageRect.Width;
             using (Graphics graphics = Graphics.FromImage(canvasImage))
             {
                 // Text is measured once at 5 px, wrapped to the page width, and the size is scaled
@@ -219,8 +221,8 @@ namespace Bytescout.Watermarking.Presets
                     {
                         graphics.DrawString(text, watermarkerFont,
                                             new SolidBrush(Color.FromArgb(alpha, TextColor)),
-                                            drawPoint.X
-                                            , drawPoint.Y, sft);
+                                            new RectangleF(drawPoint.X - _layoutWidth / 2f, drawPoint.Y,
+                                                           _layoutWidth, canvasImage.Height - drawPoint.Y), sft);
                     }
                 }
                 // EmbossedText
@@ -233,7 +235,7 @@ namespace Bytescout.Watermarking.Presets
                         {
                             // Font.Size is already in pixels because the font was created with
                             // GraphicsUnit.Pixel, so the path matches the measured size.
-                            objPath.AddString(text, watermarkerFont.FontFamily, (int)watermarkerFont.Style, watermarkerFont.Size, drawPoint, sft);
+                            objPath.AddString(text, watermarkerFont.FontFamily, (int)watermarkerFont.Style, watermarkerFont.Size, new RectangleF(drawPoint.X - _layoutWidth / 2f, drawPoint.Y, _layoutWidth, canvasImage.Height - drawPoint.Y), sft);
                             using (GraphicsPath shadowPath = (GraphicsPath)objPath.Clone())
                             {
                                 Matrix m2 = new Matrix();
