@@ -272,7 +272,7 @@ namespace Bytescout.Watermarking
                 }
                 else
                 {
-                    destinationDirectory = Path.GetDirectoryName(inputImage.InputFileName);
+                    destinationDirectory = String.IsNullOrEmpty(inputImage.InputFileName) ? Directory.GetCurrentDirectory() : Path.GetDirectoryName(Path.GetFullPath(inputImage.InputFileName));
                 }
                 if (!destinationDirectory.EndsWith("\\"))
                 {
@@ -508,7 +508,7 @@ namespace Bytescout.Watermarking
                             height = (int)(image.Height * resizeRatio);
 
                             //check height fit
-                            if (height > (int)(OutputOptions.ResizeHeightInUnits * vres))
+                            if (height > (int)Math.Round((OutputOptions.ResizeActualUnits == ActualSizeUnits.cm ? OutputOptions.ResizeHeightInUnits / 2.54F : OutputOptions.ResizeActualUnits == ActualSizeUnits.mm ? OutputOptions.ResizeHeightInUnits / 25.4F : OutputOptions.ResizeHeightInUnits) * vres))
                             {
                                 if (OutputOptions.ResizeActualUnits == ActualSizeUnits.@in)
                                     height = (int)Math.Round(OutputOptions.ResizeHeightInUnits * vres);
@@ -1094,9 +1094,9 @@ namespace Bytescout.Watermarking
                                 UInt16 actualWidth = (UInt16)inputImage.Image.Width;
                                 if (actualWidth != imageWidth)
                                 {
-                                    // The value becomes the two bytes of the 16-bit size, whatever
-                                    // length the tag had before.
-                                    byte[] lowHighBits = BitConverter.GetBytes(actualWidth);
+                                    // The value is rewritten at the tag's own size: four bytes for
+                                    // a LONG tag, two otherwise.
+                                    byte[] lowHighBits = pi.Type == 4 ? BitConverter.GetBytes((UInt32)inputImage.Image.Width) : BitConverter.GetBytes(actualWidth);
                                     pi.Value = lowHighBits;
                                 }
                             }
@@ -1106,7 +1106,7 @@ namespace Bytescout.Watermarking
                                 UInt16 actualHeight = (UInt16)inputImage.Image.Height;
                                 if (actualHeight != imageHeight)
                                 {
-                                    byte[] lowHighBits = BitConverter.GetBytes(actualHeight);
+                                    byte[] lowHighBits = pi.Type == 4 ? BitConverter.GetBytes((UInt32)inputImage.Image.Height) : BitConverter.GetBytes(actualHeight);
                                     pi.Value = lowHighBits;
                                 }
                             }
