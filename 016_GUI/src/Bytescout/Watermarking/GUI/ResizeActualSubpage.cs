@@ -107,15 +107,15 @@ namespace Bytescout.Watermarking.GUI
 				if (this.unitsComboBox.SelectedIndex == 1)
 				{
 					// Values pass through float and are then rounded to 2 decimal places by the
-					// control. Results above Maximum (100000) make the Value setter throw. For
+					// control. Results above Maximum (100000) are capped at Maximum. For
 					// example, 5000 multiplied by 25.4 gives 127000.
-					this.widthUpDown.Value = (decimal)((float)widthUpDown.Value * 2.54F);
-					this.heightUpDown.Value = (decimal)((float)heightUpDown.Value * 2.54F);
+					this.widthUpDown.Value = Math.Min((decimal)((float)widthUpDown.Value * 2.54F), widthUpDown.Maximum);
+					this.heightUpDown.Value = Math.Min((decimal)((float)heightUpDown.Value * 2.54F), heightUpDown.Maximum);
 				}
 				else if (unitsComboBox.SelectedIndex == 2)
 				{
-					widthUpDown.Value = (decimal)((float)widthUpDown.Value * 25.4F);
-					heightUpDown.Value = (decimal)((float)heightUpDown.Value * 25.4F);
+					widthUpDown.Value = Math.Min((decimal)((float)widthUpDown.Value * 25.4F), widthUpDown.Maximum);
+					heightUpDown.Value = Math.Min((decimal)((float)heightUpDown.Value * 25.4F), heightUpDown.Maximum);
 				}
 			}
 			else if (this.cachedUnits == ActualSizeUnits.Centimeters)
@@ -127,8 +127,8 @@ namespace Bytescout.Watermarking.GUI
 				}
 				else if (this.unitsComboBox.SelectedIndex == 2)
 				{
-					widthUpDown.Value = (decimal)((float)widthUpDown.Value * 10F);
-					heightUpDown.Value = (decimal)((float)heightUpDown.Value * 10F);
+					widthUpDown.Value = Math.Min((decimal)((float)widthUpDown.Value * 10F), widthUpDown.Maximum);
+					heightUpDown.Value = Math.Min((decimal)((float)heightUpDown.Value * 10F), heightUpDown.Maximum);
 				}
 			}
 			else if (this.cachedUnits == ActualSizeUnits.Millimeters)
@@ -362,7 +362,7 @@ namespace Bytescout.Watermarking.GUI
 			this.unitsLabel.TabIndex = 1;
 			this.unitsLabel.Text = "Units: ";
 			// heightLabel
-			this.heightLabel.Location = new System.Drawing.Point(0, 29);
+			this.heightLabel.Location = new System.Drawing.Point(0, 55);
 			this.heightLabel.Name = "heightLabel";
 			this.heightLabel.Size = new System.Drawing.Size(84, 13);
 			this.heightLabel.TabIndex = 2;
@@ -390,7 +390,7 @@ namespace Bytescout.Watermarking.GUI
 			this.widthUpDown.Size = new System.Drawing.Size(57, 20);
 			this.widthUpDown.TabIndex = 1;
 			// widthLabel
-			this.widthLabel.Location = new System.Drawing.Point(0, 55);
+			this.widthLabel.Location = new System.Drawing.Point(0, 29);
 			this.widthLabel.Name = "widthLabel";
 			this.widthLabel.Size = new System.Drawing.Size(84, 13);
 			this.widthLabel.TabIndex = 21;
