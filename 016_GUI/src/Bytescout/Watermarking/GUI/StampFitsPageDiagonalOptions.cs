@@ -92,7 +92,7 @@ namespace Bytescout.Watermarking.GUI
 			this.comboBox3.SelectedIndexChanged -= new EventHandler(this.comboBox3_SelectedIndexChanged);
 			this.comboBox1.SelectedIndexChanged -= new EventHandler(this.comboBox1_SelectedIndexChanged);
 			this.comboBoxStampImage.Text = this.watermark.ImageFile;
-			this.transparencyCaption = Startup.Localizer2.GetString("Transparency:  50%", "Transparency:  50%");
+			this.transparencyCaption = Startup.Localizer2.GetString("Transparency:  50%", "Transparency:  50%").Replace("50%", string.Empty).TrimEnd();
 			this.label2.Text = string.Format("{0} ({1}%)", this.transparencyCaption, this.watermark.Transparency);
 			this.trackBar1.Value = this.watermark.Transparency;
 			// The combo items were added in the constructor in enum order, right-to-left first, so
