@@ -220,6 +220,7 @@ namespace Bytescout.Watermarking.GUI
       {
          if (disposing)
          {
+            Application.Idle -= Application_Idle;
             if (components != null) components.Dispose();
          }
          base.Dispose(disposing);
