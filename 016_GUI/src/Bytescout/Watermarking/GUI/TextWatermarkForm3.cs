@@ -43,15 +43,15 @@ namespace Bytescout.Watermarking.GUI
 			
 			// These nine items must follow the WatermarkPlacement enum order, because both
 			// placement handlers cast SelectedIndex to and from the enum.
-			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.StretchByWidth", "Stretch by Width" ) );
-			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.StretchByHeight", "Stretch by Height" ) );
-			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.Center", "Center" ) );
 			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.TopLeft", "Top Left" ) );
 			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.TopCenter", "Top Center" ) );
 			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.TopRight", "Top Right" ) );
 			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.MiddleLeft", "Middle Left" ) );
+			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.Center", "Center" ) );
 			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.MiddleRight", "Middle Right" ) );
 			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.BottomLeft", "Bottom Left" ) );
+			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.BottomCenter", "Bottom Center" ) );
+			cmbPosition.Items.Add( Startup.Translator.GetString( "cmbPosition.BottomRight", "Bottom Right" ) );
 
 			// Item order must match WatermarkMarginUnits here and AbsoluteCoordinateUnits below,
 			// since both combos are indexed by enum value.
