@@ -419,7 +419,7 @@ namespace Bytescout.Watermarking.GUI
             // 
             // txtMarginRight
             // 
-            this.txtMarginRight.Location = new System.Drawing.Point(70, 72);
+            this.txtMarginRight.Location = new System.Drawing.Point(185, 72);
             this.txtMarginRight.Maximum = new decimal(new int[] {
             10000,
             0,
@@ -436,7 +436,7 @@ namespace Bytescout.Watermarking.GUI
             // 
             // txtMarginBottom
             // 
-            this.txtMarginBottom.Location = new System.Drawing.Point(185, 72);
+            this.txtMarginBottom.Location = new System.Drawing.Point(70, 72);
             this.txtMarginBottom.Maximum = new decimal(new int[] {
             10000,
             0,
