@@ -93,9 +93,7 @@ namespace Bytescout.Watermarking.GUI
             this.watermark.Text = this.config.WatermarkText;
             this.watermark.Font = this.config.Font;
             this.watermark.TextColor = this.config.TextColor;
-            // Loads from TextFitsPageTransparency, but the transparency handler writes back to
-            // Transparency, so a value set here can come back differently the next time the panel
-            // is shown.
+            // Loads from TextFitsPageTransparency, the field the transparency handler writes back to.
             this.watermark.Transparency = this.config.TextFitsPageTransparency;
             this.watermark.Alignment = this.config.TextAlignment;
             this.watermark.AntialiasedText = this.config.Antialiasing;
@@ -163,7 +161,7 @@ namespace Bytescout.Watermarking.GUI
             {
                 this.watermark.Transparency = this.transparencyTrackBar.Value;
                 this.transparencyLabel.Text = string.Format(StringTable.cyb(34068), this.transparencyCaption, this.watermark.Transparency);
-                this.config.Transparency = this.watermark.Transparency;
+                this.config.TextFitsPageTransparency = this.watermark.Transparency;
             }
         }
 
