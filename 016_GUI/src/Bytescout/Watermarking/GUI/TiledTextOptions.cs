@@ -134,7 +134,7 @@ namespace Bytescout.Watermarking.GUI
 			{
 				m_watermark.Transparency = m_transparencyTrackBar.Value;
 				m_transparencyLabel.Text = string.Format("{0} {1}{2}", m_transparencyPostfix, m_watermark.Transparency, "%");
-				m_config.Transparency = m_watermark.Transparency;
+				m_config.TextFitsPageTransparency = m_watermark.Transparency;
 			}
 		}
 
