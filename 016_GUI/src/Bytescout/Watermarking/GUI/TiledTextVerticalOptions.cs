@@ -127,9 +127,8 @@ namespace Bytescout.Watermarking.GUI
 			{
 				((TextWatermark)_watermark).Transparency = trackTransparency.Value;
 				lblTransparency.Text = string.Format("{0}: {1}%", _transparencyLabel, ((TextWatermark)_watermark).Transparency);
-				// The value is saved to Transparency, while UpdateSettings loads
-				// TextFitsPageTransparency.
-				_config.Transparency = ((TextWatermark)_watermark).Transparency;
+				// The value is saved to TextFitsPageTransparency, which UpdateSettings loads.
+				_config.TextFitsPageTransparency = ((TextWatermark)_watermark).Transparency;
 			}
 		}
 
@@ -332,7 +331,7 @@ namespace Bytescout.Watermarking.GUI
 			btnEditText.TabIndex = 2;
 			btnEditText.Text = "&Edit as multiline...";
 			btnEditText.UseVisualStyleBackColor = true;
-			btnEditText.Click += btnTextAdvanced_Click;
+			btnEditText.Click += btnEditText_Click;
 			// 
 			// groupBoxText
 			// 
@@ -419,7 +418,7 @@ namespace Bytescout.Watermarking.GUI
 			btnAdvanced.TabIndex = 3;
 			btnAdvanced.Text = "Edit...";
 			btnAdvanced.UseVisualStyleBackColor = true;
-			btnAdvanced.Click += btnEditText_Click;
+			btnAdvanced.Click += btnTextAdvanced_Click;
 			// 
 			// fontControl
 			// 
