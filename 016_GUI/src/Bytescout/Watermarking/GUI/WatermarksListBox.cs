@@ -359,7 +359,7 @@ namespace Bytescout.Watermarking.GUI
 			if (e.KeyCode == Keys.Space)
 			{
 				int selectedIndex = this.SelectedIndex;
-				// Space toggles the check but does not raise ItemChecked, unlike a mouse toggle.
+				// Space toggles the check and raises ItemChecked, like a mouse toggle.
 				if (selectedIndex >= 0)
 				{
 					Rectangle itemBounds = GetItemRectangle(this.SelectedIndex);
@@ -367,6 +367,8 @@ namespace Bytescout.Watermarking.GUI
 					info.check = !info.check;
 
 					Invalidate(itemBounds);
+
+					OnItemChecked();
 				}
 			}
 		}
