@@ -147,10 +147,10 @@ internal class DateAndTimeSettingsForm : Form
         Startup.Translator.LocalizeForm(this);
 
 
-        cmbDateUnits.Items.Add(Startup.Translator.GetString("unit-point", "pt"));
-        cmbDateUnits.Items.Add(Startup.Translator.GetString("unit-inch", "in"));
-        cmbDateUnits.Items.Add(Startup.Translator.GetString("unit-percent", "%"));
-        cmbDateUnits.Items.Add(Startup.Translator.GetString("unit-centimeter", "cm"));
+        cmbDateUnits.Items.Add(Startup.Translator.GetString("ShortDate", Constants.ShortDate));
+        cmbDateUnits.Items.Add(Startup.Translator.GetString("ShortDateWithTime", Constants.ShortDateWithTime));
+        cmbDateUnits.Items.Add(Startup.Translator.GetString("LongDate", Constants.LongDate));
+        cmbDateUnits.Items.Add(Startup.Translator.GetString("LongDateWithTime", Constants.LongDateWithTime));
 
 
         cmbTextAlign.Items.Add(Startup.Translator.GetString("Left", "Left"));
