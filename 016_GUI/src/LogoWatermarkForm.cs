@@ -750,7 +750,7 @@ class LogoWatermarkForm : Form
 		// btnBrowse
 		// 
 		this.btnBrowse.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-		this.btnBrowse.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+		this.btnBrowse.DialogResult = System.Windows.Forms.DialogResult.None;
 		this.btnBrowse.Location = new System.Drawing.Point(335, 10);
 		this.btnBrowse.Name = "btnBrowse";
 		this.btnBrowse.Size = new System.Drawing.Size(24, 23);
