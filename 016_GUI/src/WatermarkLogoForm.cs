@@ -907,7 +907,7 @@ internal class WatermarkLogoForm: Form {
         // browse_button
         // 
         browse_button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-        browse_button.DialogResult = DialogResult.Cancel;
+        browse_button.DialogResult = DialogResult.None;
         browse_button.Location = new Point(335, 10);
         browse_button.Name = "browse_button";
         browse_button.Size = new Size(24, 23);
