@@ -389,7 +389,7 @@ internal class WatermarkTextForm4: Form
 	{
 		Single x;
 
-		if(Single.TryParse(_absoluteXTextBox.Text, out x))
+		if(Single.TryParse(_absoluteXTextBox.Text, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out x) || Single.TryParse(_absoluteXTextBox.Text, out x))
 		{
 			_watermark.AbsoluteX = x;
 			_config.AbsoluteX = _watermark.AbsoluteX;
@@ -405,7 +405,7 @@ internal class WatermarkTextForm4: Form
 	{
 		Single y;
 
-		if(Single.TryParse(_absoluteYTextBox.Text, out y))
+		if(Single.TryParse(_absoluteYTextBox.Text, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out y) || Single.TryParse(_absoluteYTextBox.Text, out y))
 		{
 			_watermark.AbsoluteY = y;
 			_config.AbsoluteY = _watermark.AbsoluteY;
