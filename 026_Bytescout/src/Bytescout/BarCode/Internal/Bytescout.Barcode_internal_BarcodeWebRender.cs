@@ -26,6 +26,7 @@ namespace Bytescout.BarCode.Internal
 
             parseParams(barcode, request.Params);
             barcode.RevertToNormalSize();
+            response.ContentType = toContentType(m_outputFormat);
 
             if (m_AutoFitToControlSize && m_width > 0 && m_height > 0)
             {
