@@ -39,16 +39,28 @@ class Jp2Decoder
   {
     MemoryStream decompressedFormattedImageData = new MemoryStream();
 
+    int imageWidth = imDecInfoLogger.Width - imDecInfoLogger.OffsetX;
+    int imageHeight = imDecInfoLogger.Height - imDecInfoLogger.OffsetY;
+    int componentCount = imDecInfoLogger.ComponentCount;
+    byte[] image = new byte[imageWidth * imageHeight * componentCount];
     foreach(Tile tile in imDecInfoLogger.Tiles)
     {
-      for(int pixel = 0; pixel < imDecInfoLogger.Width*imDecInfoLogger.Height; pixel++)
+      for(int y = tile.Y0; y < tile.Y1; y++)
       {
-        for(int component = 0; component < imDecInfoLogger.ComponentCount; component++)
+        for(int x = tile.X0; x < tile.X1; x++)
         {
-          decompressedFormattedImageData.WriteByte((byte)tile.Components[component].Samples[pixel]);
+          for(int component = 0; component < componentCount; component++)
+          {
+            TileComponent tileComponent = tile.Components[component];
+            int sampleX = Math.Min(Math.Max(x / tileComponent.SubsamplingX, tileComponent.X0), tileComponent.X1 - 1) - tileComponent.X0;
+            int sampleY = Math.Min(Math.Max(y / tileComponent.SubsamplingY, tileComponent.Y0), tileComponent.Y1 - 1) - tileComponent.Y0;
+            int pixel = (y - imDecInfoLogger.OffsetY) * imageWidth + (x - imDecInfoLogger.OffsetX);
+            image[pixel * componentCount + component] = (byte)tileComponent.Samples[sampleY * (tileComponent.X1 - tileComponent.X0) + sampleX];
+          }
         }
       }
     }
+    decompressedFormattedImageData.Write(image, 0, image.Length);
 
     return decompressedFormattedImageData;
   }
@@ -724,6 +736,30 @@ class Jp2Decoder
       tile.LayerIndex = 0;
       if(++tile.ResolutionIndex == tile.MaxLevels + 1)
         tile.ResolutionIndex = 0;
+    }
+    else if(order == 2)
+    {
+      // Resolution-position-component-layer
+      if(++tile.LayerIndex != tile.LayerCount)
+        return;
+      tile.LayerIndex = 0;
+      if(++tile.ComponentIndex != imDecInfoLogger.ComponentCount)
+        return;
+      tile.ComponentIndex = 0;
+      if(++tile.ResolutionIndex == tile.MaxLevels + 1)
+        tile.ResolutionIndex = 0;
+    }
+    else if(order == 3 || order == 4)
+    {
+      // Position-component-resolution-layer and component-position-resolution-layer
+      if(++tile.LayerIndex != tile.LayerCount)
+        return;
+      tile.LayerIndex = 0;
+      if(++tile.ResolutionIndex != tile.MaxLevels + 1)
+        return;
+      tile.ResolutionIndex = 0;
+      if(++tile.ComponentIndex == imDecInfoLogger.ComponentCount)
+        tile.ComponentIndex = 0;
     }
   }
   private bool ReadCodeBlocks(Stream stream, TileComponent component, Resolution resolution, SubbandSet subbands, int resolutionIndex, ref int length)
