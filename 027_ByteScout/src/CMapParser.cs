@@ -100,7 +100,7 @@ internal class CMapParser
 		{
 			lastFirstByte = firstByte;
 		}
-		while (buffer == null && codeOffset < 255)
+		while (buffer == null && pendingBytes.Count == 1 && codeOffset < 255)
 		{
 			codeOffset++;
 			if (pendingBytes.Count == 1)
@@ -115,6 +115,7 @@ internal class CMapParser
 		}
 		if (buffer == null)
 		{
+			codeOffset = 0;
 			buffer = pendingBytes.ToArray();
 		}
 		pendingBytes.Clear();
