@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 
 internal class GrayscaleConverter
 {
@@ -18,9 +19,9 @@ internal class GrayscaleConverter
 			ColorMatrix matrix = new ColorMatrix(
 				new float[][] 
 				{ 
-					new float[] { Single.Parse("0.299"), Single.Parse("0.299"), Single.Parse("0.299"), Int32.Parse("0"), Int32.Parse("0") }, 
-					new float[] { Single.Parse("0.587"), Single.Parse("0.587"), Single.Parse("0.587"), Int32.Parse("0"), Int32.Parse("0")  }, 
-					new float[] { Single.Parse("0.114"), Single.Parse("0.114"), Single.Parse("0.114"), Int32.Parse("0"), Int32.Parse("0")  }, 
+					new float[] { Single.Parse("0.299", CultureInfo.InvariantCulture), Single.Parse("0.299", CultureInfo.InvariantCulture), Single.Parse("0.299", CultureInfo.InvariantCulture), Int32.Parse("0"), Int32.Parse("0") }, 
+					new float[] { Single.Parse("0.587", CultureInfo.InvariantCulture), Single.Parse("0.587", CultureInfo.InvariantCulture), Single.Parse("0.587", CultureInfo.InvariantCulture), Int32.Parse("0"), Int32.Parse("0")  }, 
+					new float[] { Single.Parse("0.114", CultureInfo.InvariantCulture), Single.Parse("0.114", CultureInfo.InvariantCulture), Single.Parse("0.114", CultureInfo.InvariantCulture), Int32.Parse("0"), Int32.Parse("0")  }, 
 					new float[] { Int32.Parse("0"), Int32.Parse("0"), Int32.Parse("0"), Int32.Parse("1"), Int32.Parse("0")  }, 
 					new float[] { Int32.Parse("0"), Int32.Parse("0"), Int32.Parse("0"), Int32.Parse("0"), Int32.Parse("1")  } 
 				});
