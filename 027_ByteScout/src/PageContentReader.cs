@@ -446,7 +446,7 @@ internal partial class PageContentReader
 			int index = 0;
 			while (index < fontList.Count)
 			{
-				if (fontList[index].Type == PDFCore.Font.FontType.CIDFontType2 && !fontList[index].bedk.Contains("CIDToGIDMap") || (fontList[index].bemo != null && fontList[index].bemo.Type == PDFCore.Font.FontType.CIDFontType2 && !fontList[index].bemo.bedk.Contains("CIDToGIDMap")))
+				if (fontList[index].Type == PDFCore.Font.FontType.CIDFontType2 && !fontList[index].bedk.Contains("/CIDToGIDMap") || (fontList[index].bemo != null && fontList[index].bemo.Type == PDFCore.Font.FontType.CIDFontType2 && !fontList[index].bemo.bedk.Contains("/CIDToGIDMap")))
 				{
 					document.bebe = false;
 					document.adxb(FontWarnings.aetr);
@@ -761,7 +761,7 @@ internal partial class PageContentReader
 		if (dictionary["/D"] != null)
 		{
 			string text = dictionary["/D"];
-			text = text.Substring(0, text.Length - 2).Trim();
+			text = text.Substring(1, text.Length - 2).Trim();
 			double phase = ImageKinds.aewu(text.Substring(text.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
 			text = text.Substring(1, text.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
 			string[] array = text.Split(new char[1]
@@ -836,7 +836,7 @@ internal partial class PageContentReader
 								{
 									for (int j = 0; j < segments.Count; j++)
 									{
-										if (start >= (long)segments[j].Y && start < (long)segments[j].Z)
+										if (start >= (long)segments[j].Y && start < (long)segments[j].Y + segments[j].Z)
 										{
 											element.bekr.Add(new CellAddress(segments[j].X, (int)start - segments[j].Y, (int)end - segments[j].Y));
 											break;
@@ -983,7 +983,7 @@ internal partial class PageContentReader
 												if (char.IsDigit(pieces[pieceIndex][0]) && char.IsDigit(pieces[pieceIndex][1]) && char.IsDigit(pieces[pieceIndex][2]))
 												{
 													int code = Convert.ToInt32(pieces[pieceIndex], 8);
-													stringBuilder.Append(code);
+													stringBuilder.Append((char)code);
 												}
 												else
 												{
@@ -1028,7 +1028,7 @@ internal partial class PageContentReader
 									{
 										for (int index = 0; index < segments.Count; index++)
 										{
-											if (textStart >= (long)segments[index].Y && textStart < (long)segments[index].Z)
+											if (textStart >= (long)segments[index].Y && textStart < (long)segments[index].Y + segments[index].Z)
 											{
 												textElement.bekr.Add(new CellAddress(segments[index].X, (int)textStart - segments[index].Y, (int)textEnd - segments[index].Y));
 												break;
@@ -1242,7 +1242,7 @@ internal partial class PageContentReader
 			{
 				for (int index = 0; index < segments.Count; index++)
 				{
-					if (start >= (long)segments[index].Y && start < (long)segments[index].Z)
+					if (start >= (long)segments[index].Y && start < (long)segments[index].Y + segments[index].Z)
 					{
 						imageElement.bekr.Add(new CellAddress(segments[index].X, (int)start - segments[index].Y, (int)end - segments[index].Y));
 						break;
