@@ -27,6 +27,8 @@ internal static class PageRenderer
 			String dir = (String.IsNullOrEmpty(tessdata))?".\\ocrdata":Path.Combine(Path.GetDirectoryName(tessdata), "ocrdata");
 			if(Directory.Exists(dir)) {
 						request.DataPath = dir;
+			} else {
+				throw new ContentExtractionException("Couldn't find OCR language data folder \"" + dir + "\"");
 			}
 		}
 		// Trailing separators are trimmed so that EndsWith("tessdata") and Path.Combine behave the
@@ -132,7 +134,7 @@ internal static class PageRenderer
 					averageConfidence = averageConfidence / words.Length;
 				}
 			    
-			    foreach (var word in words)
+			    foreach (var word in words ?? new MatchLocation[0])
 			    {
 				    if (!String.IsNullOrEmpty(word.Name))
 				    {
@@ -229,8 +231,10 @@ internal static class PageRenderer
 			}
 			// The filters below expect 24bpp input.
 			EnsureRgb24(ref retBitmap);
-			// After cropping, resolution is fixed at 96. RecognizeWords then maps pixels back to
-			// points at 96 dpi.
+			// After cropping, resolution is fixed at 96 while the filters run. The image's own
+			// resolution is restored afterwards, so RecognizeWords maps pixels back to points at it.
+			float sourceHorizontalResolution = retBitmap.HorizontalResolution;
+			float sourceVerticalResolution = retBitmap.VerticalResolution;
 			retBitmap.SetResolution(96, 96);
 
 			// Filters run in list order. Each may replace the bitmap through ref.
@@ -265,6 +269,7 @@ internal static class PageRenderer
 						break;
 				}
 			}
+			retBitmap.SetResolution(sourceHorizontalResolution, sourceVerticalResolution);
 		}
 		else
 		{
