@@ -465,13 +465,15 @@ internal class PDFDictionary : Hashtable
     internal string GetFirstOrDefaultValue()
     {
         IEnumerator e = base.Values.GetEnumerator();
-        e.MoveNext();
+        if (!e.MoveNext())
+            return null;
         return e.Current as string;
     }
     internal string GetFirstKey()
     {
         IEnumerator e = base.Keys.GetEnumerator();
-        e.MoveNext();
+        if (!e.MoveNext())
+            return null;
         return e.Current as string;
     }
     private void Parse(string a)
@@ -559,10 +561,17 @@ internal class PDFDictionary : Hashtable
                 continue;
             }
             // Escaped parentheses inside a literal string become octal escapes so they do not
-            // change roundBracketCount. A backslash before a line break is a line continuation and
-            // is dropped with the break.
+            // change roundBracketCount; an escaped backslash is copied as a pair, so the character
+            // after it is not read as escaped. A backslash before a line break is a line
+            // continuation and is dropped with the break.
             if (roundBracketCount > 0 && a[j] == '\\')
             {
+                if (a[j + 1] == '\\')
+                {
+                    value.Append("\\\\");
+                    ++j;
+                    continue;
+                }
                 if (a[j + 1] == ')')
                 {
                     value.Append("\\051");
