@@ -44,6 +44,10 @@ internal partial class LineLayout : System.IDisposable
 				this.lastKeepDuplicates = keepDuplicates;
 			}
 		}
+		this.lastCombine = combine;
+		this.lastSort = sort;
+		this.lastSplitWords = splitWords;
+		this.lastKeepDuplicates = keepDuplicates;
 		// textLines and objectLines are rebuilt from scratch on every layout pass, so nothing from
 		// a previous pass is carried over.
 		List<CellGroup> groups = this.BuildGroups(combine, sort, splitWords, null);
@@ -347,6 +351,7 @@ internal partial class LineLayout : System.IDisposable
 				if (covered[n])
 				{
 					this.textLines.RemoveAt(n);
+					textIndexes.RemoveAt(n);
 				}
 			}
 		}
@@ -397,6 +402,7 @@ internal partial class LineLayout : System.IDisposable
 			for (int j = duplicates.Count - 1; j >= 0; j--)
 			{
 				this.textLines.RemoveAt(duplicates[j]);
+				textIndexes.RemoveAt(duplicates[j]);
 			}
 		}
 		if (this.MarkRemoved || this.MarkHidden)
@@ -405,9 +411,9 @@ internal partial class LineLayout : System.IDisposable
 			{
 				this.ApplyMarks(this.textLines[j], this.MarkRemoved, this.MarkHidden);
 			}
-			// Markers are read here without a null check. Markers whose Tag[3] is true are removed
+			// Markers are read here only when present. Markers whose Tag[3] is true are removed
 			// once marking is done.
-			for (int j = this.Markers.Count - 1; j >= 0; j--)
+			for (int j = (this.Markers != null ? this.Markers.Count : 0) - 1; j >= 0; j--)
 			{
 				object[] tag = this.Markers[j].Tag as object[];
 				if (tag != null && (bool)tag[3])
@@ -603,6 +609,7 @@ internal partial class LineLayout : System.IDisposable
 				group.Widths = widths;
 				group.GlyphWidths = glyphWidths;
 				group.Text = text.ToString();
+				group.Adjustments = new List<double>(new double[widths.Count]);
 				group.End = group.End.Move(-group.State.WordSpacing);
 			}
 			group.Tolerance = this.Tolerance;
@@ -725,6 +732,7 @@ internal partial class LineLayout : System.IDisposable
 				if (covered[n])
 				{
 					this.textLines.RemoveAt(n);
+					textIndexes.RemoveAt(n);
 				}
 			}
 		}
@@ -745,10 +753,12 @@ internal partial class LineLayout : System.IDisposable
 						if (dx > 0.0 && dy < 0.0)
 						{
 							this.textLines.RemoveAt(j + 1);
+							textIndexes.RemoveAt(j + 1);
 						}
 						else if (dx < 0.0 && dy > 0.0)
 						{
 							this.textLines.RemoveAt(j);
+							textIndexes.RemoveAt(j);
 						}
 					}
 				}
@@ -859,10 +869,7 @@ internal partial class LineLayout : System.IDisposable
 							// The consecutive spaces counted before the break are trimmed off the
 							// word's length, and its end is pulled back by their width.
 							string wordText = group.Text.Substring(wordStart, length - gapCount).Trim();
-							if (this.IsIgnoredWord(wordText) && !this.KeepIgnoredWords)
-							{
-								continue;
-							}
+							bool ignored = this.IsIgnoredWord(wordText) && !this.KeepIgnoredWords;
 							CellGroup word = group.Clone();
 							word.Slice(wordStart, length - gapCount);
 							word.Start = start.Copy();
@@ -871,7 +878,10 @@ internal partial class LineLayout : System.IDisposable
 							{
 								word.End = word.End.Move(-gapWidth);
 							}
-							words.Add(word);
+							if (!ignored)
+							{
+								words.Add(word);
+							}
 							split = true;
 							gapWidth = 0.0;
 							gapCount = 0;
