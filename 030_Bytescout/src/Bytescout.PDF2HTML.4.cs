@@ -209,11 +209,12 @@ internal partial class FormFieldWidgets : System.IDisposable {
                                         if (item.IsUnderline) markup += "<u>";
                                         if (item.IsStrikeout) markup += "<s>";
                                     }
+                                } else {
+                                    if (item.Font.IsItalic) markup += "<I>";
+                                    if (item.Font.IsBold) markup += "<B>";
+                                    if (item.IsUnderline) markup += "<U>";
+                                    if (item.IsStrikeout) markup += "<S>";
                                 }
-                                if (item.Font.IsItalic) markup += "<I>";
-                                if (item.Font.IsBold) markup += "<B>";
-                                if (item.IsUnderline) markup += "<U>";
-                                if (item.IsStrikeout) markup += "<S>";
                                 run.Item.AppendText(markup);
                                 // Widths are padded for the markup just appended, keeping index
                                 // alignment with the text.
@@ -354,7 +355,7 @@ internal partial class FormFieldWidgets : System.IDisposable {
             System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(bitmap);
             // Format24bppRgb has no alpha, so the page is cleared to white before drawing.
             graphics.Clear(System.Drawing.Color.White);
-            renderer.PageHeight = width;
+            renderer.PageHeight = height;
             renderer.FillColor = PageOffset.HqTrueBitsPerPixel;
             renderer.TextColor = PageOffset.HqTrueBitsPerPixel;
             renderer.Mode = FieldKind.Image;
@@ -426,7 +427,7 @@ internal partial class FormFieldWidgets : System.IDisposable {
         return GetTextInPosition(x, y, false);
     }
     public string GetTextInPosition(int x, int y, bool clip) {
-        return GetBlockText(GetNodeAt(x, y));
+        return BuildBlockText(GetNodeAt(x, y), true, clip);
     }
     public string GetBlockText(CharacterRun run) {
         return BuildBlockText(run, true, false);
@@ -514,7 +515,7 @@ internal partial class FormFieldWidgets : System.IDisposable {
                 text = "";
                 double minWidth = run.Item.GetMinWidth();
                 for (int k = 0; k < run.Item.Length; k++) {
-                    if (System.Math.Abs(run.Item.Widths[k]) != double.MinValue && (UseDefaults || (!UseDefaults && System.Math.Abs(run.Item.Widths[k]) > minWidth))) {
+                    if (run.Item.Widths[k] != double.MinValue && (UseDefaults || (!UseDefaults && System.Math.Abs(run.Item.Widths[k]) > minWidth))) {
                         text = text + run.Item.Chars[k];
                     } else if (run.Item.Chars[k] == '<') {
                         if (run.Item.Chars[k + 1] == 'B') if (run.Item.Chars[k + 2] == 'R') if (run.Item.Chars[k + 3] == ' ') if (run.Item.Chars[k + 4] == '/') if (run.Item.Chars[k + 5] == '>') {
