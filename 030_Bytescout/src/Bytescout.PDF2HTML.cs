@@ -445,7 +445,7 @@ internal partial class AppearanceBuilder
 		{
 			foreach (FontInfo value in dictionary.Values)
 			{
-				if ((value.Type == PDFCore.Font.FontType.CIDFontType2 && !value.Dictionary.Contains("CIDToGIDMap")) || (value.almw != null && value.almw.Type == PDFCore.Font.FontType.CIDFontType2 && !value.almw.Dictionary.Contains("CIDToGIDMap")))
+				if ((value.Type == PDFCore.Font.FontType.CIDFontType2 && !value.Dictionary.Contains("/CIDToGIDMap")) || (value.almw != null && value.almw.Type == PDFCore.Font.FontType.CIDFontType2 && !value.almw.Dictionary.Contains("/CIDToGIDMap")))
 				{
 					document.IsCompliant = false;
 					document.AddError(LogCategory.fuz);
@@ -708,7 +708,8 @@ internal partial class AppearanceBuilder
 		if (dictionary["/D"] != null)
 		{
 			string text = dictionary["/D"];
-			text = text.Substring(0, text.Length - 2).Trim();
+			text = text.Trim();
+			text = text.Substring(1, text.Length - 2).Trim();
 			double phase = PdfUtil.fyh(text.Substring(text.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
 			text = text.Substring(1, text.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
 			string[] array = text.Split(new char[1] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
