@@ -431,6 +431,7 @@ namespace Bytescout.PDF2HTML
           finally
           {
             graphics.Dispose();
+            bitmap.Dispose();
           }
         }
       }
@@ -2912,7 +2913,8 @@ namespace Bytescout.PDF2HTML
         try
         {
           PdfObject metadata = this.GetObject(PdfUtil.fwz(this.catalog["/Metadata"]));
-          text = Encoding.Default.GetString(metadata.alez);
+          byte[] data = StreamFilters.ApplyFilters(metadata, this) ?? metadata.alez;
+          text = Encoding.UTF8.GetString(data);
         }
         catch (Exception)
         {
