@@ -913,12 +913,14 @@ internal class ContentStreamParser
 		trace(stmt.algz);
 		string[] words = stmt.algz.Split(new char[] { ' ' });
 		// T* is rewritten as "0 -leading Td" so it follows the same code path as Td.
+		ContentOperator opType = stmt.Type;
 		bool isNextLine = stmt.Type == ContentOperator.NextLine;
 		if (isNextLine)
 		{
 			stmt = new EmptyToken();
 			stmt.algz = "0 " + (TextState.TextOffsetX * -1d).ToString(CultureInfo.InvariantCulture) + " Td";
 			words = stmt.algz.Split(new char[] { ' ' });
+			opType = ContentOperator.MoveText;
 		}
 		// TD sets the leading to the negated ty and then carries on as Td. Only words is changed
 		// to end with "Td"; stmt becomes an EmptyToken.
@@ -927,9 +929,10 @@ internal class ContentStreamParser
 			stmt = new EmptyToken();
 			TextState.TextOffsetX = -1f * PdfUtil.fyh(words[words.Length - 2]);
 			words[words.Length - 1] = "Td";
+			opType = ContentOperator.MoveText;
 		}
 
-		switch (stmt.Type)
+		switch (opType)
 		{
 			// q pushes a copy of the CTM, text state, graphics state and font. Q pops the most
 			// recent entry and does nothing if the stack is empty.
@@ -1411,7 +1414,7 @@ internal class ContentStreamParser
 					else
 					{
 						remapped.Append(glyph);
-						byteIndex += 2;
+						byteIndex += (byteIndex < decoded.Count && decoded[byteIndex] == 32) ? 1 : 2;
 					}
 				}
 				text = remapped;
