@@ -18,6 +18,7 @@ internal partial class FormFieldWidgets : IDisposable
     {
         // Fourth mode and image-only documents get an empty list each time. Annotation widgets are
         // still appended below, to this fresh list.
+        bool reuseCached = Widgets != null && Mode != FieldKind.Fourth && Document.documentType != DocumentState.ImageOnly;
         if (Mode == FieldKind.Fourth || Document.documentType == DocumentState.ImageOnly)
         {
             if (Widgets != null)
@@ -64,9 +65,9 @@ internal partial class FormFieldWidgets : IDisposable
                     {
                         if (widget.allr)
                         {
-                            // gyy is round-tripped through ASCII bytes, so any char above 127
-                            // turns into '?' before the code-page decoding.
-                            widget.gyy = Encoding.GetEncoding(CodePage).GetString(Encoding.ASCII.GetBytes(widget.gyy));
+                            // gyy is turned back into its raw bytes through Latin-1, so each char
+                            // keeps its byte value before the code-page decoding.
+                            widget.gyy = Encoding.GetEncoding(CodePage).GetString(Encoding.GetEncoding(28591).GetBytes(widget.gyy));
                         }
 
                         widget.alkw = Encoding.GetEncoding(CodePage).GetString(widget.had.ToArray());
@@ -79,7 +80,7 @@ internal partial class FormFieldWidgets : IDisposable
             builder.gpi = null;
         }
 
-        List<ContentItem> annotationWidgets = BuildWidgets(AnnotationDicts);
+        List<ContentItem> annotationWidgets = reuseCached ? null : BuildWidgets(AnnotationDicts);
         if (annotationWidgets != null)
         {
             Widgets.AddRange(annotationWidgets);
@@ -526,7 +527,7 @@ internal partial class FormFieldWidgets : IDisposable
 
         string value = Document.DecodeText(widget["/V"]);
         List<ContentItem> appearanceItems = null;
-        // The value falls back in this order: widget /V, widget /DV, parent /DV, then parent /V.
+        // The value falls back in this order: widget /V, widget /DV, parent /V, then parent /DV.
         // The parent is consulted only when the widget gives null, not an empty string.
         if (value == null || value.Trim().Length == 0)
         {
@@ -535,10 +536,10 @@ internal partial class FormFieldWidgets : IDisposable
 
         if (value == null && parent != null)
         {
-            value = Document.DecodeText(parent["/DV"]);
+            value = Document.DecodeText(parent["/V"]);
             if (value == null || value.Trim().Length == 0)
             {
-                value = Document.DecodeText(parent["/V"]);
+                value = Document.DecodeText(parent["/DV"]);
             }
 
             if (value == null)
