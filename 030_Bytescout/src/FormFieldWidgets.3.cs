@@ -399,6 +399,7 @@ internal partial class FormFieldWidgets : IDisposable
                 MarkDecorations(workingSegments[k], collapseSpaces, matchStrikethrough);
             // Obstacles whose fourth tag entry is true are dropped once the decorations have been
             // marked.
+            if (Obstacles != null)
             for (int r = Obstacles.Count - 1; r >= 0; r += -1)
             {
                 var tags = Obstacles[r].Tag as object[];
@@ -463,6 +464,10 @@ internal partial class FormFieldWidgets : IDisposable
         segments.AddRange(BodyItems);
         // The result is cached in HeaderItems; text segments come first, then the object items.
         HeaderItems = segments;
+        cachedFirst = includeAll;
+        cachedSecond = sort;
+        cachedThird = splitWords;
+        cachedFourth = skipCleanup;
     }
 
     /// <summary>
@@ -786,6 +791,10 @@ internal partial class FormFieldWidgets : IDisposable
         segments.AddRange(workingSegments);
         segments.AddRange(BodyItems);
         HeaderItems = segments;
+        cachedFirst = includeAll;
+        cachedSecond = sort;
+        cachedThird = splitWords;
+        cachedFourth = skipCleanup;
     }
 
     private bool HasPendingChanges()
@@ -915,7 +924,7 @@ internal partial class FormFieldWidgets : IDisposable
 
                 if ((useAdjustedWidths))
                 {
-                    if (k < item.hac.Count)
+                    if (item.hac != null && k < item.hac.Count)
                     {
                         current = current.gtr(Math.Abs(item.haa[k] - item.hac[k]));
                     }
