@@ -541,7 +541,7 @@ internal partial class FormFieldWidgets : IDisposable
 													{
 														previous.EndMatrix = previous.EndMatrix.Translate(previous.Spacing + -1 * previous.GetCharWidth(k));
 													}
-													previous.Slice(overlapIndex, previous.CharCount - overlapIndex);
+													previous.Slice(0, overlapIndex);
 													lastEnd = previous.EndMatrix.Clone();
 												}
 											}
@@ -577,9 +577,9 @@ internal partial class FormFieldWidgets : IDisposable
 					lines.Add(previous);
 			}
 		}
-		// A lone surviving item is emitted. Otherwise a remaining current wins over previous, and
-		// previous is emitted only when current is null.
-		if (previous == null && current != null && (items.Count == 1))
+		// A surviving current with no previous is emitted. Otherwise a remaining current wins over
+		// previous, and previous is emitted only when current is null.
+		if (previous == null && current != null)
 		{
 			lines.Add(current);
 		}
@@ -602,8 +602,7 @@ internal partial class FormFieldWidgets : IDisposable
 
 	/// <summary>
 	/// Decides whether two items may be merged. Standalone items never join unless unrestricted
-	/// breaking is on, and all enabled style checks must agree. A null first is allowed only under
-	/// unrestricted breaking, and it then reaches the style checks.
+	/// breaking is on, and all enabled style checks must agree. A null first never joins.
 	/// </summary>
 	private bool CanJoinLines(ContentItem first, ContentItem second)
 	{
@@ -624,7 +623,7 @@ internal partial class FormFieldWidgets : IDisposable
 		{
 			result = !first.IsStandalone;
 		}
-		if (result && Math.Abs(first.State.TextRise - second.State.TextRise) > double.Epsilon)
+		if (result && (first == null || Math.Abs(first.State.TextRise - second.State.TextRise) > double.Epsilon))
 			result = false;
 		if (result && CompareColor && second.MatchesColor(first) == false)
 			result = false;
@@ -870,7 +869,7 @@ internal partial class FormFieldWidgets : IDisposable
 			start = item.StartMatrix.Clone();
 			for (int k = 0; k < startIndex; ++k)
 			{
-				double step = Math.Abs(item.Widths[k]) + item.Spacing;
+				double step = (item.Widths[k] == double.MinValue ? item.Widths[k] : Math.Abs(item.Widths[k])) + item.Spacing;
 				// Marker widths from inserted markup add no advance.
 				if (step == double.MinValue)
 					continue;
