@@ -776,17 +776,19 @@ internal partial class FormFieldWidgets : IDisposable
         {
             string i = ch.ToString();
 
-            // Each char is tested alone; anything not matching is written as percent and at least
-            // two upper-case hex digits of its UTF-16 value, so a space becomes %20 and chars
-            // above 255 give more than two digits.
+            // Each char is tested alone; anything not matching is written as its UTF-8 bytes, each
+            // as percent and two upper-case hex digits, so a space becomes %20.
             if (SafeCharPattern.IsMatch(i))
             {
                 text.Append(ch);
             }
             else
             {
-                text.Append("%");
-                text.Append(String.Format("{0:x2}", (int)ch).ToUpper());
+                foreach (byte b in Encoding.UTF8.GetBytes(i))
+                {
+                    text.Append("%");
+                    text.Append(String.Format("{0:x2}", b).ToUpper());
+                }
             }
         }
         return text.ToString();
