@@ -333,22 +333,31 @@ internal partial class FormFieldWidgets : IDisposable
                         // do not allow minus coordinates for cropping
                         RectangleF cropRC = new RectangleF(bounds2.X, bounds2.Y, bounds2.Width, bounds2.Height);
 
-                        // A negative origin is moved to 0 and the width grows by the same amount.
-                        // For example, X = -5, W = 20 becomes X = 0, W = 25.
+                        // A negative origin is moved to 0 and the width shrinks by the same amount.
+                        // For example, X = -5, W = 20 becomes X = 0, W = 15.
                         if (bounds2.X < 0)
                         {
                             cropRC.X = 0;
-                            cropRC.Width -= bounds2.X;
+                            cropRC.Width += bounds2.X;
                         }
 
                         if (bounds2.Y < 0)
                         {
                             cropRC.Y = 0;
-                            cropRC.Height -= bounds2.Y;
+                            cropRC.Height += bounds2.Y;
                         }
 
-                        // Bitmap.Clone throws if cropRC extends past the backdrop bitmap. Only
-                        // OverflowException is caught below, so that error propagates.
+                        // The crop is limited to the backdrop bitmap, since Bitmap.Clone throws
+                        // for an area outside it.
+                        if (cropRC.Right > imageForMultiplyOperation.Width)
+                        {
+                            cropRC.Width = imageForMultiplyOperation.Width - cropRC.X;
+                        }
+
+                        if (cropRC.Bottom > imageForMultiplyOperation.Height)
+                        {
+                            cropRC.Height = imageForMultiplyOperation.Height - cropRC.Y;
+                        }
                         Bitmap cropBitmap = imageForMultiplyOperation.Clone(cropRC, imageForMultiplyOperation.PixelFormat);
 
                         // Adjust resulting image to multiply operation
@@ -1229,13 +1238,13 @@ internal partial class FormFieldWidgets : IDisposable
                 object[] nextTag = (object[])next.Tag;
 
                 // Pieces merge when they share the same x and width within 1 unit, touch end to
-                // end within 1 unit, have the same colour, and both items have a null clip list.
+                // end within 1 unit, have the same colour, and both items have no clip paths.
                 bool joinable = PdfUtil.CompareWithTolerance(current.Left, next.Left, 1) == 0
                     && Math.Abs(current.Bottom - next.Top) < 1
                     && PdfUtil.CompareWithTolerance(current.Width, next.Width, 1) == 0
                     && (Color)currentTag[1] == (Color)nextTag[1]
-                    && ((ContentItem)currentTag[2])?.State.ClipPaths == null
-                    && ((ContentItem)nextTag[2])?.State.ClipPaths == null;
+                    && (((ContentItem)currentTag[2])?.State.ClipPaths.Count ?? 0) == 0
+                    && (((ContentItem)nextTag[2])?.State.ClipPaths.Count ?? 0) == 0;
 
                 if (joinable)
                 {
@@ -1293,8 +1302,8 @@ internal partial class FormFieldWidgets : IDisposable
                     && Math.Abs(current.Right - next.Left) < 1
                     && PdfUtil.CompareWithTolerance(current.Height, next.Height, 1) == 0
                     && (Color)currentTag[1] == (Color)nextTag[1]
-                    && ((ContentItem)currentTag[2])?.State.ClipPaths == null
-                    && ((ContentItem)nextTag[2])?.State.ClipPaths == null;
+                    && (((ContentItem)currentTag[2])?.State.ClipPaths.Count ?? 0) == 0
+                    && (((ContentItem)nextTag[2])?.State.ClipPaths.Count ?? 0) == 0;
 
                 if (joinable)
                 {
