@@ -14,8 +14,8 @@ internal partial class FormFieldWidgets : IDisposable
     /// </summary>
     private static void CollectMaxIndices(int first, int last, ref GroupLayout layout)
     {
-        int maxValue = 0;
-        int maxIndex = 0;
+        int maxValue = int.MinValue;
+        int maxIndex = first;
         for (int i = first; i <= last; i++)
         {
             KeyValuePair<int, int> pair = layout.Pairs[i];
