@@ -791,7 +791,7 @@ internal partial class FormFieldWidgets : IDisposable
                                             if (match.Value.Length < pattern.Replacement.Length) // needs extension
                                             {
                                                 double[] extension = new double[pattern.Replacement.Length - match.Value.Length];
-                                                PdfUtil.fwn(extension, positions[match.Index + match.Value.Length - 1]);
+                                                if (positions.Count > 0) PdfUtil.fwn(extension, positions[System.Math.Max(match.Index + match.Value.Length - 1, 0)]);
                                                 positions.InsertRange(match.Index + match.Value.Length, extension);
                                             }
                                             else if (match.Value.Length > pattern.Replacement.Length)
@@ -880,7 +880,7 @@ internal partial class FormFieldWidgets : IDisposable
                     {
                         // Each criterion that is set is combined with AND on top of the previous
                         // result.
-                        bool excluded = false;
+                        bool excluded = rule.Size > -1 || !rule.Color.IsEmpty || !String.IsNullOrEmpty(rule.Label);
                         if (rule.Size > -1)
                             excluded = GetFontSize(item) == rule.Size;
 
@@ -897,7 +897,7 @@ internal partial class FormFieldWidgets : IDisposable
                     {
                         includeRules++;
 
-                        bool matched = false;
+                        bool matched = rule.Size > -1 || !rule.Color.IsEmpty || !String.IsNullOrEmpty(rule.Label);
 
                         if (rule.Size > -1)
                             matched = GetFontSize(item) == rule.Size;
