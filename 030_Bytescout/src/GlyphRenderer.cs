@@ -177,6 +177,8 @@ class GlyphLoader
                             graphics.DrawImage(bitmap, x, y, bitmap.Width, bitmap.Height);
                             graphics.DrawImage(bitmapOutline, 0, 0, bitmapOutline.Width, bitmapOutline.Height);
                         }
+                        bitmap.Dispose();
+                        bitmapOutline.Dispose();
                         bitmap = backgroundBitmap;
                     }
 
@@ -205,6 +207,7 @@ class GlyphLoader
                     // the slot before transforming it.
                     glyph.Dispose();
                     glyph = glyphSlot.GetGlyph();
+                    bitmap.Dispose();
                     glyph.Transform(matrix, delta);
                     glyph.ToBitmap(RenderMode.Normal, default, true);
                     bitmap = glyph.ToBitmapGlyph().Bitmap.ToGdipBitmap(color);
