@@ -30,16 +30,24 @@ internal class ImageDecoder
 	private MemoryStream WritePixels()
 	{
 		MemoryStream result = new MemoryStream();
+		byte[] pixels = new byte[layout.apue * layout.apuf * layout.apum];
 		foreach (Tile tile in layout.apup)
 		{
-			for (int pixel = 0; pixel < layout.apue * layout.apuf; pixel++)
+			for (int y = tile.apvw; y < tile.apvx; y++)
 			{
-				for (int component = 0; component < layout.apum; component++)
+				for (int x = tile.apvu; x < tile.apvv; x++)
 				{
-					result.WriteByte((byte)tile.apvq[component].apwt[pixel]);
+					for (int component = 0; component < layout.apum; component++)
+					{
+						TileComponent tileComponent = tile.apvq[component];
+						int row = Math.Min(Math.Max(y / tileComponent.apwf - tileComponent.apwr, 0), tileComponent.apws - tileComponent.apwr - 1);
+						int column = Math.Min(Math.Max(x / tileComponent.apwe - tileComponent.apwp, 0), tileComponent.apwq - tileComponent.apwp - 1);
+						pixels[(y * layout.apue + x) * layout.apum + component] = (byte)tileComponent.apwt[row * (tileComponent.apwq - tileComponent.apwp) + column];
+					}
 				}
 			}
 		}
+		result.Write(pixels, 0, pixels.Length);
 		return result;
 	}
 
@@ -778,6 +786,35 @@ internal class ImageDecoder
 				}
 			}
 			break;
+		case 2:
+			if (++tile.apwc == tile.apvs)
+			{
+				tile.apwc = 0;
+				if (++tile.apvz == layout.apum)
+				{
+					tile.apvz = 0;
+					if (++tile.apwa == tile.apvy + 1)
+					{
+						tile.apwa = 0;
+					}
+				}
+			}
+			break;
+		case 3:
+		case 4:
+			if (++tile.apwc == tile.apvs)
+			{
+				tile.apwc = 0;
+				if (++tile.apwa == tile.apvy + 1)
+				{
+					tile.apwa = 0;
+					if (++tile.apvz == layout.apum)
+					{
+						tile.apvz = 0;
+					}
+				}
+			}
+			break;
 		}
 	}
 
@@ -1376,7 +1413,7 @@ internal class ImageDecoder
 	{
 		Tile tile = layout.apup[tileIndex];
 		int tileRow = tileIndex / layout.apun;
-		int tileColumn = tileIndex % layout.apuo;
+		int tileColumn = tileIndex % layout.apun;
 		tile.apvu = Math.Max(layout.apuk + tileColumn * layout.apui, layout.apug);
 		tile.apvw = Math.Max(layout.apul + tileRow * layout.apuj, layout.apuh);
 		tile.apvv = Math.Min(layout.apuk + (tileColumn + 1) * layout.apui, layout.apue);
@@ -1691,7 +1728,7 @@ internal class ImageDecoder
 		{
 			resolutions[i] = new Resolution();
 		}
-		for (int level = 0; level < levels; level++)
+		for (int level = 0; level <= levels; level++)
 		{
 			if ((style & 1) != 0)
 			{
