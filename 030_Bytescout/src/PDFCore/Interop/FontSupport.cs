@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
@@ -81,13 +82,15 @@ internal class FontSupport : IDisposable {
 	private static void ExtractLibrary(string directory, string fileName, NativeLibrary library) {
 		try {
 			string path = Path.Combine(directory, fileName);
+			byte[] bytes = null;
 			try {
-				byte[] bytes = ReadLibraryResource(library);
+				bytes = ReadLibraryResource(library);
 				FileStream file = File.Create(path);
 				file.Write(bytes, 0, bytes.Length);
 				file.Close();
 			} catch (Exception exception) {
 				Trace.TraceError("Failed to write native library to file \"{0}\".\r\nWin32 last error: {1}.\r\nInner exception: {2}", path, 0, exception.ToString());
+				if (bytes == null || !File.Exists(path) || !bytes.SequenceEqual(File.ReadAllBytes(path))) return;
 			}
 			if (File.Exists(path) && !ff.frp.Contains(path)) {
 				try {
