@@ -45,7 +45,11 @@ internal class PageEntry {
 			}
 		} else if (dictionary["/Parent"] != null) {
 			string parent = dictionary["/Parent"];
+			var visited = new HashSet<int>();
 			while (true) {
+				if (!visited.Add(ft.fwz(parent))) {
+					break;
+				}
 				PdfDictionary node = ResolveReference(parent);
 				if (node["/Resources"] != null) {
 					string value = node["/Resources"];
