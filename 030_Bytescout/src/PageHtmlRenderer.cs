@@ -223,7 +223,7 @@ internal class PageHtmlRenderer : FormFieldWidgets {
                 string folder = Path.Combine(Path.GetDirectoryName(Document.FilePath), PdfUtil.GetBaseName(Document.FileName) + ".images");
                 if (!Directory.Exists(folder)) Directory.CreateDirectory(folder);
                 url = Path.Combine(folder, LineIndex.ToString() + "v" + imageId.ToString() + "." + Enum.GetName(typeof(PdfUtil.ImageType), imageKind));
-                stream = File.OpenWrite(url);
+                stream = File.Create(url);
             }
             switch (imageKind) {
             case PdfUtil.ImageType.Jpeg2:
@@ -608,7 +608,7 @@ internal class PageHtmlRenderer : FormFieldWidgets {
                     string action = annotation["/A"];
                     PdfDictionary actionDict = null;
                     if (PdfUtil.StartsWithText(action, "<<")) actionDict = new PdfDictionary(action); else actionDict = Document.GetDictionary(PdfUtil.ParseInt(action.Split(new char[]{' ', '\n'})[0]));
-                    if (actionDict["/URI"] != null) {
+                    if (actionDict["/URI"] != null && !IsScriptUri(Document.DecodeText(actionDict["/URI"]))) {
                         double[] box = ParseBox(annotation["/Rect"]);
                         html.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", new object[]{BuildRotationStyle(Rotation, box[2], box[3]), box[0], box[1], box[2], box[3]}).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==\" /></div>", new object[]{PdfUtil.EscapeHtml(Document.DecodeText(actionDict["/URI"])), EscapeScriptString(Document.DecodeText(actionDict["/URI"])), PdfUtil.RoundToInt(box[2]), PdfUtil.RoundToInt(box[3])}).AppendLine();
                     }
@@ -912,7 +912,7 @@ internal class PageHtmlRenderer : FormFieldWidgets {
                 vectors.Add(pendingVector);
             }
         }
-        pageItems.Clear();
+        pageItems = null;
         previous = null;
         html = new StringBuilder();
         for (int k = 0; k < textItems.Count; k++) {
@@ -1342,6 +1342,16 @@ internal class PageHtmlRenderer : FormFieldWidgets {
         style = item.TextState.RenderMode != 3d ? string.Empty : "opacity:0;filter:alpha(opacity=0);";
         style += BuildRotationStyle(angle, length, fontSize);
         return style;
+    }
+
+    private static bool IsScriptUri(string uri) {
+        if (uri == null) return false;
+        StringBuilder compact = new StringBuilder(uri.Length);
+        foreach (char ch in uri) {
+            if (ch > ' ') compact.Append(ch);
+        }
+        string value = compact.ToString().ToLowerInvariant();
+        return value.StartsWith("javascript:", StringComparison.Ordinal) || value.StartsWith("vbscript:", StringComparison.Ordinal) || value.StartsWith("data:", StringComparison.Ordinal);
     }
 
     private static string EscapeScriptString(string value) {
