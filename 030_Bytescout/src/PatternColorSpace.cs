@@ -157,11 +157,12 @@ internal class PatternColorSpace
       // height is capped at 3000, a taller bbox shifts by the capped value, matching the capped
       // tile.
       double offsetY = widgets.alod - Matrix.alki - (double) Math.Min(BBox.Height, 3000f) * Matrix.alkk;
-      // This writes the cached pattern matrix field, so every later read of Matrix on this
-      // instance returns the adjusted value.
-      patternMatrix.alki = offsetY;
+      // This writes a copy of the pattern matrix, so later reads of Matrix on this instance still
+      // return the original value.
+      Matrix2 tileMatrix = Matrix;
+      tileMatrix.alki = offsetY;
       // Matrix returns a copy via gtp, so multiplying by scale does not alter the cached field.
-      textureBrush.Transform = (Matrix * scale).gtb();
+      textureBrush.Transform = (tileMatrix * scale).gtb();
       return (Brush) textureBrush;
     }
   }
@@ -522,11 +523,10 @@ internal class PatternColorSpace
               for (int dash = 0; dash < dashes.Length; ++dash)
                 dashes[dash] = gsc[dash] / item.alll.gsf;
               pen.DashOffset = (float) ((double) gsc[gsc.Length - 1] / (double) item.alll.gsf);
-              pen.DashPattern = dashes;
-              // This runs after DashPattern was assigned, so it changes only this local array; it
-              // reaches the pen only through the doubled copy below.
+              // A zero first dash in a pair is replaced before the array is assigned to the pen.
               if ((double) dashes[0] == 0.0 && dashes.Length == 2)
                 dashes[0] = dashes[1] * 1f;
+              pen.DashPattern = dashes;
               // GDI+ needs alternating dash and gap pairs, so an odd count is repeated once; e.g.
               // [3] becomes [3 3].
               if (dashes.Length % 2 == 1)
