@@ -425,7 +425,7 @@ class PdfFunction
 
 				double[] subEncode = new double[] { this.encode[2 * k], this.encode[2 * k + 1] };
 				//interpolate called function x'
-				x = subEncode[0] - subdomain[0] + ((subEncode[0] - subEncode[1]) / (subdomain[0] - subdomain[1])) * x;
+				x = subEncode[0] + ((subEncode[0] - subEncode[1]) / (subdomain[0] - subdomain[1])) * (x - subdomain[0]);
 				//recursive
 				return this.functions[k].Evaluate(x);
 			case 4: // PDF Function Type 4
@@ -571,7 +571,7 @@ class PdfFunction
 
 					double[] subEncode = new double[] { this.encode[2 * k], this.encode[2 * k + 1] };
 					//interpolate called function x'
-					x[0] = subEncode[0] - subdomain[0] + ((subEncode[0] - subEncode[1]) / (subdomain[0] - subdomain[1])) * x[0];
+					x[0] = subEncode[0] + ((subEncode[0] - subEncode[1]) / (subdomain[0] - subdomain[1])) * (x[0] - subdomain[0]);
 					//recursive
 					return this.functions[k].Evaluate(x);
 				}
@@ -579,6 +579,8 @@ class PdfFunction
 			case 4: // PDF Function Type 4
 				//input is number of components, output is array of n elements
 				double[] outputs = this.RunPostScript(x);
+				for (int i = 0; i < outputs.Length; i++)
+					outputs[i] = Math.Round(outputs[i] * 255);
 				switch (this.outputCount)
 				{
 					case 1:
@@ -774,23 +776,23 @@ class PdfFunction
 					highByte += 1;
 					break;
 				case 16:
-					low[i] = BitConverter.ToUInt16(this.sampleData, lowByte);
+					low[i] = (uint) ((this.sampleData[lowByte] << 8) | this.sampleData[lowByte + 1]);
 					lowByte += 2;
 					if (highByte + 1 < this.sampleData.Length)
-						high[i] = BitConverter.ToUInt16(this.sampleData, highByte);
+						high[i] = (uint) ((this.sampleData[highByte] << 8) | this.sampleData[highByte + 1]);
 					else
 						high[i] = 2 * low[i];
 					highByte += 2;
 					break;
 				case 24:
-					low[i] = BitConverter.ToUInt16(this.sampleData, lowByte);
+					low[i] = (uint) ((this.sampleData[lowByte] << 8) | this.sampleData[lowByte + 1]);
 					low[i] = low[i] << 8;
 					lowByte += 2;
 					low[i] = low[i] | this.sampleData[lowByte];
 					lowByte += 1;
 					if (highByte + 2 < this.sampleData.Length)
 					{
-						high[i] = BitConverter.ToUInt16(this.sampleData, highByte);
+						high[i] = (uint) ((this.sampleData[highByte] << 8) | this.sampleData[highByte + 1]);
 						high[i] = high[i] << 8;
 						highByte += 2;
 						high[i] = high[i] | this.sampleData[highByte];
@@ -800,10 +802,10 @@ class PdfFunction
 						high[i] = 2 * low[i];
 					break;
 				case 32:
-					low[i] = BitConverter.ToUInt32(this.sampleData, lowByte);
+					low[i] = (uint) ((this.sampleData[lowByte] << 24) | (this.sampleData[lowByte + 1] << 16) | (this.sampleData[lowByte + 2] << 8) | this.sampleData[lowByte + 3]);
 					lowByte += 4;
 					if (highByte + 3 < this.sampleData.Length)
-						high[i] = BitConverter.ToUInt32(this.sampleData, highByte);
+						high[i] = (uint) ((this.sampleData[highByte] << 24) | (this.sampleData[highByte + 1] << 16) | (this.sampleData[highByte + 2] << 8) | this.sampleData[highByte + 3]);
 					else
 						high[i] = 2 * low[i];
 					highByte += 4;
@@ -823,9 +825,9 @@ class PdfFunction
 		double[] result = new double[outputs];
 
 		//linear interpolation
-		double step = (this.domain[1] - this.domain[0]) / (this.encode[1] - this.encode[0]);
+		double step = 1;
 		double start = ((int) (position / step)) * step;
-		int maxValue = ((int) Math.Pow(2, this.bitsPerSample)) - 1;
+		double maxValue = Math.Pow(2, this.bitsPerSample) - 1;
 
 		for (int i = 0; i < outputs; i++)
 		{
@@ -916,18 +918,18 @@ class PdfFunction
 					//2 and 4 bits per sample are not supported
 					break;
 				case 16:
-					samples[i] = BitConverter.ToUInt16(this.sampleData, byteOffset);
+					samples[i] = (uint) ((this.sampleData[byteOffset] << 8) | this.sampleData[byteOffset + 1]);
 					byteOffset += 2;
 					break;
 				case 24:
-					samples[i] = BitConverter.ToUInt16(this.sampleData, byteOffset);
+					samples[i] = (uint) ((this.sampleData[byteOffset] << 8) | this.sampleData[byteOffset + 1]);
 					samples[i] = samples[i] << 8;
 					byteOffset += 2;
 					samples[i] = samples[i] | this.sampleData[byteOffset];
 					byteOffset += 1;
 					break;
 				case 32:
-					samples[i] = BitConverter.ToUInt32(this.sampleData, byteOffset);
+					samples[i] = (uint) ((this.sampleData[byteOffset] << 24) | (this.sampleData[byteOffset + 1] << 16) | (this.sampleData[byteOffset + 2] << 8) | this.sampleData[byteOffset + 3]);
 					byteOffset += 4;
 					break;
 				case 8:
@@ -948,7 +950,7 @@ class PdfFunction
 		}
 
 		double[] retVal = new double[outputs];
-		int maxValue = (int) Math.Pow(2, this.bitsPerSample) - 1;
+		double maxValue = Math.Pow(2, this.bitsPerSample) - 1;
 
 		for (int i = 0; i < outputs; i++)
 		{
@@ -1016,7 +1018,7 @@ class PdfFunction
 
 		double[] subEncode = new double[] { this.encode[2 * k], this.encode[2 * k + 1] };
 		//interpolate called function x'
-		x = subEncode[0] - subdomain[0] + ((subEncode[0] - subEncode[1]) / (subdomain[0] - subdomain[1])) * x;
+		x = subEncode[0] + ((subEncode[0] - subEncode[1]) / (subdomain[0] - subdomain[1])) * (x - subdomain[0]);
 		//recursive
 		double[] retVal = this.functions[k].ComputeMulti(new double[] { x });
 
