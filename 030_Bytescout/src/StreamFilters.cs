@@ -49,7 +49,7 @@ internal class StreamFilters
 
 				for (int index = 0; index < filterNames.Length; index++)
 				{
-					if (decodeParms != null && index < decodeParms.Length) parms = decodeParms[index];
+					if (decodeParms != null) parms = index < decodeParms.Length ? decodeParms[index] : new PdfDictionary("<<>>");
 
 					string filterName = filterNames[index].Trim();
 					switch (filterName)
@@ -421,7 +421,7 @@ internal class StreamFilters
 			byte[] thirdBytes = new byte[widths[2]];
 			Array.Copy(data, position + typeBytes.Length + secondBytes.Length, thirdBytes, 0, thirdBytes.Length);
 			Array.Reverse(thirdBytes);
-			int type = BitConverter.ToInt32(PadToInt32(typeBytes), 0);
+			int type = widths[0] == 0 ? 1 : BitConverter.ToInt32(PadToInt32(typeBytes), 0);
 			int second = BitConverter.ToInt32(PadToInt32(secondBytes), 0);
 			int third = BitConverter.ToInt32(PadToInt32(thirdBytes), 0);
 			char entryType = 'n';
