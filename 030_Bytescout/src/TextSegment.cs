@@ -78,7 +78,7 @@ internal class TextSegment : IComparable<TextSegment>
     }
 
     /// <summary>
-    /// 0 for equivalent segments, otherwise -1, including for null. It never returns 1.
+    /// 0 for equivalent segments, otherwise ordered by Left, Top, Right, Bottom, then Baseline. Null sorts first.
     /// </summary>
     public int CompareTo(TextSegment that)
     {
@@ -87,6 +87,15 @@ internal class TextSegment : IComparable<TextSegment>
         {
             return 0;
         }
-        return -1;
+        if (that == null)
+        {
+            return 1;
+        }
+        int result = Left.CompareTo(that.Left);
+        if (result == 0) result = Top.CompareTo(that.Top);
+        if (result == 0) result = Right.CompareTo(that.Right);
+        if (result == 0) result = Bottom.CompareTo(that.Bottom);
+        if (result == 0) result = Baseline.CompareTo(that.Baseline);
+        return result;
     }
 }
