@@ -378,9 +378,10 @@ internal partial class DocumentParserForm : Form
     {
         string escaped = ((ToolStripItem) sender == copyAsSQLToolStrip ? DocumentPath : DocumentText);
         // Builds a ready-to-edit INSERT statement. The content is escaped with the same helper
-        // used for C# literals, and the table and template names are placeholders to edit.
+        // used for C# literals, its single quotes are doubled for the SQL literal, and the table
+        // and template names are placeholders to edit.
         Clipboard.SetText("INSERT INTO [dbo.Templates]\r\n\t([Name],\r\n\t[Value])\r\nSELECT\r\n\t'Template Name',\r\n\tCONVERT(ntext, '" +
-                          Helpers.EscapeString(escaped) + "')");
+                          Helpers.EscapeString(escaped).Replace("'", "''") + "')");
     }
 
     void btnSave_Click(object sender, EventArgs e)
