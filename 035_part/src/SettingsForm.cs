@@ -96,9 +96,13 @@ internal class SettingsForm : Form
 		};
 		string culture = Template.Culture ?? StringTable.tq(12980);
 		// FindIndex returns -1 when the template's culture is not in the list; setting
-		// SelectedIndex to -1 then leaves the combo with no selection, and the typed text is what
-		// gets saved.
+		// SelectedIndex to -1 then leaves the combo with no selection and clears its text, so the
+		// culture is put back as typed text, which is what gets saved.
 		cultureComboBox.SelectedIndex = cultures.FindIndex(c => c[0] == culture);
+		if (cultureComboBox.SelectedIndex == -1)
+		{
+			cultureComboBox.Text = culture;
+		}
 
 		keyword1TextBox.Text = Template.DetectionRules.Keywords.Count > 0 ? Template.DetectionRules.Keywords[0] : string.Empty;
 		keyword2TextBox.Text = Template.DetectionRules.Keywords.Count > 1 ? Template.DetectionRules.Keywords[1] : string.Empty;
