@@ -154,7 +154,7 @@ namespace BarcodeReader.Core.PDF417
                 return true;
             }
 
-            degLambda = 0;
+            degLambda = erCount;
             prim = 1;
             for (count = errorCorrWordCount - 1; count >= 0; count--)
             {
@@ -215,12 +215,13 @@ namespace BarcodeReader.Core.PDF417
 
                 discrepancy = Log[discrepancy];
                 // When the discrepancy is zero, lambda is unchanged and B is multiplied by x,
-                // which shifts it up one degree.
+                // which shifts it up one degree. The coefficients are kept with alternating signs, so
+                // a shift also negates each one: adding A0 / 2 to a log multiplies by 3^464 = -1.
                 if (discrepancy == A0)
                 {
                     for (i = errorCorrWordCount - 1; i >= 0; i--)
                     {
-                        bPoly[i + 1] = bPoly[i];
+                        bPoly[i + 1] = bPoly[i] == A0 ? A0 : Modulo(bPoly[i] + A0 / 2);
                     }
 
                     bPoly[0] = A0;
@@ -240,8 +241,9 @@ namespace BarcodeReader.Core.PDF417
                     }
                 }
 
-                if (0 <= (step + erCount - 1))
+                if ((2 * degLambda) <= (step + erCount - 1))
                 {
+                    degLambda = step + erCount - degLambda;
                     for (i = 0; i <= errorCorrWordCount; i++)
                     {
                         // B becomes the old lambda divided by the discrepancy, computed in logs.
@@ -254,7 +256,7 @@ namespace BarcodeReader.Core.PDF417
                 {
                     for (i = errorCorrWordCount - 1; i >= 0; i--)
                     {
-                        bPoly[i + 1] = bPoly[i];
+                        bPoly[i + 1] = bPoly[i] == A0 ? A0 : Modulo(bPoly[i] + A0 / 2);
                     }
                     bPoly[0] = A0;
                 }
@@ -477,7 +479,7 @@ namespace BarcodeReader.Core.PDF417
                     // Maps the distance from the end back to an array index.
                     location = dataLength - locations[rootIndex];
 
-                    if (location < (dataLength + 1))
+                    if (location < dataLength)
                     {
                         // Subtracts the error value mod 929, adding Gprime first to avoid a
                         // negative result.
