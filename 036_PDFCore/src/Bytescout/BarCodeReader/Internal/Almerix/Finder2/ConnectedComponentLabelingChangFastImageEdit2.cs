@@ -869,9 +869,8 @@ namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
                 recSource.Height = bitmap.Height - recSource.Y;
             l.Dispose();
             RectangleF nabor = new RectangleF();
-            // Negative angles never pass this test, so the conditions below for angle < -5 and
-            // angle < -95 are never reached from here.
-            if (angle > 0.01)
+            // Angles within 0.01 of zero, of either sign, skip rotation entirely.
+            if (Math.Abs(angle) > 0.01)
             {
                 if (AutoRotateSegments)
                 {
@@ -943,7 +942,7 @@ namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
 
             // This repeats the exact condition used above to build nabor; both must change
             // together, or the margins will not match the crop.
-            if (angle > 0.01 && AutoRotateSegments && ((angle > -85 && angle < -5) || (angle > 5 && angle < 85) ||
+            if (Math.Abs(angle) > 0.01 && AutoRotateSegments && ((angle > -85 && angle < -5) || (angle > 5 && angle < 85) ||
                                                        (angle > 95 && angle % 90 > 5) ||
                                                        (angle < -95 && Math.Abs(angle % 90) > 5)))
             {
