@@ -140,7 +140,7 @@ namespace Bytescout.BarCodeReader.Internal.Barcelona.Datamatrix
 
             // Convert.ToInt32 rounds to the nearest integer, with halves going to even, so 2.5
             // becomes 2.
-            OriginalRectangle = new Rectangle(Convert.ToInt32(C.x), Convert.ToInt32(C.y), Convert.ToInt32(D.x - C.x), Convert.ToInt32(C.y - A.y));
+            OriginalRectangle = new Rectangle(Convert.ToInt32(C.x), Convert.ToInt32(C.y), Convert.ToInt32(D.x - C.x), Convert.ToInt32(A.y - C.y));
         }
 
         /// <summary>
