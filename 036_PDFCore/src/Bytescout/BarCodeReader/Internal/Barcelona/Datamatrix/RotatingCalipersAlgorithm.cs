@@ -41,8 +41,8 @@ namespace Bytescout.BarCodeReader.Internal.Barcelona.Datamatrix
         /// </summary>
         public RotatingCalipersAlgorithm()
         {
-            // TraversedAngle is set to 0 only here and grows with every step, so each
-            // GetMinimumBoundingRectangle run starts from the value the last one left.
+            // TraversedAngle is set to 0 here and at the start of each
+            // GetMinimumBoundingRectangle run, and grows with every step.
             ExtremePointIndex = new int[4];
             m_Vector = new Vector2D();
             MinimumBoundingRectangle = new BoundingRectangle();
@@ -303,6 +303,7 @@ namespace Bytescout.BarCodeReader.Internal.Barcelona.Datamatrix
             BoundingRectangle FirstRect = MinimumBoundingRectangle.Clone();
 
             CurrentBoundingRectangle = MinimumBoundingRectangle.Clone();
+            TraversedAngle = 0;
 
             // Every step adds its smallest edge angle; a zero-angle step only advances indices.
             while (TraversedAngle < 3.1416926535897933)
