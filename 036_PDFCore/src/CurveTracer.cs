@@ -876,7 +876,7 @@ internal class CurveTracer
             FloatPoint blended = (fromStart * startWeight + fromEnd * endWeight) / (startWeight + endWeight);
             anchors[0][1 + index] = blended;
             stepsX[0][1 + index] = (stepsX[0][0] * startWeight + stepsX[0][size - 1] * endWeight) / (startWeight + endWeight);
-            stepsY[0][1 + index] = (stepsX[0][0] * startWeight + stepsX[0][size - 1] * endWeight) / (startWeight + endWeight);
+            stepsY[0][1 + index] = (stepsY[0][0] * startWeight + stepsY[0][size - 1] * endWeight) / (startWeight + endWeight);
         }
         for (int index = 1; index < count - 1; index++)
         {
@@ -888,8 +888,8 @@ internal class CurveTracer
             startWeight *= startWeight;
             FloatPoint blended = (fromStart * startWeight + fromEnd * endWeight) / (startWeight + endWeight);
             anchors[1 + index][0] = blended;
-            stepsX[1 + index][0] = (stepsX[0][0] * endWeight + stepsX[size - 1][0] * startWeight) / (endWeight + startWeight);
-            stepsY[1 + index][0] = (stepsX[0][0] * endWeight + stepsX[size - 1][0] * startWeight) / (endWeight + startWeight);
+            stepsX[1 + index][0] = (stepsX[0][0] * startWeight + stepsX[size - 1][0] * endWeight) / (startWeight + endWeight);
+            stepsY[1 + index][0] = (stepsY[0][0] * startWeight + stepsY[size - 1][0] * endWeight) / (startWeight + endWeight);
         }
 
         for (int row = 1; row < size; row++)
