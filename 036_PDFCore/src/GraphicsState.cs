@@ -127,6 +127,8 @@ internal class GraphicsState
     copy.StrokeColor = Color.FromArgb((int) this.StrokeColor.A, this.StrokeColor);
     copy.FillColor = Color.FromArgb((int) this.FillColor.A, this.FillColor);
     copy.blendMode = this.blendMode;
+    copy.SoftMaskName = this.SoftMaskName;
+    copy.Smoothness = this.Smoothness;
     return copy;
   }
 }
