@@ -301,7 +301,7 @@ namespace PDFCore.Converter
 
 							url = Path.Combine(s, PageNumber + "v" + objectOriginalIndex + "." + Enum.GetName(typeof(PDFUtils.ImageType), imagetype));
 
-							stream = System.IO.File.OpenWrite(url);
+							stream = System.IO.File.Create(url);
 						}
 
 						// write image
@@ -1009,7 +1009,7 @@ namespace PDFCore.Converter
 										ExtractedImages.Add(st.ImageID);
 									}
 									// write to HTML
-									st.Content = makeImageHTML(st, st.Tag);
+									st.Content = makeImageHTML(st, st.Tag, url);
 									s = s + st.Content;
 								}
 							}
@@ -1076,7 +1076,7 @@ namespace PDFCore.Converter
 						s.AppendFormat(
 							CultureInfo.InvariantCulture,
 							"<div class=\"annotation\" style=\"{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" title=\"{5}\r\n {6}\"></div>",
-							new object[] { getRotationCSS(AutoRotateAngle, r[2], r[3]), r[0], r[1], r[2], r[3], doc.StringReader(d["/T"]), doc.StringReader(d["/Contents"]) }
+							new object[] { getRotationCSS(AutoRotateAngle, r[2], r[3]), r[0], r[1], r[2], r[3], SecurityElement.Escape(doc.StringReader(d["/T"])), SecurityElement.Escape(doc.StringReader(d["/Contents"])) }
 						).AppendLine();
 
 						if ((d["/AP"] != null)) {
@@ -1277,7 +1277,7 @@ namespace PDFCore.Converter
 											s.Append(" selected");
 										}
 										s.AppendFormat(
-											" value=\"{0}\">{0}</option>", sel)
+											" value=\"{0}\">{0}</option>", SecurityElement.Escape(sel))
 											.AppendLine();
 
 										i++;
@@ -1291,7 +1291,7 @@ namespace PDFCore.Converter
 											s.Append(" selected");
 										}
 										s.AppendFormat(
-											" value=\"{0}\">{0}</option>", sel)
+											" value=\"{0}\">{0}</option>", SecurityElement.Escape(sel))
 											.AppendLine();
 									}
 								}
@@ -1430,7 +1430,7 @@ namespace PDFCore.Converter
 									if ((content == null)) {
 										content = "";
 									}
-									s.Append(content).AppendLine("</span>");
+									s.Append(SecurityElement.Escape(content)).AppendLine("</span>");
 
 								} else {
 									// add as textfield
@@ -2086,7 +2086,7 @@ namespace PDFCore.Converter
 						CultureInfo.InvariantCulture,
 						"<span class=\"text\" style=\"{0};font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;text-align:left\">",
 						new object[] { getRotationCSS(AutoRotateAngle, chkwidth, chkheight), fontSize, left, top, chkwidth, chkheight }
-					).Append(current.Content).Append("</span>");
+					).Append(SecurityElement.Escape(current.Content)).Append("</span>");
 
 				} else {
 					bool multiline = ((current.ControlFlags & ControlFlags.TextIsMultiline) != 0);
@@ -2099,7 +2099,7 @@ namespace PDFCore.Converter
 							CultureInfo.InvariantCulture,
 						  "<textarea class=\"control\" style=\"{0};font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;\" name=\"{6}\">",
 						  new object[] { getRotationCSS(AutoRotateAngle, chkwidth, chkheight), fontSize, left, top, chkwidth, chkheight, current.ControlName }
-					  ).Append(current.Content).AppendLine("</textarea>");
+					  ).Append(SecurityElement.Escape(current.Content)).AppendLine("</textarea>");
 
 					} else {
 						text.AppendFormat(
