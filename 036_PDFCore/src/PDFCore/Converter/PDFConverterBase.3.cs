@@ -128,6 +128,11 @@ namespace PDFCore.Converter
                                                         {
                                                             formArrangementSnapshot.Start.X += rectDimAnnotAP[0];
                                                             formArrangementSnapshot.Start.Y += rectDimAnnotAP[1];
+                                                            if (formArrangementSnapshot.End != null)
+                                                            {
+                                                                formArrangementSnapshot.End.X += rectDimAnnotAP[0];
+                                                                formArrangementSnapshot.End.Y += rectDimAnnotAP[1];
+                                                            }
                                                             if (formArrangementSnapshot.IsVector)
                                                             {
                                                                 foreach (GraphicsPath clippingPath in formArrangementSnapshot.GraphicsState.clippingpaths)
@@ -191,8 +196,31 @@ namespace PDFCore.Converter
                                 List<List<PDFRenderingSnapshot>> listofSnapshots = parseFormIntoSnapshotsList(xobjectStreamObjectRef, "");
 
 
+                                double[] rectDimAnnotAP = annot["/Rect"] != null ? PDFUtils.ReadPDFRectangle(annot["/Rect"]) : null;
                                 foreach (List<PDFRenderingSnapshot> allsnapshotsinformArrangement in listofSnapshots)
                                 {
+                                    if (rectDimAnnotAP != null)
+                                    {
+                                        foreach (PDFRenderingSnapshot formArrangementSnapshot in allsnapshotsinformArrangement)
+                                        {
+                                            formArrangementSnapshot.Start.X += rectDimAnnotAP[0];
+                                            formArrangementSnapshot.Start.Y += rectDimAnnotAP[1];
+                                            if (formArrangementSnapshot.End != null)
+                                            {
+                                                formArrangementSnapshot.End.X += rectDimAnnotAP[0];
+                                                formArrangementSnapshot.End.Y += rectDimAnnotAP[1];
+                                            }
+                                            if (formArrangementSnapshot.IsVector)
+                                            {
+                                                foreach (GraphicsPath clippingPath in formArrangementSnapshot.GraphicsState.clippingpaths)
+                                                {
+                                                    Matrix trm = new Matrix();
+                                                    trm.Translate((float)(rectDimAnnotAP[0] * coordinatescalex), -(float)(rectDimAnnotAP[1] * coordinatescaley)); // minus means shifting down
+                                                    clippingPath.Transform(trm);
+                                                }
+                                            }
+                                        }
+                                    }
                                     retvar.AddRange(allsnapshotsinformArrangement.ToArray());
                                 }
                             }
@@ -258,14 +286,14 @@ namespace PDFCore.Converter
                 contentValue = doc.StringReader(objDict["/DV"]);
             }
 
-            // The parent is read in the order /DV then /V, the reverse of the order used for the
+            // The parent is read in the order /V then /DV, the same order used for the
             // widget itself.
             if (contentValue == null && parentObjDict != null)
             {
-                contentValue = doc.StringReader(parentObjDict["/DV"]);
+                contentValue = doc.StringReader(parentObjDict["/V"]);
                 if ((contentValue == null) || contentValue.Trim().Length == 0)
                 {
-                    contentValue = doc.StringReader(parentObjDict["/V"]);
+                    contentValue = doc.StringReader(parentObjDict["/DV"]);
                 }
                 if (contentValue == null)
                 {
@@ -1011,6 +1039,10 @@ namespace PDFCore.Converter
             // normalizedpageobjects holds text first and images after; the non-empty value is what
             // lets the next call with the same options return at once.
             normalizedpageobjects = contentstreamobjects;
+            Cached_tcspace = tcspace;
+            Cached_sortmiddle = sortmiddle;
+            Cached_SeparateTextObjects = SplitAndMergeTextObjectsBasedOnDistance;
+            Cached_DoExtractShadowLikeText = DoExtractShadowLikeText;
         }
         private bool OCRShouldRunAgain()
         {
