@@ -313,8 +313,11 @@ namespace PDFCore.Converter
                                         if (current.Font.isBold) tageng += "<b>";
                                     }
                                 }
-                                if (current.Font.isItalic) tageng += "<I>";
-                                if (current.Font.isBold) tageng += "<B>";
+                                else
+                                {
+                                    if (current.Font.isItalic) tageng += "<I>";
+                                    if (current.Font.isBold) tageng += "<B>";
+                                }
 
                                 group.Snapshot.ContentAdd(tageng);
                                 for (int j = 0; j < tageng.Length; j++) group.Snapshot.stringwidths.Add(double.MinValue);
@@ -745,7 +748,7 @@ namespace PDFCore.Converter
                     // double.MinValue marks inserted markup characters, which are not copied as
                     // text. Glyphs narrower than the minimum per-character width are treated as
                     // shadow duplicates and dropped unless ExtractShadowLikeText is set.
-                    if (Math.Abs(g.Snapshot.stringwidths[i]) != double.MinValue)
+                    if (g.Snapshot.stringwidths[i] != double.MinValue)
                     {
                         if (ExtractShadowLikeText || (!ExtractShadowLikeText && Math.Abs(g.Snapshot.stringwidths[i]) > MinAllowedWidthPerSingleChar))
                         {
@@ -754,8 +757,8 @@ namespace PDFCore.Converter
                         }
                     }
                     // Of the markup, only "<BR />" is kept, as a CRLF; the index then jumps past
-                    // the tag. This reads up to five characters ahead without a bounds check.
-                    if (g.Snapshot.ContentAsStringBuilder[i] == '<' && g.Snapshot.ContentAsStringBuilder[i + 1] == 'B' && g.Snapshot.ContentAsStringBuilder[i + 2] == 'R' && g.Snapshot.ContentAsStringBuilder[i + 3] == ' ' && g.Snapshot.ContentAsStringBuilder[i + 4] == '/' && g.Snapshot.ContentAsStringBuilder[i + 5] == '>')
+                    // the tag. A tag is matched only when all five following characters exist.
+                    if (i + 5 < g.Snapshot.ContentLength && g.Snapshot.ContentAsStringBuilder[i] == '<' && g.Snapshot.ContentAsStringBuilder[i + 1] == 'B' && g.Snapshot.ContentAsStringBuilder[i + 2] == 'R' && g.Snapshot.ContentAsStringBuilder[i + 3] == ' ' && g.Snapshot.ContentAsStringBuilder[i + 4] == '/' && g.Snapshot.ContentAsStringBuilder[i + 5] == '>')
                     {
                         i = i + 5;
                         str += "\r\n";
