@@ -646,7 +646,7 @@ namespace PDFCore.Converter
 
                                     // Forces one space between adjacent words when rounding would
                                     // otherwise join them.
-                                    if (spaces == 0 && sb.Length > 0 && cname.Length > 0 && sb[sb.Length - 1] != ' ' && cname[cname.Length - 1] != ' ')
+                                    if (spaces == 0 && sb.Length > 0 && cname.Length > 0 && sb[sb.Length - 1] != ' ' && cname[0] != ' ')
                                     {
                                         spaces = 1;
                                     }
