@@ -149,10 +149,9 @@ namespace PDFCore.Converter
                     {
                         // from row with max columns to the top
                         newCellsLoopsBeginEnd = indexOfRowWithMaxColumns;
-                        // Upward scan stops before row 0, so row 0 is never examined in this
-                        // direction.
+                        // Upward scan runs down to row 0 inclusive.
                         loopInc = -1;
-                        newCellsLoopsEnd = 0;
+                        newCellsLoopsEnd = -1;
                     }
 
                     for (int newLoopCellGroupsRowIndex = newCellsLoopsBeginEnd;
@@ -200,7 +199,8 @@ namespace PDFCore.Converter
                     }
 
                     // well, now we have column
-                    retvalue.Add(maxColumnsArrayCell.Left);
+                    if (sourceMaxColIndex < retvalue.Count) retvalue[sourceMaxColIndex] = maxColumnsArrayCell.Left;
+                    else retvalue.Add(maxColumnsArrayCell.Left);
                 } // end of for new columns
 
                 // quit if no more extra columns to find
@@ -791,8 +791,9 @@ namespace PDFCore.Converter
                                 int new_rowO_GroupIndex = row1Cell.GroupIndex;
                                 // make this cell part of paragraph traversable through NextGroupIndexInParagraph pointer!!
                                 PDFRenderingSnapshotGroup pdfGroup = (PDFRenderingSnapshotGroup)groupedpageobjects[old_rowO_GroupIndex];
-                                // Overwrites the link directly rather than walking to the end of
-                                // the chain as the other modes do.
+                                // Appends to the end of an existing chain, as the other modes do.
+                                if (pdfGroup.NextGroupIndexInParagraph > -1)
+                                    pdfGroup = GetPDFGroupLastInParagraph(pdfGroup);
                                 pdfGroup.NextGroupIndexInParagraph = new_rowO_GroupIndex;
                                 rowN[rowIndexToExamine].GroupIndex = -1;
                                 alterThisRow = true;
