@@ -781,11 +781,12 @@ namespace PDFCore.Converter
                 }
 
                 string mediabox = page["/MediaBox"];
-                // The /MediaBox is inherited, so the walk climbs /Parent until one is found or the
-                // root is reached.
+                // The /MediaBox is inherited, so the walk climbs /Parent until one is found, the
+                // root is reached or the chain comes back to a node already seen.
+                HashSet<int> visited = new HashSet<int>();
                 while (mediabox == null)
                 {
-                    if (page["/Parent"] == null)
+                    if (page["/Parent"] == null || !visited.Add(PDFUtils.IntParseFast(page["/Parent"].Split(' ')[0])))
                     {
                         break;
                     }
@@ -1046,7 +1047,7 @@ namespace PDFCore.Converter
                     {
                         // Apply exclude filter on text
                         // only when every attribute is correct, do not apply if one of them is different
-                        bool textFilterValid = false;
+                        bool textFilterValid = styleTextFilter.FontSize > -1 || !styleTextFilter.FontColor.IsEmpty || !string.IsNullOrEmpty(styleTextFilter.FontName);
 
                         // Compare font size
                         if (styleTextFilter.FontSize > -1)
@@ -1082,7 +1083,7 @@ namespace PDFCore.Converter
 
                     // Apply include filter on the text
                     // only when every attribute is correct, do not apply if one of them is different
-                    bool validStyle = false;
+                    bool validStyle = styleTextFilter.FontSize > -1 || !styleTextFilter.FontColor.IsEmpty || !string.IsNullOrEmpty(styleTextFilter.FontName);
 
                     // Compare font size.
                     if (styleTextFilter.FontSize > -1)
@@ -1201,8 +1202,12 @@ namespace PDFCore.Converter
                                 temp.Append(" ");
                                 temp.Append(doc.StringReader(annot["/T"]));
                             }
-                            // The closing bracket is appended even when no "[ComboBox" was opened.
-                            temp.Append("]");
+                            if (ExtractComboboxValues == true
+                                || ExtractCombobox == true
+                                || ExtractComboboxActions == true)
+                            {
+                                temp.Append("]");
+                            }
                             if (ExtractComboboxValues == true && annot["/V"] != null)
                             {
                                 temp.Append(" ");
