@@ -379,10 +379,10 @@ namespace PDFCore.Converter
                                 m.SetXY(x, y);
 
                                 // original equation
-                                c.R = (byte)((1d - (double)m.A / 255d + ((double)m.A / 255d) * ((double)m.R / 255d)) * 255d);
-                                c.G = (byte)((1d - (double)m.A / 255d + ((double)m.A / 255d) * ((double)m.G / 255d)) * 255d);
-                                c.B = (byte)((1d - (double)m.A / 255d + ((double)m.A / 255d) * ((double)m.B / 255d)) * 255d);
-                                c.A = (byte)(0.3 * (double)c.R + 0.59 * (double)c.G + 0.11 * (double)c.B);
+                                double lr = (1d - (double)m.A / 255d + ((double)m.A / 255d) * ((double)m.R / 255d)) * 255d;
+                                double lg = (1d - (double)m.A / 255d + ((double)m.A / 255d) * ((double)m.G / 255d)) * 255d;
+                                double lb = (1d - (double)m.A / 255d + ((double)m.A / 255d) * ((double)m.B / 255d)) * 255d;
+                                c.A = (byte)(0.3 * lr + 0.59 * lg + 0.11 * lb);
                             }
                         }
                     }
@@ -407,7 +407,7 @@ namespace PDFCore.Converter
                                 }
                                 else if (a.A != 0)
                                 {
-                                    a.A = (byte)(((double)a.A / 255D + (double)m.A / 255D - ((double)a.A / 255) * ((double)m.R / 255)) * 255);
+                                    a.A = (byte)(((double)a.A / 255D + (double)m.A / 255D - ((double)a.A / 255) * ((double)m.A / 255)) * 255);
                                 }
                             }
                         }
@@ -2491,7 +2491,7 @@ namespace PDFCore.Converter
                 // inside is rendered
                 PDFConverterBase.SetupGraphics(canvasGraphics, this.TextSmoothingMode, this.VectorSmoothingMode, this.ImageInterpolationMode);
                 this.Parse(ref canvasGraphics, ref canvasBitmap);
-                if (this.CropExtractionRectangle)
+                if (this.CropExtractionRectangle && this.IsExtractingWholePage())
                 {
                     double extractionwidth = Math.Abs(this.extractionx1 - this.extractionx0) * this.coordinatescalex;
                     double extractionheight = Math.Abs(this.extractiony1 - this.extractiony0) * this.coordinatescaley;
@@ -2590,7 +2590,7 @@ namespace PDFCore.Converter
 
         private double union(double b, double s)
         {
-            return b + s + (b * s);
+            return b + s - (b * s);
         }
 
         /// <summary>
@@ -3330,7 +3330,7 @@ namespace PDFCore.Converter
                     {
                         bool fontbold = PDFCore.Utils.PDFUtils.FastIndexOf(addstyle, "bold") > -1 ? true : false;
                         bool fontitalics = PDFCore.Utils.PDFUtils.FastIndexOf(addstyle, "italic") > -1 ? true : false;
-                        string fileName = PDFCore.Utils.PDFUtils.GetSystemFontFileName(ffm.Name, fontbold, fontitalics);
+                        string fileName = ffm == null ? "" : PDFCore.Utils.PDFUtils.GetSystemFontFileName(ffm.Name, fontbold, fontitalics);
                         SharpFont.Face face = null;
 
                         // no system font file found: use the embedded Roboto fonts
@@ -4607,10 +4607,10 @@ namespace PDFCore.Converter
         #region static members
         private static readonly Point pointzero = new Point(0, 0);
 
-        [DllImport("gdi32", EntryPoint = "GetEnhMetaFileBits", CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("gdi32", EntryPoint = "GetEnhMetaFileBits", CallingConvention = CallingConvention.StdCall)]
         private static extern int GetEnhMetaFileBits(int hemf, int cbBuffer, byte[] lpbBuffer);
 
-        [DllImport("gdi32", EntryPoint = "DeleteEnhMetaFile", CallingConvention = CallingConvention.Cdecl)]
+        [DllImport("gdi32", EntryPoint = "DeleteEnhMetaFile", CallingConvention = CallingConvention.StdCall)]
         private static extern bool DeleteEnhMetaFile(int hemfbitHandle);
         #endregion
     }
