@@ -135,6 +135,7 @@ namespace PDFCore.Converter
                 gydummy.Clear(Drawing.Color.White);
                 gydummy.DrawImage(ydummy2, new Drawing.RectangleF(0, 0, ydummy2.Width, ydummy2.Height), new Drawing.RectangleF(0, 0, ydummy2.Width, ydummy2.Height), Drawing.GraphicsUnit.Pixel);
                 gydummy.Dispose();
+                ydummy2.Dispose();
 
                 remadebmp.Dispose();
                 remadebmp = ydummy;
@@ -153,7 +154,7 @@ namespace PDFCore.Converter
                     var newdirname = EscapeDataString(doc.filename) + ".images";
                     if (!Directory.Exists(newdirname)) Directory.CreateDirectory(newdirname);
                     retfilename = newdirname + "\\" + EscapeDataString(snap.Content);
-                    outf = File.OpenWrite(retfilename);
+                    outf = File.Create(retfilename);
                 }
                 switch (imagetype)
                 {
@@ -475,7 +476,8 @@ namespace PDFCore.Converter
                         retval += "<DIV style=\"position:absolute;z-index:2;" + getRotationCSS(AutoRotateAngle, r2w, r3h) + "left:" + r0 + "px;top:" + r1 + "px;width:" + r2w + "px;height:" + r3h + "px;\"";
                         // The URI is first escaped as a JavaScript literal and then HTML-encoded,
                         // because it sits inside a quoted JS string inside an HTML attribute.
-                        retval += " title=\"" + WebUtility.HtmlEncode(doc.StringReader(adict["/URI"])) + "\" onclick=\"document.location='" + WebUtility.HtmlEncode(JavaScriptStringLiteral(doc.StringReader(adict["/URI"]))) + "';\"></DIV>";
+                        var link_uri = doc.StringReader(adict["/URI"]);
+                        retval += " title=\"" + WebUtility.HtmlEncode(link_uri) + "\"" + (IsScriptUri(link_uri) ? "" : " onclick=\"document.location='" + WebUtility.HtmlEncode(JavaScriptStringLiteral(link_uri)) + "';\"") + "></DIV>";
                     }
                 }
                 // Each annotation's markup ends on its own line. The check stops a second CRLF
@@ -573,10 +575,10 @@ namespace PDFCore.Converter
                                 retval += "left:" + r0 + "px;top:" + r1 + "px;";
                                 retval += "font-size:" + cmbsize + "px;width:" + r2w + "px;height:" + r3h + "px;\" name=\"" + WebUtility.HtmlEncode(doc.StringReader(annot["/T"])) + "\">\r\n";
                                 string my_fontvalue = "";
-                                if (annot["/DV"] != null) my_fontvalue = PDFUtils.ToHTMLUnicode(doc.StringReader(annot["/DV"]));
+                                if (annot["/DV"] != null) my_fontvalue = doc.StringReader(annot["/DV"]);
                                 // /V is read after /DV, so the current value wins over the
                                 // default.
-                                if (annot["/V"] != null) my_fontvalue = PDFUtils.ToHTMLUnicode(doc.StringReader(annot["/V"]));
+                                if (annot["/V"] != null) my_fontvalue = doc.StringReader(annot["/V"]);
 
                                 // /I holds zero-based option indexes. When it is present it
                                 // decides the selection and /V is ignored.
@@ -665,7 +667,7 @@ namespace PDFCore.Converter
                                     if (cmbheight > (int)((double)(10 * fontscale))) cmbheight = (int)((double)(10 * fontscale));
                                     retval += "<input style=\"position:absolute;z-index:3;" + getRotationCSS(AutoRotateAngle, r2w, r3h) + "font-size:" + cmbheight + "px;";
                                     retval += "left:" + r0 + "px;top:" + r1 + "px;width:" + r2w + "px;height:" + r3h + "px;";
-                                    retval += "\" name=\"" + WebUtility.HtmlEncode(doc.StringReader(annot["/T"])) + "\" type=\"button\" value=\"" + WebUtility.HtmlEncode(doc.StringReader(annot_mk["/CA"])) + "\"/>";
+                                    retval += "\" name=\"" + WebUtility.HtmlEncode(doc.StringReader(annot["/T"])) + "\" type=\"button\" value=\"" + WebUtility.HtmlEncode(doc.StringReader(annot_mk != null ? annot_mk["/CA"] : null)) + "\"/>";
                                 }
                             }
                             else
@@ -744,6 +746,18 @@ namespace PDFCore.Converter
                 if (retval.Length > 0 && !retval.EndsWithCRLF()) retval += "\r\n";
             }
             return retval;
+        }
+
+        private static bool IsScriptUri(string s)
+        {
+            if (s == null) return false;
+            var sb = new StringBuilder(s.Length);
+            foreach (char ch in s)
+            {
+                if (ch > ' ') sb.Append(char.ToLowerInvariant(ch));
+            }
+            string t = sb.ToString();
+            return t.StartsWith("javascript:", StringComparison.Ordinal) || t.StartsWith("vbscript:", StringComparison.Ordinal) || t.StartsWith("data:", StringComparison.Ordinal);
         }
 
         private static string JavaScriptStringLiteral(string s)
@@ -1009,7 +1023,7 @@ namespace PDFCore.Converter
                 if (startindex == ppi) lastdivindex = -1;
                 else if (startindex == divi) lastppindex = -1;
                 endindex = Math.Max(lastppindex, lastdivindex);
-                thisp = s.Substring(startindex, endindex);
+                thisp = s.Substring(startindex, endindex - startindex);
                 topval = thisp.Substring(thisp.IndexOf("top:") + 4);
                 topval = topval.Substring(0, topval.IndexOf("px"));
                 tindex = topval.IntParseFast();
@@ -1043,7 +1057,7 @@ namespace PDFCore.Converter
                     var fsize = testhtml.Substring(testhtml.IndexOf("font-size:") + 10);
                     fsize = fsize.Substring(0, fsize.IndexOf("px"));
                     var iapprox_fsize = fsize.IntParseFast();
-                    while (current_index > iapprox_fsize)
+                    while (iapprox_fsize > 0 && current_index > iapprox_fsize)
                     {
                         current_index -= iapprox_fsize * 2;
                         testhtml = testhtml.Insert(testhtml.IndexOf(">\r\n") + 3, "<BR />\r\n");
