@@ -398,9 +398,9 @@ namespace PDFCore.Converter
       if (origname != null)
         origname = origname.TrimStart(new char[] { '/' });
 
-      // With KeepOriginalFontNames, a subset prefix such as "ABCDEF+" is removed. origname must
-      // not be null on this path, because IndexOf is called on it.
-      if (KeepOriginalFontNames)
+      // With KeepOriginalFontNames, a subset prefix such as "ABCDEF+" is removed. A font with no
+      // base name takes the substitution path instead.
+      if (KeepOriginalFontNames && origname != null)
       {
         int startofrealname = origname.IndexOf('+');
         if (startofrealname != -1)
