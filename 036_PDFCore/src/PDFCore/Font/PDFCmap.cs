@@ -57,7 +57,7 @@ namespace PDFCore.Font
 					val = charmap[code.ToArray()];
 				}
 
-				while (val == null && charIndexOffset < 255)
+				while (val == null && code.Count == 1 && charIndexOffset < 255)
 				{
 					charIndexOffset++;
 
@@ -457,7 +457,7 @@ namespace PDFCore.Font
 				}
 				return l.ToArray();
 			}
-			byte[] result = s.Length > 1 ? new byte[2] : new byte[1];
+			byte[] result = new byte[2];
 			int i2 = Utils.PDFUtils.IntParseFast(s);
 			byte[] tmp = BitConverter.GetBytes(i2);
 			Array.Copy(tmp, 0, result, 0, result.Length);
