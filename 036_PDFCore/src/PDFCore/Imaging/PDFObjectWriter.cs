@@ -343,7 +343,8 @@ namespace PDFCore.Imaging
                             byte[] b6 = new byte[wwid[1]];
                             byte[] b61 = new byte[wwid[1] < 4 ? 4 : wwid[1]];
                             byte[] b7 = new byte[wwid[2]];
-                            b5[0] = xe.TypeN;
+                            if (b5.Length > 0)
+                                b5[0] = xe.TypeN;
                             Array.Reverse(b5);
                             uint r2 = (uint)xe.GenNo;
                             //got to convert to a byte array with 2 bytes
@@ -452,7 +453,7 @@ namespace PDFCore.Imaging
                             ss.Close();
                         }
                         string strwid = xref.Trailer["/W"];
-                        string[] wid = strwid.Substring(1, strwid.Length - 2).Split(' ');
+                        string[] wid = strwid.Substring(1, strwid.Length - 2).Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         if (PDFUtils.IntParseFast(wid[1]) < 4)
                         {
                             int p = PDFUtils.msIndexof(ref ms, "/W ");
@@ -611,9 +612,9 @@ namespace PDFCore.Imaging
                                 if (sl[0] < od)
                                     imgadditions += sl[3];
                             }
-                            lenchange -= od.ToString().Length;
-                            od += additions + imgadditions;
                             lenchange += od.ToString().Length;
+                            od += additions + imgadditions;
+                            lenchange -= od.ToString().Length;
                             if (od < 0)
                             {
                                 lenchange -= od.ToString().Length;
@@ -1352,7 +1353,7 @@ namespace PDFCore.Imaging
                     while (lenchange > pad.Length - 2)
                     {
                         pad += " ";
-                        orgpadding--;
+                        lenchange--;
                     }
                     if (lenchange > pad.Length - 2)
                         throw new Exception("xrefstmpadding needs to be larger");
@@ -2004,11 +2005,11 @@ namespace PDFCore.Imaging
                             if (sl[0] < od)
                                 additions += sl[1];
                         }
-                        lenchange -= od.ToString().Length;
+                        lenchange += od.ToString().Length;
                         od += additions;
                         if (od - additions > imgpos)
                             od += offsetchange;
-                        lenchange += od.ToString().Length;
+                        lenchange -= od.ToString().Length;
                         if (od < 0)
                         {
                             lenchange -= od.ToString().Length;
