@@ -100,6 +100,7 @@ namespace PDFCore.Imaging
 
 
                             ofs = (uint)xf.Offset;
+                            uint origOfs = ofs;
                             foreach (int[] ix in images)
                             {
                                 // Entries of type 'c' are not shifted, since their offset field
@@ -109,7 +110,7 @@ namespace PDFCore.Imaging
                                     // Strictly greater: an object starting exactly at the change
                                     // point keeps its position. Example: offset 5000, ix[0] 4000,
                                     // ix[3] 120 gives 5120.
-                                    if (ofs > ix[0])
+                                    if (origOfs > ix[0])
                                     {
                                         ofs += (uint)ix[3];
                                     }
