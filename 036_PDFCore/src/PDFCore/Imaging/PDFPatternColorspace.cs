@@ -168,6 +168,7 @@ namespace PDFCore.Imaging
                 }
                 TextureBrush tb = new TextureBrush(tileImage,
                                                    WrapMode.Tile);
+                tileImage.Dispose();
                 // Scales pattern space into device pixels with the converter's x and y scale
                 // factors.
                 PDFMatrix correcter = new PDFMatrix();
@@ -175,16 +176,14 @@ namespace PDFCore.Imaging
                 correcter[0, 0] = ic.coordinatescalex;
                 correcter[1, 1] = ic.coordinatescaley;
                 // Moves the pattern origin to a top-left-based device y. For example, page height
-                // 800, matrix Y 100, BBox height 50 and VScale 2 give 800 - 100 - 100 = 600. The
-                // Matrix getter on this line also makes sure cachedMatrix exists before the next
-                // line.
+                // 800, matrix Y 100, BBox height 50 and VScale 2 give 800 - 100 - 100 = 600.
                 double newY = (ic.Height - this.Matrix.Y - (this.BBox.Height * Matrix.VScale));
 
-                // This writes to cachedMatrix directly, because Matrix returns a copy and a change
-                // to that copy would be lost. The Matrix read on the next line then picks up the
-                // new Y.
-                cachedMatrix.Y = newY;
-                tb.Transform = (Matrix * correcter).toDotNetMatrix();
+                // This writes a copy of the matrix. Matrix returns a copy, so the cached matrix
+                // keeps its original offset for later brushes of this instance.
+                PDFMatrix patternMatrix = Matrix;
+                patternMatrix.Y = newY;
+                tb.Transform = (patternMatrix * correcter).toDotNetMatrix();
                 return tb;
             }
             else if (ShadingType == 2)
@@ -648,12 +647,12 @@ namespace PDFCore.Imaging
                                     farray2[j] = farray[j] / pdfrs2.GraphicsState.linewidth;
                                 }
                                 pen.DashOffset = farray[farray.Length - 1] / pdfrs2.GraphicsState.linewidth;
-                                pen.DashPattern = farray2;
                                 // A zero-length dash paired with a gap is made as long as the gap.
                                 if (farray2[0] == 0f && farray2.Length == 2)
                                 {
                                     farray2[0] = farray2[1] * 1f;
                                 }
+                                pen.DashPattern = farray2;
                                 // An odd number of dash lengths is repeated once, so that dashes
                                 // and gaps alternate. For example, [2] becomes [2 2].
                                 if (farray2.Length % 2 == 1)
