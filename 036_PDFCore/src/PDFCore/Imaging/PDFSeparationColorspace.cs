@@ -92,7 +92,7 @@ namespace PDFCore.Imaging
 
             // A separation name containing /Black falls back to black instead of the default gray
             // when there is no usable tint function.
-            if (space.IndexOf("/Black") > -1)
+            if (PDFUtils.NormalizeColorSpaceString(colorSpace).IndexOf("/Black") > -1)
             {
                 separationColor = Color.Black;
             }
