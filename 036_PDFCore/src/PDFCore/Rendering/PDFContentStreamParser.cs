@@ -114,6 +114,9 @@ namespace PDFCore.Rendering
             OutSideTextBlockOperators.Add(ContentOperators.Shading);
             OutSideTextBlockOperators.Add(ContentOperators.TextFont);
             OutSideTextBlockOperators.Add(ContentOperators.WordSpacing);
+            OutSideTextBlockOperators.Add(ContentOperators.CharacterSpacing);
+            OutSideTextBlockOperators.Add(ContentOperators.TextLeading);
+            OutSideTextBlockOperators.Add(ContentOperators.TextRise);
         }
 
         public static void buildimageformList(ref PDFDictionary dict, ref PDFDocument doc, out List<PDFObject> pageformsa, out List<PDFObject> pageimagesa)
@@ -138,7 +141,9 @@ namespace PDFCore.Rendering
             {
                 PDFDictionary parent = null;
                 string str = dict["/Parent"];
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(PDFUtils.getObjectID(str)))
                 {
                     parent = getParent(str, ref doc);
                     if (parent["/Resources"] != null)
@@ -254,7 +259,9 @@ namespace PDFCore.Rendering
             else if (dict["/Parent"] != null)
             {
                 string str = dict["/Parent"];
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(PDFUtils.getObjectID(str)))
                 {
                     parent = getParent(str, ref doc);
                     if (parent["/Resources"] != null)
@@ -415,7 +422,9 @@ namespace PDFCore.Rendering
             else if (dict["/Parent"] != null)
             {
                 string str = dict["/Parent"];
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(PDFUtils.getObjectID(str)))
                 {
                     //not a dict, it must be a objectreference e.g. "14 0 R"
                     parent = getParent(str, ref doc);
@@ -502,8 +511,8 @@ namespace PDFCore.Rendering
             {
                 for (int i = 0; i < fonts.Count; i++)
                 {
-                    if ((fonts[i].Type == FontType.CIDFontType2 && !fonts[i].Dictionary.Contains("CIDToGIDMap")) ||
-                                (fonts[i].DescendantFont != null && fonts[i].DescendantFont.Type == FontType.CIDFontType2 && !fonts[i].DescendantFont.Dictionary.Contains("CIDToGIDMap")))
+                    if ((fonts[i].Type == FontType.CIDFontType2 && !fonts[i].Dictionary.Contains("/CIDToGIDMap")) ||
+                                (fonts[i].DescendantFont != null && fonts[i].DescendantFont.Type == FontType.CIDFontType2 && !fonts[i].DescendantFont.Dictionary.Contains("/CIDToGIDMap")))
                     {
                         doc.PDFA = false;
                         doc.PDFA_Errors_Add(PDFAErrorMsg.CIDFontType2WithoutCIDToGIDMap);
@@ -868,7 +877,7 @@ namespace PDFCore.Rendering
             {
                 //array looks like: [ [linedashes array] dash_phase]
                 string tmparr = dict["/D"];
-                tmparr = tmparr.Substring(0, tmparr.Length - 2).Trim();
+                tmparr = tmparr.Substring(1, tmparr.Length - 2).Trim();
                 double phase = PDFUtils.FloatParse(tmparr.Substring(tmparr.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
                 tmparr = tmparr.Substring(1, tmparr.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
                 string[] tmpdash = tmparr.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -1253,7 +1262,7 @@ namespace PDFCore.Rendering
                                                 if (tt[j].Length == 3)
                                                 {
                                                     int ic = System.Convert.ToInt32(tt[j], 8);
-                                                    ss.Append(ic.ToString());
+                                                    ss.Append((char)ic);
                                                 }
                                                 else
                                                 {
@@ -2132,7 +2141,7 @@ namespace PDFCore.Rendering
                     else if (PDFUtils.EndsWithCommand(ss, "sc"))
                     {
                         char nc = Convert.ToChar(contents.ReadByte());
-                        if (nc == 'n' || nc == ' ' || nc == '\r' || nc == '\n')
+                        if (nc == ' ' || nc == '\r' || nc == '\n')
                         {
                             str = new ColorForNonStroking();
                             break;
