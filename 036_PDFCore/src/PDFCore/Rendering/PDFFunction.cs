@@ -686,24 +686,24 @@ namespace PDFCore.Rendering
 						{
 							case 1:
 								{
-									r = (int)result[0];
-									g = (int)result[0];
-									b = (int)result[0];
+									r = (int)Math.Round(result[0] * 255);
+									g = (int)Math.Round(result[0] * 255);
+									b = (int)Math.Round(result[0] * 255);
 									break;
 								}
 							case 3:
 								{
-									r = (int)result[0];
-									g = (int)result[1];
-									b = (int)result[2];
+									r = (int)Math.Round(result[0] * 255);
+									g = (int)Math.Round(result[1] * 255);
+									b = (int)Math.Round(result[2] * 255);
 									break;
 								}
 							case 4:
 								{
-									int nn = 255 - (int)result[3];
-									r = nn * (255 - (int)result[0]) / 255;
-									g = nn * (255 - (int)result[1]) / 255;
-									b = nn * (255 - (int)result[2]) / 255;
+									int nn = 255 - (int)Math.Round(result[3] * 255);
+									r = nn * (255 - (int)Math.Round(result[0] * 255)) / 255;
+									g = nn * (255 - (int)Math.Round(result[1] * 255)) / 255;
+									b = nn * (255 - (int)Math.Round(result[2] * 255)) / 255;
 									break;
 								}
 						}
@@ -878,11 +878,8 @@ namespace PDFCore.Rendering
 
 							checkSampleBytes(byteLocation, 1);
 							byte b = samples[byteLocation];
-							if (lastBitLocation != 0)
-							{
-								b >>= (8 - lastBitLocation);
-								lastBitLocation++;
-							}
+							b >>= (7 - lastBitLocation);
+							lastBitLocation++;
 							if (lastBitLocation == 8)
 							{
 								byteLocation++;
@@ -897,11 +894,8 @@ namespace PDFCore.Rendering
 							else
 							{
 								b = samples[nextByteLocation];
-								if (nextLastBitLocation != 0)
-								{
-									b >>= (8 - nextLastBitLocation);
-									nextLastBitLocation++;
-								}
+								b >>= (7 - nextLastBitLocation);
+								nextLastBitLocation++;
 								if (nextLastBitLocation == 8)
 								{
 									nextByteLocation++;
@@ -941,7 +935,7 @@ namespace PDFCore.Rendering
 							// two byte value
 
 							checkSampleBytes(byteLocation, 2);
-							sample[i] = BitConverter.ToUInt16(samples, byteLocation);
+							sample[i] = readBigEndian(byteLocation, 2);
 							byteLocation += 2;
 
 							if (!hasSampleBytes(nextByteLocation, 2))
@@ -950,7 +944,7 @@ namespace PDFCore.Rendering
 							}
 							else
 							{
-								sampleEnd[i] = BitConverter.ToUInt16(samples, nextByteLocation);
+								sampleEnd[i] = readBigEndian(nextByteLocation, 2);
 							}
 							nextByteLocation += 2;
 							break;
@@ -961,7 +955,7 @@ namespace PDFCore.Rendering
 							// three byte value
 
 							checkSampleBytes(byteLocation, 3);
-							sample[i] = BitConverter.ToUInt16(samples, byteLocation);
+							sample[i] = readBigEndian(byteLocation, 2);
 							sample[i] <<= 8;
 
 							byteLocation += 2;
@@ -975,7 +969,7 @@ namespace PDFCore.Rendering
 							}
 							else
 							{
-								sampleEnd[i] = BitConverter.ToUInt16(samples, nextByteLocation);
+								sampleEnd[i] = readBigEndian(nextByteLocation, 2);
 								sampleEnd[i] <<= 8;
 
 								nextByteLocation += 2;
@@ -992,7 +986,7 @@ namespace PDFCore.Rendering
 							// four byte value
 
 							checkSampleBytes(byteLocation, 4);
-							sample[i] = BitConverter.ToUInt32(samples, byteLocation);
+							sample[i] = readBigEndian(byteLocation, 4);
 							byteLocation += 4;
 
 							if (!hasSampleBytes(nextByteLocation, 4))
@@ -1001,7 +995,7 @@ namespace PDFCore.Rendering
 							}
 							else
 							{
-								sampleEnd[i] = BitConverter.ToUInt32(samples, nextByteLocation);
+								sampleEnd[i] = readBigEndian(nextByteLocation, 4);
 							}
 							nextByteLocation += 4;
 
@@ -1030,9 +1024,9 @@ namespace PDFCore.Rendering
 			// interpolate input value
 
 			double[] output = new double[numberOfRanges];
-			double stepWidth = (domain[1] - domain[0]) / (encode[1] - encode[0]);
+			double stepWidth = 1d;
 			double startStep = (int)(inputValue / stepWidth) * stepWidth;
-			int pow = (int)Math.Pow(2, bps) - 1;
+			double pow = Math.Pow(2, bps) - 1;
 
 			for (int i = 0; i < numberOfRanges; i++)
 			{
@@ -1138,11 +1132,8 @@ namespace PDFCore.Rendering
 
 							checkSampleBytes(byteLocation, 1);
 							byte b = samples[byteLocation];
-							if (lastBitLocation != 0)
-							{
-								b >>= (8 - lastBitLocation);
-								lastBitLocation++;
-							}
+							b >>= (7 - lastBitLocation);
+							lastBitLocation++;
 							if (lastBitLocation == 8)
 							{
 								byteLocation++;
@@ -1168,7 +1159,7 @@ namespace PDFCore.Rendering
 							// two byte value
 
 							checkSampleBytes(byteLocation, 2);
-							sample[i] = BitConverter.ToUInt16(samples, byteLocation);
+							sample[i] = readBigEndian(byteLocation, 2);
 							byteLocation += 2;
 							break;
 						}
@@ -1178,7 +1169,7 @@ namespace PDFCore.Rendering
 							// three byte value
 
 							checkSampleBytes(byteLocation, 3);
-							sample[i] = BitConverter.ToUInt16(samples, byteLocation);
+							sample[i] = readBigEndian(byteLocation, 2);
 							sample[i] <<= 8;
 
 							byteLocation += 2;
@@ -1193,7 +1184,7 @@ namespace PDFCore.Rendering
 							// four byte value
 
 							checkSampleBytes(byteLocation, 4);
-							sample[i] = BitConverter.ToUInt32(samples, byteLocation);
+							sample[i] = readBigEndian(byteLocation, 4);
 							byteLocation += 4;
 
 							break;
@@ -1220,7 +1211,7 @@ namespace PDFCore.Rendering
 			// get output values
 
 			double[] output = new double[numberOfRanges];
-			int pow = (int)Math.Pow(2, bps) - 1;
+			double pow = Math.Pow(2, bps) - 1;
 
 			for (int i = 0; i < numberOfRanges; i++)
 			{
@@ -1381,6 +1372,14 @@ namespace PDFCore.Rendering
 		{
 			if (!hasSampleBytes(location, count))
 				throw new PDFException("PDFFunction: sample location outside of stream");
+		}
+
+		private uint readBigEndian(int location, int count)
+		{
+			uint value = 0;
+			for (int k = 0; k < count; k++)
+				value = (value << 8) | samples[location + k];
+			return value;
 		}
 
 		#endregion
