@@ -441,7 +441,7 @@ namespace PDFCore.Rendering
             {
                 // The text constructor copies the start and end matrices, the graphics and text
                 // states, and the width and byte lists. The font reference is shared.
-                rsn = new PDFRenderingSnapshot(start, end, Content, textstate, graphicsstate, font, stringwidths, encodedbytes);
+                rsn = new PDFRenderingSnapshot(start, end, Content, textstate, graphicsstate, font, stringwidths, adjustments, encodedbytes);
                 rsn.SourceType = SourceType;
                 rsn.ControlName = ControlName;
                 rsn.ControlState = ControlState;
@@ -613,7 +613,7 @@ namespace PDFCore.Rendering
                 //На самом деле не знаю даже зачем эти условия тут накинул ну допустим чтобы проверять только
                 //чтобы они обе ротейтеды тд
                 compare =
-                    PDFUtils.HowMuchLineBelongsToEachOther(thisStartY, thisEndY, otherStartY, otherEndX, true) 
+                    PDFUtils.HowMuchLineBelongsToEachOther(thisStartY, thisEndY, otherStartY, otherEndY, true) 
                         >= this.TableYMinIntersectionRequiredInPercents;
                 if (!compare)
                 {
@@ -1120,10 +1120,9 @@ namespace PDFCore.Rendering
 
             bool base14Font = this.Font.isBase14Font;
             double spaceWidthUnscaled = 0;
-            // Unlike the leading-space variant, this fallback takes the font's SpaceWidth rather
-            // than the text state's value.
+            // Like the leading-space variant, this fallback takes the text state's space width.
             if (base14Font)
-                spaceWidthUnscaled = this.Font.SpaceWidth;
+                spaceWidthUnscaled = this.TextState.spacewidth;
 
             if (this.ContentAsStringBuilder.EndsWith(' '))
             {
