@@ -64,9 +64,9 @@ namespace PDFCore.Rendering
                     extend = new bool[2];
                     if (Function != null)
                     {
-                        if (Function.Dictionary["/Extend"] != null)
+                        if (baseobject.Dictionary["/Extend"] != null)
                         {
-                            string res = Function.Dictionary["/Extend"];
+                            string res = baseobject.Dictionary["/Extend"];
                             // Strips the enclosing brackets and collapses repeated spaces so the
                             // two flags split on a single space, e.g. "[true  false]" becomes
                             // "true false".
@@ -255,6 +255,9 @@ namespace PDFCore.Rendering
                         if (Coords[2] > Coords[5])
                         {
                             pts = new PointD[] { new PointD(Coords[0] - Coords[2], Coords[1] - Coords[2]), new PointD(Coords[0] + Coords[2], Coords[1] + Coords[2]) };
+                            Color swap = col0;
+                            col0 = col1;
+                            col1 = swap;
                         }
                         else
                         {
