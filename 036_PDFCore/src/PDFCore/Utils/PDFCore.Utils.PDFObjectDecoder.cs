@@ -89,10 +89,10 @@ namespace PDFCore.Utils
 						PDFDictionary parms = (array3 != null) ? array3[0] : new PDFDictionary("<<>>");
 						for (int i = 0; i < array2.Length; i++)
 						{
-							bool flag8 = array3 != null && i < array3.Length;
+							bool flag8 = array3 != null;
 							if (flag8)
 							{
-								parms = array3[i];
+								parms = (i < array3.Length) ? array3[i] : new PDFDictionary("<<>>");
 							}
 							string text3 = array2[i];
 							if (text3 != null)
@@ -704,7 +704,7 @@ namespace PDFCore.Utils
 				byte[] array8 = new byte[array4[2]];
 				Array.Copy(array, num3 + array6.Length + array7.Length, array8, 0, array8.Length);
 				Array.Reverse(array8);
-				int num5 = BitConverter.ToInt32(PDFObjectDecoder.pad(array6), 0);
+				int num5 = (array4[0] == 0) ? 1 : BitConverter.ToInt32(PDFObjectDecoder.pad(array6), 0);
 				int offset = BitConverter.ToInt32(PDFObjectDecoder.pad(array7), 0);
 				int generation = BitConverter.ToInt32(PDFObjectDecoder.pad(array8), 0);
 				char deleted = 'n';
@@ -764,7 +764,7 @@ namespace PDFCore.Utils
 		{
 			MemoryStream inp2 = new MemoryStream(inp);
 			MemoryStream memoryStream = new MemoryStream(inp.Length);
-			int num = colors * bpc / 8;
+			int num = (colors * bpc + 7) / 8;
 			int num2 = (colors * width * bpc + 7) / 8;
 			byte[] array = new byte[num2];
 			byte[] array2 = new byte[num2];
