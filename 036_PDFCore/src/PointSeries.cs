@@ -28,9 +28,9 @@ internal partial class PointSeries : SeriesBase {
 			return first;
 		}
 		PointSeries result = new PointSeries();
-		// The reversal happens in first's own list, so first stays reversed after the call.
-		first.items.Reverse();
+		// The reversal happens in the result's list, so first keeps its order after the call.
 		result.items.AddRange(first.items);
+		result.items.Reverse();
 		result.items.AddRange(second.items);
 		return result;
 	}
