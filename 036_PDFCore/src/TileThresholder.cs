@@ -57,6 +57,10 @@ internal class TileThresholder : ImageTileBase
 	public void ClearColumns()
 	{
 		object[] array = columns;
+		if (array == null)
+		{
+			return;
+		}
 		lock (array)
 		{
 			for (int i = 0; i < source.bmtf; i++)
@@ -152,7 +156,7 @@ internal class TileThresholder : ImageTileBase
 				int sum = 0;
 				for (int k = -2; k <= 2; k++)
 				{
-					if (centerY + k >= 1 && centerX - 2 >= 0)
+					if (centerY + k >= 0 && centerX - 2 >= 0)
 					{
 						int[] line = tileThresholds[centerY + k];
 						sum += line[centerX - 2];
