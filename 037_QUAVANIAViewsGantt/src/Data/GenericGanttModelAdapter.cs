@@ -1209,6 +1209,24 @@ namespace QUAVANIA.Views.Gantt.Data
 		}
 
 		/// <summary>
+		/// Sorts the list while keeping items that compare equal in their original order.
+		/// </summary>
+		private static void StableSort(ArrayList list, IComparer comparer)
+		{
+			object[] items = list.ToArray();
+			int[] order = new int[items.Length];
+			for (int i = 0; i < order.Length; i++)
+				order[i] = i;
+			Array.Sort(order, delegate(int a, int b)
+			{
+				int result = comparer.Compare(items[a], items[b]);
+				return result != 0 ? result : a.CompareTo(b);
+			});
+			for (int i = 0; i < order.Length; i++)
+				list[i] = items[order[i]];
+		}
+
+		/// <summary>
 		/// Returns the constraint "from" identifier for a data row version.
 		/// </summary>
 		/// <param name="row">A data row.</param>
@@ -1576,6 +1594,8 @@ namespace QUAVANIA.Views.Gantt.Data
             rows = (IEnumerable)table.Rows;
          foreach (DataRow row in rows)
 			{
+				if (row.RowState == DataRowState.Deleted)
+					continue;
 				IActivity activity = _model.NewActivity();
 
 				UpdateActivity(activity, row);
@@ -1593,7 +1613,7 @@ namespace QUAVANIA.Views.Gantt.Data
 			// would land in the wrong place.
 			IComparer comparer = GetComparerForActivities();
 			if (comparer != null)
-				pairs.Sort(comparer);
+				StableSort(pairs, comparer);
 
 			// For each row find an activity that correponds to the -Puted parent id. When it is found the
 			// actitity is added to the parent's child collection. When such a parent do not exist the
@@ -1780,6 +1800,8 @@ namespace QUAVANIA.Views.Gantt.Data
 			System.Collections.Hashtable ids = new System.Collections.Hashtable();
 			foreach (DataRow row in table.Rows)
 			{
+				if (row.RowState == DataRowState.Deleted)
+					continue;
 				IResource resource = _model.NewResource();
 
 				UpdateResource(resource, row);
@@ -1791,7 +1813,7 @@ namespace QUAVANIA.Views.Gantt.Data
 
 			IComparer comparer = GetComparerForResources();
 			if (comparer != null)
-				pairs.Sort(comparer);
+				StableSort(pairs, comparer);
 
 			// For each row find an resource that correponds to the -Puted parent id. When it is found the
 			// resource is added to the parent's child collection. When such a parent do not exist the
