@@ -455,6 +455,10 @@ internal partial class FormFieldConverter : IDisposable
 		this.result.AddRange(this.candidates);
 		this.result.AddRange(this.RightWords);
 		this.LeftWords = this.result;
+		this.cachedFlagA = includeAll;
+		this.cachedFlagB = sortRuns;
+		this.cachedFlagC = splitWords;
+		this.cachedFlagE = keepDuplicates;
 	}
 
 	/// <summary>
@@ -869,7 +873,7 @@ internal partial class FormFieldConverter : IDisposable
 							word = word.Trim();
 							if (this.IsShortWord(word) && !this.keepShortWords)
 							{
-								continue;
+								word = null;
 							}
 							TextRun part = run.Clone();
 							part.SetRange(wordStart, length - spaceCount);
@@ -881,7 +885,10 @@ internal partial class FormFieldConverter : IDisposable
 								// point so the word does not include them.
 								part.EndPoint = part.EndPoint.Offset(-spaceRun);
 							}
-							words.Add(part);
+							if (word != null)
+							{
+								words.Add(part);
+							}
 							split = true;
 							spaceRun = 0d;
 							spaceCount = 0;
