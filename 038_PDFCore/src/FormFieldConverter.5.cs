@@ -201,9 +201,9 @@ partial class FormFieldConverter : IDisposable
         {
           ad = c;
           at = -1;
-          ae = 0;
+          ae = -1;
         }
-        // In Backward mode the loop runs from c down to 0 exclusive, so row 0 is never visited; in
+        // In Backward mode the loop runs from c down to row 0 inclusive; in
         // All mode every row except the seed row is scanned.
         for(int au = ad; au != ae; au += at)
         {
@@ -265,7 +265,7 @@ partial class FormFieldConverter : IDisposable
       }
       // Stop after one pass when no extra seeds are allowed, or once every box has been absorbed.
       // Otherwise the next untagged box in start order becomes a new seed, and the pass resumes at
-      // o, which is reset to 0, so earlier seeds are reprocessed.
+      // o, which is set to the new seed's index, so earlier seeds are not reprocessed.
       if(!b || i >= j)
         break;
       Annotation bb = null;
@@ -277,7 +277,7 @@ partial class FormFieldConverter : IDisposable
         }
       if(bb == null)
         break;
-      o = 0;
+      o = l.Count;
       bb.Tag = true;
       ++i;
       l.Add(bb);
@@ -1006,7 +1006,7 @@ partial class FormFieldConverter : IDisposable
       int k = PdfUtil.FindLastBreak(TextBuffer);
       if(k > -1 && TextBuffer.Length > 2 && PdfUtil.IsHyphen(TextBuffer[k - 1], FontResourceName))
       {
-        TextBuffer.Length = k;
+        TextBuffer.Length = k - 1;
         j = true;
       }
     }
