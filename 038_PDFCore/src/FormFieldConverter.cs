@@ -70,7 +70,7 @@ internal partial class FormFieldConverter : IDisposable
 
 						list.AddRange(txs);
 					}
-					else if (subtypeDict["/FT"] == "/Sig")
+					else if (subtypeDict["/FT"] == "/Sig" || (parentDict != null && (parentDict["/FT"] == "/Sig")))
 					{
 						var sigs = BuildFieldWidgets(subtypeDict, parentDict, ElementKind.Signature);
 
@@ -483,10 +483,10 @@ internal partial class FormFieldConverter : IDisposable
 			y += ViewBox[1];
 		}
 
-		// /Rect holds the upper-right corner, so these values are coordinates, not a width or
-		// height, unless the lower-left corner is at zero.
-		int width = (int)Math.Round(markupLocation[2], 0);
-		int height = (int)Math.Round(markupLocation[3], 0);
+		// /Rect holds the upper-right corner, so the lower-left corner is subtracted to get the
+		// width and height.
+		int width = (int)Math.Round(markupLocation[2] - markupLocation[0], 0);
+		int height = (int)Math.Round(markupLocation[3] - markupLocation[1], 0);
 
 		int flags = 1;
 
@@ -735,8 +735,8 @@ internal partial class FormFieldConverter : IDisposable
 			{
 				// Bits are indexed from zero, so index 12 is the flag value 1 << 12.
 				BitArray bitArray = new BitArray(new int[] { ffNum });
-				readOnly = (bitArray[12]);
-				multiline = (bitArray[13]);
+				readOnly = (bitArray[0]);
+				multiline = (bitArray[12]);
 				passwordProtected = (bitArray[20]);
 				notToExport = (bitArray[22]);
 				spellCheck = (bitArray[23]);
