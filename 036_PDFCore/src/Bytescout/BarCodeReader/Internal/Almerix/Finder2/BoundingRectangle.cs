@@ -124,7 +124,7 @@ namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
                 Convert.ToInt32(C.x),
                 Convert.ToInt32(C.y),
                 Convert.ToInt32(D.x - C.x),
-                Convert.ToInt32(C.y - A.y));
+                Convert.ToInt32(A.y - C.y));
         }
 
 
