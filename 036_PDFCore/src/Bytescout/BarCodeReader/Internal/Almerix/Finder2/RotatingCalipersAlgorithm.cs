@@ -304,6 +304,7 @@ namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
 
             // copy!!!!
             this.CurrentBoundingRectangle = this.MinimumBoundingRectangle.Clone();
+            this.TraversedAngle = 0;
 
             while (this.TraversedAngle < 3.1416926535897933)
             {
