@@ -28,6 +28,7 @@ class BarcodeResponseWriter
 		Barcode barcode = new Barcode();
 		DrawParameters(barcode, r.Params);
 		barcode.RevertToNormalSize();
+		o.ContentType = "image/" + _imageFormat.ToString().ToLowerInvariant();
 		if (_PreserveMinReadableSize && _ImageWidth > 0 && _ImageHeight > 0)
 		{
 			Size size = new Size(_ImageWidth, _ImageHeight);
