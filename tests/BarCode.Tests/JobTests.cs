@@ -47,6 +47,7 @@ namespace BarCode.Tests
 				System.Threading.Thread.ResetAbort();
 			}
 			context.Response.Flush();
+			Assert.Equal("image/png", context.Response.ContentType);
 
 			using (Image image = Image.FromStream(new MemoryStream(request.Body.ToArray())))
 			{
