@@ -202,6 +202,8 @@ internal class GreaterThanOperator : FormulaToken
 
 		CellVariable rightcell = rightValue as CellVariable;
         object r = rightcell != null ? rightcell.GetValue() : rightValue;
+		if (i is string && r is string)
+			return string.Compare((string)r, (string)i, true) > 0;
 		return (double)System.Convert.ToDouble(r) > (double)System.Convert.ToDouble(i);
 	}
 
@@ -230,6 +232,8 @@ internal class LessOrEqualOperator : FormulaToken
 
 		CellVariable rightcell = rightValue as CellVariable;
 		object r = rightcell != null ? rightcell.GetValue() : rightValue;
+		if (i is string && r is string)
+			return string.Compare((string)r, (string)i, true) <= 0;
 		return (double)System.Convert.ToDouble(r) <= (double)System.Convert.ToDouble(i);
 	}
 
@@ -258,6 +262,8 @@ internal class LessThanOperator : FormulaToken
 
 		CellVariable rightcell = rightValue as CellVariable;
 		object r = rightcell != null ? rightcell.GetValue() : rightValue;
+		if (i is string && r is string)
+			return string.Compare((string)r, (string)i, true) < 0;
 		return (double)System.Convert.ToDouble(r) < (double)System.Convert.ToDouble(i);
 	}
 
