@@ -1412,9 +1412,6 @@ class Jp2Decoder
       case MarkerQcc:
         return ReadQcc(stream, length);
       case MarkerCom:
-        SkipSegment(stream, length);
-        return true;
-      case MarkerSoc:
       case 0xFF55: // TLM
       case 0xFF57: // PLM
       case 0xFF58: // PLT
@@ -1422,6 +1419,9 @@ class Jp2Decoder
       case 0xFF5F: // POC
       case 0xFF60: // PPM
       case 0xFF61: // PPT
+        SkipSegment(stream, length);
+        return true;
+      case MarkerSoc:
       case MarkerSot:
       case MarkerSop:
       case MarkerEph:
