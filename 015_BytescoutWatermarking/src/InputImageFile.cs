@@ -407,6 +407,7 @@ namespace Bytescout.Watermarking
             transparentColor = Color.Empty;
 
             extension = null;
+            frameCount = -1;
         }
 
         /// <summary>
