@@ -534,7 +534,7 @@ namespace Bytescout.Watermarking
 					result = tDate.ToShortTimeString();
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -574,7 +574,7 @@ namespace Bytescout.Watermarking
 					result = tDate.ToShortDateString();
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -614,7 +614,7 @@ namespace Bytescout.Watermarking
 					result = tDate.ToLongDateString();
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -652,7 +652,7 @@ namespace Bytescout.Watermarking
 					result = aDateParts[0];
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -690,7 +690,7 @@ namespace Bytescout.Watermarking
 					result = int.Parse(aDateParts[1]).ToString();
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -728,7 +728,7 @@ namespace Bytescout.Watermarking
 					result = aDateParts[1];
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -766,7 +766,7 @@ namespace Bytescout.Watermarking
 					result = int.Parse(aDateParts[2]).ToString();
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -804,7 +804,7 @@ namespace Bytescout.Watermarking
 					result = aDateParts[2];
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -842,7 +842,7 @@ namespace Bytescout.Watermarking
 					result = CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(int.Parse(aDateParts[1]));
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -880,7 +880,7 @@ namespace Bytescout.Watermarking
 					result = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(int.Parse(aDateParts[1]));
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -920,7 +920,7 @@ namespace Bytescout.Watermarking
 					result = CultureInfo.CurrentCulture.DateTimeFormat.GetDayName(tDate.DayOfWeek);
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -959,7 +959,7 @@ namespace Bytescout.Watermarking
 					result = tDate.ToString("HH");
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -997,7 +997,7 @@ namespace Bytescout.Watermarking
 					result = aDateParts[3];
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -1035,7 +1035,7 @@ namespace Bytescout.Watermarking
 					result = aDateParts[4];
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -1073,7 +1073,7 @@ namespace Bytescout.Watermarking
 					result = aDateParts[5];
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -1115,7 +1115,7 @@ namespace Bytescout.Watermarking
 						result = "AM";
 				}
 			}
-			catch(ArgumentException)
+			catch(Exception)
 			{
 			}
 
@@ -1746,7 +1746,7 @@ namespace Bytescout.Watermarking
 					uint ON = Macros.ReadUInt32(numerator);
 					uint OD = Macros.ReadUInt32(denominator);
 
-					Fraction f = new Fraction(ON, OD);
+					Fraction f = new Fraction(unchecked((int)ON), unchecked((int)OD));
 					result = f.Evaluate().ToString();
 				}
 			}
@@ -2077,7 +2077,8 @@ namespace Bytescout.Watermarking
 				PropertyItem pi = s_current.GetPropertyItem(0x9286);
 				if (pi != null)
 				{
-					string strDate = System.Text.Encoding.ASCII.GetString(pi.Value);
+					// the first 8 bytes name the character code; the comment follows them
+					string strDate = pi.Value.Length > 8 ? System.Text.Encoding.ASCII.GetString(pi.Value, 8, pi.Value.Length - 8) : "";
 					result = strDate.Trim(new char[]{'\0'});
 				}
 			}
@@ -2115,15 +2116,17 @@ namespace Bytescout.Watermarking
 				{
 					byte[] degrees = new byte[4];
 					byte[] minutes = new byte[4];
+					byte[] minutesDen = new byte[4];
 					byte[] secondsNum = new byte[4];
 					byte[] secondsDen = new byte[4];
 					System.Array.Copy(pi.Value, 0, degrees, 0, 4);
 					System.Array.Copy(pi.Value, 8, minutes, 0, 4);
+					System.Array.Copy(pi.Value, 12, minutesDen, 0, 4);
 					System.Array.Copy(pi.Value, 16, secondsNum, 0, 4);
 					System.Array.Copy(pi.Value, 20, secondsDen, 0, 4);
 
 					double deg = Macros.ReadUInt32(degrees);
-					double min = Macros.ReadUInt32(minutes);
+					double min = (double)Macros.ReadUInt32(minutes) / Macros.ReadUInt32(minutesDen);
 					double secN = Macros.ReadUInt32(secondsNum);
 					double secD = Macros.ReadUInt32(secondsDen);
 
@@ -2158,15 +2161,17 @@ namespace Bytescout.Watermarking
 				{
 					byte[] degrees = new byte[4];
 					byte[] minutes = new byte[4];
+					byte[] minutesDen = new byte[4];
 					byte[] secondsNum = new byte[4];
 					byte[] secondsDen = new byte[4];
 					System.Array.Copy(pi.Value, 0, degrees, 0, 4);
 					System.Array.Copy(pi.Value, 8, minutes, 0, 4);
+					System.Array.Copy(pi.Value, 12, minutesDen, 0, 4);
 					System.Array.Copy(pi.Value, 16, secondsNum, 0, 4);
 					System.Array.Copy(pi.Value, 20, secondsDen, 0, 4);
 
 					double deg = Macros.ReadUInt32(degrees);
-					double min = Macros.ReadUInt32(minutes);
+					double min = (double)Macros.ReadUInt32(minutes) / Macros.ReadUInt32(minutesDen);
 					double secN = Macros.ReadUInt32(secondsNum);
 					double secD = Macros.ReadUInt32(secondsDen);
 
@@ -2422,7 +2427,7 @@ namespace Bytescout.Watermarking
 			if (Bytes.Length != 2)
 				return 0;
 			else
-				return System.Convert.ToInt16((Bytes[1] << 8) | Bytes[0]);
+				return unchecked((short)((Bytes[1] << 8) | Bytes[0]));
 		}
 
 		internal static uint ReadUInt32(byte[] Bytes)
@@ -2430,7 +2435,7 @@ namespace Bytescout.Watermarking
 			if (Bytes.Length != 4)
 				return 0;
 			else
-				return System.Convert.ToUInt32((Bytes[3] << 24) | (Bytes[2] << 16) | (Bytes[1] << 8) | Bytes[0]);
+				return unchecked((uint)((Bytes[3] << 24) | (Bytes[2] << 16) | (Bytes[1] << 8) | Bytes[0]));
 		}
 
 		internal static int ReadInt32(byte[] Bytes)
