@@ -16,6 +16,7 @@ namespace Bytescout.Watermarking.Presets
         private bool _antialiasedText = true;
         private WatermarkMargins _margins = new WatermarkMargins(10, 10, 10, 10);
         private bool _embossedText = false;
+        private int _layoutWidth;
 
         #endregion
 
@@ -154,6 +155,7 @@ namespace Bytescout.Watermarking.Presets
                 layoutRectangle.Y = marginTop;
                 layoutRectangle.Width = image.Width - marginLeft - marginRight;
                 layoutRectangle.Height = image.Height - marginTop - marginBottom;
+                _layoutWidth = (int)layoutRectangle.Width;
 
                 Font font = new Font(this.Font.Name, 5, this.Font.Style, GraphicsUnit.Pixel);
                 SizeF sizeMin = graphics.MeasureString(text, font, (int)layoutRectangle.Width, format);
@@ -227,8 +229,7 @@ namespace Bytescout.Watermarking.Presets
                     graphics.DrawString(textForRendering,
                         font,
                         new SolidBrush(Color.FromArgb(alpha, this.TextColor)),
-                        position.X,
-                        position.Y,
+                        new RectangleF(position.X - _layoutWidth / 2f, position.Y, _layoutWidth, canvasImage.Height - position.Y),
                         format);
                 }
                 else
@@ -241,7 +242,7 @@ namespace Bytescout.Watermarking.Presets
                                 font.FontFamily,
                                 (int)font.Style,
                                 font.Size,
-                                position,
+                                new RectangleF(position.X - _layoutWidth / 2f, position.Y, _layoutWidth, canvasImage.Height - position.Y),
                                 format);
 
                         using (GraphicsPath path1 = (GraphicsPath)path.Clone())
