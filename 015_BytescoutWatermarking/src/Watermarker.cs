@@ -239,7 +239,7 @@ namespace Bytescout.Watermarking
 				if (OutputOptions.Destination == Destinations.Directory)
 					path = Path.GetFullPath(OutputOptions.OutputDirectory);
 				else
-					path = Path.GetDirectoryName(inputFile.InputFileName);
+					path = string.IsNullOrEmpty(inputFile.InputFileName) ? Directory.GetCurrentDirectory() : Path.GetDirectoryName(inputFile.InputFileName);
 
 				if (!path.EndsWith(Path.DirectorySeparatorChar.ToString()))
 					path += Path.DirectorySeparatorChar;
@@ -446,7 +446,7 @@ namespace Bytescout.Watermarking
 						}
 						ratio = (float)newWidth / (float)bitmap.Width;
 						newHeight = (int)((float)bitmap.Height * ratio);
-						if(newHeight > (int)(OutputOptions.ResizeHeightInUnits * originalVResolution)) // fit within height confines
+						if(newHeight > (int)Math.Round((OutputOptions.ResizeActualUnits == ActualSizeUnits.cm ? OutputOptions.ResizeHeightInUnits / 2.54f : OutputOptions.ResizeActualUnits == ActualSizeUnits.mm ? OutputOptions.ResizeHeightInUnits / 25.4f : OutputOptions.ResizeHeightInUnits) * originalVResolution)) // fit within height confines
 						{
 							if(OutputOptions.ResizeActualUnits == ActualSizeUnits.Inch)
 							{
@@ -879,14 +879,14 @@ namespace Bytescout.Watermarking
 							ushort currentWidth = Macros.ReadUInt16(pi.Value);
 							ushort newWidth = (ushort)inputImageFile.Image.Width;
 							if (newWidth != currentWidth)
-								pi.Value = BitConverter.GetBytes(newWidth);
+								pi.Value = pi.Type == 4 ? BitConverter.GetBytes((uint)inputImageFile.Image.Width) : BitConverter.GetBytes(newWidth);
 						}
 						else if (pi.Id == 0xA003) // Height
 						{
 							ushort currentHeight = Macros.ReadUInt16(pi.Value);
 							ushort newHeight = (ushort)inputImageFile.Image.Height;
 							if (newHeight != currentHeight)
-								pi.Value = BitConverter.GetBytes(newHeight);
+								pi.Value = pi.Type == 4 ? BitConverter.GetBytes((uint)inputImageFile.Image.Height) : BitConverter.GetBytes(newHeight);
 						}
 						inputImageFile.Image.SetPropertyItem(pi);
 					}
