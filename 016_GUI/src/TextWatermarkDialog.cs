@@ -146,7 +146,7 @@ internal class TextWatermarkDialog : Form
             watermark.Transparency = (int) transparencyNumericUpDown.Value;
             transparencyTrackBar.Value = watermark.Transparency;
 
-            config.Transparency = watermark.Transparency;
+            config.TextFitsPageTransparency = watermark.Transparency;
         }
     }
 
@@ -166,7 +166,7 @@ internal class TextWatermarkDialog : Form
             watermark.Transparency = transparencyTrackBar.Value;
             transparencyNumericUpDown.Value = watermark.Transparency;
 
-            config.Transparency = watermark.Transparency;
+            config.TextFitsPageTransparency = watermark.Transparency;
         }
     }
 
