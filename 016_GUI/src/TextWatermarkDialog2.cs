@@ -92,7 +92,7 @@ internal class TextWatermarkDialog2 : Form
 		colorControl.ForeColorChanged += delegate { watermark.TextColor = colorControl.ForeColor; config.TextColor = watermark.TextColor; };
 		antialiasingCheckBox.CheckedChanged += delegate { watermark.AntialiasedText = antialiasingCheckBox.Checked; config.Antialiasing = watermark.AntialiasedText; };
 		alignmentComboBox.SelectedIndexChanged += delegate { watermark.Alignment = (TextAlignment)alignmentComboBox.SelectedIndex; config.TextAlignment = watermark.Alignment; };
-		transparencyNumericUpDown.ValueChanged += delegate { watermark.Transparency = (int)transparencyNumericUpDown.Value; config.Transparency = watermark.Transparency; };
+		transparencyNumericUpDown.ValueChanged += delegate { watermark.Transparency = (int)transparencyNumericUpDown.Value; config.TextFitsPageTransparency = watermark.Transparency; };
 		fillRateTrackBar.ValueChanged += delegate { watermark.FillRate = fillRateTrackBar.Value; config.FillRate = watermark.FillRate; };
 
 		Startup.Translator.LocalizeForm(this);
