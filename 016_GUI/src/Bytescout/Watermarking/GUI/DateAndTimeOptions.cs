@@ -39,10 +39,10 @@ namespace Bytescout.Watermarking.GUI {
 			InitializeComponent();
 			Startup.Localizer2.LocalizeForm(this);
 
-			_fFormat.Items.Add(Startup.Localizer2.GetString("DateAndTimeNoneFormat", "None"));
-			_fFormat.Items.Add(Startup.Localizer2.GetString("DateAndTimeSimpleFormat", "Simple"));
-			_fFormat.Items.Add(Startup.Localizer2.GetString("DateAndTimePreciseFormat", "Precise"));
-			_fFormat.Items.Add(Startup.Localizer2.GetString("DateAndTimeCustomFormat", "Custom (\"d-M-yy h:mm:ss tt\")"));
+			_fFormat.Items.Add(Startup.Localizer2.GetString("ShortDate", Constants.ShortDate));
+			_fFormat.Items.Add(Startup.Localizer2.GetString("ShortDateWithTime", Constants.ShortDateWithTime));
+			_fFormat.Items.Add(Startup.Localizer2.GetString("LongDate", Constants.LongDate));
+			_fFormat.Items.Add(Startup.Localizer2.GetString("LongDateWithTime", Constants.LongDateWithTime));
 
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionTopLeftAlignment", "Top Left"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionTopRightAlignment", "Top Right"));
