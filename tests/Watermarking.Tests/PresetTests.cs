@@ -69,6 +69,21 @@ namespace Watermarking.Tests
 			}
 		}
 
+		// Text too long for one line is sized for the page width wrapped, so it must be drawn
+		// wrapped too: nothing of it may reach the image's left and right edges.
+		[Fact]
+		public void TextFitsPageWrapsLongTextInsideThePage()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				TextFitsPage text = new TextFitsPage();
+				text.Text = string.Concat(System.Linq.Enumerable.Repeat("The quick brown fox jumps over the lazy dog ", 6));
+				text.Transparency = 0;
+				using (Bitmap b = new Bitmap(Run(dir, dir.Image("in.png"), "out", text)))
+					Assert.Equal(0, Pixels.Marked(b, new Rectangle(0, 0, 5, 300)) + Pixels.Marked(b, new Rectangle(395, 0, 5, 300)));
+			}
+		}
+
 		private static void Set(object target, string property, object value)
 		{
 			PropertyInfo p = target.GetType().GetProperty(property, value.GetType());

@@ -118,6 +118,40 @@ namespace Watermarking.Tests
 		}
 
 		[Fact]
+		public void ActualSizeInCentimetresFitsWithinTheHeightToo()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(dir.Image("in.png", 300, 400));
+				w.OutputOptions.Resize = true;
+				w.OutputOptions.ResizeType = ResizeType.Actual;
+				w.OutputOptions.ResizeFitWithin = FitWithin.WidthAndHeight;
+				w.OutputOptions.ResizeActualUnits = ActualSizeUnits.cm;
+				w.OutputOptions.ResizeWidthInUnits = 5;
+				w.OutputOptions.ResizeHeightInUnits = 5;
+				w.Execute();
+				using (Image b = Image.FromFile(dir.File("out/in.png")))
+					Assert.Equal(new Size(141, 189), b.Size); // 5 cm at 96 dpi is 189 px
+			}
+		}
+
+		[Fact]
+		public void SingleFrameGifOutputIsWritten()
+		{
+			using (TempDir dir = new TempDir())
+			{
+				Watermarker w = NewWatermarker(dir);
+				w.AddInputFile(dir.Image("in.png"));
+				w.OutputOptions.ImageFormat = OutputFormats.GIF;
+				w.OutputOptions.FixOutputFileExtensionIfNeeded = true;
+				w.Execute();
+				using (Image b = Image.FromFile(dir.File("out/in.gif")))
+					Assert.Equal(ImageFormat.Gif.Guid, b.RawFormat.Guid);
+			}
+		}
+
+		[Fact]
 		public void StampPresetDrawsItsBuiltInImage()
 		{
 			using (TempDir dir = new TempDir())
