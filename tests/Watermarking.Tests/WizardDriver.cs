@@ -91,6 +91,10 @@ namespace Watermarking.Tests
 				Config preset = Get<PageWatermarks>(form, "pageWatermarks").presetList2[4].Cfg; // TextFitsPage, of the multi list
 				preset.WatermarkText = "preset text";
 				preset.TextFitsPageTransparency = 33;
+				PresetInfo tiled = Get<PageWatermarks>(form, "pageWatermarks").presetList2[11]; // TiledText
+				new Form().Controls.Add(tiled.OptionsPane);
+				TrackBar tiledBar = Get<TrackBar>(tiled.OptionsPane, "m_transparencyTrackBar");
+				tiledBar.Value = 44;
 				AnswerFileDialog(file);
 				typeof(MainForm).GetMethod("SaveSettings", Member).Invoke(form, null);
 				config.WatermarkText = "changed";
@@ -98,12 +102,16 @@ namespace Watermarking.Tests
 				config.JpegQuality = 90;
 				preset.WatermarkText = "changed";
 				preset.TextFitsPageTransparency = 70;
+				tiledBar.Value = 80;
 				AnswerFileDialog(file);
 				typeof(MainForm).GetMethod("LoadSettings", Member).Invoke(form, null);
 				Console.WriteLine("text: " + config.WatermarkText);
 				Console.WriteLine("percent: " + config.ResizePercent);
 				Console.WriteLine("quality: " + config.JpegQuality);
 				Console.WriteLine("preset: " + preset.WatermarkText + ", " + preset.TextFitsPageTransparency);
+				tiled.OptionsPane.Parent.Controls.Remove(tiled.OptionsPane);
+				new Form().Controls.Add(tiled.OptionsPane);
+				Console.WriteLine("tiled: " + Get<TrackBar>(tiled.OptionsPane, "m_transparencyTrackBar").Value);
 				form.Close();
 			}
 			return 0;

@@ -84,6 +84,7 @@ namespace Watermarking.Tests
 				Assert.Contains("percent: 37", output);
 				Assert.Contains("quality: 55", output);
 				Assert.Contains("preset: preset text, 33", output);
+				Assert.Contains("tiled: 44", output); // the tiled text pane's transparency
 			}
 		}
 	}
