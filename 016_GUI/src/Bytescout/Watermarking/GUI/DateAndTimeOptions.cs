@@ -45,14 +45,14 @@ namespace Bytescout.Watermarking.GUI {
 			_fFormat.Items.Add(Startup.Localizer2.GetString("LongDateWithTime", Constants.LongDateWithTime));
 
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionTopLeftAlignment", "Top Left"));
-			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionTopRightAlignment", "Top Right"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionTopCenterAlignment", "Top Center"));
+			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionTopRightAlignment", "Top Right"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionLeftMiddleAlignment", "Left Middle"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionCenterMiddleAlignment", "Center Middle"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionRightMiddleAlignment", "Right Middle"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionBottomLeftAlignment", "Bottom Left"));
-			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionBottomRightAlignment", "Bottom Right"));
 			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionBottomCenterAlignment", "Bottom Center"));
+			_fPlacement.Items.Add(Startup.Localizer2.GetString("PositionBottomRightAlignment", "Bottom Right"));
 
 			// Only the watermark is filled here; the controls are populated later by setOptions
 			// when the panel gets a parent, which also wires the change handlers.
@@ -127,7 +127,7 @@ namespace Bytescout.Watermarking.GUI {
 
 			_fMarginsControl.Placement = _watermark.Placement;
 			// Same ordering rule as the format list: WatermarkPlacement values must match the nine
-			// placement items, from Top Left at 0 to Bottom Center at 8.
+			// placement items, from Top Left at 0 to Bottom Right at 8.
 			_fPlacement.SelectedIndex = (int)_watermark.Placement;
 
 			_fUseAbsolutePositioning.Checked = _watermark.UseAbsolutePositioning;
