@@ -90,14 +90,15 @@ namespace Bytescout.Watermarking.GUI
             this.comboAlignment.Items.Add(Startup.Translator.GetString("QS.TextAlignment.1", "Left"));
             this.comboAlignment.Items.Add(Startup.Translator.GetString("QS.TextAlignment.2", "Center"));
             this.comboAlignment.Items.Add(Startup.Translator.GetString("QS.TextAlignment.3", "Right"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.1", "Top Left"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.2", "Top Right"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.3", "Center"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.4", "Bottom Left"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.5", "Bottom Right"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.6", "Top Center                        "));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.7", "Bottom Center"));
-            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.8", "Custom"));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.1", Constants.TopLeft));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.2", Constants.TopCenter));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.3", Constants.TopRight));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.4", Constants.MiddleLeft));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.5", Constants.MiddleCenter));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.6", Constants.MiddleRight));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.7", Constants.BottomLeft));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.8", Constants.BottomCenter));
+            this.comboPredefinedPositions.Items.Add(Startup.Translator.GetString("QS.FileName.Watermark_Placement.9", Constants.BottomRight));
             this.comboMarginUnits.Items.Add(Startup.Translator.GetString("Units.Pixels", "Pixels"));
             this.comboMarginUnits.Items.Add(Startup.Translator.GetString("Units.Percents", "Percents"));
             this.comboXYUnits.Items.Add(Startup.Translator.GetString("Units.Pixels", "Pixels"));
@@ -290,8 +291,8 @@ namespace Bytescout.Watermarking.GUI
 
         private void OnPredefinedPositionChanged(object sender, EventArgs e)
         {
-            // The combo index is cast directly to WatermarkPlacement. The eight items added in the
-            // constructor must therefore stay in the enum's order, with "Custom" last.
+            // The combo index is cast directly to WatermarkPlacement. The nine items added in the
+            // constructor must therefore stay in the enum's order.
             if (this.watermark.Placement != ((WatermarkPlacement) this.comboPredefinedPositions.SelectedIndex))
             {
                 this.watermark.Placement = (WatermarkPlacement) this.comboPredefinedPositions.SelectedIndex;
