@@ -265,6 +265,7 @@ namespace Bytescout.Spreadsheet
 					}
 				}
 			}
+			IsFormattedRowsChanged = true;
 			parent.usedRangeStale = true;
 		}
 		#endregion
