@@ -100,6 +100,7 @@ namespace Bytescout.Spreadsheet.Generic
                 defName = new DefinedName(name); // create new defname
                 defName.Workbook = this.mSpreadsheet;
                 defName.Value = formula;
+                defName.UpdateIndex(mNames.Count); // set index
                 mNames.Add(defName); // append to list
             }
 
