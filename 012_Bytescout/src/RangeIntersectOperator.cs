@@ -144,7 +144,7 @@ internal class RangeIntersectOperator : ComparisonToken
 		}
 		if ((b is CellReference || c is CellReference) && range.FirstColumn != 1u && range.LastColumn != 0u)
 		{
-			return b;
+			return b is CellReference ? b : c;
 		}
 		return range;
 	}
