@@ -292,6 +292,11 @@ namespace Bytescout.Spreadsheet
 			// move is Last - First + 1, the number of columns removed. For
 			// example, deleting 3..5 gives move = 3. Row.DeleteCell has already shifted the cells.
 			int move = Last - First + 1;
+			for (int i = Math.Min(Last, columns.Count - 1); i >= First; i--)
+			{
+				columns.RemoveAt(i);
+			}
+
 			for (int i = First; i < columns.Count; i++)
 			{
 				columns[i].column -= move;
