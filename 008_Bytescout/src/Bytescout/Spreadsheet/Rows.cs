@@ -117,7 +117,7 @@ namespace Bytescout.Spreadsheet
 			{
 				// Each insert goes at the same index, so RowCount new rows end up in a block
 				// starting at Index and push the old rows down.
-				rows.Insert (Index, new Row (sheet, Index));
+				rows.Insert (Index, new Row (sheet, Index + RowCount - 1 - t));
 			}
 
 			for (int j = 0; j < sheet.CellRangeAddresses.Count; j++)
