@@ -180,10 +180,12 @@ namespace Bytescout.Spreadsheet
 			int currRow = row - fromRow;
 			int currCol = col - fromCol;
 
-			for(int i = 0; i <= toRow - fromRow; i++)
+			for(int ri = 0; ri <= toRow - fromRow; ri++)
 			{
-				for(int j = 0; j <= toCol - fromCol; j++)
+				int i = currRow > 0 ? toRow - fromRow - ri : ri;
+				for(int cj = 0; cj <= toCol - fromCol; cj++)
 				{
+					int j = currCol > 0 ? toCol - fromCol - cj : cj;
 					Row rw = worksheet.Rows[row + i];
 					int cl = col + j;
 					Cell sourceCell = worksheet[fromRow + i, fromCol + j].Copy(worksheet);
