@@ -150,4 +150,70 @@ public class LibraryJobTests
         Assert.ThrowsAny<SpreadsheetException>(() => sheet.Cell(0, 0).Value = "changed");
         Assert.Equal("kept", sheet.Cell(0, 0).Value);
     }
+
+    [Fact]
+    public void ColumnDeleteAndCopyMoveCellsWidthsAndMerges()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("S");
+        for (int c = 0; c < 6; c++)
+            sheet.Cell(0, c).Value = "c" + c;
+        sheet.Columns[3].Width = 50;
+        sheet.Range("E1:F1").Merge();
+        sheet.Range("C3:F3").Merge();
+
+        sheet.Columns.Delete(1);
+        Assert.Equal("c2", sheet.Cell(0, 1).Value);
+        Assert.Equal(50u, sheet.Columns[2].Width);
+        Assert.Equal(new[] { false, true }, new[] { sheet.Cell(0, 2).Merged, sheet.Cell(0, 3).Merged });
+        sheet.Columns.Delete(0, 1);
+        Assert.Equal("A3:C3", sheet.Cell(2, 0).MergedWith.Address(false, false, false));
+
+        Worksheet copy = document.Workbook.Worksheets.Add("Copy");
+        for (int c = 0; c < 4; c++)
+            copy.Cell(0, c).Value = "v" + c;
+        copy.Columns.CopyAndPaste(0, 2, 1);
+        Assert.Equal(new object[] { "v0", "v0", "v1", "v2" }, new[] { copy.Cell(0, 0).Value, copy.Cell(0, 1).Value, copy.Cell(0, 2).Value, copy.Cell(0, 3).Value });
+    }
+
+    [Fact]
+    public void RowInsertDeleteAndCopyKeepRowsAndMerges()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("S");
+        for (int r = 0; r < 7; r++)
+            sheet.Cell(r, 0).Value = "r" + r;
+        sheet.Range("B3:B6").Merge();
+
+        sheet.Rows.Delete(1, 3);
+        Assert.Equal("B2:B3", sheet.Cell(1, 1).MergedWith.Address(false, false, false));
+        sheet.Rows.Insert(10, 2);
+        sheet.Cell(11, 0).Value = "end";
+        Assert.Equal("r4", sheet.Cell(1, 0).Value);
+
+        sheet.Rows.CopyAndPaste(0, 2, 1);
+        Assert.Equal(new object[] { "r0", "r0", "r4", "r5" }, new[] { sheet.Cell(0, 0).Value, sheet.Cell(1, 0).Value, sheet.Cell(2, 0).Value, sheet.Cell(3, 0).Value });
+        sheet.Rows[5].Height = 30;
+        Assert.Equal(5, sheet.Rows.FirstFormatedRow);
+        sheet.Rows.CopyAndPaste(5, 5, 2);
+        Assert.Equal(2, sheet.Rows.FirstFormatedRow);
+    }
+
+    [Fact]
+    public void RangeCopyIntoOverlapAndMultiAreaAddresses()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("S");
+        for (int r = 0; r < 3; r++)
+            for (int c = 0; c < 3; c++)
+                sheet.Cell(r, c).Value = r + "" + c;
+
+        sheet.Range("A1:B2").CopyInto(1, 1);
+        Assert.Equal(new object[] { "00", "01", "10", "11" }, new[] { sheet.Cell(1, 1).Value, sheet.Cell(1, 2).Value, sheet.Cell(2, 1).Value, sheet.Cell(2, 2).Value });
+
+        Range areas = sheet.Range(sheet.Range("E5:F6,H8").Address());
+        Assert.Equal(2, areas.Areas.Count);
+        sheet.Cell(7, 7).Value = "x";
+        Assert.True(areas.IsNotEmptyCells);
+    }
 }
