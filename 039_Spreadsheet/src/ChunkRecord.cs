@@ -23,7 +23,7 @@ internal class ChunkRecord : ShowFlagRecord
 
 	public ushort Count
 	{
-		get { return IsEnabled ? ReadUInt16(16) : ReadUInt16(6); }
+		get { return IsEnabled ? ReadUInt16(10) : ReadUInt16(6); }
 	}
 
     public static byte[] BuildEnvelope(uint firstRow, uint lastRow, ushort colLeft, ushort colRight)
