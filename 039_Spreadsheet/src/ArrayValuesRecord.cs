@@ -127,9 +127,9 @@ internal class ArrayValuesRecord : ShowFlagRecord
 					}
 					else
 					{
-						ushort length = ReadByte(2);
-						value = System.Text.Encoding.Default.GetString(recordData, bodyOffset + 3, length);
-						index += (ushort)(length + 1);
+						ushort length = recordData[index + 1];
+						value = System.Text.Encoding.Default.GetString(recordData, index + 2, length);
+						index += (ushort)(length + 2);
 					}
 					break;
 				case 0x04: // boolean
