@@ -40,15 +40,15 @@ internal class InteriorFormatRecord : RecordBase
     }
     public ushort ForeColorIndex
     {
-        get { return ReadUInt16(10); }
+        get { return ReadUInt16(12); }
     }
     public ushort BackColorIndex
     {
-        get { return ReadUInt16(12); }
+        get { return ReadUInt16(14); }
     }
     public ushort PatternColorIndex
     {
-        get { return ReadUInt16(14); }
+        get { return ReadUInt16(10); }
     }
     #endregion
 
