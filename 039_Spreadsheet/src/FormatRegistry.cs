@@ -40,6 +40,11 @@ internal class FormatRegistry
 			{
 				this.Compact();
 				this.addedSinceCompact = 0;
+				if (!this.formatIndex.ContainsKey(format))
+				{
+					this.formatIndex.Add(format, this.formats.Count);
+					this.formats.Add(format);
+				}
 			}
 		}
 		else
