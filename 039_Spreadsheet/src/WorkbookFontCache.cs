@@ -15,6 +15,10 @@ internal class WorkbookFontCache : SpreadsheetFontListBase {
         if (addedSinceCleanup > 200) {
             RemoveUnusedFonts();
             addedSinceCleanup = 0;
+            if (!FontIndices.ContainsKey(font)) {
+                FontIndices.Add(font, amhy.Count);
+                amhy.Add(font);
+            }
         }
         return font;
     }
@@ -47,7 +51,11 @@ internal class WorkbookFontCache : SpreadsheetFontListBase {
         get => (Bytescout.Spreadsheet.SpreadsheetFont) amhy[0];
         set {
             // On an empty list the default is added, so it lands at index 0.
-            if (amhy.Count > 0) amhy[0] = value; else Add(value);
+            if (amhy.Count > 0) {
+                FontIndices.Remove(amhy[0]);
+                amhy[0] = value;
+                FontIndices[value] = 0;
+            } else Add(value);
         }
     }
 }
