@@ -54,6 +54,7 @@ internal class RangeIntersector : FormulaBase2 {
             area.FirstRow = other.FirstRow;
             area.LastRow = other.LastRow;
             area.aghl = other.aghl;
+            Area3D bounds = other;
             other = (Area3D)first;
             area.afog = 1u;
             area.afoh = 0u;
@@ -71,15 +72,15 @@ internal class RangeIntersector : FormulaBase2 {
                 }
                 // The bounds are narrowed only when at least one sheet is shared and the column
                 // and row spans overlap.
-                if (sheets.afvz > 0 && area.afog <= other.afoh && area.afoh >= other.afog && area.FirstRow <= other.LastRow && area.LastRow >= other.FirstRow)
+                if (sheets.afvz > 0 && bounds.afog <= other.afoh && bounds.afoh >= other.afog && bounds.FirstRow <= other.LastRow && bounds.LastRow >= other.FirstRow)
                 {
                     area.aghl = sheets.ahjd();
                     // The overlap takes the larger start and the smaller end. For example, columns
                     // 2..5 and 4..8 give 4..5.
-                    area.afog = ((area.afog > other.afog) ? area.afog : other.afog);
-                    area.afoh = ((area.afoh < other.afoh) ? area.afoh : other.afoh);
-                    area.FirstRow = ((area.FirstRow > other.FirstRow) ? area.FirstRow : other.FirstRow);
-                    area.LastRow = ((area.LastRow < other.LastRow) ? area.LastRow : other.LastRow);
+                    area.afog = ((bounds.afog > other.afog) ? bounds.afog : other.afog);
+                    area.afoh = ((bounds.afoh < other.afoh) ? bounds.afoh : other.afoh);
+                    area.FirstRow = ((bounds.FirstRow > other.FirstRow) ? bounds.FirstRow : other.FirstRow);
+                    area.LastRow = ((bounds.LastRow < other.LastRow) ? bounds.LastRow : other.LastRow);
                 }
             }
             result = area;
@@ -165,11 +166,11 @@ internal class RangeIntersector : FormulaBase2 {
                         }
                     }
                 }
-                // When a cell is involved and the bounds are not the empty marker, the first
+                // When a cell is involved and the bounds are not the empty marker, the cell
                 // operand object itself is returned.
                 if ((first is CellReference2 || second is CellReference2) && area2.afog != 1u && area2.afoh != 0u)
                 {
-                    result = first;
+                    result = first is CellReference2 ? first : second;
                 }
                 else
                 {
