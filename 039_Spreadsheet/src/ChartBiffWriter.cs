@@ -671,7 +671,7 @@ internal class ChartBiffWriter : RecordWriter
 			}
 			break;
 		}
-		if (chartType == Bytescout.Spreadsheet.Charts.ChartType.BarOfPie || chartType == Bytescout.Spreadsheet.Charts.ChartType.PieOfPie)
+		if ((chartType == Bytescout.Spreadsheet.Charts.ChartType.BarOfPie || chartType == Bytescout.Spreadsheet.Charts.ChartType.PieOfPie) && chartType2 != Bytescout.Spreadsheet.Charts.ChartType.BarOfPie && chartType2 != Bytescout.Spreadsheet.Charts.ChartType.PieOfPie)
 		{
 			this.WriteBytes(ZoomRecord.BuildZoomBytes(2));
 			this.WriteBytes(BorderRecord.BuildBorder(null));
@@ -776,11 +776,13 @@ internal class ChartBiffWriter : RecordWriter
 		int num = 0;
 		for (int i = 0; i < a.SeriesCollection.Count; i++)
 		{
-			// The cache height is the largest row count over all series. The column span of a
-			// range is not considered here.
-			if (num < a.SeriesCollection[i].Values.BottomRowIndex - a.SeriesCollection[i].Values.TopRowIndex + 1)
+			// The cache height is the largest point count, the longer side of each range, over all
+			// series.
+			Bytescout.Spreadsheet.Range values = a.SeriesCollection[i].Values;
+			int points = System.Math.Max(values.BottomRowIndex - values.TopRowIndex + 1, values.RightColumnIndex - values.LeftColumnIndex + 1);
+			if (num < points)
 			{
-				num = a.SeriesCollection[i].Values.BottomRowIndex - a.SeriesCollection[i].Values.TopRowIndex + 1;
+				num = points;
 			}
 		}
 		// The envelope spans rows 0 to num and columns 0 to the series count.
@@ -792,9 +794,17 @@ internal class ChartBiffWriter : RecordWriter
 		this.WriteBytes(b2);
 		for (int j = 0; j < a.SeriesCollection.Count; j++)
 		{
-			// Each series' cached values are read from the left column of its range only. They are
-			// stored with the row relative to the range top and with the series index as the
-			// column. For example, row 7 in a range starting at row 5 is stored as row 2.
+			// Each series' cached values are read from the left column of its range, or from its
+			// top row when the range is wider than tall. They are stored with the row relative to
+			// the range top and with the series index as the column. For example, row 7 in a range
+			// starting at row 5 is stored as row 2.
+			Bytescout.Spreadsheet.Range values = a.SeriesCollection[j].Values;
+			if (values.RightColumnIndex - values.LeftColumnIndex > values.BottomRowIndex - values.TopRowIndex)
+			{
+				for (int column = values.LeftColumnIndex; column <= values.RightColumnIndex; column++)
+					this.WriteBytes(NumberRecord.CreateNumberRecord((ushort)(column - values.LeftColumnIndex), (ushort)j, a.avbu[values.TopRowIndex, column].ValueAsDouble));
+			}
+			else
 			for (int row = a.SeriesCollection[j].Values.TopRowIndex; row <= a.SeriesCollection[j].Values.BottomRowIndex; row++)
 			{
 				byte[] pos2 = NumberRecord.CreateNumberRecord((ushort)(row - a.SeriesCollection[j].Values.TopRowIndex), (ushort)j, a.avbu[row, a.SeriesCollection[j].Values.LeftColumnIndex].ValueAsDouble);
