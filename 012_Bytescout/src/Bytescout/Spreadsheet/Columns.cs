@@ -190,15 +190,7 @@ namespace Bytescout.Spreadsheet
                 columnList[i].Index += ColumnCount;
             }
 
-            // 6. shift column indexes of the moved cells
-
-            for (int i = 0; i < xlsWs.Rows.rowStore.Count; i++)
-            {
-                for (int j = Index + ColumnCount; j < xlsWs.Rows[i].cells.Count; j++)
-                {
-                    xlsWs.Rows[i].cells[j].ColumnIndex += ColumnCount;
-                }
-            }
+            // (Row.InsertCell in step 1 has already shifted the column indexes of the moved cells.)
 
             xlsWs.usedRangeStale = true;
             recalcFormating = true;
