@@ -194,14 +194,6 @@ namespace Bytescout.Spreadsheet
 				columns[i].column += ColumnCount;
 			}
 
-			for (int r = 0; r < this.worksheet.Rows.rows.Count; r++)
-			{
-				for (int i = Index + ColumnCount; i < this.worksheet.Rows[r].cells.Count; i++)
-				{
-					this.worksheet.Rows[r].cells[i].column_index += ColumnCount;
-				}
-			}
-
 			this.worksheet.cur_proj = (ushort)cur_proj;
 			need_calc_cols = true;
 			this.worksheet.need_calc_dim = true;
