@@ -174,6 +174,13 @@ public class LibraryJobTests
             copy.Cell(0, c).Value = "v" + c;
         copy.Columns.CopyAndPaste(0, 2, 1);
         Assert.Equal(new object[] { "v0", "v0", "v1", "v2" }, new[] { copy.Cell(0, 0).Value, copy.Cell(0, 1).Value, copy.Cell(0, 2).Value, copy.Cell(0, 3).Value });
+
+        Worksheet insert = document.Workbook.Worksheets.Add("Insert");
+        for (int c = 0; c < 4; c++)
+            insert.Cell(0, c).Value = "i" + c;
+        insert.Range("C1:D1").Merge();
+        insert.Columns.Insert(1);
+        Assert.Equal(new[] { false, true }, new[] { insert.Cell(0, 2).Merged, insert.Cell(0, 3).Merged });
     }
 
     [Fact]
