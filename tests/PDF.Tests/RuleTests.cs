@@ -98,5 +98,21 @@ namespace PDF.Tests
 			MemoryStream image = DecodeHelper.DecodeToMemory(new MemoryStream(System.Convert.FromBase64String(jp2)));
 			Assert.Equal(expected, image.ToArray());
 		}
+
+		[Theory]
+		// Two 8 x 8 tiles side by side.
+		[InlineData("AAAADGpQICANCocKAAAAFGZ0eXBqcDIgAAAAAGpwMiAAAAAtanAyaAAAABZpaGRyAAAACAAAABAAAQcHAAAAAAAPY29scgEAAAAAABEAAADKanAyY/9P/1EAKQAAAAAAEAAAAAgAAAAAAAAAAAAAAAgAAAAIAAAAAAAAAAAAAQcBAf9SAAwAAAABAAMEBAAB/1wADUBASEhQSEhQSEhQ/2QAJQABQ3JlYXRlZCBieSBPcGVuSlBFRyB2ZXJzaW9uIDIuNS4w/5AACgAAAAAAKAAB/5PPtAgFy8faBAAEH8PqAwANAe/B84QAIhoQV/+QAAoAAQAAACcAAf+Tx9QCA8faBAAEH8PqAwANAe/B84QAIhoQV//Z")]
+		// One tile, packets in resolution-position-component-layer order.
+		[InlineData("AAAADGpQICANCocKAAAAFGZ0eXBqcDIgAAAAAGpwMiAAAAAtanAyaAAAABZpaGRyAAAACAAAABAAAQcHAAAAAAAPY29scgEAAAAAABEAAACmanAyY/9P/1EAKQAAAAAAEAAAAAgAAAAAAAAAAAAAABAAAAAIAAAAAAAAAAAAAQcBAf9SAAwAAgABAAMEBAAB/1wADUBASEhQSEhQSEhQ/2QAJQABQ3JlYXRlZCBieSBPcGVuSlBFRyB2ZXJzaW9uIDIuNS4w/5AACgAAAAAAKwAB/5PfgBgHEM/H2gYAC5Y/w+oDABWGccHzhQA2nf0eP//Z")]
+		public void TiledOrResolutionFirstJpeg2000DecodesToItsPixels(string jp2)
+		{
+			// A 16 x 8 grey gradient across: each column one level (0, 17, 34 ... 255), losslessly coded.
+			byte[] expected = new byte[128];
+			for (int i = 0; i < expected.Length; i++)
+				expected[i] = (byte)(i % 16 * 17);
+
+			MemoryStream image = DecodeHelper.DecodeToMemory(new MemoryStream(System.Convert.FromBase64String(jp2)));
+			Assert.Equal(expected, image.ToArray());
+		}
 	}
 }
