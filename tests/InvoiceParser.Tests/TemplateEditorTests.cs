@@ -75,6 +75,8 @@ fields:
 
         string saved = File.ReadAllText(template);
         Assert.Contains("templatePriority: 7", saved);
+        // The culture, not in the screen's list, is kept as it was.
+        Assert.Contains("culture: en-US", saved);
         Assert.Contains("- INV-\\d+", saved);
         Assert.Contains("invoiceId:", saved);
     }
