@@ -40,13 +40,15 @@ internal static class OcrEngine {
     /// as OcrSetupException.
     /// </summary>
     internal static List<Grid> Recognize(OcrRequest job, out float confidence) {
-        // With no folder given, an "ocrdata" folder next to the assembly is used, but only when it
-        // exists; otherwise DataPath stays as it was.
+        // With no folder given, an "ocrdata" folder next to the assembly is used; when it does not
+        // exist, the setup fails.
         if (string.IsNullOrEmpty(job.DataPath)) {
             string location = Assembly.GetExecutingAssembly().Location;
             string folder = string.IsNullOrEmpty(location) ? ".\\ocrdata" : Path.Combine(Path.GetDirectoryName(location), "ocrdata");
             if (Directory.Exists(folder)) {
                 job.DataPath = folder;
+            } else {
+                throw new OcrSetupException("Couldn't find OCR language data folder \"" + folder + "\"");
             }
         }
         // Trailing slashes are stripped so the EndsWith("tessdata") check and the later
