@@ -897,10 +897,7 @@ internal partial class LineLayout : System.IDisposable
 					{
 						int length = t + 1 - wordStart;
 						string wordText = group.Text.Substring(wordStart, length - gapCount).Trim();
-						if (this.IsIgnoredWord(wordText) && !this.KeepIgnoredWords)
-						{
-							continue;
-						}
+						bool ignored = this.IsIgnoredWord(wordText) && !this.KeepIgnoredWords;
 						CellGroup word = group.Clone();
 						word.Slice(wordStart, length - gapCount);
 						word.Start = start.Copy();
@@ -909,7 +906,10 @@ internal partial class LineLayout : System.IDisposable
 						{
 							word.End = word.End.Move(-gapWidth);
 						}
-						words.Add(word);
+						if (!ignored)
+						{
+							words.Add(word);
+						}
 						split = true;
 						gapWidth = 0.0;
 						gapCount = 0;
