@@ -146,6 +146,44 @@ namespace PdfSdks.Tests
         }
 
         [Fact]
+        public void ExtractsTextOfAPageKeptInAnObjectStream()
+        {
+            // PDF 1.5: the page dictionary (object 5) is compressed into object stream 6, listed by
+            // the cross-reference stream 7, and holds a folder name that ends with a backslash.
+            string content = "BT /F1 12 Tf 1 0 0 1 40 750 Tm (Apples) Tj ET";
+            string page = "5 0 <</Type/Page/Parent 2 0 R/Dir(C:\\\\)/MediaBox[0 0 612 792]/Resources<</Font<</F1 3 0 R>>>>/Contents 4 0 R>>";
+            string[] objects =
+            {
+                "<</Type/Catalog/Pages 2 0 R>>", "<</Type/Pages/Kids[5 0 R]/Count 1>>", "<</Type/Font/Subtype/Type1/BaseFont/Helvetica>>",
+                "<</Length " + content.Length + ">>stream\n" + content + "\nendstream", null,
+                "<</Type/ObjStm/N 1/First 4/Length " + page.Length + ">>stream\n" + page + "\nendstream",
+            };
+            MemoryStream pdf = new MemoryStream();
+            MemoryStream xref = new MemoryStream();
+            xref.Write(new byte[] { 0, 0, 0, 0, 0, 255, 255 }, 0, 7);
+            Action<string> write = text => pdf.Write(Encoding.ASCII.GetBytes(text), 0, text.Length);
+            Action<int, long> entry = (type, value) => xref.Write(new[] { (byte)type, (byte)(value >> 24), (byte)(value >> 16), (byte)(value >> 8), (byte)value, (byte)0, (byte)0 }, 0, 7);
+            write("%PDF-1.5\n");
+            for (int i = 0; i < objects.Length; i++)
+            {
+                entry(objects[i] == null ? 2 : 1, objects[i] == null ? 6 : pdf.Length);
+                if (objects[i] != null)
+                    write((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
+            }
+            long start = pdf.Length;
+            entry(1, start);
+            write("7 0 obj\n<</Type/XRef/Size 8/W[1 4 2]/Root 1 0 R/Length " + xref.Length + ">>stream\n");
+            pdf.Write(xref.ToArray(), 0, (int)xref.Length);
+            write("\nendstream\nendobj\nstartxref\n" + start + "\n%%EOF\n");
+
+            using (TextExtractor extractor = new TextExtractor())
+            {
+                extractor.LoadDocumentFromStream(new MemoryStream(pdf.ToArray()));
+                Assert.Contains("Apples", extractor.GetText());
+            }
+        }
+
+        [Fact]
         public void LoadingReportsPasswordAndDamage()
         {
             byte[] encrypted = File.ReadAllBytes(Path.Combine("Data", "encrypted.pdf"));
