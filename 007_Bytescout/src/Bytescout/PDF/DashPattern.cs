@@ -76,7 +76,13 @@ namespace Bytescout.PDF
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      unchecked
+      {
+        int hash = phase == 0 ? 0 : phase.GetHashCode();
+        for (int i=0; i<pattern.Length; i++)
+          hash = hash * 31 + (pattern[i] == 0 ? 0 : pattern[i].GetHashCode());
+        return hash;
+      }
     }
   }
 }
