@@ -817,6 +817,41 @@ internal class Jpeg2000Decoder
 				}
 			}
 			break;
+		case 2:
+			tile.atrf++;
+			if (tile.atrf == tile.atqv)
+			{
+				tile.atrf = 0;
+				tile.atrc++;
+				if (tile.atrc == this.header.atpp)
+				{
+					tile.atrc = 0;
+					tile.atrd++;
+					if (tile.atrd == tile.atrb + 1)
+					{
+						tile.atrd = 0;
+					}
+				}
+			}
+			break;
+		case 3:
+		case 4:
+			tile.atrf++;
+			if (tile.atrf == tile.atqv)
+			{
+				tile.atrf = 0;
+				tile.atrd++;
+				if (tile.atrd == tile.atrb + 1)
+				{
+					tile.atrd = 0;
+					tile.atrc++;
+					if (tile.atrc == this.header.atpp)
+					{
+						tile.atrc = 0;
+					}
+				}
+			}
+			break;
 		}
 	}
 
