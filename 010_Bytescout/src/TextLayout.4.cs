@@ -725,7 +725,7 @@ internal partial class TextLayout : IDisposable
         {
             // Markup entries carry width double.MinValue, so they are never printed as text.
             // Characters no wider than the run's minimum are dropped unless ForceMerge is set.
-            if (Math.Abs(item.Source.Widths[n]) != double.MinValue &&
+            if (item.Source.Widths[n] != double.MinValue &&
                 (ForceMerge || Math.Abs(item.Source.Widths[n]) > minWidth))
             {
                 text += item.Source.TextBuffer[n].ToString();
