@@ -818,6 +818,8 @@ namespace PDFCore.Rendering
                             }
 
                         }
+                        textLineMatrix = textLineMatrix.updateMatrix(b * (d.Bytes.Length / 2));
+                        renderingMatrix = renderingMatrix.updateMatrix(b * (d.Bytes.Length / 2));
                         returnstring = returnstring + s;
                         returnbytes.AddRange(bytear.ToArray());
                         bytear.Clear();
