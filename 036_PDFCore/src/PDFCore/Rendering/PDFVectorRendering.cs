@@ -117,7 +117,7 @@ namespace PDFCore.Rendering
                 {
                     started = true;
                     string[] parts = line.Split(' ');
-                    if (parts.Length < 4) continue;
+                    if (parts.Length < 5) continue;
                     double t1 = PDFUtils.FloatParse(parts[parts.Length - 3]);
                     double t2 = PDFUtils.FloatParse(parts[parts.Length - 2]);
                     // For "v" the first control point is the current point, so only the second
@@ -146,6 +146,7 @@ namespace PDFCore.Rendering
                 {
                     started = true;
                     string[] parts = line.Split(' ');
+                    if (parts.Length < 5) continue;
                     double t1 = PDFUtils.FloatParse(parts[parts.Length - 3]);
                     double t2 = PDFUtils.FloatParse(parts[parts.Length - 2]);
                     double t3 = PDFUtils.FloatParse(parts[parts.Length - 5]);
