@@ -969,7 +969,7 @@ internal partial class TextLayout : IDisposable
                             int len = (i + 1) - wordStart;
                             string word = run.apev.Substring(wordStart, len - spaces);
                             word = word.Trim();
-                            if (MatchesStartPattern(word) && !KeepShortWords) continue;
+                            if (MatchesStartPattern(word) && !KeepShortWords) goto advance;
                             TextRun2 part = run.hrr();
                             part.hrj(wordStart, len - spaces);
                             part.apfp = start.hkb();
@@ -993,6 +993,7 @@ internal partial class TextLayout : IDisposable
                     }
                 }
 
+                advance:
                 if (Mirrored)
                 {
                     if (run.hqo != null && i < run.hqo.Count)
