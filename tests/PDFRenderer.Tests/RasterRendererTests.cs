@@ -167,6 +167,18 @@ namespace PDFRenderer.Tests
 			}
 		}
 
+		[Fact]
+		public void PathWithShortCurveLineStillDrawsThePage()
+		{
+			// "60 y" lacks the control point: the line is skipped, the page is drawn
+			using (var renderer = Load("0 0 0 RG 4 w 20 20 m 60 y S " + TestPdf.TextAndSquare))
+			using (var image = (Bitmap) renderer.GetImage(0, 72f))
+			{
+				Assert.True(PageImage.Count(image, Text, PageImage.IsDark) > 200);
+				Assert.True(PageImage.IsRed(image.GetPixel(340, 140)));
+			}
+		}
+
 		internal static RasterRenderer Load(params string[] pages)
 		{
 			var renderer = new RasterRenderer();
