@@ -848,9 +848,9 @@ namespace PDFCore.Converter
                         {
                             if (p.IsControlSourceType)
                             {
-                                // Control names are re-decoded from their ASCII bytes. Characters
-                                // outside ASCII are already lost at that point.
-                                p.ControlName = Encoding.GetEncoding(TextEncodingCodePage).GetString(Encoding.ASCII.GetBytes(p.ControlName));
+                                // Control names are turned back into their raw bytes through
+                                // Latin-1, so each char keeps its byte value, and re-decoded.
+                                p.ControlName = Encoding.GetEncoding(TextEncodingCodePage).GetString(Encoding.GetEncoding(28591).GetBytes(p.ControlName));
                             }
                             // Text is rebuilt from the raw encoded bytes in the chosen code page,
                             // replacing the content decoded by default.
