@@ -132,6 +132,8 @@ namespace PDFCore.Font
 							canvas.DrawImage(gb, 1, 1, gb.Width, gb.Height);
 							canvas.DrawImage(bg, 0, 0, bg.Width, bg.Height);
 						}
+						gb.Dispose();
+						bg.Dispose();
 						gb = img;
 					}
 					catch (Exception)
