@@ -80,7 +80,9 @@ namespace PDFCore
                 String parent = dict["/Parent"];
 
                 PDFDictionary pdict =null;
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(Utils.PDFUtils.getObjectID(parent)))
                 {
                     pdict = getParent(parent);
                     if (pdict["/Resources"] != null)
