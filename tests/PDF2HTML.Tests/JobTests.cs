@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading.Tasks;
 using Bytescout.PDF2HTML;
 using Xunit;
 
@@ -27,6 +28,22 @@ namespace PDF2HTML.Tests
                 Assert.Equal(300f, extractor.GetPageRect_Width(0));
                 Assert.Equal(200f, extractor.GetPageRect_Height(1));
             }
+        }
+
+        [Fact]
+        public async Task LoadsPageWithoutResourcesWhoseParentChainLoops()
+        {
+            byte[] pdf = TestPdf.Build(new[] { "Loop" }, resources: "", pagesEntries: "/Parent 2 0 R");
+            var load = Task.Run(() =>
+            {
+                using (var extractor = new HTMLExtractor())
+                {
+                    extractor.LoadDocumentFromStream(new MemoryStream(pdf));
+                    return extractor.GetPageCount();
+                }
+            });
+            Assert.Same(load, await Task.WhenAny(load, Task.Delay(30000)));
+            Assert.Equal(1, await load);
         }
 
         [Fact]

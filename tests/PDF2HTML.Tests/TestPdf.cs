@@ -21,7 +21,8 @@ namespace PDF2HTML.Tests
         /// <summary>
         /// One page per text; each page shows its text at (20, 150) and, on the first page, "Bottom note" at (20, 20).
         /// </summary>
-        public static byte[] Build(string[] pageTexts, bool image = false, string userPassword = null, int permissions = -4, string boxes = "/MediaBox[0 0 300 200]")
+        public static byte[] Build(string[] pageTexts, bool image = false, string userPassword = null, int permissions = -4, string boxes = "/MediaBox[0 0 300 200]",
+            string resources = "/Resources<</Font<</F1 3 0 R>>/XObject<</Im1 4 0 R>>>>", string pagesEntries = "")
         {
             var objects = new List<string>();
             var streams = new Dictionary<int, byte[]>();
@@ -38,10 +39,10 @@ namespace PDF2HTML.Tests
                     content += " BT /F1 10 Tf 20 20 Td (Bottom note) Tj ET" + (image ? " q 60 0 0 60 200 80 cm /Im1 Do Q" : "");
                 objects.Add("<</Length " + content.Length + ">>");
                 streams[objects.Count] = Encoding.ASCII.GetBytes(content);
-                objects.Add("<</Type/Page/Parent 2 0 R" + boxes + "/Resources<</Font<</F1 3 0 R>>/XObject<</Im1 4 0 R>>>>/Contents " + (objects.Count) + " 0 R>>");
+                objects.Add("<</Type/Page/Parent 2 0 R" + boxes + resources + "/Contents " + (objects.Count) + " 0 R>>");
                 kids.Add(objects.Count + " 0 R");
             }
-            objects[1] = "<</Type/Pages/Kids[" + string.Join(" ", kids) + "]/Count " + kids.Count + ">>";
+            objects[1] = "<</Type/Pages/Kids[" + string.Join(" ", kids) + "]/Count " + kids.Count + pagesEntries + ">>";
 
             byte[] id = Encoding.ASCII.GetBytes("0123456789abcdef");
             byte[] key = null;
