@@ -51,6 +51,44 @@ namespace PDFCore.Tests
             }
         }
 
+        [Fact]
+        public void RendersAnAreaOfThePage()
+        {
+            PDFDocument doc = TestPdf.Open(TestPdf.WithPages(false, "0 0 1 rg 150 20 100 60 re f").Build());
+            PDFImageConverter converter = PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png);
+            // 120 x 80 pt from (140, 110) from the top left: the blue rectangle with a white margin
+            converter.PageSetExtractionArea(140, 110, 120, 80);
+            using (Bitmap bmp = new Bitmap(new MemoryStream(converter.Parse())))
+            {
+                Color centre = bmp.GetPixel(bmp.Width / 2, bmp.Height / 2), corner = bmp.GetPixel(1, 1);
+                Assert.True(centre.B > 200 && centre.R < 50 && centre.A == 255);
+                Assert.True(corner.R > 200 && corner.G > 200 && corner.A == 255);
+            }
+        }
+
+        [Fact]
+        public void RendersShadingColours()
+        {
+            // axial red to blue through a sampled function with 16-bit big-endian samples;
+            // radial from a red circle of radius 90 to a blue point at its centre
+            string[] shadings = {
+                "<</ShadingType 2/ColorSpace/DeviceRGB/Coords[0 0 300 0]/Function 6 0 R>>",
+                "<</ShadingType 3/ColorSpace/DeviceRGB/Coords[150 100 90 150 100 0]/Function<</FunctionType 2/Domain[0 1]/C0[1 0 0]/C1[0 0 1]/N 1>>/Extend[true true]>>" };
+            foreach (string shading in shadings)
+            {
+                TestPdf pdf = TestPdf.WithPages(false, "/Pattern cs /P0 scn 0 0 300 200 re f");
+                pdf.AddStream("<</FunctionType 0/Domain[0 1]/Range[0 1 0 1 0 1]/Size[2]/BitsPerSample 16>>", new byte[] { 0xFF, 0, 0, 0x10, 0, 0x10, 0, 0x10, 0, 0x10, 0xFF, 0 });
+                pdf.SetPageResources(0, "<</Font<</F1 3 0 R>>/Pattern<</P0 " + pdf.Add("<</Type/Pattern/PatternType 2/Shading " + shading + ">>") + " 0 R>>>>");
+                PDFDocument doc = TestPdf.Open(pdf.Build());
+                using (Bitmap bmp = new Bitmap(new MemoryStream(PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse())))
+                {
+                    Color left = bmp.GetPixel(bmp.Width / 60, bmp.Height / 2), centre = bmp.GetPixel(bmp.Width / 2, bmp.Height / 2);
+                    Assert.True(left.R > 200 && left.B < 50, shading);
+                    Assert.True(centre.B > 200 && centre.R < 50 || shading.Contains("ShadingType 2"), shading);
+                }
+            }
+        }
+
         private static int CountDark(Bitmap bmp, int x0, int y0, int x1, int y1)
         {
             int n = 0;
@@ -75,6 +113,18 @@ namespace PDFCore.Tests
             Assert.Contains("Total amount: 42.50 EUR", css.Parse());
             Assert.Contains("Total amount: 42.50 EUR", css.Parse());
             Assert.Contains("Invoice 2024", PDFWordHTMLConverter.getWordHTMLPage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+        }
+
+        [Fact]
+        public void PlacesStampAppearanceInItsRectangle()
+        {
+            TestPdf pdf = TestPdf.WithPages(false, "BT /F1 12 Tf 20 20 Td (Body) Tj ET");
+            int appearance = pdf.AddStream("<</Type/XObject/Subtype/Form/BBox[0 0 100 40]/Resources<</Font<</F1 3 0 R>>>>>>", TestPdf.Latin("BT /F1 12 Tf 5 10 Td (Stamped) Tj ET"));
+            pdf.SetPageResources(0, "<</Font<</F1 3 0 R>>>>/Annots[" + pdf.Add("<</Type/Annot/Subtype/Stamp/Rect[150 120 250 160]/AP<</N " + appearance + " 0 R>>>>") + " 0 R]");
+            PDFDocument doc = TestPdf.Open(pdf.Build());
+            // the stamp's text sits at y 130, above the body text at y 20
+            string text = PDFTextConverter.getTextPage(doc.Pages[0].Id, doc).Parse();
+            Assert.True(text.LastIndexOf("Stamped") < text.IndexOf("Body"), text);
         }
 
         [Fact]

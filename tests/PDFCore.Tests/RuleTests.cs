@@ -36,6 +36,22 @@ namespace PDFCore.Tests
         }
 
         [Fact]
+        public void ReadsCrossReferenceStreamWithoutTypeField()
+        {
+            // /W[0 4 2]: no type field, so every entry is an object in use (type 1)
+            string body = Encoding.GetEncoding(28591).GetString(TestPdf.WithPages(false, "BT /F1 12 Tf 20 100 Td (No type field) Tj ET").Build());
+            body = body.Substring(0, body.IndexOf("xref\n"));
+            MemoryStream rows = new MemoryStream();
+            for (int i = 0; i <= 6; i++)
+            {
+                int offset = i == 0 ? 0 : i == 6 ? body.Length : body.IndexOf("\n" + i + " 0 obj") + 1;
+                rows.Write(new byte[] { (byte)(offset >> 24), (byte)(offset >> 16), (byte)(offset >> 8), (byte)offset, 0, 0 }, 0, 6);
+            }
+            string file = body + "6 0 obj\n<</Type/XRef/Size 7/W[0 4 2]/Root 1 0 R/Length 42>>\nstream\n" + Encoding.GetEncoding(28591).GetString(rows.ToArray()) + "\nendstream\nendobj\nstartxref\n" + body.Length + "\n%%EOF\n";
+            Assert.Contains("No type field", Text(TestPdf.Open(TestPdf.Latin(file))));
+        }
+
+        [Fact]
         public void RebuildsDamagedCrossReference()
         {
             string pdf = Encoding.GetEncoding(28591).GetString(TestPdf.WithPages(false, "BT /F1 12 Tf 20 100 Td (Still readable) Tj ET").Build());
@@ -141,6 +157,14 @@ namespace PDFCore.Tests
         }
 
         [Fact]
+        public void UndoesPngPredictorOnPixelsSmallerThanAByte()
+        {
+            // 1-bit rows of 16 pixels, Sub filter: each byte adds the byte before it
+            byte[] rows = PDFObjectDecoder.DePredict(new byte[] { 1, 0xF0, 0x1F, 1, 0x0F, 0xE1 }, 16, 1, 1);
+            Assert.Equal(new byte[] { 0xF0, 0x0F, 0x0F, 0xF0 }, rows);
+        }
+
+        [Fact]
         public void RunsPostScriptCalculatorFunctions()
         {
             var calc = new PDFCore.PostscriptInterpretator.Interpretator();
@@ -187,6 +211,14 @@ namespace PDFCore.Tests
             Assert.Equal("LineSame", lines[2].Trim().Replace(" ", ""));
             // a word broken by a hyphen at the end of a line is joined
             Assert.Equal("Hyphenated word", lines[3].Trim());
+        }
+
+        [Fact]
+        public void KeepsTextStateSetBeforeTheTextBlock()
+        {
+            // leading set before BT moves the next line down; without it both words share a line
+            PDFDocument doc = TestPdf.Open(TestPdf.WithPages(false, "14 TL BT /F1 12 Tf 20 150 Td (Alpha) Tj T* (Beta) Tj ET").Build());
+            Assert.Equal(new[] { "Alpha", "Beta" }, Array.ConvertAll(Text(doc).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries), l => l.Trim()));
         }
     }
 }
