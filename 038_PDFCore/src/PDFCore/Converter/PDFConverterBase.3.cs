@@ -98,7 +98,7 @@ namespace PDFCore.Converter
 			//check value
 			string value = doc.StringReader(objDict["/V"]);
 			
-			// An empty or blank /V falls back to /DV; the parent's /DV and then /V are tried only
+			// An empty or blank /V falls back to /DV; the parent's /V and then /DV are tried only
 			// when the value is still null, not when it is blank.
 			if (value == null || value.Trim().Length == 0)
 			{
@@ -106,10 +106,10 @@ namespace PDFCore.Converter
 			}
 			if (value == null && parentObjDict != null)
 			{
-				value = doc.StringReader(parentObjDict["/DV"]);
+				value = doc.StringReader(parentObjDict["/V"]);
 				if (value == null || value.Trim().Length == 0)
 				{
-					value = doc.StringReader(parentObjDict["/V"]);
+					value = doc.StringReader(parentObjDict["/DV"]);
 				}
 			
 				if (value == null)
