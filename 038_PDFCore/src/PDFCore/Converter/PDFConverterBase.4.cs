@@ -674,14 +674,14 @@ public string getPDFGroupMultilineContent(PDFCore.Rendering.PDFRenderingSnapshot
                     // Only characters with real widths are emitted. Marker characters fall
                     // through, where only a "<BR />" sequence turns into CRLF and other tag text
                     // is left out.
-                    if (Math.Abs((double)g.Snapshot.stringwidths[i]) != Double.MinValue) {  // skip inserted spaces 
+                    if ((double)g.Snapshot.stringwidths[i] != Double.MinValue) {  // skip inserted spaces 
                         if (this.ExtractShadowLikeText || (!this.ExtractShadowLikeText && Math.Abs(g.Snapshot.stringwidths[i]) > maxwidth)) {
                             retstr += g.Snapshot.ContentAsStringBuilder[i];
                             continue;
                         }
                     }
 
-                    if(g.Snapshot.ContentAsStringBuilder[i] == '<'
+                    if(i + 5 < g.Snapshot.ContentLength && g.Snapshot.ContentAsStringBuilder[i] == '<'
                         && g.Snapshot.ContentAsStringBuilder[i + 1] == 'B'
                         && g.Snapshot.ContentAsStringBuilder[i + 2] == 'R'
                         && g.Snapshot.ContentAsStringBuilder[i + 3] == ' '
