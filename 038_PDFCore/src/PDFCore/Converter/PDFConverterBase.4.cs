@@ -272,7 +272,7 @@ private void GroupObjects(bool tcspace) {
                         if (prevobj.Font.isItalic)
                             newfragment += "</I>";
                         // The font span is closed and reopened only when the font changes. Bold
-                        // and italic tags are always closed and reopened around each joined piece.
+                        // and italic tags are closed and reopened once around each joined piece.
                         if (!currobj.SameFont(prevobj)) {
                             if (this.UseCSSStyles) {
                                 newfragment += "</SPAN><SPAN style=\"" + getFontColorCSS(currobj) + getFontSizeCSS(currobj) + getHTMLFontCSS(currobj.Font) + "\">";
@@ -290,11 +290,12 @@ private void GroupObjects(bool tcspace) {
                                 if (currobj.Font.isBold)
                                     newfragment += "<b>";
                             }
+                        } else {
+                            if (currobj.Font.isItalic)
+                                newfragment += "<I>";
+                            if (currobj.Font.isBold)
+                                newfragment += "<B>";
                         }
-                        if (currobj.Font.isItalic)
-                            newfragment += "<I>";
-                        if (currobj.Font.isBold)
-                            newfragment += "<B>";
 
                         // The tag text and its double.MinValue width markers are added in equal
                         // numbers.
