@@ -233,9 +233,8 @@ namespace PDFCore.Rendering
 							case 16:
 								if (!HasSampleBytes(@sbyte, 2))
 									break;
-								// BitConverter reads in machine byte order, which is little-endian
-								// on the Windows platforms targeted here.
-								val_[i] = BitConverter.ToUInt16(samples, @sbyte);
+								// Samples are stored big-endian.
+								val_[i] = (uint)(samples[@sbyte] << 8 | samples[@sbyte + 1]);
 								@sbyte += 2;
 								val_[i] /= 2;
 								if (val_[i] > 255) val_[i] = 255;
@@ -257,7 +256,7 @@ namespace PDFCore.Rendering
 								}
 								else
 								{
-									val_[i] = BitConverter.ToUInt16(samples, @sbyte);
+									val_[i] = (uint)(samples[@sbyte] << 8 | samples[@sbyte + 1]);
 									val_[i] <<= 8;
 									@sbyte += 2;
 									val_[i] |= samples[@sbyte];
@@ -270,7 +269,7 @@ namespace PDFCore.Rendering
 							case 32:
 								if (!HasSampleBytes(@sbyte, 4))
 									break;
-								val_[i] = BitConverter.ToUInt32(samples, @sbyte);
+								val_[i] = (uint)(samples[@sbyte] << 24 | samples[@sbyte + 1] << 16 | samples[@sbyte + 2] << 8 | samples[@sbyte + 3]);
 								@sbyte += 4;
 								val_[i] /= 4;
 								if (val_[i] > 255) val_[i] = 255;
