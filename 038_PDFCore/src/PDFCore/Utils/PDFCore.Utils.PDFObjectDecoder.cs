@@ -598,7 +598,7 @@ namespace PDFCore.Utils
       MemoryStream s0 = new MemoryStream(inp);
       MemoryStream s1 = new MemoryStream(inp.Length);
 
-      int bpp = colors * bpc / 8;
+      int bpp = (colors * bpc + 7) / 8;
       int bpl = ((colors * width * bpc) + 7) / 8;
       byte[] cpl = new byte[bpl];
       byte[] ppl = new byte[bpl];
