@@ -549,7 +549,7 @@ namespace PDFCore.Utils
         Array.Copy(xrefData, pos + mw0.Length + mw1.Length, mw2, 0, mw2.Length);
         Array.Reverse(mw2);
 
-        int v1 = BitConverter.ToInt32(pad(mw0), 0);
+        int v1 = (w[0] == 0) ? 1 : BitConverter.ToInt32(pad(mw0), 0);
         int v2 = BitConverter.ToInt32(pad(mw1), 0);
         int v3 = BitConverter.ToInt32(pad(mw2), 0);
 
