@@ -70,11 +70,11 @@ namespace PDFCore.Rendering
                 if (extend == null)
                 {
                     extend = new bool[2];
-                    // The flags are read from the function dictionary, not the shading dictionary.
+                    // The flags are read from the shading dictionary.
                     // With no function or no /Extend, both flags stay false.
-                    if (Function != null && Function.Dictionary["/Extend"] != null)
+                    if (Function != null && baseobject.Dictionary["/Extend"] != null)
                     {
-                        string ex = Function.Dictionary["/Extend"];
+                        string ex = baseobject.Dictionary["/Extend"];
                         // Strips the surrounding brackets and collapses runs of spaces so the
                         // second flag can be found after the first single space. For example
                         // "[true  false]" becomes "true false", giving {true, false}.
