@@ -312,6 +312,9 @@ internal class ShadingPattern
 					new Point2D(Coords[0] - Coords[2], Coords[1] - Coords[2]),
 					new Point2D(Coords[0] + Coords[2], Coords[1] + Coords[2])
 				};
+				System.Drawing.Color swap = startColor;
+				startColor = endColor;
+				endColor = swap;
 			}
 			else
 			{
