@@ -64,8 +64,8 @@ internal class ShadingPattern
 	}
 
 	/// <summary>
-	/// Defaults to no extension at either end when there is no function or the first function has
-	/// no /Extend.
+	/// Defaults to no extension at either end when there is no function or the shading has no
+	/// /Extend.
 	/// </summary>
 	public bool[] Extend
 	{
@@ -74,11 +74,11 @@ internal class ShadingPattern
 			if (extend == null)
 			{
 				extend = new bool[2];
-				if (Functions == null || Functions.Count <= 0 || Functions[0].asej["/Extend"] == null)
+				if (Functions == null || Functions.Count <= 0 || shadingObject.arzl["/Extend"] == null)
 				{
 					return extend;
 				}
-				string text = Functions[0].asej["/Extend"];
+				string text = shadingObject.arzl["/Extend"];
 				// Strips the enclosing brackets and collapses runs of spaces so the two flags
 				// split on a single space.
 				text = text.Substring(1, text.Length - 2).Trim().ToLower();
