@@ -21,10 +21,10 @@ namespace PDFCore.Converter
     /// </summary>
     internal class PDFImageConverter : PDFCSSConverter
     {
-        [global::System.Runtime.InteropServices.DllImportAttribute("gdi32", EntryPoint = "GetEnhMetaFileBits", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+        [global::System.Runtime.InteropServices.DllImportAttribute("gdi32", EntryPoint = "GetEnhMetaFileBits", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall)]
         private static extern int GetEnhMetaFileBits(int hemf, int cbBuffer, byte[] lpbBuffer);
 
-        [global::System.Runtime.InteropServices.DllImportAttribute("gdi32", EntryPoint = "DeleteEnhMetaFile", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl)]
+        [global::System.Runtime.InteropServices.DllImportAttribute("gdi32", EntryPoint = "DeleteEnhMetaFile", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.StdCall)]
         private static extern bool DeleteEnhMetaFile(int hemfbitHandle);
 
         /// <summary>
