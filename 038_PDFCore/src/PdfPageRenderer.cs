@@ -33,9 +33,9 @@ internal partial class PdfPageRenderer : PdfPageBase
     internal Dictionary<int, PdfFont> FontsByRef = new Dictionary<int, PdfFont>();
     private static readonly Point Origin = new Point(0, 0);
 
-    [DllImport("gdi32", EntryPoint="GetEnhMetaFileBits", CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("gdi32", EntryPoint="GetEnhMetaFileBits", CallingConvention=CallingConvention.StdCall)]
     private static extern int GetEnhMetaFileBits(int metafileHandle, int bufferSize, byte[] buffer);
-    [DllImport("gdi32", EntryPoint="DeleteEnhMetaFile", CallingConvention=CallingConvention.Cdecl)]
+    [DllImport("gdi32", EntryPoint="DeleteEnhMetaFile", CallingConvention=CallingConvention.StdCall)]
     private static extern bool DeleteEnhMetaFile(int emf);
 
     // Methods
