@@ -907,7 +907,7 @@ internal partial class FormFieldConverter : IDisposable
 						word = word.Trim();
 						if (this.IsShortWord(word) && !this.keepShortWords)
 						{
-							continue;
+							word = null;
 						}
 						TextRun part = run.Clone();
 						part.SetRange(wordStart, length - spaceCount);
@@ -917,7 +917,10 @@ internal partial class FormFieldConverter : IDisposable
 						{
 							part.EndPoint = part.EndPoint.Offset(-spaceRun);
 						}
-						words.Add(part);
+						if (word != null)
+						{
+							words.Add(part);
+						}
 						split = true;
 						spaceRun = 0d;
 						spaceCount = 0;
