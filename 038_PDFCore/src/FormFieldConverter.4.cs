@@ -452,7 +452,7 @@ internal partial class FormFieldConverter : IDisposable
 				}
 				// Adjacent cells with no gap between them still get one space, unless a space is
 				// already there, so that words do not fuse.
-				if (spaces == 0 && line.Length > 0 && cellText.Length > 0 && line[line.Length - 1] != ' ' && cellText[cellText.Length - 1] != ' ')
+				if (spaces == 0 && line.Length > 0 && cellText.Length > 0 && line[line.Length - 1] != ' ' && cellText[0] != ' ')
 					spaces = 1;
 				if (spaces > 0)
 					cellText.Insert(0, "".PadLeft(spaces));
