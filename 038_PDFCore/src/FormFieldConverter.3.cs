@@ -816,7 +816,7 @@ internal partial class FormFieldConverter : IDisposable
         {
             // The double.MinValue entries mark markup characters. They are dropped here unless
             // they begin a "<BR />" tag, which becomes a line break.
-            if (Math.Abs(state.Context.Widths[i]) != double.MinValue)
+            if (state.Context.Widths[i] != double.MinValue)
             {
                 // Glyphs no wider than the run's minimum character width are left out unless
                 // IncludeAllGlyphs is set.
@@ -826,9 +826,8 @@ internal partial class FormFieldConverter : IDisposable
                     continue;
                 }
             }
-            // This reads up to five characters past i without a bounds check. It assumes a '<'
-            // that carries a MinValue width starts a complete tag.
-            if (state.Context.Chars[i] == '<' && state.Context.Chars[i + 1] == 'B' && state.Context.Chars[i + 2] == 'R' && state.Context.Chars[i + 3] == ' ' && state.Context.Chars[i + 4] == '/' && state.Context.Chars[i + 5] == '>')
+            // A tag is matched only when all five following characters exist.
+            if (i + 5 < state.Context.Length && state.Context.Chars[i] == '<' && state.Context.Chars[i + 1] == 'B' && state.Context.Chars[i + 2] == 'R' && state.Context.Chars[i + 3] == ' ' && state.Context.Chars[i + 4] == '/' && state.Context.Chars[i + 5] == '>')
             {
                 i += 5;
                 text += "\r\n";
