@@ -504,16 +504,16 @@ internal partial class FormFieldConverter : IDisposable
 
 		List<TextRun> markups = null;
 
-		// The value comes from /V, then /DV, then the parent's /DV and /V; an empty or whitespace
+		// The value comes from /V, then /DV, then the parent's /V and /DV; an empty or whitespace
 		// /V falls through to the default.
 		if (markupText == null || markupText.Trim().Length == 0)
 			markupText = ObjectStore.GetDereferencedValue(subtypeDict["/DV"]);
 
 		if (markupText == null && parentDict != null)
 		{
-			markupText = ObjectStore.GetDereferencedValue(parentDict["/DV"]);
+			markupText = ObjectStore.GetDereferencedValue(parentDict["/V"]);
 			if (markupText == null || markupText.Trim().Length == 0)
-				markupText = ObjectStore.GetDereferencedValue(parentDict["/V"]);
+				markupText = ObjectStore.GetDereferencedValue(parentDict["/DV"]);
 
 			if (markupText == null)
 				markupText = "";
