@@ -336,23 +336,26 @@ internal partial class FormFieldConverter : IDisposable
                                 }
                             }
                         }
-                        // The inline tags are opened again after every join, because the closing
-                        // tags above were emitted unconditionally for the previous run.
-                        if (run.Font.IsItalic)
+                        else
                         {
-                            text2 += "<I>";
-                        }
-                        if (run.Font.IsBold)
-                        {
-                            text2 += "<B>";
-                        }
-                        if (run.IsUnderline)
-                        {
-                            text2 += "<U>";
-                        }
-                        if (run.IsStrikeout)
-                        {
-                            text2 += "<S>";
+                            // The inline tags are opened again after every join, because the
+                            // closing tags above were emitted unconditionally for the previous run.
+                            if (run.Font.IsItalic)
+                            {
+                                text2 += "<I>";
+                            }
+                            if (run.Font.IsBold)
+                            {
+                                text2 += "<B>";
+                            }
+                            if (run.IsUnderline)
+                            {
+                                text2 += "<U>";
+                            }
+                            if (run.IsStrikeout)
+                            {
+                                text2 += "<S>";
+                            }
                         }
                         line.Context.AppendText(text2);
                         for (int k = 0; k < text2.Length; k++)
