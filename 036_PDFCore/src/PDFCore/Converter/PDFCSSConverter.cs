@@ -1248,9 +1248,9 @@ namespace PDFCore.Converter
 
 								String value = "";
 								if ((d["/DV"] != null))
-									value = PDFUtils.ToHTMLUnicode(doc.StringReader(d["/DV"]));
+									value = doc.StringReader(d["/DV"]);
 								if ((d["/V"] != null))
-									value = PDFUtils.ToHTMLUnicode(doc.StringReader(d["/V"]));
+									value = doc.StringReader(d["/V"]);
 
 								//finding default index
 								List<int> defIndexes = new List<int>();
