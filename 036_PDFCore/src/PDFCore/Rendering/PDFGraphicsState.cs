@@ -126,6 +126,7 @@ namespace PDFCore.Rendering
 			gs.linewidth = this.linewidth * 1;
 
 			gs.miterlimit = this.miterlimit * 1;
+			gs.SM = this.SM * 1;
 			gs.name = new string(this.name.ToCharArray());
 			gs.ncolorspace = new string(this.ncolorspace.ToCharArray());
 			gs.OP = this.OP;
