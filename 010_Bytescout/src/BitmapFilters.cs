@@ -87,7 +87,7 @@ class BitmapFilters
             i1 < nColorTableEntries;
             ++i1)
             {
-                var value1 = (((originalData[j++] & 0xff) * 117 + (originalData[j++] & 0xff) * 601 + (originalData[j++] & 0xff) * 306) >> 10);
+                var value1 = (((originalData[j++] & 0xff) * 306 + (originalData[j++] & 0xff) * 601 + (originalData[j++] & 0xff) * 117) >> 10);
                 grayscaleData[i1] = (Byte)value1;
             }
             originalData = null;//free some memory
@@ -143,9 +143,9 @@ class BitmapFilters
             i1 < nColorTableEntries;
             ++i1)
             {
-                var blue = sourceStream.ReadByte();
-                var green = sourceStream.ReadByte();
                 var red = sourceStream.ReadByte();
+                var green = sourceStream.ReadByte();
+                var blue = sourceStream.ReadByte();
                 var value1 = (((blue & 0xff) * 117 + (green & 0xff) * 601 + (red & 0xff) * 306) >> 10);
                 destStream.WriteByte((Byte)value1);
             }
