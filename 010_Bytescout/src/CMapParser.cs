@@ -107,7 +107,7 @@ class CMapParser
         if (output != null)
             lastSeed = currSeed;
 
-        while (output == null && offset < 255)
+        while (output == null && buffer.Count == 1 && offset < 255)
         {
             offset++;
             if (buffer.Count == 1)
@@ -565,7 +565,7 @@ class CMapParser
         }
         else
         {
-            byte[] result = (token.Length > 1) ? new byte[2] : new byte[1];
+            byte[] result = new byte[2];
             int number = PdfValueParser.gnr(token);
             byte[] bytes = BitConverter.GetBytes(number);
             Array.Copy(bytes, 0, result, 0, result.Length);
