@@ -109,7 +109,7 @@ class CMapReader
             if (c != null)
                 lastFirstByte = d;
 
-            while (c == null && byteShift < 255)
+            while (c == null && pendingBytes.Count == 1 && byteShift < 255)
             {
                 byteShift++;
 
@@ -630,7 +630,7 @@ class CMapReader
             return list.ToArray();
         }
 
-        byte[] arr0 = text.Length > 1 ? new byte[2] : new byte[1];
+        byte[] arr0 = new byte[2];
         int int0 = PdfUtil.fxd(text);
         byte[] arr1 = BitConverter.GetBytes(int0);
 
