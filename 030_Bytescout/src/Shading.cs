@@ -86,9 +86,9 @@ internal class Shading
                 // Defaults to no extension at either end when the entry is missing.
                 extend = new bool[] { false, false };
 
-                if ((Functions != null) && Functions.Count != 0 && Functions[0].Dictionary["/Extend"] != null)
+                if ((Functions != null) && Functions.Count != 0 && shadingObject.aley["/Extend"] != null)
                 {
-                    string strExtend = Functions[0].Dictionary["/Extend"];
+                    string strExtend = shadingObject.aley["/Extend"];
                     // Strips the surrounding brackets and collapses runs of spaces so the second
                     // flag can be found after the first single space.
                     strExtend = strExtend.Substring(1, strExtend.Length - 2).Trim().ToLower();
@@ -374,6 +374,9 @@ internal class Shading
                     if (Coords[2] > Coords[5])
                     {
                         pts = new PdfPoint[] { new PdfPoint(Coords[0] - Coords[2], Coords[1] - Coords[2]), new PdfPoint(Coords[0] + Coords[2], Coords[1] + Coords[2]) };
+                        System.Drawing.Color swap = clr1;
+                        clr1 = clr2;
+                        clr2 = swap;
                     }
                     else
                     {
