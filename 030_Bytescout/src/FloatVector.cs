@@ -61,6 +61,13 @@ internal class FloatVector
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        unchecked
+        {
+            // Zero is hashed as 0 so that -0 and 0, which compare equal, share a hash code.
+            int hash = offset == 0 ? 0 : offset.GetHashCode();
+            foreach (float value in values)
+                hash = hash * 31 + (value == 0 ? 0 : value.GetHashCode());
+            return hash;
+        }
     }
 }
