@@ -450,7 +450,7 @@ internal partial class PdfContentParser
         {
             foreach (var font in fonts.Values)
             {
-                if ((font.Type == FontType.CIDFontType2 && !font.arzl.Contains("CIDToGIDMap")) || (font.ashm != null && font.ashm.Type == FontType.CIDFontType2 && !font.ashm.arzl.Contains("CIDToGIDMap")))
+                if ((font.Type == FontType.CIDFontType2 && !font.arzl.Contains("/CIDToGIDMap")) || (font.ashm != null && font.ashm.Type == FontType.CIDFontType2 && !font.ashm.arzl.Contains("/CIDToGIDMap")))
                 {
                     document.aryd = false;
                     document.gei(ParseMessages.gql);
@@ -761,7 +761,7 @@ internal partial class PdfContentParser
         if (dictionary["/D"] != null)
         {
             string dash = dictionary["/D"];
-            dash = dash.Substring(0, dash.Length - 2).Trim();
+            dash = dash.Substring(1, dash.Length - 2).Trim();
             double phase =
                 PdfUtil.gtv(dash.Substring(dash.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
             dash = dash.Substring(1, dash.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
