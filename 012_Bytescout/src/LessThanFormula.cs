@@ -25,6 +25,8 @@ internal class LessThanFormula:FormulaOperator
 			right_object = obj2;
 
 
+		if(left_object is string && right_object is string)
+			return string.Compare((string)right_object, (string)left_object, true) < 0;
 		return Convert.ToDouble(right_object) < Convert.ToDouble(left_object);
 	}
 
