@@ -69,7 +69,9 @@ namespace PDFCore.Rendering
             {
                 PDFDictionary parent = null;
                 var parentstr = dict["/Parent"];
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(PDFUtils.getObjectID(parentstr)))
                 {
                     parent = getParent(parentstr, ref doc);
                     if (parent["/Resources"] != null)
@@ -175,7 +177,9 @@ namespace PDFCore.Rendering
             else if (dict["/Parent"] != null)
             {
                 var parentstr = dict["/Parent"];
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(PDFUtils.getObjectID(parentstr)))
                 {
                     parent = getParent(parentstr, ref doc);
                     if (parent["/Resources"] != null)
@@ -313,7 +317,9 @@ namespace PDFCore.Rendering
             else if (dict["/Parent"] != null)
             {
                 var parentstr = dict["/Parent"];
-                while (true)
+                // A parent chain that comes back to a node already seen ends the search.
+                HashSet<int> visited = new HashSet<int>();
+                while (visited.Add(PDFUtils.getObjectID(parentstr)))
                 {
                     parent = getParent(parentstr, ref doc);
                     if (parent["/Resources"] != null)
@@ -398,8 +404,8 @@ namespace PDFCore.Rendering
 
                 for (int i = 0; i < results.Count; i++)
                 {
-                    if (results[i].Type == FontType.CIDFontType2 && !results[i].Dictionary.Contains("CIDToGIDMap") ||
-                       (results[i].DescendantFont != null && results[i].DescendantFont.Type == FontType.CIDFontType2 && !results[i].DescendantFont.Dictionary.Contains("CIDToGIDMap")))
+                    if (results[i].Type == FontType.CIDFontType2 && !results[i].Dictionary.Contains("/CIDToGIDMap") ||
+                       (results[i].DescendantFont != null && results[i].DescendantFont.Type == FontType.CIDFontType2 && !results[i].DescendantFont.Dictionary.Contains("/CIDToGIDMap")))
                     {
                         doc.PDFA = false;
                         doc.PDFA_Errors_Add(PDFAErrorMsg.CIDFontType2WithoutCIDToGIDMap);
@@ -695,7 +701,7 @@ namespace PDFCore.Rendering
             if (dict["/D"] != null)
             {
                 string dumpdata = dict["/D"];
-                dumpdata = dumpdata.Substring(0, dumpdata.Length - 2).Trim();
+                dumpdata = dumpdata.Substring(1, dumpdata.Length - 2).Trim();
                 double offset = (dumpdata.Substring(dumpdata.IndexOf("]", StringComparison.Ordinal) + 1).Trim()).FloatParse();
                 dumpdata = dumpdata.Substring(1, dumpdata.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
                 string[] dasharray = dumpdata.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
