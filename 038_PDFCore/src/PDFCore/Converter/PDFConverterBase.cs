@@ -1053,11 +1053,12 @@ namespace PDFCore.Converter
                 }
 
                 // The MediaBox is inheritable, so the lookup walks up the /Parent chain until a
-                // node has one. It stops at the root, and size can still be null there.
+                // node has one. It stops at the root or at a node already seen, and size can still be null there.
                 size = page["/MediaBox"];											// search the parrent, since the content does not contain a MediaBox
+                HashSet<int> visited = new HashSet<int>();
                 while (size == null)
                 {
-                    if (page["/Parent"] == null)
+                    if (page["/Parent"] == null || !visited.Add(PDFUtils.IntParseFast(page["/Parent"].Split(new char[] { ' ' })[0])))
                         break;
                     int pid = PDFUtils.IntParseFast(page["/Parent"].Split(new char[] { ' ' })[0]);
                     PDFDictionary d2 = doc.getDictionaryFromID(pid);
