@@ -31,7 +31,7 @@ namespace PDF2HTML.Tests
         }
 
         [Fact]
-        public async Task LoadsPageWithoutResourcesWhoseParentChainLoops()
+        public async Task LoadsAndConvertsPageWithoutResourcesWhoseParentChainLoops()
         {
             byte[] pdf = TestPdf.Build(new[] { "Loop" }, resources: "", pagesEntries: "/Parent 2 0 R");
             var load = Task.Run(() =>
@@ -39,11 +39,12 @@ namespace PDF2HTML.Tests
                 using (var extractor = new HTMLExtractor())
                 {
                     extractor.LoadDocumentFromStream(new MemoryStream(pdf));
-                    return extractor.GetPageCount();
+                    Assert.Equal(1, extractor.GetPageCount());
+                    return extractor.GetHTML();
                 }
             });
-            Assert.Same(load, await Task.WhenAny(load, Task.Delay(30000)));
-            Assert.Equal(1, await load);
+            Assert.Same(load, await Task.WhenAny(load, Task.Delay(60000)));
+            Assert.Contains("Loop", await load);
         }
 
         [Fact]
