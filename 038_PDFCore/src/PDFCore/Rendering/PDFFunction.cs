@@ -204,11 +204,8 @@ namespace PDFCore.Rendering
 								if (!HasSampleBytes(@sbyte, 1))
 									break;
 								byte b_ = samples[@sbyte];
-								if (sb != 0)
-								{
-									b_ = (byte) (b_ >> 8 - sb);
-									sb++;
-								}
+								b_ = (byte) (b_ >> 7 - sb);
+								sb++;
 								if (sb == 8)
 								{
 									@sbyte++;
