@@ -1216,8 +1216,7 @@ namespace PDFCore.Converter
                                 strvalues[i] = doc.StringReader("(" + values[i] + ")");
                             }
 
-                            // Output starts as "[ComboBox <name>]". The closing bracket is
-                            // appended even when no opening part was written.
+                            // Output starts as "[ComboBox <name>]".
                             if (this.ExtractComboboxValues || this.ExtractCombobox || this.ExtractComboboxActions)
                             {
                                 buffer.Append("[ComboBox");
@@ -1230,7 +1229,10 @@ namespace PDFCore.Converter
                                     buffer.Append(doc.StringReader(annotation["/T"]));
                                 }
                             }
-                            buffer.Append("]");
+                            if (this.ExtractComboboxValues || this.ExtractCombobox || this.ExtractComboboxActions)
+                            {
+                                buffer.Append("]");
+                            }
 
                             if (this.ExtractComboboxValues)
                             {
