@@ -81,7 +81,7 @@ namespace PDFCore.Utils
         if (parmsa == null)
           parms = new PDFDictionary("<<>>");
         else
-          parms = parmsa[i];
+          parms = (i < parmsa.Length) ? parmsa[i] : new PDFDictionary("<<>>");
 
         switch (codecs[i])
         {
