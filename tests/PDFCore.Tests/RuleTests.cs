@@ -211,6 +211,11 @@ namespace PDFCore.Tests
             Assert.Equal("LineSame", lines[2].Trim().Replace(" ", ""));
             // a word broken by a hyphen at the end of a line is joined
             Assert.Equal("Hyphenated word", lines[3].Trim());
+            // the only run left after hidden text is dropped is kept
+            PDFDocument hidden = TestPdf.Open(TestPdf.WithPages(false, "BT /F1 12 Tf 20 150 Td 3 Tr (Hidden) Tj 0 Tr 100 0 Td (Alone) Tj ET").Build());
+            PDFTextConverter visible = PDFTextConverter.getTextPage(hidden.Pages[0].Id, hidden);
+            visible.skipinvisibletext = true;
+            Assert.Equal("Alone", visible.Parse().Trim());
         }
 
         [Fact]
