@@ -899,9 +899,9 @@ namespace PDFCore.Converter
 			}
 
 			#region if there's something left to be added...
-			// A single input snapshot is never assigned to lastadded, so it is added here
-			// directly.
-			if (lastadded == null && current != null && rawobjects.Count == 1)
+			// A final snapshot with no kept run before it is never assigned to lastadded, so it
+			// is added here directly.
+			if (lastadded == null && current != null)
 			{
 				normalizedtextobjects.Add(current);
 			}
