@@ -67,6 +67,22 @@ namespace PDFCore.Tests
         }
 
         [Fact]
+        public void DrawsTheDashSetByAGraphicsState()
+        {
+            TestPdf pdf = TestPdf.WithPages(false, "/G1 gs 6 w 0 100 m 300 100 l S");
+            pdf.SetPageResources(0, "<</ExtGState<</G1<</D[[20 20] 0]>>>>>>");
+            PDFDocument doc = TestPdf.Open(pdf.Build());
+            using (Bitmap bmp = new Bitmap(new MemoryStream(PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse())))
+            {
+                // a dash from x 0 to 20, a gap from 20 to 40
+                double sx = bmp.Width / 300.0;
+                int y = bmp.Height / 2;
+                Assert.True(CountDark(bmp, (int)(5 * sx), y - 1, (int)(15 * sx), y + 1) > 0);
+                Assert.Equal(0, CountDark(bmp, (int)(25 * sx), y - 1, (int)(35 * sx), y + 1));
+            }
+        }
+
+        [Fact]
         public void RendersShadingColours()
         {
             // axial red to blue through a sampled function with 16-bit big-endian samples;
