@@ -105,6 +105,21 @@ namespace PDFCore.Tests
             }
         }
 
+        [Fact]
+        public void RendersShadingWithOneBitSamples()
+        {
+            // samples 1 0 0 (red) and 0 0 1 (blue) packed from the high bit: 1000 0100
+            TestPdf pdf = TestPdf.WithPages(false, "/Pattern cs /P0 scn 0 0 300 200 re f");
+            pdf.AddStream("<</FunctionType 0/Domain[0 1]/Range[0 1 0 1 0 1]/Size[2]/BitsPerSample 1>>", new byte[] { 0x84 });
+            pdf.SetPageResources(0, "<</Pattern<</P0 " + pdf.Add("<</Type/Pattern/PatternType 2/Shading<</ShadingType 2/ColorSpace/DeviceRGB/Coords[0 0 300 0]/Function 6 0 R>>>>") + " 0 R>>>>");
+            PDFDocument doc = TestPdf.Open(pdf.Build());
+            using (Bitmap bmp = new Bitmap(new MemoryStream(PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse())))
+            {
+                Color left = bmp.GetPixel(bmp.Width / 60, bmp.Height / 2), right = bmp.GetPixel(bmp.Width - bmp.Width / 60, bmp.Height / 2);
+                Assert.True(left.R > 200 && left.B < 50 && right.B > 200 && right.R < 50, left + " " + right);
+            }
+        }
+
         private static int CountDark(Bitmap bmp, int x0, int y0, int x1, int y1)
         {
             int n = 0;
