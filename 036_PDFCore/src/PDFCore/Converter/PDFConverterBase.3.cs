@@ -125,28 +125,7 @@ namespace PDFCore.Converter
                                                         // they are moved by the lower-left corner of /Rect;
                                                         // without /Rect they keep their form coordinates.
                                                         if (rectDimAnnotAP != null)
-                                                        {
-                                                            formArrangementSnapshot.Start.X += rectDimAnnotAP[0];
-                                                            formArrangementSnapshot.Start.Y += rectDimAnnotAP[1];
-                                                            if (formArrangementSnapshot.End != null)
-                                                            {
-                                                                formArrangementSnapshot.End.X += rectDimAnnotAP[0];
-                                                                formArrangementSnapshot.End.Y += rectDimAnnotAP[1];
-                                                            }
-                                                            if (formArrangementSnapshot.IsVector)
-                                                            {
-                                                                foreach (GraphicsPath clippingPath in formArrangementSnapshot.GraphicsState.clippingpaths)
-                                                                {
-                                                                    Matrix trm = new Matrix();
-                                                                    // Clipping paths are in device space, so the offset
-                                                                    // is scaled by coordinatescalex and
-                                                                    // coordinatescaley; Y is negated because device Y
-                                                                    // grows downward.
-                                                                    trm.Translate((float)(rectDimAnnotAP[0] * coordinatescalex), -(float)(rectDimAnnotAP[1] * coordinatescaley)); // minus means shifting down
-                                                                    clippingPath.Transform(trm);
-                                                                }
-                                                            }
-                                                        }
+                                                            MoveFormSnapshot(formArrangementSnapshot, rectDimAnnotAP);
 
                                                         retvar.Add(formArrangementSnapshot);
                                                     }
@@ -202,24 +181,7 @@ namespace PDFCore.Converter
                                     if (rectDimAnnotAP != null)
                                     {
                                         foreach (PDFRenderingSnapshot formArrangementSnapshot in allsnapshotsinformArrangement)
-                                        {
-                                            formArrangementSnapshot.Start.X += rectDimAnnotAP[0];
-                                            formArrangementSnapshot.Start.Y += rectDimAnnotAP[1];
-                                            if (formArrangementSnapshot.End != null)
-                                            {
-                                                formArrangementSnapshot.End.X += rectDimAnnotAP[0];
-                                                formArrangementSnapshot.End.Y += rectDimAnnotAP[1];
-                                            }
-                                            if (formArrangementSnapshot.IsVector)
-                                            {
-                                                foreach (GraphicsPath clippingPath in formArrangementSnapshot.GraphicsState.clippingpaths)
-                                                {
-                                                    Matrix trm = new Matrix();
-                                                    trm.Translate((float)(rectDimAnnotAP[0] * coordinatescalex), -(float)(rectDimAnnotAP[1] * coordinatescaley)); // minus means shifting down
-                                                    clippingPath.Transform(trm);
-                                                }
-                                            }
-                                        }
+                                            MoveFormSnapshot(formArrangementSnapshot, rectDimAnnotAP);
                                     }
                                     retvar.AddRange(allsnapshotsinformArrangement.ToArray());
                                 }
@@ -237,6 +199,31 @@ namespace PDFCore.Converter
             }
 
             return retvar;
+        }
+
+        // Moves a snapshot of an annotation's appearance form by the lower-left corner of its /Rect.
+        private void MoveFormSnapshot(PDFRenderingSnapshot formArrangementSnapshot, double[] rectDimAnnotAP)
+        {
+            formArrangementSnapshot.Start.X += rectDimAnnotAP[0];
+            formArrangementSnapshot.Start.Y += rectDimAnnotAP[1];
+            if (formArrangementSnapshot.End != null)
+            {
+                formArrangementSnapshot.End.X += rectDimAnnotAP[0];
+                formArrangementSnapshot.End.Y += rectDimAnnotAP[1];
+            }
+            if (formArrangementSnapshot.IsVector)
+            {
+                foreach (GraphicsPath clippingPath in formArrangementSnapshot.GraphicsState.clippingpaths)
+                {
+                    Matrix trm = new Matrix();
+                    // Clipping paths are in device space, so the offset
+                    // is scaled by coordinatescalex and
+                    // coordinatescaley; Y is negated because device Y
+                    // grows downward.
+                    trm.Translate((float)(rectDimAnnotAP[0] * coordinatescalex), -(float)(rectDimAnnotAP[1] * coordinatescaley)); // minus means shifting down
+                    clippingPath.Transform(trm);
+                }
+            }
         }
 
         private PDFRenderingSnapshot CreateControlObjectSnapshotFromDict(PDFDictionary objDict, PDFDictionary parentObjDict, SnapshotSourceType controlType)
