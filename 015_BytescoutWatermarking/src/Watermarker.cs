@@ -446,20 +446,22 @@ namespace Bytescout.Watermarking
 						}
 						ratio = (float)newWidth / (float)bitmap.Width;
 						newHeight = (int)((float)bitmap.Height * ratio);
-						if(newHeight > (int)Math.Round((OutputOptions.ResizeActualUnits == ActualSizeUnits.cm ? OutputOptions.ResizeHeightInUnits / 2.54f : OutputOptions.ResizeActualUnits == ActualSizeUnits.mm ? OutputOptions.ResizeHeightInUnits / 25.4f : OutputOptions.ResizeHeightInUnits) * originalVResolution)) // fit within height confines
+						int maxHeight = newHeight;
+						if(OutputOptions.ResizeActualUnits == ActualSizeUnits.Inch)
 						{
-							if(OutputOptions.ResizeActualUnits == ActualSizeUnits.Inch)
-							{
-								newHeight = (int)Math.Round(OutputOptions.ResizeHeightInUnits * originalVResolution);
-							}
-							else if(OutputOptions.ResizeActualUnits == ActualSizeUnits.cm)
-							{
-								newHeight = (int)Math.Round(OutputOptions.ResizeHeightInUnits / 2.54f * originalVResolution);
-							}
-							else if(OutputOptions.ResizeActualUnits == ActualSizeUnits.mm)
-							{
-								newHeight = (int)Math.Round(OutputOptions.ResizeHeightInUnits / 25.4f * originalVResolution);
-							}
+							maxHeight = (int)Math.Round(OutputOptions.ResizeHeightInUnits * originalVResolution);
+						}
+						else if(OutputOptions.ResizeActualUnits == ActualSizeUnits.cm)
+						{
+							maxHeight = (int)Math.Round(OutputOptions.ResizeHeightInUnits / 2.54f * originalVResolution);
+						}
+						else if(OutputOptions.ResizeActualUnits == ActualSizeUnits.mm)
+						{
+							maxHeight = (int)Math.Round(OutputOptions.ResizeHeightInUnits / 25.4f * originalVResolution);
+						}
+						if(newHeight > maxHeight) // fit within height confines
+						{
+							newHeight = maxHeight;
 							ratio = (float)newHeight / (float)bitmap.Height;
 							newWidth = (int)((float)bitmap.Width * ratio);
 						}
