@@ -338,7 +338,7 @@ internal partial class FormFieldConverter : IDisposable
                         }
                         else
                         {
-                            // The inline tags are opened again after every join, because the
+                            // In the same style the inline tags are opened again here, because the
                             // closing tags above were emitted unconditionally for the previous run.
                             if (run.Font.IsItalic)
                             {

@@ -786,7 +786,7 @@ namespace PDFCore.Converter
                 HashSet<int> visited = new HashSet<int>();
                 while (mediabox == null)
                 {
-                    if (page["/Parent"] == null || !visited.Add(PDFUtils.IntParseFast(page["/Parent"].Split(' ')[0])))
+                    if (page["/Parent"] == null || !visited.Add(PDFUtils.getObjectID(page["/Parent"])))
                     {
                         break;
                     }
