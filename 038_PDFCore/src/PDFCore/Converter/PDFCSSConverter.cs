@@ -1136,10 +1136,11 @@ namespace PDFCore.Converter
 							"top:" + roundedY + "px;" +
 							"width:" + pw + "px;" +
 							"height:" + ph + "px;\"";
+						string linkUri = doc.StringReader(link["/URI"]);
 						output += " title=\"" +
-							PDFUtils.ToHTMLUnicode(doc.StringReader(link["/URI"])) +
-							"\" onclick=\"document.location='" + encodeJavaScriptString(doc.StringReader(link["/URI"])) +
-							"';\"></div>";
+							PDFUtils.ToHTMLUnicode(linkUri) + "\"" +
+							(isScriptUri(linkUri) ? "" : " onclick=\"document.location='" + encodeJavaScriptString(linkUri) + "';\"") +
+							"></div>";
 					}
 				}
 				#endregion
@@ -1359,8 +1360,8 @@ namespace PDFCore.Converter
 									output += " value=\"" + encodeHtml(c) + "\">" + encodeHtml(c) + "</option>\r\n";
 								}
 							}
-							// Closes with a div that no opening tag here matches.
-							output += "</select></div>\r\n";
+							// Closes the select element.
+							output += "</select>\r\n";
 						}
 						#endregion
 					}
@@ -1747,6 +1748,7 @@ namespace PDFCore.Converter
 
 			List<PDFRenderingSnapshot> images = new List<PDFRenderingSnapshot>();
 			List<PDFRenderingSnapshot> renderedImages = new List<PDFRenderingSnapshot>();
+			List<string> renderedImageFiles = new List<string>();
 			List<PDFRenderingSnapshot> vectors = new List<PDFRenderingSnapshot>();
 
 			double x0 = extractionx0;
@@ -1781,6 +1783,7 @@ namespace PDFCore.Converter
 							else
 								ExtractedImages.Add(current.ImageID);
 							renderedImages.Add(current);
+							renderedImageFiles.Add(output);
 						}
 					}
 					else
@@ -1923,7 +1926,7 @@ namespace PDFCore.Converter
 			for (int i = 0; i < renderedImages.Count; i++)
 			{
 				current = renderedImages[i];
-				response.Append(makeImageHTML(current, current.Tag));
+				response.Append(makeImageHTML(current, current.Tag, renderedImageFiles[i]));
 			}
             if (EnableVectorImagesLayer)
 			for (int i = 0; i < vectors.Count; i++)
@@ -2006,6 +2009,8 @@ namespace PDFCore.Converter
 		private Bitmap getImageAsItRenders(PDFRenderingSnapshot snap)
 		{
 			Bitmap result = getImageUnscaled(snap);
+			if (result == null)
+				return null;
 			PDFMatrix m = snap.Start.newCopy();
 			double PixelCoeficient = 1.0;
 			if (result.Width > m.HScale)
@@ -2134,6 +2139,7 @@ namespace PDFCore.Converter
 							previousGlyph = currentGlyph;
 						}
 					}
+					glyphMatrix = glyphMatrix.updateMatrix(current.stringwidths[charIndex]);
 				}
 			}
 			else
@@ -2246,10 +2252,10 @@ namespace PDFCore.Converter
 				else
 				{
 					// Drops the trailing "</span></div>\r\n" (15 characters) written after the
-					// previous run, plus 7 more characters, so this run continues inside the
+					// previous run, so this run continues inside the
 					// previous div. The count only works if the previous run closed with exactly
 					// that tail, which every path in this method appends last.
-					text.Remove(text.Length - 22, 22);
+					text.Remove(text.Length - 15, 15);
 				}
 				if (newParagraph || !current.SameFont(previous))
 				{
@@ -2413,6 +2419,20 @@ namespace PDFCore.Converter
 			// Null becomes empty, so the attribute and element markup built by callers stays
 			// well-formed.
 			return value == null ? "" : System.Net.WebUtility.HtmlEncode(value);
+		}
+
+		private static bool isScriptUri(string uri)
+		{
+			if (uri == null)
+				return false;
+			StringBuilder sb = new StringBuilder(uri.Length);
+			foreach (char ch in uri)
+			{
+				if (ch > ' ')
+					sb.Append(char.ToLowerInvariant(ch));
+			}
+			string s = sb.ToString();
+			return s.StartsWith("javascript:") || s.StartsWith("vbscript:") || s.StartsWith("data:");
 		}
 
 		private static string encodeJavaScriptString(string value)
