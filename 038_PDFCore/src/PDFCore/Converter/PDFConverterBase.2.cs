@@ -100,7 +100,7 @@ namespace PDFCore.Converter
                     // so subitem must be an indirect reference here. An inline form dictionary
                     // would not parse to an id.
                     PDFObject opobj = doc.getObjectFromID(PDFUtils.IntParseFast(subitem.Split(' ')[0]));
-                    var objstr = new MemoryStream(PDFObjectDecoder.ByteDecoder(opobj, doc));
+                    var objstr = new MemoryStream(PDFObjectDecoder.ByteDecoder(opobj, doc) ?? new byte[0]);
                     List<PDFRenderingSnapshot> tmpobjects = p.parse(ref objstr, ref fonts, ref context, ref imglist, ref maskimagelist, ref colorspaceslist, ref doc, decodeimages: true, processembeddedform: new PDFContentStreamParser.EmbeddedFormProcessingCallback(processEmbeddedForm));
                     for (int i = tmpobjects.Count - 1; i >= 0; i--)
                     {
@@ -238,9 +238,9 @@ namespace PDFCore.Converter
             }
 
             s = PDFUtils.ShrinkContinuousSpaces(s);
-            // Spaces around angle brackets are removed so that tag names collected in buff match
+            // Spaces just inside angle brackets are removed so that tag names collected in buff match
             // the short forms tested below. Example: "< /p >" becomes "</p>".
-            s = s.Replace("< ", "<").Replace(" >", ">").Replace("> <", "><").Replace(" <", "<").Replace("> ", ">");
+            s = s.Replace("< ", "<").Replace(" >", ">");
             string buff = "";
             // Simple state machine. Text outside <...> is copied, and text inside is collected
             // into buff and discarded. An unclosed '<' swallows the rest of the string.
@@ -294,7 +294,7 @@ namespace PDFCore.Converter
                     annot.IsSubtype("/Highlight") ||
                     annot.IsSubtype("/Underline") ||
                     annot.IsSubtype("/Squiggly") ||
-                    annot.IsSubtype("/Strikeout"))
+                    annot.IsSubtype("/StrikeOut"))
                 {
 
                     // The "[Annotation]" header is written only when at least one annotation
