@@ -436,13 +436,13 @@ namespace PDFCore.Converter
                     }
                     if (prelist == -1) prelist = search_fullPageTextObjectsIndexesMap.Count - 1;
                     int endlist = -1, j = prelist + 1;
-                    // Find the last row whose start offset is at or before the match end. If none
+                    // Find the last row whose start offset is before the match end. If none
                     // is found before the end of the list, the match is treated as ending in its
                     // start row.
                     for (; j < search_fullPageTextObjectsIndexesMap.Count; j++)
                     {
                         TextMapElementForSearch ttm = search_fullPageTextObjectsIndexesMap[j];
-                        if (ttm.startOffsetInsideFullPageText > search_lastFoundEndIndex)
+                        if (ttm.startOffsetInsideFullPageText >= search_lastFoundEndIndex)
                         {
                             endlist = j - 1;
                             break;
@@ -549,6 +549,7 @@ namespace PDFCore.Converter
                             cur.getFontColor()
                             );
 
+                        search_FoundText.Append(rowMatch.ToString());
                         preSnap = cur;
                     }
 
