@@ -116,12 +116,12 @@ namespace PDFCore.Converter
                         }
 
                         // A zero-width gap would glue two words together, so one space is forced
-                        // unless either side already ends with a space.
+                        // unless the row already ends with a space or the cell starts with one.
                         if (numSpacesBeforeCellContents == 0)
                         {
                             if (rowTextContainer.Length > 0 && cellTextContainer.Length > 0)
                             {
-                                if (rowTextContainer[rowTextContainer.Length - 1] != ' ' && cellTextContainer[cellTextContainer.Length - 1] != ' ')
+                                if (rowTextContainer[rowTextContainer.Length - 1] != ' ' && cellTextContainer[0] != ' ')
                                 {
                                     numSpacesBeforeCellContents = 1;
                                 }
