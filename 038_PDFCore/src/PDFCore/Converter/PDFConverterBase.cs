@@ -1182,10 +1182,9 @@ namespace PDFCore.Converter
                                     {
                                         if (c == ')')
                                         {
-                                            // The StringBuilder itself is added to the list and is
-                                            // then cleared and reused. Each entry is turned into
-                                            // text later through string concatenation.
-                                            values.Add(txt);
+                                            // The collected text is added to the list as a string,
+                                            // and the StringBuilder is then cleared and reused.
+                                            values.Add(txt.ToString());
                                             txt.Length = 0;
                                             open = false;
                                         }
