@@ -80,9 +80,8 @@ namespace PDFCore.Core
 
         public void Rotate(double angle, MatrixOrder order)
         {
-            // The return value is discarded, so angle is passed to Cos and Sin unconverted, as
-            // radians.
-            PDFUtils.Deg2Rad(angle);
+            // The angle is given in degrees and converted to radians for Cos and Sin.
+            angle = PDFUtils.Deg2Rad(angle);
             double cos = Math.Cos(angle);
             double sin = Math.Sin(angle);
 
