@@ -278,6 +278,8 @@ namespace PDFCore.Font
                 error = FT.Load_Glyph(face, glyphindex, flags);
             else
                 error = FT.Load_Glyph64(face, glyphindex, flags);
+            if (error != 0)
+                return null;
 
             Face = (FaceRec)Marshal.PtrToStructure(face, typeof(FaceRec));
             GlyphSlot = (GlyphSlotRec)Marshal.PtrToStructure(Face.glyph, typeof(GlyphSlotRec));
@@ -329,7 +331,7 @@ namespace PDFCore.Font
             {
                 if (IsX86())
                 {
-                    if ((error = FT.Render_Glyph64(ref GlyphSlot, Render_Mode.RENDER_MODE_NORMAL)) != 0)
+                    if ((error = FT.Render_Glyph(ref GlyphSlot, Render_Mode.RENDER_MODE_NORMAL)) != 0)
                         throw new Exception("Cannot render Glyph");
                 }
                 else
