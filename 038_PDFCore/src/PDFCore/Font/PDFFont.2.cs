@@ -95,7 +95,7 @@ namespace PDFCore.Font
 					fontdescriptor = new PDFDictionary(fd);
 				}
 
-                if (fontdescriptor["/CharSet"] != null)
+                if (fontdescriptor != null && fontdescriptor["/CharSet"] != null)
 				{
 					string charsetstring = fontdescriptor["/CharSet"];
 
@@ -135,8 +135,9 @@ namespace PDFCore.Font
 							}
 						}
 					}
-					charsetstring = charsetstring.Substring(1, charsetstring.Length - 2);
-					// The CharSet value is wrapped in parentheses, and all spaces are removed so
+					if (PDFUtils.StartsWith(charsetstring, '('))
+						charsetstring = charsetstring.Substring(1, charsetstring.Length - 2);
+					// A literal CharSet value is wrapped in parentheses, and all spaces are removed so
 					// that the names split cleanly on '/'.
 					charsetstring = charsetstring.Replace(" ", ""); /// leading whitespace
 					charsetstring = charsetstring.Substring(1); /// remove leading '/'
@@ -331,7 +332,7 @@ namespace PDFCore.Font
 					}
 
 					/// split differences string with '/'
-					diff = diff.Replace("\n", "");
+					diff = diff.Replace("\r", " ").Replace("\n", " ");
 					// Putting a space before every '/' splits runs of names such as "/a/b" into
 					// separate tokens, and keeps numbers apart from the names after them.
 					diff = diff.Replace("/", " /");
