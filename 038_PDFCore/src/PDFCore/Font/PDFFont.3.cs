@@ -822,11 +822,10 @@ namespace PDFCore.Font
 
 		// PDFEncoding vector
 			pdfencoding = new System.Collections.Hashtable();
-			// This key is larger than 255, so a single-byte code can never reach it. Only a caller
-			// that passes an int code above the byte range can look it up. The value { 32, 34 } is
+			// This key is code 128, within the single-byte range. The value { 32, 34 } is
 			// 32 * 256 + 34 = 8226, the same value that the bullet entries in the other tables
 			// hold.
-			pdfencoding.Add(336, new byte[]{ 32, 34});                                                       // bullet
+			pdfencoding.Add(128, new byte[]{ 32, 34});                                                       // bullet
 			pdfencoding.Add(255, new byte[]{ 0, 255});                                                       // ydieresis
 			pdfencoding.Add(254, new byte[]{ 0, 254});                                                       // thorn
 			pdfencoding.Add(253, new byte[]{ 0, 253});                                                       // yacute
@@ -1063,7 +1062,7 @@ namespace PDFCore.Font
 			pdfencoding.Add(27, new byte[]{ 2, 217});                                                        // dotaccent
 			pdfencoding.Add(26, new byte[]{ 2, 198});                                                        // circumflex
 			pdfencoding.Add(25, new byte[]{ 2, 199});                                                        // caron
-			// Code 24 is the lowest key in this table. Codes 0 to 23, 127, 128, 159 and 173 have
+			// Code 24 is the lowest key in this table. Codes 0 to 23, 127, 159 and 173 have
 			// no key, and their lookups return null.
 			pdfencoding.Add(24, new byte[]{ 2, 216});                                                        // breve
 		}
