@@ -1267,6 +1267,10 @@ namespace PDFCore.Font
 
                     do
                     {
+                        while (cnt + sum < s.Length && s[cnt + sum] != ' ' && s[cnt + sum] != ']')
+                        {
+                            sum++;
+                        }
                         tok = s.Substring(cnt, sum);
                         floata = PDFUtils.IsFloat(tok);
                         adv = PDFUtils.FloatParse(tok);
