@@ -554,13 +554,13 @@ namespace PDFCore.Imaging
                 Bitmap bgbuffer = new Bitmap(PDFCore.Utils.PDFUtils.PDFCoordinateRound(this.BBox.Width * this.ic.coordinatescalex), PDFCore.Utils.PDFUtils.PDFCoordinateRound(this.BBox.Height * this.ic.coordinatescaley), PixelFormat.Format32bppRgb);
                 try
                 {
-                    bgbuffer.MakeTransparent(Color.White);
                     using (Graphics bufferG = Graphics.FromImage(bgbuffer))
                     {
                         bufferG.Clear(Color.White);
                         PDFCore.Utils.PDFUtils.SetupGraphicsHighQuality(bufferG);
                         bufferG.DrawImage(buffer, 0, 0, (float)(buffer.Width * this.ic.coordinatescalex), (float)(buffer.Height * this.ic.coordinatescaley));
                     }
+                    bgbuffer.MakeTransparent(Color.White);
                     buffer.Dispose();
 
                     Bitmap outputimage = new Bitmap(PDFCore.Utils.PDFUtils.PDFCoordinateRound(this.XStep * this.ic.coordinatescalex), PDFCore.Utils.PDFUtils.PDFCoordinateRound(this.YStep * this.ic.coordinatescaley), PixelFormat.Format32bppArgb);
@@ -671,6 +671,11 @@ namespace PDFCore.Imaging
                     {
                         box[2] = Math.Abs(box[2]);
                         box[0] -= box[2];
+                    }
+                    if (box[3] < 0)
+                    {
+                        box[3] = Math.Abs(box[3]);
+                        box[1] -= box[3];
                     }
 
                     this.cachedBBox = new RectangleF((float)box[0], (float)box[1], (float)box[2], (float)box[3]);
