@@ -6,7 +6,7 @@ namespace PDFCore
 {
     class PDFObjectStm : PDFObject
     {
-        private string[] offsetIndex;
+        private string[] offsetIndex = new string[0];
         private string offsets;
         public PDFObjectStm(int offset, int obid, PDFDictionary dict, byte[] dat, PDFDocument doc)
             : base(offset, obid, dict, dat)
