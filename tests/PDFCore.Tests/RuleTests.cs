@@ -219,6 +219,18 @@ namespace PDFCore.Tests
         }
 
         [Fact]
+        public void AdvancesOncePastAGlyphMappedToSeveralCharacters()
+        {
+            // code A (width 1000 at 12 pt) maps to "fi"; B (width 600) then spans x 32 to 39.2
+            TestPdf pdf = TestPdf.WithPages(false, "BT /F1 12 Tf 20 150 Td (A) Tj (B) Tj ET");
+            int cmap = pdf.AddStream("<<>>", TestPdf.Latin("begincmap 1 begincodespacerange <00> <FF> endcodespacerange 2 beginbfchar <41> <00660069> <42> <0042> endbfchar endcmap"));
+            pdf.SetPageResources(0, "<</Font<</F1 " + pdf.Add("<</Type/Font/Subtype/Type1/BaseFont/Lig/FirstChar 65/LastChar 66/Widths[1000 600]/ToUnicode " + cmap + " 0 R>>") + " 0 R>>>>");
+            PDFDocument doc = TestPdf.Open(pdf.Build());
+            Assert.Equal("fiB", Text(doc).Trim());
+            Assert.InRange(PDFTextConverter.getTextPage(doc.Pages[0].Id, doc).FindNew("B", true, false).Right, 38, 41);
+        }
+
+        [Fact]
         public void KeepsTextStateSetBeforeTheTextBlock()
         {
             // leading set before BT moves the next line down; without it both words share a line

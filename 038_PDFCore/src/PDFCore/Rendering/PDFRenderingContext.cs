@@ -790,6 +790,16 @@ namespace PDFCore.Rendering
                     {
                         s += Convert.ToChar(bb);
                     }
+                    b = b * (textstate.Th / 100);
+                    textLineMatrix = textLineMatrix.updateMatrix(b);
+                    renderingMatrix = renderingMatrix.updateMatrix(b);
+                    foreach (char lc in s)
+                    {
+                        stringwidths.Add(b / s.Length);
+                    }
+                    returnstring = returnstring + s;
+                    returnbytes.AddRange(bytear.ToArray());
+                    bytear.Clear();
                 }
                 else
                 {
