@@ -965,7 +965,7 @@ internal partial class PdfContentParser
                                                 if (char.IsDigit(pieces[piece][0]) && char.IsDigit(pieces[piece][1]) && char.IsDigit(pieces[piece][2]))
                                                 {
                                                     int code = Convert.ToInt32(pieces[piece], 8);
-                                                    builder.Append(code.ToString());
+                                                    builder.Append((char)code);
                                                 }
                                                 else
                                                 {
@@ -1128,14 +1128,16 @@ internal partial class PdfContentParser
                     if (groupRuns != null)
                     {
                         int order = runs.Count;
+                        bool matrixApplied = false;
                         foreach (TextRun run in groupRuns)
                         {
                             if (run.asfy == null)
                             {
                                 run.asfy = state.hol();
                             }
-                            if (form.arzl["/Matrix"] != null)
+                            if (!matrixApplied && form.arzl["/Matrix"] != null)
                             {
+                                matrixApplied = true;
                                 string matrix = form.arzl["/Matrix"];
                                 if (matrix.Length > 2)
                                 {
