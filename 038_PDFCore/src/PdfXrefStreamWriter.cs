@@ -59,9 +59,12 @@ internal class PdfXrefStreamWriter
 						byte[] typeBytes = new byte[widths[0]];
 						byte[] offsetBytes = new byte[widths[1]];
 						byte[] generationBytes = new byte[widths[2]];
-						// Assumes a type width of at least 1; after the reverse the type byte sits
+						// A type width of 0 writes no type byte; after the reverse the type byte sits
 						// last, so a width of 2 with type 1 is written as 00 01.
-						typeBytes[0] = entry.TypeByte;
+						if (typeBytes.Length > 0)
+						{
+							typeBytes[0] = entry.TypeByte;
+						}
 						Array.Reverse(typeBytes);
 						uint value = (uint)entry.Generation;
 						for (int i = 0; i < generationBytes.Length; i++)
@@ -77,7 +80,7 @@ internal class PdfXrefStreamWriter
 						{
 							// Entries of type 'c' keep their stored value, since only the other
 							// entries are shifted.
-							if (entry.Type != 'c' && (long)value > shift[0])
+							if (entry.Type != 'c' && (long)(uint)entry.Offset > shift[0])
 							{
 								value = (uint)(value + shift[3]);
 							}
@@ -198,7 +201,10 @@ internal class PdfXrefStreamWriter
 						byte[] typeBytes = new byte[widths[0]];
 						byte[] offsetBytes = new byte[widths[1]];
 						byte[] generationBytes = new byte[widths[2]];
-						typeBytes[0] = entry.TypeByte;
+						if (typeBytes.Length > 0)
+						{
+							typeBytes[0] = entry.TypeByte;
+						}
 						Array.Reverse(typeBytes);
 						uint value = (uint)entry.Generation;
 						for (int i = 0; i < generationBytes.Length; i++)
