@@ -375,12 +375,11 @@ namespace Bytescout.PDFExtractor
 			try
 			{
 
-				// Unlike the other stream overloads, this using block disposes the writer, which
-				// also closes the caller's stream.
-				using (StreamWriter sw = new StreamWriter(stream))
-				{
-					sw.Write(s);
-				}
+				// Like the other stream overloads, the writer is not disposed, so the caller's
+				// stream stays open.
+				StreamWriter sw = new StreamWriter(stream);
+				sw.Write(s);
+				sw.Flush();
 			}
 			catch (Exception ex)
 			{
