@@ -19,7 +19,7 @@ internal class BorderRecord : RecordBase
 
 	public ushort LineStyle => ReadUInt16(4);
 
-	public short ColorIndex => ReadInt16(6);
+	public short ColorIndex => ReadInt16(10);
 
 	public ushort Thickness => ReadUInt16(8);
 
