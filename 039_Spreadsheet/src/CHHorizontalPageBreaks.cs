@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 
 internal class PixelColorCodec
 {
@@ -131,7 +132,7 @@ internal class CellBlock
 				break;
 			case CellKind.Number:
 				list.Add(1);
-				list.AddRange(BitConverter.GetBytes(double.Parse(element.Text)));
+				list.AddRange(BitConverter.GetBytes(double.Parse(element.Text, CultureInfo.InvariantCulture)));
 				break;
 			case CellKind.String:
 				list.Add(2);
