@@ -11,9 +11,9 @@ internal class CellOffsetRecord : IndexedCellRecord
     public ushort GetCellOffset(ushort column)
     {
         // Offsets are two bytes each, counted from this record's first column; columns past the
-        // body give 0.
+        // stored offsets give 0.
         int position = 4 + 2 * (column - Column);
-        if (position > BodyLength - 2)
+        if (position >= BodyLength - 2)
             return 0;
         return ReadUInt16(position);
     }
