@@ -292,12 +292,12 @@ internal class DocumentSummaryReader : PropertySetReader
             {
                 uint srtSize = BitConverter.ToUInt32(raw, offset);
                 offset += 4;
-                CheckLength(offset, srtSize);
-                strs[i] = ReadUnicodeString(offset, srtSize);
-                // Here srtSize is treated as a byte count and rounded up to 4, unlike the
-                // character count used in heading pairs.
-                uint bullshit = ((srtSize % 4) == 0) ? 0u : (4 - (srtSize % 4));
-                offset += (int)(srtSize + bullshit);
+                CheckLength(offset, (long)srtSize * 2);
+                strs[i] = ReadUnicodeString(offset, srtSize * 2);
+                // Here srtSize counts characters, as in heading pairs, so the byte length is
+                // twice that, rounded up to 4.
+                uint bullshit = (((srtSize * 2) % 4) == 0) ? 0u : (4 - ((srtSize * 2) % 4));
+                offset += (int)(srtSize * 2 + bullshit);
             }
             return strs;
         }
@@ -502,9 +502,9 @@ internal class DocumentSummaryReader : PropertySetReader
             // VT_LPSTR
             values.AddRange(BitConverter.GetBytes((ushort)30));
             values.AddRange(BitConverter.GetBytes((ushort)0x0000));
-            // The length counts characters + 1, not encoded bytes, so it is only correct when each
-            // character encodes to one byte. No padding is added after the terminator.
-            values.AddRange(BitConverter.GetBytes((uint)(hpairs[i].headingString.Length + 1)));
+            // The length counts encoded bytes + 1 for the terminator. No padding is added after
+            // the terminator.
+            values.AddRange(BitConverter.GetBytes((uint)((codepage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(codepage)).GetByteCount(hpairs[i].headingString) + 1)));
             if (codepage == 65001)
                 values.AddRange(Encoding.UTF8.GetBytes(hpairs[i].headingString));
             else
@@ -544,9 +544,9 @@ internal class DocumentSummaryReader : PropertySetReader
         values.AddRange(BitConverter.GetBytes((uint)strs.Length));
         for (int i = 0; i < strs.Length; i++)
         {
-            // As with heading pairs, the length is characters + 1, not the encoded byte count, and
-            // the strings are left unpadded.
-            values.AddRange(BitConverter.GetBytes((uint)(strs[i].Length + 1)));
+            // As with heading pairs, the length is the encoded byte count + 1, and the strings are
+            // left unpadded.
+            values.AddRange(BitConverter.GetBytes((uint)((codepage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(codepage)).GetByteCount(strs[i]) + 1)));
             if (codepage == 65001)
                 values.AddRange(Encoding.UTF8.GetBytes(strs[i]));
             else
