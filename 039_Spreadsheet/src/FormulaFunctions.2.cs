@@ -543,9 +543,9 @@ CellRefToken cellRef = (CellRefToken)args[i];
 if (TryGetNumber(cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column], out number)) numbers.Add(number);
 else
 {
-// A BOOLERR record holds a boolean or an error. Its Value is returned even when it is a boolean,
-// so a boolean cell stops the walk as well.
-if (cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].RecordType == CellType.BOOLERR) return cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].Value;
+// A BOOLERR record holds a boolean or an error. Its Value is returned only when it is an error,
+// so a boolean cell is skipped.
+if ((cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].RecordType == CellType.BOOLERR) && (cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].Value is FORMULAERROR)) return cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].Value;
 // ResultType 2 is the formula result kind this method treats as an error, and its ResultValue is
 // returned.
 if ((cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].RecordType == CellType.FORMULA) && (cellRef.Sheet[(int)cellRef.Row, (int)cellRef.Column].ResultType == 2))
@@ -559,7 +559,7 @@ for (int sheetIndex = 0; sheetIndex < areaRef.Sheets.Length; sheetIndex++)
 if (TryGetNumber(areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column], out number)) numbers.Add(number);
 else
 {
-if (areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].RecordType == CellType.BOOLERR) return areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].Value;
+if ((areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].RecordType == CellType.BOOLERR) && (areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].Value is FORMULAERROR)) return areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].Value;
 if ((areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].RecordType == CellType.FORMULA) && (areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].ResultType == 2))
 return areaRef.Sheets[sheetIndex][(int)areaRef.Row, (int)areaRef.Column].ResultValue;
 }
@@ -572,7 +572,7 @@ for (int column = (int)range.FirstColumn; column <= range.LastColumn; column++)
 if (TryGetNumber(range.Sheet[row, column], out number)) numbers.Add(number);
 else
 {
-if (range.Sheet[row, column].RecordType == CellType.BOOLERR) return range.Sheet[row, column].Value;
+if ((range.Sheet[row, column].RecordType == CellType.BOOLERR) && (range.Sheet[row, column].Value is FORMULAERROR)) return range.Sheet[row, column].Value;
 if ((range.Sheet[row, column].RecordType == CellType.FORMULA) && (range.Sheet[row, column].ResultType == 2))
 return range.Sheet[row, column].ResultValue;
 }
@@ -586,7 +586,7 @@ for (int column = (int)range.FirstColumn; column <= range.LastColumn; column++)
 if (TryGetNumber(range.Sheets[sheetIndex][row, column], out number)) numbers.Add(number);
 else
 {
-if (range.Sheets[sheetIndex][row, column].RecordType == CellType.BOOLERR) return range.Sheets[sheetIndex][row, column].Value;
+if ((range.Sheets[sheetIndex][row, column].RecordType == CellType.BOOLERR) && (range.Sheets[sheetIndex][row, column].Value is FORMULAERROR)) return range.Sheets[sheetIndex][row, column].Value;
 if ((range.Sheets[sheetIndex][row, column].RecordType == CellType.FORMULA) && (range.Sheets[sheetIndex][row, column].ResultType == 2))
 return range.Sheets[sheetIndex][row, column].ResultValue;
 }
