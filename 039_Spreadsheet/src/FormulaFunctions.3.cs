@@ -142,6 +142,10 @@ public static object If(
   // numeric operand both work.
   object condition = args[0] is OperandToken ? ((OperandToken)args[0]).GetValue() : args[0];
 
+  if (condition is Bytescout.Spreadsheet.Constants.FORMULAERROR) {
+    return condition;
+  }
+
   if (System.Convert.ToBoolean(condition)) {
     // An empty branch argument yields 0, not an empty value.
     if (args[1] == null || args[1] is EmptyToken) {
@@ -794,9 +798,8 @@ public static object RoundDown(
       int digits = System.Convert.ToInt32(digitsValue);   // how many digits after/before period (negative means before)
 
       if (digits == 0) {
-        // With zero digits this floors, which moves negative numbers away from zero. For example,
-        // -2.5 gives -3.
-        return System.Math.Floor(System.Convert.ToDouble(number));
+        // With zero digits this truncates toward zero. For example, -2.5 gives -2.
+        return System.Math.Truncate(System.Convert.ToDouble(number));
       }
 
       // Scale so the digit to keep sits just before the decimal point, cut the rest toward zero,
@@ -837,9 +840,9 @@ public static object RoundUp(
       int digits = System.Convert.ToInt32(digitsValue);   // how many digits after/before period (negative means before)
 
       if (digits == 0) {
-        // With zero digits this takes the ceiling, which moves negative numbers toward zero. For
-        // example, -2.5 gives -2.
-        return System.Math.Ceiling(System.Convert.ToDouble(number));
+        // With zero digits this moves away from zero. For example, -2.5 gives -3.
+        double whole = System.Convert.ToDouble(number);
+        return whole > 0 ? System.Math.Ceiling(whole) : System.Math.Floor(whole);
       }
 
       // Scale as in ROUNDDOWN, but move away from zero. For example, 3.781 with 2 digits gives
