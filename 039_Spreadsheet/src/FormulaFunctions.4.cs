@@ -68,6 +68,7 @@ internal partial class FormulaFunctions {
             // index 0.
             int startIndex = System.Convert.ToInt32(start) - 1;
             int length = System.Convert.ToInt32(count);
+            if (startIndex < 0 || length < 0) return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
             // A start exactly one past the end gives index == Length, and Substring then returns
             // an empty string.
             if (startIndex > value.Length) return "";
@@ -178,8 +179,8 @@ internal partial class FormulaFunctions {
             }
         }
 
-        // The cast assumes text is a string. When it is an error, it only reaches here alongside a
-        // numeric args[1].
+        // Text that is an error only reaches here alongside a numeric args[1], and is returned.
+        if (!(text is string)) return text;
         return CellFormatter.FormatWithFlag(value, (string)text, cell.OwnerSheet.OwnerDocument.Use1904DateSystem);
     }
 
@@ -253,15 +254,15 @@ internal partial class FormulaFunctions {
             if ((int)range.RowStart + (int)rows < 0) return Bytescout.Spreadsheet.Constants.FORMULAERROR.REF;
             range.RowStart = (uint)((int)range.RowStart + (int)rows);
             // Without a height the whole range moves by rows. With a height, the end is RowStart +
-            // height; for example a start of 4 and height 3 gives an end of 7.
-            if (height == 0) range.RowEnd = (uint)((int)range.RowEnd + (int)rows); else range.RowEnd = (uint)((uint)range.RowStart + height);
+            // height - 1; for example a start of 4 and height 3 gives an end of 6.
+            if (height == 0) range.RowEnd = (uint)((int)range.RowEnd + (int)rows); else range.RowEnd = (uint)((uint)range.RowStart + height - 1);
 
 
             if ((int)range.ColStart + (int)cols < 0) return Bytescout.Spreadsheet.Constants.FORMULAERROR.REF;
             range.ColStart = (uint)((int)range.ColStart + (int)cols);
-            // Columns follow the same rule as rows: a shift without width, or ColStart + width
+            // Columns follow the same rule as rows: a shift without width, or ColStart + width - 1
             // with it.
-            if (width == 0) range.ColEnd = (uint)((int)range.ColEnd + (int)cols); else range.ColEnd = (uint)((uint)range.ColStart + width);
+            if (width == 0) range.ColEnd = (uint)((int)range.ColEnd + (int)cols); else range.ColEnd = (uint)((uint)range.ColStart + width - 1);
 
             return range;
         }        
@@ -322,6 +323,7 @@ internal partial class FormulaFunctions {
     {        
         if (pattern == "") return 1;
         if (text == "") return 0;
+        if (start > text.Length) return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 
         bool hasWildcards = false;
         
@@ -481,7 +483,9 @@ internal partial class FormulaFunctions {
         double divisor = System.Convert.ToDouble(divisorValue);
         if (divisor == 0) return Bytescout.Spreadsheet.Constants.FORMULAERROR.DIV0;
         // C# % takes the sign of the dividend. For example -7 % 3 gives -1 and 7 % -3 gives 1.
-        return dividend % divisor;
+        double result = dividend % divisor;
+        if (result != 0 && (result < 0) != (divisor < 0)) result += divisor;
+        return result;
     }
 
     // VAR
@@ -551,12 +555,12 @@ internal partial class FormulaFunctions {
             if (values[i] is Bytescout.Spreadsheet.Constants.FORMULAERROR) return (Bytescout.Spreadsheet.Constants.FORMULAERROR)values[i];
         }
         // Reversed order: values[0] is the day, values[1] the month, and values[2] the year.
-        // Out-of-range parts make the DateTime constructor throw rather than roll over.
+        // Out-of-range month and day parts roll over into the neighbouring month or year.
         int day = System.Convert.ToInt32(values[0]);
         int month = System.Convert.ToInt32(values[1]);
         int year = System.Convert.ToInt32(values[2]);
 
-        double serial = new System.DateTime(year, month, day).ToOADate();
+        double serial = new System.DateTime(year, 1, 1).AddMonths(month - 1).AddDays(day - 1).ToOADate();
 
         // Converts an OLE Automation date to a worksheet serial. The 1904 system subtracts 1462.
         // The 1900 system subtracts 1 before serial 61 because of its phantom 29 Feb 1900; for
@@ -598,7 +602,7 @@ internal partial class FormulaFunctions {
         if (value is Bytescout.Spreadsheet.Constants.FORMULAERROR) return (Bytescout.Spreadsheet.Constants.FORMULAERROR)value;   
         // The serial is truncated to whole days before conversion, so any time fraction is
         // dropped.
-        double serial = System.Convert.ToInt32(value);
+        double serial = System.Math.Floor(System.Convert.ToDouble(value));
 
         System.DateTime date;
 
@@ -622,7 +626,7 @@ internal partial class FormulaFunctions {
         if (args.Length != 1) throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(ResourceStrings.WrongArgumentCount, 1));
         object value = CoerceToOADate(args[0], cell);
         if (value is Bytescout.Spreadsheet.Constants.FORMULAERROR) return (Bytescout.Spreadsheet.Constants.FORMULAERROR)value;
-        double serial = System.Convert.ToInt32(value);
+        double serial = System.Math.Floor(System.Convert.ToDouble(value));
 
         System.DateTime date;
 
@@ -642,7 +646,7 @@ internal partial class FormulaFunctions {
         if (args.Length != 1) throw new Bytescout.Spreadsheet.BuiltInFuncException(string.Format(ResourceStrings.WrongArgumentCount, 1));
         object value = CoerceToOADate(args[0], cell);
         if (value is Bytescout.Spreadsheet.Constants.FORMULAERROR) return (Bytescout.Spreadsheet.Constants.FORMULAERROR)value;
-        double serial = System.Convert.ToInt32(value);
+        double serial = System.Math.Floor(System.Convert.ToDouble(value));
 
         System.DateTime date;
 
