@@ -245,7 +245,7 @@ internal partial class FormulaFunctions
 
 		// no occurrence given: replace all
 		if (index < 1)
-			return t.Replace(o, n);
+			return o.Length == 0 ? t : t.Replace(o, n);
 
 		int intIndex = 0;
 
