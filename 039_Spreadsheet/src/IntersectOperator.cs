@@ -80,15 +80,15 @@ internal class IntersectOperator : FormulaToken
 			if(left is CellReference)
 			{
 			    CellReference leftptg = (CellReference)left;
-			    // A cell moves only one bound of each pair: below afmn it replaces afmn, otherwise
+			    // A cell moves only one bound of each pair: below afmn it replaces afmn, above afmo
 			    // it replaces afmo. Rows follow the same rule.
 			    if(((AreaBase)resultValue).afmn > leftptg.aggm)
 			        ((AreaBase)resultValue).afmn = leftptg.aggm;
-			    else
+			    else if(((AreaBase)resultValue).afmo < leftptg.aggm)
 			        resultValue.afmo = leftptg.aggm;
 				if(resultValue.FirstRow > leftptg.aggl)
 			        resultValue.FirstRow = leftptg.aggl;
-			    else
+			    else if(resultValue.LastRow < leftptg.aggl)
 			        resultValue.LastRow = leftptg.aggl;
 			}
             else if(left is AreaBase)
@@ -157,11 +157,11 @@ internal class IntersectOperator : FormulaToken
 			CellReference leftCell = (CellReference)left;
 			if(((AreaBase)rangeValue).afmn > leftCell.aggm)
 				((AreaBase)rangeValue).afmn = leftCell.aggm;
-			else
+			else if(((AreaBase)rangeValue).afmo < leftCell.aggm)
 				rangeValue.afmo = leftCell.aggm;
 			if(rangeValue.FirstRow > leftCell.aggl)
 				rangeValue.FirstRow = leftCell.aggl;
-			else
+			else if(rangeValue.LastRow < leftCell.aggl)
 				rangeValue.LastRow = leftCell.aggl;
 		}
 		else if(left is AreaRange)
