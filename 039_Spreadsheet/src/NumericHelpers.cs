@@ -53,11 +53,12 @@ internal class NumericHelpers
             return double.NaN;
         }
 
-        int sign = a > 0 ? 1 : -1;
+        int sign = a < 0 ? -1 : 1;
         long mantissa = Math.Abs(a & 0xfffffffffffffL);
         ushort exponent = (ushort)((a >> 52) & 0x7ff);
-        // Adds the implicit leading 1 to the 52-bit mantissa, which is divided by 2^52.
-        double result = 1.0 + ((double)mantissa / 4503599627370496.0);
-        return sign * result * Math.Pow(2, exponent - 1023);
+        // Adds the implicit leading 1 (absent for zero and denormals) to the 52-bit mantissa, which
+        // is divided by 2^52.
+        double result = (exponent == 0 ? 0.0 : 1.0) + ((double)mantissa / 4503599627370496.0);
+        return sign * result * Math.Pow(2, (exponent == 0 ? 1 : exponent) - 1023);
     }
 }
