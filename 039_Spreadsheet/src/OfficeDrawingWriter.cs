@@ -233,9 +233,9 @@ internal class OfficeDrawingWriter
   private static Image ReadMetafileImage(byte[] data, uint offset, OfficeDrawingWriter.OfficeRecord record)
   {
     byte[] bytes;
-    if (record.Length < (record.Instance == (ushort) 1761 ? 66U : 50U))
+    if (record.Length < ((record.Instance & 1) == 1 ? 66U : 50U))
       throw new SpreadsheetException();
-    if (record.Instance == (ushort) 1761)
+    if ((record.Instance & 1) == 1)
     {
       bytes = new byte[(int) record.Length - 66];
       Buffer.BlockCopy(data, (int) offset + 74, bytes, 0, (int) record.Length - 66);
@@ -268,9 +268,9 @@ internal class OfficeDrawingWriter
   private static Image ReadBitmapImage(byte[] data, uint offset, OfficeDrawingWriter.OfficeRecord record)
   {
     byte[] bytes;
-    if (record.Length < (record.Instance == (ushort) 1761 ? 33U : 17U))
+    if (record.Length < ((record.Instance & 1) == 1 ? 33U : 17U))
       throw new SpreadsheetException();
-    if (record.Instance == (ushort) 1761)
+    if ((record.Instance & 1) == 1)
     {
       bytes = new byte[(int) record.Length - 33];
       Buffer.BlockCopy(data, (int) offset + 41, bytes, 0, (int) record.Length - 33);
