@@ -141,7 +141,7 @@ internal class PropertySetReader : EncryptionInfo
 		}
 		if (type == 31)// VT_LPWSTR
 		{
-			return ReadUnicodeString(offset, length);
+			return ReadUnicodeString(offset, length * 2);
 		}
 		// Types other than 30 and 31 give null, so the caller's property is left null.
 		return null;
