@@ -78,7 +78,7 @@ internal class RangeUnion : FormulaBase2 {
                 {
                     area.afog = reference2.agid;
                 }
-                else
+                else if (area.afoh < reference2.agid)
                 {
                     area.afoh = reference2.agid;
                 }
@@ -86,7 +86,7 @@ internal class RangeUnion : FormulaBase2 {
                 {
                     area.FirstRow = reference2.agic;
                 }
-                else
+                else if (area.LastRow < reference2.agic)
                 {
                     area.LastRow = reference2.agic;
                 }
@@ -183,7 +183,7 @@ internal class RangeUnion : FormulaBase2 {
                 {
                     area2.afog = reference4.agid;
                 }
-                else
+                else if (area2.afoh < reference4.agid)
                 {
                     area2.afoh = reference4.agid;
                 }
@@ -191,7 +191,7 @@ internal class RangeUnion : FormulaBase2 {
                 {
                     area2.FirstRow = reference4.agic;
                 }
-                else
+                else if (area2.LastRow < reference4.agic)
                 {
                     area2.LastRow = reference4.agic;
                 }
