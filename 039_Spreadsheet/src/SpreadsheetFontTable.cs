@@ -31,11 +31,13 @@ internal class SpreadsheetFontTable : SpreadsheetFontListBase
         if (index > 3)
             index++;
 
-        // An unknown font is appended as a copy, and the list count after the append is returned.
+        // An unknown font is appended as a copy, and its position, shifted past the reserved slot, is returned.
         if (index == -1)
         {
             Add(new SpreadsheetFont(font));
-            index = Fonts.Count;
+            index = Fonts.Count - 1;
+            if (index > 3)
+                index++;
         }
 
         return (ushort)index;
