@@ -172,11 +172,11 @@ internal class UnionOperator : FormulaToken
 				resultValue.LastRow = Math.Min(resultValue.LastRow, fl.LastRow);
 			}
 		}
-		// When a cell is involved and the result has neither afmn 1 nor afmo 0, left itself is
-		// returned instead of the new area.
+		// When a cell is involved and the result has neither afmn 1 nor afmo 0, the cell operand
+		// itself is returned instead of the new area.
 		if(left is CellReference || right is CellReference)
 		    if(((AreaBase)resultValue).afmn != 1 && ((AreaBase)resultValue).afmo != 0)
-				return left;
+				return left is CellReference ? left : right;
 		return resultValue;
 	}
 
