@@ -123,9 +123,14 @@ namespace Bytescout.SwfToVideoScout
 						_grfx = null;
 					}
 
-                	// A new placeholder is created on every showing that takes this branch. The
+                	// The placeholder of an earlier showing is removed before a new one is made. The
                 	// panel is filled with a disabled "Not available" label instead of the hidden
                 	// picture box.
+                	if(_noPreview != null)
+                	{
+                		pnlPreview.Controls.Remove(_noPreview);
+                		_noPreview.Dispose();
+                	}
                 	_noPreview = new Label();
 					_noPreview.Dock = DockStyle.Fill;
 					_noPreview.TextAlign = ContentAlignment.MiddleCenter;
