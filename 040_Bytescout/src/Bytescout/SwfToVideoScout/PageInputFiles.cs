@@ -281,7 +281,15 @@ namespace Bytescout.SwfToVideoScout
                 {
                     InputFile inputFile = AppHost.InputFiles[i];
                     ListViewItem item = lvFiles.Items.Add(Path.GetFileName(inputFile.Path));
-                    item.SubItems.Add(GetFileSize(new FileInfo(inputFile.Path).Length));
+                    // Entries added from a URL, or files removed since they were listed, have no
+                    // readable size, so "?" stands in the size column.
+                    string fileSize = "?";
+                    try
+                    {
+                        fileSize = GetFileSize(new FileInfo(inputFile.Path).Length);
+                    }
+                    catch{}
+                    item.SubItems.Add(fileSize);
                     item.Tag = AppHost.InputFiles[i];
                 }
                 lvFiles.Items[0].Selected = true;
