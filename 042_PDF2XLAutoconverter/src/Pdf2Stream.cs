@@ -129,7 +129,7 @@ namespace PDF2XLAutoconverter
             extractor.RegistrationKey = Properties.Resources.BsRegKey;
             extractor.RegistrationName = Properties.Resources.BsRegName;
             extractor.LoadDocumentFromFile(pdfName);
-            return extractor.IsOCRRecommendedForPage(0);
+            return !extractor.IsOCRRecommendedForPage(0);
         }
 
         /// <summary>
