@@ -138,6 +138,8 @@ namespace Reporting
                         return ftp.LastErrorText;
                     }
                     ftp.Hostname = ftp_host_name;
+                    int ftpPort;
+                    if (int.TryParse(ftp_port, out ftpPort)) ftp.Port = ftpPort;
                     ftp.Username = ftp_user_name;
                     ftp.Password = ftp_password;
                     success = ftp.Connect();
@@ -167,7 +169,7 @@ namespace Reporting
                     int port;
                     string hostname = ftp_host_name;
                     port = int.Parse(ftp_port);
-                    success = sFtp.Connect(hostname, 22);
+                    success = sFtp.Connect(hostname, port);
                     if (success != true)
                     {
                         return sFtp.LastErrorText;
