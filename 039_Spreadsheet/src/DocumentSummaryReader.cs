@@ -230,7 +230,7 @@ internal class DocumentSummaryReader : PropertySetReader
                 {
                     // For VT_LPWSTR, srtSize counts characters, so the byte length is twice that.
                     CheckLength(offset, (long)srtSize * 2);
-                    headings[i].headingString = ReadUnicodeString(offset, srtSize);
+                    headings[i].headingString = ReadUnicodeString(offset, srtSize * 2);
 
                     // Rounds the string bytes up to 4, for example 5 characters = 10 bytes, plus 2
                     // = 12.
