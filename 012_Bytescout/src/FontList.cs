@@ -66,7 +66,9 @@ internal class FontTable : FontListBase
 		if(position == -1)
 		{
 			AddFont(new SpreadsheetFont(font));
-			position = fonts.Count;
+			position = fonts.Count - 1;
+			if(position > 3)
+				position += 1;
 		}
 
 		return (UInt16)position;
