@@ -124,7 +124,7 @@ internal class BinaryRecordReader : BlockChainStream
                 }
             case 0x1f:
                 {
-                    return ReadUnicodeString(offset, strLen);
+                    return ReadUnicodeString(offset, strLen * 2);
                 }
         }
 

@@ -153,7 +153,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 			} 
 			else if (type == 0x001f)
 			{
-				heading[i].headingString = ReadUnicodeString(index, length);
+				heading[i].headingString = ReadUnicodeString(index, length * 2);
 				UInt32 pad = (((length * 2) % 4) == 0) ? 0 : 4 - (((length * 2) % 4));
 				index += (int)(length * 2 + pad + 4);
 			}
