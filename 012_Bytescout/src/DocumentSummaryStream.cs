@@ -192,9 +192,9 @@ internal class DocumentSummaryStream : BinaryRecordReader
 		{
 			UInt32 length = BitConverter.ToUInt32(cachedData, index);
 			index += 4;
-			parts[i] = ReadUnicodeString(index, length);
-			UInt32 pad = ((length % 4) == 0) ? 0 : 4 - (length % 4);
-			index += (int)(length + pad);
+			parts[i] = ReadUnicodeString(index, length * 2);
+			UInt32 pad = (((length * 2) % 4) == 0) ? 0 : 4 - (((length * 2) % 4));
+			index += (int)(length * 2 + pad);
 		}
 
 		return parts;
@@ -355,7 +355,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 
 			data.AddRange(BitConverter.GetBytes((ushort)(0x001E)));   // ANSI name
 			data.AddRange(BitConverter.GetBytes((ushort)0));         //dummy
-			data.AddRange(BitConverter.GetBytes((uint)(Headingpair[i].headingString.Length + 1)));   // string length
+			data.AddRange(BitConverter.GetBytes((uint)((codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetByteCount(Headingpair[i].headingString) + 1)));   // string length
 			// write string
 			if (codepage == 0xFDE9)
 			{
@@ -388,7 +388,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 		data.AddRange(BitConverter.GetBytes((uint)(parts.Length)));   //count
 		for (int i = 0; i < parts.Length; i++)
 		{
-			data.AddRange(BitConverter.GetBytes((uint)(parts[i].Length + 1)));
+			data.AddRange(BitConverter.GetBytes((uint)((codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetByteCount(parts[i]) + 1)));
 			if (codepage == 0xFDE9)
 			{
 				data.AddRange(System.Text.Encoding.UTF8.GetBytes(parts[i]));
