@@ -7,7 +7,7 @@ internal class IndexTableRecord : WordTripleRecord
 	{
 		int offset = ( 4 + 2 * ( index - SecondWord ) );
 
-		if( offset > this.DataSize-2 )
+		if( offset >= this.DataSize-2 )
 		{
 			return 0;
 		}

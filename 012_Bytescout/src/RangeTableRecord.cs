@@ -7,7 +7,7 @@ internal class RangeTableRecord : WordTripleRecord
 	{
 		int offset = ( 4 + 6 * ( index - SecondWord ) );
 
-		if( offset > this.DataSize-2 )
+		if( offset >= this.DataSize-2 )
 		{
 			return 0;
 		}
