@@ -33,7 +33,7 @@ internal class BorderRecord : BiffRecord2
 	{
 		get
 		{
-			return this.ReadInt16(6);
+			return this.ReadInt16(10);
 		}
 	}
 
