@@ -48,6 +48,12 @@ namespace PdfSdks.Tests
                 Assert.Contains("Second", page);
                 Assert.DoesNotContain("Apples", page);
 
+                // The caller's stream stays open after a page's text is saved to it.
+                MemoryStream saved = new MemoryStream();
+                extractor.SavePageTextToStream(1, saved);
+                saved.Position = 0;
+                Assert.Contains("Second", new StreamReader(saved).ReadToEnd());
+
                 // The first column only: x 30..130 from the left, the whole height.
                 extractor.SetExtractionArea(30, 0, 100, 792);
                 string area = extractor.GetTextFromPage(0);
