@@ -462,7 +462,7 @@ namespace PDFCore.Rendering
                         }
                     }
 
-                    if (results[i].Type == FontType.Type1 && !results[i].FontDescriptor.Contains("/CharSet"))
+                    if (results[i].Type == FontType.Type1 && results[i].FontDescriptor != null && !results[i].FontDescriptor.Contains("/CharSet"))
                     {
                         doc.PDFA = false;
                         doc.PDFA_Errors_Add(PDFAErrorMsg.FontType1CharSet);
@@ -934,7 +934,7 @@ namespace PDFCore.Rendering
 								{
 									results.Add(new PDFRenderingSnapshot(renderingContext.getCM().PageRotate(OriginalWidth, OriginalHeight, AutoRotateAngle), tmp.Id, tmpname, renderingContext.textstate.newCopy(), renderingContext.graphicsstate.newCopy()));
 									haveit = true;
-									if (tmp.Dictionary["/Mask"] != null)
+									if (tmp.Dictionary["/Mask"] != null && !tmp.Dictionary["/Mask"].StartsWith('['))
 									{
                                         string maskobjidstr = tmp.Dictionary["/Mask"];
                                         int maskobjid = maskobjidstr.Split(' ')[0].IntParseFast();
