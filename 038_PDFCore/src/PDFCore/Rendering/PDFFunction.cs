@@ -169,9 +169,9 @@ namespace PDFCore.Rendering
 						string s1 = cso.Dictionary["/Encode"];
 						s1 = doc.getObjectAsStringFromString(s1);
 						double[] Encode = PDFUtils.PDFArrayToDoubleArray(s1);
-						// Scales by the width of the first Encode pair, e.g. val 0.5 with Encode
+						// Maps onto the first Encode pair, e.g. val 0.5 with Encode
 						// [0 255] gives 127.5, which rounds to 128 (round half to even).
-						val = val * Encode[1] - val * Encode[0];
+						val = Encode[0] + val * (Encode[1] - Encode[0]);
 						val = (int) Math.Round(val, 0);
 					}
 					else if (cso.Dictionary["/Size"] != null)
@@ -233,7 +233,7 @@ namespace PDFCore.Rendering
 								// Samples are stored big-endian.
 								val_[i] = (uint)(samples[@sbyte] << 8 | samples[@sbyte + 1]);
 								@sbyte += 2;
-								val_[i] /= 2;
+								val_[i] >>= 8;
 								if (val_[i] > 255) val_[i] = 255;
 								break;
 							case 24:
@@ -258,8 +258,7 @@ namespace PDFCore.Rendering
 									@sbyte += 2;
 									val_[i] |= samples[@sbyte];
 									@sbyte++;
-									val_[i] *= 3;
-									val_[i] /= 4;
+									val_[i] >>= 16;
 									if (val_[i] > 255) val_[i] = 255;
 									break;
 								}
@@ -268,7 +267,7 @@ namespace PDFCore.Rendering
 									break;
 								val_[i] = (uint)(samples[@sbyte] << 24 | samples[@sbyte + 1] << 16 | samples[@sbyte + 2] << 8 | samples[@sbyte + 3]);
 								@sbyte += 4;
-								val_[i] /= 4;
+								val_[i] >>= 24;
 								if (val_[i] > 255) val_[i] = 255;
 								break;
 						}
@@ -299,12 +298,14 @@ namespace PDFCore.Rendering
 				case 2:
 					// exponential function
 					double n = PDFUtils.FloatParse(cso.Dictionary["/N"]);
-					// With no C0, or a single component, the clamped input itself is used as a
-					// grey level in the 0 to 1 range, so the exponent N is ignored.
+					// With no C0, or a single component, the interpolated value is used as a
+					// grey level, with C0 and C1 defaulting to 0 and 1.
 					if (C0 == null || C0.Length == 1)
 					{
 						// val = <0.0;1.0>
-						int t = (int) Math.Round(val*255, 0);
+						double c0v = C0 == null ? 0 : C0[0];
+						double c1v = C1 == null ? 1 : C1[0];
+						int t = (int) Math.Round((Math.Pow(val, n)*(c1v - c0v) + c0v)*255, 0);
 						b = t;
 						g = t;
 						r = t;
