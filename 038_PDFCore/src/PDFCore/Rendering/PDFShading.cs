@@ -186,10 +186,9 @@ namespace PDFCore.Rendering
                 while (PDFUtils.StartsWith(functionsvalue, "<<"))
                 {
                     int da = functionsvalue.IndexOf(">>");
-                    // Skips "<<" plus the following space that the space-collapsing leaves after
-                    // it, and stops before the first ">>". A nested dictionary inside a
-                    // sub-function would be cut at its inner ">>".
-                    string value = functionsvalue.Substring(3, da - 3).Trim();
+                    // Skips "<<" and any space after it, and stops before the first ">>". A
+                    // nested dictionary inside a sub-function would be cut at its inner ">>".
+                    string value = functionsvalue.Substring(2, da - 2).Trim();
                     PDFFunction fn = new PDFFunction(value, ref doc);
                     string cs = baseobject.Dictionary["/ColorSpace"];
                     // Samples per pixel come from the shading's colour space: 4 for CMYK, 3 for
@@ -316,28 +315,17 @@ namespace PDFCore.Rendering
                                 int[] end_float = new int[c1.Length];
                                 for (int i = 0; i < c0.GetLength(0); ++i)
                                 {
-                                    // Every channel is interpolated towards channel 0 of C1, not
-                                    // the matching channel. For example, with domain {0,1} and
+                                    // Every channel is interpolated towards the matching channel
+                                    // of C1. For example, with domain {0,1} and
                                     // n=2, the start is t^n = 0, which gives c0[i].
-                                    beginning_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[0], n) * (c1[0] - c0[i]));
+                                    beginning_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[0], n) * (c1[i] - c0[i]));
                                 }
                                 for (int i = 0; i < c1.GetLength(0); ++i)
                                 {
-                                    end_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[1], n) * (c1[0] - c0[i]));
+                                    end_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[1], n) * (c1[i] - c0[i]));
                                 }
-                                // A linear (n=1) exponential function is flattened to the midpoint
-                                // colour of the two ends, so the result is effectively a solid
-                                // fill.
-                                if (n == 1) //avarage to single color
-                                {
-                                    beginning = Color.FromArgb(255, (int)Math.Round((beginning_float[0] + end_float[0]) / 2.0), (int)Math.Round((beginning_float[1] + end_float[1]) / 2.0), (int)Math.Round((beginning_float[2] + end_float[2]) / 2.0));
-                                    end = beginning;
-                                }
-                                else
-                                {
-                                    end = Color.FromArgb(255, beginning_float[0], beginning_float[1], beginning_float[2]);
-                                    beginning = Color.FromArgb(255, end_float[0], end_float[1], end_float[2]);
-                                }
+                                end = Color.FromArgb(255, beginning_float[0], beginning_float[1], beginning_float[2]);
+                                beginning = Color.FromArgb(255, end_float[0], end_float[1], end_float[2]);
                             }
                             else
                             {
@@ -399,22 +387,14 @@ namespace PDFCore.Rendering
                                         int[] end_float = new int[c1.Length];
                                         for (int i = 0; i < c0.GetLength(0); ++i)
                                         {
-                                            beginning_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[0], n) * (c1[0] - c0[i]));
+                                            beginning_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[0], n) * (c1[i] - c0[i]));
                                         }
                                         for (int i = 0; i < c1.GetLength(0); ++i)
                                         {
-                                            end_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[1], n) * (c1[0] - c0[i]));
+                                            end_float[i] = (int)Math.Round(c0[i] + Math.Pow(domain[1], n) * (c1[i] - c0[i]));
                                         }
-                                        if (n == 1) //avarage to single color
-                                        {
-                                            beginning = Color.FromArgb(255, (int)Math.Round((beginning_float[0] + end_float[0]) / 2.0), (int)Math.Round((beginning_float[1] + end_float[1]) / 2.0), (int)Math.Round((beginning_float[2] + end_float[2]) / 2.0));
-                                            end = beginning;
-                                        }
-                                        else
-                                        {
-                                            end = Color.FromArgb(255, beginning_float[0], beginning_float[1], beginning_float[2]);
-                                            beginning = Color.FromArgb(255, end_float[0], end_float[1], end_float[2]);
-                                        }
+                                        end = Color.FromArgb(255, beginning_float[0], beginning_float[1], beginning_float[2]);
+                                        beginning = Color.FromArgb(255, end_float[0], end_float[1], end_float[2]);
                                     }
                                     else
                                     {
@@ -439,15 +419,16 @@ namespace PDFCore.Rendering
                         break;
                     case 2:
                         {
-                                // Both colours use channel 0 only, so this gives grey, and both
-                                // are sampled at the first bound.
-                                string bounds = Function.Dictionary["/Bounds"];
-                                bounds = doc.getObjectAsStringFromString(bounds);
-                                double[] d = PDFUtils.PDFArrayToDoubleArray(bounds);
-                            int bcol = functions[0].getSample(d[0])[0];
-                            int ecol = functions[1].getSample(d[0])[0];
-                            end = Color.FromArgb(255, bcol, bcol, bcol);
-                            beginning = Color.FromArgb(255, ecol, ecol, ecol);
+                                // The colours are sampled at the start of the first
+                                // sub-function's domain and the end of the second's.
+                            double[] d0 = domain;
+                            if (functions[0].Dictionary["/Domain"] != null) d0 = PDFUtils.PDFArrayToDoubleArray(doc.getObjectAsStringFromString(functions[0].Dictionary["/Domain"]));
+                            double[] d1 = domain;
+                            if (functions[1].Dictionary["/Domain"] != null) d1 = PDFUtils.PDFArrayToDoubleArray(doc.getObjectAsStringFromString(functions[1].Dictionary["/Domain"]));
+                            int[] bcol = functions[0].getSample(d0[0]);
+                            int[] ecol = functions[1].getSample(d1[d1.Length - 1]);
+                            end = Color.FromArgb(255, bcol[0], bcol[1], bcol[2]);
+                            beginning = Color.FromArgb(255, ecol[0], ecol[1], ecol[2]);
                         }
                         break;
                     case 3:
