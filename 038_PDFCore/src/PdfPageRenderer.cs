@@ -160,7 +160,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         this.PageIndex = -1;
         for (int i = 0; i < b.aryy.Count; i++)
         {
-            if (b.aryy[i].arzo.GetHashCode() == a.GetHashCode())
+            if (a.Equals(b.aryy[i].arzo))
             {
                 this.PageIndex = i;
                 break;
@@ -347,27 +347,30 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                             maskIterator.hap(x, y);
                             bitmapToMaskIterator.hap(x, y);
+                            float mr;
+                            float mg;
+                            float mb;
                             if (bitmapToMaskIterator.asar == 0xff)
                             {
-                                maskIterator.asao = bitmapToMaskIterator.asao;
-                                maskIterator.asap = bitmapToMaskIterator.asap;
-                                maskIterator.asaq = bitmapToMaskIterator.asaq;
+                                mr = bitmapToMaskIterator.asao;
+                                mg = bitmapToMaskIterator.asap;
+                                mb = bitmapToMaskIterator.asaq;
                             }
                             else if (bitmapToMaskIterator.asar == 0)
                             {
-                                maskIterator.asao = 0xff;
-                                maskIterator.asap = 0xff;
-                                maskIterator.asaq = 0xff;
+                                mr = 0xff;
+                                mg = 0xff;
+                                mb = 0xff;
                             }
                             else
                             {
                                 float opacity = bitmapToMaskIterator.asar / 255f;
                                 float revOpacity = (1f - opacity) * 255f;
-                                maskIterator.asao = (byte) (revOpacity + (opacity * bitmapToMaskIterator.asao));
-                                maskIterator.asap = (byte) (revOpacity + (opacity * bitmapToMaskIterator.asap));
-                                maskIterator.asaq = (byte) (revOpacity + (opacity * bitmapToMaskIterator.asaq));
+                                mr = revOpacity + (opacity * bitmapToMaskIterator.asao);
+                                mg = revOpacity + (opacity * bitmapToMaskIterator.asap);
+                                mb = revOpacity + (opacity * bitmapToMaskIterator.asaq);
                             }
-                            maskIterator.asar = (byte) ((0.3f * maskIterator.asao) + (0.59f * maskIterator.asap) + (0.11f * maskIterator.asaq));
+                            maskIterator.asar = (byte) ((0.3f * mr) + (0.59f * mg) + (0.11f * mb));
                         }
                     }
                 }
@@ -629,7 +632,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                         }
                     }
-                    foreach (TextRun num28 in list)
+                    foreach (TextRun num28 in list ?? new List<TextRun>())
                     {
                         region = new Region(a.Clip.GetRegionData());
                         if (TrySetClip(num28, this.textClipPath, a))
@@ -1968,7 +1971,7 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private double CombineAlpha(double x, double y)
     {
-        return ((x + y) + (x * y));
+        return ((x + y) - (x * y));
     }
 
     private Bitmap BlendBitmaps(Bitmap A, Bitmap B, FieldColors op)
@@ -2672,7 +2675,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     bool paramBold = PdfUtil.gwc(str, "bold") > -1;
                     bool paramItalic = PdfUtil.gwc(str, "italic") > -1;
-                    string filename = PdfUtil.gsd(fontFamily.Name, paramBold, paramItalic);
+                    string filename = PdfUtil.gsd((fontFamily != null) ? fontFamily.Name : fontName, paramBold, paramItalic);
                     SharpFont.Face newFace = null;
                     if (filename == "")
                     {
@@ -3033,11 +3036,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot((string) a.asfz.asgz[Convert.ToInt32(ch2)], face);
                                     }
-                                    if ((face.CharMap != null) && (face.CharMap.PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (face.CharMap.EncodingId == 1))
+                                    if ((glyph == null) && (face.CharMap != null) && (face.CharMap.PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (face.CharMap.EncodingId == 1))
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
                                     }
-                                    else
+                                    else if (glyph == null)
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
                                     }
@@ -3089,8 +3092,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 long offset = index * 2u;
                                 if (offset < (tFont.arzm.Length - 1))
                                 {
-                                    num40 = ((uint) a.asfz.ashm.ifr.arzm[offset]) << 8;
-                                    num40 |= a.asfz.ashm.ifr.arzm[offset + 1L];
+                                    num40 = ((uint) tFont.arzm[offset]) << 8;
+                                    num40 |= tFont.arzm[offset + 1L];
                                 }
                                 else
                                 {
