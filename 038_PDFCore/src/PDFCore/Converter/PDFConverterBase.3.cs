@@ -341,8 +341,8 @@ namespace PDFCore.Converter
 		
 		/// <summary>
 		/// Results are cached in normalizedpageobjects; they are rebuilt only when OCR asks for it
-		/// or one of the four flags differs from the cached ones, and the flags are stored only in
-		/// the flag-change branch.
+		/// or one of the four flags differs from the cached ones, and the flags are stored on every
+		/// parse.
 		/// </summary>
 		protected void ParseObjects(bool tcspace, bool sortmiddle, bool SeparateTextObjects, bool DoExtractShadowLikeText)
 		{
@@ -370,6 +370,10 @@ namespace PDFCore.Converter
 			}
 			
 			
+			this.Cached_tcspace = tcspace;
+			this.Cached_sortmiddle = sortmiddle;
+			this.Cached_SeparateTextObjects = SeparateTextObjects;
+			this.Cached_DoExtractShadowLikeText = DoExtractShadowLikeText;
 			List<PDFRenderingSnapshot> contentstreamobjects = Parse(tcspace, sortmiddle, SeparateTextObjects);
 
 			#region merge glueObjects
@@ -857,8 +861,8 @@ namespace PDFCore.Converter
 										charindex += current.stringwidths.Count;
 
 										// When only spaces follow the overlay, the end is pulled
-										// back by their widths and the content is cut to start at
-										// charindex.
+										// back by their widths and the content and widths are cut
+										// at charindex.
 										bool onlySpacesLeft = PDFUtils.StringCheckIfAllAreSpaces(lastadded.Content, charindex);
 										if (onlySpacesLeft)
 										{
@@ -866,7 +870,7 @@ namespace PDFCore.Converter
 											{
 												lastadded.End = lastadded.End.updateMatrix(lastadded.getTc + -1 * lastadded.getCharWidth(k));
 											}
-											lastadded.ContentSubstring(charindex, lastadded.ContentLength - charindex);
+											lastadded.ContentSubstring(0, charindex);
 											prevxy = lastadded.End.newCopy();
 										}
 									}
