@@ -1904,6 +1904,7 @@ namespace PDFCore.Converter
                                     canvasGraphics.DrawImage(mask_bitmap, 0, 0);
                                 }
                                 PDFUtils.DisposeBitmap(ref mask_bitmap);
+                                mask = null;
                             }
                         }
                         if (current.GraphicsState.softmask != null && current.GraphicsState.softmask.ToLower() != "/none")
@@ -2360,10 +2361,10 @@ namespace PDFCore.Converter
                     pagegraphics.Clear(this.clearcolor);
                     PDFConverterBase.SetupGraphics(pagegraphics, TextSmoothingMode, VectorSmoothingMode, this.ImageInterpolationMode);
                     Parse(ref pagegraphics, ref pagebitmap);
-                    // bitmapobj is copied before the crop below, so it always holds the uncropped
-                    // page. Only the encoded bytes reflect the crop.
+                    // bitmapobj is copied before the crop below. A partial extraction area has
+                    // already been cropped by Parse, so only the whole-page crop happens here.
                     this.bitmapobj = new Bitmap(pagebitmap);
-                    if (this.CropExtractionRectangle)
+                    if (this.CropExtractionRectangle && IsExtractingWholePage())
                     {
                         // The crop size is the extraction rectangle times the scale. For example,
                         // an extraction width of 200 at scale 1.5 gives 300 px.
