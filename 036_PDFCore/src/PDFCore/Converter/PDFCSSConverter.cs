@@ -1089,7 +1089,7 @@ namespace PDFCore.Converter
 
 					}
 
-				} else if (d.IsSubtype("/Text") || d.IsSubtype("/Line") || d.IsSubtype("/Square") || d.IsSubtype("/Circle") || d.IsSubtype("/Polygon") || d.IsSubtype("/PolyLine") || d.IsSubtype("/Highlight") || d.IsSubtype("/Underline") || d.IsSubtype("/Squiggly") || d.IsSubtype("/Strikeout")) {
+				} else if (d.IsSubtype("/Text") || d.IsSubtype("/Line") || d.IsSubtype("/Square") || d.IsSubtype("/Circle") || d.IsSubtype("/Polygon") || d.IsSubtype("/PolyLine") || d.IsSubtype("/Highlight") || d.IsSubtype("/Underline") || d.IsSubtype("/Squiggly") || d.IsSubtype("/StrikeOut")) {
 					if (ExtractAnnotationTitles || ExtractAnnotations || ExtractAnnotationActions) {
 						// add annotation to the output HTML
 						double[] r = ReadRect(d["/Rect"]);

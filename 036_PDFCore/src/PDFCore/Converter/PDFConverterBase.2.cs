@@ -248,7 +248,7 @@ namespace PDFCore.Converter
                 {
                     // Markup annotation subtypes are reported as "[Annotation]". /Contents takes
                     // priority over the rich text in /RC.
-                    if (annot.IsSubtype("/Text") || annot.IsSubtype("/Line") || annot.IsSubtype("/Square") || annot.IsSubtype("/Circle") || annot.IsSubtype("/Polygon") || annot.IsSubtype("/PolyLine") || annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/Strikeout"))
+                    if (annot.IsSubtype("/Text") || annot.IsSubtype("/Line") || annot.IsSubtype("/Square") || annot.IsSubtype("/Circle") || annot.IsSubtype("/Polygon") || annot.IsSubtype("/PolyLine") || annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/StrikeOut"))
                     {
                         if (ExtractAnnotationTitles || ExtractAnnotationActions)
                             result.Append("[Annotation]");
@@ -389,7 +389,7 @@ namespace PDFCore.Converter
 
             foreach (PDFDictionary annot in annots)
             {
-                if (annot.IsSubtype("/Text") || annot.IsSubtype("/Line") || annot.IsSubtype("/Square") || annot.IsSubtype("/Circle") || annot.IsSubtype("/Polygon") || annot.IsSubtype("/PolyLine") || annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/Strikeout") || annot.IsSubtype("/Stamp"))
+                if (annot.IsSubtype("/Text") || annot.IsSubtype("/Line") || annot.IsSubtype("/Square") || annot.IsSubtype("/Circle") || annot.IsSubtype("/Polygon") || annot.IsSubtype("/PolyLine") || annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/StrikeOut") || annot.IsSubtype("/Stamp"))
                 {
                     AnnotationData data = new AnnotationData();
                     data.Type = annot["/Subtype"];

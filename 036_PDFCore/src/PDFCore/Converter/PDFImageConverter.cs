@@ -1152,7 +1152,7 @@ namespace PDFCore.Converter
                         || d.IsSubtype("/Square") || d.IsSubtype("/Circle")
                         || d.IsSubtype("/Polygon") || d.IsSubtype("/PolyLine")
                         || d.IsSubtype("/Underline") || d.IsSubtype("/Squiggly")
-                        || d.IsSubtype("/Strikeout") || d.IsSubtype("/Ink") || d.IsSubtype("/FileAttachment"))
+                        || d.IsSubtype("/StrikeOut") || d.IsSubtype("/Ink") || d.IsSubtype("/FileAttachment"))
                     {
                         string rect = d["/Rect"];
                         if (PDFCore.Utils.PDFUtils.isPDFObject(rect))

@@ -424,7 +424,7 @@ namespace PDFCore.Converter
                     }
                 }
                 else if (annot.IsSubtype("/Text") || annot.IsSubtype("/Line") || annot.IsSubtype("/Square") || annot.IsSubtype("/Circle") || annot.IsSubtype("/Polygon") || annot.IsSubtype("/PolyLine")
-                         || annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/Strikeout"))
+                         || annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/StrikeOut"))
                 {
                     if (ExtractAnnotationTitles || ExtractAnnotations || ExtractAnnotationActions)
                     {

@@ -964,7 +964,7 @@ namespace PDFCore.Converter
 					annot.IsSubtype("/Line") ||
 					annot.IsSubtype("/Square") || annot.IsSubtype("/Circle") ||
 					annot.IsSubtype("/Polygon") || annot.IsSubtype("/PolyLine") ||
-					annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/Strikeout"))
+					annot.IsSubtype("/Highlight") || annot.IsSubtype("/Underline") || annot.IsSubtype("/Squiggly") || annot.IsSubtype("/StrikeOut"))
 				{
 					if (!(ExtractAnnotationTitles || ExtractAnnotations || ExtractAnnotationActions))
 					{

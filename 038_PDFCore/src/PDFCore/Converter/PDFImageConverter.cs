@@ -1056,7 +1056,7 @@ namespace PDFCore.Converter
                             }
                         }
                     }
-                    else if (d.IsSubtype("/Text") || d.IsSubtype("/Line") || d.IsSubtype("/Square") || d.IsSubtype("/Circle") || d.IsSubtype("/Polygon") || d.IsSubtype("/PolyLine") || d.IsSubtype("/Underline") || d.IsSubtype("/Squiggly") || d.IsSubtype("/Strikeout"))
+                    else if (d.IsSubtype("/Text") || d.IsSubtype("/Line") || d.IsSubtype("/Square") || d.IsSubtype("/Circle") || d.IsSubtype("/Polygon") || d.IsSubtype("/PolyLine") || d.IsSubtype("/Underline") || d.IsSubtype("/Squiggly") || d.IsSubtype("/StrikeOut"))
                     {
                         if (this.ExtractAnnotationTitles || this.ExtractAnnotations || this.ExtractAnnotationActions)
                         {
