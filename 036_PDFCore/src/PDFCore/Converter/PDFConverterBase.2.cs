@@ -207,9 +207,9 @@ namespace PDFCore.Converter
                 s = doc.StringReader(s).Replace("\r", "").Replace("\n", "").Trim();
             }
             s = s.ShrinkContinuousSpaces();
-            // Spaces next to angle brackets are removed so that tag names such as "/p" compare
-            // exactly. Text between tags also loses the spaces that touched a tag.
-            s = s.Replace("< ", "<").Replace(" >", ">").Replace("> <", "><").Replace(" <", "<").Replace("> ", ">");
+            // Spaces just inside angle brackets are removed so that tag names such as "/p" compare
+            // exactly. Text between tags keeps its spaces.
+            s = s.Replace("< ", "<").Replace(" >", ">");
             string param = "";
             // Everything between '<' and '>' is dropped as markup. A closing paragraph tag starts
             // a new line unless one was just added. A '<' with no closing '>' drops the rest of
