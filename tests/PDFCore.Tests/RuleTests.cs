@@ -237,5 +237,19 @@ namespace PDFCore.Tests
             PDFDocument doc = TestPdf.Open(TestPdf.WithPages(false, "14 TL BT /F1 12 Tf 20 150 Td (Alpha) Tj T* (Beta) Tj ET").Build());
             Assert.Equal(new[] { "Alpha", "Beta" }, Array.ConvertAll(Text(doc).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries), l => l.Trim()));
         }
+
+        [Fact]
+        public void ExtractsMarkupAnnotationText()
+        {
+            // a strike-out annotation (standard subtype name) and a rich-text highlight
+            TestPdf pdf = TestPdf.WithPages(false, "BT /F1 12 Tf 20 20 Td (Body) Tj ET");
+            pdf.SetPageResources(0, "<</Font<</F1 3 0 R>>>>/Annots[" +
+                pdf.Add("<</Type/Annot/Subtype/StrikeOut/Rect[150 120 250 160]/T(Reviewer)/Contents(Struck note)>>") + " 0 R " +
+                pdf.Add("<</Type/Annot/Subtype/Highlight/Rect[150 60 250 100]/RC(<p>Rich <b>bold</b> text</p>)>>") + " 0 R]");
+            string text = Text(TestPdf.Open(pdf.Build()));
+            Assert.Contains("Reviewer", text);
+            Assert.Contains("Struck note", text);
+            Assert.Contains("Rich bold text", text);
+        }
     }
 }
