@@ -256,8 +256,8 @@ namespace PDFCore.Converter
 										charindex += current.stringwidths.Count;
 
 										// When only spaces follow the overlay, the end is pulled
-										// back by their widths and the content is cut to start at
-										// charindex.
+										// back by their widths and the content and widths are cut
+										// at charindex.
 										bool onlySpacesLeft = PDFUtils.CheckIfStringContainsSpacesOnly(lastadded.Content.Substring(Math.Min(charindex, lastadded.ContentLength)));
 										if (onlySpacesLeft)
 										{
@@ -265,7 +265,7 @@ namespace PDFCore.Converter
 											{
 												lastadded.End = lastadded.End.updateMatrix(lastadded.getTc + -1 * lastadded.getCharWidth(k));
 											}
-											lastadded.ContentSubstring(charindex, lastadded.ContentLength - charindex);
+											lastadded.ContentSubstring(0, charindex);
 											prevxy = lastadded.End.newCopy();
 										}
 									}
