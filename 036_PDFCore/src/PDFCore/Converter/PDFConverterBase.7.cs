@@ -137,8 +137,7 @@ namespace PDFCore.Converter
                         toTextMapIndex = search_fullPageTextObjectsIndexesMap.Count - 1;
 
 
-                    // search_FoundText is cleared here but results are built from sbOutput for
-                    // each container.
+                    // search_FoundText is cleared here and collects sbOutput of each container.
                     search_FoundText.Length = 0;
                     SearchResult ret = new SearchResult();
                     ret.wordMatchingPunctuationMarks = search_wordMatchingPunctuationMarks;
@@ -226,6 +225,7 @@ namespace PDFCore.Converter
                             remainingText = singlesnap.Content.Replace(foundtext, spaces);
                         }
 
+                        search_FoundText.Append(sbOutput.ToString());
                         ret.AddElement(sbOutput.ToString(),
                             (bounds.Left) - (cropbox != null ? cropbox[0] : 0),
                             (bounds.Top) - (cropbox != null ? Height - cropbox[3] : 0),
