@@ -1171,9 +1171,9 @@ namespace PDFCore.Converter
                         }
                     }
 
-                    // Touching cells where neither side ends in a space still get one space, so
-                    // that words do not run together.
-                    if (differenceincolumns == 0 && !TrimSpaces && rowstr.Length > 0 && cellstr.Length > 0 && rowstr[rowstr.Length - 1] != ' ' && cellstr[cellstr.Length - 1] != ' ')
+                    // Touching cells still get one space, unless the row ends in a space or the
+                    // cell starts with one, so that words do not run together.
+                    if (differenceincolumns == 0 && !TrimSpaces && rowstr.Length > 0 && cellstr.Length > 0 && rowstr[rowstr.Length - 1] != ' ' && cellstr[0] != ' ')
                     {
                         differenceincolumns = 1;
                     }
