@@ -1155,7 +1155,8 @@ namespace PDFCore.Converter
 					sb.Append(c);
 				}
 			}
-			return sb.ToString().StartsWith("javascript:", StringComparison.OrdinalIgnoreCase);
+			string s = sb.ToString();
+			return s.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase) || s.StartsWith("vbscript:", StringComparison.OrdinalIgnoreCase) || s.StartsWith("data:", StringComparison.OrdinalIgnoreCase);
 		}
 
 		private static string EscapeJavaScriptString(string value)
