@@ -1398,6 +1398,15 @@ internal class FormulaCompiler
                             {
                                 object condition = stack.Pop();
                                 condition = condition is ValueRecord ? ((ValueRecord)condition).GetValue() : condition;
+                                if (condition is FORMULAERROR)
+                                {
+                                    // The error is the value of the IF: the skip that ends the true branch jumps past it.
+                                    stack.Push(condition);
+                                    formulaByteCount += ((AttrPtg)token).GetUInt16(2);
+                                    token = BiffRecord.Create(formulaBytes, formulaByteCount);
+                                    formulaByteCount += (ushort)(((AttrPtg)token).GetUInt16(2) + 1);
+                                    break;
+                                }
                                 if (Convert.ToBoolean(condition))
                                 {
                                     break;

@@ -919,6 +919,10 @@ internal partial class FormulaFunctions
         }
 
         object condition = args[0] is ValueRecord ? ((ValueRecord)args[0]).GetValue() : args[0];
+        if (condition is FORMULAERROR)
+        {
+            return condition;
+        }
         // The condition is converted with Convert.ToBoolean, so a number counts as true when it is
         // non-zero.
         if (Convert.ToBoolean(condition))
