@@ -85,15 +85,16 @@ internal class MathHelper
                 return double.NaN;
 
             int sign;
-            if (D8 > 0)
+            if (D8 >= 0)
                 sign = 1;
             else
                 sign = -1;
             UInt64 mantissa = (UInt64)Math.Abs(D8 & 0xFFFFFFFFFFFFF);
             UInt16 exponent = (UInt16)((UInt64)(D8 >> 52) & 0x7FF); // 2047
 
-            double fractionA = 1.0 + ((double)mantissa / 4503599627370496.0);
-            return (double)sign * fractionA * Math.Pow(2, exponent - 1023);
+            // Zero and denormals (exponent 0) have no implicit leading 1.
+            double fractionA = (exponent == 0 ? 0.0 : 1.0) + ((double)mantissa / 4503599627370496.0);
+            return (double)sign * fractionA * Math.Pow(2, (exponent == 0 ? 1 : exponent) - 1023);
         }
         #endregion
 
