@@ -44,6 +44,28 @@ public class RuleTests
     }
 
     [Fact]
+    public void RkCellHoldingTheDoubleZeroLoadsAsZero()
+    {
+        string path = TestFiles.RawBiff(TestFiles.NewFolder(), sheet => TestFiles.Set(sheet, 0, 0, 0));
+        // The NUMBER record of A1 becomes an RK record (0x027E) whose value is the double form of 0.
+        byte[] bytes = File.ReadAllBytes(path);
+        int at = 0;
+        while (BitConverter.ToUInt64(bytes, at) != 0x0E0203UL)
+            at++;
+        byte[] rk = new byte[bytes.Length - 4];
+        Array.Copy(bytes, rk, at + 10);
+        Array.Copy(bytes, at + 18, rk, at + 14, bytes.Length - at - 18);
+        rk[at] = 0x7E;
+        rk[at + 2] = 10;
+        Array.Clear(rk, at + 10, 4);
+        File.WriteAllBytes(path, rk);
+
+        Spreadsheet document = new Spreadsheet();
+        document.LoadFromFile(path);
+        Assert.Equal(0d, document.Workbook.Worksheets[0].Cell(0, 0).Value);
+    }
+
+    [Fact]
     public void A1AddressesPointAtZeroBasedRowsAndColumns()
     {
         Spreadsheet document = new Spreadsheet();
