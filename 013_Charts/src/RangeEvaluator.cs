@@ -75,10 +75,10 @@ internal class RangeEvaluator : FormulaToken
 			if (op1 is CellRef)
 			{
 				var cell1 = (CellRef) op1;
-				// The else branch widens the far edge only. A cell at column 5 merged into columns
-				// 2..8 sets LastColumn to 5, shrinking the area rather than growing it.
-				if (result.FirstColumn > cell1.Column) result.FirstColumn = cell1.Column; else result.LastColumn = cell1.Column;
-				if (result.FirstRow > cell1.Row) result.FirstRow = cell1.Row; else result.LastRow = cell1.Row;
+				// The else branch widens the far edge only when the cell lies beyond it, so a cell
+				// inside the area leaves it as it is.
+				if (result.FirstColumn > cell1.Column) result.FirstColumn = cell1.Column; else if (result.LastColumn < cell1.Column) result.LastColumn = cell1.Column;
+				if (result.FirstRow > cell1.Row) result.FirstRow = cell1.Row; else if (result.LastRow < cell1.Row) result.LastRow = cell1.Row;
 			}
 			else if (op1 is AreaBase)
 			{
@@ -147,8 +147,8 @@ internal class RangeEvaluator : FormulaToken
 		if (op1 is CellRef)
 		{
 			var cell1 = (CellRef) op1;
-			if (area2D.FirstColumn > cell1.Column) area2D.FirstColumn = cell1.Column; else area2D.LastColumn = cell1.Column;
-			if (area2D.FirstRow > cell1.Row) area2D.FirstRow = cell1.Row; else area2D.LastRow = cell1.Row;
+			if (area2D.FirstColumn > cell1.Column) area2D.FirstColumn = cell1.Column; else if (area2D.LastColumn < cell1.Column) area2D.LastColumn = cell1.Column;
+			if (area2D.FirstRow > cell1.Row) area2D.FirstRow = cell1.Row; else if (area2D.LastRow < cell1.Row) area2D.LastRow = cell1.Row;
 		}
 		else if (op1 is Area)
 		{
