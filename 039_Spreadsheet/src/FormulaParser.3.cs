@@ -598,6 +598,10 @@ internal partial class FormulaParser
 					{
 						object condition = stack.Pop();
 						condition = ((condition is OperandToken operand) ? operand.GetValue() : condition);
+						if (condition is Bytescout.Spreadsheet.Constants.FORMULAERROR)
+						{
+							return condition;
+						}
 						if (!System.Convert.ToBoolean(condition))
 						{
 							index += ((ConditionalJumpToken)token).auzb;

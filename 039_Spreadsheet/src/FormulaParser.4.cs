@@ -378,6 +378,10 @@ using Bytescout.Spreadsheet.Constants;
 									case 0x02: // tAttrIf
 										object cond = myStack.Pop();
 										cond = cond is OperandToken ? ((OperandToken)cond).GetValue() : cond;
+										if (cond is FORMULAERROR)
+										{
+											return cond;
+										}
 										if (!Convert.ToBoolean(cond))
 										{
 											index += ((ConditionalJumpToken)ptg).GetInfo(2);
