@@ -1195,7 +1195,7 @@ internal partial class PDFFont : PDFObject {
         }
 
         // A CharSet of "()" is treated as absent.
-        if ( fontdescriptor["/CharSet"] != null && 
+        if ( fontdescriptor != null && fontdescriptor["/CharSet"] != null && 
           fontdescriptor["/CharSet"] != "()" ) {
           string sCharSet = fontdescriptor["/CharSet"];
           if ( PDFUtils.StartsWith(sCharSet, '<') ) {
@@ -1231,7 +1231,8 @@ internal partial class PDFFont : PDFObject {
           // Drops the enclosing parentheses and spaces, then the leading '/', so "(/A/B)" yields
           // names A and B. They are keyed from FirstChar: with FirstChar -1 the first name gets
           // key -1.
-          sCharSet = sCharSet.Substring(1, sCharSet.Length - 2);
+          if ( PDFUtils.StartsWith(sCharSet, '(') )
+            sCharSet = sCharSet.Substring(1, sCharSet.Length - 2);
           sCharSet = sCharSet.Replace(" ", "");
           sCharSet = sCharSet.Substring(1);
           string[] chrs = sCharSet.Split('/');
@@ -1366,7 +1367,7 @@ internal partial class PDFFont : PDFObject {
           }
 
           // Spacing '/' out splits run-together names such as "/a/b" into separate tokens.
-          diff = diff.Replace("\n", "");
+          diff = diff.Replace("\r", " ").Replace("\n", " ");
           diff = diff.Replace("/", " /");
           string[] diffs = diff.Split(new char[]{' '}, 
             StringSplitOptions.RemoveEmptyEntries);
