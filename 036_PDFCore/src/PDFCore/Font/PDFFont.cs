@@ -2257,8 +2257,8 @@ internal partial class PDFFont : PDFObject {
 
       // PDFDocEncoding
       pdfencoding = new Hashtable();
-      // 336 is above any byte value, so Decode(byte) can never reach this entry.
-      pdfencoding.Add(336, new byte[]{32, 34});
+      // bullet
+      pdfencoding.Add(128, new byte[]{32, 34});
       for ( int i = 174; i <= 255; i++ )
         pdfencoding.Add(i, new byte[]{0, (byte)i});
       for ( int i = 161; i <= 172; i++ )
