@@ -812,7 +812,7 @@ namespace PDFCore.Imaging
         /// <summary>
         /// Converts the [x0 y0 x1 y1] array into x, y, width and height. For example, [10 20 110
         /// 70] gives (10, 20, 100, 50). A reversed x range such as [110 0 10 50] gives width 100
-        /// and x 10. Only the width is normalised this way.
+        /// and x 10; a reversed y range is normalised the same way.
         /// </summary>
         public RectangleF BBox
         {
@@ -829,6 +829,11 @@ namespace PDFCore.Imaging
                     {
                         rarray[2] = Math.Abs(rarray[2]);
                         rarray[0] = rarray[0] - rarray[2];
+                    }
+                    if (rarray[3] < 0)
+                    {
+                        rarray[3] = Math.Abs(rarray[3]);
+                        rarray[1] = rarray[1] - rarray[3];
                     }
 
                     cachedBBox = new RectangleF((float)rarray[0], (float)rarray[1], (float)rarray[2], (float)rarray[3]);
