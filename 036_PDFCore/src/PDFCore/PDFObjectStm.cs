@@ -7,7 +7,7 @@ namespace PDFCore
     class PDFObjectStm : PDFObject
     {
         string offsets;
-        public string[] offsetIndex;
+        public string[] offsetIndex = new string[0];
 
         public PDFObjectStm(int offset, int obid, PDFDictionary dict, byte[] dat, PDFDocument doc)
             : base(offset, obid, dict, dat)
