@@ -120,6 +120,15 @@ namespace PDFCore.Tests
             }
         }
 
+        [Fact]
+        public void RendersPageWithTilingPatternGivenTopFirst()
+        {
+            TestPdf pdf = TestPdf.WithPages(false, "/Pattern cs /P0 scn 0 0 300 200 re f");
+            pdf.SetPageResources(0, "<</Pattern<</P0 " + pdf.AddStream("<</Type/Pattern/PatternType 1/PaintType 1/TilingType 1/BBox[0 10 10 0]/XStep 10/YStep 10/Resources<<>>>>", TestPdf.Latin("0 0 1 rg 0 0 10 10 re f")) + " 0 R>>>>");
+            PDFDocument doc = TestPdf.Open(pdf.Build());
+            Assert.NotNull(PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+        }
+
         private static int CountDark(Bitmap bmp, int x0, int y0, int x1, int y1)
         {
             int n = 0;

@@ -197,6 +197,22 @@ namespace PDFCore.Tests
         }
 
         [Fact]
+        public void ReadsSimpleFontDictionaries()
+        {
+            Func<string, string, string> text = (font, shown) =>
+            {
+                TestPdf pdf = TestPdf.WithPages(false, "BT /F1 12 Tf 20 100 Td (" + shown + ") Tj ET");
+                pdf.Add("[65 /B\r\n67 /D]");
+                pdf.SetPageResources(0, "<</Font<</F1 " + pdf.Add(font) + " 0 R>>>>");
+                return Text(TestPdf.Open(pdf.Build())).Trim();
+            };
+            // a code number on a new line after a glyph name restarts the codes
+            Assert.Equal("BD", text("<</Type/Font/Subtype/Type1/BaseFont/Helvetica/Encoding<</Differences 6 0 R>>>>", "AC"));
+            // a font descriptor that the file lacks is left out
+            Assert.Equal("Kept", text("<</Type/Font/Subtype/Type1/BaseFont/Helvetica/FontDescriptor 99 0 R>>", "Kept"));
+        }
+
+        [Fact]
         public void GroupsTextIntoWordsAndLines()
         {
             PDFDocument doc = TestPdf.Open(TestPdf.WithPages(false,
