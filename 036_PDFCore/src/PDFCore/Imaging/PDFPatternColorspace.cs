@@ -685,9 +685,9 @@ namespace PDFCore.Imaging
                 tileb.Dispose();
                 throw new PDFException("Pattern cell size too large: " + cellWidth + "x" + cellHeight);
             }
-            // The cell is created without alpha and then made transparent, which makes the colour
-            // of its corner pixel the transparent key.
-            Bitmap cell = new Bitmap(cellWidth, cellHeight, PixelFormat.Format32bppRgb);
+            // The cell is created with alpha, so it starts transparent: where the tile draws
+            // nothing, what lies under the pattern shows through.
+            Bitmap cell = new Bitmap(cellWidth, cellHeight, PixelFormat.Format32bppArgb);
             try
             {
                 cell.MakeTransparent();
