@@ -121,12 +121,22 @@ namespace PDFCore.Tests
         }
 
         [Fact]
-        public void RendersPageWithTilingPatternGivenTopFirst()
+        public void RendersTilingPatternOverPageContent()
         {
-            TestPdf pdf = TestPdf.WithPages(false, "/Pattern cs /P0 scn 0 0 300 200 re f");
-            pdf.SetPageResources(0, "<</Pattern<</P0 " + pdf.AddStream("<</Type/Pattern/PatternType 1/PaintType 1/TilingType 1/BBox[0 10 10 0]/XStep 10/YStep 10/Resources<<>>>>", TestPdf.Latin("0 0 1 rg 0 0 10 10 re f")) + " 0 R>>>>");
-            PDFDocument doc = TestPdf.Open(pdf.Build());
-            Assert.NotNull(PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse());
+            // 10 x 10 cells 20 pt apart that draw nothing: the red under the pattern shows
+            // everywhere, also with the BBox given top first
+            foreach (string bbox in new[] { "[0 0 10 10]", "[0 10 10 0]" })
+            {
+                TestPdf pdf = TestPdf.WithPages(false, "1 0 0 rg 0 0 300 200 re f /Pattern cs /P0 scn 0 0 300 200 re f");
+                pdf.SetPageResources(0, "<</Pattern<</P0 " + pdf.AddStream("<</Type/Pattern/PatternType 1/PaintType 1/TilingType 1/BBox" + bbox + "/XStep 20/YStep 20/Resources<<>>>>", TestPdf.Latin("n")) + " 0 R>>>>");
+                PDFDocument doc = TestPdf.Open(pdf.Build());
+                byte[] png = PDFImageConverter.getImagePage(doc.Pages[0].Id, doc, PDFUtils.ImageType.png).Parse();
+                Assert.NotNull(png);
+                using (Bitmap bmp = new Bitmap(new MemoryStream(png)))
+                    for (int y = 0; y < bmp.Height; y += 4)
+                        for (int x = 0; x < bmp.Width; x += 4)
+                            Assert.True(bmp.GetPixel(x, y).R > 200 && bmp.GetPixel(x, y).G < 60, bbox + " " + x + "," + y);
+            }
         }
 
         private static int CountDark(Bitmap bmp, int x0, int y0, int x1, int y1)
