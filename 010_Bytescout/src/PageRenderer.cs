@@ -856,7 +856,7 @@ internal class PageRenderer : TextLayout
                     sb.Append(BuildAppearanceHtml(bfm, y1, x1));
                 }
             }
-            else if (bfm.fwq("/Text") || bfm.fwq("/Line") || bfm.fwq("/Square") || bfm.fwq("/Circle") || bfm.fwq("/Polygon") || bfm.fwq("/PolyLine") || bfm.fwq("/Highlight") || bfm.fwq("/Underline") || bfm.fwq("/Squiggly") || bfm.fwq("/Strikeout"))
+            else if (bfm.fwq("/Text") || bfm.fwq("/Line") || bfm.fwq("/Square") || bfm.fwq("/Circle") || bfm.fwq("/Polygon") || bfm.fwq("/PolyLine") || bfm.fwq("/Highlight") || bfm.fwq("/Underline") || bfm.fwq("/Squiggly") || bfm.fwq("/StrikeOut"))
             {
                 if ((!(UseTabs || UseSpaces)) && (!KeepNewlines)) continue;
                 double[] rect = ParseRectangle(bfm["/Rect"]);
@@ -2585,7 +2585,7 @@ internal class PageRenderer : TextLayout
             {
                 foreach (PdfDictionary2 b in fieldDictionaries)
                 {
-                    if (b.fwq("/Text") || b.fwq("/Line") || b.fwq("/Square") || b.fwq("/Circle") || b.fwq("/Polygon") || b.fwq("/PolyLine") || b.fwq("/Underline") || b.fwq("/Squiggly") || b.fwq("/Strikeout") || b.fwq("/Ink") || b.fwq("/FileAttachment"))
+                    if (b.fwq("/Text") || b.fwq("/Line") || b.fwq("/Square") || b.fwq("/Circle") || b.fwq("/Polygon") || b.fwq("/PolyLine") || b.fwq("/Underline") || b.fwq("/Squiggly") || b.fwq("/StrikeOut") || b.fwq("/Ink") || b.fwq("/FileAttachment"))
                     {
                         string rect = b["/Rect"];
                         if (PdfValueParser.gnk(rect))

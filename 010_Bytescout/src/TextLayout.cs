@@ -316,7 +316,7 @@ internal partial class TextLayout : IDisposable
         foreach (PdfDictionary2 annotation in fieldDictionaries)
         {
             if (annotation.fwq("/Text") || annotation.fwq("/Line") || annotation.fwq("/Square") || annotation.fwq("/Circle") || annotation.fwq("/Polygon") ||
-                annotation.fwq("/PolyLine") || annotation.fwq("/Highlight") || annotation.fwq("/Underline") || annotation.fwq("/Squiggly") || annotation.fwq("/Strikeout"))
+                annotation.fwq("/PolyLine") || annotation.fwq("/Highlight") || annotation.fwq("/Underline") || annotation.fwq("/Squiggly") || annotation.fwq("/StrikeOut"))
             {
                 if (UseTabs || KeepNewlines)
                     text.Append("[Annotation]");
@@ -432,7 +432,7 @@ internal partial class TextLayout : IDisposable
         foreach (PdfDictionary2 annotation in fieldDictionaries)
         {
             if (annotation.fwq("/Text") || annotation.fwq("/Line") || annotation.fwq("/Square") || annotation.fwq("/Circle") || annotation.fwq("/Polygon") ||
-                annotation.fwq("/PolyLine") || annotation.fwq("/Highlight") || annotation.fwq("/Underline") || annotation.fwq("/Squiggly") || annotation.fwq("/Strikeout") ||
+                annotation.fwq("/PolyLine") || annotation.fwq("/Highlight") || annotation.fwq("/Underline") || annotation.fwq("/Squiggly") || annotation.fwq("/StrikeOut") ||
                 annotation.fwq("/Stamp") || annotation.fwq("/RichMedia"))
             {
                 AnnotationInfo info = new AnnotationInfo();

@@ -451,7 +451,7 @@ internal partial class FormFieldWidgets : IDisposable
 			// The expression is true when the annotation is any of the listed markup subtypes or a
 			// /Strikeout; the negated chain compared with false is an "any of" test, so other
 			// subtypes fall through to the link and stamp branches.
-			bool isMarkup = (!annotation.IsOfType("/Text") && !annotation.IsOfType("/Line") && !annotation.IsOfType("/Square") && !annotation.IsOfType("/Circle") && !annotation.IsOfType("/Polygon") && !annotation.IsOfType("/PolyLine") && !annotation.IsOfType("/Highlight") && !annotation.IsOfType("/Underline") && !annotation.IsOfType("/Squiggly")) == false || annotation.IsOfType("/Strikeout");
+			bool isMarkup = (!annotation.IsOfType("/Text") && !annotation.IsOfType("/Line") && !annotation.IsOfType("/Square") && !annotation.IsOfType("/Circle") && !annotation.IsOfType("/Polygon") && !annotation.IsOfType("/PolyLine") && !annotation.IsOfType("/Highlight") && !annotation.IsOfType("/Underline") && !annotation.IsOfType("/Squiggly")) == false || annotation.IsOfType("/StrikeOut");
 			if (isMarkup)
 			{
 				if (IncludeTitles || IncludeAppearance)
@@ -587,7 +587,7 @@ internal partial class FormFieldWidgets : IDisposable
 		{
 			// Annotations outside the listed markup, stamp and rich-media subtypes are listed only
 			// when they are links with an action; all others are skipped.
-			if (!annotation.IsOfType("/Text") && !annotation.IsOfType("/Line") && !annotation.IsOfType("/Square") && !annotation.IsOfType("/Circle") && !annotation.IsOfType("/Polygon") && !annotation.IsOfType("/PolyLine") && !annotation.IsOfType("/Highlight") && !annotation.IsOfType("/Underline") && !annotation.IsOfType("/Squiggly") && !annotation.IsOfType("/Strikeout") && !annotation.IsOfType("/Stamp") && !annotation.IsOfType("/RichMedia"))
+			if (!annotation.IsOfType("/Text") && !annotation.IsOfType("/Line") && !annotation.IsOfType("/Square") && !annotation.IsOfType("/Circle") && !annotation.IsOfType("/Polygon") && !annotation.IsOfType("/PolyLine") && !annotation.IsOfType("/Highlight") && !annotation.IsOfType("/Underline") && !annotation.IsOfType("/Squiggly") && !annotation.IsOfType("/StrikeOut") && !annotation.IsOfType("/Stamp") && !annotation.IsOfType("/RichMedia"))
 			{
 				if (annotation.IsOfType("/Link") && annotation["/A"] != null)
 				{

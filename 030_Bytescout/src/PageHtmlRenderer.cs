@@ -591,7 +591,7 @@ internal class PageHtmlRenderer : FormFieldWidgets {
                         html.Append(BuildStampAnnotations(annotation, y, x));
                     }
                 }
-            } else if (annotation.HasSubtype("/Text") || annotation.HasSubtype("/Line") || annotation.HasSubtype("/Square") || annotation.HasSubtype("/Circle") || annotation.HasSubtype("/Polygon") || annotation.HasSubtype("/PolyLine") || annotation.HasSubtype("/Highlight") || annotation.HasSubtype("/Underline") || annotation.HasSubtype("/Squiggly") || annotation.HasSubtype("/Strikeout")) {
+            } else if (annotation.HasSubtype("/Text") || annotation.HasSubtype("/Line") || annotation.HasSubtype("/Square") || annotation.HasSubtype("/Circle") || annotation.HasSubtype("/Polygon") || annotation.HasSubtype("/PolyLine") || annotation.HasSubtype("/Highlight") || annotation.HasSubtype("/Underline") || annotation.HasSubtype("/Squiggly") || annotation.HasSubtype("/StrikeOut")) {
                 if (ExtractAnnotations || IncludeAnnotations || RenderAnnotations) {
                     double[] box = ParseBox(annotation["/Rect"]);
                     box[0] = box[0] - 200d * ScaleX;
@@ -969,7 +969,7 @@ internal class PageHtmlRenderer : FormFieldWidgets {
             return clickableItems;
         }
         foreach (PdfDictionary annotation in AnnotationDicts) {
-            if (annotation.HasSubtype("/Text") || annotation.HasSubtype("/Line") || annotation.HasSubtype("/Square") || annotation.HasSubtype("/Circle") || annotation.HasSubtype("/Polygon") || annotation.HasSubtype("/PolyLine") || annotation.HasSubtype("/Underline") || annotation.HasSubtype("/Squiggly") || annotation.HasSubtype("/Strikeout") || annotation.HasSubtype("/Ink") || annotation.HasSubtype("/FileAttachment")) {
+            if (annotation.HasSubtype("/Text") || annotation.HasSubtype("/Line") || annotation.HasSubtype("/Square") || annotation.HasSubtype("/Circle") || annotation.HasSubtype("/Polygon") || annotation.HasSubtype("/PolyLine") || annotation.HasSubtype("/Underline") || annotation.HasSubtype("/Squiggly") || annotation.HasSubtype("/StrikeOut") || annotation.HasSubtype("/Ink") || annotation.HasSubtype("/FileAttachment")) {
                 string rect = annotation["/Rect"];
                 if (PdfUtil.IsIndirectReference(rect)) rect = Document.ResolveReference(rect).Trim();
                 rect = rect.Substring(1, rect.Length - 2).Trim();

@@ -839,7 +839,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                 }
             }
-            else if (num1.gbp("/Text") || num1.gbp("/Line") || num1.gbp("/Square") || num1.gbp("/Circle") || num1.gbp("/Polygon") || num1.gbp("/PolyLine") || num1.gbp("/Underline") || num1.gbp("/Squiggly") || num1.gbp("/Strikeout") || num1.gbp("/Ink") || num1.gbp("/FileAttachment"))
+            else if (num1.gbp("/Text") || num1.gbp("/Line") || num1.gbp("/Square") || num1.gbp("/Circle") || num1.gbp("/Polygon") || num1.gbp("/PolyLine") || num1.gbp("/Underline") || num1.gbp("/Squiggly") || num1.gbp("/StrikeOut") || num1.gbp("/Ink") || num1.gbp("/FileAttachment"))
             {
                 string jpg = num1["/Rect"];
                 if (PdfUtil.gsk(jpg))
