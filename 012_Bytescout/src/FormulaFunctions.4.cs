@@ -602,6 +602,10 @@ internal partial class FormulaFunctions
         {
             return FORMULAERROR.VALUE;
         }
+        if (!(text is string))
+        {
+            return text;
+        }
         return NumberFormatter.FormatValueWithFlag(value, (string)text, cell.worksheet.parentWorkbook.isProtectedFromEdit);
     }
 
