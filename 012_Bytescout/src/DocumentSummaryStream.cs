@@ -355,17 +355,10 @@ internal class DocumentSummaryStream : BinaryRecordReader
 
 			data.AddRange(BitConverter.GetBytes((ushort)(0x001E)));   // ANSI name
 			data.AddRange(BitConverter.GetBytes((ushort)0));         //dummy
-			data.AddRange(BitConverter.GetBytes((uint)((codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetByteCount(Headingpair[i].headingString) + 1)));   // string length
+			byte[] name = (codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetBytes(Headingpair[i].headingString);
+			data.AddRange(BitConverter.GetBytes((uint)(name.Length + 1)));   // string length
 			// write string
-			if (codepage == 0xFDE9)
-			{
-				data.AddRange(System.Text.Encoding.UTF8.GetBytes(Headingpair[i].headingString));
-			}
-			else
-			{
-				System.Text.Encoding enc = System.Text.Encoding.GetEncoding(codepage);
-				data.AddRange(enc.GetBytes(Headingpair[i].headingString));
-			}
+			data.AddRange(name);
 			data.Add((byte)0);
 			data.AddRange(BitConverter.GetBytes(3));
 			data.AddRange(BitConverter.GetBytes(Headingpair[i].headerParts));
@@ -388,16 +381,9 @@ internal class DocumentSummaryStream : BinaryRecordReader
 		data.AddRange(BitConverter.GetBytes((uint)(parts.Length)));   //count
 		for (int i = 0; i < parts.Length; i++)
 		{
-			data.AddRange(BitConverter.GetBytes((uint)((codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetByteCount(parts[i]) + 1)));
-			if (codepage == 0xFDE9)
-			{
-				data.AddRange(System.Text.Encoding.UTF8.GetBytes(parts[i]));
-			}
-			else
-			{
-				System.Text.Encoding enc = System.Text.Encoding.GetEncoding(codepage);
-				data.AddRange(enc.GetBytes(parts[i]));
-			}
+			byte[] part = (codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetBytes(parts[i]);
+			data.AddRange(BitConverter.GetBytes((uint)(part.Length + 1)));
+			data.AddRange(part);
 			data.Add((byte)0);	// null char
 		}
 	}

@@ -504,14 +504,9 @@ internal class DocumentSummaryReader : PropertySetReader
             values.AddRange(BitConverter.GetBytes((ushort)0x0000));
             // The length counts encoded bytes + 1 for the terminator. No padding is added after
             // the terminator.
-            values.AddRange(BitConverter.GetBytes((uint)((codepage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(codepage)).GetByteCount(hpairs[i].headingString) + 1)));
-            if (codepage == 65001)
-                values.AddRange(Encoding.UTF8.GetBytes(hpairs[i].headingString));
-            else
-            {
-                Encoding enc = Encoding.GetEncoding(codepage);
-                values.AddRange(enc.GetBytes(hpairs[i].headingString));
-            }
+            byte[] name = (codepage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(codepage)).GetBytes(hpairs[i].headingString);
+            values.AddRange(BitConverter.GetBytes((uint)(name.Length + 1)));
+            values.AddRange(name);
             // null terminator
 
             values.Add(0);
@@ -546,14 +541,9 @@ internal class DocumentSummaryReader : PropertySetReader
         {
             // As with heading pairs, the length is the encoded byte count + 1, and the strings are
             // left unpadded.
-            values.AddRange(BitConverter.GetBytes((uint)((codepage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(codepage)).GetByteCount(strs[i]) + 1)));
-            if (codepage == 65001)
-                values.AddRange(Encoding.UTF8.GetBytes(strs[i]));
-            else
-            {
-                Encoding enc = Encoding.GetEncoding(codepage);
-                values.AddRange(enc.GetBytes(strs[i]));                    
-            }
+            byte[] part = (codepage == 65001 ? Encoding.UTF8 : Encoding.GetEncoding(codepage)).GetBytes(strs[i]);
+            values.AddRange(BitConverter.GetBytes((uint)(part.Length + 1)));
+            values.AddRange(part);
             // null terminator
             values.Add(0);
         }
