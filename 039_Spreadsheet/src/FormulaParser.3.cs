@@ -600,9 +600,10 @@ internal partial class FormulaParser
 						condition = ((condition is OperandToken operand) ? operand.GetValue() : condition);
 						if (condition is Bytescout.Spreadsheet.Constants.FORMULAERROR)
 						{
-							return condition;
+							// The error stands as the condition, and the IF function gives it as its value.
+							stack.Push(condition);
 						}
-						if (!System.Convert.ToBoolean(condition))
+						else if (!System.Convert.ToBoolean(condition))
 						{
 							index += ((ConditionalJumpToken)token).auzb;
 							FormulaToken target = tokens[index];

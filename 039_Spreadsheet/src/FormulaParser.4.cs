@@ -380,7 +380,12 @@ using Bytescout.Spreadsheet.Constants;
 										cond = cond is OperandToken ? ((OperandToken)cond).GetValue() : cond;
 										if (cond is FORMULAERROR)
 										{
-											return cond;
+											// The error is the value of the IF: the skip that ends the true branch jumps past it.
+											myStack.Push(cond);
+											index += ((ConditionalJumpToken)ptg).GetInfo(2);
+											ptg = FormulaToken.Create(rpn, index);
+											index += (ushort) (((ConditionalJumpToken)ptg).GetInfo(2) + 1);
+											break;
 										}
 										if (!Convert.ToBoolean(cond))
 										{
