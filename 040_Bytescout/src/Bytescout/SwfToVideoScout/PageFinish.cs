@@ -51,9 +51,9 @@ namespace Bytescout.SwfToVideoScout
             rbRestart.CheckedChanged += new EventHandler(rb_CheckedChanged);
             rbNothing.CheckedChanged += new EventHandler(rb_CheckedChanged);
 
-            AppHost.Progress += new ProgressEventHandler(_WizardWindow_Progress);
-            AppHost.UserActionRequired += new UserActionRequiredEventHandler(_WizardWindow_UserActionRequired);
-			AppHost.FileExists += new FileExistsEventHandler(_WizardWindow_FileExists);
+            AppHost.Progress += new ProgressEventHandler(AppHost_Progress);
+            AppHost.UserActionRequired += new UserActionRequiredEventHandler(AppHost_UserActionRequired);
+			AppHost.FileExists += new FileExistsEventHandler(AppHost_FileExists);
         }
 
         protected override void Dispose(bool disposing)
@@ -155,7 +155,7 @@ namespace Bytescout.SwfToVideoScout
         /// the updates so the page repaints and the stop button can be clicked. Any click that sets
         /// _stop turns into cancel on the way out.
         /// </summary>
-        void _WizardWindow_Progress(double total, double percent, string status, string fileName, ref bool cancel)
+        void AppHost_Progress(double total, double percent, string status, string fileName, ref bool cancel)
         {
             Application.DoEvents();
 
@@ -196,7 +196,7 @@ namespace Bytescout.SwfToVideoScout
                 cancel = true;
         }
 
-        void _WizardWindow_UserActionRequired(string fileName, Exception error, ref bool cancel)
+        void AppHost_UserActionRequired(string fileName, Exception error, ref bool cancel)
         {
             // Answering No stops the whole batch, while Yes leaves cancel untouched so processing
             // goes on past the failing file.
@@ -204,7 +204,7 @@ namespace Bytescout.SwfToVideoScout
                 cancel = true;
         }
 
-        void _WizardWindow_FileExists(string filePath, ref FileExistsAction action)
+        void AppHost_FileExists(string filePath, ref FileExistsAction action)
         {
         	CustomMessageBox mb = new CustomMessageBox(filePath);
         	mb.ShowDialog(this);
