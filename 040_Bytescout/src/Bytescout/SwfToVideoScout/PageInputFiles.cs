@@ -410,10 +410,10 @@ namespace Bytescout.SwfToVideoScout
 
         /// <summary>
         /// Add every .swf and .flv file in d, and in all nested folders when includeSubfolders is
-        /// set. frameworkFolder stays the root picked by the user on every recursive call, so each
+        /// set. rootFolder stays the root picked by the user on every recursive call, so each
         /// entry records the root and a path relative to it.
         /// </summary>
-        private void BrowseSubFolder(string frameworkFolder, DirectoryInfo d, string[] extensions, bool includeSubfolders, ref ListViewItem firstItem)
+        private void BrowseSubFolder(string rootFolder, DirectoryInfo d, string[] extensions, bool includeSubfolders, ref ListViewItem firstItem)
 		{
 			Application.DoEvents();
             // check files
@@ -435,12 +435,12 @@ namespace Bytescout.SwfToVideoScout
                         // keeps only files whose extension is exactly .swf or .flv.
                         if (String.Compare(Path.GetExtension(file.FullName), extension, StringComparison.OrdinalIgnoreCase) == 0)
                         {
-                            AppHost.InputFiles.Add(new InputFile(file.FullName, frameworkFolder));
+                            AppHost.InputFiles.Add(new InputFile(file.FullName, rootFolder));
                             // Strip the root folder and the following separator so the list shows
                             // a path relative to the picked folder. For example, root C:\m and
                             // file C:\m\a\x.swf gives a\x.swf. This relies on every scanned file
-                            // lying under frameworkFolder.
-                            string filePath = file.FullName.Remove(0, frameworkFolder.Length+1);
+                            // lying under rootFolder.
+                            string filePath = file.FullName.Remove(0, rootFolder.Length+1);
                             ListViewItem item = lvFiles.Items.Add(filePath);
                             item.SubItems.Add(GetFileSize(file.Length));
                             // The InputFile just appended is the last element of the list, so it
@@ -467,7 +467,7 @@ namespace Bytescout.SwfToVideoScout
 				{
 					foreach (DirectoryInfo dd in dirs)
 					{
-                        BrowseSubFolder(frameworkFolder, dd, extensions, includeSubfolders, ref firstItem);
+                        BrowseSubFolder(rootFolder, dd, extensions, includeSubfolders, ref firstItem);
 					}
 				}
 			}
