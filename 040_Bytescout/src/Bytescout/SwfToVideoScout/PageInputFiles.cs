@@ -302,7 +302,7 @@ namespace Bytescout.SwfToVideoScout
             // Application.Idle fires after each batch of messages, so the Remove, Clear and View
             // buttons are enabled or disabled from the current selection and item count without
             // hooking every change.
-            Application.Idle += new EventHandler(this_VisibleChanged);
+            Application.Idle += new EventHandler(Application_Idle);
 		}
 		#region Component Designer generated code
 		/// <summary> 
@@ -620,7 +620,7 @@ namespace Bytescout.SwfToVideoScout
 			}		
 		}
 
-        private void this_VisibleChanged(object sender, EventArgs e)
+        private void Application_Idle(object sender, EventArgs e)
 		{
 			btnRemove.Enabled = lvFiles.SelectedItems.Count > 0;
 			btnClear.Enabled = lvFiles.Items.Count > 0;
