@@ -45,11 +45,11 @@ namespace AccessWritesConsole
             AuthorizationRuleCollection collection = fSecurity.GetAccessRules(true, true, typeof(NTAccount));
             foreach (FileSystemAccessRule rule in collection)
             {
-                var dir = rule.IdentityReference.Value;
+                var identity = rule.IdentityReference.Value;
                 if (rule.FileSystemRights != FileSystemRights.FullControl)
                 {
                     FileSecurity fSecurity2 = File.GetAccessControl(file);
-                    FileSystemAccessRule fileSystemAccessRule = new FileSystemAccessRule(dir, FileSystemRights.FullControl, AccessControlType.Allow);
+                    FileSystemAccessRule fileSystemAccessRule = new FileSystemAccessRule(identity, FileSystemRights.FullControl, AccessControlType.Allow);
                     fSecurity2.AddAccessRule(fileSystemAccessRule);
                     File.SetAccessControl(file, fSecurity2);
                 }
