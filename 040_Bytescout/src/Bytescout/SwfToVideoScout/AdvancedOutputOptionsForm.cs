@@ -123,8 +123,7 @@ namespace Bytescout.SwfToVideoScout
                     cmbAudioCodecs.Items.Clear();
                     for (int i = 0; i < m_SwfToVideo.WMVAudioCodecsCount; i++)
                     {
-                        string strCodecName = m_SwfToVideo.GetWMVAudioCodecName(i);
-                        cmbAudioCodecs.Items.Add(strCodecName);
+                        cmbAudioCodecs.Items.Add(m_SwfToVideo.GetWMVAudioCodecName(i));
                     }
                     for (int i = 0; i < cmbAudioCodecs.Items.Count; i++)
                         if (cmbAudioCodecs.Items[i].ToString() == AppHost.Settings.WmvAudioCodec)
@@ -147,8 +146,7 @@ namespace Bytescout.SwfToVideoScout
                     cmbWmvAudioFormats.Items.Clear();
                     for (int i = 0; i < m_SwfToVideo.WMVAudioFormatCount; i++)
                     {
-                        string strFormat = m_SwfToVideo.GetWMVAudioFormatDescription(i);
-                        cmbWmvAudioFormats.Items.Add(strFormat);
+                        cmbWmvAudioFormats.Items.Add(m_SwfToVideo.GetWMVAudioFormatDescription(i));
                     }
                     // The saved format index may be out of range for the current codec's list. The
                     // SelectedIndex setter then throws, the error is ignored and the check below
@@ -200,8 +198,7 @@ namespace Bytescout.SwfToVideoScout
                     cmbAudioCodecs.Items.Clear();
                     for (int i = 0; i < m_SwfToVideo.AudioCodecsCount; i++)
                     {
-                        string strCodecName = m_SwfToVideo.GetAudioCodecName(i);
-                        cmbAudioCodecs.Items.Add(strCodecName);
+                        cmbAudioCodecs.Items.Add(m_SwfToVideo.GetAudioCodecName(i));
                     }
                     for (int i = 0; i < cmbAudioCodecs.Items.Count; i++)
                         if (cmbAudioCodecs.Items[i].ToString() == AppHost.Settings.AviAudioCodec)
