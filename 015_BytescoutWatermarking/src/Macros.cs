@@ -188,13 +188,13 @@ namespace Bytescout.Watermarking
 			{
 				if( text.Substring(pos) != Macro.CloseFilenameMacro )
 				{
-					string text2 = text.Substring(pos + Macro.OpenFilenameMacro.Length);
-					if( text2.StartsWith("[") )
+					string counterArgs = text.Substring(pos + Macro.OpenFilenameMacro.Length);
+					if( counterArgs.StartsWith("[") )
 					{
-						text2 = text2.Substring(1, text2.IndexOf(Macro.CloseFilenameBracket) - 1);
-            int paramStrLen = text2.Length;
+						counterArgs = counterArgs.Substring(1, counterArgs.IndexOf(Macro.CloseFilenameBracket) - 1);
+            int paramStrLen = counterArgs.Length;
 						s_macroIndexFormat = "{0:D" + (paramStrLen > 0 ? paramStrLen.ToString() : "") + "}";
-						int.TryParse(text2, out s_filenameIndex);
+						int.TryParse(counterArgs, out s_filenameIndex);
 
 						result.Replace(text.Substring(pos, text.IndexOf(Macros.Postfix, pos) + Macros.Postfix.Length - pos), GetIndexInSequence());
 					}

@@ -177,18 +177,18 @@ namespace Bytescout.Watermarking
         protected void CalculateSizeAndPosition(string text, Image canvasImage, out float fontSizeInPixels, out RectangleF boundingRect, out PointF drawPoint)
 		{
             RectangleF rectF = new RectangleF();
-            int num1 = this.Margins.Left;
-            int num2 = this.Margins.Top;
-            int num3 = this.Margins.Right;
-            int num4 = this.Margins.Bottom;
+            int margLeft = this.Margins.Left;
+            int margTop = this.Margins.Top;
+            int margRight = this.Margins.Right;
+            int margBottom = this.Margins.Bottom;
             boundingRect = new RectangleF();
             drawPoint = new PointF();
             if (this.Margins.Units == WatermarkMarginUnits.Percents)
             {
-                num1 = (int)((float)canvasImage.Width / 100f * (float)this.Margins.Left);
-                num2 = (int)((float)canvasImage.Height / 100f * (float)this.Margins.Top);
-                num3 = (int)((float)canvasImage.Width / 100f * (float)this.Margins.Right);
-                num4 = (int)((float)canvasImage.Height / 100f * (float)this.Margins.Bottom);
+                margLeft = (int)((float)canvasImage.Width / 100f * (float)this.Margins.Left);
+                margTop = (int)((float)canvasImage.Height / 100f * (float)this.Margins.Top);
+                margRight = (int)((float)canvasImage.Width / 100f * (float)this.Margins.Right);
+                margBottom = (int)((float)canvasImage.Height / 100f * (float)this.Margins.Bottom);
             }
 
             Graphics graphics = Graphics.FromImage(canvasImage);
@@ -230,7 +230,7 @@ namespace Bytescout.Watermarking
                             case WatermarkPlacement.TopLeft:
                             case WatermarkPlacement.MiddleLeft:
                             case WatermarkPlacement.BottomLeft:
-                                drawPoint.X = (float)num1;
+                                drawPoint.X = (float)margLeft;
                                 break;
                             case WatermarkPlacement.TopCenter:
                             case WatermarkPlacement.MiddleCenter:
@@ -240,7 +240,7 @@ namespace Bytescout.Watermarking
                             case WatermarkPlacement.TopRight:
                             case WatermarkPlacement.MiddleRight:
                             case WatermarkPlacement.BottomRight:
-                                drawPoint.X = (float)canvasImage.Width - sizeF.Width - (float)num3;
+                                drawPoint.X = (float)canvasImage.Width - sizeF.Width - (float)margRight;
                                 break;
                         }
                         rectF.X = drawPoint.X;
@@ -251,7 +251,7 @@ namespace Bytescout.Watermarking
                             case WatermarkPlacement.TopLeft:
                             case WatermarkPlacement.MiddleLeft:
                             case WatermarkPlacement.BottomLeft:
-                                drawPoint.X = (float)num1 + sizeF.Width / 2f;
+                                drawPoint.X = (float)margLeft + sizeF.Width / 2f;
                                 break;
                             case WatermarkPlacement.TopCenter:
                             case WatermarkPlacement.MiddleCenter:
@@ -261,7 +261,7 @@ namespace Bytescout.Watermarking
                             case WatermarkPlacement.TopRight:
                             case WatermarkPlacement.MiddleRight:
                             case WatermarkPlacement.BottomRight:
-                                drawPoint.X = (float)canvasImage.Width - sizeF.Width / 2f - (float)num3;
+                                drawPoint.X = (float)canvasImage.Width - sizeF.Width / 2f - (float)margRight;
                                 break;
                         }
                         rectF.X = drawPoint.X - sizeF.Width / 2f;
@@ -272,7 +272,7 @@ namespace Bytescout.Watermarking
                             case WatermarkPlacement.TopLeft:
                             case WatermarkPlacement.MiddleLeft:
                             case WatermarkPlacement.BottomLeft:
-                                drawPoint.X = (float)num1 + sizeF.Width;
+                                drawPoint.X = (float)margLeft + sizeF.Width;
                                 break;
                             case WatermarkPlacement.TopCenter:
                             case WatermarkPlacement.MiddleCenter:
@@ -282,7 +282,7 @@ namespace Bytescout.Watermarking
                             case WatermarkPlacement.TopRight:
                             case WatermarkPlacement.MiddleRight:
                             case WatermarkPlacement.BottomRight:
-                                drawPoint.X = (float)(canvasImage.Width - num3);
+                                drawPoint.X = (float)(canvasImage.Width - margRight);
                                 break;
                         }
                         rectF.X = drawPoint.X - sizeF.Width;
@@ -294,7 +294,7 @@ namespace Bytescout.Watermarking
                     case WatermarkPlacement.TopLeft:
                     case WatermarkPlacement.TopCenter:
                     case WatermarkPlacement.TopRight:
-                        drawPoint.Y = (float) num2;
+                        drawPoint.Y = (float) margTop;
                         break;
                     case WatermarkPlacement.MiddleLeft:
                     case WatermarkPlacement.MiddleCenter:
@@ -304,7 +304,7 @@ namespace Bytescout.Watermarking
                     case WatermarkPlacement.BottomLeft:
                     case WatermarkPlacement.BottomCenter:
                     case WatermarkPlacement.BottomRight:
-                        drawPoint.Y = (float) canvasImage.Height - sizeF.Height - (float) num4;
+                        drawPoint.Y = (float) canvasImage.Height - sizeF.Height - (float) margBottom;
                         break;
                 }
                 rectF.Y = drawPoint.Y;
