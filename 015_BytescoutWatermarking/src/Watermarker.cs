@@ -554,7 +554,7 @@ namespace Bytescout.Watermarking
 			if ((OutputOptions.Effects & Effects.TextureWeaveLight) == Effects.TextureWeaveLight &&
 				(OutputOptions.Effects & Effects.TextureWeaveHard) != Effects.TextureWeaveHard)
 			{
-				TextureBrush textureWeaveBrush = new TextureBrush(Resources.ImageResource26);
+				TextureBrush textureWeaveBrush = new TextureBrush(Resources.TextureWeaveLight);
 				using(Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -563,7 +563,7 @@ namespace Bytescout.Watermarking
 			}
 			if ((OutputOptions.Effects & Effects.TextureWeaveHard) == Effects.TextureWeaveHard)
 			{
-				TextureBrush textureWeaveBrush = new TextureBrush(Resources.ImageResource25);
+				TextureBrush textureWeaveBrush = new TextureBrush(Resources.TextureWeaveHard);
 				using(Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -573,7 +573,7 @@ namespace Bytescout.Watermarking
 			if ((OutputOptions.Effects & Effects.TextureFiberLight) == Effects.TextureFiberLight &&
 				(OutputOptions.Effects & Effects.TextureFiberHard) != Effects.TextureFiberHard)
 			{
-				TextureBrush textureFiberBrush = new TextureBrush(Resources.ImageResource12);
+				TextureBrush textureFiberBrush = new TextureBrush(Resources.TextureFiberLight);
 				using(Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -582,7 +582,7 @@ namespace Bytescout.Watermarking
 			}
 			if ((OutputOptions.Effects & Effects.TextureFiberHard) == Effects.TextureFiberHard)
 			{
-				TextureBrush textureFiberBrush = new TextureBrush(Resources.ImageResource11);
+				TextureBrush textureFiberBrush = new TextureBrush(Resources.TextureFiberHard);
 				using(Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -592,7 +592,7 @@ namespace Bytescout.Watermarking
 			if ((OutputOptions.Effects & Effects.TextureOilLight) == Effects.TextureOilLight &&
 				(OutputOptions.Effects & Effects.TextureOilHard) != Effects.TextureOilHard)
 			{
-				TextureBrush textureOilBrush = new TextureBrush(Resources.ImageResource16);
+				TextureBrush textureOilBrush = new TextureBrush(Resources.TextureOilLight);
 				using(Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -601,7 +601,7 @@ namespace Bytescout.Watermarking
 			}
 			if ((OutputOptions.Effects & Effects.TextureOilHard) == Effects.TextureOilHard)
 			{
-				TextureBrush textureOilBrush = new TextureBrush(Resources.ImageResource15);
+				TextureBrush textureOilBrush = new TextureBrush(Resources.TextureOilHard);
 				using(Graphics g = Graphics.FromImage(bitmap))
 				{
 					g.InterpolationMode = InterpolationMode.HighQualityBicubic;

@@ -126,7 +126,7 @@ namespace Bytescout.Watermarking.Properties
 			}
 		}
 
-		internal static Bitmap ImageResource11
+		internal static Bitmap TextureFiberHard
 		{
 			get
 			{
@@ -134,7 +134,7 @@ namespace Bytescout.Watermarking.Properties
 			}
 		}
 
-		internal static Bitmap ImageResource12
+		internal static Bitmap TextureFiberLight
 		{
 			get
 			{
@@ -158,7 +158,7 @@ namespace Bytescout.Watermarking.Properties
 			}
 		}
 
-		internal static Bitmap ImageResource15
+		internal static Bitmap TextureOilHard
 		{
 			get
 			{
@@ -166,7 +166,7 @@ namespace Bytescout.Watermarking.Properties
 			}
 		}
 
-		internal static Bitmap ImageResource16
+		internal static Bitmap TextureOilLight
 		{
 			get
 			{
@@ -238,7 +238,7 @@ namespace Bytescout.Watermarking.Properties
 			}
 		}
 
-		internal static Bitmap ImageResource25
+		internal static Bitmap TextureWeaveHard
 		{
 			get
 			{
@@ -246,7 +246,7 @@ namespace Bytescout.Watermarking.Properties
 			}
 		}
 
-		internal static Bitmap ImageResource26
+		internal static Bitmap TextureWeaveLight
 		{
 			get
 			{
