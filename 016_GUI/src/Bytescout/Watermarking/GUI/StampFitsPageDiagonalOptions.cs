@@ -117,7 +117,7 @@ namespace Bytescout.Watermarking.GUI
 			this.comboBox1.SelectedIndexChanged += new EventHandler(this.comboBox1_SelectedIndexChanged);
 		}
 
-		private void trackBar1_ValueChanged(object A_1, EventArgs A_2)
+		private void trackBar1_ValueChanged(object sender, EventArgs e)
 		{
 			// Config is only written on a real change, which also stops the writes coming from
 			// UpdateControls setting the slider.
@@ -129,7 +129,7 @@ namespace Bytescout.Watermarking.GUI
 			}
 		}
 
-		private void comboBox1_SelectedIndexChanged(object A_1, EventArgs A_2)
+		private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			if (this.watermark.Orientation != ((DiagonalOrientation)this.comboBox1.SelectedIndex))
 			{
@@ -138,13 +138,13 @@ namespace Bytescout.Watermarking.GUI
 			}
 		}
 
-		private void button1_Click(object A_1, EventArgs A_2)
+		private void button1_Click(object sender, EventArgs e)
 		{
 			// The dialog edits the same watermark and config. On OK the controls are refreshed to
 			// reflect its changes.
-			using (StampSettingsForm2 g1 = new StampSettingsForm2(this.watermark, this.config))
+			using (StampSettingsForm2 optionsForm = new StampSettingsForm2(this.watermark, this.config))
 			{
-				if (g1.ShowDialog() == DialogResult.OK)
+				if (optionsForm.ShowDialog() == DialogResult.OK)
 				{
 					this.UpdateControls();
 					this.UpdatePreview();
@@ -152,7 +152,7 @@ namespace Bytescout.Watermarking.GUI
 			}
 		}
 
-		private void button4_Click(object A_1, EventArgs A_2)
+		private void button4_Click(object sender, EventArgs e)
 		{
 			this.openFileDialog1.InitialDirectory = this.config.LastUsedFolder3;
 			if (this.openFileDialog1.ShowDialog() == DialogResult.OK)
@@ -167,7 +167,7 @@ namespace Bytescout.Watermarking.GUI
 			}
 		}
 
-		private void comboBoxStampImage_SelectedIndexChanged(object A_1, EventArgs A_2)
+		private void comboBoxStampImage_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			this.watermark.ImageFile = ((StampComboBoxItem)this.comboBoxStampImage.SelectedItem).name;
 			this.config.StampImage = this.watermark.ImageFile;
@@ -180,22 +180,22 @@ namespace Bytescout.Watermarking.GUI
 			{
 				if (this.watermark.Image != null)
 				{
-					int num;
+					int scaleWidth;
 					// Fit the image's longer side to the box and scale the other side to keep its
 					// aspect ratio. For a 200x400 stamp in a 75x75 box, the width is 75*200/400 =
 					// 37 and the height is 75.
 					if (this.watermark.Image.Width < this.watermark.Image.Height)
 					{
-						num = (this.pictureBox1.Width * this.watermark.Image.Width) / this.watermark.Image.Height;
+						scaleWidth = (this.pictureBox1.Width * this.watermark.Image.Width) / this.watermark.Image.Height;
 					}
 					else
 					{
-						num = this.pictureBox1.Width;
+						scaleWidth = this.pictureBox1.Width;
 					}
 					// The height mirrors the width rule: full box height for a tall image,
 					// otherwise scaled by height/width. A 400x200 stamp gives 75x37.
-					int num2 = (this.watermark.Image.Width < this.watermark.Image.Height) ? this.pictureBox1.Height : ((this.pictureBox1.Height * this.watermark.Image.Height) / this.watermark.Image.Width);
-					Bitmap image = new Bitmap(num, num2);
+					int scaleHeight = (this.watermark.Image.Width < this.watermark.Image.Height) ? this.pictureBox1.Height : ((this.pictureBox1.Height * this.watermark.Image.Height) / this.watermark.Image.Width);
+					Bitmap image = new Bitmap(scaleWidth, scaleHeight);
 					Graphics graphics = Graphics.FromImage(image);
 					graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
 					graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
@@ -205,7 +205,7 @@ namespace Bytescout.Watermarking.GUI
 					// in black takes on exactly the tint colour.
 					ColorMatrix newColorMatrix = new ColorMatrix(new float[][] { new float[] { 1f, 0f, 0f, 0f, 0f }, new float[] { 0f, 1f, 0f, 0f, 0f }, new float[] { 0f, 0f, 1f, 0f, 0f }, new float[] { 0f, 0f, 0f, 1f, 0f }, new float[] { ((float)this.watermark.ColorizeRed) / 255f, ((float)this.watermark.ColorizeGreen) / 255f, ((float)this.watermark.ColorizeBlue) / 255f, 0f, 0f, 1f } });
 					imageAttrs.SetColorMatrix(newColorMatrix, ColorMatrixFlag.Default, ColorAdjustType.Bitmap);
-					graphics.DrawImage(this.watermark.Image, new Rectangle(0, 0, num, num2), 0, 0, this.watermark.Image.Width, this.watermark.Image.Height, GraphicsUnit.Pixel, imageAttrs);
+					graphics.DrawImage(this.watermark.Image, new Rectangle(0, 0, scaleWidth, scaleHeight), 0, 0, this.watermark.Image.Width, this.watermark.Image.Height, GraphicsUnit.Pixel, imageAttrs);
 					graphics.Dispose();
 					this.pictureBox1.SizeMode = PictureBoxSizeMode.CenterImage;
 					this.pictureBox1.Image = image;
@@ -218,7 +218,7 @@ namespace Bytescout.Watermarking.GUI
 			}
 		}
 
-		private void comboBox3_SelectedIndexChanged(object A_1, EventArgs A_2)
+		private void comboBox3_SelectedIndexChanged(object sender, EventArgs e)
 		{
 			Color color = (Color)this.comboBox3.SelectedItem;
 			// Color.Empty stands for the list entry without a preset colour, so picking it opens
