@@ -580,13 +580,13 @@ internal class DateAndTimeSettingsForm : Form
 
 
 	/// <summary>
-	/// This only raises Startup.ExitHandler when a handler is subscribed. With no subscriber the
+	/// This only raises Startup.PreviewHandler when a handler is subscribed. With no subscriber the
 	/// click does nothing.
 	/// </summary>
 	private void btnHelp_Click(object sender, EventArgs e)
 	{
-		if(Startup.ExitHandler != null)
-			Startup.ExitHandler(this, EventArgs.Empty);
+		if(Startup.PreviewHandler != null)
+			Startup.PreviewHandler(this, EventArgs.Empty);
 	}
 
 

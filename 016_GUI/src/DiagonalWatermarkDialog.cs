@@ -206,10 +206,10 @@ internal class DiagonalWatermarkDialog : Form
 
 	private void OnHelpClick(object o, EventArgs e)
 	{
-		// Help only raises Startup.ExitHandler when one is set; otherwise the click does nothing.
-		if (Startup.ExitHandler != null)
+		// Help only raises Startup.PreviewHandler when one is set; otherwise the click does nothing.
+		if (Startup.PreviewHandler != null)
 		{
-			Startup.ExitHandler(this, EventArgs.Empty);
+			Startup.PreviewHandler(this, EventArgs.Empty);
 		}
 	}
 

@@ -429,9 +429,9 @@ class LogoWatermarkForm : Form
 
 	private void btnHelp_Click(object sender, EventArgs e)
 	{
-		// The help button only raises Startup.ExitHandler when one is set. Otherwise, clicking it
+		// The help button only raises Startup.PreviewHandler when one is set. Otherwise, clicking it
 		// does nothing.
-		if (Startup.ExitHandler!=null) Startup.ExitHandler(this, EventArgs.Empty);
+		if (Startup.PreviewHandler!=null) Startup.PreviewHandler(this, EventArgs.Empty);
 	}
 
 	public void ShowAppearanceTab()

@@ -40,7 +40,7 @@ static class Startup
 	public static Watermarker WatermarkEngine = new Watermarker(StringTable.cyb(36143), StringTable.cyb(36313));
 	public static bool CompatibleTextRendering = false;
 	public static string PendingPath = null;
-	public static EventHandler ExitHandler = null;
+	public static EventHandler PreviewHandler = null;
 	public static int CurrentIndex = -1;
 
 

@@ -354,9 +354,9 @@ internal class StampPresetForm : System.Windows.Forms.Form
 
 	private void ButtonHelp_Click(object sender, System.EventArgs e)
 	{
-		if (Startup.ExitHandler != null)
+		if (Startup.PreviewHandler != null)
 		{
-			Startup.ExitHandler(this, System.EventArgs.Empty);
+			Startup.PreviewHandler(this, System.EventArgs.Empty);
 		}
 	}
 

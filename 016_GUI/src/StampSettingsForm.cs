@@ -309,10 +309,10 @@ internal class StampSettingsForm : System.Windows.Forms.Form
 
 	private void cmdWizard_Click(object sender, EventArgs e)
 	{
-		// The wizard is started by whoever set ExitHandler. With no handler set, the button does
+		// The preview is shown by whoever set PreviewHandler. With no handler set, the button does
 		// nothing.
-		if(Startup.ExitHandler != null)
-			Startup.ExitHandler(this, EventArgs.Empty);
+		if(Startup.PreviewHandler != null)
+			Startup.PreviewHandler(this, EventArgs.Empty);
 	}
 
 	/// <summary>

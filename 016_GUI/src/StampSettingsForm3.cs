@@ -447,13 +447,13 @@ class StampSettingsForm3 : Form
 	}
 
 	/// <summary>
-	/// Applying to all watermarks is left to the handler registered on Startup; with none
+	/// The preview is left to the handler registered on Startup; with none
 	/// registered the button does nothing.
 	/// </summary>
 	void applyToAllWatermarksButton_Click(object sender, EventArgs e)
 	{
-		if (Startup.ExitHandler != null)
-			Startup.ExitHandler(this, EventArgs.Empty);
+		if (Startup.PreviewHandler != null)
+			Startup.PreviewHandler(this, EventArgs.Empty);
 	}
 
 	/// <summary>

@@ -215,14 +215,14 @@ internal class TextWatermarkDialog : Form
     }
 
     /// <summary>
-    /// Raises the application-wide exit action if a handler is registered; with none, the click
+    /// Raises the application-wide preview if a handler is registered; with none, the click
     /// does nothing. The dialog itself is not closed here.
     /// </summary>
     private void ExitButtonClick (object sender, EventArgs e)
     {
-        if (Startup.ExitHandler != null)
+        if (Startup.PreviewHandler != null)
         {
-            Startup.ExitHandler.Invoke (this, EventArgs.Empty);
+            Startup.PreviewHandler.Invoke (this, EventArgs.Empty);
         }
     }
 

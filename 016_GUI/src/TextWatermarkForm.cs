@@ -114,12 +114,12 @@ internal class TextWatermarkForm : System.Windows.Forms.Form {
         }
     }
     /// <summary>
-    /// Exit hands off to a shared handler and does nothing when none is set; it does not close this
+    /// Hands the preview to a shared handler and does nothing when none is set; it does not close this
     /// form itself.
     /// </summary>
     private void ButtonExit_Click(object sender, System.EventArgs e) {
-        if(Startup.ExitHandler != null) {
-            Startup.ExitHandler.Invoke(this, System.EventArgs.Empty);
+        if(Startup.PreviewHandler != null) {
+            Startup.PreviewHandler.Invoke(this, System.EventArgs.Empty);
         }
     }
     /// <summary>

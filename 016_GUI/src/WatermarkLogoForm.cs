@@ -519,12 +519,12 @@ internal class WatermarkLogoForm: Form {
     }
 
     /// <summary>
-    /// Apply only raises Startup.ExitHandler when one is set. The settings are already saved by
+    /// Apply only raises Startup.PreviewHandler when one is set. The settings are already saved by
     /// then.
     /// </summary>
     private void applyButton_Click(object sender, EventArgs e) {
-        if( Startup.ExitHandler != null)
-            Startup.ExitHandler(this, EventArgs.Empty);
+        if( Startup.PreviewHandler != null)
+            Startup.PreviewHandler(this, EventArgs.Empty);
     }
 
     /// <summary>

@@ -191,9 +191,9 @@ internal class WatermarkTextForm : Form
 
 	private void ExitButtonClick(object sender, EventArgs e)
 	{
-		if (Startup.ExitHandler != null)
+		if (Startup.PreviewHandler != null)
 		{
-			Startup.ExitHandler(this, EventArgs.Empty);
+			Startup.PreviewHandler(this, EventArgs.Empty);
 		}
 	}
 

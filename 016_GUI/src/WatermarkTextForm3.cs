@@ -369,9 +369,9 @@ internal partial class WatermarkTextForm3 : Form
 
     private void mnuHelp_Click(object sender, EventArgs e)
     {
-        // This does nothing when no ExitHandler is set.
-        if (Startup.ExitHandler != null)
-            Startup.ExitHandler(this, EventArgs.Empty);
+        // This does nothing when no PreviewHandler is set.
+        if (Startup.PreviewHandler != null)
+            Startup.PreviewHandler(this, EventArgs.Empty);
     }
 
     private void InternalHelpRequest(object sender, EventArgs e)

@@ -495,14 +495,14 @@ internal class WatermarkTextForm4: Form
 	}
 
 	/// <summary>
-	/// This handler is attached to the template button. Nothing happens when no ExitHandler is
+	/// This handler is attached to the template button. Nothing happens when no PreviewHandler is
 	/// registered.
 	/// </summary>
 	private void buttonOK_Click(object sender, EventArgs e)
 	{
-		if(Startup.ExitHandler != null)
+		if(Startup.PreviewHandler != null)
 		{
-			Startup.ExitHandler(this, EventArgs.Empty);
+			Startup.PreviewHandler(this, EventArgs.Empty);
 		}
 	}
 

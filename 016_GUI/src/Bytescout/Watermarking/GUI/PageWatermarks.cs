@@ -153,7 +153,7 @@ namespace Bytescout.Watermarking.GUI
             UpdateControls();
 
             // On create / on idle: update control states:
-            Startup.ExitHandler = new EventHandler(btnPreview_Click);
+            Startup.PreviewHandler = new EventHandler(btnPreview_Click);
             Application.Idle += new EventHandler(theApplication_Idle);
 		}
         

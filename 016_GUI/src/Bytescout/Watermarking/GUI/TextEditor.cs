@@ -195,11 +195,11 @@ namespace Bytescout.Watermarking.GUI
 
       /// <summary>
       /// Any watermark type with a Text property gets the editor text for the duration of
-      /// ExitHandler. The previous text is then put back.
+      /// PreviewHandler. The previous text is then put back.
       /// </summary>
       private void buttonPreview_Click(object sender, EventArgs e)
       {
-         var ev = Startup.ExitHandler;
+         var ev = Startup.PreviewHandler;
          if (ev != null && _watermark != null)
          {
             string text = null;
@@ -210,7 +210,7 @@ namespace Bytescout.Watermarking.GUI
                property.SetValue(_watermark, _textBox.Text, null);
             }
 
-            Startup.ExitHandler(this, EventArgs.Empty);
+            Startup.PreviewHandler(this, EventArgs.Empty);
 
             if (text != null) property.SetValue(_watermark, text, null);
          }

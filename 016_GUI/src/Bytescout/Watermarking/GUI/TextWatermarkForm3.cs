@@ -431,7 +431,7 @@ namespace Bytescout.Watermarking.GUI
 		{
 			// The event is copied to a local first so that a handler removed between the null
 			// check and the call cannot cause a null invocation.
-			var hcev = Startup.ExitHandler;
+			var hcev = Startup.PreviewHandler;
 			if (hcev != null)
 				hcev(this, EventArgs.Empty);
 		}

@@ -427,14 +427,14 @@ namespace Bytescout.Watermarking.GUI
         }
 
         /// <summary>
-        /// Registration is delegated to the application-wide ExitHandler. When no handler is
+        /// The preview is delegated to the application-wide PreviewHandler. When no handler is
         /// registered, the button does nothing.
         /// </summary>
         private void OnCheckoutClick(object sender, EventArgs e)
         {
-            if (Startup.ExitHandler != null)
+            if (Startup.PreviewHandler != null)
             {
-                Startup.ExitHandler(this, EventArgs.Empty);
+                Startup.PreviewHandler(this, EventArgs.Empty);
             }
         }
 
