@@ -630,7 +630,7 @@ class LogoWatermarkForm : Form
 		// 
 		this.chkPickColor.Appearance = System.Windows.Forms.Appearance.Button;
 		this.chkPickColor.AutoCheck = false;
-		this.chkPickColor.Image = global::Bytescout.Watermarking.GUI.Properties.Resources.dci;
+		this.chkPickColor.Image = global::Bytescout.Watermarking.GUI.Properties.Resources.ColorPicker;
 		this.chkPickColor.Location = new System.Drawing.Point(185, 67);
 		this.chkPickColor.Name = "chkPickColor";
 		this.chkPickColor.Size = new System.Drawing.Size(26, 26);
@@ -640,7 +640,7 @@ class LogoWatermarkForm : Form
 		// 
 		// cclColorKey
 		// 
-		this.cclColorKey.BackgroundImage = global::Bytescout.Watermarking.GUI.Properties.Resources.dby;
+		this.cclColorKey.BackgroundImage = global::Bytescout.Watermarking.GUI.Properties.Resources.TransparentBackground;
 		this.cclColorKey.BorderStyle = Bytescout.Watermarking.GUI.CustomBorderStyle.Flat;
 		this.cclColorKey.ForeColor = System.Drawing.Color.Transparent;
 		this.cclColorKey.Location = new System.Drawing.Point(186, 38);
@@ -672,7 +672,7 @@ class LogoWatermarkForm : Form
 		// imgPreview
 		// 
 		this.imgPreview.BackColor = System.Drawing.Color.White;
-		this.imgPreview.BackgroundImage = global::Bytescout.Watermarking.GUI.Properties.Resources.dby;
+		this.imgPreview.BackgroundImage = global::Bytescout.Watermarking.GUI.Properties.Resources.TransparentBackground;
 		this.imgPreview.Dock = System.Windows.Forms.DockStyle.Fill;
 		this.imgPreview.Location = new System.Drawing.Point(2, 2);
 		this.imgPreview.Name = "imgPreview";

@@ -131,7 +131,7 @@ namespace Bytescout.Watermarking.GUI
 			// 
 			this.chkTransparentColor.Appearance = System.Windows.Forms.Appearance.Button;
 			this.chkTransparentColor.AutoCheck = false;
-			this.chkTransparentColor.Image = ((System.Drawing.Image)(global::Bytescout.Watermarking.GUI.Properties.Resources.dci));
+			this.chkTransparentColor.Image = ((System.Drawing.Image)(global::Bytescout.Watermarking.GUI.Properties.Resources.ColorPicker));
 			this.chkTransparentColor.Location = new System.Drawing.Point(170, 75);
 			this.chkTransparentColor.Name = "chkTransparentColor";
 			this.chkTransparentColor.Size = new System.Drawing.Size(26, 26);
@@ -141,7 +141,7 @@ namespace Bytescout.Watermarking.GUI
 			// 
 			// clrTransparentColor
 			// 
-			this.clrTransparentColor.BackgroundImage = ((System.Drawing.Image)(global::Bytescout.Watermarking.GUI.Properties.Resources.dby));
+			this.clrTransparentColor.BackgroundImage = ((System.Drawing.Image)(global::Bytescout.Watermarking.GUI.Properties.Resources.TransparentBackground));
 			this.clrTransparentColor.BorderStyle = Bytescout.Watermarking.GUI.CustomBorderStyle.Flat;
 			this.clrTransparentColor.ForeColor = System.Drawing.Color.Transparent;
 			this.clrTransparentColor.Location = new System.Drawing.Point(171, 46);
@@ -180,7 +180,7 @@ namespace Bytescout.Watermarking.GUI
 			// pictureBox1
 			// 
 			this.pictureBox1.BackColor = System.Drawing.Color.White;
-			this.pictureBox1.BackgroundImage = ((System.Drawing.Image)(global::Bytescout.Watermarking.GUI.Properties.Resources.dby));
+			this.pictureBox1.BackgroundImage = ((System.Drawing.Image)(global::Bytescout.Watermarking.GUI.Properties.Resources.TransparentBackground));
 			this.pictureBox1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.pictureBox1.Location = new System.Drawing.Point(2, 2);
 			this.pictureBox1.Name = "pictureBox1";

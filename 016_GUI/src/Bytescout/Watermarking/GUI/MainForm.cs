@@ -570,7 +570,7 @@ namespace Bytescout.Watermarking.GUI {
 			// btsave
 			// 
 			this.btsave.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-			this.btsave.Image = global::Bytescout.Watermarking.GUI.Properties.Resources.dcj;
+			this.btsave.Image = global::Bytescout.Watermarking.GUI.Properties.Resources.SaveIcon;
 			this.btsave.ImageAlign = System.Drawing.ContentAlignment.MiddleRight;
 			this.btsave.Location = new System.Drawing.Point(12, 29);
 			this.btsave.Name = "btsave";

@@ -152,7 +152,7 @@ namespace Bytescout.Watermarking.GUI {
         private void OnButtonCheckedChanged(object sender, EventArgs e) {
             // The bitmap is fetched once per call, so the one marker image is reused for whichever
             // button becomes checked.
-            Bitmap checkMark = Properties.Resources.dca;
+            Bitmap checkMark = Properties.Resources.CheckMark;
 
             // The placement field changes only when the sender is checked. A run caused by a
             // button being unchecked clears images but leaves the placement as it was.
@@ -324,7 +324,7 @@ namespace Bytescout.Watermarking.GUI {
 
             this.topLeftButton.Appearance = Appearance.Button;
             this.topLeftButton.Checked = true;
-            this.topLeftButton.Image = Properties.Resources.dca;
+            this.topLeftButton.Image = Properties.Resources.CheckMark;
             this.topLeftButton.Location = new Point(0, 0);
             this.topLeftButton.Margin = new Padding(0);
             this.topLeftButton.Name = StringTable.cyb(33167);

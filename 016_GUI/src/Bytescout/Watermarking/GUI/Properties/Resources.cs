@@ -43,14 +43,9 @@ namespace Bytescout.Watermarking.GUI.Properties
 			get { return (Bitmap)ResourceManager.GetObject("TransparentBackground", resourceCulture); }
 		}
 
-		internal static Bitmap dby
+		internal static Bitmap CheckMark
 		{
-			get { return (Bitmap)ResourceManager.GetObject("dby", resourceCulture); }
-		}
-
-		internal static Bitmap dca
-		{
-			get { return (Bitmap)ResourceManager.GetObject("dca", resourceCulture); }
+			get { return (Bitmap)ResourceManager.GetObject("CheckMark", resourceCulture); }
 		}
 
 		internal static Bitmap dcf
@@ -63,14 +58,9 @@ namespace Bytescout.Watermarking.GUI.Properties
 			get { return (Bitmap)ResourceManager.GetObject("dch", resourceCulture); }
 		}
 
-		internal static Bitmap dci
+		internal static Bitmap SaveIcon
 		{
-			get { return (Bitmap)ResourceManager.GetObject("dci", resourceCulture); }
-		}
-
-		internal static Bitmap dcj
-		{
-			get { return (Bitmap)ResourceManager.GetObject("dcj", resourceCulture); }
+			get { return (Bitmap)ResourceManager.GetObject("SaveIcon", resourceCulture); }
 		}
 
 		internal static Bitmap img_16x16_help
