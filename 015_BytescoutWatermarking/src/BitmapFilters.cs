@@ -128,9 +128,9 @@ internal static unsafe partial class BitmapFilters
     /// </summary>
     private static int ClosestColorIndex(byte[] quantizedData, bool[] colorUsedMap, System.Drawing.Color sourceColor)
     {
-        byte sR = (byte)sourceColor.R;
-        byte sG = (byte)sourceColor.G;
-        byte sB = (byte)sourceColor.B;
+        byte sR = sourceColor.R;
+        byte sG = sourceColor.G;
+        byte sB = sourceColor.B;
 
         int minDistance = 0x1000000;
         int closestColorIndex = 0;

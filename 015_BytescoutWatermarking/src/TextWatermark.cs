@@ -324,7 +324,7 @@ namespace Bytescout.Watermarking
                     graphics.RotateTransform((float)this.Angle);
                     using (System.Drawing.Drawing2D.Matrix worldTransform = graphics.Transform) worldTransform.TransformPoints(pointFArray); // libgdiplus has no Graphics.TransformPoints
                     RectangleF r = WatermarkBase.GetBounds(pointFArray);
-                    boundingRect = (RectangleF)r;
+                    boundingRect = r;
                     switch (this.Alignment)
                     {
                         case TextAlignment.Left:
@@ -478,7 +478,7 @@ namespace Bytescout.Watermarking
         {
             if (canvasImage == null)
                 canvasImage = (Bitmap)inputImageFile.Image;
-            Graphics graphics = Graphics.FromImage((Image)canvasImage);
+            Graphics graphics = Graphics.FromImage(canvasImage);
             try
             {
                 int num = (int)byte.MaxValue;
@@ -512,7 +512,7 @@ namespace Bytescout.Watermarking
                 Font font = new Font(this.Font.Name, fontSizeInPixels, this.Font.Style, GraphicsUnit.Pixel);
                 try
                 {
-                    Brush brush = (Brush)new SolidBrush(Color.FromArgb(num, this.TextColor));
+                    Brush brush = new SolidBrush(Color.FromArgb(num, this.TextColor));
                     try
                     {
                         if (this.Angle != 0)

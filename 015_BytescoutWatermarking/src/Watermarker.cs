@@ -261,7 +261,7 @@ namespace Bytescout.Watermarking
 
 		private static long GetJpegQualityForTiff(InputImageFile inputFile)
 		{
-			switch((int)inputFile.tiffCompression)
+			switch(inputFile.tiffCompression)
 			{
 				case 1:
 					return (long) EncoderValue.CompressionNone;

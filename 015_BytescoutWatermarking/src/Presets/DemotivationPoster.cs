@@ -126,7 +126,7 @@ textPosition2, out Rectangle imageRect);
          graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
          graphics.CompositingQuality = CompositingQuality.HighQuality;
          graphics.SmoothingMode = SmoothingMode.AntiAlias;
-         using (Brush brush = (Brush)new SolidBrush(this.BackgroundColor))
+         using (Brush brush = new SolidBrush(this.BackgroundColor))
             graphics.FillRectangle(brush, 0, 0, poster.Width, poster.Height);
          using (Pen pen = new Pen(this.FrameColor, 2.0f)) {
             Rectangle rect = imageRect;
@@ -140,13 +140,13 @@ textPosition2, out Rectangle imageRect);
          if (!string.IsNullOrEmpty(this.Text1)) {
             text1 = Macros.PreprocessText(this.Text1, inputImageFile);
             using Font font = new Font(this.Font1.Name, fontSize1, this.Font1.Style, GraphicsUnit.Pixel);
-            graphics.DrawString(text1, font, (Brush)new SolidBrush(this.TextColor1), textPosition1.X, textPosition1.Y,
+            graphics.DrawString(text1, font, new SolidBrush(this.TextColor1), textPosition1.X, textPosition1.Y,
 format);
          }
          if (!string.IsNullOrEmpty(this.Text2)) {
             text1 = Macros.PreprocessText(this.Text2, inputImageFile);
             using Font font = new Font(this.Font2.Name, fontSize2, this.Font2.Style, GraphicsUnit.Pixel);
-            graphics.DrawString(text1, font, (Brush)new SolidBrush(this.TextColor2), textPosition2.X, textPosition2.Y,
+            graphics.DrawString(text1, font, new SolidBrush(this.TextColor2), textPosition2.X, textPosition2.Y,
 format);
          }
          inputImage.Dispose();

@@ -229,7 +229,7 @@ namespace Bytescout.Watermarking.Presets
                         case WatermarkPlacement.TopCenter:
                         case WatermarkPlacement.MiddleCenter:
                         case WatermarkPlacement.BottomCenter:
-                            location.X = (int)(canvasSize.Width / 2);
+                            location.X = canvasSize.Width / 2;
                             break;
                         case WatermarkPlacement.TopRight:
                         case WatermarkPlacement.MiddleRight:

@@ -395,36 +395,36 @@ namespace Bytescout.Watermarking.Presets
                     using (GraphicsPath path = new GraphicsPath())
                     {
                         // top line
-                        path.AddLine(area.X + ((area.Left == 0 || area.Top == 0) ? 0 : (int)this.Radius), area.Y,
-                            area.Right - ((area.Right == canvasImage.Width || area.Top == 0) ? 0 : (int)this.Radius), area.Y);
+                        path.AddLine(area.X + ((area.Left == 0 || area.Top == 0) ? 0 : this.Radius), area.Y,
+                            area.Right - ((area.Right == canvasImage.Width || area.Top == 0) ? 0 : this.Radius), area.Y);
 
                         // top right corner
                         if (area.Right != canvasImage.Width && area.Top != 0)
-                            path.AddArc(area.Right - (int)this.Radius * 2, area.Y, (int)this.Radius * 2, (int)this.Radius * 2, 270, 90);
+                            path.AddArc(area.Right - this.Radius * 2, area.Y, this.Radius * 2, this.Radius * 2, 270, 90);
 
                         // right line
-                        path.AddLine(area.Right, area.Y + ((area.Right == canvasImage.Width || area.Top == 0) ? 0 : (int)this.Radius),
-                            area.Right, area.Bottom - ((area.Right == canvasImage.Width || area.Bottom == canvasImage.Height) ? 0 : (int)this.Radius));
+                        path.AddLine(area.Right, area.Y + ((area.Right == canvasImage.Width || area.Top == 0) ? 0 : this.Radius),
+                            area.Right, area.Bottom - ((area.Right == canvasImage.Width || area.Bottom == canvasImage.Height) ? 0 : this.Radius));
 
                         // right bottom corner
                         if (area.Right != canvasImage.Width && area.Bottom != canvasImage.Height)
-                            path.AddArc(area.Right - (int)this.Radius * 2, area.Bottom - (int)this.Radius * 2, (int)this.Radius * 2, (int)this.Radius * 2, 0, 90);
+                            path.AddArc(area.Right - this.Radius * 2, area.Bottom - this.Radius * 2, this.Radius * 2, this.Radius * 2, 0, 90);
 
                         // bottom line
-                        path.AddLine(area.Right - ((area.Right == canvasImage.Width || area.Bottom == canvasImage.Height) ? 0 : (int)this.Radius), area.Bottom,
-                            area.X + ((area.Left == 0 || area.Bottom == canvasImage.Height) ? 0 : (int)this.Radius), area.Bottom);
+                        path.AddLine(area.Right - ((area.Right == canvasImage.Width || area.Bottom == canvasImage.Height) ? 0 : this.Radius), area.Bottom,
+                            area.X + ((area.Left == 0 || area.Bottom == canvasImage.Height) ? 0 : this.Radius), area.Bottom);
 
                         // bottom left corner
                         if (area.Left != 0 && area.Bottom != canvasImage.Height)
-                            path.AddArc(area.X, area.Bottom - (int)this.Radius * 2, (int)this.Radius * 2, (int)this.Radius * 2, 90, 90);
+                            path.AddArc(area.X, area.Bottom - this.Radius * 2, this.Radius * 2, this.Radius * 2, 90, 90);
 
                         // left line
-                        path.AddLine(area.X, area.Bottom - ((area.Left == 0 || area.Bottom == canvasImage.Height) ? 0 : (int)this.Radius),
-                            area.X, area.Y + ((area.Left == 0 || area.Top == 0) ? 0 : (int)this.Radius));
+                        path.AddLine(area.X, area.Bottom - ((area.Left == 0 || area.Bottom == canvasImage.Height) ? 0 : this.Radius),
+                            area.X, area.Y + ((area.Left == 0 || area.Top == 0) ? 0 : this.Radius));
 
                         // left top corner
                         if (area.Left != 0 && area.Top != 0)
-                            path.AddArc(area.X, area.Y, (int)this.Radius * 2, (int)this.Radius * 2, 180, 90);
+                            path.AddArc(area.X, area.Y, this.Radius * 2, this.Radius * 2, 180, 90);
 
                         path.CloseFigure();
 
