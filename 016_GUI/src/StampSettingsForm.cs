@@ -142,11 +142,11 @@ internal class StampSettingsForm : System.Windows.Forms.Form
 	private void trkTransparency_ValueChanged(object sender, EventArgs e)
 	{
 		int oldTransparency = stamp.Transparency;
-		int newTransparency = (int)trkTransparency.Value;
+		int newTransparency = trkTransparency.Value;
 
 		if(oldTransparency != newTransparency)
 		{
-			stamp.Transparency = (int) trkTransparency.Value;
+			stamp.Transparency = trkTransparency.Value;
 			numTransparency.Value = stamp.Transparency;
 			this.config.Transparency = stamp.Transparency;
 		}

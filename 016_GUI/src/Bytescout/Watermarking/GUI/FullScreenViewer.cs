@@ -275,8 +275,8 @@ namespace Bytescout.Watermarking.GUI
 					// Maps the press point from screen space back into image pixels, using the
 					// fitted rectangle drawn before panning. For a 1920-wide fit of a 4000 px
 					// image, a press 960 px in maps to pixel 2000.
-					shift.Width = (int)((cursor.X - imageRect.X) * image.Width / imageRect.Width);
-					shift.Height = (int)((cursor.Y - imageRect.Y) * image.Height / imageRect.Height);
+					shift.Width = (cursor.X - imageRect.X) * image.Width / imageRect.Width;
+					shift.Height = (cursor.Y - imageRect.Y) * image.Height / imageRect.Height;
 
 					// Places the image at full size so the pixel under the original press point
 					// stays under it, then offsets it by how far the mouse has moved since.
@@ -293,12 +293,12 @@ namespace Bytescout.Watermarking.GUI
 				else
 				{
 					pivotRect.Width = this.Width;
-					pivotRect.Height = (int)((image.Height * this.Width) / image.Width);
+					pivotRect.Height = (image.Height * this.Width) / image.Width;
 
 					if (pivotRect.Height > this.Height)
 					{
 						pivotRect.Height = this.Height;
-						pivotRect.Width = (int)((image.Width * this.Height) / image.Height);
+						pivotRect.Width = (image.Width * this.Height) / image.Height;
 					}
 
 					pivotRect.X = this.Width / 2 - (pivotRect.Width / 2);

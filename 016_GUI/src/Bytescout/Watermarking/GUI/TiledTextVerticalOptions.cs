@@ -55,14 +55,14 @@ namespace Bytescout.Watermarking.GUI
 		/// </summary>
 		private void UpdateSettings()
 		{
-			((TextWatermark)_watermark).Text = _config.WatermarkText;
-			((TextWatermark)_watermark).Font = _config.Font;
-			((TextWatermark)_watermark).TextColor = _config.TextColor;
-			((TextWatermark)_watermark).Transparency = _config.TextFitsPageTransparency;
-			((TextWatermark)_watermark).Alignment = _config.TextAlignment;
-			((TextWatermark)_watermark).AntialiasedText = _config.Antialiasing;
+			_watermark.Text = _config.WatermarkText;
+			_watermark.Font = _config.Font;
+			_watermark.TextColor = _config.TextColor;
+			_watermark.Transparency = _config.TextFitsPageTransparency;
+			_watermark.Alignment = _config.TextAlignment;
+			_watermark.AntialiasedText = _config.Antialiasing;
 			_watermark.TextRotation = _config.VerticalTextRotation;
-			((TiledText)_watermark).FillRate = _config.FillRate;
+			_watermark.FillRate = _config.FillRate;
 		}
 
 		private void UpdateView()
@@ -77,18 +77,18 @@ namespace Bytescout.Watermarking.GUI
 			comboRotation.SelectedIndexChanged -= OnVerticalRotationChanged;
 			trackRate.ValueChanged -= OnRateChanged;
 
-			textText.Text = ((TextWatermark)_watermark).Text;
-			fontControl.Font = ((TextWatermark)_watermark).Font;
-			colorControl.ForeColor = ((TextWatermark)_watermark).TextColor;
+			textText.Text = _watermark.Text;
+			fontControl.Font = _watermark.Font;
+			colorControl.ForeColor = _watermark.TextColor;
 			_transparencyLabel = Startup.Localizer2.GetString("Transparency", "Transparency");
-			lblTransparency.Text = string.Format("{0}: {1}%", _transparencyLabel, ((TextWatermark)_watermark).Transparency);
-			trackTransparency.Value = ((TextWatermark)_watermark).Transparency;
+			lblTransparency.Text = string.Format("{0}: {1}%", _transparencyLabel, _watermark.Transparency);
+			trackTransparency.Value = _watermark.Transparency;
 			// Index 0 is "Left" and index 1 is "Right", matching the order the items are added in
 			// the constructor; any rotation other than Left shows as Right.
 			comboRotation.SelectedIndex = _watermark.TextRotation == TextRotation.Left ? 0 : 1;
 			_fillRateLabel = Startup.Localizer2.GetString("FillRt", "Fill Rate");
-			lblFillRate.Text = string.Format("{0}: {1}%", _fillRateLabel, ((TiledText)_watermark).FillRate);
-			trackRate.Value = ((TiledText)_watermark).FillRate;
+			lblFillRate.Text = string.Format("{0}: {1}%", _fillRateLabel, _watermark.FillRate);
+			trackRate.Value = _watermark.FillRate;
 
 			textText.TextChanged += OnTextChanged;
 			fontControl.FontChanged += OnFontChanged;
@@ -100,35 +100,35 @@ namespace Bytescout.Watermarking.GUI
 
 		private void OnTextChanged(object sender, EventArgs e)
 		{
-			((TextWatermark)_watermark).Text = textText.Text;
-			_config.WatermarkText = ((TextWatermark)_watermark).Text;
+			_watermark.Text = textText.Text;
+			_config.WatermarkText = _watermark.Text;
 		}
 
 		private void OnFontChanged(object sender, EventArgs e)
 		{
-			((TextWatermark)_watermark).Font = fontControl.Font;
-			_config.Font = ((TextWatermark)_watermark).Font;
+			_watermark.Font = fontControl.Font;
+			_config.Font = _watermark.Font;
 		}
 
 		private void OnForeColorChanged(object sender, EventArgs e)
 		{
-			((TextWatermark)_watermark).TextColor = colorControl.ForeColor;
-			_config.TextColor = ((TextWatermark)_watermark).TextColor;
+			_watermark.TextColor = colorControl.ForeColor;
+			_config.TextColor = _watermark.TextColor;
 		}
 
 		private void OnTransparencyChanged(object sender, EventArgs e)
 		{
-			int oldValue = ((TextWatermark)_watermark).Transparency;
+			int oldValue = _watermark.Transparency;
 			int newValue = trackTransparency.Value;
 
 			// The track bar can raise ValueChanged with the value the watermark already holds, so
 			// the label and config are only touched on a real change.
 			if (oldValue != newValue)
 			{
-				((TextWatermark)_watermark).Transparency = trackTransparency.Value;
-				lblTransparency.Text = string.Format("{0}: {1}%", _transparencyLabel, ((TextWatermark)_watermark).Transparency);
+				_watermark.Transparency = trackTransparency.Value;
+				lblTransparency.Text = string.Format("{0}: {1}%", _transparencyLabel, _watermark.Transparency);
 				// The value is saved to TextFitsPageTransparency, which UpdateSettings loads.
-				_config.TextFitsPageTransparency = ((TextWatermark)_watermark).Transparency;
+				_config.TextFitsPageTransparency = _watermark.Transparency;
 			}
 		}
 
@@ -140,14 +140,14 @@ namespace Bytescout.Watermarking.GUI
 
 		private void OnRateChanged(object sender, EventArgs e)
 		{
-			int oldValue = ((TiledText)_watermark).FillRate;
+			int oldValue = _watermark.FillRate;
 			int newValue = trackRate.Value;
 
 			if (oldValue != newValue)
 			{
-				((TiledText)_watermark).FillRate = trackRate.Value;
-				lblFillRate.Text = string.Format("{0}: {1}%", _fillRateLabel, ((TiledText)_watermark).FillRate);
-				_config.FillRate = ((TiledText)_watermark).FillRate;
+				_watermark.FillRate = trackRate.Value;
+				lblFillRate.Text = string.Format("{0}: {1}%", _fillRateLabel, _watermark.FillRate);
+				_config.FillRate = _watermark.FillRate;
 			}
 		}
 
