@@ -481,10 +481,10 @@ namespace Bytescout.Watermarking
             Graphics graphics = Graphics.FromImage(canvasImage);
             try
             {
-                int num = (int)byte.MaxValue;
+                int alpha = (int)byte.MaxValue;
                 StringFormat format = new StringFormat();
                 if (this.Transparency > 0)
-                    num = (int)byte.MaxValue - (int)byte.MaxValue * this.Transparency / 100;
+                    alpha = (int)byte.MaxValue - (int)byte.MaxValue * this.Transparency / 100;
                 string text = Macros.PreprocessText(this.Text, inputImageFile);
                 float fontSizeInPixels;
                 RectangleF boundingRect;
@@ -512,7 +512,7 @@ namespace Bytescout.Watermarking
                 Font font = new Font(this.Font.Name, fontSizeInPixels, this.Font.Style, GraphicsUnit.Pixel);
                 try
                 {
-                    Brush brush = new SolidBrush(Color.FromArgb(num, this.TextColor));
+                    Brush brush = new SolidBrush(Color.FromArgb(alpha, this.TextColor));
                     try
                     {
                         if (this.Angle != 0)

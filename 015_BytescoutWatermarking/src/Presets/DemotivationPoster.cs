@@ -136,17 +136,17 @@ textPosition2, out Rectangle imageRect);
          graphics.DrawImage(inputImage, imageRect, 0, 0, inputImage.Width, inputImage.Height, GraphicsUnit.Pixel);
          StringFormat format = StringFormat.GenericTypographic;
          format.Alignment = StringAlignment.Center;
-         string text1;
+         string text;
          if (!string.IsNullOrEmpty(this.Text1)) {
-            text1 = Macros.PreprocessText(this.Text1, inputImageFile);
+            text = Macros.PreprocessText(this.Text1, inputImageFile);
             using Font font = new Font(this.Font1.Name, fontSize1, this.Font1.Style, GraphicsUnit.Pixel);
-            graphics.DrawString(text1, font, new SolidBrush(this.TextColor1), textPosition1.X, textPosition1.Y,
+            graphics.DrawString(text, font, new SolidBrush(this.TextColor1), textPosition1.X, textPosition1.Y,
 format);
          }
          if (!string.IsNullOrEmpty(this.Text2)) {
-            text1 = Macros.PreprocessText(this.Text2, inputImageFile);
+            text = Macros.PreprocessText(this.Text2, inputImageFile);
             using Font font = new Font(this.Font2.Name, fontSize2, this.Font2.Style, GraphicsUnit.Pixel);
-            graphics.DrawString(text1, font, new SolidBrush(this.TextColor2), textPosition2.X, textPosition2.Y,
+            graphics.DrawString(text, font, new SolidBrush(this.TextColor2), textPosition2.X, textPosition2.Y,
 format);
          }
          inputImage.Dispose();
