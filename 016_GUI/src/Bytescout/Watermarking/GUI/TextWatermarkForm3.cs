@@ -431,9 +431,9 @@ namespace Bytescout.Watermarking.GUI
 		{
 			// The event is copied to a local first so that a handler removed between the null
 			// check and the call cannot cause a null invocation.
-			var hcev = Startup.PreviewHandler;
-			if (hcev != null)
-				hcev(this, EventArgs.Empty);
+			var handler = Startup.PreviewHandler;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
 		}
 
 		private void txtText_DoubleClick( object sender, EventArgs e )
