@@ -236,7 +236,7 @@ namespace PDFCore.Converter
                             // beginning of the group of objects written string by string
                             // in one cell (e.g. text lines are sentencies
                             // in one paragraph inside one cell of a table)
-                            if (leadingspacewidth >= 0)    // Issue 5947
+                            if (leadingspacewidth >= 0)
                             {
                                 double spacewidth = old.getSpaceWidthScaled() * SpaceScalingFactor;
                                 PDFMatrix startptr = old.End.newCopy();
@@ -288,7 +288,7 @@ namespace PDFCore.Converter
                                 }
                             }
 
-                            //Workaround is #62955
+                            //Workaround
                             if (AddFontStyleHTMLTagsToText)
                             {
                                 string tageng = "";
@@ -450,7 +450,7 @@ namespace PDFCore.Converter
                 groupedpageobjects.Add(group);
             }
 
-            // Issue 5821 to free some memory                        
+            // to free some memory
             normalizedpageobjects.Clear();
             // The normalized objects are released here to free memory, which is why grouping
             // cannot be run again from this state.
@@ -638,7 +638,6 @@ namespace PDFCore.Converter
                         s = getPDFGroupStringRawPostprocess(s);
                     if (!string.IsNullOrEmpty(s))
                     {
-                        //Issue  #3974
                         if (sb.Length > 0)
                         {
                             if (UnwrapText)
@@ -837,7 +836,7 @@ namespace PDFCore.Converter
                     }
                 }
             }
-            //Workaround for #61561
+            //Workaround
             if (!WasProcessed && current.IsControlSourceType)
             {
                 RectangleF TheSnapshotCharacter = RectangleF.FromLTRB((float)(current.Start.X), (float)(current.Start.Y), (float)(current.End.X), (float)(current.End.Y));

@@ -163,7 +163,6 @@ namespace PDFCore.Rendering
             // spaces inside string operands are part of the text.
             if (!PDFUtils.EndsWith(s, "Tj") && !PDFUtils.EndsWith(s, "TJ") && s[s.Length - 1] != '\'' && s[s.Length - 1] != '\"')
             {
-                //issue 7129
                 s = PDFUtils.ShrinkContinuousSpaces(s);
             }
 
@@ -238,7 +237,6 @@ namespace PDFCore.Rendering
                     string[] iar = s.Split(new[] { ' ' });
                     int shaderindex = 0;
                     PDFShading pdfshading;
-                    //issue 6881
                     var shadingObject = (string)shadings[iar[iar.Length - 2]];                    
                     if (PDFUtils.isPDFObject(shadingObject, out shaderindex))
                     {
@@ -805,16 +803,16 @@ namespace PDFCore.Rendering
                 {
                     //with fontdecode disabled we should convert it only during drawing
                     // when fontdecode is disabled and there is more than 1 symbol bytes there need to be passed back as is (not decoded)
-                    if (d.Bytes.Length / 2 > 1 && fontdecode)//issue 7129 fix
+                    if (d.Bytes.Length / 2 > 1 && fontdecode)
                     {
                         b = b * (textstate.Th / 100);
 
-                        if (!fontdecode)//issue 7129
+                        if (!fontdecode)
                         {
                             stringwidths.Add(b * 1);
                         }
 
-                        // fix issue #7438 (the problem was in incorrectly calculated width of wide (compared with 1 byte) characters during word spans
+                        // the width of a wide (compared with 1 byte) character is split evenly over the characters it holds, so word spans get the right widths
                         b = b / (d.Bytes.Length / 2);
 
                         for (var i = 0; i < d.Bytes.Length / 2; i++)
@@ -822,7 +820,7 @@ namespace PDFCore.Rendering
                             byte[] tmparray = { d.Bytes[i * 2], d.Bytes[i * 2 + 1] };
 
                             s += Encoding.BigEndianUnicode.GetString(tmparray);
-                            if (fontdecode)//issue 7129
+                            if (fontdecode)
                             {
                                 stringwidths.Add(b * 1);
                             }
@@ -1039,7 +1037,6 @@ namespace PDFCore.Rendering
                 s = "0 " + (textstate.Tl * -1).ToString(CultureInfo.InvariantCulture) + " Td";
                 sar = s.Split(new char[] { ' ' });
             }
-            //issue 7129 fix
             if (PDFUtils.EndsWith(s, "\""))
             {
                 //"aw ac string
@@ -1054,7 +1051,6 @@ namespace PDFCore.Rendering
 
                 return ExecuteCommand(s, fontdecode);
             }
-            //issue 7129 fix
             if (PDFUtils.EndsWith(s, "'"))
             {
                 // The ' operator moves to the next line with T* and is then handled as a Tj.
@@ -1243,7 +1239,6 @@ namespace PDFCore.Rendering
                             }
                             else if (c == ' ')
                             {
-                                //issue 7129
                                 b = 32;
                                 testspace = false;
                             }
@@ -1251,7 +1246,7 @@ namespace PDFCore.Rendering
                         else
                             if (isliteral)
                             {
-                                //IS IT ESCAPED CHARACTER issue #3981
+                                //IS IT ESCAPED CHARACTER
                                 //http://www.pdfreference.com/files/adobe_supplement_iso32000_1-7.pdf
                                 /*Within a string, if the backslash character appears read sequence, when interpreting the character, the backslash and following three characters as an octal code to represent the character.
                                 For example, the string (This is an \245) would be interpreted as “This is an ¥” where the code 245 is interpreted in the WinAnsiEncoding. The following three characters of the string might not be organized in three-character group that represents an octal number.
@@ -1336,7 +1331,6 @@ namespace PDFCore.Rendering
                                     else if (ba.Count > 1)
                                     {
                                         DecodeByteSequence(ref ba, ref stringwidths, ref TestStr, ref returnbytes, ref b, ref horizontalscaling, ref verticalscaling);
-                                        //issue 7129
                                         //could be some dirty symbol skipped
                                     }
 
@@ -1724,7 +1718,7 @@ namespace PDFCore.Rendering
                             }
                         }
 
-                        //escape backslashes - issue #3981
+                        //escape backslashes
                         bracketstring = bracketstring.Substring(1, bracketstring.Length - 2);
                         // Unescaping comes first and re-escaping second, so that both escaped and
                         // bare parentheses inside the string end up as \050 and \051.
@@ -1740,7 +1734,7 @@ namespace PDFCore.Rendering
                 }
                 res += "]TJ";
 
-            } //issue 7129 fix
+            }
 
             else if (PDFUtils.EndsWith(s, "Tj"))
             {
@@ -1762,7 +1756,7 @@ namespace PDFCore.Rendering
                     s = s.Replace(" ", "").Replace("\r", "").Replace("\n", "");
                     res = s + "Tj";
                 }
-                res = res + "";//issue 7129
+                res = res + "";
             }
             return res;
         }
