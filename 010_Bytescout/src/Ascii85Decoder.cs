@@ -17,7 +17,7 @@ internal class ASCII85Codec
     /// This value is added to each base-85 digit (0..84), so the output characters run from '!' to
     /// 'u'.
     /// </summary>
-    private const int maxAsciiInLine = 33;
+    private const int asciiOffset = 33;
     private int countAsciiInLine = 65;
 
     private byte[] originalBuffer;
@@ -109,7 +109,7 @@ internal class ASCII85Codec
     {
         for (int i = frameBuffer.Length - 1; i >= 0; --i)
         {
-            frameBuffer[i] = (byte)(frameValue % 85 + maxAsciiInLine);
+            frameBuffer[i] = (byte)(frameValue % 85 + asciiOffset);
             frameValue /= 85;
         }
         for (int i = 0; i < bufferPosition; i++)
@@ -173,7 +173,7 @@ internal class ASCII85Codec
                         if (currentCharacter < 33 || currentCharacter > 117)
                             throw new Exception("Invalid character for ASCII85decode");
 
-                        tuple[tuplePosition] = currentCharacter - 33;
+                        tuple[tuplePosition] = currentCharacter - asciiOffset;
                         tuplePosition++;
 
                         if (tuplePosition == 5)
