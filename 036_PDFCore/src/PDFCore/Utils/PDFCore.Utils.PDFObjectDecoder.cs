@@ -26,78 +26,70 @@ namespace PDFCore.Utils
 
 		public static byte[] ByteDecoder(PDFObject o, PDFDocument doc)
 		{
-			bool flag = o.Data == null;
 			byte[] result;
-			if (flag)
+			if (o.Data == null)
 			{
 				result = null;
 			}
 			else
 			{
-				byte[] array = o.Data;
-				bool flag2 = o.Dictionary == null;
-				if (flag2)
+				byte[] deco = o.Data;
+				if (o.Dictionary == null)
 				{
-					result = array;
+					result = deco;
 				}
 				else
 				{
-					string text = doc.findFilter(o.Dictionary);
-					bool flag3 = text == null;
-					if (flag3)
+					string filter = doc.findFilter(o.Dictionary);
+					if (filter == null)
 					{
-						result = array;
+						result = deco;
 					}
 					else
 					{
-						bool flag4 = PDFUtils.StartsWith(text, '[');
-						if (flag4)
+						if (PDFUtils.StartsWith(filter, '['))
 						{
-							text = text.Substring(1, text.Length - 2).Replace(" ", "");
+							filter = filter.Substring(1, filter.Length - 2).Replace(" ", "");
 						}
-						bool flag5 = PDFUtils.StartsWith(text, '/');
-						if (flag5)
+						if (PDFUtils.StartsWith(filter, '/'))
 						{
-							text = text.Substring(1);
+							filter = filter.Substring(1);
 						}
-						string[] array2 = text.Split('/');
-						PDFDictionary[] array3 = null;
-						string text2 = o.Dictionary["/DecodeParms"];
-						bool flag6 = text2 != null;
-						if (flag6)
+						string[] codecs = filter.Split('/');
+						PDFDictionary[] decodeParms = null;
+						string decparms = o.Dictionary["/DecodeParms"];
+						if (decparms != null)
 						{
-							text2 = text2.Trim(new char[]
+							decparms = decparms.Trim(new char[]
 							{
 								'[',
 								']'
 							});
-							string[] array4 = text2.Split(' ');
-							bool flag7 = array4.Length == 3 && array4[2].ToUpper() == "R";
-							if (flag7)
+							string[] parts = decparms.Split(' ');
+							if (parts.Length == 3 && parts[2].ToUpper() == "R")
 							{
-								int id = PDFUtils.IntParseFast(array4[0]);
+								int id = PDFUtils.IntParseFast(parts[0]);
 								PDFDictionary item = doc.getDictionaryFromID(id);
 								List<PDFDictionary> list = new List<PDFDictionary>();
 								list.Add(item);
-								array3 = list.ToArray();
+								decodeParms = list.ToArray();
 							}
 							else
 							{
-								array3 = o.Dictionary.DecodeParms;
+								decodeParms = o.Dictionary.DecodeParms;
 							}
 						}
-						PDFDictionary parms = (array3 != null) ? array3[0] : new PDFDictionary("<<>>");
-						for (int i = 0; i < array2.Length; i++)
+						PDFDictionary parms = (decodeParms != null) ? decodeParms[0] : new PDFDictionary("<<>>");
+						for (int i = 0; i < codecs.Length; i++)
 						{
-							bool flag8 = array3 != null;
-							if (flag8)
+							if (decodeParms != null)
 							{
-								parms = (i < array3.Length) ? array3[i] : new PDFDictionary("<<>>");
+								parms = (i < decodeParms.Length) ? decodeParms[i] : new PDFDictionary("<<>>");
 							}
-							string text3 = array2[i];
-							if (text3 != null)
+							string codec = codecs[i];
+							if (codec != null)
 							{
-								switch (text3)
+								switch (codec)
 								{
 								case "LZWDecode":
 								case "LZW":
@@ -108,29 +100,28 @@ namespace PDFCore.Utils
 											doc.PDFA = false;
 											doc.PDFA_Errors_Add(PDFAErrorMsg.LZWDecodeShallNotBePermitted);
 										}
-										array = PDFObjectDecoder.LZWDecode(array, parms);
+										deco = PDFObjectDecoder.LZWDecode(deco, parms);
 										break;
 									}
 								case "RunLengthDecode":
 								case "RL":
-									array = PDFObjectDecoder.RunLengthDecode(array);
+									deco = PDFObjectDecoder.RunLengthDecode(deco);
 									break;
 								case "FlateDecode":
 								case "Fl":
-									array = PDFObjectDecoder.FlateDecode(array);
+									deco = PDFObjectDecoder.FlateDecode(deco);
 									break;
 								case "JBIG2Decode":
 								case "JBIG2":
-									array = PDFObjectDecoder.JBIG2Decode(array, parms, doc, o.Dictionary);
+									deco = PDFObjectDecoder.JBIG2Decode(deco, parms, doc, o.Dictionary);
 									break;
 								case "JPXDecode":
 								case "JPX":
 									try
 									{
-										bool flag9 = ExternalDLLs.isOpenJpegAvailable();
-										if (flag9)
+										if (ExternalDLLs.isOpenJpegAvailable())
 										{
-											array = PDFObjectDecoder.JPEG2000Decoder(array, doc, o);
+											deco = PDFObjectDecoder.JPEG2000Decoder(deco, doc, o);
 										}
 										else
 										{
@@ -139,89 +130,79 @@ namespace PDFCore.Utils
 									}
 									catch
 									{
-										array = null;
+										deco = null;
 									}
 									break;
 								case "DCTDecode":
 								case "DCT":
-									bool flag10 = o.Dictionary.ColorSpace == "/DeviceCMYK";
-									if (flag10)
+									if (o.Dictionary.ColorSpace == "/DeviceCMYK")
 									{
-										array = PDFObjectDecoder.YCCKDecode(array, o.Dictionary);
+										deco = PDFObjectDecoder.YCCKDecode(deco, o.Dictionary);
 									}
 									break;
 								case "CCITTFaxDecode":
 								case "CCF":
-									array = PDFObjectDecoder.CCITTFaxDecode(array, o, parms, doc);
+									deco = PDFObjectDecoder.CCITTFaxDecode(deco, o, parms, doc);
 									break;
 								case "ASCII85Decode":
 								case "A85":
-									array = ASCII85Codec.Decode(array);
+									deco = ASCII85Codec.Decode(deco);
 									break;
 								case "ASCIIHexDecode":
 								case "AHx":
-									array = ASCIIHexCodec.Decode(array);
+									deco = ASCIIHexCodec.Decode(deco);
 									break;
 								case "Crypt":
 									throw new DecoderException("Encryption decode not implemented");
 								}
 							}
-							bool flag11 = array3 != null && parms.Predictor >= 10;
-							if (flag11)
+							if (decodeParms != null && parms.Predictor >= 10)
 							{
-								int num = parms.BitsPerComponent;
-								bool flag12 = num == -1;
-								if (flag12)
+								int bpc = parms.BitsPerComponent;
+								if (bpc == -1)
 								{
-									num = o.Dictionary.BitsPerComponent;
+									bpc = o.Dictionary.BitsPerComponent;
 								}
-								int num2 = parms.Colors;
-								bool flag13 = num2 < 1;
-								if (flag13)
+								int colors = parms.Colors;
+								if (colors < 1)
 								{
-									num2 = o.Dictionary.Colors;
+									colors = o.Dictionary.Colors;
 								}
-								bool flag14 = num2 < 1 && !o.Dictionary.IsType("/XRef");
-								if (flag14)
+								if (colors < 1 && !o.Dictionary.IsType("/XRef"))
 								{
-									bool flag15 = o.Dictionary.ColorSpace.IndexOf("/Indexed") > -1 || o.Dictionary.ColorSpace.IndexOf("/Separation") > -1 || o.Dictionary.ColorSpace.IndexOf("/G") > -1;
-									if (flag15)
+									if (o.Dictionary.ColorSpace.IndexOf("/Indexed") > -1 || o.Dictionary.ColorSpace.IndexOf("/Separation") > -1 || o.Dictionary.ColorSpace.IndexOf("/G") > -1)
 									{
-										num2 = 1;
+										colors = 1;
 									}
 									else
 									{
-										bool flag16 = o.Dictionary.ColorSpace.IndexOf("DeviceRGB") > -1;
-										if (flag16)
+										if (o.Dictionary.ColorSpace.IndexOf("DeviceRGB") > -1)
 										{
-											num2 = 3;
+											colors = 3;
 										}
 										else
 										{
-											bool flag17 = o.Dictionary.ColorSpace.IndexOf("DeviceGray") > -1;
-											if (flag17)
+											if (o.Dictionary.ColorSpace.IndexOf("DeviceGray") > -1)
 											{
-												num2 = 1;
+												colors = 1;
 											}
 											else
 											{
-												bool flag18 = o.Dictionary.ColorSpace.IndexOf("DeviceCMYK") > -1;
-												if (flag18)
+												if (o.Dictionary.ColorSpace.IndexOf("DeviceCMYK") > -1)
 												{
-													num2 = 4;
+													colors = 4;
 												}
 											}
 										}
 									}
 								}
-								bool flag19 = !o.Dictionary.IsType("/XRef");
-								if (flag19)
+								if (!o.Dictionary.IsType("/XRef"))
 								{
-									array = PDFObjectDecoder.DePredict(array, doc.findWidth(o.Dictionary), num2, num);
+									deco = PDFObjectDecoder.DePredict(deco, doc.findWidth(o.Dictionary), colors, bpc);
 								}
 							}
 						}
-						result = array;
+						result = deco;
 					}
 				}
 			}
@@ -230,67 +211,61 @@ namespace PDFCore.Utils
 
 		private static byte[] scanICC(byte[] data)
 		{
-			int num = -1;
-			int num2 = data.Length - 2;
-			int num3 = 0;
-			while (num3 < num2)
+			int seqNo = -1;
+			int max = data.Length - 2;
+			int pos = 0;
+			while (pos < max)
 			{
-				bool flag = data[num3] != 255;
-				if (flag)
+				if (data[pos] != 255)
 				{
 					break;
 				}
-				byte b = data[num3 + 1];
-				num3 += 2;
-				bool flag2 = b == 218;
-				if (flag2)
+				byte marker = data[pos + 1];
+				pos += 2;
+				if (marker == 218)
 				{
-					num3 = num3 + ((int)(data[num3] & 255) << 8) + (int)(data[num3 + 1] & 255);
+					pos = pos + ((int)(data[pos] & 255) << 8) + (int)(data[pos + 1] & 255);
 					while (true)
 					{
-						while (num3 < num2)
+						while (pos < max)
 						{
-							byte b2 = data[num3];
-							bool flag3 = (b2 & 255) == 255 && data[num3 + 1] != 0;
-							if (flag3)
+							byte current = data[pos];
+							if ((current & 255) == 255 && data[pos + 1] != 0)
 							{
 								break;
 							}
-							num3++;
+							pos++;
 						}
-						byte b3 = data[num3 + 1];
-						bool flag4 = b3 < 208 || b3 > 215;
-						if (flag4)
+						byte nextMarker = data[pos + 1];
+						if (nextMarker < 208 || nextMarker > 215)
 						{
 							break;
 						}
-						num3 += 2;
+						pos += 2;
 					}
 				}
 				else
 				{
-					bool flag5 = b == 226;
-					if (flag5)
+					if (marker == 226)
 					{
 						byte[] bytes = new byte[]
 						{
-							data[num3 + 2],
-							data[num3 + 3],
-							data[num3 + 4],
-							data[num3 + 5],
-							data[num3 + 6],
-							data[num3 + 7],
-							data[num3 + 8],
-							data[num3 + 9],
-							data[num3 + 10],
-							data[num3 + 11],
-							data[num3 + 12]
+							data[pos + 2],
+							data[pos + 3],
+							data[pos + 4],
+							data[pos + 5],
+							data[pos + 6],
+							data[pos + 7],
+							data[pos + 8],
+							data[pos + 9],
+							data[pos + 10],
+							data[pos + 11],
+							data[pos + 12]
 						};
-						string @string = Encoding.ASCII.GetString(bytes);
-						bool flag6 = @string == "ICC_PROFILE";
-						if (flag6)
+						string signature = Encoding.ASCII.GetString(bytes);
+						if (signature == "ICC_PROFILE")
 						{
-							num = (int)data[num3 + 13];
+							seqNo = (int)data[pos + 13];
 							break;
 						}
 					}
@@ -301,50 +276,46 @@ namespace PDFCore.Utils
 
 		private static PDFObjectDecoder.DCTInternal scanDCT(byte[] data)
 		{
-			bool flag = false;
-			int num = -1;
-			int num2 = data.Length - 2;
-			int num3 = 0;
-			while (num3 < num2)
+			bool adobe = false;
+			int transformMode = -1;
+			int len = data.Length - 2;
+			int pos = 0;
+			while (pos < len)
 			{
-				bool flag2 = data[num3] == 255 && data[num3 + 1] == 219;
-				if (flag2)
+				if (data[pos] == 255 && data[pos + 1] == 219)
 				{
 					break;
 				}
-				bool flag3 = data[num3] == 255 && data[num3 + 1] == 238;
-				if (flag3)
+				if (data[pos] == 255 && data[pos + 1] == 238)
 				{
-					num3 += 2;
+					pos += 2;
 					byte[] bytes = new byte[]
 					{
-						data[num3 + 2],
-						data[num3 + 3],
-						data[num3 + 4],
-						data[num3 + 5],
-						data[num3 + 6]
+						data[pos + 2],
+						data[pos + 3],
+						data[pos + 4],
+						data[pos + 5],
+						data[pos + 6]
 					};
-					string @string = Encoding.ASCII.GetString(bytes);
-					bool flag4 = @string != "Adobe";
-					if (flag4)
+					string signature = Encoding.ASCII.GetString(bytes);
+					if (signature != "Adobe")
 					{
 						continue;
 					}
-					num = (int)data[num3 + 13];
-					flag = true;
+					transformMode = (int)data[pos + 13];
+					adobe = true;
 					break;
 				}
-				num3++;
+				pos++;
 			}
-			bool flag5 = flag;
 			PDFObjectDecoder.DCTInternal result;
-			if (flag5)
+			if (adobe)
 			{
 				result = PDFObjectDecoder.DCTInternal.YCCK;
 			}
 			else
 			{
-				switch (num)
+				switch (transformMode)
 				{
 				case 0:
 					result = PDFObjectDecoder.DCTInternal.CMYK;
@@ -388,17 +359,15 @@ namespace PDFCore.Utils
 
 		private static byte[] JPEG2000Decoder(byte[] buff, PDFDocument doc, PDFObject o)
 		{
-			string text = doc.findColorSpace(ref o);
-			bool flag = text.IndexOf("/Indexed") > -1;
+			string colorSpace = doc.findColorSpace(ref o);
 			byte[] result;
-			if (flag)
+			if (colorSpace.IndexOf("/Indexed") > -1)
 			{
 				result = JPEG2000Wrapper.Decode(buff, false, true);
 			}
 			else
 			{
-				bool flag2 = text == "/DeviceCMYK";
-				if (flag2)
+				if (colorSpace == "/DeviceCMYK")
 				{
 					result = JPEG2000Wrapper.Decode(buff, true, false);
 				}
@@ -412,150 +381,136 @@ namespace PDFCore.Utils
 
 		private static byte[] YCCKDecode(byte[] ba, PDFDictionary dict)
 		{
-			byte[] result = null;
-			bool flag = false;
-			bool flag2 = dict.ContainsKey("/Decode");
-			if (flag2)
+			byte[] decoded = null;
+			bool inverted = false;
+			if (dict.ContainsKey("/Decode"))
 			{
-				string text = dict["/Decode"];
-				string[] array = (text = text.Substring(1, text.Length - 2).Trim()).Split(new char[]
+				string decode = dict["/Decode"];
+				string[] parts = (decode = decode.Substring(1, decode.Length - 2).Trim()).Split(new char[]
 				{
 					' '
 				}, StringSplitOptions.RemoveEmptyEntries);
-				bool flag3 = PDFUtils.FloatParse(array[0]) == 1f && PDFUtils.FloatParse(array[1]) == 0f;
-				if (flag3)
+				if (PDFUtils.FloatParse(parts[0]) == 1f && PDFUtils.FloatParse(parts[1]) == 0f)
 				{
 					dict.Remove("/Decode");
-					flag = true;
+					inverted = true;
 				}
 			}
-			result = YCCKCodec.Decode(ba, flag);
-			bool flag4 = result == null || result.Length == 0;
-			byte[] result2;
-			if (flag4)
+			decoded = YCCKCodec.Decode(ba, inverted);
+			byte[] result;
+			if (decoded == null || decoded.Length == 0)
 			{
-				result2 = null;
+				result = null;
 			}
 			else
 			{
-				MemoryStream memoryStream = new MemoryStream(result);
+				MemoryStream memoryStream = new MemoryStream(decoded);
 				Bitmap bitmap = (Bitmap)Image.FromStream(memoryStream);
 				bitmap.Tag = memoryStream;
-				bool flag5 = bitmap == null;
-				if (flag5)
+				if (bitmap == null)
 				{
-					result2 = null;
+					result = null;
 				}
 				else
 				{
-					Bitmap bitmap2 = PDFObjectDecoder.IsCMYK(bitmap) ? PDFObjectDecoder.ConvertCMYK(bitmap) : bitmap;
+					Bitmap rgbBitmap = PDFObjectDecoder.IsCMYK(bitmap) ? PDFObjectDecoder.ConvertCMYK(bitmap) : bitmap;
 					memoryStream = new MemoryStream();
-					bitmap2.Save(memoryStream, ImageFormat.Bmp);
+					rgbBitmap.Save(memoryStream, ImageFormat.Bmp);
 					memoryStream.Flush();
-					PDFUtils.DisposeBitmap(ref bitmap2);
-					result2 = memoryStream.ToArray();
+					PDFUtils.DisposeBitmap(ref rgbBitmap);
+					result = memoryStream.ToArray();
 				}
 			}
-			return result2;
+			return result;
 		}
 
 		private static byte[] JBIG2Decode(byte[] ba, PDFDictionary parms, PDFDocument doc, PDFDictionary dict)
 		{
-			byte[] array = null;
-			bool flag = parms["/JBIG2Globals"] != null;
-			if (flag)
+			byte[] globals = null;
+			if (parms["/JBIG2Globals"] != null)
 			{
 				int objNum = PDFUtils.getObjectID(parms["/JBIG2Globals"]);
 				PDFObject objectFromID = doc.getObjectFromID(objNum);
-				array = PDFObjectDecoder.ByteDecoder(objectFromID, doc);
-				bool flag2 = array != null && array.Length == 0;
-				if (flag2)
+				globals = PDFObjectDecoder.ByteDecoder(objectFromID, doc);
+				if (globals != null && globals.Length == 0)
 				{
-					array = null;
+					globals = null;
 				}
 			}
-			return JBig2Codec.Decode(ba, array);
+			return JBig2Codec.Decode(ba, globals);
 		}
 
 		private static byte[] CCITTFaxDecode(byte[] b, PDFObject o, PDFDictionary parms, PDFDocument doc)
 		{
 			int columns = doc.findWidth(o.Dictionary);
-			bool flag = parms.ContainsKey("/Columns");
-			if (flag)
+			if (parms.ContainsKey("/Columns"))
 			{
 				PDFUtils.TryIntParseFast(parms["/Columns"], ref columns);
 			}
-			int num = doc.findHeight(o.Dictionary);
-			bool flag2 = false;
+			int height = doc.findHeight(o.Dictionary);
+			bool blackIs1 = false;
 			bool encodedByteAlign = false;
 			int k = 0;
-			int num2 = 0;
-			string text;
-			bool flag3 = PDFUtils.isPDFObject(parms["/K"], out num2);
-			if (flag3)
+			int kId = 0;
+			string kText;
+			if (PDFUtils.isPDFObject(parms["/K"], out kId))
 			{
-				text = doc.getObjectAsString(num2).Trim(new char[]
+				kText = doc.getObjectAsString(kId).Trim(new char[]
 				{
 					'\n'
 				});
 			}
 			else
 			{
-				text = parms["/K"];
+				kText = parms["/K"];
 			}
-			PDFUtils.TryIntParseFast(text, ref k);
-			string text2 = parms["/BlackIs1"];
-			bool flag4 = text2 != null;
-			if (flag4)
+			PDFUtils.TryIntParseFast(kText, ref k);
+			string value = parms["/BlackIs1"];
+			if (value != null)
 			{
-				flag2 = bool.Parse(text2);
+				blackIs1 = bool.Parse(value);
 			}
-			text2 = parms["/EncodedByteAlign"];
-			bool flag5 = text2 != null;
-			if (flag5)
+			value = parms["/EncodedByteAlign"];
+			if (value != null)
 			{
-				encodedByteAlign = bool.Parse(text2);
+				encodedByteAlign = bool.Parse(value);
 			}
-			int num3 = 0;
+			int damagedRows = 0;
 			bool useEndOfLine = false;
-			text2 = parms["/DamagedRowsBeforeError"];
-			bool flag6 = text2 != null;
-			if (flag6)
+			value = parms["/DamagedRowsBeforeError"];
+			if (value != null)
 			{
-				PDFUtils.TryIntParseFast(text2, ref num3);
+				PDFUtils.TryIntParseFast(value, ref damagedRows);
 			}
-			text2 = parms["/EndOfLine"];
-			bool flag7 = text2 != null;
-			if (flag7)
+			value = parms["/EndOfLine"];
+			if (value != null)
 			{
-				useEndOfLine = bool.Parse(text2);
+				useEndOfLine = bool.Parse(value);
 			}
-			byte[] array;
+			byte[] decoded;
 			try
 			{
-				bool flag8 = useEndOfLine && num3 > 0;
-				if (flag8)
+				if (useEndOfLine && damagedRows > 0)
 				{
-					array = CCITTCodec.Decode(b, k, columns, num, encodedByteAlign, num3);
+					decoded = CCITTCodec.Decode(b, k, columns, height, encodedByteAlign, damagedRows);
 				}
 				else
 				{
-					array = CCITTCodec.Decode(b, k, columns, num, encodedByteAlign);
+					decoded = CCITTCodec.Decode(b, k, columns, height, encodedByteAlign);
 				}
 			}
 			catch
 			{
-				array = CCITTCodec.Decode(b, k, columns, num, !encodedByteAlign);
+				decoded = CCITTCodec.Decode(b, k, columns, height, !encodedByteAlign);
 			}
-			bool flag9 = !flag2;
-			if (flag9)
+			if (!blackIs1)
 			{
-				for (int m = array.Length, n = 0; n < m; n++)
+				for (int m = decoded.Length, n = 0; n < m; n++)
 				{
-					array[n] ^= byte.MaxValue;
+					decoded[n] ^= byte.MaxValue;
 				}
 			}
-			return array;
+			return decoded;
 		}
 
 		public static byte[] RunLengthDecode(byte[] b)
@@ -572,13 +527,12 @@ namespace PDFCore.Utils
 
 		public static byte[] FlateDecode(byte[] inp)
 		{
-			byte[] array = PDFObjectDecoder.FlateDecode(inp, true);
-			bool flag = array == null;
-			if (flag)
+			byte[] retVal = PDFObjectDecoder.FlateDecode(inp, true);
+			if (retVal == null)
 			{
-				array = PDFObjectDecoder.FlateDecode(inp, false);
+				retVal = PDFObjectDecoder.FlateDecode(inp, false);
 			}
-			return array;
+			return retVal;
 		}
 
 		private static byte[] FlateDecode(byte[] inp, bool strict)
@@ -586,14 +540,14 @@ namespace PDFCore.Utils
 			MemoryStream inputStream = new MemoryStream(inp);
 			ZInflaterInputStream zInflaterInputStream = new ZInflaterInputStream(inputStream);
 			MemoryStream memoryStream = new MemoryStream();
-			byte[] array = new byte[strict ? 4092 : 1];
+			byte[] buffer = new byte[strict ? 4092 : 1];
 			byte[] result;
 			try
 			{
 				int count;
-				while ((count = zInflaterInputStream.Read(array, 0, array.Length)) > 0)
+				while ((count = zInflaterInputStream.Read(buffer, 0, buffer.Length)) > 0)
 				{
-					memoryStream.Write(array, 0, count);
+					memoryStream.Write(buffer, 0, count);
 				}
 				zInflaterInputStream.Close();
 				memoryStream.Close();
@@ -601,8 +555,7 @@ namespace PDFCore.Utils
 			}
 			catch
 			{
-				bool flag = strict;
-				if (flag)
+				if (strict)
 				{
 					result = null;
 				}
@@ -622,93 +575,89 @@ namespace PDFCore.Utils
 
 		public static PDFXref XrefDecode(PDFObject o, PDFDocument doc)
 		{
-			PDFXref pDFXref = new PDFXref(o.Offset);
-			pDFXref.XReftype = PDFXref.XrefType.Stream;
-			PDFDictionary pDFDictionary = null;
-			bool flag = o.Dictionary.DecodeParms != null;
-			if (flag)
+			PDFXref xref = new PDFXref(o.Offset);
+			xref.XReftype = PDFXref.XrefType.Stream;
+			PDFDictionary parms = null;
+			if (o.Dictionary.DecodeParms != null)
 			{
-				pDFDictionary = o.Dictionary.DecodeParms[0];
+				parms = o.Dictionary.DecodeParms[0];
 			}
-			string text = o.Dictionary["/W"];
-			text = text.Substring(1, text.Length - 2).Trim();
-			while (text.IndexOf("  ") > -1)
+			string wText = o.Dictionary["/W"];
+			wText = wText.Substring(1, wText.Length - 2).Trim();
+			while (wText.IndexOf("  ") > -1)
 			{
-				text = text.Replace("  ", " ");
+				wText = wText.Replace("  ", " ");
 			}
-			byte[] array = PDFObjectDecoder.ByteDecoder(o, doc);
-			int num = array.Length;
-			int[] array2 = null;
-			string[] array9 = text.Split(' ');
-			if (array9.Length < 3)
+			byte[] xrefData = PDFObjectDecoder.ByteDecoder(o, doc);
+			int xrefLen = xrefData.Length;
+			int[] objectIds = null;
+			string[] wParts = wText.Split(' ');
+			if (wParts.Length < 3)
 			{
 				throw new DecoderException("Invalid /W entry in cross-reference stream");
 			}
-			int[] array4 = new int[]
+			int[] widths = new int[]
 			{
-				PDFUtils.IntParseFast(array9[0]),
-				PDFUtils.IntParseFast(array9[1]),
-				PDFUtils.IntParseFast(array9[2])
+				PDFUtils.IntParseFast(wParts[0]),
+				PDFUtils.IntParseFast(wParts[1]),
+				PDFUtils.IntParseFast(wParts[2])
 			};
-			if (array4[0] < 0 || array4[1] < 0 || array4[2] < 0)
+			if (widths[0] < 0 || widths[1] < 0 || widths[2] < 0)
 			{
 				throw new DecoderException("Invalid /W entry in cross-reference stream");
 			}
-			long num6 = (long)array4[0] + (long)array4[1] + (long)array4[2];
-			if (num6 == 0L)
+			long recordLengthLong = (long)widths[0] + (long)widths[1] + (long)widths[2];
+			if (recordLengthLong == 0L)
 			{
 				throw new DecoderException("Invalid /W entry in cross-reference stream");
 			}
-			if (num6 > (long)num)
+			if (recordLengthLong > (long)xrefLen)
 			{
-				return pDFXref;
+				return xref;
 			}
-			int num2 = (int)num6;
-			bool flag4 = pDFDictionary != null && pDFDictionary.Predictor >= 10;
-			if (flag4)
+			int recordLength = (int)recordLengthLong;
+			if (parms != null && parms.Predictor >= 10)
 			{
-				array = PDFObjectDecoder.DePredict(array, num2);
+				xrefData = PDFObjectDecoder.DePredict(xrefData, recordLength);
 			}
-			int num7 = array.Length / num2;
-			bool flag2 = o.Dictionary.Contains("/Index");
-			if (flag2)
+			int maxEntries = xrefData.Length / recordLength;
+			if (o.Dictionary.Contains("/Index"))
 			{
-				int[] array3 = PDFUtils.PDFArrayToIntArray(o.Dictionary["/Index"]);
-				bool flag3 = array3.Length % 2 == 0;
-				if (flag3)
+				int[] indexArray = PDFUtils.PDFArrayToIntArray(o.Dictionary["/Index"]);
+				if (indexArray.Length % 2 == 0)
 				{
-					List<int> list = new List<int>(Math.Min(array3.Length / 2, num7));
-					for (int i = 0; i < array3.Length && list.Count < num7; i += 2)
+					List<int> list = new List<int>(Math.Min(indexArray.Length / 2, maxEntries));
+					for (int i = 0; i < indexArray.Length && list.Count < maxEntries; i += 2)
 					{
-						list.Add(array3[i]);
-						for (int j = 1; j < array3[i + 1] && list.Count < num7; j++)
+						list.Add(indexArray[i]);
+						for (int j = 1; j < indexArray[i + 1] && list.Count < maxEntries; j++)
 						{
-							list.Add(array3[i] + j);
+							list.Add(indexArray[i] + j);
 						}
 					}
-					array2 = list.ToArray();
+					objectIds = list.ToArray();
 				}
 			}
-			int num3 = 0;
-			int num4 = 0;
-			while (num3 <= array.Length - num2)
+			int pos = 0;
+			int entry = 0;
+			while (pos <= xrefData.Length - recordLength)
 			{
-				byte[] array5 = new byte[num2];
-				Array.Copy(array, num3, array5, 0, num2);
-				byte[] array6 = new byte[array4[0]];
-				Array.Copy(array, num3, array6, 0, array6.Length);
-				Array.Reverse(array6);
-				byte[] array7 = new byte[array4[1]];
-				Array.Copy(array, num3 + array6.Length, array7, 0, array7.Length);
-				Array.Reverse(array7);
-				byte[] array8 = new byte[array4[2]];
-				Array.Copy(array, num3 + array6.Length + array7.Length, array8, 0, array8.Length);
-				Array.Reverse(array8);
-				int num5 = (array4[0] == 0) ? 1 : BitConverter.ToInt32(PDFObjectDecoder.pad(array6), 0);
-				int offset = BitConverter.ToInt32(PDFObjectDecoder.pad(array7), 0);
-				int generation = BitConverter.ToInt32(PDFObjectDecoder.pad(array8), 0);
+				byte[] record = new byte[recordLength];
+				Array.Copy(xrefData, pos, record, 0, recordLength);
+				byte[] field1 = new byte[widths[0]];
+				Array.Copy(xrefData, pos, field1, 0, field1.Length);
+				Array.Reverse(field1);
+				byte[] field2 = new byte[widths[1]];
+				Array.Copy(xrefData, pos + field1.Length, field2, 0, field2.Length);
+				Array.Reverse(field2);
+				byte[] field3 = new byte[widths[2]];
+				Array.Copy(xrefData, pos + field1.Length + field2.Length, field3, 0, field3.Length);
+				Array.Reverse(field3);
+				int entryType = (widths[0] == 0) ? 1 : BitConverter.ToInt32(PDFObjectDecoder.pad(field1), 0);
+				int offset = BitConverter.ToInt32(PDFObjectDecoder.pad(field2), 0);
+				int generation = BitConverter.ToInt32(PDFObjectDecoder.pad(field3), 0);
 				char deleted = 'n';
-				switch (num5)
+				switch (entryType)
 				{
 				case 0:
 					deleted = 'f';
@@ -720,37 +669,35 @@ namespace PDFCore.Utils
 					deleted = 'c';
 					break;
 				}
-				bool flag5 = array2 != null && array2.Length > num4;
-				if (flag5)
+				if (objectIds != null && objectIds.Length > entry)
 				{
-					pDFXref.AddEntry(array2[num4], new XrefEntry(offset, generation, deleted));
+					xref.AddEntry(objectIds[entry], new XrefEntry(offset, generation, deleted));
 				}
 				else
 				{
-					pDFXref.AddEntry(num4, new XrefEntry(offset, generation, deleted));
+					xref.AddEntry(entry, new XrefEntry(offset, generation, deleted));
 				}
-				num3 += num2;
-				num4++;
+				pos += recordLength;
+				entry++;
 			}
-			return pDFXref;
+			return xref;
 		}
 
 		private static byte[] pad(byte[] b)
 		{
-			bool flag = b.Length > 3;
 			byte[] result;
-			if (flag)
+			if (b.Length > 3)
 			{
 				result = b;
 			}
 			else
 			{
-				byte[] array = new byte[4];
+				byte[] padded = new byte[4];
 				for (int i = 0; i < b.Length; i++)
 				{
-					array[i] = b[i];
+					padded[i] = b[i];
 				}
-				result = array;
+				result = padded;
 			}
 			return result;
 		}
@@ -762,111 +709,111 @@ namespace PDFCore.Utils
 
 		public static byte[] DePredict(byte[] inp, int width, int colors, int bpc)
 		{
-			MemoryStream inp2 = new MemoryStream(inp);
-			MemoryStream memoryStream = new MemoryStream(inp.Length);
-			int num = (colors * bpc + 7) / 8;
-			int num2 = (colors * width * bpc + 7) / 8;
-			byte[] array = new byte[num2];
-			byte[] array2 = new byte[num2];
+			MemoryStream input = new MemoryStream(inp);
+			MemoryStream output = new MemoryStream(inp.Length);
+			int bytesPerPixel = (colors * bpc + 7) / 8;
+			int bytesPerLine = (colors * width * bpc + 7) / 8;
+			byte[] currentLine = new byte[bytesPerLine];
+			byte[] previousLine = new byte[bytesPerLine];
 			while (true)
 			{
 				int predictor = 0;
 				try
 				{
-					predictor = inp2.ReadByte();
+					predictor = input.ReadByte();
 					if (predictor < 0)
 					{
-						return memoryStream.ToArray();
+						return output.ToArray();
 					}
-					int num4 = 0;
-					while (num4 < num2)
+					int read = 0;
+					while (read < bytesPerLine)
 					{
-						int num5 = inp2.Read(array, num4, num2 - num4);
-						if (num5 <= 0)
+						int count = input.Read(currentLine, read, bytesPerLine - read);
+						if (count <= 0)
 						{
-							num2 = num4;
+							bytesPerLine = read;
 							break;
 						}
-						num4 += num5;
+						read += count;
 					}
 				}
 				catch
 				{
-					return memoryStream.ToArray();
+					return output.ToArray();
 				}
 				switch (predictor)
 				{
 				case 0:
 					break;
 				case 1:
-					for (int i = num; i < num2; i++)
+					for (int i = bytesPerPixel; i < bytesPerLine; i++)
 					{
-						array[i] += array[i - num];
+						currentLine[i] += currentLine[i - bytesPerPixel];
 					}
 					break;
 				case 2:
-					for (int j = 0; j < num2; j++)
+					for (int j = 0; j < bytesPerLine; j++)
 					{
-						array[j] += array2[j];
+						currentLine[j] += previousLine[j];
 					}
 					break;
 				case 3:
 				{
-					for (int k = 0; k < num; k++)
+					for (int k = 0; k < bytesPerPixel; k++)
 					{
-						array[k] += (byte)((int)array2[k] / 2);
+						currentLine[k] += (byte)((int)previousLine[k] / 2);
 					}
-					for (int l = num; l < num2; l++)
+					for (int l = bytesPerPixel; l < bytesPerLine; l++)
 					{
-						array[l] += (byte)(((int)(array[l - num] & byte.MaxValue) + (int)(array2[l] & byte.MaxValue)) / 2);
+						currentLine[l] += (byte)(((int)(currentLine[l - bytesPerPixel] & byte.MaxValue) + (int)(previousLine[l] & byte.MaxValue)) / 2);
 					}
 					break;
 				}
 				case 4:
 				{
-					for (int m = 0; m < num; m++)
+					for (int m = 0; m < bytesPerPixel; m++)
 					{
-						array[m] += array2[m];
+						currentLine[m] += previousLine[m];
 					}
-					for (int n = num; n < num2; n++)
+					for (int n = bytesPerPixel; n < bytesPerLine; n++)
 					{
-						int num6 = (int)(array[n - num] & byte.MaxValue);
-						int num7 = (int)(array2[n] & byte.MaxValue);
-						int num8 = (int)(array2[n - num] & byte.MaxValue);
-						int num9 = num6 + num7 - num8;
-						int num10 = Math.Abs(num9 - num6);
-						int num11 = Math.Abs(num9 - num7);
-						int num12 = Math.Abs(num9 - num8);
-						int num13;
-						if (num10 <= num11 && num10 <= num12)
+						int left = (int)(currentLine[n - bytesPerPixel] & byte.MaxValue);
+						int up = (int)(previousLine[n] & byte.MaxValue);
+						int upLeft = (int)(previousLine[n - bytesPerPixel] & byte.MaxValue);
+						int estimate = left + up - upLeft;
+						int distLeft = Math.Abs(estimate - left);
+						int distUp = Math.Abs(estimate - up);
+						int distUpLeft = Math.Abs(estimate - upLeft);
+						int predicted;
+						if (distLeft <= distUp && distLeft <= distUpLeft)
 						{
-							num13 = num6;
+							predicted = left;
 						}
 						else
 						{
-							if (num11 <= num12)
+							if (distUp <= distUpLeft)
 							{
-								num13 = num7;
+								predicted = up;
 							}
 							else
 							{
-								num13 = num8;
+								predicted = upLeft;
 							}
 						}
-						array[n] += (byte)num13;
+						currentLine[n] += (byte)predicted;
 					}
 					break;
 				}
 				default:
 					throw new Exception("invalid predictor type");
 				}
-				memoryStream.Write(array, 0, array.Length);
-				byte[] array3 = array2;
-				array2 = array;
-				array = array3;
-				if (inp2.Position == inp2.Length)
+				output.Write(currentLine, 0, currentLine.Length);
+				byte[] swap = previousLine;
+				previousLine = currentLine;
+				currentLine = swap;
+				if (input.Position == input.Length)
 				{
-					return memoryStream.ToArray();
+					return output.ToArray();
 				}
 			}
 		}
