@@ -143,15 +143,15 @@ internal class PDFMatrix
       PDFMatrix matrix = this.newCopy();
       // This is a Gram-Schmidt step. Row 0 is normalised, and its projection is removed from row
       // 1, so the result is the height of row 1 with skew excluded.
-      double num1 = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
+      double row0Length = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
       // A zero row 0 returns 0 instead of dividing by zero.
-      if (num1 == 0.0)
+      if (row0Length == 0.0)
         return 0.0;
-      matrix[0, 0] = matrix[0, 0] / num1;
-      matrix[0, 1] = matrix[0, 1] / num1;
-      double num2 = matrix[0, 0] * matrix[1, 0] + matrix[0, 1] * matrix[1, 1];
-      matrix[1, 0] = matrix[1, 0] - matrix[0, 0] * num2;
-      matrix[1, 1] = matrix[1, 1] - matrix[0, 1] * num2;
+      matrix[0, 0] = matrix[0, 0] / row0Length;
+      matrix[0, 1] = matrix[0, 1] / row0Length;
+      double projection = matrix[0, 0] * matrix[1, 0] + matrix[0, 1] * matrix[1, 1];
+      matrix[1, 0] = matrix[1, 0] - matrix[0, 0] * projection;
+      matrix[1, 1] = matrix[1, 1] - matrix[0, 1] * projection;
       return Math.Sqrt(matrix[1, 1] * matrix[1, 1] + matrix[1, 0] * matrix[1, 0]);
     }
   }
@@ -170,19 +170,19 @@ internal class PDFMatrix
     {
       PDFMatrix matrix = this.newCopy();
       // RotationAngle does not guard against a zero row, so a degenerate matrix gives NaN.
-      double num1 = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
-      matrix[0, 0] = matrix[0, 0] / num1;
-      matrix[0, 1] = matrix[0, 1] / num1;
-      double num2 = matrix[0, 0] * matrix[1, 0] + matrix[0, 1] * matrix[1, 1];
-      matrix[1, 0] = matrix[1, 0] - matrix[0, 0] * num2;
-      matrix[1, 1] = matrix[1, 1] - matrix[0, 1] * num2;
-      double num3 = Math.Sqrt(matrix[1, 1] * matrix[1, 1] + matrix[1, 0] * matrix[1, 0]);
-      matrix[1, 0] = matrix[1, 0] / num3;
-      matrix[1, 1] = matrix[1, 1] / num3;
-      double num5 = matrix[0, 0] * matrix[1, 1] - matrix[0, 1] * matrix[1, 0];
+      double row0Length = Math.Sqrt(matrix[0, 0] * matrix[0, 0] + matrix[0, 1] * matrix[0, 1]);
+      matrix[0, 0] = matrix[0, 0] / row0Length;
+      matrix[0, 1] = matrix[0, 1] / row0Length;
+      double projection = matrix[0, 0] * matrix[1, 0] + matrix[0, 1] * matrix[1, 1];
+      matrix[1, 0] = matrix[1, 0] - matrix[0, 0] * projection;
+      matrix[1, 1] = matrix[1, 1] - matrix[0, 1] * projection;
+      double row1Length = Math.Sqrt(matrix[1, 1] * matrix[1, 1] + matrix[1, 0] * matrix[1, 0]);
+      matrix[1, 0] = matrix[1, 0] / row1Length;
+      matrix[1, 1] = matrix[1, 1] / row1Length;
+      double determinant = matrix[0, 0] * matrix[1, 1] - matrix[0, 1] * matrix[1, 0];
       // A negative determinant means a reflection. Both rows are negated so atan2 gives the
       // rotation part.
-      if (num5 < 0.0)
+      if (determinant < 0.0)
       {
         matrix[0, 0] = matrix[0, 0] * -1.0;
         matrix[0, 1] = matrix[0, 1] * -1.0;
@@ -191,10 +191,10 @@ internal class PDFMatrix
       }
       // The constant converts radians to degrees. Results above 90 are shifted down by 360, so the
       // range is (-270, 90]; 180 becomes -180.
-      double num6 = 57.295779513082323 * Math.Atan2(matrix[1, 0], matrix[0, 0]);
-      while (num6 > 90.0)
-        num6 -= 360.0;
-      return num6;
+      double angle = 57.295779513082323 * Math.Atan2(matrix[1, 0], matrix[0, 0]);
+      while (angle > 90.0)
+        angle -= 360.0;
+      return angle;
     }
   }
 
@@ -352,26 +352,26 @@ internal class PDFMatrix
     PDFMatrix matrix = this.newCopy();
     // The origin's offset is taken from the box centre, turned by -degrees about it, then
     // re-centred in the new box.
-    double num3 = matrix.X - width / 2.0;
-    double num4 = matrix.Y - height / 2.0;
-    if (num3 != 0.0 || num4 != 0.0)
+    double offsetX = matrix.X - width / 2.0;
+    double offsetY = matrix.Y - height / 2.0;
+    if (offsetX != 0.0 || offsetY != 0.0)
     {
-      double num5 = Math.Sqrt(num3 * num3 + num4 * num4);
-      double d3 = num4 == 0.0 ? 0.0 : ((num3 != 0.0 || num4 <= 0.0) ? ((num3 != 0.0 || num4 >= 0.0) ? Math.Atan(num4 / num3) : -1.57079632679489) : 1.57079632679489);
-      double degree1 = PDFUtils.Rad2Deg(d3);
+      double distance = Math.Sqrt(offsetX * offsetX + offsetY * offsetY);
+      double angleRadians = offsetY == 0.0 ? 0.0 : ((offsetX != 0.0 || offsetY <= 0.0) ? ((offsetX != 0.0 || offsetY >= 0.0) ? Math.Atan(offsetY / offsetX) : -1.57079632679489) : 1.57079632679489);
+      double degree1 = PDFUtils.Rad2Deg(angleRadians);
       // Atan only covers -90 to 90 degrees, so a negative x adds 180 to reach the left half-plane.
-      if (num3 < 0.0)
+      if (offsetX < 0.0)
         degree1 += 180.0;
       double degree2 = degree1 - (double) degrees;
       double radian = PDFUtils.Deg2Rad(degree2);
-      num3 = num5 * Math.Cos(radian);
-      num4 = num5 * Math.Sin(radian);
+      offsetX = distance * Math.Cos(radian);
+      offsetY = distance * Math.Sin(radian);
     }
-    num3 += newWidth / 2.0;
-    num4 += newHeight / 2.0;
+    offsetX += newWidth / 2.0;
+    offsetY += newHeight / 2.0;
     matrix = matrix * rotation;
-    matrix[2, 0] = num3;
-    matrix[2, 1] = num4;
+    matrix[2, 0] = offsetX;
+    matrix[2, 1] = offsetY;
     return matrix;
   }
 
