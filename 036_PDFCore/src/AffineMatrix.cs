@@ -12,7 +12,7 @@ namespace PDFCore.Rendering
 internal class PDFMatrix
 {
   private const int Size = 3;
-  private readonly double[][] values = new double[][] { new double[3], new double[3], new double[3] };
+  private readonly double[][] values = new double[][] { new double[Size], new double[Size], new double[Size] };
 
   public PDFMatrix()
   {
@@ -339,7 +339,7 @@ internal class PDFMatrix
     // A zero angle returns this same instance, not a copy.
     if (degrees == 0)
       return this;
-    double angle = (double) degrees * 3.14159265358979 / 180.0;
+    double angle = degrees * 3.14159265358979 / 180.0;
     // This is the bounding box of a width x height rectangle after rotation. For example, 100x50
     // at 90 degrees gives 50x100.
     double newWidth = height * Math.Abs(Math.Sin(angle)) + width * Math.Abs(Math.Cos(angle));
@@ -396,7 +396,7 @@ internal class PDFMatrix
 
   public override string ToString()
   {
-    return string.Format("X={0}; Y={1}", (object) this.X, (object) this.Y);
+    return string.Format("X={0}; Y={1}", this.X, this.Y);
   }
 }
 }
