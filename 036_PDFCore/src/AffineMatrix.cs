@@ -362,7 +362,7 @@ internal class PDFMatrix
       // Atan only covers -90 to 90 degrees, so a negative x adds 180 to reach the left half-plane.
       if (offsetX < 0.0)
         degree1 += 180.0;
-      double degree2 = degree1 - (double) degrees;
+      double degree2 = degree1 - degrees;
       double radian = PDFUtils.Deg2Rad(degree2);
       offsetX = distance * Math.Cos(radian);
       offsetY = distance * Math.Sin(radian);

@@ -157,9 +157,9 @@ namespace PDFCore
                     }
                 }
 
-		byte[] fields = new byte[(int)W[0]];
-		byte[] offset = new byte[(int)W[1]];
-		byte[] gennum = new byte[(int)W[2]];
+		byte[] fields = new byte[W[0]];
+		byte[] offset = new byte[W[1]];
+		byte[] gennum = new byte[W[2]];
 
 
                    fields[0] = entry.TypeN;

@@ -32,7 +32,7 @@ namespace PDFCore.Converter
             apdict = doc.getDictionaryFromString(ap);
             foreach (DictionaryEntry entry in apdict)
             {
-                string dst = (string)apdict[(string)entry.Key];
+                string dst = apdict[(string)entry.Key];
 
                 List<List<PDFRenderingSnapshot>> entrysnapshots = parseFormIntoSnapshotsList(dst, filterbyKeys);
                 bool breakall = false;
@@ -146,7 +146,7 @@ namespace PDFCore.Converter
                     // in filterbyKeys is skipped, and an empty filter skips every key.
                     if (filterbyKeys.IndexOf(entry.Key.ToString().ToUpper()) > -1)
                         continue;
-                    string entrydst = (string)formdic[(string)entry.Key];
+                    string entrydst = formdic[(string)entry.Key];
                     // Each state entry is expected to be an indirect reference. Entries whose
                     // object is not a form are ignored.
                     PDFDictionary xobjectdict = doc.getDictionaryFromID(PDFUtils.IntParseFast(entrydst.Split(new char[] { ' ' })[0]));

@@ -98,7 +98,7 @@ namespace PDFCore.Converter
                 if (k % 10 == 0 && this.CheckCancellation != null) this.CheckCancellation();
 
                 bool flag = false;
-                PDFObject imageobj = (PDFObject)this.doc.PDFImageObjects[k];
+                PDFObject imageobj = this.doc.PDFImageObjects[k];
 
                 int tstid = 0;
                 // Any image named by /Mask, /ImageMask or /SMask of any image is kept below, even
@@ -128,7 +128,7 @@ namespace PDFCore.Converter
             // Runs after the whole scan of this page, because the mask list is only complete once
             // every image has been visited.
             for (int i = 0; i < this.doc.PDFImageObjects.Count; i++) {
-                PDFObject image = (PDFObject)this.doc.PDFImageObjects[i];
+                PDFObject image = this.doc.PDFImageObjects[i];
                 if (softmasks.IndexOf(image.Id) > -1) {
                     this.arrUsedImages[i] = true;
                 }

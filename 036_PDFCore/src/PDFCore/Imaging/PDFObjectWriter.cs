@@ -49,7 +49,7 @@ namespace PDFCore.Imaging
                 return false;
             }
             int orignalpos = (int)ms.Position;
-            byte[] baw = (byte[])PDFUtils.StringtoBytes(ca);
+            byte[] baw = PDFUtils.StringtoBytes(ca);
             ms.Seek((-1) * baw.Length, SeekOrigin.Current);
             for (int x = 0; x < baw.Length; x++)
             {
@@ -205,9 +205,9 @@ namespace PDFCore.Imaging
                     ienc.KeepAspectRatio = false;
                     PDFObject rimg = ienc.MakeCompatibleDummyImageObject(img, original, 5, 5);
                     string t2 = img.Id + " 0 obj\n" + rimg.Dictionary + "\nstream\n";
-                    newdoc.Write(PDFUtils.StringtoBytes((string)t2), 0, t2.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(t2), 0, t2.Length);
                     newdoc.Write(rimg.Data, 0, rimg.Data.Length);
-                    newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                 }
                 while (original.docstream.Position != original.docstream.Length)
                     newdoc.WriteByte((byte)original.docstream.ReadByte());
@@ -298,9 +298,9 @@ namespace PDFCore.Imaging
                     ienc.KeepAspectRatio = false;
                     PDFObject rimg = ienc.MakeCompatibleDummyImageObject(img, original, 5, 5);
                     string t2 = img.Id + " 0 obj\n" + rimg.Dictionary + "\nstream\n";
-                    newdoc.Write(PDFUtils.StringtoBytes((string)t2), 0, t2.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(t2), 0, t2.Length);
                     newdoc.Write(rimg.Data, 0, rimg.Data.Length);
-                    newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                     imgidx++;
                 }
                 else if (original.docstream.Position <= xref.Offset)
@@ -867,9 +867,9 @@ namespace PDFCore.Imaging
                     ienc.KeepAspectRatio = false;
                     PDFObject rimg = ienc.MakeCompatibleDummyImageObject(img, original, 5, 5);
                     string t2 = img.Id + " 0 obj\n" + rimg.Dictionary + "\nstream\n";
-                    newdoc.Write(PDFUtils.StringtoBytes((string)t2), 0, t2.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(t2), 0, t2.Length);
                     newdoc.Write(rimg.Data, 0, rimg.Data.Length);
-                    newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                     imgidx++;
                 }
             }
@@ -937,9 +937,9 @@ namespace PDFCore.Imaging
                     newdoc.WriteByte(ReadOldByte());
 
                 original.docstream.Seek(endpos, SeekOrigin.Begin);
-                newdoc.Write(PDFUtils.StringtoBytes((string)t1), 0, t1.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(t1), 0, t1.Length);
                 newdoc.Write(imageobject.Data, 0, imageobject.Data.Length);
-                newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                 while (original.docstream.Position != original.docstream.Length)
                     newdoc.WriteByte((byte)original.docstream.ReadByte());
                 return;
@@ -1023,9 +1023,9 @@ namespace PDFCore.Imaging
                         newdoc.Write(buffer, 0, bufferlen);
                     }
                     original.docstream.Position = endpos;
-                    newdoc.Write(PDFUtils.StringtoBytes((string)t1), 0, t1.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(t1), 0, t1.Length);
                     newdoc.Write(imageobject.Data, 0, imageobject.Data.Length);
-                    newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                     //read the rest untill the xref offset
                     while (original.docstream.Position != xref.Offset)
                     {
@@ -1566,9 +1566,9 @@ namespace PDFCore.Imaging
                     newdoc.Write(buffer, 0, bufferlen);
                 }
                 original.docstream.Position = endpos;
-                newdoc.Write(PDFUtils.StringtoBytes((string)t1), 0, t1.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(t1), 0, t1.Length);
                 newdoc.Write(imageobject.Data, 0, imageobject.Data.Length);
-                newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
             }
 
             //write the rest
@@ -1624,9 +1624,9 @@ namespace PDFCore.Imaging
                     newdoc.WriteByte(ReadOldByte());
 
                 original.docstream.Seek(endpos, SeekOrigin.Begin);
-                newdoc.Write(PDFUtils.StringtoBytes((string)t1), 0, t1.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(t1), 0, t1.Length);
                 newdoc.Write(new byte[] { 255 }, 0, 1);
-                newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                 while (original.docstream.Position != original.docstream.Length)
                     newdoc.WriteByte((byte)original.docstream.ReadByte());
                 return;
@@ -1710,9 +1710,9 @@ namespace PDFCore.Imaging
                         newdoc.Write(buffer, 0, bufferlen);
                     }
                     original.docstream.Position = endpos;
-                    newdoc.Write(PDFUtils.StringtoBytes((string)t1), 0, t1.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(t1), 0, t1.Length);
                     newdoc.Write(new byte[] { 255 }, 0, 1);
-                    newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                    newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
                     //read the rest untill the xref offset
                     while (original.docstream.Position != xref.Offset)
                     {
@@ -2245,9 +2245,9 @@ namespace PDFCore.Imaging
                     newdoc.Write(buffer, 0, bufferlen);
                 }
                 original.docstream.Position = endpos;
-                newdoc.Write(PDFUtils.StringtoBytes((string)t1), 0, t1.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(t1), 0, t1.Length);
                 newdoc.Write(new byte[] { 255 }, 0, 1);
-                newdoc.Write(PDFUtils.StringtoBytes((string)o), 0, o.Length);
+                newdoc.Write(PDFUtils.StringtoBytes(o), 0, o.Length);
             }
 
             //write the rest

@@ -153,7 +153,7 @@ namespace PDFCore.Rendering
 			{
 				// read domain
 
-				string help = (string)cso.Dictionary["/Domain"];
+				string help = cso.Dictionary["/Domain"];
 
 				help = doc.getObjectAsStringFromString(help);
 
@@ -176,7 +176,7 @@ namespace PDFCore.Rendering
 
 				if (cso.Dictionary["/Range"] != null)
 				{
-					string help = (string)cso.Dictionary["/Range"];
+					string help = cso.Dictionary["/Range"];
 
 					help = doc.getObjectAsStringFromString(help);
 
@@ -206,7 +206,7 @@ namespace PDFCore.Rendering
 		{
 
 			// read size
-			string help = (string)cso.Dictionary["/Size"];
+			string help = cso.Dictionary["/Size"];
 			help = doc.getObjectAsStringFromString(help);
 			size = PDFUtils.PDFArrayToIntArray(help);
 
@@ -222,7 +222,7 @@ namespace PDFCore.Rendering
 			// read Encode
 			if (cso.Dictionary["/Encode"] != null)
 			{
-				help = (string)cso.Dictionary["/Encode"];
+				help = cso.Dictionary["/Encode"];
 				help = doc.getObjectAsStringFromString(help);
 				encode = PDFUtils.PDFArrayToDoubleArray(help);
 			}
@@ -240,7 +240,7 @@ namespace PDFCore.Rendering
 			// read decode
 			if (cso.Dictionary["/Decode"] != null)
 			{
-				help = (string)cso.Dictionary["/Decode"];
+				help = cso.Dictionary["/Decode"];
 				help = doc.getObjectAsStringFromString(help);
 				decode = PDFUtils.PDFArrayToDoubleArray(help);
 			}
@@ -269,14 +269,14 @@ namespace PDFCore.Rendering
 
 			if (cso.Dictionary["/C0"] != null)
 			{
-				string help = (string)cso.Dictionary["/C0"];
+				string help = cso.Dictionary["/C0"];
 				help = doc.getObjectAsStringFromString(help);
 				c0 = PDFUtils.PDFArrayToDoubleArray(help);
 			}
 
 			if (cso.Dictionary["/C1"] != null)
 			{
-				string help = (string)cso.Dictionary["/C1"];
+				string help = cso.Dictionary["/C1"];
 				help = doc.getObjectAsStringFromString(help);
 				c1 = PDFUtils.PDFArrayToDoubleArray(help);
 			}
@@ -285,7 +285,7 @@ namespace PDFCore.Rendering
 
 		private void readType3Keys()
 		{
-			string help = (string)cso.Dictionary["/Functions"];
+			string help = cso.Dictionary["/Functions"];
 			help = doc.getObjectAsStringFromString(help);
 			help = PDFUtils.StripSquareBrackets(help);
 			help = PDFUtils.RemoveDoubleSpaces(help);
@@ -322,7 +322,7 @@ namespace PDFCore.Rendering
 
 			if (cso.Dictionary["/Bounds"] != null)
 			{
-				string helpb = (string)cso.Dictionary["/Bounds"];
+				string helpb = cso.Dictionary["/Bounds"];
 				helpb = doc.getObjectAsStringFromString(helpb);
 				bounds = PDFUtils.PDFArrayToDoubleArray(helpb);
 			}
@@ -331,7 +331,7 @@ namespace PDFCore.Rendering
 
 			if (cso.Dictionary["/Encode"] != null)
 			{
-				string helpe = (string)cso.Dictionary["/Encode"];
+				string helpe = cso.Dictionary["/Encode"];
 				helpe = doc.getObjectAsStringFromString(helpe);
 				encode = PDFUtils.PDFArrayToDoubleArray(helpe);
 			}

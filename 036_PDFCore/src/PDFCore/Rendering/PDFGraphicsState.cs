@@ -133,8 +133,8 @@ namespace PDFCore.Rendering
 			gs.op = this.op;
 			gs.OPM = this.OPM;
 
-			gs.scn = Color.FromArgb((int)this.scn.A, this.scn);
-			gs.SCN = Color.FromArgb((int)this.SCN.A, this.SCN);
+			gs.scn = Color.FromArgb(this.scn.A, this.scn);
+			gs.SCN = Color.FromArgb(this.SCN.A, this.SCN);
 
 			gs.blendMode = blendMode;
 

@@ -224,7 +224,7 @@ namespace PDFCore.Utils
 				pos += 2;
 				if (marker == 218)
 				{
-					pos = pos + ((int)(data[pos] & 255) << 8) + (int)(data[pos + 1] & 255);
+					pos = pos + ((data[pos] & 255) << 8) + (data[pos + 1] & 255);
 					while (true)
 					{
 						while (pos < max)
@@ -265,7 +265,7 @@ namespace PDFCore.Utils
 						string signature = Encoding.ASCII.GetString(bytes);
 						if (signature == "ICC_PROFILE")
 						{
-							seqNo = (int)data[pos + 13];
+							seqNo = data[pos + 13];
 							break;
 						}
 					}
@@ -302,7 +302,7 @@ namespace PDFCore.Utils
 					{
 						continue;
 					}
-					transformMode = (int)data[pos + 13];
+					transformMode = data[pos + 13];
 					adobe = true;
 					break;
 				}
@@ -611,7 +611,7 @@ namespace PDFCore.Utils
 			{
 				throw new DecoderException("Invalid /W entry in cross-reference stream");
 			}
-			if (recordLengthLong > (long)xrefLen)
+			if (recordLengthLong > xrefLen)
 			{
 				return xref;
 			}
@@ -761,11 +761,11 @@ namespace PDFCore.Utils
 				{
 					for (int k = 0; k < bytesPerPixel; k++)
 					{
-						currentLine[k] += (byte)((int)previousLine[k] / 2);
+						currentLine[k] += (byte)(previousLine[k] / 2);
 					}
 					for (int l = bytesPerPixel; l < bytesPerLine; l++)
 					{
-						currentLine[l] += (byte)(((int)(currentLine[l - bytesPerPixel] & byte.MaxValue) + (int)(previousLine[l] & byte.MaxValue)) / 2);
+						currentLine[l] += (byte)(((currentLine[l - bytesPerPixel] & byte.MaxValue) + (previousLine[l] & byte.MaxValue)) / 2);
 					}
 					break;
 				}
@@ -777,9 +777,9 @@ namespace PDFCore.Utils
 					}
 					for (int n = bytesPerPixel; n < bytesPerLine; n++)
 					{
-						int left = (int)(currentLine[n - bytesPerPixel] & byte.MaxValue);
-						int up = (int)(previousLine[n] & byte.MaxValue);
-						int upLeft = (int)(previousLine[n - bytesPerPixel] & byte.MaxValue);
+						int left = currentLine[n - bytesPerPixel] & byte.MaxValue;
+						int up = previousLine[n] & byte.MaxValue;
+						int upLeft = previousLine[n - bytesPerPixel] & byte.MaxValue;
 						int estimate = left + up - upLeft;
 						int distLeft = Math.Abs(estimate - left);
 						int distUp = Math.Abs(estimate - up);

@@ -24,11 +24,11 @@ namespace PDFCore.Rendering
 
         [System.ThreadStatic] public static bool debug = false;
         #region Variables
-        private char fl = Encoding.BigEndianUnicode.GetString(new byte[] { (byte)251, (byte)2 })[0];
-        private char fi = Encoding.BigEndianUnicode.GetString(new byte[] { (byte)251, (byte)1 })[0];
-        private char ff = Encoding.BigEndianUnicode.GetString(new byte[] { (byte)251, (byte)0 })[0];
-        private char ffi = Encoding.BigEndianUnicode.GetString(new byte[] { (byte)251, (byte)3 })[0];
-        private char ffl = Encoding.BigEndianUnicode.GetString(new byte[] { (byte)251, (byte)4 })[0];
+        private char fl = Encoding.BigEndianUnicode.GetString(new byte[] { 251, 2 })[0];
+        private char fi = Encoding.BigEndianUnicode.GetString(new byte[] { 251, 1 })[0];
+        private char ff = Encoding.BigEndianUnicode.GetString(new byte[] { 251, 0 })[0];
+        private char ffi = Encoding.BigEndianUnicode.GetString(new byte[] { 251, 3 })[0];
+        private char ffl = Encoding.BigEndianUnicode.GetString(new byte[] { 251, 4 })[0];
 
         private bool fontdecode = true;
         public bool ExtractTcSpace = true;
