@@ -498,7 +498,7 @@ internal class FormulaCompiler
         ushort formulaSize = (ushort)(BitConverter.ToUInt16(formulaBytes, 0) + formulaByteCount);
         ushort dataOffset = formulaSize;
         CellRangeList ranges = new CellRangeList();
-        ee externalRanges = new ee();
+        ExternalRangeList externalRanges = new ExternalRangeList();
 
         while (formulaByteCount < formulaSize)
         {
@@ -637,7 +637,7 @@ internal class FormulaCompiler
                                 {
                                     if (externArea.FirstColumn != 0u || externArea.LastColumn != 256u)
                                     {
-                                        externalRanges.dcm(new tl(workbook.referenceTable.GetSecondOffset(externArea.SheetIndex), workbook.referenceTable.GetThirdOffset(externArea.SheetIndex), (int)externArea.FirstRow, (int)externArea.LastRow, (int)externArea.FirstColumn, (int)externArea.LastColumn));
+                                        externalRanges.Add(new ExternalRange(workbook.referenceTable.GetSecondOffset(externArea.SheetIndex), workbook.referenceTable.GetThirdOffset(externArea.SheetIndex), (int)externArea.FirstRow, (int)externArea.LastRow, (int)externArea.FirstColumn, (int)externArea.LastColumn));
                                     }
                                 }
                             }
@@ -658,13 +658,13 @@ internal class FormulaCompiler
                 }
             }
         }
-        for (int e = 0; e < externalRanges.igf; e++)
+        for (int e = 0; e < externalRanges.Count; e++)
         {
-            for (int sheet = externalRanges[e].hcz; sheet <= externalRanges[e].hda; sheet++)
+            for (int sheet = externalRanges[e].firstSheet; sheet <= externalRanges[e].lastSheet; sheet++)
             {
-                for (int row = externalRanges[e].hdb.FirstRow; row <= externalRanges[e].hdb.LastRow; row++)
+                for (int row = externalRanges[e].cells.FirstRow; row <= externalRanges[e].cells.LastRow; row++)
                 {
-                    for (int column = externalRanges[e].hdb.FirstColumn; column <= externalRanges[e].hdb.LastColumn; column++)
+                    for (int column = externalRanges[e].cells.FirstColumn; column <= externalRanges[e].cells.LastColumn; column++)
                     {
                         if (sheet < worksheet.parentWorkbook.Worksheets.Count)
                         {

@@ -3,23 +3,23 @@ using System.Collections;
 /// <summary>
 /// The 3-D areas referenced by a formula.
 /// </summary>
-internal class ee
+internal class ExternalRangeList
 {
 	private ArrayList items = new ArrayList();
 
-	public tl this[int index]
+	public ExternalRange this[int index]
 	{
-		get { return (tl)items[index]; }
+		get { return (ExternalRange)items[index]; }
 	}
 
 	/// <summary>Number of areas.</summary>
-	public int igf
+	public int Count
 	{
 		get { return items.Count; }
 	}
 
 	/// <summary>Adds an area.</summary>
-	public void dcm(tl area)
+	public void Add(ExternalRange area)
 	{
 		items.Add(area);
 	}
