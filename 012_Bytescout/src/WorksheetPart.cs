@@ -407,7 +407,7 @@ internal class WorksheetPart
 							break;
 
 						case SheetElement.CellRules:
-							kd.epf(xmlTextReader, worksheet);
+							DataValidationsXml.ReadDataValidations(xmlTextReader, worksheet);
 							break;
 
 						case SheetElement.SheetRecords:
@@ -635,7 +635,7 @@ internal class WorksheetPart
 		SheetProtectionXml.WriteSheetProtection(writer, worksheet);
 		EntryListXmlCodec.WriteEntries(writer, worksheet.RangeStyleTable);
 		MergeCellsSerializer.WriteMergeCells(writer, worksheet);
-		kd.epg(this.packageContext.FunctionNames, writer, worksheet.paneSettings);
+		DataValidationsXml.WriteDataValidations(this.packageContext.FunctionNames, writer, worksheet.paneSettings);
 		HyperlinksSerializer.WriteHyperlinks(this.relationships, writer, worksheet);
 		PageSetupXml2.WritePageSetup(writer, worksheet.PageSetup);
 		PageSetupSerializer.WritePageSetup(this.relationships, writer, worksheet.PageSetup, this.printerSettingsId);
