@@ -67,7 +67,7 @@ class ZipXmlWriter : XmlWriter
             this.writer.Close();
             this.writer = null;
         }
-        this.entryStream = new ke(this.archive.AddItem(null, entryName).Stream);
+        this.entryStream = new NonClosingStream(this.archive.AddItem(null, entryName).Stream);
     }
 
     public void StartUncompressedEntry(string entryName)
@@ -79,7 +79,7 @@ class ZipXmlWriter : XmlWriter
         }
         ZipEntry zipEntry = this.archive.AddItem(null, entryName);
         zipEntry.SaveUncompressed = true;
-        this.entryStream = new ke(zipEntry.Stream);
+        this.entryStream = new NonClosingStream(zipEntry.Stream);
     }
 
     internal Stream FindEntryStream(string entryName)

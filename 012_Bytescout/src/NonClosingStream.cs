@@ -4,11 +4,11 @@ using System.IO;
 /// Writes through to a zip entry's stream and leaves it open when the XML writer on top of it
 /// is closed, so the entry keeps its content until the archive is saved.
 /// </summary>
-internal class ke : Stream
+internal class NonClosingStream : Stream
 {
     private Stream inner;
 
-    public ke(Stream inner)
+    public NonClosingStream(Stream inner)
     {
         this.inner = inner;
     }
