@@ -94,7 +94,7 @@ namespace Bytescout.Zip
         }
 
         /// <summary>Marks the entry as a directory.</summary>
-        internal void bin()
+        internal void MarkAsDirectory()
         {
             _isDirectory = true;
             if (!_fileName.EndsWith("/"))
@@ -102,7 +102,7 @@ namespace Bytescout.Zip
         }
 
         /// <summary>Reads a local file header and its data; null when the next block is no local header.</summary>
-        internal static ZipEntry bif(Stream s, bool memoryCache)
+        internal static ZipEntry ReadLocalEntry(Stream s, bool memoryCache)
         {
             int signature = DosStreamHelper.ReadLittleEndianInt32(s);
             if (signature != 0x04034b50)
@@ -147,7 +147,7 @@ namespace Bytescout.Zip
         }
 
         /// <summary>Reads a central directory record; null when the next block is none.</summary>
-        internal static ZipEntry bih(Stream s, bool memoryCache)
+        internal static ZipEntry ReadCentralEntry(Stream s, bool memoryCache)
         {
             int signature = DosStreamHelper.ReadLittleEndianInt32(s);
             if (signature != 0x02014b50)
@@ -172,7 +172,7 @@ namespace Bytescout.Zip
         }
 
         /// <summary>Writes the local file header and the entry data.</summary>
-        internal void bip(Stream s)
+        internal void WriteLocalEntry(Stream s)
         {
             byte[] raw = _content.ToArray();
             _uncompressedSize = raw.Length;
@@ -208,7 +208,7 @@ namespace Bytescout.Zip
         }
 
         /// <summary>Writes the central directory record of the entry.</summary>
-        internal void bio(Stream s)
+        internal void WriteCentralEntry(Stream s)
         {
             s.Seek(0, SeekOrigin.End);
             byte[] name = Encoding.UTF8.GetBytes(_fileName);

@@ -397,7 +397,7 @@ namespace Bytescout.Zip
 				directoryName = directoryName + Path.DirectorySeparatorChar;
 
 			var ze = new ZipEntry(directoryName, pathInArchive, _memoryCacheOnRead);
-			ze.bin();
+			ze.MarkAsDirectory();
 			_FixupFilenameIfNecessary(ze);
 			_entries.hsj(ze);
 
@@ -428,7 +428,7 @@ namespace Bytescout.Zip
 
 		private void _WriteEntireZip64EndOfCentralDirectory(Stream s) {
 			foreach (ZipEntry e in _entries)
-				e.bip(s);
+				e.WriteLocalEntry(s);
 			_WriteCentralDirectory(s);
 		}
 
@@ -456,7 +456,7 @@ namespace Bytescout.Zip
 			long startOfCentralDirectory = s.Length;
 
 			foreach (ZipEntry e in _entries)
-				e.bio(s);
+				e.WriteCentralEntry(s);
 
 			long endOfCentralDirectory = s.Length;
 			_WriteEndOfCentralDirectory(s, startOfCentralDirectory, endOfCentralDirectory);
@@ -529,18 +529,18 @@ namespace Bytescout.Zip
 
 		private void Read(Stream s) {
 			ZipEntry e;
-			while ((e = ZipEntry.bif(s, _memoryCacheOnRead)) != null) {
+			while ((e = ZipEntry.ReadLocalEntry(s, _memoryCacheOnRead)) != null) {
 				_entries.hsj(e);
 			}
 
 			// Copy the comment and directory flag of each central directory entry
 			ZipEntry dirEntry;
-			while ((dirEntry = ZipEntry.bih(s, _memoryCacheOnRead)) != null) {
+			while ((dirEntry = ZipEntry.ReadCentralEntry(s, _memoryCacheOnRead)) != null) {
 				foreach (ZipEntry entry in _entries) {
 					if (entry.FileName == dirEntry.FileName) {
 						entry.Comment = dirEntry.Comment;
 						if (dirEntry.IsDirectory)
-							entry.bin();
+							entry.MarkAsDirectory();
 						break;
 					}
 				}
