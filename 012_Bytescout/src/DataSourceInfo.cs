@@ -18,14 +18,8 @@ internal class DataSourceInfo : IEnumerable
 		get { return items.Count; }
 	}
 
-	/// <summary>Number of entries.</summary>
-	public int jtn
-	{
-		get { return items.Count; }
-	}
-
 	/// <summary>Adds an entry.</summary>
-	public void hsj(ZipEntry item)
+	public void Add(ZipEntry item)
 	{
 		items.Add(item);
 	}

@@ -288,7 +288,7 @@ internal class WorkbookPackage {
         for (int num1 = 0; num1 < this.package.ZipFile.EntryCount; ++num1) {
             string fileName = this.package.ZipFile[num1].FileName;
             if (fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63696), 59013)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63639), 63706)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 61240), 63703)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 57685), 57738)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 59627), 60805)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 59673), 63134)) > -1)
-                this.dataSource.hsj(this.package.ZipFile[num1]);
+                this.dataSource.Add(this.package.ZipFile[num1]);
             if (fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 62238), 58830)) > -1)
                 ++this.externalCount;
         }
@@ -296,7 +296,7 @@ internal class WorkbookPackage {
         XmlTextReader xmlTextReader = new XmlTextReader(stream);
         xmlTextReader.XmlResolver = null;
         this.workbook = new Workbook(this.spreadsheet);
-        if (this.dataSource.jtn > 0)
+        if (this.dataSource.Count > 0)
             this.workbook.DataSource = this.dataSource;
         CultureInfo locale = this.workbook.Locale;
         this.workbook.Locale = new CultureInfo(StringDecoder.Decode(XorHelper.XorString("", 61946), 61917));

@@ -195,7 +195,7 @@ namespace Bytescout.Zip
 		/// <summary>
 		/// Returns the number of entries in the ZipFile. 
 		/// </summary>
-		public int EntryCount { get { return _entries.jtn; } }
+		public int EntryCount { get { return _entries.Count; } }
 
 
 		/// <summary>
@@ -322,7 +322,7 @@ namespace Bytescout.Zip
 
 		internal void AddEntry(ZipEntry newEntry) {
 			_FixupFilenameIfNecessary(newEntry);
-			_entries.hsj(newEntry);
+			_entries.Add(newEntry);
 		}
 
 
@@ -387,7 +387,7 @@ namespace Bytescout.Zip
 		private ZipEntry _addEntry(string fileName, string pathInArchive) {
 			ZipEntry ze = new ZipEntry(fileName, pathInArchive, _memoryCacheOnRead);
 			_FixupFilenameIfNecessary(ze);
-			_entries.hsj(ze);
+			_entries.Add(ze);
 			return ze;
 		}
 
@@ -399,7 +399,7 @@ namespace Bytescout.Zip
 			var ze = new ZipEntry(directoryName, pathInArchive, _memoryCacheOnRead);
 			ze.MarkAsDirectory();
 			_FixupFilenameIfNecessary(ze);
-			_entries.hsj(ze);
+			_entries.Add(ze);
 
 			return ze;
 		}
@@ -476,10 +476,10 @@ namespace Bytescout.Zip
 				block[j++] = 0x00;
 				block[j++] = 0x00;
 				block[j++] = 0x00;
-				block[j++] = (byte) (_entries.jtn & 0x00FF);
-				block[j++] = (byte) ((_entries.jtn & 0xFF00) >> 8);
-				block[j++] = (byte) (_entries.jtn & 0x00FF);
-				block[j++] = (byte) ((_entries.jtn & 0xFF00) >> 8);
+				block[j++] = (byte) (_entries.Count & 0x00FF);
+				block[j++] = (byte) ((_entries.Count & 0xFF00) >> 8);
+				block[j++] = (byte) (_entries.Count & 0x00FF);
+				block[j++] = (byte) ((_entries.Count & 0xFF00) >> 8);
 
 				int sizeOfCentralDirectory = (int) (endOfCentralDirectory - startOfCentralDirectory);
 
@@ -530,7 +530,7 @@ namespace Bytescout.Zip
 		private void Read(Stream s) {
 			ZipEntry e;
 			while ((e = ZipEntry.ReadLocalEntry(s, _memoryCacheOnRead)) != null) {
-				_entries.hsj(e);
+				_entries.Add(e);
 			}
 
 			// Copy the comment and directory flag of each central directory entry
