@@ -85,7 +85,7 @@ internal class FontCache : FontListBase
 				SpreadsheetFont spreadsheetFont2 = workbook.Worksheets[j].Columns[k].FontFormat;
 				spreadsheetFont2.reserved = spreadsheetFont2.reserved + 1;
 			}
-			for (int l = 0; l < workbook.Worksheets[j].Rows.rowStore.ihl; l++)
+			for (int l = 0; l < workbook.Worksheets[j].Rows.rowStore.Count; l++)
 			{
 				Row spreadsheetRow = workbook.Worksheets[j].Rows[l];
 				SpreadsheetFont rowFont = spreadsheetRow.rowFont;

@@ -99,7 +99,7 @@ internal class FormatTable
 
 		for (int i = 0; i < workbook.Worksheets.Count; i++)
 		{
-			for (int k = 0; k < workbook.Worksheets[i].Rows.rowStore.ihl; k++)
+			for (int k = 0; k < workbook.Worksheets[i].Rows.rowStore.Count; k++)
 			{
 				workbook.Worksheets[i].Rows[k].rowFormat.xfIndex++;
 

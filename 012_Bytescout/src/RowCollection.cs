@@ -19,12 +19,6 @@ internal class RowCollection
 		get { return items.Count; }
 	}
 
-	/// <summary>Number of rows.</summary>
-	public int ihl
-	{
-		get { return items.Count; }
-	}
-
 	public void Add(Row row)
 	{
 		items.Add(row);

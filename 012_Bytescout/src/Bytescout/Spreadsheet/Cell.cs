@@ -1702,7 +1702,7 @@ namespace Bytescout.Spreadsheet
         public CellAddress GetAddress()
         {
             Row RN = null;
-            for (int i = 0; i < worksheet.Rows.rowStore.ihl; i++)
+            for (int i = 0; i < worksheet.Rows.rowStore.Count; i++)
             {
                 RN = worksheet.Rows[i];
                 if (RN.ColumnMin <= -1)

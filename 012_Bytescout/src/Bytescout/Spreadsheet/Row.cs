@@ -1252,7 +1252,7 @@ namespace Bytescout.Spreadsheet
 		
 		public override string ToString()
 		{
-			for (int i = 0; i < this.worksheet.Rows.rowStore.ihl; i++)
+			for (int i = 0; i < this.worksheet.Rows.rowStore.Count; i++)
 			{
 				if (this == this.worksheet.Rows[i])
 				{

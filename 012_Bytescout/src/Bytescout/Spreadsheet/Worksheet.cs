@@ -272,7 +272,7 @@ namespace Bytescout.Spreadsheet
 
 			int row = 0;
 
-			while (row < Rows.rowStore.ihl)
+			while (row < Rows.rowStore.Count)
 			{
 				if (Rows[row].IsNotEmptyCells)
 				{
@@ -535,12 +535,12 @@ namespace Bytescout.Spreadsheet
 		/// <returns>Range object.</returns>
 		public Cell Cell(int row, int col)
 		{
-			if (row < rows.rowStore.ihl)
+			if (row < rows.rowStore.Count)
 			{
 				return rows[row][col];
 			}
 
-			rows.AppendRows(row - rows.rowStore.ihl + 1);
+			rows.AppendRows(row - rows.rowStore.Count + 1);
 
 			if (row < usedRowMin || usedRowMin == -1)
 			{
