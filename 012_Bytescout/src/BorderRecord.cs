@@ -17,7 +17,7 @@ internal class BorderRecord : BiffRecord2
 	{
 		get
 		{
-			return ColorCodec.hen( this.Data, base.DataOffset );
+			return ColorCodec.ReadColor( this.Data, base.DataOffset );
 		}
 	}
 
@@ -64,7 +64,7 @@ internal class BorderRecord : BiffRecord2
 
 		if( border == null )
 		{
-			ColorCodec.heo( n, 4, System.Drawing.SystemColors.WindowText );          // dkColor
+			ColorCodec.WriteColor( n, 4, System.Drawing.SystemColors.WindowText );          // dkColor
 			System.BitConverter.GetBytes( (ushort)0 ).CopyTo( n, 8 );
 			System.BitConverter.GetBytes( (short)-1 ).CopyTo( n, 10 );
 			System.BitConverter.GetBytes( (ushort)0x0009 ).CopyTo( n, 12 );
@@ -73,7 +73,7 @@ internal class BorderRecord : BiffRecord2
 			return n;
 		}
 		
-		ColorCodec.heo( n, 4, Bytescout.Spreadsheet.Constants.XLSPallette.Colour(border.ColorIndex) ); // dkColor
+		ColorCodec.WriteColor( n, 4, Bytescout.Spreadsheet.Constants.XLSPallette.Colour(border.ColorIndex) ); // dkColor
 
 		ushort wStyle = 0;
 		switch( border.LineStyle )

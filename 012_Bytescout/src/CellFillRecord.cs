@@ -43,10 +43,10 @@ internal class CellFillRecord : BiffRecord2
     #region Свойства
 
     /// <summary> Возвращает цвет переднего плана. </summary>
-    public Color ForeColor { get { return ColorCodec.hen(Data, base.DataOffset); } }
+    public Color ForeColor { get { return ColorCodec.ReadColor(Data, base.DataOffset); } }
 
     /// <summary> Возвращает цвет заполнения. </summary> 
-    public Color BackColor { get { return ColorCodec.hen(Data, base.DataOffset + 4); } }
+    public Color BackColor { get { return ColorCodec.ReadColor(Data, base.DataOffset + 4); } }
 
     /// <summary> Возвращает тип заливки. </summary> 
     public ushort PatternStyle { get { return ReadUInt16(8); } }
@@ -80,8 +80,8 @@ internal class CellFillRecord : BiffRecord2
         BitConverter.GetBytes((ushort)size).CopyTo(record, 2);
         // Payload offset 0 gets the window background and offset 4 the window text colour,
         // matching the ForeColor and BackColor offsets the reader uses.
-        ColorCodec.heo(record, 4, SystemColors.Window);
-        ColorCodec.heo(record, 8, SystemColors.WindowText);
+        ColorCodec.WriteColor(record, 4, SystemColors.Window);
+        ColorCodec.WriteColor(record, 8, SystemColors.WindowText);
         // Payload offsets 8 and 10 both get 1: the pattern code and the flags word.
         BitConverter.GetBytes((ushort)1).CopyTo(record, 12);
         BitConverter.GetBytes((ushort)1).CopyTo(record, 14);
@@ -105,8 +105,8 @@ internal class CellFillRecord : BiffRecord2
         BitConverter.GetBytes((ushort)size).CopyTo(record, 2);
         // Both colours go through the palette lookup, so they follow ColorIndex and
         // PatternColorIndex rather than any direct colour value.
-        ColorCodec.heo(record, 4, XLSPallette.Colour(interior.ColorIndex));
-        ColorCodec.heo(record, 8, XLSPallette.Colour(interior.PatternColorIndex));
+        ColorCodec.WriteColor(record, 4, XLSPallette.Colour(interior.ColorIndex));
+        ColorCodec.WriteColor(record, 8, XLSPallette.Colour(interior.PatternColorIndex));
 
         // This table is the same in FromFillFormat; a change to one must be made in the other.
         // Every pattern not listed, Solid included, ends up as code 1.
@@ -172,8 +172,8 @@ internal class CellFillRecord : BiffRecord2
 
         BitConverter.GetBytes((ushort)4106).CopyTo(record, 0);
         BitConverter.GetBytes((ushort)size).CopyTo(record, 2);
-        ColorCodec.heo(record, 4, fill.ForeColor.Color);
-        ColorCodec.heo(record, 8, fill.BackColor.Color);
+        ColorCodec.WriteColor(record, 4, fill.ForeColor.Color);
+        ColorCodec.WriteColor(record, 8, fill.BackColor.Color);
 
         ushort pattern;
         switch (fill.Pattern)

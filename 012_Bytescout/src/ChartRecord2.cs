@@ -42,7 +42,7 @@ internal class ChartRecord2 : BiffRecord2
 	{
 		get
 		{
-			return	ColorCodec.hen(Data, (int)DataOffset + 4);
+			return	ColorCodec.ReadColor(Data, (int)DataOffset + 4);
 		}
 	}
 
@@ -126,7 +126,7 @@ internal class ChartRecord2 : BiffRecord2
 			data[4] = 2;
 			data[5] = 2;
 			BitConverter.GetBytes((ushort)1).CopyTo(data, 6);
-			ColorCodec.heo(data, 8, SystemColors.WindowText);
+			ColorCodec.WriteColor(data, 8, SystemColors.WindowText);
 			BitConverter.GetBytes(-47).CopyTo(data, 12);
 			BitConverter.GetBytes(-78).CopyTo(data, 16);
 			BitConverter.GetBytes(0).CopyTo(data, 20);
@@ -141,7 +141,7 @@ internal class ChartRecord2 : BiffRecord2
 		data[4] = 2;
 		data[5] = 2;
 		BitConverter.GetBytes((ushort)1).CopyTo(data, 6);
-		ColorCodec.heo(data, 8, SystemColors.WindowText);
+		ColorCodec.WriteColor(data, 8, SystemColors.WindowText);
 		BitConverter.GetBytes(left).CopyTo(data, 12);
 		BitConverter.GetBytes(top).CopyTo(data, 16);
 		BitConverter.GetBytes(width).CopyTo(data, 20);

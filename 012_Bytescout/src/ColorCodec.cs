@@ -7,13 +7,13 @@ using System.Drawing;
 internal static class ColorCodec
 {
 	/// <summary>Reads a colour at an offset.</summary>
-	internal static Color hen(byte[] data, int offset)
+	internal static Color ReadColor(byte[] data, int offset)
 	{
 		return Color.FromArgb(data[offset], data[offset + 1], data[offset + 2]);
 	}
 
 	/// <summary>Writes a colour at an offset.</summary>
-	internal static void heo(byte[] data, int offset, Color color)
+	internal static void WriteColor(byte[] data, int offset, Color color)
 	{
 		data[offset] = color.R;
 		data[offset + 1] = color.G;

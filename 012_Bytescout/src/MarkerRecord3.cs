@@ -77,8 +77,8 @@ internal class MarkerRecord3 : BiffRecord2
 
 		if( marker == null )
 		{
-			ColorCodec.heo( n, 4, System.Drawing.SystemColors.WindowText );          // fore color
-			ColorCodec.heo( n, 8, System.Drawing.SystemColors.WindowText );          // back color
+			ColorCodec.WriteColor( n, 4, System.Drawing.SystemColors.WindowText );          // fore color
+			ColorCodec.WriteColor( n, 8, System.Drawing.SystemColors.WindowText );          // back color
 			System.BitConverter.GetBytes( (ushort)0 ).CopyTo( n, 12 );   // fPat
 			System.BitConverter.GetBytes( (ushort)0 ).CopyTo( n, 14 ); // code
 			System.BitConverter.GetBytes( (ushort)0x004d ).CopyTo( n, 16 );   // background color
@@ -88,8 +88,8 @@ internal class MarkerRecord3 : BiffRecord2
 			return n;
 		}
 
-		ColorCodec.heo( n, 4, SystemColors.WindowText );
-		ColorCodec.heo( n, 8, SystemColors.WindowText );
+		ColorCodec.WriteColor( n, 4, SystemColors.WindowText );
+		ColorCodec.WriteColor( n, 8, SystemColors.WindowText );
 
 		ushort fPat = 0;
 		switch( marker.Style )

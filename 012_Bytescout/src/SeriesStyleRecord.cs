@@ -49,7 +49,7 @@ internal class SeriesStyleRecord : BiffRecord2
 	{
 		get
 		{
-			return	ColorCodec.hen(Data, (int)DataOffset + 4);
+			return	ColorCodec.ReadColor(Data, (int)DataOffset + 4);
 		}
 	}
 
@@ -89,7 +89,7 @@ internal class SeriesStyleRecord : BiffRecord2
 		data[5] = 0;
 		data[6] = 3;
 		data[7] = 1;
-		ColorCodec.heo(data, 8, SystemColors.WindowText);
+		ColorCodec.WriteColor(data, 8, SystemColors.WindowText);
 		BitConverter.GetBytes((ushort)35).CopyTo(data, 28);
 		BitConverter.GetBytes((ushort)77).CopyTo(data, 30);
 		BitConverter.GetBytes((ushort)0).CopyTo(data, 32);
