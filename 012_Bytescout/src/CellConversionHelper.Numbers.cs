@@ -14,11 +14,6 @@ internal partial class CellConversionHelper
 		return IsNumeric(value);
 	}
 
-	public static bool bmt(object value)
-	{
-		return IsNumeric(value);
-	}
-
 	/// <summary>
 	/// Orders two values: numbers by value, anything else by its text, ignoring case.
 	/// </summary>

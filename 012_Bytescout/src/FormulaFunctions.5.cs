@@ -231,7 +231,7 @@ internal partial class FormulaFunctions
 			throw new BuiltInFuncException(string.Format(ErrorMessages.cis, 1));
 
 		object arg0 = ResolveNumber(args[0]);
-		if (CellConversionHelper.bmt(arg0))
+		if (CellConversionHelper.IsNumber(arg0))
 			return 1;
 		else if (arg0 is string)
 			return 2;

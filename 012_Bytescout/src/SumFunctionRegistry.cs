@@ -78,7 +78,7 @@ internal partial class SumFunctionRegistry
 			{
 				for (int j = 0; j < array.GetLength(1); j++)
 				{
-					if (!CellConversionHelper.bmt(array[i, j]))
+					if (!CellConversionHelper.IsNumber(array[i, j]))
 					{
 						return FORMULAERROR.VALUE;
 					}
