@@ -93,7 +93,7 @@ class ArrayPtg : ValuePtgBase
                         break;
                     case 0x10:
                         EnsureAvailable(t, 9);
-                        r.Append(ErrorText.cgt(data[t + 1]));
+                        r.Append(ErrorText.GetText(data[t + 1]));
                         values[i, g] = (FORMULAERROR)data[t + 1];
                         t += 9;
                         break;

@@ -11,30 +11,25 @@ internal static class ErrorText
 	private static readonly byte[] Codes = { 0, 7, 15, 23, 29, 36, 42 };
 
 	/// <summary>Number of error values.</summary>
-	internal static byte cgs
+	internal static byte Count
 	{
 		get { return (byte)Codes.Length; }
 	}
 
 	/// <summary>Text of the error with the given code.</summary>
-	internal static string cgt(byte code)
+	internal static string GetText(byte code)
 	{
 		return "#" + code.ToString(CultureInfo.InvariantCulture);
 	}
 
-	internal static string GetText(byte code)
-	{
-		return cgt(code);
-	}
-
 	/// <summary>Text of the error at the given position.</summary>
-	internal static string cgu(byte index)
+	internal static string GetTextAt(byte index)
 	{
-		return cgt(Codes[index]);
+		return GetText(Codes[index]);
 	}
 
 	/// <summary>Code of the error with the given text; 0 when the text is none.</summary>
-	internal static byte cgv(string text)
+	internal static byte GetCode(string text)
 	{
 		byte code;
 		if (text != null && text.Length > 1 && text[0] == '#' && byte.TryParse(text.Substring(1), NumberStyles.Integer, CultureInfo.InvariantCulture, out code))
@@ -43,8 +38,8 @@ internal static class ErrorText
 	}
 
 	/// <summary>Error value of the given text.</summary>
-	internal static FORMULAERROR cgw(string text)
+	internal static FORMULAERROR GetError(string text)
 	{
-		return (FORMULAERROR)cgv(text);
+		return (FORMULAERROR)GetCode(text);
 	}
 }

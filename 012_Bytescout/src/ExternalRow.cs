@@ -63,7 +63,7 @@ internal class ExternalRow
                 offset += 9;
                 break;
                 case 16:
-                text = ErrorText.cgt(record.Bytes[offset + 1]);
+                text = ErrorText.GetText(record.Bytes[offset + 1]);
                 state = CellState.ERROR;
                 offset += 9;
                 break;

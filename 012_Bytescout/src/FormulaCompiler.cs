@@ -95,7 +95,7 @@ internal class FormulaCompiler
                                     case 14:
                                         break;
                                     case 1:
-                                        stack.Push(ErrorText.cgt(29));
+                                        stack.Push(ErrorText.GetText(29));
                                         break;
                                     case 2:
                                     case 3:
@@ -2092,12 +2092,12 @@ internal class FormulaCompiler
             {
                 return false;
             }
-            for (byte e = 0; e < ErrorText.cgs; e++)
+            for (byte e = 0; e < ErrorText.Count; e++)
             {
-                string errorName = ErrorText.cgu(e);
+                string errorName = ErrorText.GetTextAt(e);
                 if (text == errorName)
                 {
-                    token = new ErrorPtg(ErrorText.cgv(errorName));
+                    token = new ErrorPtg(ErrorText.GetCode(errorName));
                     return true;
                 }
             }
@@ -2192,7 +2192,7 @@ internal class FormulaCompiler
                 }
                 return OperandKind.Invalid;
             case '#':
-                byte error = ErrorText.cgv(token);
+                byte error = ErrorText.GetCode(token);
                 if (error != 255)
                 {
                     outToken = error;
@@ -2300,7 +2300,7 @@ internal class FormulaCompiler
                 data.AddRange(StringCodec.EncodeShortString(value));
                 break;
             case '#':
-                byte error = ErrorText.cgv(text);
+                byte error = ErrorText.GetCode(text);
                 if (error == 255)
                 {
                     throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
@@ -2427,9 +2427,9 @@ internal class FormulaCompiler
                 {
                     throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
                 }
-                for (byte e = 0; e < ErrorText.cgs; e++)
+                for (byte e = 0; e < ErrorText.Count; e++)
                 {
-                    string errorName = ErrorText.cgu(e);
+                    string errorName = ErrorText.GetTextAt(e);
                     if (i + errorName.Length <= formula.Length)
                     {
                         string value = formula.Substring(i, errorName.Length);
@@ -3069,9 +3069,9 @@ internal class FormulaCompiler
                     {
                         throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
                     }
-                    for (byte e = 0; e < ErrorText.cgs; e++)
+                    for (byte e = 0; e < ErrorText.Count; e++)
                     {
-                        string errorName = ErrorText.cgu(e);
+                        string errorName = ErrorText.GetTextAt(e);
                         if (i + errorName.Length <= formula.Length)
                         {
                             string value = formula.Substring(i, errorName.Length);
@@ -3081,7 +3081,7 @@ internal class FormulaCompiler
                                 break;
                             }
                         }
-                        if (e == ErrorText.cgs - 1)
+                        if (e == ErrorText.Count - 1)
                         {
                             throw new SpreadsheetFormulaException(StringDecoder.Decode(XorHelper.XorString("", 63595), 58016));
                         }

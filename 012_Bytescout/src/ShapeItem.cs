@@ -117,7 +117,7 @@ internal class ShapeItem
                     cell.Value = value;
                     break;
                 case CellState.ERROR:
-                    cell.Value = ErrorText.cgw(value);
+                    cell.Value = ErrorText.GetError(value);
                     break;
                 case CellState.INLINE_STRING:
                 case CellState.INDEX:

@@ -56,7 +56,7 @@ internal class ValueEncoder
 	internal static byte[] EncodeError(string value)
 	{
 		ByteWriter writer = new ByteWriter();
-		byte code = ErrorText.cgv(value);
+		byte code = ErrorText.GetCode(value);
 		if (code == 255)
 		{
 			throw new SpreadsheetException("Not valid");

@@ -155,7 +155,7 @@ namespace Bytescout.Spreadsheet
                 {
                     this.errorCode = (byte)objInput;
                     this.NumericValue = errorCode;
-                    this.stringValue = ErrorText.cgt((byte)objInput);
+                    this.stringValue = ErrorText.GetText((byte)objInput);
                     this.cellKind = CellType.BOOLERR;
                 }
                 else if (objInput is DateTime)
@@ -367,7 +367,7 @@ namespace Bytescout.Spreadsheet
                         {
                             case 0: return stringValue;
                             case 1: return (NumericValue == 1).ToString().ToUpper();
-                            case 2: return ErrorText.cgt(errorCode);
+                            case 2: return ErrorText.GetText(errorCode);
                             case 3: return "";
                             default: return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                         }
@@ -540,7 +540,7 @@ namespace Bytescout.Spreadsheet
                     return NumericValue.ToString();
                 }
                 if (errorCode == 255) { return ""; }
-                return ErrorText.cgt(errorCode);
+                return ErrorText.GetText(errorCode);
             }
         }
         /// <summary>
@@ -858,7 +858,7 @@ namespace Bytescout.Spreadsheet
                     {
                         errorCode = (byte)tempResult;
                         NumericValue = errorCode;
-                        stringValue = ErrorText.cgt((byte)tempResult);
+                        stringValue = ErrorText.GetText((byte)tempResult);
                         valueTypeCode = 2;
                     }
                     else if (tempResult is DateTime)
