@@ -259,6 +259,6 @@ internal class RangeIntersection : FormulaOperator
 
 	public override string ToString()
 	{
-		return ResourceLookup.ezs(4469);
+		return ResourceLookup.GetString(4469);
 	}
 }

@@ -57,7 +57,7 @@ internal class RangeList : FormulaOperator
 
 	public override string ToString()
 	{
-		return ResourceLookup.ezs(630);
+		return ResourceLookup.GetString(630);
 	}
 
 	public override  string ToString(System.Globalization.CultureInfo Locale)

@@ -190,6 +190,6 @@ internal class RangeUnion : FormulaOperator
 
 	public override string ToString()
 	{
-		return ResourceLookup.ezs(4710);
+		return ResourceLookup.GetString(4710);
 	}
 }

@@ -8,9 +8,4 @@ internal static class ResourceLookup
 	{
 		return "#" + id.ToString(System.Globalization.CultureInfo.InvariantCulture);
 	}
-
-	internal static string ezs(int id)
-	{
-		return GetString(id);
-	}
 }
