@@ -627,7 +627,7 @@ internal class BiffStream : BlockChainStream
 				{
 				case RecordType.Pls:
 				{
-					byte[] current = worksheet.PageSetup.Layout.jqu;
+					byte[] current = worksheet.PageSetup.Layout.Data;
 					byte[] settings = new byte[current.Length + record.DataSize];
 					Array.Copy(current, 0, settings, 0, current.Length);
 					Array.Copy(record.ReadBytes(0, record.DataSize), 0, settings, current.Length, (int)record.DataSize);

@@ -147,7 +147,7 @@ internal class PageSetupSerializer {
 	public static string SavePrinterSettings(PackageContext context, ZipXmlWriter writer, Bytescout.Spreadsheet.BaseClasses.PageSetup pageSetup) {
 		PrinterSettingsBlob settings = pageSetup.Layout;
 		if (settings != null) {
-			if (pageSetup.Layout.jqu.Length > 0) {
+			if (pageSetup.Layout.Data.Length > 0) {
 				string template = StringDecoder.Decode(XorHelper.XorString("", 58981), 62477);
 				int number = 0;
 				string entryName;
@@ -156,7 +156,7 @@ internal class PageSetupSerializer {
 					entryName = template.Replace(StringDecoder.Decode(XorHelper.XorString("", 62795), 58650), number.ToString());
 				} while (writer.FindEntryStream(entryName) != null);
 				writer.StartEntry(entryName);
-				writer.WriteBytes(pageSetup.Layout.jqu);
+				writer.WriteBytes(pageSetup.Layout.Data);
 				context.Properties.AddTarget(StringDecoder.Decode(XorHelper.XorString("", 63255), 57972), StringDecoder.Decode(XorHelper.XorString("", 58513), 63543));
 				return entryName;
 			}
@@ -228,7 +228,7 @@ internal class PageSetupSerializer {
 			}
 		}
 		if (pageSetup.Layout != null) {
-			if (pageSetup.Layout.jqu.Length > 0) {
+			if (pageSetup.Layout.Data.Length > 0) {
 				if (printerSettingsPath != null) {
 					if (printerSettingsPath.Length > 0) {
 						string relationshipId = resources.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 58689), 58630), printerSettingsPath);

@@ -22,13 +22,13 @@ internal class PrinterSettingsBlob
 	}
 
 	/// <summary>The settings bytes.</summary>
-	public byte[] jqu
+	public byte[] Data
 	{
 		get { return data; }
 	}
 
 	/// <summary>Orientation: 1 portrait, 2 landscape.</summary>
-	public short jrb
+	public short Orientation
 	{
 		get
 		{

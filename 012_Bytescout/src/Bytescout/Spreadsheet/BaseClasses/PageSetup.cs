@@ -152,7 +152,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 				
 				if (Layout != null)
 				{
-					Layout.jrb = (short)(value == PageOrientation.Portrait ? 1 : 2);
+					Layout.Orientation = (short)(value == PageOrientation.Portrait ? 1 : 2);
 				}
 			}
 		}
@@ -297,7 +297,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 			get
 			{
 				ushort uiTemp = (ushort)((ushort)m_printOrder | (m_printOrientation == PageOrientation.Portrait ? 2 : 0));
-				if (Layout == null || Layout.jqu.Length == 0)
+				if (Layout == null || Layout.Data.Length == 0)
 				{
 					uiTemp |= 4;
 				}
