@@ -5,11 +5,11 @@
 internal class ValueRecord2
 {
 	/// <summary>Image layer.</summary>
-	public string icx;
+	public string imageLayer;
 
 	/// <summary>Image part number.</summary>
-	public int icy;
+	public int imagePartNumber;
 
 	/// <summary>Relationship of the image.</summary>
-	public LinkInfo icz;
+	public LinkInfo imageRelationship;
 }

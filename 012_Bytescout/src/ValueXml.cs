@@ -9,15 +9,15 @@ internal class ValueXml {
 			string name = reader.Name;
 			switch (name) {
 				case "r:id": {
-					record.icz = resources[reader.Value];
+					record.imageRelationship = resources[reader.Value];
 					break;
 				}
 				case "imgLayer": {
-					record.icx = reader.Value;
+					record.imageLayer = reader.Value;
 					break;
 				}
 				case "imgPartNumber": {
-					record.icy = int.Parse(reader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
+					record.imagePartNumber = int.Parse(reader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
 					break;
 				}
 			}
@@ -31,9 +31,9 @@ internal class ValueXml {
 
 	public static void WriteValue(XmlWriter writer, ValueRecord2 record) {
 		writer.WriteStartElement("imgProps");
-		writer.WriteAttributeString("imgPartNumber", record.icy.ToString(CultureInfo.InvariantCulture));
-		writer.WriteAttributeString("r:id", record.icz.First);
-		writer.WriteAttributeString("imgLayer", record.icx);
+		writer.WriteAttributeString("imgPartNumber", record.imagePartNumber.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("r:id", record.imageRelationship.First);
+		writer.WriteAttributeString("imgLayer", record.imageLayer);
 		writer.WriteEndElement();
 	}
 }

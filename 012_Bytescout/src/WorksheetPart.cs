@@ -226,8 +226,8 @@ internal class WorksheetPart
 
 		for (int i = 0; i < worksheet.StyleSettings.Count; i++)
 		{
-			worksheet.StyleSettings[i].icz.First = this.relationships.AddEntry(worksheet.StyleSettings[i].icz.Second,
-				StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.StyleSettings[i].icz.Third);
+			worksheet.StyleSettings[i].imageRelationship.First = this.relationships.AddEntry(worksheet.StyleSettings[i].imageRelationship.Second,
+				StringDecoder.Decode(XorHelper.XorString("", 59386), 63014) + worksheet.StyleSettings[i].imageRelationship.Third);
 		}
 	}
 
