@@ -25,19 +25,19 @@ internal class ExternalDefinitions
 	}
 
 	/// <summary>Number of names.</summary>
-	public int irn
+	public int Count
 	{
 		get { return entries.Count; }
 	}
 
 	/// <summary>Name at an index.</summary>
-	public Entry eqt(int index)
+	public Entry GetEntry(int index)
 	{
 		return (Entry)entries[index];
 	}
 
 	/// <summary>Writes the names.</summary>
-	public void eqv(XmlWriter writer)
+	public void Write(XmlWriter writer)
 	{
 	}
 
@@ -51,7 +51,7 @@ internal class ExternalDefinitions
 		}
 
 		/// <summary>Adds the name to the link's sheet record.</summary>
-		public void eqq(Workbook workbook, SheetRecord sheet)
+		public void ApplyTo(Workbook workbook, SheetRecord sheet)
 		{
 			sheet.AddFormat(record);
 		}

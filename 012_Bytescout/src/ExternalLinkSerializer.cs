@@ -74,9 +74,9 @@ internal class ExternalLinkSerializer
             if (definitions != null)
             {
                 int definitionIndex = 0;
-                while (definitionIndex < definitions.irn)
+                while (definitionIndex < definitions.Count)
                 {
-                    definitions.eqt(definitionIndex).eqq(workbook, sheet);
+                    definitions.GetEntry(definitionIndex).ApplyTo(workbook, sheet);
                     definitionIndex++;
                 }
             }
@@ -112,7 +112,7 @@ internal class ExternalLinkSerializer
         writer.WriteEndElement();
         if (definitions != null)
         {
-            definitions.eqv(writer);
+            definitions.Write(writer);
         }
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("?6@7((<+?", 59641), 61834));
         k = 0;
