@@ -38,7 +38,7 @@ namespace Bytescout.Spreadsheet.MSODrawing
         {
             picture = image;
             this.worksheet = worksheet;
-            name = StringDecoder.Decode(XorHelper.XorString(wh.WorksheetShapeDefaultNamePicture, 60191), 58136);
+            name = StringDecoder.Decode(XorHelper.XorString(ShapeDefaultNames.WorksheetShapeDefaultNamePicture, 60191), 58136);
         }
 
         [System.Runtime.InteropServices.ComVisible(false)]
