@@ -732,11 +732,11 @@ internal class BiffStream : BlockChainStream
 				break;
 			case RecordType.DVal:
 			{
-				worksheet.paneSettings = new FormatSource();
+				worksheet.validations = new FormatSource();
 				ExtendedFormatRecord2 validationHeader = (ExtendedFormatRecord2)record;
-				worksheet.paneSettings.Enabled = validationHeader.IsLocked;
-				worksheet.paneSettings.FirstValue = validationHeader.RowOffset;
-				worksheet.paneSettings.LastValue = validationHeader.ColumnOffset;
+				worksheet.validations.Enabled = validationHeader.IsLocked;
+				worksheet.validations.FirstValue = validationHeader.RowOffset;
+				worksheet.validations.LastValue = validationHeader.ColumnOffset;
 				break;
 			}
 			case RecordType.HLink:
@@ -744,14 +744,14 @@ internal class BiffStream : BlockChainStream
 				break;
 			case RecordType.Dv:
 			{
-				if (worksheet.paneSettings == null)
+				if (worksheet.validations == null)
 				{
-					worksheet.paneSettings = new FormatSource();
+					worksheet.validations = new FormatSource();
 				}
 				ValidationRecord validation = (ValidationRecord)record;
 				if (validation.CellRangeCount > 0)
 				{
-					worksheet.paneSettings.Add(validation.ReadValidation(workbook));
+					worksheet.validations.Add(validation.ReadValidation(workbook));
 				}
 				break;
 			}

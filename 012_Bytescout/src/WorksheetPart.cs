@@ -635,7 +635,7 @@ internal class WorksheetPart
 		SheetProtectionXml.WriteSheetProtection(writer, worksheet);
 		EntryListXmlCodec.WriteEntries(writer, worksheet.RangeStyleTable);
 		MergeCellsSerializer.WriteMergeCells(writer, worksheet);
-		DataValidationsXml.WriteDataValidations(this.packageContext.FunctionNames, writer, worksheet.paneSettings);
+		DataValidationsXml.WriteDataValidations(this.packageContext.FunctionNames, writer, worksheet.validations);
 		HyperlinksSerializer.WriteHyperlinks(this.relationships, writer, worksheet);
 		PageSetupXml2.WritePageSetup(writer, worksheet.PageSetup);
 		PageSetupSerializer.WritePageSetup(this.relationships, writer, worksheet.PageSetup, this.printerSettingsId);

@@ -1474,17 +1474,17 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                for (int i = 0; i < worksheet.paneSettings.Count; i++)
+                for (int i = 0; i < worksheet.validations.Count; i++)
                 {
-                    for (int j = 0; j < worksheet.paneSettings[i].State.Count; j++)
+                    for (int j = 0; j < worksheet.validations[i].State.Count; j++)
                     {
-                        if (this.row >= worksheet.paneSettings[i].State[j].FirstRow && this.row <= worksheet.paneSettings[i].State[j].LastRow)
+                        if (this.row >= worksheet.validations[i].State[j].FirstRow && this.row <= worksheet.validations[i].State[j].LastRow)
                         {
-                            if (this.column >= worksheet.paneSettings[i].State[j].FirstColumn && this.column <= worksheet.paneSettings[i].State[j].LastColumn)
+                            if (this.column >= worksheet.validations[i].State[j].FirstColumn && this.column <= worksheet.validations[i].State[j].LastColumn)
                             {
-                                worksheet.paneSettings[i].Sheet = worksheet;
-                                worksheet.paneSettings[i].Range = new CellsRange(RowIndex, RowIndex, ColumnIndex, ColumnIndex);
-                                return worksheet.paneSettings[i];
+                                worksheet.validations[i].Sheet = worksheet;
+                                worksheet.validations[i].Range = new CellsRange(RowIndex, RowIndex, ColumnIndex, ColumnIndex);
+                                return worksheet.validations[i];
                                 
                             }
                         }

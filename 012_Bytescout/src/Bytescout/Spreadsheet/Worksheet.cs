@@ -49,7 +49,7 @@ namespace Bytescout.Spreadsheet
 		private string footerText;
 		private string titleText;
 		private EntryList rangeStyleTable;
-		internal FormatSource paneSettings;
+		internal FormatSource validations;
 		internal KeyList filterSettings;
 		internal CellAddressList sortSettings;
 		private HPageBreaks hPageBreaks;
