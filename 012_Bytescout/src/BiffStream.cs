@@ -724,11 +724,11 @@ internal class BiffStream : BlockChainStream
 				picture = (PictureRecord)record;
 				break;
 			case RecordType.CondFmt:
-				if (worksheet.filterSettings == null)
+				if (worksheet.conditionalFormats == null)
 				{
-					worksheet.filterSettings = new KeyList();
+					worksheet.conditionalFormats = new KeyList();
 				}
-				worksheet.filterSettings.Add(new Worksheet2((MergedCellsRecord)record));
+				worksheet.conditionalFormats.Add(new Worksheet2((MergedCellsRecord)record));
 				break;
 			case RecordType.DVal:
 			{

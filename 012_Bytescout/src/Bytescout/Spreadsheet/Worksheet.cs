@@ -50,7 +50,7 @@ namespace Bytescout.Spreadsheet
 		private string titleText;
 		private EntryList rangeStyleTable;
 		internal FormatSource validations;
-		internal KeyList filterSettings;
+		internal KeyList conditionalFormats;
 		internal CellAddressList sortSettings;
 		private HPageBreaks hPageBreaks;
 		private VPageBreaks vPageBreaks;
