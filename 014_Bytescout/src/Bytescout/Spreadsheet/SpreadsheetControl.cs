@@ -305,53 +305,53 @@ class CellGridPainter : IDisposable
 
 	void DrawLine(Graphics graphics, Constants.LineStyle style, Color color, Point start, Point end)
 	{
-		int wih = 0;
+		int width = 0;
 		switch (style)
 		{
 			default:
 				return;
 			case Constants.LineStyle.Thin:
-				wih = 1;
+				width = 1;
 				break;
 			case Constants.LineStyle.Medium:
-				wih = 2;
+				width = 2;
 				break;
 			case Constants.LineStyle.Dashed:
-				wih = 1;
+				width = 1;
 				break;
 			case Constants.LineStyle.Dotted:
-				wih = 1;
+				width = 1;
 				break;
 			case Constants.LineStyle.Thick:
-				wih = 3;
+				width = 3;
 				break;
 			case Constants.LineStyle.Double:
-				wih = 3;
+				width = 3;
 				break;
 			case Constants.LineStyle.HairLine:
-				wih = 1;
+				width = 1;
 				break;
 			case Constants.LineStyle.MediumDashed:
-				wih = 2;
+				width = 2;
 				break;
 			case Constants.LineStyle.ThinDashDotted:
-				wih = 1;
+				width = 1;
 				break;
 			case Constants.LineStyle.MediumDashDotted:
-				wih = 2;
+				width = 2;
 				break;
 			case Constants.LineStyle.ThinDashDotDotted:
-				wih = 1;
+				width = 1;
 				break;
 			case Constants.LineStyle.MediumDashDotDotted:
-				wih = 2;
+				width = 2;
 				break;
 			case Constants.LineStyle.SlantedMediumDashDotted:
-				wih = 2;
+				width = 2;
 				break;
 		}
 
-		Pen pen = new Pen(color, wih);
+		Pen pen = new Pen(color, width);
 		DashStyle dashStyle = DashStyle.Solid;
 		switch (style)
 		{
