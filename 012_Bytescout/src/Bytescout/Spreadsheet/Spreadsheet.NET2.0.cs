@@ -1039,31 +1039,31 @@ public class CellsRange : ICellsRange
 	/// <returns>Spreadsheet format reference based cell's range.</returns>
 	public override string ToString()
 	{
-		StringBuilder rrr = new StringBuilder();
-		rrr.Append(CellConversionHelper.ToColumnName(FirstColumn)).Append((FirstRow + 1).ToString());
-		rrr.Append(":").Append(CellConversionHelper.ToColumnName(LastColumn)).Append((LastRow + 1).ToString());
-		return rrr.ToString();
+		StringBuilder sb = new StringBuilder();
+		sb.Append(CellConversionHelper.ToColumnName(FirstColumn)).Append((FirstRow + 1).ToString());
+		sb.Append(":").Append(CellConversionHelper.ToColumnName(LastColumn)).Append((LastRow + 1).ToString());
+		return sb.ToString();
 	}
 
 	internal string ToA1String()
 	{
-		StringBuilder rrr = new StringBuilder();
-		rrr.Append(CellConversionHelper.ToColumnName(FirstColumn)).Append((FirstRow + 1).ToString());
+		StringBuilder sb = new StringBuilder();
+		sb.Append(CellConversionHelper.ToColumnName(FirstColumn)).Append((FirstRow + 1).ToString());
 		if(FirstColumn != LastColumn || FirstRow != LastRow)
 		{
-			rrr.Append(":");
+			sb.Append(":");
 
 			if(FirstColumn == 0 && LastColumn == 255)
-				rrr.Append("IA");
+				sb.Append("IA");
 			else
-				rrr.Append(CellConversionHelper.ToColumnName(LastColumn));
+				sb.Append(CellConversionHelper.ToColumnName(LastColumn));
 
 			if(FirstRow == 0 && LastRow == 65535)
-				rrr.Append("65536");
+				sb.Append("65536");
 			else
-				rrr.Append((LastRow + 1).ToString());
+				sb.Append((LastRow + 1).ToString());
 		}
-		return rrr.ToString();
+		return sb.ToString();
 	}
 
 	internal string ToCellReference()
@@ -1073,10 +1073,10 @@ public class CellsRange : ICellsRange
 		if(FirstColumn != LastColumn)
 			return ToString();
 
-		StringBuilder lol = new StringBuilder();
-		lol.Append(CellConversionHelper.ToColumnName(FirstColumn));
-		lol.Append((FirstRow + 1).ToString());
-		return lol.ToString();
+		StringBuilder sb = new StringBuilder();
+		sb.Append(CellConversionHelper.ToColumnName(FirstColumn));
+		sb.Append((FirstRow + 1).ToString());
+		return sb.ToString();
 	}
 
 }
