@@ -67,22 +67,22 @@ internal class RangeIntersection : FormulaOperator
 			if (c is SingleCell)
 			{
 				SingleCell cell = (SingleCell) c;
-				((ColumnSpan) result).ffj = cell.fgv;
-				result.ffk = cell.fgv;
-				result.FirstRow = cell.fgu;
-				result.LastRow = cell.fgu;
+				((ColumnSpan) result).FirstColumn = cell.Column;
+				result.LastColumn = cell.Column;
+				result.FirstRow = cell.Row;
+				result.LastRow = cell.Row;
 			}
 			else if (c is ColumnSpan)
 			{
 				ColumnSpan span = (ColumnSpan) c;
-				((ColumnSpan) result).ffj = span.ffj;
-				result.ffk = span.ffk;
+				((ColumnSpan) result).FirstColumn = span.FirstColumn;
+				result.LastColumn = span.LastColumn;
 				result.FirstRow = span.FirstRow;
 				result.LastRow = span.LastRow;
 
 				if (c is SheetArea)
 				{
-					result.fgd = ((SheetArea) c).fgd;
+					result.Sheets = ((SheetArea) c).Sheets;
 				}
 			}
 
@@ -92,36 +92,36 @@ internal class RangeIntersection : FormulaOperator
 
 				// The else-if applies because a cell can be outside at most one end of the column
 				// span. Example: span columns 3..5 with a cell in column 7 gives 3..7.
-				if (((ColumnSpan) result).ffj > cell.fgv)
+				if (((ColumnSpan) result).FirstColumn > cell.Column)
 				{
-					((ColumnSpan) result).ffj = cell.fgv;
+					((ColumnSpan) result).FirstColumn = cell.Column;
 				}
-				else if (((ColumnSpan) result).ffk < cell.fgv)
+				else if (((ColumnSpan) result).LastColumn < cell.Column)
 				{
-					result.ffk = cell.fgv;
+					result.LastColumn = cell.Column;
 				}
 
-				if (result.FirstRow > cell.fgu)
+				if (result.FirstRow > cell.Row)
 				{
-					result.FirstRow = cell.fgu;
+					result.FirstRow = cell.Row;
 				}
-				else if (result.LastRow < cell.fgu)
+				else if (result.LastRow < cell.Row)
 				{
-					result.LastRow = cell.fgu;
+					result.LastRow = cell.Row;
 				}
 			}
 			else if (b is ColumnSpan)
 			{
 				ColumnSpan span = (ColumnSpan) b;
 
-				if (((ColumnSpan) result).ffj > span.ffj)
+				if (((ColumnSpan) result).FirstColumn > span.FirstColumn)
 				{
-					((ColumnSpan) result).ffj = span.ffj;
+					((ColumnSpan) result).FirstColumn = span.FirstColumn;
 				}
 
-				if (((ColumnSpan) result).ffk < span.ffk)
+				if (((ColumnSpan) result).LastColumn < span.LastColumn)
 				{
-					result.ffk = span.ffk;
+					result.LastColumn = span.LastColumn;
 				}
 
 				if (result.FirstRow > span.FirstRow)
@@ -139,19 +139,19 @@ internal class RangeIntersection : FormulaOperator
 					SheetArea sheets = (SheetArea) b;
 
 					SheetSet merged;
-					if (result.fgd != null && result.fgd.Length > 0)
+					if (result.Sheets != null && result.Sheets.Length > 0)
 					{
 						// Sheets already present are skipped, so each sheet appears only once in
 						// the merged list.
-						merged = new SheetSet(result.fgd);
+						merged = new SheetSet(result.Sheets);
 
-						if (sheets.fgd != null)
+						if (sheets.Sheets != null)
 						{
-							for (int index = 0 ; index < sheets.fgd.Length ; index ++)
+							for (int index = 0 ; index < sheets.Sheets.Length ; index ++)
 							{
-								if (!merged.guq(sheets.fgd[index]))
+								if (!merged.Contains(sheets.Sheets[index]))
 								{
-									merged.bzw(sheets.fgd[index]);
+									merged.Add(sheets.Sheets[index]);
 								}
 							}
 						}
@@ -160,16 +160,16 @@ internal class RangeIntersection : FormulaOperator
 					{
 						merged = new SheetSet();
 
-						if (sheets.fgd != null)
+						if (sheets.Sheets != null)
 						{
-							for (int index = 0 ; index < sheets.fgd.Length ; index ++)
+							for (int index = 0 ; index < sheets.Sheets.Length ; index ++)
 							{
-								merged.bzw(sheets.fgd[index]);
+								merged.Add(sheets.Sheets[index]);
 							}
 						}
 					}
 
-					result.fgd = merged.gur();
+					result.Sheets = merged.ToArray();
 				}
 			}
 
@@ -181,17 +181,17 @@ internal class RangeIntersection : FormulaOperator
 		if (c is SingleCell)
 		{
 			SingleCell cell = (SingleCell) c;
-			((ColumnSpan) area).ffj = cell.fgv;
-			area.ffk = cell.fgv;
-			area.FirstRow = cell.fgu;
-			area.LastRow = cell.fgu;
+			((ColumnSpan) area).FirstColumn = cell.Column;
+			area.LastColumn = cell.Column;
+			area.FirstRow = cell.Row;
+			area.LastRow = cell.Row;
 			area.ffv = cell.fgy;
 		}
 		else if (c is RangeArea)
 		{
 			RangeArea range = (RangeArea) c;
-			((ColumnSpan) area).ffj = ((ColumnSpan) range).ffj;
-			area.ffk = ((ColumnSpan) range).ffk;
+			((ColumnSpan) area).FirstColumn = ((ColumnSpan) range).FirstColumn;
+			area.LastColumn = ((ColumnSpan) range).LastColumn;
 			area.FirstRow = range.FirstRow;
 			area.LastRow = range.LastRow;
 			area.ffv = range.ffv;
@@ -202,36 +202,36 @@ internal class RangeIntersection : FormulaOperator
 			SingleCell cell = (SingleCell) b;
 
 			// A single cell widens the area only on the side where it falls outside.
-			if (((ColumnSpan) area).ffj > cell.fgv)
+			if (((ColumnSpan) area).FirstColumn > cell.Column)
 			{
-				((ColumnSpan) area).ffj = cell.fgv;
+				((ColumnSpan) area).FirstColumn = cell.Column;
 			}
-			else if (((ColumnSpan) area).ffk < cell.fgv)
+			else if (((ColumnSpan) area).LastColumn < cell.Column)
 			{
-				area.ffk = cell.fgv;
+				area.LastColumn = cell.Column;
 			}
 
-			if (area.FirstRow > cell.fgu)
+			if (area.FirstRow > cell.Row)
 			{
-				area.FirstRow = cell.fgu;
+				area.FirstRow = cell.Row;
 			}
-			else if (area.LastRow < cell.fgu)
+			else if (area.LastRow < cell.Row)
 			{
-				area.LastRow = cell.fgu;
+				area.LastRow = cell.Row;
 			}
 		}
 		else if (b is RangeArea)
 		{
 			RangeArea range = (RangeArea) b;
 
-			if (((ColumnSpan) area).ffj > ((ColumnSpan) range).ffj)
+			if (((ColumnSpan) area).FirstColumn > ((ColumnSpan) range).FirstColumn)
 			{
-				((ColumnSpan) area).ffj = ((ColumnSpan) range).ffj;
+				((ColumnSpan) area).FirstColumn = ((ColumnSpan) range).FirstColumn;
 			}
 
-			if (((ColumnSpan) area).ffk < ((ColumnSpan) range).ffk)
+			if (((ColumnSpan) area).LastColumn < ((ColumnSpan) range).LastColumn)
 			{
-				area.ffk = ((ColumnSpan) range).ffk;
+				area.LastColumn = ((ColumnSpan) range).LastColumn;
 			}
 
 			if (area.FirstRow > range.FirstRow)
@@ -248,7 +248,7 @@ internal class RangeIntersection : FormulaOperator
 		// When the covering range is a single cell, the original cell operand b is returned rather
 		// than a new one-cell area.
 		if ((b is SingleCell || c is SingleCell)
-			&& ((ColumnSpan) area).ffj == ((ColumnSpan) area).ffk
+			&& ((ColumnSpan) area).FirstColumn == ((ColumnSpan) area).LastColumn
 			&& area.FirstRow == area.LastRow)
 		{
 			return b;

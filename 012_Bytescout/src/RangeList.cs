@@ -12,13 +12,13 @@ internal class RangeList : FormulaOperator
 	internal RangeList(byte[] b, ushort c)
 		: base(b , c)
 	{
-		bpx = new ArrayList();
+		items = new ArrayList();
 	}
 
 	internal RangeList()
 		: base((byte) 0x10)
 	{
-		bpx = new ArrayList();
+		items = new ArrayList();
 
 		bjr = 9;
 	}
@@ -28,20 +28,20 @@ internal class RangeList : FormulaOperator
 		if (b is RangeList)
 		{
 			// A nested list is flattened, so (A1,B1),C1 becomes three items rather than two.
-			bpx.AddRange(((RangeList)b).bpx);
+			items.AddRange(((RangeList)b).items);
 		}
 		else
 		{
-			bpx.Add(b);
+			items.Add(b);
 		}
 
 		if (c is RangeList)
 		{
-			bpx.AddRange(((RangeList)c).bpx);
+			items.AddRange(((RangeList)c).items);
 		}
 		else
 		{
-			bpx.Add(c);
+			items.Add(c);
 		}
 
 		return this;
@@ -51,7 +51,7 @@ internal class RangeList : FormulaOperator
 	{
 		get
 		{
-			return bpx;
+			return items;
 		}
 	}
 

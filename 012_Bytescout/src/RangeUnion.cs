@@ -59,43 +59,43 @@ internal class RangeUnion : FormulaOperator
 			SheetArea result = new SheetArea();
 
 			SheetArea source = (SheetArea) c;
-			((ColumnSpan) result).ffj = ((ColumnSpan) source).ffj;
-			result.ffk = ((ColumnSpan) source).ffk;
+			((ColumnSpan) result).FirstColumn = ((ColumnSpan) source).FirstColumn;
+			result.LastColumn = ((ColumnSpan) source).LastColumn;
 			result.FirstRow = source.FirstRow;
 			result.LastRow = source.LastRow;
-			result.fgd = source.fgd;
+			result.Sheets = source.Sheets;
 
 			// The bounds taken from c are overwritten with the empty marker just below, and the
 			// overlap test reads c's bounds directly.
 			source = (SheetArea) b;
 			SheetArea bounds = (SheetArea) c;
-			((ColumnSpan) result).ffj = 1;
-			result.ffk = 0;
+			((ColumnSpan) result).FirstColumn = 1;
+			result.LastColumn = 0;
 			result.FirstRow = 1;
 			result.LastRow = 0;
 
 			// Sheets are kept only when they appear in both references; if either sheet list is
 			// null or empty, the result keeps the empty bounds.
-			if (result.fgd != null && result.fgd.Length > 0 && source.fgd != null && source.fgd.Length > 0)
+			if (result.Sheets != null && result.Sheets.Length > 0 && source.Sheets != null && source.Sheets.Length > 0)
 			{
 				SheetSet shared = new SheetSet();
-				for (int index = 0 ; index < source.fgd.Length ; index ++)
+				for (int index = 0 ; index < source.Sheets.Length ; index ++)
 				{
-					if (Array.IndexOf(result.fgd, source.fgd[index]) > -1)
+					if (Array.IndexOf(result.Sheets, source.Sheets[index]) > -1)
 					{
-						shared.bzw(source.fgd[index]);
+						shared.Add(source.Sheets[index]);
 					}
 				}
 
-				if (shared.fjh > 0
-					&& ((ColumnSpan) bounds).ffj <= ((ColumnSpan) source).ffk
-					&& ((ColumnSpan) bounds).ffk >= ((ColumnSpan) source).ffj
+				if (shared.Count > 0
+					&& ((ColumnSpan) bounds).FirstColumn <= ((ColumnSpan) source).LastColumn
+					&& ((ColumnSpan) bounds).LastColumn >= ((ColumnSpan) source).FirstColumn
 					&& bounds.FirstRow <= source.LastRow
 					&& bounds.LastRow >= source.FirstRow)
 				{
-					result.fgd = shared.gur();
-					((ColumnSpan) result).ffj = ((ColumnSpan) bounds).ffj > ((ColumnSpan) source).ffj ? ((ColumnSpan) bounds).ffj : ((ColumnSpan) source).ffj;
-					result.ffk = ((ColumnSpan) bounds).ffk < ((ColumnSpan) source).ffk ? ((ColumnSpan) bounds).ffk : ((ColumnSpan) source).ffk;
+					result.Sheets = shared.ToArray();
+					((ColumnSpan) result).FirstColumn = ((ColumnSpan) bounds).FirstColumn > ((ColumnSpan) source).FirstColumn ? ((ColumnSpan) bounds).FirstColumn : ((ColumnSpan) source).FirstColumn;
+					result.LastColumn = ((ColumnSpan) bounds).LastColumn < ((ColumnSpan) source).LastColumn ? ((ColumnSpan) bounds).LastColumn : ((ColumnSpan) source).LastColumn;
 					result.FirstRow = bounds.FirstRow > source.FirstRow ? bounds.FirstRow : source.FirstRow;
 					result.LastRow = bounds.LastRow < source.LastRow ? bounds.LastRow : source.LastRow;
 				}
@@ -109,8 +109,8 @@ internal class RangeUnion : FormulaOperator
 		if (b is SheetArea || c is SheetArea)
 		{
 			RangeArea empty = new RangeArea();
-			((ColumnSpan) empty).ffj = 1;
-			empty.ffk = 0;
+			((ColumnSpan) empty).FirstColumn = 1;
+			empty.LastColumn = 0;
 			empty.FirstRow = 1;
 			empty.LastRow = 0;
 
@@ -122,17 +122,17 @@ internal class RangeUnion : FormulaOperator
 		if (c is SingleCell)
 		{
 			SingleCell cell = (SingleCell) c;
-			((ColumnSpan) area).ffj = cell.fgv;
-			area.ffk = cell.fgv;
-			area.FirstRow = cell.fgu;
-			area.LastRow = cell.fgu;
+			((ColumnSpan) area).FirstColumn = cell.Column;
+			area.LastColumn = cell.Column;
+			area.FirstRow = cell.Row;
+			area.LastRow = cell.Row;
 			area.ffv = cell.fgy;
 		}
 		else if (c is RangeArea)
 		{
 			RangeArea range = (RangeArea) c;
-			((ColumnSpan) area).ffj = ((ColumnSpan) range).ffj;
-			area.ffk = ((ColumnSpan) range).ffk;
+			((ColumnSpan) area).FirstColumn = ((ColumnSpan) range).FirstColumn;
+			area.LastColumn = ((ColumnSpan) range).LastColumn;
 			area.FirstRow = range.FirstRow;
 			area.LastRow = range.LastRow;
 			area.ffv = range.ffv;
@@ -143,35 +143,35 @@ internal class RangeUnion : FormulaOperator
 			SingleCell cell = (SingleCell) b;
 			// A single cell overlaps only when it lies inside the area on both axes; otherwise the
 			// result is the empty marker.
-			if (((ColumnSpan) area).ffj > cell.fgv || ((ColumnSpan) area).ffk < cell.fgv || area.FirstRow > cell.fgu || area.LastRow < cell.fgu)
+			if (((ColumnSpan) area).FirstColumn > cell.Column || ((ColumnSpan) area).LastColumn < cell.Column || area.FirstRow > cell.Row || area.LastRow < cell.Row)
 			{
-				((ColumnSpan) area).ffj = 1;
-				area.ffk = 0;
+				((ColumnSpan) area).FirstColumn = 1;
+				area.LastColumn = 0;
 				area.FirstRow = 1;
 				area.LastRow = 0;
 			}
 			else
 			{
-				((ColumnSpan) area).ffj = cell.fgv;
-				area.ffk = cell.fgv;
-				area.FirstRow = cell.fgu;
-				area.LastRow = cell.fgu;
+				((ColumnSpan) area).FirstColumn = cell.Column;
+				area.LastColumn = cell.Column;
+				area.FirstRow = cell.Row;
+				area.LastRow = cell.Row;
 			}
 		}
 		else if (b is RangeArea)
 		{
 			RangeArea range = (RangeArea) b;
-			if (((ColumnSpan) area).ffj > ((ColumnSpan) range).ffk || ((ColumnSpan) area).ffk < ((ColumnSpan) range).ffj || area.FirstRow > range.LastRow || area.LastRow < range.FirstRow)
+			if (((ColumnSpan) area).FirstColumn > ((ColumnSpan) range).LastColumn || ((ColumnSpan) area).LastColumn < ((ColumnSpan) range).FirstColumn || area.FirstRow > range.LastRow || area.LastRow < range.FirstRow)
 			{
-				((ColumnSpan) area).ffj = 1;
-				area.ffk = 0;
+				((ColumnSpan) area).FirstColumn = 1;
+				area.LastColumn = 0;
 				area.FirstRow = 1;
 				area.LastRow = 0;
 			}
 			else
 			{
-				((ColumnSpan) area).ffj = ((ColumnSpan) area).ffj > ((ColumnSpan) range).ffj ? ((ColumnSpan) area).ffj : ((ColumnSpan) range).ffj;
-				area.ffk = ((ColumnSpan) area).ffk < ((ColumnSpan) range).ffk ? ((ColumnSpan) area).ffk : ((ColumnSpan) range).ffk;
+				((ColumnSpan) area).FirstColumn = ((ColumnSpan) area).FirstColumn > ((ColumnSpan) range).FirstColumn ? ((ColumnSpan) area).FirstColumn : ((ColumnSpan) range).FirstColumn;
+				area.LastColumn = ((ColumnSpan) area).LastColumn < ((ColumnSpan) range).LastColumn ? ((ColumnSpan) area).LastColumn : ((ColumnSpan) range).LastColumn;
 				area.FirstRow = area.FirstRow > range.FirstRow ? area.FirstRow : range.FirstRow;
 				area.LastRow = area.LastRow < range.LastRow ? area.LastRow : range.LastRow;
 			}
@@ -179,7 +179,7 @@ internal class RangeUnion : FormulaOperator
 
 		// For a cell operand with a non-empty overlap, the original cell object is returned
 		// instead of the one-cell area.
-		if ((b is SingleCell || c is SingleCell) && ((ColumnSpan) area).ffj != 1 && ((ColumnSpan) area).ffk != 0)
+		if ((b is SingleCell || c is SingleCell) && ((ColumnSpan) area).FirstColumn != 1 && ((ColumnSpan) area).LastColumn != 0)
 		{
 			return b is SingleCell ? b : c;
 		}
