@@ -212,14 +212,14 @@ internal class CellFont
 			{
 				continue;
 			}
-			string text2;
+			string value;
 			switch (text)
 			{
 			case "b":
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					bold = XlsxStyleConverter.ParseBoolean(text2);
+					bold = XlsxStyleConverter.ParseBoolean(value);
 				}
 				else
 				{
@@ -228,66 +228,66 @@ internal class CellFont
 				break;
 			case "i":
 				italic = true;
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					italic = XlsxStyleConverter.ParseBoolean(text2);
+					italic = XlsxStyleConverter.ParseBoolean(value);
 				}
 				break;
 			case "strike":
 				struckOut = true;
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					struckOut = XlsxStyleConverter.ParseBoolean(text2);
+					struckOut = XlsxStyleConverter.ParseBoolean(value);
 				}
 				break;
 			case "sz":
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					height = double.Parse(text2, CultureInfo.InvariantCulture);
+					height = double.Parse(value, CultureInfo.InvariantCulture);
 				}
 				break;
 			case "color":
 				fontColor = XlsxStyleConverter.ReadColorElement(reader, null, null);
 				break;
 			case "rFont":
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					fontName = text2;
+					fontName = value;
 				}
 				break;
 			case "family":
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					fontFamily = int.Parse(text2);
+					fontFamily = int.Parse(value);
 				}
 				break;
 			case "charset":
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					characterSet = int.Parse(text2);
+					characterSet = int.Parse(value);
 				}
 				break;
 			case "u":
 				underline = FontUnderlineStyle.Single;
-				text2 = reader.GetAttribute("val");
-				if (text2 != null)
+				value = reader.GetAttribute("val");
+				if (value != null)
 				{
-					underline = XlsxStyleConverter.ParseUnderlineStyle(text2);
+					underline = XlsxStyleConverter.ParseUnderlineStyle(value);
 				}
 				break;
 			case "vertAlign":
 				{
 					vertAlign = VerticalAlignRun.baseline;
-					text2 = reader.GetAttribute("val");
-					if (text2 != null)
+					value = reader.GetAttribute("val");
+					if (value != null)
 					{
-						vertAlign = XlsxStyleConverter.ParseVerticalAlignRun(text2);
+						vertAlign = XlsxStyleConverter.ParseVerticalAlignRun(value);
 					}
 					break;
 				}

@@ -634,10 +634,10 @@ internal class XlsxStyleConverter
 					result = Bytescout.Spreadsheet.Constants.XLSPallette.ColorFromIndex(ushort.Parse(xr.Value), true);
 					break;
 				}
-				ushort num = ushort.Parse(xr.Value);
-				if (num < IndexedColors.Length)
+				ushort colorIndex = ushort.Parse(xr.Value);
+				if (colorIndex < IndexedColors.Length)
 				{
-					result = IndexedColors[num];
+					result = IndexedColors[colorIndex];
 				}
 				break;
 			}
@@ -654,8 +654,8 @@ internal class XlsxStyleConverter
 				xr.MoveToAttribute(1);
 				if (xr.Name == StringDecoder.Decode("˦˝ɮ˱̠̞̻̙̞̿", 60651))
 				{
-					double num2 = double.Parse(xr.Value, new CultureInfo(StringDecoder.Decode("ȁǍȀǏǃ˱", 61917)).NumberFormat);
-					result = AdjustBrightness(result, num2);
+					double brightness = double.Parse(xr.Value, new CultureInfo(StringDecoder.Decode("ȁǍȀǏǃ˱", 61917)).NumberFormat);
+					result = AdjustBrightness(result, brightness);
 				}
 				xr.MoveToElement();
 			}
@@ -890,10 +890,10 @@ internal class XlsxStyleConverter
 		while (link.StartsWith(StringDecoder.Decode("Нт", 59264)))
 		{
 			MasterPath = MasterPath.Substring(0, MasterPath.LastIndexOf('/'));
-			int num = MasterPath.LastIndexOf('/');
-			if (num != -1)
+			int lastSlash = MasterPath.LastIndexOf('/');
+			if (lastSlash != -1)
 			{
-				MasterPath = MasterPath.Substring(0, num + 1);
+				MasterPath = MasterPath.Substring(0, lastSlash + 1);
 			}
 			else
 			{
