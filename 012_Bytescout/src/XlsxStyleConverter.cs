@@ -979,14 +979,12 @@ internal class XlsxStyleConverter
 
 	public static string ColorToArgbHex(Color cvr)
 	{
-		byte num = cvr.A;
-		return num.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.R.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.G.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.B.ToString(StringDecoder.Decode("Нр", 59965));
+		return cvr.A.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.R.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.G.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.B.ToString(StringDecoder.Decode("Нр", 59965));
 	}
 
 	public static string ColorToRgbHex(Color cvr)
 	{
-		byte num = cvr.R;
-		return num.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.G.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.B.ToString(StringDecoder.Decode("Нр", 59965));
+		return cvr.R.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.G.ToString(StringDecoder.Decode("Нр", 59965)) + cvr.B.ToString(StringDecoder.Decode("Нр", 59965));
 	}
 
 	public static string BooleanToXml(bool hst)
