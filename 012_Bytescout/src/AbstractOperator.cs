@@ -276,8 +276,7 @@ class GreaterEqualToken : ComparisonToken
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
-		bool found = Compare(left, right, cell) >= 0;
-		return found;
+		return Compare(left, right, cell) >= 0;
 	}
     public override string ToString()
     {
@@ -296,8 +295,7 @@ class GreaterThanToken : ComparisonToken
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
-		bool found = Compare(left, right, cell) > 0;
-		return found;
+		return Compare(left, right, cell) > 0;
 	}
     public override string ToString()
     {

@@ -12,8 +12,7 @@ internal class MathHelper
 		/// <param name="b">Делитель, не равный 0.</param>
 		public static int CeilingDivide(int a, int b)
 		{
-			int q = (int)Math.Ceiling((double)a / (double)b);
-			return q;
+			return (int)Math.Ceiling((double)a / (double)b);
 		}
 
 		#endregion

@@ -24,9 +24,7 @@ internal class RangeTableRecord : WordTripleRecord
 			return 0;
 		}
 
-		double bin = RkValueRecord.DecodeRkValue( this.ReadUInt32( offset ) );
-
-		return bin;
+		return RkValueRecord.DecodeRkValue( this.ReadUInt32( offset ) );
 	}
 
 	public ushort TrailingCount { get { return this.ReadUInt16( this.DataSize-2 ); } }

@@ -51,14 +51,12 @@ internal partial class SpreadsheetExchange
 		}
 
 		// convert worksheet to JSON string
-		string res = SerializeDataTable(tbl);
-		return res;
+		return SerializeDataTable(tbl);
 	}
 
 	private string SerializeDataTable(System.Data.DataTable tbl)
 	{
-		string res = JsonConvert.SerializeObject(tbl, Formatting.Indented);
-		return res;
+		return JsonConvert.SerializeObject(tbl, Formatting.Indented);
 	}
 
 	#endregion

@@ -686,8 +686,7 @@ namespace Bytescout.Spreadsheet
 
 		internal int GetWorksheetCount()
 		{
-			int count = this.Workbook.Worksheets.Count;
-			return count;
+			return this.Workbook.Worksheets.Count;
 		}
 
 		#endregion
