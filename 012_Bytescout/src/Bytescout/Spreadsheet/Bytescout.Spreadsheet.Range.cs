@@ -388,7 +388,7 @@ namespace Bytescout.Spreadsheet
 					Range currRange = this.Areas[i];
 					for (int j = currRange.firstRow; j <= currRange.lastRow; j++)
 						for (int k = currRange.firstColumn; k <= currRange.lastColumn; k++)
-							((Cell)document.Cell(j, k)).Font = value;
+							document.Cell(j, k).Font = value;
 				}
 			}
 
@@ -404,7 +404,7 @@ namespace Bytescout.Spreadsheet
 					Range currRange = this.Areas[i];
 					for (int j = currRange.firstRow; j <= currRange.lastRow; j++)
 						for (int k = currRange.firstColumn; k <= currRange.lastColumn; k++)
-							((Cell)document.Cell(j, k)).FontColor = value;
+							document.Cell(j, k).FontColor = value;
 				}
 			}
 
@@ -419,7 +419,7 @@ namespace Bytescout.Spreadsheet
 					Range currRange = this.Areas[i];
 					for (int j = currRange.firstRow; j <= currRange.lastRow; j++)
 						for (int k = currRange.firstColumn; k <= currRange.lastColumn; k++)
-							((Cell)document.Cell(j, k)).FontColorIndex = value;
+							document.Cell(j, k).FontColorIndex = value;
 				}
 			}
 	
@@ -434,7 +434,7 @@ namespace Bytescout.Spreadsheet
 					Range currRange = this.Areas[i];
 					for (int j = currRange.firstRow; j <= currRange.lastRow; j++)
 						for (int k = currRange.firstColumn; k <= currRange.lastColumn; k++)
-							((Cell)document.Cell(j, k)).FontEscapement = value;
+							document.Cell(j, k).FontEscapement = value;
 				}
 			}
 		}
@@ -448,7 +448,7 @@ namespace Bytescout.Spreadsheet
 					Range currRange = this.Areas[i];
 					for (int j = currRange.firstRow; j <= currRange.lastRow; j++)
 						for (int k = currRange.firstColumn; k <= currRange.lastColumn; k++)
-							((Cell)document.Cell(j, k)).FontUnderline = value;
+							document.Cell(j, k).FontUnderline = value;
 				}
 			}
 		}

@@ -212,7 +212,7 @@ namespace Bytescout.Spreadsheet
         {
             if (worksheet.parentWorkbook.spreadsheet.Options.ThrowExceptionsOnFormatLimits)
             {
-                if (input.Length > (long)this.worksheet.parentWorkbook.spreadsheet.Options.MaxStringLengthAllowedPerCell)
+                if (input.Length > worksheet.parentWorkbook.spreadsheet.Options.MaxStringLengthAllowedPerCell)
                 {
                     throw new SpreadsheetProtectionXLSSheetLimitationsException(
                         string.Format(ErrorMessages.ciz,
@@ -369,15 +369,15 @@ namespace Bytescout.Spreadsheet
                             case 1: return (NumericValue == 1).ToString().ToUpper();
                             case 2: return ErrorText.GetText(errorCode);
                             case 3: return "";
-                            default: return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
+                            default: return NumberFormatter.FormatObjectWithCulture(NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                         }
                     case CellType.NUMBER:
-                        return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
+                        return NumberFormatter.FormatObjectWithCulture(NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                     case CellType.BOOLERR:
                         if (errorCode != 255) { return stringValue; }
                         return (NumericValue == 1).ToString().ToUpper();
                     case CellType.RK:
-                        return NumberFormatter.FormatObjectWithCulture((object)NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
+                        return NumberFormatter.FormatObjectWithCulture(NumericValue, NumberFormatString, worksheet.parentWorkbook.isProtectedFromEdit, worksheet.parentWorkbook.Locale);
                     default:
                         if (stringValue == null) { return ""; }
                         return stringValue;
@@ -1005,7 +1005,7 @@ namespace Bytescout.Spreadsheet
             set
             {
                 CheckFosSecondWriteProtection();
-                cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.cellFont, (float)value));
+                cellFont = worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(this.cellFont, value));
             }
         }
         /// <summary>
@@ -1669,28 +1669,28 @@ namespace Bytescout.Spreadsheet
                 switch (value)
                 {
                     case NumberFormatType.Decimal:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)2));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 2));
                         break;
                     case NumberFormatType.Currency:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)7));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 7));
                         break;
                     case NumberFormatType.Percent:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)10));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 10));
                         break;
                     case NumberFormatType.Scientific:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)11));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 11));
                         break;
                     case NumberFormatType.Fraction:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)12));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 12));
                         break;
                     case NumberFormatType.DateTime:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)14));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 14));
                         break;
                     case NumberFormatType.Text:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)49));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 49));
                         break;
                     default:
-                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, (ushort)0));
+                        extFormat = worksheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(extFormat, extFormat.FontIndex, 0));
                         break;
                 }
             }

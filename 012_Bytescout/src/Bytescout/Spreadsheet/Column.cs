@@ -390,7 +390,7 @@ namespace Bytescout.Spreadsheet
             {
                 DocumentPreventEditing();
 
-                this.FontFormat = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontFormat, (float)value));
+                this.FontFormat = document.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontFormat, value));
 
                 for (int i = 0; i < document.Rows.rowStore.Count; ++i)
                 {
@@ -1008,7 +1008,7 @@ namespace Bytescout.Spreadsheet
             for (int i = 0; i < document.Columns.columnList.Count; ++i)
             {
                 Column tempcol = document.Columns[i];
-                if ((object)this == (object)tempcol)
+                if (this == tempcol)
                     return document.Name + "!" + i.ToString();
             }
             return document.Name + "!" + "?";

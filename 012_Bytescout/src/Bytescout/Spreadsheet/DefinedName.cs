@@ -540,14 +540,14 @@ namespace Bytescout.Spreadsheet
 				bitFlags = ((ushort)(bitFlags | 16384));
 			}
 			BitConverter.GetBytes(bitFlags).CopyTo(DName, 4);
-			BitConverter.GetBytes((short)(this._shortcut)).CopyTo(DName, 6);
+			BitConverter.GetBytes(this._shortcut).CopyTo(DName, 6);
 			if ((this._isBuiltInName))
 			{
 				BitConverter.GetBytes((short)1).CopyTo(DName, 7);
 			}
 			else
 			{
-				BitConverter.GetBytes((short)(byte)(this._name.Length)).CopyTo(DName, 7);
+				BitConverter.GetBytes((byte)(this._name.Length)).CopyTo(DName, 7);
 			}
 			if (this._formulaPart != null)
 			{
@@ -593,9 +593,9 @@ namespace Bytescout.Spreadsheet
 
 			BitConverter.GetBytes((ushort)2196).CopyTo(newDName, 4);
 			BitConverter.GetBytes((ushort)0).CopyTo(newDName, 6);
-			BitConverter.GetBytes((short)(byte)(this._name.Length))
+			BitConverter.GetBytes((byte)(this._name.Length))
 						.CopyTo(newDName, 16);
-			BitConverter.GetBytes((short)(byte)(this._comment.Length))
+			BitConverter.GetBytes((byte)(this._comment.Length))
 						.CopyTo(newDName, 18);
 			Array.Copy(fmlaInfo, 0, newDName, 20, fmlaInfo.Length);
 			Array.Copy(commentInfo, 0, newDName, 20 + fmlaInfo.Length,

@@ -593,7 +593,7 @@ namespace Bytescout.Spreadsheet
 			Path = Encoding.Unicode.GetString(u.ToArray(), 0, u.Length);
 			
 			// continue with the next values
-			if ((long)Length - u.Length == 26)
+			if (Length - u.Length == 26)
 			{
 				byte[] guidBytes = new byte[16];
 				System.Array.Copy(buffer, (int)(offset + Length - 20), guidBytes, 0, 16);

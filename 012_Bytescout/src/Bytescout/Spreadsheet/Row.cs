@@ -41,8 +41,8 @@ namespace Bytescout.Spreadsheet
 			this.min = (-1);
 			this.max = (-1);
 			this.recalcMinMax = true;
-			this.flags = ((ushort) 256);
-			this.extraFlags = ((ushort) 15);
+			this.flags = 256;
+			this.extraFlags = 15;
 			this.cells = new CellCollection();
 			this.worksheet = wo;
 			this.rowFont = wo.parentWorkbook.fonts[0];
@@ -154,7 +154,7 @@ namespace Bytescout.Spreadsheet
 					heightTwips = value;
 				}
 				
-				this.flags |= ((ushort) 64);
+				this.flags |= 64;
 			}
 		}
 		
@@ -210,7 +210,7 @@ namespace Bytescout.Spreadsheet
 			        return;
 			    }
 
-			    this.flags |= ((ushort) 32);
+			    this.flags |= 32;
 			}
 		}
 
@@ -623,7 +623,7 @@ namespace Bytescout.Spreadsheet
 				style |= FontStyle.Underline;
 				underline = FontUnderlineStyle.Single;
 			}
-			this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontName, Size, style, color, FontEscapementType.None, underline, (byte) 0));
+			this.rowFont = this.worksheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontName, Size, style, color, FontEscapementType.None, underline, 0));
 			for (int i = 0; i < this.cells.Count; i++)
 			{
 				this.cells[i].cellFont = this.rowFont;

@@ -77,7 +77,7 @@ public class SpreadsheetFont :
 	/// <param name="isEscher">Selects the palette and the string encoding of the record.</param>
 	internal SpreadsheetFont(byte[] data, bool isEscher)
 	{
-		m_fSize = (float)((double)BitConverter.ToUInt16(data, 4) / 20.0);
+		m_fSize = (float)(BitConverter.ToUInt16(data, 4) / 20.0);
 		ushort flags = BitConverter.ToUInt16(data, 6);
 		m_bItalic = (flags & 2) == 2;
 		m_bStruckOut = (flags & 8) == 8;
@@ -388,7 +388,7 @@ public class SpreadsheetFont :
 		uint att = 0;
 		att |= (m_bBold ? (ushort)1 : (ushort)0);
 		att |= (m_bItalic ? (ushort)2 : (ushort)0);
-		att |= ((byte)m_eUnderline != 0x00 ? (ushort)4 : (ushort)0);
+		att |= (m_eUnderline != 0x00 ? (ushort)4 : (ushort)0);
 		att |= (m_bStruckOut ? (ushort)8 : (ushort)0);
 		att |= (m_bOutline ? (ushort)16 : (ushort)0);
 		att |= (m_bShadow ? (ushort)32 : (ushort)0);

@@ -379,9 +379,9 @@ namespace Bytescout.Spreadsheet
    if (isArea) 
    { 
     Area3DPtg area = (Area3DPtg)token; 
-    for (int row = (int)area.FirstRow; row <= (long)area.LastRow; row++) 
+    for (int row = (int)area.FirstRow; row <= area.LastRow; row++) 
     { 
-     for (int column = (int)area.FirstColumn; column <= (long)area.LastColumn; column++) 
+     for (int column = (int)area.FirstColumn; column <= area.LastColumn; column++) 
      { 
       allowedValues.Add(this.sheet[row, column].Value); 
      } 

@@ -250,7 +250,7 @@ namespace Bytescout.Spreadsheet
 					this.documentProperties.Headingpair[0].headingString = "Worksheets";
 				}
 
-				this.documentProperties.Headingpair[0].headerParts = (int)this.worksheets.Count;
+				this.documentProperties.Headingpair[0].headerParts = worksheets.Count;
 
 				return this.documentProperties;
 			}

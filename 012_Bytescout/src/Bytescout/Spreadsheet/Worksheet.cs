@@ -1334,13 +1334,13 @@ namespace Bytescout.Spreadsheet
 
 					sw.Write(" width=\"" + columns[col].Width.ToString() + "\" ");
 
-					sw.WriteLine(" style=\"width:" + ((uint)System.Math.Floor((double)columns[col].Width * (double)parentWorkbook.defaultColumnWidthY / 20D)).ToString() + "px\"/>");
+					sw.WriteLine(" style=\"width:" + ((uint)System.Math.Floor(columns[col].Width * (double)parentWorkbook.defaultColumnWidthY / 20D)).ToString() + "px\"/>");
 				}
 
 				for (int row = 0; row <= UsedRangeRowMax; ++row)
 				{
 					sw.Write("<tr height=\"" + Rows[row].Height.ToString() + "\">");
-					sw.WriteLine("<td height=\"" + ((double)Rows[row].heightTwips / 20D).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "\"></td>");
+					sw.WriteLine("<td height=\"" + (Rows[row].heightTwips / 20D).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + "\"></td>");
 
 					for (int col = 0; col <= maxNotEmptyColumn; ++col)
 					{
@@ -1348,7 +1348,7 @@ namespace Bytescout.Spreadsheet
 
 						if (currCell.Merged == true)
 						{
-							if ((object)currCell.MergedWithCell == (object)currCell)
+							if (currCell.MergedWithCell == currCell)
 							{
 								// upper left cell in merged area
 								Range mergedWithRange = currCell.MergedWith;

@@ -48,7 +48,7 @@ namespace Bytescout.Spreadsheet.Charts
 		{
 			get
 			{
-				return (int)color.ToArgb();
+				return color.ToArgb();
 			}
 			set
 			{

@@ -64,11 +64,11 @@ namespace Bytescout.Spreadsheet.Charts
         /// <returns>The result of the operator.</returns>
         public static bool operator ==(FillFormat left, FillFormat right)
         {
-            if((object)left == (object)null && (object)right == (object)null)
+            if(left == (object)null && right == (object)null)
                 return true;
-            if ((object)left == (object)null)
+            if (left == (object)null)
                 return false;
-            if ((object)right == (object)null)
+            if (right == (object)null)
                 return false;
             if (Object.ReferenceEquals(left, right))
                 return true;

@@ -41,7 +41,7 @@ namespace Bytescout.Spreadsheet.Generic
         /// <returns>Instance of <see cref="M:Bytescout.Spreadsheet.Structures.HPageBreak"/> object.</returns>
         public HPageBreak Add(Range range)
         {
-            HPageBreak horPB = new HPageBreak((uint)(ushort)range.TopRowIndex, 0, 255);
+            HPageBreak horPB = new HPageBreak((ushort)range.TopRowIndex, 0, 255);
             Append(horPB);
             return horPB;
         }
@@ -53,7 +53,7 @@ namespace Bytescout.Spreadsheet.Generic
         /// <returns>Instance of <see cref="M:Bytescout.Spreadsheet.Structures.HPageBreak"/> object.</returns>
         public HPageBreak Add(CellsRange range)
         {
-            HPageBreak horPB = new HPageBreak((uint)(ushort)range.FirstRow, 0, 255);
+            HPageBreak horPB = new HPageBreak((ushort)range.FirstRow, 0, 255);
             Append(horPB);
             return horPB;
         }

@@ -132,25 +132,25 @@ namespace Bytescout.Spreadsheet.Generic
 
 			// set offsets on cells if needed
 			{
-				uint h = (uint)_worksheet.Rows[topRow].Height;
+				uint h = _worksheet.Rows[topRow].Height;
 				while (height > h)
 				{
 					generic_picture.BottomRow += 1;
 					h += _worksheet.Rows[generic_picture.BottomRow].Height;
 				}
 
-				generic_picture.BottomOffsetUnits = (ushort)((((double)((ushort)(_worksheet.Rows[generic_picture.BottomRow].Height - h + height))) / (double)(_worksheet.Rows[generic_picture.BottomRow].Height)) * 255);
+				generic_picture.BottomOffsetUnits = (ushort)(((ushort)(_worksheet.Rows[generic_picture.BottomRow].Height - h + height) / (double)(_worksheet.Rows[generic_picture.BottomRow].Height)) * 255);
 
 				generic_picture.RightColumn = leftColumn;
 
-				uint w = (uint)_worksheet.Columns[leftColumn].Width;
+				uint w = _worksheet.Columns[leftColumn].Width;
 				while (width > w)
 				{
 					generic_picture.RightColumn += 1;
 					w += _worksheet.Columns[generic_picture.RightColumn].Width;
 				}
 
-				generic_picture.RightOffsetUnits = (ushort)((((double)((ushort)(_worksheet.Columns[generic_picture.RightColumn].Width - w + width))) / (double)(_worksheet.Columns[generic_picture.RightColumn].Width)) * 1023);
+				generic_picture.RightOffsetUnits = (ushort)(((ushort)(_worksheet.Columns[generic_picture.RightColumn].Width - w + width) / (double)(_worksheet.Columns[generic_picture.RightColumn].Width)) * 1023);
 			}
 
 			generic_picture.Name = "Picture" + _collection.Count.ToString();
@@ -271,44 +271,44 @@ namespace Bytescout.Spreadsheet.Generic
 
 			// set offsets on cells if needed
 			{
-				uint h = (uint)_worksheet.Rows[0].Height;
+				uint h = _worksheet.Rows[0].Height;
 				while (top > h)
 				{
 					generic_picture.TopRow += 1;
 					h += _worksheet.Rows[generic_picture.TopRow].Height;
 				}
-				generic_picture.TopOffsetUnits = (ushort)System.Math.Round((((double)((ushort)(_worksheet.Rows[generic_picture.TopRow].Height - h + top))) / (double)(_worksheet.Rows[generic_picture.TopRow].Height)) * 255);
+				generic_picture.TopOffsetUnits = (ushort)System.Math.Round(((ushort)(_worksheet.Rows[generic_picture.TopRow].Height - h + top) / (double)(_worksheet.Rows[generic_picture.TopRow].Height)) * 255);
 
 				generic_picture.BottomRow = generic_picture.TopRow;
 
-				h = (uint)_worksheet.Rows[generic_picture.BottomRow].Height - (uint)System.Math.Round(_worksheet.Rows[generic_picture.BottomRow].Height / 255.0 * generic_picture.TopOffsetUnits);
+				h = _worksheet.Rows[generic_picture.BottomRow].Height - (uint)System.Math.Round(_worksheet.Rows[generic_picture.BottomRow].Height / 255.0 * generic_picture.TopOffsetUnits);
 				while (height > h)
 				{
 					generic_picture.BottomRow += 1;
 					h += _worksheet.Rows[generic_picture.BottomRow].Height;
 				}
 
-				generic_picture.BottomOffsetUnits = (ushort)System.Math.Round((((double)((ushort)(_worksheet.Rows[generic_picture.BottomRow].Height - h + height))) / (double)(_worksheet.Rows[generic_picture.BottomRow].Height)) * 255);
+				generic_picture.BottomOffsetUnits = (ushort)System.Math.Round(((ushort)(_worksheet.Rows[generic_picture.BottomRow].Height - h + height) / (double)(_worksheet.Rows[generic_picture.BottomRow].Height)) * 255);
 
 				generic_picture.LeftColumn = 0;
 
-				uint w = (uint)_worksheet.Columns[0].Width;
+				uint w = _worksheet.Columns[0].Width;
 				while (left > w)
 				{
 					generic_picture.LeftColumn += 1;
-					w += (uint)_worksheet.Columns[generic_picture.LeftColumn].Width;
+					w += _worksheet.Columns[generic_picture.LeftColumn].Width;
 				}
-				generic_picture.LeftOffsetUnits = (ushort)System.Math.Round((((double)((ushort)(_worksheet.Columns[generic_picture.LeftColumn].Width - w + left))) / (double)(_worksheet.Columns[generic_picture.LeftColumn].Width)) * 1023);
+				generic_picture.LeftOffsetUnits = (ushort)System.Math.Round(((ushort)(_worksheet.Columns[generic_picture.LeftColumn].Width - w + left) / (double)(_worksheet.Columns[generic_picture.LeftColumn].Width)) * 1023);
 
 				generic_picture.RightColumn = generic_picture.LeftColumn;
-				w = (uint)_worksheet.Columns[generic_picture.RightColumn].Width - (uint)System.Math.Round(_worksheet.Columns[generic_picture.RightColumn].Width / 1023.0 * generic_picture.LeftOffsetUnits);
+				w = _worksheet.Columns[generic_picture.RightColumn].Width - (uint)System.Math.Round(_worksheet.Columns[generic_picture.RightColumn].Width / 1023.0 * generic_picture.LeftOffsetUnits);
 				while (width > w)
 				{
 					generic_picture.RightColumn += 1;
-					w += (uint)_worksheet.Columns[generic_picture.RightColumn].Width;
+					w += _worksheet.Columns[generic_picture.RightColumn].Width;
 				}
 
-				generic_picture.RightOffsetUnits = (ushort)System.Math.Round((((double)((ushort)(_worksheet.Columns[generic_picture.RightColumn].Width - w + width))) / (double)(_worksheet.Columns[generic_picture.RightColumn].Width)) * 1023);
+				generic_picture.RightOffsetUnits = (ushort)System.Math.Round(((ushort)(_worksheet.Columns[generic_picture.RightColumn].Width - w + width) / (double)(_worksheet.Columns[generic_picture.RightColumn].Width)) * 1023);
 			}
 
 			generic_picture.Name = "Picture" + _collection.Count.ToString();
@@ -340,7 +340,7 @@ namespace Bytescout.Spreadsheet.Generic
 		[System.Runtime.InteropServices.ComVisible(false)]
 		public PictureShape Add(double left, double top, System.Drawing.Image image)
 		{
-			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthX)), (int)System.Math.Round((((double)top) * 20 / ((double)_worksheet.parentWorkbook.defaultColumnWidthY))), image.Width, image.Height);
+			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / _worksheet.parentWorkbook.defaultColumnWidthX), (int)System.Math.Round((((double)top) * 20 / _worksheet.parentWorkbook.defaultColumnWidthY)), image.Width, image.Height);
 		}
 
 		public PictureShape AddAndFitInto(string ImageFileName, double top, double left, double bottom, double right)
@@ -359,7 +359,7 @@ namespace Bytescout.Spreadsheet.Generic
 			if (left > right)
 				throw new ArgumentException("left cannot be greater than right.");
 
-			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthX)), (int)System.Math.Round((((double)top) * 20 / ((double)_worksheet.parentWorkbook.defaultColumnWidthY))), (int)System.Math.Round((((double)(right - left)) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthX)), (int)System.Math.Round((((double)(bottom - top)) * 20) / ((double)_worksheet.parentWorkbook.defaultColumnWidthY)));
+			return this.Add(image, (int)System.Math.Round((((double)left) * 20) / _worksheet.parentWorkbook.defaultColumnWidthX), (int)System.Math.Round((((double)top) * 20 / _worksheet.parentWorkbook.defaultColumnWidthY)), (int)System.Math.Round((((double)(right - left)) * 20) / _worksheet.parentWorkbook.defaultColumnWidthX), (int)System.Math.Round((((double)(bottom - top)) * 20) / _worksheet.parentWorkbook.defaultColumnWidthY));
 		}
 
 		internal PictureShape AddShapeFromImage(System.Drawing.Image image)

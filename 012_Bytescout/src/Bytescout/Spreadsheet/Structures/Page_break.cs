@@ -27,7 +27,7 @@ namespace Bytescout.Spreadsheet.Structures
   private uint end; 
   private short kind; 
   private bool isManual; 
-  internal PageBreak(uint position, uint start, uint end): this(position, start, end, (short)1, false) 
+  internal PageBreak(uint position, uint start, uint end): this(position, start, end, 1, false) 
   { 
   } 
   internal PageBreak(uint position, uint start, uint end, short kind, bool isManual) 
