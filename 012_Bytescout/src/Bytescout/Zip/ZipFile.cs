@@ -215,7 +215,7 @@ namespace Bytescout.Zip
 		/// <returns>the ZipEntry within the Zip file at the specified index</returns>
 		public ZipEntry this[int index] {
 			get {
-				return (_entries[index] as ZipEntry);
+				return _entries[index];
 			}
 		}
 
@@ -497,8 +497,8 @@ namespace Bytescout.Zip
 
 			if ((_comment == null) || (_comment.Length == 0)) {
 				unchecked {
-					block[j++] = (byte) 0;
-					block[j++] = (byte) 0;
+					block[j++] = 0;
+					block[j++] = 0;
 				}
 			} else {
 				unchecked {
