@@ -287,23 +287,23 @@ internal class BiffRecord
 
 	internal BiffRecord(byte type)
 	{
-		this.size = (ushort)1;
-		this.offset = (ushort)0;
+		this.size = 1;
+		this.offset = 0;
 		this.recordType = (EventCode)type;
 		return;
 	}
 
 	protected BiffRecord(byte[] data, ushort offset)
 	{
-		this.size = (ushort)1;
+		this.size = 1;
 		this.data = data;
 		this.offset = offset;
-		this.recordType = (EventCode)data[(int)this.offset];
+		this.recordType = (EventCode)data[this.offset];
 		return;
 	}
 	public static BiffRecord Create(byte[] data, ushort offset)
 	{
-		switch (data[(int)offset])
+		switch (data[offset])
 		{
 			case 1:
 				return new ReferenceIndexPtg(data, offset);
@@ -457,7 +457,7 @@ internal class BiffRecord
 		set
 		{
 			this.recordType = value;
-			this.data[(int)this.offset] = (byte)value;
+			this.data[offset] = (byte)value;
 			return;
 		}
 	}
@@ -501,8 +501,8 @@ internal class BiffRecord
 	{
 		System.Byte[] result;
 
-		result = new byte[(int)this.size];
-		System.Buffer.BlockCopy(this.data, (int)this.offset, result, 0, (int)this.size);
+		result = new byte[size];
+		System.Buffer.BlockCopy(this.data, offset, result, 0, size);
 		return result;
 	}
 	public ByteWriter ToRecordBuffer()
@@ -599,7 +599,7 @@ internal class ErrorRecord : ValueRecord
 
 	internal ErrorRecord(byte[] data, ushort offset) : base(data, offset)
 	{
-		this.size = (ushort)7;
+		this.size = 7;
 		return;
 	}
 	internal override object GetValue()
@@ -640,8 +640,8 @@ internal class FlagRecord : ValueRecord
 
 	internal FlagRecord(byte[] data, ushort offset) : base(data, offset)
 	{
-		this.subtype = data[(int)(offset + (ushort)1U)];
-		this.size = (ushort)2;
+		this.subtype = data[offset + (ushort)1U];
+		this.size = 2;
 
 		switch (this.subtype)
 		{
@@ -656,7 +656,7 @@ internal class FlagRecord : ValueRecord
 			case 15:
 			case 16:
 			case 29:
-				this.size += (ushort)4;
+				this.size += 4;
 				break;
 		}
 		return;
@@ -675,7 +675,7 @@ internal class FlagRecord : ValueRecord
 		{
 			System.UInt32 result;
 
-			result = this.ReadUInt16((ushort)2);
+			result = this.ReadUInt16(2);
 			return result;
 		}
 	}
@@ -685,7 +685,7 @@ internal class FlagRecord : ValueRecord
 		{
 			System.UInt32 result;
 
-			result = this.ReadUInt16((ushort)4) & 255;
+			result = this.ReadUInt16(4) & 255;
 			return result;
 		}
 	}
@@ -695,7 +695,7 @@ internal class FlagRecord : ValueRecord
 		{
 			System.Boolean result;
 
-			result = 32768 == (this.ReadUInt16((ushort)4) & 32768);
+			result = 32768 == (this.ReadUInt16(4) & 32768);
 			return result;
 		}
 	}
@@ -705,7 +705,7 @@ internal class FlagRecord : ValueRecord
 		{
 			System.Boolean result;
 
-			result = 16384 == (this.ReadUInt16((ushort)4) & 16384);
+			result = 16384 == (this.ReadUInt16(4) & 16384);
 			return result;
 		}
 	}
@@ -715,7 +715,7 @@ internal class FlagRecord : ValueRecord
 	}
 	public byte ReadByteAt(ushort position)
 	{
-		return this.data[(int)(this.offset + position)];
+		return this.data[this.offset + position];
 	}
 	public ushort ReadUInt16At(ushort position)
 	{
@@ -728,7 +728,7 @@ internal class FlagRecord : ValueRecord
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16((ushort)2);
+			return (ushort)this.ReadUInt16(2);
 		}
 	}
 }

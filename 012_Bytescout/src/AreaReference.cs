@@ -24,14 +24,14 @@ internal class AreaReference : ValueRecord
 	internal AreaReference() : base(58)
 	{
 		base.size = 7;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 58;
 	}
 
 	internal AreaReference(ushort b, CellAddress c) : base(58)
 	{
 		base.size = 7;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 58;
 		BitConverter.GetBytes(b).CopyTo(this.data, 1);
 		this.FirstRow = (uint)c.Row;

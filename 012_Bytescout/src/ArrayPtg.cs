@@ -105,7 +105,7 @@ class ArrayPtg : ValuePtgBase
                 }
                 if (g < (j - 1)) r.Append(s.RowSeparator);
             }
-            if (i < ((int)k - 1)) r.Append(s.ColumnSeparator);
+            if (i < (k - 1)) r.Append(s.ColumnSeparator);
         }
         text = r.ToString();
         encodedSize = (ushort)(t - startOffset);

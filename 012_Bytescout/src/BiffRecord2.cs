@@ -19,7 +19,7 @@ internal class BiffRecord2
 
 	public BiffRecord2(byte[] data, uint data_index)
 	{
-		if ((long)data.Length - (long)data_index < 4L)
+		if (data.Length - data_index < 4L)
 		{
 			throw new DataFormatError("Word data array size is less than 4 (7C405D6C69FCF74F)");
 		}

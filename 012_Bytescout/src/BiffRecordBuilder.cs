@@ -16,7 +16,7 @@ internal class BiffRecordBuilder
 		bklList.AddRange(BitConverter.GetBytes((ushort)0x15));		//чтение номера записи
 		bklList.AddRange(BitConverter.GetBytes((ushort)18));		//предыдущая статья длиной 18 байт
 		bklList.AddRange(BitConverter.GetBytes((ushort)5));			//OBJ
-		bklList.AddRange(BitConverter.GetBytes((ushort)idObject));	//порядковый номер объекта
+		bklList.AddRange(BitConverter.GetBytes(idObject));	//порядковый номер объекта
 		bklList.AddRange(BitConverter.GetBytes((ushort)0x6011));	//Графический объект
 		bklList.AddRange(BitConverter.GetBytes((uint)0));			//Unused(Не используется)
 		bklList.AddRange(BitConverter.GetBytes((uint)0));			//Unused(Не используется)

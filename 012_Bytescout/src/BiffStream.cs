@@ -123,7 +123,7 @@ internal class BiffStream : BlockChainStream
 			this.position = (uint)(this.length - (int)offset);
 			break;
 		}
-		if ((long)(ulong)this.position > (long)this.length)
+		if ((long)(ulong)this.position > length)
 		{
 			throw new IndexOutOfRangeException("Can not seek beyond the end of the stream.");
 		}
@@ -166,7 +166,7 @@ internal class BiffStream : BlockChainStream
 				}
 				else
 				{
-					Array.Copy(this.decryptedData, record.DataOffset, this.cachedData, record.DataOffset, (int)record.DataSize);
+					Array.Copy(this.decryptedData, record.DataOffset, this.cachedData, record.DataOffset, record.DataSize);
 				}
 			}
 			record = BiffRecord2.Create(this.cachedData, (uint)offset);
@@ -445,7 +445,7 @@ internal class BiffStream : BlockChainStream
 				PaletteRecord palette = (PaletteRecord)record;
 				for (short i = 0; i < palette.EntryCount && i < workbook.Colors.Length; i++)
 				{
-					workbook.Colors[(int)i] = palette.GetPaletteColor(i);
+					workbook.Colors[i] = palette.GetPaletteColor(i);
 				}
 				for (int j = 0; j < this.fontList.Count; j++)
 				{
@@ -569,7 +569,7 @@ internal class BiffStream : BlockChainStream
 					worksheet.noteAddresses = new CellAddressList();
 				}
 				DocumentInfoRecord note = (DocumentInfoRecord)record;
-				worksheet.noteAddresses.Add(new CellAddress((int)note.SheetIndex, (int)note.FirstRow));
+				worksheet.noteAddresses.Add(new CellAddress(note.SheetIndex, note.FirstRow));
 				break;
 			}
 			case RecordType.Selection:
@@ -630,7 +630,7 @@ internal class BiffStream : BlockChainStream
 					byte[] current = worksheet.PageSetup.Layout.Data;
 					byte[] settings = new byte[current.Length + record.DataSize];
 					Array.Copy(current, 0, settings, 0, current.Length);
-					Array.Copy(record.ReadBytes(0, record.DataSize), 0, settings, current.Length, (int)record.DataSize);
+					Array.Copy(record.ReadBytes(0, record.DataSize), 0, settings, current.Length, record.DataSize);
 					worksheet.PageSetup.Layout = new PrinterSettingsBlob(settings, workbook.Initialized);
 					break;
 				}
@@ -943,7 +943,7 @@ internal class BiffStream : BlockChainStream
 						this.ReadCell(worksheet, cell);
 						if (workbook.spreadsheet.LoadProgress != null && lastRow % workbook.spreadsheet.rowLimit == 0 && lastRow != cell.FirstWord)
 						{
-							workbook.spreadsheet.LoadProgress(((double)cell.FirstWord / (double)indexedRowCount + sheetIndex) / workbook.Worksheets.Count * 100.0);
+							workbook.spreadsheet.LoadProgress((cell.FirstWord / (double)indexedRowCount + sheetIndex) / workbook.Worksheets.Count * 100.0);
 						}
 						lastRow = cell.FirstWord;
 					}
@@ -1038,7 +1038,7 @@ internal class BiffStream : BlockChainStream
 
 	internal void ReadCell(Worksheet worksheet, WordTripleRecord cellRecord)
 	{
-		Cell cell = worksheet.Cell((int)cellRecord.FirstWord, (int)cellRecord.SecondWord);
+		Cell cell = worksheet.Cell(cellRecord.FirstWord, cellRecord.SecondWord);
 		cell.styleIndex = cellRecord.ThirdWord;
 		this.ApplyFormat(worksheet.parentWorkbook, ref cell.extFormat, ref cell.cellFont, cellRecord.ThirdWord);
 		switch (cellRecord.Type)
@@ -1069,7 +1069,7 @@ internal class BiffStream : BlockChainStream
 			else if (result is FORMULAERROR)
 			{
 				cell.errorCode = (byte)result;
-				cell.NumericValue = (double)((byte)result);
+				cell.NumericValue = (byte)result;
 				cell.stringValue = ErrorText.GetText((byte)result);
 				cell.valueTypeCode = 2;
 			}
@@ -1113,7 +1113,7 @@ internal class BiffStream : BlockChainStream
 			RangeTableRecord mulRk = (RangeTableRecord)cellRecord;
 			for (ushort column = cellRecord.SecondWord; column <= mulRk.TrailingCount; column++)
 			{
-				cell = worksheet.Cell((int)cellRecord.FirstWord, (int)column);
+				cell = worksheet.Cell(cellRecord.FirstWord, column);
 				cell.cellKind = CellType.RK;
 				cell.styleIndex = mulRk.GetEntryIndex(column);
 				this.ApplyFormat(worksheet.parentWorkbook, ref cell.extFormat, ref cell.cellFont, cell.styleIndex);
@@ -1126,7 +1126,7 @@ internal class BiffStream : BlockChainStream
 			IndexTableRecord mulBlank = (IndexTableRecord)cellRecord;
 			for (ushort column = cellRecord.SecondWord; column <= mulBlank.LastEntry; column++)
 			{
-				cell = worksheet.Cell((int)cellRecord.FirstWord, (int)column);
+				cell = worksheet.Cell(cellRecord.FirstWord, column);
 				cell.cellKind = CellType.BLANK;
 				cell.styleIndex = mulBlank.GetEntry(column);
 				this.ApplyFormat(worksheet.parentWorkbook, ref cell.extFormat, ref cell.cellFont, cell.styleIndex);
@@ -1538,7 +1538,7 @@ internal class BiffStream : BlockChainStream
 					}
 					else
 					{
-						Array.Copy(this.decryptedData, record.DataOffset, data, record.DataOffset, (int)record.DataSize);
+						Array.Copy(this.decryptedData, record.DataOffset, data, record.DataOffset, record.DataSize);
 					}
 					break;
 				}
@@ -1717,7 +1717,7 @@ internal class BiffStream : BlockChainStream
 					{
 						continue;
 					}
-					if (workbook.spreadsheet.Options.ThrowExceptionsOnFormatIncompatibilities && (long)cell.stringValue.Length > 32767L)
+					if (workbook.spreadsheet.Options.ThrowExceptionsOnFormatIncompatibilities && cell.stringValue.Length > 32767L)
 					{
 						throw new SpreadsheetProtectionXLSSheetLimitationsException(string.Format(ErrorMessages.TextTooLong, 32767u));
 					}
@@ -1757,7 +1757,7 @@ internal class BiffStream : BlockChainStream
 			byte[] sizeBytes = new byte[2];
 			for (int i = 0; i < this.formulaTable.Count; i++)
 			{
-				if (Math.IEEERemainder((double)i, 8.0) == 0.0)
+				if (Math.IEEERemainder(i, 8.0) == 0.0)
 				{
 					if (extSstLength + 8 > 8228)
 					{
@@ -1817,7 +1817,7 @@ internal class BiffStream : BlockChainStream
 						else
 						{
 							int padding = 1;
-							if ((Math.IEEERemainder((double)sstLength, 2.0) == 0.0 && copied != 0) || (Math.IEEERemainder((double)sstLength, 2.0) != 0.0 && copied == 0))
+							if ((Math.IEEERemainder(sstLength, 2.0) == 0.0 && copied != 0) || (Math.IEEERemainder(sstLength, 2.0) != 0.0 && copied == 0))
 							{
 								padding = 0;
 							}
@@ -2038,8 +2038,8 @@ internal class BiffStream : BlockChainStream
 		BitConverter.GetBytes((ushort)133).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)dataLength).CopyTo(record, 2);
 		BitConverter.GetBytes((uint)streamOffset).CopyTo(record, 4);
-		BitConverter.GetBytes((short)(byte)worksheet.Visible).CopyTo(record, 8);
-		BitConverter.GetBytes((short)(byte)worksheet.location).CopyTo(record, 9);
+		BitConverter.GetBytes((byte)worksheet.Visible).CopyTo(record, 8);
+		BitConverter.GetBytes((byte)worksheet.location).CopyTo(record, 9);
 		Array.Copy(name, 0, record, 10, name.Length);
 		this.recordWriter.Append(record);
 	}

@@ -55,7 +55,7 @@ internal class BinaryRecordReader : BlockChainStream
             return Encoding.UTF8.GetString(str.ToArray(), 0, str.Length);
         }
 
-        Encoding encoding = Encoding.GetEncoding((int)codePage);
+        Encoding encoding = Encoding.GetEncoding(codePage);
 
         return encoding.GetString(str.ToArray(), 0, str.Length);
     }
@@ -91,7 +91,7 @@ internal class BinaryRecordReader : BlockChainStream
 
         offset += 4; // skip other 4 bytes
 
-        uint strLen = (uint)BitConverter.ToUInt32(cachedData, offset);
+        uint strLen = BitConverter.ToUInt32(cachedData, offset);
 
         offset += 4;
 
@@ -118,7 +118,7 @@ internal class BinaryRecordReader : BlockChainStream
                         return Encoding.UTF8.GetString(cachedData, offset, (int)strLen);
                     }
 
-                    Encoding encoding = Encoding.GetEncoding((int)codePage);
+                    Encoding encoding = Encoding.GetEncoding(codePage);
 
                     return encoding.GetString(str.ToArray(), 0, str.Length);
                 }
@@ -210,7 +210,7 @@ internal class BinaryRecordReader : BlockChainStream
         ByteWriter
             chunk = new ByteWriter();
 
-        Encoding encoding = Encoding.GetEncoding((int)codePage);
+        Encoding encoding = Encoding.GetEncoding(codePage);
 
         byte[] bytes = encoding.GetBytes(str);
 

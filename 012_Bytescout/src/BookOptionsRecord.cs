@@ -19,7 +19,7 @@ internal class BookOptionsRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -27,7 +27,7 @@ internal class BookOptionsRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -59,7 +59,7 @@ internal class BookOptionsRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(4);
+			return this.ReadUInt16(4);
 		}
 	}
 

@@ -99,10 +99,10 @@ internal class BorderRecord : BiffRecord2
 		ushort sides = 0x0000;
 		if( border.ColorIndex == -4105 )
 		{
-			sides = (ushort)((int)sides|0x0008);
+			sides = (ushort)(sides|0x0008);
 			if( wWeight == -1 && wStyle == 0 )
 			{
-				sides = (ushort)((int)sides|0x0001);
+				sides = (ushort)(sides|0x0001);
 			}
 		}
 		System.BitConverter.GetBytes( sides ).CopyTo( n, 12 ); // sides

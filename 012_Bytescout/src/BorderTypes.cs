@@ -325,11 +325,11 @@ internal class CellBorders
     {
         CellBorders result = new CellBorders();
 
-        result.bottomBorder = (BorderLine)bottomBorder.Clone() as BorderLine;
-        result.diagonalBorder = (BorderLine)diagonalBorder.Clone() as BorderLine;
-        result.rightBorder = (BorderLine)rightBorder.Clone() as BorderLine;
-        result.leftBorder = (BorderLine)leftBorder.Clone() as BorderLine;
-        result.topBorder = (BorderLine)topBorder.Clone() as BorderLine;
+        result.bottomBorder = (BorderLine)bottomBorder.Clone();
+        result.diagonalBorder = (BorderLine)diagonalBorder.Clone();
+        result.rightBorder = (BorderLine)rightBorder.Clone();
+        result.leftBorder = (BorderLine)leftBorder.Clone();
+        result.topBorder = (BorderLine)topBorder.Clone();
         result.isDiagonalDownLine = isDiagonalDownLine;
         result.isDiagonalUpLine = isDiagonalUpLine;
 

@@ -191,7 +191,7 @@ internal class KeyDerivation
     static internal byte[] EncryptChunks(ushort version, uint keyBits, byte[] salt, string password, byte[] data)
     {
         int blockSize = 1024;
-        int blockCount = (int)Math.Ceiling((double)data.Length / (double)blockSize);
+        int blockCount = (int)Math.Ceiling(data.Length / (double)blockSize);
         byte[] output = new byte[blockSize * blockCount];
         byte[] hash;
         byte[] blockHash;

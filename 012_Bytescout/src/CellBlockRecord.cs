@@ -201,7 +201,7 @@ internal class CellBlockRecord : FlaggedRecord
 						// This branch reads the length byte and the text that follows it at
 						// pos.
 						ushortLen = Data[ pos + 1 ];
-						val = Encoding.Default.GetString( Data, pos + 2, (int)ushortLen );
+						val = Encoding.Default.GetString( Data, pos + 2, ushortLen);
 						pos += (ushort)(ushortLen + 2);
 					}
 					break;

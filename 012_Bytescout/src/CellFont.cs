@@ -63,7 +63,7 @@ internal class CellFont
 
 	public override int GetHashCode()
 	{
-		return ((((bold.GetHashCode() ^ characterSet.GetHashCode()) ^ fontColor.GetHashCode()) ^ fontFamily.GetHashCode()) ^ italic.GetHashCode()) ^ fontName.GetHashCode() ^ struckOut.GetHashCode() ^ height.GetHashCode() ^ ((Enum)underline).GetHashCode() ^ ((Enum)vertAlign).GetHashCode();
+		return ((((bold.GetHashCode() ^ characterSet.GetHashCode()) ^ fontColor.GetHashCode()) ^ fontFamily.GetHashCode()) ^ italic.GetHashCode()) ^ fontName.GetHashCode() ^ struckOut.GetHashCode() ^ height.GetHashCode() ^ underline.GetHashCode() ^ vertAlign.GetHashCode();
 	}
 
 	public static bool operator ==(CellFont left, CellFont right)

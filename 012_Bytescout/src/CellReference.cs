@@ -25,14 +25,14 @@ internal class CellReference : ValueRecord
 	internal CellReference() : base(68)
 	{
 		base.size = 5;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 68;
 	}
 
 	internal CellReference(CellAddress b) : base(68)
 	{
 		base.size = 5;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 68;
 		this.Row = (uint)b.Row;
 		this.Column = (uint)b.Column;
@@ -122,7 +122,7 @@ internal class CellReference : ValueRecord
 		byte[] dst = array;
 		int dstOffset = 0;
 		ushort count = this.size;
-		Buffer.BlockCopy(array2, (int)srcOffset, dst, dstOffset, (int)count);
+		Buffer.BlockCopy(array2, srcOffset, dst, dstOffset, count);
 		BitConverter.GetBytes((ushort)this.row).CopyTo(array, 1);
 		uint num = (this.ReadUInt16(3) & 65280u) + this.column;
 		BitConverter.GetBytes((ushort)num).CopyTo(array, 3);

@@ -19,7 +19,7 @@ internal class ChartMarkerRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -27,7 +27,7 @@ internal class ChartMarkerRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -35,7 +35,7 @@ internal class ChartMarkerRecord : BiffRecord2
 	{
 		get
 		{
-			return (short)this.ReadInt16(4);
+			return this.ReadInt16(4);
 		}
 	}
 
@@ -43,7 +43,7 @@ internal class ChartMarkerRecord : BiffRecord2
 	{
 		get
 		{
-			return (short)this.ReadInt16(8);
+			return this.ReadInt16(8);
 		}
 	}
 
@@ -51,7 +51,7 @@ internal class ChartMarkerRecord : BiffRecord2
 	{
 		get
 		{
-			return (short)this.ReadInt16(12);
+			return this.ReadInt16(12);
 		}
 	}
 
@@ -59,7 +59,7 @@ internal class ChartMarkerRecord : BiffRecord2
 	{
 		get
 		{
-			return (short)this.ReadInt16(16);
+			return this.ReadInt16(16);
 		}
 	}
 

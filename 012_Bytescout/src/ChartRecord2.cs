@@ -42,7 +42,7 @@ internal class ChartRecord2 : BiffRecord2
 	{
 		get
 		{
-			return	ColorCodec.ReadColor(Data, (int)DataOffset + 4);
+			return	ColorCodec.ReadColor(Data, DataOffset + 4);
 		}
 	}
 

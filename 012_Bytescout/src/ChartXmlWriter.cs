@@ -97,7 +97,7 @@ internal class ChartXmlWriter {
 			WriteCategoryAxis(categoryAxis, plotArea.SecondAxis);
 			return;
 		}
-		if ((object)plotArea.FirstAxis is ValueAxis) {
+		if (plotArea.FirstAxis is ValueAxis) {
 			WriteValueAxis((object)plotArea.FirstAxis as ValueAxis, plotArea.SecondAxis);
 			return;
 		}
@@ -110,7 +110,7 @@ internal class ChartXmlWriter {
 			WriteCategoryAxis(categoryAxis, plotArea.FirstAxis);
 			return;
 		}
-		if ((object)plotArea.SecondAxis is ValueAxis) {
+		if (plotArea.SecondAxis is ValueAxis) {
 			WriteValueAxis((object)plotArea.SecondAxis as ValueAxis, plotArea.FirstAxis);
 			return;
 		}
@@ -118,7 +118,7 @@ internal class ChartXmlWriter {
 	}
 
 	protected void WriteSeriesAxis(PlotArea plotArea) {
-		if ((object)plotArea.ThirdAxis is SeriesAxis) {
+		if (plotArea.ThirdAxis is SeriesAxis) {
 			WriteSeriesAxisElement((object)plotArea.ThirdAxis as SeriesAxis, plotArea.FirstAxis);
 			return;
 		}
@@ -131,7 +131,7 @@ internal class ChartXmlWriter {
 			WriteCategoryAxis(categoryAxis, plotArea.FifthAxis);
 			return;
 		}
-		if ((object)plotArea.FourthAxis is ValueAxis) {
+		if (plotArea.FourthAxis is ValueAxis) {
 			WriteValueAxis((object)plotArea.FourthAxis as ValueAxis, plotArea.FifthAxis);
 			return;
 		}
@@ -144,7 +144,7 @@ internal class ChartXmlWriter {
 			WriteCategoryAxis(categoryAxis, plotArea.FourthAxis);
 			return;
 		}
-		if ((object)plotArea.FifthAxis is ValueAxis) {
+		if (plotArea.FifthAxis is ValueAxis) {
 			WriteValueAxis((object)plotArea.FifthAxis as ValueAxis, plotArea.FourthAxis);
 			return;
 		}

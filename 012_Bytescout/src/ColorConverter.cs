@@ -14,7 +14,7 @@ internal class ColorConverter
 		if (comparable > -1)
 		{
 			res[0] = (byte)comparable;
-			res[3] = (byte)(8);
+			res[3] = 8;
 		}
 		else
 		{

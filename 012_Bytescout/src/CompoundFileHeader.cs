@@ -22,7 +22,7 @@ class CompoundFileHeader
     public CompoundFileHeader()
     { // ice.SecHeader.SecHeader
       // magic number
-        System.BitConverter.GetBytes((ulong)16220472316735377360).CopyTo(data, 0);
+        System.BitConverter.GetBytes(16220472316735377360).CopyTo(data, 0);
         // revision number
         MinorVersion = 62;
         //  version number

@@ -20,7 +20,7 @@ internal class DataFormatRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -28,7 +28,7 @@ internal class DataFormatRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -36,7 +36,7 @@ internal class DataFormatRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(4);
+			return this.ReadUInt16(4);
 		}
 	}
 
@@ -44,7 +44,7 @@ internal class DataFormatRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(6);
+			return this.ReadUInt16(6);
 		}
 	}
 
@@ -52,7 +52,7 @@ internal class DataFormatRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(8);
+			return this.ReadUInt16(8);
 		}
 	}
 
@@ -60,7 +60,7 @@ internal class DataFormatRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(10);
+			return this.ReadUInt16(10);
 		}
 	}
 

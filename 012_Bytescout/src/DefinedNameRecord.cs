@@ -55,7 +55,7 @@ internal class DefinedNameRecord : FlaggedRecord
 	{
 		get
 		{
-			if( (int)( this.RecordFlags & 0x0020 ) == 32 && this.NameLength == 1 )
+			if((this.RecordFlags & 0x0020) == 32 && this.NameLength == 1 )
 			{
 				byte chKey = this.ReadByte( 15 );
 				return ((Bytescout.Spreadsheet.Constants.BuiltInNames)chKey).ToString();

@@ -67,7 +67,7 @@ internal class DirectoryEntry
         get
         {
             string
-                str = Encoding.Unicode.GetString(m_data, m_startOffset, (int)NameLength);
+                str = Encoding.Unicode.GetString(m_data, m_startOffset, NameLength);
 
             return str.TrimEnd(new char[] { '\0' });
         }

@@ -329,7 +329,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 
 		array.AddRange(BitConverter.GetBytes((uint)(data.Length + offsets.Length + 8)));   //total property set size
 
-		array.AddRange(BitConverter.GetBytes((uint)numProperties));// numProperties
+		array.AddRange(BitConverter.GetBytes(numProperties));// numProperties
 
 		array.AddRange(offsets.ToArray());// property id + offset
 
@@ -359,7 +359,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 			data.AddRange(BitConverter.GetBytes((uint)(name.Length + 1)));   // string length
 			// write string
 			data.AddRange(name);
-			data.Add((byte)0);
+			data.Add(0);
 			data.AddRange(BitConverter.GetBytes(3));
 			data.AddRange(BitConverter.GetBytes(Headingpair[i].headerParts));
 			#endregion
@@ -384,7 +384,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 			byte[] part = (codepage == 0xFDE9 ? System.Text.Encoding.UTF8 : System.Text.Encoding.GetEncoding(codepage)).GetBytes(parts[i]);
 			data.AddRange(BitConverter.GetBytes((uint)(part.Length + 1)));
 			data.AddRange(part);
-			data.Add((byte)0);	// null char
+			data.Add(0);	// null char
 		}
 	}
 

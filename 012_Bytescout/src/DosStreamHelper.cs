@@ -50,7 +50,7 @@ internal class DosStreamHelper
 			{
 				if (buffer[j] == target[3])
 				{
-					stream.Seek((long)(j - count), System.IO.SeekOrigin.Current);
+					stream.Seek(j - count, System.IO.SeekOrigin.Current);
 					int candidate = ReadLittleEndianInt32(stream);
 					found = candidate == signature;
 					if (!found)

@@ -17,7 +17,7 @@ internal class EncryptionInfo : BiffRecord2
 		if (this.MajorVersion > 0 && this.EncryptionVersion.Minor > 1)
 		{
 			this.keyData = new AgileKeyData(this.Bytes, this.DataOffset + 14);
-			this.keyEncryptor = new PasswordKeyEncryptor(this.Bytes, (int)(this.DataOffset + 14 + (long)this.HeaderSize), this.keyData.Version);
+			this.keyEncryptor = new PasswordKeyEncryptor(this.Bytes, (int)(this.DataOffset + 14 + HeaderSize), this.keyData.Version);
 		}
 	}
 

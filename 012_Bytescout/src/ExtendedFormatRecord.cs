@@ -424,7 +424,7 @@ internal class ExtendedFormatRecord
 		set
 		{
 			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4294967280u) | (uint)((byte)value));
+			num = ((num & 4294967280u) | (byte)value);
 			BitConverter.GetBytes(num).CopyTo(Data, 14);
 		}
 	}
@@ -539,7 +539,7 @@ internal class ExtendedFormatRecord
 		set
 		{
 			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4286644223u) | (uint)((uint)value << 16));
+			num = ((num & 4286644223u) | (uint)value << 16);
 			BitConverter.GetBytes(num).CopyTo(Data, 14);
 		}
 	}
@@ -557,7 +557,7 @@ internal class ExtendedFormatRecord
 		set
 		{
 			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 3229614079u) | (uint)((uint)value << 23));
+			num = ((num & 3229614079u) | (uint)value << 23);
 			BitConverter.GetBytes(num).CopyTo(Data, 14);
 		}
 	}
@@ -597,7 +597,7 @@ internal class ExtendedFormatRecord
 		set
 		{
 			uint num = BitConverter.ToUInt32(Data, 18);
-			num = ((num & 4294951039u) | (uint)((uint)value << 7));
+			num = ((num & 4294951039u) | (uint)value << 7);
 			BitConverter.GetBytes(num).CopyTo(Data, 18);
 		}
 	}
@@ -617,7 +617,7 @@ internal class ExtendedFormatRecord
 		set
 		{
 			uint num = BitConverter.ToUInt32(Data, 18);
-			num = ((num & 4292886527u) | (uint)((uint)value << 14));
+			num = ((num & 4292886527u) | (uint)value << 14);
 			BitConverter.GetBytes(num).CopyTo(Data, 18);
 		}
 	}
@@ -754,7 +754,7 @@ internal class ExtendedFormatRecord
 			byte code = ToFillPatternCode(value);
 			uint num = BitConverter.ToUInt32(Data, 18);
 			// 67108863 keeps bits 0-25, so only the six pattern bits change.
-			num = ((num & 67108863u) | (uint)((uint)code << 26));
+			num = ((num & 67108863u) | (uint)code << 26);
 			BitConverter.GetBytes(num).CopyTo(Data, 18);
 		}
 	}
@@ -793,7 +793,7 @@ internal class ExtendedFormatRecord
 		set
 		{
 			ushort num = BitConverter.ToUInt16(Data, 22);
-			num = (ushort)((num & 49279) | (ushort)((ushort)value << 7));
+			num = (ushort)((num & 49279) | (ushort)(value << 7));
 			BitConverter.GetBytes(num).CopyTo(Data, 22);
 		}
 	}

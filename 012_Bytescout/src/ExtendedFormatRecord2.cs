@@ -7,7 +7,7 @@ using Bytescout.Spreadsheet.Constants;
 internal class ExtendedFormatRecord2 : BiffRecord2
 {
     internal ExtendedFormatRecord2(Byte[] b)
-        : this(b, (uint)0)
+        : this(b, 0)
     {
 
     }

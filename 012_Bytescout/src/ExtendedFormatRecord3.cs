@@ -19,7 +19,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -27,7 +27,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -35,7 +35,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(4);
+			return this.ReadUInt16(4);
 		}
 	}
 
@@ -43,7 +43,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 	{
 		get
 		{
-			return (ushort)((ushort)this.ReadUInt16(6) & 0x7FFF);
+			return (ushort)(this.ReadUInt16(6) & 0x7FFF);
 		}
 	}
 
@@ -52,7 +52,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 		get
 		{
 			// A clear bit 15 means locked, so the test is inverted.
-			return ((ushort)this.ReadUInt16(6) & 0x8000) != 32768;
+			return (this.ReadUInt16(6) & 0x8000) != 32768;
 		}
 	}
 
@@ -60,7 +60,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(12);
+			return this.ReadUInt16(12);
 		}
 	}
 
@@ -69,7 +69,7 @@ internal class ExtendedFormatRecord3 : BiffRecord2
 		get
 		{
 			// Only the low 12 bits hold the rotation; the upper bits are dropped.
-			return (ushort)((ushort)this.ReadUInt16(14) & 0xFFF);
+			return (ushort)(this.ReadUInt16(14) & 0xFFF);
 		}
 	}
 }

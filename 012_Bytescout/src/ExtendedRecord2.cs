@@ -54,7 +54,7 @@ internal class ExtendedRecord2 : FlaggedRecord
 		{
 			if(IsEnabled)
 				return	SystemColors.WindowText;
-			return	ColorCodec.ReadColor(Data, (int)DataOffset + 6);
+			return	ColorCodec.ReadColor(Data, DataOffset + 6);
 		}
 	}
 

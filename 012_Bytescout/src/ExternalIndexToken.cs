@@ -12,7 +12,7 @@ internal class ExternalIndexToken : ValueRecord
 	internal ExternalIndexToken(ushort b) : base(35)
 	{
 		base.size = 5;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 35;
 		BitConverter.GetBytes(b).CopyTo(this.data, 1);
 	}

@@ -6,7 +6,7 @@ internal class FileSharingXml
 {
 	public static void ReadFileSharing(XmlReader reader, Workbook workbook)
 	{
-		workbook.ProtectionPasswordHash = (ushort)0;
+		workbook.ProtectionPasswordHash = 0;
 		workbook.ReadOnlyRecommended = false;
 		while (reader.MoveToNextAttribute())
 		{

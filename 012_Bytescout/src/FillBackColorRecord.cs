@@ -16,8 +16,8 @@ class FillBackColorRecord : ShapePropertyBase
 	public FillBackColorRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x83;
-		data[1] = (byte)0x01;
+		data[0] = 0x83;
+		data[1] = 0x01;
 		// For ShadeCenter fills this slot holds the gradient degree instead of a back colour.
 		if (fill.FillKind == ColorIndex.ShadeCenter)
 			ColorConverter.ToGradientBytes(fill.GradientDegree).CopyTo(data, 2);

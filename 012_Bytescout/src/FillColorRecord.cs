@@ -16,8 +16,8 @@ class FillColorRecord : ShapePropertyBase
 	public FillColorRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x81;
-		data[1] = (byte)0x01;
+		data[0] = 0x81;
+		data[1] = 0x01;
 		// Colour bytes start at offset 2 and must fit the four remaining bytes.
 		ColorConverter.ToColorBytes(fill.ForeColor).CopyTo(data, 2);
 	}

@@ -17,7 +17,7 @@ class FillFlagsRecord : ShapePropertyBase
 	public FillFlagsRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0xFF;
+		data[0] = 0xFF;
 		data[1] = 0x01;
 
 		// With a FillFormat, only the high half gets 0x08; the fill's values are not read.

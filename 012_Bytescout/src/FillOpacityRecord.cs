@@ -9,8 +9,8 @@ class FillOpacityRecord : ShapePropertyBase
 	public FillOpacityRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x82;
-		data[1] = (byte)0x01;
+		data[0] = 0x82;
+		data[1] = 0x01;
 		// Opacity is the complement of transparency: 0.3 transparency stores 0.7.
 		NumberCodec.SetDouble(data, 2, 1 - fill.Transparency);
 	}

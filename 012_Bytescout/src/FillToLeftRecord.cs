@@ -12,7 +12,7 @@ class FillToLeftRecord : ShapePropertyBase
 	public FillToLeftRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x8C;
+		data[0] = 0x8C;
 		data[1] = 0x01;
 		// GradientTint is written with its own byte width; it must be four bytes to fit the entry.
 		BitConverter.GetBytes(fill.GradientTint).CopyTo(data, 2);

@@ -12,7 +12,7 @@ class FillToTopRecord : ShapePropertyBase
 	public FillToTopRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x8D;
+		data[0] = 0x8D;
 		data[1] = 0x01;
 		// ShadeCenter stores 1.0 in 16.16 units, ShadeShape stores 0.5, and every other kind
 		// stores 0.

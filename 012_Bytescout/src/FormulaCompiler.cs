@@ -106,11 +106,11 @@ internal class FormulaCompiler
                                     case 13:
                                     case 15:
                                         ExtendedRecord list = new ExtendedRecord(formulaBytes, dataOffset);
-                                        dataOffset += ((BiffRecord)list).Size;
+                                        dataOffset += list.Size;
                                         StringBuilder listText = new StringBuilder();
                                         for (ushort entry = 0; entry < list.EntryCount; entry++)
                                         {
-                                            listText.Append(activeWorksheet[(int)list.GetFirstValue(entry), (int)list.GetSecondValue(entry)].ValueAsString);
+                                            listText.Append(activeWorksheet[list.GetFirstValue(entry), list.GetSecondValue(entry)].ValueAsString);
                                             if (entry < list.EntryCount - 1)
                                             {
                                                 listText.Append(StringDecoder.Decode(XorHelper.XorString("", 60007), 59670));
@@ -125,7 +125,7 @@ internal class FormulaCompiler
                         case EventCode.NameV:
                         case EventCode.NameA:
                             {
-                                string name = activeWorkbook.Names[(int)((ExternalIndexToken)token).ExternalIndex].Name;
+                                string name = activeWorkbook.Names[((ExternalIndexToken)token).ExternalIndex].Name;
                                 stack.Push(name);
                             }
                             break;
@@ -310,10 +310,10 @@ internal class FormulaCompiler
                             {
                                 StringBuilder call = new StringBuilder();
                                 IntegerPtg function = (IntegerPtg)token;
-                                for (int argument = 0; argument < FormulaFunctions.Entries[(int)function.Index].MinArgs; argument++)
+                                for (int argument = 0; argument < FormulaFunctions.Entries[function.Index].MinArgs; argument++)
                                 {
                                     call.Insert(0, stack.Pop().ToString());
-                                    if (argument < FormulaFunctions.Entries[(int)function.Index].MinArgs - 1)
+                                    if (argument < FormulaFunctions.Entries[function.Index].MinArgs - 1)
                                     {
                                         call.Insert(0, StringDecoder.Decode(XorHelper.XorString("", 58957), 63109));
                                     }
@@ -324,7 +324,7 @@ internal class FormulaCompiler
                                     call.Insert(0, spacesBefore);
                                     spacesBefore = "";
                                 }
-                                call.Insert(0, FormulaFunctions.Entries[(int)function.Index].Name);
+                                call.Insert(0, FormulaFunctions.Entries[function.Index].Name);
                                 if (spacesAfter != "")
                                 {
                                     call.Append(spacesAfter);
@@ -369,7 +369,7 @@ internal class FormulaCompiler
                                 }
                                 else
                                 {
-                                    call.Insert(0, FormulaFunctions.Entries[(int)function.Row].Name);
+                                    call.Insert(0, FormulaFunctions.Entries[function.Row].Name);
                                 }
                                 if (spacesAfter != "")
                                 {
@@ -513,7 +513,7 @@ internal class FormulaCompiler
                     case EventCode.NameA:
                         {
                             ushort nameIndex = ((ExternalIndexToken)token).ExternalIndex;
-                            if (nameIndex < workbook.Names.Count && workbook.Names[(int)nameIndex].FormulaBytes != null && names.IndexOf(nameIndex) < 0)
+                            if (nameIndex < workbook.Names.Count && workbook.Names[nameIndex].FormulaBytes != null && names.IndexOf(nameIndex) < 0)
                             {
                                 names.Add(nameIndex);
                             }
@@ -558,8 +558,8 @@ internal class FormulaCompiler
                         {
                             ((NameToken)token).IndexOffset = dataOffset;
                             ushort length = ((NameToken)token).DataOffset;
-                            byte[] data = new byte[(int)length];
-                            Array.Copy(formulaBytes, (int)dataOffset, data, 0, (int)length);
+                            byte[] data = new byte[length];
+                            Array.Copy(formulaBytes, dataOffset, data, 0, length);
                             dataOffset += length;
                             cells.AddRange(CollectCells(data, worksheet));
                         }
@@ -574,7 +574,7 @@ internal class FormulaCompiler
                                 break;
                             }
                             ushort nameIndex = ((IndexPairToken)token).LastIndex;
-                            if (nameIndex < workbook.Names.Count && workbook.Names[(int)nameIndex].FormulaBytes != null && names.IndexOf(nameIndex) < 0)
+                            if (nameIndex < workbook.Names.Count && workbook.Names[nameIndex].FormulaBytes != null && names.IndexOf(nameIndex) < 0)
                             {
                                 names.Add(nameIndex);
                             }
@@ -723,8 +723,8 @@ internal class FormulaCompiler
                         {
                             ((NameToken)token).IndexOffset = dataOffset;
                             ushort length = ((NameToken)token).DataOffset;
-                            byte[] data = new byte[(int)length];
-                            Array.Copy(formulaBytes, (int)dataOffset, data, 0, (int)length);
+                            byte[] data = new byte[length];
+                            Array.Copy(formulaBytes, dataOffset, data, 0, length);
                             dataOffset += length;
                             cells.AddRange(CollectCells(data, worksheet));
                         }
@@ -880,7 +880,7 @@ internal class FormulaCompiler
         int columnOffset = 0;
         byte[] tokens;
 
-        if (formulaBytes[(int)formulaByteCount] != 1 || (int)(cell.reservedFlags & 8u) == 1)
+        if (formulaBytes[formulaByteCount] != 1 || (int)(cell.reservedFlags & 8u) == 1)
         {
             tokens = formulaBytes;
         }
@@ -894,8 +894,8 @@ internal class FormulaCompiler
                 return null;
             }
             tokens = cell.worksheet.rowFormats[sharedRow.ToString() + StringDecoder.Decode(XorHelper.XorString("", 58957), 63109) + sharedColumn.ToString()].Tail;
-            rowOffset = (int)(cell.RowIndex - (long)sharedRow);
-            columnOffset = (int)(cell.ColumnIndex - (long)sharedColumn);
+            rowOffset = (int)(cell.RowIndex - sharedRow);
+            columnOffset = (int)(cell.ColumnIndex - sharedColumn);
             shared = true;
         }
 
@@ -1055,7 +1055,7 @@ internal class FormulaCompiler
                         case EventCode.NameV:
                         case EventCode.NameA:
                             {
-                                DefinedName definedName = workbook.Names[(int)((ExternalIndexToken)token).ExternalIndex];
+                                DefinedName definedName = workbook.Names[((ExternalIndexToken)token).ExternalIndex];
                                 if (definedName.FormulaBytes != null)
                                 {
                                     stack.Push(EvaluateTokens(definedName.FormulaBytes, cell));
@@ -1286,7 +1286,7 @@ internal class FormulaCompiler
                                                         {
                                                             if (externArea.FirstColumn <= column && externArea.LastColumn >= column)
                                                             {
-                                                                sheets[sheets.Count - 1].Cell((int)blocks[k].Format, column).Value = blocks[k].GetCellValue(column);
+                                                                sheets[sheets.Count - 1].Cell(blocks[k].Format, column).Value = blocks[k].GetCellValue(column);
                                                             }
                                                         }
                                                     }
@@ -1630,12 +1630,12 @@ internal class FormulaCompiler
             document.LoadFromFile(bookPart);
             if (sheetPart.IndexOf(':') > -1)
             {
-                firstSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart.Substring(0, sheetPart.IndexOf(':')));
-                lastSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
+                firstSheet = document.Workbook.Worksheets.IndexOf(sheetPart.Substring(0, sheetPart.IndexOf(':')));
+                lastSheet = document.Workbook.Worksheets.IndexOf(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
             }
             else
             {
-                firstSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart);
+                firstSheet = document.Workbook.Worksheets.IndexOf(sheetPart);
                 lastSheet = firstSheet;
             }
             int externalSheetIndex;
@@ -1672,12 +1672,12 @@ internal class FormulaCompiler
         ushort lastLocalSheet;
         if (sheetName.IndexOf(':') > -1)
         {
-            firstLocalSheet = (ushort)workbook.Worksheets.IndexOf(sheetName.Substring(0, sheetName.IndexOf(':')));
-            lastLocalSheet = (ushort)workbook.Worksheets.IndexOf(sheetName.Substring(sheetName.IndexOf(':') + 1));
+            firstLocalSheet = workbook.Worksheets.IndexOf(sheetName.Substring(0, sheetName.IndexOf(':')));
+            lastLocalSheet = workbook.Worksheets.IndexOf(sheetName.Substring(sheetName.IndexOf(':') + 1));
         }
         else
         {
-            firstLocalSheet = (ushort)workbook.Worksheets.IndexOf(sheetName);
+            firstLocalSheet = workbook.Worksheets.IndexOf(sheetName);
             lastLocalSheet = firstLocalSheet;
         }
         int localReference;
@@ -1852,12 +1852,12 @@ internal class FormulaCompiler
             document.LoadFromFile(bookPart);
             if (sheetPart.IndexOf(':') > -1)
             {
-                firstSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart.Substring(0, sheetPart.IndexOf(':')));
-                lastSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
+                firstSheet = document.Workbook.Worksheets.IndexOf(sheetPart.Substring(0, sheetPart.IndexOf(':')));
+                lastSheet = document.Workbook.Worksheets.IndexOf(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
             }
             else
             {
-                firstSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart);
+                firstSheet = document.Workbook.Worksheets.IndexOf(sheetPart);
                 lastSheet = firstSheet;
             }
             int externalSheetIndex;
@@ -1875,7 +1875,7 @@ internal class FormulaCompiler
             CellAddress externalAddress = CellAddress.GetCellAddress(address);
             for (int sheet = firstSheet; sheet <= lastSheet; sheet++)
             {
-                newExternalSheet.AddStyle(new ListHeaderRecord((short)1, (ushort)sheet));
+                newExternalSheet.AddStyle(new ListHeaderRecord(1, (ushort)sheet));
                 newExternalSheet.AddFragment(new CellBlockRecord((byte)externalAddress.Column, (byte)externalAddress.Column, (ushort)externalAddress.Row, document.Workbook.Worksheets[sheet]));
             }
             workbook.externalSheets.Add(newExternalSheet);
@@ -1887,7 +1887,7 @@ internal class FormulaCompiler
             return new AreaReference((ushort)(workbook.referenceTable.EntryCount - 1), CellAddress.GetCellAddress(address));
         }
 
-        ushort localSheet = (ushort)workbook.Worksheets.IndexOf(sheetName.Trim(new char[] { '\'' }));
+        ushort localSheet = workbook.Worksheets.IndexOf(sheetName.Trim(new char[] { '\'' }));
         CellAddress localAddress;
         bool isLocalCellAddress = CellConversionHelper.TryGetCellAddress(address, out localAddress);
         if (!isLocalCellAddress)
@@ -2008,12 +2008,12 @@ internal class FormulaCompiler
             document.LoadFromFile(bookPart);
             if (sheetPart.IndexOf(':') > -1)
             {
-                firstSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart.Substring(0, sheetPart.IndexOf(':')));
-                lastSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
+                firstSheet = document.Workbook.Worksheets.IndexOf(sheetPart.Substring(0, sheetPart.IndexOf(':')));
+                lastSheet = document.Workbook.Worksheets.IndexOf(sheetPart.Substring(sheetPart.IndexOf(':') + 1));
             }
             else
             {
-                firstSheet = (ushort)document.Workbook.Worksheets.IndexOf(sheetPart);
+                firstSheet = document.Workbook.Worksheets.IndexOf(sheetPart);
                 lastSheet = firstSheet;
             }
             int externalSheetIndex;
@@ -2037,7 +2037,7 @@ internal class FormulaCompiler
             return new ReferenceErrorWithIndexToken((ushort)(workbook.referenceTable.EntryCount - 1));
         }
 
-        ushort localSheet = (ushort)workbook.Worksheets.IndexOf(sheetName.Trim(new char[] { '\'' }));
+        ushort localSheet = workbook.Worksheets.IndexOf(sheetName.Trim(new char[] { '\'' }));
         int localReference;
         int localExternalSheet;
         FindLocalSheetReference(localSheet, localSheet, workbook, out localReference, out localExternalSheet);
@@ -2684,7 +2684,7 @@ internal class FormulaCompiler
                                         }
                                         workbook.referenceTable.AppendEntry((ushort)(workbook.externalSheets.Count - 1), 65534, 65534);
                                         workbook.activeSheetIndex = workbook.referenceTable.EntryCount - 1;
-                                        output.Add(new IndexPairToken((ushort)workbook.activeSheetIndex, (ushort)1));
+                                        output.Add(new IndexPairToken((ushort)workbook.activeSheetIndex, 1));
                                     }
                                     else
                                     {
@@ -2716,7 +2716,7 @@ internal class FormulaCompiler
                                     }
                                     output.Add(new ExternalIndexToken((ushort)(definedName + 1)));
                                 }
-                                operators.Push(new RefOffsetPtg((ushort)255));
+                                operators.Push(new RefOffsetPtg(255));
                                 argumentCounts.Push(1);
                                 countPending = true;
                             }
@@ -2776,7 +2776,7 @@ internal class FormulaCompiler
                         if (operators.Peek() is IntegerPtg)
                         {
                             IntegerPtg function = operators.Pop() as IntegerPtg;
-                            if (FormulaFunctions.Entries[(int)function.Index].MaxArgs == argumentCounts.Pop())
+                            if (FormulaFunctions.Entries[function.Index].MaxArgs == argumentCounts.Pop())
                             {
                                 output.Add(function);
                                 countPending = false;
@@ -2944,13 +2944,13 @@ internal class FormulaCompiler
                         switch (tokenPrototype.recordType)
                         {
                             case EventCode.RefN:
-                                result[(int)i] = (byte)EventCode.Ref;
+                                result[i] = (byte)EventCode.Ref;
                                 break;
                             case EventCode.RefNV:
-                                result[(int)i] = (byte)EventCode.RefV;
+                                result[i] = (byte)EventCode.RefV;
                                 break;
                             case EventCode.RefNA:
-                                result[(int)i] = (byte)EventCode.RefA;
+                                result[i] = (byte)EventCode.RefA;
                                 break;
                         }
                     }
@@ -2995,15 +2995,15 @@ internal class FormulaCompiler
                         EventCode code = tokenPrototype.recordType;
                         if (code == EventCode.AreaN)
                         {
-                            result[(int)i] = (byte)EventCode.Area;
+                            result[i] = (byte)EventCode.Area;
                         }
                         else if (code == EventCode.AreaNV)
                         {
-                            result[(int)i] = (byte)EventCode.AreaV;
+                            result[i] = (byte)EventCode.AreaV;
                         }
                         else if (code == EventCode.AreaNA)
                         {
-                            result[(int)i] = (byte)EventCode.AreaA;
+                            result[i] = (byte)EventCode.AreaA;
                         }
                     }
                     break;

@@ -12,7 +12,7 @@ internal partial class FormulaFunctions {
         // The ArrayList is preallocated to the count b. With b = 0 the result is an empty array
         // and the stack is left untouched. Popping more values than the stack holds throws
         // InvalidOperationException.
-        ArrayList i = new ArrayList((int)b);
+        ArrayList i = new ArrayList(b);
         for(int r = 0 ; r < b ; r ++)
             i.Add(c.Pop());
 
@@ -24,7 +24,7 @@ internal partial class FormulaFunctions {
 
     public static object InvokeFunction(ushort b, Stack c, Cell g)
     {
-        ArgumentSpec i = Entries[(int)b];
+        ArgumentSpec i = Entries[b];
             
         if(i.ArgType == null)
             throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, i.Name));
@@ -82,7 +82,7 @@ internal partial class FormulaFunctions {
                 }
 		    default:
                 {
-					ArgumentSpec sup = Entries[(int)b];
+					ArgumentSpec sup = Entries[b];
 
 					if(sup.ArgType == null)
 						throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, sup.Name));

@@ -243,7 +243,7 @@ internal partial class FormulaFunctions
                 break;
             }
         }
-        return found < 0 ? (object)FORMULAERROR.NA : (double)(found + 1);
+        return found < 0 ? FORMULAERROR.NA : (double)(found + 1);
     }
 
     private static bool SameKind(object left, object right)
@@ -586,7 +586,7 @@ internal partial class FormulaFunctions
                 rank++;
             }
         }
-        return found ? (object)(double)rank : FORMULAERROR.NA;
+        return found ? (double)rank : FORMULAERROR.NA;
     }
 
     /// <summary>SUMPRODUCT(array1, ...): the arrays must have the same size.</summary>

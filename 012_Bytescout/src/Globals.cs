@@ -86,7 +86,7 @@ internal class CellTableRecord : BiffRecord2
 			if (position + totalSize > blockEnd)
 			{
 				// Fragment found
-				if ((long)totalSize > 2L * Data.Length)
+				if (totalSize > 2L * Data.Length)
 				{
 					throw new Exception("Invalid shared string record size");
 				}
@@ -203,7 +203,7 @@ internal class CellTableRecord : BiffRecord2
 										Data, (int)fr + 5, (int)fragLength - 1);
 									byte[] bytes = System.Text.Encoding.Default.GetBytes(str);
 									System.Buffer.BlockCopy(bytes, 0,
-										consolidated, (int)pos, (int)bytes.Length);
+										consolidated, (int)pos, bytes.Length);
 									pos += (uint)(bytes.Length);
 								}
 
@@ -215,7 +215,7 @@ internal class CellTableRecord : BiffRecord2
 							{
 								{
 									string str = System.Text.Encoding.Unicode.GetString(
-										Data, (int)fr + 5, (int)charCount * 2);
+										Data, (int)fr + 5, charCount * 2);
 									byte[] bytes = System.Text.Encoding.Default.GetBytes(str);
 									System.Buffer.BlockCopy(bytes, 0,
 										consolidated, (int)pos, bytes.Length);
@@ -234,7 +234,7 @@ internal class CellTableRecord : BiffRecord2
 							{
 								{
 									string str = System.Text.Encoding.Unicode.GetString(
-										Data, (int)fr + 5, (int)charCount * 2);
+										Data, (int)fr + 5, charCount * 2);
 									byte[] bytes = System.Text.Encoding.Default.GetBytes(str);
 									System.Buffer.BlockCopy(bytes, 0,
 										consolidated, (int)pos, bytes.Length);
@@ -694,7 +694,7 @@ internal class SheetRecord : BiffRecord2
 		{
 			if ((this.kind == OptionFlags.External) || (this.kind == OptionFlags.Internal))
 			{
-				this.WriteUInt16((ushort)value, 0);
+				this.WriteUInt16(value, 0);
 			}
 		}
 	}
@@ -716,7 +716,7 @@ internal class SheetRecord : BiffRecord2
 				this.names = new StringList();
 			}
 			this.names.Add(name);
-			this.NameCount += (ushort)1;
+			this.NameCount += 1;
 		}
 	}
 

@@ -12,7 +12,7 @@ class GradientColorTypeRecord : ShapePropertyBase
 	public GradientColorTypeRecord(FillFormat fill)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x9C;
+		data[0] = 0x9C;
 		data[1] = 0x01;
 		// OneColor sets the top flag bit plus 11 in the low bits; any other type stores zero.
 		if(fill.GradientColorType == GradientColorType.OneColor)

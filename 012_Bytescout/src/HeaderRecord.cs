@@ -6,7 +6,7 @@ using Bytescout.Spreadsheet;
 internal class HeaderRecord : BiffRecord2
 {
     internal HeaderRecord(Byte[] b)
-        : this(b, (uint)0)
+        : this(b, 0)
     {
 
     }

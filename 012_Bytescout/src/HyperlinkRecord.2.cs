@@ -33,7 +33,7 @@ internal class HyperlinkRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -41,7 +41,7 @@ internal class HyperlinkRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(4);
+			return this.ReadUInt16(4);
 		}
 	}
 
@@ -49,7 +49,7 @@ internal class HyperlinkRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(6);
+			return this.ReadUInt16(6);
 		}
 	}
 
@@ -57,7 +57,7 @@ internal class HyperlinkRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(8);
+			return this.ReadUInt16(8);
 		}
 	}
 

@@ -12,7 +12,7 @@ internal class IndexListRecord : FlaggedRecord
 	{
 		get
 		{
-			return this.IsEnabled ? this.ReadUInt32(4) : (uint)this.ReadUInt16(4);
+			return this.IsEnabled ? this.ReadUInt32(4) : this.ReadUInt16(4);
 		}
 	}
 
@@ -20,7 +20,7 @@ internal class IndexListRecord : FlaggedRecord
 	{
 		get
 		{
-			return this.IsEnabled ? this.ReadUInt32(8) : (uint)this.ReadUInt16(6);
+			return this.IsEnabled ? this.ReadUInt32(8) : this.ReadUInt16(6);
 		}
 	}
 

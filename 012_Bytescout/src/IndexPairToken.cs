@@ -12,7 +12,7 @@ internal class IndexPairToken : ValueRecord
 	internal IndexPairToken(ushort b, ushort c) : base(57)
 	{
 		base.size = 7;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 57;
 		BitConverter.GetBytes(b).CopyTo(this.data, 1);
 		BitConverter.GetBytes(c).CopyTo(this.data, 3);

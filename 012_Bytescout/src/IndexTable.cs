@@ -35,7 +35,7 @@ internal class IndexTable : FlaggedRecord
 			{
 				return default(OptionFlags);
 			}
-			if ((byte)this.defaultType == 0 && this.DataSize == 2 && this.EntryCount == 14849)
+			if (defaultType == 0 && this.DataSize == 2 && this.EntryCount == 14849)
 			{
 				this.defaultType = (OptionFlags)4;
 			}

@@ -207,7 +207,7 @@ internal class FatTable : IAllocationTable
 
 	public override uint ReadSector(uint sector)
 	{
-		if (table.Count <= (long)sector)
+		if (table.Count <= sector)
 		{
 			throw new ArgumentOutOfRangeException(StringDecoder.Decode(XorHelper.XorString("", 63715), 60335));
 		}
@@ -380,7 +380,7 @@ internal class DirectoryTree : BlockChainStream
 				continue;
 			}
 			BlockChainStream content = entries[num2].content;
-			if (content == null || content.Length >= (long)streamSize)
+			if (content == null || content.Length >= streamSize)
 			{
 				continue;
 			}

@@ -6,7 +6,7 @@ using Bytescout.Spreadsheet;
 internal class MarkerRecord2 : BiffRecord2
 {
     internal MarkerRecord2(Byte[] b)
-        : this(b, (uint)0)
+        : this(b, 0)
     {
 
     }

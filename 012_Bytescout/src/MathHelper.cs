@@ -12,7 +12,7 @@ internal class MathHelper
 		/// <param name="b">Делитель, не равный 0.</param>
 		public static int CeilingDivide(int a, int b)
 		{
-			return (int)Math.Ceiling((double)a / (double)b);
+			return (int)Math.Ceiling(a / (double)b);
 		}
 
 		#endregion
@@ -92,8 +92,8 @@ internal class MathHelper
             UInt16 exponent = (UInt16)((UInt64)(D8 >> 52) & 0x7FF); // 2047
 
             // Zero and denormals (exponent 0) have no implicit leading 1.
-            double fractionA = (exponent == 0 ? 0.0 : 1.0) + ((double)mantissa / 4503599627370496.0);
-            return (double)sign * fractionA * Math.Pow(2, (exponent == 0 ? 1 : exponent) - 1023);
+            double fractionA = (exponent == 0 ? 0.0 : 1.0) + (mantissa / 4503599627370496.0);
+            return sign * fractionA * Math.Pow(2, (exponent == 0 ? 1 : exponent) - 1023);
         }
         #endregion
 

@@ -10,8 +10,8 @@ class NameStringRecord : ShapePropertyBase
 	public NameStringRecord(string name)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x05;
-		data[1] = (byte)0xC1;
+		data[0] = 0x05;
+		data[1] = 0xC1;
 		// Payload counts UTF-16 bytes plus a two-byte terminator: "Pic" gives 8.
 		Payload = name.Length * 2 + 2;
 

@@ -26,8 +26,8 @@ internal class NameToken : ValueRecord
 		set
 		{
 			this.indexOffset = value;
-			ushort b = BitConverter.ToUInt16(this.data, (int)this.indexOffset);
-			this.dataOffset = (ushort)(8u * (uint)b + 2u);
+			ushort b = BitConverter.ToUInt16(this.data, indexOffset);
+			this.dataOffset = (ushort)(8u * b + 2u);
 		}
 	}
 

@@ -17,7 +17,7 @@ internal class NoteRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -25,7 +25,7 @@ internal class NoteRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -57,7 +57,7 @@ internal class NoteRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(8);
+			return this.ReadUInt16(8);
 		}
 	}
 

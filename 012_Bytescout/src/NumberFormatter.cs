@@ -191,7 +191,7 @@ internal partial class NumberFormatter
 					double error;
 					do
 					{
-						if(((double)numerator/(double)denominator) < value)
+						if((numerator/(double)denominator) < value)
 						{ 
 							numerator++;
 						}
@@ -199,7 +199,7 @@ internal partial class NumberFormatter
 						{
 							denominator++;
 						}
-						error = Math.Abs(value - ((double)numerator/(double)denominator));
+						error = Math.Abs(value - (numerator/(double)denominator));
 						if(error < bestError)
 						{
 							bestError = error;

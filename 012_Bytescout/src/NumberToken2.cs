@@ -15,7 +15,7 @@ internal class NumberToken2 : ValuePtgBase
 	internal NumberToken2(double b) : base(31)
 	{
 		base.size = 9;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 31;
 		BitConverter.GetBytes(b).CopyTo(this.data, 1);
 	}
@@ -23,7 +23,7 @@ internal class NumberToken2 : ValuePtgBase
 	internal NumberToken2(string b) : base(31)
 	{
 		base.size = 9;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 31;
 		double num = double.Parse(b);
 		BitConverter.GetBytes(num).CopyTo(this.data, 1);

@@ -11,7 +11,7 @@ internal class ObjectRecord : FlaggedRecord
     OptionFlags PPCNameArrayUseType;
 
     internal ObjectRecord(Byte[] b)
-        : this(b, (uint)0)
+        : this(b, 0)
     {
 
     }

@@ -9,7 +9,7 @@ class OffsetPropertyRecord : ShapePropertyBase
 	{
 		// Same layout as the ratio entry, only the id differs; NumberCodec fills bytes 2 to 5.
 		data = new byte[6];
-		data[0] = (byte)0x03;
+		data[0] = 0x03;
 		data[1] = 0x01;
 		NumberCodec.SetDouble(data, 2, value);
 

@@ -29,7 +29,7 @@ internal class PageBreaksRecord : BiffRecord2
 			PageBreaks pageBreaks = new PageBreaks(count);
 			for (int i = 0; i < count; i++)
 			{
-				pageBreaks.Append(new HPageBreak((uint)this.ReadUInt16(offset), (uint)this.ReadUInt16(offset + 2), (uint)this.ReadUInt16(offset + 4)));
+				pageBreaks.Append(new HPageBreak(this.ReadUInt16(offset), this.ReadUInt16(offset + 2), this.ReadUInt16(offset + 4)));
 				offset += 3 * 2;
 			}
 			return pageBreaks;

@@ -119,20 +119,20 @@ internal class PageSetupRecord : BiffRecord2
 		}
 	}
 
-	public bool UsesFitToPage { get { return ( this.wOptions & (int)0x0001 ) == 0x0001; } }
+	public bool UsesFitToPage { get { return ( this.wOptions & 0x0001) == 0x0001; } }
 
 
-	public bool IsLandscape { get { return ( this.wOptions & (int)0x0002 ) == 0x0002; } }
+	public bool IsLandscape { get { return ( this.wOptions & 0x0002) == 0x0002; } }
 
 
-	public bool ShowGridlines { get { return ( this.wOptions & (int)0x0004 ) == 0x0004; } }
+	public bool ShowGridlines { get { return ( this.wOptions & 0x0004) == 0x0004; } }
 
 
 	public bool BlackAndWhite
 	{
 		get
 		{
-			return ( this.wOptions & (int)0x0008 ) == 0x0008;
+			return ( this.wOptions & 0x0008) == 0x0008;
 		}
 	}
 
@@ -141,7 +141,7 @@ internal class PageSetupRecord : BiffRecord2
 	{
 		get
 		{
-			return ( this.wOptions & (int)0x0010 ) == 0x0010;
+			return ( this.wOptions & 0x0010) == 0x0010;
 		}
 	}
 
@@ -150,7 +150,7 @@ internal class PageSetupRecord : BiffRecord2
 	{
 		get
 		{
-			return ( this.wOptions & (int)0x0020 ) == 0x0020;
+			return ( this.wOptions & 0x0020) == 0x0020;
 		}
 	}
 
@@ -159,7 +159,7 @@ internal class PageSetupRecord : BiffRecord2
 	{
 		get
 		{
-			return ( this.wOptions & (int)0x0040 ) == 0x0040;
+			return ( this.wOptions & 0x0040) == 0x0040;
 		}
 	}
 
@@ -168,7 +168,7 @@ internal class PageSetupRecord : BiffRecord2
 	{
 		get
 		{
-			return ( this.wOptions & (int)0x0080 ) == 0x0080;
+			return ( this.wOptions & 0x0080) == 0x0080;
 		}
 	}
 
@@ -177,7 +177,7 @@ internal class PageSetupRecord : BiffRecord2
 	{
 		get
 		{
-			return ( this.wOptions & (int)0x0200 ) == 0x0200;
+			return ( this.wOptions & 0x0200) == 0x0200;
 		}
 	}
 
@@ -186,7 +186,7 @@ internal class PageSetupRecord : BiffRecord2
 	{
 		get
 		{
-			return (byte)( ( this.wOptions & (int)0x0C00 ) >> 10 );
+			return (byte)( ( this.wOptions & 0x0C00) >> 10 );
 		}
 	}
 

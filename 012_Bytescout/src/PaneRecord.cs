@@ -19,7 +19,7 @@ internal class PaneRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -27,7 +27,7 @@ internal class PaneRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(2);
+			return this.ReadUInt16(2);
 		}
 	}
 
@@ -35,7 +35,7 @@ internal class PaneRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(4);
+			return this.ReadUInt16(4);
 		}
 	}
 
@@ -43,7 +43,7 @@ internal class PaneRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(6);
+			return this.ReadUInt16(6);
 		}
 	}
 

@@ -4,7 +4,7 @@ using Bytescout.Spreadsheet;
 internal class PassthroughRecord : BiffRecord2
 {
     internal PassthroughRecord(Byte[] b)
-        : this(b, (uint)0)
+        : this(b, 0)
     {
 
     }

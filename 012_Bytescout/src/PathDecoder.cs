@@ -16,11 +16,11 @@ internal class PathDecoder : StringRecord
    uint start;
    if (this.IsUnicode)
    {
-    start=this.offset+this.TextOffset+(uint)2;
+    start=this.offset+this.TextOffset+2;
    }
    else
    {
-    start=this.offset+this.TextOffset+(uint)1;
+    start=this.offset+this.TextOffset+1;
    }
    ushort kind;
    if (this.IsUnicode)
@@ -124,11 +124,11 @@ internal class PathDecoder : StringRecord
   uint start;
   if (this.IsUnicode)
   {
-   start=this.offset+this.TextOffset+(uint)2;
+   start=this.offset+this.TextOffset+2;
   }
   else
   {
-   start=this.offset+this.TextOffset+(uint)1;
+   start=this.offset+this.TextOffset+1;
   }
   ushort kind;
   if (this.IsUnicode)

@@ -13,7 +13,7 @@ class PictureColorRecord : ShapePropertyBase
 
 		// Bytes 2 to 3 and 4 to 5 are two 16-bit halves; an unlisted colour type leaves both zero.
 		data = new byte[6];
-		data[0] = (byte)0x3F;
+		data[0] = 0x3F;
 		data[1] = 0x01;
 
 		switch (picture.ColorType)

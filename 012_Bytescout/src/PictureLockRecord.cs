@@ -16,8 +16,8 @@ class PictureLockRecord : ShapePropertyBase
 	public PictureLockRecord(PictureShape picture)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x3F;
-		data[1] = (byte)0x03;
+		data[0] = 0x3F;
+		data[1] = 0x03;
 
 		// The low half gets 16 only for scaled pictures; the high half always carries 16.
 		if (picture.isScaled)

@@ -40,11 +40,11 @@ internal class PictureRecord : BiffRecord2
     /// <param name="obj">Запись, данные которой будут присоединены</param>
     public void Append(PlaceholderRecord obj)
     {
-        byte[] data = new byte[(int)obj.DataSize];
+        byte[] data = new byte[obj.DataSize];
 
         // Skips the placeholder's 4-byte header so only its payload is joined on, and the combined
         // data keeps a single header.
-        Array.Copy(obj.Bytes, obj.RecordStart + 4, data, 0, (int)obj.DataSize);
+        Array.Copy(obj.Bytes, obj.RecordStart + 4, data, 0, obj.DataSize);
 
         ByteWriter file = new ByteWriter();
 

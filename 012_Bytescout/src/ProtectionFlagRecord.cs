@@ -19,7 +19,7 @@ internal class ProtectionFlagRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 

@@ -11,7 +11,7 @@ class RatioPropertyRecord : ShapePropertyBase
 	public RatioPropertyRecord(double value)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x02;
+		data[0] = 0x02;
 		data[1] = 0x01;
 		NumberCodec.SetDouble(data, 2, value);
 

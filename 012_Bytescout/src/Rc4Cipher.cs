@@ -46,7 +46,7 @@ class Rc4Cipher
 			s[i] = s[j];
 			s[j] = swap;
 			byte key = (byte)s[(s[i] + s[j]) % 256];
-			result[k] = (byte)((int)inp[k] ^ (int)key);
+			result[k] = (byte)(inp[k] ^ key);
 		}
 		return result;
 	}
@@ -77,7 +77,7 @@ class Rc4Cipher
 			s[i1] = s[j1];
 			s[j1] = swap;
 			byte k = (byte)s[(s[i1] + s[j1]) % 256];
-			result[i] = (byte)((int)inp[i] ^ (int)k);
+			result[i] = (byte)(inp[i] ^ k);
 		}
 		return result;
 	}

@@ -10,7 +10,7 @@ internal class ReferenceErrorToken : ValueRecord
 	internal ReferenceErrorToken() : base(42)
 	{
 		base.size = 5;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 42;
 	}
 

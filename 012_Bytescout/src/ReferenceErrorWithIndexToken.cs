@@ -11,7 +11,7 @@ internal class ReferenceErrorWithIndexToken : ValueRecord
 	internal ReferenceErrorWithIndexToken() : base(60)
 	{
 		base.size = 7;
-		this.data = new byte[(int)this.size];
+		this.data = new byte[size];
 		this.data[0] = 60;
 	}
 

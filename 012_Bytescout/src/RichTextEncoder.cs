@@ -447,21 +447,21 @@ internal class RichTextEncoder
         {
             StringList lstdefault = FontToCode(defaultFont);
             s = lstdefault[0];
-            s = s + text.Substring(0, (int)fmt[0].Low);
+            s = s + text.Substring(0, fmt[0].Low);
             s = s + lstdefault[1];
         }
 
         for (int i = 0; i < fmt.Length; i++)
         {
-            StringList lsttag = FontToCode(m_FontTable[(int)fmt[i].High]);
+            StringList lsttag = FontToCode(m_FontTable[fmt[i].High]);
             s += lsttag[0];                                                 // Start tag
             if (i == fmt.Length - 1)
             {
-                s += text.Substring((int)fmt[i].Low);
+                s += text.Substring(fmt[i].Low);
             }
             else
             {
-                s += text.Substring((int)fmt[i].Low, (int)(fmt[i + 1].Low - fmt[i].Low));
+                s += text.Substring(fmt[i].Low, fmt[i + 1].Low - fmt[i].Low);
             }
 
             s += lsttag[1];                                                 // End tag

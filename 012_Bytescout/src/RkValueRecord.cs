@@ -30,7 +30,7 @@ internal class RkValueRecord : WordTripleRecord
 		if (num == 2u)
 		{
 			// A signed shift keeps the sign of negative integers.
-			num2 = (double)((int)value >> 2);
+			num2 = (int)value >> 2;
 		}
 		else
 		{

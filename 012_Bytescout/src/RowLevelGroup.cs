@@ -52,7 +52,7 @@ internal class RowLevelGroup
 
 	public void ApplyTo(SheetRecord sheet)
 	{
-		sheet.AddStyle(new ListHeaderRecord((short)0, (ushort)level));
+		sheet.AddStyle(new ListHeaderRecord(0, (ushort)level));
 		for (int i = 0; i < rows.Count; i++)
 		{
 			ExternalRow row = rows.GetByIndex(i);

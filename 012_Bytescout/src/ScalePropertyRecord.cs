@@ -11,7 +11,7 @@ class ScalePropertyRecord : ShapePropertyBase
 	public ScalePropertyRecord(double scale)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x08;
+		data[0] = 0x08;
 		data[1] = 0x01;
 
 		uint encoded;

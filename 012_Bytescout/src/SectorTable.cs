@@ -8,19 +8,19 @@ internal class SectorTable : IAllocationTable
 		stream = b;
 		lock (stream)
 		{
-			if (c.SectorSize == 0U || c.SectorSize > (uint)int.MaxValue)
+			if (c.SectorSize == 0U || c.SectorSize > int.MaxValue)
 			{
 				throw new FormatException("Invalid sector size.");
 			}
 			sectorSize = (int)c.SectorSize;
 			long fileSectors = stream.Length / sectorSize;
-			if ((long)c.FatSectorCount > fileSectors || (long)c.DifatSectorCount > fileSectors)
+			if (c.FatSectorCount > fileSectors || c.DifatSectorCount > fileSectors)
 			{
 				throw new FormatException("Invalid sector count.");
 			}
 			masterTable = new IntList((int)c.FatSectorCount);
 			int i = 0;
-			while ((long)i < (long)((ulong)c.FatSectorCount))
+			while (i < (long)((ulong)c.FatSectorCount))
 			{
 				if (i >= 109)
 				{
@@ -44,7 +44,7 @@ internal class SectorTable : IAllocationTable
 					masterTable.Capacity += 128;
 					if (num2 == 0U || num - num2 != 1U)
 					{
-						stream.Seek((long)((ulong)(num + 1U)) * (long)sectorSize, SeekOrigin.Begin);
+						stream.Seek((long)((ulong)(num + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
 					num2 = num;
 					stream.Read(array, 0, sectorSize);
@@ -72,7 +72,7 @@ internal class SectorTable : IAllocationTable
 				}
 			}
 			sectorCount = masterTable.Count;
-			if (sectorCount < 0 || (long)sectorSize * (long)sectorCount > stream.Length)
+			if (sectorCount < 0 || sectorSize * (long)sectorCount > stream.Length)
 			{
 				throw new FormatException("Invalid sector count.");
 			}
@@ -86,11 +86,11 @@ internal class SectorTable : IAllocationTable
 					num5 = masterTable[j];
 					if (num5 == 4294967294U)
 					{
-						stream.Seek((long)((ulong)(num6 + 1U)) * (long)sectorSize, SeekOrigin.Begin);
+						stream.Seek((long)((ulong)(num6 + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
 					else if (num6 == 0U || num5 - num6 != 1U)
 					{
-						stream.Seek((long)((ulong)(num5 + 1U)) * (long)sectorSize, SeekOrigin.Begin);
+						stream.Seek((long)((ulong)(num5 + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
 					num6 = num5;
 					stream.Read(array2, 0, sectorSize);

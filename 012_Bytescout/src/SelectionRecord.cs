@@ -26,7 +26,7 @@ internal class SelectionRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(1);
+			return this.ReadUInt16(1);
 		}
 	}
 
@@ -34,7 +34,7 @@ internal class SelectionRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(3);
+			return this.ReadUInt16(3);
 		}
 	}
 
@@ -50,7 +50,7 @@ internal class SelectionRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(7);
+			return this.ReadUInt16(7);
 		}
 	}
 
@@ -63,11 +63,11 @@ internal class SelectionRecord : BiffRecord2
 		get
 		{
 			int num = 9;
-			int num2 = (int)this.RangeCount;
+			int num2 = RangeCount;
 			CellRangeList list = new CellRangeList(num2);
 			for (int i = 0; i < num2; i++)
 			{
-				list.Add(new CellsRange((int)this.ReadUInt16(num), (int)this.ReadUInt16(num + 2), (int)this.ReadByte(num + 4), (int)this.ReadByte(num + 5)));
+				list.Add(new CellsRange(this.ReadUInt16(num), this.ReadUInt16(num + 2), this.ReadByte(num + 4), this.ReadByte(num + 5)));
 				num += 6;
 			}
 			return list;

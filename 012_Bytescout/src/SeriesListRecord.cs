@@ -16,7 +16,7 @@ internal class SeriesListRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(0);
+			return this.ReadUInt16(0);
 		}
 	}
 
@@ -28,7 +28,7 @@ internal class SeriesListRecord : BiffRecord2
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16((int)(2 + index * 2));
+			return this.ReadUInt16(2 + index * 2);
 		}
 	}
 
@@ -39,7 +39,7 @@ internal class SeriesListRecord : BiffRecord2
 	public static byte[] CreateSeriesListRecord(Chart chart)
 	{
 		ushort num = (ushort)chart.SeriesCollection.Count;
-		int num2 = (int)(2 + num * 2);
+		int num2 = 2 + num * 2;
 		byte[] array = new byte[4 + num2];
 		byte[] bytes = BitConverter.GetBytes((ushort)0x1016);
 		bytes.CopyTo(array, 0);
@@ -50,7 +50,7 @@ internal class SeriesListRecord : BiffRecord2
 		for (ushort num3 = 0; num3 < num; num3 += 1)
 		{
 			byte[] bytes4 = BitConverter.GetBytes((ushort)(num3 + 1));
-			bytes4.CopyTo(array, (int)(6 + num3 * 2));
+			bytes4.CopyTo(array, 6 + num3 * 2);
 		}
 		return array;
 	}

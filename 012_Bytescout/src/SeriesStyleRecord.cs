@@ -49,7 +49,7 @@ internal class SeriesStyleRecord : BiffRecord2
 	{
 		get
 		{
-			return	ColorCodec.ReadColor(Data, (int)DataOffset + 4);
+			return	ColorCodec.ReadColor(Data, DataOffset + 4);
 		}
 	}
 

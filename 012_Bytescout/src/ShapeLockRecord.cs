@@ -19,7 +19,7 @@ class ShapeLockRecord : ShapePropertyBase
 	public ShapeLockRecord(PictureShape picture)
 	{
 		data = new byte[6];
-		data[0] = (byte)0x7F;
+		data[0] = 0x7F;
 
 		// The low half gets 128 only when the aspect ratio is locked; the high half always carries
 		// 128.

@@ -35,7 +35,7 @@ internal class SheetInfo : FlaggedRecord
 			if (!this.IsEnabled)
 			{
 				byte nameLength = this.ReadByte(6);
-				return Encoding.Default.GetString(this.Data, this.Offset + 6 + 1, (int)nameLength);
+				return Encoding.Default.GetString(this.Data, this.Offset + 6 + 1, nameLength);
 			}
 
 			return StringCodec.ReadShortString(this.Data, this.Offset + 6);

@@ -11,8 +11,8 @@ class ShortStringRecord : ShapePropertyBase
 	{
 		data = new byte[6];
 
-		data[0] = (byte)0x81;
-		data[1] = (byte)0xC3;
+		data[0] = 0x81;
+		data[1] = 0xC3;
 
 		// Unlike the name entry, Payload here is the character count, not bytes, and has no
 		// terminator.

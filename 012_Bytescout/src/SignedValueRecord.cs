@@ -19,7 +19,7 @@ internal class SignedValueRecord : BiffRecord2
 	{
 		get
 		{
-			return (short)this.ReadInt16(0);
+			return this.ReadInt16(0);
 		}
 	}
 

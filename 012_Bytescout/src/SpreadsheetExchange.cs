@@ -448,7 +448,7 @@ internal partial class SpreadsheetExchange
 		const int defaultAmount = 1048576;	// default spreadsheet size
 
 		if (maxRowsPerWorksheet < 1)
-			maxRowsPerWorksheet = (uint)defaultAmount;
+			maxRowsPerWorksheet = defaultAmount;
 
 		for (int k = 0; k < buffer.Rows.Count; k++)
 		{

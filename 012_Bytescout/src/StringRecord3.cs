@@ -33,7 +33,7 @@ internal class StringRecord3 : WordTripleRecord
 	{
 		get
 		{
-			return (ushort)this.ReadUInt16(6);
+			return this.ReadUInt16(6);
 		}
 	}
 
@@ -41,7 +41,7 @@ internal class StringRecord3 : WordTripleRecord
 	{
 		get
 		{
-			if (((FlaggedRecord)this).IsEnabled)
+			if (this.IsEnabled)
 			{
 				return StringCodec.ReadShortString(this.Data, this.Offset + 6);
 			}
@@ -57,7 +57,7 @@ internal class StringRecord3 : WordTripleRecord
 	{
 		get
 		{
-			if (((FlaggedRecord)this).IsEnabled)
+			if (this.IsEnabled)
 			{
 				return this.ReadByte(8 + this.CharCount * (((this.ReadByte(8) & 1) == 1) ? 2 : 1) + 1);
 			}
@@ -74,23 +74,23 @@ internal class StringRecord3 : WordTripleRecord
 		get
 		{
 			PairListBuilder builder = new PairListBuilder();
-			bool flag = ((FlaggedRecord)this).IsEnabled;
+			bool flag = this.IsEnabled;
 			if (flag)
 			{
 				uint num = (uint)(8 + this.CharCount * (((this.ReadByte(8) & 1) == 1) ? 2 : 1) + 3);
-				for (int i = 0; i < (int)this.RunCount; i++)
+				for (int i = 0; i < RunCount; i++)
 				{
 					ushort celRow;
 					ushort celCol;
-					if (((FlaggedRecord)this).IsEnabled)
+					if (this.IsEnabled)
 					{
 						celRow = this.ReadUInt16((int)num + i * 4);
 						celCol = this.ReadUInt16((int)num + i * 4 + 2);
 					}
 					else
 					{
-						celRow = (ushort)this.ReadByte((int)num + i * 2);
-						celCol = (ushort)this.ReadByte((int)num + i * 2 + 1);
+						celRow = this.ReadByte((int)num + i * 2);
+						celCol = this.ReadByte((int)num + i * 2 + 1);
 						// In the narrow pair form, second values above 4 are reduced by one.
 						if (celCol > 4)
 						{
@@ -103,9 +103,9 @@ internal class StringRecord3 : WordTripleRecord
 			else
 			{
 				uint num2 = (uint)(8 + this.CharCount + 1);
-				for (int j = 0; j < (int)this.RunCount; j++)
+				for (int j = 0; j < RunCount; j++)
 				{
-					bool wide = ((FlaggedRecord)this).IsEnabled;
+					bool wide = this.IsEnabled;
 					ushort celRow2;
 					ushort num3;
 					if (wide)
@@ -115,8 +115,8 @@ internal class StringRecord3 : WordTripleRecord
 					}
 					else
 					{
-						celRow2 = (ushort)this.ReadByte((int)num2 + j * 2);
-						num3 = (ushort)this.ReadByte((int)num2 + j * 2 + 1);
+						celRow2 = this.ReadByte((int)num2 + j * 2);
+						num3 = this.ReadByte((int)num2 + j * 2 + 1);
 						if (num3 > 4)
 						{
 							num3 -= 1;

@@ -16,8 +16,8 @@ class TextFlagsRecord : ShapePropertyBase
 	public TextFlagsRecord(ColorIndex fillKind)
 	{
 		data = new byte[6];
-		data[0] = (byte)0xBF;
-		data[1] = (byte)0x01;
+		data[0] = 0xBF;
+		data[1] = 0x01;
 
 		// Solid fills store 0x0010 in both halves; every other kind uses 0x0014.
 		if (fillKind == ColorIndex.Solid)

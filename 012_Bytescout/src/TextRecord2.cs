@@ -18,7 +18,7 @@ internal class TextRecord2 : FlaggedRecord
 	{
 		get
 		{
-			return new PrinterSettingsBlob(this.ReadBytes(2, this.DataSize - 2), ((FlaggedRecord)this).IsEnabled);
+			return new PrinterSettingsBlob(this.ReadBytes(2, this.DataSize - 2), this.IsEnabled);
 		}
 	}
 }

@@ -17,7 +17,7 @@ internal class TitleRecord : FlaggedRecord
 			if(IsEnabled)
 				return	StringCodec.ReadShortString(Data, Offset);
 			else
-				return	StringCodec.ReadLongString(Data, (int)Offset);
+				return	StringCodec.ReadLongString(Data, Offset);
 		}
 	}
 }

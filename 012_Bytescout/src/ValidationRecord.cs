@@ -11,7 +11,7 @@ using Bytescout.Spreadsheet.Structures;
 internal class ValidationRecord : BiffRecord2
 {
     internal ValidationRecord(Byte[] b)
-        : this(b, (uint)0)
+        : this(b, 0)
     {
 
     }
@@ -37,7 +37,7 @@ internal class ValidationRecord : BiffRecord2
         ret.InputMessage = InputMessage;
         ret.ErrorMessage = ErrorMessage;
 
-        CellRangeList cr = new CellRangeList((int)CellRangeCount);
+        CellRangeList cr = new CellRangeList(CellRangeCount);
         for (int i = 0; i < CellRangeCount; i++)
         {
             cr.Add(GetCellsRange(i));

@@ -378,7 +378,7 @@ internal class WorkbookPackage {
                 this.workbook.DataStream = this.package.FindEntryStream(this.dataPartName);
             if (this.pivotCaches != null)
                 this.workbook.pivotCaches = this.pivotCaches;
-            this.workbook.Worksheets[(int)this.workbook.windowSettings.ActiveTab].ViewOptions.Paged = true;
+            this.workbook.Worksheets[workbook.windowSettings.ActiveTab].ViewOptions.Paged = true;
             this.workbook.windowSettings.FirstSheet = 0;
             for (int index = 0; index < this.workbook.Worksheets.Count; ++index) {
                 if (this.workbook.Worksheets[index].ViewOptions.Selected)

@@ -536,7 +536,7 @@ internal class WorksheetPart
 				continue;
 
 			if (i % this.packageContext.FunctionNames.Spreadsheet.rowLimit == 0 && this.rowCount != 0)
-				this.packageContext.FunctionNames.Spreadsheet.LoadProgress((((double)i / (double)this.rowCount) + this.sheetIndex) / this.packageContext.FunctionNames.Workbook.Worksheets.Count / 2.0 * 100.0);
+				this.packageContext.FunctionNames.Spreadsheet.LoadProgress(((i / (double)this.rowCount) + this.sheetIndex) / this.packageContext.FunctionNames.Workbook.Worksheets.Count / 2.0 * 100.0);
 
 			i++;
 		}

@@ -824,9 +824,9 @@ internal class XlsxStyleConverter
 		{
 			return Color.Black;
 		}
-		double h2 = (double)h / 6000.0 / 360.0;
-		double s2 = (double)s / 100000.0;
-		double l2 = (double)l / 100000.0;
+		double h2 = h / 6000.0 / 360.0;
+		double s2 = s / 100000.0;
+		double l2 = l / 100000.0;
 		double q = ((l2 < 0.5) ? (l2 * (1.0 + s2)) : (l2 + s2 - l2 * s2));
 		double p = 2.0 * l2 - q;
 		double[] array = new double[3]
@@ -961,7 +961,7 @@ internal class XlsxStyleConverter
 
 	public static double FromExcelColumnWidth(uint iw, Worksheet sheet)
 	{
-		return MathHelper.Truncate((double)iw / sheet.parentWorkbook.defaultColumnWidth * 100.0 + 0.5) / 100.0;
+		return MathHelper.Truncate(iw / sheet.parentWorkbook.defaultColumnWidth * 100.0 + 0.5) / 100.0;
 	}
 
 	public static string FormatRangeAddress(CellRangeAddress cra)

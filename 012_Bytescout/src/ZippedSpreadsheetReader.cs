@@ -40,7 +40,7 @@ internal class ZippedSpreadsheetReader : IDisposable
         else
         {
             byte[] numArray = new byte[stream.Length];
-            stream.Seek((long)0, SeekOrigin.Begin);
+            stream.Seek(0, SeekOrigin.Begin);
             stream.Read(numArray, 0, (int)stream.Length);
             this.tempFile = Path.GetTempFileName();
             FileStream fileStream = new FileStream(this.tempFile, FileMode.Open, FileAccess.ReadWrite);

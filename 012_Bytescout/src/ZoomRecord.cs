@@ -35,7 +35,7 @@ internal class ZoomRecord : BiffRecord2
 	{
 		get
 		{
-			return (uint)Math.Round((double)this.Numerator / (double)this.Denominator * 100.0);
+			return (uint)Math.Round(Numerator / (double)this.Denominator * 100.0);
 		}
 	}
 
@@ -51,7 +51,7 @@ internal class ZoomRecord : BiffRecord2
 		byte[] bytes2 = BitConverter.GetBytes(4);
 		bytes2.CopyTo(array, 2);
 		int num = MathHelper.Gcd((int)percent, 100);
-		byte[] bytes3 = BitConverter.GetBytes((short)((long)percent / num));
+		byte[] bytes3 = BitConverter.GetBytes((short)(percent / num));
 		bytes3.CopyTo(array, 4);
 		byte[] bytes4 = BitConverter.GetBytes((short)(100 / num));
 		bytes4.CopyTo(array, 6);

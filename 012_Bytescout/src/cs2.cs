@@ -64,7 +64,7 @@ internal class SheetFormatXml
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60569), 60462), number.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        double num5 = ((double)worksheetObject.defaultRowHeight) / 20.0;
+        double num5 = worksheetObject.defaultRowHeight / 20.0;
 
         writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59972), 58557), num5.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
@@ -430,7 +430,7 @@ internal class SheetDataXml
     public static void WriteRow(PackageContext workbookObject, XmlWriter writer, Worksheet worksheetObject, int rowIndex)
     {
         Row row = worksheetObject.Rows[rowIndex];
-        if (row.IsNotEmptyCells || ((Math.Abs((long)(row.heightTwips - worksheetObject.defaultRowHeight)) > 1E-05) && (row.heightTwips != 0)))
+        if (row.IsNotEmptyCells || ((Math.Abs(row.heightTwips - worksheetObject.defaultRowHeight) > 1E-05) && (row.heightTwips != 0)))
         {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 61480), 63384));
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58553), 62553), (rowIndex + 1).ToString());
@@ -440,7 +440,7 @@ internal class SheetDataXml
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60884), 61017), styleIndex.ToString());
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 62763), 62684), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             }
-            if ((Math.Abs((long)(row.heightTwips - worksheetObject.defaultRowHeight)) > 1E-05) && (row.heightTwips != 0))
+            if ((Math.Abs(row.heightTwips - worksheetObject.defaultRowHeight) > 1E-05) && (row.heightTwips != 0))
             {
                 double heightPercentage = row.heightTwips / 20.0;
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58566), 60369), heightPercentage.ToString(System.Globalization.CultureInfo.InvariantCulture));
