@@ -124,7 +124,7 @@ class ColumnHeaderBar : Control
 			62760
 			);
 		int n = 26;
-		return (i>=n)?((char)(aA[i/n-1])).ToString() + ((char)(aA[i%n])).ToString():((char)(aA[i])).ToString();
+		return (i>=n)?aA[i/n-1].ToString() + aA[i%n].ToString():aA[i].ToString();
 	}
 
 	protected override void OnMouseMove(MouseEventArgs e)
