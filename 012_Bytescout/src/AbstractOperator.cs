@@ -112,7 +112,7 @@ partial class AddToken : ComparisonToken
 	internal AddToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal AddToken() : base(0x03) 
 	{
-		ByteSize = 4;
+		Precedence = 4;
 	}
     public override string ToString()
     {
@@ -127,7 +127,7 @@ partial class SubtractToken : ComparisonToken
 	internal SubtractToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal SubtractToken() : base(0x04) 
 	{
-		ByteSize = 4;
+		Precedence = 4;
 	}
     public override string ToString()
     {
@@ -142,7 +142,7 @@ partial class DivideToken : ComparisonToken
 	internal DivideToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal DivideToken() : base(0x05) 
 	{
-		ByteSize = 5;
+		Precedence = 5;
 	}
     public override string ToString()
     {
@@ -157,7 +157,7 @@ partial class MultiplyToken : ComparisonToken
 	internal MultiplyToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal MultiplyToken() : base(0x06) 
 	{
-		ByteSize = 5;
+		Precedence = 5;
 	}
     public override string ToString()
     {
@@ -172,7 +172,7 @@ partial class PowerToken : ComparisonToken
 	internal PowerToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal PowerToken() : base(7) 
 	{
-		ByteSize = 6;
+		Precedence = 6;
 	}
     public override string ToString()
     {
@@ -187,7 +187,7 @@ class EqualToken : ComparisonToken
 	internal EqualToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal EqualToken() : base(0x0b) 
 	{
-		ByteSize = 2;
+		Precedence = 2;
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
@@ -234,7 +234,7 @@ class LessEqualToken : ComparisonToken
 	internal LessEqualToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal LessEqualToken() : base(12) 
 	{
-		ByteSize = 2;
+		Precedence = 2;
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
@@ -253,7 +253,7 @@ class LessThanToken : ComparisonToken
 	internal LessThanToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal LessThanToken() : base(13) 
 	{
-		ByteSize = 2;
+		Precedence = 2;
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
@@ -272,7 +272,7 @@ class GreaterEqualToken : ComparisonToken
 	internal GreaterEqualToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal GreaterEqualToken() : base(0x0a) 
 	{
-		ByteSize = 2;
+		Precedence = 2;
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
@@ -291,7 +291,7 @@ class GreaterThanToken : ComparisonToken
 	internal GreaterThanToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal GreaterThanToken() : base(0x09) 
 	{
-		ByteSize = 2;
+		Precedence = 2;
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{
@@ -310,7 +310,7 @@ class NotEqualToken : ComparisonToken
 	internal NotEqualToken(byte[] b, ushort offset) : base(b, offset) {}
 	internal NotEqualToken() : base(0x0e) 
 	{
-		ByteSize = 2;
+		Precedence = 2;
 	}
 	internal override object Evaluate(object left, object right, Cell cell)
 	{

@@ -4,7 +4,7 @@ using Bytescout.Spreadsheet;
 class ConcatPtg : ComparisonToken
 {
     internal ConcatPtg(byte[] buffer, ushort position) : base(buffer, position) { }
-    internal ConcatPtg() : base(0x08) { ByteSize = 3; }
+    internal ConcatPtg() : base(0x08) { Precedence = 3; }
     #region Methods
 
     internal override object Evaluate(object first, object second, Cell cell)

@@ -1,7 +1,7 @@
 #region ConstantToken
 abstract class ConstantToken : BiffRecord 
 {
-	internal int ByteSize;
+	internal int Precedence;
 
 	internal ConstantToken(byte[] b, ushort offset) : base(b, offset) {}
 
@@ -14,7 +14,7 @@ class BooleanToken : ConstantToken
 {
 	internal BooleanToken() : base(241) 
 	{
-		ByteSize = 1;
+		Precedence = 1;
 	}
 
 	internal BooleanToken(byte b) : base(b) 
@@ -29,7 +29,7 @@ class NumberToken : ConstantToken
 {
 	internal NumberToken() : base(240) 
 	{
-		ByteSize = 0;
+		Precedence = 0;
 	}
 
 	internal NumberToken(byte b) : base(b) 

@@ -2759,7 +2759,7 @@ internal class FormulaCompiler
                     }
                     if (t.recordType != EventCode.CloseParen)
                     {
-                        while (operators.Count > 0 && ((operators.Peek() is ComparisonToken && t.ByteSize <= operators.Peek().ByteSize || operators.Peek() is UnaryOperator && t.ByteSize < operators.Peek().ByteSize) && t.recordType != EventCode.OpenParen))
+                        while (operators.Count > 0 && ((operators.Peek() is ComparisonToken && t.Precedence <= operators.Peek().Precedence || operators.Peek() is UnaryOperator && t.Precedence < operators.Peek().Precedence) && t.recordType != EventCode.OpenParen))
                         {
                             output.Add(operators.Pop());
                         }

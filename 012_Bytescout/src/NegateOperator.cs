@@ -8,7 +8,7 @@ internal class NegateOperator : UnaryOperator
 
 	internal NegateOperator() : base(19)
 	{
-		base.ByteSize = 8;
+		base.Precedence = 8;
 	}
 
 	internal override object Evaluate(object b)

@@ -8,7 +8,7 @@ internal class PercentOperator : UnaryOperator
 
 	internal PercentOperator() : base(20)
 	{
-		base.ByteSize = 7;
+		base.Precedence = 7;
 	}
 
 	internal override object Evaluate(object b)

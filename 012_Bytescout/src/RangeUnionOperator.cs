@@ -12,7 +12,7 @@ internal class RangeUnionOperator : ComparisonToken
 
 	internal RangeUnionOperator() : base(17)
 	{
-		base.ByteSize = 11;
+		base.Precedence = 11;
 	}
 
 	internal override object Evaluate(object b, object c, Cell g)

@@ -13,7 +13,7 @@ internal class ReferenceUnion : ComparisonToken
 
 	internal ReferenceUnion() : base(16)
 	{
-		base.ByteSize = 9;
+		base.Precedence = 9;
 	}
 
 	internal override object Evaluate(object b, object c, Cell g)

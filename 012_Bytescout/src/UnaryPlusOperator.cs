@@ -8,7 +8,7 @@ internal class UnaryPlusOperator : UnaryOperator
 
 	internal UnaryPlusOperator() : base(18)
 	{
-		base.ByteSize = 8;
+		base.Precedence = 8;
 	}
 
 	internal override object Evaluate(object b)
