@@ -1586,7 +1586,7 @@ internal class BiffStream : BlockChainStream
 			for (int columnIndex = 0; columnIndex < worksheet.Columns.columnList.Count; columnIndex++)
 			{
 				Column column = worksheet.Columns[columnIndex];
-				column.StyleFlags = this.GetXfIndex(column.FontFormat, column.ExtFormat, palette);
+				column.XfIndex = this.GetXfIndex(column.FontFormat, column.ExtFormat, palette);
 			}
 			if (worksheet.UsedRangeRowMin <= -1)
 			{
@@ -1595,7 +1595,7 @@ internal class BiffStream : BlockChainStream
 			for (int rowIndex = worksheet.UsedRangeRowMin; rowIndex <= worksheet.UsedRangeRowMax; rowIndex++)
 			{
 				Row row = worksheet.Rows[rowIndex];
-				row.extraFlags = this.GetXfIndex(row.rowFont, row.rowFormat, palette);
+				row.xfIndex = this.GetXfIndex(row.rowFont, row.rowFormat, palette);
 				for (int columnIndex = worksheet.Rows[rowIndex].ColumnMin; columnIndex > -1 && columnIndex <= worksheet.Rows[rowIndex].ColumnMax; columnIndex++)
 				{
 					Cell cell = worksheet.Rows[rowIndex][columnIndex];

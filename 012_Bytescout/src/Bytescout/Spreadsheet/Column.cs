@@ -14,7 +14,7 @@ namespace Bytescout.Spreadsheet
         private Worksheet document;
         internal ushort CellIndex;
         internal ushort ColumnFlags;
-        internal ushort StyleFlags;
+        internal ushort XfIndex;
         internal SpreadsheetFont FontFormat;
         internal ExtendedFormat ExtFormat;
         internal CellCollection StyleRecord;
@@ -22,7 +22,7 @@ namespace Bytescout.Spreadsheet
 
         internal Column(Worksheet worksheet, int index)
         {
-            StyleFlags = 15;
+            XfIndex = 15;
             document = worksheet;
             FontFormat = worksheet.parentWorkbook.fonts[0];
             ExtFormat = worksheet.parentWorkbook.formats[0];

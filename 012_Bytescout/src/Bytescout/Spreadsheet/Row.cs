@@ -24,7 +24,7 @@ namespace Bytescout.Spreadsheet
 		
 		internal ushort flags;
 		
-		internal ushort extraFlags;
+		internal ushort xfIndex;
 		
 		internal SpreadsheetFont rowFont;
 		
@@ -42,7 +42,7 @@ namespace Bytescout.Spreadsheet
 			this.max = (-1);
 			this.recalcMinMax = true;
 			this.flags = 256;
-			this.extraFlags = 15;
+			this.xfIndex = 15;
 			this.cells = new CellCollection();
 			this.worksheet = wo;
 			this.rowFont = wo.parentWorkbook.fonts[0];

@@ -348,7 +348,7 @@ namespace Bytescout.Spreadsheet
 				for (int i = 0; i < worksheets[ci].Columns.columnList.Count; i++)
 				{
 					Column CurrentColumn = worksheets[ci].Columns[i];
-					CurrentColumn.StyleFlags = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentColumn.FontFormat, CurrentColumn.ExtFormat);
+					CurrentColumn.XfIndex = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentColumn.FontFormat, CurrentColumn.ExtFormat);
 				}
 
 				// Changing Cells specific ExtendedFormats
@@ -356,7 +356,7 @@ namespace Bytescout.Spreadsheet
 				{
 					// Changing Row format
 					Row CurrentRow = worksheets[ci].Rows[ri];
-					CurrentRow.extraFlags = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentRow.rowFont, CurrentRow.rowFormat);
+					CurrentRow.xfIndex = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentRow.rowFont, CurrentRow.rowFormat);
 
 					for (int ci2 = worksheets[ci].Rows[ri].ColumnMin; ci2 > -1 && ci2 <= worksheets[ci].Rows[ri].ColumnMax; ci2++)
 					{
