@@ -900,9 +900,9 @@ namespace Bytescout.Spreadsheet
                 arrWrkShtNames[i] = shtFile;
             }
 
-            this.activeWorkbook.sharedStrings = new FontCollection();
+            this.activeWorkbook.styleFonts = new FontCollection();
             this.activeWorkbook.styleTable = new FormatRegistry();
-            this.activeWorkbook.RemapStyleIndices(this.activeWorkbook.sharedStrings, this.activeWorkbook.styleTable);
+            this.activeWorkbook.RemapStyleIndices(this.activeWorkbook.styleFonts, this.activeWorkbook.styleTable);
             try
             {
                 for (int i = 0; i < this.activeWorkbook.Worksheets.Count; i++)
@@ -923,7 +923,7 @@ namespace Bytescout.Spreadsheet
             }
             finally
             {
-                this.activeWorkbook.sharedStrings = null;
+                this.activeWorkbook.styleFonts = null;
                 this.activeWorkbook.styleTable = null;
             }
             return arrayFileNames;

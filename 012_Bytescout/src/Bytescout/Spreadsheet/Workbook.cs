@@ -142,7 +142,7 @@ namespace Bytescout.Spreadsheet
         private ushort modificationKeyLength;
         internal StreamEntry[] extendedFormats;
         internal byte[][] encryptedBlocks;
-        internal FontCollection sharedStrings;
+        internal FontCollection styleFonts;
         internal FormatRegistry styleTable;
         private Color[] colors;
         private ChartCollection charts;
@@ -329,18 +329,18 @@ namespace Bytescout.Spreadsheet
 		/// <summary>
 		/// Rebuilds font and format tables and remaps style indices of columns, rows and cells.
 		/// </summary>
-		internal void RemapStyleIndices(FontCollection UpdatedSharedStrings, FormatRegistry UpdatedFonts)
+		internal void RemapStyleIndices(FontCollection UpdatedFonts, FormatRegistry UpdatedFormats)
 		{
-			FontCollection workbookSharedStrings = UpdatedSharedStrings;
+			FontCollection workbookFonts = UpdatedFonts;
 
-			workbookSharedStrings.Clear();
-
-			int lastfont = workbookSharedStrings.GetOrAdd(new SpreadsheetFont());
-
-			FormatRegistry workbookFonts = UpdatedFonts;
 			workbookFonts.Clear();
 
-			int lastformatting = workbookFonts.GetOrAddIndex(new ExtendedFormat(default(ModifierFlags)));
+			int lastfont = workbookFonts.GetOrAdd(new SpreadsheetFont());
+
+			FormatRegistry workbookFormats = UpdatedFormats;
+			workbookFormats.Clear();
+
+			int lastformatting = workbookFormats.GetOrAddIndex(new ExtendedFormat(default(ModifierFlags)));
 
 			// Changing Columns specific ExtendedFormats
 			for (int ci = 0; ci < worksheets.Count; ci++)
@@ -348,7 +348,7 @@ namespace Bytescout.Spreadsheet
 				for (int i = 0; i < worksheets[ci].Columns.columnList.Count; i++)
 				{
 					Column CurrentColumn = worksheets[ci].Columns[i];
-					CurrentColumn.XfIndex = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentColumn.FontFormat, CurrentColumn.ExtFormat);
+					CurrentColumn.XfIndex = this.RemapFormatIndex(UpdatedFonts, UpdatedFormats, CurrentColumn.FontFormat, CurrentColumn.ExtFormat);
 				}
 
 				// Changing Cells specific ExtendedFormats
@@ -356,7 +356,7 @@ namespace Bytescout.Spreadsheet
 				{
 					// Changing Row format
 					Row CurrentRow = worksheets[ci].Rows[ri];
-					CurrentRow.xfIndex = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentRow.rowFont, CurrentRow.rowFormat);
+					CurrentRow.xfIndex = this.RemapFormatIndex(UpdatedFonts, UpdatedFormats, CurrentRow.rowFont, CurrentRow.rowFormat);
 
 					for (int ci2 = worksheets[ci].Rows[ri].ColumnMin; ci2 > -1 && ci2 <= worksheets[ci].Rows[ri].ColumnMax; ci2++)
 					{
@@ -364,7 +364,7 @@ namespace Bytescout.Spreadsheet
 						Cell CurrentCell = worksheets[ci].Rows[ri][ci2];
 						if (CurrentCell != null)
 						{
-							CurrentCell.styleIndex = this.RemapFormatIndex(UpdatedSharedStrings, UpdatedFonts, CurrentCell.cellFont, CurrentCell.extFormat);
+							CurrentCell.styleIndex = this.RemapFormatIndex(UpdatedFonts, UpdatedFormats, CurrentCell.cellFont, CurrentCell.extFormat);
 						}
 					}
 				}
@@ -374,20 +374,20 @@ namespace Bytescout.Spreadsheet
 		/// <summary>
 		/// Returns index of the extended format in the updated tables, adding the font and the format when missing
 		/// </summary>
-		internal ushort RemapFormatIndex(FontCollection UpdatedSharedStrings, FormatRegistry UpdatedFonts, SpreadsheetFont GetCellFontIndex, ExtendedFormat GetCellStyleIndex)
+		internal ushort RemapFormatIndex(FontCollection UpdatedFonts, FormatRegistry UpdatedFormats, SpreadsheetFont SourceFont, ExtendedFormat SourceFormat)
 		{
-			int CellFontIndex = UpdatedSharedStrings.IndexOf(GetCellFontIndex);
+			int CellFontIndex = UpdatedFonts.IndexOf(SourceFont);
 
 			if (CellFontIndex == -1)
 			{
 				// Adding missing font
-				UpdatedSharedStrings.GetOrAdd(new SpreadsheetFont(GetCellFontIndex));
-				CellFontIndex = UpdatedSharedStrings.Count - 1;
+				UpdatedFonts.GetOrAdd(new SpreadsheetFont(SourceFont));
+				CellFontIndex = UpdatedFonts.Count - 1;
 			}
 
-			int ret = UpdatedFonts.IndexOf(GetCellStyleIndex);
+			int ret = UpdatedFormats.IndexOf(SourceFormat);
 
-			if (ret != -1 && UpdatedFonts[ret].FontIndex != CellFontIndex)
+			if (ret != -1 && UpdatedFormats[ret].FontIndex != CellFontIndex)
 			{
 				ret = -1;
 			}
@@ -395,9 +395,9 @@ namespace Bytescout.Spreadsheet
 			if (ret == -1)
 			{
 				// Adding format with the remapped font
-				ExtendedFormat CellStyleIndex = new ExtendedFormat(GetCellStyleIndex);
-				CellStyleIndex.FontIndex = (ushort)CellFontIndex;
-				ret = UpdatedFonts.GetOrAddIndex(CellStyleIndex);
+				ExtendedFormat RemappedFormat = new ExtendedFormat(SourceFormat);
+				RemappedFormat.FontIndex = (ushort)CellFontIndex;
+				ret = UpdatedFormats.GetOrAddIndex(RemappedFormat);
 			}
 
 			return (ushort)ret;

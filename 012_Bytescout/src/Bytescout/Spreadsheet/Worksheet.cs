@@ -1146,11 +1146,11 @@ namespace Bytescout.Spreadsheet
 			Regex urlRegex = new Regex("(http|https)://[^<^ ]*");
 			ExtendedFormat defaultFormat = new ExtendedFormat(default(ModifierFlags));
 
-			if (parentWorkbook.sharedStrings == null || parentWorkbook.styleTable == null)
+			if (parentWorkbook.styleFonts == null || parentWorkbook.styleTable == null)
 			{
-				parentWorkbook.sharedStrings = new FontCollection();
+				parentWorkbook.styleFonts = new FontCollection();
 				parentWorkbook.styleTable = new FormatRegistry();
-				parentWorkbook.RemapStyleIndices(parentWorkbook.sharedStrings, parentWorkbook.styleTable);
+				parentWorkbook.RemapStyleIndices(parentWorkbook.styleFonts, parentWorkbook.styleTable);
 				remove_local_storage_if_need = true;
 			}
 
@@ -1167,7 +1167,7 @@ namespace Bytescout.Spreadsheet
 
 				for (int i = 0; i < parentWorkbook.styleTable.Count; ++i)
 				{
-					SpreadsheetFont xFont = parentWorkbook.sharedStrings[parentWorkbook.styleTable[i].FontIndex];
+					SpreadsheetFont xFont = parentWorkbook.styleFonts[parentWorkbook.styleTable[i].FontIndex];
 					ExtendedFormat xFormat = parentWorkbook.styleTable[i];
 					sw.WriteLine(".xf" + i.ToString("0") + " {");
 					sw.WriteLine("color: " + CellConversionHelper.ColorToHex(xFont.FontColor) + ";");
@@ -1488,7 +1488,7 @@ namespace Bytescout.Spreadsheet
 			{
 				if (remove_local_storage_if_need == true)
 				{
-					parentWorkbook.sharedStrings = null;
+					parentWorkbook.styleFonts = null;
 					parentWorkbook.styleTable = null;
 				}
 			}
