@@ -57,25 +57,25 @@ internal class PropertyStreamHeader
 
 	private void Parse()
 	{
-		int num = 8;
-		uint num2 = BitConverter.ToUInt32(data, num);
-		if (num2 > (uint)(data.Length - num - 4))
+		int offset = 8;
+		uint length = BitConverter.ToUInt32(data, offset);
+		if (length > (uint)(data.Length - offset - 4))
 		{
 			throw new ArgumentException();
 		}
-		firstName = Encoding.Unicode.GetString(data, num + 4, (int)num2);
-		num += 4 + (int)num2 + (int)(num2 % 4u);
-		num2 = BitConverter.ToUInt32(data, num);
-		if (num2 > (uint)(data.Length - num - 4))
+		firstName = Encoding.Unicode.GetString(data, offset + 4, (int)length);
+		offset += 4 + (int)length + (int)(length % 4u);
+		length = BitConverter.ToUInt32(data, offset);
+		if (length > (uint)(data.Length - offset - 4))
 		{
 			throw new ArgumentException();
 		}
-		secondName = Encoding.Unicode.GetString(data, num + 4, (int)num2);
-		num += 4 + (int)num2 + (int)(num2 % 4u);
-		firstEntry = new UShortPair(data, num);
-		secondEntry = new UShortPair(data, num + 4);
-		thirdEntry = new UShortPair(data, num + 8);
-		totalSize = (uint)(num + 12);
+		secondName = Encoding.Unicode.GetString(data, offset + 4, (int)length);
+		offset += 4 + (int)length + (int)(length % 4u);
+		firstEntry = new UShortPair(data, offset);
+		secondEntry = new UShortPair(data, offset + 4);
+		thirdEntry = new UShortPair(data, offset + 8);
+		totalSize = (uint)(offset + 12);
 	}
 
 	public uint ByteOrder
@@ -211,12 +211,12 @@ internal class FatTable : IAllocationTable
 		{
 			throw new ArgumentOutOfRangeException(StringDecoder.Decode(XorHelper.XorString("", 63715), 60335));
 		}
-		uint num = table[(int)sector];
-		if (num == 4294967293u || num == 4294967292u)
+		uint next = table[(int)sector];
+		if (next == 4294967293u || next == 4294967292u)
 		{
 			throw new InvalidOperationException(StringDecoder.Decode(XorHelper.XorString("", 57577), 57914));
 		}
-		return num;
+		return next;
 	}
 
 	public override void WriteSector(uint value)
@@ -246,9 +246,9 @@ internal class FatTable : IAllocationTable
 	public byte[] ToBytes()
 	{
 		ByteWriter vector = new ByteWriter();
-		for (int num = 0; num < table.Count; num++)
+		for (int i = 0; i < table.Count; i++)
 		{
-			vector.AddRange(BitConverter.GetBytes(table[num]));
+			vector.AddRange(BitConverter.GetBytes(table[i]));
 		}
 		return vector.ToArray();
 	}
@@ -295,11 +295,11 @@ internal class DirectoryTree : BlockChainStream
 
 	public DirectoryEntry FindEntryByName(string b)
 	{
-		for (int num = 0; num < entries.Count; num++)
+		for (int i = 0; i < entries.Count; i++)
 		{
-			if (entries[num].Name == b)
+			if (entries[i].Name == b)
 			{
-				return entries[num];
+				return entries[i];
 			}
 		}
 		return null;
@@ -372,14 +372,14 @@ internal class DirectoryTree : BlockChainStream
 		}
 		DirectoryEntry root = RootEntry;
 		BlockChainStream combined = new BlockChainStream();
-		int num = 0;
-		for (int num2 = 1; num2 < entries.Count; num2++)
+		int sector = 0;
+		for (int index = 1; index < entries.Count; index++)
 		{
-			if (entries[num2].ObjectType != StateKind.Stream)
+			if (entries[index].ObjectType != StateKind.Stream)
 			{
 				continue;
 			}
-			BlockChainStream content = entries[num2].content;
+			BlockChainStream content = entries[index].content;
 			if (content == null || content.Length >= streamSize)
 			{
 				continue;
@@ -390,15 +390,15 @@ internal class DirectoryTree : BlockChainStream
 				byte[] b = new byte[sectorSize - content.Length % sectorSize];
 				combined.WriteData(b);
 			}
-			entries[num2].StartSector = (uint)num;
-			entries[num2].StreamSizeLow = (uint)content.Length;
-			int num3 = MathHelper.CeilingDivide((int)entries[num2].StreamSizeLow, sectorSize);
-			for (int i = 0; i < num3 - 1; i++)
+			entries[index].StartSector = (uint)sector;
+			entries[index].StreamSizeLow = (uint)content.Length;
+			int sectorCount = MathHelper.CeilingDivide((int)entries[index].StreamSizeLow, sectorSize);
+			for (int i = 0; i < sectorCount - 1; i++)
 			{
-				fat.WriteSector((uint)(num + i + 1));
+				fat.WriteSector((uint)(sector + i + 1));
 			}
 			fat.WriteSector(4294967294u);
-			num += num3;
+			sector += sectorCount;
 		}
 		if (combined.Length > 0)
 		{
@@ -467,16 +467,16 @@ internal class NameTable
 			throw new ArgumentException();
 		}
 		names = new string[count];
-		int num = 8;
-		for (int num2 = 0; num2 < names.Length; num2++)
+		int offset = 8;
+		for (int i = 0; i < names.Length; i++)
 		{
-			uint num3 = BitConverter.ToUInt32(data, num);
-			if (num3 > (uint)(data.Length - num - 4))
+			uint length = BitConverter.ToUInt32(data, offset);
+			if (length > (uint)(data.Length - offset - 4))
 			{
 				throw new ArgumentException();
 			}
-			names[num2] = Encoding.Unicode.GetString(data, num + 4, (int)num3);
-			num += 8 + (int)num3 + (int)(num3 % 4u);
+			names[i] = Encoding.Unicode.GetString(data, offset + 4, (int)length);
+			offset += 8 + (int)length + (int)(length % 4u);
 		}
 	}
 
@@ -529,71 +529,71 @@ internal class SummaryInformationStream : BinaryRecordReader
 	public Bytescout.MSCompoundFile.SummaryInformation ReadSummaryInformation()
 	{
 		Bytescout.MSCompoundFile.SummaryInformation summaryInformation = new Bytescout.MSCompoundFile.SummaryInformation();
-		uint num = BitConverter.ToUInt32(cachedData, 52);
-		ushort num2 = 1252;
-		for (int num3 = 0; num3 < num; num3++)
+		uint propertyCount = BitConverter.ToUInt32(cachedData, 52);
+		ushort codePage = 1252;
+		for (int i = 0; i < propertyCount; i++)
 		{
-			uint num4 = BitConverter.ToUInt32(cachedData, num3 * 8 + 56);
-			uint num5 = BitConverter.ToUInt32(cachedData, num3 * 8 + 60);
-			switch (num4)
+			uint propertyId = BitConverter.ToUInt32(cachedData, i * 8 + 56);
+			uint propertyOffset = BitConverter.ToUInt32(cachedData, i * 8 + 60);
+			switch (propertyId)
 			{
 			case 1u:
-				num2 = BitConverter.ToUInt16(cachedData, (int)num5 + 48 + 4);
+				codePage = BitConverter.ToUInt16(cachedData, (int)propertyOffset + 48 + 4);
 				break;
 			case 2u:
-				summaryInformation.Title = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.Title = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 3u:
-				summaryInformation.Subject = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.Subject = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 4u:
-				summaryInformation.Author = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.Author = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 5u:
-				summaryInformation.Keywords = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.Keywords = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 6u:
-				summaryInformation.Comments = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.Comments = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 7u:
-				summaryInformation.Template = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.Template = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 8u:
-				summaryInformation.LastAuthor = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.LastAuthor = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 9u:
-				summaryInformation.RevisionNumber = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.RevisionNumber = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 10u:
-				summaryInformation.EditTimeStamp = ReadIntPair((int)num5 + 48);
+				summaryInformation.EditTimeStamp = ReadIntPair((int)propertyOffset + 48);
 				break;
 			case 11u:
-				summaryInformation.LastPrintedStamp = ReadIntPair((int)num5 + 48);
+				summaryInformation.LastPrintedStamp = ReadIntPair((int)propertyOffset + 48);
 				break;
 			case 12u:
-				summaryInformation.CreateDateTimeStamp = ReadIntPair((int)num5 + 48);
+				summaryInformation.CreateDateTimeStamp = ReadIntPair((int)propertyOffset + 48);
 				break;
 			case 13u:
-				summaryInformation.LastSavedDateTimeStamp = ReadIntPair((int)num5 + 48);
+				summaryInformation.LastSavedDateTimeStamp = ReadIntPair((int)propertyOffset + 48);
 				break;
 			case 14u:
-				summaryInformation.PageCount = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				summaryInformation.PageCount = BitConverter.ToInt32(cachedData, (int)propertyOffset + 48 + 4);
 				break;
 			case 15u:
-				summaryInformation.WordCount = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				summaryInformation.WordCount = BitConverter.ToInt32(cachedData, (int)propertyOffset + 48 + 4);
 				break;
 			case 16u:
-				summaryInformation.CharCount = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				summaryInformation.CharCount = BitConverter.ToInt32(cachedData, (int)propertyOffset + 48 + 4);
 				break;
 			case 18u:
-				summaryInformation.ApplicationName = ReadTypedValue((int)num5 + 48, num2);
+				summaryInformation.ApplicationName = ReadTypedValue((int)propertyOffset + 48, codePage);
 				break;
 			case 19u:
-				summaryInformation.Security = BitConverter.ToInt32(cachedData, (int)num5 + 48 + 4);
+				summaryInformation.Security = BitConverter.ToInt32(cachedData, (int)propertyOffset + 48 + 4);
 				break;
 			}
 		}
-		summaryInformation.Codepage = (short)num2;
+		summaryInformation.Codepage = (short)codePage;
 		return summaryInformation;
 	}
 
