@@ -21,10 +21,10 @@ internal class ExtendedFormatRecord
 	internal ExtendedFormatRecord(ModifierFlags flags)
 	{
 		// Body length; the header's length word at offset 2 must match it.
-		int num = 20;
-		Data = new byte[num + 4];
+		int bodyLength = 20;
+		Data = new byte[bodyLength + 4];
 		BitConverter.GetBytes((ushort)224).CopyTo(Data, 0);
-		BitConverter.GetBytes((ushort)num).CopyTo(Data, 2);
+		BitConverter.GetBytes((ushort)bodyLength).CopyTo(Data, 2);
 		BitConverter.GetBytes((ushort)0).CopyTo(Data, 4);
 		BitConverter.GetBytes((ushort)0).CopyTo(Data, 6);
 		// The two branches write different protection/type words at offset 8; imdt gets 65525,
@@ -73,8 +73,8 @@ internal class ExtendedFormatRecord
 	/// </summary>
 	internal ExtendedFormatRecord(ExtendedFormat format, ushort parentStyle, PaletteContext palette)
 	{
-		int num = 20;
-		Data = new byte[num + 4];
+		int bodyLength = 20;
+		Data = new byte[bodyLength + 4];
 		format.ba.CopyTo(Data, 0);
 		if (format.LeftBorderStyle != 0)
 		{
@@ -174,16 +174,16 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 8);
+			ushort bits = BitConverter.ToUInt16(Data, 8);
 			if (value)
 			{
-				num |= 1;
+				bits |= 1;
 			}
 			else
 			{
-				num &= 65534;
+				bits &= 65534;
 			}
-			BitConverter.GetBytes(num).CopyTo(Data, 8);
+			BitConverter.GetBytes(bits).CopyTo(Data, 8);
 		}
 	}
 
@@ -195,16 +195,16 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 8);
+			ushort bits = BitConverter.ToUInt16(Data, 8);
 			if (value)
 			{
-				num |= 2;
+				bits |= 2;
 			}
 			else
 			{
-				num &= 65533;
+				bits &= 65533;
 			}
-			BitConverter.GetBytes(num).CopyTo(Data, 8);
+			BitConverter.GetBytes(bits).CopyTo(Data, 8);
 		}
 	}
 
@@ -216,16 +216,16 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 8);
+			ushort bits = BitConverter.ToUInt16(Data, 8);
 			if (value)
 			{
-				num |= 4;
+				bits |= 4;
 			}
 			else
 			{
-				num &= 65531;
+				bits &= 65531;
 			}
-			BitConverter.GetBytes(num).CopyTo(Data, 8);
+			BitConverter.GetBytes(bits).CopyTo(Data, 8);
 		}
 	}
 
@@ -237,16 +237,16 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 8);
+			ushort bits = BitConverter.ToUInt16(Data, 8);
 			if (value)
 			{
-				num |= 8;
+				bits |= 8;
 			}
 			else
 			{
-				num &= 65527;
+				bits &= 65527;
 			}
-			BitConverter.GetBytes(num).CopyTo(Data, 8);
+			BitConverter.GetBytes(bits).CopyTo(Data, 8);
 		}
 	}
 
@@ -260,8 +260,8 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			int num = Data[10] & 248;
-			Data[10] = (byte)(num | (int)value);
+			int bits = Data[10] & 248;
+			Data[10] = (byte)(bits | (int)value);
 		}
 	}
 
@@ -273,8 +273,8 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			int num = Data[10] & 143;
-			Data[10] = (byte)(num | (int)value);
+			int bits = Data[10] & 143;
+			Data[10] = (byte)(bits | (int)value);
 		}
 	}
 
@@ -307,8 +307,8 @@ internal class ExtendedFormatRecord
 			{
 				return Data[11];
 			}
-			int num = Data[11] & 3;
-			switch (num)
+			int bits = Data[11] & 3;
+			switch (bits)
 			{
 			case 0:
 				return 0;
@@ -423,9 +423,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4294967280u) | (byte)value);
-			BitConverter.GetBytes(num).CopyTo(Data, 14);
+			uint bits = BitConverter.ToUInt32(Data, 14);
+			bits = ((bits & 4294967280u) | (byte)value);
+			BitConverter.GetBytes(bits).CopyTo(Data, 14);
 		}
 	}
 
@@ -441,9 +441,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4294967055u) | (uint)((byte)value << 4));
-			BitConverter.GetBytes(num).CopyTo(Data, 14);
+			uint bits = BitConverter.ToUInt32(Data, 14);
+			bits = ((bits & 4294967055u) | (uint)((byte)value << 4));
+			BitConverter.GetBytes(bits).CopyTo(Data, 14);
 		}
 	}
 
@@ -459,9 +459,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4294963455u) | (uint)((byte)value << 8));
-			BitConverter.GetBytes(num).CopyTo(Data, 14);
+			uint bits = BitConverter.ToUInt32(Data, 14);
+			bits = ((bits & 4294963455u) | (uint)((byte)value << 8));
+			BitConverter.GetBytes(bits).CopyTo(Data, 14);
 		}
 	}
 
@@ -477,9 +477,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4294905855u) | (uint)((byte)value << 12));
-			BitConverter.GetBytes(num).CopyTo(Data, 14);
+			uint bits = BitConverter.ToUInt32(Data, 14);
+			bits = ((bits & 4294905855u) | (uint)((byte)value << 12));
+			BitConverter.GetBytes(bits).CopyTo(Data, 14);
 		}
 	}
 
@@ -492,16 +492,16 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 16);
+			ushort bits = BitConverter.ToUInt16(Data, 16);
 			if (value)
 			{
-				num |= 16384;
+				bits |= 16384;
 			}
 			else
 			{
-				num &= 49151;
+				bits &= 49151;
 			}
-			BitConverter.GetBytes(num).CopyTo(Data, 16);
+			BitConverter.GetBytes(bits).CopyTo(Data, 16);
 		}
 	}
 
@@ -513,16 +513,16 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 16);
+			ushort bits = BitConverter.ToUInt16(Data, 16);
 			if (value)
 			{
-				num |= 32768;
+				bits |= 32768;
 			}
 			else
 			{
-				num &= 32767;
+				bits &= 32767;
 			}
-			BitConverter.GetBytes(num).CopyTo(Data, 16);
+			BitConverter.GetBytes(bits).CopyTo(Data, 16);
 		}
 	}
 
@@ -538,9 +538,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 4286644223u) | (uint)value << 16);
-			BitConverter.GetBytes(num).CopyTo(Data, 14);
+			uint bits = BitConverter.ToUInt32(Data, 14);
+			bits = ((bits & 4286644223u) | (uint)value << 16);
+			BitConverter.GetBytes(bits).CopyTo(Data, 14);
 		}
 	}
 
@@ -556,9 +556,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 14);
-			num = ((num & 3229614079u) | (uint)value << 23);
-			BitConverter.GetBytes(num).CopyTo(Data, 14);
+			uint bits = BitConverter.ToUInt32(Data, 14);
+			bits = ((bits & 3229614079u) | (uint)value << 23);
+			BitConverter.GetBytes(bits).CopyTo(Data, 14);
 		}
 	}
 
@@ -578,9 +578,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 18);
-			num = ((num & 4294967168u) | value);
-			BitConverter.GetBytes(num).CopyTo(Data, 18);
+			uint bits = BitConverter.ToUInt32(Data, 18);
+			bits = ((bits & 4294967168u) | value);
+			BitConverter.GetBytes(bits).CopyTo(Data, 18);
 		}
 	}
 
@@ -596,9 +596,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 18);
-			num = ((num & 4294951039u) | (uint)value << 7);
-			BitConverter.GetBytes(num).CopyTo(Data, 18);
+			uint bits = BitConverter.ToUInt32(Data, 18);
+			bits = ((bits & 4294951039u) | (uint)value << 7);
+			BitConverter.GetBytes(bits).CopyTo(Data, 18);
 		}
 	}
 
@@ -616,9 +616,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 18);
-			num = ((num & 4292886527u) | (uint)value << 14);
-			BitConverter.GetBytes(num).CopyTo(Data, 18);
+			uint bits = BitConverter.ToUInt32(Data, 18);
+			bits = ((bits & 4292886527u) | (uint)value << 14);
+			BitConverter.GetBytes(bits).CopyTo(Data, 18);
 		}
 	}
 
@@ -634,9 +634,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			uint num = BitConverter.ToUInt32(Data, 18);
-			num = ((num & 4263510015u) | (uint)((byte)value << 21));
-			BitConverter.GetBytes(num).CopyTo(Data, 18);
+			uint bits = BitConverter.ToUInt32(Data, 18);
+			bits = ((bits & 4263510015u) | (uint)((byte)value << 21));
+			BitConverter.GetBytes(bits).CopyTo(Data, 18);
 		}
 	}
 
@@ -752,10 +752,10 @@ internal class ExtendedFormatRecord
 		set
 		{
 			byte code = ToFillPatternCode(value);
-			uint num = BitConverter.ToUInt32(Data, 18);
+			uint bits = BitConverter.ToUInt32(Data, 18);
 			// 67108863 keeps bits 0-25, so only the six pattern bits change.
-			num = ((num & 67108863u) | (uint)code << 26);
-			BitConverter.GetBytes(num).CopyTo(Data, 18);
+			bits = ((bits & 67108863u) | (uint)code << 26);
+			BitConverter.GetBytes(bits).CopyTo(Data, 18);
 		}
 	}
 
@@ -774,9 +774,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 22);
-			num = (ushort)((num & 65408) | value);
-			BitConverter.GetBytes(num).CopyTo(Data, 22);
+			ushort bits = BitConverter.ToUInt16(Data, 22);
+			bits = (ushort)((bits & 65408) | value);
+			BitConverter.GetBytes(bits).CopyTo(Data, 22);
 		}
 	}
 
@@ -792,9 +792,9 @@ internal class ExtendedFormatRecord
 		}
 		set
 		{
-			ushort num = BitConverter.ToUInt16(Data, 22);
-			num = (ushort)((num & 49279) | (ushort)(value << 7));
-			BitConverter.GetBytes(num).CopyTo(Data, 22);
+			ushort bits = BitConverter.ToUInt16(Data, 22);
+			bits = (ushort)((bits & 49279) | (ushort)(value << 7));
+			BitConverter.GetBytes(bits).CopyTo(Data, 22);
 		}
 	}
 
