@@ -1617,7 +1617,7 @@ internal class BiffStream : BlockChainStream
 	internal void WriteProtection(Workbook workbook)
 	{
 		byte[] record = new byte[6];
-		BitConverter.GetBytes((ushort)25).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.WindowProtect).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		if (workbook.ProtectWindows)
 		{
@@ -1629,7 +1629,7 @@ internal class BiffStream : BlockChainStream
 		}
 		this.recordWriter.Append(record);
 		record = new byte[6];
-		BitConverter.GetBytes((ushort)18).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Protect).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		if (workbook.ProtectStructure)
 		{
@@ -1641,12 +1641,12 @@ internal class BiffStream : BlockChainStream
 		}
 		this.recordWriter.Append(record);
 		record = new byte[6];
-		BitConverter.GetBytes((ushort)19).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Password).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		BitConverter.GetBytes(workbook.ModificationPasswordHash).CopyTo(record, 4);
 		this.recordWriter.Append(record);
 		record = new byte[6];
-		BitConverter.GetBytes((ushort)431).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Prot4Rev).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		if (workbook.HasModificationProtection)
 		{
@@ -1658,7 +1658,7 @@ internal class BiffStream : BlockChainStream
 		}
 		this.recordWriter.Append(record);
 		record = new byte[6];
-		BitConverter.GetBytes((ushort)444).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Prot4RevPass).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		BitConverter.GetBytes(workbook.ModificationKeyLength).CopyTo(record, 4);
 		this.recordWriter.Append(record);
@@ -1871,7 +1871,7 @@ internal class BiffStream : BlockChainStream
 	private void WriteInterfaceHeader()
 	{
 		byte[] record = new byte[16];
-		BitConverter.GetBytes((ushort)225).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.InterfaceHdr).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		BitConverter.GetBytes((ushort)1200).CopyTo(record, 4);
 		BitConverter.GetBytes((ushort)193).CopyTo(record, 6);
@@ -1885,7 +1885,7 @@ internal class BiffStream : BlockChainStream
 	internal void WriteFileSharing()
 	{
 		byte[] record = new byte[4];
-		BitConverter.GetBytes((ushort)134).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.WriteProtect).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)0).CopyTo(record, 2);
 		this.recordWriter.Append(record);
 	}
@@ -2035,7 +2035,7 @@ internal class BiffStream : BlockChainStream
 		byte[] name = StringCodec.EncodeShortString(worksheet.Name);
 		int dataLength = 6 + name.Length;
 		byte[] record = new byte[dataLength + 4];
-		BitConverter.GetBytes((ushort)133).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.BoundSheet).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)dataLength).CopyTo(record, 2);
 		BitConverter.GetBytes((uint)streamOffset).CopyTo(record, 4);
 		BitConverter.GetBytes((byte)worksheet.Visible).CopyTo(record, 8);
@@ -2094,7 +2094,7 @@ internal class BiffStream : BlockChainStream
 	internal void WriteCodePage(ushort localeId, ushort languageCode)
 	{
 		byte[] record = new byte[8];
-		BitConverter.GetBytes((ushort)140).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Country).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)4).CopyTo(record, 2);
 		BitConverter.GetBytes(localeId).CopyTo(record, 4);
 		BitConverter.GetBytes(languageCode).CopyTo(record, 6);
@@ -2104,7 +2104,7 @@ internal class BiffStream : BlockChainStream
 	internal void WriteWorksheetMetadata(Workbook workbook)
 	{
 		byte[] record = new byte[22];
-		BitConverter.GetBytes((ushort)61).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Window1).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)18).CopyTo(record, 2);
 		BitConverter.GetBytes((short)workbook.windowSettings.WindowLeft).CopyTo(record, 4);
 		BitConverter.GetBytes((short)workbook.windowSettings.WindowTop).CopyTo(record, 6);
@@ -2168,7 +2168,7 @@ internal class BiffStream : BlockChainStream
 	private void WriteDateMode(bool enabled)
 	{
 		byte[] record = new byte[6];
-		BitConverter.GetBytes((ushort)34).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.DateMode).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
 		if (enabled)
 		{
@@ -2297,7 +2297,7 @@ internal class BiffStream : BlockChainStream
 			return;
 		}
 		byte[] record = new byte[230];
-		BitConverter.GetBytes((ushort)146).CopyTo(record, 0);
+		BitConverter.GetBytes((ushort)RecordType.Palette).CopyTo(record, 0);
 		BitConverter.GetBytes((ushort)226).CopyTo(record, 2);
 		BitConverter.GetBytes((ushort)56).CopyTo(record, 4);
 		for (int i = 0; i < 56; i++)

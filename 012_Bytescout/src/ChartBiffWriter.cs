@@ -33,9 +33,9 @@ internal class ChartBiffWriter : RecordWriter
 		// Four little-endian 16-bit values appended as a raw 8-byte block.
 		byte[] recordData = new byte[8];
 
-		BitConverter.GetBytes((ushort)20).CopyTo(recordData, 0);
+		BitConverter.GetBytes((ushort)RecordType.Header).CopyTo(recordData, 0);
 		BitConverter.GetBytes((ushort)0).CopyTo(recordData, 2);
-		BitConverter.GetBytes((ushort)21).CopyTo(recordData, 4);
+		BitConverter.GetBytes((ushort)RecordType.Footer).CopyTo(recordData, 4);
 		BitConverter.GetBytes((ushort)0).CopyTo(recordData, 6);
 
 		Append(recordData);

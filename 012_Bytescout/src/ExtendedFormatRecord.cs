@@ -23,7 +23,7 @@ internal class ExtendedFormatRecord
 		// Body length; the header's length word at offset 2 must match it.
 		int bodyLength = 20;
 		Data = new byte[bodyLength + 4];
-		BitConverter.GetBytes((ushort)224).CopyTo(Data, 0);
+		BitConverter.GetBytes((ushort)RecordType.Xf).CopyTo(Data, 0);
 		BitConverter.GetBytes((ushort)bodyLength).CopyTo(Data, 2);
 		BitConverter.GetBytes((ushort)0).CopyTo(Data, 4);
 		BitConverter.GetBytes((ushort)0).CopyTo(Data, 6);

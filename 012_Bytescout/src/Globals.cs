@@ -429,7 +429,7 @@ internal class SheetRecord : BiffRecord2
 	internal SheetRecord(ushort sheetCount)
 	{
 		this.Data = new byte[8];
-		BitConverter.GetBytes((ushort)430).CopyTo(this.Data, 0);
+		BitConverter.GetBytes((ushort)RecordType.SupBook).CopyTo(this.Data, 0);
 		BitConverter.GetBytes((ushort)4).CopyTo(this.Data, 2);
 		this.sheetCount = sheetCount;
 		BitConverter.GetBytes(sheetCount).CopyTo(this.Data, 4);
@@ -445,7 +445,7 @@ internal class SheetRecord : BiffRecord2
 			throw new Exception(StringDecoder.Decode(XorHelper.XorString("Unknown SstType for creation: ", 58599), 61879));
 		}
 		this.Data = new byte[8];
-		BitConverter.GetBytes((ushort)430).CopyTo(this.Data, 0);
+		BitConverter.GetBytes((ushort)RecordType.SupBook).CopyTo(this.Data, 0);
 		BitConverter.GetBytes((ushort)4).CopyTo(this.Data, 2);
 		this.sheetCount = 1;
 		BitConverter.GetBytes(this.sheetCount).CopyTo(this.Data, 4);

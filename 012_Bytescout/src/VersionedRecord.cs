@@ -66,7 +66,7 @@ internal class VersionedRecord : FlaggedRecord
 		// the wide reader's Flags at 10.
 		int recordContentSize = 4 + 4 + 2 + 2 + 2;
 		byte[] bytes = new byte[recordContentSize + 4];
-		BitConverter.GetBytes((ushort)512).CopyTo(bytes, 0);
+		BitConverter.GetBytes((ushort)RecordType.Dimensions).CopyTo(bytes, 0);
 		BitConverter.GetBytes((ushort)recordContentSize).CopyTo(bytes, 2);
 		BitConverter.GetBytes(val1).CopyTo(bytes, 4);
 		BitConverter.GetBytes(val2).CopyTo(bytes, 8);

@@ -500,7 +500,7 @@ namespace Bytescout.Spreadsheet
 				DName = new byte[18 + fmlaInfo.Length];
 			}
 
-			BitConverter.GetBytes((ushort)24).CopyTo(DName, 0);
+			BitConverter.GetBytes((ushort)RecordType.Name).CopyTo(DName, 0);
 			BitConverter.GetBytes((ushort)
 							(DName.Length - 4))
 					.CopyTo(DName, 2);
@@ -586,7 +586,7 @@ namespace Bytescout.Spreadsheet
 			byte[] commentInfo = StringCodec.EncodeShortString(this._comment);
 
 			byte[] newDName = new byte[20 + fmlaInfo.Length + commentInfo.Length];
-			BitConverter.GetBytes((ushort)2196).CopyTo(newDName, 0);
+			BitConverter.GetBytes((ushort)RecordType.NameComment).CopyTo(newDName, 0);
 			BitConverter.GetBytes((ushort)
 							(newDName.Length - 4))
 				.CopyTo(newDName, 2);
