@@ -398,22 +398,22 @@ internal class StyleSheet
 	{
 		writer.WriteStartElement("colors");
 		writer.WriteStartElement("indexedColors");
-		int num = 0;
-		while (num < 8)
+		int i = 0;
+		while (i < 8)
 		{
 			writer.WriteStartElement("rgbColor");
-			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(XLSPallette.DefaultPalette[num]));
+			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(XLSPallette.DefaultPalette[i]));
 			writer.WriteEndElement();
-			int num2 = num + 1;
-			num = num2;
+			int num2 = i + 1;
+			i = num2;
 		}
-		int num3 = 0;
-		while (num3 < cl.Length)
+		int j = 0;
+		while (j < cl.Length)
 		{
 			writer.WriteStartElement("rgbColor");
-			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(cl[num3]));
+			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(cl[j]));
 			writer.WriteEndElement();
-			num3++;
+			j++;
 		}
 		writer.WriteEndElement();
 		writer.WriteEndElement();
@@ -615,7 +615,7 @@ internal class StyleSheet
 				if (reader.IsStartElement() && reader.LocalName == "indexedColors")
 				{
 					m_CustomColors = new Color[66];
-					int num = 0;
+					int colorIndex = 0;
 					int colorsDepth = reader.Depth;
 					while (reader.Read() && reader.Depth > colorsDepth)
 					{
@@ -624,9 +624,9 @@ internal class StyleSheet
 							string attribute = reader.GetAttribute("rgb");
 							if (attribute != null)
 							{
-								m_CustomColors[num] = Color.FromArgb(int.Parse(attribute, NumberStyles.HexNumber));
+								m_CustomColors[colorIndex] = Color.FromArgb(int.Parse(attribute, NumberStyles.HexNumber));
 							}
-							num++;
+							colorIndex++;
 						}
 					}
 					m_CustomColors[m_CustomColors.Length - 2] = SystemColors.WindowText;
