@@ -404,8 +404,7 @@ internal class StyleSheet
 			writer.WriteStartElement("rgbColor");
 			writer.WriteAttributeString("rgb", XlsxStyleConverter.ColorToArgbHex(XLSPallette.DefaultPalette[i]));
 			writer.WriteEndElement();
-			int num2 = i + 1;
-			i = num2;
+			i++;
 		}
 		int j = 0;
 		while (j < cl.Length)
@@ -443,8 +442,7 @@ internal class StyleSheet
 
 	private static LocaleEntry GetNumberFormat(XmlReader reader)
 	{
-		int num = 0;
-		ushort key = (ushort)num;
+		ushort key = 0;
 		string attribute = reader.GetAttribute("numFmtId");
 		if (attribute != null)
 		{
