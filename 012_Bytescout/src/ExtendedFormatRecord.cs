@@ -27,9 +27,9 @@ internal class ExtendedFormatRecord
 		BitConverter.GetBytes((ushort)bodyLength).CopyTo(Data, 2);
 		BitConverter.GetBytes((ushort)0).CopyTo(Data, 4);
 		BitConverter.GetBytes((ushort)0).CopyTo(Data, 6);
-		// The two branches write different protection/type words at offset 8; imdt gets 65525,
+		// The two branches write different protection/type words at offset 8; Style gets 65525,
 		// every other flag gets 1 (only the locked bit set).
-		if (flags == ModifierFlags.imdt)
+		if (flags == ModifierFlags.Style)
 		{
 			BitConverter.GetBytes((ushort)65525).CopyTo(Data, 8);
 		}

@@ -5,6 +5,5 @@ internal enum ModifierFlags : byte
 	Modifier4 = 4,
 	None = 0,
 	Style = Modifier1,
-	imdt = Modifier1,
 	Biff4 = Modifier1,
 }
