@@ -7,8 +7,4 @@ internal enum AlignmentKind : int
 	Normal = Align0,
 	Array = Align1,
 	Shared = Align2,
-	msoSlideShowWindow = Align0,
-	msoSlideShowBrowse = Align1,
-	msoSlideShowKiosk = Align2,
-	msoSlideShowFromScratch = Align3,
 }

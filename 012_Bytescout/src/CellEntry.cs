@@ -103,7 +103,7 @@ internal class CellEntry
 			}
 			if (attributeName == StringDecoder.Decode(XorHelper.XorString("", 62007), 63637))
 			{
-				kind = XlsxStyleConverter.ParseFillKind(reader.Value);
+				kind = XlsxStyleConverter.ParseFormulaKind(reader.Value);
 			}
 			else if (attributeName == StringDecoder.Decode(XorHelper.XorString("", 58228), 60936))
 			{

@@ -1066,22 +1066,22 @@ internal class XlsxStyleConverter
 		data = memoryStream.ToArray();
 	}
 
-	public static AlignmentKind ParseFillKind(string v)
+	public static AlignmentKind ParseFormulaKind(string v)
 	{
 		string value = v.ToLower();
 		if (value == StringDecoder.Decode("˰̤ͱͰͰ˱", 59425))
 		{
-			return AlignmentKind.msoSlideShowKiosk;
+			return AlignmentKind.Shared;
 		}
 		if (value == StringDecoder.Decode("ʼˮ˰̨ͪ˭", 57756))
 		{
-			return AlignmentKind.msoSlideShowBrowse;
+			return AlignmentKind.Array;
 		}
 		if (value == StringDecoder.Decode("ʿ˴̸͈˸̰ͨ", 58968))
 		{
-			return AlignmentKind.msoSlideShowWindow;
+			return AlignmentKind.Normal;
 		}
-		return AlignmentKind.msoSlideShowFromScratch;
+		return AlignmentKind.Align3;
 	}
 
 	public static bool HasNonEmptyValue(XmlAttribute x)
