@@ -36,37 +36,37 @@ internal class SectorTable : IAllocationTable
 				{
 					throw new FormatException("Invalid sector size.");
 				}
-				uint num = c.FirstDifatSector;
+				uint difatSector = c.FirstDifatSector;
 				byte[] array = new byte[sectorSize];
-				uint num2 = 0U;
+				uint lastDifatSector = 0U;
 				while (extraSectors > 0U)
 				{
 					masterTable.Capacity += 128;
-					if (num2 == 0U || num - num2 != 1U)
+					if (lastDifatSector == 0U || difatSector - lastDifatSector != 1U)
 					{
-						stream.Seek((long)((ulong)(num + 1U)) * sectorSize, SeekOrigin.Begin);
+						stream.Seek((long)((ulong)(difatSector + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
-					num2 = num;
+					lastDifatSector = difatSector;
 					stream.Read(array, 0, sectorSize);
-					int num3 = 0;
-					uint num4 = BitConverter.ToUInt32(array, num3);
-					while (num3 < 508 && num4 != uint.MaxValue)
+					int offset = 0;
+					uint entry = BitConverter.ToUInt32(array, offset);
+					while (offset < 508 && entry != uint.MaxValue)
 					{
-						masterTable.Add(num4);
-						num3 += 4;
-						num4 = BitConverter.ToUInt32(array, num3);
+						masterTable.Add(entry);
+						offset += 4;
+						entry = BitConverter.ToUInt32(array, offset);
 					}
-					if (num4 == uint.MaxValue)
+					if (entry == uint.MaxValue)
 					{
 						break;
 					}
 					if (extraSectors > 1U)
 					{
-						num = num4;
+						difatSector = entry;
 					}
 					else
 					{
-						masterTable.Add(num4);
+						masterTable.Add(entry);
 					}
 					extraSectors -= 1U;
 				}
@@ -76,23 +76,23 @@ internal class SectorTable : IAllocationTable
 			{
 				throw new FormatException("Invalid sector count.");
 			}
-			uint num5 = 0U;
-			uint num6 = 0U;
+			uint sector = 0U;
+			uint lastSector = 0U;
 			byte[] array2 = new byte[sectorSize];
 			using (MemoryStream memoryStream = new MemoryStream(sectorSize * sectorCount))
 			{
 				for (int j = 0; j < sectorCount; j++)
 				{
-					num5 = masterTable[j];
-					if (num5 == 4294967294U)
+					sector = masterTable[j];
+					if (sector == 4294967294U)
 					{
-						stream.Seek((long)((ulong)(num6 + 1U)) * sectorSize, SeekOrigin.Begin);
+						stream.Seek((long)((ulong)(lastSector + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
-					else if (num6 == 0U || num5 - num6 != 1U)
+					else if (lastSector == 0U || sector - lastSector != 1U)
 					{
-						stream.Seek((long)((ulong)(num5 + 1U)) * sectorSize, SeekOrigin.Begin);
+						stream.Seek((long)((ulong)(sector + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
-					num6 = num5;
+					lastSector = sector;
 					stream.Read(array2, 0, sectorSize);
 					memoryStream.Write(array2, 0, sectorSize);
 				}
@@ -122,12 +122,12 @@ internal class SectorTable : IAllocationTable
 		{
 			throw new ArgumentOutOfRangeException("iSecID");
 		}
-		uint num = table[(int)b];
-		if (num == 4294967293U || num == 4294967292U)
+		uint next = table[(int)b];
+		if (next == 4294967293U || next == 4294967292U)
 		{
 			throw new InvalidOperationException("The sector is free or end of chain.");
 		}
-		return num;
+		return next;
 	}
 
 	public uint ReadSector(int b)
