@@ -243,48 +243,48 @@ internal class PathDecoder : StringRecord
  {
   new ByteWriter();
   System.Text.StringBuilder stringBuilder=new System.Text.StringBuilder();
-  int num=0;
+  int start=0;
   stringBuilder.Append('\u0001');
   if (char.IsLetter(b[0]) && b[1]==58 && b[2]==92)
   {
    stringBuilder.Append('\u0001');
    stringBuilder.Append(b[0]);
-   num=3;
+   start=3;
   }
   else
   {
    if (b[0]=='\\' && b[1]=='\\')
    {
     stringBuilder.Append('\u0001');
-    num=b.IndexOf('\\',2);
-    stringBuilder.Append(b.Substring(2,num-2));
+    start=b.IndexOf('\\',2);
+    stringBuilder.Append(b.Substring(2,start-2));
    }
    else
    {
     if (b[0]=='\\' || b[0]=='/')
     {
      stringBuilder.Append('\u0002');
-     num=1;
+     start=1;
     }
    }
   }
-  int num2=b.IndexOf('\\',num);
-  while (num2!=-1)
+  int separatorIndex=b.IndexOf('\\',start);
+  while (separatorIndex!=-1)
   {
-   stringBuilder.Append(b.Substring(num,num2-num));
+   stringBuilder.Append(b.Substring(start,separatorIndex-start));
    stringBuilder.Append('\u0003');
-   num=num2+1;
-   num2=b.IndexOf('\\',num);
+   start=separatorIndex+1;
+   separatorIndex=b.IndexOf('\\',start);
   }
-  num2=b.IndexOf('/',num);
-  while (num2!=-1)
+  separatorIndex=b.IndexOf('/',start);
+  while (separatorIndex!=-1)
   {
-   stringBuilder.Append(b.Substring(num,num2-num));
+   stringBuilder.Append(b.Substring(start,separatorIndex-start));
    stringBuilder.Append('\u0003');
-   num=num2+1;
-   num2=b.IndexOf('/',num);
+   start=separatorIndex+1;
+   separatorIndex=b.IndexOf('/',start);
   }
-  stringBuilder.Append(b.Substring(num));
+  stringBuilder.Append(b.Substring(start));
   return StringCodec.EncodeShortString(stringBuilder.ToString());
  }
 }
