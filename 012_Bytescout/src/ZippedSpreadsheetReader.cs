@@ -98,48 +98,48 @@ internal class ZippedSpreadsheetReader : IDisposable
 
     private void ReadRows(XmlNode node, Bytescout.Spreadsheet.Worksheet worksheet)
     {
-        int num = 0;
+        int row = 0;
         XmlNodeList xmlNodeLists = node.SelectNodes("ss:Table/ss:Row", this.namespaceManager);
         for (int i = 0; i < xmlNodeLists.Count; i++)
         {
             XmlAttribute item = xmlNodeLists[i].Attributes["ss:Index"];
             if (item != null)
             {
-                int num1 = Int32.Parse(item.Value);
-                for (int j = 0; j < num1; j++)
+                int index = Int32.Parse(item.Value);
+                for (int j = 0; j < index; j++)
                 {
-                    this.ReadCells(xmlNodeLists[i], num, worksheet);
-                    num++;
+                    this.ReadCells(xmlNodeLists[i], row, worksheet);
+                    row++;
                 }
             }
             else
             {
-                this.ReadCells(xmlNodeLists[i], num, worksheet);
-                num++;
+                this.ReadCells(xmlNodeLists[i], row, worksheet);
+                row++;
             }
         }
     }
 
     private void ReadCells(XmlNode node, int row, Bytescout.Spreadsheet.Worksheet worksheet)
     {
-        int num = 0;
+        int column = 0;
         XmlNodeList xmlNodeLists = node.SelectNodes("ss:Cell", this.namespaceManager);
         for (int i = 0; i < xmlNodeLists.Count; i++)
         {
             XmlAttribute item = xmlNodeLists[i].Attributes["ss:Index"];
             if (item != null)
             {
-                int num1 = Int32.Parse(item.Value);
-                for (int j = 0; j < num1; j++)
+                int index = Int32.Parse(item.Value);
+                for (int j = 0; j < index; j++)
                 {
-                    this.ReadCell(xmlNodeLists[i], row, num, worksheet);
-                    num++;
+                    this.ReadCell(xmlNodeLists[i], row, column, worksheet);
+                    column++;
                 }
             }
             else
             {
-                this.ReadCell(xmlNodeLists[i], row, num, worksheet);
-                num++;
+                this.ReadCell(xmlNodeLists[i], row, column, worksheet);
+                column++;
             }
         }
     }
