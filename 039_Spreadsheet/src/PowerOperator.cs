@@ -3,12 +3,12 @@ using System;
 /// <summary>
 /// Exponentiation operator node; the default constructor passes 7 to the base and sets ypy to 6.
 /// </summary>
-internal class cac : FormulaBase2
+internal class PowerOperator : FormulaBase2
 {
-    internal cac(byte[] cod, ushort ind) : base(cod, ind)
+    internal PowerOperator(byte[] cod, ushort ind) : base(cod, ind)
     {
     }
-    internal cac() : base((byte)7)
+    internal PowerOperator() : base((byte)7)
     {
         ypy = 6;
     }

@@ -3,12 +3,12 @@ using System;
 /// <summary>
 /// Multiplication operator node; the default constructor passes 5 to the base and sets ypy to 5.
 /// </summary>
-internal class cab : FormulaBase2
+internal class MultiplyOperator : FormulaBase2
 {
-    internal cab(byte[] cod, ushort ind) : base(cod, ind)
+    internal MultiplyOperator(byte[] cod, ushort ind) : base(cod, ind)
     {
     }
-    internal cab() : base((byte)5)
+    internal MultiplyOperator() : base((byte)5)
     {
         ypy = 5;
     }
