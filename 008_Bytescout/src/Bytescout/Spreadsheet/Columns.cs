@@ -34,7 +34,7 @@ namespace Bytescout.Spreadsheet
 				// sheet dimensions for recalculation.
 				if (Index <= columns.Count - 1)
 				{
-					columns[Index].ix = (ushort)Index;
+					columns[Index].CellIndex = (ushort)Index;
 					return columns[Index];
 				}
 				else
@@ -44,7 +44,7 @@ namespace Bytescout.Spreadsheet
 						columns.Add(new Column(this.worksheet, columns.Count));
 					}
 
-					columns[Index].ix = (ushort)Index;
+					columns[Index].CellIndex = (ushort)Index;
 					need_calc_cols = true;
 					this.worksheet.need_calc_dim = true;
 				}
@@ -57,7 +57,7 @@ namespace Bytescout.Spreadsheet
 			if (Index <= columns.Count - 1)
 			{
 				columns[Index] = c;
-				columns[Index].ix = (ushort)Index;
+				columns[Index].CellIndex = (ushort)Index;
 			}
 			else
 			{
@@ -68,7 +68,7 @@ namespace Bytescout.Spreadsheet
 					columns.Add(new Column(this.worksheet, columns.Count));
 				}
 				columns.Add(c);
-				columns[Index].ix = (ushort)Index;
+				columns[Index].CellIndex = (ushort)Index;
 				need_calc_cols = true;
 				this.worksheet.need_calc_dim = true;
 			}
@@ -491,7 +491,7 @@ namespace Bytescout.Spreadsheet
 			{
 				if (resort)
 				{
-					this[i].ix = (ushort)i;
+					this[i].CellIndex = (ushort)i;
 				}
 				for (int j = start; j <= end; j++)
 				{
@@ -596,7 +596,7 @@ namespace Bytescout.Spreadsheet
 			{
 				if (resort)
 				{
-					this[i].ix = (ushort)i;
+					this[i].CellIndex = (ushort)i;
 				}
 				for (int j = start; j <= end; j++)
 				{

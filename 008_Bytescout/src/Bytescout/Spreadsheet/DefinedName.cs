@@ -23,12 +23,12 @@ namespace Bytescout.Spreadsheet
 		private byte _builtInIndex;
 		private byte[] _definitionData;
 		private Workbook _wb;
-        internal mf _formulas;
+        internal CellCollection _formulas;
         private int _customIndex=-1;
 
-		internal DefinedName( zk record, Workbook wb)
+		internal DefinedName( DefinedNameRecord record, Workbook wb)
 		{
-			ushort flags = record.atcc;
+			ushort flags = record.RecordFlags;
 
             _hidden = ((flags & 0x0001) == 0x0001);
 			_external			= ((flags & 0x0002) == 0x0002);
@@ -41,11 +41,11 @@ namespace Bytescout.Spreadsheet
 			_builtIn			= ((flags & 0x2000) == 0x2000 );
 			_statusBarText		= ((flags & 0x4000) == 0x4000);
 
-            _builtInIndex = record.atcd;
-			_index = record.atcg;
-			_name2 = record.atch;
+            _builtInIndex = record.ShortcutKey;
+			_index = record.ScopeIndex;
+			_name2 = record.Name;
 
-			this._definitionData = record.atci;
+			this._definitionData = record.RawData;
 			this._wb = wb;
 		}
 
@@ -95,7 +95,7 @@ namespace Bytescout.Spreadsheet
 				_name2 = nd.asrc;
 			}
 
-			this._definitionData = jz.jwx(nd.asrj, wb);
+			this._definitionData = FormulaCompiler.CompileFormula(nd.asrj, wb);
 			this._wb = wb;
 
 
@@ -125,9 +125,9 @@ namespace Bytescout.Spreadsheet
 
         #region Internal Properties
 
-        internal void LoadComment(zl commentRecord)
+        internal void LoadComment(StringRecord2 commentRecord)
         {
-            _comment = commentRecord.atcm;
+            _comment = commentRecord.Text;
         }
 
         internal Workbook ParentWorkbook
@@ -284,20 +284,20 @@ namespace Bytescout.Spreadsheet
                 if (_index > 0)
                     ws = _wb.Worksheets[(int)_index - 1];
 
-                mf formulae;
-                mr rowSh;
-                mt colSh;
-                mj arrays;
-                jz.jwd((byte[])_definitionData.Clone(), _wb, ws, out formulae, out rowSh, out colSh, out arrays);
+                CellCollection formulae;
+                IndexList rowSh;
+                ParsedTokens colSh;
+                ColumnList arrays;
+                FormulaCompiler.CollectReferences((byte[])_definitionData.Clone(), _wb, ws, out formulae, out rowSh, out colSh, out arrays);
 
-                for (int j = 0; j < formulae.arzr; j++)
+                for (int j = 0; j < formulae.Count; j++)
                 {
-                    if (formulae[j].dff != null)
+                    if (formulae[j].nameRefs != null)
                     {
-                        for (int m = 0; m < formulae[j].dff.asap; m++)
+                        for (int m = 0; m < formulae[j].nameRefs.asap; m++)
                         {
-                            if (formulae[j].dff[m] == _customIndex)
-                                formulae[j].dff[m] = index;
+                            if (formulae[j].nameRefs[m] == _customIndex)
+                                formulae[j].nameRefs[m] = index;
                         }
                     }
                 }
@@ -349,21 +349,21 @@ namespace Bytescout.Spreadsheet
 			{
 				if(this._definitionData == null)
 					return "";
-				else return jz.jwa(_definitionData, _wb);
+				else return FormulaCompiler.DecompileSheetFormula(_definitionData, _wb);
 			}
 			set
 			{
 				if(value[0] != '=')
-					throw new System.Exception(jf.jrh);
+					throw new System.Exception(ErrorMessages.DefinedNameValueMustStartedWithEqualsSign);
 
                 int length = value.Length;
 
 				if(length <= 1)
-					throw new System.Exception(jf.jrh);
+					throw new System.Exception(ErrorMessages.DefinedNameValueMustStartedWithEqualsSign);
 
-				_definitionData = jz.jwx(value.Substring(1), _wb);
+				_definitionData = FormulaCompiler.CompileFormula(value.Substring(1), _wb);
 
-				_index = jz.jwf(_definitionData, _wb);
+				_index = FormulaCompiler.GetSingleColumnIndex(_definitionData, _wb);
 
                 if (_wb.AutoCalculation)
 					this.CalculateVariable();
@@ -408,39 +408,39 @@ namespace Bytescout.Spreadsheet
 			if(_index > 0)
 				ws = _wb.Worksheets[(int)_index - 1];
 
-			mf formulae;
-			mr rowSh;
-			mt colSh;
-			mj arrays;
+			CellCollection formulae;
+			IndexList rowSh;
+			ParsedTokens colSh;
+			ColumnList arrays;
 			int j;
 			if(oldData != null)
 			{
-				jz.jwd(oldData, _wb, ws, out formulae, out rowSh, out colSh, out arrays);
-				for(j = 0; j < formulae.arzr; j++)
+				FormulaCompiler.CollectReferences(oldData, _wb, ws, out formulae, out rowSh, out colSh, out arrays);
+				for(j = 0; j < formulae.Count; j++)
 				{
-					if(formulae[j].dff != null)
-						formulae[j].dff.kmp(this.Index);
+					if(formulae[j].nameRefs != null)
+						formulae[j].nameRefs.Remove(this.Index);
 				}
 			}
 
-			jz.jwd(newData, _wb, ws, out formulae, out rowSh, out colSh, out arrays);
-			for(int k = 0; k < formulae.arzr; k++)	
+			FormulaCompiler.CollectReferences(newData, _wb, ws, out formulae, out rowSh, out colSh, out arrays);
+			for(int k = 0; k < formulae.Count; k++)	
 			{
-				if(formulae[k].dff == null)
-					formulae[k].dff = new mr();
+				if(formulae[k].nameRefs == null)
+					formulae[k].nameRefs = new IndexList();
 
-				if(formulae[k].dff.kmo(Index) < 0)
-					formulae[k].dff.kmn(Index);
+				if(formulae[k].nameRefs.IndexOf(Index) < 0)
+					formulae[k].nameRefs.Add(Index);
 			}
 		}
 
         internal void CalculateVariable()
 		{
-            mf array= _formulas;
+            CellCollection array= _formulas;
 
 			if(array != null)
 			{
-				for(int i = 0; i < array.arzr; i++)
+				for(int i = 0; i < array.Count; i++)
 				{
 					array[i].Calculate();
 				}
@@ -460,7 +460,7 @@ namespace Bytescout.Spreadsheet
             }
             else
             {
-                nameBytes = abl.omq(_name2);
+                nameBytes = StringCodec.EncodeShortString(_name2);
             }
 
             byte[] dataArrayName;
@@ -523,8 +523,8 @@ namespace Bytescout.Spreadsheet
 
         internal byte[] GetIraRbisPart()
         {
-            byte[] nameBytes = abl.omq(this._name2);
-            byte[] arrayCommentBytes = abl.omq(_comment);
+            byte[] nameBytes = StringCodec.EncodeShortString(this._name2);
+            byte[] arrayCommentBytes = StringCodec.EncodeShortString(_comment);
             byte[] dataArray = new byte[4 + 16 + nameBytes.Length + arrayCommentBytes.Length];
 
             Array.Copy(BitConverter.GetBytes((ushort)2196), 0, dataArray, 0, 2);

@@ -26,7 +26,7 @@ namespace Bytescout.Spreadsheet
         /// <summary>
         /// Row number in the worksheet.
         /// </summary>
-        internal ushort dxc;
+        internal ushort rowKey;
 
         /// <summary>
         /// Index of the first non-empty column.
@@ -46,7 +46,7 @@ namespace Bytescout.Spreadsheet
         /// <summary>
         /// Row option flags.
         /// </summary>
-        internal ushort dxd = 256;
+        internal ushort flags = 256;
 
         /// <summary>
         /// Default row height.
@@ -56,31 +56,31 @@ namespace Bytescout.Spreadsheet
         /// <summary>
         /// The font used for the blank rows.
         /// </summary>
-        internal SpreadsheetFont dxf;
+        internal SpreadsheetFont rowFont;
 
         /// <summary>
         /// Extended format information for the blank rows.
         /// </summary>
-        internal ExtendedFormat dxg;
+        internal ExtendedFormat rowFormat;
         
 #region Cells
 
         /// <summary>
         /// Actual cell tree.
         /// </summary>
-        internal mf dxh = new mf();
+        internal CellCollection cells = new CellCollection();
 
         /// <summary>
         /// String cell values list.
         /// </summary>
-        internal mf dxi;
+        internal CellCollection cellBuffer;
 
 #endregion
 
         /// <summary>
         /// Height of the row in twips (1/20 of a point).
         /// </summary>
-        internal uint dxj;
+        internal uint heightTwips;
 
         /// <summary>
         /// Create a new row on a specific sheet.
@@ -88,16 +88,16 @@ namespace Bytescout.Spreadsheet
         internal Row(Worksheet Sheet, int Index)
         {
             sheet = Sheet;
-            dxf = Sheet.eeo.ebn[0];
-            dxg = Sheet.eeo.ebo[0];
-            dxj = Sheet.eep;
+            rowFont = Sheet.parentWorkbook.fonts[0];
+            rowFormat = Sheet.parentWorkbook.formats[0];
+            heightTwips = Sheet.defaultRowHeight;
             rowIndex = Index;
         }
 
         /// <summary>
         /// Current row index of the row in the spreadsheet.
         /// </summary>
-        internal int arpl
+        internal int RowIndex
         {
             get
             {
@@ -115,9 +115,9 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         private void CheckCellFormatProtection()
         {
-            if (sheet.edu == (ushort)1 && (ushort)((ushort)sheet.edw & 4) != 4)
+            if (sheet.protectionFlag == (ushort)1 && (ushort)((ushort)sheet.protectionOptions & 4) != 4)
             {
-                throw new SpreadsheetProtectionException(jf.jqx);
+                throw new SpreadsheetProtectionException(ErrorMessages.jqx);
             }
         }
 
@@ -126,9 +126,9 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         private void CheckRowFormatProtection()
         {
-            if (sheet.edu == (ushort)1 && (ushort)((ushort)sheet.edw & 16) != 16)
+            if (sheet.protectionFlag == (ushort)1 && (ushort)((ushort)sheet.protectionOptions & 16) != 16)
             {
-                throw new SpreadsheetProtectionException(jf.jqx);
+                throw new SpreadsheetProtectionException(ErrorMessages.jqx);
             }
         }
 
@@ -137,9 +137,9 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         private void CheckProtection()
         {
-            if (sheet.edu == (ushort)1)
+            if (sheet.protectionFlag == (ushort)1)
             {
-                throw new SpreadsheetProtectionException(jf.jqx);
+                throw new SpreadsheetProtectionException(ErrorMessages.jqx);
             }
         }
 
@@ -150,7 +150,7 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return (uint)(Math.Ceiling(dxj / (double)sheet.eeo.ebw));
+                return (uint)(Math.Ceiling(heightTwips / (double)sheet.parentWorkbook.defaultColumnWidthY));
             }
             set
             {
@@ -161,16 +161,16 @@ namespace Bytescout.Spreadsheet
 
                 r = value - Height;
                 diff = (int)r;
-                dxj = (uint)(value * sheet.eeo.ebw);
-                dxd |= 64;
+                heightTwips = (uint)(value * sheet.parentWorkbook.defaultColumnWidthY);
+                flags |= 64;
                 for (int i = 0; i < sheet.Pictures.Count; i++)
                 {
                     
-                    if ((this.dxc < sheet.Pictures[i].TopRow) && (sheet.Pictures[i].PlacementType == Placement.FreeFloating))
+                    if ((this.rowKey < sheet.Pictures[i].TopRow) && (sheet.Pictures[i].PlacementType == Placement.FreeFloating))
                     {
                         sheet.Pictures[i].Top -= diff;
                     }
-                    else if (this.dxc < sheet.Pictures[i].aroy)
+                    else if (this.rowKey < sheet.Pictures[i].aroy)
                     {
                         if (sheet.Pictures[i].PlacementType != Placement.MoveAndSize)
                         {
@@ -185,11 +185,11 @@ namespace Bytescout.Spreadsheet
         /// <summary>
         /// Returns the height of the row in points.
         /// </summary>
-        internal double arpm
+        internal double HeightInPoints
         {
             get
             {
-                return dxj / (double)20;
+                return heightTwips / (double)20;
             }
         }
 
@@ -201,7 +201,7 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxj == sheet.eep;
+                return heightTwips == sheet.defaultRowHeight;
             }
             set
             {
@@ -209,8 +209,8 @@ namespace Bytescout.Spreadsheet
 
                 if (value)
                 {
-                    Height = (uint)(Math.Ceiling(sheet.eep / (double)sheet.eeo.ebw));
-                    dxd &= 65471;
+                    Height = (uint)(Math.Ceiling(sheet.defaultRowHeight / (double)sheet.parentWorkbook.defaultColumnWidthY));
+                    flags &= 65471;
                 }
             }
         }
@@ -219,11 +219,11 @@ namespace Bytescout.Spreadsheet
         /// Returns a flag that specifies whether the cell's font or extended
         /// format properties have been set.
         /// </summary>
-        internal bool arpn
+        internal bool HasNonDefaultFormat
         {
             get
             {
-                return (dxf != sheet.eeo.ebn[0] || dxg != sheet.eeo.ebo[0]);
+                return (rowFont != sheet.parentWorkbook.fonts[0] || rowFormat != sheet.parentWorkbook.formats[0]);
             }
         }
         
@@ -234,7 +234,7 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return (dxd & 32) == 32;
+                return (flags & 32) == 32;
             }
             set
             {
@@ -242,11 +242,11 @@ namespace Bytescout.Spreadsheet
 
                 if (value)
                 {
-                    dxd |= (ushort)32 ;
+                    flags |= (ushort)32 ;
                 }
                 else
                 {
-                    dxd &= 65503;
+                    flags &= 65503;
                 }
             }
         }
@@ -260,15 +260,15 @@ namespace Bytescout.Spreadsheet
 
             uint r = CalculateHeight();
 
-            if (r <= sheet.eep)
+            if (r <= sheet.defaultRowHeight)
             {
-                dxj = sheet.eep;
+                heightTwips = sheet.defaultRowHeight;
             }
             else
             {
-                dxj = r;
+                heightTwips = r;
             }
-            dxd &= 65471;
+            flags &= 65471;
         }
 
         /// <summary>
@@ -296,14 +296,14 @@ namespace Bytescout.Spreadsheet
                             int j = 0, k = 1, p = 0;
                             double h = 0;
 
-                            if (sheet[this.dxc, i].det != null && sheet[this.dxc, i].det != "")
+                            if (sheet[this.rowKey, i].det != null && sheet[this.rowKey, i].det != "")
                             {
-                                my CellRichText;
-                                hs CellFormats;
+                                StringList CellRichText;
+                                FontTable CellFormats;
 
-                                hv.iwq(sheet[this.dxc, i].det, sheet.eeo.DefaultFont, out CellRichText, out CellFormats);
+                                RichTextEncoder.ParseRuns(sheet[this.rowKey, i].det, sheet.parentWorkbook.DefaultFont, out CellRichText, out CellFormats);
 
-                                if (this.dxh[i].Wrap)
+                                if (this.cells[i].Wrap)
                                 {
                                     int tmpWidhtforMultiRich = widht;
                                     double tmph = 0;
@@ -378,7 +378,7 @@ namespace Bytescout.Spreadsheet
                                 }
                                 else
                                 {
-                                    for (int w = 0; w < CellFormats.arwo; w++)
+                                    for (int w = 0; w < CellFormats.Count; w++)
                                     {
                                         SizeF tmpHR = g.MeasureString(CellRichText[w], CellFormats[w].Font);
 
@@ -397,11 +397,11 @@ namespace Bytescout.Spreadsheet
                             }
                             else
                             {
-                                s = this.dxh[i].ValueAsExcelDisplays;
+                                s = this.cells[i].ValueAsExcelDisplays;
                                 int l = 0;
-                                SizeF cszie = g.MeasureString(s, this.dxh[i].Font);
+                                SizeF cszie = g.MeasureString(s, this.cells[i].Font);
 
-                                if (cszie.Width > widht && this.dxh[i].Wrap)
+                                if (cszie.Width > widht && this.cells[i].Wrap)
                                 {
                                     while (s.Length > 0)
                                     {
@@ -412,7 +412,7 @@ namespace Bytescout.Spreadsheet
                                         }
 
                                         part = s.Substring(0, k);
-                                        p = (int)g.MeasureString(part, this.dxh[i].Font).Width;
+                                        p = (int)g.MeasureString(part, this.cells[i].Font).Width;
 
                                         if (p > widht)
                                         {
@@ -452,7 +452,7 @@ namespace Bytescout.Spreadsheet
                 }
             }
 
-            return (uint)rez * (uint)sheet.eeo.ebw;
+            return (uint)rez * (uint)sheet.parentWorkbook.defaultColumnWidthY;
         }
 
         /// <summary>
@@ -464,16 +464,16 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                if (Index < 0 || Index > dxh.arzr - 1)
+                if (Index < 0 || Index > cells.Count - 1)
                 {
-                    while (Index > dxh.arzr - 1)
+                    while (Index > cells.Count - 1)
                     {
                         AddBlankCell();
                     }
                     recalcMinMax = true;
-                    sheet.eeh = true;
+                    sheet.usedRangeStale = true;
                 }
-                return dxh[Index];
+                return cells[Index];
             }
         }
 
@@ -482,23 +482,23 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         /// <param name="Index"></param>
         /// <param name="cell"></param>
-        internal void dxs(int Index, Cell cell)
+        internal void SetCell(int Index, Cell cell)
         {
-            if (Index < 0 || Index > dxh.arzr - 1)
+            if (Index < 0 || Index > cells.Count - 1)
             {
-                while (Index > dxh.arzr)
+                while (Index > cells.Count)
                 {
                     AddBlankCell();
                 }
-                dxh.kio(cell);
+                cells.Add(cell);
                 recalcMinMax = true;
-                sheet.eeh = true;
+                sheet.usedRangeStale = true;
             }
             else
             {
-                dxh[Index] = cell;
+                cells[Index] = cell;
                 recalcMinMax = true;
-                sheet.eeh = true;
+                sheet.usedRangeStale = true;
             }
         }
 
@@ -508,16 +508,16 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         private void AddBlankCell()
         {
-            dxh.kio(new Cell(sheet, rowIndex, dxh.arzr));
+            cells.Add(new Cell(sheet, rowIndex, cells.Count));
 
             // Check the column formatting
-            if (sheet.Columns.dnw.asaa >= dxh.arzr)
+            if (sheet.Columns.columnList.Count >= cells.Count)
             {
-                if (sheet.Columns[dxh.arzr - 1].dni != sheet.eeo.ebn[0]) dxh[dxh.arzr - 1].dfb = sheet.Columns[dxh.arzr - 1].dni;
-                if (sheet.Columns[dxh.arzr - 1].dnj != sheet.eeo.ebo[0]) dxh[dxh.arzr - 1].dfc = sheet.Columns[dxh.arzr - 1].dnj;
+                if (sheet.Columns[cells.Count - 1].FontFormat != sheet.parentWorkbook.fonts[0]) cells[cells.Count - 1].cellFont = sheet.Columns[cells.Count - 1].FontFormat;
+                if (sheet.Columns[cells.Count - 1].ExtFormat != sheet.parentWorkbook.formats[0]) cells[cells.Count - 1].extFormat = sheet.Columns[cells.Count - 1].ExtFormat;
             }
-            dxh[dxh.arzr - 1].dfb = dxf;
-            dxh[dxh.arzr - 1].dfc = dxg;
+            cells[cells.Count - 1].cellFont = rowFont;
+            cells[cells.Count - 1].extFormat = rowFormat;
         }
 
         /// <summary>
@@ -528,10 +528,10 @@ namespace Bytescout.Spreadsheet
             max = -1;
             min = -1;
 
-            for (int i = 0; i < dxh.arzr; i++)
+            for (int i = 0; i < cells.Count; i++)
             {
 
-                if ((dxh[i].Value != null) || (dxh[i].dfb != sheet.eeo.DefaultFont) || (dxh[i].dfc != sheet.eeo.ebo[0]))
+                if ((cells[i].Value != null) || (cells[i].cellFont != sheet.parentWorkbook.DefaultFont) || (cells[i].extFormat != sheet.parentWorkbook.formats[0]))
                 {
                     if (min > i || min == -1)
                     {
@@ -585,7 +585,7 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                if ((dxf != sheet.eeo.DefaultFont) || (dxg != sheet.eeo.ebo[0]))
+                if ((rowFont != sheet.parentWorkbook.DefaultFont) || (rowFormat != sheet.parentWorkbook.formats[0]))
                 {
                     return true;
                 }
@@ -623,29 +623,29 @@ namespace Bytescout.Spreadsheet
         {
             CheckProtection();
             // Add column's cell reference formatting information
-            for (int i = Index; i < sheet.Columns.dnw.asaa; i++)
+            for (int i = Index; i < sheet.Columns.columnList.Count; i++)
             {
-                if (sheet.Columns[i].dni != sheet.eeo.ebn[0])
+                if (sheet.Columns[i].FontFormat != sheet.parentWorkbook.fonts[0])
                 {
-                    dxh[(int)i].dfb = sheet.Columns[i].dni;
+                    cells[(int)i].cellFont = sheet.Columns[i].FontFormat;
                 }
-                if (sheet.Columns[i].dnj != sheet.eeo.ebo[0])
+                if (sheet.Columns[i].ExtFormat != sheet.parentWorkbook.formats[0])
                 {
-                    dxh[(int)i].dfc = sheet.Columns[i].dnj;
+                    cells[(int)i].extFormat = sheet.Columns[i].ExtFormat;
                 }
             }
             //Add new cells
             for (int i = 0; i < CellCount; i++)
             {
-                dxh.kit(Index, new Cell(sheet, rowIndex, Index));
+                cells.Insert(Index, new Cell(sheet, rowIndex, Index));
             }
             //Correct the index in other cells
-            for (int i = Index + CellCount; i < dxh.arzr; i++)
+            for (int i = Index + CellCount; i < cells.Count; i++)
             {
-                dxh[(int)i].arlx += CellCount;
+                cells[(int)i].ColumnIndex += CellCount;
             }
             recalcMinMax = true;
-            sheet.eeh = true;
+            sheet.usedRangeStale = true;
         }
 
         /// <summary>
@@ -664,16 +664,16 @@ namespace Bytescout.Spreadsheet
             // Remove the specified cell records
             for (int i = Last; i >= First; i--)
             {
-                dxh.kiv(i);
+                cells.RemoveAt(i);
             }
             //Correct the index in other cells
             int dif = Last - First + 1;
-            for (int i = First; i < dxh.arzr; i++)
+            for (int i = First; i < cells.Count; i++)
             {
-                dxh[(int)i].arlx -= dif;
+                cells[(int)i].ColumnIndex -= dif;
             }
             recalcMinMax = true;
-            sheet.eeh = true;
+            sheet.usedRangeStale = true;
         }
 
         /// <summary>
@@ -697,15 +697,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxf.Font;
+                return rowFont.Font;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxf = sheet.eeo.ebn.oqi(new SpreadsheetFont(value,dxf));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFont = sheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(value,rowFont));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].Font = value;
+                    cells[(int)i].Font = value;
                 }
             }
         }
@@ -732,10 +732,10 @@ namespace Bytescout.Spreadsheet
                 fs |= FontStyle.Underline;
                 fus = FontUnderlineStyle.Single;
             }
-            dxf = sheet.eeo.ebn.oqi(new SpreadsheetFont(FontName, Size, fs, c, FontEscapementType.None, fus, (byte)0));
-            for (int i = 0; i < dxh.arzr; i++)
+            rowFont = sheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(FontName, Size, fs, c, FontEscapementType.None, fus, (byte)0));
+            for (int i = 0; i < cells.Count; i++)
             {
-                dxh[(int)i].dfb = dxf;
+                cells[(int)i].cellFont = rowFont;
             }
         }
 
@@ -750,15 +750,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxf.FontColor;
+                return rowFont.FontColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxf = sheet.eeo.ebn.oqi(new SpreadsheetFont(dxf, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFont = sheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(rowFont, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FontColor = value;
+                    cells[(int)i].FontColor = value;
                 }
             }
         }
@@ -785,15 +785,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxf.eab(sheet.eeo.Colors);
+                return rowFont.GetColorIndex(sheet.parentWorkbook.Colors);
             }
             set
             {
                 CheckCellFormatProtection();
-                dxf = sheet.eeo.ebn.oqi(new SpreadsheetFont(dxf, (float)value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFont = sheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(rowFont, (float)value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FontColorIndex = value;
+                    cells[(int)i].FontColorIndex = value;
                 }
             }
         }
@@ -805,15 +805,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxf.Escapement;
+                return rowFont.Escapement;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxf = sheet.eeo.ebn.oqi(new SpreadsheetFont(dxf, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFont = sheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(rowFont, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FontEscapement = value;
+                    cells[(int)i].FontEscapement = value;
                 }
             }
         }
@@ -825,15 +825,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxf.Underline;
+                return rowFont.Underline;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxf = sheet.eeo.ebn.oqi(new SpreadsheetFont(dxf, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFont = sheet.parentWorkbook.fonts.InternFont(new SpreadsheetFont(rowFont, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FontUnderline = value;
+                    cells[(int)i].FontUnderline = value;
                 }
             }
         }
@@ -875,12 +875,12 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg;
+                return rowFormat;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(value);
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(value);
             }
         }
 
@@ -904,15 +904,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arnu;
+                return rowFormat.IsLocked;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.arnv));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.IsHidden));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].Locked = value;
+                    cells[(int)i].Locked = value;
                 }
             }
         }
@@ -927,15 +927,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arnv;
+                return rowFormat.IsHidden;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arnu, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.IsLocked, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].HiddenFormula = value;
+                    cells[(int)i].HiddenFormula = value;
                 }
             }
         }
@@ -947,15 +947,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arny;
+                return rowFormat.HorizontalAlignment;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].AlignmentHorizontal = value;
+                    cells[(int)i].AlignmentHorizontal = value;
                 }
             }
         }
@@ -967,15 +967,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arnz;
+                return rowFormat.VerticalAlignment;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].AlignmentVertical = value;
+                    cells[(int)i].AlignmentVertical = value;
                 }
             }
         }
@@ -987,15 +987,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroa;
+                return rowFormat.WrapText;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.arod, dxg.aroe));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.ShrinkToFit, rowFormat.MergeCells));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].Wrap = value;
+                    cells[(int)i].Wrap = value;
                 }
             }
         }
@@ -1007,15 +1007,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arod;
+                return rowFormat.ShrinkToFit;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.aroa, value, dxg.aroe));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.WrapText, value, rowFormat.MergeCells));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].ShrinkToFit = value;
+                    cells[(int)i].ShrinkToFit = value;
                 }
             }
         }
@@ -1027,15 +1027,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arob;
+                return rowFormat.IndentLevel;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.aroc));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.TextRotation));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].Rotation = value;
+                    cells[(int)i].Rotation = value;
                 }
             }
         }
@@ -1047,15 +1047,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroc;
+                return rowFormat.TextRotation;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arob, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.IndentLevel, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].Indent = value;
+                    cells[(int)i].Indent = value;
                 }
             }
         }
@@ -1067,15 +1067,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arof;
+                return rowFormat.ReadingOrder;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].TextDirection = value;
+                    cells[(int)i].TextDirection = value;
                 }
             }
         }
@@ -1087,15 +1087,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arog;
+                return rowFormat.LeftBorderStyle;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.aroh, dxg.aroi, dxg.aroj));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.RightBorderStyle, rowFormat.TopBorderStyle, rowFormat.BottomBorderStyle));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].LeftBorderStyle = value;
+                    cells[(int)i].LeftBorderStyle = value;
                 }
             }
         }
@@ -1107,15 +1107,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroh;
+                return rowFormat.RightBorderStyle;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arog, value, dxg.aroi, dxg.aroj));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.LeftBorderStyle, value, rowFormat.TopBorderStyle, rowFormat.BottomBorderStyle));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].RightBorderStyle = value;
+                    cells[(int)i].RightBorderStyle = value;
                 }
             }
         }
@@ -1127,15 +1127,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroi;
+                return rowFormat.TopBorderStyle;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arog, dxg.aroh, value, dxg.aroj));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.LeftBorderStyle, rowFormat.RightBorderStyle, value, rowFormat.BottomBorderStyle));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].TopBorderStyle = value;
+                    cells[(int)i].TopBorderStyle = value;
                 }
             }
         }
@@ -1147,15 +1147,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroj;
+                return rowFormat.BottomBorderStyle;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arog, dxg.aroh, dxg.aroi, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.LeftBorderStyle, rowFormat.RightBorderStyle, rowFormat.TopBorderStyle, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].BottomBorderStyle = value;
+                    cells[(int)i].BottomBorderStyle = value;
                 }
             }
         }
@@ -1166,15 +1166,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aror;
+                return rowFormat.DiagonalBorderStyle;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arok, dxg.arol, value, dxg.aroq));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.DiagonalDown, rowFormat.DiagonalUp, value, rowFormat.DiagonalBorderColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].DiagonalBorderStyle = value;
+                    cells[(int)i].DiagonalBorderStyle = value;
                 }
             }
         }
@@ -1186,15 +1186,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arom;
+                return rowFormat.LeftBorderColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.aron, dxg.aroo, dxg.arop));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.RightBorderColor, rowFormat.TopBorderColor, rowFormat.BottomBorderColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].LeftBorderColor = value;
+                    cells[(int)i].LeftBorderColor = value;
                 }
             }
         }
@@ -1206,15 +1206,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aron;
+                return rowFormat.RightBorderColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arom, value, dxg.aroo, dxg.arop));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.LeftBorderColor, value, rowFormat.TopBorderColor, rowFormat.BottomBorderColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].RightBorderColor = value;
+                    cells[(int)i].RightBorderColor = value;
                 }
             }
         }
@@ -1226,15 +1226,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroo;
+                return rowFormat.TopBorderColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arom, dxg.aron, value, dxg.arop));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.LeftBorderColor, rowFormat.RightBorderColor, value, rowFormat.BottomBorderColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].TopBorderColor = value;
+                    cells[(int)i].TopBorderColor = value;
                 }
             }
         }
@@ -1246,15 +1246,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arop;
+                return rowFormat.BottomBorderColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arom, dxg.aron, dxg.aroo, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.LeftBorderColor, rowFormat.RightBorderColor, rowFormat.TopBorderColor, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].BottomBorderColor = value;
+                    cells[(int)i].BottomBorderColor = value;
                 }
             }
         }
@@ -1265,15 +1265,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aroq;
+                return rowFormat.DiagonalBorderColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arok, dxg.arol, dxg.aror, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.DiagonalDown, rowFormat.DiagonalUp, rowFormat.DiagonalBorderStyle, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].DiagonalBorderColor = value;
+                    cells[(int)i].DiagonalBorderColor = value;
                 }
             }
         }
@@ -1288,15 +1288,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arok;
+                return rowFormat.DiagonalDown;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.arol, dxg.aror, dxg.aroq));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.DiagonalUp, rowFormat.DiagonalBorderStyle, rowFormat.DiagonalBorderColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].IsDiagonalDownLine = value;
+                    cells[(int)i].IsDiagonalDownLine = value;
                 }
             }
         }
@@ -1312,15 +1312,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arol;
+                return rowFormat.DiagonalUp;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arok, value, dxg.aror, dxg.aroq));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.DiagonalDown, value, rowFormat.DiagonalBorderStyle, rowFormat.DiagonalBorderColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].IsDiagonalUpLine = value;
+                    cells[(int)i].IsDiagonalUpLine = value;
                 }
             }
         }
@@ -1332,15 +1332,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.aros;
+                return rowFormat.PatternStyle;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FillPattern = value;
+                    cells[(int)i].FillPattern = value;
                 }
             }
         }
@@ -1352,15 +1352,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arou;
+                return rowFormat.PatternBackColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, value, dxg.arot));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, value, rowFormat.PatternForeColor));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FillPatternBackColor = value;
+                    cells[(int)i].FillPatternBackColor = value;
                 }
             }
         }
@@ -1372,15 +1372,15 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return dxg.arot;
+                return rowFormat.PatternForeColor;
             }
             set
             {
                 CheckCellFormatProtection();
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arou, value));
-                for (int i = 0; i < dxh.arzr; i++)
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.PatternBackColor, value));
+                for (int i = 0; i < cells.Count; i++)
                 {
-                    dxh[(int)i].FillPatternForeColor = value;
+                    cells[(int)i].FillPatternForeColor = value;
                 }
             }
         }
@@ -1393,13 +1393,13 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                return sheet.eeo.ebp.ldu(dxg.arnt);
+                return sheet.parentWorkbook.objectTable.GetLocaleFormat(rowFormat.FormatIndex);
             }
             set
             {
                 CheckCellFormatProtection();
-                ushort formatIndex = sheet.eeo.ebp.ldt(value);
-                dxg = sheet.eeo.ebo.kll(new ExtendedFormat(dxg, dxg.arns, formatIndex));
+                ushort formatIndex = sheet.parentWorkbook.objectTable.AddCustomLocale(value);
+                rowFormat = sheet.parentWorkbook.formats.GetOrAdd(new ExtendedFormat(rowFormat, rowFormat.FontIndex, formatIndex));
             }
         }
 
@@ -1411,32 +1411,32 @@ namespace Bytescout.Spreadsheet
         /// <param name="Sheet">The worksheet that the copy of this row object
         /// will be associated with.</param>
         /// <returns>The new copy of the Row object.</returns>
-        internal Row dxv(Worksheet Sheet)
+        internal Row CloneForSheet(Worksheet Sheet)
         {
             Row r = (Row)this.MemberwiseClone();
             r.sheet = Sheet;
             // Copy the cell records
-            mf crClone = new mf();
-            for (int i = 0; i < dxh.arzr; i++)
+            CellCollection crClone = new CellCollection();
+            for (int i = 0; i < cells.Count; i++)
             {
-                Cell cr = dxh[(int)i].dfy(Sheet);
-                crClone.kio(cr);
+                Cell cr = cells[(int)i].CloneForSheet(Sheet);
+                crClone.Add(cr);
             }
-            r.dxh = crClone;
+            r.cells = crClone;
             return r;
         }
 
         /// <summary>
         /// Changes the state of the cells to unallocated.
         /// </summary>
-        internal void dxw()
+        internal void ClearCells()
         {
-            dxh.kiw();
+            cells.Clear();
         }
 
         public override string ToString()
         {
-            for(int i=0;i<sheet.Rows.dxz.asav;i++)
+            for(int i=0;i<sheet.Rows.rowStore.asav;i++)
                 if (this == sheet.Rows[i])
                     return sheet.Name + ":" + i.ToString();
             return sheet.Name + ":unknown";

@@ -27,7 +27,7 @@ namespace Bytescout.Spreadsheet
         internal ushort passwordHash;
         internal Constants.EnhancedSheetProtection protectionOptions = Constants.EnhancedSheetProtection.SelectLockedCells | Constants.EnhancedSheetProtection.SelectUnlockedCells;
         private SHEETVISIBILITY visibility;
-        internal xn.xo sheetType;
+        internal SheetInfo.xo sheetType;
         internal int usedRowMin = -1;
         internal int usedRowMax = -1;
         internal int usedColumnMin = -1;
@@ -46,18 +46,18 @@ namespace Bytescout.Spreadsheet
         internal Workbook workbook;
         internal uint reservedLimit = 0xff;
         internal uint defaultColumnWidth = 2048;
-        internal mp sheetLayout;
-        internal mq sheetPrintSettings;
-        internal hp sheetRecordList;
+        internal StyleTable sheetLayout;
+        internal ValueTable sheetPrintSettings;
+        internal CellRangeList2 sheetRecordList;
         private Image backgroundPicture;
         private PageSetup pageSetup;
         private HyperLinks hyperlinks;
-        private hj comments;
+        private CellsRangeHolder comments;
         private Bytescout.Spreadsheet.Charts.ChartCollection charts;
         private ushort defaultFormatIndex = 15;
         private SpreadsheetFont defaultFont;
         private ExtendedFormat defaultFormat;
-        private mk sheetSettings;
+        private ReferenceList3 sheetSettings;
         private string auxiliaryName;
         private string auxiliaryValue;
         private Cell lastFoundCell;
@@ -74,7 +74,7 @@ namespace Bytescout.Spreadsheet
             rows = new Rows(this);
             columns = new Columns(this);
             viewOptions = new BaseClasses.ViewOptions(182, this);
-            sheetRecordList = new hp();
+            sheetRecordList = new CellRangeList2();
             pictures = new Bytescout.Spreadsheet.Generic.Pictures(this);
             pageSetup = new Bytescout.Spreadsheet.BaseClasses.PageSetup();
             hyperlinks = new HyperLinks(this);
@@ -86,10 +86,10 @@ namespace Bytescout.Spreadsheet
         /// </summary>
         /// <param name="ws">The preparsed data the worksheet is taken from.</param>
         /// <param name="Workbook">The workbook object related to the worksheet.</param>
-        internal Worksheet(xn ws, Workbook Workbook) : this(ws.aswv, Workbook)
+        internal Worksheet(SheetInfo ws, Workbook Workbook) : this(ws.Name, Workbook)
         {
-            streamOffset = ws.asws;
-            visibility = ws.aswu;
+            streamOffset = ws.StreamPosition;
+            visibility = ws.Visibility;
             sheetType = ws.aswt;
         }
 
@@ -123,7 +123,7 @@ namespace Bytescout.Spreadsheet
 		{
 			get
 			{
-				return (ViewOptions.ddq & 0x600) == 0x600;
+				return (ViewOptions.flags & 0x600) == 0x600;
 			}
 			set
 			{
@@ -137,10 +137,10 @@ namespace Bytescout.Spreadsheet
 					//set of unselected worksheets
 					for ( int i = 0; i < workbook.Worksheets.Count; i++)
 					{
-						workbook.Worksheets[i].ViewOptions.ddq = (ushort)(workbook.Worksheets[i].ViewOptions.ddq & ~(ushort)0x600);
+						workbook.Worksheets[i].ViewOptions.flags = (ushort)(workbook.Worksheets[i].ViewOptions.flags & ~(ushort)0x600);
 					}
-					ViewOptions.ddq = (ushort)(ViewOptions.ddq | (ushort)0x600);
-					workbook.ebz.atjx = workbook.Worksheets.IndexOf( name );
+					ViewOptions.flags = (ushort)(ViewOptions.flags | (ushort)0x600);
+					workbook.windowSettings.ActiveTab = workbook.Worksheets.IndexOf( name );
 				}
 			}
 		}
@@ -167,10 +167,10 @@ namespace Bytescout.Spreadsheet
 			{
 				case 0:
 					protectionState = 1; 
-					passwordHash = wi.nlu( Password );
+					passwordHash = TextCipherTables.ComputeChecksum( Password );
 					break;
 				default:
-					throw new Bytescout.Spreadsheet.SpreadsheetProtectionException( jf.jqx );
+					throw new Bytescout.Spreadsheet.SpreadsheetProtectionException( ErrorMessages.jqx );
 			}
 			protectionOptions = // default protection options
 				Constants.EnhancedSheetProtection.SelectLockedCells |
@@ -189,10 +189,10 @@ namespace Bytescout.Spreadsheet
             {
                 case 0:
                     protectionState = 1;
-                    passwordHash = wi.nlu(Password);
+                    passwordHash = TextCipherTables.ComputeChecksum(Password);
                     break;
                 default:
-                    throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(jf.jqx);
+                    throw new Bytescout.Spreadsheet.SpreadsheetProtectionException(ErrorMessages.jqx);
             }
             protectionOptions = Options;
         }
@@ -206,14 +206,14 @@ namespace Bytescout.Spreadsheet
 			switch( protectionState )
 			{
 				case 1:
-					ushort num = wi.nlu( Password );
+					ushort num = TextCipherTables.ComputeChecksum( Password );
 					if ( num == passwordHash )
 					{
 						protectionState = 0;
 					}
 					else 
 					{
-						throw new SpreadsheetProtectionException( jf.jqw );
+						throw new SpreadsheetProtectionException( ErrorMessages.jqw );
 					}
 					passwordHash = 0;
 					break;
@@ -252,7 +252,7 @@ namespace Bytescout.Spreadsheet
 			usedRowMax = -1;
 			usedColumnMin = -1;
 			usedColumnMax = -1;
-			for ( int i = 0;i < Rows.dxz.asav;i++ )
+			for ( int i = 0;i < Rows.rowStore.asav;i++ )
 			{
 				if (( Rows[i].IsNotEmptyCells ))
 				{ 
@@ -437,9 +437,9 @@ namespace Bytescout.Spreadsheet
         /// <param name="col">Index of the column with this cell.</param>
 		public Bytescout.Spreadsheet.Cell Cell( int row, int col )
 		{
-			if( row >= rows.dxz.asav )
+			if( row >= rows.rowStore.asav )
 			{
-				rows.dyd( row-rows.dxz.asav+1 );
+				rows.AppendRows( row-rows.rowStore.asav+1 );
 				if ( ( row < usedRowMin ) || ( usedRowMin == -1 ) ) usedRowMin = row;
 				if ( row > usedRowMax ) usedRowMax = row;
 			}
@@ -938,11 +938,11 @@ namespace Bytescout.Spreadsheet
 		internal void WriteHtml( StreamWriter output, string[] imageHyperLinks, string[] imageFilesNames, int currentImage)
 		{
 			bool isSingleBook = false;
-			if ( ( workbook.ecn == null ) && ( workbook.eco == null ) )
+			if ( ( workbook.ecn == null ) && ( workbook.styleTable == null ) )
 			{
-				workbook.ecn = new mv();
-				workbook.eco = new hz();
-				workbook.ecy( workbook.ecn, workbook.eco );
+				workbook.ecn = new FontCollection();
+				workbook.styleTable = new FormatRegistry();
+				workbook.RemapStyleIndices( workbook.ecn, workbook.styleTable );
 				isSingleBook = true;
 			}
 			try
@@ -956,13 +956,13 @@ namespace Bytescout.Spreadsheet
 				output.WriteLine( cvf.arln("", 59597) + WebUtility.HtmlEncode( Name ) + cvf.arln("", 59008) );
 				output.WriteLine( cvf.arln("", 59614) );
 
-				for(int i = 0;i < workbook.eco.arwq;i++) //write CSS
+				for(int i = 0;i < workbook.styleTable.Count;i++) //write CSS
 				{
-					SpreadsheetFont fnt = workbook.ecn[workbook.eco[i].arns];
-					ExtendedFormat xfx = workbook.eco[i];
+					SpreadsheetFont fnt = workbook.ecn[workbook.styleTable[i].FontIndex];
+					ExtendedFormat xfx = workbook.styleTable[i];
 					output.WriteLine( cvf.arln("", 57489) + i.ToString( cvf.arln("", 59611) ) + cvf.arln("", 62683) );
 					output.WriteLine( cvf.arln("", 58946) );
-					output.WriteLine( cvf.arln("", 60346) + hx.ixi( fnt.FontColor ) + cvf.arln("", 60978) );
+					output.WriteLine( cvf.arln("", 60346) + CellConversionHelper.ColorToHex( fnt.FontColor ) + cvf.arln("", 60978) );
 					output.WriteLine( cvf.arln("", 63721) + fnt.Height.ToString( cvf.arln("", 60598), System.Globalization.CultureInfo.InvariantCulture ) + cvf.arln("", 61059) );
 					if ( fnt.Bold ) output.WriteLine( cvf.arln("", 57559) );
 					else output.WriteLine( cvf.arln("", 63628) );
@@ -981,7 +981,7 @@ namespace Bytescout.Spreadsheet
 
 					output.WriteLine( cvf.arln("", 60769) + fnt.FontName + cvf.arln("", 60978) );
 
-				    switch (xfx.arny)
+				    switch (xfx.HorizontalAlignment)
 				    {
 				        case AlignmentHorizontal.Centered:
 				        case AlignmentHorizontal.CenteredSelect:
@@ -995,7 +995,7 @@ namespace Bytescout.Spreadsheet
 				            break;
 				    }
 
-				    switch (xfx.arnz)
+				    switch (xfx.VerticalAlignment)
 				    {
 				        case Constants.AlignmentVertical.Top:
 				            output.WriteLine(cvf.arln("", 59697));
@@ -1012,26 +1012,26 @@ namespace Bytescout.Spreadsheet
 					System.Drawing.Color linecolor;
 					for ( int line = 0; line < 0x04; line++ )
 					{
-						linestyle = xfx.aroi;
-						linecolor = xfx.aroo;
+						linestyle = xfx.TopBorderStyle;
+						linecolor = xfx.TopBorderColor;
 
 						switch( line )
 						{
 							case 0:
-								linestyle = xfx.aroi;
-								linecolor = xfx.aroo;
+								linestyle = xfx.TopBorderStyle;
+								linecolor = xfx.TopBorderColor;
 								break;
 							case 1:
-								linestyle = xfx.aroh;
-								linecolor = xfx.aron;
+								linestyle = xfx.RightBorderStyle;
+								linecolor = xfx.RightBorderColor;
 								break;
 							case 2:
-								linestyle = xfx.aroj;
-								linecolor = xfx.arop;
+								linestyle = xfx.BottomBorderStyle;
+								linecolor = xfx.BottomBorderColor;
 								break;
 							case 3:
-								linestyle = xfx.arog;
-								linecolor = xfx.arom;
+								linestyle = xfx.LeftBorderStyle;
+								linecolor = xfx.LeftBorderColor;
 								break;
 						}
 						if ( linestyle != 0 )
@@ -1055,26 +1055,26 @@ namespace Bytescout.Spreadsheet
 						}
 					}
 
-				    if (xfx.aros != PatternStyle.None)
+				    if (xfx.PatternStyle != PatternStyle.None)
 				    {
-				        if (xfx.aros != PatternStyle.Solid)
+				        if (xfx.PatternStyle != PatternStyle.Solid)
 				        {
-				            if (xfx.arou == System.Drawing.SystemColors.Window)
+				            if (xfx.PatternBackColor == System.Drawing.SystemColors.Window)
 				            {
 				                output.WriteLine(cvf.arln("", 61472));
 				            }
 				            else
 				            {
-				                output.WriteLine(cvf.arln("", 60128) + hx.ixi(xfx.arou) + cvf.arln("", 60978));
+				                output.WriteLine(cvf.arln("", 60128) + CellConversionHelper.ColorToHex(xfx.PatternBackColor) + cvf.arln("", 60978));
 				            }
 				        }
 				        else
 				        {
-				            output.WriteLine(cvf.arln("", 60128) + hx.ixi(xfx.arot) + cvf.arln("", 60978));
+				            output.WriteLine(cvf.arln("", 60128) + CellConversionHelper.ColorToHex(xfx.PatternForeColor) + cvf.arln("", 60978));
 				        }
 				    }
 
-                    if ( !xfx.aroa ) output.WriteLine( cvf.arln("", 62734) );
+                    if ( !xfx.WrapText ) output.WriteLine( cvf.arln("", 62734) );
 					output.WriteLine( cvf.arln("", 59760) );
 				}
 				output.WriteLine( cvf.arln("", 62766) );
@@ -1093,18 +1093,18 @@ namespace Bytescout.Spreadsheet
 				for(int c = 0; c <= maxC; c++) //write columns
 				{
 					output.Write( cvf.arln("", 57415) );
-					if (columns[c].dnh > 0)
+					if (columns[c].ColumnFlags > 0)
 					{
-						output.Write( cvf.arln("", 59816) + columns[c].dnh.ToString( cvf.arln("", 59611) ) + cvf.arln("", 59026) );
+						output.Write( cvf.arln("", 59816) + columns[c].ColumnFlags.ToString( cvf.arln("", 59611) ) + cvf.arln("", 59026) );
 					}
 					output.Write( cvf.arln("", 62418) + columns[c].Width.ToString() + cvf.arln("", 59026) );
-					output.WriteLine( cvf.arln("", 57901) + ( (uint) Math.Floor( columns[c].Width*workbook.ebw/20.0 ) ).ToString() + cvf.arln("", 59729) );
+					output.WriteLine( cvf.arln("", 57901) + ( (uint) Math.Floor( columns[c].Width*workbook.defaultColumnWidthY/20.0 ) ).ToString() + cvf.arln("", 59729) );
 				}
 
 				for(int r = 0; r <= UsedRangeRowMax; r++) //write rows
 				{
 					output.Write( cvf.arln("", 57748) + rows[r].Height.ToString() );
-					output.WriteLine( cvf.arln("", 58281) + ( rows[r].dxj/20.0 ).ToString( cvf.arln("", 60598), System.Globalization.CultureInfo.InvariantCulture ) + cvf.arln("", 59831) );
+					output.WriteLine( cvf.arln("", 58281) + ( rows[r].heightTwips/20.0 ).ToString( cvf.arln("", 60598), System.Globalization.CultureInfo.InvariantCulture ) + cvf.arln("", 59831) );
 
 					for(int c = 0; c <= maxC; c++) //write cells
 					{
@@ -1116,7 +1116,7 @@ namespace Bytescout.Spreadsheet
 								Range cra = celli.MergedWith;
 								int nx = cra.RightColumnIndex - cra.LeftColumnIndex + 1;
 								int ny = cra.BottomRowIndex - cra.TopRowIndex + 1;
-								output.Write( cvf.arln("", 58296) + celli.dez.ToString( cvf.arln("", 59611) ) );
+								output.Write( cvf.arln("", 58296) + celli.styleIndex.ToString( cvf.arln("", 59611) ) );
 								output.Write( cvf.arln("", 60127) + nx.ToString() + cvf.arln("", 63672)+ ny.ToString() );
 								Cell lastCell = Cell( cra.BottomRowIndex, cra.RightColumnIndex );
 								if ( ( (byte)lastCell.RightBorderStyle != 0x00 ) && ( (byte)lastCell.BottomBorderStyle != 0x00 ) )
@@ -1136,13 +1136,13 @@ namespace Bytescout.Spreadsheet
                                 else output.WriteLine(cvf.arln("", 59976));
 							}
 						}
-						else if ( celli.dfc == fmt )
+						else if ( celli.extFormat == fmt )
 						{
 							output.WriteLine(cvf.arln("", 57933));
 						}
 						else
 						{
-							output.Write( cvf.arln("", 58296) + celli.dez.ToString( cvf.arln("", 59611) ) + cvf.arln("", 62132) );
+							output.Write( cvf.arln("", 58296) + celli.styleIndex.ToString( cvf.arln("", 59611) ) + cvf.arln("", 62132) );
 							if ( celli.Value != null )
 							{
 								string str = FormatHtmlCellText( regex, celli.ValueAsExcelDisplays );
@@ -1169,7 +1169,7 @@ namespace Bytescout.Spreadsheet
 				if ( isSingleBook )
 				{
 					workbook.ecn = null;
-					workbook.eco = null;
+					workbook.styleTable = null;
 				}
 			}
 			output.Flush();
@@ -1229,7 +1229,7 @@ namespace Bytescout.Spreadsheet
 				    result = cvf.arln("", 58004);
 				    break;
 			}
-			result += hx.ixi( col );
+			result += CellConversionHelper.ColorToHex( col );
 			return result;
 		}
 
@@ -1439,14 +1439,14 @@ namespace Bytescout.Spreadsheet
         internal Worksheet CloneSheet()
 		{
 			Worksheet sheet = (Worksheet)MemberwiseClone();
-			sheet.rows = rows.dyf( sheet );
-			sheet.columns = columns.dob( sheet );
-			if ( this.sheetLayout != null ) sheet.sheetLayout = new mp( this.sheetLayout );
-			if ( this.sheetPrintSettings != null ) sheet.sheetPrintSettings = new mq( this.sheetPrintSettings );
-			hp nop = new hp();
-			for ( int i = 0; i < sheetRecordList.arwh; i++)
+			sheet.rows = rows.Clone( sheet );
+			sheet.columns = columns.Clone( sheet );
+			if ( this.sheetLayout != null ) sheet.sheetLayout = new StyleTable( this.sheetLayout );
+			if ( this.sheetPrintSettings != null ) sheet.sheetPrintSettings = new ValueTable( this.sheetPrintSettings );
+			CellRangeList2 nop = new CellRangeList2();
+			for ( int i = 0; i < sheetRecordList.Count; i++)
 			{
-				nop.ivn( sheetRecordList[i] );
+				nop.Add( sheetRecordList[i] );
 			}
 			sheet.sheetRecordList = nop;
 			return sheet;
@@ -1462,7 +1462,7 @@ namespace Bytescout.Spreadsheet
         /// <returns>Cell or null if it is not found</returns>
         public Cell Find(string searchString, bool caseSensitive, bool useRegularExpressions, bool searchBackwards)
         {
-            SearchOptions so = workbook.eby.SearchOptions;
+            SearchOptions so = workbook.spreadsheet.SearchOptions;
             so.SearchString = searchString;
             so.CaseSensitiveSearch = caseSensitive;
             so.RegexSearch = useRegularExpressions;
@@ -1476,7 +1476,7 @@ namespace Bytescout.Spreadsheet
         /// <returns>Worksheet cell or null if it is not found</returns>
         public Cell Find()
         {
-            SearchOptions so = workbook.eby.SearchOptions;
+            SearchOptions so = workbook.spreadsheet.SearchOptions;
             lastFoundCell = null;
             if ((so.SearchString == null) || (so.SearchString.Length == 0)) return null;
 
@@ -1538,7 +1538,7 @@ namespace Bytescout.Spreadsheet
         {
             if (lastFoundCell == null) return null;
 
-            SearchOptions so = workbook.eby.SearchOptions;
+            SearchOptions so = workbook.spreadsheet.SearchOptions;
             Cell cell = null;
             Regex regex = (so.RegexSearch ? new Regex(so.SearchString, so.CaseSensitiveSearch ? RegexOptions.None : RegexOptions.IgnoreCase) : null);
 
@@ -1676,7 +1676,7 @@ namespace Bytescout.Spreadsheet
         /// Gets and sets comments collection for this worksheet.
         /// Internal usage only.
         /// </summary>
-        internal hj Comments
+        internal CellsRangeHolder Comments
         {
             get
             {
@@ -1791,7 +1791,7 @@ namespace Bytescout.Spreadsheet
             }
         }
 
-        internal mk SheetSettings
+        internal ReferenceList3 SheetSettings
         {
             get
             {

@@ -10,10 +10,10 @@ namespace Bytescout.Zip
 
 		private string comment = null;
 
-		private acw entries;
+		private DataSourceInfo entries;
 
 		public ZipFile() : base() {
-			entries = new acw();
+			entries = new DataSourceInfo();
 		}
 
 		public ZipFile(string zipFileName) : this()  {
@@ -343,7 +343,7 @@ namespace Bytescout.Zip
 
 		private void ReadEndOfCentralDirectory(System.IO.Stream s)
 		{
-			int b = acx.pcd(s);
+			int b = DosStreamHelper.ReadLittleEndianInt32(s);
 
 			if (b != 101010256L)
 			{
@@ -365,7 +365,7 @@ namespace Bytescout.Zip
 			{
 				buffer = new byte[(int)commentLength];
 				s.Read(buffer, 0, buffer.Length);
-				this.comment = acx.pcc(buffer, 0, buffer.Length);
+				this.comment = DosStreamHelper.BytesToString(buffer, 0, buffer.Length);
 			}
 		}
 		public void Extract(string path)

@@ -8,8 +8,8 @@ namespace Bytescout.Spreadsheet.BaseClasses
     public class XLSCompoundFile : CompoundFile
     {
         // Fields
-        private nu workbookEntry;
-        private ic xlsFile;
+        private DirectoryEntry workbookEntry;
+        private BiffStream xlsFile;
 
         // Methods
         internal XLSCompoundFile(Stream fileStream, bool direct) : base(fileStream, direct)
@@ -20,7 +20,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
         {
             StreamRead();
             this.xlsFile = this.ReadXlsFile();
-            Workbook workbook = this.xlsFile.jbu("", spreadsheet);
+            Workbook workbook = this.xlsFile.LoadWorkbook("", spreadsheet);
             this.ReadProperties(workbook);
             return workbook;
         }
@@ -28,98 +28,98 @@ namespace Bytescout.Spreadsheet.BaseClasses
         internal Workbook Load(string password, Spreadsheet spreadsheet)
         {
             StreamRead();
-            nu encryptedEntry = cvm.kzx(cvf.arln("", 57861));
+            DirectoryEntry encryptedEntry = Directory.FindEntryByName(cvf.arln("", 57861));
             if (encryptedEntry == null)
             {
                 this.xlsFile = this.ReadXlsFile();
-                Workbook workbook = this.xlsFile.jbu(password, spreadsheet);
+                Workbook workbook = this.xlsFile.LoadWorkbook(password, spreadsheet);
                 this.ReadProperties(workbook);
                 return workbook;
             }
             Workbook decryptedWorkbook;
-            using (ub reader = new ub(spreadsheet))
+            using (PackageContext reader = new PackageContext(spreadsheet))
             {
                 try
                 {
                     reader.meu(this.DecryptStream(encryptedEntry, cvf.arln("", 60693)));
                     reader.asme.asod = spreadsheet;
-                    reader.asmb.Password = cvf.arln("", 60693);
+                    reader.Workbook.Password = cvf.arln("", 60693);
                 }
                 catch (InvalidPasswordException)
                 {
                     reader.meu(this.DecryptStream(encryptedEntry, password));
                     reader.asme.asod = spreadsheet;
-                    reader.asmb.Password = password;
+                    reader.Workbook.Password = password;
                 }
-                decryptedWorkbook = reader.asmb;
+                decryptedWorkbook = reader.Workbook;
             }
             return decryptedWorkbook;
         }
 
         internal void Save(Workbook workbook)
         {
-            this.Save(cvh, workbook);
+            this.Save(BaseStream, workbook);
         }
 
         internal void Save(Stream stream, Workbook workbook)
         {
             if (this.xlsFile == null)
             {
-                this.xlsFile = new ic();
+                this.xlsFile = new BiffStream();
             }
-            if (cvm != null)
+            if (Directory != null)
             {
-                nu encryptedEntry = cvm.kzx(cvf.arln("", 57861));
+                DirectoryEntry encryptedEntry = Directory.FindEntryByName(cvf.arln("", 57861));
                 if (encryptedEntry != null)
                 {
                     NewDocument = true;
-                    cvm = new oo();
+                    Directory = new oo();
                 }
             }
             bool encrypted = (workbook.Password != null) && (workbook.Password != "") && (workbook.EncryptionType == Bytescout.Spreadsheet.Protection.EncryptionType.RC4);
             if (NewDocument)
             {
                 this.xlsFile.jbz(workbook);
-                if (cvm == null)
+                if (Directory == null)
                 {
-                    cvm = new oo();
+                    Directory = new oo();
                 }
-                int index = cvm.asfl.kks(cvf.arln("", 62788));
+                int index = Directory.Entries.IndexOfName(cvf.arln("", 62788));
                 if (index < 0)
                 {
-                    index = cvm.lac(this.xlsFile, cvf.arln("", 62788), ja.Stream);
-                    cvm.asfl[index].asdb = iu.Black;
+                    index = Directory.AddEntry(this.xlsFile, cvf.arln("", 62788), StateKind.Stream);
+                    Directory.Entries[index].ColorFlag = ToggleKind.Black;
                 }
                 if (encrypted)
                 {
-                    ib encryptionStream = new ib();
-                    encryptionStream.jaq(ny.kvw(workbook));
-                    index = cvm.asfl.kks(cvf.arln("", 59522));
+                    BlockChainStream encryptionStream = new BlockChainStream();
+                    encryptionStream.WriteData(ny.SerializeWorkbook(workbook));
+                    index = Directory.Entries.IndexOfName(cvf.arln("", 59522));
                     if (index < 0)
                     {
-                        index = cvm.lac(encryptionStream, cvf.arln("", 59522), ja.Stream);
-                        cvm.asfl[index].asdb = iu.Black;
-                        cvm.asfl[index].asdc = 1u;
+                        index = Directory.AddEntry(encryptionStream, cvf.arln("", 59522), StateKind.Stream);
+                        Directory.Entries[index].ColorFlag = ToggleKind.Black;
+                        Directory.Entries[index].asdc = 1u;
                     }
                 }
                 else
                 {
-                    index = cvm.asfl.kks(cvf.arln("", 60354));
+                    index = Directory.Entries.IndexOfName(cvf.arln("", 60354));
                     if (index < 0)
                     {
-                        index = cvm.lac(new ou(workbook.Properties), cvf.arln("", 60354), ja.Stream);
-                        cvm.asfl[index].asdb = iu.Black;
-                        cvm.asfl[index].asdc = 1u;
-                        cvm.asfl[index].asde = 3u;
+                        index = Directory.AddEntry(new ou(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
+                        Directory.Entries[index].ColorFlag = ToggleKind.Black;
+                        Directory.Entries[index].asdc = 1u;
+                        Directory.Entries[index].asde = 3u;
                     }
-                    index = cvm.asfl.kks(cvf.arln("", 57582));
+                    index = Directory.Entries.IndexOfName(cvf.arln("", 57582));
                     if (index < 0)
                     {
-                        index = cvm.lac(new nw(workbook.DocumentProperties), cvf.arln("", 57582), ja.Stream);
-                        cvm.asfl[index].asdb = iu.Black;
+                        index = Directory.AddEntry(new nw(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
+                        Directory.Entries[index].ColorFlag = ToggleKind.Black;
                     }
                 }
-                cvm.asfm.asdg = 2u;
+                Directory.asfm.asdg = 2u;
                 cvn(stream);
             }
             else
@@ -128,19 +128,19 @@ namespace Bytescout.Spreadsheet.BaseClasses
                 this.GetWorkbookEntry().kut(this.xlsFile.jaw.itz());
                 if (encrypted)
                 {
-                    nu encryptionEntry = cvm.kzx(cvf.arln("", 59522));
+                    DirectoryEntry encryptionEntry = Directory.FindEntryByName(cvf.arln("", 59522));
                     if (encryptionEntry != null)
                     {
                         encryptionEntry.ktl = new ny(workbook);
                     }
                     else
                     {
-                        nu summaryEntry = cvm.asfn;
+                        DirectoryEntry summaryEntry = Directory.NamedEntryPrimary;
                         if (summaryEntry != null)
                         {
                             summaryEntry.ktl = new ny(workbook);
                             summaryEntry.ascy = cvf.arln("", 59522);
-                            nu documentSummaryEntry = cvm.asfo;
+                            DirectoryEntry documentSummaryEntry = Directory.NamedEntrySecondary;
                             if (documentSummaryEntry != null)
                             {
                                 DocumentSummaryInformation summaryInformation = new DocumentSummaryInformation();
@@ -150,120 +150,120 @@ namespace Bytescout.Spreadsheet.BaseClasses
                         }
                         else
                         {
-                            ib encryptionStream = new ib();
-                            encryptionStream.jaq(ny.kvw(workbook));
-                            int index = cvm.lac(encryptionStream, cvf.arln("", 59522), ja.Stream);
-                            cvm.asfl[index].asdb = iu.Black;
-                            uint sibling = cvm.asfm.asdg;
-                            while (cvm.asfl[index].asdc != uint.MaxValue)
+                            BlockChainStream encryptionStream = new BlockChainStream();
+                            encryptionStream.WriteData(ny.SerializeWorkbook(workbook));
+                            int index = Directory.AddEntry(encryptionStream, cvf.arln("", 59522), StateKind.Stream);
+                            Directory.Entries[index].ColorFlag = ToggleKind.Black;
+                            uint sibling = Directory.asfm.asdg;
+                            while (Directory.Entries[index].asdc != uint.MaxValue)
                             {
-                                sibling = cvm.asfl[index].asdc;
+                                sibling = Directory.Entries[index].asdc;
                             }
-                            cvm.asfl[index].asdc = (uint)index;
+                            Directory.Entries[index].asdc = (uint)index;
                         }
                     }
                 }
                 else
                 {
-                    nu summaryEntry = cvm.asfn;
+                    DirectoryEntry summaryEntry = Directory.NamedEntryPrimary;
                     if (summaryEntry != null)
                     {
                         summaryEntry.ktl = new ou(workbook.Properties);
                     }
                     else
                     {
-                        int index = cvm.lac(new ou(workbook.Properties), cvf.arln("", 60354), ja.Stream);
-                        cvm.asfl[index].asdb = iu.Black;
-                        uint sibling = cvm.asfm.asdg;
-                        while (cvm.asfl[index].asdc != uint.MaxValue)
+                        int index = Directory.AddEntry(new ou(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
+                        Directory.Entries[index].ColorFlag = ToggleKind.Black;
+                        uint sibling = Directory.asfm.asdg;
+                        while (Directory.Entries[index].asdc != uint.MaxValue)
                         {
-                            sibling = cvm.asfl[index].asdc;
+                            sibling = Directory.Entries[index].asdc;
                         }
-                        cvm.asfl[index].asdc = (uint)index;
+                        Directory.Entries[index].asdc = (uint)index;
                     }
-                    nu documentSummaryEntry = cvm.asfo;
+                    DirectoryEntry documentSummaryEntry = Directory.NamedEntrySecondary;
                     if (documentSummaryEntry != null)
                     {
                         documentSummaryEntry.ktl = new nw(workbook.DocumentProperties);
                     }
                     else
                     {
-                        int index = cvm.lac(new nw(workbook.DocumentProperties), cvf.arln("", 57582), ja.Stream);
-                        cvm.asfl[index].asdb = iu.Black;
-                        uint sibling = cvm.asfm.asdg;
-                        while (cvm.asfl[index].asdc != uint.MaxValue)
+                        int index = Directory.AddEntry(new nw(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
+                        Directory.Entries[index].ColorFlag = ToggleKind.Black;
+                        uint sibling = Directory.asfm.asdg;
+                        while (Directory.Entries[index].asdc != uint.MaxValue)
                         {
-                            sibling = cvm.asfl[index].asdc;
+                            sibling = Directory.Entries[index].asdc;
                         }
-                        cvm.asfl[index].asdc = (uint)index;
+                        Directory.Entries[index].asdc = (uint)index;
                     }
                 }
                 WriteToFile2(stream);
             }
             for (int i = 0; i < workbook.Worksheets.Count; i++)
             {
-                if (workbook.eby.Options.ThrowExceptionsOnFormatIncompatibilities && ((workbook.Worksheets[i].UsedRangeRowMax > 0x10000L) || (workbook.Worksheets[i].UsedRangeColumnMin > 0x100L)))
+                if (workbook.spreadsheet.Options.ThrowExceptionsOnFormatIncompatibilities && ((workbook.Worksheets[i].UsedRangeRowMax > 0x10000L) || (workbook.Worksheets[i].UsedRangeColumnMin > 0x100L)))
                 {
-                    throw new SpreadsheetProtectionXLSSheetLimitationsException(string.Format(jf.jra, 0x10000u, 0x100u));
+                    throw new SpreadsheetProtectionXLSSheetLimitationsException(string.Format(ErrorMessages.SheetSizeLimitExceeded, 0x10000u, 0x100u));
                 }
             }
         }
 
-        internal ic ReadXlsFile()
+        internal BiffStream ReadXlsFile()
         {
             this.workbookEntry = this.GetWorkbookEntry();
-            if (this.workbookEntry.asdn < cvl.asci)
+            if (this.workbookEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                return new ic(cvi, (nm)cvk, cvl.ascf, this.workbookEntry.asdm);
+                return new BiffStream(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, this.workbookEntry.StartSector);
             }
-            return new ic(cvh, (nm)cvj, cvl.asce, this.workbookEntry.asdm);
+            return new BiffStream(BaseStream, (nm)cvj, Header.SectorSize, this.workbookEntry.StartSector);
         }
 
         internal void ReadProperties(Workbook workbook)
         {
-            nu entry = cvm.kzx(cvf.arln("", 60354));
+            DirectoryEntry entry = Directory.FindEntryByName(cvf.arln("", 60354));
             if (entry != null)
             {
                 ou summaryStream;
-                if (entry.asdn < cvl.asci)
+                if (entry.StreamSizeLow < Header.MiniStreamCutoff)
                 {
-                    summaryStream = new ou(cvi, (nm)cvk, cvl.ascf, entry.asdm);
+                    summaryStream = new ou(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, entry.StartSector);
                 }
                 else
                 {
-                    summaryStream = new ou(cvh, (nm)cvj, cvl.asce, entry.asdm);
+                    summaryStream = new ou(BaseStream, (nm)cvj, Header.SectorSize, entry.StartSector);
                 }
-                workbook.Properties = summaryStream.lap();
-                entry = cvm.kzx(cvf.arln("", 57582));
+                workbook.Properties = summaryStream.ReadSummary();
+                entry = Directory.FindEntryByName(cvf.arln("", 57582));
                 if (entry == null)
                 {
                     return;
                 }
                 nw documentSummaryStream;
-                if (entry.asdn < cvl.asci)
+                if (entry.StreamSizeLow < Header.MiniStreamCutoff)
                 {
-                    documentSummaryStream = new nw(cvi, (nm)cvk, cvl.ascf, entry.asdm);
+                    documentSummaryStream = new nw(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, entry.StartSector);
                 }
                 else
                 {
-                    documentSummaryStream = new nw(cvh, (nm)cvj, cvl.asce, entry.asdm);
+                    documentSummaryStream = new nw(BaseStream, (nm)cvj, Header.SectorSize, entry.StartSector);
                 }
                 workbook.DocumentProperties = documentSummaryStream.kvf();
                 return;
             }
-            nu encryptionEntry = cvm.kzx(cvf.arln("", 59522));
+            DirectoryEntry encryptionEntry = Directory.FindEntryByName(cvf.arln("", 59522));
             if ((encryptionEntry == null) || (workbook.ecd == null))
             {
                 return;
             }
             ny encryptionStream;
-            if (encryptionEntry.asdn < cvl.asci)
+            if (encryptionEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                encryptionStream = new ny(cvi, (nm)cvk, cvl.ascf, encryptionEntry.asdm);
+                encryptionStream = new ny(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, encryptionEntry.StartSector);
             }
             else
             {
-                encryptionStream = new ny(cvh, (nm)cvj, cvl.asce, encryptionEntry.asdm);
+                encryptionStream = new ny(BaseStream, (nm)cvj, Header.SectorSize, encryptionEntry.StartSector);
             }
             encryptionStream.kvr(workbook.Password, workbook.EncryptionKeyLength, workbook.ecd);
             if (encryptionStream.asds != null)
@@ -284,44 +284,44 @@ namespace Bytescout.Spreadsheet.BaseClasses
             }
         }
 
-        internal Stream DecryptStream(nu encryptedEntry, string password)
+        internal Stream DecryptStream(DirectoryEntry encryptedEntry, string password)
         {
-            nu infoEntry = cvm.kzx(cvf.arln("", 63358));
+            DirectoryEntry infoEntry = Directory.FindEntryByName(cvf.arln("", 63358));
             if (infoEntry == null)
             {
                 throw new SpreadsheetProtectionException(cvf.arln("", 63562));
             }
-            od infoStream;
-            if (infoEntry.asdn < cvl.asci)
+            AgileEncryptionInfo infoStream;
+            if (infoEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                infoStream = new od(cvi, (nm)cvk, cvl.ascf, infoEntry.asdm);
+                infoStream = new AgileEncryptionInfo(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, infoEntry.StartSector);
             }
             else
             {
-                infoStream = new od(cvh, (nm)cvj, cvl.asce, infoEntry.asdm);
+                infoStream = new AgileEncryptionInfo(BaseStream, (nm)cvj, Header.SectorSize, infoEntry.StartSector);
             }
             nx packageStream;
-            if (encryptedEntry.asdn < cvl.asci)
+            if (encryptedEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                packageStream = new nx(cvi, (nm)cvk, cvl.ascf, encryptedEntry.asdm);
+                packageStream = new nx(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, encryptedEntry.StartSector);
             }
             else
             {
-                packageStream = new nx(cvh, (nm)cvj, cvl.asce, encryptedEntry.asdm);
+                packageStream = new nx(BaseStream, (nm)cvj, Header.SectorSize, encryptedEntry.StartSector);
             }
-            return new MemoryStream(wf.nkw(password, infoStream, packageStream));
+            return new MemoryStream(OfficeCrypto.DecryptPackage(password, infoStream, packageStream));
         }
 
-        internal nu GetWorkbookEntry()
+        internal DirectoryEntry GetWorkbookEntry()
         {
-            nu entry = cvm.kzx(cvf.arln("", 62788));
+            DirectoryEntry entry = Directory.FindEntryByName(cvf.arln("", 62788));
             if (entry == null)
             {
-                entry = cvm.kzx(cvf.arln("", 59104));
+                entry = Directory.FindEntryByName(cvf.arln("", 59104));
             }
             if (entry == null)
             {
-                entry = cvm.kzx(cvf.arln("", 59685));
+                entry = Directory.FindEntryByName(cvf.arln("", 59685));
                 if (entry != null)
                 {
                     throw new SpreadsheetException(cvf.arln("", 63064));
@@ -331,7 +331,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
             {
                 throw new FileNotFoundException(cvf.arln("", 59059));
             }
-            if (entry.asda != ja.Stream)
+            if (entry.ObjectType != StateKind.Stream)
             {
                 throw new FormatException(cvf.arln("", 62191));
             }
