@@ -18,7 +18,7 @@ internal class ArrayValuesRecord : ShowFlagRecord
 
 		for (int i = minRow; i <= maxRow; i++)
 		{
-			switch (sheet[(int)blockNumber, i].agqj)
+			switch (sheet[(int)blockNumber, i].cellKind)
 			{
 				case CellType.BLANK:
 					tmpBuffer.AddRange(RecordBuilder.BuildBlankRecord());
@@ -38,7 +38,7 @@ internal class ArrayValuesRecord : ShowFlagRecord
 						tmpBuffer.AddRange(RecordBuilder.BuildBoolRecord(sheet[(int)blockNumber, i].agqa));
 					break;
 				case CellType.FORMULA:
-					switch (sheet[(int)blockNumber, i].atix)
+					switch (sheet[(int)blockNumber, i].valueTypeCode)
 					{
 						case 0: // string
 							tmpBuffer.AddRange(RecordBuilder.BuildStringRecord(sheet[(int)blockNumber, i].agqa));

@@ -11,7 +11,7 @@ using Bytescout.Spreadsheet.Constants;
 internal class SpreadsheetPdfExporter {
 
     public static void ExportToPdf(Worksheet[] worksheetsToPrint, Stream output, bool autoSizeContent, string password) {
-        Workbook wb = worksheetsToPrint[0].ahff;
+        Workbook wb = worksheetsToPrint[0].parentWorkbook;
 
         // try to register workbook fonts
         bool registerWorkbookFonts = false;
@@ -201,7 +201,7 @@ internal class SpreadsheetPdfExporter {
                         if (cellToAdd.arna < cellFont.aqov + 4) cellToAdd.arna = cellFont.aqov + 4;
                         cellToAdd.arnb = !cell.Wrap;
 
-                        var extFormat = cell.agqi;
+                        var extFormat = cell.extFormat;
                         // Cell background color
                         if (extFormat.atkg != PatternStyle.None) {
                             if (extFormat.atkg != PatternStyle.Solid) {
@@ -267,7 +267,7 @@ internal class SpreadsheetPdfExporter {
                     if (cellToAdd.arna < cellFont.aqov + 4) cellToAdd.arna = cellFont.aqov + 4;
                     cellToAdd.arnb = !cell.Wrap;
 
-                    var ef = cell.agqi;
+                    var ef = cell.extFormat;
                     // Cell background color
                     if (ef.atkg != PatternStyle.None) {
                         if (ef.atkg != PatternStyle.Solid) {

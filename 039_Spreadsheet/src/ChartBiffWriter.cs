@@ -179,13 +179,13 @@ internal class ChartBiffWriter : RecordWriter
 		byte b7 = 2;
 		byte b8 = 0;
 		byte b9 = 1;
-		byte[] b10 = FormulaParser.CompileFormula(range.agwu(), c.avbv);
+		byte[] b10 = FormulaParser.CompileFormula(range.FormatWithSheetName(), c.OwnerWorkbook);
 		// X values are compiled only for scatter types, and only when the series has them.
 		// Otherwise slot 2 keeps the empty reference.
 		if ((b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatter || b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatterLines || b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatterLinesNoMarkers || b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatterSmooth || b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatterSmoothNoMarkers) && b.XValues != null)
 		{
 			Bytescout.Spreadsheet.Range xValues = b.XValues;
-			b3 = FormulaParser.CompileFormula(xValues.agwu(), c.avbv);
+			b3 = FormulaParser.CompileFormula(xValues.FormatWithSheetName(), c.OwnerWorkbook);
 			b8 = 2;
 		}
 		else if (b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.Bubble || b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.Bubble3DEffect)
@@ -193,13 +193,13 @@ internal class ChartBiffWriter : RecordWriter
 			if (b.XValues != null)
 			{
 				Bytescout.Spreadsheet.Range xValues2 = b.XValues;
-				b3 = FormulaParser.CompileFormula(xValues2.agwu(), c.avbv);
+				b3 = FormulaParser.CompileFormula(xValues2.FormatWithSheetName(), c.OwnerWorkbook);
 				b8 = 2;
 			}
 			if (b.BubbleSizes != null)
 			{
 				Bytescout.Spreadsheet.Range bubbleSizes = b.BubbleSizes;
-				b4 = FormulaParser.CompileFormula(bubbleSizes.agwu(), c.avbv);
+				b4 = FormulaParser.CompileFormula(bubbleSizes.FormatWithSheetName(), c.OwnerWorkbook);
 				b9 = 2;
 			}
 		}
@@ -225,11 +225,11 @@ internal class ChartBiffWriter : RecordWriter
 		// appearance. A kind not seen before gets the current count as its index and is then
 		// appended. For example, with column, line and column series in that order, the indexes
 		// are 0, 1, 0.
-		ChartGroupKind kind = Bytescout.Spreadsheet.Charts.Chart.anck(b.ChartType);
+		ChartGroupKind kind = Bytescout.Spreadsheet.Charts.Chart.GetChartGroupKind(b.ChartType);
 		int num4 = this.seriesTypes.andn(kind);
 		if (num4 < 0)
 		{
-			num4 = this.seriesTypes.avby;
+			num4 = this.seriesTypes.Count;
 			this.seriesTypes.Add(kind);
 		}
 		this.WriteBytes(ObjectIdRecord2.BuildObjectId((ushort)num4));
@@ -260,8 +260,8 @@ internal class ChartBiffWriter : RecordWriter
 		// The border and marker records are written only when anhj returns false for the series.
 		if (!c.anhj())
 		{
-			this.WriteBytes(BorderRecord.BuildBorder(c.avch));
-			this.WriteBytes(MarkerRecord.BuildMarkerBytes(c.avci, false));
+			this.WriteBytes(BorderRecord.BuildBorder(c.SeriesBorder));
+			this.WriteBytes(MarkerRecord.BuildMarkerBytes(c.SeriesMarker, false));
 		}
 		this.WriteBytes(EmptyMarkerRecord.BuildEmptyMarker());
 	}
@@ -274,10 +274,10 @@ internal class ChartBiffWriter : RecordWriter
 		this.WriteBytes(d);
 		byte[] d2 = DefaultFlagsRecord.BuildDefaultFlags();
 		this.WriteBytes(d2);
-		this.WriteBytes(BorderRecord.BuildBorder(c.avch));
+		this.WriteBytes(BorderRecord.BuildBorder(c.SeriesBorder));
 		this.WriteBytes(InteriorFormatRecord.BuildDefaultInterior());
 		this.WriteBytes(AxisPositionRecord.BuildAxisPositionBytes(0));
-		this.WriteBytes(MarkerRecord.BuildMarkerBytes(c.avci, false));
+		this.WriteBytes(MarkerRecord.BuildMarkerBytes(c.SeriesMarker, false));
 		this.WriteBytes(EmptyMarkerRecord.BuildEmptyMarker());
 	}
 
@@ -293,7 +293,7 @@ internal class ChartBiffWriter : RecordWriter
 		// an explicit no-line border, and everything else gets the default border.
 		if (b.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatter)
 		{
-			this.WriteBytes(BorderRecord.BuildBorder(b.avch));
+			this.WriteBytes(BorderRecord.BuildBorder(b.SeriesBorder));
 		}
 		else if (a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockHLC || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockOHLC || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockVHLC || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockVOHLC)
 		{
@@ -320,7 +320,7 @@ internal class ChartBiffWriter : RecordWriter
 			}
 			if (a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.Line || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.LineStacked || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.LineStacked100 || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.Radar || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatter || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatterSmoothNoMarkers || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.XYScatterLinesNoMarkers || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockHLC || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockOHLC || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockVHLC || a.ChartType == Bytescout.Spreadsheet.Charts.ChartType.StockVOHLC)
 			{
-				this.WriteBytes(MarkerRecord.BuildMarkerBytes(b.avci, true));
+				this.WriteBytes(MarkerRecord.BuildMarkerBytes(b.SeriesMarker, true));
 			}
 		}
 		this.WriteBytes(EmptyMarkerRecord.BuildEmptyMarker());
@@ -400,7 +400,7 @@ internal class ChartBiffWriter : RecordWriter
 		byte[] pos2 = AxisRecord.BuildAxis(2, 2, (short)(layout.Left * 4000.0), (short)(layout.Top * 4000.0), (short)(layout.Width * 4000.0), (short)(layout.Height * 4000.0));
 		this.WriteBytes(pos2);
 		// Doughnut and pie group kinds write no axes.
-		switch (Bytescout.Spreadsheet.Charts.Chart.anck(a.ChartType))
+		switch (Bytescout.Spreadsheet.Charts.Chart.GetChartGroupKind(a.ChartType))
 		{
 		case ChartGroupKind.Doughnut:
 		case ChartGroupKind.Pie:
@@ -412,20 +412,20 @@ internal class ChartBiffWriter : RecordWriter
 		}
 		// Chart group 0 is written only when the first series is bound to this axis. Its group
 		// settings come from that series.
-		if (a.SeriesCollection.Count > 0 && b == a.SeriesCollection[0].avcj)
+		if (a.SeriesCollection.Count > 0 && b == a.SeriesCollection[0].GroupIndex)
 		{
 			this.WriteChartType(a, a.SeriesCollection[0], 0);
 		}
 		// Groups 1 and up are each written once, using the first series of that kind bound to this
 		// axis. A group with no series on this axis is skipped in this axis block.
-		if (this.seriesTypes.avby > 1)
+		if (this.seriesTypes.Count > 1)
 		{
 			int num = 1;
 			while (true)
 			{
 				int num2 = num;
-				int avby = this.seriesTypes.avby;
-				if (num2 >= avby)
+				int typeCount = this.seriesTypes.Count;
+				if (num2 >= typeCount)
 				{
 					break;
 				}
@@ -438,7 +438,7 @@ internal class ChartBiffWriter : RecordWriter
 					{
 						break;
 					}
-					if (this.seriesTypes[num] == Bytescout.Spreadsheet.Charts.Chart.anck(a.SeriesCollection[num3].ChartType) && b == a.SeriesCollection[num3].avcj)
+					if (this.seriesTypes[num] == Bytescout.Spreadsheet.Charts.Chart.GetChartGroupKind(a.SeriesCollection[num3].ChartType) && b == a.SeriesCollection[num3].GroupIndex)
 					{
 						this.WriteSeriesEntry(this.seriesTypes, (ushort)num, a, a.SeriesCollection[num3]);
 						break;
@@ -590,7 +590,7 @@ internal class ChartBiffWriter : RecordWriter
 		{
 			chartType = b.ChartType;
 		}
-		switch (Bytescout.Spreadsheet.Charts.Chart.anck(chartType))
+		switch (Bytescout.Spreadsheet.Charts.Chart.GetChartGroupKind(chartType))
 		{
 		case ChartGroupKind.Area:
 			this.WriteBytes(AreaChartTypeRecord.BuildAreaType(a.ChartType));
@@ -634,8 +634,8 @@ internal class ChartBiffWriter : RecordWriter
 		}
 		byte[] pos2 = PlaceholderRecord.BuildPlaceholder();
 		this.WriteBytes(pos2);
-		// The 3D view record is added only when ancl accepts the chart's type.
-		if (Bytescout.Spreadsheet.Charts.Chart.ancl(a.ChartType))
+		// The 3D view record is added only when IsThreeDimensional accepts the chart's type.
+		if (Bytescout.Spreadsheet.Charts.Chart.IsThreeDimensional(a.ChartType))
 		{
 			this.WriteBytes(Chart3DViewRecord.BuildView3DBytes(a, a.ChartType));
 		}
@@ -802,12 +802,12 @@ internal class ChartBiffWriter : RecordWriter
 			if (values.RightColumnIndex - values.LeftColumnIndex > values.BottomRowIndex - values.TopRowIndex)
 			{
 				for (int column = values.LeftColumnIndex; column <= values.RightColumnIndex; column++)
-					this.WriteBytes(NumberRecord.CreateNumberRecord((ushort)(column - values.LeftColumnIndex), (ushort)j, a.avbu[values.TopRowIndex, column].ValueAsDouble));
+					this.WriteBytes(NumberRecord.CreateNumberRecord((ushort)(column - values.LeftColumnIndex), (ushort)j, a.OwnerWorksheet[values.TopRowIndex, column].ValueAsDouble));
 			}
 			else
 			for (int row = a.SeriesCollection[j].Values.TopRowIndex; row <= a.SeriesCollection[j].Values.BottomRowIndex; row++)
 			{
-				byte[] pos2 = NumberRecord.CreateNumberRecord((ushort)(row - a.SeriesCollection[j].Values.TopRowIndex), (ushort)j, a.avbu[row, a.SeriesCollection[j].Values.LeftColumnIndex].ValueAsDouble);
+				byte[] pos2 = NumberRecord.CreateNumberRecord((ushort)(row - a.SeriesCollection[j].Values.TopRowIndex), (ushort)j, a.OwnerWorksheet[row, a.SeriesCollection[j].Values.LeftColumnIndex].ValueAsDouble);
 				this.WriteBytes(pos2);
 			}
 		}

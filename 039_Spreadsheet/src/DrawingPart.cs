@@ -121,7 +121,7 @@ internal class DrawingPart
 		context.auoh = this;
 		partName = a;
 		relationships = new RelationshipCollection(context, partName);
-		System.IO.Stream input = context.akfs(a);
+		System.IO.Stream input = context.FindEntryStream(a);
 		using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(input))
 		{
 			reader.XmlResolver = null;

@@ -87,9 +87,9 @@ internal class FormatRegistry
 			{
 				var row = worksheet.Rows[f];
 				row.agxh.agtg++;
-				for (int g = 0; g < row.agxi.auuz; g++)
+				for (int g = 0; g < row.cells.auuz; g++)
 				{
-					row.agxi[g].agqi.agtg++;
+					row.cells[g].extFormat.agtg++;
 				}
 			}
 		}

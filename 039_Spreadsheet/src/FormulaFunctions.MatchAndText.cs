@@ -120,8 +120,8 @@ internal partial class FormulaFunctions
 			case 0:
 				for (int i = 0; i < arr.Length; i++)
 				{
-					// Entries that fail amik are skipped in every numeric mode.
-					if (!SpreadsheetUtils.amik(arr[i]))
+					// Entries that fail IsNumber are skipped in every numeric mode.
+					if (!SpreadsheetUtils.IsNumber(arr[i]))
 						continue;
 
 					if (Comparer.Default.Compare(lookupVal, arr[i]) == 0)
@@ -135,7 +135,7 @@ internal partial class FormulaFunctions
 			default:
 				for (int i = 0; i < arr.Length; i++)
 				{
-					if (!SpreadsheetUtils.amik(arr[i]))
+					if (!SpreadsheetUtils.IsNumber(arr[i]))
 						continue;
 
 					if (Comparer.Default.Compare(lookupVal, arr[i]) < 0)
@@ -149,7 +149,7 @@ internal partial class FormulaFunctions
 			case -1:
 				for (int i = 0; i < arr.Length; i++)
 				{
-					if (!SpreadsheetUtils.amik(arr[i]))
+					if (!SpreadsheetUtils.IsNumber(arr[i]))
 						continue;
 
 					if (Comparer.Default.Compare(lookupVal, arr[i]) > 0)

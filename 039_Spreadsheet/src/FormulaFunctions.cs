@@ -23,8 +23,8 @@ internal partial class FormulaFunctions
   {
     FunctionDescriptor descriptor = alyi[index];
     if (descriptor.Color == null)
-      throw new FuncNotSupportedException(string.Format(ResourceStrings.ahig, descriptor.Name));
-    object[] arguments = PopArguments(descriptor.amdd, stack, false);
+      throw new FuncNotSupportedException(string.Format(ResourceStrings.FunctionNotSupported, descriptor.Name));
+    object[] arguments = PopArguments(descriptor.MinArgs, stack, false);
     return descriptor.Color(arguments, cell);
   }
 
@@ -38,42 +38,42 @@ internal partial class FormulaFunctions
         throw new SpreadsheetFormulaException();
       string name = (string) stack.Pop();
       CustomFunction function = null;
-      if (FunctionLibrary.FunctionGroups.ContainsKey(cell.agqe.ahff.ahbo))
+      if (FunctionLibrary.FunctionGroups.ContainsKey(cell.worksheet.parentWorkbook.addInFunctionsLocaleId))
       {
-        SortedList group = (SortedList) FunctionLibrary.FunctionGroups[cell.agqe.ahff.ahbo];
+        SortedList group = (SortedList) FunctionLibrary.FunctionGroups[cell.worksheet.parentWorkbook.addInFunctionsLocaleId];
         if (group.ContainsKey(name))
           function = (CustomFunction) group[name];
       }
       if (function == null && FunctionLibrary.alni.ContainsKey(name))
         function = (CustomFunction) FunctionLibrary.alni[name];
-      if (function == null && cell.agqe.ahff.ahcg.CustomFunctionsCallback != null)
+      if (function == null && cell.worksheet.parentWorkbook.ahcg.CustomFunctionsCallback != null)
       {
         bool handled = false;
         object[] values = FlattenArguments(arguments, 0);
-        object result = cell.agqe.ahff.ahcg.CustomFunctionsCallback(cell.agqe, name, values, ref handled);
+        object result = cell.worksheet.parentWorkbook.ahcg.CustomFunctionsCallback(cell.worksheet, name, values, ref handled);
         if (handled)
           return result;
       }
       if (function == null)
-        throw new FuncNotSupportedException(string.Format(ResourceStrings.ahig, name));
+        throw new FuncNotSupportedException(string.Format(ResourceStrings.FunctionNotSupported, name));
       return function(arguments, cell);
     }
     FunctionDescriptor descriptor = alyi[index];
     if (descriptor.Color == null)
-      throw new FuncNotSupportedException(string.Format(ResourceStrings.ahig, descriptor.Name));
+      throw new FuncNotSupportedException(string.Format(ResourceStrings.FunctionNotSupported, descriptor.Name));
     arguments = PopArguments(argumentCount, stack, true);
     return descriptor.Color(arguments, cell);
   }
 
   private static bool IsNumericCell(Cell cell)
   {
-    switch (cell.agqj)
+    switch (cell.cellKind)
     {
       case CellType.NUMBER:
       case CellType.RK:
         return true;
       case CellType.FORMULA:
-        return cell.atix == 5;
+        return cell.valueTypeCode == 5;
       default:
         return false;
     }
@@ -82,16 +82,16 @@ internal partial class FormulaFunctions
   internal static bool TryGetNumber(Cell cell, out double value)
   {
     value = double.NaN;
-    switch (cell.agqj)
+    switch (cell.cellKind)
     {
       case CellType.NUMBER:
       case CellType.RK:
         value = Convert.ToDouble(cell.Value);
         return true;
       case CellType.FORMULA:
-        if (cell.atix == 5)
+        if (cell.valueTypeCode == 5)
         {
-          value = Convert.ToDouble(cell.atjb);
+          value = Convert.ToDouble(cell.FormulaResult);
           return true;
         }
         return false;
@@ -123,7 +123,7 @@ internal partial class FormulaFunctions
   private static bool TryGetDoubleLenient(Cell cell, out double value)
   {
     value = double.NaN;
-    switch (cell.agqj)
+    switch (cell.cellKind)
     {
       case CellType.NUMBER:
       case CellType.RK:
@@ -137,11 +137,11 @@ internal partial class FormulaFunctions
         }
         return false;
       case CellType.FORMULA:
-        if (cell.atix == 5)
+        if (cell.valueTypeCode == 5)
         {
           try
           {
-            value = Convert.ToDouble(cell.atjb);
+            value = Convert.ToDouble(cell.FormulaResult);
             return true;
           }
           catch (Exception)
@@ -169,7 +169,7 @@ internal partial class FormulaFunctions
   private static bool TryGetBoolean(Cell cell, out bool value)
   {
     value = true;
-    switch (cell.agqj)
+    switch (cell.cellKind)
     {
       case CellType.NUMBER:
       case CellType.RK:
@@ -183,13 +183,13 @@ internal partial class FormulaFunctions
         }
         return false;
       case CellType.FORMULA:
-        switch (cell.atix)
+        switch (cell.valueTypeCode)
         {
           case 1:
-            value = Convert.ToBoolean(cell.atjb);
+            value = Convert.ToBoolean(cell.FormulaResult);
             return true;
           case 5:
-            value = Convert.ToDouble(cell.atjb) != 0.0;
+            value = Convert.ToDouble(cell.FormulaResult) != 0.0;
             return true;
           default:
             return false;
@@ -202,7 +202,7 @@ internal partial class FormulaFunctions
   private static bool TryGetString(Cell cell, out string value)
   {
     value = "";
-    switch (cell.agqj)
+    switch (cell.cellKind)
     {
       case CellType.BLANK:
         value = "";
@@ -212,9 +212,9 @@ internal partial class FormulaFunctions
         value = Convert.ToString(cell.Value);
         return true;
       case CellType.FORMULA:
-        if (cell.atix == 0)
+        if (cell.valueTypeCode == 0)
         {
-          value = Convert.ToString(cell.atjb);
+          value = Convert.ToString(cell.FormulaResult);
           return true;
         }
         return false;
@@ -226,12 +226,12 @@ internal partial class FormulaFunctions
   private static bool TryGetFormulaError(Cell cell, out FORMULAERROR value)
   {
     value = default(FORMULAERROR);
-    switch (cell.agqj)
+    switch (cell.cellKind)
     {
       case CellType.FORMULA:
-        if (cell.atix == 2)
+        if (cell.valueTypeCode == 2)
         {
-          value = (FORMULAERROR) cell.atjb;
+          value = (FORMULAERROR) cell.FormulaResult;
           return true;
         }
         return false;
@@ -265,7 +265,7 @@ internal partial class FormulaFunctions
     else if (argument is ArrayValue)
     {
       object[,] values = (object[,]) ((ArrayValue) argument).GetValue();
-      if (SpreadsheetUtils.amik(values[0, 0]))
+      if (SpreadsheetUtils.IsNumber(values[0, 0]))
         return Convert.ToDouble(values[0, 0]);
       if (values[0, 0] is bool)
         return Convert.ToDouble(values[0, 0]);
@@ -324,9 +324,9 @@ internal partial class FormulaFunctions
       double number;
       if (TryGetDoubleLenient(target, out number))
         return number;
-      if ((target.agqj == CellType.LABEL || target.agqj == CellType.LABELSST || target.Value is string) && TryParseDate(Convert.ToString(target.Value), out date))
+      if ((target.cellKind == CellType.LABEL || target.cellKind == CellType.LABELSST || target.Value is string) && TryParseDate(Convert.ToString(target.Value), out date))
         return date.ToOADate();
-      if (target.agqj == CellType.FORMULA)
+      if (target.cellKind == CellType.FORMULA)
       {
         if (target.agqb == 0.0)
           target.Calculate();
@@ -339,7 +339,7 @@ internal partial class FormulaFunctions
     else if (argument is ArrayValue)
     {
       object[,] values = (object[,]) ((ArrayValue) argument).GetValue();
-      if (SpreadsheetUtils.amik(values[0, 0]))
+      if (SpreadsheetUtils.IsNumber(values[0, 0]))
         return Convert.ToDouble(values[0, 0]);
       if (values[0, 0] is bool)
         return Convert.ToDouble(values[0, 0]);
@@ -387,7 +387,7 @@ internal partial class FormulaFunctions
       Cell target = reference.Sheet[(int) reference.Row, (int) reference.Column];
       if (TryGetNumber(target, out number))
         return number;
-      if (target.agqj == CellType.BOOLERR || target.agqj == CellType.FORMULA)
+      if (target.cellKind == CellType.BOOLERR || target.cellKind == CellType.FORMULA)
         return target.Value;
     }
     else if (argument is AbsoluteRangeReference)
@@ -406,7 +406,7 @@ internal partial class FormulaFunctions
       if (argument is ArrayValue)
       {
         object[,] values = (object[,]) ((ArrayValue) argument).GetValue();
-        if (SpreadsheetUtils.amik(values[0, 0]))
+        if (SpreadsheetUtils.IsNumber(values[0, 0]))
           return Convert.ToDouble(values[0, 0]);
         return FORMULAERROR.VALUE;
       }
@@ -433,7 +433,7 @@ internal partial class FormulaFunctions
     if (argument is Area3DRef)
     {
       Area3DRef reference = (Area3DRef) argument;
-      return reference.auzz[0][(int) reference.Row, (int) reference.Column].Value;
+      return reference.Sheets[0][(int) reference.Row, (int) reference.Column].Value;
     }
     object value = argument is OperandToken ? ((OperandToken) argument).GetValue() : argument;
     if (value is int)
@@ -500,23 +500,23 @@ internal partial class FormulaFunctions
         return text;
       if (TryGetNumber(target, out number))
         return number.ToString();
-      if (target.agqj == CellType.BOOLERR)
+      if (target.cellKind == CellType.BOOLERR)
         return target.Value;
-      if (target.agqj == CellType.FORMULA)
+      if (target.cellKind == CellType.FORMULA)
         return CoerceToString(target.Value);
       return FORMULAERROR.VALUE;
     }
     if (argument is Area3DRef)
     {
       Area3DRef reference = (Area3DRef) argument;
-      Cell target = reference.auzz[0][(int) reference.Row, (int) reference.Column];
+      Cell target = reference.Sheets[0][(int) reference.Row, (int) reference.Column];
       if (TryGetString(target, out text))
         return text;
       if (TryGetNumber(target, out number))
         return number.ToString();
-      if (target.agqj == CellType.BOOLERR)
+      if (target.cellKind == CellType.BOOLERR)
         return target.Value;
-      if (target.agqj == CellType.FORMULA)
+      if (target.cellKind == CellType.FORMULA)
         return CoerceToString(target.Value);
       return FORMULAERROR.VALUE;
     }
@@ -553,7 +553,7 @@ internal partial class FormulaFunctions
     if (argument is Area3DRef)
     {
       Area3DRef reference = (Area3DRef) argument;
-      Cell target = reference.auzz[0][(int) reference.Row, (int) reference.Column];
+      Cell target = reference.Sheets[0][(int) reference.Row, (int) reference.Column];
       if (TryGetString(target, out text))
         return text;
       return argument;
@@ -579,8 +579,8 @@ internal partial class FormulaFunctions
       else if (arguments[index] is Area3DRef)
       {
         Area3DRef reference = (Area3DRef) arguments[index];
-        for (int sheet = 0; sheet < reference.auzz.Length; ++sheet)
-          values.Add(reference.auzz[sheet][(int) reference.Row, (int) reference.Column].Value);
+        for (int sheet = 0; sheet < reference.Sheets.Length; ++sheet)
+          values.Add(reference.Sheets[sheet][(int) reference.Row, (int) reference.Column].Value);
       }
       else if (arguments[index] is AbsoluteRangeReference)
       {

@@ -12,11 +12,11 @@ internal partial class FormulaParser
 			ReferenceToken reference = (ReferenceToken)FormulaToken.Create(formulaData, position);
 			uint firstIndex = reference.FirstIndex;
 			uint secondIndex = reference.SecondIndex;
-			if (!cell.agqe.ahfi.allt(firstIndex + StringTable3.aorw("", 57874) + secondIndex))
+			if (!cell.worksheet.ahfi.allt(firstIndex + StringTable3.aorw("", 57874) + secondIndex))
 			{
 				return null;
 			}
-			data = cell.agqe.ahfi[firstIndex + StringTable3.aorw("", 57874) + secondIndex].auev;
+			data = cell.worksheet.ahfi[firstIndex + StringTable3.aorw("", 57874) + secondIndex].auev;
 			rowOffset = (int)(cell.RowIndex - firstIndex);
 			columnOffset = (int)(cell.ColIndex - secondIndex);
 			hasOffset = true;
@@ -61,21 +61,21 @@ internal partial class FormulaParser
 			Bytescout.Spreadsheet.BaseClasses.CellAddress address = cell.GetAddress();
 			if (range.auxv - range.auxu == 0u && address.Row >= range.auxs && address.Row <= range.auxt)
 			{
-				return cell.agqe[(int)address.Row, (int)range.auxu].Value;
+				return cell.worksheet[(int)address.Row, (int)range.auxu].Value;
 			}
 			if (range.auxt - range.auxs == 0u && address.Column >= range.auxu && address.Column <= range.auxv)
 			{
-				return cell.agqe[(int)range.auxs, (int)address.Column].Value;
+				return cell.worksheet[(int)range.auxs, (int)address.Column].Value;
 			}
 			return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 		}
 		if (result is MultiSheetRange)
 		{
 			MultiSheetRange multiRange = (MultiSheetRange)result;
-			int supBookIndex = cell.agqe.ahff.ahbx.ajaq(multiRange.auyn);
-			if (cell.agqe.ahff.ahbw[supBookIndex].Kind == NameKind.Internal)
+			int supBookIndex = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.auyn);
+			if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.Internal)
 			{
-				Bytescout.Spreadsheet.Worksheet worksheet = cell.agqe.ahff.Worksheets[cell.agqe.ahff.ahbx.ajar(multiRange.auyn)];
+				Bytescout.Spreadsheet.Worksheet worksheet = cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn)];
 				if (hasOffset)
 				{
 					return worksheet[(int)(multiRange.auxs + rowOffset), (int)(multiRange.auxu + columnOffset)];
@@ -91,15 +91,15 @@ internal partial class FormulaParser
 				}
 				return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 			}
-			if (cell.agqe.ahff.ahbw[supBookIndex].Kind == NameKind.External)
+			if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.External)
 			{
-				SupBookRecord supBook = cell.agqe.ahff.ahbw[supBookIndex];
+				SupBookRecord supBook = cell.worksheet.parentWorkbook.ahbw[supBookIndex];
 				Bytescout.Spreadsheet.Spreadsheet spreadsheet = new Bytescout.Spreadsheet.Spreadsheet();
-				spreadsheet.RegistrationName = cell.agqe.ahff.ahcg.RegistrationName;
-				spreadsheet.RegistrationKey = cell.agqe.ahff.ahcg.RegistrationKey;
+				spreadsheet.RegistrationName = cell.worksheet.parentWorkbook.ahcg.RegistrationName;
+				spreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 				spreadsheet.LoadFromFile(supBook.WorkbookPath);
 				Bytescout.Spreadsheet.Workbook workbook = spreadsheet.agzo;
-				Bytescout.Spreadsheet.Worksheet worksheet2 = workbook.Worksheets[cell.agqe.ahff.ahbx.ajar(multiRange.auyn)];
+				Bytescout.Spreadsheet.Worksheet worksheet2 = workbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn)];
 				if (hasOffset)
 				{
 					return worksheet2[(int)(multiRange.auxs + rowOffset), (int)(multiRange.auxu + columnOffset)];
@@ -119,7 +119,7 @@ internal partial class FormulaParser
 		}
 		if (result is CellRefToken)
 		{
-			result = cell.agqe[(int)((CellRefToken)result).Row, (int)((CellRefToken)result).Column].Value;
+			result = cell.worksheet[(int)((CellRefToken)result).Row, (int)((CellRefToken)result).Column].Value;
 			if (result == null)
 			{
 				return 0;
@@ -174,7 +174,7 @@ internal partial class FormulaParser
 				case TokenKind2.NameV:
 				case TokenKind2.NameA:
 				{
-					Bytescout.Spreadsheet.DefinedName definedName = cell.agqe.ahff.Names[(int)((NameToken2)token).NameIndex];
+					Bytescout.Spreadsheet.DefinedName definedName = cell.worksheet.parentWorkbook.Names[(int)((NameToken2)token).NameIndex];
 					int prefixIndex = definedName.Name.IndexOf(StringTable3.aorw("", 58262));
 					if (prefixIndex == 0)
 					{
@@ -195,7 +195,7 @@ internal partial class FormulaParser
 				case TokenKind2.NameXA:
 				{
 					SpanToken nameToken = (SpanToken)token;
-					SupBookRecord supBook = cell.agqe.ahff.ahbw[cell.agqe.ahff.ahbx.ajaq(nameToken.FirstCell)];
+					SupBookRecord supBook = cell.worksheet.parentWorkbook.ahbw[cell.worksheet.parentWorkbook.ahbx.ajaq(nameToken.FirstCell)];
 					if (supBook.Kind == NameKind.AddIn)
 					{
 						RecordBase record = supBook.GetNameRecord(nameToken.LastCell);
@@ -236,11 +236,11 @@ internal partial class FormulaParser
 						itemName = itemName.Trim(new char[1] { '!' });
 						if (filePath != null && filePath.Length > 0 && itemName.Length > 0)
 						{
-							if (cell.agqe.ahff.ahbi && System.IO.File.Exists(filePath))
+							if (cell.worksheet.parentWorkbook.ahbi && System.IO.File.Exists(filePath))
 							{
 								Bytescout.Spreadsheet.Spreadsheet spreadsheet = new Bytescout.Spreadsheet.Spreadsheet();
-								spreadsheet.RegistrationName = cell.agqe.ahff.ahcg.RegistrationName;
-								spreadsheet.RegistrationKey = cell.agqe.ahff.ahcg.RegistrationKey;
+								spreadsheet.RegistrationName = cell.worksheet.parentWorkbook.ahcg.RegistrationName;
+								spreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 								spreadsheet.LoadFromFile(filePath);
 								Bytescout.Spreadsheet.Workbook linkedWorkbook = spreadsheet.agzo;
 								string sheetPart = itemName.Substring(0, itemName.LastIndexOf('!'));
@@ -249,7 +249,7 @@ internal partial class FormulaParser
 								FormulaToken parsed;
 								if (!(colonIndex <= -1 || colonIndex <= sheetPart.IndexOf('[')) || cellPart.IndexOf(':') > -1)
 								{
-									parsed = ParseReference(StringTable3.aorw("", 59818) + filePath + StringTable3.aorw("", 58333) + sheetPart, cellPart, cell.agqe.ahff);
+									parsed = ParseReference(StringTable3.aorw("", 59818) + filePath + StringTable3.aorw("", 58333) + sheetPart, cellPart, cell.worksheet.parentWorkbook);
 								}
 								else
 								{
@@ -272,7 +272,7 @@ internal partial class FormulaParser
 						System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 						if (supBook.WorkbookPath.Substring(supBook.WorkbookPath.Length - 4).ToLower() == StringTable3.aorw("", 61697))
 						{
-							if (!cell.agqe.ahff.ahcg.Options.ThrowExceptionOnCalculateError && alrs == null)
+							if (!cell.worksheet.parentWorkbook.ahcg.Options.ThrowExceptionOnCalculateError && alrs == null)
 							{
 								return Bytescout.Spreadsheet.Constants.FORMULAERROR.NAME;
 							}
@@ -303,40 +303,40 @@ internal partial class FormulaParser
 					Area3DRef reference3D = (Area3DRef)token;
 					try
 					{
-						int supBookIndex = cell.agqe.ahff.ahbx.ajaq(reference3D.auzu);
+						int supBookIndex = cell.worksheet.parentWorkbook.ahbx.ajaq(reference3D.auzu);
 						WorksheetList sheets;
-						if (cell.agqe.ahff.ahbw[supBookIndex].Kind == NameKind.Internal)
+						if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.Internal)
 						{
 							sheets = new WorksheetList();
-							for (int i = cell.agqe.ahff.ahbx.ajar(reference3D.auzu); i <= cell.agqe.ahff.ahbx.ajat(reference3D.auzu); i++)
+							for (int i = cell.worksheet.parentWorkbook.ahbx.ajar(reference3D.auzu); i <= cell.worksheet.parentWorkbook.ahbx.ajat(reference3D.auzu); i++)
 							{
-								sheets.Add(cell.agqe.ahff.Worksheets[i]);
+								sheets.Add(cell.worksheet.parentWorkbook.Worksheets[i]);
 							}
-							reference3D.auzz = sheets.allq();
+							reference3D.Sheets = sheets.allq();
 						}
-						else if (cell.agqe.ahff.ahbw[supBookIndex].Kind == NameKind.External)
+						else if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.External)
 						{
-							SupBookRecord externalBook = cell.agqe.ahff.ahbw[supBookIndex];
-							string externalPath = externalBook.ResolveSheetName(cell.agqe.ahff.ahbh);
-							if (cell.agqe.ahff.ahbi && System.IO.File.Exists(externalPath))
+							SupBookRecord externalBook = cell.worksheet.parentWorkbook.ahbw[supBookIndex];
+							string externalPath = externalBook.ResolveSheetName(cell.worksheet.parentWorkbook.ahbh);
+							if (cell.worksheet.parentWorkbook.ahbi && System.IO.File.Exists(externalPath))
 							{
 								Bytescout.Spreadsheet.Spreadsheet externalSpreadsheet = new Bytescout.Spreadsheet.Spreadsheet();
-								externalSpreadsheet.RegistrationName = cell.agqe.ahff.ahcg.RegistrationName;
-								externalSpreadsheet.RegistrationKey = cell.agqe.ahff.ahcg.RegistrationKey;
+								externalSpreadsheet.RegistrationName = cell.worksheet.parentWorkbook.ahcg.RegistrationName;
+								externalSpreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 								externalSpreadsheet.LoadFromFile(externalPath);
 								sheets = new WorksheetList();
-								for (int j = cell.agqe.ahff.ahbx.ajar(reference3D.auzu); j <= cell.agqe.ahff.ahbx.ajat(reference3D.auzu); j++)
+								for (int j = cell.worksheet.parentWorkbook.ahbx.ajar(reference3D.auzu); j <= cell.worksheet.parentWorkbook.ahbx.ajat(reference3D.auzu); j++)
 								{
 									sheets.Add(externalSpreadsheet.Workbook.Worksheets[externalBook.GetName(j)]);
 								}
-								reference3D.auzz = sheets.allq();
+								reference3D.Sheets = sheets.allq();
 							}
 							else
 							{
 								sheets = new WorksheetList();
-								for (int k = cell.agqe.ahff.ahbx.ajar(reference3D.auzu); k <= cell.agqe.ahff.ahbx.ajat(reference3D.auzu); k++)
+								for (int k = cell.worksheet.parentWorkbook.ahbx.ajar(reference3D.auzu); k <= cell.worksheet.parentWorkbook.ahbx.ajat(reference3D.auzu); k++)
 								{
-									sheets.Add(new Bytescout.Spreadsheet.Worksheet(externalBook.GetName(k), cell.agqe.ahff));
+									sheets.Add(new Bytescout.Spreadsheet.Worksheet(externalBook.GetName(k), cell.worksheet.parentWorkbook));
 									RecordSet cachedRows = externalBook.ajee.aley(k);
 									for (int l = 0; l < cachedRows.Count; l++)
 									{
@@ -346,10 +346,10 @@ internal partial class FormulaParser
 										}
 									}
 								}
-								reference3D.auzz = sheets.allq();
+								reference3D.Sheets = sheets.allq();
 							}
 						}
-						Bytescout.Spreadsheet.Cell referencedCell = reference3D.auzz[0][(int)reference3D.Row, (int)reference3D.Column];
+						Bytescout.Spreadsheet.Cell referencedCell = reference3D.Sheets[0][(int)reference3D.Row, (int)reference3D.Column];
 						if (referencedCell.atjc == Bytescout.Spreadsheet.Constants.CellType.FORMULA)
 						{
 							referencedCell.Calculate();
@@ -370,29 +370,29 @@ internal partial class FormulaParser
 					MultiSheetRange multiRange = (MultiSheetRange)token;
 					try
 					{
-						int supBookIndex2 = cell.agqe.ahff.ahbx.ajaq(multiRange.auyn);
+						int supBookIndex2 = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.auyn);
 						WorksheetList rangeSheets;
-						if (cell.agqe.ahff.ahbw[supBookIndex2].Kind == NameKind.Internal)
+						if (cell.worksheet.parentWorkbook.ahbw[supBookIndex2].Kind == NameKind.Internal)
 						{
 							rangeSheets = new WorksheetList();
-							for (int m = cell.agqe.ahff.ahbx.ajar(multiRange.auyn); m <= cell.agqe.ahff.ahbx.ajat(multiRange.auyn); m++)
+							for (int m = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn); m <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.auyn); m++)
 							{
-								rangeSheets.Add(cell.agqe.ahff.Worksheets[m]);
+								rangeSheets.Add(cell.worksheet.parentWorkbook.Worksheets[m]);
 							}
 							multiRange.auyw = rangeSheets.allq();
 						}
-						else if (cell.agqe.ahff.ahbw[supBookIndex2].Kind == NameKind.External)
+						else if (cell.worksheet.parentWorkbook.ahbw[supBookIndex2].Kind == NameKind.External)
 						{
-							SupBookRecord rangeBook = cell.agqe.ahff.ahbw[supBookIndex2];
-							string rangePath = rangeBook.ResolveSheetName(cell.agqe.ahff.ahbh);
-							if (cell.agqe.ahff.ahbi && System.IO.File.Exists(rangePath))
+							SupBookRecord rangeBook = cell.worksheet.parentWorkbook.ahbw[supBookIndex2];
+							string rangePath = rangeBook.ResolveSheetName(cell.worksheet.parentWorkbook.ahbh);
+							if (cell.worksheet.parentWorkbook.ahbi && System.IO.File.Exists(rangePath))
 							{
 								Bytescout.Spreadsheet.Spreadsheet rangeSpreadsheet = new Bytescout.Spreadsheet.Spreadsheet();
-								rangeSpreadsheet.RegistrationName = cell.agqe.ahff.ahcg.RegistrationName;
-								rangeSpreadsheet.RegistrationKey = cell.agqe.ahff.ahcg.RegistrationKey;
+								rangeSpreadsheet.RegistrationName = cell.worksheet.parentWorkbook.ahcg.RegistrationName;
+								rangeSpreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 								rangeSpreadsheet.LoadFromFile(rangePath);
 								rangeSheets = new WorksheetList();
-								for (int n = cell.agqe.ahff.ahbx.ajar(multiRange.auyn); n <= cell.agqe.ahff.ahbx.ajat(multiRange.auyn); n++)
+								for (int n = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn); n <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.auyn); n++)
 								{
 									rangeSheets.Add(rangeSpreadsheet.Workbook.Worksheets[rangeBook.GetName(n)]);
 								}
@@ -401,9 +401,9 @@ internal partial class FormulaParser
 							else
 							{
 								rangeSheets = new WorksheetList();
-								for (int sheetIndex = cell.agqe.ahff.ahbx.ajar(multiRange.auyn); sheetIndex <= cell.agqe.ahff.ahbx.ajat(multiRange.auyn); sheetIndex++)
+								for (int sheetIndex = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn); sheetIndex <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.auyn); sheetIndex++)
 								{
-									rangeSheets.Add(new Bytescout.Spreadsheet.Worksheet(rangeBook.GetName(sheetIndex), cell.agqe.ahff));
+									rangeSheets.Add(new Bytescout.Spreadsheet.Worksheet(rangeBook.GetName(sheetIndex), cell.worksheet.parentWorkbook));
 									RecordSet rangeRows = rangeBook.ajee.aley(sheetIndex);
 									for (int rowIndex = 0; rowIndex < rangeRows.Count; rowIndex++)
 									{
@@ -450,7 +450,7 @@ internal partial class FormulaParser
 				case TokenKind2.AreaA:
 				{
 					AbsoluteRangeReference range = (AbsoluteRangeReference)token;
-					range.auym = cell.agqe;
+					range.auym = cell.worksheet;
 					stack.Push(range);
 					break;
 				}
@@ -463,8 +463,8 @@ internal partial class FormulaParser
 				case TokenKind2.RefA:
 				{
 					CellRefToken cellRef = (CellRefToken)token;
-					cellRef.Sheet = cell.agqe;
-					cellRef.cachedValue = cell.agqe[(int)cellRef.Row, (int)cellRef.Column].Value;
+					cellRef.Sheet = cell.worksheet;
+					cellRef.cachedValue = cell.worksheet[(int)cellRef.Row, (int)cellRef.Column].Value;
 					stack.Push(cellRef);
 					break;
 				}
@@ -473,11 +473,11 @@ internal partial class FormulaParser
 					StringPair tableReference = (StringPair)token;
 					string tableName = tableReference.First;
 					ExternalReference table = null;
-					for (int i = 0; i < cell.agqe.ahff.ahby.Count; i++)
+					for (int i = 0; i < cell.worksheet.parentWorkbook.ahby.Count; i++)
 					{
-						if (cell.agqe.ahff.ahby[i].Name == tableName)
+						if (cell.worksheet.parentWorkbook.ahby[i].Name == tableName)
 						{
-							table = cell.agqe.ahff.ahby[i];
+							table = cell.worksheet.parentWorkbook.ahby[i];
 							break;
 						}
 					}
@@ -512,7 +512,7 @@ internal partial class FormulaParser
 							if (firstColumn > 0 && lastColumn > 0)
 							{
 								AbsoluteRangeReference columnsRange = new AbsoluteRangeReference(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(row, row, firstColumn - 1, lastColumn - 1));
-								columnsRange.auym = cell.agqe;
+								columnsRange.auym = cell.worksheet;
 								stack.Push(columnsRange);
 								break;
 							}
@@ -532,15 +532,15 @@ internal partial class FormulaParser
 							if (column > 0 && row > -1)
 							{
 								CellRefToken columnCell = new CellRefToken(new Bytescout.Spreadsheet.BaseClasses.CellAddress(row, column - 1));
-								columnCell.Sheet = cell.agqe;
-								columnCell.cachedValue = cell.agqe[(int)columnCell.Row, (int)columnCell.Column].Value;
+								columnCell.Sheet = cell.worksheet;
+								columnCell.cachedValue = cell.worksheet[(int)columnCell.Row, (int)columnCell.Column].Value;
 								stack.Push(columnCell);
 								break;
 							}
 							if (column > 0 && rowSpecifier == "")
 							{
 								AbsoluteRangeReference columnRange = new AbsoluteRangeReference(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(0, cell.RowIndex - 1, column - 1, column - 1));
-								columnRange.auym = cell.agqe;
+								columnRange.auym = cell.worksheet;
 								stack.Push(columnRange);
 								break;
 							}

@@ -25,7 +25,7 @@ internal class SchemeLoader
 
 			sourcePath = path;
 
-			System.IO.Stream stream = context.akfs(path);
+			System.IO.Stream stream = context.FindEntryStream(path);
 
 			XmlTextReader reader;
 

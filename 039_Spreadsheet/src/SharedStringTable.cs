@@ -22,7 +22,7 @@ internal class SharedStringTable
 		partName = "";
 		strings = null;
 		string text = a.auob.GetOverride("http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings");
-		Stream stream = a.akfs(text);
+		Stream stream = a.FindEntryStream(text);
 		if (stream != null)
 		{
 			partName = text;

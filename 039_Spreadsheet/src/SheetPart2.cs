@@ -203,7 +203,7 @@ internal class SheetPart2
 			drawingPath = partPath;
 		}
 
-		Stream packagePartStream = packageContext.akfs(partPath);
+		Stream packagePartStream = packageContext.FindEntryStream(partPath);
 		XmlTextReader xrpps = new XmlTextReader(packagePartStream);
 		xrpps.XmlResolver = null;
 
@@ -290,7 +290,7 @@ internal class SheetPart2
 
 		backgroundImagePath = StyleConverter.CombineRelativePath(PartUri, pq.aupg);
 
-		Stream packagePartStream = packageContext.akfs(backgroundImagePath);
+		Stream packagePartStream = packageContext.FindEntryStream(backgroundImagePath);
 		backgroundImageData = new byte[packagePartStream.Length];
 
 		packagePartStream.Read(backgroundImageData, 0, backgroundImageData.Length);
@@ -369,7 +369,7 @@ internal class SheetPart2
 
 		relationships = new RelationshipCollection(packageContext, partUri);
 
-		Stream packagePartStream = packageContext.akfs(partUri);
+		Stream packagePartStream = packageContext.FindEntryStream(partUri);
 		if (packagePartStream == null)
 			throw new OpenXMLParserException(string.Format(StringTable3.aorw("", 62899), name));
 
@@ -593,9 +593,9 @@ internal class SheetPart2
 				{
 					string propval = rels[attrval].aupg;
 
-					for (int i = 0; i < worksheet.ahff.ahby.Count; i++)
+					for (int i = 0; i < worksheet.parentWorkbook.ahby.Count; i++)
 					{
-						if (propval.Substring(2) == worksheet.ahff.ahby[i].atha.Substring(2))
+						if (propval.Substring(2) == worksheet.parentWorkbook.ahby[i].atha.Substring(2))
 						{
 							worksheet.ahge.Add(i);
 							break;
@@ -615,7 +615,7 @@ internal class SheetPart2
 		FormatInfo pq = relationships[uriId];
 		string pName = StyleConverter.CombineRelativePath(PartUri, pq.aupg);
 
-		Stream packagePartStream = packageContext.akfs(pName);
+		Stream packagePartStream = packageContext.FindEntryStream(pName);
 		byte[] contents = new byte[packagePartStream.Length];
 
 		packagePartStream.Read(contents, 0, contents.Length);
@@ -798,7 +798,7 @@ internal class SheetPart2
 			for (int j = 0; j < worksheet.ahge.Count; j++)
 			{
 				writer.WriteStartElement(StringTable3.aorw("", 63491));
-				string rId = relationships.Add(StringTable3.aorw("", 61663), worksheet.ahff.ahby[j].atha);
+				string rId = relationships.Add(StringTable3.aorw("", 61663), worksheet.parentWorkbook.ahby[j].atha);
 				writer.WriteAttributeString(StringTable3.aorw("", 58460), StringTable3.aorw("", 57646), null, rId);
 				writer.WriteEndElement();
 			}

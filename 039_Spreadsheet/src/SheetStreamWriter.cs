@@ -102,7 +102,7 @@ class SheetStreamWriter : RecordWriter
                         start = sheet.ahed[firstIndex].amdh;
                     }
                 }
-                this.WriteCalcMode(this.SourceSheet.ahff.AutoCalculation);
+                this.WriteCalcMode(this.SourceSheet.parentWorkbook.AutoCalculation);
                 end = sheet.ahed[index].amdh;
                 chunk = new byte[end - start];
                 Array.Copy(originalData, start, chunk, 0, chunk.Length);
@@ -174,7 +174,7 @@ class SheetStreamWriter : RecordWriter
                     Array.Copy(originalData, start, chunk, 0, chunk.Length);
                     BiffOutput.AddRange(chunk);
                 }
-                if (!sheet.ahff.ahbn && sheet.Pictures != null && sheet.Pictures.Count > 0 && this.ObjectWriter != null)
+                if (!sheet.parentWorkbook.ahbn && sheet.Pictures != null && sheet.Pictures.Count > 0 && this.ObjectWriter != null)
                 {
                     this.WritePictures(sheet);
                 }
@@ -332,7 +332,7 @@ class SheetStreamWriter : RecordWriter
         }
         else
         {
-            this.WriteCalcMode(this.SourceSheet.ahff.AutoCalculation);
+            this.WriteCalcMode(this.SourceSheet.parentWorkbook.AutoCalculation);
             this.WriteCalcCount();
             this.WriteRefMode();
             this.WriteIteration();
@@ -404,7 +404,7 @@ class SheetStreamWriter : RecordWriter
                 this.WriteBytes(SheetViewRecord.BuildSheetViewBytes(sheet.ahfy));
                 for (int validation = 0; validation < sheet.ahfy.auul; validation++)
                 {
-                    this.WriteBytes(DataValidationRecord.BuildValidationBytes(sheet.ahfy[validation], sheet.ahff));
+                    this.WriteBytes(DataValidationRecord.BuildValidationBytes(sheet.ahfy[validation], sheet.parentWorkbook));
                 }
             }
             if ((ulong)sheet.aheh > 0UL)
@@ -598,22 +598,22 @@ class SheetStreamWriter : RecordWriter
 
     internal void WritePrintTitles(PageSetup pageSetup)
     {
-        if (pageSetup.avan == null || pageSetup.avan.atpk.Length == 0)
+        if (pageSetup.Layout == null || pageSetup.Layout.atpk.Length == 0)
         {
             return;
         }
         byte[] header = new byte[6];
         BitConverter.GetBytes((ushort)77).CopyTo(header, 0);
-        BitConverter.GetBytes((ushort)(pageSetup.avan.atpk.Length + 2)).CopyTo(header, 2);
+        BitConverter.GetBytes((ushort)(pageSetup.Layout.atpk.Length + 2)).CopyTo(header, 2);
         BitConverter.GetBytes((ushort)0).CopyTo(header, 4);
-        if (pageSetup.avan.atpk.Length > 8222)
+        if (pageSetup.Layout.atpk.Length > 8222)
         {
             BitConverter.GetBytes((ushort)8224).CopyTo(header, 2);
             this.WriteBytes(header);
-            int remaining = pageSetup.avan.atpk.Length - 8224 + 2;
+            int remaining = pageSetup.Layout.atpk.Length - 8224 + 2;
             int part = 0;
             byte[] data = new byte[8222];
-            Array.Copy(pageSetup.avan.atpk, 0, data, 0, 8222);
+            Array.Copy(pageSetup.Layout.atpk, 0, data, 0, 8222);
             this.WriteBytes(data);
             byte[] continueHeader = new byte[4];
             BitConverter.GetBytes((ushort)60).CopyTo(continueHeader, 0);
@@ -623,7 +623,7 @@ class SheetStreamWriter : RecordWriter
                 {
                     BitConverter.GetBytes((ushort)8224).CopyTo(continueHeader, 2);
                     data = new byte[8224];
-                    Array.Copy(pageSetup.avan.atpk, 8222 + 8224 * part, data, 0, 8224);
+                    Array.Copy(pageSetup.Layout.atpk, 8222 + 8224 * part, data, 0, 8224);
                     remaining -= 8224;
                     part++;
                 }
@@ -631,7 +631,7 @@ class SheetStreamWriter : RecordWriter
                 {
                     BitConverter.GetBytes((ushort)remaining).CopyTo(continueHeader, 2);
                     data = new byte[remaining];
-                    Array.Copy(pageSetup.avan.atpk, 8222 + 8224 * part, data, 0, remaining);
+                    Array.Copy(pageSetup.Layout.atpk, 8222 + 8224 * part, data, 0, remaining);
                     remaining = 0;
                 }
                 this.WriteBytes(continueHeader);
@@ -640,9 +640,9 @@ class SheetStreamWriter : RecordWriter
         }
         else
         {
-            BitConverter.GetBytes((ushort)(pageSetup.avan.atpk.Length + 2)).CopyTo(header, 2);
+            BitConverter.GetBytes((ushort)(pageSetup.Layout.atpk.Length + 2)).CopyTo(header, 2);
             this.WriteBytes(header);
-            this.WriteBytes(pageSetup.avan.atpk);
+            this.WriteBytes(pageSetup.Layout.atpk);
         }
     }
 
@@ -664,7 +664,7 @@ class SheetStreamWriter : RecordWriter
     {
         ByteList buffer = new ByteList();
         int totalLength = 0;
-        ushort sheetIndex = sheet.ahff.Worksheets.IndexOf(sheet.Name);
+        ushort sheetIndex = sheet.parentWorkbook.Worksheets.IndexOf(sheet.Name);
         for (int i = sheet.Charts.Count - 1; i > 0; i--)
         {
             ChartBiffWriter chartWriter = new ChartBiffWriter(sheet.Charts[i]);
@@ -699,7 +699,7 @@ class SheetStreamWriter : RecordWriter
     {
         ByteList buffer = new ByteList();
         int totalLength = 0;
-        ushort sheetIndex = sheet.ahff.Worksheets.IndexOf(sheet.Name);
+        ushort sheetIndex = sheet.parentWorkbook.Worksheets.IndexOf(sheet.Name);
         for (int i = sheet.Pictures.Count - 1; i > 0; i--)
         {
             buffer.InsertRange(0, ObjectRecords.CreatePictureRecord((ushort)(i + 1), sheet.Pictures[i]));
@@ -1023,12 +1023,12 @@ class SheetStreamWriter : RecordWriter
                     {
                         break;
                     }
-                    if (this.SourceSheet.Rows[row][column] != null && (this.SourceSheet.Cell(row, column).Value != null || this.SourceSheet.Cell(row, column).agqf != 15 || (this.SourceSheet.Cell(row, column).agqj == CellType.FORMULA && this.SourceSheet.Cell(row, column).atja != null)))
+                    if (this.SourceSheet.Rows[row][column] != null && (this.SourceSheet.Cell(row, column).Value != null || this.SourceSheet.Cell(row, column).agqf != 15 || (this.SourceSheet.Cell(row, column).cellKind == CellType.FORMULA && this.SourceSheet.Cell(row, column).atja != null)))
                     {
-                        switch (this.SourceSheet.Rows[row][column].agqj)
+                        switch (this.SourceSheet.Rows[row][column].cellKind)
                         {
                             case CellType.BLANK:
-                                if (column >= this.SourceSheet.Rows[row].ColumnMax || this.SourceSheet.Rows[row][column + 1].agqj != CellType.BLANK || this.SourceSheet.Rows[row][column + 1].agqf == 15)
+                                if (column >= this.SourceSheet.Rows[row].ColumnMax || this.SourceSheet.Rows[row][column + 1].cellKind != CellType.BLANK || this.SourceSheet.Rows[row][column + 1].agqf == 15)
                                 {
                                     this.WriteBlankCell(row, column);
                                 }
@@ -1049,7 +1049,7 @@ class SheetStreamWriter : RecordWriter
                                 break;
                             case CellType.FORMULA:
                                 this.WriteFormulaCell(row, column);
-                                if (this.SourceSheet.Cell(row, column).atix == 0 && this.SourceSheet.Cell(row, column).agqa != null)
+                                if (this.SourceSheet.Cell(row, column).valueTypeCode == 0 && this.SourceSheet.Cell(row, column).agqa != null)
                                 {
                                     this.WriteStringResult(row, column);
                                 }
@@ -1149,7 +1149,7 @@ class SheetStreamWriter : RecordWriter
         ByteList formats = new ByteList();
         int lastColumn = (this.SourceSheet.Rows[row].ColumnMax > 255) ? 255 : this.SourceSheet.Rows[row].ColumnMax;
         int column = firstColumn;
-        while (column <= lastColumn && this.SourceSheet.Rows[row][column].agqj == CellType.BLANK && this.SourceSheet.Rows[row][column].agqf != 15)
+        while (column <= lastColumn && this.SourceSheet.Rows[row][column].cellKind == CellType.BLANK && this.SourceSheet.Rows[row][column].agqf != 15)
         {
             formats.AddRange(BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf));
             column++;
@@ -1254,7 +1254,7 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)row).CopyTo(record, 4);
         BitConverter.GetBytes((ushort)column).CopyTo(record, 6);
         BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf).CopyTo(record, 8);
-        switch (this.SourceSheet.Rows[row][column].atix)
+        switch (this.SourceSheet.Rows[row][column].valueTypeCode)
         {
             case 0:
                 BitConverter.GetBytes(18446462598732840960UL).CopyTo(record, 10);

@@ -631,7 +631,7 @@ internal class StyleConverter
 
 	public static SpreadsheetFontTable GetFonts(Spreadsheet spreadsheet)
 	{
-		WorkbookFontCache fonts = spreadsheet.Workbook.ahbt;
+		WorkbookFontCache fonts = spreadsheet.Workbook.fonts;
 		SpreadsheetFontTable result = new SpreadsheetFontTable();
 		for (int i = 0; i < fonts.FontCount; ++i)
 			result.Add(fonts[i]);
@@ -651,12 +651,12 @@ internal class StyleConverter
 
 	public static uint ToColumnWidthUnits(double width, Worksheet worksheet)
 	{
-		return (uint)NumericHelpers.Truncate((256d * width + NumericHelpers.Truncate(128d / worksheet.ahff.ahcf)) / 256d * worksheet.ahff.ahcf);
+		return (uint)NumericHelpers.Truncate((256d * width + NumericHelpers.Truncate(128d / worksheet.parentWorkbook.ahcf)) / 256d * worksheet.parentWorkbook.ahcf);
 	}
 
 	public static double FromColumnWidthUnits(uint width, Worksheet worksheet)
 	{
-		return (NumericHelpers.Truncate((((double)width) / worksheet.ahff.ahcf) * 100d + 0.5d)) / 100d;
+		return (NumericHelpers.Truncate((((double)width) / worksheet.parentWorkbook.ahcf) * 100d + 0.5d)) / 100d;
 	}
 
 	public static string FormatRangeAddress(CellRangeAddress address)

@@ -396,7 +396,7 @@ internal class WorkbookExporter
 
 		_XmlParts = new RelationshipCollection(_XlsxFile, _Path);
 
-		Stream stream = _XlsxFile.akfs(_Path);
+		Stream stream = _XlsxFile.FindEntryStream(_Path);
 		if (stream == null) return;
 
 		List<Image> images = null;
@@ -569,7 +569,7 @@ internal class WorkbookExporter
 				_Sheets[i].LoadContent(_Workbook);
 			}
 
-			if (_RevisionLogSavedPath != null) _Workbook.atlc = _XlsxFile.akfs(_RevisionLogSavedPath);
+			if (_RevisionLogSavedPath != null) _Workbook.atlc = _XlsxFile.FindEntryStream(_RevisionLogSavedPath);
 			if (_SupportingWorkbookXml != null) _Workbook.ahdb = _SupportingWorkbookXml;
 
 			_Workbook.Worksheets[(int)_Workbook.WorkbookView.ActiveTab].ViewOptions.Paged = true;

@@ -36,7 +36,7 @@ internal class WorkbookFontCache : SpreadsheetFontListBase {
             for (int column = 0; column < workbook.Worksheets[sheet].Columns.agsp.auxa; column++) workbook.Worksheets[sheet].Columns[column].agsc.ahay++;
             for (int row = 0; row < workbook.Worksheets[sheet].Rows.agyc.auxc; row++) {
                 workbook.Worksheets[sheet].Rows[row].agxg.ahay++;
-                for (int cell = 0; cell < workbook.Worksheets[sheet].Rows[row].agxi.auuz; cell++) workbook.Worksheets[sheet].Rows[row].agxi[cell].agqh.ahay++;
+                for (int cell = 0; cell < workbook.Worksheets[sheet].Rows[row].cells.auuz; cell++) workbook.Worksheets[sheet].Rows[row].cells[cell].cellFont.ahay++;
             }
         }
         // Walks down to index 1 and never reaches 0, so the default font survives even when

@@ -25,7 +25,7 @@ namespace Bytescout.Spreadsheet
             lastColumn = -1;
 
             if (!(column.agsf == sheet.DefaultColumnWidth && !column.Hidden) ||
-                column.agsd != sheet.ahff.ahbu[0])
+                column.agsd != sheet.parentWorkbook.formats[0])
             {
                 firstColumn = column.agrz + 1;
                 lastColumn = column.agrz + 1;

@@ -12,7 +12,7 @@ namespace Bytescout.Spreadsheet {
 
             if (cellRef == null) {
                 row = (sheet.Rows.agyc.auxc - 1);
-                column = sheet.Rows[row].agxi.auuz;
+                column = sheet.Rows[row].cells.auuz;
             }
             else
                 StyleConverter.ParseCellReference(cellRef, out row, out column);
@@ -33,8 +33,8 @@ namespace Bytescout.Spreadsheet {
             }
 
             if (format != null) {
-                cell.agqi = sheet.ahff.ahbu.Add(format.aumz);
-                cell.agqh = sheet.ahff.ahbt.Add(format.aumt);
+                cell.extFormat = sheet.parentWorkbook.formats.Add(format.aumz);
+                cell.cellFont = sheet.parentWorkbook.fonts.Add(format.aumt);
             }
 
             cql type = cql.NULLVAL;
@@ -127,11 +127,11 @@ namespace Bytescout.Spreadsheet {
                                 cell.Value = t.aupo;
 
                             if (t.aupo == null && t.aupp != null)
-                                cell.ValueAsHTML = t.akkf(cell.agqh);
+                                cell.ValueAsHTML = t.akkf(cell.cellFont);
 
                             if (t.aupo != null && t.aupp != null) {
                                 cell.agqt(t.aupo);
-                                cell.ValueAsHTML = t.akkf(cell.agqh);
+                                cell.ValueAsHTML = t.akkf(cell.cellFont);
                             }
                         }
                         else
@@ -144,7 +144,7 @@ namespace Bytescout.Spreadsheet {
                             cell.Value = 0;
                         else {
                             cell.Value = double.Parse(value, CultureInfo.InvariantCulture);
-                            if (cell.agqj == Constants.CellType.NUMBER) type = cql.NUMBER;
+                            if (cell.cellKind == Constants.CellType.NUMBER) type = cql.NUMBER;
                         }
 
                         break;
@@ -164,20 +164,20 @@ namespace Bytescout.Spreadsheet {
                     else
                         cell.Formula = "=" + formula.aunc;
 
-                    if (!sheet.ahff.AutoCalculation)
+                    if (!sheet.parentWorkbook.AutoCalculation)
                         switch (type) {
                             case cql.BOOLEAN:
-                                cell.atix = 1;
+                                cell.valueTypeCode = 1;
                                 break;
                             case cql.ERROR:
-                                cell.atix = 2;
+                                cell.valueTypeCode = 2;
                                 break;
                             case cql.DATE_RESERVED:
                             case cql.NUMBER:
-                                cell.atix = 5;
+                                cell.valueTypeCode = 5;
                                 break;
                             default:
-                                cell.atix = 0;
+                                cell.valueTypeCode = 0;
                                 break;
                         }
                 }
@@ -279,7 +279,7 @@ namespace Bytescout.Spreadsheet {
         private static int GetStyleIndex(PackageContext context, Cell cell) {
             CellFormat x = new CellFormat(cell);
 
-            if (cell.agqh == cell.agqe.ahff.DefaultFont && new cov() == x.aumw && new Fill() == x.aumv &&
+            if (cell.cellFont == cell.worksheet.parentWorkbook.DefaultFont && new cov() == x.aumw && new Fill() == x.aumv &&
                 x.aumy == 0 && new Border2() == x.aumu && new coy() == x.aumx) return -1;
 
             int i = context.auoe.ausp.__n275d4f4d8b4ad41b4f85021f(x);
@@ -304,7 +304,7 @@ namespace Bytescout.Spreadsheet {
         private static String GetFormulaText(Cell cell, WorkbookExporter exporter) {
             string i = null;
             try {
-                i = FormulaParser.DecompileTokens(cell.atja, cell.agqe, exporter);
+                i = FormulaParser.DecompileTokens(cell.atja, cell.worksheet, exporter);
             }
             catch (Exception) {
                 throw new SpreadsheetFormulaException(ResourceStrings.Text20);
