@@ -173,6 +173,6 @@ internal class RangeEvaluator : FormulaToken
 	public override string ToString()
 	{
 		// Display text comes from the resource table by index.
-		return ResourceText.ezs(4469);
+		return ResourceText.GetString(4469);
 	}
 }

@@ -1436,7 +1436,7 @@ namespace Bytescout.Spreadsheet
 
         public override string ToString()
         {
-            for(int i=0;i<sheet.Rows.rowStore.asav;i++)
+            for(int i=0;i<sheet.Rows.rowStore.Count;i++)
                 if (this == sheet.Rows[i])
                     return sheet.Name + ":" + i.ToString();
             return sheet.Name + ":unknown";

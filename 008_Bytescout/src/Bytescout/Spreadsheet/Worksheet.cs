@@ -252,7 +252,7 @@ namespace Bytescout.Spreadsheet
 			usedRowMax = -1;
 			usedColumnMin = -1;
 			usedColumnMax = -1;
-			for ( int i = 0;i < Rows.rowStore.asav;i++ )
+			for ( int i = 0;i < Rows.rowStore.Count;i++ )
 			{
 				if (( Rows[i].IsNotEmptyCells ))
 				{ 
@@ -437,9 +437,9 @@ namespace Bytescout.Spreadsheet
         /// <param name="col">Index of the column with this cell.</param>
 		public Bytescout.Spreadsheet.Cell Cell( int row, int col )
 		{
-			if( row >= rows.rowStore.asav )
+			if( row >= rows.rowStore.Count )
 			{
-				rows.AppendRows( row-rows.rowStore.asav+1 );
+				rows.AppendRows( row-rows.rowStore.Count+1 );
 				if ( ( row < usedRowMin ) || ( usedRowMin == -1 ) ) usedRowMin = row;
 				if ( row > usedRowMax ) usedRowMax = row;
 			}

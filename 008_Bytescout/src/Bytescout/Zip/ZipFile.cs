@@ -81,7 +81,7 @@ namespace Bytescout.Zip
 		public int EntryCount
 		{
 			get  {
-				return this.entries.atll;
+				return this.entries.Count;
 			}
 		}
 
@@ -189,7 +189,7 @@ namespace Bytescout.Zip
 			}
 			ZipEntry folder = new ZipEntry(folderName, pathInArchive);
 
-			folder.ehj();
+			folder.MarkAsDirectory();
 			CheckDuplicate(folder);
 			this.entries.Add(folder);
 
@@ -211,7 +211,7 @@ namespace Bytescout.Zip
 		{
 			foreach (ZipEntry entry in this.entries)
 			{
-				entry.ehl(s);
+				entry.WriteLocalEntry(s);
 			}
 			this.WriteCentralDirectory(s);
 		}
@@ -241,7 +241,7 @@ namespace Bytescout.Zip
 			long stream1Pos = s.Length;
 			foreach (ZipEntry entry in this.entries)
 			{
-				entry.ehk(s);
+				entry.WriteCentralEntry(s);
 			}
 			long stream2Pos = s.Length;
 			this.WriteEndOfCentralDirectory(s, stream1Pos, stream2Pos);
@@ -261,10 +261,10 @@ namespace Bytescout.Zip
 			buffer[i++] = 0;
 			buffer[i++] = 0;
 
-			buffer[i++] = (byte)(this.entries.atll & 0xFF);
-			buffer[i++] = (byte)((this.entries.atll & 0xFF00) >> 8);
-			buffer[i++] = (byte)(this.entries.atll & 0xFF);
-			buffer[i++] = (byte)((this.entries.atll & 0xFF00) >> 8);
+			buffer[i++] = (byte)(this.entries.Count & 0xFF);
+			buffer[i++] = (byte)((this.entries.Count & 0xFF00) >> 8);
+			buffer[i++] = (byte)(this.entries.Count & 0xFF);
+			buffer[i++] = (byte)((this.entries.Count & 0xFF00) >> 8);
 
 			int sz = (int)(cdStart - entryStartPos);
 			buffer[i++] = (byte)(sz & 0x000000FF);
@@ -313,7 +313,7 @@ namespace Bytescout.Zip
 			ZipEntry e;
 			while (true)
 			{
-				if ((e = ZipEntry.ehb(s)) == null)
+				if ((e = ZipEntry.ReadLocalEntry(s)) == null)
 				{
 					break;
 				}
@@ -321,7 +321,7 @@ namespace Bytescout.Zip
 			}
 
 			ZipEntry e1;
-			while ((e1 = ZipEntry.ehd(s)) != null)
+			while ((e1 = ZipEntry.ReadCentralEntry(s)) != null)
 			{
 				foreach (ZipEntry e2 in this.entries)
 				{
@@ -331,7 +331,7 @@ namespace Bytescout.Zip
 
 						if (e1.IsDirectory)
 						{
-							e2.ehj();
+							e2.MarkAsDirectory();
 						}
 						break;
 					}
