@@ -12,15 +12,15 @@ internal class AddOperator : FormulaBase2
   internal AddOperator()
     : base((byte) 3)
   {
-    this.ypy = (byte) 4;
+    this.Precedence = (byte) 4;
   }
 
   internal override object Evaluate(object first, object second, Cell cell)
   {
     // Both operands are resolved before any error check, so an error in either one is returned
     // unchanged.
-    object value1 = this.ypz(first, cell);
-    object value2 = this.ypz(second, cell);
+    object value1 = this.ResolveOperand(first, cell);
+    object value2 = this.ResolveOperand(second, cell);
     if (value1 is Constants.FORMULAERROR)
       return value1;
     if (value2 is Constants.FORMULAERROR)

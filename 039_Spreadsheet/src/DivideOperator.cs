@@ -12,7 +12,7 @@ internal class DivideOperator : FormulaBase2
   internal DivideOperator()
     : base((byte) 6)
   {
-    this.ypy = (byte) 5;
+    this.Precedence = (byte) 5;
   }
 
   /// <summary>
@@ -20,8 +20,8 @@ internal class DivideOperator : FormulaBase2
   /// </summary>
   internal override object Evaluate(object first, object second, Cell cell)
   {
-    object value1 = this.ypz(first, cell);
-    object value2 = this.ypz(second, cell);
+    object value1 = this.ResolveOperand(first, cell);
+    object value2 = this.ResolveOperand(second, cell);
     if (value1 is Constants.FORMULAERROR)
       return value1;
     if (value2 is Constants.FORMULAERROR)

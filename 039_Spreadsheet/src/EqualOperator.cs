@@ -12,7 +12,7 @@ internal class EqualOperator : FormulaBase2
   internal EqualOperator()
     : base((byte) 11)
   {
-    this.ypy = (byte) 2;
+    this.Precedence = (byte) 2;
   }
 
   /// <summary>

@@ -11,7 +11,7 @@ internal class GreaterOperator : FormulaBase2
   internal GreaterOperator()
     : base((byte) 9)
   {
-    this.ypy = (byte) 2;
+    this.Precedence = (byte) 2;
   }
 
   internal override object Evaluate(object first, object second, Cell cell)

@@ -11,7 +11,7 @@ internal class GreaterOrEqualOperator : FormulaBase2
   internal GreaterOrEqualOperator()
     : base((byte) 10)
   {
-    this.ypy = (byte) 2;
+    this.Precedence = (byte) 2;
   }
 
   internal override object Evaluate(object first, object second, Cell cell)

@@ -11,7 +11,7 @@ internal class LessOperator : FormulaBase2
   internal LessOperator()
     : base((byte) 13)
   {
-    this.ypy = (byte) 2;
+    this.Precedence = (byte) 2;
   }
 
   internal override object Evaluate(object first, object second, Cell cell)

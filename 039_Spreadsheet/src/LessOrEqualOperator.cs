@@ -11,7 +11,7 @@ internal class LessOrEqualOperator : FormulaBase2
   internal LessOrEqualOperator()
     : base((byte) 12)
   {
-    this.ypy = (byte) 2;
+    this.Precedence = (byte) 2;
   }
 
   internal override object Evaluate(object first, object second, Cell cell)

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Multiplication operator node; the default constructor passes 5 to the base and sets ypy to 5.
+/// Multiplication operator node; the default constructor passes 5 to the base and sets Precedence to 5.
 /// </summary>
 internal class MultiplyOperator : FormulaBase2
 {
@@ -10,12 +10,12 @@ internal class MultiplyOperator : FormulaBase2
     }
     internal MultiplyOperator() : base((byte)5)
     {
-        ypy = 5;
+        Precedence = 5;
     }
     internal override object Evaluate(object param0, object param1, Bytescout.Spreadsheet.Cell param2)
     {
-        object obj2 = this.ypz(param0, param2);
-        object obj1 = this.ypz(param1, param2);
+        object obj2 = this.ResolveOperand(param0, param2);
+        object obj1 = this.ResolveOperand(param1, param2);
         // The first operand's error is checked first, so when both operands are errors, that error
         // is the one returned.
         if (obj2 is Bytescout.Spreadsheet.Constants.FORMULAERROR)

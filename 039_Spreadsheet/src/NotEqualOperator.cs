@@ -12,7 +12,7 @@ internal class NotEqualOperator : FormulaBase2
   internal NotEqualOperator()
     : base((byte) 14)
   {
-    this.ypy = (byte) 2;
+    this.Precedence = (byte) 2;
   }
 
   /// <summary>

@@ -11,7 +11,7 @@ internal class OperandList : FormulaBase2 {
     }
     internal OperandList() : base((byte)16) {
         yvv = new ArrayList();
-        ypy = 9;
+        Precedence = 9;
     }
     /// <summary>
     /// Items are appended to this instance's list, and this instance is returned. Repeated calls

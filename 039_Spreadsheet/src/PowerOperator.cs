@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Exponentiation operator node; the default constructor passes 7 to the base and sets ypy to 6.
+/// Exponentiation operator node; the default constructor passes 7 to the base and sets Precedence to 6.
 /// </summary>
 internal class PowerOperator : FormulaBase2
 {
@@ -10,12 +10,12 @@ internal class PowerOperator : FormulaBase2
     }
     internal PowerOperator() : base((byte)7)
     {
-        ypy = 6;
+        Precedence = 6;
     }
     internal override object Evaluate(object a, object b, Bytescout.Spreadsheet.Cell c)
     {
-        object obj2 = this.ypz(a, c);
-        object obj1 = this.ypz(b, c);
+        object obj2 = this.ResolveOperand(a, c);
+        object obj1 = this.ResolveOperand(b, c);
         if (obj2 is Bytescout.Spreadsheet.Constants.FORMULAERROR)
         {
             return obj2;

@@ -12,7 +12,7 @@ internal class SubtractOperator : FormulaBase2
   internal SubtractOperator()
     : base((byte) 4)
   {
-    this.ypy = (byte) 4;
+    this.Precedence = (byte) 4;
   }
 
   /// <summary>
@@ -20,8 +20,8 @@ internal class SubtractOperator : FormulaBase2
   /// </summary>
   internal override object Evaluate(object first, object second, Cell cell)
   {
-    object value1 = this.ypz(first, cell);
-    object value2 = this.ypz(second, cell);
+    object value1 = this.ResolveOperand(first, cell);
+    object value2 = this.ResolveOperand(second, cell);
     if (value1 is Constants.FORMULAERROR)
       return value1;
     if (value2 is Constants.FORMULAERROR)

@@ -7,7 +7,7 @@ internal class TextConcatenation : FormulaBase2 {
     internal TextConcatenation(byte[] data, ushort offset) : base(data, offset) {
     }
     internal TextConcatenation() : base((byte)8) {
-        ypy = 3;
+        Precedence = 3;
     }
     internal override object Combine(object first, object second, Bytescout.Spreadsheet.Cell cell) {
         object firstValue = first is CellReference ? ((CellReference)first).__nd3bff2f46df9d97c71c9e1e2() : first;
