@@ -14,7 +14,7 @@ internal class ConstantStrings
 	public static string Text12;
 	public static string Text13;
 	public static string Text14;
-	public static string Text15;
+	public static string WorkbookNameNotFound;
 	public static string Text16;
 	public static string Text17;
 	public static string Text18;
@@ -36,7 +36,7 @@ internal class ConstantStrings
 		ConstantStrings.Text12 = Messages.GetString("", 59982);
 		ConstantStrings.Text13 = Messages.GetString("", 57781);
 		ConstantStrings.Text14 = Messages.GetString("", 57481);
-		ConstantStrings.Text15 = Messages.GetString("", 57443);
+		ConstantStrings.WorkbookNameNotFound = Messages.GetString("", 57443);
 		ConstantStrings.Text16 = Messages.GetString("", 63335);
 		ConstantStrings.Text17 = Messages.GetString("", 59302);
 		ConstantStrings.Text18 = Messages.GetString("", 60721);

@@ -3,7 +3,7 @@
 /// </summary>
 class DefinedNameList : dgy
 {
-	internal DefinedNameList(ArchiveTable book)
+	internal DefinedNameList(Workbook book)
 	{
 		this.book = book;
 	}
@@ -24,7 +24,7 @@ class DefinedNameList : dgy
 			// Lookup by name throws rather than returning null when absent.
 			if (i <= -1)
 			{
-				throw new Bytescout.Spreadsheet.DefinedNameException(string.Format(ConstantStrings.Text15, name));
+				throw new Bytescout.Spreadsheet.DefinedNameException(string.Format(ConstantStrings.WorkbookNameNotFound, name));
 			}
 			return (DefinedName)names[i];
 		}
@@ -41,7 +41,7 @@ class DefinedNameList : dgy
 	internal void Add(DefinedName item)
 	{
 		// Stores the item's position before appending, so it equals its index in the list.
-		item.akps(names.Count);
+		item.UpdateIndex(names.Count);
 		names.Add(item);
 	}
 
@@ -53,15 +53,15 @@ class DefinedNameList : dgy
         if (i <= -1)
         {
             item = new DefinedName(name);
-            item.bjaz = book;
-            item.bjbr = formula;
-            item.akps(names.Count);
+            item.Workbook = book;
+            item.Value = formula;
+            item.UpdateIndex(names.Count);
             names.Add(item);
         }
         else
         {
             item = (DefinedName)names[i];
-            item.bjbr = formula;
+            item.Value = formula;
         }
         return item;
 	}
@@ -73,7 +73,7 @@ class DefinedNameList : dgy
         names.RemoveAt(index);
         for (int i = index; i < names.Count; i++)
         {
-            this[i].akps(i);
+            this[i].UpdateIndex(i);
         }
 	}
 
@@ -90,7 +90,7 @@ class DefinedNameList : dgy
 		return -1;
 	}
 
-	ArchiveTable book;
+	Workbook book;
 
 	System.Collections.ArrayList names = new System.Collections.ArrayList();
 }
