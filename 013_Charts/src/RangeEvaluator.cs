@@ -24,9 +24,9 @@ internal class RangeEvaluator : FormulaToken
 			var areaExp = (UnionOperator)op1;
 			// Folding keeps the list on the left side: each step merges the next item into the
 			// running result, so op2 seeds the first step only.
-			result = CalculateUnaryOp(areaExp.Items[0], op2);
+			result = MergeIntoBoundingArea(areaExp.Items[0], op2);
 			for (currArea = 1; currArea < areaExp.Items.Count; currArea++)
-				result = CalculateUnaryOp(areaExp.Items[currArea], result);
+				result = MergeIntoBoundingArea(areaExp.Items[currArea], result);
 			return result;
 		}
 
@@ -34,16 +34,16 @@ internal class RangeEvaluator : FormulaToken
 		{
 			int currArea = 0;
 			var areaExp = (UnionOperator)op2;
-			result = CalculateUnaryOp(op1, areaExp.Items[0]);
+			result = MergeIntoBoundingArea(op1, areaExp.Items[0]);
 			for (currArea = 1; currArea < areaExp.Items.Count; currArea++)
-				result = CalculateUnaryOp(result, areaExp.Items[currArea]);
+				result = MergeIntoBoundingArea(result, areaExp.Items[currArea]);
 			return result;
 		}
-		return CalculateUnaryOp(op1, op2);
+		return MergeIntoBoundingArea(op1, op2);
 	}
 
 
-	private object CalculateUnaryOp(object op1, object op2)
+	private object MergeIntoBoundingArea(object op1, object op2)
 	{
 		// If either side is 3D, the result is 3D and carries sheet names; otherwise a plain 2D
 		// Area is built.
