@@ -906,28 +906,28 @@ class SpreadsheetBridge
 	private DataTable ParseJsonToDataTable(string jsonString)
 	{
 		// parse json string
-		JsonToken json = null;
+		JToken json = null;
 		try
 		{
-			json = WebJsonClient.Parse("{values: " + jsonString + "}").Property("values").Value;
+			json = JObject.Parse("{values: " + jsonString + "}").Property("values").Value;
 		}
 		catch (Newtonsoft.Json.JsonReaderException ex)
 		{
 			throw new System.IO.InvalidDataException("Invalid JSON string. Please, check line " + ex.LineNumber.ToString() + " and position " + ex.LinePosition.ToString());
 		}
 
-		List<JsonToken> lst1 = GetChildOfChild(json);
+		List<JToken> lst1 = GetChildOfChild(json);
 		if (lst1 == null)
 		{
-			lst1 = new List<JsonToken>();
+			lst1 = new List<JToken>();
 			lst1.Add(json);
 		}
 
-		string jsonDataTable = JsonHelper.SerializeObject(lst1);
+		string jsonDataTable = Newtonsoft.Json.JsonConvert.SerializeObject(lst1);
 		DataTable tbl = null;
 		try
 		{
-			tbl = JsonHelper.DeserializeObject<DataTable>(jsonDataTable);
+			tbl = Newtonsoft.Json.JsonConvert.DeserializeObject<DataTable>(jsonDataTable);
 		}
 		catch
 		{
@@ -1012,7 +1012,7 @@ class SpreadsheetBridge
 
 	private string SerializeDataTable(System.Data.DataTable tbl)
 	{
-		string res = JsonHelper.SerializeObject(tbl, JsonFormat.Indented);
+		string res = Newtonsoft.Json.JsonConvert.SerializeObject(tbl, Newtonsoft.Json.Formatting.Indented);
 		return res;
 	}
 
@@ -1025,10 +1025,10 @@ class SpreadsheetBridge
 	/// </summary>
 	/// <param name="json"></param>
 	/// <returns></returns>
-	static private List<JsonToken> GetChildOfChild(JsonToken json)
+	static private List<JToken> GetChildOfChild(JToken json)
 	{
 		// grab json array recursively from any root tag
-		List<List<JsonToken>> tempResult = new List<List<JsonToken>>();
+		List<List<JToken>> tempResult = new List<List<JToken>>();
 		GetChildOfChild(json, tempResult);
 
 		if (0 < tempResult.Count)
@@ -1046,14 +1046,14 @@ class SpreadsheetBridge
 	/// </summary>
 	/// <param name="jo"></param>
 	/// <param name="listResult"></param>
-	static private void GetChildOfChild(JsonToken jo, List<List<JsonToken>> listResult)
+	static private void GetChildOfChild(JToken jo, List<List<JToken>> listResult)
 	{
 		if (jo.Type == JTokenType.Array)
 		{
-			// copy json array to the List<JsonToken>
-			JsonArray jodata = (JsonArray)jo;
-			List<JsonToken> lst = new List<JsonToken>();
-			foreach (JsonToken jt in jodata)
+			// copy json array to the List<JToken>
+			JArray jodata = (JArray)jo;
+			List<JToken> lst = new List<JToken>();
+			foreach (JToken jt in jodata)
 			{
 				lst.Add(jt);
 			}
@@ -1063,14 +1063,14 @@ class SpreadsheetBridge
 
 		if (jo.Type == JTokenType.Object)
 		{
-			foreach (JsonChild jp in jo.Children<JsonChild>())
+			foreach (JProperty jp in jo.Children<JProperty>())
 			{
 				if (jp.Type == JTokenType.Array)
 				{
-					// copy json array to the List<JsonToken>
-					JsonArray jodata = (JsonArray)jp.Value;
-					List<JsonToken> lst = new List<JsonToken>();
-					foreach (JsonToken jt in jodata)
+					// copy json array to the List<JToken>
+					JArray jodata = (JArray)jp.Value;
+					List<JToken> lst = new List<JToken>();
+					foreach (JToken jt in jodata)
 					{
 						lst.Add(jt);
 					}
