@@ -64,32 +64,32 @@ internal class RowComparer : IComparer
             Row row = (Row)x;
             Row row2 = (Row)y;
             // Stays 0 when no key is set, so all rows compare equal.
-            int num = 0;
+            int result = 0;
             Cell x2;
             Cell y2;
             if (this.index1 > -1)
             {
                 x2 = row[this.index1];
                 y2 = row2[this.index1];
-                num = CellComparer.CompareCells(x2, y2, this.order1, this.option1, this.sortHorizontal);
+                result = CellComparer.CompareCells(x2, y2, this.order1, this.option1, this.sortHorizontal);
             }
 
             // Reached as a tie-breaker only, e.g. rows equal on key 1.
-            if (num == 0 && this.index2 > -1)
+            if (result == 0 && this.index2 > -1)
             {
                 x2 = row[this.index2];
                 y2 = row2[this.index2];
-                num = CellComparer.CompareCells(x2, y2, this.order2, this.option2, this.sortHorizontal);
+                result = CellComparer.CompareCells(x2, y2, this.order2, this.option2, this.sortHorizontal);
             }
 
-            if (num == 0 && this.index3 > -1)
+            if (result == 0 && this.index3 > -1)
             {
                 x2 = row[this.index3];
                 y2 = row2[this.index3];
-                num = CellComparer.CompareCells(x2, y2, this.order3, this.option3, this.sortHorizontal);
+                result = CellComparer.CompareCells(x2, y2, this.order3, this.option3, this.sortHorizontal);
             }
 
-            return num;
+            return result;
         }
         catch (Exception)
         {
