@@ -393,9 +393,9 @@ internal partial class FormulaFunctions
     else if (argument is AbsoluteRangeReference)
     {
       AbsoluteRangeReference range = (AbsoluteRangeReference) argument;
-      if (range.auxs == range.auxt || range.auxu == range.auxt)
+      if (range.FirstRow == range.LastRow || range.FirstColumn == range.LastRow)
       {
-        if (TryGetNumber(range.auym[(int) range.auxs, (int) range.auxu], out number))
+        if (TryGetNumber(range.Sheet[(int) range.FirstRow, (int) range.FirstColumn], out number))
           return number;
       }
       else
@@ -454,22 +454,22 @@ internal partial class FormulaFunctions
     if (argument is AbsoluteRangeReference)
     {
       AbsoluteRangeReference range = (AbsoluteRangeReference) argument;
-      object[,] values = new object[(int) range.auxt - (int) range.auxs + 1, (int) range.auxv - (int) range.auxu + 1];
-      for (int row = (int) range.auxs; row <= (int) range.auxt; ++row)
+      object[,] values = new object[(int) range.LastRow - (int) range.FirstRow + 1, (int) range.LastColumn - (int) range.FirstColumn + 1];
+      for (int row = (int) range.FirstRow; row <= (int) range.LastRow; ++row)
       {
-        for (int column = (int) range.auxu; column <= (int) range.auxv; ++column)
-          values[row - (int) range.auxs, column - (int) range.auxu] = range.auym[row, column].Value;
+        for (int column = (int) range.FirstColumn; column <= (int) range.LastColumn; ++column)
+          values[row - (int) range.FirstRow, column - (int) range.FirstColumn] = range.Sheet[row, column].Value;
       }
       return values;
     }
     if (argument is MultiSheetRange)
     {
       MultiSheetRange range = (MultiSheetRange) argument;
-      object[,] values = new object[(int) range.auxt - (int) range.auxs + 1, (int) range.auxv - (int) range.auxu + 1];
-      for (int row = (int) range.auxs; row <= (int) range.auxt; ++row)
+      object[,] values = new object[(int) range.LastRow - (int) range.FirstRow + 1, (int) range.LastColumn - (int) range.FirstColumn + 1];
+      for (int row = (int) range.FirstRow; row <= (int) range.LastRow; ++row)
       {
-        for (int column = (int) range.auxu; column <= (int) range.auxv; ++column)
-          values[row - (int) range.auxs, column - (int) range.auxu] = range.auyw[0][row, column].Value;
+        for (int column = (int) range.FirstColumn; column <= (int) range.LastColumn; ++column)
+          values[row - (int) range.FirstRow, column - (int) range.FirstColumn] = range.Sheets[0][row, column].Value;
       }
       return values;
     }
@@ -585,26 +585,26 @@ internal partial class FormulaFunctions
       else if (arguments[index] is AbsoluteRangeReference)
       {
         AbsoluteRangeReference range = (AbsoluteRangeReference) arguments[index];
-        for (int row = (int) range.auxs; row <= (int) range.auxt; ++row)
+        for (int row = (int) range.FirstRow; row <= (int) range.LastRow; ++row)
         {
-          for (int column = (int) range.auxu; column <= (int) range.auxv; ++column)
+          for (int column = (int) range.FirstColumn; column <= (int) range.LastColumn; ++column)
           {
-            if (range.auym[row, column].Value != null)
-              values.Add(range.auym[row, column].Value);
+            if (range.Sheet[row, column].Value != null)
+              values.Add(range.Sheet[row, column].Value);
           }
         }
       }
       else if (arguments[index] is MultiSheetRange)
       {
         MultiSheetRange range = (MultiSheetRange) arguments[index];
-        for (int sheet = 0; sheet < range.auyw.Length; ++sheet)
+        for (int sheet = 0; sheet < range.Sheets.Length; ++sheet)
         {
-          for (int row = (int) range.auxs; row <= (int) range.auxt; ++row)
+          for (int row = (int) range.FirstRow; row <= (int) range.LastRow; ++row)
           {
-            for (int column = (int) range.auxu; column <= (int) range.auxv; ++column)
+            for (int column = (int) range.FirstColumn; column <= (int) range.LastColumn; ++column)
             {
-              if (range.auyw[sheet][row, column].Value != null)
-                values.Add(range.auyw[sheet][row, column].Value);
+              if (range.Sheets[sheet][row, column].Value != null)
+                values.Add(range.Sheets[sheet][row, column].Value);
             }
           }
         }

@@ -101,36 +101,36 @@ internal partial class FormulaParser
 			case TokenKind2.AreaNA:
 			{
 				cvh areaToken = (cvh)token;
-				if (areaToken.auxw)
+				if (areaToken.FirstRowRelative)
 				{
-					areaToken.auxs += iDx;
-					if (areaToken.auxs > 65535u)
+					areaToken.FirstRow += iDx;
+					if (areaToken.FirstRow > 65535u)
 					{
-						areaToken.auxs -= 65536u;
+						areaToken.FirstRow -= 65536u;
 					}
 				}
-				if (areaToken.auxy)
+				if (areaToken.FirstColumnRelative)
 				{
-					areaToken.auxu += iDy;
-					if (areaToken.auxu > 255u)
+					areaToken.FirstColumn += iDy;
+					if (areaToken.FirstColumn > 255u)
 					{
-						areaToken.auxu -= 256u;
+						areaToken.FirstColumn -= 256u;
 					}
 				}
-				if (areaToken.auxx)
+				if (areaToken.LastRowRelative)
 				{
-					areaToken.auxt += iDx;
-					if (areaToken.auxt > 65535u)
+					areaToken.LastRow += iDx;
+					if (areaToken.LastRow > 65535u)
 					{
-						areaToken.auxt -= 65536u;
+						areaToken.LastRow -= 65536u;
 					}
 				}
-				if (areaToken.auxz)
+				if (areaToken.LastColumnRelative)
 				{
-					areaToken.auxv += iDy;
-					if (areaToken.auxv > 255u)
+					areaToken.LastColumn += iDy;
+					if (areaToken.LastColumn > 255u)
 					{
-						areaToken.auxv -= 256u;
+						areaToken.LastColumn -= 256u;
 					}
 				}
 				switch (token.tokenType)
@@ -268,21 +268,21 @@ internal partial class FormulaParser
 					if (value is AbsoluteRangeReference)
 					{
 						AbsoluteRangeReference range = (AbsoluteRangeReference)value;
-						if (range.auxw)
+						if (range.FirstRowRelative)
 						{
-							range.auxs += iDx;
+							range.FirstRow += iDx;
 						}
-						if (range.auxy)
+						if (range.FirstColumnRelative)
 						{
-							range.auxu += iDy;
+							range.FirstColumn += iDy;
 						}
-						if (range.auxx)
+						if (range.LastRowRelative)
 						{
-							range.auxt += iDx;
+							range.LastRow += iDx;
 						}
-						if (range.auxz)
+						if (range.LastColumnRelative)
 						{
-							range.auxv += iDy;
+							range.LastColumn += iDy;
 						}
 						text = text.Remove(index - operand.Length, operand.Length);
 						text = text.Insert(index - operand.Length, range.ToString());
@@ -339,21 +339,21 @@ internal partial class FormulaParser
 				if (lastValue is AbsoluteRangeReference)
 				{
 					AbsoluteRangeReference lastRange = (AbsoluteRangeReference)lastValue;
-					if (lastRange.auxw)
+					if (lastRange.FirstRowRelative)
 					{
-						lastRange.auxs += iDx;
+						lastRange.FirstRow += iDx;
 					}
-					if (lastRange.auxy)
+					if (lastRange.FirstColumnRelative)
 					{
-						lastRange.auxu += iDy;
+						lastRange.FirstColumn += iDy;
 					}
-					if (lastRange.auxx)
+					if (lastRange.LastRowRelative)
 					{
-						lastRange.auxt += iDx;
+						lastRange.LastRow += iDx;
 					}
-					if (lastRange.auxz)
+					if (lastRange.LastColumnRelative)
 					{
-						lastRange.auxv += iDy;
+						lastRange.LastColumn += iDy;
 					}
 					text = text.Remove(text.Length - lastOperand.Length, lastOperand.Length);
 					if (text.Length > 0)
@@ -415,21 +415,21 @@ internal partial class FormulaParser
 			case TokenKind2.AreaA:
 			{
 				AbsoluteRangeReference range = (AbsoluteRangeReference)token;
-				if (range.auxw)
+				if (range.FirstRowRelative)
 				{
-					range.auxs = (uint)((long)range.auxs + (long)iDx);
+					range.FirstRow = (uint)((long)range.FirstRow + (long)iDx);
 				}
-				if (range.auxy)
+				if (range.FirstColumnRelative)
 				{
-					range.auxu = (uint)((long)range.auxu + (long)iDy);
+					range.FirstColumn = (uint)((long)range.FirstColumn + (long)iDy);
 				}
-				if (range.auxx)
+				if (range.LastRowRelative)
 				{
-					range.auxt = (uint)((long)range.auxt + (long)iDx);
+					range.LastRow = (uint)((long)range.LastRow + (long)iDx);
 				}
-				if (range.auxz)
+				if (range.LastColumnRelative)
 				{
-					range.auxv = (uint)((long)range.auxv + (long)iDy);
+					range.LastColumn = (uint)((long)range.LastColumn + (long)iDy);
 				}
 				break;
 			}
@@ -438,21 +438,21 @@ internal partial class FormulaParser
 			case TokenKind2.Area3DA:
 			{
 				MultiSheetRange sheetRange = (MultiSheetRange)token;
-				if (sheetRange.auxw)
+				if (sheetRange.FirstRowRelative)
 				{
-					sheetRange.auxs = (uint)((long)sheetRange.auxs + (long)iDx);
+					sheetRange.FirstRow = (uint)((long)sheetRange.FirstRow + (long)iDx);
 				}
-				if (sheetRange.auxy)
+				if (sheetRange.FirstColumnRelative)
 				{
-					sheetRange.auxu = (uint)((long)sheetRange.auxu + (long)iDy);
+					sheetRange.FirstColumn = (uint)((long)sheetRange.FirstColumn + (long)iDy);
 				}
-				if (sheetRange.auxx)
+				if (sheetRange.LastRowRelative)
 				{
-					sheetRange.auxt = (uint)((long)sheetRange.auxt + (long)iDx);
+					sheetRange.LastRow = (uint)((long)sheetRange.LastRow + (long)iDx);
 				}
-				if (sheetRange.auxz)
+				if (sheetRange.LastColumnRelative)
 				{
-					sheetRange.auxv = (uint)((long)sheetRange.auxv + (long)iDy);
+					sheetRange.LastColumn = (uint)((long)sheetRange.LastColumn + (long)iDy);
 				}
 				break;
 			}
@@ -744,7 +744,7 @@ internal partial class FormulaParser
 				{
 					MultiSheetRange sheetRange = (MultiSheetRange)token;
 					stringBuilder.Append(StringTable3.aorw("", 61510));
-					stringBuilder.Append(extrn[sheetRange.auyn]);
+					stringBuilder.Append(extrn[sheetRange.SheetIndex]);
 					stringBuilder.Append(StringTable3.aorw("", 62306));
 					stringBuilder.Append(sheetRange.ToString());
 					break;

@@ -56,38 +56,38 @@ internal partial class FormulaParser
 			AbsoluteRangeReference range = (AbsoluteRangeReference)result;
 			if (hasOffset)
 			{
-				return range.auym[(int)(range.auxs + rowOffset), (int)(range.auxu + columnOffset)];
+				return range.Sheet[(int)(range.FirstRow + rowOffset), (int)(range.FirstColumn + columnOffset)];
 			}
 			Bytescout.Spreadsheet.BaseClasses.CellAddress address = cell.GetAddress();
-			if (range.auxv - range.auxu == 0u && address.Row >= range.auxs && address.Row <= range.auxt)
+			if (range.LastColumn - range.FirstColumn == 0u && address.Row >= range.FirstRow && address.Row <= range.LastRow)
 			{
-				return cell.worksheet[(int)address.Row, (int)range.auxu].Value;
+				return cell.worksheet[(int)address.Row, (int)range.FirstColumn].Value;
 			}
-			if (range.auxt - range.auxs == 0u && address.Column >= range.auxu && address.Column <= range.auxv)
+			if (range.LastRow - range.FirstRow == 0u && address.Column >= range.FirstColumn && address.Column <= range.LastColumn)
 			{
-				return cell.worksheet[(int)range.auxs, (int)address.Column].Value;
+				return cell.worksheet[(int)range.FirstRow, (int)address.Column].Value;
 			}
 			return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 		}
 		if (result is MultiSheetRange)
 		{
 			MultiSheetRange multiRange = (MultiSheetRange)result;
-			int supBookIndex = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.auyn);
+			int supBookIndex = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.SheetIndex);
 			if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.Internal)
 			{
-				Bytescout.Spreadsheet.Worksheet worksheet = cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn)];
+				Bytescout.Spreadsheet.Worksheet worksheet = cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex)];
 				if (hasOffset)
 				{
-					return worksheet[(int)(multiRange.auxs + rowOffset), (int)(multiRange.auxu + columnOffset)];
+					return worksheet[(int)(multiRange.FirstRow + rowOffset), (int)(multiRange.FirstColumn + columnOffset)];
 				}
 				Bytescout.Spreadsheet.BaseClasses.CellAddress address2 = cell.GetAddress();
-				if (multiRange.auxv - multiRange.auxu == 0u && address2.Row >= multiRange.auxs && address2.Row <= multiRange.auxt)
+				if (multiRange.LastColumn - multiRange.FirstColumn == 0u && address2.Row >= multiRange.FirstRow && address2.Row <= multiRange.LastRow)
 				{
-					return worksheet[address2.Row, (int)multiRange.auxu].Value;
+					return worksheet[address2.Row, (int)multiRange.FirstColumn].Value;
 				}
-				if (multiRange.auxt - multiRange.auxs == 0u && address2.Column >= multiRange.auxu && address2.Column <= multiRange.auxv)
+				if (multiRange.LastRow - multiRange.FirstRow == 0u && address2.Column >= multiRange.FirstColumn && address2.Column <= multiRange.LastColumn)
 				{
-					return worksheet[(int)multiRange.auxs, address2.Column].Value;
+					return worksheet[(int)multiRange.FirstRow, address2.Column].Value;
 				}
 				return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 			}
@@ -99,19 +99,19 @@ internal partial class FormulaParser
 				spreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 				spreadsheet.LoadFromFile(supBook.WorkbookPath);
 				Bytescout.Spreadsheet.Workbook workbook = spreadsheet.agzo;
-				Bytescout.Spreadsheet.Worksheet worksheet2 = workbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn)];
+				Bytescout.Spreadsheet.Worksheet worksheet2 = workbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex)];
 				if (hasOffset)
 				{
-					return worksheet2[(int)(multiRange.auxs + rowOffset), (int)(multiRange.auxu + columnOffset)];
+					return worksheet2[(int)(multiRange.FirstRow + rowOffset), (int)(multiRange.FirstColumn + columnOffset)];
 				}
 				Bytescout.Spreadsheet.BaseClasses.CellAddress address3 = cell.GetAddress();
-				if (multiRange.auxv - multiRange.auxu == 0u && address3.Row >= multiRange.auxs && address3.Row <= multiRange.auxt)
+				if (multiRange.LastColumn - multiRange.FirstColumn == 0u && address3.Row >= multiRange.FirstRow && address3.Row <= multiRange.LastRow)
 				{
-					return worksheet2[address3.Row, (int)multiRange.auxu].Value;
+					return worksheet2[address3.Row, (int)multiRange.FirstColumn].Value;
 				}
-				if (multiRange.auxt - multiRange.auxs == 0u && address3.Column >= multiRange.auxu && address3.Column <= multiRange.auxv)
+				if (multiRange.LastRow - multiRange.FirstRow == 0u && address3.Column >= multiRange.FirstColumn && address3.Column <= multiRange.LastColumn)
 				{
-					return worksheet2[(int)multiRange.auxs, address3.Column].Value;
+					return worksheet2[(int)multiRange.FirstRow, address3.Column].Value;
 				}
 				return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 			}
@@ -370,16 +370,16 @@ internal partial class FormulaParser
 					MultiSheetRange multiRange = (MultiSheetRange)token;
 					try
 					{
-						int supBookIndex2 = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.auyn);
+						int supBookIndex2 = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.SheetIndex);
 						WorksheetList rangeSheets;
 						if (cell.worksheet.parentWorkbook.ahbw[supBookIndex2].Kind == NameKind.Internal)
 						{
 							rangeSheets = new WorksheetList();
-							for (int m = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn); m <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.auyn); m++)
+							for (int m = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex); m <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.SheetIndex); m++)
 							{
 								rangeSheets.Add(cell.worksheet.parentWorkbook.Worksheets[m]);
 							}
-							multiRange.auyw = rangeSheets.allq();
+							multiRange.Sheets = rangeSheets.allq();
 						}
 						else if (cell.worksheet.parentWorkbook.ahbw[supBookIndex2].Kind == NameKind.External)
 						{
@@ -392,26 +392,26 @@ internal partial class FormulaParser
 								rangeSpreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 								rangeSpreadsheet.LoadFromFile(rangePath);
 								rangeSheets = new WorksheetList();
-								for (int n = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn); n <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.auyn); n++)
+								for (int n = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex); n <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.SheetIndex); n++)
 								{
 									rangeSheets.Add(rangeSpreadsheet.Workbook.Worksheets[rangeBook.GetName(n)]);
 								}
-								multiRange.auyw = rangeSheets.allq();
+								multiRange.Sheets = rangeSheets.allq();
 							}
 							else
 							{
 								rangeSheets = new WorksheetList();
-								for (int sheetIndex = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.auyn); sheetIndex <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.auyn); sheetIndex++)
+								for (int sheetIndex = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex); sheetIndex <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.SheetIndex); sheetIndex++)
 								{
 									rangeSheets.Add(new Bytescout.Spreadsheet.Worksheet(rangeBook.GetName(sheetIndex), cell.worksheet.parentWorkbook));
 									RecordSet rangeRows = rangeBook.ajee.aley(sheetIndex);
 									for (int rowIndex = 0; rowIndex < rangeRows.Count; rowIndex++)
 									{
-										if (multiRange.auxs <= rangeRows[rowIndex].auft && multiRange.auxt >= rangeRows[rowIndex].auft)
+										if (multiRange.FirstRow <= rangeRows[rowIndex].auft && multiRange.LastRow >= rangeRows[rowIndex].auft)
 										{
 											for (int column = rangeRows[rowIndex].aufs; column <= rangeRows[rowIndex].aufr; column++)
 											{
-												if (multiRange.auxu <= column && multiRange.auxv >= column)
+												if (multiRange.FirstColumn <= column && multiRange.LastColumn >= column)
 												{
 													rangeSheets[rangeSheets.auww - 1].Cell((int)rangeRows[rowIndex].auft, column).Value = rangeRows[rowIndex].aizl(column);
 												}
@@ -419,7 +419,7 @@ internal partial class FormulaParser
 										}
 									}
 								}
-								multiRange.auyw = rangeSheets.allq();
+								multiRange.Sheets = rangeSheets.allq();
 							}
 						}
 						stack.Push(multiRange);
@@ -450,7 +450,7 @@ internal partial class FormulaParser
 				case TokenKind2.AreaA:
 				{
 					AbsoluteRangeReference range = (AbsoluteRangeReference)token;
-					range.auym = cell.worksheet;
+					range.Sheet = cell.worksheet;
 					stack.Push(range);
 					break;
 				}
@@ -512,7 +512,7 @@ internal partial class FormulaParser
 							if (firstColumn > 0 && lastColumn > 0)
 							{
 								AbsoluteRangeReference columnsRange = new AbsoluteRangeReference(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(row, row, firstColumn - 1, lastColumn - 1));
-								columnsRange.auym = cell.worksheet;
+								columnsRange.Sheet = cell.worksheet;
 								stack.Push(columnsRange);
 								break;
 							}
@@ -540,7 +540,7 @@ internal partial class FormulaParser
 							if (column > 0 && rowSpecifier == "")
 							{
 								AbsoluteRangeReference columnRange = new AbsoluteRangeReference(new Bytescout.Spreadsheet.BaseClasses.CellRangeAddress(0, cell.RowIndex - 1, column - 1, column - 1));
-								columnRange.auym = cell.worksheet;
+								columnRange.Sheet = cell.worksheet;
 								stack.Push(columnRange);
 								break;
 							}

@@ -62,42 +62,42 @@ internal class IntersectOperator : FormulaToken
 		    if(right is CellReference)
 			{
 			    CellReference rightptg = (CellReference)right;
-			    ((AreaBase)resultValue).afmn = rightptg.aggm;
-			    resultValue.afmo = rightptg.aggm;
-			    resultValue.FirstRow = rightptg.aggl;
-				resultValue.LastRow = rightptg.aggl;
+			    ((AreaBase)resultValue).FirstColumn = rightptg.Column;
+			    resultValue.LastColumn = rightptg.Column;
+			    resultValue.FirstRow = rightptg.Row;
+				resultValue.LastRow = rightptg.Row;
 			}
             else if(right is AreaBase)
 			{
 			    AreaBase rightptg = (AreaBase)right;
 			    resultValue.FirstRow = rightptg.FirstRow;
 				resultValue.LastRow = rightptg.LastRow;
-				resultValue.afmo = rightptg.afmo;
-				((AreaBase)resultValue).afmn = rightptg.afmn;
-				if(right is SheetRange3D) resultValue.agfu = ((SheetRange3D)right).agfu;
+				resultValue.LastColumn = rightptg.LastColumn;
+				((AreaBase)resultValue).FirstColumn = rightptg.FirstColumn;
+				if(right is SheetRange3D) resultValue.Sheets = ((SheetRange3D)right).Sheets;
 			}
 
 			if(left is CellReference)
 			{
 			    CellReference leftptg = (CellReference)left;
-			    // A cell moves only one bound of each pair: below afmn it replaces afmn, above afmo
-			    // it replaces afmo. Rows follow the same rule.
-			    if(((AreaBase)resultValue).afmn > leftptg.aggm)
-			        ((AreaBase)resultValue).afmn = leftptg.aggm;
-			    else if(((AreaBase)resultValue).afmo < leftptg.aggm)
-			        resultValue.afmo = leftptg.aggm;
-				if(resultValue.FirstRow > leftptg.aggl)
-			        resultValue.FirstRow = leftptg.aggl;
-			    else if(resultValue.LastRow < leftptg.aggl)
-			        resultValue.LastRow = leftptg.aggl;
+			    // A cell moves only one bound of each pair: below FirstColumn it replaces FirstColumn, above LastColumn
+			    // it replaces LastColumn. Rows follow the same rule.
+			    if(((AreaBase)resultValue).FirstColumn > leftptg.Column)
+			        ((AreaBase)resultValue).FirstColumn = leftptg.Column;
+			    else if(((AreaBase)resultValue).LastColumn < leftptg.Column)
+			        resultValue.LastColumn = leftptg.Column;
+				if(resultValue.FirstRow > leftptg.Row)
+			        resultValue.FirstRow = leftptg.Row;
+			    else if(resultValue.LastRow < leftptg.Row)
+			        resultValue.LastRow = leftptg.Row;
 			}
             else if(left is AreaBase)
 			{
 			    AreaBase leftptg = (AreaBase)left;
-			    if(((AreaBase)resultValue).afmn > leftptg.afmn)
-					((AreaBase)resultValue).afmn = leftptg.afmn;
-				if(((AreaBase)resultValue).afmo < leftptg.afmo)
-					resultValue.afmo = leftptg.afmo;
+			    if(((AreaBase)resultValue).FirstColumn > leftptg.FirstColumn)
+					((AreaBase)resultValue).FirstColumn = leftptg.FirstColumn;
+				if(((AreaBase)resultValue).LastColumn < leftptg.LastColumn)
+					resultValue.LastColumn = leftptg.LastColumn;
 				if(resultValue.FirstRow > leftptg.FirstRow)
 					resultValue.FirstRow = leftptg.FirstRow;
 				if(resultValue.LastRow < leftptg.LastRow)
@@ -108,22 +108,22 @@ internal class IntersectOperator : FormulaToken
 			        SheetRange3D catleft = (SheetRange3D) left;
 			        // The left's sheets are added only when missing, after the right's. With no
 			        // sheets on the right, the left's are copied.
-			        if(resultValue.agfu != null && resultValue.agfu.Length > 0)
+			        if(resultValue.Sheets != null && resultValue.Sheets.Length > 0)
 			        {
-			            SheetList wss = new SheetList(resultValue.agfu);
-			            if(catleft.agfu != null)
-			                for(int i=0;i<catleft.agfu.Length;i++)
-			                    if(!wss.ahhl(catleft.agfu[i]))
-			                        wss.xka(catleft.agfu[i]);
-			            resultValue.agfu = wss.ahhm();
+			            SheetList wss = new SheetList(resultValue.Sheets);
+			            if(catleft.Sheets != null)
+			                for(int i=0;i<catleft.Sheets.Length;i++)
+			                    if(!wss.Contains(catleft.Sheets[i]))
+			                        wss.Add(catleft.Sheets[i]);
+			            resultValue.Sheets = wss.ToArray();
 			        }
 			        else
 			        {
 			            SheetList wss = new SheetList();
-			            if(catleft.agfu != null)
-			            for(int i=0;i<catleft.agfu.Length;i++)
-			                wss.xka(catleft.agfu[i]);
-			            resultValue.agfu = wss.ahhm();
+			            if(catleft.Sheets != null)
+			            for(int i=0;i<catleft.Sheets.Length;i++)
+			                wss.Add(catleft.Sheets[i]);
+			            resultValue.Sheets = wss.ToArray();
                     }
 			    }
 			}
@@ -136,41 +136,41 @@ internal class IntersectOperator : FormulaToken
 		if(right is CellReference)
 		{
 			CellReference rightCell = (CellReference)right;
-			rangeValue.LastRow = rightCell.aggl;
-			rangeValue.afmo = rightCell.aggm;
-			rangeValue.FirstRow = rightCell.aggl;
+			rangeValue.LastRow = rightCell.Row;
+			rangeValue.LastColumn = rightCell.Column;
+			rangeValue.FirstRow = rightCell.Row;
 			rangeValue.agfm = rightCell.aggp;
-			((AreaBase)rangeValue).afmn = rightCell.aggm;
+			((AreaBase)rangeValue).FirstColumn = rightCell.Column;
 		}
 		else if(right is AreaRange)
 		{
 			AreaRange rightArea = (AreaRange)right;
 			rangeValue.LastRow = rightArea.LastRow;
-			rangeValue.afmo = ((AreaBase)rightArea).afmo;
+			rangeValue.LastColumn = ((AreaBase)rightArea).LastColumn;
 			rangeValue.FirstRow = rightArea.FirstRow;
-			((AreaBase)rangeValue).afmn = ((AreaBase)rightArea).afmn;
+			((AreaBase)rangeValue).FirstColumn = ((AreaBase)rightArea).FirstColumn;
 			rangeValue.agfm = rightArea.agfm;
 		}
 
 		if(left is CellReference)
 		{
 			CellReference leftCell = (CellReference)left;
-			if(((AreaBase)rangeValue).afmn > leftCell.aggm)
-				((AreaBase)rangeValue).afmn = leftCell.aggm;
-			else if(((AreaBase)rangeValue).afmo < leftCell.aggm)
-				rangeValue.afmo = leftCell.aggm;
-			if(rangeValue.FirstRow > leftCell.aggl)
-				rangeValue.FirstRow = leftCell.aggl;
-			else if(rangeValue.LastRow < leftCell.aggl)
-				rangeValue.LastRow = leftCell.aggl;
+			if(((AreaBase)rangeValue).FirstColumn > leftCell.Column)
+				((AreaBase)rangeValue).FirstColumn = leftCell.Column;
+			else if(((AreaBase)rangeValue).LastColumn < leftCell.Column)
+				rangeValue.LastColumn = leftCell.Column;
+			if(rangeValue.FirstRow > leftCell.Row)
+				rangeValue.FirstRow = leftCell.Row;
+			else if(rangeValue.LastRow < leftCell.Row)
+				rangeValue.LastRow = leftCell.Row;
 		}
 		else if(left is AreaRange)
 		{
 			AreaRange leftArea = (AreaRange)left;
-			if(((AreaBase)rangeValue).afmn > ((AreaBase)leftArea).afmn)
-				((AreaBase)rangeValue).afmn = ((AreaBase)leftArea).afmn;
-			if(((AreaBase)rangeValue).afmo < ((AreaBase)leftArea).afmo)
-				rangeValue.afmo = ((AreaBase)leftArea).afmo;
+			if(((AreaBase)rangeValue).FirstColumn > ((AreaBase)leftArea).FirstColumn)
+				((AreaBase)rangeValue).FirstColumn = ((AreaBase)leftArea).FirstColumn;
+			if(((AreaBase)rangeValue).LastColumn < ((AreaBase)leftArea).LastColumn)
+				rangeValue.LastColumn = ((AreaBase)leftArea).LastColumn;
 			if(rangeValue.FirstRow > leftArea.FirstRow)
 				rangeValue.FirstRow = leftArea.FirstRow;
 			if(rangeValue.LastRow < leftArea.LastRow)
@@ -179,7 +179,7 @@ internal class IntersectOperator : FormulaToken
 
 		// When a cell is involved and the span is a single cell, left itself is returned.
 		if(left is CellReference || right is CellReference)
-			if(((AreaBase)rangeValue).afmn == ((AreaBase)rangeValue).afmo && rangeValue.FirstRow == rangeValue.LastRow)
+			if(((AreaBase)rangeValue).FirstColumn == ((AreaBase)rangeValue).LastColumn && rangeValue.FirstRow == rangeValue.LastRow)
 				return left;
 		return rangeValue;
 	}

@@ -49,36 +49,36 @@ internal class RangeIntersector : FormulaBase2 {
         {
             Area3D area = new Area3D();
             Area3D other = (Area3D)second;
-            area.afog = other.afog;
-            area.afoh = other.afoh;
+            area.FirstColumn = other.FirstColumn;
+            area.LastColumn = other.LastColumn;
             area.FirstRow = other.FirstRow;
             area.LastRow = other.LastRow;
-            area.aghl = other.aghl;
+            area.Sheets = other.Sheets;
             Area3D bounds = other;
             other = (Area3D)first;
-            area.afog = 1u;
-            area.afoh = 0u;
+            area.FirstColumn = 1u;
+            area.LastColumn = 0u;
             area.FirstRow = 1u;
             area.LastRow = 0u;
-            if (area.aghl != null && area.aghl.Length > 0 && other.aghl != null && other.aghl.Length > 0)
+            if (area.Sheets != null && area.Sheets.Length > 0 && other.Sheets != null && other.Sheets.Length > 0)
             {
                 WorksheetSet sheets = new WorksheetSet();
-                for (int i = 0; i < other.aghl.Length; i++)
+                for (int i = 0; i < other.Sheets.Length; i++)
                 {
-                    if (Array.IndexOf<Bytescout.Spreadsheet.Worksheet>(area.aghl, other.aghl[i]) > -1)
+                    if (Array.IndexOf<Bytescout.Spreadsheet.Worksheet>(area.Sheets, other.Sheets[i]) > -1)
                     {
-                        sheets.xlz(other.aghl[i]);
+                        sheets.Add(other.Sheets[i]);
                     }
                 }
                 // The bounds are narrowed only when at least one sheet is shared and the column
                 // and row spans overlap.
-                if (sheets.afvz > 0 && bounds.afog <= other.afoh && bounds.afoh >= other.afog && bounds.FirstRow <= other.LastRow && bounds.LastRow >= other.FirstRow)
+                if (sheets.Count > 0 && bounds.FirstColumn <= other.LastColumn && bounds.LastColumn >= other.FirstColumn && bounds.FirstRow <= other.LastRow && bounds.LastRow >= other.FirstRow)
                 {
-                    area.aghl = sheets.ahjd();
+                    area.Sheets = sheets.ToArray();
                     // The overlap takes the larger start and the smaller end. For example, columns
                     // 2..5 and 4..8 give 4..5.
-                    area.afog = ((bounds.afog > other.afog) ? bounds.afog : other.afog);
-                    area.afoh = ((bounds.afoh < other.afoh) ? bounds.afoh : other.afoh);
+                    area.FirstColumn = ((bounds.FirstColumn > other.FirstColumn) ? bounds.FirstColumn : other.FirstColumn);
+                    area.LastColumn = ((bounds.LastColumn < other.LastColumn) ? bounds.LastColumn : other.LastColumn);
                     area.FirstRow = ((bounds.FirstRow > other.FirstRow) ? bounds.FirstRow : other.FirstRow);
                     area.LastRow = ((bounds.LastRow < other.LastRow) ? bounds.LastRow : other.LastRow);
                 }
@@ -91,8 +91,8 @@ internal class RangeIntersector : FormulaBase2 {
             if (first is Area3D || second is Area3D)
             {
                 Area2D empty = new Area2D();
-                empty.afog = 1u;
-                empty.afoh = 0u;
+                empty.FirstColumn = 1u;
+                empty.LastColumn = 0u;
                 empty.FirstRow = 1u;
                 empty.LastRow = 0u;
                 result = empty;
@@ -105,19 +105,19 @@ internal class RangeIntersector : FormulaBase2 {
                 if (second is CellReference2)
                 {
                     CellReference2 reference = (CellReference2)second;
-                    area2.afog = reference.agid;
-                    area2.afoh = reference.agid;
+                    area2.FirstColumn = reference.Column;
+                    area2.LastColumn = reference.Column;
                     area2.aghd = reference.agig;
-                    area2.FirstRow = reference.agic;
-                    area2.LastRow = reference.agic;
+                    area2.FirstRow = reference.Row;
+                    area2.LastRow = reference.Row;
                 }
                 else
                 {
                     if (second is Area2D)
                     {
                         Area2D secondArea = (Area2D)second;
-                        area2.afog = secondArea.afog;
-                        area2.afoh = secondArea.afoh;
+                        area2.FirstColumn = secondArea.FirstColumn;
+                        area2.LastColumn = secondArea.LastColumn;
                         area2.LastRow = secondArea.LastRow;
                         area2.FirstRow = secondArea.FirstRow;
                         area2.aghd = secondArea.aghd;
@@ -128,17 +128,17 @@ internal class RangeIntersector : FormulaBase2 {
                     CellReference2 reference2 = (CellReference2)first;
                     // A cell inside the area collapses the result to that single cell; a cell
                     // outside gives the empty marker.
-                    if (area2.afog <= reference2.agid && area2.afoh >= reference2.agid && area2.FirstRow <= reference2.agic && area2.LastRow >= reference2.agic)
+                    if (area2.FirstColumn <= reference2.Column && area2.LastColumn >= reference2.Column && area2.FirstRow <= reference2.Row && area2.LastRow >= reference2.Row)
                     {
-                        area2.afog = reference2.agid;
-                        area2.afoh = reference2.agid;
-                        area2.FirstRow = reference2.agic;
-                        area2.LastRow = reference2.agic;
+                        area2.FirstColumn = reference2.Column;
+                        area2.LastColumn = reference2.Column;
+                        area2.FirstRow = reference2.Row;
+                        area2.LastRow = reference2.Row;
                     }
                     else
                     {
-                        area2.afog = 1u;
-                        area2.afoh = 0u;
+                        area2.FirstColumn = 1u;
+                        area2.LastColumn = 0u;
                         area2.FirstRow = 1u;
                         area2.LastRow = 0u;
                     }
@@ -150,17 +150,17 @@ internal class RangeIntersector : FormulaBase2 {
                         Area2D firstArea = (Area2D)first;
                         // Two 2D areas overlap when each one starts before the other ends on both
                         // axes.
-                        if (area2.afog <= firstArea.afoh && area2.afoh >= firstArea.afog && area2.FirstRow <= firstArea.LastRow && area2.LastRow >= firstArea.FirstRow)
+                        if (area2.FirstColumn <= firstArea.LastColumn && area2.LastColumn >= firstArea.FirstColumn && area2.FirstRow <= firstArea.LastRow && area2.LastRow >= firstArea.FirstRow)
                         {
-                            area2.afog = ((area2.afog > firstArea.afog) ? area2.afog : firstArea.afog);
-                            area2.afoh = ((area2.afoh < firstArea.afoh) ? area2.afoh : firstArea.afoh);
+                            area2.FirstColumn = ((area2.FirstColumn > firstArea.FirstColumn) ? area2.FirstColumn : firstArea.FirstColumn);
+                            area2.LastColumn = ((area2.LastColumn < firstArea.LastColumn) ? area2.LastColumn : firstArea.LastColumn);
                             area2.FirstRow = ((area2.FirstRow > firstArea.FirstRow) ? area2.FirstRow : firstArea.FirstRow);
                             area2.LastRow = ((area2.LastRow < firstArea.LastRow) ? area2.LastRow : firstArea.LastRow);
                         }
                         else
                         {
-                            area2.afog = 1u;
-                            area2.afoh = 0u;
+                            area2.FirstColumn = 1u;
+                            area2.LastColumn = 0u;
                             area2.FirstRow = 1u;
                             area2.LastRow = 0u;
                         }
@@ -168,7 +168,7 @@ internal class RangeIntersector : FormulaBase2 {
                 }
                 // When a cell is involved and the bounds are not the empty marker, the cell
                 // operand object itself is returned.
-                if ((first is CellReference2 || second is CellReference2) && area2.afog != 1u && area2.afoh != 0u)
+                if ((first is CellReference2 || second is CellReference2) && area2.FirstColumn != 1u && area2.LastColumn != 0u)
                 {
                     result = first is CellReference2 ? first : second;
                 }

@@ -51,44 +51,44 @@ internal class RangeUnion : FormulaBase2 {
             if (second is CellReference2)
             {
                 CellReference2 reference = (CellReference2)second;
-                area.afog = reference.agid;
-                area.afoh = reference.agid;
-                area.FirstRow = reference.agic;
-                area.LastRow = reference.agic;
+                area.FirstColumn = reference.Column;
+                area.LastColumn = reference.Column;
+                area.FirstRow = reference.Row;
+                area.LastRow = reference.Row;
             }
             else
             {
                 if (second is AreaBounds)
                 {
                     AreaBounds bounds = (AreaBounds)second;
-                    area.afog = bounds.afog;
+                    area.FirstColumn = bounds.FirstColumn;
                     area.FirstRow = bounds.FirstRow;
                     area.LastRow = bounds.LastRow;
-                    area.afoh = bounds.afoh;
+                    area.LastColumn = bounds.LastColumn;
                     if (second is Area3D)
                     {
-                        area.aghl = ((Area3D)second).aghl;
+                        area.Sheets = ((Area3D)second).Sheets;
                     }
                 }
             }
             if (first is CellReference2)
             {
                 CellReference2 reference2 = (CellReference2)first;
-                if (area.afog > reference2.agid)
+                if (area.FirstColumn > reference2.Column)
                 {
-                    area.afog = reference2.agid;
+                    area.FirstColumn = reference2.Column;
                 }
-                else if (area.afoh < reference2.agid)
+                else if (area.LastColumn < reference2.Column)
                 {
-                    area.afoh = reference2.agid;
+                    area.LastColumn = reference2.Column;
                 }
-                if (area.FirstRow > reference2.agic)
+                if (area.FirstRow > reference2.Row)
                 {
-                    area.FirstRow = reference2.agic;
+                    area.FirstRow = reference2.Row;
                 }
-                else if (area.LastRow < reference2.agic)
+                else if (area.LastRow < reference2.Row)
                 {
-                    area.LastRow = reference2.agic;
+                    area.LastRow = reference2.Row;
                 }
             }
             else
@@ -98,13 +98,13 @@ internal class RangeUnion : FormulaBase2 {
                     AreaBounds bounds2 = (AreaBounds)first;
                     // Each bound is widened to cover both areas. For example, columns 2..5 and
                     // 4..8 give 2..8.
-                    if (area.afog > bounds2.afog)
+                    if (area.FirstColumn > bounds2.FirstColumn)
                     {
-                        area.afog = bounds2.afog;
+                        area.FirstColumn = bounds2.FirstColumn;
                     }
-                    if (area.afoh < bounds2.afoh)
+                    if (area.LastColumn < bounds2.LastColumn)
                     {
-                        area.afoh = bounds2.afoh;
+                        area.LastColumn = bounds2.LastColumn;
                     }
                     if (area.FirstRow > bounds2.FirstRow)
                     {
@@ -119,32 +119,32 @@ internal class RangeUnion : FormulaBase2 {
                         Area3D other = (Area3D)first;
                         // Sheets already present are skipped, so each worksheet appears only once
                         // in the result.
-                        if (area.aghl != null && area.aghl.Length > 0)
+                        if (area.Sheets != null && area.Sheets.Length > 0)
                         {
-                            WorksheetSet sheets = new WorksheetSet(area.aghl);
-                            if (other.aghl != null)
+                            WorksheetSet sheets = new WorksheetSet(area.Sheets);
+                            if (other.Sheets != null)
                             {
-                                for (int k = 0; k < other.aghl.Length; k++)
+                                for (int k = 0; k < other.Sheets.Length; k++)
                                 {
-                                    if (!sheets.ahjc(other.aghl[k]))
+                                    if (!sheets.ahjc(other.Sheets[k]))
                                     {
-                                        sheets.xlz(other.aghl[k]);
+                                        sheets.Add(other.Sheets[k]);
                                     }
                                 }
                             }
-                            area.aghl = sheets.ahjd();
+                            area.Sheets = sheets.ToArray();
                         }
                         else
                         {
                             WorksheetSet sheets2 = new WorksheetSet();
-                            if (other.aghl != null)
+                            if (other.Sheets != null)
                             {
-                                for (int i = 0; i < other.aghl.Length; i++)
+                                for (int i = 0; i < other.Sheets.Length; i++)
                                 {
-                                    sheets2.xlz(other.aghl[i]);
+                                    sheets2.Add(other.Sheets[i]);
                                 }
                             }
-                            area.aghl = sheets2.ahjd();
+                            area.Sheets = sheets2.ToArray();
                         }
                     }
                 }
@@ -158,19 +158,19 @@ internal class RangeUnion : FormulaBase2 {
             if (second is CellReference2)
             {
                 CellReference2 reference3 = (CellReference2)second;
-                area2.afog = reference3.agid;
-                area2.afoh = reference3.agid;
+                area2.FirstColumn = reference3.Column;
+                area2.LastColumn = reference3.Column;
                 area2.aghd = reference3.agig;
-                area2.FirstRow = reference3.agic;
-                area2.LastRow = reference3.agic;
+                area2.FirstRow = reference3.Row;
+                area2.LastRow = reference3.Row;
             }
             else
             {
                 if (second is Area2D)
                 {
                     Area2D secondArea = (Area2D)second;
-                    area2.afog = secondArea.afog;
-                    area2.afoh = secondArea.afoh;
+                    area2.FirstColumn = secondArea.FirstColumn;
+                    area2.LastColumn = secondArea.LastColumn;
                     area2.LastRow = secondArea.LastRow;
                     area2.FirstRow = secondArea.FirstRow;
                     area2.aghd = secondArea.aghd;
@@ -179,21 +179,21 @@ internal class RangeUnion : FormulaBase2 {
             if (first is CellReference2)
             {
                 CellReference2 reference4 = (CellReference2)first;
-                if (area2.afog > reference4.agid)
+                if (area2.FirstColumn > reference4.Column)
                 {
-                    area2.afog = reference4.agid;
+                    area2.FirstColumn = reference4.Column;
                 }
-                else if (area2.afoh < reference4.agid)
+                else if (area2.LastColumn < reference4.Column)
                 {
-                    area2.afoh = reference4.agid;
+                    area2.LastColumn = reference4.Column;
                 }
-                if (area2.FirstRow > reference4.agic)
+                if (area2.FirstRow > reference4.Row)
                 {
-                    area2.FirstRow = reference4.agic;
+                    area2.FirstRow = reference4.Row;
                 }
-                else if (area2.LastRow < reference4.agic)
+                else if (area2.LastRow < reference4.Row)
                 {
-                    area2.LastRow = reference4.agic;
+                    area2.LastRow = reference4.Row;
                 }
             }
             else
@@ -201,13 +201,13 @@ internal class RangeUnion : FormulaBase2 {
                 if (first is Area2D)
                 {
                     Area2D firstArea = (Area2D)first;
-                    if (area2.afog > firstArea.afog)
+                    if (area2.FirstColumn > firstArea.FirstColumn)
                     {
-                        area2.afog = firstArea.afog;
+                        area2.FirstColumn = firstArea.FirstColumn;
                     }
-                    if (area2.afoh < firstArea.afoh)
+                    if (area2.LastColumn < firstArea.LastColumn)
                     {
-                        area2.afoh = firstArea.afoh;
+                        area2.LastColumn = firstArea.LastColumn;
                     }
                     if (area2.FirstRow > firstArea.FirstRow)
                     {
@@ -221,7 +221,7 @@ internal class RangeUnion : FormulaBase2 {
             }
             // A union that is still a single cell returns the first operand object unchanged
             // rather than a new area.
-            if ((first is CellReference2 || second is CellReference2) && area2.afog == area2.afoh && area2.FirstRow == area2.LastRow)
+            if ((first is CellReference2 || second is CellReference2) && area2.FirstColumn == area2.LastColumn && area2.FirstRow == area2.LastRow)
             {
                 result = first;
             }

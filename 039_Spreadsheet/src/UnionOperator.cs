@@ -50,37 +50,37 @@ internal class UnionOperator : FormulaToken
 
 	private object Combine(object left, object right)
 	{
-		// Intersects two references. An empty result is marked by inverted bounds: afmn 1 above
-		// afmo 0, and FirstRow 1 above LastRow 0.
+		// Intersects two references. An empty result is marked by inverted bounds: FirstColumn 1 above
+		// LastColumn 0, and FirstRow 1 above LastRow 0.
 		SheetRange3D leftRange = left as SheetRange3D;
 		SheetRange3D rightRange = right as SheetRange3D;
 		if(leftRange != null && rightRange != null)
 		{
 			// both left and right are references to several sheets
 			SheetRange3D result3D = new SheetRange3D();
-			((AreaBase)result3D).afmn = ((AreaBase)rightRange).afmn;
-			result3D.afmo = ((AreaBase)rightRange).afmo;
+			((AreaBase)result3D).FirstColumn = ((AreaBase)rightRange).FirstColumn;
+			result3D.LastColumn = ((AreaBase)rightRange).LastColumn;
 			result3D.FirstRow = rightRange.FirstRow;
 			result3D.LastRow = rightRange.LastRow;
-			result3D.agfu = rightRange.agfu;
+			result3D.Sheets = rightRange.Sheets;
 			bool found = false;
 			// The result keeps only the sheets both sides share, and only when their bounds also
 			// overlap. Otherwise it is marked empty.
-			if(result3D.agfu != null && result3D.agfu.Length > 0 && leftRange.agfu != null && leftRange.agfu.Length > 0)
+			if(result3D.Sheets != null && result3D.Sheets.Length > 0 && leftRange.Sheets != null && leftRange.Sheets.Length > 0)
 			{
 				SheetList common = new SheetList();
-				for(int i = 0; i < leftRange.agfu.Length; i++)
-					if(Array.IndexOf(result3D.agfu, leftRange.agfu[i]) > -1)
-						common.xka(leftRange.agfu[i]);
+				for(int i = 0; i < leftRange.Sheets.Length; i++)
+					if(Array.IndexOf(result3D.Sheets, leftRange.Sheets[i]) > -1)
+						common.Add(leftRange.Sheets[i]);
 				if(common.afuj > 0 &&
-					((AreaBase)result3D).afmn <= ((AreaBase)leftRange).afmo &&
-					((AreaBase)result3D).afmo >= ((AreaBase)leftRange).afmn &&
+					((AreaBase)result3D).FirstColumn <= ((AreaBase)leftRange).LastColumn &&
+					((AreaBase)result3D).LastColumn >= ((AreaBase)leftRange).FirstColumn &&
 					result3D.FirstRow <= leftRange.LastRow &&
 					result3D.LastRow >= leftRange.FirstRow)
 				{
-					result3D.agfu = common.ahhm();
-					((AreaBase)result3D).afmn = Math.Max(((AreaBase)result3D).afmn, ((AreaBase)leftRange).afmn);
-					result3D.afmo = Math.Min(((AreaBase)result3D).afmo, ((AreaBase)leftRange).afmo);
+					result3D.Sheets = common.ToArray();
+					((AreaBase)result3D).FirstColumn = Math.Max(((AreaBase)result3D).FirstColumn, ((AreaBase)leftRange).FirstColumn);
+					result3D.LastColumn = Math.Min(((AreaBase)result3D).LastColumn, ((AreaBase)leftRange).LastColumn);
 					result3D.FirstRow = Math.Max(result3D.FirstRow, leftRange.FirstRow);
 					result3D.LastRow = Math.Min(result3D.LastRow, leftRange.LastRow);
 					found = true;
@@ -88,8 +88,8 @@ internal class UnionOperator : FormulaToken
 			}
 			if(!found)
 			{
-				((AreaBase)result3D).afmn = 1;
-				result3D.afmo = 0;
+				((AreaBase)result3D).FirstColumn = 1;
+				result3D.LastColumn = 0;
 				result3D.FirstRow = 1;
 				result3D.LastRow = 0;
 			}
@@ -100,8 +100,8 @@ internal class UnionOperator : FormulaToken
 		if(left is SheetRange3D || right is SheetRange3D)
 		{
 			AreaRange emptyRange = new AreaRange();
-			((AreaBase)emptyRange).afmn = 1;
-			emptyRange.afmo = 0;
+			((AreaBase)emptyRange).FirstColumn = 1;
+			emptyRange.LastColumn = 0;
 			emptyRange.FirstRow = 1;
 			emptyRange.LastRow = 0;
 			return emptyRange;
@@ -115,67 +115,67 @@ internal class UnionOperator : FormulaToken
 		{
 		    CellReference vr = (CellReference)right;
 		    resultValue.agfm = vr.aggp;
-		    resultValue.LastRow = vr.aggl;
-			resultValue.FirstRow = vr.aggl;
-			resultValue.afmo = vr.aggm;
-			((AreaBase)resultValue).afmn = vr.aggm;
+		    resultValue.LastRow = vr.Row;
+			resultValue.FirstRow = vr.Row;
+			resultValue.LastColumn = vr.Column;
+			((AreaBase)resultValue).FirstColumn = vr.Column;
 		}
 		else if(right is AreaRange)
 		{
 		    AreaRange fr = (AreaRange)right;
 		    resultValue.LastRow = fr.LastRow;
 			resultValue.FirstRow = fr.FirstRow;
-			resultValue.afmo = ((AreaBase)fr).afmo;
-			((AreaBase)resultValue).afmn = ((AreaBase)fr).afmn;
+			resultValue.LastColumn = ((AreaBase)fr).LastColumn;
+			((AreaBase)resultValue).FirstColumn = ((AreaBase)fr).FirstColumn;
 			resultValue.agfm = fr.agfm;
 		}
 
 		if(left is CellReference)
 		{
 		    CellReference vl = (CellReference)left;
-		    if(((AreaBase)resultValue).afmn > vl.aggm ||
-				((AreaBase)resultValue).afmo < vl.aggm ||
-				resultValue.FirstRow > vl.aggl ||
-				resultValue.LastRow < vl.aggl)
+		    if(((AreaBase)resultValue).FirstColumn > vl.Column ||
+				((AreaBase)resultValue).LastColumn < vl.Column ||
+				resultValue.FirstRow > vl.Row ||
+				resultValue.LastRow < vl.Row)
 			{
-				((AreaBase)resultValue).afmn = 1;
-				resultValue.afmo = 0;
+				((AreaBase)resultValue).FirstColumn = 1;
+				resultValue.LastColumn = 0;
 				resultValue.FirstRow = 1;
 				resultValue.LastRow = 0;
 			}
 			else
 			{
-				((AreaBase)resultValue).afmn = vl.aggm;
-				resultValue.afmo = vl.aggm;
-				resultValue.FirstRow = vl.aggl;
-				resultValue.LastRow = vl.aggl;
+				((AreaBase)resultValue).FirstColumn = vl.Column;
+				resultValue.LastColumn = vl.Column;
+				resultValue.FirstRow = vl.Row;
+				resultValue.LastRow = vl.Row;
 			}
 		}
 		else if(left is AreaRange)
 		{
 		    AreaRange fl = (AreaRange)left;
-		    if(((AreaBase)resultValue).afmn > ((AreaBase)fl).afmo ||
-		        ((AreaBase)resultValue).afmo < ((AreaBase)fl).afmn ||
+		    if(((AreaBase)resultValue).FirstColumn > ((AreaBase)fl).LastColumn ||
+		        ((AreaBase)resultValue).LastColumn < ((AreaBase)fl).FirstColumn ||
 				resultValue.FirstRow > fl.LastRow ||
 				resultValue.LastRow < fl.FirstRow)
 			{
-				((AreaBase)resultValue).afmn = 1;
-				resultValue.afmo = 0;
+				((AreaBase)resultValue).FirstColumn = 1;
+				resultValue.LastColumn = 0;
 				resultValue.FirstRow = 1;
 				resultValue.LastRow = 0;
 			}
 			else
 			{
-				((AreaBase)resultValue).afmn = Math.Max(((AreaBase)resultValue).afmn, ((AreaBase)fl).afmn);
-				resultValue.afmo = Math.Min(((AreaBase)resultValue).afmo, ((AreaBase)fl).afmo);
+				((AreaBase)resultValue).FirstColumn = Math.Max(((AreaBase)resultValue).FirstColumn, ((AreaBase)fl).FirstColumn);
+				resultValue.LastColumn = Math.Min(((AreaBase)resultValue).LastColumn, ((AreaBase)fl).LastColumn);
 				resultValue.FirstRow = Math.Max(resultValue.FirstRow, fl.FirstRow);
 				resultValue.LastRow = Math.Min(resultValue.LastRow, fl.LastRow);
 			}
 		}
-		// When a cell is involved and the result has neither afmn 1 nor afmo 0, the cell operand
+		// When a cell is involved and the result has neither FirstColumn 1 nor LastColumn 0, the cell operand
 		// itself is returned instead of the new area.
 		if(left is CellReference || right is CellReference)
-		    if(((AreaBase)resultValue).afmn != 1 && ((AreaBase)resultValue).afmo != 0)
+		    if(((AreaBase)resultValue).FirstColumn != 1 && ((AreaBase)resultValue).LastColumn != 0)
 				return left is CellReference ? left : right;
 		return resultValue;
 	}
