@@ -7,18 +7,18 @@ class BooleanFlagsProperty : DrawingRecord
 {
     public BooleanFlagsProperty()
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             {
                  0xff, 0x01, 0, 0, 0, 0 };
         BitConverter.GetBytes((uint)0x00080008)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 
     public BooleanFlagsProperty(FillFormat format)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0xff, 0x01, 0, 0, 0, 0 };
         BitConverter.GetBytes((uint)0x00080000)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

@@ -2,7 +2,7 @@ class DefaultSizeProperty : DrawingRecord
 {
     public DefaultSizeProperty()
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0xbf, 0x00, 0x08, 0x00, 0x08, 0x00 };
     }
 }

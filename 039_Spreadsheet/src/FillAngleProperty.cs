@@ -4,9 +4,9 @@ class FillAngleProperty : DrawingRecord
 {
     public FillAngleProperty(FillFormat format)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x8b, 0x01, 0, 0, 0, 0 };
 
-        FixedPointConverter.WriteFixedPoint(this.ahtr, 2, format.atng);
+        FixedPointConverter.WriteFixedPoint(this.data, 2, format.atng);
     }
 }

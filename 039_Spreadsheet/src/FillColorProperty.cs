@@ -6,16 +6,16 @@ class FillColorProperty : DrawingRecord
 {
     public FillColorProperty()
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             {0x81, 0x01, 0x4E, 0x00, 0x00, 0x08};
     }
 
     public FillColorProperty(FillFormat format)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x81, 0x01, 0, 0, 0, 0 };
 
         byte[] color = ColorCodec.ColorToBytes(format.ForeColor);
-        color.CopyTo(this.ahtr, 2);
+        color.CopyTo(this.data, 2);
     }
 }

@@ -7,10 +7,10 @@ class FillFocusProperty : DrawingRecord
 {
     public FillFocusProperty(FillFormat format)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x8c, 0x01, 0, 0, 0, 0 };
 
         BitConverter.GetBytes((uint)format.atnh)
-                .CopyTo(this.ahtr, 2);
+                .CopyTo(this.data, 2);
     }
 }

@@ -4,9 +4,9 @@ class FillOpacityProperty : DrawingRecord
 {
     public FillOpacityProperty(FillFormat format)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x82, 0x01, 0, 0, 0, 0 };
 
-        FixedPointConverter.WriteFixedPoint(this.ahtr, 2, 1.0 - format.Transparency);
+        FixedPointConverter.WriteFixedPoint(this.data, 2, 1.0 - format.Transparency);
     }
 }

@@ -8,18 +8,18 @@ class GradientColorProperty
 {
     public GradientColorProperty(FillFormat format)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x9c, 0x01, 0, 0, 0, 0 };
 
         if (format.GradientColorType == GradientColorType.OneColor)
         {
             BitConverter.GetBytes((uint)0x4000000B)
-                .CopyTo(this.ahtr, 2);
+                .CopyTo(this.data, 2);
         }
         else
         {
             BitConverter.GetBytes((uint)0x00000000)
-                .CopyTo(this.ahtr, 2);
+                .CopyTo(this.data, 2);
         }
     }
 }

@@ -6,10 +6,10 @@ class IdentifierProperty : DrawingRecord
 {
     public IdentifierProperty(uint id)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
                 {4, 0x41, 0x01, 0x00, 0x00, 0x00 };
 
         BitConverter.GetBytes((uint)id)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

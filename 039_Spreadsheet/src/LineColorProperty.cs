@@ -8,11 +8,11 @@ class LineColorProperty : DrawingRecord
 {
     public LineColorProperty(Color color)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0xc0, 0x01, 0, 0, 0, 0 };
 
         byte index = XLSPallette.Index(color);
-        this.ahtr[2] = index;
-        this.ahtr[5] = 0x8;
+        this.data[2] = index;
+        this.data[5] = 0x8;
     }
 }

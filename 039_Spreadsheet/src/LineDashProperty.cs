@@ -7,10 +7,10 @@ class LineDashProperty : DrawingRecord
 {
     public LineDashProperty(LineFormat line)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0xce, 0x01, 0, 0, 0, 0 };
 
         BitConverter.GetBytes((uint)line.DashStyle)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

@@ -7,10 +7,10 @@ class LineStyleProperty : DrawingRecord
 {
     public LineStyleProperty(LineFormat line)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0xcd, 0x01, 0, 0, 0, 0 };
 
         BitConverter.GetBytes((uint)line.Style)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

@@ -7,11 +7,11 @@ class LineWidthProperty : DrawingRecord
 {
     public LineWidthProperty(LineFormat line)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0xcb, 0x01, 0, 0, 0, 0 };
 
         BitConverter.GetBytes(
             (int)(line.Weight * 12700d))
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

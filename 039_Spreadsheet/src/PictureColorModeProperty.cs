@@ -7,14 +7,14 @@ class PictureColorModeProperty : DrawingRecord
 {
     public PictureColorModeProperty(PictureShape shape)
     {
-        this.ahtr = new byte[] { 63, 1, 0, 0, 0, 0 };
+        this.data = new byte[] { 63, 1, 0, 0, 0, 0 };
 
         switch (shape.ColorType)
         {
             case PictureColorType.Watermark:
                 {
                     BitConverter.GetBytes((ushort)2)
-                        .CopyTo(this.ahtr, 4);
+                        .CopyTo(this.data, 4);
                     break;
                 }
 
@@ -22,25 +22,25 @@ class PictureColorModeProperty : DrawingRecord
                 {
                     // 'picture is black and white
                     BitConverter.GetBytes((ushort)6)
-                        .CopyTo(this.ahtr, 2);
+                        .CopyTo(this.data, 2);
                     BitConverter.GetBytes((ushort)6)
-                        .CopyTo(this.ahtr, 4);
+                        .CopyTo(this.data, 4);
                     break;
                 }
 
             case PictureColorType.Grayscale:
                 {
                     BitConverter.GetBytes((ushort)4)
-                        .CopyTo(this.ahtr, 2);
+                        .CopyTo(this.data, 2);
                     BitConverter.GetBytes((ushort)6)
-                        .CopyTo(this.ahtr, 4);
+                        .CopyTo(this.data, 4);
                     break;
                 }
 
             case PictureColorType.Mixed:
                 {
                     BitConverter.GetBytes((ushort)6)
-                        .CopyTo(this.ahtr, 4);
+                        .CopyTo(this.data, 4);
                     break;
                 }
         }

@@ -7,21 +7,21 @@ class PictureFlagsProperty : DrawingRecord
 {
     public PictureFlagsProperty()
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x3f, 0x03, 0x10, 0x00, 0x10, 0x00 };
     }
 
     public PictureFlagsProperty(PictureShape shape)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x3f, 0x03, 0x00, 0x00, 0x00, 0x00 };
         if (shape.ahxb)
         {
             BitConverter.GetBytes((ushort)0x10)
-                .CopyTo(this.ahtr, 2);
+                .CopyTo(this.data, 2);
         }
 
         BitConverter.GetBytes((ushort)0x10)
-            .CopyTo(this.ahtr, 4);
+            .CopyTo(this.data, 4);
     }
 }

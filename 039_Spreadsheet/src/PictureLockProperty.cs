@@ -8,28 +8,28 @@ class PictureLockProperty : DrawingRecord
 {
     public PictureLockProperty()
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x7f, 0x00, 128, 0x00, 128, 0x00 };
     }
 
     public PictureLockProperty(PictureShape shape)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x7f, 0x00, 0, 0x00, 0x00, 0x00 };
 
         if (shape.LockAspectRatio)
         {
             BitConverter.GetBytes((ushort)128)
-                .CopyTo(this.ahtr, 2);
+                .CopyTo(this.data, 2);
         }
 
         BitConverter.GetBytes((ushort)128)
-            .CopyTo(this.ahtr, 4);
+            .CopyTo(this.data, 4);
     }
 
     public PictureLockProperty(Chart chart)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             { 0x7f, 0x00, 4, 0x01, 4, 0x01 };
     }
 }

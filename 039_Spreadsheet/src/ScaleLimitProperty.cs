@@ -6,7 +6,7 @@ class ScaleLimitProperty : DrawingRecord
 {
     public ScaleLimitProperty(double limit)
     {
-        this.ahtr = new byte[] { 8, 1, 0, 0, 0, 0 };
+        this.data = new byte[] { 8, 1, 0, 0, 0, 0 };
 
         uint value;
         if (limit == 1)
@@ -18,6 +18,6 @@ class ScaleLimitProperty : DrawingRecord
             value = (uint)Math.Round(131072 * limit);
         }
         BitConverter.GetBytes((uint)value)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

@@ -6,10 +6,10 @@ class ShapeFlagsProperty : DrawingRecord
 {
     public ShapeFlagsProperty(FillType fillType)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
             {0x80, 0x01, 0x00, 0x00, 0x00, 0x00 };
 
         BitConverter.GetBytes((uint)fillType)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

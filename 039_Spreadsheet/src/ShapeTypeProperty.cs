@@ -2,7 +2,7 @@ class ShapeTypeProperty : DrawingRecord
 {
     public ShapeTypeProperty()
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
                 {0x06, 0x01, 0x02, 0x00, 0x00, 0x00 };
     }
 }

@@ -6,12 +6,12 @@ class ShiftProperty : DrawingRecord
 {
     public ShiftProperty(double shift)
     {
-        this.ahtr = new byte[] { 9, 1, 0, 0, 0, 0 };
+        this.data = new byte[] { 9, 1, 0, 0, 0, 0 };
 
         int value =
             (int)Math.Round((shift - 0.5) * 65536);
 
         BitConverter.GetBytes((int)value)
-            .CopyTo(this.ahtr, 2);
+            .CopyTo(this.data, 2);
     }
 }

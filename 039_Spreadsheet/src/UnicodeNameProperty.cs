@@ -6,7 +6,7 @@ class UnicodeNameProperty : DrawingRecord
 {
     public UnicodeNameProperty(string name)
     {
-        this.ahtr = new byte[]
+        this.data = new byte[]
                 {5, 0xc1, 0x00, 0x00, 0x00, 0x00 };
         this.atnl = name.Length * 2 + 2;
 
