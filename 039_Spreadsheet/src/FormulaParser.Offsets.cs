@@ -485,8 +485,8 @@ internal partial class FormulaParser
 		}
 		catch
 		{
-			bookIndex = wb.ahbw.auja - 1;
-			while (bookIndex > -1 && text != wb.ahbw[bookIndex].auiw)
+			bookIndex = wb.externalSheets.Count - 1;
+			while (bookIndex > -1 && text != wb.externalSheets[bookIndex].auiw)
 			{
 				bookIndex--;
 			}
@@ -499,13 +499,13 @@ internal partial class FormulaParser
 			{
 				string firstName = sheet.Substring(0, sheet.IndexOf(':'));
 				string lastName = sheet.Substring(sheet.IndexOf(':') + 1);
-				for (ushort j = 0; j < wb.ahbw[bookIndex - 1].auiy; j++)
+				for (ushort j = 0; j < wb.externalSheets[bookIndex - 1].auiy; j++)
 				{
-					if (firstName == wb.ahbw[bookIndex - 1].ajen(j))
+					if (firstName == wb.externalSheets[bookIndex - 1].ajen(j))
 					{
 						firstSheet = j;
 					}
-					if (lastName == wb.ahbw[bookIndex - 1].ajen(j))
+					if (lastName == wb.externalSheets[bookIndex - 1].ajen(j))
 					{
 						lastSheet = j;
 					}
@@ -513,9 +513,9 @@ internal partial class FormulaParser
 			}
 			else
 			{
-				for (ushort j = 0; j < wb.ahbw[bookIndex].auiy; j++)
+				for (ushort j = 0; j < wb.externalSheets[bookIndex].auiy; j++)
 				{
-					if (sheet == wb.ahbw[bookIndex].ajen(j))
+					if (sheet == wb.externalSheets[bookIndex].ajen(j))
 					{
 						firstSheet = j;
 						lastSheet = j;
@@ -523,14 +523,14 @@ internal partial class FormulaParser
 					}
 				}
 			}
-			if (wb.ahbx == null)
+			if (wb.referenceTable == null)
 			{
-				wb.ahbx = new ExternSheetTable();
+				wb.referenceTable = new ExternSheetTable();
 			}
 			int entry = -1;
-			for (ushort j = 0; j < wb.ahbx.EntryCount; j++)
+			for (ushort j = 0; j < wb.referenceTable.EntryCount; j++)
 			{
-				if (wb.ahbx.GetFirstValue(j) == bookIndex && wb.ahbx.GetSecondValue(j) == firstSheet && wb.ahbx.GetThirdValue(j) == lastSheet)
+				if (wb.referenceTable.GetFirstValue(j) == bookIndex && wb.referenceTable.GetSecondValue(j) == firstSheet && wb.referenceTable.GetThirdValue(j) == lastSheet)
 				{
 					entry = j;
 					break;
@@ -538,8 +538,8 @@ internal partial class FormulaParser
 			}
 			if (entry <= -1)
 			{
-				wb.ahbx.AddEntry((ushort)bookIndex, firstSheet, lastSheet);
-				entry = wb.ahbx.EntryCount - 1;
+				wb.referenceTable.AddEntry((ushort)bookIndex, firstSheet, lastSheet);
+				entry = wb.referenceTable.EntryCount - 1;
 			}
 			return new MultiSheetRange((ushort)entry, CellRangeAddress.GetCellRangeAddress(refname));
 		}
@@ -548,26 +548,26 @@ internal partial class FormulaParser
 
 	internal static FormulaToken ResolveErrorReference(string sheetname, string refName, Workbook wb)
 	{
-		int sheetIndex = wb.ahbw.auja - 1;
-		while (sheetIndex > -1 && sheetname != wb.ahbw[sheetIndex].auiw)
+		int sheetIndex = wb.externalSheets.Count - 1;
+		while (sheetIndex > -1 && sheetname != wb.externalSheets[sheetIndex].auiw)
 		{
 			sheetIndex--;
 		}
 		if (sheetIndex > -1)
 		{
-			wb.ahbw[sheetIndex].ajep(new DefinedNameRecord(refName, new byte[]
+			wb.externalSheets[sheetIndex].ajep(new DefinedNameRecord(refName, new byte[]
 			{
 				28,
 				23
 			}, 0));
-			if (wb.ahbx == null)
+			if (wb.referenceTable == null)
 			{
-				wb.ahbx = new ExternSheetTable();
+				wb.referenceTable = new ExternSheetTable();
 			}
 			int entry = -1;
-			for (ushort j = 0; j < wb.ahbx.EntryCount; j++)
+			for (ushort j = 0; j < wb.referenceTable.EntryCount; j++)
 			{
-				if (wb.ahbx.GetFirstValue(j) == sheetIndex && wb.ahbx.GetSecondValue(j) == 65534 && wb.ahbx.GetThirdValue(j) == 65534)
+				if (wb.referenceTable.GetFirstValue(j) == sheetIndex && wb.referenceTable.GetSecondValue(j) == 65534 && wb.referenceTable.GetThirdValue(j) == 65534)
 				{
 					entry = j;
 					break;
@@ -575,8 +575,8 @@ internal partial class FormulaParser
 			}
 			if (entry <= -1)
 			{
-				wb.ahbx.AddEntry((ushort)sheetIndex, 65534, 65534);
-				entry = wb.ahbx.EntryCount - 1;
+				wb.referenceTable.AddEntry((ushort)sheetIndex, 65534, 65534);
+				entry = wb.referenceTable.EntryCount - 1;
 			}
 			return new ErrorToken2((ushort)entry);
 		}
@@ -607,8 +607,8 @@ internal partial class FormulaParser
 		}
 		catch
 		{
-			bookIndex = wb.ahbw.auja - 1;
-			while (bookIndex > -1 && text != wb.ahbw[bookIndex].auiw)
+			bookIndex = wb.externalSheets.Count - 1;
+			while (bookIndex > -1 && text != wb.externalSheets[bookIndex].auiw)
 			{
 				bookIndex--;
 			}
@@ -621,13 +621,13 @@ internal partial class FormulaParser
 			{
 				string firstName = sheet.Substring(0, sheet.IndexOf(':'));
 				string lastName = sheet.Substring(sheet.IndexOf(':') + 1);
-				for (ushort j = 0; j < wb.ahbw[bookIndex - 1].auiy; j++)
+				for (ushort j = 0; j < wb.externalSheets[bookIndex - 1].auiy; j++)
 				{
-					if (firstName == wb.ahbw[bookIndex - 1].ajen(j))
+					if (firstName == wb.externalSheets[bookIndex - 1].ajen(j))
 					{
 						firstSheet = j;
 					}
-					if (lastName == wb.ahbw[bookIndex - 1].ajen(j))
+					if (lastName == wb.externalSheets[bookIndex - 1].ajen(j))
 					{
 						lastSheet = j;
 					}
@@ -635,9 +635,9 @@ internal partial class FormulaParser
 			}
 			else
 			{
-				for (ushort j = 0; j < wb.ahbw[bookIndex].auiy; j++)
+				for (ushort j = 0; j < wb.externalSheets[bookIndex].auiy; j++)
 				{
-					if (sheet == wb.ahbw[bookIndex].ajen(j))
+					if (sheet == wb.externalSheets[bookIndex].ajen(j))
 					{
 						firstSheet = j;
 						lastSheet = j;
@@ -645,14 +645,14 @@ internal partial class FormulaParser
 					}
 				}
 			}
-			if (wb.ahbx == null)
+			if (wb.referenceTable == null)
 			{
-				wb.ahbx = new ExternSheetTable();
+				wb.referenceTable = new ExternSheetTable();
 			}
 			int entry = -1;
-			for (ushort j = 0; j < wb.ahbx.EntryCount; j++)
+			for (ushort j = 0; j < wb.referenceTable.EntryCount; j++)
 			{
-				if (wb.ahbx.GetFirstValue(j) == bookIndex && wb.ahbx.GetSecondValue(j) == firstSheet && wb.ahbx.GetThirdValue(j) == lastSheet)
+				if (wb.referenceTable.GetFirstValue(j) == bookIndex && wb.referenceTable.GetSecondValue(j) == firstSheet && wb.referenceTable.GetThirdValue(j) == lastSheet)
 				{
 					entry = j;
 					break;
@@ -660,8 +660,8 @@ internal partial class FormulaParser
 			}
 			if (entry <= -1)
 			{
-				wb.ahbx.AddEntry((ushort)bookIndex, firstSheet, lastSheet);
-				entry = wb.ahbx.EntryCount - 1;
+				wb.referenceTable.AddEntry((ushort)bookIndex, firstSheet, lastSheet);
+				entry = wb.referenceTable.EntryCount - 1;
 			}
 			return new Area3DRef((ushort)entry, CellAddress.GetCellAddress(refname));
 		}

@@ -32,13 +32,13 @@ internal partial class FormulaParser {
                 lastSheet = 65535;
                 entryIndex = -1;
                 if (sheetName == "") {
-                    SupBookRecord supBook = workbook.ahbw[bookIndex - 1];
+                    SupBookRecord supBook = workbook.externalSheets[bookIndex - 1];
                     for (ushort nameIndex = 0; nameIndex < supBook.ajed.auvz; nameIndex++) {
                         cellReference = cellReference.Trim(new char[]{'\''});
                         if (supBook.GetNameRecord(nameIndex).augm == cellReference) {
-                            if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-                            for (ushort entry = 0; entry < workbook.ahbx.EntryCount; entry++) {
-                                if (workbook.ahbx.GetFirstValue(entry) == bookIndex - 1 && workbook.ahbx.GetSecondValue(entry) == 65534 && workbook.ahbx.GetThirdValue(entry) == 65534) {
+                            if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+                            for (ushort entry = 0; entry < workbook.referenceTable.EntryCount; entry++) {
+                                if (workbook.referenceTable.GetFirstValue(entry) == bookIndex - 1 && workbook.referenceTable.GetSecondValue(entry) == 65534 && workbook.referenceTable.GetThirdValue(entry) == 65534) {
                                     entryIndex = entry;
                                     break;
                                 }
@@ -46,8 +46,8 @@ internal partial class FormulaParser {
                             if (entryIndex > -1) {
                                 return new SpanToken((ushort)entryIndex, (ushort)(nameIndex + 1));
                             }
-                            workbook.ahbx.AddEntry((ushort)(bookIndex - 1), 65534, 65534);
-                            return new SpanToken((ushort)(workbook.ahbx.EntryCount - 1), (ushort)(nameIndex + 1));
+                            workbook.referenceTable.AddEntry((ushort)(bookIndex - 1), 65534, 65534);
+                            return new SpanToken((ushort)(workbook.referenceTable.EntryCount - 1), (ushort)(nameIndex + 1));
                         }
                     }
                     throw new Bytescout.Spreadsheet.FormulaReferenceException();
@@ -55,22 +55,22 @@ internal partial class FormulaParser {
                 if (sheetName.IndexOf(':') > -1) {
                     string firstName = sheetName.Substring(0, sheetName.IndexOf(':'));
                     string lastName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-                    for (ushort sheet = 0; sheet < workbook.ahbw[bookIndex - 1].SheetCount; sheet++) {
-                        if (firstName == workbook.ahbw[bookIndex - 1].GetName(sheet)) firstSheet = sheet;
-                        if (lastName == workbook.ahbw[bookIndex - 1].GetName(sheet)) lastSheet = sheet;
+                    for (ushort sheet = 0; sheet < workbook.externalSheets[bookIndex - 1].SheetCount; sheet++) {
+                        if (firstName == workbook.externalSheets[bookIndex - 1].GetName(sheet)) firstSheet = sheet;
+                        if (lastName == workbook.externalSheets[bookIndex - 1].GetName(sheet)) lastSheet = sheet;
                     }
                 } else {
-                    for (ushort sheet = 0; sheet < workbook.ahbw[bookIndex - 1].SheetCount; sheet++) {
-                        if (sheetName == workbook.ahbw[bookIndex - 1].GetName(sheet)) {
+                    for (ushort sheet = 0; sheet < workbook.externalSheets[bookIndex - 1].SheetCount; sheet++) {
+                        if (sheetName == workbook.externalSheets[bookIndex - 1].GetName(sheet)) {
                             firstSheet = sheet;
                             lastSheet = sheet;
                             break;
                         }
                     }
                 }
-                if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-                for (ushort entry = 0; entry < workbook.ahbx.EntryCount; entry++) {
-                    if (workbook.ahbx.GetFirstValue(entry) == bookIndex - 1 && workbook.ahbx.GetSecondValue(entry) == firstSheet && workbook.ahbx.GetThirdValue(entry) == lastSheet) {
+                if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+                for (ushort entry = 0; entry < workbook.referenceTable.EntryCount; entry++) {
+                    if (workbook.referenceTable.GetFirstValue(entry) == bookIndex - 1 && workbook.referenceTable.GetSecondValue(entry) == firstSheet && workbook.referenceTable.GetThirdValue(entry) == lastSheet) {
                         entryIndex = entry;
                         break;
                     }
@@ -78,14 +78,14 @@ internal partial class FormulaParser {
                 if (entryIndex > -1) {
                     return new Area3DRef((ushort)entryIndex, Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference));
                 }
-                workbook.ahbx.AddEntry((ushort)(bookIndex - 1), firstSheet, lastSheet);
+                workbook.referenceTable.AddEntry((ushort)(bookIndex - 1), firstSheet, lastSheet);
                 Bytescout.Spreadsheet.BaseClasses.CellAddress cellAddress;
                 try {
                     cellAddress = Bytescout.Spreadsheet.BaseClasses.CellAddress.amdr(cellReference);
                 } catch (System.Exception) {
                     cellAddress = Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference);
                 }
-                return new Area3DRef((ushort)(workbook.ahbx.EntryCount - 1), cellAddress);
+                return new Area3DRef((ushort)(workbook.referenceTable.EntryCount - 1), cellAddress);
             }
             Bytescout.Spreadsheet.Spreadsheet externalDocument = new Bytescout.Spreadsheet.Spreadsheet();
             externalDocument.RegistrationName = workbook.ahcg.RegistrationName;
@@ -104,8 +104,8 @@ internal partial class FormulaParser {
                 return new Area3DRef((ushort)entryIndex, Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference));
             }
             if (externalIndex > -1) {
-                workbook.ahbx.AddEntry((ushort)externalIndex, firstSheet, lastSheet);
-                return new Area3DRef((ushort)(workbook.ahbx.EntryCount - 1), Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference));
+                workbook.referenceTable.AddEntry((ushort)externalIndex, firstSheet, lastSheet);
+                return new Area3DRef((ushort)(workbook.referenceTable.EntryCount - 1), Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference));
             }
             SupBookRecord newSupBook = new SupBookRecord(bookName, externalDocument.Workbook);
             Bytescout.Spreadsheet.BaseClasses.CellAddress targetAddress = Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference);
@@ -113,10 +113,10 @@ internal partial class FormulaParser {
                 newSupBook.AddSheet(new SheetInfoRecord2((short)1, (ushort)sheetIndex));
                 newSupBook.AddTokenToLastSheet(new ArrayValuesRecord((byte)targetAddress.Column, (byte)targetAddress.Column, (ushort)targetAddress.Row, externalDocument.Workbook.Worksheets[sheetIndex]));
             }
-            workbook.ahbw.Add(newSupBook);
-            if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-            workbook.ahbx.AddEntry((ushort)(workbook.ahbw.auja - 1), firstSheet, lastSheet);
-            return new Area3DRef((ushort)(workbook.ahbx.EntryCount - 1), Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference));
+            workbook.externalSheets.Add(newSupBook);
+            if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+            workbook.referenceTable.AddEntry((ushort)(workbook.externalSheets.Count - 1), firstSheet, lastSheet);
+            return new Area3DRef((ushort)(workbook.referenceTable.EntryCount - 1), Bytescout.Spreadsheet.BaseClasses.CellAddress.GetCellAddress(cellReference));
         }
         int foundIndex, linkIndex;
         ushort localSheet = workbook.Worksheets.IndexOf(sheetReference.Trim('\''));
@@ -133,13 +133,13 @@ internal partial class FormulaParser {
             return new Area3DRef((ushort)foundIndex, localAddress);
         }
         if (linkIndex > -1) {
-            workbook.ahbx.AddEntry((ushort)linkIndex, localSheet, localSheet);
-            return new Area3DRef((ushort)(workbook.ahbx.EntryCount - 1), localAddress);
+            workbook.referenceTable.AddEntry((ushort)linkIndex, localSheet, localSheet);
+            return new Area3DRef((ushort)(workbook.referenceTable.EntryCount - 1), localAddress);
         }
-        workbook.ahbw.Add(new SupBookRecord((ushort)workbook.Worksheets.Count));
-        if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-        workbook.ahbx.AddEntry((ushort)(workbook.ahbw.auja - 1), localSheet, localSheet);
-        return new Area3DRef((ushort)(workbook.ahbx.EntryCount - 1), localAddress);
+        workbook.externalSheets.Add(new SupBookRecord((ushort)workbook.Worksheets.Count));
+        if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+        workbook.referenceTable.AddEntry((ushort)(workbook.externalSheets.Count - 1), localSheet, localSheet);
+        return new Area3DRef((ushort)(workbook.referenceTable.EntryCount - 1), localAddress);
     }
     internal static FormulaToken ParseExternalSheetReference(string sheetReference, Bytescout.Spreadsheet.Workbook workbook) {
         if (sheetReference.IndexOf('[') > -1) {
@@ -165,22 +165,22 @@ internal partial class FormulaParser {
                 if (sheetName.IndexOf(':') > -1) {
                     string firstName = sheetName.Substring(0, sheetName.IndexOf(':'));
                     string lastName = sheetName.Substring(sheetName.IndexOf(':') + 1);
-                    for (ushort sheet = 0; sheet < workbook.ahbw[bookIndex - 1].SheetCount; sheet++) {
-                        if (firstName == workbook.ahbw[bookIndex - 1].GetName(sheet)) firstSheet = sheet;
-                        if (lastName == workbook.ahbw[bookIndex - 1].GetName(sheet)) lastSheet = sheet;
+                    for (ushort sheet = 0; sheet < workbook.externalSheets[bookIndex - 1].SheetCount; sheet++) {
+                        if (firstName == workbook.externalSheets[bookIndex - 1].GetName(sheet)) firstSheet = sheet;
+                        if (lastName == workbook.externalSheets[bookIndex - 1].GetName(sheet)) lastSheet = sheet;
                     }
                 } else {
-                    for (ushort sheet = 0; sheet < workbook.ahbw[bookIndex - 1].SheetCount; sheet++) {
-                        if (sheetName == workbook.ahbw[bookIndex - 1].GetName(sheet)) {
+                    for (ushort sheet = 0; sheet < workbook.externalSheets[bookIndex - 1].SheetCount; sheet++) {
+                        if (sheetName == workbook.externalSheets[bookIndex - 1].GetName(sheet)) {
                             firstSheet = sheet;
                             lastSheet = sheet;
                             break;
                         }
                     }
                 }
-                if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-                for (ushort entry = 0; entry < workbook.ahbx.EntryCount; entry++) {
-                    if (workbook.ahbx.GetFirstValue(entry) == bookIndex - 1 && workbook.ahbx.GetSecondValue(entry) == firstSheet && workbook.ahbx.GetThirdValue(entry) == lastSheet) {
+                if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+                for (ushort entry = 0; entry < workbook.referenceTable.EntryCount; entry++) {
+                    if (workbook.referenceTable.GetFirstValue(entry) == bookIndex - 1 && workbook.referenceTable.GetSecondValue(entry) == firstSheet && workbook.referenceTable.GetThirdValue(entry) == lastSheet) {
                         entryIndex = entry;
                         break;
                     }
@@ -188,8 +188,8 @@ internal partial class FormulaParser {
                 if (entryIndex > -1) {
                     return new ErrorToken2((ushort)entryIndex);
                 }
-                workbook.ahbx.AddEntry((ushort)(bookIndex - 1), firstSheet, lastSheet);
-                return new ErrorToken2((ushort)(workbook.ahbx.EntryCount - 1));
+                workbook.referenceTable.AddEntry((ushort)(bookIndex - 1), firstSheet, lastSheet);
+                return new ErrorToken2((ushort)(workbook.referenceTable.EntryCount - 1));
             }
             Bytescout.Spreadsheet.Spreadsheet externalDocument = new Bytescout.Spreadsheet.Spreadsheet();
             externalDocument.RegistrationName = workbook.ahcg.RegistrationName;
@@ -208,14 +208,14 @@ internal partial class FormulaParser {
                 return new ErrorToken2((ushort)entryIndex);
             }
             if (externalIndex > -1) {
-                workbook.ahbx.AddEntry((ushort)externalIndex, firstSheet, lastSheet);
-                return new ErrorToken2((ushort)(workbook.ahbx.EntryCount - 1));
+                workbook.referenceTable.AddEntry((ushort)externalIndex, firstSheet, lastSheet);
+                return new ErrorToken2((ushort)(workbook.referenceTable.EntryCount - 1));
             }
             SupBookRecord newSupBook = new SupBookRecord(bookName, externalDocument.Workbook);
-            workbook.ahbw.Add(newSupBook);
-            if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-            workbook.ahbx.AddEntry((ushort)(workbook.ahbw.auja - 1), firstSheet, lastSheet);
-            return new ErrorToken2((ushort)(workbook.ahbx.EntryCount - 1));
+            workbook.externalSheets.Add(newSupBook);
+            if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+            workbook.referenceTable.AddEntry((ushort)(workbook.externalSheets.Count - 1), firstSheet, lastSheet);
+            return new ErrorToken2((ushort)(workbook.referenceTable.EntryCount - 1));
         }
         int foundIndex, linkIndex;
         ushort localSheet = workbook.Worksheets.IndexOf(sheetReference.Trim('\''));
@@ -224,13 +224,13 @@ internal partial class FormulaParser {
             return new ErrorToken2((ushort)foundIndex);
         }
         if (linkIndex > -1) {
-            workbook.ahbx.AddEntry((ushort)linkIndex, localSheet, localSheet);
-            return new ErrorToken2((ushort)(workbook.ahbx.EntryCount - 1));
+            workbook.referenceTable.AddEntry((ushort)linkIndex, localSheet, localSheet);
+            return new ErrorToken2((ushort)(workbook.referenceTable.EntryCount - 1));
         }
-        workbook.ahbw.Add(new SupBookRecord((ushort)workbook.Worksheets.Count));
-        if (workbook.ahbx == null) workbook.ahbx = new ExternSheetTable();
-        workbook.ahbx.AddEntry((ushort)(workbook.ahbw.auja - 1), localSheet, localSheet);
-        return new ErrorToken2((ushort)(workbook.ahbx.EntryCount - 1));
+        workbook.externalSheets.Add(new SupBookRecord((ushort)workbook.Worksheets.Count));
+        if (workbook.referenceTable == null) workbook.referenceTable = new ExternSheetTable();
+        workbook.referenceTable.AddEntry((ushort)(workbook.externalSheets.Count - 1), localSheet, localSheet);
+        return new ErrorToken2((ushort)(workbook.referenceTable.EntryCount - 1));
     }
     private static double ParseNumber(string text) {
         try {

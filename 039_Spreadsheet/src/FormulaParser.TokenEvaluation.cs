@@ -72,10 +72,10 @@ internal partial class FormulaParser
 		if (result is MultiSheetRange)
 		{
 			MultiSheetRange multiRange = (MultiSheetRange)result;
-			int supBookIndex = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.SheetIndex);
-			if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.Internal)
+			int supBookIndex = cell.worksheet.parentWorkbook.referenceTable.ajaq(multiRange.SheetIndex);
+			if (cell.worksheet.parentWorkbook.externalSheets[supBookIndex].Kind == NameKind.Internal)
 			{
-				Bytescout.Spreadsheet.Worksheet worksheet = cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex)];
+				Bytescout.Spreadsheet.Worksheet worksheet = cell.worksheet.parentWorkbook.Worksheets[cell.worksheet.parentWorkbook.referenceTable.ajar(multiRange.SheetIndex)];
 				if (hasOffset)
 				{
 					return worksheet[(int)(multiRange.FirstRow + rowOffset), (int)(multiRange.FirstColumn + columnOffset)];
@@ -91,15 +91,15 @@ internal partial class FormulaParser
 				}
 				return Bytescout.Spreadsheet.Constants.FORMULAERROR.VALUE;
 			}
-			if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.External)
+			if (cell.worksheet.parentWorkbook.externalSheets[supBookIndex].Kind == NameKind.External)
 			{
-				SupBookRecord supBook = cell.worksheet.parentWorkbook.ahbw[supBookIndex];
+				SupBookRecord supBook = cell.worksheet.parentWorkbook.externalSheets[supBookIndex];
 				Bytescout.Spreadsheet.Spreadsheet spreadsheet = new Bytescout.Spreadsheet.Spreadsheet();
 				spreadsheet.RegistrationName = cell.worksheet.parentWorkbook.ahcg.RegistrationName;
 				spreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 				spreadsheet.LoadFromFile(supBook.WorkbookPath);
 				Bytescout.Spreadsheet.Workbook workbook = spreadsheet.agzo;
-				Bytescout.Spreadsheet.Worksheet worksheet2 = workbook.Worksheets[cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex)];
+				Bytescout.Spreadsheet.Worksheet worksheet2 = workbook.Worksheets[cell.worksheet.parentWorkbook.referenceTable.ajar(multiRange.SheetIndex)];
 				if (hasOffset)
 				{
 					return worksheet2[(int)(multiRange.FirstRow + rowOffset), (int)(multiRange.FirstColumn + columnOffset)];
@@ -195,7 +195,7 @@ internal partial class FormulaParser
 				case TokenKind2.NameXA:
 				{
 					SpanToken nameToken = (SpanToken)token;
-					SupBookRecord supBook = cell.worksheet.parentWorkbook.ahbw[cell.worksheet.parentWorkbook.ahbx.ajaq(nameToken.FirstCell)];
+					SupBookRecord supBook = cell.worksheet.parentWorkbook.externalSheets[cell.worksheet.parentWorkbook.referenceTable.ajaq(nameToken.FirstCell)];
 					if (supBook.Kind == NameKind.AddIn)
 					{
 						RecordBase record = supBook.GetNameRecord(nameToken.LastCell);
@@ -303,20 +303,20 @@ internal partial class FormulaParser
 					Area3DRef reference3D = (Area3DRef)token;
 					try
 					{
-						int supBookIndex = cell.worksheet.parentWorkbook.ahbx.ajaq(reference3D.auzu);
+						int supBookIndex = cell.worksheet.parentWorkbook.referenceTable.ajaq(reference3D.auzu);
 						WorksheetList sheets;
-						if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.Internal)
+						if (cell.worksheet.parentWorkbook.externalSheets[supBookIndex].Kind == NameKind.Internal)
 						{
 							sheets = new WorksheetList();
-							for (int i = cell.worksheet.parentWorkbook.ahbx.ajar(reference3D.auzu); i <= cell.worksheet.parentWorkbook.ahbx.ajat(reference3D.auzu); i++)
+							for (int i = cell.worksheet.parentWorkbook.referenceTable.ajar(reference3D.auzu); i <= cell.worksheet.parentWorkbook.referenceTable.ajat(reference3D.auzu); i++)
 							{
 								sheets.Add(cell.worksheet.parentWorkbook.Worksheets[i]);
 							}
 							reference3D.Sheets = sheets.allq();
 						}
-						else if (cell.worksheet.parentWorkbook.ahbw[supBookIndex].Kind == NameKind.External)
+						else if (cell.worksheet.parentWorkbook.externalSheets[supBookIndex].Kind == NameKind.External)
 						{
-							SupBookRecord externalBook = cell.worksheet.parentWorkbook.ahbw[supBookIndex];
+							SupBookRecord externalBook = cell.worksheet.parentWorkbook.externalSheets[supBookIndex];
 							string externalPath = externalBook.ResolveSheetName(cell.worksheet.parentWorkbook.ahbh);
 							if (cell.worksheet.parentWorkbook.ahbi && System.IO.File.Exists(externalPath))
 							{
@@ -325,7 +325,7 @@ internal partial class FormulaParser
 								externalSpreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 								externalSpreadsheet.LoadFromFile(externalPath);
 								sheets = new WorksheetList();
-								for (int j = cell.worksheet.parentWorkbook.ahbx.ajar(reference3D.auzu); j <= cell.worksheet.parentWorkbook.ahbx.ajat(reference3D.auzu); j++)
+								for (int j = cell.worksheet.parentWorkbook.referenceTable.ajar(reference3D.auzu); j <= cell.worksheet.parentWorkbook.referenceTable.ajat(reference3D.auzu); j++)
 								{
 									sheets.Add(externalSpreadsheet.Workbook.Worksheets[externalBook.GetName(j)]);
 								}
@@ -334,7 +334,7 @@ internal partial class FormulaParser
 							else
 							{
 								sheets = new WorksheetList();
-								for (int k = cell.worksheet.parentWorkbook.ahbx.ajar(reference3D.auzu); k <= cell.worksheet.parentWorkbook.ahbx.ajat(reference3D.auzu); k++)
+								for (int k = cell.worksheet.parentWorkbook.referenceTable.ajar(reference3D.auzu); k <= cell.worksheet.parentWorkbook.referenceTable.ajat(reference3D.auzu); k++)
 								{
 									sheets.Add(new Bytescout.Spreadsheet.Worksheet(externalBook.GetName(k), cell.worksheet.parentWorkbook));
 									RecordSet cachedRows = externalBook.ajee.aley(k);
@@ -370,20 +370,20 @@ internal partial class FormulaParser
 					MultiSheetRange multiRange = (MultiSheetRange)token;
 					try
 					{
-						int supBookIndex2 = cell.worksheet.parentWorkbook.ahbx.ajaq(multiRange.SheetIndex);
+						int supBookIndex2 = cell.worksheet.parentWorkbook.referenceTable.ajaq(multiRange.SheetIndex);
 						WorksheetList rangeSheets;
-						if (cell.worksheet.parentWorkbook.ahbw[supBookIndex2].Kind == NameKind.Internal)
+						if (cell.worksheet.parentWorkbook.externalSheets[supBookIndex2].Kind == NameKind.Internal)
 						{
 							rangeSheets = new WorksheetList();
-							for (int m = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex); m <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.SheetIndex); m++)
+							for (int m = cell.worksheet.parentWorkbook.referenceTable.ajar(multiRange.SheetIndex); m <= cell.worksheet.parentWorkbook.referenceTable.ajat(multiRange.SheetIndex); m++)
 							{
 								rangeSheets.Add(cell.worksheet.parentWorkbook.Worksheets[m]);
 							}
 							multiRange.Sheets = rangeSheets.allq();
 						}
-						else if (cell.worksheet.parentWorkbook.ahbw[supBookIndex2].Kind == NameKind.External)
+						else if (cell.worksheet.parentWorkbook.externalSheets[supBookIndex2].Kind == NameKind.External)
 						{
-							SupBookRecord rangeBook = cell.worksheet.parentWorkbook.ahbw[supBookIndex2];
+							SupBookRecord rangeBook = cell.worksheet.parentWorkbook.externalSheets[supBookIndex2];
 							string rangePath = rangeBook.ResolveSheetName(cell.worksheet.parentWorkbook.ahbh);
 							if (cell.worksheet.parentWorkbook.ahbi && System.IO.File.Exists(rangePath))
 							{
@@ -392,7 +392,7 @@ internal partial class FormulaParser
 								rangeSpreadsheet.RegistrationKey = cell.worksheet.parentWorkbook.ahcg.RegistrationKey;
 								rangeSpreadsheet.LoadFromFile(rangePath);
 								rangeSheets = new WorksheetList();
-								for (int n = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex); n <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.SheetIndex); n++)
+								for (int n = cell.worksheet.parentWorkbook.referenceTable.ajar(multiRange.SheetIndex); n <= cell.worksheet.parentWorkbook.referenceTable.ajat(multiRange.SheetIndex); n++)
 								{
 									rangeSheets.Add(rangeSpreadsheet.Workbook.Worksheets[rangeBook.GetName(n)]);
 								}
@@ -401,7 +401,7 @@ internal partial class FormulaParser
 							else
 							{
 								rangeSheets = new WorksheetList();
-								for (int sheetIndex = cell.worksheet.parentWorkbook.ahbx.ajar(multiRange.SheetIndex); sheetIndex <= cell.worksheet.parentWorkbook.ahbx.ajat(multiRange.SheetIndex); sheetIndex++)
+								for (int sheetIndex = cell.worksheet.parentWorkbook.referenceTable.ajar(multiRange.SheetIndex); sheetIndex <= cell.worksheet.parentWorkbook.referenceTable.ajat(multiRange.SheetIndex); sheetIndex++)
 								{
 									rangeSheets.Add(new Bytescout.Spreadsheet.Worksheet(rangeBook.GetName(sheetIndex), cell.worksheet.parentWorkbook));
 									RecordSet rangeRows = rangeBook.ajee.aley(sheetIndex);

@@ -44,7 +44,7 @@ internal class OleObjectSerializer
 
 
         //save embedded object
-        workbook.ahbw.Add(supBook);
+        workbook.externalSheets.Add(supBook);
     }
     public static void WriteOleObject(XmlWriter writer, SupBookRecord supBook, RelationshipCollection relations)
     {

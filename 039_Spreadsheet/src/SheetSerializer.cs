@@ -39,7 +39,7 @@ internal class SheetSerializer
                         FieldSerializer.ReadField(reader, supBook);
                     }
                 }
-                workbook.ahbw.Add(supBook);
+                workbook.externalSheets.Add(supBook);
             }
         }
     }

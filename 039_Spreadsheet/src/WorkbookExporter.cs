@@ -174,20 +174,20 @@ internal class WorkbookExporter
 			contentTypes.AddOverride(_RevisionLogSavedPath, StringTable3.aorw("", 60097));
 		}
 
-		if (workbook.ahbw != null && workbook.ahbw.auja > 0)
+		if (workbook.externalSheets != null && workbook.externalSheets.Count > 0)
 		{
 			_DrawingsXml = new DrawingPartList();
 			_ExternalLinksRelationsID = new StringList();
 			_DrawingTargets = new StringList();
 
-			for (int i = 0; i < workbook.ahbw.auja; i++)
+			for (int i = 0; i < workbook.externalSheets.Count; i++)
 			{
-				if (workbook.ahbw[i].auiu == NameKind.External || workbook.ahbw[i].auiu == NameKind.ExternalDde)
+				if (workbook.externalSheets[i].auiu == NameKind.External || workbook.externalSheets[i].auiu == NameKind.ExternalDde)
 				{
-					string path = ExternalLinkPart.WriteExternalLink(contentTypes, z, i, workbook.ahbw[i]);
+					string path = ExternalLinkPart.WriteExternalLink(contentTypes, z, i, workbook.externalSheets[i]);
 					string relID = _XmlParts.Add(StringTable3.aorw("", 60909), path);
 					_ExternalLinksRelationsID.Add(relID);
-					_DrawingTargets.Add(workbook.ahbw[i].auiv);
+					_DrawingTargets.Add(workbook.externalSheets[i].auiv);
 				}
 			}
 		}
