@@ -25,35 +25,35 @@ internal class ArrayValuesRecord : ShowFlagRecord
 					break;
 				case CellType.NUMBER:
 				case CellType.RK:
-					tmpBuffer.AddRange(RecordBuilder.BuildNumberRecord(sheet[(int)blockNumber, i].agqb));
+					tmpBuffer.AddRange(RecordBuilder.BuildNumberRecord(sheet[(int)blockNumber, i].NumericValue));
 					break;
 				case CellType.LABELSST:
 				case CellType.LABEL:
-					tmpBuffer.AddRange(RecordBuilder.BuildStringRecord(sheet[(int)blockNumber, i].agqa));
+					tmpBuffer.AddRange(RecordBuilder.BuildStringRecord(sheet[(int)blockNumber, i].stringValue));
 					break;
 				case CellType.BOOLERR:
-					if (sheet[(int)blockNumber, i].agqa[0] == '#')
-						tmpBuffer.AddRange(RecordBuilder.BuildErrorCodeRecord(sheet[(int)blockNumber, i].agqa));
+					if (sheet[(int)blockNumber, i].stringValue[0] == '#')
+						tmpBuffer.AddRange(RecordBuilder.BuildErrorCodeRecord(sheet[(int)blockNumber, i].stringValue));
 					else
-						tmpBuffer.AddRange(RecordBuilder.BuildBoolRecord(sheet[(int)blockNumber, i].agqa));
+						tmpBuffer.AddRange(RecordBuilder.BuildBoolRecord(sheet[(int)blockNumber, i].stringValue));
 					break;
 				case CellType.FORMULA:
 					switch (sheet[(int)blockNumber, i].valueTypeCode)
 					{
 						case 0: // string
-							tmpBuffer.AddRange(RecordBuilder.BuildStringRecord(sheet[(int)blockNumber, i].agqa));
+							tmpBuffer.AddRange(RecordBuilder.BuildStringRecord(sheet[(int)blockNumber, i].stringValue));
 							break;
 						case 1: // boolean
-							tmpBuffer.AddRange(RecordBuilder.BuildBoolRecord(sheet[(int)blockNumber, i].agqa));
+							tmpBuffer.AddRange(RecordBuilder.BuildBoolRecord(sheet[(int)blockNumber, i].stringValue));
 							break;
 						case 2: // error
-							tmpBuffer.AddRange(RecordBuilder.BuildErrorCodeRecord(sheet[(int)blockNumber, i].agqa));
+							tmpBuffer.AddRange(RecordBuilder.BuildErrorCodeRecord(sheet[(int)blockNumber, i].stringValue));
 							break;
 						case 3: // blank
 								tmpBuffer.AddRange(RecordBuilder.BuildBlankRecord());
 							break;
 						default: // numeric
-							tmpBuffer.AddRange(RecordBuilder.BuildNumberRecord(sheet[(int)blockNumber, i].agqb));
+							tmpBuffer.AddRange(RecordBuilder.BuildNumberRecord(sheet[(int)blockNumber, i].NumericValue));
 							break;
 					}
 					break;

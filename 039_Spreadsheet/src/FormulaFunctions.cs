@@ -328,7 +328,7 @@ internal partial class FormulaFunctions
         return date.ToOADate();
       if (target.cellKind == CellType.FORMULA)
       {
-        if (target.agqb == 0.0)
+        if (target.NumericValue == 0.0)
           target.Calculate();
         if (TryParseDate(Convert.ToString(target.Value), out date))
           return date.ToOADate();

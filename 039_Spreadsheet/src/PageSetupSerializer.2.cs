@@ -122,7 +122,7 @@ internal class PageSetupSerializer
 	}
 
 	public static string AddPrinterSettingsPart(PackageContext package, ZipXmlWriter writer, Bytescout.Spreadsheet.BaseClasses.PageSetup pageSetup) {
-		if ((null != pageSetup.Layout) && (pageSetup.Layout.atpk.Length != 0)) {
+		if ((null != pageSetup.Layout) && (pageSetup.Layout.Data.Length != 0)) {
 			string pathTemplate = StringTable3.aorw("a>J_b}", 61418);
 			string partPath;
 			int index = 0;
@@ -131,7 +131,7 @@ internal class PageSetupSerializer
 				partPath = pathTemplate.Replace(StringTable3.aorw("", 59907), index.ToString());
 			} while (null != writer.GetEntryStream(partPath));
 			writer.StartEntry(partPath);
-			writer.WriteRawBytes(pageSetup.Layout.atpk);
+			writer.WriteRawBytes(pageSetup.Layout.Data);
 			package.auob.AddTarget(StringTable3.aorw("f1{]\u007f", 59892), StringTable3.aorw("ex_9", 58174));
 			return partPath;
 		}
@@ -190,7 +190,7 @@ internal class PageSetupSerializer
 			if (pageSetup.PrintQualityVertical == 65532) writer.WriteAttributeString(StringTable3.aorw("G.m:7):vzhh", 58739), StringTable3.aorw("AcEzpo|\u007f}", 58686));
 			else writer.WriteAttributeString(StringTable3.aorw("G.m:7):vzhh", 58739), pageSetup.PrintQualityVertical.ToString());
 		}
-		if ((null != pageSetup.Layout) && (pageSetup.Layout.atpk.Length != 0) && (null != partPath) && (partPath.Length > 0))
+		if ((null != pageSetup.Layout) && (pageSetup.Layout.Data.Length != 0) && (null != partPath) && (partPath.Length > 0))
 			writer.WriteAttributeString(StringTable3.aorw("P?u+*&(*1</+&.", 62149), relationships.Add(StringTable3.aorw("^:KJK-45593", 57976), partPath));
 		writer.WriteEndElement();
 	}

@@ -598,22 +598,22 @@ class SheetStreamWriter : RecordWriter
 
     internal void WritePrintTitles(PageSetup pageSetup)
     {
-        if (pageSetup.Layout == null || pageSetup.Layout.atpk.Length == 0)
+        if (pageSetup.Layout == null || pageSetup.Layout.Data.Length == 0)
         {
             return;
         }
         byte[] header = new byte[6];
         BitConverter.GetBytes((ushort)77).CopyTo(header, 0);
-        BitConverter.GetBytes((ushort)(pageSetup.Layout.atpk.Length + 2)).CopyTo(header, 2);
+        BitConverter.GetBytes((ushort)(pageSetup.Layout.Data.Length + 2)).CopyTo(header, 2);
         BitConverter.GetBytes((ushort)0).CopyTo(header, 4);
-        if (pageSetup.Layout.atpk.Length > 8222)
+        if (pageSetup.Layout.Data.Length > 8222)
         {
             BitConverter.GetBytes((ushort)8224).CopyTo(header, 2);
             this.WriteBytes(header);
-            int remaining = pageSetup.Layout.atpk.Length - 8224 + 2;
+            int remaining = pageSetup.Layout.Data.Length - 8224 + 2;
             int part = 0;
             byte[] data = new byte[8222];
-            Array.Copy(pageSetup.Layout.atpk, 0, data, 0, 8222);
+            Array.Copy(pageSetup.Layout.Data, 0, data, 0, 8222);
             this.WriteBytes(data);
             byte[] continueHeader = new byte[4];
             BitConverter.GetBytes((ushort)60).CopyTo(continueHeader, 0);
@@ -623,7 +623,7 @@ class SheetStreamWriter : RecordWriter
                 {
                     BitConverter.GetBytes((ushort)8224).CopyTo(continueHeader, 2);
                     data = new byte[8224];
-                    Array.Copy(pageSetup.Layout.atpk, 8222 + 8224 * part, data, 0, 8224);
+                    Array.Copy(pageSetup.Layout.Data, 8222 + 8224 * part, data, 0, 8224);
                     remaining -= 8224;
                     part++;
                 }
@@ -631,7 +631,7 @@ class SheetStreamWriter : RecordWriter
                 {
                     BitConverter.GetBytes((ushort)remaining).CopyTo(continueHeader, 2);
                     data = new byte[remaining];
-                    Array.Copy(pageSetup.Layout.atpk, 8222 + 8224 * part, data, 0, remaining);
+                    Array.Copy(pageSetup.Layout.Data, 8222 + 8224 * part, data, 0, remaining);
                     remaining = 0;
                 }
                 this.WriteBytes(continueHeader);
@@ -640,9 +640,9 @@ class SheetStreamWriter : RecordWriter
         }
         else
         {
-            BitConverter.GetBytes((ushort)(pageSetup.Layout.atpk.Length + 2)).CopyTo(header, 2);
+            BitConverter.GetBytes((ushort)(pageSetup.Layout.Data.Length + 2)).CopyTo(header, 2);
             this.WriteBytes(header);
-            this.WriteBytes(pageSetup.Layout.atpk);
+            this.WriteBytes(pageSetup.Layout.Data);
         }
     }
 
@@ -1023,12 +1023,12 @@ class SheetStreamWriter : RecordWriter
                     {
                         break;
                     }
-                    if (this.SourceSheet.Rows[row][column] != null && (this.SourceSheet.Cell(row, column).Value != null || this.SourceSheet.Cell(row, column).agqf != 15 || (this.SourceSheet.Cell(row, column).cellKind == CellType.FORMULA && this.SourceSheet.Cell(row, column).atja != null)))
+                    if (this.SourceSheet.Rows[row][column] != null && (this.SourceSheet.Cell(row, column).Value != null || this.SourceSheet.Cell(row, column).styleIndex != 15 || (this.SourceSheet.Cell(row, column).cellKind == CellType.FORMULA && this.SourceSheet.Cell(row, column).atja != null)))
                     {
                         switch (this.SourceSheet.Rows[row][column].cellKind)
                         {
                             case CellType.BLANK:
-                                if (column >= this.SourceSheet.Rows[row].ColumnMax || this.SourceSheet.Rows[row][column + 1].cellKind != CellType.BLANK || this.SourceSheet.Rows[row][column + 1].agqf == 15)
+                                if (column >= this.SourceSheet.Rows[row].ColumnMax || this.SourceSheet.Rows[row][column + 1].cellKind != CellType.BLANK || this.SourceSheet.Rows[row][column + 1].styleIndex == 15)
                                 {
                                     this.WriteBlankCell(row, column);
                                 }
@@ -1049,7 +1049,7 @@ class SheetStreamWriter : RecordWriter
                                 break;
                             case CellType.FORMULA:
                                 this.WriteFormulaCell(row, column);
-                                if (this.SourceSheet.Cell(row, column).valueTypeCode == 0 && this.SourceSheet.Cell(row, column).agqa != null)
+                                if (this.SourceSheet.Cell(row, column).valueTypeCode == 0 && this.SourceSheet.Cell(row, column).stringValue != null)
                                 {
                                     this.WriteStringResult(row, column);
                                 }
@@ -1140,7 +1140,7 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)6).CopyTo(record, 2);
         BitConverter.GetBytes((ushort)row).CopyTo(record, 4);
         BitConverter.GetBytes((ushort)column).CopyTo(record, 6);
-        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf).CopyTo(record, 8);
+        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].styleIndex).CopyTo(record, 8);
         this.WriteBytes(record);
     }
 
@@ -1149,9 +1149,9 @@ class SheetStreamWriter : RecordWriter
         ByteList formats = new ByteList();
         int lastColumn = (this.SourceSheet.Rows[row].ColumnMax > 255) ? 255 : this.SourceSheet.Rows[row].ColumnMax;
         int column = firstColumn;
-        while (column <= lastColumn && this.SourceSheet.Rows[row][column].cellKind == CellType.BLANK && this.SourceSheet.Rows[row][column].agqf != 15)
+        while (column <= lastColumn && this.SourceSheet.Rows[row][column].cellKind == CellType.BLANK && this.SourceSheet.Rows[row][column].styleIndex != 15)
         {
-            formats.AddRange(BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf));
+            formats.AddRange(BitConverter.GetBytes(this.SourceSheet.Rows[row][column].styleIndex));
             column++;
         }
         column--;
@@ -1185,19 +1185,19 @@ class SheetStreamWriter : RecordWriter
             BitConverter.GetBytes((ushort)10).CopyTo(record, 2);
             BitConverter.GetBytes((ushort)row).CopyTo(record, 4);
             BitConverter.GetBytes((ushort)column).CopyTo(record, 6);
-            BitConverter.GetBytes(this.SourceSheet.Cell(row, column).agqf).CopyTo(record, 8);
+            BitConverter.GetBytes(this.SourceSheet.Cell(row, column).styleIndex).CopyTo(record, 8);
             BitConverter.GetBytes((uint)stringIndex).CopyTo(record, 10);
             this.WriteBytes(record);
             return;
         }
         ByteList label = new ByteList();
-        byte[] text = StringCodec.EncodeWideString(this.SourceSheet.Cell(row, column).agqa);
+        byte[] text = StringCodec.EncodeWideString(this.SourceSheet.Cell(row, column).stringValue);
         int length = 6 + text.Length;
         label.AddRange(BitConverter.GetBytes((ushort)516));
         label.AddRange(BitConverter.GetBytes((ushort)length));
         label.AddRange(BitConverter.GetBytes((ushort)row));
         label.AddRange(BitConverter.GetBytes((ushort)column));
-        label.AddRange(BitConverter.GetBytes(this.SourceSheet.Cell(row, column).agqf));
+        label.AddRange(BitConverter.GetBytes(this.SourceSheet.Cell(row, column).styleIndex));
         label.AddRange(text);
         this.WriteBytes(label.ToArray());
     }
@@ -1209,7 +1209,7 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)14).CopyTo(record, 2);
         BitConverter.GetBytes((ushort)row).CopyTo(record, 4);
         BitConverter.GetBytes((ushort)column).CopyTo(record, 6);
-        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf).CopyTo(record, 8);
+        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].styleIndex).CopyTo(record, 8);
         double value = Convert.ToDouble(this.SourceSheet.Rows[row][column].Value);
         BitConverter.GetBytes(value).CopyTo(record, 10);
         this.WriteBytes(record);
@@ -1222,7 +1222,7 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)8).CopyTo(record, 2);
         BitConverter.GetBytes((ushort)row).CopyTo(record, 4);
         BitConverter.GetBytes((ushort)column).CopyTo(record, 6);
-        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf).CopyTo(record, 8);
+        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].styleIndex).CopyTo(record, 8);
         if (this.SourceSheet.Rows[row][column].Value is bool)
         {
             record[10] = (byte)(((bool)this.SourceSheet.Rows[row][column].Value) ? 1 : 0);
@@ -1239,9 +1239,9 @@ class SheetStreamWriter : RecordWriter
     internal void WriteFormulaCell(int row, int column)
     {
         byte[] tokens;
-        if (this.SourceSheet.Rows[row][column].atiz != null && this.SourceSheet.Rows[row][column].atiz.Length != 0)
+        if (this.SourceSheet.Rows[row][column].formulaBytes != null && this.SourceSheet.Rows[row][column].formulaBytes.Length != 0)
         {
-            tokens = this.SourceSheet.Rows[row][column].atiz;
+            tokens = this.SourceSheet.Rows[row][column].formulaBytes;
         }
         else
         {
@@ -1253,7 +1253,7 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)length).CopyTo(record, 2);
         BitConverter.GetBytes((ushort)row).CopyTo(record, 4);
         BitConverter.GetBytes((ushort)column).CopyTo(record, 6);
-        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].agqf).CopyTo(record, 8);
+        BitConverter.GetBytes(this.SourceSheet.Rows[row][column].styleIndex).CopyTo(record, 8);
         switch (this.SourceSheet.Rows[row][column].valueTypeCode)
         {
             case 0:
@@ -1289,13 +1289,13 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)this.SourceSheet.Rows[row][column].atiy).CopyTo(record, 18);
         Array.Copy(tokens, 0, record, 24, tokens.Length);
         this.WriteBytes(record);
-        if (this.SourceSheet.Rows[row][column].atiz != null && this.SourceSheet.Rows[row][column].atiz.Length > 2)
+        if (this.SourceSheet.Rows[row][column].formulaBytes != null && this.SourceSheet.Rows[row][column].formulaBytes.Length > 2)
         {
             ushort tokenOffset = 2;
-            if (this.SourceSheet.Rows[row][column].atiz[(int)tokenOffset] == 2)
+            if (this.SourceSheet.Rows[row][column].formulaBytes[(int)tokenOffset] == 2)
             {
                 //shared formula
-                ExtendedReferenceToken sharedToken = (ExtendedReferenceToken)FormulaToken.Create(this.SourceSheet.Rows[row][column].atiz, tokenOffset);
+                ExtendedReferenceToken sharedToken = (ExtendedReferenceToken)FormulaToken.Create(this.SourceSheet.Rows[row][column].formulaBytes, tokenOffset);
                 uint sharedRow = sharedToken.FirstIndex;
                 uint sharedColumn = sharedToken.SecondIndex;
                 if (this.SourceSheet.ahfj.allw(sharedRow.ToString() + "!" + sharedColumn.ToString()) && (long)((ulong)sharedRow) == (long)row && (long)((ulong)sharedColumn) == (long)column)
@@ -1303,10 +1303,10 @@ class SheetStreamWriter : RecordWriter
                     this.WriteBytes(this.SourceSheet.ahfj[sharedRow.ToString() + "!" + sharedColumn.ToString()].CopyRecordBytes());
                 }
             }
-            else if ((this.SourceSheet.Rows[row][column].atiy & 0x08u) != 0x08 && this.SourceSheet.Rows[row][column].atiz[(int)tokenOffset] == 1)
+            else if ((this.SourceSheet.Rows[row][column].atiy & 0x08u) != 0x08 && this.SourceSheet.Rows[row][column].formulaBytes[(int)tokenOffset] == 1)
             {
                 //array formula
-                ReferenceToken arrayToken = (ReferenceToken)FormulaToken.Create(this.SourceSheet.Rows[row][column].atiz, tokenOffset);
+                ReferenceToken arrayToken = (ReferenceToken)FormulaToken.Create(this.SourceSheet.Rows[row][column].formulaBytes, tokenOffset);
                 uint arrayRow = arrayToken.FirstIndex;
                 uint arrayColumn = arrayToken.SecondIndex;
                 if (this.SourceSheet.ahfi.allt(arrayRow.ToString() + "!" + arrayColumn.ToString()) && (long)((ulong)arrayRow) == (long)row && (long)((ulong)arrayColumn) == (long)column)
@@ -1340,7 +1340,7 @@ class SheetStreamWriter : RecordWriter
     internal void WriteStringResult(int row, int column)
     {
         ByteList record = new ByteList();
-        byte[] text = StringCodec.EncodeWideString(this.SourceSheet.Cell(row, column).agqa);
+        byte[] text = StringCodec.EncodeWideString(this.SourceSheet.Cell(row, column).stringValue);
         record.AddRange(BitConverter.GetBytes((ushort)519));
         record.AddRange(BitConverter.GetBytes((ushort)text.Length));
         record.AddRange(text);

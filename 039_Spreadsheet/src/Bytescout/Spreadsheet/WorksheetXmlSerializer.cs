@@ -293,12 +293,12 @@ namespace Bytescout.Spreadsheet {
         }
 
         private static String FormatNumber(Cell cell) {
-            if (Math.Abs(cell.agqb - NumericHelpers.Truncate(cell.agqb)) <= Double.Epsilon)
+            if (Math.Abs(cell.NumericValue - NumericHelpers.Truncate(cell.NumericValue)) <= Double.Epsilon)
             {
-                return NumericHelpers.Truncate(cell.agqb).ToString();
+                return NumericHelpers.Truncate(cell.NumericValue).ToString();
             }
 
-            return Convert.ToString(cell.agqb, CultureInfo.InvariantCulture);
+            return Convert.ToString(cell.NumericValue, CultureInfo.InvariantCulture);
         }
 
         private static String GetFormulaText(Cell cell, WorkbookExporter exporter) {
