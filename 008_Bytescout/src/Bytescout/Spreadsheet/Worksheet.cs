@@ -577,7 +577,7 @@ namespace Bytescout.Spreadsheet
 								break;
 						}
 
-						if ( ( Cell( row, col ).armb == CellType.LABEL ) || ( Cell( row, col ).armb == CellType.LABELSST ) )
+						if ( ( Cell( row, col ).CellKind == CellType.LABEL ) || ( Cell( row, col ).CellKind == CellType.LABELSST ) )
 						{
 							if ( qoutes.Length != 0 )
 							{
@@ -761,7 +761,7 @@ namespace Bytescout.Spreadsheet
 								break;
 						}
 
-						if ( ( Cell( row, col ).armb == CellType.LABEL ) || ( Cell( row, col ).armb == CellType.LABELSST ) )
+						if ( ( Cell( row, col ).CellKind == CellType.LABEL ) || ( Cell( row, col ).CellKind == CellType.LABELSST ) )
 						{
 							if ( qoutes.Length != 0 )
 							{
@@ -1700,7 +1700,7 @@ namespace Bytescout.Spreadsheet
                     object value = this[r, q].Value;
                     if (value != null)
                     {
-                        switch (this[r, q].armb)
+                        switch (this[r, q].CellKind)
                         {
                             case CellType.FORMULA:
                                 this[r, q].Calculate();

@@ -73,16 +73,16 @@ namespace Bytescout.Spreadsheet.BaseClasses
                 if (encryptedEntry != null)
                 {
                     NewDocument = true;
-                    Directory = new oo();
+                    Directory = new DirectoryTree();
                 }
             }
             bool encrypted = (workbook.Password != null) && (workbook.Password != "") && (workbook.EncryptionType == Bytescout.Spreadsheet.Protection.EncryptionType.RC4);
             if (NewDocument)
             {
-                this.xlsFile.jbz(workbook);
+                this.xlsFile.WriteWorkbook(workbook);
                 if (Directory == null)
                 {
-                    Directory = new oo();
+                    Directory = new DirectoryTree();
                 }
                 int index = Directory.Entries.IndexOfName(cvf.arln("", 62788));
                 if (index < 0)
@@ -93,13 +93,13 @@ namespace Bytescout.Spreadsheet.BaseClasses
                 if (encrypted)
                 {
                     BlockChainStream encryptionStream = new BlockChainStream();
-                    encryptionStream.WriteData(ny.SerializeWorkbook(workbook));
+                    encryptionStream.WriteData(WorkbookContainer.SerializeWorkbook(workbook));
                     index = Directory.Entries.IndexOfName(cvf.arln("", 59522));
                     if (index < 0)
                     {
                         index = Directory.AddEntry(encryptionStream, cvf.arln("", 59522), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
-                        Directory.Entries[index].asdc = 1u;
+                        Directory.Entries[index].LeftSiblingId = 1u;
                     }
                 }
                 else
@@ -107,59 +107,59 @@ namespace Bytescout.Spreadsheet.BaseClasses
                     index = Directory.Entries.IndexOfName(cvf.arln("", 60354));
                     if (index < 0)
                     {
-                        index = Directory.AddEntry(new ou(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
+                        index = Directory.AddEntry(new SummaryInformationStream(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
-                        Directory.Entries[index].asdc = 1u;
-                        Directory.Entries[index].asde = 3u;
+                        Directory.Entries[index].LeftSiblingId = 1u;
+                        Directory.Entries[index].RightSiblingId = 3u;
                     }
                     index = Directory.Entries.IndexOfName(cvf.arln("", 57582));
                     if (index < 0)
                     {
-                        index = Directory.AddEntry(new nw(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
+                        index = Directory.AddEntry(new DocumentSummaryStream(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
                     }
                 }
-                Directory.asfm.asdg = 2u;
-                cvn(stream);
+                Directory.RootEntry.ChildId = 2u;
+                SaveToStream(stream);
             }
             else
             {
-                this.xlsFile.jbz(workbook);
-                this.GetWorkbookEntry().kut(this.xlsFile.jaw.itz());
+                this.xlsFile.WriteWorkbook(workbook);
+                this.GetWorkbookEntry().SetContent(this.xlsFile.recordWriter.ToArray());
                 if (encrypted)
                 {
                     DirectoryEntry encryptionEntry = Directory.FindEntryByName(cvf.arln("", 59522));
                     if (encryptionEntry != null)
                     {
-                        encryptionEntry.ktl = new ny(workbook);
+                        encryptionEntry.content = new WorkbookContainer(workbook);
                     }
                     else
                     {
                         DirectoryEntry summaryEntry = Directory.NamedEntryPrimary;
                         if (summaryEntry != null)
                         {
-                            summaryEntry.ktl = new ny(workbook);
-                            summaryEntry.ascy = cvf.arln("", 59522);
+                            summaryEntry.content = new WorkbookContainer(workbook);
+                            summaryEntry.Name = cvf.arln("", 59522);
                             DirectoryEntry documentSummaryEntry = Directory.NamedEntrySecondary;
                             if (documentSummaryEntry != null)
                             {
                                 DocumentSummaryInformation summaryInformation = new DocumentSummaryInformation();
                                 summaryInformation.Codepage = workbook.DocumentProperties.Codepage;
-                                documentSummaryEntry.ktl = new nw(summaryInformation);
+                                documentSummaryEntry.content = new DocumentSummaryStream(summaryInformation);
                             }
                         }
                         else
                         {
                             BlockChainStream encryptionStream = new BlockChainStream();
-                            encryptionStream.WriteData(ny.SerializeWorkbook(workbook));
+                            encryptionStream.WriteData(WorkbookContainer.SerializeWorkbook(workbook));
                             int index = Directory.AddEntry(encryptionStream, cvf.arln("", 59522), StateKind.Stream);
                             Directory.Entries[index].ColorFlag = ToggleKind.Black;
-                            uint sibling = Directory.asfm.asdg;
-                            while (Directory.Entries[index].asdc != uint.MaxValue)
+                            uint sibling = Directory.RootEntry.ChildId;
+                            while (Directory.Entries[index].LeftSiblingId != uint.MaxValue)
                             {
-                                sibling = Directory.Entries[index].asdc;
+                                sibling = Directory.Entries[index].LeftSiblingId;
                             }
-                            Directory.Entries[index].asdc = (uint)index;
+                            Directory.Entries[index].LeftSiblingId = (uint)index;
                         }
                     }
                 }
@@ -168,34 +168,34 @@ namespace Bytescout.Spreadsheet.BaseClasses
                     DirectoryEntry summaryEntry = Directory.NamedEntryPrimary;
                     if (summaryEntry != null)
                     {
-                        summaryEntry.ktl = new ou(workbook.Properties);
+                        summaryEntry.content = new SummaryInformationStream(workbook.Properties);
                     }
                     else
                     {
-                        int index = Directory.AddEntry(new ou(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
+                        int index = Directory.AddEntry(new SummaryInformationStream(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
-                        uint sibling = Directory.asfm.asdg;
-                        while (Directory.Entries[index].asdc != uint.MaxValue)
+                        uint sibling = Directory.RootEntry.ChildId;
+                        while (Directory.Entries[index].LeftSiblingId != uint.MaxValue)
                         {
-                            sibling = Directory.Entries[index].asdc;
+                            sibling = Directory.Entries[index].LeftSiblingId;
                         }
-                        Directory.Entries[index].asdc = (uint)index;
+                        Directory.Entries[index].LeftSiblingId = (uint)index;
                     }
                     DirectoryEntry documentSummaryEntry = Directory.NamedEntrySecondary;
                     if (documentSummaryEntry != null)
                     {
-                        documentSummaryEntry.ktl = new nw(workbook.DocumentProperties);
+                        documentSummaryEntry.content = new DocumentSummaryStream(workbook.DocumentProperties);
                     }
                     else
                     {
-                        int index = Directory.AddEntry(new nw(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
+                        int index = Directory.AddEntry(new DocumentSummaryStream(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
-                        uint sibling = Directory.asfm.asdg;
-                        while (Directory.Entries[index].asdc != uint.MaxValue)
+                        uint sibling = Directory.RootEntry.ChildId;
+                        while (Directory.Entries[index].LeftSiblingId != uint.MaxValue)
                         {
-                            sibling = Directory.Entries[index].asdc;
+                            sibling = Directory.Entries[index].LeftSiblingId;
                         }
-                        Directory.Entries[index].asdc = (uint)index;
+                        Directory.Entries[index].LeftSiblingId = (uint)index;
                     }
                 }
                 WriteToFile2(stream);
@@ -214,9 +214,9 @@ namespace Bytescout.Spreadsheet.BaseClasses
             this.workbookEntry = this.GetWorkbookEntry();
             if (this.workbookEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                return new BiffStream(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, this.workbookEntry.StartSector);
+                return new BiffStream(RootStreamBuffer, (nm)MiniFat, Header.MiniSectorSize, this.workbookEntry.StartSector);
             }
-            return new BiffStream(BaseStream, (nm)cvj, Header.SectorSize, this.workbookEntry.StartSector);
+            return new BiffStream(BaseStream, (nm)Fat, Header.SectorSize, this.workbookEntry.StartSector);
         }
 
         internal void ReadProperties(Workbook workbook)
@@ -224,63 +224,63 @@ namespace Bytescout.Spreadsheet.BaseClasses
             DirectoryEntry entry = Directory.FindEntryByName(cvf.arln("", 60354));
             if (entry != null)
             {
-                ou summaryStream;
+                SummaryInformationStream summaryStream;
                 if (entry.StreamSizeLow < Header.MiniStreamCutoff)
                 {
-                    summaryStream = new ou(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, entry.StartSector);
+                    summaryStream = new SummaryInformationStream(RootStreamBuffer, (nm)MiniFat, Header.MiniSectorSize, entry.StartSector);
                 }
                 else
                 {
-                    summaryStream = new ou(BaseStream, (nm)cvj, Header.SectorSize, entry.StartSector);
+                    summaryStream = new SummaryInformationStream(BaseStream, (nm)Fat, Header.SectorSize, entry.StartSector);
                 }
-                workbook.Properties = summaryStream.ReadSummary();
+                workbook.Properties = summaryStream.ReadSummaryInformation();
                 entry = Directory.FindEntryByName(cvf.arln("", 57582));
                 if (entry == null)
                 {
                     return;
                 }
-                nw documentSummaryStream;
+                DocumentSummaryStream documentSummaryStream;
                 if (entry.StreamSizeLow < Header.MiniStreamCutoff)
                 {
-                    documentSummaryStream = new nw(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, entry.StartSector);
+                    documentSummaryStream = new DocumentSummaryStream(RootStreamBuffer, (nm)MiniFat, Header.MiniSectorSize, entry.StartSector);
                 }
                 else
                 {
-                    documentSummaryStream = new nw(BaseStream, (nm)cvj, Header.SectorSize, entry.StartSector);
+                    documentSummaryStream = new DocumentSummaryStream(BaseStream, (nm)Fat, Header.SectorSize, entry.StartSector);
                 }
-                workbook.DocumentProperties = documentSummaryStream.kvf();
+                workbook.DocumentProperties = documentSummaryStream.ReadSummary();
                 return;
             }
             DirectoryEntry encryptionEntry = Directory.FindEntryByName(cvf.arln("", 59522));
-            if ((encryptionEntry == null) || (workbook.ecd == null))
+            if ((encryptionEntry == null) || (workbook.documentHash == null))
             {
                 return;
             }
-            ny encryptionStream;
+            WorkbookContainer encryptionStream;
             if (encryptionEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                encryptionStream = new ny(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, encryptionEntry.StartSector);
+                encryptionStream = new WorkbookContainer(RootStreamBuffer, (nm)MiniFat, Header.MiniSectorSize, encryptionEntry.StartSector);
             }
             else
             {
-                encryptionStream = new ny(BaseStream, (nm)cvj, Header.SectorSize, encryptionEntry.StartSector);
+                encryptionStream = new WorkbookContainer(BaseStream, (nm)Fat, Header.SectorSize, encryptionEntry.StartSector);
             }
-            encryptionStream.kvr(workbook.Password, workbook.EncryptionKeyLength, workbook.ecd);
-            if (encryptionStream.asds != null)
+            encryptionStream.LoadEntries(workbook.Password, workbook.EncryptionKeyLength, workbook.documentHash);
+            if (encryptionStream.SummaryInformation != null)
             {
-                workbook.Properties = encryptionStream.asds;
+                workbook.Properties = encryptionStream.SummaryInformation;
             }
-            if (encryptionStream.asdt != null)
+            if (encryptionStream.DocumentSummary != null)
             {
-                workbook.DocumentProperties = encryptionStream.asdt;
+                workbook.DocumentProperties = encryptionStream.DocumentSummary;
             }
-            if (encryptionStream.asdu != null)
+            if (encryptionStream.OtherEntries != null)
             {
-                workbook.ecl = encryptionStream.asdu;
+                workbook.extendedFormats = encryptionStream.OtherEntries;
             }
-            if (encryptionStream.asdv != null)
+            if (encryptionStream.OtherStreams != null)
             {
-                workbook.ecm = encryptionStream.asdv;
+                workbook.encryptedBlocks = encryptionStream.OtherStreams;
             }
         }
 
@@ -294,20 +294,20 @@ namespace Bytescout.Spreadsheet.BaseClasses
             AgileEncryptionInfo infoStream;
             if (infoEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                infoStream = new AgileEncryptionInfo(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, infoEntry.StartSector);
+                infoStream = new AgileEncryptionInfo(RootStreamBuffer, (nm)MiniFat, Header.MiniSectorSize, infoEntry.StartSector);
             }
             else
             {
-                infoStream = new AgileEncryptionInfo(BaseStream, (nm)cvj, Header.SectorSize, infoEntry.StartSector);
+                infoStream = new AgileEncryptionInfo(BaseStream, (nm)Fat, Header.SectorSize, infoEntry.StartSector);
             }
-            nx packageStream;
+            SizedBlock packageStream;
             if (encryptedEntry.StreamSizeLow < Header.MiniStreamCutoff)
             {
-                packageStream = new nx(RootStreamBuffer, (nm)cvk, Header.MiniSectorSize, encryptedEntry.StartSector);
+                packageStream = new SizedBlock(RootStreamBuffer, (nm)MiniFat, Header.MiniSectorSize, encryptedEntry.StartSector);
             }
             else
             {
-                packageStream = new nx(BaseStream, (nm)cvj, Header.SectorSize, encryptedEntry.StartSector);
+                packageStream = new SizedBlock(BaseStream, (nm)Fat, Header.SectorSize, encryptedEntry.StartSector);
             }
             return new MemoryStream(OfficeCrypto.DecryptPackage(password, infoStream, packageStream));
         }
