@@ -296,12 +296,12 @@ namespace Bytescout.Spreadsheet
                             int j = 0, k = 1, p = 0;
                             double h = 0;
 
-                            if (sheet[this.rowKey, i].det != null && sheet[this.rowKey, i].det != "")
+                            if (sheet[this.rowKey, i].htmlText != null && sheet[this.rowKey, i].htmlText != "")
                             {
                                 StringList CellRichText;
                                 FontTable CellFormats;
 
-                                RichTextEncoder.ParseRuns(sheet[this.rowKey, i].det, sheet.parentWorkbook.DefaultFont, out CellRichText, out CellFormats);
+                                RichTextEncoder.ParseRuns(sheet[this.rowKey, i].htmlText, sheet.parentWorkbook.DefaultFont, out CellRichText, out CellFormats);
 
                                 if (this.cells[i].Wrap)
                                 {
