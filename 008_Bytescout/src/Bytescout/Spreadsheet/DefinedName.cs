@@ -294,7 +294,7 @@ namespace Bytescout.Spreadsheet
                 {
                     if (formulae[j].nameRefs != null)
                     {
-                        for (int m = 0; m < formulae[j].nameRefs.asap; m++)
+                        for (int m = 0; m < formulae[j].nameRefs.Count; m++)
                         {
                             if (formulae[j].nameRefs[m] == _customIndex)
                                 formulae[j].nameRefs[m] = index;

@@ -27,7 +27,7 @@ namespace Bytescout.Spreadsheet
         internal ushort passwordHash;
         internal Constants.EnhancedSheetProtection protectionOptions = Constants.EnhancedSheetProtection.SelectLockedCells | Constants.EnhancedSheetProtection.SelectUnlockedCells;
         private SHEETVISIBILITY visibility;
-        internal SheetInfo.xo sheetType;
+        internal SheetInfo.SheetKind sheetType;
         internal int usedRowMin = -1;
         internal int usedRowMax = -1;
         internal int usedColumnMin = -1;
@@ -90,7 +90,7 @@ namespace Bytescout.Spreadsheet
         {
             streamOffset = ws.StreamPosition;
             visibility = ws.Visibility;
-            sheetType = ws.aswt;
+            sheetType = ws.Kind;
         }
 
         /// <summary>
