@@ -3,13 +3,4 @@
 /// </summary>
 internal class CodewordList : IntList
 {
-	public int anbe
-	{
-		get { return Count; }
-	}
-
-	public void zuf(int index, int value)
-	{
-		Insert(index, value);
-	}
 }

@@ -154,7 +154,7 @@ internal class DataBarLimitedSymbology : BarcodeSymbology {
 		DataBarEncoder.AppendPattern(codewords, array3, false);
 		DataBarEncoder.AppendPattern(codewords, array2, false);
 		DataBarEncoder.AppendPattern(codewords, DataBarLimitedSymbology.RightGuard, false);
-		if (codewords.anbe != 47) {
+		if (codewords.Count != 47) {
 			throw new Bytescout.BarCode.BarcodeException(ResourceStrings.akef("", 57559));
 		}
 		Size result = default(Size);
@@ -164,7 +164,7 @@ internal class DataBarLimitedSymbology : BarcodeSymbology {
 		int moduleSize = this.NarrowBarWidth;
 		Size size = this.MeasureCaption(a, b);
 		int num5 = barHeight + size.Height / 2;
-		for (int j = 0; j < codewords.anbe; j++) {
+		for (int j = 0; j < codewords.Count; j++) {
 			if (j % 2 != 0) {
 				this.barRectangles.Add(new Rectangle(num3, num4, moduleSize * codewords[j], num5));
 			}

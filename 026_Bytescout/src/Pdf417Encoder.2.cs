@@ -86,11 +86,11 @@ internal partial class Pdf417Encoder : SymbologyBase2 {
                 }
 
                 divisor = remainder;
-                groupCodewords.zuf(0, divisor);
+                groupCodewords.Insert(0, divisor);
                 digits = quotient;
             } while (quotient.Length != 0);
 
-            for (int index = 0; index < groupCodewords.anbe; index++) {
+            for (int index = 0; index < groupCodewords.Count; index++) {
                 Codewords.Add(groupCodewords[index]);
             }
 

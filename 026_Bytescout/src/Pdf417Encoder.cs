@@ -151,21 +151,21 @@ internal partial class Pdf417Encoder : SymbologyBase2
             AppendRowPadding(lc, Options.PDF417RowCount);
         }
 
-        Codewords.zuf(0, Codewords.anbe + 1);
+        Codewords.Insert(0, Codewords.Count + 1);
         AppendErrorCorrection(lc);
 
-        int loop = (Codewords.anbe/ColumnCount - 1)/3;
-        int leftLevelL = ErrorCorrectionLevel*3 + (Codewords.anbe/ColumnCount - 1)%3;
+        int loop = (Codewords.Count/ColumnCount - 1)/3;
+        int leftLevelL = ErrorCorrectionLevel*3 + (Codewords.Count/ColumnCount - 1)%3;
         int rightLevelL = ColumnCount - 1;
 
-        Rows = new string[Codewords.anbe/ColumnCount];
+        Rows = new string[Codewords.Count/ColumnCount];
 
         BuildRowPatterns(loop, leftLevelL, rightLevelL);
     }
 
     private void BuildRowPatterns(int loop, int leftLevelL, int rightLevelL)
     {
-        for (var i = 0; i < Codewords.anbe/ColumnCount; i++)
+        for (var i = 0; i < Codewords.Count/ColumnCount; i++)
         {
             int[] data = BuildRowCodewords(i, loop, leftLevelL, rightLevelL);
 
@@ -303,7 +303,7 @@ internal partial class Pdf417Encoder : SymbologyBase2
 
         Array.Clear(word, 0, word.Length);
 
-        for (int i = 0; i < Codewords.anbe; i++)
+        for (int i = 0; i < Codewords.Count; i++)
         {
             int t = (Codewords[i] + word[levelLength - 1])%929;
             for (var j = levelLength - 1; j >= 0; j--)
@@ -329,7 +329,7 @@ internal partial class Pdf417Encoder : SymbologyBase2
     /// <param name="finitXferrInfoCount"></param>
     private void AppendPadding(int finitXferrInfoCount)
     {
-        int total = Codewords.anbe + 1 + finitXferrInfoCount;
+        int total = Codewords.Count + 1 + finitXferrInfoCount;
         int pad = 0;
 
         if (total/ColumnCount < 3)
@@ -349,9 +349,9 @@ internal partial class Pdf417Encoder : SymbologyBase2
     private void AppendRowPadding(int finitXferrInfoCount, int fixedRowNumber)
     {
         if (fixedRowNumber <= 0 && ColumnCount > 0)
-            fixedRowNumber = (Codewords.anbe + finitXferrInfoCount)/ColumnCount + 1;
+            fixedRowNumber = (Codewords.Count + finitXferrInfoCount)/ColumnCount + 1;
 
-        int padding = ColumnCount*fixedRowNumber - (Codewords.anbe + finitXferrInfoCount + 1);
+        int padding = ColumnCount*fixedRowNumber - (Codewords.Count + finitXferrInfoCount + 1);
 
         if (padding < 0)
             throw
@@ -372,9 +372,9 @@ internal partial class Pdf417Encoder : SymbologyBase2
     private void ValidateRowCount(int finitXferrInfoCount, int fixedRowNumber)
     {
         if (fixedRowNumber <= 0 && ColumnCount > 0)
-            fixedRowNumber = (Codewords.anbe + finitXferrInfoCount)/ColumnCount + 1;
+            fixedRowNumber = (Codewords.Count + finitXferrInfoCount)/ColumnCount + 1;
 
-        if (Codewords.anbe + finitXferrInfoCount > 928)
+        if (Codewords.Count + finitXferrInfoCount > 928)
             throw new BarcodeException("Number Of Columns Too Low");
         if (ColumnCount == 0 || fixedRowNumber == 0 || ColumnCount > 30 || fixedRowNumber > 90)
             throw new
@@ -393,8 +393,8 @@ internal partial class Pdf417Encoder : SymbologyBase2
         if (ColumnCount > 30)
             ColumnCount = 30;
         if (ColumnCount < 1)
-            ColumnCount = (int) (0.5 + Math.Sqrt((Codewords.anbe + finitXferrInfoCount)/3f));
-        if ((Codewords.anbe + finitXferrInfoCount)/ColumnCount > 90)
+            ColumnCount = (int) (0.5 + Math.Sqrt((Codewords.Count + finitXferrInfoCount)/3f));
+        if ((Codewords.Count + finitXferrInfoCount)/ColumnCount > 90)
             ColumnCount++;
     }
 
@@ -419,15 +419,15 @@ internal partial class Pdf417Encoder : SymbologyBase2
             return;
 
         ErrorCorrectionLevel = 7;
-        if (Codewords.anbe <= 1280)
+        if (Codewords.Count <= 1280)
             ErrorCorrectionLevel = 6;
-        if (Codewords.anbe <= 640)
+        if (Codewords.Count <= 640)
             ErrorCorrectionLevel = 5;
-        if (Codewords.anbe <= 320)
+        if (Codewords.Count <= 320)
             ErrorCorrectionLevel = 4;
-        if (Codewords.anbe <= 160)
+        if (Codewords.Count <= 160)
             ErrorCorrectionLevel = 3;
-        if (Codewords.anbe <= 40)
+        if (Codewords.Count <= 40)
             ErrorCorrectionLevel = 2;
     }
 
@@ -624,7 +624,7 @@ internal partial class Pdf417Encoder : SymbologyBase2
             }
         }
 
-        if (blocks.anbe%2 != 0)
+        if (blocks.Count%2 != 0)
         {
             blocks.Add(29);
         }
@@ -632,7 +632,7 @@ internal partial class Pdf417Encoder : SymbologyBase2
         if (i > 0)
             Codewords.Add(900);
 
-        for (int j = 0; j < blocks.anbe; j += 2)
+        for (int j = 0; j < blocks.Count; j += 2)
             Codewords.Add(blocks[j]*30 + blocks[j + 1]);
     }
 
