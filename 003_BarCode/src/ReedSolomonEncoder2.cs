@@ -64,7 +64,7 @@ internal class ReedSolomonEncoder
         return generator;
     }
 
-    public int[] zpd(byte[] data, int eccCount)
+    public int[] ComputeRemainder(byte[] data, int eccCount)
     {
         int[] generator = BuildGenerator(eccCount, 1);
         int[] remainder = new int[eccCount];

@@ -94,7 +94,7 @@ internal class AustralianPostSymbology : BarcodeSymbology
 		for (int i = 0; i < symbols.Length; i++)
 			symbols[i] = (byte)((bars[i * 3] - '0') * 16 + (bars[i * 3 + 1] - '0') * 4 + (bars[i * 3 + 2] - '0'));
 
-		int[] parity = new ReedSolomonEncoder(67).zpd(symbols, 4);
+		int[] parity = new ReedSolomonEncoder(67).ComputeRemainder(symbols, 4);
 		for (int i = parity.Length - 1; i >= 0; i--)
 		{
 			bars.Append((char)('0' + parity[i] / 16));

@@ -1865,7 +1865,7 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			array[i] = codewordOutputBuffer[i];
 		}
 		ReedSolomonEncoder encoder = new ReedSolomonEncoder(67);
-		int[] array2 = encoder.zpd(array, 10);
+		int[] array2 = encoder.ComputeRemainder(array, 10);
 		for (int j = array2.Length - 1; j >= 0; j--)
 		{
 			codewords.Add((byte)array2[j]);
@@ -1893,8 +1893,8 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		{
 			num = 20;
 		}
-		int[] array3 = encoder.zpd(oddCodewords.ToByteArray(), num);
-		int[] array4 = encoder.zpd(evenCodewords.ToByteArray(), num);
+		int[] array3 = encoder.ComputeRemainder(oddCodewords.ToByteArray(), num);
+		int[] array4 = encoder.ComputeRemainder(evenCodewords.ToByteArray(), num);
 		for (int l = array3.Length - 1; l >= 0; l--)
 		{
 			codewords.Add((byte)array4[l]);
