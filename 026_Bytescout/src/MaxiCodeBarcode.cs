@@ -1735,12 +1735,12 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			}
 			if (hasHeader)
 			{
-				Options.yhx = 2;
+				Options.maxiCodeMode = 2;
 				for (int i = 0; i < postalCode.Length; i++)
 				{
 					if (!char.IsDigit(postalCode[i]))
 					{
-						Options.yhx = 3;
+						Options.maxiCodeMode = 3;
 						break;
 					}
 				}

@@ -525,7 +525,6 @@ namespace Bytescout.BarCode
 		string isbnCaptionTemplate = string.Empty;
 		int gs1ExpandedStackedSegmentsNumber = 4;
 		internal byte maxiCodeMode = 4;
-		internal byte yhx { get { return maxiCodeMode; } set { maxiCodeMode = value; } }
 		bool maxicodeEnableCustomWidth = true;
 		MSIChecksumAlgorithm msiChecksumAlgorithm = MSIChecksumAlgorithm.Modulo10;
 		bool onlyHorizontalBearerBar;
