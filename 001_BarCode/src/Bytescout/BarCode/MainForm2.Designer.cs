@@ -47,27 +47,27 @@ namespace Bytescout.BarCode
 		/// <summary>
 		/// Tells whether the preview is suppressed while the settings view is updated.
 		/// </summary>
-		private bool ta()
+		private bool IsPreviewSuspended()
 		{
 			return this.updateCount > 0;
 		}
 
-		private void sy()
+		private void SuspendPreview()
 		{
 			this.updateCount++;
 		}
 
-		private void sz()
+		private void ResumePreview()
 		{
 			this.updateCount--;
 		}
 
-		private void sv(object sender, EventArgs e)
+		private void OnResolutionChanged(object sender, EventArgs e)
 		{
 			this.UpdatePreview();
 		}
 
-		private void sw(object sender, EventArgs e)
+		private void OnResolutionValidated(object sender, EventArgs e)
 		{
 			this.UpdatePreview();
 		}
@@ -75,7 +75,7 @@ namespace Bytescout.BarCode
 		/// <summary>
 		/// Fills the settings of a symbology from its stored configuration; what is not stored comes from the library's defaults.
 		/// </summary>
-		private void ss(SymbologyType symbology, ref MainProperties mprops, ref SymbologyOptions other)
+		private void LoadSymbologySettings(SymbologyType symbology, ref MainProperties mprops, ref SymbologyOptions other)
 		{
 			SymbologyConfig config = SymConfigs[symbology];
 			using (Barcode defaults = new Barcode(symbology))
@@ -216,7 +216,7 @@ namespace Bytescout.BarCode
 			if (Config.IsMaximized)
 				this.WindowState = FormWindowState.Maximized;
 
-			this.sy();
+			this.SuspendPreview();
 			try
 			{
 				foreach (SymbologyType symbology in Enum.GetValues(typeof(SymbologyType)).Cast<SymbologyType>().Distinct())
@@ -227,7 +227,7 @@ namespace Bytescout.BarCode
 
 					MainProperties mprops = new MainProperties();
 					SymbologyOptions other = new SymbologyOptions();
-					this.ss(symbology, ref mprops, ref other);
+					this.LoadSymbologySettings(symbology, ref mprops, ref other);
 					MainProps[symbology] = mprops;
 					ExtraProps[symbology] = other;
 
@@ -241,7 +241,7 @@ namespace Bytescout.BarCode
 			}
 			finally
 			{
-				this.sz();
+				this.ResumePreview();
 			}
 
 			this.symbologyList.SelectedItem = new SymbologyItem(Config.LastSymbology);

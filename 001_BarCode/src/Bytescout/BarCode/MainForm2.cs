@@ -54,8 +54,8 @@ namespace Bytescout.BarCode
             this.captionAlignmentCombo.SelectedIndexChanged -= new EventHandler(OnCaptionAlignmentChanged);
             this.additionalCaptionAlignmentCombo.SelectedIndexChanged -= new EventHandler(OnAdditionalCaptionAlignmentChanged);
 
-			this.dpiComboBox.SelectedIndexChanged -= new EventHandler(sv);
-			this.dpiComboBox.Validated -= new EventHandler(sw);
+			this.dpiComboBox.SelectedIndexChanged -= new EventHandler(OnResolutionChanged);
+			this.dpiComboBox.Validated -= new EventHandler(OnResolutionValidated);
 
 			this.marginsCheck.CheckedChanged -= new EventHandler(this.OnMarginsCheckedChanged);
 			this.roundDotsCheck.CheckedChanged -= new EventHandler(this.OnRoundDotsChanged);
@@ -174,8 +174,8 @@ namespace Bytescout.BarCode
             this.captionAlignmentCombo.SelectedIndexChanged += new EventHandler(OnCaptionAlignmentChanged);
             this.additionalCaptionAlignmentCombo.SelectedIndexChanged += new EventHandler(OnAdditionalCaptionAlignmentChanged);
 
-			this.dpiComboBox.SelectedIndexChanged += new EventHandler(sv);
-			this.dpiComboBox.Validated += new EventHandler(sw);
+			this.dpiComboBox.SelectedIndexChanged += new EventHandler(OnResolutionChanged);
+			this.dpiComboBox.Validated += new EventHandler(OnResolutionValidated);
 
 			this.marginsCheck.CheckedChanged += new EventHandler(this.OnMarginsCheckedChanged);
 			this.roundDotsCheck.CheckedChanged += new EventHandler(this.OnRoundDotsChanged);
@@ -516,7 +516,7 @@ namespace Bytescout.BarCode
 		/// </summary>
 		public void UpdatePreview()
 		{
-			if (this.ta())
+			if (this.IsPreviewSuspended())
 			{
 				return;
 			}
@@ -537,7 +537,7 @@ namespace Bytescout.BarCode
 		#region Symbology Settings
 		private void OnSymbologySelected(object sender, EventArgs e)
 		{
-			this.sy();
+			this.SuspendPreview();
 			try
 			{
 				this.currentSymbology = ((SymbologyItem)this.symbologyList.SelectedItem).Symbology;
@@ -545,7 +545,7 @@ namespace Bytescout.BarCode
 			}
 			finally
 			{
-				this.sz();
+				this.ResumePreview();
 			}
 
 			BaseExtraPropsFrame p = null;
@@ -695,7 +695,7 @@ namespace Bytescout.BarCode
 
 			MainProperties mprops = new MainProperties();
 			SymbologyOptions other = new SymbologyOptions();
-			this.ss(currentSymbology, ref mprops, ref other);
+			this.LoadSymbologySettings(currentSymbology, ref mprops, ref other);
 			MainProps[this.currentSymbology] = mprops;
 			ExtraProps[this.currentSymbology] = other;
 
