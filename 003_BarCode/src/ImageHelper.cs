@@ -149,8 +149,8 @@ internal class ImageHelper {
    }
 
    static public SizeF ConvertToSizeF(float dpiXBitmap, float dpiYBitmap, Size sz, MeasureUnit pu) {
-      float x = (float)sz.Width;
-      float y = (float)sz.Height;
+      float x = sz.Width;
+      float y = sz.Height;
       switch (pu) {
          case MeasureUnit.Document: x = 300f * sz.Width / dpiXBitmap; y = 300f * sz.Height / dpiYBitmap; break;
          case MeasureUnit.Inch: x = sz.Width / dpiXBitmap; y = sz.Height / dpiYBitmap; break;

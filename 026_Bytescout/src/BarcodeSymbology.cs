@@ -369,7 +369,7 @@ internal abstract class BarcodeSymbology : IDisposable
 		{
 			using (Brush brush = new SolidBrush(ForeColor))
 			{
-				g.DrawString(text, CaptionFont, brush, (float)p.X, (float)p.Y);
+				g.DrawString(text, CaptionFont, brush, p.X, p.Y);
 			}
 		}
 

@@ -105,7 +105,7 @@ class CodabarSymbology : BarcodeSymbology
         int check=0;
         if(total != 0)
         {
-            check = ((int)((total)/10))*10 + 10 - total;
+            check = ((total)/10)*10 + 10 - total;
         }
         if(check % 10 == 0)
             check = 0;
@@ -121,7 +121,7 @@ class CodabarSymbology : BarcodeSymbology
         }
         sum += GetSpecialSymbolValue(Options.CodabarStopSymbol);
 
-        int check = ((int)((sum)/16))*16 + 16 - sum;
+        int check = ((sum)/16)*16 + 16 - sum;
         if(check % 16 == 0)
             check = 0;
         return AllowedChars[check];

@@ -601,11 +601,11 @@ internal class Code128Encoder : BarcodeSymbology
 		{
 			if (c >= ' ' && c <= '_')
 			{
-				return (int)(c - ' ');
+				return c - ' ';
 			}
 			if (c >= '\0' && c < ' ')
 			{
-				return (int)(c + '@');
+				return c + '@';
 			}
 			for (int i = 0; i < this.CodeSetAChars.Length; i++)
 			{
@@ -619,7 +619,7 @@ internal class Code128Encoder : BarcodeSymbology
 		{
 			if (c >= ' ' && c <= '\u007f')
 			{
-				return (int)(c - ' ');
+				return c - ' ';
 			}
 			for (int i = 0; i < this.CodeSetBChars.Length; i++)
 			{

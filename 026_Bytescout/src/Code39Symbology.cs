@@ -102,7 +102,7 @@ internal class Code39Symbology : BarcodeSymbology
             string text3 = EncodedData;
             for (int i = 0; i < text3.Length; i++)
             {
-                int num = (int)text3[i] * 2;
+                int num = text3[i] * 2;
                 char c = extendedEncodingTable[num];
                 if (c != '_')
                 {

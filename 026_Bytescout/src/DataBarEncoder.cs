@@ -116,7 +116,7 @@ internal class DataBarEncoder
 				sum += CHECK_CHAR(s[last - i]) * 3;
 			}
 		}
-		int j = (int)(Math.Ceiling((double)sum / (double)10.0) * 10) - sum;
+		int j = (int)(Math.Ceiling((double)sum / 10.0) * 10) - sum;
 		return _CHECK_STRING[j];
 	}
 

@@ -36,7 +36,7 @@ internal class GS1DataBarStacked
             }
 
             base.BarHeight = value;
-            base.NarrowBarWidth = (int)Math.Round((double)value / 13d);
+            base.NarrowBarWidth = (int)Math.Round(value / 13d);
         }
     }
 

@@ -1430,9 +1430,9 @@ internal class MaxiCodeBarcode : SymbologyBase2
 
 	private sbyte FindCharIndex(char c, char[] aArray)
 	{
-		for (sbyte b = 0; (int)b < aArray.Length; b += 1)
+		for (sbyte b = 0; b < aArray.Length; b += 1)
 		{
-			if (c == aArray[(int)b])
+			if (c == aArray[b])
 			{
 				return b;
 			}
@@ -1928,23 +1928,23 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		{
 			resolutionX = (int)Math.Round((double)g.DpiX);
 			resolutionY = (int)Math.Round((double)g.DpiY);
-			NarrowBarWidth = (int)Math.Round((double)resolutionX / 29.0);
+			NarrowBarWidth = (int)Math.Round(resolutionX / 29.0);
 		}
 		int num = NarrowBarWidth;
 		symbolWidth = num * 29;
-		int num2 = (int)Math.Round((double)resolutionY * 0.039817259944112122);
-		int num3 = (int)Math.Round((double)resolutionY * 0.029862944958084092);
+		int num2 = (int)Math.Round(resolutionY * 0.039817259944112122);
+		int num3 = (int)Math.Round(resolutionY * 0.029862944958084092);
 		double num4;
 		if (resolutionY < 150)
 		{
-			num4 = (double)resolutionY * 0.029862944958084092;
+			num4 = resolutionY * 0.029862944958084092;
 		}
 		else
 		{
-			num4 = (double)num3;
+			num4 = num3;
 		}
 		symbolHeight = (int)Math.Round(num4 * 33.3333333);
-		num4 = (double)symbolHeight / 33.3333333;
+		num4 = symbolHeight / 33.3333333;
 		modulePolygons = new ArrayList();
 		for (int i = 0; i < codewordBuffer.Length; i++)
 		{
@@ -1959,10 +1959,10 @@ internal class MaxiCodeBarcode : SymbologyBase2
 				if (stringBuilder[j] == '1')
 				{
 					int y = num * array[j].Y;
-					int x = (int)Math.Round(num4 * (double)array[j].X);
+					int x = (int)Math.Round(num4 * array[j].X);
 					if (array[j].X % 2 != 0)
 					{
-						y += (int)Math.Round((double)num * 0.5);
+						y += (int)Math.Round(num * 0.5);
 					}
 					modulePolygons.Add(CreateModulePoints(y, x, num, num2));
 				}
@@ -1971,10 +1971,10 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		for (int k = 0; k < OrientationModules.Length; k++)
 		{
 			int y2 = num * OrientationModules[k].Y;
-			int x2 = (int)Math.Round(num4 * (double)OrientationModules[k].X);
+			int x2 = (int)Math.Round(num4 * OrientationModules[k].X);
 			if (OrientationModules[k].X % 2 != 0)
 			{
-				y2 += (int)Math.Round((double)num * 0.5);
+				y2 += (int)Math.Round(num * 0.5);
 			}
 			modulePolygons.Add(CreateModulePoints(y2, x2, num, num2));
 		}
@@ -2019,11 +2019,11 @@ internal class MaxiCodeBarcode : SymbologyBase2
 	protected void DrawEllipseRing(Graphics graphics, Color drawColor, Point drawLoc, double xFactor, double yFactor, double aFactor)
 	{
 		Pen pen = new Pen(drawColor);
-		float penWidth = (float)Math.Round((double)symbolWidth * (1.0 / xFactor - 1.0 / yFactor) * 0.5);
+		float penWidth = (float)Math.Round(symbolWidth * (1.0 / xFactor - 1.0 / yFactor) * 0.5);
 		pen.Width = penWidth;
 		bool flag = symbolWidth % 2 != 0;
 		bool flag2 = symbolHeight % 2 != 0;
-		int num = (int)Math.Round((double)symbolWidth / aFactor);
+		int num = (int)Math.Round(symbolWidth / aFactor);
 		int num2 = num;
 		if ((flag && num % 2 == 0) || (!flag && num % 2 != 0))
 		{
@@ -2040,9 +2040,9 @@ internal class MaxiCodeBarcode : SymbologyBase2
 
 	protected Point[] CreateModulePoints(int X, int Y, int yFactor, int xFactor)
 	{
-		double num = (double)yFactor * 0.5;
-		int num2 = (int)Math.Round((double)xFactor * 0.25);
-		int num3 = (int)Math.Round((double)xFactor * 0.75);
+		double num = yFactor * 0.5;
+		int num2 = (int)Math.Round(xFactor * 0.25);
+		int num3 = (int)Math.Round(xFactor * 0.75);
 		Point[] array;
 		if (yFactor % 2 == 0)
 		{

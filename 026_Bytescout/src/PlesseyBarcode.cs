@@ -131,7 +131,7 @@ internal class PlesseyBarcode : BarcodeSymbology
         string bits = startPattern + text + ComputeCrcBits(text);
         int narrowWidth = NarrowBarWidth;
         int moduleWidth = narrowWidth * 5;
-        int wideWidth = (int)System.Math.Round((double)moduleWidth * 0.54);
+        int wideWidth = (int)System.Math.Round(moduleWidth * 0.54);
         int height = BarHeight;
         x += narrowWidth;
         for (int i = 0; i < bits.Length; i++)
