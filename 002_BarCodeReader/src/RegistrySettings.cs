@@ -12,22 +12,16 @@ internal class RegistrySettings
 {
     public RegistrySettings()
     {
-        string text1;
-        text1 = StringTable.agf(19842);
-        this.keyPath = text1;
+        this.keyPath = StringTable.agf(19842);
     }
 
     /// <summary>
     /// The custom name is appended to a fixed prefix, so each name gets its own key.
     /// </summary>
-    public RegistrySettings(string text1)
+    public RegistrySettings(string customName)
     {
         this.usesCustomPath = true;
-        string text2;
-        text2 = StringTable.agf(19936);
-        string text3;
-        text3 = text2 + text1;
-        this.keyPath = text3;
+        this.keyPath = StringTable.agf(19936) + customName;
     }
 
     /// <summary>
@@ -38,20 +32,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            System.Drawing.Rectangle rectangle1;
-            System.Drawing.Rectangle rectangle2;
-            text1 = StringTable.agf(20108);
-            rectangle1 = System.Drawing.Rectangle.Empty;
-            rectangle2 = this.ReadValue<System.Drawing.Rectangle>(text1, (object)rectangle1);
-            return rectangle2;
+            return this.ReadValue<System.Drawing.Rectangle>(StringTable.agf(20108), System.Drawing.Rectangle.Empty);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20108);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20108)] = value;
         }
     }
 
@@ -59,20 +44,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            bool flag1;
-            bool flag2;
-            text1 = StringTable.agf(20220);
-            flag1 = false;
-            flag2 = this.ReadValue<bool>(text1, (object)flag1);
-            return flag2;
+            return this.ReadValue<bool>(StringTable.agf(20220), false);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20220);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20220)] = value;
         }
     }
 
@@ -80,20 +56,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            string text2;
-            string text3;
-            text1 = StringTable.agf(20192);
-            text2 = "";
-            text3 = this.ReadValue<string>(text1, (object)text2);
-            return text3;
+            return this.ReadValue<string>(StringTable.agf(20192), "");
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20192);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20192)] = value;
         }
     }
 
@@ -104,20 +71,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            int num1;
-            int num2;
-            text1 = StringTable.agf(20183);
-            num1 = -1;
-            num2 = this.ReadValue<int>(text1, (object)num1);
-            return num2;
+            return this.ReadValue<int>(StringTable.agf(20183), -1);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20183);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20183)] = value;
         }
     }
 
@@ -125,20 +83,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            int num1;
-            int num2;
-            text1 = StringTable.agf(20189);
-            num1 = -1;
-            num2 = this.ReadValue<int>(text1, (object)num1);
-            return num2;
+            return this.ReadValue<int>(StringTable.agf(20189), -1);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20189);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20189)] = value;
         }
     }
 
@@ -146,21 +95,12 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            Bytescout.BarCodeReader.OrientationType orientationType1;
-            Bytescout.BarCodeReader.OrientationType orientationType2;
-            text1 = StringTable.agf(20172);
             // Default orientation and scan area are fixed enum values written as casts.
-            orientationType1 = (Bytescout.BarCodeReader.OrientationType)17;
-            orientationType2 = this.ReadValue<Bytescout.BarCodeReader.OrientationType>(text1, (object)orientationType1);
-            return orientationType2;
+            return this.ReadValue<Bytescout.BarCodeReader.OrientationType>(StringTable.agf(20172), (Bytescout.BarCodeReader.OrientationType)17);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20172);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20172)] = value;
         }
     }
 
@@ -168,20 +108,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            Bytescout.BarCodeReader.ScanAreaType scanAreaType1;
-            Bytescout.BarCodeReader.ScanAreaType scanAreaType2;
-            text1 = StringTable.agf(20028);
-            scanAreaType1 = (Bytescout.BarCodeReader.ScanAreaType)15;
-            scanAreaType2 = this.ReadValue<Bytescout.BarCodeReader.ScanAreaType>(text1, (object)scanAreaType1);
-            return scanAreaType2;
+            return this.ReadValue<Bytescout.BarCodeReader.ScanAreaType>(StringTable.agf(20028), (Bytescout.BarCodeReader.ScanAreaType)15);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20028);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20028)] = value;
         }
     }
 
@@ -189,20 +120,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            bool flag1;
-            bool flag2;
-            text1 = StringTable.agf(20003);
-            flag1 = true;
-            flag2 = this.ReadValue<bool>(text1, (object)flag1);
-            return flag2;
+            return this.ReadValue<bool>(StringTable.agf(20003), true);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20003);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20003)] = value;
         }
     }
 
@@ -210,20 +132,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            bool flag1;
-            bool flag2;
-            text1 = StringTable.agf(19985);
-            flag1 = false;
-            flag2 = this.ReadValue<bool>(text1, (object)flag1);
-            return flag2;
+            return this.ReadValue<bool>(StringTable.agf(19985), false);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(19985);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(19985)] = value;
         }
     }
 
@@ -234,20 +147,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            int num1;
-            int num2;
-            text1 = StringTable.agf(20086);
-            num1 = 0;
-            num2 = this.ReadValue<int>(text1, (object)num1);
-            return num2;
+            return this.ReadValue<int>(StringTable.agf(20086), 0);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20086);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20086)] = value;
         }
     }
 
@@ -255,20 +159,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            int num1;
-            int num2;
-            text1 = StringTable.agf(20068);
-            num1 = 0;
-            num2 = this.ReadValue<int>(text1, (object)num1);
-            return num2;
+            return this.ReadValue<int>(StringTable.agf(20068), 0);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20068);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20068)] = value;
         }
     }
 
@@ -276,20 +171,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            Bytescout.BarCodeReader.PDFReadingMode pDFReadingMode1;
-            Bytescout.BarCodeReader.PDFReadingMode pDFReadingMode2;
-            text1 = StringTable.agf(20057);
-            pDFReadingMode1 = default(Bytescout.BarCodeReader.PDFReadingMode);
-            pDFReadingMode2 = this.ReadValue<Bytescout.BarCodeReader.PDFReadingMode>(text1, (object)pDFReadingMode1);
-            return pDFReadingMode2;
+            return this.ReadValue<Bytescout.BarCodeReader.PDFReadingMode>(StringTable.agf(20057), default(Bytescout.BarCodeReader.PDFReadingMode));
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20057);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20057)] = value;
         }
     }
 
@@ -297,20 +183,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            bool flag1;
-            bool flag2;
-            text1 = StringTable.agf(20042);
-            flag1 = true;
-            flag2 = this.ReadValue<bool>(text1, (object)flag1);
-            return flag2;
+            return this.ReadValue<bool>(StringTable.agf(20042), true);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(20042);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(20042)] = value;
         }
     }
 
@@ -321,20 +198,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            int num1;
-            int num2;
-            text1 = StringTable.agf(19900);
-            num1 = 300;
-            num2 = this.ReadValue<int>(text1, (object)num1);
-            return num2;
+            return this.ReadValue<int>(StringTable.agf(19900), 300);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(19900);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(19900)] = value;
         }
     }
 
@@ -342,24 +210,13 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            System.Text.Encoding encoding1;
-            string text2;
-            text1 = StringTable.agf(19861);
             // The default is the web name of the system's ANSI encoding, so it varies between
             // machines.
-            encoding1 = System.Text.Encoding.Default;
-            text2 = encoding1.WebName;
-            string text3;
-            text3 = this.ReadValue<string>(text1, (object)text2);
-            return text3;
+            return this.ReadValue<string>(StringTable.agf(19861), System.Text.Encoding.Default.WebName);
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(19861);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(19861)] = value;
         }
     }
 
@@ -367,20 +224,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            string text2;
-            string text3;
-            text1 = StringTable.agf(19864);
-            text2 = "";
-            text3 = this.ReadValue<string>(text1, (object)text2);
-            return text3;
+            return this.ReadValue<string>(StringTable.agf(19864), "");
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(19864);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(19864)] = value;
         }
     }
 
@@ -388,20 +236,11 @@ internal class RegistrySettings
     {
         get
         {
-            string text1;
-            string text2;
-            string text3;
-            text1 = StringTable.agf(19845);
-            text2 = "";
-            text3 = this.ReadValue<string>(text1, (object)text2);
-            return text3;
+            return this.ReadValue<string>(StringTable.agf(19845), "");
         }
         set
         {
-            string text1;
-            text1 = StringTable.agf(19845);
-            this.ValueCache[text1] = (object)value;
-            return;
+            this.ValueCache[StringTable.agf(19845)] = value;
         }
     }
 
@@ -409,55 +248,52 @@ internal class RegistrySettings
     /// Returns the cached value if there is one, else the registry value converted to T, else the
     /// default. A failed conversion caches the default, so the bad registry text is not read again.
     /// </summary>
-    public T ReadValue<T>(string text1, object ob1)
+    public T ReadValue<T>(string valueName, object defaultValue)
     {
-        object ob2;
-        bool flag1;
-        flag1 = this.ValueCache.TryGetValue(text1, out ob2);
-        if (flag1)
+        object value;
+        if (this.ValueCache.TryGetValue(valueName, out value))
         {
             // The cast throws if the cache holds a value of another type under this name.
-            return (T)ob2;
+            return (T)value;
         }
-        string text2;
+        string text;
         // Only string registry values are read; the value must be text as written by
         // SaveToRegistry.
-        text2 = (string)Registry.GetValue(StringTable.agf(19917) + this.keyPath, text1, (object)null);
-        if (text2 == null)
+        text = (string)Registry.GetValue(StringTable.agf(19917) + this.keyPath, valueName, null);
+        if (text == null)
         {
             // The default is returned but not cached, so the registry is read again on each call
             // until a value is set.
-            return (T)ob1;
+            return (T)defaultValue;
         }
-        System.ComponentModel.TypeConverter typeConverter1;
+        System.ComponentModel.TypeConverter converter;
         // Integer arrays need the custom converter; the standard converter cannot parse the
         // semicolon list.
         if (typeof(T) == typeof(int[]))
         {
-            typeConverter1 = new global::BarCodeReader.IntegerArrayConverter();
+            converter = new global::BarCodeReader.IntegerArrayConverter();
         }
         else
         {
-            typeConverter1 = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
+            converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
         }
         try
         {
-            ob2 = typeConverter1.ConvertFromString(text2);
+            value = converter.ConvertFromString(text);
         }
         catch (System.Exception)
         {
-            ob2 = ob1;
+            value = defaultValue;
         }
         // Add rather than the indexer: the key cannot already be in the cache, because the lookup
         // above failed.
-        this.ValueCache.Add(text1, ob2);
-        return (T)ob2;
+        this.ValueCache.Add(valueName, value);
+        return (T)value;
     }
 
-    public void SetCachedValue(string text1, object ob1)
+    public void SetCachedValue(string valueName, object value)
     {
-        this.ValueCache[text1] = ob1;
-        return;
+        this.ValueCache[valueName] = value;
     }
 
     /// <summary>
@@ -466,36 +302,36 @@ internal class RegistrySettings
     /// </summary>
     public void SaveToRegistry()
     {
-        RegistryKey registryKey1;
+        RegistryKey key;
         // CreateSubKey opens the key or creates it; a null result skips the save silently.
-        registryKey1 = Registry.CurrentUser.CreateSubKey(this.keyPath);
-        if (registryKey1 != null)
+        key = Registry.CurrentUser.CreateSubKey(this.keyPath);
+        if (key != null)
         {
-            foreach (KeyValuePair<string, object> kv1 in this.ValueCache)
+            foreach (KeyValuePair<string, object> entry in this.ValueCache)
             {
-                string text1;
-                if (kv1.Value != null)
+                string text;
+                if (entry.Value != null)
                 {
-                    System.ComponentModel.TypeConverter typeConverter1;
-                    if (kv1.Value is int[])
+                    System.ComponentModel.TypeConverter converter;
+                    if (entry.Value is int[])
                     {
-                        typeConverter1 = new global::BarCodeReader.IntegerArrayConverter();
+                        converter = new global::BarCodeReader.IntegerArrayConverter();
                     }
                     else
                     {
-                        typeConverter1 = System.ComponentModel.TypeDescriptor.GetConverter(kv1.Value);
+                        converter = System.ComponentModel.TypeDescriptor.GetConverter(entry.Value);
                     }
-                    text1 = typeConverter1.ConvertToString(kv1.Value);
+                    text = converter.ConvertToString(entry.Value);
                 }
                 else
                 {
                     // Null is stored as an empty string, which reads back through the converter,
                     // not as the default.
-                    text1 = "";
+                    text = "";
                 }
-                registryKey1.SetValue(kv1.Key, (object)text1);
+                key.SetValue(entry.Key, text);
             }
-            registryKey1.Flush();
+            key.Flush();
         }
     }
 
