@@ -21,8 +21,8 @@ internal abstract class BarcodeSymbology : IDisposable
 	private string encodedData = "";
 	private Font captionFont = new Font(ResourceStrings.akef("", 63538), 12f, FontStyle.Regular, GraphicsUnit.Pixel);
 	private CaptionPosition captionLocation = CaptionPosition.Below;
-	private bool showCaption = true;
-	private bool showOuterBorder = true;
+	private bool addChecksum = true;
+	private bool addChecksumToCaption = true;
 	private string customCaption = "";
 	private bool autoCaption = true;
 	private SymbologyOptions options = new SymbologyOptions();
@@ -54,8 +54,8 @@ internal abstract class BarcodeSymbology : IDisposable
 	public BarcodeSymbology(BarcodeSymbology source, TrueSymbologyType type)
 	{
 		symbologyType = type;
-		ShowCaption = source.ShowCaption;
-		ShowOuterBorder = source.ShowOuterBorder;
+		AddChecksum = source.AddChecksum;
+		AddChecksumToCaption = source.AddChecksumToCaption;
 		BarHeight = source.BarHeight;
 		CaptionFont = (Font)source.CaptionFont.Clone();
 		CaptionLocation = source.captionLocation;
@@ -82,16 +82,16 @@ internal abstract class BarcodeSymbology : IDisposable
 		return "";
 	}
 
-	public bool ShowCaption
+	public bool AddChecksum
 	{
-		get { return showCaption; }
-		set { showCaption = value; }
+		get { return addChecksum; }
+		set { addChecksum = value; }
 	}
 
-	public bool ShowOuterBorder
+	public bool AddChecksumToCaption
 	{
-		get { return showOuterBorder; }
-		set { showOuterBorder = value; }
+		get { return addChecksumToCaption; }
+		set { addChecksumToCaption = value; }
 	}
 
 	public string DisplayText

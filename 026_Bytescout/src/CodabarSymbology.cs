@@ -8,8 +8,8 @@ class CodabarSymbology : BarcodeSymbology
     public CodabarSymbology() : base(TrueSymbologyType.Codabar)
     {
         Options.ShowStartStop = true;
-        ShowCaption = false;
-        ShowOuterBorder = false;
+        AddChecksum = false;
+        AddChecksumToCaption = false;
     }
 
     public CodabarSymbology(BarcodeSymbology source) : base(source, TrueSymbologyType.Codabar) {}
@@ -37,8 +37,8 @@ class CodabarSymbology : BarcodeSymbology
         if(Options.ShowStartStop || !forCaption)
             result.Append(Options.CodabarStartSymbol.ToString());
         result.Append(EncodedData);
-        if (ShowCaption)
-            if(forCaption && ShowOuterBorder ||
+        if (AddChecksum)
+            if(forCaption && AddChecksumToCaption ||
             !forCaption)
                 result.Append(GetChecksumChar(EncodedData));
         if(Options.ShowStartStop || !forCaption)

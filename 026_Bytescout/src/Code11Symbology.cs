@@ -55,7 +55,7 @@ internal class Code11Symbology : BarcodeSymbology
 	{
 		StringBuilder sb = new StringBuilder(EncodedData);
 
-		if (ShowCaption && (!isForCaption || ShowOuterBorder))
+		if (AddChecksum && (!isForCaption || AddChecksumToCaption))
 		{
 			sb.Append(ComputeCheckCharacter(EncodedData, 10));
 			if (EncodedData.Length >= 10)

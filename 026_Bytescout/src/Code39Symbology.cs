@@ -24,8 +24,8 @@ internal class Code39Symbology : BarcodeSymbology
 
     private void InitializeDefaults()
     {
-        ShowCaption = false;
-        ShowOuterBorder = false;
+        AddChecksum = false;
+        AddChecksumToCaption = false;
     }
     
     public override bool ValidateData(string text, bool forEncodeAuto)
@@ -76,9 +76,9 @@ internal class Code39Symbology : BarcodeSymbology
         {
             stringBuilder.Append(text);
         }
-        if (ShowCaption)
+        if (AddChecksum)
         {
-            if ((getC && ShowOuterBorder) || !getC)
+            if ((getC && AddChecksumToCaption) || !getC)
             {
                 int index = CalculateChecksum(text);
                 char c = CharacterSet[index];

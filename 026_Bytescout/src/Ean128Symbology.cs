@@ -26,7 +26,7 @@ internal class Ean128Symbology : Code128Encoder
 		CodewordList bracketPositions = new CodewordList();
 		CodewordList closeBracketPositions = new CodewordList();
 		bool hasApplicationIdentifiers = Code128Helper.IsEan128TextWithApplicationIdentifiers(text, bracketPositions, closeBracketPositions);
-		bool addCheckDigits = (ShowCaption || addGlobalID) && hasApplicationIdentifiers && bracketPositions.Count == 1;
+		bool addCheckDigits = (AddChecksum || addGlobalID) && hasApplicationIdentifiers && bracketPositions.Count == 1;
 
 		return IsAutoSet(ApplicationIdentifierApplyConstraints(text, addCheckDigits));
 	}
@@ -171,7 +171,7 @@ internal class Ean128Symbology : Code128Encoder
 
 		const char separator = 'à';
 		bool separatorIsAdded = false;
-		bool addCheckDigits = ShowCaption;
+		bool addCheckDigits = AddChecksum;
 		for (int i = 0; i < bracketPositions.Count; i++)
 		{
 			int openPosition = bracketPositions[i];

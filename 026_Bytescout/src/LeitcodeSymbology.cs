@@ -40,7 +40,7 @@ internal class LeitcodeSymbology : NumericBarcodeBase
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
         stringBuilder.Append(RemoveSeparators(this.EncodedData));
         char value;
-        if (this.ShowOuterBorder || !forDisplay)
+        if (this.AddChecksumToCaption || !forDisplay)
         {
             value = this.ComputeCheckDigit(RemoveSeparators(this.EncodedData));
             stringBuilder.Append(value);
@@ -51,7 +51,7 @@ internal class LeitcodeSymbology : NumericBarcodeBase
             text = text.Insert(5, "-");
             text = text.Insert(9, "-");
             text = text.Insert(13, "-");
-            if (this.ShowOuterBorder)
+            if (this.AddChecksumToCaption)
             {
                 text = text.Insert(16, " ");
             }

@@ -62,7 +62,7 @@ internal class MatrixSymbology : SymbologyBase2
 
 	public override string GetEncodedText(bool isForCaption)
 	{
-		if (symbologyType == TrueSymbologyType.MSI && ShowCaption && (!isForCaption || ShowOuterBorder))
+		if (symbologyType == TrueSymbologyType.MSI && AddChecksum && (!isForCaption || AddChecksumToCaption))
 			return EncodedData + ComputeMsiCheckDigit(EncodedData);
 
 		return EncodedData;

@@ -61,7 +61,7 @@ internal class NumericBarcodeBase : BarcodeSymbology
 	{
 		string text = EncodedData;
 
-		if (ShowCaption && (!isForCaption || ShowOuterBorder))
+		if (AddChecksum && (!isForCaption || AddChecksumToCaption))
 			text += ComputeCheckDigit(text);
 
 		return text;

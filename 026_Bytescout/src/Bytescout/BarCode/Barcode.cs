@@ -358,8 +358,8 @@ namespace Bytescout.BarCode
 		private BarcodeSymbology CreatePrototype()
 		{
 			BarcodeSymbology prototype = new Code39Symbology();
-			prototype.ShowCaption = addChecksum;
-			prototype.ShowOuterBorder = addChecksumToCaption;
+			prototype.AddChecksum = addChecksum;
+			prototype.AddChecksumToCaption = addChecksumToCaption;
 			prototype.BarHeight = barHeight;
 			prototype.CaptionFont = captionFont;
 			prototype.CaptionLocation = captionPosition;
