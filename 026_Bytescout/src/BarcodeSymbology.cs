@@ -14,10 +14,10 @@ internal abstract class BarcodeSymbology : IDisposable
 	protected ArrayList barRectangles = new ArrayList();
 	protected TrueSymbologyType symbologyType = TrueSymbologyType.Code39;
 
-	private bool needsRedraw;
+	private bool drawCaptionFor2DBarcodes;
 	private SizeF measuredSize;
 	private CaptionAlignment textAlignment;
-	private bool isLayoutLocked;
+	private bool roundDots;
 	private string encodedData = "";
 	private Font captionFont = new Font(ResourceStrings.akef("", 63538), 12f, FontStyle.Regular, GraphicsUnit.Pixel);
 	private CaptionPosition captionLocation = CaptionPosition.Below;
@@ -117,10 +117,10 @@ internal abstract class BarcodeSymbology : IDisposable
 		set { autoCaption = value; }
 	}
 
-	public bool NeedsRedraw
+	public bool DrawCaptionFor2DBarcodes
 	{
-		get { return needsRedraw; }
-		set { needsRedraw = value; }
+		get { return drawCaptionFor2DBarcodes; }
+		set { drawCaptionFor2DBarcodes = value; }
 	}
 
 	public SymbologyType Symbology
@@ -225,10 +225,10 @@ internal abstract class BarcodeSymbology : IDisposable
 		set { captionGap = value; }
 	}
 
-	public bool IsLayoutLocked
+	public bool RoundDots
 	{
-		get { return isLayoutLocked; }
-		set { isLayoutLocked = value; }
+		get { return roundDots; }
+		set { roundDots = value; }
 	}
 
 	public int DotScalePercent
@@ -378,7 +378,7 @@ internal abstract class BarcodeSymbology : IDisposable
 
 	protected virtual void DrawBars(Graphics g, Brush b, Point p)
 	{
-		if (IsLayoutLocked &&
+		if (RoundDots &&
 			(Symbology == SymbologyType.QRCode || Symbology == SymbologyType.GS1_QRCode ||
 			Symbology == SymbologyType.DataMatrix || Symbology == SymbologyType.GS1_DataMatrix ||
 			Symbology == SymbologyType.Aztec))

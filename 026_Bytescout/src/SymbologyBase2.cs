@@ -13,7 +13,7 @@ internal abstract class SymbologyBase2:BarcodeSymbology
 	{
 		get
 		{
-			return NeedsRedraw&&!IsCaptionSuppressed;
+			return DrawCaptionFor2DBarcodes&&!IsCaptionSuppressed;
 		}
 	}
 }

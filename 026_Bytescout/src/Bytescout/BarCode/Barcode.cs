@@ -379,9 +379,9 @@ namespace Bytescout.BarCode
 			prototype.BarHeight = height;
 
 			BarcodeSymbology symbol = SymbologyFactory.Create(type, prototype);
-			symbol.NeedsRedraw = drawCaptionFor2DBarcodes;
+			symbol.DrawCaptionFor2DBarcodes = drawCaptionFor2DBarcodes;
 			symbol.TextAlignment = captionAlignment;
-			symbol.IsLayoutLocked = roundDots;
+			symbol.RoundDots = roundDots;
 			symbol.DotScalePercent = roundDotsScale;
 			symbol.CaptionGap = captionGap;
 			symbol.UseExtraSpacing = drawQuietZones;
