@@ -60,15 +60,15 @@ internal class Code39Symbology : BarcodeSymbology
         return "Code 3 of 9";
     }
 
-    public override string GetEncodedText(bool getC)
+    public override string GetEncodedText(bool forCaption)
     {
         StringBuilder stringBuilder = new StringBuilder();
-        if (Options.ShowStartStop || !getC)
+        if (Options.ShowStartStop || !forCaption)
         {
             stringBuilder.Append(CharacterSet[43]);
         }
         string text = ExpandEncodedText();
-        if (getC)
+        if (forCaption)
         {
             stringBuilder.Append(EncodedData);
         }
@@ -78,14 +78,14 @@ internal class Code39Symbology : BarcodeSymbology
         }
         if (AddChecksum)
         {
-            if ((getC && AddChecksumToCaption) || !getC)
+            if ((forCaption && AddChecksumToCaption) || !forCaption)
             {
                 int index = CalculateChecksum(text);
                 char c = CharacterSet[index];
                 stringBuilder.Append(c);
             }
         }
-        if (Options.ShowStartStop || !getC)
+        if (Options.ShowStartStop || !forCaption)
         {
             stringBuilder.Append(CharacterSet[43]);
         }
