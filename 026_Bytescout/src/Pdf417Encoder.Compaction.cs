@@ -1,5 +1,5 @@
 internal partial class Pdf417Encoder : SymbologyBase2 {
-    private void EncodeByteSegment2(int start, int segmentIndex) {
+    private void EncodeByteSegment(int start, int segmentIndex) {
         Pdf417Encoder.Segment segment = Segments[segmentIndex] as Pdf417Encoder.Segment;
         if (segment.Value == 1) {
             Codewords.Add(913);

@@ -444,10 +444,10 @@ internal partial class Pdf417Encoder : SymbologyBase2
             switch (segment.Latch)
             {
                 case CompactionMode.Text:
-                    EncodeByteSegment(position, i);
+                    EncodeTextSegment(position, i);
                     break;
                 case CompactionMode.Byte:
-                    EncodeByteSegment2(position, i);
+                    EncodeByteSegment(position, i);
                     break;
                 case CompactionMode.Numeric:
                     EncodeNumericSegment(position, i);
@@ -596,7 +596,7 @@ internal partial class Pdf417Encoder : SymbologyBase2
 
     }
 
-    private void EncodeByteSegment(int position, int i)
+    private void EncodeTextSegment(int position, int i)
     {
         var block = Segments[i] as Segment;
 
