@@ -4,7 +4,7 @@ using System.Reflection;
 
 internal class LookupTable
 {
-	private readonly ushort[][][] tables = new ushort[21][][];
+	private readonly ushort[][][] tables = new ushort[TableCount][][];
 	private static LookupTable instance;
 	private const int FirstSize = 7;
 	private const int LastSize = 47;
@@ -61,14 +61,14 @@ internal class LookupTable
 		{
 			return null;
 		}
-		return instance.tables[(erpuintsperblock - 7) / 2];
+		return instance.tables[(erpuintsperblock - FirstSize) / 2];
 	}
 
 	public static void ConvertTextToBinary(string txtfile, string newfile)
 	{
 		FileStream txtstream = new FileStream(txtfile, FileMode.Open);
 		StreamReader txt = new StreamReader(txtstream);
-		short[][][] table = new short[21][][];
+		short[][][] table = new short[TableCount][][];
 		for (int n = 0; n < TableCount; n++)
 		{
 			int num = int.Parse(txt.ReadLine());
