@@ -51,17 +51,17 @@ internal class LookupTable
 		}
 	}
 
-	public static ushort[][] GetTable(int erpuintsperblock, int ecpuintsperblock)
+	public static ushort[][] GetTable(int rows, int columns)
 	{
-		if (erpuintsperblock != ecpuintsperblock)
+		if (rows != columns)
 		{
 			return null;
 		}
-		if (erpuintsperblock % 2 != 1)
+		if (rows % 2 != 1)
 		{
 			return null;
 		}
-		return instance.tables[(erpuintsperblock - FirstSize) / 2];
+		return instance.tables[(rows - FirstSize) / 2];
 	}
 
 	public static void ConvertTextToBinary(string txtfile, string newfile)
