@@ -127,12 +127,12 @@ internal class DataBarBaseSymbology : BarcodeSymbology {
 
 	protected static void InitializeEncoding(string a) {
 		long value = long.Parse(a);
-		int num = (int)(value / 4537077L);
-		int num2 = (int)(value % 4537077L);
-		int num3 = num / 1597;
-		int index = num % 1597;
-		int num4 = num2 / 1597;
-		int index2 = num2 % 1597;
+		int num = (int)(value / PairDivisor);
+		int num2 = (int)(value % PairDivisor);
+		int num3 = num / GroupDivisor;
+		int index = num % GroupDivisor;
+		int num4 = num2 / GroupDivisor;
+		int index2 = num2 % GroupDivisor;
 		DataBarBaseSymbology.LeftEvenPatterns = DataBarBaseSymbology.GetEvenPattern(num3);
 		DataBarBaseSymbology.RightOddPatterns = DataBarBaseSymbology.GetOddPattern(index);
 		DataBarBaseSymbology.RightEvenPatterns = DataBarBaseSymbology.GetEvenPattern(num4);

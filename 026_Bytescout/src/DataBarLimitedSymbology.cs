@@ -143,8 +143,8 @@ internal class DataBarLimitedSymbology : BarcodeSymbology {
 	protected override Size BuildBarRectangles(Graphics a, Font b) {
 		string text = this.GetEncodedText(false);
 		long value = long.Parse(text);
-		int num = (int)(value / 2013571L);
-		int num2 = (int)(value % 2013571L);
+		int num = (int)(value / LimitedDivisor);
+		int num2 = (int)(value % LimitedDivisor);
 		int[] array = DataBarLimitedSymbology.GetLeftPattern(num);
 		int[] array2 = DataBarLimitedSymbology.GetLeftPattern(num2);
 		int[] array3 = DataBarLimitedSymbology.BuildCheckPattern((DataBarLimitedSymbology.ComputeWeightedSum(0, array) + DataBarLimitedSymbology.ComputeWeightedSum(1, array2)) % 89);

@@ -374,7 +374,7 @@ internal partial class Pdf417Encoder : SymbologyBase2
         if (fixedRowNumber <= 0 && ColumnCount > 0)
             fixedRowNumber = (Codewords.Count + finitXferrInfoCount)/ColumnCount + 1;
 
-        if (Codewords.Count + finitXferrInfoCount > 928)
+        if (Codewords.Count + finitXferrInfoCount > MaxCodewords)
             throw new BarcodeException("Number Of Columns Too Low");
         if (ColumnCount == 0 || fixedRowNumber == 0 || ColumnCount > 30 || fixedRowNumber > 90)
             throw new
