@@ -1817,7 +1817,7 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			stringBuilder.Append(countryBits.Substring(0, 2));
 			stringBuilder.Append(serviceBits.Substring(0, 6));
 			string primaryBits = stringBuilder.ToString();
-			byte[] array = new byte[10];
+			byte[] array = new byte[PrimaryDataCodewords];
 			for (int l = 0; l < array.Length; l++)
 			{
 				array[l] = Convert.ToByte(primaryBits.Substring(l * 6, 6), 2);
@@ -1858,8 +1858,8 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			throw new BarcodeException(ResourceStrings.akef("", 63152));
 		}
 		ByteCollection codewords = new ByteCollection();
-		byte[] array = new byte[10];
-		for (int i = 0; i < 10; i++)
+		byte[] array = new byte[PrimaryDataCodewords];
+		for (int i = 0; i < PrimaryDataCodewords; i++)
 		{
 			codewords.Add(codewordOutputBuffer[i]);
 			array[i] = codewordOutputBuffer[i];
@@ -1872,7 +1872,7 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		}
 		ByteCollection oddCodewords = new ByteCollection();
 		ByteCollection evenCodewords = new ByteCollection();
-		for (int k = 10; k < codewordOutputBuffer.Length; k++)
+		for (int k = PrimaryDataCodewords; k < codewordOutputBuffer.Length; k++)
 		{
 			codewords.Add(codewordOutputBuffer[k]);
 			if (k % 2 == 0)
