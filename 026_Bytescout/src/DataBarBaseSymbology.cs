@@ -72,13 +72,13 @@ internal class DataBarBaseSymbology : BarcodeSymbology {
 			if (a <= OuterGroupTable[i, 0]) {
 				int offset = OuterGroupTable[i, 1];
 				int divisor = OuterGroupTable[i, 7];
-				int[] e = DataBarEncoder.ComputeWidths((a - offset) / divisor, OuterGroupTable[i, 2], 4, OuterGroupTable[i, 4], true);
-				int[] x = DataBarEncoder.ComputeWidths((a - offset) % divisor, OuterGroupTable[i, 3], 4, OuterGroupTable[i, 5], false);
-				if (e.Length != 4 || x.Length != 4) {
+				int[] e = DataBarEncoder.ComputeWidths((a - offset) / divisor, OuterGroupTable[i, 2], PatternLength, OuterGroupTable[i, 4], true);
+				int[] x = DataBarEncoder.ComputeWidths((a - offset) % divisor, OuterGroupTable[i, 3], PatternLength, OuterGroupTable[i, 5], false);
+				if (e.Length != PatternLength || x.Length != PatternLength) {
 					throw new Bytescout.BarCode.BarcodeException(ResourceStrings.akef("", 59008));
 				}
 				int[] f = new int[e.Length + x.Length];
-				for (int j = 0; j < 4; j++) {
+				for (int j = 0; j < PatternLength; j++) {
 					f[j * 2] = e[j];
 					f[j * 2 + 1] = x[j];
 				}
@@ -94,13 +94,13 @@ internal class DataBarBaseSymbology : BarcodeSymbology {
 				int offset = InnerGroupTable[i, 1];
 				int b = InnerGroupTable[i, 2];
 				int divisor = InnerGroupTable[i, 6];
-				int[] e = DataBarEncoder.ComputeWidths((a - offset) % divisor, b, 4, InnerGroupTable[i, 4], false);
-				int[] x = DataBarEncoder.ComputeWidths((a - offset) / divisor, InnerGroupTable[i, 3], 4, InnerGroupTable[i, 5], true);
-				if (e.Length != 4 || x.Length != 4) {
+				int[] e = DataBarEncoder.ComputeWidths((a - offset) % divisor, b, PatternLength, InnerGroupTable[i, 4], false);
+				int[] x = DataBarEncoder.ComputeWidths((a - offset) / divisor, InnerGroupTable[i, 3], PatternLength, InnerGroupTable[i, 5], true);
+				if (e.Length != PatternLength || x.Length != PatternLength) {
 					throw new Bytescout.BarCode.BarcodeException(ResourceStrings.akef("", 63498));
 				}
 				int[] f = new int[e.Length + x.Length];
-				for (int j = 0; j < 4; j++) {
+				for (int j = 0; j < PatternLength; j++) {
 					f[j * 2] = e[j];
 					f[j * 2 + 1] = x[j];
 				}

@@ -95,13 +95,13 @@ internal class DataBarLimitedSymbology : BarcodeSymbology {
 			if (a <= GroupTable[i, 0]) {
 				int offset = GroupTable[i, 1];
 				int divisor = GroupTable[i, 7];
-				int[] e = DataBarEncoder.ComputeWidths((a - offset) / divisor, GroupTable[i, 2], 7, GroupTable[i, 4], true);
-				int[] x = DataBarEncoder.ComputeWidths((a - offset) % divisor, GroupTable[i, 3], 7, GroupTable[i, 5], false);
-				if (e.Length != 7 || x.Length != 7) {
+				int[] e = DataBarEncoder.ComputeWidths((a - offset) / divisor, GroupTable[i, 2], PatternLength, GroupTable[i, 4], true);
+				int[] x = DataBarEncoder.ComputeWidths((a - offset) % divisor, GroupTable[i, 3], PatternLength, GroupTable[i, 5], false);
+				if (e.Length != PatternLength || x.Length != PatternLength) {
 					throw new Bytescout.BarCode.BarcodeException(ResourceStrings.akef("", 60869));
 				}
 				int[] f = new int[e.Length + x.Length];
-				for (int j = 0; j < 7; j++) {
+				for (int j = 0; j < PatternLength; j++) {
 					f[j * 2] = e[j];
 					f[j * 2 + 1] = x[j];
 				}
