@@ -444,7 +444,7 @@ namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
                             }
                             else
                             {
-                                rgbValues[j * data.Stride + i * bytepp] = (byte)0;
+                                rgbValues[j * data.Stride + i * bytepp] = 0;
                             }
                         }
                     }

@@ -83,8 +83,8 @@ namespace Bytescout.BarCodeReader.Internal.Almerix.Finder2
                 angleu = (x2 * y1 - x1 * y2 - y3 * x2 + y2 * x3) / (x2 * y4 - y2 * x4);
             }
 
-            Result.x = (float)(x3 + angleu * x4);
-            Result.y = (float)(y3 + angleu * y4);
+            Result.x = x3 + angleu * x4;
+            Result.y = y3 + angleu * y4;
 
             return Result;
         }

@@ -195,7 +195,7 @@ namespace Bytescout.BarCodeReader.Internal.Barcelona.Datamatrix
             rC.y = (float)(Math.Sin(-RotationAngle) * x + Math.Cos(-RotationAngle) * y);
 
             rC.x += (maxX - minX) / 2;
-            rC.y = (float)Math.Abs((maxY - minY) / 2 - rC.y);
+            rC.y = Math.Abs((maxY - minY) / 2 - rC.y);
 
             // Each value is rounded on its own, so X + Width can differ by one from the rounded
             // maxX.
