@@ -104,7 +104,7 @@ namespace Bytescout.BarCode
 			foreach (SymbologyType o in Enum.GetValues(typeof(SymbologyType)))
 			{
 				string name = o.ToString();
-				array[array_index] = (Object)name;
+				array[array_index] = name;
 				array_index++;
 			}
 
