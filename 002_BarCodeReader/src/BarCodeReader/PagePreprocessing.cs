@@ -31,7 +31,7 @@ namespace BarCodeReader
                 Bytescout.BarCodeReader.ContrastFilterOptions options = _reader.ImagePreprocessingFilters.GetFilterOptions<Bytescout.BarCodeReader.ContrastFilterOptions>(Bytescout.BarCodeReader.ImageProcessingFilterType.Contrast);
                 // The spinner accepts only -100 to 100; a stored contrast outside that range makes
                 // the Value setter throw.
-                numericContrast.Value = (decimal)options.Contrast;
+                numericContrast.Value = options.Contrast;
             }
 
             if (_reader.ImagePreprocessingFilters.Contains(Bytescout.BarCodeReader.ImageProcessingFilterType.Gamma))
