@@ -338,23 +338,23 @@ internal class Code128Encoder : BarcodeSymbology
 					break;
 				}
 		}
-		int num = 0;
-		while (num < text.Length)
+		int position = 0;
+		while (position < text.Length)
 		{
 			if (code128Alphabet == Code128Alphabet.C)
 			{
-				int num2 = this.CountLeadingDigits(text, num);
-				int num3 = num2 - num2 % 2;
-				for (int i = 0; i < num3; i++)
+				int digitCount = this.CountLeadingDigits(text, position);
+				int evenDigitCount = digitCount - digitCount % 2;
+				for (int i = 0; i < evenDigitCount; i++)
 				{
-					stringBuilder.Append(text[num]);
-					num++;
+					stringBuilder.Append(text[position]);
+					position++;
 				}
-				if (num == text.Length)
+				if (position == text.Length)
 				{
 					continue;
 				}
-				code128Alphabet = this.ChooseCodeSet(text, num);
+				code128Alphabet = this.ChooseCodeSet(text, position);
 				if (code128Alphabet == Code128Alphabet.A)
 				{
 					stringBuilder.Append('å');
@@ -363,53 +363,53 @@ internal class Code128Encoder : BarcodeSymbology
 				stringBuilder.Append('¸');
 				continue;
 			}
-			if ((code128Alphabet == Code128Alphabet.A || code128Alphabet == Code128Alphabet.B) && this.CountLeadingDigits(text, num) >= 4)
+			if ((code128Alphabet == Code128Alphabet.A || code128Alphabet == Code128Alphabet.B) && this.CountLeadingDigits(text, position) >= 4)
 			{
-				if (this.CountLeadingDigits(text, num) % 2 == 1)
+				if (this.CountLeadingDigits(text, position) % 2 == 1)
 				{
-					stringBuilder.Append(text[num]);
-					num++;
+					stringBuilder.Append(text[position]);
+					position++;
 				}
 				stringBuilder.Append('æ');
 				code128Alphabet = Code128Alphabet.C;
 				continue;
 			}
-			if (code128Alphabet == Code128Alphabet.B && Code128Encoder.IsCodeAChar(text[num]))
+			if (code128Alphabet == Code128Alphabet.B && Code128Encoder.IsCodeAChar(text[position]))
 			{
-				if (num < text.Length - 2 && this.IsExtendedChar(text[num + 1]) && Code128Encoder.IsCodeAChar(text[num + 2]))
+				if (position < text.Length - 2 && this.IsExtendedChar(text[position + 1]) && Code128Encoder.IsCodeAChar(text[position + 2]))
 				{
 					stringBuilder.Append('ä');
-					stringBuilder.Append(text[num]);
-					num++;
+					stringBuilder.Append(text[position]);
+					position++;
 					continue;
 				}
 				stringBuilder.Append('å');
 				code128Alphabet = Code128Alphabet.A;
 				continue;
 			}
-			if (code128Alphabet == Code128Alphabet.A && this.IsExtendedChar(text[num]))
+			if (code128Alphabet == Code128Alphabet.A && this.IsExtendedChar(text[position]))
 			{
-				if (num < text.Length - 2 && Code128Encoder.IsCodeAChar(text[num + 1]) && this.IsExtendedChar(text[num + 2]))
+				if (position < text.Length - 2 && Code128Encoder.IsCodeAChar(text[position + 1]) && this.IsExtendedChar(text[position + 2]))
 				{
 					stringBuilder.Append('ä');
-					stringBuilder.Append(text[num]);
-					num++;
+					stringBuilder.Append(text[position]);
+					position++;
 					continue;
 				}
 				stringBuilder.Append('¸');
 				code128Alphabet = Code128Alphabet.B;
 				continue;
 			}
-			stringBuilder.Append(text[num]);
-			num++;
+			stringBuilder.Append(text[position]);
+			position++;
 		}
 		return stringBuilder.ToString();
 	}
 
 	protected virtual Code128Alphabet ChooseCodeSet(string text, int index)
 	{
-		int num = this.CountLeadingDigits(text, index);
-		if (num >= 4)
+		int digitCount = this.CountLeadingDigits(text, index);
+		if (digitCount >= 4)
 		{
 			return Code128Alphabet.C;
 		}
@@ -473,17 +473,17 @@ internal class Code128Encoder : BarcodeSymbology
 
 	private static int CalculateChecksum(int[] values)
 	{
-		int num = values[0];
+		int sum = values[0];
 		for (int i = 1; i < values.Length; i++)
 		{
-			num += values[i] * i;
+			sum += values[i] * i;
 		}
-		return num % 103;
+		return sum % 103;
 	}
 
 	protected virtual int[] ToCodeValues(string text)
 	{
-		int[] array = new int[text.Length];
+		int[] values = new int[text.Length];
 		char c = text[0];
 		Code128Alphabet alphabet;
 		if (c != 'è')
@@ -501,74 +501,74 @@ internal class Code128Encoder : BarcodeSymbology
 		{
 			alphabet = Code128Alphabet.A;
 		}
-		array[0] = this.GetCodeValue(text[0], alphabet);
-		bool flag = false;
-		int num = 1;
+		values[0] = this.GetCodeValue(text[0], alphabet);
+		bool shiftActive = false;
+		int count = 1;
 		for (int i = 1; i < text.Length; i++)
 		{
-			bool flag2 = false;
+			bool isCodeSetChar = false;
 			c = text[i];
 			switch (c)
 			{
 				case 'å':
 				{
-					flag2 = true;
-					array[num] = this.GetCodeValue(text[i], alphabet);
+					isCodeSetChar = true;
+					values[count] = this.GetCodeValue(text[i], alphabet);
 					alphabet = Code128Alphabet.A;
 					break;
 				}
 				case '¸':
 				{
-					flag2 = true;
-					array[num] = this.GetCodeValue(text[i], alphabet);
+					isCodeSetChar = true;
+					values[count] = this.GetCodeValue(text[i], alphabet);
 					alphabet = Code128Alphabet.B;
 					break;
 				}
 				case 'æ':
 				{
-					flag2 = true;
-					array[num] = this.GetCodeValue(text[i], alphabet);
+					isCodeSetChar = true;
+					values[count] = this.GetCodeValue(text[i], alphabet);
 					alphabet = Code128Alphabet.C;
 					break;
 				}
 				case 'ä':
 				{
-					flag2 = true;
-					array[num] = this.GetCodeValue(text[i], alphabet);
+					isCodeSetChar = true;
+					values[count] = this.GetCodeValue(text[i], alphabet);
 					if (alphabet == Code128Alphabet.A)
 					{
 						alphabet = Code128Alphabet.B;
-						flag = true;
+						shiftActive = true;
 					}
 					else
 					{
 						alphabet = Code128Alphabet.A;
-						flag = true;
+						shiftActive = true;
 					}
 					break;
 				}
 			}
-			if (!flag2)
+			if (!isCodeSetChar)
 			{
 				if (alphabet == Code128Alphabet.C)
 				{
 					string value = text.Substring(i, 2);
 					try
 					{
-						array[num] = Convert.ToInt16(value);
+						values[count] = Convert.ToInt16(value);
 						i++;
 					}
 					catch (FormatException)
 					{
-						char c2 = char.IsDigit(value[0]) ? value[1] : value[0];
-						throw new BarcodeException(string.Format(ResourceStrings.akef("DD8186A0118154068F8BBD167E2E38F4D750B171BB6D930C354BA5", 61491), c2));
+						char badChar = char.IsDigit(value[0]) ? value[1] : value[0];
+						throw new BarcodeException(string.Format(ResourceStrings.akef("DD8186A0118154068F8BBD167E2E38F4D750B171BB6D930C354BA5", 61491), badChar));
 					}
 				}
 				else
 				{
-					array[num] = this.GetCodeValue(text[i], alphabet);
+					values[count] = this.GetCodeValue(text[i], alphabet);
 				}
-				if (flag)
+				if (shiftActive)
 				{
 					if (alphabet == Code128Alphabet.A)
 					{
@@ -578,21 +578,21 @@ internal class Code128Encoder : BarcodeSymbology
 					{
 						alphabet = Code128Alphabet.A;
 					}
-					flag = false;
+					shiftActive = false;
 				}
 			}
-			num++;
+			count++;
 		}
-		if (num == text.Length)
+		if (count == text.Length)
 		{
-			return array;
+			return values;
 		}
-		int[] array2 = new int[num];
-		for (int j = 0; j < num; j++)
+		int[] trimmed = new int[count];
+		for (int j = 0; j < count; j++)
 		{
-			array2[j] = array[j];
+			trimmed[j] = values[j];
 		}
-		return array2;
+		return trimmed;
 	}
 
 	protected int GetCodeValue(char c, Code128Alphabet alphabet)
@@ -650,7 +650,7 @@ internal class Code128Encoder : BarcodeSymbology
 	protected override Size BuildBarRectangles(Graphics graphics, Font font)
 	{
 		Size result = default(Size);
-		int num = 0;
+		int left = 0;
 		int top = 0;
 		string text = this.GetEncodedText(false);
 		int[] values = this.ToCodeValues(text);
@@ -658,14 +658,14 @@ internal class Code128Encoder : BarcodeSymbology
 		foreach (int value in values)
 		{
 			string pattern = this.GetPattern(value);
-			num = this.AddBars(pattern, num, top, this.NarrowBarWidth, this.BarHeight);
+			left = this.AddBars(pattern, left, top, this.NarrowBarWidth, this.BarHeight);
 		}
 		string checksumPattern = this.GetPattern(checksum);
-		num = this.AddBars(checksumPattern, num, top, this.NarrowBarWidth, this.BarHeight);
-		num = this.AddBars(this.stopPattern, num, top, this.NarrowBarWidth, this.BarHeight);
-		this.barRectangles.Add(new Rectangle(num, top, this.NarrowBarWidth * 2, this.BarHeight));
-		num += this.NarrowBarWidth * 2;
-		result.Width = num;
+		left = this.AddBars(checksumPattern, left, top, this.NarrowBarWidth, this.BarHeight);
+		left = this.AddBars(this.stopPattern, left, top, this.NarrowBarWidth, this.BarHeight);
+		this.barRectangles.Add(new Rectangle(left, top, this.NarrowBarWidth * 2, this.BarHeight));
+		left += this.NarrowBarWidth * 2;
+		result.Width = left;
 		result.Height = this.BarHeight;
 		return result;
 	}
