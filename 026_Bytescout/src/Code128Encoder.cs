@@ -674,10 +674,9 @@ internal class Code128Encoder : BarcodeSymbology
 	{
 		foreach (char c in pattern)
 		{
-			bool flag = c == '1';
-			if (flag)
+			if (c == '1')
 			{
-				int num = this.barRectangles.Add(new Rectangle(left, top, barWidth, barHeight));
+				this.barRectangles.Add(new Rectangle(left, top, barWidth, barHeight));
 				left += barWidth;
 			}
 			else
