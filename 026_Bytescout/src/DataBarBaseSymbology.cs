@@ -127,31 +127,31 @@ internal class DataBarBaseSymbology : BarcodeSymbology {
 
 	protected static void InitializeEncoding(string a) {
 		long value = long.Parse(a);
-		int num = (int)(value / PairDivisor);
-		int num2 = (int)(value % PairDivisor);
-		int num3 = num / GroupDivisor;
-		int index = num % GroupDivisor;
-		int num4 = num2 / GroupDivisor;
-		int index2 = num2 % GroupDivisor;
-		DataBarBaseSymbology.LeftEvenPatterns = DataBarBaseSymbology.GetEvenPattern(num3);
-		DataBarBaseSymbology.RightOddPatterns = DataBarBaseSymbology.GetOddPattern(index);
-		DataBarBaseSymbology.RightEvenPatterns = DataBarBaseSymbology.GetEvenPattern(num4);
-		int[] oddPattern = DataBarBaseSymbology.GetOddPattern(index2);
+		int leftPair = (int)(value / PairDivisor);
+		int rightPair = (int)(value % PairDivisor);
+		int leftOuter = leftPair / GroupDivisor;
+		int leftInner = leftPair % GroupDivisor;
+		int rightOuter = rightPair / GroupDivisor;
+		int rightInner = rightPair % GroupDivisor;
+		DataBarBaseSymbology.LeftEvenPatterns = DataBarBaseSymbology.GetEvenPattern(leftOuter);
+		DataBarBaseSymbology.RightOddPatterns = DataBarBaseSymbology.GetOddPattern(leftInner);
+		DataBarBaseSymbology.RightEvenPatterns = DataBarBaseSymbology.GetEvenPattern(rightOuter);
+		int[] oddPattern = DataBarBaseSymbology.GetOddPattern(rightInner);
 		DataBarBaseSymbology.LeftOddPatterns = oddPattern;
-		int num5 = DataBarBaseSymbology.ComputeWeightedSum(0, DataBarBaseSymbology.LeftEvenPatterns);
-		num5 += DataBarBaseSymbology.ComputeWeightedSum(1, DataBarBaseSymbology.RightOddPatterns);
-		num5 += DataBarBaseSymbology.ComputeWeightedSum(2, DataBarBaseSymbology.RightEvenPatterns);
-		num5 += DataBarBaseSymbology.ComputeWeightedSum(3, DataBarBaseSymbology.LeftOddPatterns);
-		num5 %= 79;
-		if (num5 >= 8) {
-			num5++;
+		int checksum = DataBarBaseSymbology.ComputeWeightedSum(0, DataBarBaseSymbology.LeftEvenPatterns);
+		checksum += DataBarBaseSymbology.ComputeWeightedSum(1, DataBarBaseSymbology.RightOddPatterns);
+		checksum += DataBarBaseSymbology.ComputeWeightedSum(2, DataBarBaseSymbology.RightEvenPatterns);
+		checksum += DataBarBaseSymbology.ComputeWeightedSum(3, DataBarBaseSymbology.LeftOddPatterns);
+		checksum %= 79;
+		if (checksum >= 8) {
+			checksum++;
 		}
-		if (num5 >= 72) {
-			num5++;
+		if (checksum >= 72) {
+			checksum++;
 		}
-		int num6 = num5 / 9;
-		int num7 = num5 % 9;
-		DataBarBaseSymbology.CheckPatternA = DataBarBaseSymbology.CheckPatterns[num6];
-		DataBarBaseSymbology.CheckPatternB = DataBarBaseSymbology.CheckPatterns[num7];
+		int checkIndexA = checksum / 9;
+		int checkIndexB = checksum % 9;
+		DataBarBaseSymbology.CheckPatternA = DataBarBaseSymbology.CheckPatterns[checkIndexA];
+		DataBarBaseSymbology.CheckPatternB = DataBarBaseSymbology.CheckPatterns[checkIndexB];
 	}
 }

@@ -143,34 +143,34 @@ internal class DataBarLimitedSymbology : BarcodeSymbology {
 	protected override Size BuildBarRectangles(Graphics a, Font b) {
 		string text = this.GetEncodedText(false);
 		long value = long.Parse(text);
-		int num = (int)(value / LimitedDivisor);
-		int num2 = (int)(value % LimitedDivisor);
-		int[] array = DataBarLimitedSymbology.GetLeftPattern(num);
-		int[] array2 = DataBarLimitedSymbology.GetLeftPattern(num2);
-		int[] array3 = DataBarLimitedSymbology.BuildCheckPattern((DataBarLimitedSymbology.ComputeWeightedSum(0, array) + DataBarLimitedSymbology.ComputeWeightedSum(1, array2)) % 89);
+		int leftValue = (int)(value / LimitedDivisor);
+		int rightValue = (int)(value % LimitedDivisor);
+		int[] leftPattern = DataBarLimitedSymbology.GetLeftPattern(leftValue);
+		int[] rightPattern = DataBarLimitedSymbology.GetLeftPattern(rightValue);
+		int[] checkPattern = DataBarLimitedSymbology.BuildCheckPattern((DataBarLimitedSymbology.ComputeWeightedSum(0, leftPattern) + DataBarLimitedSymbology.ComputeWeightedSum(1, rightPattern)) % 89);
 		CodewordList codewords = new CodewordList();
 		DataBarEncoder.AppendPattern(codewords, LeftGuard, false);
-		DataBarEncoder.AppendPattern(codewords, array, false);
-		DataBarEncoder.AppendPattern(codewords, array3, false);
-		DataBarEncoder.AppendPattern(codewords, array2, false);
+		DataBarEncoder.AppendPattern(codewords, leftPattern, false);
+		DataBarEncoder.AppendPattern(codewords, checkPattern, false);
+		DataBarEncoder.AppendPattern(codewords, rightPattern, false);
 		DataBarEncoder.AppendPattern(codewords, DataBarLimitedSymbology.RightGuard, false);
 		if (codewords.Count != 47) {
 			throw new Bytescout.BarCode.BarcodeException(ResourceStrings.akef("", 57559));
 		}
 		Size result = default(Size);
-		int num3 = 0;
-		int num4 = 0;
+		int x = 0;
+		int y = 0;
 		int barHeight = this.BarHeight;
 		int moduleSize = this.NarrowBarWidth;
 		Size size = this.MeasureCaption(a, b);
-		int num5 = barHeight + size.Height / 2;
+		int fullBarHeight = barHeight + size.Height / 2;
 		for (int j = 0; j < codewords.Count; j++) {
 			if (j % 2 != 0) {
-				this.barRectangles.Add(new Rectangle(num3, num4, moduleSize * codewords[j], num5));
+				this.barRectangles.Add(new Rectangle(x, y, moduleSize * codewords[j], fullBarHeight));
 			}
-			num3 += moduleSize * codewords[j];
+			x += moduleSize * codewords[j];
 		}
-		result.Width = num3;
+		result.Width = x;
 		result.Height = this.BarHeight + size.Height / 2;
 		return result;
 	}
