@@ -30,27 +30,25 @@ internal class Code39Symbology : BarcodeSymbology
     
     public override bool ValidateData(string text, bool forEncodeAuto)
     {
-        string text2 = text;
-        int num = 0;
-        while (num < text2.Length)
+        int i = 0;
+        while (i < text.Length)
         {
-            char c = text2[num];
+            char c = text[i];
             if (c > 127)
             {
                 return false;
             }
-            num++;
+            i++;
         }
         useExtendedEncoding = false;
-        text2 = text;
-        num = 0;
-        while (num < text2.Length)
+        i = 0;
+        while (i < text.Length)
         {
-            if (IndexOfCharacter(text2[num]) == -1)
+            if (IndexOfCharacter(text[i]) == -1)
             {
                 useExtendedEncoding = true;
             }
-            num++;
+            i++;
         }
         return true;
     }
@@ -95,28 +93,28 @@ internal class Code39Symbology : BarcodeSymbology
     public string ExpandEncodedText()
     {
         string text = EncodedData;
-        string text2;
+        string result;
         if (useExtendedEncoding)
         {
             StringBuilder stringBuilder = new StringBuilder(text.Length * 2);
-            string text3 = EncodedData;
-            for (int i = 0; i < text3.Length; i++)
+            string data = EncodedData;
+            for (int i = 0; i < data.Length; i++)
             {
-                int num = text3[i] * 2;
-                char c = extendedEncodingTable[num];
+                int tableIndex = data[i] * 2;
+                char c = extendedEncodingTable[tableIndex];
                 if (c != '_')
                 {
                     stringBuilder.Append(c);
                 }
-                stringBuilder.Append(extendedEncodingTable[num + 1]);
+                stringBuilder.Append(extendedEncodingTable[tableIndex + 1]);
             }
-            text2 = stringBuilder.ToString();
+            result = stringBuilder.ToString();
         }
         else
         {
-            text2 = text;
+            result = text;
         }
-        return text2;
+        return result;
     }
 
     protected override string GetCharPattern(char japanesePostalSpecialChar)
@@ -232,18 +230,17 @@ internal class Code39Symbology : BarcodeSymbology
     
     private static int CalculateChecksum(string text)
     {
-        int num = 0;
-        string text2 = text;
-        for (int i = 0; i < text2.Length; i++)
+        int sum = 0;
+        for (int i = 0; i < text.Length; i++)
         {
-            char c = text2[i];
-            int num2 = IndexOfCharacter(c);
-            if (num2 == -1)
+            char c = text[i];
+            int index = IndexOfCharacter(c);
+            if (index == -1)
             {
                 throw new BarcodeException(string.Format(ResourceStrings.akef("zxw{v4tzLn}x3p|y}v{ALHZ]UQQ@Z@FWK]{FICdR%ykSG`U", 62720), c));
             }
-            num += num2;
+            sum += index;
         }
-        return num % 43;
+        return sum % 43;
     }
 }
