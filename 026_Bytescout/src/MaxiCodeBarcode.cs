@@ -2021,21 +2021,21 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		Pen pen = new Pen(drawColor);
 		float penWidth = (float)Math.Round(symbolWidth * (1.0 / xFactor - 1.0 / yFactor) * 0.5);
 		pen.Width = penWidth;
-		bool flag = symbolWidth % 2 != 0;
-		bool flag2 = symbolHeight % 2 != 0;
-		int num = (int)Math.Round(symbolWidth / aFactor);
-		int num2 = num;
-		if ((flag && num % 2 == 0) || (!flag && num % 2 != 0))
+		bool widthIsOdd = symbolWidth % 2 != 0;
+		bool heightIsOdd = symbolHeight % 2 != 0;
+		int width = (int)Math.Round(symbolWidth / aFactor);
+		int height = width;
+		if ((widthIsOdd && width % 2 == 0) || (!widthIsOdd && width % 2 != 0))
 		{
-			num--;
+			width--;
 		}
-		int num3 = (int)(((double)symbolWidth - (double)num) * 0.5);
-		if ((flag2 && num2 % 2 == 0) || (!flag2 && num2 % 2 != 0))
+		int left = (int)(((double)symbolWidth - (double)width) * 0.5);
+		if ((heightIsOdd && height % 2 == 0) || (!heightIsOdd && height % 2 != 0))
 		{
-			num2--;
+			height--;
 		}
-		int num4 = (int)(((double)symbolHeight - (double)num2) * 0.5);
-		graphics.DrawEllipse(pen, num3 + drawLoc.X, num4 + drawLoc.Y, num, num2);
+		int top = (int)(((double)symbolHeight - (double)height) * 0.5);
+		graphics.DrawEllipse(pen, left + drawLoc.X, top + drawLoc.Y, width, height);
 	}
 
 	protected Point[] CreateModulePoints(int X, int Y, int yFactor, int xFactor)
