@@ -71,7 +71,7 @@ internal class UpcaSymbology : Ean13Symbology
 
 	protected override int GetCaptionRightOffset(Graphics g, Font font)
 	{
-		if (!this.AutoCaption)
+		if (!this.ShowCaption)
 			return 0;
 
 		if (this.CaptionLocation == CaptionPosition.Below)

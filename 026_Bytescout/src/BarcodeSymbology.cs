@@ -24,7 +24,7 @@ internal abstract class BarcodeSymbology : IDisposable
 	private bool addChecksum = true;
 	private bool addChecksumToCaption = true;
 	private string customCaption = "";
-	private bool autoCaption = true;
+	private bool showCaption = true;
 	private SymbologyOptions options = new SymbologyOptions();
 	private int barHeight = 50;
 	private int narrowBarWidth = 3;
@@ -60,7 +60,7 @@ internal abstract class BarcodeSymbology : IDisposable
 		CaptionFont = (Font)source.CaptionFont.Clone();
 		CaptionLocation = source.captionLocation;
 		CustomCaption = (string)source.CustomCaption.Clone();
-		AutoCaption = source.AutoCaption;
+		ShowCaption = source.ShowCaption;
 		ForeColor = source.ForeColor;
 		NarrowBarWidth = source.NarrowBarWidth;
 		Options = (SymbologyOptions)source.Options.Clone();
@@ -111,10 +111,10 @@ internal abstract class BarcodeSymbology : IDisposable
 		set { customCaption = value; }
 	}
 
-	public bool AutoCaption
+	public bool ShowCaption
 	{
-		get { return autoCaption; }
-		set { autoCaption = value; }
+		get { return showCaption; }
+		set { showCaption = value; }
 	}
 
 	public bool DrawCaptionFor2DBarcodes
@@ -497,7 +497,7 @@ internal abstract class BarcodeSymbology : IDisposable
 	{
 		get
 		{
-			if (!AutoCaption)
+			if (!ShowCaption)
 				return false;
 
 			if (IsCaptionSuppressed)

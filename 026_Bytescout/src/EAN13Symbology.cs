@@ -288,14 +288,14 @@ internal class Ean13Symbology : BarcodeSymbology
 	{
 		Size size;
 
-		if (AutoCaption && CaptionLocation == CaptionPosition.Below)
+		if (ShowCaption && CaptionLocation == CaptionPosition.Below)
 		{
 			size = g.MeasureString(DisplayText.Substring(0, 1), textFont).ToSize();
 
 			return size.Width;
 		}
 
-		if (AutoCaption && CaptionLocation == CaptionPosition.Before)
+		if (ShowCaption && CaptionLocation == CaptionPosition.Before)
 		{
 			return base.GetCaptionLeftOffset(g, textFont);
 		}

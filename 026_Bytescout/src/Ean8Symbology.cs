@@ -194,7 +194,7 @@ internal class Ean8Symbology : Ean13Symbology
     /// <returns>Returns base offset for automatic caption placed before, 0 otherwise</returns>
     protected override int GetCaptionLeftOffset(Graphics graphics, Font font)
     {
-        if (this.AutoCaption && this.CaptionLocation == Bytescout.BarCode.CaptionPosition.Before)
+        if (this.ShowCaption && this.CaptionLocation == Bytescout.BarCode.CaptionPosition.Before)
         {
             return base.GetCaptionLeftOffset(graphics, font);
         }

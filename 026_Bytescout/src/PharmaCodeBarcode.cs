@@ -29,7 +29,7 @@ internal class PharmaCodeBarcode : BarcodeSymbology
     private void InitializeOptions()
     {
         Bytescout.BarCode.SymbologyOptions options = Options;
-        options.ShowStartStop = (AddChecksum = (AddChecksumToCaption = (AutoCaption = false)));
+        options.ShowStartStop = (AddChecksum = (AddChecksumToCaption = (ShowCaption = false)));
     }
 
     public override bool ValidateData(string data, bool strict)

@@ -364,7 +364,7 @@ namespace Bytescout.BarCode
 			prototype.CaptionFont = captionFont;
 			prototype.CaptionLocation = captionPosition;
 			prototype.CustomCaption = caption;
-			prototype.AutoCaption = drawCaption;
+			prototype.ShowCaption = drawCaption;
 			prototype.ForeColor = foreColor;
 			prototype.NarrowBarWidth = narrowBarWidth;
 			prototype.Options = options;
