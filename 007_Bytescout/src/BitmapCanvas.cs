@@ -91,12 +91,12 @@ class BitmapCanvas : PdfStream
         palette = new byte[data.Stride * data.Height];
         Marshal.Copy(ptr, palette, 0, palette.Length);
 
-        int gge = (width - width % i) / i + 1; if ((width % i) == 0) gge--;
-        int dgg = width - (gge - 1) * i;
-        int hms = (dgg - dgg % (i / 4)) / (i / 4) + 1; if ((dgg % (i / 4)) == 0) hms--;
+        int wordsPerRow = (width - width % i) / i + 1; if ((width % i) == 0) wordsPerRow--;
+        int pixelsInLastWord = width - (wordsPerRow - 1) * i;
+        int bytesInLastWord = (pixelsInLastWord - pixelsInLastWord % (i / 4)) / (i / 4) + 1; if ((pixelsInLastWord % (i / 4)) == 0) bytesInLastWord--;
         for (int h = 0; h < this.height; h++)
         {
-            this.GetStream().Write(palette, h * data.Stride, (gge - 1) * 4 + hms);
+            this.GetStream().Write(palette, h * data.Stride, (wordsPerRow - 1) * 4 + bytesInLastWord);
         }
 
         bmp.UnlockBits(data);

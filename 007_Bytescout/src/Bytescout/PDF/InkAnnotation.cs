@@ -40,7 +40,7 @@ namespace Bytescout.PDF
             {
                 if (borderStyle == null)
                 {
-                    zkk();
+                    LoadBorderStyle();
                 }
                 return borderStyle;
             }
@@ -122,7 +122,7 @@ namespace Bytescout.PDF
         {
             this.dictionary.Remove("AP");
         }
-        private void zkk()
+        private void LoadBorderStyle()
         {
             PdfDictionary2 border = this.dictionary["BS"] as PdfDictionary2;
             if (border != null)
