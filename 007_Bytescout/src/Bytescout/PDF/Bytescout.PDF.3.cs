@@ -528,33 +528,33 @@ namespace Bytescout.PDF
                 {
                     Field field1 = names[pair.Key] as Field;
                     global::PdfString value1 = field1.BaseDictionary["V"] as global::PdfString;
-                    string tug1 = field1.BaseDictionary["FT"] != null ? field1.BaseDictionary["FT"].ToString() : "";
+                    string fieldType1 = field1.BaseDictionary["FT"] != null ? field1.BaseDictionary["FT"].ToString() : "";
                     global::PdfDictionary2 p1 = field1.BaseDictionary["Parent"] as global::PdfDictionary2;
-                    while (tug1 == "" && p1 != null)
+                    while (fieldType1 == "" && p1 != null)
                     {
                         if (p1["FT"] != null)
                         {
-                            tug1 = p1["FT"].ToString();
+                            fieldType1 = p1["FT"].ToString();
                         }
                         p1 = p1["Parent"] as global::PdfDictionary2;
                     }
                     p1 = field1.BaseDictionary["Parent"] as global::PdfDictionary2;
                     Field field2 = pair.Value as Field;
                     global::PdfString value2 = field2.BaseDictionary["V"] as global::PdfString;
-                    string tug2 = field2.BaseDictionary["FT"] != null ? field2.BaseDictionary["FT"].ToString() : "";
+                    string fieldType2 = field2.BaseDictionary["FT"] != null ? field2.BaseDictionary["FT"].ToString() : "";
                     global::PdfDictionary2 p2 = field2.BaseDictionary["Parent"] as global::PdfDictionary2;
-                    while(tug2 == "" && p2 != null)
+                    while(fieldType2 == "" && p2 != null)
                     {
                         if (p2["FT"] != null)
                         {
-                            tug2 = p2["FT"].ToString();
+                            fieldType2 = p2["FT"].ToString();
                         }
                         p2 = p2["Parent"] as global::PdfDictionary2;
                     }
                     p2 = field2.BaseDictionary["Parent"] as global::PdfDictionary2;
                     if (value1 == null && p1 != null && value2 == null && p2 != null)
                     {
-                        if (mergeSameFields && tug1 == tug2)
+                        if (mergeSameFields && fieldType1 == fieldType2)
                         {
                             MergeWidgetValues(field1, field2, p1, p2);
                         }
@@ -585,7 +585,7 @@ namespace Bytescout.PDF
                     }
                     else if (value1 == null && p1 != null)
                     {
-                        if (mergeSameFields && tug1 == tug2)
+                        if (mergeSameFields && fieldType1 == fieldType2)
                         {
                             MergeWidgetValues(field1, field2, p1, null);
                         }
@@ -596,7 +596,7 @@ namespace Bytescout.PDF
                     }
                     else if (value2 == null && p2 != null)
                     {
-                        if (mergeSameFields && tug1 == tug2)
+                        if (mergeSameFields && fieldType1 == fieldType2)
                         {
                             MergeWidgetValues(field2, field1, p2, null);
                         }
@@ -607,7 +607,7 @@ namespace Bytescout.PDF
                     }
                     else
                     {
-                        if (mergeSameFields && tug1 == tug2)
+                        if (mergeSameFields && fieldType1 == fieldType2)
                         {
                             global::PdfDictionary2 parentDict = new global::PdfDictionary2();
                             if (field1.BaseDictionary["DA"] != null)
