@@ -1,9 +1,8 @@
-using ProfileParser = Org.BouncyCastle.Pkcs.Pkcs12Store;
-using ProfileRecord = Org.BouncyCastle.Pkcs.X509CertificateEntry;
-using ProfileSource = Org.BouncyCastle.Crypto.AsymmetricKeyParameter;
-using ProfileTable = Org.BouncyCastle.X509.X509Certificate;
 using System.Collections;
 using System.IO;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.X509;
 
 internal class ProfileDocument
 {
@@ -17,16 +16,16 @@ internal class ProfileDocument
 	/// </summary>
 	private string _password;
 
-	private ProfileSource _profile;
+	private AsymmetricKeyParameter _profile;
 
-	private ProfileTable[] _tables;
+	private X509Certificate[] _tables;
 
-	public ProfileSource Profile
+	public AsymmetricKeyParameter Profile
 	{
 		get { return _profile; }
 	}
 
-	public ProfileTable[] Tables
+	public X509Certificate[] Tables
 	{
 		get { return _tables; }
 	}
@@ -43,7 +42,7 @@ internal class ProfileDocument
 	/// </summary>
 	private void load()
 	{
-		var parser = new ProfileParser(new FileStream(_path, FileMode.Open, FileAccess.Read), _password.ToCharArray());
+		var parser = new Pkcs12Store(new FileStream(_path, FileMode.Open, FileAccess.Read), _password.ToCharArray());
 		IEnumerator names = parser.Aliases.GetEnumerator();
 		string name = null;
 		while (names.MoveNext())
@@ -54,8 +53,8 @@ internal class ProfileDocument
 		}
 
 		_profile = parser.GetKey(name).Key;
-		ProfileRecord[] records = parser.GetCertificateChain(name);
-		_tables = new ProfileTable[records.Length];
+		X509CertificateEntry[] records = parser.GetCertificateChain(name);
+		_tables = new X509Certificate[records.Length];
 		for (int i = 0; i < records.Length; i++)
 		{
 			_tables[i] = records[i].Certificate;

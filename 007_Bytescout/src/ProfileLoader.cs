@@ -1,9 +1,3 @@
-using ConfigDocument = Newtonsoft.Json.Linq.JObject;
-using ConfigNode = Newtonsoft.Json.Linq.JToken;
-using ConfigNodes = Newtonsoft.Json.Linq.Extensions;
-using ConfigValue = Newtonsoft.Json.Linq.JValue;
-using JsonArray = Newtonsoft.Json.Linq.JArray;
-using NamedNode = Newtonsoft.Json.Linq.JProperty;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using Bytescout.PDF;
 
 internal class ProfileLoader : IDisposable
@@ -299,11 +294,11 @@ internal class ProfileLoader : IDisposable
 
 		//Parse the paramArray like [0.5] as an array, so we can 
 		//analyze its elements.
-		JsonArray paramJsonArray = null;
+		JArray paramJsonArray = null;
 
 		try
 		{
-			paramJsonArray = JsonArray.Parse(paramArray.Trim());
+			paramJsonArray = JArray.Parse(paramArray.Trim());
 		}
 		catch (Newtonsoft.Json.JsonReaderException jse)
 		{
@@ -336,7 +331,7 @@ internal class ProfileLoader : IDisposable
 		for (int i = 0; i < targetArgumentInfos.Length; i++)
 		{
 			var argtypeconv = TypeDescriptor.GetConverter(targetArgumentInfos[i].ParameterType);
-			arrArgumentValues[i] = argtypeconv.ConvertFromInvariantString(ConfigNodes.Value<string>(paramJsonArray[i]));
+			arrArgumentValues[i] = argtypeconv.ConvertFromInvariantString(Extensions.Value<string>(paramJsonArray[i]));
 		}
 
 		//Ok, now we can call the function
@@ -467,35 +462,35 @@ internal class ProfileLoader : IDisposable
     /// <exception cref="ProfileException"></exception>
 	private void initFromCommandString(string data)
 	{
-		var root = ConfigDocument.Parse(data);
-		Newtonsoft.Json.Linq.IJEnumerable<ConfigNode> commands = ConfigNodes.Children(root.GetValue(@"commands"));
+		var root = JObject.Parse(data);
+		Newtonsoft.Json.Linq.IJEnumerable<JToken> commands = Extensions.Children(root.GetValue(@"commands"));
 		if (commands == null)
 		{
 			initCommands(root.Children(), StringLookup.agku("", 57892));
 		}
 		else
 		{
-			foreach (ConfigNode t in commands)
+			foreach (JToken t in commands)
 			{
-				var command = (NamedNode)t.First;
-				initCommands(ConfigNodes.Children(command.Value), command.Name);
+				var command = (JProperty)t.First;
+				initCommands(Extensions.Children(command.Value), command.Name);
 			}
 		}
 	}
 
-	private void initCommands(Newtonsoft.Json.Linq.IJEnumerable<ConfigNode> arr, string name)
+	private void initCommands(Newtonsoft.Json.Linq.IJEnumerable<JToken> arr, string name)
 	{
 		var cmd = new ProfileEntry();
 		cmd.Name = name;
 
-		foreach (ConfigNode e in arr)
+		foreach (JToken e in arr)
 		{
-			var prop = (NamedNode)e;
+			var prop = (JProperty)e;
 			string key = prop.Name;
 			if (key.ToLower() == StringLookup.agku("", 57489))
 			{
-				Newtonsoft.Json.Linq.IJEnumerable<ConfigNode> items = ConfigNodes.Children(prop.Value);
-				foreach (ConfigNode item in items)
+				Newtonsoft.Json.Linq.IJEnumerable<JToken> items = Extensions.Children(prop.Value);
+				foreach (JToken item in items)
 				{
 					cmd.Items.Add(item.ToString());
 				}
@@ -504,10 +499,10 @@ internal class ProfileLoader : IDisposable
 			}
 			else
 			{
-				ConfigNode node = prop.Value;
+				JToken node = prop.Value;
 				string text;
-				if (node is ConfigValue)
-					text = ((ConfigValue)node).ToString(CultureInfo.InvariantCulture);
+				if (node is JValue)
+					text = ((JValue)node).ToString(CultureInfo.InvariantCulture);
 				else
 					text = node.ToString();
 				cmd.Values.Add(new KeyValuePair<string, string>(key, text));

@@ -1,10 +1,9 @@
 using System;
-using JsonFormatting = Newtonsoft.Json.Formatting;
-using JsonSerializer = Newtonsoft.Json.JsonConvert;
 using System.Text;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Drawing;
+using Newtonsoft.Json;
 
 namespace Bytescout.PDF
 {
@@ -226,7 +225,7 @@ namespace Bytescout.PDF
 
 			if (summary == null) return "";
 
-			string result = JsonSerializer.SerializeObject(summary, JsonFormatting.Indented);
+			string result = JsonConvert.SerializeObject(summary, Formatting.Indented);
 
 			result
 				.Replace(@"""/Author""", @"""Author""")
