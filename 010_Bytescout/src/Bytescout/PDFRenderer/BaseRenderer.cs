@@ -16,6 +16,8 @@ namespace Bytescout.PDFRenderer
 	using PDFCore;
 	using PDFCore.Converter;
 	using PDFCore.Utils;
+	using Newtonsoft.Json;
+	using Newtonsoft.Json.Linq;
 
 	/// <summary>
 	/// Designated base class for PDF renderers without UI dependencies.
@@ -561,9 +563,9 @@ namespace Bytescout.PDFRenderer
             }
         }
 
-        internal virtual ProfileSettings BuildProfileSettings(RenderingOptions renderingOptions)
+        internal virtual JObject BuildProfileSettings(RenderingOptions renderingOptions)
         {
-            var obj = new ProfileSettings();
+            var obj = new JObject();
 
             if (renderingOptions.TextSmoothingMode != GraphicsTransformationQuality.HighQuality)
                 obj.Add("TextSmoothingMode", renderingOptions.TextSmoothingMode.ToString());
@@ -572,15 +574,15 @@ namespace Bytescout.PDFRenderer
             if (renderingOptions.ImageInterpolationMode != GraphicsTransformationQuality.HighQuality)
                 obj.Add("ImageInterpolationMode", renderingOptions.ImageInterpolationMode.ToString());
             if (renderingOptions.RenderTextObjects != true)
-                obj.Add("RenderTextObjects", (ProfileValue)renderingOptions.RenderTextObjects);
+                obj.Add("RenderTextObjects", (JToken)renderingOptions.RenderTextObjects);
             if (renderingOptions.RenderVectorObjects != true)
-                obj.Add("RenderVectorObjects", (ProfileValue)renderingOptions.RenderVectorObjects);
+                obj.Add("RenderVectorObjects", (JToken)renderingOptions.RenderVectorObjects);
             if (renderingOptions.RenderImageObjects != true)
-                obj.Add("RenderImageObjects", (ProfileValue)renderingOptions.RenderImageObjects);
+                obj.Add("RenderImageObjects", (JToken)renderingOptions.RenderImageObjects);
             if (renderingOptions.RenderCurveVectorObjects != true)
-                obj.Add("RenderCurveVectorObjects", (ProfileValue)renderingOptions.RenderCurveVectorObjects);
+                obj.Add("RenderCurveVectorObjects", (JToken)renderingOptions.RenderCurveVectorObjects);
             if (renderingOptions.JPEGQuality != 80)
-                obj.Add("JPEGQuality", (ProfileValue)renderingOptions.JPEGQuality);
+                obj.Add("JPEGQuality", (JToken)renderingOptions.JPEGQuality);
             if (renderingOptions.TIFFCompression != TIFFCompression.LZW)
                 obj.Add("TIFFCompression", renderingOptions.TIFFCompression.ToString());
             if (renderingOptions.RotateFlipType != RotateFlipType.RotateNoneFlipNone)
@@ -592,9 +594,9 @@ namespace Bytescout.PDFRenderer
             if (renderingOptions.FontHintingMode != FontHintingMode.Default)
                 obj.Add("FontHintingMode", renderingOptions.FontHintingMode.ToString());
             if (renderingOptions.ResolutionOverride > 0)
-                obj.Add("Resolution", (ProfileValue)renderingOptions.ResolutionOverride);
+                obj.Add("Resolution", (JToken)renderingOptions.ResolutionOverride);
             if (renderingOptions.NightMode)
-                obj.Add("NightMode", (ProfileValue)renderingOptions.NightMode);
+                obj.Add("NightMode", (JToken)renderingOptions.NightMode);
 
             return obj;
         }
@@ -612,18 +614,18 @@ namespace Bytescout.PDFRenderer
         /// </summary>
         public string CreateProfile(string profileName, RenderingOptions renderingOptions = null, bool indented = false, bool singleQuotes = false, bool simplifiedProfile = false)
         {
-            ProfileSettings obj = BuildProfileSettings(renderingOptions ?? _defaultRenderingOptions);
+            JObject obj = BuildProfileSettings(renderingOptions ?? _defaultRenderingOptions);
             if (!simplifiedProfile)
             {
-                obj = new ProfileSettings
+                obj = new JObject
                 {
-                    new ProfileEntry(
+                    new JProperty(
                         "Profiles",
-                        new ProfileObject()
+                        new JArray()
                         {
-                            new ProfileSettings()
+                            new JObject()
                             {
-                                new ProfileEntry(profileName, obj)
+                                new JProperty(profileName, obj)
                             }
                         })
                 };
@@ -631,9 +633,9 @@ namespace Bytescout.PDFRenderer
 
             var sb = new StringBuilder();
             using (var textWriter = new StringWriter(sb))
-            using (var jsonTextWriter = new JsonWriter(textWriter))
+            using (var jsonTextWriter = new JsonTextWriter(textWriter))
             {
-                jsonTextWriter.Formatting = indented ? IndentStyle.Indented : IndentStyle.None;
+                jsonTextWriter.Formatting = indented ? Formatting.Indented : Formatting.None;
                 jsonTextWriter.Culture = CultureInfo.InvariantCulture;
                 if (singleQuotes)
                     jsonTextWriter.QuoteChar = '\'';

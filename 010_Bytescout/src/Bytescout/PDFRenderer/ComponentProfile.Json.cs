@@ -1,12 +1,3 @@
-// Names under which the profile code (ComponentProfile.cs, BaseRenderer.cs) uses the JSON library (Newtonsoft.Json).
-global using ProfileSettings = Newtonsoft.Json.Linq.JObject;
-global using ProfileEntry = Newtonsoft.Json.Linq.JProperty;
-global using ProfileValue = Newtonsoft.Json.Linq.JToken;
-global using ProfileScalar = Newtonsoft.Json.Linq.JValue;
-global using ProfileObject = Newtonsoft.Json.Linq.JArray;
-global using JsonWriter = Newtonsoft.Json.JsonTextWriter;
-global using IndentStyle = Newtonsoft.Json.Formatting;
-
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.ComponentModel;
 using Bytescout.PDFRenderer;
+using Newtonsoft.Json.Linq;
 
 namespace Bytescout.PDFRenderer
 {
@@ -129,13 +130,13 @@ internal class ProfileLoader : IDisposable
 
 	private void AddSettings( string json )
 	{
-		ProfileSettings o = ProfileSettings.Parse( json );
+		JObject o = JObject.Parse( json );
 
 		var setups = ProfileExtensions.Children( o.GetValue( "Profiles" ) );
 		if ( setups != null )
 		{
-			foreach ( ProfileValue jsetup in setups )
-				AddEntry( ProfileExtensions.Children( ( (ProfileEntry) jsetup.First ).Value ), ( (ProfileEntry) jsetup.First ).Name );
+			foreach ( JToken jsetup in setups )
+				AddEntry( ProfileExtensions.Children( ( (JProperty) jsetup.First ).Value ), ( (JProperty) jsetup.First ).Name );
 		}
 		else
 			AddEntry( ProfileExtensions.Children( o ), StringDecryptor.DecryptString( "", 63029 ) );
@@ -227,7 +228,7 @@ internal class ProfileLoader : IDisposable
 						}
 						else
 						{
-							ProfileObject json = null;
+							JArray json = null;
 							MethodInfo method = null;
 							ParameterInfo[] methodParams;
 							object[] parameters;
@@ -235,7 +236,7 @@ internal class ProfileLoader : IDisposable
 							// analyze param list
 							try
 							{
-								json = ProfileObject.Parse( toggle.Value.Trim( ) );
+								json = JArray.Parse( toggle.Value.Trim( ) );
 							}
 							catch ( Newtonsoft.Json.JsonReaderException e )
 							{
@@ -333,26 +334,26 @@ internal class ProfileLoader : IDisposable
 		} // foreach value
 	}
 
-	private void AddEntry( IEnumerable<ProfileValue> items, string name )
+	private void AddEntry( IEnumerable<JToken> items, string name )
 	{
 		ProfileEntry2 setting = new ProfileEntry2( );
 		setting.Name = name;
-		foreach ( ProfileValue sobj in items )
+		foreach ( JToken sobj in items )
 		{
-			string key = ( (ProfileEntry) sobj ).Name;
+			string key = ( (JProperty) sobj ).Name;
 			if ( key.ToLower( ) == "nested" )
 			{
-				foreach ( ProfileValue item in ProfileExtensions.Children( ( (ProfileEntry) sobj ).Value ) )
+				foreach ( JToken item in ProfileExtensions.Children( ( (JProperty) sobj ).Value ) )
 					setting.Items.Add( item.ToString( ) );
 				if ( setting.Items.Count > 0 )
 					setting.HasItems = true;
 			}
 			else
 			{
-				ProfileValue value_obj = ( (ProfileEntry) sobj ).Value;
+				JToken value_obj = ( (JProperty) sobj ).Value;
 				string value;
-				if ( value_obj is ProfileScalar )
-					value = ( (ProfileScalar) value_obj ).ToString( CultureInfo.InvariantCulture );
+				if ( value_obj is JValue )
+					value = ( (JValue) value_obj ).ToString( CultureInfo.InvariantCulture );
 				else
 					value = value_obj.ToString( );
 
