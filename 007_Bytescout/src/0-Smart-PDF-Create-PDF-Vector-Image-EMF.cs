@@ -38,7 +38,7 @@ internal class MetafileReader
         GdiMetafileNative.MetafileHeader metafileHeader = ( GdiMetafileNative.MetafileHeader ) Marshal.PtrToStructure ( record, typeof ( GdiMetafileNative.MetafileHeader ) );
         uint width = ( uint ) ( ( float ) Math.Abs ( metafileHeader.Frame.Right - metafileHeader.Frame.Left ) * ( float ) metafileHeader.DeviceSize.Width * 10f / ( metafileHeader.MillimeterSize.Width * 1000f ) );
         uint height = ( uint ) ( ( float ) Math.Abs ( metafileHeader.Frame.Bottom - metafileHeader.Frame.Top ) * ( float ) metafileHeader.DeviceSize.Height * 10f / ( metafileHeader.MillimeterSize.Height * 1000f ) );
-        template = new Bytescout.PDF.GraphicsTemplate ( ( float ) width, ( float ) height );
+        template = new Bytescout.PDF.GraphicsTemplate ( width, height );
         break;
       case GdiMetafileNative.ArcRecordType:
         GdiMetafileNative.ArcRecord arc = ( GdiMetafileNative.ArcRecord ) Marshal.PtrToStructure ( record, typeof ( GdiMetafileNative.ArcRecord ) );

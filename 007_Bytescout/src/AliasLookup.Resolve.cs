@@ -9,7 +9,7 @@ internal static partial class AliasLookup
 	{
 		if (chr == null)
 			throw new ArgumentNullException(StringLookup.agku("wVHfaV/jZNUKI\0k", 57635));
-		return Enumerable.Select<KeyValuePair<string, string>, string>(Enumerable.Where<KeyValuePair<string, string>>((IEnumerable<KeyValuePair<string, string>>) aliasTable, (Func<KeyValuePair<string, string>, bool>) (p => string.Equals(p.Value, chr, StringComparison.OrdinalIgnoreCase))), (Func<KeyValuePair<string, string>, string>) (p => p.Key));
+		return Enumerable.Select<KeyValuePair<string, string>, string>(Enumerable.Where<KeyValuePair<string, string>>(aliasTable, p => string.Equals(p.Value, chr, StringComparison.OrdinalIgnoreCase)), p => p.Key);
 	}
 
 	public static bool TryGetLastSegmentAlias(string fileName, out string winstance)
@@ -20,7 +20,7 @@ internal static partial class AliasLookup
 			if (length != -1 && fileName.Length > (length + 1))
 				return aliasTable.TryGetValue(fileName.Substring(length + 1), out winstance);
 		}
-		winstance = (string) null;
+		winstance = null;
 		return false;
 	}
 

@@ -18,7 +18,7 @@ internal static class BigEndianConverter
 		long pow = 16777216; // 256^3
 		for (int i = 0; i < 4; i++)
 		{
-			result[i] = (byte)((long)n / pow);
+			result[i] = (byte)(n / pow);
 			n -= (uint)(result[i] * pow);
 			pow = pow / 256;
 		}
@@ -35,8 +35,8 @@ internal static class BigEndianConverter
 		for (int i = 0; i < 8; i++)
 		{
 			result[i] = (byte)(n / (pow));
-			n -= (ulong)(result[i] * pow);
-			pow = (ulong)((double)pow / 256.0);
+			n -= result[i] * pow;
+			pow = (ulong)(pow / 256.0);
 		}
 
 		return result;

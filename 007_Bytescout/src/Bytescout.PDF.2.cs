@@ -7,6 +7,6 @@ internal partial class CharClassTable : ICharClassifier
     public int Classify(char b)
     {
         // Any char indexes safely only if the table covers all 65536 values.
-        return classTable[(int)b];
+        return classTable[b];
     }
 }

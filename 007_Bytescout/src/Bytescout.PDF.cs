@@ -217,8 +217,8 @@ internal partial class JpegStream : BaseStreamFilter {
 					for(int row = 0; row < mcuHeight; row++) {
 						for(int col = 0; col < mcuWidth; col++) {
 							int luma = lineBuffers[0, row][column + col];
-							int cb = (int)(lineBuffers[1, row][column + col] - 128);
-							int cr = (int)(lineBuffers[2, row][column + col] - 128);
+							int cb = lineBuffers[1, row][column + col] - 128;
+							int cr = lineBuffers[2, row][column + col] - 128;
 							int red = (luma << 16) + 91881 * cr + 32768 >> 16;
 							lineBuffers[0, row][column + col] = ClampTable[256 + red];
 							int green = (luma << 16) + -22553 * cb + -46802 * cr + 32768 >> 16;
@@ -231,8 +231,8 @@ internal partial class JpegStream : BaseStreamFilter {
 					for(int row = 0; row < mcuHeight; row++) {
 						for(int col = 0; col < mcuWidth; col++) {
 							int luma = lineBuffers[0, row][column + col];
-							int cb = (int)(lineBuffers[1, row][column + col] - 128);
-							int cr = (int)(lineBuffers[2, row][column + col] - 128);
+							int cb = lineBuffers[1, row][column + col] - 128;
+							int cr = lineBuffers[2, row][column + col] - 128;
 							int red = (luma << 16) + 91881 * cr + 32768 >> 16;
 							lineBuffers[0, row][column + col] = (byte)(255 - ClampTable[256 + red]);
 							int green = (luma << 16) + -22553 * cb + -46802 * cr + 32768 >> 16;
@@ -367,7 +367,7 @@ internal partial class JpegStream : BaseStreamFilter {
 			}
 			index += skip;
 			if(index < 64) {
-				int position = (int)ZigZag[index++];
+				int position = ZigZag[index++];
 				block[position] = value;
 			}
 		}
@@ -405,7 +405,7 @@ internal partial class JpegStream : BaseStreamFilter {
 		}
 		if(eobRun > 0) {
 			while(index <= scan.SpectralEnd) {
-				position = (int)ZigZag[index++];
+				position = ZigZag[index++];
 				if(block[position] != 0) {
 					if((bit = ReadBit()) == -1) {
 						return false;
@@ -426,7 +426,7 @@ internal partial class JpegStream : BaseStreamFilter {
 			if(symbol == 240) {
 				int zeros = 0;
 				while(zeros < 16 && index <= scan.SpectralEnd) {
-					position = (int)ZigZag[index++];
+					position = ZigZag[index++];
 					if(block[position] == 0) {
 						zeros++;
 					} else {
@@ -451,7 +451,7 @@ internal partial class JpegStream : BaseStreamFilter {
 				}
 				eobRun += 1 << runBits;
 				while(index <= scan.SpectralEnd) {
-					position = (int)ZigZag[index++];
+					position = ZigZag[index++];
 					if(block[position] != 0) {
 						if((bit = ReadBit()) == -1) {
 							return false;
@@ -473,7 +473,7 @@ internal partial class JpegStream : BaseStreamFilter {
 				}
 				position = 0;
 				for(int n = 0; n <= run && index <= scan.SpectralEnd; n++) {
-					position = (int)ZigZag[index++];
+					position = ZigZag[index++];
 					while(block[position] != 0 && index <= scan.SpectralEnd) {
 						if((bit = ReadBit()) == -1) {
 							return false;
@@ -481,7 +481,7 @@ internal partial class JpegStream : BaseStreamFilter {
 						if(bit != 0) {
 							block[position] += 1 << scan.SuccessiveLow;
 						}
-						position = (int)ZigZag[index++];
+						position = ZigZag[index++];
 					}
 				}
 				block[position] = value << scan.SuccessiveLow;
@@ -492,7 +492,7 @@ internal partial class JpegStream : BaseStreamFilter {
 	private unsafe void DequantizeAndTransform(short* quant, int* block, byte* pixels) {
 		for(int j = 0; j < 64; j++) {
 			int* ptr = block + j;
-			*ptr *= (int)quant[j];
+			*ptr *= quant[j];
 		}
 		for(int j = 0; j < 64; j += 8) {
 			int* row = block + j;
@@ -623,7 +623,7 @@ internal partial class JpegStream : BaseStreamFilter {
 			}
 			if(code - table.FirstCodes[length] < table.CodeCounts[length]) {
 				code -= table.FirstCodes[length];
-				return (int)table.Values[table.ValueOffsets[length] + code];
+				return table.Values[table.ValueOffsets[length] + code];
 			}
 		} while(length < 16);
 		return 9999;
@@ -854,9 +854,9 @@ internal partial class JpegStream : BaseStreamFilter {
 			}
 			for(int i = 0; i < 64; i++) {
 				if(precision != 0) {
-					quantTables[table, (int)ZigZag[i]] = (short)ReadWord();
+					quantTables[table, ZigZag[i]] = (short)ReadWord();
 				} else {
-					quantTables[table, (int)ZigZag[i]] = (short)input.ReadByte();
+					quantTables[table, ZigZag[i]] = (short)input.ReadByte();
 				}
 			}
 			if(precision != 0) {
@@ -900,10 +900,10 @@ internal partial class JpegStream : BaseStreamFilter {
 				code = (short)(code + count << 1);
 			}
 			length -= 16;
-			for(int i = 0; i < (int)total; i++) {
+			for(int i = 0; i < total; i++) {
 				table.Values[i] = (byte)input.ReadByte();
 			}
-			length -= (int)total;
+			length -= total;
 		}
 		return true;
 	}
@@ -946,7 +946,7 @@ internal partial class JpegStream : BaseStreamFilter {
 		if(System.Text.Encoding.ASCII.GetString(array, 0, 5) != StringLookup.agku("", 60320)) {
 			return false;
 		}
-		colorTransform = (int)array[11];
+		colorTransform = array[11];
 		for(int i = 14; i < length; i++) {
 			if(input.ReadByte() == -1) {
 				return false;

@@ -5,7 +5,7 @@ internal partial class CharCodeTable : ICharClassifier
 	public int Classify(char b)
 	{
 		// Indexes directly by code unit, so codes must hold 65536 entries.
-		return codes[(int)b];
+		return codes[b];
 	}
 
 	public CharCodeTable()

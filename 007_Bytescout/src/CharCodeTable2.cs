@@ -4,7 +4,7 @@ internal partial class CharCodeTable2 : ICharClassifier {
     private static readonly ushort[] charClasses;
     public int Classify(char c) {
         // Indexed by the character's UTF-16 code unit, so the table must cover all 65536 values.
-        return charClasses[(int)c];
+        return charClasses[c];
     }
     public CharCodeTable2() {
     }

@@ -5,6 +5,6 @@ internal partial class CharValueLookup : ICharClassifier
 	public int Classify(char b)
 	{
 		// Table needs 65536 entries, or higher chars throw IndexOutOfRangeException.
-		return (int)CharValueLookup.CharValues[(int)b];
+		return CharValueLookup.CharValues[b];
 	}
 }

@@ -51,12 +51,12 @@ internal class CmapTable : FontTable
 		byte[] subtable = CmapFormat4.EncodeFormat4Subtable(charMap);
 		stream.Write(BigEndianConverter.GetBytesUInt16(0), 0, 2);
 		stream.Write(BigEndianConverter.GetBytesUInt16(1), 0, 2);
-		stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)3), 0, 2);
+		stream.Write(BigEndianConverter.GetBytesUInt16(3), 0, 2);
 		stream.Write(BigEndianConverter.GetBytesUInt16(1), 0, 2);
 		stream.Write(BigEndianConverter.GetBytesUInt32(12), 0, 4);
 		// Start of the format 4 subtable header: format, length, language. The length field is
 		// 16-bit, so a subtable over 65535 bytes would be truncated.
-		stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)4), 0, 2);
+		stream.Write(BigEndianConverter.GetBytesUInt16(4), 0, 2);
 		stream.Write(BigEndianConverter.GetBytesUInt16((UInt16)(subtable.Length + 6)), 0, 2);
 		stream.Write(BigEndianConverter.GetBytesUInt16(0), 0, 2);
 		stream.Write(subtable, 0, subtable.Length);

@@ -48,7 +48,7 @@ internal class EmbeddedFont2 : FontBackend
 		FillFontDictionary(parser);
 		BuildCharMap(parser);
 		PdfStream fontStream = new PdfStream();
-		fontStream.Dictionary.Set(StringLookup.Get("", 59256), new PdfNumber((double)fontData.Length));
+		fontStream.Dictionary.Set(StringLookup.Get("", 59256), new PdfNumber(fontData.Length));
 		fontStream.Dictionary.Set(StringLookup.Get("", 60705), new PdfNumber(0.0));
 		fontStream.Dictionary.Set(StringLookup.Get("", 58901), new PdfNumber(0.0));
 		Stream stream = fontStream.GetStream();
@@ -83,7 +83,7 @@ internal class EmbeddedFont2 : FontBackend
 	internal override float GetTextHeight(float size)
 	{
 		Rectangle box = BoundingBox;
-		float height = (float)box.Height;
+		float height = box.Height;
 		return height * size / 1000f;
 	}
 	internal override float MeasureWidth(string text, float size)
@@ -108,7 +108,7 @@ internal class EmbeddedFont2 : FontBackend
 		float total = 0f;
 		for (int i = 0; i < bytes.Length; i++)
 		{
-			PdfNumber width = widths[(int)bytes[i] - firstChar] as PdfNumber;
+			PdfNumber width = widths[bytes[i] - firstChar] as PdfNumber;
 			if (width != null)
 			{
 				total += (float)(width.GetValue() * (double)size / 1000.0);
@@ -167,20 +167,20 @@ internal class EmbeddedFont2 : FontBackend
 	private void AddFontDescriptor(Type1FontParser parser)
 	{
 		PdfDictionary2 descriptor = new PdfDictionary2();
-		descriptor.Set(StringLookup.Get("", 62089), new PdfNumber((double)parser.FontBBox.Height));
-		descriptor.Set(StringLookup.Get("", 58247), new PdfNumber((double)parser.FontBBox.Y));
+		descriptor.Set(StringLookup.Get("", 62089), new PdfNumber(parser.FontBBox.Height));
+		descriptor.Set(StringLookup.Get("", 58247), new PdfNumber(parser.FontBBox.Y));
 		descriptor.Set(StringLookup.Get("", 59033), new PdfNumber(0.0));
 		descriptor.Set(StringLookup.Get("", 61204), new PdfNumber(32.0));
 		descriptor.Set(StringLookup.Get("", 59782), new PdfName2(parser.Notice));
-		descriptor.Set(StringLookup.Get("", 61698), new PdfNumber((double)parser.LineThickness));
+		descriptor.Set(StringLookup.Get("", 61698), new PdfNumber(parser.LineThickness));
 		descriptor.Set(StringLookup.Get("", 61607), new PdfNumber(0.0));
 		descriptor.Set(StringLookup.Get("", 57999), new PdfName2(StringLookup.Get("", 57503)));
 		PdfArray box = new PdfArray();
 		Rectangle bbox = parser.FontBBox;
-		box.Add(new PdfNumber((double)bbox.X));
-		box.Add(new PdfNumber((double)bbox.Y));
-		box.Add(new PdfNumber((double)bbox.Width));
-		box.Add(new PdfNumber((double)bbox.Height));
+		box.Add(new PdfNumber(bbox.X));
+		box.Add(new PdfNumber(bbox.Y));
+		box.Add(new PdfNumber(bbox.Width));
+		box.Add(new PdfNumber(bbox.Height));
 		descriptor.Set(StringLookup.Get("", 63212), box);
 		GetDictionary().Set(StringLookup.Get("", 57503), descriptor);
 	}
@@ -205,7 +205,7 @@ internal class EmbeddedFont2 : FontBackend
 				}
 				else
 				{
-					widths.Add(new PdfNumber((double)width));
+					widths.Add(new PdfNumber(width));
 				}
 			}
 		}
@@ -222,7 +222,7 @@ internal class EmbeddedFont2 : FontBackend
 				}
 				else
 				{
-					widths.Add(new PdfNumber((double)width));
+					widths.Add(new PdfNumber(width));
 				}
 			}
 		}
@@ -242,7 +242,7 @@ internal class EmbeddedFont2 : FontBackend
 			PdfArray differences = new PdfArray();
 			for (int i = 0; i < encoding.Count; i++)
 			{
-				differences.Add(new PdfNumber((double)encoding[i].Key));
+				differences.Add(new PdfNumber(encoding[i].Key));
 				differences.Add(new PdfName2(encoding[i].Value));
 			}
 			encodingDictionary.Set(StringLookup.Get("", 60674), differences);
@@ -259,8 +259,8 @@ internal class EmbeddedFont2 : FontBackend
 		{
 			firstChar = encoding[1].Key;
 		}
-		GetDictionary().Set(StringLookup.Get("", 59368), new PdfNumber((double)firstChar));
-		GetDictionary().Set(StringLookup.Get("", 59438), new PdfNumber((double)encoding[encoding.Count - 1].Key));
+		GetDictionary().Set(StringLookup.Get("", 59368), new PdfNumber(firstChar));
+		GetDictionary().Set(StringLookup.Get("", 59438), new PdfNumber(encoding[encoding.Count - 1].Key));
 	}
 	private void BuildCharMap(Type1FontParser parser)
 	{

@@ -107,12 +107,12 @@ using System.IO;
  if((next = input.ReadByte())==-1)
  {
   if(inputBits==0)return -1;
-  return (short)((inputBuffer<<count-inputBits)&(long)(0xFFFFFFFFu>>32-count));
+  return (short)((inputBuffer<<count-inputBits)&(0xFFFFFFFFu>>32-count));
  }
  inputBuffer = (inputBuffer << 8) + next;
  inputBits += 8;
  }
- return (short)((inputBuffer>>inputBits-count)&(long)(0xFFFFFFFFu>>32-count));
+ return (short)((inputBuffer>>inputBits-count)&(0xFFFFFFFFu>>32-count));
  }
  private void EatBits( int count)
  {

@@ -120,7 +120,7 @@ internal class GifImageReader:PdfStream
 
         if ((marker & 128) > 0)
         {
-            Bpp = ((Byte)marker & 7) + 1;
+            Bpp = (marker & 7) + 1;
 
             data = new byte[(1 << Bpp) * 3];
             b.Read(data, 0, data.Length);
@@ -146,10 +146,10 @@ internal class GifImageReader:PdfStream
 
         for (int index = 0; index + 3 < data.Length; index += 4)
         {
-            byte[] pixel = { (Byte)data[index + 2], (Byte)data[index + 1], (Byte)data[index] };
+            byte[] pixel = { data[index + 2], data[index + 1], data[index] };
             GetStream().Write(pixel, 0, 3);
 
-            stream.Write(new byte[] { (Byte)data[index + 3] }, 0, 1);
+            stream.Write(new byte[] { data[index + 3] }, 0, 1);
         }
     }
     /// <summary>

@@ -1508,9 +1508,9 @@ internal class Jpeg2000Decoder
 			for (int column=0;column<band.Stride;column++)
 			{
 				blocks[blockIndex].X0=Math.Max(band.Width,(firstColumn+column)<<component.Priority);
-				blocks[blockIndex].X1=(int)Math.Min((long)band.Height,blocks[blockIndex].X0+blockWidth);
+				blocks[blockIndex].X1=(int)Math.Min(band.Height,blocks[blockIndex].X0+blockWidth);
 				blocks[blockIndex].Y0=Math.Max(band.Depth,(firstRow+row)<<component.Timeout);
-				blocks[blockIndex].Y1=(int)Math.Min((long)band.Offset,blocks[blockIndex].Y0+blockHeight);
+				blocks[blockIndex].Y1=(int)Math.Min(band.Offset,blocks[blockIndex].Y0+blockHeight);
 				blocks[blockIndex].Included=false;
 				blocks[blockIndex].LengthBits=3;
 				blocks[blockIndex].Pass=LevelMode.Cleanup;

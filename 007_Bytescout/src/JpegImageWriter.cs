@@ -11,7 +11,7 @@ using System.IO;
  {
   System.Drawing.Imaging.ImageCodecInfo codec=GetEncoder(System.Drawing.Imaging.ImageFormat.Jpeg);
   System.Drawing.Imaging.EncoderParameters parameters=new System.Drawing.Imaging.EncoderParameters(1);
-  parameters.Param[0]=new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long)quality);
+  parameters.Param[0]=new System.Drawing.Imaging.EncoderParameter(System.Drawing.Imaging.Encoder.Quality, quality);
   output.SetLength(0);
   image.Save(output,codec,parameters);
  }

@@ -820,7 +820,7 @@ internal static class PdfEnumMapper
     {
         if (color == null || color.Count == 0)
         {
-            return new ColorRGB((byte)0, (byte)0, (byte)0);
+            return new ColorRGB(0, 0, 0);
         }
         switch (color.Count)
         {
@@ -829,7 +829,7 @@ internal static class PdfEnumMapper
                 PdfNumber gray = color[0] as PdfNumber;
                 if (gray == null || gray.GetValue() > 1.0)
                 {
-                    return new ColorGray((byte)0);
+                    return new ColorGray(0);
                 }
                 return new ColorGray((byte)(gray.GetValue() * 255.0));
             }
@@ -838,9 +838,9 @@ internal static class PdfEnumMapper
                 PdfNumber red = color[0] as PdfNumber;
                 PdfNumber green = color[1] as PdfNumber;
                 PdfNumber blue = color[2] as PdfNumber;
-                byte b = (byte)0;
-                byte b2 = (byte)0;
-                byte b3 = (byte)0;
+                byte b = 0;
+                byte b2 = 0;
+                byte b3 = 0;
                 if (red != null)
                 {
                     b = (byte)(red.GetValue() * 255.0);
@@ -861,10 +861,10 @@ internal static class PdfEnumMapper
                 PdfNumber magenta = color[1] as PdfNumber;
                 PdfNumber yellow = color[2] as PdfNumber;
                 PdfNumber black = color[3] as PdfNumber;
-                byte b4 = (byte)0;
-                byte b5 = (byte)0;
-                byte b6 = (byte)0;
-                byte b7 = (byte)0;
+                byte b4 = 0;
+                byte b5 = 0;
+                byte b6 = 0;
+                byte b7 = 0;
                 if (cyan != null)
                 {
                     b4 = (byte)(cyan.GetValue() * 255.0);

@@ -922,19 +922,19 @@ internal class PdfParser
 					switch (ch)
 					{
 						case 114:
-							buffer.WriteByte((byte)13);
+							buffer.WriteByte(13);
 							break;
 						case 116:
-							buffer.WriteByte((byte)9);
+							buffer.WriteByte(9);
 							break;
 						case 110:
-							buffer.WriteByte((byte)10);
+							buffer.WriteByte(10);
 							break;
 						case 98:
-							buffer.WriteByte((byte)8);
+							buffer.WriteByte(8);
 							break;
 						case 102:
-							buffer.WriteByte((byte)12);
+							buffer.WriteByte(12);
 							break;
 						case 10:
 						case 13:

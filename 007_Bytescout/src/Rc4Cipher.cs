@@ -20,7 +20,7 @@ internal class Rc4Cipher
     /// <summary>
     /// Index helpers for PRGA round generator
     /// </summary>
-    private byte indexI = (byte)0, indexJ = (byte)0;
+    private byte indexI = 0, indexJ = 0;
 
     /// <summary>
     /// SBox declaration

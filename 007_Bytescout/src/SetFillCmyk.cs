@@ -36,13 +36,13 @@ internal struct SetFillCmyk : IStreamedObject
 
 
   public void Serialize(MemoryStream stream) {
-    TextHelper.WriteDouble((double) this.cyan, stream);
+    TextHelper.WriteDouble(this.cyan, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.magenta, stream);
+    TextHelper.WriteDouble(this.magenta, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.yellow, stream);
+    TextHelper.WriteDouble(this.yellow, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.black, stream);
+    TextHelper.WriteDouble(this.black, stream);
     stream.WriteByte(32);
     stream.WriteByte((byte) 'k');
   }

@@ -34,7 +34,7 @@ internal struct SetFillColorN : IStreamedObject
   public void Serialize(MemoryStream stream) {
     for (int i = 0; i < this.components.Length; i++)
     {
-      TextHelper.WriteDouble((double) this.components[i], stream);
+      TextHelper.WriteDouble(this.components[i], stream);
       stream.WriteByte(32);
     }
 

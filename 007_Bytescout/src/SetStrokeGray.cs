@@ -18,7 +18,7 @@ internal struct SetStrokeGray : IStreamedObject
 
 
   public void Serialize(MemoryStream stream) {
-    TextHelper.WriteDouble((double) this.gray, stream);
+    TextHelper.WriteDouble(this.gray, stream);
     stream.WriteByte(32);
     stream.WriteByte((byte) 'G');
   }

@@ -30,11 +30,11 @@ internal struct SetStrokeRgb : IStreamedObject
 
 
   public void Serialize(MemoryStream stream) {
-    TextHelper.WriteDouble((double) this.red, stream);
+    TextHelper.WriteDouble(this.red, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.green, stream);
+    TextHelper.WriteDouble(this.green, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.blue, stream);
+    TextHelper.WriteDouble(this.blue, stream);
     stream.WriteByte(32);
     stream.WriteByte((byte) 'R');
     stream.WriteByte((byte) 'G');

@@ -122,7 +122,7 @@ internal class SimpleFont : FontBackend
 
 	internal override float GetTextHeight(float size)
 	{
-		return (float)BoundingBox.Height * size / 1000f;
+		return BoundingBox.Height * size / 1000f;
 	}
 
 	internal override float MeasureWidth(string text, float size)
@@ -175,7 +175,7 @@ internal class SimpleFont : FontBackend
 			int j = 0;
 			while (j < text.Length)
 			{
-				total += (float)metrics.Classify(text[j]);
+				total += metrics.Classify(text[j]);
 				j++;
 			}
 			return total * size / 1000f;
@@ -206,7 +206,7 @@ internal class SimpleFont : FontBackend
 			if (TryGetStandardFont(out StandardFonts font))
 			{
 				ICharClassifier metrics = GetStandardMetrics(font);
-				return (float)metrics.Classify(c) * size / 1000f;
+				return metrics.Classify(c) * size / 1000f;
 			}
 		}
 		return 0f;

@@ -120,6 +120,6 @@ internal class StreamHelpers {
     internal static int DivideByPowerOfTwo(
             int value,
             int exponent) {
-        return (int)(value / System.Math.Pow(2d, (double)exponent));
+        return (int)(value / System.Math.Pow(2d, exponent));
     }
 }

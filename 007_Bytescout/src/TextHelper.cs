@@ -34,7 +34,7 @@ internal static class TextHelper
 	public static void WriteDouble(double doubleValue, Stream fileStream)
 	{
 		long num = (long)doubleValue;
-		int num2 = (int)((doubleValue - (double)num) * 1E+08);
+		int num2 = (int)((doubleValue - num) * 1E+08);
 		num = AbsoluteLong(num);
 		num2 = AbsoluteInt(num2);
 		if (num == 0L && num2 == 0)
@@ -149,29 +149,29 @@ internal static class TextHelper
 	{
 		string text = null;
 		Match match = Regex.Match(strDate, StringLookup.agku("X¶4ö1ú87qUíúëðú(ªâðÿ³Ì´¾­¿½ÎÌÇÆ°ÉÆ»Í¯h$h¥·¶ìóàïðôò¦§¥Â«ù¯ÀÞêâÐØÃ¯å÷à¢¸Å÷ðåäæµ¦§¦õÂñöÀÒîùí×ÏõÏ÷ÛÏåÎÈÇÛÉÉñµ¯¯ÖòËé­ú«µ­½¯²­°¬«®Ô°­µ¯¤¥°õ©´º®½¯­¢£³Ó²õâìÕïæÊøòöÈð°ùõÇ¯­­¬", 57868));
-		if (((Group)match).Success)
+		if (match.Success)
 		{
 			Group obj = match.Groups[StringLookup.agku("\x20\x00\x02", 62676)];
-			int value = obj.Success ? int.Parse(((Capture)obj).Value) : 1;
+			int value = obj.Success ? int.Parse(obj.Value) : 1;
 			Group obj2 = match.Groups[StringLookup.agku("\x20\x00\x01", 61768)];
-			int value2 = obj2.Success ? int.Parse(((Capture)obj2).Value) : 1;
+			int value2 = obj2.Success ? int.Parse(obj2.Value) : 1;
 			Group obj3 = match.Groups[StringLookup.agku("\x20\x00\x03", 63374)];
-			int value3 = obj3.Success ? int.Parse(((Capture)obj3).Value) : 1;
+			int value3 = obj3.Success ? int.Parse(obj3.Value) : 1;
 			Group obj4 = match.Groups[StringLookup.agku("\x20\x00\x05", 59132)];
-			int value4 = obj4.Success ? int.Parse(((Capture)obj4).Value) : 0;
+			int value4 = obj4.Success ? int.Parse(obj4.Value) : 0;
 			Group obj5 = match.Groups[StringLookup.agku("\x20\x00\x06", 60446)];
-			int value5 = obj5.Success ? int.Parse(((Capture)obj5).Value) : 0;
+			int value5 = obj5.Success ? int.Parse(obj5.Value) : 0;
 			Group obj6 = match.Groups[StringLookup.agku("\x20\x00\b", 58447)];
-			int value6 = obj6.Success ? int.Parse(((Capture)obj6).Value) : 0;
+			int value6 = obj6.Success ? int.Parse(obj6.Value) : 0;
 			Group obj7 = match.Groups[StringLookup.agku("\x20\x00\x0e", 58049)];
-			string empty = obj7.Success ? ((Capture)obj7).Value : "";
+			string empty = obj7.Success ? obj7.Value : "";
 			Group obj8 = match.Groups[StringLookup.agku("\x20\x00\x10", 62302)];
-			string empty2 = obj8.Success ? ((Capture)obj8).Value : "";
+			string empty2 = obj8.Success ? obj8.Value : "";
 			Group obj9 = match.Groups[StringLookup.agku("\x20\x00\n", 62308)];
-			string empty3 = obj9.Success ? ((Capture)obj9).Value : "";
-			text = string.Format((IFormatProvider)CultureInfo.InvariantCulture, StringLookup.agku("°²§¦¶³±ã£¦¦¤ùµ§ï¦¢Î¹uüù°¯üý¯", 57973), value, value2, value3, value4, value5, value6);
+			string empty3 = obj9.Success ? obj9.Value : "";
+			text = string.Format(CultureInfo.InvariantCulture, StringLookup.agku("°²§¦¶³±ã£¦¦¤ùµ§ï¦¢Î¹uüù°¯üý¯", 57973), value, value2, value3, value4, value5, value6);
 			if (empty != "")
-				text += (empty == StringLookup.agku("¨", 57985) ? StringLookup.agku("¨", 57985) : string.Format((IFormatProvider)CultureInfo.InvariantCulture, StringLookup.agku("¸µ­ì¹©¹é´®³Þ«©¹á©® ÈÖÁ«½¼¬Â«óÞ×â", 62098), empty, empty2, empty3));
+				text += (empty == StringLookup.agku("¨", 57985) ? StringLookup.agku("¨", 57985) : string.Format(CultureInfo.InvariantCulture, StringLookup.agku("¸µ­ì¹©¹é´®³Þ«©¹á©® ÈÖÁ«½¼¬Â«óÞ×â", 62098), empty, empty2, empty3));
 		}
 		return text;
 	}

@@ -87,7 +87,7 @@ public int GetCharWidth(char b)
 ushort i = this.MapCharToGlyph(b);
 if (i != 0)
 {
-return ScaleToPdfUnits((this.tables[StringLookup.agku("", 58825)].Handler as HorizontalMetricsTable).GetAdvanceWidth((int)i));
+return ScaleToPdfUnits((this.tables[StringLookup.agku("", 58825)].Handler as HorizontalMetricsTable).GetAdvanceWidth(i));
 
 }
 return 0;
@@ -120,8 +120,8 @@ int x = 65536;
 WriteOffsetTable(v, (uint)x);
 }
 
-byte[][] y = new byte[(int)p][];
-long z = (long)(12 + 16 * p);
+byte[][] y = new byte[p][];
+long z = 12 + 16 * p;
 int @as = 0;
 int bv;
 for (bv = 0; bv < o.Length; bv++)
@@ -187,8 +187,8 @@ if (y)
 throw new Bytescout.PDF.PDFWrongFontFileException();
 
 TableRecord z = b[x];
-long start = (long)z.Offset - k;
-long length = (long)z.Length;
+long start = z.Offset - k;
+long length = z.Length;
 if (start < 0 || length < 0 || start + length > this.dataLength)
 throw new Bytescout.PDF.PDFWrongFontFileException();
 string name = o[v];
@@ -268,7 +268,7 @@ b.Write(@if, @in, q);
 uint ch = this.GetSearchRange(y);
 uint @is = ch * 16;
 b.Write(BigEndianConverter.GetBytesUInt16((ushort)@is), 0, 2);
-int t = (int)(Math.Log((double)ch, 2));
+int t = (int)(Math.Log(ch, 2));
 b.Write(BigEndianConverter.GetBytesUInt16((ushort)t), 0, 2);
 int v = (int)(y * 16 - @is);
 b.Write(BigEndianConverter.GetBytesUInt16((ushort)v), 0, 2);

@@ -48,17 +48,17 @@ internal struct Type3GlyphMetrics : IStreamedObject
 
 
   public void Serialize(MemoryStream stream) {
-    TextHelper.WriteDouble((double) this.widthX, stream);
+    TextHelper.WriteDouble(this.widthX, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.widthY, stream);
+    TextHelper.WriteDouble(this.widthY, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.lowerLeftX, stream);
+    TextHelper.WriteDouble(this.lowerLeftX, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.lowerLeftY, stream);
+    TextHelper.WriteDouble(this.lowerLeftY, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.upperRightX, stream);
+    TextHelper.WriteDouble(this.upperRightX, stream);
     stream.WriteByte(32);
-    TextHelper.WriteDouble((double) this.upperRightY, stream);
+    TextHelper.WriteDouble(this.upperRightY, stream);
     stream.WriteByte(32);
     stream.WriteByte((byte) 'd');
     stream.WriteByte((byte) '1');

@@ -21,7 +21,7 @@ internal class StreamHelper
     byte[] buffer = new byte[4096];
     int count;
     while ((count = inflater.Read(buffer, 0, buffer.Length)) > 0)
-      ((Stream) memoryStream).Write(buffer, 0, count);
+      memoryStream.Write(buffer, 0, count);
     return memoryStream;
   }
 }
@@ -37,12 +37,12 @@ internal class TolerantDeflateStream : BaseStreamFilter
     // this the header would be parsed as deflate blocks.
     source.ReadByte();
     source.ReadByte();
-    this.inner = (Stream) new DeflateStream(source, CompressionMode.Decompress, true);
+    this.inner = new DeflateStream(source, CompressionMode.Decompress, true);
     // A Predictor value of 1 means no prediction; any other value wraps the inflater in
     // PngPredictorStream.
     int num2 = parameters.Predictor == 1 ? 0 : 1;
     if (num2 != 0)
-      this.inner = (Stream) new PngPredictorStream((Stream) this.inner, parameters);
+      this.inner = new PngPredictorStream(this.inner, parameters);
     this.failed = false;
   }
 
@@ -94,8 +94,8 @@ internal sealed class Adler32
     if (buffer == null)
       return 1;
     // The low 16 bits hold sum1 and the high 16 bits hold sum2; a fresh checksum starts at 1.
-    long sum1 = adler & (long) ushort.MaxValue;
-    long sum2 = adler >> 16 & (long) ushort.MaxValue;
+    long sum1 = adler & ushort.MaxValue;
+    long sum2 = adler >> 16 & ushort.MaxValue;
     while (length > 0)
     {
       int block = length < MaxBlock ? length : MaxBlock;
@@ -104,14 +104,14 @@ internal sealed class Adler32
       {
         for (int j = 0; j < 16; j++)
         {
-          sum1 += (long) buffer[offset++] & (long) byte.MaxValue;
+          sum1 += buffer[offset++] & byte.MaxValue;
           sum2 += sum1;
         }
         block -= 16;
       }
       while (block != 0)
       {
-        sum1 += (long) buffer[offset++] & (long) byte.MaxValue;
+        sum1 += buffer[offset++] & byte.MaxValue;
         sum2 += sum1;
         block--;
       }

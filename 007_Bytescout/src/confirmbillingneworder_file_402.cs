@@ -19,19 +19,19 @@ internal static class ContentWriter
 		if (s.Length != 0)
 		{
 			s.Position = s.Length - 2;
-			s.WriteByte((byte) 13);
+			s.WriteByte(13);
 			op.Serialize(s);
-			s.WriteByte((byte) 13);
-			s.WriteByte((byte) 81);
+			s.WriteByte(13);
+			s.WriteByte(81);
 		}
 		else
 		{
 			s.Position = s.Length;
-			s.WriteByte((byte) 113);
-			s.WriteByte((byte) 13);
+			s.WriteByte(113);
+			s.WriteByte(13);
 			op.Serialize(s);
-			s.WriteByte((byte) 13);
-			s.WriteByte((byte) 81);
+			s.WriteByte(13);
+			s.WriteByte(81);
 		}
 	}
 }

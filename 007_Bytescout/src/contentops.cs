@@ -65,14 +65,14 @@ internal struct FourValueSegment : IStreamedObject
         // 2 3 4 y", assuming TextHelper.WriteDouble emits them that way. Without the separating
         // spaces, adjacent numbers would run together into one token.
         TextHelper.WriteDouble(x1, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(y1, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(x2, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(y2, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)121);
+        stream.WriteByte(32);
+        stream.WriteByte(121);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -101,7 +101,7 @@ internal struct ClosePathSegment : IStreamedObject
     {
         // A single byte, "h", with no operand and no trailing space. Separation between operators
         // is therefore left to whatever code places objects one after another.
-        stream.WriteByte((byte)104);
+        stream.WriteByte(104);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -173,15 +173,15 @@ internal struct RoundSegment : IStreamedObject
         // The same layout as the four-value segment, closed by the two bytes "re" (114, 101). The
         // order of the four fields as written is x3, y3, x4, y4.
         TextHelper.WriteDouble(x3, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(y3, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(x4, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(y4, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)114);
-        stream.WriteByte((byte)101);
+        stream.WriteByte(32);
+        stream.WriteByte(114);
+        stream.WriteByte(101);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -207,7 +207,7 @@ internal struct SmoothCubicSegment : IStreamedObject
     {
         // "S" (83). Its lowercase form (115) is written by SmoothCubicRelSegment, so the case of
         // this byte decides which operator is emitted.
-        stream.WriteByte((byte)83);
+        stream.WriteByte(83);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -232,7 +232,7 @@ internal struct SmoothCubicRelSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "s" (115), the lowercase counterpart of byte 83.
-        stream.WriteByte((byte)115);
+        stream.WriteByte(115);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -257,7 +257,7 @@ internal struct FlipSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "f" (102), with no operand.
-        stream.WriteByte((byte)102);
+        stream.WriteByte(102);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -283,8 +283,8 @@ internal struct CharCodeSegment : IStreamedObject
     {
         // Byte 42 ("*") directly after "f" selects the even-odd variant "f*". Separating the two
         // bytes with a space would turn them into two tokens.
-        stream.WriteByte((byte)102);
-        stream.WriteByte((byte)42);
+        stream.WriteByte(102);
+        stream.WriteByte(42);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -310,7 +310,7 @@ internal struct BoundarySegment : IStreamedObject
     {
         // "B" (66). The uppercase and lowercase B map to different ObjectKind values (FillStroke
         // and CloseFillStroke).
-        stream.WriteByte((byte)66);
+        stream.WriteByte(66);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -335,8 +335,8 @@ internal struct BoundaryCodeSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "B*": the asterisk must follow B with no space, for the same reason as "f*".
-        stream.WriteByte((byte)66);
-        stream.WriteByte((byte)42);
+        stream.WriteByte(66);
+        stream.WriteByte(42);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -361,7 +361,7 @@ internal struct BottomSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "b" (98).
-        stream.WriteByte((byte)98);
+        stream.WriteByte(98);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -386,8 +386,8 @@ internal struct BottomCodeSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "b*": the asterisk is appended immediately after "b".
-        stream.WriteByte((byte)98);
-        stream.WriteByte((byte)42);
+        stream.WriteByte(98);
+        stream.WriteByte(42);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -412,7 +412,7 @@ internal struct NoneSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "n" (110) ends the path, per the summary, and takes no operands.
-        stream.WriteByte((byte)110);
+        stream.WriteByte(110);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -437,7 +437,7 @@ internal struct WideSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "W" (87). It takes no operand and is written alone.
-        stream.WriteByte((byte)87);
+        stream.WriteByte(87);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -462,8 +462,8 @@ internal struct WideCodeSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // "W*": the asterisk follows W directly.
-        stream.WriteByte((byte)87);
-        stream.WriteByte((byte)42);
+        stream.WriteByte(87);
+        stream.WriteByte(42);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -489,8 +489,8 @@ internal struct TerminalSegment : IStreamedObject
     {
         // Bytes 66 and 84 give "BT". The matching "ET" is written by TerminalClassSegment, which
         // is a class rather than a struct, unlike the other segments.
-        stream.WriteByte((byte)66);
-        stream.WriteByte((byte)84);
+        stream.WriteByte(66);
+        stream.WriteByte(84);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -515,8 +515,8 @@ internal class TerminalClassSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // Bytes 69 and 84 give "ET".
-        stream.WriteByte((byte)69);
-        stream.WriteByte((byte)84);
+        stream.WriteByte(69);
+        stream.WriteByte(84);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -557,9 +557,9 @@ internal struct RadiusSegment : IStreamedObject
     {
         // One operand, a space, then "Tc" (84, 99).
         TextHelper.WriteDouble(radius, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)99);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(99);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -600,9 +600,9 @@ internal struct ScaleSegment : IStreamedObject
     {
         // One operand, a space, then "Tw" (84, 119).
         TextHelper.WriteDouble(scale, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)119);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(119);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -643,9 +643,9 @@ internal struct AngleSegment : IStreamedObject
     {
         // One operand, a space, then "Tz" (84, 122).
         TextHelper.WriteDouble(angle, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)122);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(122);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -687,9 +687,9 @@ internal struct SweepSegment : IStreamedObject
         // One operand, a space, then "TL" (84, 76). The uppercase L distinguishes it from other
         // two-letter text operators.
         TextHelper.WriteDouble(sweep, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)76);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(76);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -741,11 +741,11 @@ internal struct LabelWeightSegment : IStreamedObject
         // The font resource name is written first as a name object, then the size, then "Tf".
         // Swapping the operands would give a sequence with the size before the name.
         PdfName2.WriteName(stream, label);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(weight, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)102);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(102);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -790,9 +790,9 @@ internal struct CountSegment : IStreamedObject
         double localCount = count;
 
         TextHelper.WriteDouble(localCount, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)114);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(114);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -833,9 +833,9 @@ internal struct SizeSegment : IStreamedObject
     {
         // One operand, a space, then "Ts" (84, 115).
         TextHelper.WriteDouble(size, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)115);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(115);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -886,11 +886,11 @@ internal struct RadiusPairSegment : IStreamedObject
     {
         // The two offsets are written in the order rx, ry, then "Td" (84, 100).
         TextHelper.WriteDouble(rx, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(ry, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)100);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(100);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -942,11 +942,11 @@ internal struct OffsetPairSegment : IStreamedObject
         // The same layout as Td, but the final byte is uppercase 68, giving "TD". The case of this
         // byte alone tells the two operators apart.
         TextHelper.WriteDouble(ox, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(oy, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)68);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(68);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -1038,19 +1038,19 @@ internal struct SixValueSegment : IStreamedObject
         // The six values are written in constructor order, each followed by a space, then "Tm"
         // (84, 109). Readers take them as one matrix, so they must not be reordered.
         TextHelper.WriteDouble(value1, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(value2, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(value3, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(value4, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(value5, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(value6, stream);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)109);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(109);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -1075,8 +1075,8 @@ internal struct TopSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         // Bytes 84 and 42 give "T*". This operator takes no operand, so nothing precedes it here.
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)42);
+        stream.WriteByte(84);
+        stream.WriteByte(42);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -1118,9 +1118,9 @@ internal struct BlockSegment : IStreamedObject
         // The body writes its own delimited form through a WriteContext on this stream. Then the
         // space and "Tj" (84, 106) are appended, giving "<string> Tj".
         body.Subscribe(new WriteContext(stream));
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)106);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(106);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -1162,8 +1162,8 @@ internal struct InnerBlockSegment : IStreamedObject
         // The string writes itself into the same buffer through a new WriteContext. The space and
         // the apostrophe byte 39 must come after it, because the operand precedes the operator.
         inner.Subscribe(new WriteContext(stream));
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)39);
+        stream.WriteByte(32);
+        stream.WriteByte(39);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -1223,15 +1223,15 @@ internal struct TargetSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         TextHelper.WriteDouble(lead, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(trail, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         // The string writes itself through a WriteContext wrapped around the same stream. Its
         // bytes therefore land between the two spacing numbers and the operator, in the order the
         // operator expects: word spacing, character spacing, string, then the quote byte 34.
         target.Subscribe(new WriteContext(stream));
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)34);
+        stream.WriteByte(32);
+        stream.WriteByte(34);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)
@@ -1272,7 +1272,7 @@ internal struct ItemsSegment : IStreamedObject
     {
         // Byte 91 is the ASCII opening bracket. The matching closing bracket (93) must follow
         // every element, or the array operand never closes.
-        stream.WriteByte((byte)91);
+        stream.WriteByte(91);
 
         // Items are written in array order, and the loop adds one space between adjacent items.
         // The order matters because each number adjusts the position of the text that follows it.
@@ -1281,7 +1281,7 @@ internal struct ItemsSegment : IStreamedObject
         {
             if (i > 0)
             {
-                stream.WriteByte((byte)32);
+                stream.WriteByte(32);
             }
 
             // The "is" test is false for a null element, so a null entry falls to the float
@@ -1302,10 +1302,10 @@ internal struct ItemsSegment : IStreamedObject
             }
         }
 
-        stream.WriteByte((byte)93);
-        stream.WriteByte((byte)32);
-        stream.WriteByte((byte)84);
-        stream.WriteByte((byte)74);
+        stream.WriteByte(93);
+        stream.WriteByte(32);
+        stream.WriteByte(84);
+        stream.WriteByte(74);
     }
 
     /// <summary>
@@ -1358,13 +1358,13 @@ internal struct FactorSegment : IStreamedObject
     public void Serialize(System.IO.MemoryStream stream)
     {
         TextHelper.WriteDouble(factor, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         TextHelper.WriteDouble(offset, stream);
-        stream.WriteByte((byte)32);
+        stream.WriteByte(32);
         // Bytes 100 and 48 spell "d0", a two-character operator whose second character is a digit.
         // The space at 1294 is what keeps it apart from the preceding number.
-        stream.WriteByte((byte)100);
-        stream.WriteByte((byte)48);
+        stream.WriteByte(100);
+        stream.WriteByte(48);
     }
 
     public void Deserialize(System.IO.MemoryStream stream)

@@ -165,7 +165,7 @@ namespace Bytescout.PDF
         [ComVisible(false)]
         public System.Collections.Generic.IEnumerator<Bytescout.PDF.Action> GetEnumerator()
         {
-            return (System.Collections.Generic.IEnumerator<Bytescout.PDF.Action>)this.actions.GetEnumerator();
+            return this.actions.GetEnumerator();
         }
 
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

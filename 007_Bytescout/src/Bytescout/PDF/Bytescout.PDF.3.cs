@@ -123,7 +123,7 @@ namespace Bytescout.PDF
 					array.Add(popupCopy.BaseDictionary);
 				}
 			}
-			else if (annotation is Field && ((object)document != null))
+			else if (annotation is Field && (document != null))
 			{
 				document.AddField((Field)copy);
 			}
@@ -173,7 +173,7 @@ namespace Bytescout.PDF
                     }
                 }
             }
-            if (annot is Field && ((object)document != null))
+            if (annot is Field && (document != null))
             {
                 document.RemoveField((Field)annot);
             }

@@ -507,7 +507,7 @@ namespace Bytescout.PDF
 			for (int i = 0; i < chars.Count; i++)
 			{
 				ushort num = (ushort)(map.GetGlyph(chars[i]) - chars[i] + 65536);
-				list2.Add((ushort)chars[i]);
+				list2.Add(chars[i]);
 				list3.Add(num);
 				list4.Add(0);
 				int j = i;
@@ -519,7 +519,7 @@ namespace Bytescout.PDF
 					}
 				}
 				i = j;
-				list.Add((ushort)chars[i]);
+				list.Add(chars[i]);
 			}
 			list.Add(ushort.MaxValue);
 			list2.Add(ushort.MaxValue);

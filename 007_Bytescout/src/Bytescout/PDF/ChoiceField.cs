@@ -213,7 +213,7 @@ namespace Bytescout.PDF
 			}
 			else
 			{
-				this.FieldFlags = (uint)(this.FieldFlags & ~(uint)(1 << (value - 1)));
+				this.FieldFlags = this.FieldFlags & ~(uint)(1 << (value - 1));
 			}
 		}
 

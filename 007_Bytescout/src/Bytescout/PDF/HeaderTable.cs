@@ -82,7 +82,7 @@ namespace Bytescout.PDF
 
 		public byte GetPanoseByte(ushort index)
 		{
-			return panose[(int)index];
+			return panose[index];
 		}
 
 		public override void Load(ByteTextReader reader, int offset, int length)

@@ -250,7 +250,7 @@ namespace Bytescout.PDF
 			BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, bitmap.PixelFormat);
 			byte[] pixelData = new byte[bitmapData.Stride * bitmapData.Height];
 			int bitsPerComponent = (int)((pdfStream.Dictionary[StringLookup.agku("", 61598)] as PdfNumber).GetValue());
-			((System.IO.Stream)pdfStream.GetStream()).Position = 0L;
+			pdfStream.GetStream().Position = 0L;
 			byte[] imageData = pixelData;
 			int bitsPerColor = bitsPerComponent;
 			var imageStream = pdfStream.GetStream();
@@ -367,7 +367,7 @@ namespace Bytescout.PDF
 				Marshal.Copy(bitmapData.Scan0, pixelData, 0, pixelData.Length);
 				pdfStream.Dictionary.Set(StringLookup.agku("", 62494), new PdfNumber(8.0));
 				pdfStream.Dictionary.Set(StringLookup.agku("", 63284), new PdfName2(StringLookup.agku("", 57582)));
-				((System.IO.Stream)pdfStream.GetStream()).Write(pixelData, 0, pixelData.Length);
+				pdfStream.GetStream().Write(pixelData, 0, pixelData.Length);
 				bitmap.UnlockBits(bitmapData);
 				break;
 			}

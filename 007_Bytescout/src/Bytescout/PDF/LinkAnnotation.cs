@@ -155,7 +155,7 @@ namespace Bytescout.PDF
 			}
 		}
 
-		public LinkAnnotation(Destination destination, float left, float top, float width, float height) : base(left, top, width, height, (IDocumentAccessor)null)
+		public LinkAnnotation(Destination destination, float left, float top, float width, float height) : base(left, top, width, height, null)
 		{
 			if (destination == null)
 			{
@@ -165,7 +165,7 @@ namespace Bytescout.PDF
 			this.Destination = destination;
 		}
 
-		public LinkAnnotation(Action action, float left, float top, float width, float height) : base(left, top, width, height, (IDocumentAccessor)null)
+		public LinkAnnotation(Action action, float left, float top, float width, float height) : base(left, top, width, height, null)
 		{
 			if (action == null)
 			{

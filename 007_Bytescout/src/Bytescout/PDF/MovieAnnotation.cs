@@ -162,7 +162,7 @@ namespace Bytescout.PDF
 		/// <param name="height">Height of the rectangle.</param>
 		///
 		public MovieAnnotation(Movie movie, float left, float top, float width, float height)
-             : base(left, top, width, height, (IDocumentAccessor)null)
+             : base(left, top, width, height, null)
 		{
 			if (movie == null)
 			{

@@ -31,7 +31,7 @@ namespace Bytescout.PDF
 			ushort recordCount = (ushort)reader.ReadUInt16();
 			ushort stringOffset = (ushort)reader.ReadUInt16();
 			records = new List<EncodingRecord>();
-			for (int j = 0; j < (int)recordCount; j++)
+			for (int j = 0; j < recordCount; j++)
 			{
 				records.Add(EncodingRecord.ReadRecord(reader));
 			}
@@ -132,7 +132,7 @@ namespace Bytescout.PDF
 			int offset = record.Offset;
 			var stringBuilder = new StringBuilder();
 			var bytes = new byte[length];
-			reader.Position = (int)(position + (long)offset);
+			reader.Position = (int)(position + offset);
 			reader.ReadBytes(bytes);
 			for (int j = 0; j < bytes.Length; j++)
 			{
@@ -150,7 +150,7 @@ namespace Bytescout.PDF
 			for (int j = 0; j < records.Count; j++)
 			{
 				EncodingRecord record = records[j];
-				bool matches = ((int)record.PlatformId == (int)platformId && (int)record.EncodingId == (int)encodingId && (int)record.LanguageId == (int)languageId && (int)record.NameId == (int)nameId);
+				bool matches = (record.PlatformId == platformId && record.EncodingId == encodingId && record.LanguageId == languageId && record.NameId == nameId);
 				if (matches)
 				{
 					return record;

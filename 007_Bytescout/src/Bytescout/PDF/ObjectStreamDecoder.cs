@@ -24,7 +24,7 @@ namespace Bytescout.PDF
 				byte[] b = new byte[ranges[i+1]];
 				System.IO.Stream fs = stream;
 
-				fs.Position=(long)ranges[i+0];
+				fs.Position=ranges[i+0];
 				stream.Read(b, 0, ranges[i+1]);
 
 				cc.Update(b, 0, b.Length);
@@ -34,7 +34,7 @@ namespace Bytescout.PDF
             
             PdfString pars = new PdfString(data, true);
 			WriteContext bs = new WriteContext(stream);
-			bs.output.Position=(long)ranges[1];
+			bs.output.Position=ranges[1];
 			pars.Subscribe(bs);
 		}
 	}

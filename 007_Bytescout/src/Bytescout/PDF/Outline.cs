@@ -141,9 +141,9 @@ namespace Bytescout.PDF
 					return;
 				}
 				PdfArray components = new PdfArray();
-				components.Add(new PdfNumber((float)value.R * 1f / 255f));
-				components.Add(new PdfNumber((float)value.G * 1f / 255f));
-				components.Add(new PdfNumber((float)value.B * 1f / 255f));
+				components.Add(new PdfNumber(value.R * 1f / 255f));
+				components.Add(new PdfNumber(value.G * 1f / 255f));
+				components.Add(new PdfNumber(value.B * 1f / 255f));
 				dictionary.Set(PdfKeyNames.Get("", 62753), components);
 			}
 		}
@@ -434,17 +434,17 @@ namespace Bytescout.PDF
 
 		private bool GetFlag(byte bit)
 		{
-			return (Flags >> (int)(bit - 1)) % 2u != 0u;
+			return (Flags >> (bit - 1)) % 2u != 0u;
 		}
 
 		private void SetFlag(byte bit, bool value)
 		{
 			if (value)
 			{
-				Flags |= (1u << (int)(bit - 1));
+				Flags |= (1u << (bit - 1));
 				return;
 			}
-			Flags &= uint.MaxValue ^ 1u << (int)(bit - 1);
+			Flags &= uint.MaxValue ^ 1u << (bit - 1);
 		}
 
 		private void SetDestination(Destination value)

@@ -941,7 +941,7 @@ namespace Bytescout.PDF
         {
             var ms = new System.IO.MemoryStream();
             ms.WriteByte((byte)'q');
-            ms.WriteByte((byte)0xA);
+            ms.WriteByte(0xA);
 
             var buff = new byte[4096];
 
@@ -949,7 +949,7 @@ namespace Bytescout.PDF
             if (co is PdfStream)
             {
                 CopyStream(co as PdfStream, buff, ms);
-                ms.WriteByte((byte)0xA);
+                ms.WriteByte(0xA);
             }
             else if (co is PdfArray)
             {
@@ -957,7 +957,7 @@ namespace Bytescout.PDF
                 for (var ind = 0; ind < array.Count; ind++)
                 {
                     CopyStream(array[ind] as PdfStream, buff, ms);
-                    ms.WriteByte((byte)0xA);
+                    ms.WriteByte(0xA);
                 }
 
             }
@@ -1050,7 +1050,7 @@ namespace Bytescout.PDF
         {
             var save = new System.IO.MemoryStream(2);
             save.WriteByte((byte)'q');
-            save.WriteByte((byte)0xD);
+            save.WriteByte(0xD);
             var cont = new PdfStream(new PdfDictionary2(), save);
             array.Insert(0, cont);
         }
@@ -1059,9 +1059,9 @@ namespace Bytescout.PDF
         {
             var save = new System.IO.MemoryStream();
             save.WriteByte((byte)'Q');
-            save.WriteByte((byte)0xD);
+            save.WriteByte(0xD);
             save.WriteByte((byte)'q');
-            save.WriteByte((byte)0xD);
+            save.WriteByte(0xD);
             save.WriteByte((byte)'Q');
 
             var dict = new PdfDictionary2();
@@ -1098,7 +1098,7 @@ namespace Bytescout.PDF
                     PdfStream cn = new PdfStream();
                     var inMS = cn.GetStream();
                     inMS.WriteByte((byte)'q');
-                    inMS.WriteByte((byte)0xD);
+                    inMS.WriteByte(0xD);
                     inMS.WriteByte((byte)'Q');
                     nw.Add(cn);
                     this.dictionary.Set(StringLookup.GetString("⢢朤弦Ὲប", 57814), nw);

@@ -26,43 +26,43 @@ namespace Bytescout.PDF
 
         private readonly byte[] columnStart = new byte[7]
     {
-      (byte) 1,
-      (byte) 5,
-      (byte) 1,
-      (byte) 3,
-      (byte) 1,
-      (byte) 2,
-      (byte) 1
+      1,
+      5,
+      1,
+      3,
+      1,
+      2,
+      1
     };
         private readonly byte[] columnStep = new byte[7]
     {
-      (byte) 8,
-      (byte) 8,
-      (byte) 4,
-      (byte) 4,
-      (byte) 2,
-      (byte) 2,
-      (byte) 1
+      8,
+      8,
+      4,
+      4,
+      2,
+      2,
+      1
     };
         private readonly byte[] rowStart = new byte[7]
     {
-      (byte) 1,
-      (byte) 1,
-      (byte) 5,
-      (byte) 1,
-      (byte) 3,
-      (byte) 1,
-      (byte) 2
+      1,
+      1,
+      5,
+      1,
+      3,
+      1,
+      2
     };
         private readonly byte[] rowStep = new byte[7]
     {
-      (byte) 8,
-      (byte) 8,
-      (byte) 8,
-      (byte) 4,
-      (byte) 4,
-      (byte) 2,
-      (byte) 2
+      8,
+      8,
+      8,
+      4,
+      4,
+      2,
+      2
     };
 
         public PdfImageReader(FileStream stream)
@@ -228,9 +228,9 @@ namespace Bytescout.PDF
             atributesDict.Set("Matrix", translation);
 
             PdfArray gammaValues = new PdfArray();
-            gammaValues.Add(new PdfNumber(1E+05f / ((float)num)));
-            gammaValues.Add(new PdfNumber(1E+05f / ((float)num)));
-            gammaValues.Add(new PdfNumber(1E+05f / ((float)num)));
+            gammaValues.Add(new PdfNumber(1E+05f / (num)));
+            gammaValues.Add(new PdfNumber(1E+05f / (num)));
+            gammaValues.Add(new PdfNumber(1E+05f / (num)));
             atributesDict.Set("Gamma", gammaValues);
 
             colorSpace.Add(atributesDict);
@@ -251,7 +251,7 @@ namespace Bytescout.PDF
             adobe_value.Add(new PdfNumber(1.0889300107955933)); //z
 
             atributesDict.Set("WhitePoint", adobe_value);
-            atributesDict.Set("White", new PdfNumber(1E+05f / ((float)num)));
+            atributesDict.Set("White", new PdfNumber(1E+05f / (num)));
 
             colorSpace.Add(atributesDict);
         }
@@ -339,7 +339,7 @@ namespace Bytescout.PDF
                 int i = 0;
                 while (i < buffer3.Length)
                 {
-                    if (maxValue < (int)buffer3[i])
+                    if (maxValue < buffer3[i])
                         maxValue = buffer3[i];
                     i++;
                 }
@@ -349,7 +349,7 @@ namespace Bytescout.PDF
                 decodeValues.Add(new PdfNumber(maxValue));
                 Dictionary.Set("Decode", decodeValues);
             }
-            if (this.interlaceMethod == (byte)1)
+            if (this.interlaceMethod == 1)
             {
                 MemoryStream memoryStream = new MemoryStream();
                 memoryStream.Position = 0L;
@@ -363,7 +363,7 @@ namespace Bytescout.PDF
                 PdfDictionary2 decodeParams = new PdfDictionary2();
                 decodeParams.Set("ColorTransform", new PdfNumber(15.0));
                 decodeParams.Set("Colors", new PdfNumber(1.0));
-                decodeParams.Set("BitsPerComponent", new PdfNumber((int)this.bitDepth));
+                decodeParams.Set("BitsPerComponent", new PdfNumber(this.bitDepth));
                 decodeParams.Set("Columns", new PdfNumber(this.width));
                 this.Dictionary.Set("Filter", new PdfName2("DCTDecode"));
                 this.Dictionary.Set("DecodeParms", decodeParams);
@@ -385,7 +385,7 @@ namespace Bytescout.PDF
             if (this.Dictionary["ColorSpace"] == null)
                 this.Dictionary.Set("ColorSpace", new PdfName2(colorSpaceName));
 
-            if (this.interlaceMethod == (byte)1)
+            if (this.interlaceMethod == 1)
             {
                 MemoryStream compressed = new MemoryStream();
                 compressed.Position = 0L;
@@ -452,14 +452,14 @@ namespace Bytescout.PDF
             MemoryStream buffer = new MemoryStream();
             buffer.Position = 0L;
             this.CopyImageData(buffer, stream);
-            byte[] buffer2 = this.DecodeImageData(StreamHelper.DecompressToMemory(buffer, null), (colors + 1) * ((int)this.bitDepth / 8));
-            for (int i2 = 0; i2 < buffer2.Length; i2 += (colors + 1) * ((int)this.bitDepth / 8))
+            byte[] buffer2 = this.DecodeImageData(StreamHelper.DecompressToMemory(buffer, null), (colors + 1) * (this.bitDepth / 8));
+            for (int i2 = 0; i2 < buffer2.Length; i2 += (colors + 1) * (this.bitDepth / 8))
             {
-                this.GetStream().Write(buffer2, i2, colors * ((int)this.bitDepth / 8));
-                byte index = buffer2[i2 + colors * ((int)this.bitDepth / 8)];
+                this.GetStream().Write(buffer2, i2, colors * (this.bitDepth / 8));
+                byte index = buffer2[i2 + colors * (this.bitDepth / 8)];
                 if (this.bitDepth == 16)
                 {
-                    index = (byte)((index << 8 | buffer2[i2 + colors * ((int)this.bitDepth / 8) + 1]) / 256);
+                    index = (byte)((index << 8 | buffer2[i2 + colors * (this.bitDepth / 8) + 1]) / 256);
                 }
                 alpha.WriteByte(index);
             }
@@ -479,7 +479,7 @@ namespace Bytescout.PDF
         {
             byte[] buffer = new byte[this.GetImageSize()];
             data.Position = 0L;
-            if (this.interlaceMethod == (byte)0)
+            if (this.interlaceMethod == 0)
             {
                 int rowLength = buffer.Length / this.height;
                 for (int i2 = 0; i2 < this.height; i2++)
@@ -512,26 +512,26 @@ namespace Bytescout.PDF
                             this.Unfilter(data, bytesPerPixel, row + 1, passRowLength, filterType);
                             for (int column = 0; column < passColumns; column++)
                             {
-                                if (this.bitDepth < (byte)8)
+                                if (this.bitDepth < 8)
                                 {
-                                    if ((column * (int)this.bitDepth) % 8 == 0)
+                                    if ((column * this.bitDepth) % 8 == 0)
                                     {
-                                        mask = (this.bitDepth == (byte)1) ? 1 : ((int)(this.bitDepth * this.bitDepth - 1));
-                                        for (int shift = 0; shift < 8 / (int)this.bitDepth - 1; shift++)
-                                            mask <<= (int)this.bitDepth;
+                                        mask = (this.bitDepth == 1) ? 1 : ((this.bitDepth * this.bitDepth - 1));
+                                        for (int shift = 0; shift < 8 / this.bitDepth - 1; shift++)
+                                            mask <<= this.bitDepth;
                                         packed = (byte)data.ReadByte();
                                     }
-                                    int pd = (row * (int)this.rowStep[pass] + (int)this.rowStart[pass] - 1) * rowBytes;
-                                    pd += (column * (int)this.columnStep[pass] + (int)this.columnStart[pass] - 1) * (int)this.bitDepth / 8;
+                                    int pd = (row * this.rowStep[pass] + this.rowStart[pass] - 1) * rowBytes;
+                                    pd += (column * this.columnStep[pass] + this.columnStart[pass] - 1) * this.bitDepth / 8;
                                     byte sf = (byte)(packed & mask);
-                                    sf <<= column * (int)this.bitDepth % 8;
-                                    mask = mask >> (int)this.bitDepth;
-                                    sf >>= (column * (int)this.columnStep[pass] + (int)this.columnStart[pass] - 1) * (int)this.bitDepth % 8;
-                                    buffer[pd] = (byte)(((int)buffer[pd]) | sf);
+                                    sf <<= column * this.bitDepth % 8;
+                                    mask = mask >> this.bitDepth;
+                                    sf >>= (column * this.columnStep[pass] + this.columnStart[pass] - 1) * this.bitDepth % 8;
+                                    buffer[pd] = (byte)((buffer[pd]) | sf);
                                 }
                                 else
                                 {
-                                    data.Read(buffer, (row * (int)this.rowStep[pass] + (int)this.rowStart[pass] - 1) * rowBytes + (column * (int)this.columnStep[pass] + (int)this.columnStart[pass] - 1) * bytesPerPixel, bytesPerPixel);
+                                    data.Read(buffer, (row * this.rowStep[pass] + this.rowStart[pass] - 1) * rowBytes + (column * this.columnStep[pass] + this.columnStart[pass] - 1) * bytesPerPixel, bytesPerPixel);
                                 }
                             }
                         }
@@ -636,21 +636,21 @@ namespace Bytescout.PDF
                         byte current = 0;
                         if (index1 != 0)
                         {
-                            data.Position -= (long)bytesPerPixel;
+                            data.Position -= bytesPerPixel;
                             left = (byte)data.ReadByte();
-                            data.Position += (long)(bytesPerPixel - 1);
+                            data.Position += bytesPerPixel - 1;
                             if (rowNumber != 1)
                             {
-                                data.Position -= (long)(bytesPerPixel + rowLength + 1);
+                                data.Position -= bytesPerPixel + rowLength + 1;
                                 upLeft = (byte)data.ReadByte();
-                                data.Position += (long)(bytesPerPixel + rowLength);
+                                data.Position += bytesPerPixel + rowLength;
                             }
                         }
                         if (rowNumber != 1)
                         {
-                            data.Position -= (long)(rowLength + 1);
+                            data.Position -= rowLength + 1;
                             up = (byte)data.ReadByte();
-                            data.Position += (long)rowLength;
+                            data.Position += rowLength;
                         }
                         current = (byte)data.ReadByte();
                         data.Position -= 1L;
@@ -679,30 +679,30 @@ namespace Bytescout.PDF
 
         private byte FilterSub(byte value, byte left)
         {
-            return (byte)((uint)value + (uint)left);
+            return (byte)(value + left);
         }
 
         private byte FilterUp(byte value, byte up)
         {
-            return (byte)((uint)value + (uint)up);
+            return (byte)(value + up);
         }
 
         private byte FilterAverage(byte value, byte left, byte up)
         {
-            return (byte)((int)value + ((int)left + (int)up) / 2);
+            return (byte)(value + (left + up) / 2);
         }
 
         private byte FilterPaeth(byte value, byte left, byte up, byte upLeft)
         {
-            return (byte)((uint)value + (uint)this.PaethPredictor(left, up, upLeft));
+            return (byte)(value + this.PaethPredictor(left, up, upLeft));
         }
 
         private byte PaethPredictor(byte left, byte up, byte upLeft)
         {
-            int num1 = (int)left + (int)up - (int)upLeft;
-            int num2 = Math.Abs(num1 - (int)left);
-            int num3 = Math.Abs(num1 - (int)up);
-            int num4 = Math.Abs(num1 - (int)upLeft);
+            int num1 = left + up - upLeft;
+            int num2 = Math.Abs(num1 - left);
+            int num3 = Math.Abs(num1 - up);
+            int num4 = Math.Abs(num1 - upLeft);
             if (num2 <= num3 && num2 <= num4)
                 return left;
             if (num3 <= num4)

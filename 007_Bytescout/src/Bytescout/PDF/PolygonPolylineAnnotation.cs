@@ -11,7 +11,7 @@ namespace Bytescout.PDF
 	[ClassInterface(ClassInterfaceType.AutoDual)]
 	public abstract class PolygonPolylineAnnotation : MarkupAnnotation
 	{
-		internal PolygonPolylineAnnotation(PointsArray points, IDocumentAccessor document) : base((IDocumentAccessor)null)
+		internal PolygonPolylineAnnotation(PointsArray points, IDocumentAccessor document) : base(null)
 		{
 			bool flag = points == null;
 			if (flag)

@@ -202,7 +202,7 @@ namespace Bytescout.PDF
             f.VerticalAlign = VerticalAlign.Center;
 
             g.DrawString(Caption, font,
-                new SolidBrush((Color)fontColor),
+                new SolidBrush(fontColor),
                 new System.Drawing.RectangleF(0, 0, Width, Height), f);
         }
 

@@ -247,7 +247,7 @@ namespace Bytescout.PDF
         {
             if (BackgroundColor != null)
             {
-                Brush b = new SolidBrush((Color)BackgroundColor);
+                Brush b = new SolidBrush(BackgroundColor);
 
                 g.DrawCircle(b, Width / 2, Height / 2, Math.Min(Width, Height) / 2 -
                     BorderWidth);
@@ -255,7 +255,7 @@ namespace Bytescout.PDF
 
             if (BorderColor != null)
             {
-                Pen p = new SolidPen((Color)BorderColor);
+                Pen p = new SolidPen(BorderColor);
                 p.Width = BorderWidth;
                 g.DrawCircle(p, Width / 2, Height / 2, Math.Min(Width, Height) / 2 - BorderWidth);
             }
@@ -264,7 +264,7 @@ namespace Bytescout.PDF
         private void DrawDownAppearance(GraphicsTemplate g)
         {
             DeviceColor f = BorderColor;
-            SolidBrush b = f != null ? new SolidBrush((Color)BorderColor) : new SolidBrush();
+            SolidBrush b = f != null ? new SolidBrush(BorderColor) : new SolidBrush();
             g.DrawCircle(b, Width / 2, Height / 2, Math.Min(Width, Height) / 4 - BorderWidth);
         }
     }

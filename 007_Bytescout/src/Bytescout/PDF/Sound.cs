@@ -372,7 +372,7 @@ namespace Bytescout.PDF
 				throw new PDFUnsupportedSoundFormatException();
 			}
 			long remaining = Math.Max(0L, stm.Length - stm.Position);
-			return (int)Math.Min((long)length, remaining);
+			return (int)Math.Min(length, remaining);
 		}
 
 		private void Swap(byte[] value)
