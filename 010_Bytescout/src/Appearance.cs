@@ -376,7 +376,7 @@ public class Destination
 		}
 		if (percent > 0)
 		{
-			operands.Add(new PdfNumber((float)percent * 1f / 100f));
+			operands.Add(new PdfNumber(percent * 1f / 100f));
 		}
 		else
 		{

@@ -12,7 +12,7 @@ class BitmapFilters
     {
         if (list is null)
         {
-            throw new System.ArgumentException((string)null, (string)null);
+            throw new System.ArgumentException(null, (string)null);
         }
         if (index < 0 || index > list.Count - 1)
         {
@@ -339,7 +339,7 @@ class BitmapFilters
                     Summa = 1;
                 }
                 Single tmp = mugetter(0, i, his) * omegab - mugetter(i + 1, 255, his) * omegaa;
-                list[i] = (Single)(tmp * tmp / Summa);
+                list[i] = tmp * tmp / Summa;
             }
             input.UnlockBits(bitmapData);
             var z = maxsigmaerorflga(list, 256);
@@ -368,7 +368,7 @@ class BitmapFilters
                     Summa = 1;
                 }
                 Single tmp = mugetter(0, i, his) * omegab - mugetter(i + 1, 255, his) * omegaa;
-                list[i] = (Single)(tmp * tmp / Summa);
+                list[i] = tmp * tmp / Summa;
             }
             var max = maxsigmaerorflga(list, 256);
             index = (Byte)max;
@@ -418,9 +418,9 @@ class BitmapFilters
                 ++j)
                 {
                     Int32 stackIndex = (grayImage.Stride * i + j * 3);
-                    k[stackIndex] = (Byte)(k[stackIndex] > level ? (Byte)0xFF : (Byte)0);
-                    k[stackIndex + 1] = (Byte)(k[stackIndex + 1] > level ? (Byte)0xFF : (Byte)0);
-                    k[stackIndex + 2] = (Byte)(k[stackIndex + 2] > level ? (Byte)0xFF : (Byte)0);
+                    k[stackIndex] = k[stackIndex] > level ? (Byte)0xFF : (Byte)0;
+                    k[stackIndex + 1] = k[stackIndex + 1] > level ? (Byte)0xFF : (Byte)0;
+                    k[stackIndex + 2] = k[stackIndex + 2] > level ? (Byte)0xFF : (Byte)0;
                 }
             }
             System.Runtime.InteropServices.Marshal.Copy(k, 0, grayImage.Scan0, bitmapByteSize);

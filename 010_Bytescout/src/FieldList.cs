@@ -72,7 +72,7 @@ public class FieldCollection
 		{
 			throw new ArgumentNullException();
 		}
-		items.Add(((Annotation)field).BaseDictionary);
+		items.Add(field.BaseDictionary);
 	}
 
 	/// <summary>

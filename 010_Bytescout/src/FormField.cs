@@ -258,7 +258,7 @@ public class SubmitFormAction : Action
 	/// The target URI.
 	/// </param>
 	public SubmitFormAction(Uri url)
-		: base((IDocumentAccessor)null)
+		: base(null)
 	{
 		if (url == null)
 		{
@@ -328,7 +328,7 @@ public class SubmitFormAction : Action
 
 	private bool GetFlag(byte bit)
 	{
-		return (FieldFlags >> (int)(bit - 1)) % 2u != 0;
+		return (FieldFlags >> (bit - 1)) % 2u != 0;
 	}
 
 	private void SetFlag(byte bit, bool value)

@@ -49,7 +49,7 @@ public class URIAction : Action
 	/// The URI value.
 	/// </param>
 	public URIAction(Uri nameUri)
-		: base((IDocumentAccessor)null)
+		: base(null)
 	{
 		if (nameUri == null)
 		{
@@ -68,7 +68,7 @@ public class URIAction : Action
 	/// The string value.
 	/// </param>
 	public URIAction(string nameString)
-		: base((IDocumentAccessor)null)
+		: base(null)
 	{
 		if ((object)nameString == null)
 		{

@@ -222,14 +222,14 @@ namespace Bytescout.PDFRenderer
 
                         case ImageBitsPerPixel.BPP8:
                         {
-                            Bitmap indexedBitmap = (Bitmap) image.Clone(new Rectangle(0, 0, image.Width, image.Height), PixelFormat.Format8bppIndexed);
+                            Bitmap indexedBitmap = image.Clone(new Rectangle(0, 0, image.Width, image.Height), PixelFormat.Format8bppIndexed);
                             image.Dispose();
                             image = indexedBitmap;
                             break;
                         }
                         case ImageBitsPerPixel.BPP32:
                         {
-                            Bitmap argbBitmap = (Bitmap) image.Clone(new Rectangle(0, 0, image.Width, image.Height), PixelFormat.Format32bppArgb);
+                            Bitmap argbBitmap = image.Clone(new Rectangle(0, 0, image.Width, image.Height), PixelFormat.Format32bppArgb);
                             image.Dispose();
                             image = argbBitmap;
                             break;
@@ -339,7 +339,7 @@ namespace Bytescout.PDFRenderer
                         }
                     }
                     EncoderParameters encoderParams = new EncoderParameters(1);
-                    encoderParams.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (long) renderingOptions.JPEGQuality);
+                    encoderParams.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, renderingOptions.JPEGQuality);
                     image.Save(destStream, encoder, encoderParams);
                 }
                 else
