@@ -44,7 +44,7 @@ internal static class FontLookup2
    // Methods
    public static byte[] GetData(string a)
    {
-      if (PdfValueParser.gpk(a, '/') == false)
+      if (PdfValueParser.StartsWith(a, '/') == false)
       {
          a = "/" + a;
       }
@@ -52,7 +52,7 @@ internal static class FontLookup2
    }
    public static byte GetCode(string a)
    {
-      if (PdfValueParser.gpk(a, '/'))
+      if (PdfValueParser.StartsWith(a, '/'))
       {
          a = a.Substring(1);
       }

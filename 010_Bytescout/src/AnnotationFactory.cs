@@ -116,9 +116,9 @@ internal partial class AnnotationFactory {
         PdfDictionary2 resources = null;
         if (dictionary["/Resources"] != null) {
             string resourcesValue = dictionary["/Resources"];
-            if (!PdfValueParser.gpk(resourcesValue, '<')) {
+            if (!PdfValueParser.StartsWith(resourcesValue, '<')) {
                 int resourcesNumber = -1;
-                if (PdfValueParser.gnl(resourcesValue, out resourcesNumber)) {
+                if (PdfValueParser.isPDFObject(resourcesValue, out resourcesNumber)) {
                     resources = document.gbf(resourcesNumber);
                 }
             } else resources = new PdfDictionary2(dictionary["/Resources"]);
@@ -128,8 +128,8 @@ internal partial class AnnotationFactory {
                 PdfDictionary2 parent = ResolveReference(parentReference, ref document);
                 if (parent["/Resources"] != null) {
                     string parentResources = parent["/Resources"];
-                    if (!PdfValueParser.gpk(parentResources, '<')) {
-                        int parentResourcesNumber = PdfValueParser.gnn(parentResources);
+                    if (!PdfValueParser.StartsWith(parentResources, '<')) {
+                        int parentResourcesNumber = PdfValueParser.getObjectID(parentResources);
                         resources = document.gbf(parentResourcesNumber);
                     } else resources = new PdfDictionary2(parent["/Resources"]);
                     break;
@@ -144,10 +144,10 @@ internal partial class AnnotationFactory {
         }
         string xObjectValue = resources["/XObject"];
         PdfDictionary2 xObjects = null;
-        if (PdfValueParser.gpk(xObjectValue, '<')) {
+        if (PdfValueParser.StartsWith(xObjectValue, '<')) {
             xObjects = new PdfDictionary2(xObjectValue);
         } else {
-            int xObjectNumber = PdfValueParser.gnn(xObjectValue);
+            int xObjectNumber = PdfValueParser.getObjectID(xObjectValue);
             xObjects = document.gbf(xObjectNumber);
         }
         CollectXObjects(ref document, xObjects, ref forms, ref images, -1);
@@ -155,7 +155,7 @@ internal partial class AnnotationFactory {
 
     private static void CollectXObjects(ref PdfDocument3 document, PdfDictionary2 xObjects, ref List<PdfDictionary3> forms, ref List<PdfDictionary3> images, int skipObject) {
         foreach (DictionaryEntry entry in xObjects) {
-            int objectNumber = PdfValueParser.gnn((string)entry.Value);
+            int objectNumber = PdfValueParser.getObjectID((string)entry.Value);
             string name = PdfValueParser.grk((string)entry.Key);
             if (skipObject > -1 && skipObject == objectNumber) {
                 continue;
@@ -183,7 +183,7 @@ internal partial class AnnotationFactory {
     }
 
     private static PdfDictionary2 ResolveReference(string reference, ref PdfDocument3 document) {
-        int objectNumber = PdfValueParser.gnn(reference);
+        int objectNumber = PdfValueParser.getObjectID(reference);
         return document.gbf(objectNumber);
     }
 
@@ -192,9 +192,9 @@ internal partial class AnnotationFactory {
         PdfDictionary2 resources = null;
         if (dictionary["/Resources"] != null) {
             string resourcesValue = dictionary["/Resources"];
-            if (PdfValueParser.gpk(resourcesValue, '<')) resources = new PdfDictionary2(resourcesValue); else {
+            if (PdfValueParser.StartsWith(resourcesValue, '<')) resources = new PdfDictionary2(resourcesValue); else {
                 int resourcesNumber = -1;
-                if (PdfValueParser.gnl(resourcesValue, out resourcesNumber)) {
+                if (PdfValueParser.isPDFObject(resourcesValue, out resourcesNumber)) {
                     resources = document.gbf(resourcesNumber);
                 }
             }
@@ -204,8 +204,8 @@ internal partial class AnnotationFactory {
                 PdfDictionary2 parent = ResolveReference(parentReference, ref document);
                 if (parent["/Resources"] != null) {
                     string parentResources = parent["/Resources"];
-                    if (PdfValueParser.gpk(parentResources, '<')) resources = new PdfDictionary2(parentResources); else {
-                        int parentResourcesNumber = PdfValueParser.gnn(parentResources);
+                    if (PdfValueParser.StartsWith(parentResources, '<')) resources = new PdfDictionary2(parentResources); else {
+                        int parentResourcesNumber = PdfValueParser.getObjectID(parentResources);
                         resources = document.gbf(parentResourcesNumber);
                     }
                     break;
@@ -221,10 +221,10 @@ internal partial class AnnotationFactory {
         }
         PdfDictionary2 colorSpaces = null;
         string colorSpaceValue = resources["/ColorSpace"];
-        if (PdfValueParser.gpk(colorSpaceValue, '<')) {
+        if (PdfValueParser.StartsWith(colorSpaceValue, '<')) {
             colorSpaces = new PdfDictionary2(resources["/ColorSpace"]);
         } else {
-            int colorSpaceNumber = PdfValueParser.gnn(colorSpaceValue);
+            int colorSpaceNumber = PdfValueParser.getObjectID(colorSpaceValue);
             colorSpaces = document.gbf(colorSpaceNumber);
         }
         foreach (DictionaryEntry entry in colorSpaces) {
@@ -233,12 +233,12 @@ internal partial class AnnotationFactory {
             string name = (string)entry.Key;
             string[] parts = value.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 3 && parts[2] == "R") {
-                int referenceNumber = PdfValueParser.gnr(parts[0]);
+                int referenceNumber = PdfValueParser.IntParseFast(parts[0]);
                 PdfDictionary2 referenced = null;
                 resolved = document.gdd(referenceNumber, out referenced);
                 if ((resolved == null || resolved.Length == 0) && referenced.ContainsKey("/ColorSpace")) resolved = referenced["/ColorSpace"];
             } else if (parts[0] == "[/ICCBased" && parts.Length >= 4 && parts[3][0] == 'R') {
-                int profileNumber = PdfValueParser.gnr(parts[1]);
+                int profileNumber = PdfValueParser.IntParseFast(parts[1]);
                 PdfDictionary3 profile = document.gbl(profileNumber);
                 resolved = PdfValueParser.guh(profile.aoyx);
             } else if (parts[0] == "[/Indexed") {
@@ -250,7 +250,7 @@ internal partial class AnnotationFactory {
             PdfDictionary3 wrapperObject = new PdfDictionary3(0L, 0, wrapper, (byte[])null);
             string registered = document.gcf(ref wrapperObject);
             resolved = PdfValueParser.gny(resolved);
-            if (PdfValueParser.gpi(resolved, "/Sep") || registered.Length == 0) registered = resolved;
+            if (PdfValueParser.StartsWith(resolved, "/Sep") || registered.Length == 0) registered = resolved;
             if (name == registered && (registered == "/CSpg" || registered == "/CSp")) {
                 continue;
             }
@@ -265,9 +265,9 @@ internal partial class AnnotationFactory {
         PdfDictionary2 resources = null;
         if (dictionary["/Resources"] != null) {
             string resourcesValue = dictionary["/Resources"];
-            if (PdfValueParser.gpk(resourcesValue, '<')) resources = new PdfDictionary2(resourcesValue); else {
+            if (PdfValueParser.StartsWith(resourcesValue, '<')) resources = new PdfDictionary2(resourcesValue); else {
                 int resourcesNumber = -1;
-                if (PdfValueParser.gnl(resourcesValue, out resourcesNumber)) {
+                if (PdfValueParser.isPDFObject(resourcesValue, out resourcesNumber)) {
                     resources = document.gbf(resourcesNumber);
                 }
             }
@@ -277,8 +277,8 @@ internal partial class AnnotationFactory {
                 PdfDictionary2 parent = ResolveReference(parentReference, ref document);
                 if (parent["/Resources"] != null) {
                     string parentResources = parent["/Resources"];
-                    if (PdfValueParser.gpk(parentResources, '<')) resources = new PdfDictionary2(parentResources); else {
-                        int parentResourcesNumber = PdfValueParser.gnn(parentResources);
+                    if (PdfValueParser.StartsWith(parentResources, '<')) resources = new PdfDictionary2(parentResources); else {
+                        int parentResourcesNumber = PdfValueParser.getObjectID(parentResources);
                         resources = document.gbf(parentResourcesNumber);
                     }
                     break;
@@ -292,15 +292,15 @@ internal partial class AnnotationFactory {
         if (resources["/Font"] != null) {
             PdfDictionary2 fontDictionary = null;
             string fontValue = resources["/Font"];
-            if (!PdfValueParser.gpk(fontValue, '<')) {
-                int fontNumber = PdfValueParser.gnn(fontValue);
+            if (!PdfValueParser.StartsWith(fontValue, '<')) {
+                int fontNumber = PdfValueParser.getObjectID(fontValue);
                 fontDictionary = document.gbf(fontNumber);
             } else {
                 fontDictionary = new PdfDictionary2(resources["/Font"]);
             }
             foreach (DictionaryEntry entry in fontDictionary) {
                 string name = PdfValueParser.grk((string)entry.Key);
-                if (PdfValueParser.gpi((string)entry.Value, "<<") && PdfValueParser.gpx((string)entry.Value, ">>")) {
+                if (PdfValueParser.StartsWith((string)entry.Value, "<<") && PdfValueParser.EndsWith((string)entry.Value, ">>")) {
                     PdfDictionary3 inlineFont = new PdfDictionary3(0L, 0, new PdfDictionary2((string)entry.Value), (byte[])null);
                     PdfFont font = new PdfFont(inlineFont, document, fontPath);
                     font.Name = name;
@@ -382,8 +382,8 @@ internal partial class AnnotationFactory {
         string contents = page["/Contents"];
         if (contents != null) {
             PdfDictionary3 contentObject = null;
-            if (!PdfValueParser.gpk(contents, '[')) {
-                int contentNumber = PdfValueParser.gnn(contents);
+            if (!PdfValueParser.StartsWith(contents, '[')) {
+                int contentNumber = PdfValueParser.getObjectID(contents);
                 contentObject = document.gbl(contentNumber);
                 if (contentObject.aoyx == null) {
                     contents = PdfValueParser.gox(contentObject.aoyy);
@@ -430,21 +430,21 @@ internal partial class AnnotationFactory {
             string resourcesValue = page["/Resources"];
             PdfDictionary2 resources = null;
             int resourcesNumber = 0;
-            if (resourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.gnt(resourcesValue.Split(new char[]{' ', '\n'})[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(page["/Resources"]);
-            if (resources["/ExtGState"] != null) parser.PatternResources = PdfValueParser.gnh(resources["/ExtGState"], ref document);
-            if (resources["/Pattern"] != null) parser.NamedPatterns = PdfValueParser.gnh(resources["/Pattern"], ref document);
-            if (resources["/Shading"] != null) parser.ShadingResources = PdfValueParser.gnh(resources["/Shading"], ref document);
+            if (resourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.TryIntParseFast(resourcesValue.Split(new char[]{' ', '\n'})[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(page["/Resources"]);
+            if (resources["/ExtGState"] != null) parser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref document);
+            if (resources["/Pattern"] != null) parser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref document);
+            if (resources["/Shading"] != null) parser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref document);
         } else if (page["/Parent"] != null) {
-            int parentNumber = PdfValueParser.gnn(page["/Parent"]);
+            int parentNumber = PdfValueParser.getObjectID(page["/Parent"]);
             PdfDictionary2 parent = document.gbf(parentNumber);
             if (parent["/Resources"] != null) {
                 string parentResourcesValue = parent["/Resources"];
                 PdfDictionary2 parentResources = null;
                 int parentResourcesNumber = 0;
-                if (parentResourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.gnt(parentResourcesValue.Split(new char[]{' ', '\n'})[0], ref parentResourcesNumber)) parentResources = document.gbf(parentResourcesNumber); else parentResources = new PdfDictionary2(parent["/Resources"]);
-                if (parentResources["/ExtGState"] != null) parser.PatternResources = PdfValueParser.gnh(parentResources["/ExtGState"], ref document);
-                if (parentResources["/Pattern"] != null) parser.NamedPatterns = PdfValueParser.gnh(parentResources["/Pattern"], ref document);
-                if (parentResources["/Shading"] != null) parser.ShadingResources = PdfValueParser.gnh(parentResources["/Shading"], ref document);
+                if (parentResourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.TryIntParseFast(parentResourcesValue.Split(new char[]{' ', '\n'})[0], ref parentResourcesNumber)) parentResources = document.gbf(parentResourcesNumber); else parentResources = new PdfDictionary2(parent["/Resources"]);
+                if (parentResources["/ExtGState"] != null) parser.PatternResources = PdfValueParser.nameList(parentResources["/ExtGState"], ref document);
+                if (parentResources["/Pattern"] != null) parser.NamedPatterns = PdfValueParser.nameList(parentResources["/Pattern"], ref document);
+                if (parentResources["/Shading"] != null) parser.ShadingResources = PdfValueParser.nameList(parentResources["/Shading"], ref document);
             }
         }
         if (fillColor != null) parser.TextState.FillColor = (System.Drawing.Color)fillColor;
@@ -472,7 +472,7 @@ internal partial class AnnotationFactory {
         PdfDictionary2 extGState = new PdfDictionary2("<<>>");
         foreach (DictionaryEntry entry in extGStates) {
             if (object.Equals(entry.Key, name)) {
-                if (PdfValueParser.gpi((string)entry.Value, "<<")) extGState = new PdfDictionary2((string)entry.Value); else extGState = document.gbf(PdfValueParser.gnn((string)entry.Value));
+                if (PdfValueParser.StartsWith((string)entry.Value, "<<")) extGState = new PdfDictionary2((string)entry.Value); else extGState = document.gbf(PdfValueParser.getObjectID((string)entry.Value));
                 break;
             }
         }
@@ -481,32 +481,32 @@ internal partial class AnnotationFactory {
 
     public static void ParseGraphicsState(ref GraphicsState2 state, ref PdfDocument3 document, PdfDictionary2 dictionary) {
         if (dictionary["/OP"] != null) {
-            state.IsKnockout = PdfValueParser.gpk(dictionary["/OP"].ToLower(), 't');
-            if (dictionary["/op"] == null) state.IsAlphaSource = PdfValueParser.gpk(dictionary["/OP"].ToLower(), 't');
+            state.IsKnockout = PdfValueParser.StartsWith(dictionary["/OP"].ToLower(), 't');
+            if (dictionary["/op"] == null) state.IsAlphaSource = PdfValueParser.StartsWith(dictionary["/OP"].ToLower(), 't');
         }
         if (dictionary["/SMask"] != null) state.ResourceName = dictionary["/SMask"];
-        if (dictionary["/op"] != null) state.IsAlphaSource = PdfValueParser.gpi(dictionary["/op"].ToLower(), "true");
-        if (dictionary["/OPM"] != null) state.TextRenderMode = PdfValueParser.gnr(dictionary["/OPM"]);
-        if (dictionary["/CA"] != null) state.StrokeAlpha = PdfValueParser.gov(dictionary["/CA"]);
-        if (dictionary["/ca"] != null) state.FillAlpha = PdfValueParser.gov(dictionary["/ca"]);
-        if (dictionary["/LW"] != null) state.TextScale = PdfValueParser.gov(dictionary["/LW"]);
-        if (dictionary["/LC"] != null) state.DashPhase = PdfValueParser.gnr(dictionary["/LC"]);
-        if (dictionary["/SA"] != null) state.IsTransparencyGroup = PdfValueParser.gpi(dictionary["/SA"].ToLower(), "true");
-        if (dictionary["/SM"] != null) state.Smoothness = PdfValueParser.gov(dictionary["/SM"]);
+        if (dictionary["/op"] != null) state.IsAlphaSource = PdfValueParser.StartsWith(dictionary["/op"].ToLower(), "true");
+        if (dictionary["/OPM"] != null) state.TextRenderMode = PdfValueParser.IntParseFast(dictionary["/OPM"]);
+        if (dictionary["/CA"] != null) state.StrokeAlpha = PdfValueParser.FloatParse(dictionary["/CA"]);
+        if (dictionary["/ca"] != null) state.FillAlpha = PdfValueParser.FloatParse(dictionary["/ca"]);
+        if (dictionary["/LW"] != null) state.TextScale = PdfValueParser.FloatParse(dictionary["/LW"]);
+        if (dictionary["/LC"] != null) state.DashPhase = PdfValueParser.IntParseFast(dictionary["/LC"]);
+        if (dictionary["/SA"] != null) state.IsTransparencyGroup = PdfValueParser.StartsWith(dictionary["/SA"].ToLower(), "true");
+        if (dictionary["/SM"] != null) state.Smoothness = PdfValueParser.FloatParse(dictionary["/SM"]);
         if (dictionary["/TR"] != null) state.hit = dictionary["/TR"];
         if (dictionary["/TR2"] != null) state.hit = dictionary["/TR2"];
-        if (dictionary["/LJ"] != null) state.LineCap = PdfValueParser.gnr(dictionary["/LJ"]);
-        if (dictionary["/ML"] != null) state.FlatnessTolerance = PdfValueParser.gov(dictionary["/ML"]);
+        if (dictionary["/LJ"] != null) state.LineCap = PdfValueParser.IntParseFast(dictionary["/LJ"]);
+        if (dictionary["/ML"] != null) state.FlatnessTolerance = PdfValueParser.FloatParse(dictionary["/ML"]);
         if (dictionary["/D"] != null) {
             string dash = dictionary["/D"];
             dash = dash.Substring(1, dash.Length - 2).Trim();
-            double phase = PdfValueParser.gov(dash.Substring(dash.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
+            double phase = PdfValueParser.FloatParse(dash.Substring(dash.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
             dash = dash.Substring(1, dash.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
             string[] lengths = dash.Split(new char[]{' '}, StringSplitOptions.RemoveEmptyEntries);
             state.DashArray = new float[lengths.Length + 1];
             for (int index = 0; index < lengths.Length; index++) {
                 if (lengths[index] == "0") lengths[index] = "1";
-                state.DashArray[index] = PdfValueParser.gov(lengths[index]);
+                state.DashArray[index] = PdfValueParser.FloatParse(lengths[index]);
             }
             state.DashArray[lengths.Length] = (float)phase;
         }
@@ -609,7 +609,7 @@ internal partial class AnnotationFactory {
                                         }
                                     }
                                 }
-                            } else if (PdfValueParser.gpi(operation.Label, "/Span")) {
+                            } else if (PdfValueParser.StartsWith(operation.Label, "/Span")) {
                                 int actualTextIndex = operation.Label.IndexOf("/ActualText");
                                 if (actualTextIndex > -1) {
                                     hasActualText = true;
@@ -775,10 +775,10 @@ internal partial class AnnotationFactory {
                         PdfDictionary2 resources = null;
                         int resourcesNumber = 0;
                         string[] parts = resourcesValue.Split(' ', StringSplitOptions.None);
-                        if (parts.Length == 3 && PdfValueParser.gnt(parts[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(form.aoyx["/Resources"]);
-                        if (resources["/ExtGState"] != null) formParser.PatternResources = PdfValueParser.gnh(resources["/ExtGState"], ref document);
-                        if (resources["/Pattern"] != null) formParser.NamedPatterns = PdfValueParser.gnh(resources["/Pattern"], ref document);
-                        if (resources["/Shading"] != null) formParser.ShadingResources = PdfValueParser.gnh(resources["/Shading"], ref document);
+                        if (parts.Length == 3 && PdfValueParser.TryIntParseFast(parts[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(form.aoyx["/Resources"]);
+                        if (resources["/ExtGState"] != null) formParser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref document);
+                        if (resources["/Pattern"] != null) formParser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref document);
+                        if (resources["/Shading"] != null) formParser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref document);
                     }
                     if (form.aoyx["/Matrix"] != null) {
                         formParser.SetCurrentTransform(parser.GetCurrentTransform());
@@ -845,7 +845,7 @@ internal partial class AnnotationFactory {
                 AddRun(runs, imageRun);
                 if (image.aoyx["/Mask"] != null) {
                     int maskNumber = -1;
-                    if (PdfValueParser.gnl(image.aoyx["/Mask"], out maskNumber)) {
+                    if (PdfValueParser.isPDFObject(image.aoyx["/Mask"], out maskNumber)) {
                         PdfDictionary3 mask = document.gbl(maskNumber);
                         AddRun(runs, new TextRun2(parser.GetCurrentTransform().hkg(pageWidth, pageHeight, rotation), mask.aoyw, "/Mask", parser.CurrentGraphicsState.hux(), parser.TextState.Clone()));
                     }
@@ -923,7 +923,7 @@ internal partial class AnnotationFactory {
                                     }
                                 }
                                 token.Append(nameChar);
-                                if (PdfValueParser.gpz(token.ToString(), "BMC") || PdfValueParser.gpz(token.ToString(), "BDC")) {
+                                if (PdfValueParser.EndsWithCommand(token.ToString(), "BMC") || PdfValueParser.EndsWithCommand(token.ToString(), "BDC")) {
                                     stream.Seek(-4L, SeekOrigin.Current);
                                     operation = new BeginMarkedContent();
                                     operation.Label = "/Span";
@@ -948,7 +948,7 @@ internal partial class AnnotationFactory {
                                         token.Append(nameChar);
                                     }
                                 }
-                                if (PdfValueParser.gpz(token.ToString(), ">> BMC") || PdfValueParser.gqd(token, ">> BDC") || PdfValueParser.gpz(token.ToString(), ">>BMC") || PdfValueParser.gqd(token, ">>BDC")) {
+                                if (PdfValueParser.EndsWithCommand(token.ToString(), ">> BMC") || PdfValueParser.gqd(token, ">> BDC") || PdfValueParser.EndsWithCommand(token.ToString(), ">>BMC") || PdfValueParser.gqd(token, ">>BDC")) {
                                     operation = new BeginMarkedContent();
                                     operation.Label = token.ToString().Trim();
                                     return operation;
@@ -974,19 +974,19 @@ internal partial class AnnotationFactory {
                 if (stringDepth == 0 && arrayDepth == 0 && token[token.Length - 1] != ' ') {
                     string text = token.ToString();
                     if (!insideTextObject) {
-                        if (PdfValueParser.gpz(text, "BT")) {
+                        if (PdfValueParser.EndsWithCommand(text, "BT")) {
                             insideTextObject = true;
                             operation = new BeginText();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "BI") && (text.Length == 2 || text.Length > 2 && (char.IsWhiteSpace(text[text.Length - 2]) || char.IsControl(text[text.Length - 2]) || !char.IsLetterOrDigit(text[text.Length - 2])))) {
+                        if (PdfValueParser.EndsWithCommand(text, "BI") && (text.Length == 2 || text.Length > 2 && (char.IsWhiteSpace(text[text.Length - 2]) || char.IsControl(text[text.Length - 2]) || !char.IsLetterOrDigit(text[text.Length - 2])))) {
                             inlineImage = ReadInlineImage(ref stream, ref colorSpaces);
                             inlineImagePending = true;
                             token = new StringBuilder();
                             operation = new BeginInlineImage();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "c")) {
+                        if (PdfValueParser.EndsWithCommand(text, "c")) {
                             char suffix = Convert.ToChar(stream.ReadByte());
                             if (suffix == 'm') {
                                 operation = new TextMember15();
@@ -1074,15 +1074,15 @@ internal partial class AnnotationFactory {
                             }
                             stream.Seek(-1L, SeekOrigin.Current);
                         } else {
-                            if (PdfValueParser.gpz(text, "l")) {
+                            if (PdfValueParser.EndsWithCommand(text, "l")) {
                                 operation = new LineTo();
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "m")) {
+                            if (PdfValueParser.EndsWithCommand(text, "m")) {
                                 operation = new MoveTo();
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "M")) {
+                            if (PdfValueParser.EndsWithCommand(text, "M")) {
                                 char afterM = Convert.ToChar(stream.ReadByte());
                                 if (afterM == ' ' || afterM == '\r' || afterM == '\n') {
                                     stream.Seek(-1L, SeekOrigin.Current);
@@ -1096,23 +1096,23 @@ internal partial class AnnotationFactory {
                                 }
                                 stream.Seek(-1L, SeekOrigin.Current);
                             } else {
-                                if (PdfValueParser.gpz(text, "sh")) {
+                                if (PdfValueParser.EndsWithCommand(text, "sh")) {
                                     operation = new TextMember52();
                                     break;
                                 }
-                                if (PdfValueParser.gpz(text, "re")) {
+                                if (PdfValueParser.EndsWithCommand(text, "re")) {
                                     operation = new Rectangle2();
                                     break;
                                 }
-                                if (PdfValueParser.gpz(text, "v")) {
+                                if (PdfValueParser.EndsWithCommand(text, "v")) {
                                     operation = new CurveToV();
                                     break;
                                 }
-                                if (PdfValueParser.gpz(text, "y")) {
+                                if (PdfValueParser.EndsWithCommand(text, "y")) {
                                     operation = new CurveToY();
                                     break;
                                 }
-                                if (PdfValueParser.gpz(text, "d")) {
+                                if (PdfValueParser.EndsWithCommand(text, "d")) {
                                     if (stream.Position == stream.Length) {
                                         operation = new TextMember43();
                                         break;
@@ -1135,71 +1135,71 @@ internal partial class AnnotationFactory {
                                     }
                                     stream.Seek(-1L, SeekOrigin.Current);
                                 } else {
-                                    if (PdfValueParser.gpz(text, "w")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "w")) {
                                         operation = new TextMember39();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "J")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "J")) {
                                         operation = new TextMember40();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "j")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "j")) {
                                         operation = new TextMember41();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "CS")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "CS")) {
                                         operation = new TextMember16();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "re")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "re")) {
                                         operation = new Rectangle2();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "i")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "i")) {
                                         operation = new TextMember45();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "ri")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "ri")) {
                                         operation = new TextMember44();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "q")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "q")) {
                                         operation = new SaveState2();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Q") || text == "Q") {
+                                    if (PdfValueParser.EndsWithCommand(text, "Q") || text == "Q") {
                                         operation = new TextMember14();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Do")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "Do")) {
                                         operation = new TextMember55();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Tc")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "Tc")) {
                                         operation = new TextMember56();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Tf")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "Tf")) {
                                         operation = new TextMember60();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Tr")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "Tr")) {
                                         operation = new TextMember61();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Tw")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "Tw")) {
                                         operation = new TextMember57();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "Tz")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "Tz")) {
                                         operation = new TextMember58();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "TL")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "TL")) {
                                         operation = new TextMember59();
                                         break;
                                     }
-                                    if (PdfValueParser.gpz(text, "SC")) {
+                                    if (PdfValueParser.EndsWithCommand(text, "SC")) {
                                         char afterSC = Convert.ToChar(stream.ReadByte());
                                         if (afterSC == ' ' || afterSC == '\r' || afterSC == '\n') {
                                             operation = new TextMember18();
@@ -1211,7 +1211,7 @@ internal partial class AnnotationFactory {
                                             break;
                                         }
                                         stream.Seek(-1L, SeekOrigin.Current);
-                                    } else if (PdfValueParser.gpz(text, "sc")) {
+                                    } else if (PdfValueParser.EndsWithCommand(text, "sc")) {
                                         char afterSc = Convert.ToChar(stream.ReadByte());
                                         if (afterSc == ' ' || afterSc == '\r' || afterSc == '\n') {
                                             operation = new TextMember20();
@@ -1224,23 +1224,23 @@ internal partial class AnnotationFactory {
                                         }
                                         stream.Seek(-1L, SeekOrigin.Current);
                                     } else {
-                                        if (PdfValueParser.gpz(text, "RG")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "RG")) {
                                             operation = new TextMember24();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "rg")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "rg")) {
                                             operation = new TextMember25();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "K")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "K")) {
                                             operation = new TextMember26();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "k")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "k")) {
                                             operation = new TextMember27();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "g")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "g")) {
                                             current = stream.ReadByte();
                                             if (current == -1) {
                                                 operation = new TextMember23();
@@ -1256,7 +1256,7 @@ internal partial class AnnotationFactory {
                                             }
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "G")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "G")) {
                                             current = stream.ReadByte();
                                             if (current == -1) {
                                                 operation = new TextMember22();
@@ -1271,23 +1271,23 @@ internal partial class AnnotationFactory {
                                             }
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "BMC")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "BMC")) {
                                             operation = new BeginMarkedContent();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "BDC")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "BDC")) {
                                             operation = new BeginMarkedContentProperties();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "EMC")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "EMC")) {
                                             operation = new TextMember51();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "BX")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "BX")) {
                                             operation = new TextMember69Alt();
                                             break;
                                         }
-                                        if (PdfValueParser.gpz(text, "EX")) {
+                                        if (PdfValueParser.EndsWithCommand(text, "EX")) {
                                             operation = new TextMember70Alt();
                                             break;
                                         }
@@ -1296,115 +1296,115 @@ internal partial class AnnotationFactory {
                             }
                         }
                     } else {
-                        if (PdfValueParser.gpz(text, "ET")) {
+                        if (PdfValueParser.EndsWithCommand(text, "ET")) {
                             operation = new EndText();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "q")) {
+                        if (PdfValueParser.EndsWithCommand(text, "q")) {
                             operation = new SaveState2();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Q") || text == "Q") {
+                        if (PdfValueParser.EndsWithCommand(text, "Q") || text == "Q") {
                             operation = new TextMember14();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Do")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Do")) {
                             operation = new TextMember55();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tm")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tm")) {
                             operation = new TextMember65();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tj")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tj")) {
                             operation = new TextMember67();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "TJ")) {
+                        if (PdfValueParser.EndsWithCommand(text, "TJ")) {
                             operation = new TextMember68();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Td")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Td")) {
                             operation = new TextMember63();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "TD")) {
+                        if (PdfValueParser.EndsWithCommand(text, "TD")) {
                             operation = new TextMember64();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tr")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tr")) {
                             operation = new TextMember61();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tf")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tf")) {
                             operation = new TextMember60();
                             break;
                         }
-                        if (PdfValueParser.gpx(text, "T*")) {
+                        if (PdfValueParser.EndsWith(text, "T*")) {
                             operation = new TextMember66();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tc")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tc")) {
                             operation = new TextMember56();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tw")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tw")) {
                             operation = new TextMember57();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Tz")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Tz")) {
                             operation = new TextMember58();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "TL")) {
+                        if (PdfValueParser.EndsWithCommand(text, "TL")) {
                             operation = new TextMember59();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "Ts")) {
+                        if (PdfValueParser.EndsWithCommand(text, "Ts")) {
                             operation = new TextMember62();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "DP")) {
+                        if (PdfValueParser.EndsWithCommand(text, "DP")) {
                             operation = new TextMember48();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "MP")) {
+                        if (PdfValueParser.EndsWithCommand(text, "MP")) {
                             operation = new TextMember47();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "BMC")) {
+                        if (PdfValueParser.EndsWithCommand(text, "BMC")) {
                             operation = new BeginMarkedContent();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "BDC")) {
+                        if (PdfValueParser.EndsWithCommand(text, "BDC")) {
                             operation = new BeginMarkedContentProperties();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "EMC")) {
+                        if (PdfValueParser.EndsWithCommand(text, "EMC")) {
                             operation = new TextMember51();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "SCN")) {
+                        if (PdfValueParser.EndsWithCommand(text, "SCN")) {
                             operation = new TextMember19();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "scn")) {
+                        if (PdfValueParser.EndsWithCommand(text, "scn")) {
                             operation = new TextMember21();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "w")) {
+                        if (PdfValueParser.EndsWithCommand(text, "w")) {
                             operation = new TextMember39();
                             break;
                         }
-                        if (PdfValueParser.gpx(text, "'")) {
+                        if (PdfValueParser.EndsWith(text, "'")) {
                             operation = new TextMember69();
                             break;
                         }
-                        if (PdfValueParser.gpx(text, "\"")) {
+                        if (PdfValueParser.EndsWith(text, "\"")) {
                             operation = new TextMember70();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "c")) {
+                        if (PdfValueParser.EndsWithCommand(text, "c")) {
                             char suffix = Convert.ToChar(stream.ReadByte());
                             if (suffix == 'm') {
                                 token.Append(suffix);
@@ -1418,11 +1418,11 @@ internal partial class AnnotationFactory {
                             }
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "CS")) {
+                        if (PdfValueParser.EndsWithCommand(text, "CS")) {
                             operation = new TextMember16();
                             break;
                         }
-                        if (PdfValueParser.gpz(text, "SC")) {
+                        if (PdfValueParser.EndsWithCommand(text, "SC")) {
                             char afterSC = Convert.ToChar(stream.ReadByte());
                             if (afterSC == ' ' || afterSC == '\r' || afterSC == '\n') {
                                 operation = new TextMember18();
@@ -1434,7 +1434,7 @@ internal partial class AnnotationFactory {
                                 break;
                             }
                             stream.Seek(-1L, SeekOrigin.Current);
-                        } else if (PdfValueParser.gpz(text, "sc")) {
+                        } else if (PdfValueParser.EndsWithCommand(text, "sc")) {
                             char afterSc = Convert.ToChar(stream.ReadByte());
                             if (afterSc == ' ' || afterSc == '\r' || afterSc == '\n') {
                                 operation = new TextMember20();
@@ -1447,23 +1447,23 @@ internal partial class AnnotationFactory {
                             }
                             stream.Seek(-1L, SeekOrigin.Current);
                         } else {
-                            if (PdfValueParser.gpz(text, "RG")) {
+                            if (PdfValueParser.EndsWithCommand(text, "RG")) {
                                 operation = new TextMember24();
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "rg")) {
+                            if (PdfValueParser.EndsWithCommand(text, "rg")) {
                                 operation = new TextMember25();
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "K")) {
+                            if (PdfValueParser.EndsWithCommand(text, "K")) {
                                 operation = new TextMember26();
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "k")) {
+                            if (PdfValueParser.EndsWithCommand(text, "k")) {
                                 operation = new TextMember27();
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "g")) {
+                            if (PdfValueParser.EndsWithCommand(text, "g")) {
                                 char afterGray = Convert.ToChar(stream.ReadByte());
                                 if (afterGray == 's') {
                                     operation = new TextMember46();
@@ -1474,7 +1474,7 @@ internal partial class AnnotationFactory {
                                 }
                                 break;
                             }
-                            if (PdfValueParser.gpz(text, "G")) {
+                            if (PdfValueParser.EndsWithCommand(text, "G")) {
                                 char afterStrokeGray = Convert.ToChar(stream.ReadByte());
                                 if (afterStrokeGray == 'S') {
                                     token.Append(afterStrokeGray);

@@ -539,7 +539,7 @@ class CMapParser
     private byte[] ParseToken(string token)
     {
         token = token.Trim();
-        if (PdfValueParser.gpk(token, '<'))
+        if (PdfValueParser.StartsWith(token, '<'))
         {
             List<byte> list = new List<byte>();
             token = token.Replace(" ", "");
@@ -566,7 +566,7 @@ class CMapParser
         else
         {
             byte[] result = new byte[2];
-            int number = PdfValueParser.gnr(token);
+            int number = PdfValueParser.IntParseFast(token);
             byte[] bytes = BitConverter.GetBytes(number);
             Array.Copy(bytes, 0, result, 0, result.Length);
             Array.Reverse(result);

@@ -65,7 +65,7 @@ internal class PageRenderer : TextLayout
             foreach (DictionaryEntry de in imageCache)
             {
                 Bitmap bmp = (Bitmap)de.Value;
-                PdfValueParser.gnf(ref bmp);
+                PdfValueParser.DisposeBitmap(ref bmp);
             }
 
             imageCache.Clear();
@@ -111,7 +111,7 @@ internal class PageRenderer : TextLayout
         }
         finally
         {
-            PdfValueParser.gnf(ref bmp);
+            PdfValueParser.DisposeBitmap(ref bmp);
         }
 
         return bmp2;
@@ -141,8 +141,8 @@ internal class PageRenderer : TextLayout
             if (ScaleImagesToFit)
             {
                 Matrix3 ctm = a.Transform.hkb();
-                int w = PdfValueParser.gor(ctm.apej * ScaleY);
-                int h = PdfValueParser.gor(ctm.apei * HorizontalScale);
+                int w = PdfValueParser.PDFCoordinateRound(ctm.apej * ScaleY);
+                int h = PdfValueParser.PDFCoordinateRound(ctm.apei * HorizontalScale);
                 if (bmp.Width > bmp.Height)
                     w = (int)Math.Round(bmp.Height * h / (double)Math.Max(1, bmp.Width));
                 else
@@ -150,8 +150,8 @@ internal class PageRenderer : TextLayout
                 PointD[] lcres = GetTransformedCorners(a);
                 for (int i = 0; i < 4; i++)
                 {
-                    lcres[i].apfw = PdfValueParser.gor(lcres[i].apfw * HorizontalScale);
-                    lcres[i].apfx = PdfValueParser.gor(lcres[i].apfx * ScaleY + ScaleBaseValue);
+                    lcres[i].apfw = PdfValueParser.PDFCoordinateRound(lcres[i].apfw * HorizontalScale);
+                    lcres[i].apfx = PdfValueParser.PDFCoordinateRound(lcres[i].apfx * ScaleY + ScaleBaseValue);
                 }
                 Matrix mmm = new Matrix();
                 PointF[] pts = new PointF[] { new PointF((float)lcres[0].apfw, (float)lcres[0].apfx), new PointF((float)lcres[1].apfw, (float)lcres[1].apfx), new PointF((float)lcres[2].apfw, (float)lcres[2].apfx), new PointF((float)lcres[3].apfw, (float)lcres[3].apfx) };
@@ -238,7 +238,7 @@ internal class PageRenderer : TextLayout
                     PointF[] lcrc = new PointF[] { new PointF((float)lcres[0].apfw, (float)lcres[0].apfx), new PointF((float)lcres[1].apfw, (float)lcres[1].apfx), new PointF((float)lcres[3].apfw, (float)lcres[3].apfx) };
                     g.DrawImage(bmp, lcrc, new RectangleF(leftoff, topoff, bmpxoff, bmpyoff), GraphicsUnit.Pixel);
                 }
-                PdfValueParser.gnf(ref bmp);
+                PdfValueParser.DisposeBitmap(ref bmp);
                 bmp = bmp2;
             }
             pageno = !a.IsPinned ? a.Index : a.ZOrder;
@@ -310,7 +310,7 @@ internal class PageRenderer : TextLayout
         }
         finally
         {
-            PdfValueParser.gnf(ref bmp);
+            PdfValueParser.DisposeBitmap(ref bmp);
         }
     }
 
@@ -446,8 +446,8 @@ internal class PageRenderer : TextLayout
         lct[2] = ctm.hka(lct[2]);
         lct[3] = ctm.hka(lct[3]);
 
-        double shifty = Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * OriginY + Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * OriginX;
-        double shiftx = Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * OriginY + Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * OriginX;
+        double shifty = Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * OriginY + Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * OriginX;
+        double shiftx = Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * OriginY + Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * OriginX;
         for (int i = 0; i < 4; i++)
         {
             lct[i].apfw -= shiftx;
@@ -504,8 +504,8 @@ internal class PageRenderer : TextLayout
 
         for (int i = 0; i < 4; i++)
         {
-            lct[i].apfw = PdfValueParser.gor(lct[i].apfw * HorizontalScale);
-            lct[i].apfx = PdfValueParser.gor(lct[i].apfx * ScaleY + ScaleBaseValue);
+            lct[i].apfw = PdfValueParser.PDFCoordinateRound(lct[i].apfw * HorizontalScale);
+            lct[i].apfx = PdfValueParser.PDFCoordinateRound(lct[i].apfx * ScaleY + ScaleBaseValue);
         }
 
         if (!bound)
@@ -522,7 +522,7 @@ internal class PageRenderer : TextLayout
         {
             g.DrawImage(bmp2, rect);
         }
-        PdfValueParser.gnf(ref bmp2);
+        PdfValueParser.DisposeBitmap(ref bmp2);
     }
 
     public static PageRenderer[] CreateForAllPages(PdfDocument3 a, PdfValueParser.ImageType b)
@@ -576,8 +576,8 @@ internal class PageRenderer : TextLayout
         PointD[] lct = GetTransformedCorners(a);
         for (int i = 0; i < 4; i++)
         {
-            lct[i].apfw = PdfValueParser.gor(lct[i].apfw * HorizontalScale);
-            lct[i].apfx = PdfValueParser.gor(lct[i].apfx * ScaleY + ScaleBaseValue);
+            lct[i].apfw = PdfValueParser.PDFCoordinateRound(lct[i].apfw * HorizontalScale);
+            lct[i].apfx = PdfValueParser.PDFCoordinateRound(lct[i].apfx * ScaleY + ScaleBaseValue);
         }
 
         // calculate corners of the rectangle that encapsulates a rotated image, calculate where the image should exactly be on the page
@@ -746,11 +746,11 @@ internal class PageRenderer : TextLayout
 
         if (EmbedImagesAsData)
         {
-            sb.AppendFormat(CultureInfo.InvariantCulture, "\"><img width=\"{0}\" height=\"{1}\" src=\"{2}\"", PdfValueParser.gor(swidth), PdfValueParser.gor(sheight), url);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "\"><img width=\"{0}\" height=\"{1}\" src=\"{2}\"", PdfValueParser.PDFCoordinateRound(swidth), PdfValueParser.PDFCoordinateRound(sheight), url);
         }
         else
         {
-            sb.AppendFormat(CultureInfo.InvariantCulture, "\"><img width=\"{0}\" height=\"{1}\" src=\"{2}\" alt=\"{3}\"", PdfValueParser.gor(swidth), PdfValueParser.gor(sheight), Uri.EscapeUriString(url).Replace("%5C", "\\"), Path.GetFileName(url));
+            sb.AppendFormat(CultureInfo.InvariantCulture, "\"><img width=\"{0}\" height=\"{1}\" src=\"{2}\" alt=\"{3}\"", PdfValueParser.PDFCoordinateRound(swidth), PdfValueParser.PDFCoordinateRound(sheight), Uri.EscapeUriString(url).Replace("%5C", "\\"), Path.GetFileName(url));
         }
 
         sb.AppendLine("/></div>");
@@ -815,7 +815,7 @@ internal class PageRenderer : TextLayout
             else
             {
                 xlist.Text = PdfValueParser.gsq(xlist.Text);
-                str += PdfValueParser.gom(xlist.Text);
+                str += PdfValueParser.ToHTMLUnicode(xlist.Text);
             }
             str += "</div>\r\n";
         }
@@ -829,7 +829,7 @@ internal class PageRenderer : TextLayout
                 str += y.Text;
             }
         }
-        PdfValueParser.gnf(ref x);
+        PdfValueParser.DisposeBitmap(ref x);
         return str;
     }
 
@@ -851,8 +851,8 @@ internal class PageRenderer : TextLayout
                 {
                     rect = rect.Substring(1, rect.Length - 2).Trim();
                     string[] srect = rect.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    double x1 = PdfValueParser.gov(srect[0]);
-                    double y1 = PdfValueParser.gov(srect[1]);
+                    double x1 = PdfValueParser.FloatParse(srect[0]);
+                    double y1 = PdfValueParser.FloatParse(srect[1]);
                     sb.Append(BuildAppearanceHtml(bfm, y1, x1));
                 }
             }
@@ -861,8 +861,8 @@ internal class PageRenderer : TextLayout
                 if ((!(UseTabs || UseSpaces)) && (!KeepNewlines)) continue;
                 double[] rect = ParseRectangle(bfm["/Rect"]);
                 rect[0] -= 200 * HorizontalScale;
-                string text = PdfValueParser.gom (Source.gas(bfm["/Contents"])).Trim();
-                string author = PdfValueParser.gom (Source.gas(bfm["/T"]));
+                string text = PdfValueParser.ToHTMLUnicode (Source.gas(bfm["/Contents"])).Trim();
+                string author = PdfValueParser.ToHTMLUnicode (Source.gas(bfm["/T"]));
                 string divid = "annot" + bfm["/MyAdictId"];
                 if (text.Length > 0)
                 {
@@ -878,15 +878,15 @@ internal class PageRenderer : TextLayout
                 {
                     string link = bfm["/A"];
                     PdfDictionary2 acc = null;
-                    if (PdfValueParser.gpi(link, "<<"))
+                    if (PdfValueParser.StartsWith(link, "<<"))
                         acc = new PdfDictionary2(link);
                     else
-                        acc = Source.gbf(PdfValueParser.gnr(link.Split(new[] { ' ', '\n' })[0]));
+                        acc = Source.gbf(PdfValueParser.IntParseFast(link.Split(new[] { ' ', '\n' })[0]));
 
                     if (acc["/URI"] != null && !IsScriptUri(Source.gas(acc["/URI"])))
                     {
                         double[] rect = ParseRectangle(bfm["/Rect"]);
-                        sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], rect[2], rect[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"{4}\" /></div>", PdfValueParser.gom(Source.gas(acc["/URI"])), HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Source.gas(acc["/URI"]))), PdfValueParser.gor(rect[2]), PdfValueParser.gor(rect[3]), "data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==").AppendLine();
+                        sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], rect[2], rect[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"{4}\" /></div>", PdfValueParser.ToHTMLUnicode(Source.gas(acc["/URI"])), HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Source.gas(acc["/URI"]))), PdfValueParser.PDFCoordinateRound(rect[2]), PdfValueParser.PDFCoordinateRound(rect[3]), "data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==").AppendLine();
                     }
                 }
             }
@@ -923,8 +923,8 @@ internal class PageRenderer : TextLayout
                             if (bfm["/Opt"] != null)
                             {
                                 string opt = bfm["/Opt"];
-                                if (!PdfValueParser.gpk(opt, '['))
-                                    opt = Source.gcb(PdfValueParser.gnr(opt.Split(new[] { ' ', '\n' })[0]));
+                                if (!PdfValueParser.StartsWith(opt, '['))
+                                    opt = Source.gcb(PdfValueParser.IntParseFast(opt.Split(new[] { ' ', '\n' })[0]));
                                 bool recs = false;
                                 string coll = "";
                                 for (int i = 0; i < opt.Length; i++)
@@ -961,23 +961,23 @@ internal class PageRenderer : TextLayout
                             double se = rect[3] - 5;
                             if (se > (int)(12 * FontScale)) se = (int)(10 * FontScale);
                             string ff = bfm["/Ff"] ?? "0";
-                            var fg = new BitArray(new[] { PdfValueParser.gnr(ff) });
+                            var fg = new BitArray(new[] { PdfValueParser.IntParseFast(ff) });
                             string mul = !fg[17] ? "multiple " : "";
                             sb.AppendFormat(CultureInfo.InvariantCulture, "<select class=\"control\" style=\"font-size:{0:F1}px;{1}left:{2:F1}px;top:{3:F1}px;font-size:{4:F1}px;width:{5:F1}px;height:{6:F1}px;\" {7}name=\"{8}\">", se, BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], se, rect[2], rect[3], mul, SecurityElement.Escape(Source.gas(bfm["/T"]))).AppendLine();
                             string val = "";
                             if (bfm["/DV"] != null)
-                                val = PdfValueParser.gom(Source.gas(bfm["/DV"]));
+                                val = PdfValueParser.ToHTMLUnicode(Source.gas(bfm["/DV"]));
                             if (bfm["/V"] != null)
-                                val = PdfValueParser.gom(Source.gas(bfm["/V"]));
+                                val = PdfValueParser.ToHTMLUnicode(Source.gas(bfm["/V"]));
                             List<int> ints = new List<int>();
                             if (bfm["/I"] != null)
                             {
                                 string opt = bfm["/I"];
-                                if (!PdfValueParser.gpk(opt, '['))
-                                    opt = Source.gcb(PdfValueParser.gnr(opt.Split(new[] { ' ', '\n' })[0]));
+                                if (!PdfValueParser.StartsWith(opt, '['))
+                                    opt = Source.gcb(PdfValueParser.IntParseFast(opt.Split(new[] { ' ', '\n' })[0]));
                                 opt = opt.Substring(1, opt.Length - 2).Trim();
                                 foreach (string io in (opt.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)))
-                                    ints.Add(PdfValueParser.gnr(io));
+                                    ints.Add(PdfValueParser.IntParseFast(io));
                             }
                             if (ints.Count > 0)
                             {
@@ -1012,7 +1012,7 @@ internal class PageRenderer : TextLayout
                                 double se = rect[3] - 5;
                                 if (se > 12 * FontScale) se = 10 * FontScale;
                                 string ff = bfm["/Ff"] ?? "0";
-                                var fg = new BitArray(new[] { PdfValueParser.gnr(ff) });
+                                var fg = new BitArray(new[] { PdfValueParser.IntParseFast(ff) });
                                 bool multi = fg[12];
                                 bool pw = fg[13];
                                 string iw = multi ? "" : pw ? "password" : "text";
@@ -1033,7 +1033,7 @@ internal class PageRenderer : TextLayout
                     {
                         string p = bfm["/Parent"];
                         p = p.Split(new[] { ' ', '\n' })[0];
-                        PdfDictionary2 pr = Source.gbf(PdfValueParser.gnr(p));
+                        PdfDictionary2 pr = Source.gbf(PdfValueParser.IntParseFast(p));
                         if (pr["/FT"] == "/Tx")
                         {
                             if ((!(AllowStrike || AllowSubscript)) && (!AllowSuperscript)) continue;
@@ -1071,7 +1071,7 @@ internal class PageRenderer : TextLayout
 
     private void BuildButtonHtml(PdfDictionary2 a, string flags, StringBuilder sb)
     {
-        var f = new System.Collections.BitArray(new[] { PdfValueParser.gnr(flags) });
+        var f = new System.Collections.BitArray(new[] { PdfValueParser.IntParseFast(flags) });
         bool push = f[16];
         if (push)
         {
@@ -1257,8 +1257,8 @@ internal class PageRenderer : TextLayout
 
             for (int i = 0; i < 4; i++)
             {
-                lct[i].apfw = PdfValueParser.gor(lct[i].apfw * HorizontalScale);
-                lct[i].apfx = PdfValueParser.gor(lct[i].apfx * ScaleY + ScaleBaseValue);
+                lct[i].apfw = PdfValueParser.PDFCoordinateRound(lct[i].apfw * HorizontalScale);
+                lct[i].apfx = PdfValueParser.PDFCoordinateRound(lct[i].apfx * ScaleY + ScaleBaseValue);
             }
 			SolidBrush blister = new SolidBrush(InvertColors ? Color.Black : Color.White); 
 			bg.FillPolygon(blister, new PointF[]{ lct[0].hww(), lct[1].hww(), lct[2].hww(), lct[3].hww() });
@@ -1315,14 +1315,14 @@ internal class PageRenderer : TextLayout
             }
             if (UseSystemFonts || (ff == null && cff == null))
             {
-                if (PdfValueParser.grc(apg, "bold") > -1) fh += "bold";
-                if (PdfValueParser.grc(apg, "oblique") > -1 || PdfValueParser.grc(apg, "italic") > -1) fh += "italic";
-                if (PdfValueParser.grc(apg, "symbol") > -1) ff = FindFamily(fontRegistry.jfa.Families, "symbol");
-                else if (PdfValueParser.grc(apg, "helvetica") > -1) ff = FindFamily(fontRegistry.jfa.Families, "arial");
-                else if (PdfValueParser.grc(apg, "times") > -1) ff = FindFamily(fontRegistry.jfa.Families, "times new roman");
-                else if (PdfValueParser.grc(apg, "courier") > -1) ff = FindFamily(fontRegistry.jfa.Families, "courier new");
-                else if (PdfValueParser.grc(apg, "zapfdingbats") > -1) ff = FindFamily(fontRegistry.jfa.Families, "segoe ui symbol");
-                else if (PdfValueParser.grc(apg, "zapf") > -1) ff = FindFamily(fontRegistry.jfa.Families, "wingdings");
+                if (PdfValueParser.FastIndexOf(apg, "bold") > -1) fh += "bold";
+                if (PdfValueParser.FastIndexOf(apg, "oblique") > -1 || PdfValueParser.FastIndexOf(apg, "italic") > -1) fh += "italic";
+                if (PdfValueParser.FastIndexOf(apg, "symbol") > -1) ff = FindFamily(fontRegistry.jfa.Families, "symbol");
+                else if (PdfValueParser.FastIndexOf(apg, "helvetica") > -1) ff = FindFamily(fontRegistry.jfa.Families, "arial");
+                else if (PdfValueParser.FastIndexOf(apg, "times") > -1) ff = FindFamily(fontRegistry.jfa.Families, "times new roman");
+                else if (PdfValueParser.FastIndexOf(apg, "courier") > -1) ff = FindFamily(fontRegistry.jfa.Families, "courier new");
+                else if (PdfValueParser.FastIndexOf(apg, "zapfdingbats") > -1) ff = FindFamily(fontRegistry.jfa.Families, "segoe ui symbol");
+                else if (PdfValueParser.FastIndexOf(apg, "zapf") > -1) ff = FindFamily(fontRegistry.jfa.Families, "wingdings");
             }
             fontSubst = apg.Substring(1);
 		}
@@ -1352,7 +1352,7 @@ internal class PageRenderer : TextLayout
                     }
                     catch (Exception er)
                     {
-                        if ((Source.aoxo && (PdfValueParser.gpi(er.Message, "Cannot load face:") == true || er.Message == "FreeType error: Unknown file format.")))
+                        if ((Source.aoxo && (PdfValueParser.StartsWith(er.Message, "Cannot load face:") == true || er.Message == "FreeType error: Unknown file format.")))
                         {
                             Source.aoxp = false;
                             Source.fzj(String.Format(ReadFlags.glk, typ.ToString ()));
@@ -1365,9 +1365,9 @@ internal class PageRenderer : TextLayout
                 if (ff == null && a.Font.PostScriptName != null)
                 {
                     string fontname = a.Font.PostScriptName;
-                    if (PdfValueParser.grc(fontname.ToLower (), "courier") > -1)
+                    if (PdfValueParser.FastIndexOf(fontname.ToLower (), "courier") > -1)
                         fontname = fontname ?? "";
-                    if (PdfValueParser.gpk(fontname, '/'))
+                    if (PdfValueParser.StartsWith(fontname, '/'))
                         fontname = fontname.Substring(1);
                     fontname = fontname.Substring(fontname.IndexOf('+') + 1);
                     string fh2 = fontname.Replace(" ", "").ToLower();
@@ -1400,11 +1400,11 @@ internal class PageRenderer : TextLayout
                         fh = fontname.Substring(fontname.IndexOf('-') + 1).ToLower();
                     }
                     if (fh2.IndexOf('~') > -1) fh2 = fh2.Substring(0, fh2.IndexOf('~'));
-                    if (PdfValueParser.grc(fh2, "helvetica") > -1 && PdfValueParser.grc(fh, "condensed") > -1)
+                    if (PdfValueParser.FastIndexOf(fh2, "helvetica") > -1 && PdfValueParser.FastIndexOf(fh, "condensed") > -1)
                     {
                         fh2 = "arial"; fh = "narrow";
                     }
-                    else if (PdfValueParser.grc(fh2, "courier") > -1)
+                    else if (PdfValueParser.FastIndexOf(fh2, "courier") > -1)
                     {
                         fh2 = "courier";
                     }
@@ -1416,7 +1416,7 @@ internal class PageRenderer : TextLayout
                         {
                             string fn = font.GetName(0).ToLower();
                             fn = fn.Replace(" ", "");
-                            if (PdfValueParser.grc(fn, fh2) > -1) { ff = font; break; }
+                            if (PdfValueParser.FastIndexOf(fn, fh2) > -1) { ff = font; break; }
                         }
                         if (ff == null)
                         {
@@ -1424,7 +1424,7 @@ internal class PageRenderer : TextLayout
                             {
                                 string fn = font.GetName(0).ToLower();
                                 fn = fn.Replace(" ", "");
-                                if (PdfValueParser.grc(fn.Replace("mt", "").Replace("md", ""), fh2.Replace("mt", "").Replace("md", "")) > -1) { ff = font; break; }
+                                if (PdfValueParser.FastIndexOf(fn.Replace("mt", "").Replace("md", ""), fh2.Replace("mt", "").Replace("md", "")) > -1) { ff = font; break; }
                             }
                         }
                     }
@@ -1443,7 +1443,7 @@ internal class PageRenderer : TextLayout
                         {
                             string fn = font.GetName(0).ToLower();
                             fn = fn.Replace(" ", "");
-                            if (PdfValueParser.grc(fn, fh2) > -1 && PdfValueParser.grc(fn, fh) > -1) { ff = font; break; }
+                            if (PdfValueParser.FastIndexOf(fn, fh2) > -1 && PdfValueParser.FastIndexOf(fn, fh) > -1) { ff = font; break; }
                         }
                     }
                     if (ff == null)
@@ -1452,7 +1452,7 @@ internal class PageRenderer : TextLayout
                         {
                             string fn = font.GetName(0).ToLower();
                             fn = fn.Replace(" ", "");
-                            if (PdfValueParser.grc(fn, fh2) > -1) { ff = font; break; }
+                            if (PdfValueParser.FastIndexOf(fn, fh2) > -1) { ff = font; break; }
                         }
                     }
                     if (ff == null)
@@ -1483,8 +1483,8 @@ internal class PageRenderer : TextLayout
                 if (lib == null) lib = new Library();
                 if (!fontRegistry.jey.jff(a.Font.aoyw))
                 {
-                    bool fb = (PdfValueParser.grc(fh, "bold") > -1);
-                    bool fi = (PdfValueParser.grc(fh, "italic") > -1);
+                    bool fb = (PdfValueParser.FastIndexOf(fh, "bold") > -1);
+                    bool fi = (PdfValueParser.FastIndexOf(fh, "italic") > -1);
                     string fontfile = ff != null ? PdfValueParser.gnd(ff.Name, fb, fi) : "";
                     Face face2 = null;
                     if (fontfile == "")
@@ -1530,11 +1530,11 @@ internal class PageRenderer : TextLayout
 				if (flag == PdfValueParser.FontFlag.Italic)
 					fs |= FontStyle.Italic;
 			}
-			if (PdfValueParser.grc(fh, "bold") > -1 && PdfValueParser.grc(fh, "italic") > -1)
+			if (PdfValueParser.FastIndexOf(fh, "bold") > -1 && PdfValueParser.FastIndexOf(fh, "italic") > -1)
 				fs = FontStyle.Bold | FontStyle.Italic;
-			else if (PdfValueParser.grc(fh, "bold") > -1)
+			else if (PdfValueParser.FastIndexOf(fh, "bold") > -1)
 				fs = FontStyle.Bold;
-			else if (PdfValueParser.grc(fh, "italic") > -1)
+			else if (PdfValueParser.FastIndexOf(fh, "italic") > -1)
 				fs = FontStyle.Italic;
 
             if ((!ff.IsStyleAvailable(fs)) && ff.IsStyleAvailable(FontStyle.Bold))
@@ -2171,8 +2171,8 @@ internal class PageRenderer : TextLayout
 							offx = -1 * bmp2.BearingX * Math.Sin(rot4);
 							offy = 0;
 						}
-						double shifty = Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * OriginY + Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * OriginX;
-						double shiftx = Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * OriginY + Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * OriginX;
+						double shifty = Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * OriginY + Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * OriginX;
+						double shiftx = Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * OriginY + Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * OriginX;
 						xlift = (ctm2.apeg - shiftx) * HorizontalScale + offx;
 						double sjkse = (BoundHeight - (ctm2.apeh - shifty)) * ScaleY + offy + ScaleBaseValue;
 						if (ctm.apek != 0)
@@ -2182,8 +2182,8 @@ internal class PageRenderer : TextLayout
 							else
 								bg.RotateTransform((float)ctm.apek, MatrixOrder.Prepend);
 						}
-                        xlift = PdfValueParser.gor(xlift);
-                        ylift = PdfValueParser.gor(sjkse);
+                        xlift = PdfValueParser.PDFCoordinateRound(xlift);
+                        ylift = PdfValueParser.PDFCoordinateRound(sjkse);
                         bg.TranslateTransform((float)xlift, (float)ylift, MatrixOrder.Append);
 
 						if ((a.Style.hum == 4 || a.Style.hum == 5 || a.Style.hum == 6 || a.Style.hum == 7) && bmp != null)
@@ -2323,7 +2323,7 @@ internal class PageRenderer : TextLayout
             if (a.Style != null && a.Style.huk)
             {
                 clipPath = null;
-                PdfValueParser.gnf(ref clipBitmap);
+                PdfValueParser.DisposeBitmap(ref clipBitmap);
             }
             Region gh = bg.Clip;
             if (!ApplyClip(a, clipPath, bg))
@@ -2558,7 +2558,7 @@ internal class PageRenderer : TextLayout
                 sb.Append(BuildImageHtml(lp, lp.Tag));
             }
         }
-        PdfValueParser.gnf(ref x);
+        PdfValueParser.DisposeBitmap(ref x);
         return sb.ToString();
     }
 
@@ -2593,14 +2593,14 @@ internal class PageRenderer : TextLayout
                         rect = rect.Substring(1, rect.Length - 2).Trim();
                         string[] srect = rect.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                         double x1 = 0.0; double y1 = 0.0;
-                        if (PdfValueParser.gov(srect[0]) < PdfValueParser.gov(srect[2]))
-                            x1 = PdfValueParser.gov(srect[0]) - OriginX;
+                        if (PdfValueParser.FloatParse(srect[0]) < PdfValueParser.FloatParse(srect[2]))
+                            x1 = PdfValueParser.FloatParse(srect[0]) - OriginX;
                         else
-                            x1 = PdfValueParser.gov(srect[2]) - OriginX;
-                        if (PdfValueParser.gov(srect[1]) < PdfValueParser.gov(srect[3]))
-                            y1 = PdfValueParser.gov(srect[1]) - OriginY;
+                            x1 = PdfValueParser.FloatParse(srect[2]) - OriginX;
+                        if (PdfValueParser.FloatParse(srect[1]) < PdfValueParser.FloatParse(srect[3]))
+                            y1 = PdfValueParser.FloatParse(srect[1]) - OriginY;
                         else
-                            y1 = PdfValueParser.gov(srect[3]) - OriginY;
+                            y1 = PdfValueParser.FloatParse(srect[3]) - OriginY;
                         if (HasMatrix)
                         {
                             Matrix3 rkr = new Matrix3();
@@ -2630,7 +2630,7 @@ internal class PageRenderer : TextLayout
                             {
                                 if (a.IsSegment && (a.Index >= 0 || a.Image != null))
                                 {
-                                    PointD lc1 = new PointD(PdfValueParser.gov(sss[0]), PdfValueParser.gov(sss[1]));
+                                    PointD lc1 = new PointD(PdfValueParser.FloatParse(sss[0]), PdfValueParser.FloatParse(sss[1]));
                                     if (!cont && ((lc1.apfw < minX || lc1.apfw > maxX || lc1.apfx < minY || lc1.apfx > maxY)))
                                         continue;
                                     visibleItems.Add(a);
@@ -2700,7 +2700,7 @@ internal class PageRenderer : TextLayout
             scale = yje.Height / ctm.apej;
         else
             scale = yje.Width / ctm.apei;
-        int xbmp = Math.Max (1, PdfValueParser.gor(ctm.apei * scale)); int ybmp = Math.Max(1, PdfValueParser.gor(ctm.apej * scale));
+        int xbmp = Math.Max (1, PdfValueParser.PDFCoordinateRound(ctm.apei * scale)); int ybmp = Math.Max(1, PdfValueParser.PDFCoordinateRound(ctm.apej * scale));
 
         Bitmap newbmp = new Bitmap(xbmp, ybmp, PixelFormat.Format32bppArgb);
         using (Graphics gg = Graphics.FromImage(newbmp))
@@ -2713,7 +2713,7 @@ internal class PageRenderer : TextLayout
             gg.DrawImage(yje, new Rectangle(0, 0, xbmp, ybmp));
 
         }
-        PdfValueParser.gnf(ref yje);
+        PdfValueParser.DisposeBitmap(ref yje);
         yje = newbmp;
         if (a.IsRotated)
         {
@@ -2788,7 +2788,7 @@ internal class PageRenderer : TextLayout
                                 kk.Text = BuildImageHtml(kk, ddd);
                                 c.Append(kk.Text);
                             }
-                            PdfValueParser.gnf(ref at);
+                            PdfValueParser.DisposeBitmap(ref at);
                         }
                         else
                         {
@@ -2837,12 +2837,12 @@ internal class PageRenderer : TextLayout
                     if (a.TextBuilder[i] == ' ')
                         continue;
                     c.AppendFormat("<span class=\"text\" style=\"{0}{1}{2}z-index:{3};\">", BuildRotationStyle(ctm2, a, ctm), BuildPositionCss(ctm, a, ctm2), BuildTextDecorationCss(a), 100 + a.ZOrder);
-                    c.Append(PdfValueParser.gom(a.TextBuilder[i].ToString())).AppendLine("</span>");
+                    c.Append(PdfValueParser.ToHTMLUnicode(a.TextBuilder[i].ToString())).AppendLine("</span>");
                 }
             }
             return;
         }
-        c.AppendFormat("<span class=\"text\" style=\"{0}{1}{2}z-index:{3};\">", BuildRotationStyle(a.Transform, a, a.SecondTransform), BuildPositionCss(a.SecondTransform, a, a.Transform), BuildTextDecorationCss(a), 100 + a.ZOrder).Append(IsValid ? PdfValueParser.gnw(PdfValueParser.gom(a.Text)) : PdfValueParser.gom(a.Text)).AppendLine("</span>");
+        c.AppendFormat("<span class=\"text\" style=\"{0}{1}{2}z-index:{3};\">", BuildRotationStyle(a.Transform, a, a.SecondTransform), BuildPositionCss(a.SecondTransform, a, a.Transform), BuildTextDecorationCss(a), 100 + a.ZOrder).Append(IsValid ? PdfValueParser.gnw(PdfValueParser.ToHTMLUnicode(a.Text)) : PdfValueParser.ToHTMLUnicode(a.Text)).AppendLine("</span>");
     }
 
     private void AppendCheckBoxHtml(ref TextRun2 a, ref StringBuilder b)

@@ -20,8 +20,8 @@ internal class PathBuilder2
         double width, height;
         // Box sides swap with rotation: for 90 degrees width becomes X1 and height becomes Y1. The
         // two results are passed in crossed order as X and Y below.
-        width = Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * Y1 + Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * X1;
-        height = Math.Abs(Math.Sin(PdfValueParser.goh(Rotation))) * Y1 + Math.Abs(Math.Cos(PdfValueParser.goh(Rotation))) * X1;
+        width = Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * Y1 + Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * X1;
+        height = Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * Y1 + Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * X1;
 
         PointD aLast = new PointD(0, 0);
         PointD aChang = new PointD(0, 0);
@@ -59,7 +59,7 @@ internal class PathBuilder2
             if (Text1 == null) return;
             if (Text1.Trim() == "") continue;
 
-            if ((PdfValueParser.gpz(Text1, "m")))
+            if ((PdfValueParser.EndsWithCommand(Text1, "m")))
             {
                 string[] A = Text1.Split(new char[] { ' ' });
 
@@ -67,8 +67,8 @@ internal class PathBuilder2
                 {
                     //Get the x and y coordinates
                     //Y is from the bottom, so we need to subtract it from the height
-                    double PointX = PdfValueParser.gov(A[(A.Length - 3)]);
-                    double PointY = PdfValueParser.gov(A[(A.Length - 2)]);
+                    double PointX = PdfValueParser.FloatParse(A[(A.Length - 3)]);
+                    double PointY = PdfValueParser.FloatParse(A[(A.Length - 2)]);
 
                     PointD[] P = { new PointD(PointX, PointY) };
 
@@ -110,7 +110,7 @@ internal class PathBuilder2
             }
             else
             {
-                if ((PdfValueParser.gpz(Text1, "v")))
+                if ((PdfValueParser.EndsWithCommand(Text1, "v")))
                 {
                     InitAddLine = true;
 
@@ -121,10 +121,10 @@ internal class PathBuilder2
                         continue;
                     }
 
-                    double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
-                    double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
-                    double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
-                    double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
+                    double Finalx = PdfValueParser.FloatParse(Parts[(Parts.Length - 3)]);
+                    double Finaly = PdfValueParser.FloatParse(Parts[(Parts.Length - 2)]);
+                    double Primerox = PdfValueParser.FloatParse(Parts[(Parts.Length - 5)]);
+                    double Primeroy = PdfValueParser.FloatParse(Parts[(Parts.Length - 4)]);
 
                     PointD[] Points = { new PointD(Finalx, Finaly) };
                     MyMatrix.hwm(Points);
@@ -146,7 +146,7 @@ internal class PathBuilder2
                 }
                 else
                 {
-                    if ((PdfValueParser.gpz(Text1, "y")))
+                    if ((PdfValueParser.EndsWithCommand(Text1, "y")))
                     {
                         InitAddLine = true;
 
@@ -157,11 +157,11 @@ internal class PathBuilder2
                             continue;
                         }
 
-                        double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
-                        double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
+                        double Finalx = PdfValueParser.FloatParse(Parts[(Parts.Length - 3)]);
+                        double Finaly = PdfValueParser.FloatParse(Parts[(Parts.Length - 2)]);
                         // Needs five tokens to read both points.
-                        double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
-                        double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
+                        double Primerox = PdfValueParser.FloatParse(Parts[(Parts.Length - 5)]);
+                        double Primeroy = PdfValueParser.FloatParse(Parts[(Parts.Length - 4)]);
 
                         PointD[] Points = { new PointD(Finalx, Finaly) };
                         MyMatrix.hwm(Points);
@@ -183,7 +183,7 @@ internal class PathBuilder2
                     }
                     else
                     {
-                        if ((PdfValueParser.gpz(Text1, "c")))
+                        if ((PdfValueParser.EndsWithCommand(Text1, "c")))
                         {
                             string[] Parts = Text1.Split(new char[] { ' ' });
 
@@ -196,12 +196,12 @@ internal class PathBuilder2
                             PointD P2;
                             PointD P3;
 
-                            double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
-                            double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
-                            double Segundox = PdfValueParser.gov(Parts[(Parts.Length - 5)]);
-                            double Segundoy = PdfValueParser.gov(Parts[(Parts.Length - 4)]);
-                            double Primerox = PdfValueParser.gov(Parts[(Parts.Length - 7)]);
-                            double Primeroy = PdfValueParser.gov(Parts[(Parts.Length - 6)]);
+                            double Finalx = PdfValueParser.FloatParse(Parts[(Parts.Length - 3)]);
+                            double Finaly = PdfValueParser.FloatParse(Parts[(Parts.Length - 2)]);
+                            double Segundox = PdfValueParser.FloatParse(Parts[(Parts.Length - 5)]);
+                            double Segundoy = PdfValueParser.FloatParse(Parts[(Parts.Length - 4)]);
+                            double Primerox = PdfValueParser.FloatParse(Parts[(Parts.Length - 7)]);
+                            double Primeroy = PdfValueParser.FloatParse(Parts[(Parts.Length - 6)]);
 
                             PointD[] Points = { new PointD(Finalx, Finaly) };
                             MyMatrix.hwm(Points);
@@ -229,7 +229,7 @@ internal class PathBuilder2
                         }
                         else
                         {
-                            if ((PdfValueParser.gpz(Text1, "l")))
+                            if ((PdfValueParser.EndsWithCommand(Text1, "l")))
                             {
                                 //Agregamos una linea
                                 string[] Parts = Text1.Split(new char[] { ' ' });
@@ -238,8 +238,8 @@ internal class PathBuilder2
                                     continue;
                                 }
 
-                                double Finalx = PdfValueParser.gov(Parts[(Parts.Length - 3)]);
-                                double Finaly = PdfValueParser.gov(Parts[(Parts.Length - 2)]);
+                                double Finalx = PdfValueParser.FloatParse(Parts[(Parts.Length - 3)]);
+                                double Finaly = PdfValueParser.FloatParse(Parts[(Parts.Length - 2)]);
 
                                 PointD[] Points = { new PointD(Finalx, Finaly) };
                                 MyMatrix.hwm(Points);
@@ -273,7 +273,7 @@ internal class PathBuilder2
                             }
                             else
                             {
-                                if ((PdfValueParser.gpx(Text1, "h")))
+                                if ((PdfValueParser.EndsWith(Text1, "h")))
                                 {
                                     if ((InitAddLine))
                                     {

@@ -57,7 +57,7 @@ internal class PatternColorSpace
         try
         {
             // Pattern given as an indirect reference.
-            if (p[p.Length - 1] == "R" && PdfValueParser.gnt(p[p.Length - 3], ref ObjNum))
+            if (p[p.Length - 1] == "R" && PdfValueParser.TryIntParseFast(p[p.Length - 3], ref ObjNum))
             {
                 aenPatCS = AltPage.gbl(ObjNum);
                 LoadPattern();
@@ -81,8 +81,8 @@ internal class PatternColorSpace
         if (aenPatCS.aoyx["/ExtGState"] != null) AnnotationFactory.hgi(ref aenApplyExtG, ref aenNow, new PdfDictionary2(aenPatCS.aoyx["/ExtGState"]));
         // A value starting with '<' is an inline shading dictionary. Any other value is taken as
         // an indirect reference, whose first token is the object number.
-        if (aenPatCS.aoyx["/Shading"] != null && PdfValueParser.gpk(aenPatCS.aoyx["/Shading"], '<')) aenShading = new PdfDictionary3(-1, -1, new PdfDictionary2(aenPatCS.aoyx["/Shading"]), null);
-        else if (aenPatCS.aoyx["/Shading"] != null) aenShading = aenNow.gbl(PdfValueParser.gnr(aenPatCS.aoyx["/Shading"].Split(new char[] { ' ', '\n' })[0]));
+        if (aenPatCS.aoyx["/Shading"] != null && PdfValueParser.StartsWith(aenPatCS.aoyx["/Shading"], '<')) aenShading = new PdfDictionary3(-1, -1, new PdfDictionary2(aenPatCS.aoyx["/Shading"]), null);
+        else if (aenPatCS.aoyx["/Shading"] != null) aenShading = aenNow.gbl(PdfValueParser.IntParseFast(aenPatCS.aoyx["/Shading"].Split(new char[] { ' ', '\n' })[0]));
         else return;
 
         // Get the Alternate and underlying Color Spaces
@@ -104,7 +104,7 @@ internal class PatternColorSpace
             {
                 if (aenShading.aoyx["/ShadingType"] != null)
                 {
-                    aenNShadeType = (int)PdfValueParser.gov(aenShading.aoyx["/ShadingType"]);
+                    aenNShadeType = (int)PdfValueParser.FloatParse(aenShading.aoyx["/ShadingType"]);
                     aenNReqShadeType = true;
                 }
             }
@@ -225,7 +225,7 @@ internal class PatternColorSpace
                     int funk = 0;
                     // An integer value is an object number for an indirect function. Otherwise the
                     // text is parsed as an inline function.
-                    if (PdfValueParser.gnl(aenShading.aoyx["/Function"], out funk)) aenNFn = new PdfFunction(funk, aenNow);
+                    if (PdfValueParser.isPDFObject(aenShading.aoyx["/Function"], out funk)) aenNFn = new PdfFunction(funk, aenNow);
                     else aenNFn = new PdfFunction(aenShading.aoyx["/Function"], aenNow);
                 }
                 else return null;
@@ -263,7 +263,7 @@ internal class PatternColorSpace
         aenPatHi = Math.Max(0.5f, Math.Min(aenPatHi, cniMaxImgSize));
 
         /* Create clean patt to clear bmp */
-        Bitmap CleanPattBmp = new Bitmap(PdfValueParser.gor(aenPatWi), PdfValueParser.gor(aenPatHi), PixelFormat.Format32bppArgb);
+        Bitmap CleanPattBmp = new Bitmap(PdfValueParser.PDFCoordinateRound(aenPatWi), PdfValueParser.PDFCoordinateRound(aenPatHi), PixelFormat.Format32bppArgb);
 		using (Graphics aenCleanPatG = Graphics.FromImage(CleanPattBmp)) {
 			aenCleanPatG.Clear(Color.Transparent); // Clear to transparent
 			PdfValueParser.gse(aenCleanPatG);
@@ -399,7 +399,7 @@ internal class PatternColorSpace
                         }
 						finally {
 							// The decoded bitmap is released in finally, even when drawing throws.
-							PdfValueParser.gnf(ref clnBmp);
+							PdfValueParser.DisposeBitmap(ref clnBmp);
 						}
                     }
                 }
@@ -412,7 +412,7 @@ internal class PatternColorSpace
 						Brush brh;
 
 						// Find out what paint to use
-						if (PdfValueParser.gpi(gR.apfk.FillColorSpace, "/Pattern")) // Pattern Color Space, fill pattern.
+						if (PdfValueParser.StartsWith(gR.apfk.FillColorSpace, "/Pattern")) // Pattern Color Space, fill pattern.
                         {
                             // Parse the color space string to get the pattern
                             string myCS = gR.apfk.FillColorSpace;
@@ -521,7 +521,7 @@ internal class PatternColorSpace
 			}
 		}
 
-		Bitmap cleanBMP = new Bitmap(PdfValueParser.gor(aenPatOffX), PdfValueParser.gor(aenPatOffY), PixelFormat.Format32bppArgb);
+		Bitmap cleanBMP = new Bitmap(PdfValueParser.PDFCoordinateRound(aenPatOffX), PdfValueParser.PDFCoordinateRound(aenPatOffY), PixelFormat.Format32bppArgb);
         using (Graphics cleanG = Graphics.FromImage(cleanBMP)) // Get the actual size of image back
         {
             cleanG.Clear(Color.Transparent); // Clear to transparent
@@ -541,7 +541,7 @@ internal class PatternColorSpace
     public enum PatternKind2 { Shading = 0, Tiling = 1 }
     public PatternKind2 PatternKind
     {
-        get { return PdfValueParser.gov(aenPatCS.aoyx["/PatternType"]) == 1 ? PatternKind2.Tiling : PatternKind2.Shading; }
+        get { return PdfValueParser.FloatParse(aenPatCS.aoyx["/PatternType"]) == 1 ? PatternKind2.Tiling : PatternKind2.Shading; }
     }
 
     /// <summary>Read-only property returns the pattern's tiling type. 
@@ -550,14 +550,14 @@ internal class PatternColorSpace
     {
         // This checks for /PaintType but reads /TilingType. A pattern that has /PaintType and
         // lacks /TilingType goes to the parser with a null value.
-        get { return (aenPatCS.aoyx["/PaintType"] != null) ? (int)PdfValueParser.gov(aenPatCS.aoyx["/TilingType"]) : -1; }
+        get { return (aenPatCS.aoyx["/PaintType"] != null) ? (int)PdfValueParser.FloatParse(aenPatCS.aoyx["/TilingType"]) : -1; }
     }
 
     /// <summary>Read-only property returns a number specifying how to paint the pattern's cell.
     /// 1 is colored, 2 is stencil. If the value is not found in the pattern dictionary this return argument is -1 </summary>
     public int PaintType
     {
-        get { return (aenPatCS.aoyx["/PaintType"] != null) ? (int)PdfValueParser.gov(aenPatCS.aoyx["/PaintType"]) : -1; }
+        get { return (aenPatCS.aoyx["/PaintType"] != null) ? (int)PdfValueParser.FloatParse(aenPatCS.aoyx["/PaintType"]) : -1; }
     }
 
     /// <summary>Read-only property returns the amount, in base space horizontal distance, the meaning of which 
@@ -567,7 +567,7 @@ internal class PatternColorSpace
         get {
             if (!aenNReqXStep)
             {
-                if (aenPatCS.aoyx["/XStep"] != null) aenNXStep = PdfValueParser.gov(aenPatCS.aoyx["/XStep"]);
+                if (aenPatCS.aoyx["/XStep"] != null) aenNXStep = PdfValueParser.FloatParse(aenPatCS.aoyx["/XStep"]);
                 aenNReqXStep = true;
             }
             return aenNXStep;
@@ -584,7 +584,7 @@ internal class PatternColorSpace
             if (!aenNReqYStep)
             {
                 // YStep is always stored as a positive value.
-                if (aenPatCS.aoyx["/YStep"] != null) aenNYStep = Math.Abs(PdfValueParser.gov(aenPatCS.aoyx["/YStep"]));
+                if (aenPatCS.aoyx["/YStep"] != null) aenNYStep = Math.Abs(PdfValueParser.FloatParse(aenPatCS.aoyx["/YStep"]));
                 aenNReqYStep = true;
             }
             return aenNYStep;
@@ -662,7 +662,7 @@ internal class PatternColorSpace
                     int objnum = 0;
                     // Only an exact "n g R" string is taken as a reference. Any other value is
                     // parsed as an inline dictionary.
-                    bool isRef = (request.Length == 3 && request[2] == "R") && PdfValueParser.gnt(request[0], ref objnum);
+                    bool isRef = (request.Length == 3 && request[2] == "R") && PdfValueParser.TryIntParseFast(request[0], ref objnum);
                     if (isRef) aenNResources = aenNow.gbf(objnum);
                     else aenNResources = new PdfDictionary2(aenPatCS.aoyx["/Resources"]);
                 }

@@ -107,7 +107,7 @@ internal partial class FontMetricsProvider
   {
     string str = FontMetricsProvider.NormalizeFontName(fontName);
     // NormalizeFontName always returns a leading slash, so one is always stripped here.
-    if (PdfValueParser.gpk(str, '/'))
+    if (PdfValueParser.StartsWith(str, '/'))
       str = str.Substring(1);
     return str;
   }
@@ -119,7 +119,7 @@ internal partial class FontMetricsProvider
   public GlyphTable GetStandardFont(string fontName)
   {
     fontName = FontMetricsProvider.NormalizeFontName(fontName);
-    if (PdfValueParser.gpk(fontName, '/'))
+    if (PdfValueParser.StartsWith(fontName, '/'))
       fontName = fontName.Substring(1);
     switch (fontName)
     {
@@ -177,7 +177,7 @@ internal partial class FontMetricsProvider
   public static string NormalizeFontName(string fontName)
   {
     string str1 = "/";
-    if (PdfValueParser.gpk(fontName, '/'))
+    if (PdfValueParser.StartsWith(fontName, '/'))
       fontName = fontName.Substring(1);
     switch (fontName)
     {
@@ -230,7 +230,7 @@ internal partial class FontMetricsProvider
   public double GetAverageWidth(string fontName)
   {
     fontName = FontMetricsProvider.NormalizeFontName(fontName);
-    if (PdfValueParser.gpk(fontName, '/'))
+    if (PdfValueParser.StartsWith(fontName, '/'))
       fontName = fontName.Substring(1);
     switch (fontName)
     {
@@ -276,7 +276,7 @@ internal partial class FontMetricsProvider
   public double GetFontWidth(string fontName)
   {
     fontName = FontMetricsProvider.NormalizeFontName(fontName);
-    if (PdfValueParser.gpk(fontName, '/'))
+    if (PdfValueParser.StartsWith(fontName, '/'))
       fontName = fontName.Substring(1);
     switch (fontName)
     {

@@ -406,7 +406,7 @@ internal class PdfFont : PdfDictionary3
 
         if (this.fontDescriptor != null && this.fontDescriptor["/Flags"] != null)
         {
-            return PdfValueParser.gnr(this.fontDescriptor["/Flags"]);
+            return PdfValueParser.IntParseFast(this.fontDescriptor["/Flags"]);
         }
         else
         {
@@ -451,7 +451,7 @@ internal class PdfFont : PdfDictionary3
         {
             // Keeps only the first token, so "12 0 R" gives "12".
             fileName = fileName.Trim().Split(new char[] {' ', '\n'})[0];
-            return PdfValueParser.gnr(fileName);
+            return PdfValueParser.IntParseFast(fileName);
         }
 
         return -1;
@@ -796,9 +796,9 @@ internal class PdfFont : PdfDictionary3
         int objId = -1;
         s = PdfValueParser.grf(s);
 
-        if (!PdfValueParser.gpk(s, '['))
+        if (!PdfValueParser.StartsWith(s, '['))
         {
-            objId = PdfValueParser.gnr(s.Split(new char[] {' ', '\n'})[0]);
+            objId = PdfValueParser.IntParseFast(s.Split(new char[] {' ', '\n'})[0]);
             s = this.document.gcb(objId);
         }
 
@@ -809,11 +809,11 @@ internal class PdfFont : PdfDictionary3
             throw new ContentParseException("PDF font descendants array parsing error");
         s = PdfValueParser.gny(temp);
 
-        if (!PdfValueParser.gpk(s, '<'))
+        if (!PdfValueParser.StartsWith(s, '<'))
         {
             try
             {
-                objId = PdfValueParser.gnr(s.Split(new char[] {' ', '\n'})[0]);
+                objId = PdfValueParser.IntParseFast(s.Split(new char[] {' ', '\n'})[0]);
             }
             catch
             {
@@ -821,7 +821,7 @@ internal class PdfFont : PdfDictionary3
         }
 
         PdfDictionary3 tmp = null;
-        if (PdfValueParser.gpk(s, '<'))
+        if (PdfValueParser.StartsWith(s, '<'))
         {
             tmp = new PdfDictionary3(-1, objId, new PdfDictionary2(s), null);
         }
@@ -895,7 +895,7 @@ internal class PdfFont : PdfDictionary3
             {
                 if (temp != null)
                 {
-                    while (PdfValueParser.gnl(temp, out temp1))
+                    while (PdfValueParser.isPDFObject(temp, out temp1))
                     {
                         temp = this.document.gce(temp1).Trim();
                     }
@@ -985,10 +985,10 @@ internal class PdfFont : PdfDictionary3
 
                 if (val == -1f && this.aoyx["/DW"] != null)
                 {
-                    val = PdfValueParser.gov(aoyx["/DW"]);
+                    val = PdfValueParser.FloatParse(aoyx["/DW"]);
                 }
 
-                if (val == -1f && this.fontDescriptor != null && this.fontDescriptor["/AvgWidth"] != null) val = PdfValueParser.gov(this.fontDescriptor["/AvgWidth"]);
+                if (val == -1f && this.fontDescriptor != null && this.fontDescriptor["/AvgWidth"] != null) val = PdfValueParser.FloatParse(this.fontDescriptor["/AvgWidth"]);
                 if (val == -1f)
                 {
                     val = 0;
@@ -1067,7 +1067,7 @@ internal class PdfFont : PdfDictionary3
                 {
                     if (fnt.fontDescriptor != null && fnt.fontDescriptor["/MaxWidth"] != null)
                     {
-                        this.maxWidth = PdfValueParser.gov(fnt.fontDescriptor["/MaxWidth"]);
+                        this.maxWidth = PdfValueParser.FloatParse(fnt.fontDescriptor["/MaxWidth"]);
                         break;
                     }
                 }
@@ -1199,7 +1199,7 @@ internal class PdfFont : PdfDictionary3
                 // as 0, and GetSpaceWidth replaces it with half the average width.
                 if (width == -1f && (!this.HasNarrowSpaceWidth || cid != 32) && this.aoyx["/DW"] != null)
                 {
-                    width = PdfValueParser.gov(this.aoyx["/DW"]);
+                    width = PdfValueParser.FloatParse(this.aoyx["/DW"]);
                 }
 
                 if (width == -1f)
@@ -1317,7 +1317,7 @@ internal class PdfFont : PdfDictionary3
 
                 if (end)
                 {
-                    var id01 = PdfValueParser.gnr(arr[refIndex - 2]);
+                    var id01 = PdfValueParser.IntParseFast(arr[refIndex - 2]);
                     PdfDictionary2 obj = null;
                     var data = this.document.gdd(id01, out obj);
                     s = PdfValueParser.gog(data);
@@ -1350,13 +1350,13 @@ internal class PdfFont : PdfDictionary3
         // Spaces around brackets are removed, so "[ 1 [ 500 600 ] 10 12 250 ]" becomes "[1[500
         // 600]10 12 250]". The scanner depends on this: the character after the first number is
         // '[' for a list and ' ' for a range.
-        while (PdfValueParser.grc(s, "[ ") > -1)
+        while (PdfValueParser.FastIndexOf(s, "[ ") > -1)
             s = s.Replace("[ ", "[");
-        while (PdfValueParser.grc(s, " [") > -1)
+        while (PdfValueParser.FastIndexOf(s, " [") > -1)
             s = s.Replace(" [", "[");
-        while (PdfValueParser.grc(s, " ]") > -1)
+        while (PdfValueParser.FastIndexOf(s, " ]") > -1)
             s = s.Replace(" ]", "]");
-        while (PdfValueParser.grc(s, "] ") > -1)
+        while (PdfValueParser.FastIndexOf(s, "] ") > -1)
             s = s.Replace("] ", "]");
 
         // Starting at 1 skips the outer opening '['.
@@ -1383,7 +1383,7 @@ internal class PdfFont : PdfDictionary3
             isRange = s[count + last] == ' '; // "first last width" form
             var kk = s.Substring(count, last);
             firstIsReal = PdfValueParser.gou(kk);
-            first = PdfValueParser.gov(kk);
+            first = PdfValueParser.FloatParse(kk);
             count += last + 1;
             last = 0;
 
@@ -1392,14 +1392,14 @@ internal class PdfFont : PdfDictionary3
                 while (s[count + last] != ' ')
                     last++;
                 kk = s.Substring(count, last);
-                lastCid = PdfValueParser.gov(kk);
+                lastCid = PdfValueParser.FloatParse(kk);
                 count += last + 1;
                 last = 0;
                 while (s[count + last] != ' ' && s[count + last] != ']')
                     last++;
                 kk = s.Substring(count, last);
                 widthIsReal = PdfValueParser.gou(kk);
-                width = PdfValueParser.gov(kk);
+                width = PdfValueParser.FloatParse(kk);
                 count += last + 1;
                 last = 0;
                 // A negative start is clamped to 0, and ranges stop at 65535, so a huge range
@@ -1432,7 +1432,7 @@ internal class PdfFont : PdfDictionary3
                     last++;
                 kk = s.Substring(count, last);
                 widthIsReal = PdfValueParser.gou(kk);
-                width = PdfValueParser.gov(kk);
+                width = PdfValueParser.FloatParse(kk);
                 count += last + 1;
                 last = 0;
 
@@ -1484,7 +1484,7 @@ internal class PdfFont : PdfDictionary3
 
                 if (this.fontDescriptor != null && this.fontDescriptor["/FontFile3"] != null)
                 {
-                    int fontID = PdfValueParser.gnr(this.fontDescriptor["/FontFile3"].Split(new char[] {' ', '\n'})[0]);
+                    int fontID = PdfValueParser.IntParseFast(this.fontDescriptor["/FontFile3"].Split(new char[] {' ', '\n'})[0]);
                     PdfDictionary3 ffile = this.document.gbl(fontID);
                     if ((string) ffile.aoyx["/Subtype"] == "/Type1C")
                         this.fontType = PDFCore.Font.FontType.Type1C;
@@ -1550,21 +1550,21 @@ internal class PdfFont : PdfDictionary3
             // Only the first token is kept, so values with trailing text or line breaks still
             // parse.
             fch = PdfValueParser.gof(fch)[0];
-            this.firstChar = PdfValueParser.gnr(fch);
+            this.firstChar = PdfValueParser.IntParseFast(fch);
         }
 
         if (o.aoyx["/LastChar"] != null)
         {
             var lch = o.aoyx["/LastChar"];
             lch = PdfValueParser.gof(lch)[0];
-            this.lastChar = PdfValueParser.gnr(lch);
+            this.lastChar = PdfValueParser.IntParseFast(lch);
         }
 
         if (o.aoyx["/ToUnicode"] != null)
         {
             var z = o.aoyx["/ToUnicode"];
             var uid = 0;
-            if (PdfValueParser.gnt(z.Split(new char[] {' ', '\n'})[0], ref uid))
+            if (PdfValueParser.TryIntParseFast(z.Split(new char[] {' ', '\n'})[0], ref uid))
             {
                 PdfDictionary3 unobj = p.gbl(uid);
                 byte[] unc = StreamFilters.DecodeStream(unobj, p);
@@ -1585,9 +1585,9 @@ internal class PdfFont : PdfDictionary3
         if (o.aoyx["/FontDescriptor"] != null)
         {
             var fd = o.aoyx["/FontDescriptor"];
-            if (!PdfValueParser.gpk(fd, '<'))
+            if (!PdfValueParser.StartsWith(fd, '<'))
             {
-                int fdid = PdfValueParser.gnr(fd.Split(new char[] {' ', '\n'})[0]);
+                int fdid = PdfValueParser.IntParseFast(fd.Split(new char[] {' ', '\n'})[0]);
                 this.fontDescriptor = p.gbf(fdid);
             }
             else
@@ -1597,13 +1597,13 @@ internal class PdfFont : PdfDictionary3
             if (this.fontDescriptor["/CharSet"] != null && this.fontDescriptor["/CharSet"] != "()")
             {
                 var cs = this.fontDescriptor["/CharSet"];
-                if (PdfValueParser.gpk(cs, '<'))
+                if (PdfValueParser.StartsWith(cs, '<'))
                 {
                     // A hex CharSet is unwrapped and lowercased. With a leading "feff" the rest is
                     // read four hex digits per UTF-16BE character. Otherwise it is read two hex
                     // digits per character.
                     var fs = cs.Substring(1, cs.Length - 2).ToLower();
-                    if (PdfValueParser.gpi(fs, "feff"))
+                    if (PdfValueParser.StartsWith(fs, "feff"))
                     {
                         fs = fs.Substring(4);
                         cs = "";
@@ -1619,14 +1619,14 @@ internal class PdfFont : PdfDictionary3
                     {
                         // UTF-16LE and UTF-8 byte-order marks are rejected with an exception
                         // instead of being decoded as single bytes.
-                        if (PdfValueParser.gpi(fs, "fffe") || PdfValueParser.gpi(fs, "efbbbf"))
+                        if (PdfValueParser.StartsWith(fs, "fffe") || PdfValueParser.StartsWith(fs, "efbbbf"))
                             throw new System.Exception("unicoded charstring bytes");
                         cs = "";
                         for (var i = 0; i < fs.Length; i += 2)
                             cs += Convert.ToChar(Convert.ToByte(fs.Substring(i, 2), 16));
                     }
                 }
-                else if (PdfValueParser.gpk(cs, '('))
+                else if (PdfValueParser.StartsWith(cs, '('))
                     cs = cs.TrimStart('(').TrimEnd(')');
 
                 // Spaces are removed and the leading '/' is dropped before splitting on '/'. With
@@ -1647,9 +1647,9 @@ internal class PdfFont : PdfDictionary3
             var w = o.aoyx["/Widths"];
             // /Widths may be a reference. Its object text is then fetched and parsed the same way
             // as an inline array.
-            if (!PdfValueParser.gpk(w, '['))
+            if (!PdfValueParser.StartsWith(w, '['))
             {
-                int idw = PdfValueParser.gnr(w.Split(new char[] {' ', '\n'})[0]);
+                int idw = PdfValueParser.IntParseFast(w.Split(new char[] {' ', '\n'})[0]);
                 w = p.gcb(idw).Trim();
             }
 
@@ -1662,7 +1662,7 @@ internal class PdfFont : PdfDictionary3
             // from /FirstChar.
             var wss = w.Split(new char[] {' ', '\n'}, StringSplitOptions.RemoveEmptyEntries);
             foreach (var w1 in wss)
-                this.widths.Add(PdfValueParser.gov(w1));
+                this.widths.Add(PdfValueParser.FloatParse(w1));
         }
 
         // The font dictionary's /FontMatrix wins over the descriptor's. Without either, the 0.001
@@ -1686,27 +1686,27 @@ internal class PdfFont : PdfDictionary3
             // six numbers throws IndexOutOfRangeException.
             tmpfm = tmpfm.Substring(1, tmpfm.Length - 2).Trim();
             var tmfm = tmpfm.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
-            this.FontMatrix[0, 0] = PdfValueParser.gov(tmfm[0]);
-            this.FontMatrix[0, 1] = PdfValueParser.gov(tmfm[1]);
-            this.FontMatrix[1, 0] = PdfValueParser.gov(tmfm[2]);
-            this.FontMatrix[1, 1] = PdfValueParser.gov(tmfm[3]);
-            this.FontMatrix[2, 0] = PdfValueParser.gov(tmfm[4]);
-            this.FontMatrix[2, 1] = PdfValueParser.gov(tmfm[5]);
+            this.FontMatrix[0, 0] = PdfValueParser.FloatParse(tmfm[0]);
+            this.FontMatrix[0, 1] = PdfValueParser.FloatParse(tmfm[1]);
+            this.FontMatrix[1, 0] = PdfValueParser.FloatParse(tmfm[2]);
+            this.FontMatrix[1, 1] = PdfValueParser.FloatParse(tmfm[3]);
+            this.FontMatrix[2, 0] = PdfValueParser.FloatParse(tmfm[4]);
+            this.FontMatrix[2, 1] = PdfValueParser.FloatParse(tmfm[5]);
         }
 
-        // Maps each glyph name to the value that gnl gives for its entry. Entries for which gnl
+        // Maps each glyph name to the value that isPDFObject gives for its entry. Entries for which isPDFObject
         // fails are not stored.
         if (o.aoyx["/CharProcs"] != null)
         {
             PdfDictionary2 pd = null;
             var charProc = o.aoyx["/CharProcs"];
             int ct;
-            if ((PdfValueParser.gnl(charProc, out temp)))
+            if ((PdfValueParser.isPDFObject(charProc, out temp)))
                 pd = p.gbf(temp);
             else
                 pd = new PdfDictionary2(charProc);
             foreach (System.Collections.DictionaryEntry de in pd)
-                if (PdfValueParser.gnl((string) de.Value, out ct))
+                if (PdfValueParser.isPDFObject((string) de.Value, out ct))
                     this.charProcs.Add((string) de.Key, ct);
         }
 
@@ -1714,7 +1714,7 @@ internal class PdfFont : PdfDictionary3
         {
             var tu = o.aoyx["/ToUnicode"];
             var uid = 0;
-            if (PdfValueParser.gnt(tu.Split(new char[] {' ', '\n'})[0], ref uid))
+            if (PdfValueParser.TryIntParseFast(tu.Split(new char[] {' ', '\n'})[0], ref uid))
             {
                 PdfDictionary3 ou = p.gbl(uid);
                 this.toUnicodeData = StreamFilters.DecodeStream(ou, p);
@@ -1726,9 +1726,9 @@ internal class PdfFont : PdfDictionary3
         if (o.aoyx["/CIDToGIDMap"] != null)
         {
             var cidtogid = o.aoyx["/CIDToGIDMap"];
-            if (PdfValueParser.gpx(cidtogid, " R"))
+            if (PdfValueParser.EndsWith(cidtogid, " R"))
             {
-                this.CidToGidMap = p.gbl(PdfValueParser.gnr(cidtogid.Split(new char[] {' ', '\n'})[0]));
+                this.CidToGidMap = p.gbl(PdfValueParser.IntParseFast(cidtogid.Split(new char[] {' ', '\n'})[0]));
                 if (this.CidToGidMap.aoyy != null && this.CidToGidMap.aoyy.Length > 0)
                 {
                     this.CidToGidMap.aoyy = StreamFilters.DecodeStream(this.CidToGidMap, p);
@@ -1748,15 +1748,15 @@ internal class PdfFont : PdfDictionary3
             var r = o.aoyx["/Encoding"];
             // An /Encoding such as /Identity-V sets IsVertical before the encoding is otherwise
             // parsed.
-            if (PdfValueParser.gpx(r, "-V"))
+            if (PdfValueParser.EndsWith(r, "-V"))
                 this.IsVertical = true;
-            if (PdfValueParser.gpk(r, '<'))
+            if (PdfValueParser.StartsWith(r, '<'))
             {
                 this.EncodingDict = new PdfDictionary2(r);
             }
-            else if (PdfValueParser.gpx(r, " R"))
+            else if (PdfValueParser.EndsWith(r, " R"))
             {
-                this.EncodingObject = p.gbl(PdfValueParser.gnr(r.Split(new char[] {' ', '\n'})[0]));
+                this.EncodingObject = p.gbl(PdfValueParser.IntParseFast(r.Split(new char[] {' ', '\n'})[0]));
                 this.EncodingDict = this.EncodingObject.aoyx;
             }
             else
@@ -1782,7 +1782,7 @@ internal class PdfFont : PdfDictionary3
             if (this.EncodingDict != null && this.EncodingDict["/Differences"] != null)
             {
                 var differ = this.EncodingDict["/Differences"];
-                if (PdfValueParser.gnl(differ, out int nd))
+                if (PdfValueParser.isPDFObject(differ, out int nd))
                 {
                     differ = p.gce(nd);
                     // Leading characters below '!' in the referenced text, such as a line break,
@@ -1791,7 +1791,7 @@ internal class PdfFont : PdfDictionary3
                         differ = differ.Substring(1, differ.Length - 1).Trim();
                 }
 
-                if (PdfValueParser.gpk(differ, '['))
+                if (PdfValueParser.StartsWith(differ, '['))
                     differ = differ.Substring(1, differ.Length - 2).Trim();
                 differ = differ.Replace("\n", " ");
                 // A space is inserted before each '/', so runs like "39/quoteright/a/b" split into
@@ -1801,9 +1801,9 @@ internal class PdfFont : PdfDictionary3
                 var xx = 0;
                 foreach (var d1 in difs)
                 {
-                    // Tokens that gnt accepts reset xx. Every other token is a glyph name and is
+                    // Tokens that TryIntParseFast accepts reset xx. Every other token is a glyph name and is
                     // stored with its leading '/'.
-                    if (!PdfValueParser.gnt(d1, ref xx))
+                    if (!PdfValueParser.TryIntParseFast(d1, ref xx))
                     {
                         this.charCodeNames[xx] = this.GetGlyphData(d1);
                         this.glyphNames[xx] = d1;
@@ -1818,7 +1818,7 @@ internal class PdfFont : PdfDictionary3
                 if (this.EncodingDict["/CIDSystemInfo"] != null)
                 {
                     int fdid = -1;
-                    if (PdfValueParser.gnl(this.EncodingDict["/CIDSystemInfo"], out fdid))
+                    if (PdfValueParser.isPDFObject(this.EncodingDict["/CIDSystemInfo"], out fdid))
                     {
                         PdfDictionary3 fwo = p.gbl(fdid);
                         this.cidSystemInfo = fwo.aoyx;
@@ -2012,13 +2012,13 @@ internal class PdfFont : PdfDictionary3
                 // Only uppercase hex passes IsHexString. "/uniXXXX" must give exactly two bytes,
                 // and "/uXXXXX" two or three within the Unicode range. Anything else falls through
                 // to the lookups below.
-                if (PdfValueParser.gpi(glyphName, "/uni") && IsHexString(glyphName.Substring(4)))
+                if (PdfValueParser.StartsWith(glyphName, "/uni") && IsHexString(glyphName.Substring(4)))
                 {
                     byte[] uniBytes = PdfValueParser.gop(glyphName.Substring(4));
                     if (IsValidUnicode(uniBytes, false))
                         return new ByteBuffer(uniBytes, 1);
                 }
-                else if (PdfValueParser.gpi(glyphName, "/u") && IsHexString(glyphName.Substring(2)))
+                else if (PdfValueParser.StartsWith(glyphName, "/u") && IsHexString(glyphName.Substring(2)))
                 {
                     byte[] uBytes = PdfValueParser.gop(glyphName.Substring(2));
                     if (IsValidUnicode(uBytes, true))
@@ -2187,7 +2187,7 @@ internal class PdfFont : PdfDictionary3
             {
                 string cs = this.DescendantFont.aoyx["/CIDSystemInfo"];
 
-                PdfDictionary2 cs1 = PdfValueParser.gnl(cs, out int oid) ? this.document.gbl(oid).aoyx : new PdfDictionary2(cs);
+                PdfDictionary2 cs1 = PdfValueParser.isPDFObject(cs, out int oid) ? this.document.gbl(oid).aoyx : new PdfDictionary2(cs);
                 if ((cs1["/Registry"] == "(Adobe)") && (cs1["/Ordering"] == "(Identity)") &&
                     (cs1["/Supplement"] != null) && (cs1["/Supplement"] == "0"))
                 {
@@ -2411,11 +2411,11 @@ internal class PdfFont : PdfDictionary3
             me = new byte[data.Length];
             Array.Copy(data, 0, me, 0, data.Length);
         }
-        else if (PdfValueParser.gpi(n, "/uni") && IsHexString(n.Substring(4)))
+        else if (PdfValueParser.StartsWith(n, "/uni") && IsHexString(n.Substring(4)))
         {
             me = PdfValueParser.gop(n.Substring(4));
         }
-        else if ((this.BaseFontName == "/ZapfDingbats") && (PdfValueParser.gpi(n, "/a")))
+        else if ((this.BaseFontName == "/ZapfDingbats") && (PdfValueParser.StartsWith(n, "/a")))
         {
             me = new byte[1];
             me[0] = FontLookup2.GetCode(n);

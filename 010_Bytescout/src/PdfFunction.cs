@@ -100,7 +100,7 @@ internal class PdfFunction {
     /// </summary>
     private void ReadCommonEntries() {
         try {
-            functionType = PdfValueParser.gnr(definition.aoyx["/FunctionType"]);
+            functionType = PdfValueParser.IntParseFast(definition.aoyx["/FunctionType"]);
         } catch (System.Exception e) {
             throw new ContentParseException("PDFFunction: read FunctionType failed, " + e.Message + ", Dictionary: " + definition.aoyx.ToString());
         }
@@ -132,8 +132,8 @@ internal class PdfFunction {
         string source = definition.aoyx["/Size"];
         source = resolver.gdh(source);
         size = PdfValueParser.goc(source);
-        bitsPerSample = PdfValueParser.gnr(definition.aoyx["/BitsPerSample"]);
-        if ((object)definition.aoyx["/Order"] != null) order = PdfValueParser.gnr(definition.aoyx["/Order"]);
+        bitsPerSample = PdfValueParser.IntParseFast(definition.aoyx["/BitsPerSample"]);
+        if ((object)definition.aoyx["/Order"] != null) order = PdfValueParser.IntParseFast(definition.aoyx["/Order"]);
         if ((object)definition.aoyx["/Encode"] != null) {
             source = definition.aoyx["/Encode"];
             source = resolver.gdh(source);
@@ -164,7 +164,7 @@ internal class PdfFunction {
     /// N is required. Without /C0 and /C1 the defaults [0] and [1] give a single output.
     /// </summary>
     private void ReadExponentialEntries() {
-        exponent = PdfValueParser.gov(definition.aoyx["/N"]);
+        exponent = PdfValueParser.FloatParse(definition.aoyx["/N"]);
         if ((object)definition.aoyx["/C0"] != null) {
             string source = definition.aoyx["/C0"];
             source = resolver.gdh(source);
@@ -188,7 +188,7 @@ internal class PdfFunction {
         source = PdfValueParser.gny(source);
         source = PdfValueParser.gnx(source);
         System.Collections.Generic.List<PdfFunction> functions = new System.Collections.Generic.List<PdfFunction>();
-        while (PdfValueParser.gpi(source, "<<")) {
+        while (PdfValueParser.StartsWith(source, "<<")) {
             int end = source.IndexOf(">>");
             // Each inline dictionary ends at the first ">>" after its start.
             string inner = source.Substring(2, end - 2).Trim();

@@ -45,10 +45,10 @@ internal class PdfShading
                     // Collapses runs of spaces so the second flag is found after the first single
                     // space.
                     for (; str.IndexOf("  ") > -1; str = str.Replace("  ", " ")){}
-                    if (PdfValueParser.gpi(str, "true"))
+                    if (PdfValueParser.StartsWith(str, "true"))
                         ExtendValues[0] = true;
                     str = str.Substring(str.IndexOf(" ")).Trim();
-                    if (PdfValueParser.gpi(str, "true"))
+                    if (PdfValueParser.StartsWith(str, "true"))
                         ExtendValues[1] = true;
                 }
             }
@@ -85,7 +85,7 @@ internal class PdfShading
                     {
                         int Funcion = 0;
 
-                        if (PdfValueParser.gnl(str, out Funcion))
+                        if (PdfValueParser.isPDFObject(str, out Funcion))
                             arr = new object[] { Funcion };
                         else
                             arr = new object[] { str };
@@ -119,7 +119,7 @@ internal class PdfShading
         {
             if ((ShadingType == ShadingKind.Unspecified))
             {
-                ShadingType = (ShadingKind)PdfValueParser.gnr(ShadingDictionary.aoyx["/ShadingType"]);
+                ShadingType = (ShadingKind)PdfValueParser.IntParseFast(ShadingDictionary.aoyx["/ShadingType"]);
             }
             return ShadingType;
         }
@@ -149,18 +149,18 @@ internal class PdfShading
         Kernel = document;
         ShadingDictionary = dictionary;
 
-        if (((ShadingDictionary.aoyx["/AntiAlias"] != null) && PdfValueParser.gpi(ShadingDictionary.aoyx["/AntiAlias"].ToLower(), "true")))
+        if (((ShadingDictionary.aoyx["/AntiAlias"] != null) && PdfValueParser.StartsWith(ShadingDictionary.aoyx["/AntiAlias"].ToLower(), "true")))
             AntiAliasFlag = true;
 
         if (ShadingDictionary.aoyx["/MyAltColorSpace"] == null && ShadingDictionary.aoyx["/ColorSpace"] != null)
             ShadingDictionary.aoyx.Add("/MyAltColorSpace", document.gcf(ref ShadingDictionary));
-        if (PdfValueParser.gpi(ShadingDictionary.aoyx["/MyAltColorSpace"], "/Separation"))
+        if (PdfValueParser.StartsWith(ShadingDictionary.aoyx["/MyAltColorSpace"], "/Separation"))
         {
             Separation = new SeparationColorSpace(ShadingDictionary.aoyx["/MyAltColorSpace"], document);
         }
         else
         {
-            if (PdfValueParser.gpi(ShadingDictionary.aoyx["/MyAltColorSpace"], "/DeviceN"))
+            if (PdfValueParser.StartsWith(ShadingDictionary.aoyx["/MyAltColorSpace"], "/DeviceN"))
             {
                 DeviceN = new ColorSpaceConverter(ShadingDictionary.aoyx["/MyAltColorSpace"], document);
             }

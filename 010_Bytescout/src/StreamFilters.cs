@@ -27,9 +27,9 @@ class StreamFilters
 
         if (e == null) return d;
 
-        if (PdfValueParser.gpk(e, '[')) e = e.Substring(1, e.Length - 2).Replace(" ", "");
+        if (PdfValueParser.StartsWith(e, '[')) e = e.Substring(1, e.Length - 2).Replace(" ", "");
 
-        if (PdfValueParser.gpk(e, '/')) e = e.Substring(1);
+        if (PdfValueParser.StartsWith(e, '/')) e = e.Substring(1);
 
         string[] f = e.Split('/');
 
@@ -48,7 +48,7 @@ class StreamFilters
 
             if (j.Length == 3 && j[2].ToUpper() == "R")
             {
-                int l = PdfValueParser.gnr(j[0]);
+                int l = PdfValueParser.IntParseFast(j[0]);
                 PdfDictionary2 m = b.gbf(l);
                 List<PdfDictionary2> n = new List<PdfDictionary2>();
                 n.Add(m);
@@ -277,7 +277,7 @@ class StreamFilters
     {
         Bitmap b = a.Clone(new Rectangle(0, 0, a.Width, a.Height), PixelFormat.Format24bppRgb);
 
-        PdfValueParser.gnf(ref a);
+        PdfValueParser.DisposeBitmap(ref a);
 
         return b;
     }
@@ -310,7 +310,7 @@ class StreamFilters
             e = e.Substring(1, e.Length - 2).Trim();
             string[] f = e.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (PdfValueParser.gov(f[0]) == 1 && PdfValueParser.gov(f[1]) == 0)
+            if (PdfValueParser.FloatParse(f[0]) == 1 && PdfValueParser.FloatParse(f[1]) == 0)
             {
                 b.Remove("/Decode");
                 d = true;
@@ -332,7 +332,7 @@ class StreamFilters
         i.Save(j, ImageFormat.Bmp);
         j.Flush();
 
-        PdfValueParser.gnf(ref i);
+        PdfValueParser.DisposeBitmap(ref i);
 
         return j.ToArray();
     }
@@ -343,7 +343,7 @@ class StreamFilters
 
         if (b["/JBIG2Globals"] != null)
         {
-            int f = PdfValueParser.gnn(b["/JBIG2Globals"]);
+            int f = PdfValueParser.getObjectID(b["/JBIG2Globals"]);
             
             PdfDictionary3 g = c.gbl(f);
 
@@ -360,7 +360,7 @@ class StreamFilters
 
         if (c.ContainsKey("/Columns"))
         {
-            PdfValueParser.gnt(c["/Columns"], ref T);
+            PdfValueParser.TryIntParseFast(c["/Columns"], ref T);
         }
 
         int R = e.gcr(b.aoyx);
@@ -371,13 +371,13 @@ class StreamFilters
 
         string T1;
 
-        if (PdfValueParser.gnl(c["/K"], out objectNumber))
+        if (PdfValueParser.isPDFObject(c["/K"], out objectNumber))
         {
             T1 = e.gce(objectNumber).Trim('\n');
         }
         else T1 = c["/K"];
 
-        PdfValueParser.gnt(T1, ref g);
+        PdfValueParser.TryIntParseFast(T1, ref g);
 
         string i = c["/BlackIs1"];
         if (i != null) d = bool.Parse(i);
@@ -389,7 +389,7 @@ class StreamFilters
         bool k = false;
 
         i = c["/DamagedRowsBeforeError"];
-        if (i != null) PdfValueParser.gnt(i, ref j);
+        if (i != null) PdfValueParser.TryIntParseFast(i, ref j);
 
         i = c["/EndOfLine"];
         if (i != null) k = bool.Parse(i);

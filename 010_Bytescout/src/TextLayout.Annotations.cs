@@ -138,7 +138,7 @@ internal partial class TextLayout : IDisposable
                             choiceFlagsText = parent["/Ff"];
                         int choiceFlags = 0;
                         if (!string.IsNullOrEmpty(choiceFlagsText))
-                            PdfValueParser.gnt(choiceFlagsText, ref choiceFlags);
+                            PdfValueParser.TryIntParseFast(choiceFlagsText, ref choiceFlags);
                         // BitArray numbers bits from zero, so index 17 is PDF field flag bit 18
                         // (value 131072), the Combo flag that separates a combo box from a list
                         // box.
@@ -174,7 +174,7 @@ internal partial class TextLayout : IDisposable
                             buttonFlagsText = parent["/Ff"];
                         int buttonFlags = 0;
                         if (!string.IsNullOrEmpty(buttonFlagsText))
-                            PdfValueParser.gnt(buttonFlagsText, ref buttonFlags);
+                            PdfValueParser.TryIntParseFast(buttonFlagsText, ref buttonFlags);
                         System.Collections.BitArray buttonBits = new System.Collections.BitArray(new[] { buttonFlags });
                         // Index 16 is flag bit 17 (value 65536, Pushbutton) and index 15 is flag
                         // bit 16 (value 32768, Radio). A button with neither flag set is a check
@@ -306,7 +306,7 @@ internal partial class TextLayout : IDisposable
             if (PdfValueParser.gsm(normalRef))
                 form = new PdfDictionary2(normalRef);
             else
-                form = this.Source.gbf(PdfValueParser.gnn(normalRef));
+                form = this.Source.gbf(PdfValueParser.getObjectID(normalRef));
             normalRef = form["/N"];
 
             if (normalRef == null || normalRef == "null")
@@ -315,7 +315,7 @@ internal partial class TextLayout : IDisposable
             if (PdfValueParser.gsm(normalRef))
                 form = new PdfDictionary2(normalRef);
             else
-                form = this.Source.gbf(PdfValueParser.gnn(normalRef));
+                form = this.Source.gbf(PdfValueParser.getObjectID(normalRef));
 
             AnnotationFactory factory = new AnnotationFactory(this.SourcePath, false, apii, apie, apif, apih, this.OriginX, this.ExtentX,
                                         this.OriginY, this.ExtentY, this.HorizontalScale, this.ScaleY, aphy, false);
@@ -354,10 +354,10 @@ internal partial class TextLayout : IDisposable
             }
             Matrix3 matrix = new Matrix3(matrixValues);
 
-            PointD[] corners = new[] { new PointD(PdfValueParser.gov(bboxValues[0]), PdfValueParser.gov(bboxValues[1])),
-                              new PointD(PdfValueParser.gov(bboxValues[2]), PdfValueParser.gov(bboxValues[1])),
-                              new PointD(PdfValueParser.gov(bboxValues[2]), PdfValueParser.gov(bboxValues[3])),
-                              new PointD(PdfValueParser.gov(bboxValues[0]), PdfValueParser.gov(bboxValues[3]))
+            PointD[] corners = new[] { new PointD(PdfValueParser.FloatParse(bboxValues[0]), PdfValueParser.FloatParse(bboxValues[1])),
+                              new PointD(PdfValueParser.FloatParse(bboxValues[2]), PdfValueParser.FloatParse(bboxValues[1])),
+                              new PointD(PdfValueParser.FloatParse(bboxValues[2]), PdfValueParser.FloatParse(bboxValues[3])),
+                              new PointD(PdfValueParser.FloatParse(bboxValues[0]), PdfValueParser.FloatParse(bboxValues[3]))
             };
             // The BBox corners are transformed by /Matrix and their bounding box is taken, as the
             // PDF form-appearance rules describe, before fitting it into /Rect.
@@ -384,8 +384,8 @@ internal partial class TextLayout : IDisposable
             rectText = rectText.Substring(1, rectText.Length - 2).Trim();
 
             string[] rectValues = rectText.Split(new char[] { ' ', '\x0A' }, StringSplitOptions.RemoveEmptyEntries);
-            PointD lowerLeft = new PointD(PdfValueParser.gov(rectValues[0]), PdfValueParser.gov(rectValues[1]));
-            PointD upperRight = new PointD(PdfValueParser.gov(rectValues[2]), PdfValueParser.gov(rectValues[3]));
+            PointD lowerLeft = new PointD(PdfValueParser.FloatParse(rectValues[0]), PdfValueParser.FloatParse(rectValues[1]));
+            PointD upperRight = new PointD(PdfValueParser.FloatParse(rectValues[2]), PdfValueParser.FloatParse(rectValues[3]));
 
             // fit maps the transformed BBox onto the widget rect. Its scale is folded into the
             // form matrix, and the two translations are added rather than composed.
@@ -413,19 +413,19 @@ internal partial class TextLayout : IDisposable
                 // Three space-separated tokens are read as an "object generation R" reference.
                 // Anything else is parsed as an inline dictionary.
                 bool isReference = resourcesText.Split(' ').Length == 3;
-                if (isReference && PdfValueParser.gnt(resourcesText.Split(new char[] { ' ', '\x0A' })[0], ref objectNumber))
+                if (isReference && PdfValueParser.TryIntParseFast(resourcesText.Split(new char[] { ' ', '\x0A' })[0], ref objectNumber))
                     resources = this.Source.gbf(objectNumber);
                 else
                     resources = new PdfDictionary2(form["/Resources"]);
 
                 if (resources["/ExtGState"] != null)
-                    parser.PatternResources = PdfValueParser.gnh(resources["/ExtGState"], ref this.Source);
+                    parser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref this.Source);
 
                 if (resources["/Pattern"] != null)
-                    parser.NamedPatterns = PdfValueParser.gnh(resources["/Pattern"], ref this.Source);
+                    parser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref this.Source);
 
                 if (resources["/Shading"] != null)
-                    parser.ShadingResources = PdfValueParser.gnh(resources["/Shading"], ref this.Source);
+                    parser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref this.Source);
             }
 
             List<PdfDictionary3> xObjects = new List<PdfDictionary3>();
@@ -439,7 +439,7 @@ internal partial class TextLayout : IDisposable
 
             // The stream object number is the first token of the /N reference.
             string[] streamRef = normalRef.Split(new char[] { ' ', '\x0A' }, StringSplitOptions.RemoveEmptyEntries);
-            stream = this.Source.gbl(PdfValueParser.gnr(streamRef[0]));
+            stream = this.Source.gbl(PdfValueParser.IntParseFast(streamRef[0]));
 
             if (stream.aoyy == null)
                 return null;
@@ -487,7 +487,7 @@ internal partial class TextLayout : IDisposable
             {
                 if (index > 0)
                 {
-                    PdfValueParser.gnt(tokens[index - 1], ref fontSize);
+                    PdfValueParser.TryIntParseFast(tokens[index - 1], ref fontSize);
                 }
                 break;
             }
@@ -726,7 +726,7 @@ internal partial class TextLayout : IDisposable
         int fontObject = -1;
         // When the font name resolves to an object number the font is loaded as embedded.
         // Otherwise Times New Roman is used, and "?" is passed in both cases.
-        if (PdfValueParser.gnl(fontName, out fontObject))
+        if (PdfValueParser.isPDFObject(fontName, out fontObject))
             fontDictionary = this.Source.gbl(fontObject);
 
         bool embedded;

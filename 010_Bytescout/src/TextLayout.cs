@@ -23,8 +23,8 @@ internal partial class TextLayout : IDisposable
                     string optionArray = field["/Opt"];
                     // A /Opt value that is not an inline array is taken as an indirect reference.
                     // Its object number is the first token.
-                    if (!PdfValueParser.gpk(optionArray, '['))
-                        optionArray = Source.gcb(PdfValueParser.gnr(optionArray.Split(new char[] { ' ', '\n' })[0]));
+                    if (!PdfValueParser.StartsWith(optionArray, '['))
+                        optionArray = Source.gcb(PdfValueParser.IntParseFast(optionArray.Split(new char[] { ' ', '\n' })[0]));
                     bool inString = false;
                     StringBuilder current = new StringBuilder();
                     int index = 0;
@@ -82,8 +82,8 @@ internal partial class TextLayout : IDisposable
                 if (AllowForms && field["/V"] == null && field["/I"] != null)
                 {
                     string selection = field["/I"];
-                    if (!PdfValueParser.gpk(selection, '['))
-                        selection = Source.gcb(PdfValueParser.gnr(selection.Split(new char[] { ' ', '\n' })[0]));
+                    if (!PdfValueParser.StartsWith(selection, '['))
+                        selection = Source.gcb(PdfValueParser.IntParseFast(selection.Split(new char[] { ' ', '\n' })[0]));
                     // Strips the surrounding brackets, so the selection must be an array form of
                     // at least two characters. For example "[0 2]" becomes "0 2", and options 0
                     // and 2 are appended.
@@ -91,7 +91,7 @@ internal partial class TextLayout : IDisposable
                     foreach (string selectedIndex in selection.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         text.Append(" ");
-                        text.Append(values[PdfValueParser.gnr(selectedIndex)]);
+                        text.Append(values[PdfValueParser.IntParseFast(selectedIndex)]);
                     }
                 }
                 if (AllowCharts)
@@ -196,16 +196,16 @@ internal partial class TextLayout : IDisposable
                 int objectNumber = 0;
                 // A three-token value such as "12 0 R" is read as an indirect reference to object
                 // 12. Anything else is parsed as an inline dictionary.
-                if (resourcesValue.Split(' ').Length == 3 && PdfValueParser.gnt(resourcesValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
+                if (resourcesValue.Split(' ').Length == 3 && PdfValueParser.TryIntParseFast(resourcesValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
                     resources = Source.gbf(objectNumber);
                 else
                     resources = new PdfDictionary2(dictionary["/Resources"]);
                 if (resources["/ExtGState"] != null)
-                    parser.PatternResources = PdfValueParser.gnh(resources["/ExtGState"], ref Source);
+                    parser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref Source);
                 if (resources["/Pattern"] != null)
-                    parser.NamedPatterns = PdfValueParser.gnh(resources["/Pattern"], ref Source);
+                    parser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref Source);
                 if (resources["/Shading"] != null)
-                    parser.ShadingResources = PdfValueParser.gnh(resources["/Shading"], ref Source);
+                    parser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref Source);
             }
             List<PdfDictionary3> images = new List<PdfDictionary3>();
             List<PdfDictionary3> forms = new List<PdfDictionary3>();
@@ -215,7 +215,7 @@ internal partial class TextLayout : IDisposable
             AnnotationFactory.CollectXObjectResources(ref dictionary, ref Source, out forms, out images);
             // The stream is looked up by the first token of the reference, so this branch expects
             // an indirect reference and not an inline dictionary.
-            PdfDictionary3 stream = Source.gbl(PdfValueParser.gnr(reference.Split(new char[] { ' ', '\n' })[0]));
+            PdfDictionary3 stream = Source.gbl(PdfValueParser.IntParseFast(reference.Split(new char[] { ' ', '\n' })[0]));
             byte[] data = StreamFilters.DecodeStream(stream, Source);
             // A stream that does not decode adds no entry, so the result can be empty. The callers
             // handle a zero count.
@@ -235,7 +235,7 @@ internal partial class TextLayout : IDisposable
                 continue;
             string entryValue = dictionary[(string)entry.Key];
             int objectNumber = -1;
-            if (PdfValueParser.gnt(entryValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
+            if (PdfValueParser.TryIntParseFast(entryValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
             {
                 PdfDictionary2 form = Source.gbf(objectNumber);
                 if (form.fwq("/Form"))
@@ -251,7 +251,7 @@ internal partial class TextLayout : IDisposable
                     if (colorSpaces == null)
                         colorSpaces = AnnotationFactory.GetColorSpaceNames(acroForm, Source);
                     AnnotationFactory.CollectXObjectResources(ref form, ref Source, out forms, out images);
-                    PdfDictionary3 stream = Source.gbl(PdfValueParser.gnr(entryValue.Split(new char[] { ' ', '\n' })[0]));
+                    PdfDictionary3 stream = Source.gbl(PdfValueParser.IntParseFast(entryValue.Split(new char[] { ' ', '\n' })[0]));
                     byte[] data = StreamFilters.DecodeStream(stream, Source);
                     if (data != null)
                     {
@@ -272,8 +272,8 @@ internal partial class TextLayout : IDisposable
         // A three-part value ending in "R" is an indirect reference and is replaced by the
         // referenced object's text.
         if (parts.Length == 3 && parts[2] == "R")
-            richText = Source.gcb(PdfValueParser.gnr(parts[0]));
-        if (PdfValueParser.gpk(richText, '('))
+            richText = Source.gcb(PdfValueParser.IntParseFast(parts[0]));
+        if (PdfValueParser.StartsWith(richText, '('))
             richText = Source.gas(richText).Replace("\r", "").Replace("\n", "").Trim();
         richText = PdfValueParser.grd(richText);
         // Removes spaces inside and around angle brackets so closing tags compare as "/p". For
@@ -351,10 +351,10 @@ internal partial class TextLayout : IDisposable
                     PdfDictionary2 action = null;
                     // An action that begins with "<<" is inline. Otherwise its first token is an
                     // object number.
-                    if (PdfValueParser.gpi(actionValue, "<<"))
+                    if (PdfValueParser.StartsWith(actionValue, "<<"))
                         action = new PdfDictionary2(actionValue);
                     else
-                        action = Source.gbf(PdfValueParser.gnr(actionValue.Split(new char[] { ' ', '\n' })[0]));
+                        action = Source.gbf(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
                     if (action["/URI"] != null)
                     {
                         text.Append("[Link]");
@@ -476,10 +476,10 @@ internal partial class TextLayout : IDisposable
                         info.Name = Source.gas(annotation["/NM"]);
                     string actionValue = annotation["/A"];
                     PdfDictionary2 action = null;
-                    if (PdfValueParser.gpi(actionValue, "<<"))
+                    if (PdfValueParser.StartsWith(actionValue, "<<"))
                         action = new PdfDictionary2(actionValue);
                     else
-                        action = Source.gbf(PdfValueParser.gnr(actionValue.Split(new char[] { ' ', '\n' })[0]));
+                        action = Source.gbf(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
                     if (annotation["/T"] != null)
                         info.apiv = Source.gas(annotation["/T"]);
                     if (action["/URI"] != null)
@@ -757,11 +757,11 @@ internal partial class TextLayout : IDisposable
         {
             int maskNumber = 0;
             PdfDictionary2 softMask = null;
-            if (PdfValueParser.gnl(parser.TextState.hid, out maskNumber))
+            if (PdfValueParser.isPDFObject(parser.TextState.hid, out maskNumber))
                 softMask = document.gbf(maskNumber);
             else
                 softMask = new PdfDictionary2(parser.TextState.hid);
-            if (PdfValueParser.gnl(softMask["/G"], out maskNumber))
+            if (PdfValueParser.isPDFObject(softMask["/G"], out maskNumber))
             {
                 layout = Create(maskNumber, ref document, HorizontalScale, ScaleY, bounds);
                 // The /BBox corners may come in either order, so min and max give the origin and

@@ -1212,8 +1212,8 @@ internal class TextRun2 : System.IComparable
 
     internal bool IsSameLine(TextRun2 r)
     {
-        return PdfValueParser.gor(Transform.apeg) == PdfValueParser.gor(r.Transform.apeg) &&
-            PdfValueParser.gor(Transform.apeh) == PdfValueParser.gor(r.Transform.apeh) &&
+        return PdfValueParser.PDFCoordinateRound(Transform.apeg) == PdfValueParser.PDFCoordinateRound(r.Transform.apeg) &&
+            PdfValueParser.PDFCoordinateRound(Transform.apeh) == PdfValueParser.PDFCoordinateRound(r.Transform.apeh) &&
             Transform.apel == r.Transform.apel;
     }
 
@@ -1332,7 +1332,7 @@ internal class TextRun2 : System.IComparable
         int z = GetSpacingCount(r);
         // Only a gap of zero or one spacing unit allows merging.
         if (z > 1 || z < 0) return false;
-        if (PdfValueParser.gpx(r.Text, ":") && PdfValueParser.gpx(Text, ":")) return false;
+        if (PdfValueParser.EndsWith(r.Text, ":") && PdfValueParser.EndsWith(Text, ":")) return false;
         return true;
     }
 

@@ -96,7 +96,7 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/Mask"] != null && PdfValueParser.gpk(image.aoyx["/Mask"], '[')) {
+		if (image.aoyx["/Mask"] != null && PdfValueParser.StartsWith(image.aoyx["/Mask"], '[')) {
 			// The mask branches only pick a filter if none was given to the constructor and no
 			// soft mask has already chosen one.
 			if (Filter == ImageFilter.Unspecified) {
@@ -119,7 +119,7 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/ImageMask"] != null && PdfValueParser.gpi(image.aoyx["/ImageMask"], "true")) {
+		if (image.aoyx["/ImageMask"] != null && PdfValueParser.StartsWith(image.aoyx["/ImageMask"], "true")) {
 			isImageMask = true;
 			if (Filter == ImageFilter.Unspecified) {
 				string filters = doc.gct(image.aoyx);
@@ -240,7 +240,7 @@ internal partial class XObjectImage : IDisposable {
 		byte[] buff = jqj(ref ms, newimg.Width, newimg.Height);
 		imageDictionary.Add("/Height", newimg.Height.ToString());
 		imageDictionary.Add("/Width", newimg.Width.ToString());
-		PdfValueParser.gnf(ref newimg);
+		PdfValueParser.DisposeBitmap(ref newimg);
 		return new PdfDictionary3(0L, 0, imageDictionary, buff);
 	}
 
@@ -275,7 +275,7 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/Mask"] != null && PdfValueParser.gpk(image.aoyx["/Mask"], '[')) {
+		if (image.aoyx["/Mask"] != null && PdfValueParser.StartsWith(image.aoyx["/Mask"], '[')) {
 			if (Filter == ImageFilter.Unspecified) {
 				string filters = doc.gct(image.aoyx);
 				if (filters == null) {
@@ -296,7 +296,7 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/ImageMask"] != null && PdfValueParser.gpi(image.aoyx["/ImageMask"], "true")) {
+		if (image.aoyx["/ImageMask"] != null && PdfValueParser.StartsWith(image.aoyx["/ImageMask"], "true")) {
 			isImageMask = true;
 			if (Filter == ImageFilter.Unspecified) {
 				string filters = doc.gct(image.aoyx);
@@ -368,7 +368,7 @@ internal partial class XObjectImage : IDisposable {
 		byte[] buff = jqj(ref ms, newimg.Width, newimg.Height);
 		imageDictionary.Add("/Height", newimg.Height.ToString());
 		imageDictionary.Add("/Width", newimg.Width.ToString());
-		PdfValueParser.gnf(ref newimg);
+		PdfValueParser.DisposeBitmap(ref newimg);
 		return new PdfDictionary3(0L, 0, imageDictionary, buff);
 	}
 
@@ -579,6 +579,6 @@ internal partial class XObjectImage : IDisposable {
 	}
 
 	public void Dispose() {
-		PdfValueParser.gnf(ref bitmap);
+		PdfValueParser.DisposeBitmap(ref bitmap);
 	}
 }

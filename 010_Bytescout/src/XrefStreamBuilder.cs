@@ -9,7 +9,7 @@ internal class XrefStreamBuilder
     {
         if (index >= parts.Length)
             throw new InvalidDataException("Malformed /W array in cross-reference stream.");
-        var w = PdfValueParser.gnr(parts[index]);
+        var w = PdfValueParser.IntParseFast(parts[index]);
         // Widths above eight bytes could not hold a ulong value, so they are rejected along with
         // negative ones.
         if (w < 0 || w > sizeof(ulong))
@@ -34,7 +34,7 @@ internal class XrefStreamBuilder
                 // Only streams whose offset field is narrower than four bytes are rebuilt, since
                 // the offset field width is changed only for them; wider ones get the fixed size
                 // 20.
-                if (PdfValueParser.gnr(_ws[1]) < 4)
+                if (PdfValueParser.IntParseFast(_ws[1]) < 4)
                 {
                     s = _a.aozl["/W"];
                     s = s.Substring(1, s.Length - 2).Trim();
@@ -148,7 +148,7 @@ internal class XrefStreamBuilder
                 string[] _ws = s.Split(' ');
 
                 MemoryStream ms = null;
-                if (PdfValueParser.gnr(_ws[1]) < 4)
+                if (PdfValueParser.IntParseFast(_ws[1]) < 4)
                 {
                     s = doc.aozl["/W"];
                     s = s.Substring(1, s.Length - 2).Trim();
