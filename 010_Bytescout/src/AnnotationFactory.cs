@@ -240,7 +240,7 @@ internal partial class AnnotationFactory {
             } else if (parts[0] == "[/ICCBased" && parts.Length >= 4 && parts[3][0] == 'R') {
                 int profileNumber = PdfValueParser.IntParseFast(parts[1]);
                 PdfDictionary3 profile = document.gbl(profileNumber);
-                resolved = PdfValueParser.guh(profile.aoyx);
+                resolved = PdfValueParser.guh(profile.Dictionary);
             } else if (parts[0] == "[/Indexed") {
                 resolved = value;
             } else {
@@ -331,13 +331,13 @@ internal partial class AnnotationFactory {
         }
         if (document.aoxo) {
             foreach (PdfFont font in result.Values) {
-                if (!(font.Type != PDFCore.Font.FontType.CIDFontType2 || font.aoyx.Contains("/CIDToGIDMap")) || font.DescendantFont != null && font.DescendantFont.Type == PDFCore.Font.FontType.CIDFontType2 && !font.DescendantFont.aoyx.Contains("/CIDToGIDMap")) {
+                if (!(font.Type != PDFCore.Font.FontType.CIDFontType2 || font.Dictionary.Contains("/CIDToGIDMap")) || font.DescendantFont != null && font.DescendantFont.Type == PDFCore.Font.FontType.CIDFontType2 && !font.DescendantFont.Dictionary.Contains("/CIDToGIDMap")) {
                     document.aoxp = false;
                     document.fzj(ReadFlags.gll);
                 }
                 if (!(font.Type != PDFCore.Font.FontType.CIDFontType0 && font.Type != PDFCore.Font.FontType.CIDFontType2) || font.DescendantFont != null && (font.DescendantFont.Type == PDFCore.Font.FontType.CIDFontType0 || font.DescendantFont.Type == PDFCore.Font.FontType.CIDFontType2)) {
                     if (font.EncodingObject == null) {
-                        if (font.aoyx["/Encoding"] != "/Identity-H" && font.aoyx["/Encoding"] != "/Identity-V") {
+                        if (font.Dictionary["/Encoding"] != "/Identity-H" && font.Dictionary["/Encoding"] != "/Identity-V") {
                             document.aoxp = false;
                             document.fzj(ReadFlags.glm);
                         }
@@ -385,10 +385,10 @@ internal partial class AnnotationFactory {
             if (!PdfValueParser.StartsWith(contents, '[')) {
                 int contentNumber = PdfValueParser.getObjectID(contents);
                 contentObject = document.gbl(contentNumber);
-                if (contentObject.aoyx == null) {
+                if (contentObject.Dictionary == null) {
                     contents = PdfValueParser.gox(contentObject.aoyy);
                     contents = PdfValueParser.grg(contents).Trim();
-                } else if (contentObject.aoyx["/ObjectAsArray"] != null) contents = contentObject.aoyx["/ObjectAsArray"]; else contents = string.Concat("[", contents, "]");
+                } else if (contentObject.Dictionary["/ObjectAsArray"] != null) contents = contentObject.Dictionary["/ObjectAsArray"]; else contents = string.Concat("[", contents, "]");
             }
             List<fs> references = PdfValueParser.gsx(contents, document);
             foreach (fs reference in references) {
@@ -735,18 +735,18 @@ internal partial class AnnotationFactory {
                         continue;
                     }
                 }
-                if (ProcessGroups && form.aoyx["/Group"] != null && parser.TextState.ResourceName != null) {
+                if (ProcessGroups && form.Dictionary["/Group"] != null && parser.TextState.ResourceName != null) {
                     if (callback != null) {
                         GraphicsState2 savedState = parser.TextState.Clone();
-                        TextRun2[] groupRuns = callback.Invoke(this, form.aoyx, form.aoyw, ref document, parser);
+                        TextRun2[] groupRuns = callback.Invoke(this, form.Dictionary, form.aoyw, ref document, parser);
                         if (groupRuns != null) {
                             int order = runs.Count;
                             Matrix3 savedTransform = parser.GetCurrentTransform();
                             foreach (TextRun2 groupRun in groupRuns) {
                                 if (groupRun.Paint == null) groupRun.Paint = savedState.Clone();
                                 parser.SetCurrentTransform(savedTransform);
-                                if (form.aoyx["/Matrix"] != null) {
-                                    string matrix = form.aoyx["/Matrix"];
+                                if (form.Dictionary["/Matrix"] != null) {
+                                    string matrix = form.Dictionary["/Matrix"];
                                     if (matrix.Length > 2) {
                                         matrix = matrix.Substring(1, matrix.Length - 2).Trim();
                                         matrix += " cm";
@@ -764,25 +764,25 @@ internal partial class AnnotationFactory {
                         }
                     }
                 } else {
-                    Dictionary<string, PdfFont> formFonts = GetFonts(form.aoyx, ref document, fontPath);
+                    Dictionary<string, PdfFont> formFonts = GetFonts(form.Dictionary, ref document, fontPath);
                     if (formFonts == null) formFonts = fonts;
                     ContentStreamTextParser formParser = new ContentStreamTextParser(ref document, fontPath, formFonts, rotation, pageWidth, pageHeight, resolutionX, resolutionY, cropLeft, cropTop, cropRight, cropBottom, offsetX, offsetY, detailedOutput);
                     formParser.NamedPatterns = parser.NamedPatterns;
                     formParser.TextState = parser.TextState.Clone();
                     PdfDictionary2 formDictionary;
-                    if (form.aoyx["/Resources"] != null) {
-                        string resourcesValue = form.aoyx["/Resources"];
+                    if (form.Dictionary["/Resources"] != null) {
+                        string resourcesValue = form.Dictionary["/Resources"];
                         PdfDictionary2 resources = null;
                         int resourcesNumber = 0;
                         string[] parts = resourcesValue.Split(' ', StringSplitOptions.None);
-                        if (parts.Length == 3 && PdfValueParser.TryIntParseFast(parts[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(form.aoyx["/Resources"]);
+                        if (parts.Length == 3 && PdfValueParser.TryIntParseFast(parts[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(form.Dictionary["/Resources"]);
                         if (resources["/ExtGState"] != null) formParser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref document);
                         if (resources["/Pattern"] != null) formParser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref document);
                         if (resources["/Shading"] != null) formParser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref document);
                     }
-                    if (form.aoyx["/Matrix"] != null) {
+                    if (form.Dictionary["/Matrix"] != null) {
                         formParser.SetCurrentTransform(parser.GetCurrentTransform());
-                        string matrix = form.aoyx["/Matrix"];
+                        string matrix = form.Dictionary["/Matrix"];
                         if (matrix.Length > 2) {
                             matrix = matrix.Substring(1, matrix.Length - 2).Trim();
                             matrix += " cm";
@@ -793,11 +793,11 @@ internal partial class AnnotationFactory {
                     } else {
                         formParser.SetCurrentTransform(parser.GetCurrentTransform());
                     }
-                    formDictionary = form.aoyx;
+                    formDictionary = form.Dictionary;
                     if (form.aoyy != null) {
                         List<PdfDictionary3> formImages = new List<PdfDictionary3>();
                         List<PdfDictionary3> formForms = new List<PdfDictionary3>();
-                        List<string> formColorSpaces = GetColorSpaceNames(form.aoyx, document);
+                        List<string> formColorSpaces = GetColorSpaceNames(form.Dictionary, document);
                         if (formColorSpaces == null) formColorSpaces = colorSpaceNames;
                         CollectXObjectResources(ref formDictionary, ref document, out formForms, out formImages);
                         if (images != null) formImages.AddRange(images);
@@ -843,9 +843,9 @@ internal partial class AnnotationFactory {
                 }
                 imageRun.ZOrder = runs.Count;
                 AddRun(runs, imageRun);
-                if (image.aoyx["/Mask"] != null) {
+                if (image.Dictionary["/Mask"] != null) {
                     int maskNumber = -1;
-                    if (PdfValueParser.isPDFObject(image.aoyx["/Mask"], out maskNumber)) {
+                    if (PdfValueParser.isPDFObject(image.Dictionary["/Mask"], out maskNumber)) {
                         PdfDictionary3 mask = document.gbl(maskNumber);
                         AddRun(runs, new TextRun2(parser.GetCurrentTransform().hkg(pageWidth, pageHeight, rotation), mask.aoyw, "/Mask", parser.CurrentGraphicsState.hux(), parser.TextState.Clone()));
                     }

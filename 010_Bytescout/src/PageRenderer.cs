@@ -89,7 +89,7 @@ internal class PageRenderer : TextLayout
             }
             if (bmp == null) return null;
 
-            ImageDecoder.jot(au.aoyx, Source, ref bmp, a);            
+            ImageDecoder.jot(au.Dictionary, Source, ref bmp, a);            
 
             bmp2 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppArgb);
             using (Graphics gr = Graphics.FromImage(bmp2))
@@ -150,12 +150,12 @@ internal class PageRenderer : TextLayout
                 PointD[] lcres = GetTransformedCorners(a);
                 for (int i = 0; i < 4; i++)
                 {
-                    lcres[i].apfw = PdfValueParser.PDFCoordinateRound(lcres[i].apfw * HorizontalScale);
-                    lcres[i].apfx = PdfValueParser.PDFCoordinateRound(lcres[i].apfx * ScaleY + ScaleBaseValue);
+                    lcres[i].X = PdfValueParser.PDFCoordinateRound(lcres[i].X * HorizontalScale);
+                    lcres[i].Y = PdfValueParser.PDFCoordinateRound(lcres[i].Y * ScaleY + ScaleBaseValue);
                 }
                 Matrix mmm = new Matrix();
-                PointF[] pts = new PointF[] { new PointF((float)lcres[0].apfw, (float)lcres[0].apfx), new PointF((float)lcres[1].apfw, (float)lcres[1].apfx), new PointF((float)lcres[2].apfw, (float)lcres[2].apfx), new PointF((float)lcres[3].apfw, (float)lcres[3].apfx) };
-                mmm.RotateAt((float)ctm.apel * -1, new PointF((float)(lcres[0].apfw + lcres[2].apfw) / 2, (float)(lcres[0].apfx + lcres[2].apfx) / 2));
+                PointF[] pts = new PointF[] { new PointF((float)lcres[0].X, (float)lcres[0].Y), new PointF((float)lcres[1].X, (float)lcres[1].Y), new PointF((float)lcres[2].X, (float)lcres[2].Y), new PointF((float)lcres[3].X, (float)lcres[3].Y) };
+                mmm.RotateAt((float)ctm.apel * -1, new PointF((float)(lcres[0].X + lcres[2].X) / 2, (float)(lcres[0].Y + lcres[2].Y) / 2));
                 mmm.TransformPoints(pts);
                 double minx = Double.MaxValue;
                 double miny = Double.MaxValue;
@@ -168,14 +168,14 @@ internal class PageRenderer : TextLayout
                     if (maxx < pts[i].X) maxx = pts[i].X;
                     if (maxy < pts[i].Y) maxy = pts[i].Y;
                 }
-                lcres[0].apfw = pts[0].X - minx;
-                lcres[0].apfx = pts[0].Y - miny;
-                lcres[1].apfw = pts[1].X - minx;
-                lcres[1].apfx = pts[1].Y - miny;
-                lcres[2].apfw = pts[2].X - minx;
-                lcres[2].apfx = pts[2].Y - miny;
-                lcres[3].apfw = pts[3].X - minx;
-                lcres[3].apfx = pts[3].Y - miny;
+                lcres[0].X = pts[0].X - minx;
+                lcres[0].Y = pts[0].Y - miny;
+                lcres[1].X = pts[1].X - minx;
+                lcres[1].Y = pts[1].Y - miny;
+                lcres[2].X = pts[2].X - minx;
+                lcres[2].Y = pts[2].Y - miny;
+                lcres[3].X = pts[3].X - minx;
+                lcres[3].Y = pts[3].Y - miny;
                 double width = maxx - minx;
                 double height = maxy - miny;
                 int leftoff = 0;
@@ -221,8 +221,8 @@ internal class PageRenderer : TextLayout
 
                     for (int i = 0; i < 4; i++)
                     {
-                        lcres[i].apfw *= (wdiv / width);
-                        lcres[i].apfx *= (hdiv / height);
+                        lcres[i].X *= (wdiv / width);
+                        lcres[i].Y *= (hdiv / height);
                     }
                     width = wdiv;
                     height = hdiv;
@@ -235,7 +235,7 @@ internal class PageRenderer : TextLayout
                         g.Clear(Color.Transparent);
                     else
                         g.Clear(Color.White);
-                    PointF[] lcrc = new PointF[] { new PointF((float)lcres[0].apfw, (float)lcres[0].apfx), new PointF((float)lcres[1].apfw, (float)lcres[1].apfx), new PointF((float)lcres[3].apfw, (float)lcres[3].apfx) };
+                    PointF[] lcrc = new PointF[] { new PointF((float)lcres[0].X, (float)lcres[0].Y), new PointF((float)lcres[1].X, (float)lcres[1].Y), new PointF((float)lcres[3].X, (float)lcres[3].Y) };
                     g.DrawImage(bmp, lcrc, new RectangleF(leftoff, topoff, bmpxoff, bmpyoff), GraphicsUnit.Pixel);
                 }
                 PdfValueParser.DisposeBitmap(ref bmp);
@@ -450,8 +450,8 @@ internal class PageRenderer : TextLayout
         double shiftx = Math.Abs(Math.Sin(PdfValueParser.Deg2Rad(Rotation))) * OriginY + Math.Abs(Math.Cos(PdfValueParser.Deg2Rad(Rotation))) * OriginX;
         for (int i = 0; i < 4; i++)
         {
-            lct[i].apfw -= shiftx;
-            lct[i].apfx = BoundHeight + shifty - lct[i].apfx;
+            lct[i].X -= shiftx;
+            lct[i].Y = BoundHeight + shifty - lct[i].Y;
         }
 
         Bitmap bmp2;
@@ -487,7 +487,7 @@ internal class PageRenderer : TextLayout
                     bmp = ImageDecoder.jos(au, Source);
                 }
                 if (bmp == null) return;
-                ImageDecoder.jot(au.aoyx, Source, ref bmp, a);
+                ImageDecoder.jot(au.Dictionary, Source, ref bmp, a);
                 bmp2 = bmp;
             }
             catch (Exception er)
@@ -496,23 +496,23 @@ internal class PageRenderer : TextLayout
             }
         }
 
-        if (lct[0].apfw < 0 && lct[1].apfw < 0 && lct[3].apfw < 0 ||
-            lct[0].apfw > BoundWidth && lct[1].apfw > BoundWidth && lct[3].apfw > BoundWidth ||
-            lct[0].apfx < 0 && lct[1].apfx < 0 && lct[3].apfx < 0 ||
-            lct[0].apfx > BoundHeight && lct[1].apfx > BoundHeight && lct[3].apfx > BoundHeight)
+        if (lct[0].X < 0 && lct[1].X < 0 && lct[3].X < 0 ||
+            lct[0].X > BoundWidth && lct[1].X > BoundWidth && lct[3].X > BoundWidth ||
+            lct[0].Y < 0 && lct[1].Y < 0 && lct[3].Y < 0 ||
+            lct[0].Y > BoundHeight && lct[1].Y > BoundHeight && lct[3].Y > BoundHeight)
             return;
 
         for (int i = 0; i < 4; i++)
         {
-            lct[i].apfw = PdfValueParser.PDFCoordinateRound(lct[i].apfw * HorizontalScale);
-            lct[i].apfx = PdfValueParser.PDFCoordinateRound(lct[i].apfx * ScaleY + ScaleBaseValue);
+            lct[i].X = PdfValueParser.PDFCoordinateRound(lct[i].X * HorizontalScale);
+            lct[i].Y = PdfValueParser.PDFCoordinateRound(lct[i].Y * ScaleY + ScaleBaseValue);
         }
 
         if (!bound)
         {
             try
             {
-                g.DrawImage(bmp2, new PointF[] { lct[0].hww(), lct[1].hww(), lct[3].hww() });
+                g.DrawImage(bmp2, new PointF[] { lct[0].GetPointF(), lct[1].GetPointF(), lct[3].GetPointF() });
             }
             catch (Exception)
             {
@@ -576,14 +576,14 @@ internal class PageRenderer : TextLayout
         PointD[] lct = GetTransformedCorners(a);
         for (int i = 0; i < 4; i++)
         {
-            lct[i].apfw = PdfValueParser.PDFCoordinateRound(lct[i].apfw * HorizontalScale);
-            lct[i].apfx = PdfValueParser.PDFCoordinateRound(lct[i].apfx * ScaleY + ScaleBaseValue);
+            lct[i].X = PdfValueParser.PDFCoordinateRound(lct[i].X * HorizontalScale);
+            lct[i].Y = PdfValueParser.PDFCoordinateRound(lct[i].Y * ScaleY + ScaleBaseValue);
         }
 
         // calculate corners of the rectangle that encapsulates a rotated image, calculate where the image should exactly be on the page
         Matrix rot = new Matrix();
-        PointF[] pts = new PointF[] { new PointF((float)lct[0].apfw, (float)lct[0].apfx), new PointF((float)lct[1].apfw, (float)lct[1].apfx), new PointF((float)lct[2].apfw, (float)lct[2].apfx), new PointF((float)lct[3].apfw, (float)lct[3].apfx) };
-        rot.RotateAt((float)ctm.apel * -1, new PointF((float)(lct[0].apfw + lct[2].apfw) / 2, (float)(lct[0].apfx + lct[2].apfx) / 2));
+        PointF[] pts = new PointF[] { new PointF((float)lct[0].X, (float)lct[0].Y), new PointF((float)lct[1].X, (float)lct[1].Y), new PointF((float)lct[2].X, (float)lct[2].Y), new PointF((float)lct[3].X, (float)lct[3].Y) };
+        rot.RotateAt((float)ctm.apel * -1, new PointF((float)(lct[0].X + lct[2].X) / 2, (float)(lct[0].Y + lct[2].Y) / 2));
         rot.TransformPoints(pts);
         double rectleft = Double.MaxValue;
         double recttop = Double.MaxValue;
@@ -596,14 +596,14 @@ internal class PageRenderer : TextLayout
             if (rectright < pts[i].X) rectright = pts[i].X;
             if (rectbottom < pts[i].Y) rectbottom = pts[i].Y;
         }
-        lct[0].apfw = pts[0].X - rectleft;
-        lct[0].apfx = pts[0].Y - recttop;
-        lct[1].apfw = pts[1].X - rectleft;
-        lct[1].apfx = pts[1].Y - recttop;
-        lct[2].apfw = pts[2].X - rectleft;
-        lct[2].apfx = pts[2].Y - recttop;
-        lct[3].apfw = pts[3].X - rectleft;
-        lct[3].apfx = pts[3].Y - recttop;
+        lct[0].X = pts[0].X - rectleft;
+        lct[0].Y = pts[0].Y - recttop;
+        lct[1].X = pts[1].X - rectleft;
+        lct[1].Y = pts[1].Y - recttop;
+        lct[2].X = pts[2].X - rectleft;
+        lct[2].Y = pts[2].Y - recttop;
+        lct[3].X = pts[3].X - rectleft;
+        lct[3].Y = pts[3].Y - recttop;
         double width = rectright - rectleft;
         double height = rectbottom - recttop;
 
@@ -840,13 +840,13 @@ internal class PageRenderer : TextLayout
         foreach (PdfDictionary2 bfm in fieldDictionaries)
         {
 
-            if (bfm.fwq("/Stamp"))
+            if (bfm.IsSubtype("/Stamp"))
             {
                 // check for stamps
                 if ((!(UseTabs || UseSpaces)) && (!KeepNewlines)) continue;
                 string rect = bfm["/Rect"];
                 double[] drect = ParseRectangle(rect);
-                sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" title=\"{5}\r\n {6}\"></div>", BuildRotationCss(Rotation, drect[2], drect[3]), drect[0], drect[1], drect[2], drect[3], SecurityElement.Escape(Source.gas(bfm["/T"])), SecurityElement.Escape(Source.gas(bfm["/Contents"]))).AppendLine();
+                sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" title=\"{5}\r\n {6}\"></div>", BuildRotationCss(Rotation, drect[2], drect[3]), drect[0], drect[1], drect[2], drect[3], SecurityElement.Escape(Source.StringReader(bfm["/T"])), SecurityElement.Escape(Source.StringReader(bfm["/Contents"]))).AppendLine();
                 if (bfm["/AP"] != null)
                 {
                     rect = rect.Substring(1, rect.Length - 2).Trim();
@@ -856,13 +856,13 @@ internal class PageRenderer : TextLayout
                     sb.Append(BuildAppearanceHtml(bfm, y1, x1));
                 }
             }
-            else if (bfm.fwq("/Text") || bfm.fwq("/Line") || bfm.fwq("/Square") || bfm.fwq("/Circle") || bfm.fwq("/Polygon") || bfm.fwq("/PolyLine") || bfm.fwq("/Highlight") || bfm.fwq("/Underline") || bfm.fwq("/Squiggly") || bfm.fwq("/StrikeOut"))
+            else if (bfm.IsSubtype("/Text") || bfm.IsSubtype("/Line") || bfm.IsSubtype("/Square") || bfm.IsSubtype("/Circle") || bfm.IsSubtype("/Polygon") || bfm.IsSubtype("/PolyLine") || bfm.IsSubtype("/Highlight") || bfm.IsSubtype("/Underline") || bfm.IsSubtype("/Squiggly") || bfm.IsSubtype("/StrikeOut"))
             {
                 if ((!(UseTabs || UseSpaces)) && (!KeepNewlines)) continue;
                 double[] rect = ParseRectangle(bfm["/Rect"]);
                 rect[0] -= 200 * HorizontalScale;
-                string text = PdfValueParser.ToHTMLUnicode (Source.gas(bfm["/Contents"])).Trim();
-                string author = PdfValueParser.ToHTMLUnicode (Source.gas(bfm["/T"]));
+                string text = PdfValueParser.ToHTMLUnicode (Source.StringReader(bfm["/Contents"])).Trim();
+                string author = PdfValueParser.ToHTMLUnicode (Source.StringReader(bfm["/T"]));
                 string divid = "annot" + bfm["/MyAdictId"];
                 if (text.Length > 0)
                 {
@@ -872,7 +872,7 @@ internal class PageRenderer : TextLayout
                     divid, rect[0], rect[1]).AppendFormat("<a href=\"#\" onclick=\"document.getElementById('{0}').style.visibility='hidden';return false;\">{1}</a><p/><hr/><p/>{2}</div>", divid, author, text).AppendLine();
                 }
             }
-            else if (bfm.fwq("/Link") && bfm["/Dest"] == null)
+            else if (bfm.IsSubtype("/Link") && bfm["/Dest"] == null)
             {
                 if (bfm["/A"] != null && AllowItalic)
                 {
@@ -883,10 +883,10 @@ internal class PageRenderer : TextLayout
                     else
                         acc = Source.gbf(PdfValueParser.IntParseFast(link.Split(new[] { ' ', '\n' })[0]));
 
-                    if (acc["/URI"] != null && !IsScriptUri(Source.gas(acc["/URI"])))
+                    if (acc["/URI"] != null && !IsScriptUri(Source.StringReader(acc["/URI"])))
                     {
                         double[] rect = ParseRectangle(bfm["/Rect"]);
-                        sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], rect[2], rect[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"{4}\" /></div>", PdfValueParser.ToHTMLUnicode(Source.gas(acc["/URI"])), HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Source.gas(acc["/URI"]))), PdfValueParser.PDFCoordinateRound(rect[2]), PdfValueParser.PDFCoordinateRound(rect[3]), "data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==").AppendLine();
+                        sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"annotation\" style=\"cursor:pointer;{0}left:{1:F1}px;top:{2:F1}px;width:{3:F1}px;height:{4:F1}px;\" ", BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], rect[2], rect[3]).AppendFormat("title=\"{0}\" onclick=\"document.location='{1}';\"><img class=\"dummyimg\" width=\"{2}\" height=\"{3}\" src=\"{4}\" /></div>", PdfValueParser.ToHTMLUnicode(Source.StringReader(acc["/URI"])), HttpUtility.HtmlAttributeEncode(HttpUtility.JavaScriptStringEncode(Source.StringReader(acc["/URI"]))), PdfValueParser.PDFCoordinateRound(rect[2]), PdfValueParser.PDFCoordinateRound(rect[3]), "data:image/gif;base64,R0lGODlhAQABAJH/AP///wAAAMDAwAAAACH5BAEAAAIALAAAAAABAAEAQAICVAEAOw==").AppendLine();
                     }
                 }
             }
@@ -910,7 +910,7 @@ internal class PageRenderer : TextLayout
         if (fieldDictionaries == null) return string.Empty;
         foreach (PdfDictionary2 bfm in fieldDictionaries)
         {
-            if (bfm.fwq("/Widget"))
+            if (bfm.IsSubtype("/Widget"))
             {
                 {
                     if (bfm["/FT"] != null)
@@ -954,7 +954,7 @@ internal class PageRenderer : TextLayout
                             }
                             opts = new string[optvals.Count];
                             for (int j = 0; j < optvals.Count; j++)
-                                opts[j] = Source.gas("(" + optvals[j] + ")");
+                                opts[j] = Source.StringReader("(" + optvals[j] + ")");
 
                             if ((!(AllowForms || AllowCharts)) && (!AllowMarks)) continue;
                             double[] rect = ParseRectangle(bfm["/Rect"]);
@@ -963,12 +963,12 @@ internal class PageRenderer : TextLayout
                             string ff = bfm["/Ff"] ?? "0";
                             var fg = new BitArray(new[] { PdfValueParser.IntParseFast(ff) });
                             string mul = !fg[17] ? "multiple " : "";
-                            sb.AppendFormat(CultureInfo.InvariantCulture, "<select class=\"control\" style=\"font-size:{0:F1}px;{1}left:{2:F1}px;top:{3:F1}px;font-size:{4:F1}px;width:{5:F1}px;height:{6:F1}px;\" {7}name=\"{8}\">", se, BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], se, rect[2], rect[3], mul, SecurityElement.Escape(Source.gas(bfm["/T"]))).AppendLine();
+                            sb.AppendFormat(CultureInfo.InvariantCulture, "<select class=\"control\" style=\"font-size:{0:F1}px;{1}left:{2:F1}px;top:{3:F1}px;font-size:{4:F1}px;width:{5:F1}px;height:{6:F1}px;\" {7}name=\"{8}\">", se, BuildRotationCss(Rotation, rect[2], rect[3]), rect[0], rect[1], se, rect[2], rect[3], mul, SecurityElement.Escape(Source.StringReader(bfm["/T"]))).AppendLine();
                             string val = "";
                             if (bfm["/DV"] != null)
-                                val = PdfValueParser.ToHTMLUnicode(Source.gas(bfm["/DV"]));
+                                val = PdfValueParser.ToHTMLUnicode(Source.StringReader(bfm["/DV"]));
                             if (bfm["/V"] != null)
-                                val = PdfValueParser.ToHTMLUnicode(Source.gas(bfm["/V"]));
+                                val = PdfValueParser.ToHTMLUnicode(Source.StringReader(bfm["/V"]));
                             List<int> ints = new List<int>();
                             if (bfm["/I"] != null)
                             {
@@ -1004,8 +1004,8 @@ internal class PageRenderer : TextLayout
                         else if (bfm["/FT"] == "/Tx" && AllowStrike && !ReadOnlyFields)
                         {
                             // text or single line text
-                            string def = Source.gas(bfm["/DV"]);
-                            string val = Source.gas(bfm["/V"]);
+                            string def = Source.StringReader(bfm["/DV"]);
+                            string val = Source.StringReader(bfm["/V"]);
                             if ((def == null || def.Trim().Length == 0) && (val == null || val.Trim().Length == 0))
                             {
                                 double[] rect = ParseRectangle(bfm["/Rect"]);
@@ -1016,7 +1016,7 @@ internal class PageRenderer : TextLayout
                                 bool multi = fg[12];
                                 bool pw = fg[13];
                                 string iw = multi ? "" : pw ? "password" : "text";
-                                string name = SecurityElement.Escape(Source.gas(bfm["/T"]));
+                                string name = SecurityElement.Escape(Source.StringReader(bfm["/T"]));
                                 if (multi)
                                     sb.AppendFormat(CultureInfo.InvariantCulture, "<textarea class=\"control\" style=\"{0};font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;\" name=\"{6}\">", BuildRotationCss(Rotation, rect[2], rect[3]), se, rect[0], rect[1], rect[2], rect[3], name).AppendLine("</textarea>");
                                 else
@@ -1043,18 +1043,18 @@ internal class PageRenderer : TextLayout
                             if (ReadOnlyFields)
                             {
                                 sb.AppendFormat(CultureInfo.InvariantCulture, "<span class=\"control\" style=\"{0}font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;text-align:left\">", BuildRotationCss(Rotation, rect[2], rect[3]), se, rect[0], rect[1], rect[2], rect[3]);
-                                string txt = Source.gas(pr["/DV"]);
-                                if (txt == null || txt.Trim().Length == 0) txt = Source.gas(pr["/V"]);
+                                string txt = Source.StringReader(pr["/DV"]);
+                                if (txt == null || txt.Trim().Length == 0) txt = Source.StringReader(pr["/V"]);
                                 if (txt == null) txt = "";
                                 sb.Append(SecurityElement.Escape(txt)).AppendLine("</span>");
                             }
                             else
                             {
                                 sb.AppendFormat(CultureInfo.InvariantCulture, "<textarea class=\"control\" style=\"{0}font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;", BuildRotationCss(Rotation, rect[2], rect[3]), se, rect[0], rect[1], rect[2], rect[3]);
-                                string txt = Source.gas(pr["/DV"]);
-                                if (txt == null || txt.Trim().Length == 0) txt = Source.gas(pr["/V"]);
+                                string txt = Source.StringReader(pr["/DV"]);
+                                if (txt == null || txt.Trim().Length == 0) txt = Source.StringReader(pr["/V"]);
                                 if (txt == null) txt = "";
-                                sb.Append("\" name=\"").Append(SecurityElement.Escape(Source.gas(pr["/T"]))).Append("\">").Append(SecurityElement.Escape(txt)).AppendLine("</textarea>");
+                                sb.Append("\" name=\"").Append(SecurityElement.Escape(Source.StringReader(pr["/T"]))).Append("\">").Append(SecurityElement.Escape(txt)).AppendLine("</textarea>");
                             }
                         }
                         else if (pr["/FT"] == "/Btn")
@@ -1082,8 +1082,8 @@ internal class PageRenderer : TextLayout
                 double se = rect[3] - 6;
                 if (se > 10 * FontScale) se = 10 * FontScale;
                 PdfDictionary2 mk = Source.gbg(a["/MK"]);
-                string capt = mk != null ? Source.gas(mk["/CA"]) : "";
-                sb.AppendFormat(CultureInfo.InvariantCulture, "<input type=\"button\" class=\"control\" style=\"{0}font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;\" name=\"{6}\" value=\"{7}\"/>", BuildRotationCss(Rotation, rect[2], rect[3]), se, rect[0], rect[1], rect[2], rect[3], SecurityElement.Escape(Source.gas(a["/T"])), SecurityElement.Escape(capt)).AppendLine();
+                string capt = mk != null ? Source.StringReader(mk["/CA"]) : "";
+                sb.AppendFormat(CultureInfo.InvariantCulture, "<input type=\"button\" class=\"control\" style=\"{0}font-size:{1:F1}px;left:{2:F1}px;top:{3:F1}px;width:{4:F1}px;height:{5:F1}px;\" name=\"{6}\" value=\"{7}\"/>", BuildRotationCss(Rotation, rect[2], rect[3]), se, rect[0], rect[1], rect[2], rect[3], SecurityElement.Escape(Source.StringReader(a["/T"])), SecurityElement.Escape(capt)).AppendLine();
             }
             return;
         }
@@ -1094,8 +1094,8 @@ internal class PageRenderer : TextLayout
             {
                 double[] rect = ParseRectangle(a["/Rect"]);
                 PdfDictionary2 parent = Source.gbg(a["/Parent"]);
-                string name = Source.gas(parent != null ? parent["/T"] : a["/T"]);
-                string val = Source.gas(parent != null ? parent["/V"] : a["/T"]);
+                string name = Source.StringReader(parent != null ? parent["/T"] : a["/T"]);
+                string val = Source.StringReader(parent != null ? parent["/V"] : a["/T"]);
                 val = val?.TrimStart('/');
                 PdfDictionary2 ap = Source.gbg(a["/AP"]);
                 PdfDictionary2 ap2 = Source.gbg(ap["/N"]);
@@ -1249,19 +1249,19 @@ internal class PageRenderer : TextLayout
 		if (a.Kind == Action.Shading)
 		{
             PointD[] lct = GetBoundingCorners(a);
-            if (lct[0].apfw < 0 && lct[1].apfw < 0 && lct[3].apfw < 0 ||
-                lct[0].apfw > BoundWidth && lct[1].apfw > BoundWidth && lct[3].apfw > BoundWidth ||
-                lct[0].apfx < 0 && lct[1].apfx < 0 && lct[3].apfx < 0 ||
-                lct[0].apfx > BoundHeight && lct[1].apfx > BoundHeight && lct[3].apfx > BoundHeight)
+            if (lct[0].X < 0 && lct[1].X < 0 && lct[3].X < 0 ||
+                lct[0].X > BoundWidth && lct[1].X > BoundWidth && lct[3].X > BoundWidth ||
+                lct[0].Y < 0 && lct[1].Y < 0 && lct[3].Y < 0 ||
+                lct[0].Y > BoundHeight && lct[1].Y > BoundHeight && lct[3].Y > BoundHeight)
                 return;
 
             for (int i = 0; i < 4; i++)
             {
-                lct[i].apfw = PdfValueParser.PDFCoordinateRound(lct[i].apfw * HorizontalScale);
-                lct[i].apfx = PdfValueParser.PDFCoordinateRound(lct[i].apfx * ScaleY + ScaleBaseValue);
+                lct[i].X = PdfValueParser.PDFCoordinateRound(lct[i].X * HorizontalScale);
+                lct[i].Y = PdfValueParser.PDFCoordinateRound(lct[i].Y * ScaleY + ScaleBaseValue);
             }
 			SolidBrush blister = new SolidBrush(InvertColors ? Color.Black : Color.White); 
-			bg.FillPolygon(blister, new PointF[]{ lct[0].hww(), lct[1].hww(), lct[2].hww(), lct[3].hww() });
+			bg.FillPolygon(blister, new PointF[]{ lct[0].GetPointF(), lct[1].GetPointF(), lct[2].GetPointF(), lct[3].GetPointF() });
 		}
 
 		FontFamily ff = null;
@@ -1408,7 +1408,7 @@ internal class PageRenderer : TextLayout
                     {
                         fh2 = "courier";
                     }
-                    if (a.Font.aoyx["/Encoding"] == "/UniKS-UCS2-H") // korean language font
+                    if (a.Font.Dictionary["/Encoding"] == "/UniKS-UCS2-H") // korean language font
                         fh2 = "Malgun Gothic";
                     if (fontcode > 0)
                     {
@@ -1474,7 +1474,7 @@ internal class PageRenderer : TextLayout
                     }
                     else
                     {
-                        if (a.Font.aoyx["/Encoding"] == "/UniKS-UCS2-H") // korean language font
+                        if (a.Font.Dictionary["/Encoding"] == "/UniKS-UCS2-H") // korean language font
                             ff = FindFamily(fontRegistry.jfa.Families, "malgun gothic");
                         if (ff == null)
                             ff = FindFamily(fontRegistry.jfa.Families, "arial");
@@ -1829,7 +1829,7 @@ internal class PageRenderer : TextLayout
                     {
                         if (cid != 0)
                         {
-                            if (a.Font.PostScriptName == "/AdobeMyungjoStd-Medium" || a.Font.PostScriptName == "/HYGoThic-Medium" || a.Font.aoyx["/Encoding"].IndexOf("/UniCNS-UTF16") == 0 || a.Font.aoyx["/Encoding"].IndexOf("/UniKS-UCS2") == 0)
+                            if (a.Font.PostScriptName == "/AdobeMyungjoStd-Medium" || a.Font.PostScriptName == "/HYGoThic-Medium" || a.Font.Dictionary["/Encoding"].IndexOf("/UniCNS-UTF16") == 0 || a.Font.Dictionary["/Encoding"].IndexOf("/UniKS-UCS2") == 0)
                             {
                                 glyph = GlyphLoader.getGlyphSlot(ch, cff, null);
                                 if (cid == 32)
@@ -1858,7 +1858,7 @@ internal class PageRenderer : TextLayout
                                 }
                             }
                         }
-                        if (glyph == null && (a.Text[i] != ' ' || a.Font.PrimaryCMap == null) && a.Font.PostScriptName != "/AdobeMyungjoStd-Medium" && a.Font.PostScriptName != "/HYGoThic-Medium" && a.Font.aoyx["/Encoding"].IndexOf("/UniCNS-UTF16") == -1)
+                        if (glyph == null && (a.Text[i] != ' ' || a.Font.PrimaryCMap == null) && a.Font.PostScriptName != "/AdobeMyungjoStd-Medium" && a.Font.PostScriptName != "/HYGoThic-Medium" && a.Font.Dictionary["/Encoding"].IndexOf("/UniCNS-UTF16") == -1)
                         {
                             glyph = GlyphLoader.getGlyphSlot(cid, cff);
                         }
@@ -1964,11 +1964,11 @@ internal class PageRenderer : TextLayout
                     if (glyph == null)
                     {
                         icharmap = 0;
-                        if (a.Font.aoyx["/ToUnicode"] != null)
+                        if (a.Font.Dictionary["/ToUnicode"] != null)
                         {
-                            glyph = GlyphLoader.getGlyphSlot(ich, cff, a.Font.aoyx["/BaseFont"]);
+                            glyph = GlyphLoader.getGlyphSlot(ich, cff, a.Font.Dictionary["/BaseFont"]);
                         }
-                        else if (a.Font.aoyx["/Encoding"] == "/WinAnsiEncoding" && numofcharmaps > 0)
+                        else if (a.Font.Dictionary["/Encoding"] == "/WinAnsiEncoding" && numofcharmaps > 0)
                         {
                             while (icharmap < numofcharmaps)
                             {
@@ -2033,7 +2033,7 @@ internal class PageRenderer : TextLayout
                             cff.SetCharmap(charmaps[icharmap]);
                             if (charmaps[icharmap].PlatformId == PlatformId.Macintosh && charmaps[icharmap].EncodingId == EncodingId.MacintoshRoman)
                             {
-                                if (a.Font.aoyx["/Encoding"] == "/WinAnsiEncoding")
+                                if (a.Font.Dictionary["/Encoding"] == "/WinAnsiEncoding")
                                 {
                                     uint idx = cff.GetCharIndex(Convert.ToUInt32(ich) + 1);
                                     glyph = GlyphLoader.getGlyphSlot(idx, cff);
@@ -2043,7 +2043,7 @@ internal class PageRenderer : TextLayout
                             }
                             else if (charmaps[icharmap].PlatformId == PlatformId.Microsoft && charmaps[icharmap].EncodingId == EncodingId.MicrosoftSymbol)
                             {
-                                if (a.Font.aoyx["/Encoding"] == "/WinAnsiEncoding")
+                                if (a.Font.Dictionary["/Encoding"] == "/WinAnsiEncoding")
                                 {
                                     uint idx = cff.GetCharIndex(Convert.ToUInt32(ich) + 1);
                                     glyph = GlyphLoader.getGlyphSlot(idx, cff);
@@ -2094,7 +2094,7 @@ internal class PageRenderer : TextLayout
                             }
                         }
                         if (glyph == null && a.TextBuilder[i] != ' ' && !a.Font.IsStandardFont
-                            && (a.Font.aoyx["/ToUnicode"] != null || a.Font.aoyx["/Encoding"] != null)
+                            && (a.Font.Dictionary["/ToUnicode"] != null || a.Font.Dictionary["/Encoding"] != null)
                             && !a.Font.hasEmbeddedData)
                         {
                             ich = ' ';
@@ -2585,7 +2585,7 @@ internal class PageRenderer : TextLayout
             {
                 foreach (PdfDictionary2 b in fieldDictionaries)
                 {
-                    if (b.fwq("/Text") || b.fwq("/Line") || b.fwq("/Square") || b.fwq("/Circle") || b.fwq("/Polygon") || b.fwq("/PolyLine") || b.fwq("/Underline") || b.fwq("/Squiggly") || b.fwq("/StrikeOut") || b.fwq("/Ink") || b.fwq("/FileAttachment"))
+                    if (b.IsSubtype("/Text") || b.IsSubtype("/Line") || b.IsSubtype("/Square") || b.IsSubtype("/Circle") || b.IsSubtype("/Polygon") || b.IsSubtype("/PolyLine") || b.IsSubtype("/Underline") || b.IsSubtype("/Squiggly") || b.IsSubtype("/StrikeOut") || b.IsSubtype("/Ink") || b.IsSubtype("/FileAttachment"))
                     {
                         string rect = b["/Rect"];
                         if (PdfValueParser.gnk(rect))
@@ -2631,7 +2631,7 @@ internal class PageRenderer : TextLayout
                                 if (a.IsSegment && (a.Index >= 0 || a.Image != null))
                                 {
                                     PointD lc1 = new PointD(PdfValueParser.FloatParse(sss[0]), PdfValueParser.FloatParse(sss[1]));
-                                    if (!cont && ((lc1.apfw < minX || lc1.apfw > maxX || lc1.apfx < minY || lc1.apfx > maxY)))
+                                    if (!cont && ((lc1.X < minX || lc1.X > maxX || lc1.Y < minY || lc1.Y > maxY)))
                                         continue;
                                     visibleItems.Add(a);
                                 }
@@ -2680,7 +2680,7 @@ internal class PageRenderer : TextLayout
         else
         {
             PointD[] l2 = GetTransformedCorners(y);
-            PointF[] pts = new PointF[] { l2[0].hww(), l2[1].hww(), l2[2].hww(), l2[3].hww() };
+            PointF[] pts = new PointF[] { l2[0].GetPointF(), l2[1].GetPointF(), l2[2].GetPointF(), l2[3].GetPointF() };
             byte[] types = new byte[] { 0, 1, 1, 1 };
             GraphicsPath gp = new GraphicsPath(pts, types);
             return gp.GetBounds();
@@ -2806,7 +2806,7 @@ internal class PageRenderer : TextLayout
             }
             return;
         }
-        if (a.Font.IsStandardFont && a.Font.aoyx["/Encoding"] == null) // might have multi-lingual text hidden, ensure basic latin text
+        if (a.Font.IsStandardFont && a.Font.Dictionary["/Encoding"] == null) // might have multi-lingual text hidden, ensure basic latin text
         {
             StringBuilder fd = new StringBuilder();
             string k = a.Text;

@@ -26,7 +26,7 @@ internal class PathBuilder2
         PointD aLast = new PointD(0, 0);
         PointD aChang = new PointD(0, 0);
 
-        StringReader MyReader = new StringReader(run.apev);
+        StringReader MyReader = new StringReader(run.Content);
 
         GraphicsPath AddLineFrom = new GraphicsPath();
         GraphicsPath AddLineTO = new GraphicsPath();
@@ -76,7 +76,7 @@ internal class PathBuilder2
 
                     // Same device mapping for every operator: subtract the offset, flip Y against
                     // HeightBox, add TYbis, then apply zoom.
-                    P[0] = new PointD((P[0].apfw - X) * ZoomX, (HeightBox - (P[0].apfx - Y) + TYbis) * ZoomY);
+                    P[0] = new PointD((P[0].X - X) * ZoomX, (HeightBox - (P[0].Y - Y) + TYbis) * ZoomY);
 
                     // A new move after drawn segments first replays the recorded previous subpath
                     // on the coloured pass, but only when frm.apfk.hio is null or holds a single
@@ -105,7 +105,7 @@ internal class PathBuilder2
                     MyBeginPoint = P[0];
                     // Keeps a separate copy of the subpath start, so h can close back to it after
                     // MyBeginPoint has moved.
-                    MyEndPoint = new PointD(MyBeginPoint.apfw * 1, MyBeginPoint.apfx * 1);
+                    MyEndPoint = new PointD(MyBeginPoint.X * 1, MyBeginPoint.Y * 1);
                 }
             }
             else
@@ -128,20 +128,20 @@ internal class PathBuilder2
 
                     PointD[] Points = { new PointD(Finalx, Finaly) };
                     MyMatrix.hwm(Points);
-                    PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                    PointD FinalPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
 
                     Points = new PointD[] { new PointD(Primerox, Primeroy) };
                     MyMatrix.hwm(Points);
-                    PointD FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                    PointD FirstPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
 
                     if (!BColoreado)
                     {
                         // v uses the current point as the first control point.
-                        AddLineTOClip.AddBezier(MyBeginPoint.hww(), MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww());
+                        AddLineTOClip.AddBezier(MyBeginPoint.GetPointF(), MyBeginPoint.GetPointF(), FirstPoint.GetPointF(), FinalPoint.GetPointF());
                         GPathAdd += Text1 + "\r\n";
                     }
 
-                    AddLineFROMClip.AddBezier(MyBeginPoint.hww(), MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww());
+                    AddLineFROMClip.AddBezier(MyBeginPoint.GetPointF(), MyBeginPoint.GetPointF(), FirstPoint.GetPointF(), FinalPoint.GetPointF());
                     MyBeginPoint = FinalPoint;
                 }
                 else
@@ -165,20 +165,20 @@ internal class PathBuilder2
 
                         PointD[] Points = { new PointD(Finalx, Finaly) };
                         MyMatrix.hwm(Points);
-                        PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                        PointD FinalPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
 
                         Points = new PointD[] { new PointD(Primerox, Primeroy) };
                         MyMatrix.hwm(Points);
-                        PointD FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                        PointD FirstPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
 
                         if (!BColoreado)
                         {
                             // y repeats the end point as the second control point.
-                            AddLineTOClip.AddBezier(MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww(), FinalPoint.hww());
+                            AddLineTOClip.AddBezier(MyBeginPoint.GetPointF(), FirstPoint.GetPointF(), FinalPoint.GetPointF(), FinalPoint.GetPointF());
                             GPathAdd += Text1 + "\r\n";
                         }
 
-                        AddLineFROMClip.AddBezier(MyBeginPoint.hww(), FirstPoint.hww(), FinalPoint.hww(), FinalPoint.hww());
+                        AddLineFROMClip.AddBezier(MyBeginPoint.GetPointF(), FirstPoint.GetPointF(), FinalPoint.GetPointF(), FinalPoint.GetPointF());
                         MyBeginPoint = FinalPoint;
                     }
                     else
@@ -205,26 +205,26 @@ internal class PathBuilder2
 
                             PointD[] Points = { new PointD(Finalx, Finaly) };
                             MyMatrix.hwm(Points);
-                            PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                            PointD FinalPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
                             P = FinalPoint;
 
                             Points = new PointD[] { new PointD(Primerox, Primeroy) };
                             MyMatrix.hwm(Points);
-                            PointD FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                            PointD FirstPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
                             P2 = FirstPoint;
 
                             Points = new PointD[] { new PointD(Segundox, Segundoy) };
                             MyMatrix.hwm(Points);
-                            FirstPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                            FirstPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
                             P3 = FirstPoint;
 
                             if (!BColoreado)
                             {
-                                AddLineTOClip.AddBezier(MyBeginPoint.hww(), P2.hww(), P3.hww(), P.hww());
+                                AddLineTOClip.AddBezier(MyBeginPoint.GetPointF(), P2.GetPointF(), P3.GetPointF(), P.GetPointF());
                                 GPathAdd += Text1 + "\r\n";
                             }
 
-                            AddLineFROMClip.AddBezier(MyBeginPoint.hww(), P2.hww(), P3.hww(), P.hww());
+                            AddLineFROMClip.AddBezier(MyBeginPoint.GetPointF(), P2.GetPointF(), P3.GetPointF(), P.GetPointF());
                             MyBeginPoint = P;
                         }
                         else
@@ -243,30 +243,30 @@ internal class PathBuilder2
 
                                 PointD[] Points = { new PointD(Finalx, Finaly) };
                                 MyMatrix.hwm(Points);
-                                PointD FinalPoint = new PointD((Points[0].apfw - X) * ZoomX, (HeightBox - (Points[0].apfx - Y) + TYbis) * ZoomY);
+                                PointD FinalPoint = new PointD((Points[0].X - X) * ZoomX, (HeightBox - (Points[0].Y - Y) + TYbis) * ZoomY);
 
                                 InitAddLine = true;
 
                                 // A zero-length line with frm.apfk.hip nonzero is drawn as two
                                 // tiny segments 0.005 above and below, so the cap can still show;
                                 // these go only to the FROM path.
-                                if (MyBeginPoint.apfw == FinalPoint.apfw && MyBeginPoint.apfx == FinalPoint.apfx && frm.apfk.hip != 0)
+                                if (MyBeginPoint.X == FinalPoint.X && MyBeginPoint.Y == FinalPoint.Y && frm.apfk.hip != 0)
                                 {
-                                    PointD StartLineCap = new PointD(MyBeginPoint.apfw, MyBeginPoint.apfx);
-                                    StartLineCap.apfx -= 0.005f;
-                                    AddLineFROMClip.AddLine(StartLineCap.hww(), FinalPoint.hww());
+                                    PointD StartLineCap = new PointD(MyBeginPoint.X, MyBeginPoint.Y);
+                                    StartLineCap.Y -= 0.005f;
+                                    AddLineFROMClip.AddLine(StartLineCap.GetPointF(), FinalPoint.GetPointF());
                                     AddLineFROMClip.StartFigure();
-                                    StartLineCap.apfx += 0.01f;
-                                    AddLineFROMClip.AddLine(StartLineCap.hww(), FinalPoint.hww());
+                                    StartLineCap.Y += 0.01f;
+                                    AddLineFROMClip.AddLine(StartLineCap.GetPointF(), FinalPoint.GetPointF());
                                 }
                                 else
                                 {
                                     if (!BColoreado)
                                     {
-                                        AddLineTOClip.AddLine(MyBeginPoint.hww(), FinalPoint.hww());
+                                        AddLineTOClip.AddLine(MyBeginPoint.GetPointF(), FinalPoint.GetPointF());
                                         GPathAdd += Text1 + "\r\n";
                                     }
-                                    AddLineFROMClip.AddLine(MyBeginPoint.hww(), FinalPoint.hww());
+                                    AddLineFROMClip.AddLine(MyBeginPoint.GetPointF(), FinalPoint.GetPointF());
                                 }
 
                                 MyBeginPoint = FinalPoint;
@@ -279,16 +279,16 @@ internal class PathBuilder2
                                     {
                                         // Adds a closing segment only when the current point
                                         // differs from the subpath start.
-                                        if ((MyBeginPoint.apfw != MyEndPoint.apfw || (!(MyBeginPoint.apfx == MyEndPoint.apfx))))
+                                        if ((MyBeginPoint.X != MyEndPoint.X || (!(MyBeginPoint.Y == MyEndPoint.Y))))
                                         {
                                             if ((!BColoreado))
                                             {
-                                                AddLineTOClip.AddLine(MyBeginPoint.hww(), MyEndPoint.hww());
+                                                AddLineTOClip.AddLine(MyBeginPoint.GetPointF(), MyEndPoint.GetPointF());
                                             }
 
-                                            AddLineFROMClip.AddLine(MyBeginPoint.hww(), MyEndPoint.hww());
-                                            MyBeginPoint.apfw = MyEndPoint.apfw * 1;
-                                            MyBeginPoint.apfx = MyEndPoint.apfx * 1;
+                                            AddLineFROMClip.AddLine(MyBeginPoint.GetPointF(), MyEndPoint.GetPointF());
+                                            MyBeginPoint.X = MyEndPoint.X * 1;
+                                            MyBeginPoint.Y = MyEndPoint.Y * 1;
                                         }
                                     }
 

@@ -78,18 +78,18 @@ internal class PatternColorSpace
         // decoded bytes.
         if (aenPatCS.aoyy != null && aenPatCS.aoyy.Length != 0) aenPatCS.aoyy = StreamFilters.DecodeStream(aenPatCS, aenNow);
 
-        if (aenPatCS.aoyx["/ExtGState"] != null) AnnotationFactory.hgi(ref aenApplyExtG, ref aenNow, new PdfDictionary2(aenPatCS.aoyx["/ExtGState"]));
+        if (aenPatCS.Dictionary["/ExtGState"] != null) AnnotationFactory.hgi(ref aenApplyExtG, ref aenNow, new PdfDictionary2(aenPatCS.Dictionary["/ExtGState"]));
         // A value starting with '<' is an inline shading dictionary. Any other value is taken as
         // an indirect reference, whose first token is the object number.
-        if (aenPatCS.aoyx["/Shading"] != null && PdfValueParser.StartsWith(aenPatCS.aoyx["/Shading"], '<')) aenShading = new PdfDictionary3(-1, -1, new PdfDictionary2(aenPatCS.aoyx["/Shading"]), null);
-        else if (aenPatCS.aoyx["/Shading"] != null) aenShading = aenNow.gbl(PdfValueParser.IntParseFast(aenPatCS.aoyx["/Shading"].Split(new char[] { ' ', '\n' })[0]));
+        if (aenPatCS.Dictionary["/Shading"] != null && PdfValueParser.StartsWith(aenPatCS.Dictionary["/Shading"], '<')) aenShading = new PdfDictionary3(-1, -1, new PdfDictionary2(aenPatCS.Dictionary["/Shading"]), null);
+        else if (aenPatCS.Dictionary["/Shading"] != null) aenShading = aenNow.gbl(PdfValueParser.IntParseFast(aenPatCS.Dictionary["/Shading"].Split(new char[] { ' ', '\n' })[0]));
         else return;
 
         // Get the Alternate and underlying Color Spaces
         if (aenShading == null) return;
         // The resolved alternate colour space is stored under a private key in the shading
         // dictionary so PdfShading can find it. Add fails if the key is already there.
-        aenShading.aoyx.Add("/MyAltColorSpace", aenNow.gcf(ref aenShading));
+        aenShading.Dictionary.Add("/MyAltColorSpace", aenNow.gcf(ref aenShading));
     }
     #endregion
 
@@ -102,9 +102,9 @@ internal class PatternColorSpace
             // again on each call and reads as 0.
             if (!aenNReqShadeType && aenShading != null)
             {
-                if (aenShading.aoyx["/ShadingType"] != null)
+                if (aenShading.Dictionary["/ShadingType"] != null)
                 {
-                    aenNShadeType = (int)PdfValueParser.FloatParse(aenShading.aoyx["/ShadingType"]);
+                    aenNShadeType = (int)PdfValueParser.FloatParse(aenShading.Dictionary["/ShadingType"]);
                     aenNReqShadeType = true;
                 }
             }
@@ -199,9 +199,9 @@ internal class PatternColorSpace
         {
             if (aenNFnType2BetweenVals == null)
             {
-                if (aenShading != null && aenShading.aoyx["/Coords"] != null)
+                if (aenShading != null && aenShading.Dictionary["/Coords"] != null)
                 {
-                    string val = aenShading.aoyx["/Coords"];
+                    string val = aenShading.Dictionary["/Coords"];
                     val = aenNow.gdh(val);
                     aenNFnType2BetweenVals = PdfValueParser.gob(val);
                 }
@@ -220,13 +220,13 @@ internal class PatternColorSpace
             // after checking for a shading or through a type 2 path.
             if (aenNFn == null) // Create the Function object based on whether its an indirect Ref or obj.
             {
-                if (aenShading.aoyx["/Function"] != null)
+                if (aenShading.Dictionary["/Function"] != null)
                 {
                     int funk = 0;
                     // An integer value is an object number for an indirect function. Otherwise the
                     // text is parsed as an inline function.
-                    if (PdfValueParser.isPDFObject(aenShading.aoyx["/Function"], out funk)) aenNFn = new PdfFunction(funk, aenNow);
-                    else aenNFn = new PdfFunction(aenShading.aoyx["/Function"], aenNow);
+                    if (PdfValueParser.isPDFObject(aenShading.Dictionary["/Function"], out funk)) aenNFn = new PdfFunction(funk, aenNow);
+                    else aenNFn = new PdfFunction(aenShading.Dictionary["/Function"], aenNow);
                 }
                 else return null;
             }
@@ -243,7 +243,7 @@ internal class PatternColorSpace
             , 1, 1, 0, false);
 
         /* Get pattern stream resource */
-        PdfDictionary2 myFm = new PdfDictionary2("<</Resources " + aenPatCS.aoyx["/Resources"] + ">>");
+        PdfDictionary2 myFm = new PdfDictionary2("<</Resources " + aenPatCS.Dictionary["/Resources"] + ">>");
         // The pattern's own object number is given as the content reference so the parser reads
         // this pattern's stream.
         myFm.Add("/Contents", "[" + aenPatCS.aoyw + " 0 obj]");
@@ -338,7 +338,7 @@ internal class PatternColorSpace
                     {
                         try
                         {
-                            ImageDecoder.jot(imgObj.aoyx, aenNow, ref clnBmp, gR);
+                            ImageDecoder.jot(imgObj.Dictionary, aenNow, ref clnBmp, gR);
 
                             if (isOblique && sin == 0 || (imgIsOblique && sin != 0)) clnBmp.RotateFlip(RotateFlipType.RotateNoneFlipY);
                             if (imgIsOblique && sin == 0 || (isOblique && sin != 0)) clnBmp.RotateFlip(RotateFlipType.RotateNoneFlipX);
@@ -350,10 +350,10 @@ internal class PatternColorSpace
 
                             // Corners are kept at least one unit out, so an image narrower or
                             // shorter than a pixel still gets a drawable parallelogram.
-                            if (points[1].apfw < 1) points[1].apfw = 1; // X val of upper right
-                            if (points[2].apfw < 1) points[2].apfw = 1; // X val of lower right
-                            if (points[2].apfx < 1) points[2].apfx = 1; // Y val of lower right
-                            if (points[3].apfx < 1) points[3].apfx = 1; // Y val of lower left
+                            if (points[1].X < 1) points[1].X = 1; // X val of upper right
+                            if (points[2].X < 1) points[2].X = 1; // X val of lower right
+                            if (points[2].Y < 1) points[2].Y = 1; // Y val of lower right
+                            if (points[3].Y < 1) points[3].Y = 1; // Y val of lower left
 
                             if (sin != 0)
                             {
@@ -368,22 +368,22 @@ internal class PatternColorSpace
                                 int im = 0;
                                 for (; im < 4; im++)
                                 {
-                                    if (adjustRotX > points[im].apfw) adjustRotX = points[im].apfw;
-                                    if (adjustRotY > points[im].apfx) adjustRotY = points[im].apfx;
+                                    if (adjustRotX > points[im].X) adjustRotX = points[im].X;
+                                    if (adjustRotY > points[im].Y) adjustRotY = points[im].Y;
                                 }
                                 int w = 0;
                                 for (; w < 4; w++)
                                 {
-                                    points[w].apfw -= adjustRotX;
-                                    points[w].apfx -= adjustRotY;
+                                    points[w].X -= adjustRotX;
+                                    points[w].Y -= adjustRotY;
                                 }
                             }
 
                             int dd = 0;
                             for (; dd < 4; dd++)
                             {
-                                points[dd].apfw += ttx;
-                                points[dd].apfx += tty;
+                                points[dd].X += ttx;
+                                points[dd].Y += tty;
                             }
 
                             /* Draw the new Image */
@@ -391,11 +391,11 @@ internal class PatternColorSpace
                             // The image is skipped only when three of its corners lie wholly
                             // beyond the same edge of the tile. Partly visible images are still
                             // drawn.
-                            if (!(((points[0].apfw < 0 && points[1].apfw < 0) && points[3].apfw < 0)
-                                || (((points[0].apfw > imgRt && points[1].apfw > imgRt) && points[3].apfw > imgRt)
-                                || ((points[0].apfx < 0 && points[1].apfx < 0) && points[3].apfx < 0)
-                                || (((points[0].apfx > imgBm && points[1].apfx > imgBm) && points[3].apfx > imgBm)))))
-                                 aenCleanPatG.DrawImage(clnBmp, new PointF[] { points[0].hww(), points[1].hww(), points[3].hww() });
+                            if (!(((points[0].X < 0 && points[1].X < 0) && points[3].X < 0)
+                                || (((points[0].X > imgRt && points[1].X > imgRt) && points[3].X > imgRt)
+                                || ((points[0].Y < 0 && points[1].Y < 0) && points[3].Y < 0)
+                                || (((points[0].Y > imgBm && points[1].Y > imgBm) && points[3].Y > imgBm)))))
+                                 aenCleanPatG.DrawImage(clnBmp, new PointF[] { points[0].GetPointF(), points[1].GetPointF(), points[3].GetPointF() });
                         }
 						finally {
 							// The decoded bitmap is released in finally, even when drawing throws.
@@ -541,7 +541,7 @@ internal class PatternColorSpace
     public enum PatternKind2 { Shading = 0, Tiling = 1 }
     public PatternKind2 PatternKind
     {
-        get { return PdfValueParser.FloatParse(aenPatCS.aoyx["/PatternType"]) == 1 ? PatternKind2.Tiling : PatternKind2.Shading; }
+        get { return PdfValueParser.FloatParse(aenPatCS.Dictionary["/PatternType"]) == 1 ? PatternKind2.Tiling : PatternKind2.Shading; }
     }
 
     /// <summary>Read-only property returns the pattern's tiling type. 
@@ -550,14 +550,14 @@ internal class PatternColorSpace
     {
         // This checks for /PaintType but reads /TilingType. A pattern that has /PaintType and
         // lacks /TilingType goes to the parser with a null value.
-        get { return (aenPatCS.aoyx["/PaintType"] != null) ? (int)PdfValueParser.FloatParse(aenPatCS.aoyx["/TilingType"]) : -1; }
+        get { return (aenPatCS.Dictionary["/PaintType"] != null) ? (int)PdfValueParser.FloatParse(aenPatCS.Dictionary["/TilingType"]) : -1; }
     }
 
     /// <summary>Read-only property returns a number specifying how to paint the pattern's cell.
     /// 1 is colored, 2 is stencil. If the value is not found in the pattern dictionary this return argument is -1 </summary>
     public int PaintType
     {
-        get { return (aenPatCS.aoyx["/PaintType"] != null) ? (int)PdfValueParser.FloatParse(aenPatCS.aoyx["/PaintType"]) : -1; }
+        get { return (aenPatCS.Dictionary["/PaintType"] != null) ? (int)PdfValueParser.FloatParse(aenPatCS.Dictionary["/PaintType"]) : -1; }
     }
 
     /// <summary>Read-only property returns the amount, in base space horizontal distance, the meaning of which 
@@ -567,7 +567,7 @@ internal class PatternColorSpace
         get {
             if (!aenNReqXStep)
             {
-                if (aenPatCS.aoyx["/XStep"] != null) aenNXStep = PdfValueParser.FloatParse(aenPatCS.aoyx["/XStep"]);
+                if (aenPatCS.Dictionary["/XStep"] != null) aenNXStep = PdfValueParser.FloatParse(aenPatCS.Dictionary["/XStep"]);
                 aenNReqXStep = true;
             }
             return aenNXStep;
@@ -584,7 +584,7 @@ internal class PatternColorSpace
             if (!aenNReqYStep)
             {
                 // YStep is always stored as a positive value.
-                if (aenPatCS.aoyx["/YStep"] != null) aenNYStep = Math.Abs(PdfValueParser.FloatParse(aenPatCS.aoyx["/YStep"]));
+                if (aenPatCS.Dictionary["/YStep"] != null) aenNYStep = Math.Abs(PdfValueParser.FloatParse(aenPatCS.Dictionary["/YStep"]));
                 aenNReqYStep = true;
             }
             return aenNYStep;
@@ -599,9 +599,9 @@ internal class PatternColorSpace
         {
             if (!aenNReqBBox)
             {
-                if (aenPatCS.aoyx["/BBox"] != null)
+                if (aenPatCS.Dictionary["/BBox"] != null)
                 {
-                    string val = aenPatCS.aoyx["/BBox"];
+                    string val = aenPatCS.Dictionary["/BBox"];
                     val = aenNow.gdh(val);
 
                     double[] BBoxVals = PdfValueParser.gob(val);
@@ -632,9 +632,9 @@ internal class PatternColorSpace
             if (aenNMatrix == null)
             {
                 aenNMatrix = new Matrix3();
-                if (aenPatCS.aoyx["/Matrix"] != null)
+                if (aenPatCS.Dictionary["/Matrix"] != null)
                 {
-                    string val = aenPatCS.aoyx["/Matrix"];
+                    string val = aenPatCS.Dictionary["/Matrix"];
                     val = aenNow.gdh(val);
                     double[] holdMat = PdfValueParser.gob(val);
                     aenNMatrix[0, 0] = holdMat[0]; aenNMatrix[0, 1] = holdMat[1];
@@ -654,9 +654,9 @@ internal class PatternColorSpace
         {
             if (aenNResources == null)
             {
-                if (aenPatCS.aoyx["/Resources"] != null)
+                if (aenPatCS.Dictionary["/Resources"] != null)
                 {
-                    string tmp = aenPatCS.aoyx["/Resources"];
+                    string tmp = aenPatCS.Dictionary["/Resources"];
                     while (tmp.IndexOf("  ") > -1) tmp = tmp.Replace("  ", " ");
                     string[] request = tmp.Split(' ');
                     int objnum = 0;
@@ -664,7 +664,7 @@ internal class PatternColorSpace
                     // parsed as an inline dictionary.
                     bool isRef = (request.Length == 3 && request[2] == "R") && PdfValueParser.TryIntParseFast(request[0], ref objnum);
                     if (isRef) aenNResources = aenNow.gbf(objnum);
-                    else aenNResources = new PdfDictionary2(aenPatCS.aoyx["/Resources"]);
+                    else aenNResources = new PdfDictionary2(aenPatCS.Dictionary["/Resources"]);
                 }
             }
             return aenNResources;

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 
 /// <summary>
-/// Wraps a font dictionary, whose entries are read through aoyx, and answers width, style and
+/// Wraps a font dictionary, whose entries are read through Dictionary, and answers width, style and
 /// text-mapping questions for it. A Type0 font defers most questions to a descendant font, which is
 /// loaded lazily from /DescendantFonts.
 /// </summary>
@@ -100,7 +100,7 @@ internal class PdfFont : PdfDictionary3
     /// </summary>
     public string GetFamilyName()
     {
-        if (this.aoyx["/BaseFont"] is var temp && temp != null)
+        if (this.Dictionary["/BaseFont"] is var temp && temp != null)
         {
             string res = "";
             // Drops the leading '/' of the PDF name.
@@ -200,10 +200,10 @@ internal class PdfFont : PdfDictionary3
                     if (this.DescendantFont != null)
                         return this.DescendantFont.BaseFontName;
                     else
-                        return this.aoyx["/BaseFont"];
+                        return this.Dictionary["/BaseFont"];
             }
 
-            return this.aoyx["/BaseFont"];
+            return this.Dictionary["/BaseFont"];
         }
     }
 
@@ -240,9 +240,9 @@ internal class PdfFont : PdfDictionary3
                 case PDFCore.Font.FontType.Type0:
                     if (this.descendantFont == null)
                     {
-                        if (this.aoyx["/DescendantFonts"] != null)
+                        if (this.Dictionary["/DescendantFonts"] != null)
                         {
-                            this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                            this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                         }
                         else
                         {
@@ -253,13 +253,13 @@ internal class PdfFont : PdfDictionary3
                     return this.descendantFont.PostScriptName;
             }
 
-            if (this.aoyx["/BaseFont"] != null)
+            if (this.Dictionary["/BaseFont"] != null)
             {
-                if (this.metrics.IsStandardFont(this.aoyx["/BaseFont"]))
-                    return this.metrics.StripLeadingSlash(this.aoyx["/BaseFont"]);
+                if (this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]))
+                    return this.metrics.StripLeadingSlash(this.Dictionary["/BaseFont"]);
                 else
                 {
-                    return this.aoyx["/BaseFont"];
+                    return this.Dictionary["/BaseFont"];
                 }
             }
             else
@@ -281,9 +281,9 @@ internal class PdfFont : PdfDictionary3
                 case PDFCore.Font.FontType.Type0:
                     if (this.descendantFont == null)
                     {
-                        if (this.aoyx["/DescendantFonts"] != null)
+                        if (this.Dictionary["/DescendantFonts"] != null)
                         {
-                            this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                            this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                         }
                         else
                         {
@@ -294,9 +294,9 @@ internal class PdfFont : PdfDictionary3
                     return this.descendantFont.IsStandardFont;
             }
 
-            if (this.aoyx["/BaseFont"] != null)
+            if (this.Dictionary["/BaseFont"] != null)
             {
-                if (this.metrics.IsStandardFont(this.aoyx["/BaseFont"]))
+                if (this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]))
                     return this.GetFontFileNumber() == -1;
                 else
                     return false;
@@ -321,9 +321,9 @@ internal class PdfFont : PdfDictionary3
                 case PDFCore.Font.FontType.Type0:
                     if (this.descendantFont == null)
                     {
-                        if (this.aoyx["/DescendantFonts"] != null)
+                        if (this.Dictionary["/DescendantFonts"] != null)
                         {
-                            this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                            this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                         }
                         else
                         {
@@ -334,7 +334,7 @@ internal class PdfFont : PdfDictionary3
                     return this.descendantFont.IsNotEmbedded;
             }
 
-            if (this.aoyx["/BaseFont"] != null)
+            if (this.Dictionary["/BaseFont"] != null)
             {
                 return this.GetFontFileNumber() == -1;
             }
@@ -354,9 +354,9 @@ internal class PdfFont : PdfDictionary3
                 case PDFCore.Font.FontType.Type0:
                     if (this.descendantFont == null)
                     {
-                        if (this.aoyx["/DescendantFonts"] != null)
+                        if (this.Dictionary["/DescendantFonts"] != null)
                         {
-                            this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                            this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                         }
                         else
                         {
@@ -369,7 +369,7 @@ internal class PdfFont : PdfDictionary3
 
             // Only CID font types can report this, and only from their own /CIDSystemInfo.
             if ((this.Type == PDFCore.Font.FontType.CIDFontType0 || this.Type == PDFCore.Font.FontType.CIDFontType2) &&
-                this.aoyx["/CIDSystemInfo"] != null)
+                this.Dictionary["/CIDSystemInfo"] != null)
             {
                 return true;
             }
@@ -391,9 +391,9 @@ internal class PdfFont : PdfDictionary3
             case PDFCore.Font.FontType.Type0:
                 if (this.descendantFont == null)
                 {
-                    if (this.aoyx["/DescendantFonts"] != null)
+                    if (this.Dictionary["/DescendantFonts"] != null)
                     {
-                        this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                        this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                     }
                     else
                     {
@@ -427,9 +427,9 @@ internal class PdfFont : PdfDictionary3
             case PDFCore.Font.FontType.Type0:
                 if (this.descendantFont == null)
                 {
-                    if (this.aoyx["/DescendantFonts"] != null)
+                    if (this.Dictionary["/DescendantFonts"] != null)
                     {
-                        this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                        this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                     }
                     else
                     {
@@ -569,15 +569,15 @@ internal class PdfFont : PdfDictionary3
             if (this.boldState > -1)
                 return this.boldState > 0;
 
-            if (this.aoyx["/BaseFont"] == null)
+            if (this.Dictionary["/BaseFont"] == null)
             {
                 switch (this.Type)
                 {
                     case PDFCore.Font.FontType.Type0:
                         if (this.descendantFont == null)
-                            if (this.aoyx["/DescendantFonts"] != null)
+                            if (this.Dictionary["/DescendantFonts"] != null)
                             {
-                                this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                                this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                             }
                             else
                             {
@@ -611,9 +611,9 @@ internal class PdfFont : PdfDictionary3
                 if (this.Type == PDFCore.Font.FontType.Type0)
                 {
                     if (this.descendantFont == null)
-                        if (this.aoyx["/DescendantFonts"] != null)
+                        if (this.Dictionary["/DescendantFonts"] != null)
                         {
-                            this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                            this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                         }
                         else
                         {
@@ -635,7 +635,7 @@ internal class PdfFont : PdfDictionary3
                     return this.descendantFont.IsBold;
                 }
 
-                var fontNameLower = this.aoyx["/BaseFont"].ToLower();
+                var fontNameLower = this.Dictionary["/BaseFont"].ToLower();
 
                 // Any "bold" or "black" in the name counts, so "/Arial-BoldMT" and "/Arial-Black"
                 // are both bold.
@@ -660,15 +660,15 @@ internal class PdfFont : PdfDictionary3
             if (this.italicState > -1)
                 return this.italicState > 0;
 
-            if (this.aoyx["/BaseFont"] == null)
+            if (this.Dictionary["/BaseFont"] == null)
             {
                 switch (this.Type)
                 {
                     case PDFCore.Font.FontType.Type0:
                         if (this.descendantFont == null)
-                            if (this.aoyx["/DescendantFonts"] != null)
+                            if (this.Dictionary["/DescendantFonts"] != null)
                             {
-                                this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                                this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                             }
                             else
                             {
@@ -704,7 +704,7 @@ internal class PdfFont : PdfDictionary3
                 }
             }
 
-            var fontNameLower = this.aoyx["/BaseFont"].ToLower();
+            var fontNameLower = this.Dictionary["/BaseFont"].ToLower();
             // Any "italic" or "oblique" in the lowercased name counts.
             this.italicState = (sbyte) ((fontNameLower.IndexOf("italic", StringComparison.Ordinal) > -1 ||
                                          fontNameLower.IndexOf("oblique", StringComparison.Ordinal) > -1)
@@ -839,9 +839,9 @@ internal class PdfFont : PdfDictionary3
         {
             case PDFCore.Font.FontType.Type0:
                 if (this.descendantFont == null)
-                    if (this.aoyx["/DescendantFonts"] != null)
+                    if (this.Dictionary["/DescendantFonts"] != null)
                     {
-                        this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                        this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                     }
                     else
                     {
@@ -856,9 +856,9 @@ internal class PdfFont : PdfDictionary3
                 return this.descendantFont.GetDescent();
         }
 
-        if (this.aoyx["/BaseFont"] != null)
+        if (this.Dictionary["/BaseFont"] != null)
         {
-            var fontName = this.aoyx["/BaseFont"];
+            var fontName = this.Dictionary["/BaseFont"];
             if (this.metrics.IsStandardFont(fontName))
                 return this.metrics.GetAverageWidth(fontName);
         }
@@ -868,7 +868,7 @@ internal class PdfFont : PdfDictionary3
         // of its second number. [-168 -218 1000 898] gives 218.
         string tmp = this.fontDescriptor != null ? this.fontDescriptor["/FontBBox"] : null;
         if (tmp == null)
-            tmp = this.aoyx["/FontBBox"];
+            tmp = this.Dictionary["/FontBBox"];
         tmp = this.document.gdh(tmp);
         if (tmp != null)
         {
@@ -888,7 +888,7 @@ internal class PdfFont : PdfDictionary3
     {
         get
         {
-            string temp = this.aoyx["/FontBBox"];
+            string temp = this.Dictionary["/FontBBox"];
             int temp1;
 
             if (this.fontBBox == null)
@@ -936,9 +936,9 @@ internal class PdfFont : PdfDictionary3
         {
             case PDFCore.Font.FontType.Type0:
                 if (this.descendantFont == null)
-                    if (this.aoyx["/DescendantFonts"] != null)
+                    if (this.Dictionary["/DescendantFonts"] != null)
                     {
-                        this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                        this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                     }
                     else
                     {
@@ -959,11 +959,11 @@ internal class PdfFont : PdfDictionary3
         {
             case PDFCore.Font.FontType.CIDFontType0:
             case PDFCore.Font.FontType.CIDFontType2:
-                if (this.aoyx["/W"] != null)
+                if (this.Dictionary["/W"] != null)
                 {
                     val = 0;
                     if (this.cidWidths == null)
-                        this.ParseCidWidths(this.aoyx["/W"]);
+                        this.ParseCidWidths(this.Dictionary["/W"]);
                     var count = 0;
                     foreach (System.Collections.DictionaryEntry de in this.cidWidths)
                     {
@@ -983,9 +983,9 @@ internal class PdfFont : PdfDictionary3
                     else val = -1f;
                 }
 
-                if (val == -1f && this.aoyx["/DW"] != null)
+                if (val == -1f && this.Dictionary["/DW"] != null)
                 {
-                    val = PdfValueParser.FloatParse(aoyx["/DW"]);
+                    val = PdfValueParser.FloatParse(Dictionary["/DW"]);
                 }
 
                 if (val == -1f && this.fontDescriptor != null && this.fontDescriptor["/AvgWidth"] != null) val = PdfValueParser.FloatParse(this.fontDescriptor["/AvgWidth"]);
@@ -1018,9 +1018,9 @@ internal class PdfFont : PdfDictionary3
                     max_width = avg;
                 }
 
-                if (max_width == -1f && this.aoyx["/BaseFont"] != null)
+                if (max_width == -1f && this.Dictionary["/BaseFont"] != null)
                 {
-                    var temp = this.aoyx["/BaseFont"];
+                    var temp = this.Dictionary["/BaseFont"];
                     if (temp.IndexOf("+") > -1) temp = temp.Substring(0, temp.IndexOf("+"));
                     if (this.metrics.IsStandardFont(temp))
                     {
@@ -1086,9 +1086,9 @@ internal class PdfFont : PdfDictionary3
         {
             if (this.descendantFont == null)
             {
-                if (this.aoyx["/DescendantFonts"] != null)
+                if (this.Dictionary["/DescendantFonts"] != null)
                 {
-                    this.LoadDescendantFont((string) this.aoyx["/DescendantFonts"]);
+                    this.LoadDescendantFont((string) this.Dictionary["/DescendantFonts"]);
                 }
                 else
                     return null;
@@ -1127,9 +1127,9 @@ internal class PdfFont : PdfDictionary3
         {
             case PDFCore.Font.FontType.Type0:
                 if (this.descendantFont == null)
-                    if (this.aoyx["/DescendantFonts"] != null)
+                    if (this.Dictionary["/DescendantFonts"] != null)
                     {
-                        this.LoadDescendantFont(this.aoyx["/DescendantFonts"]);
+                        this.LoadDescendantFont(this.Dictionary["/DescendantFonts"]);
                     }
                     else
                     {
@@ -1145,13 +1145,13 @@ internal class PdfFont : PdfDictionary3
                     // For the listed UCS2/UTF16 encodings, codes below 127 are shifted down by 31
                     // before measuring. For example, code 65 is measured as CID 34. Any other
                     // /Encoding passes the code through unchanged.
-                    if (this.aoyx["/Encoding"] != null && cid < 127)
+                    if (this.Dictionary["/Encoding"] != null && cid < 127)
                     {
-                        if (this.aoyx["/Encoding"] == "/UniGB-UCS2-H" ||
-                            this.aoyx["/Encoding"] == "/UniGB-UCS2-V" ||
-                            this.aoyx["/Encoding"] == "/UniKS-UTF16-H" ||
-                            this.aoyx["/Encoding"] == "/UniKS-UCS2-H" ||
-                            this.aoyx["/Encoding"] == "/UniGB-UTF16-H"
+                        if (this.Dictionary["/Encoding"] == "/UniGB-UCS2-H" ||
+                            this.Dictionary["/Encoding"] == "/UniGB-UCS2-V" ||
+                            this.Dictionary["/Encoding"] == "/UniKS-UTF16-H" ||
+                            this.Dictionary["/Encoding"] == "/UniKS-UCS2-H" ||
+                            this.Dictionary["/Encoding"] == "/UniGB-UTF16-H"
                         )
                         {
                             byte[] newb = new byte[]
@@ -1174,10 +1174,10 @@ internal class PdfFont : PdfDictionary3
             case PDFCore.Font.FontType.CIDFontType0:
             case PDFCore.Font.FontType.CIDFontType2:
                 float width = -1;
-                if (this.aoyx["/W"] != null)
+                if (this.Dictionary["/W"] != null)
                 {
                     if (this.cidWidths == null)
-                        this.ParseCidWidths(this.aoyx["/W"]);
+                        this.ParseCidWidths(this.Dictionary["/W"]);
                     // ParseCidWidths stores int keys for integer entries and double keys for real
                     // ones, so both key types have to be tried.
                     object entry = this.cidWidths[cid];
@@ -1197,9 +1197,9 @@ internal class PdfFont : PdfDictionary3
 
                 // With HasNarrowSpaceWidth set, code 32 skips /DW. A missing space width then ends
                 // as 0, and GetSpaceWidth replaces it with half the average width.
-                if (width == -1f && (!this.HasNarrowSpaceWidth || cid != 32) && this.aoyx["/DW"] != null)
+                if (width == -1f && (!this.HasNarrowSpaceWidth || cid != 32) && this.Dictionary["/DW"] != null)
                 {
-                    width = PdfValueParser.FloatParse(this.aoyx["/DW"]);
+                    width = PdfValueParser.FloatParse(this.Dictionary["/DW"]);
                 }
 
                 if (width == -1f)
@@ -1227,9 +1227,9 @@ internal class PdfFont : PdfDictionary3
                     }
                 }
 
-                if (val == -1f && this.aoyx["/BaseFont"] != null)
+                if (val == -1f && this.Dictionary["/BaseFont"] != null)
                 {
-                    var temp = this.aoyx["/BaseFont"];
+                    var temp = this.Dictionary["/BaseFont"];
                     if (temp.IndexOf("+") > -1) temp = temp.Substring(0, temp.IndexOf("+"));
                     // Built-in metrics are used only for standard names without an embedded file.
                     // Lookup is by glyph name or bytes from /Differences, or else by the code
@@ -1477,7 +1477,7 @@ internal class PdfFont : PdfDictionary3
     /// </summary>
     public void ParseSubtype()
     {
-        switch (this.aoyx["/Subtype"])
+        switch (this.Dictionary["/Subtype"])
         {
             case "/Type1":
                 this.fontType = PDFCore.Font.FontType.Type1;
@@ -1486,7 +1486,7 @@ internal class PdfFont : PdfDictionary3
                 {
                     int fontID = PdfValueParser.IntParseFast(this.fontDescriptor["/FontFile3"].Split(new char[] {' ', '\n'})[0]);
                     PdfDictionary3 ffile = this.document.gbl(fontID);
-                    if ((string) ffile.aoyx["/Subtype"] == "/Type1C")
+                    if ((string) ffile.Dictionary["/Subtype"] == "/Type1C")
                         this.fontType = PDFCore.Font.FontType.Type1C;
                 }
 
@@ -1532,7 +1532,7 @@ internal class PdfFont : PdfDictionary3
     /// ToUnicode byte length and the /CharSet keys depend on them. The descriptor is read before
     /// ParseSubtype and ReadFontFlags, which consult it.
     /// </summary>
-    public PdfFont(PdfDictionary3 o, PdfDocument3 p, string ff) : base(o.aoyv, o.aoyw, o.aoyx, o.aoyy)
+    public PdfFont(PdfDictionary3 o, PdfDocument3 p, string ff) : base(o.aoyv, o.aoyw, o.Dictionary, o.aoyy)
     {
         int temp;
 
@@ -1541,28 +1541,28 @@ internal class PdfFont : PdfDictionary3
 
         // A font without a dictionary cannot be described, so construction fails with the object
         // id in the message.
-        if (o.aoyx == null)
+        if (o.Dictionary == null)
             throw new ContentParseException(string.Format("Can not create font object id {0}", o.aoyw));
 
-        if (o.aoyx["/FirstChar"] != null)
+        if (o.Dictionary["/FirstChar"] != null)
         {
-            var fch = o.aoyx["/FirstChar"];
+            var fch = o.Dictionary["/FirstChar"];
             // Only the first token is kept, so values with trailing text or line breaks still
             // parse.
             fch = PdfValueParser.gof(fch)[0];
             this.firstChar = PdfValueParser.IntParseFast(fch);
         }
 
-        if (o.aoyx["/LastChar"] != null)
+        if (o.Dictionary["/LastChar"] != null)
         {
-            var lch = o.aoyx["/LastChar"];
+            var lch = o.Dictionary["/LastChar"];
             lch = PdfValueParser.gof(lch)[0];
             this.lastChar = PdfValueParser.IntParseFast(lch);
         }
 
-        if (o.aoyx["/ToUnicode"] != null)
+        if (o.Dictionary["/ToUnicode"] != null)
         {
-            var z = o.aoyx["/ToUnicode"];
+            var z = o.Dictionary["/ToUnicode"];
             var uid = 0;
             if (PdfValueParser.TryIntParseFast(z.Split(new char[] {' ', '\n'})[0], ref uid))
             {
@@ -1582,9 +1582,9 @@ internal class PdfFont : PdfDictionary3
             }
         }
 
-        if (o.aoyx["/FontDescriptor"] != null)
+        if (o.Dictionary["/FontDescriptor"] != null)
         {
-            var fd = o.aoyx["/FontDescriptor"];
+            var fd = o.Dictionary["/FontDescriptor"];
             if (!PdfValueParser.StartsWith(fd, '<'))
             {
                 int fdid = PdfValueParser.IntParseFast(fd.Split(new char[] {' ', '\n'})[0]);
@@ -1642,9 +1642,9 @@ internal class PdfFont : PdfDictionary3
             }
         }
 
-        if (o.aoyx["/Widths"] != null)
+        if (o.Dictionary["/Widths"] != null)
         {
-            var w = o.aoyx["/Widths"];
+            var w = o.Dictionary["/Widths"];
             // /Widths may be a reference. Its object text is then fetched and parsed the same way
             // as an inline array.
             if (!PdfValueParser.StartsWith(w, '['))
@@ -1668,8 +1668,8 @@ internal class PdfFont : PdfDictionary3
         // The font dictionary's /FontMatrix wins over the descriptor's. Without either, the 0.001
         // default scale is used.
         string tmpfm = null;
-        if (o.aoyx["/FontMatrix"] != null)
-            tmpfm = o.aoyx["/FontMatrix"];
+        if (o.Dictionary["/FontMatrix"] != null)
+            tmpfm = o.Dictionary["/FontMatrix"];
         else if (this.fontDescriptor != null && this.fontDescriptor["/FontMatrix"] != null)
             tmpfm = this.fontDescriptor["/FontMatrix"];
         this.FontMatrix = new Matrix3();
@@ -1696,10 +1696,10 @@ internal class PdfFont : PdfDictionary3
 
         // Maps each glyph name to the value that isPDFObject gives for its entry. Entries for which isPDFObject
         // fails are not stored.
-        if (o.aoyx["/CharProcs"] != null)
+        if (o.Dictionary["/CharProcs"] != null)
         {
             PdfDictionary2 pd = null;
-            var charProc = o.aoyx["/CharProcs"];
+            var charProc = o.Dictionary["/CharProcs"];
             int ct;
             if ((PdfValueParser.isPDFObject(charProc, out temp)))
                 pd = p.gbf(temp);
@@ -1710,9 +1710,9 @@ internal class PdfFont : PdfDictionary3
                     this.charProcs.Add((string) de.Key, ct);
         }
 
-        if (o.aoyx["/ToUnicode"] != null)
+        if (o.Dictionary["/ToUnicode"] != null)
         {
-            var tu = o.aoyx["/ToUnicode"];
+            var tu = o.Dictionary["/ToUnicode"];
             var uid = 0;
             if (PdfValueParser.TryIntParseFast(tu.Split(new char[] {' ', '\n'})[0], ref uid))
             {
@@ -1723,9 +1723,9 @@ internal class PdfFont : PdfDictionary3
 
         // A named /Identity map and a stream whose text is "/Identity" both end with a one-byte
         // data array, so the two cases look the same afterwards.
-        if (o.aoyx["/CIDToGIDMap"] != null)
+        if (o.Dictionary["/CIDToGIDMap"] != null)
         {
-            var cidtogid = o.aoyx["/CIDToGIDMap"];
+            var cidtogid = o.Dictionary["/CIDToGIDMap"];
             if (PdfValueParser.EndsWith(cidtogid, " R"))
             {
                 this.CidToGidMap = p.gbl(PdfValueParser.IntParseFast(cidtogid.Split(new char[] {' ', '\n'})[0]));
@@ -1743,9 +1743,9 @@ internal class PdfFont : PdfDictionary3
             }
         }
 
-        if (o.aoyx["/Encoding"] != null)
+        if (o.Dictionary["/Encoding"] != null)
         {
-            var r = o.aoyx["/Encoding"];
+            var r = o.Dictionary["/Encoding"];
             // An /Encoding such as /Identity-V sets IsVertical before the encoding is otherwise
             // parsed.
             if (PdfValueParser.EndsWith(r, "-V"))
@@ -1757,14 +1757,14 @@ internal class PdfFont : PdfDictionary3
             else if (PdfValueParser.EndsWith(r, " R"))
             {
                 this.EncodingObject = p.gbl(PdfValueParser.IntParseFast(r.Split(new char[] {' ', '\n'})[0]));
-                this.EncodingDict = this.EncodingObject.aoyx;
+                this.EncodingDict = this.EncodingObject.Dictionary;
             }
             else
             {
                 // For /UniKS-UCS2-H, a code-to-CID map and a CID-to-Unicode map are built from
                 // resources named after the executing assembly. ConvertWithCMaps chains the two
                 // maps.
-                if (o.aoyx["/Encoding"] == "/UniKS-UCS2-H")
+                if (o.Dictionary["/Encoding"] == "/UniKS-UCS2-H")
                 {
                     string tmpr128 = ".CMap.UniKS-UCS2-H_gz";
                     string tmpr129 = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name;
@@ -1821,7 +1821,7 @@ internal class PdfFont : PdfDictionary3
                     if (PdfValueParser.isPDFObject(this.EncodingDict["/CIDSystemInfo"], out fdid))
                     {
                         PdfDictionary3 fwo = p.gbl(fdid);
-                        this.cidSystemInfo = fwo.aoyx;
+                        this.cidSystemInfo = fwo.Dictionary;
                     }
                     else
                     {
@@ -2030,7 +2030,7 @@ internal class PdfFont : PdfDictionary3
                     if (glyphName.Length == 2)
                         return new ByteBuffer(Encoding.BigEndianUnicode.GetBytes(glyphName.Substring(1)), 1);
 
-                    if (this.metrics.IsStandardFont(this.aoyx["/BaseFont"]))
+                    if (this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]))
                     {
                         byte[] nameBytes = FontLookup2.GetData(glyphName);
                         if (nameBytes != null)
@@ -2044,7 +2044,7 @@ internal class PdfFont : PdfDictionary3
 
                 // ToUnicode is consulted only for non-standard base fonts. Standard fonts rely on
                 // the glyph-name tables above.
-                if (this.toUnicodeCMap != null && !this.metrics.IsStandardFont(this.aoyx["/BaseFont"]))
+                if (this.toUnicodeCMap != null && !this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]))
                 {
                     utf16b = this.toUnicodeCMap.LookupByte(ib);
                     if (utf16b != null)
@@ -2056,13 +2056,13 @@ internal class PdfFont : PdfDictionary3
 
             // Here the /Differences entry holds bytes, because the string case always returned
             // above.
-            if (this.toUnicodeCMap != null && !this.metrics.IsStandardFont(this.aoyx["/BaseFont"]))
+            if (this.toUnicodeCMap != null && !this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]))
             {
                 utf16b = this.toUnicodeCMap.LookupByte(ib);
                 if (utf16b != null)
                     return new ByteBuffer(utf16b, utf16b.Length / 2);
             }
-            else if ((this.aoyx["/BaseFont"] != null) && (this.aoyx["/BaseFont"] == "/ZapfDingbats"))
+            else if ((this.Dictionary["/BaseFont"] != null) && (this.Dictionary["/BaseFont"] == "/ZapfDingbats"))
             {
                 utf16b = (byte[]) this.charCodeNames[b];
                 if (DingbatsTable.DingbatsToUnicode.ContainsKey((int) utf16b[0]))
@@ -2082,7 +2082,7 @@ internal class PdfFont : PdfDictionary3
         byte[] bb;
         // With no /Differences entry, the table is chosen by /Encoding or by the dictionary's
         // /BaseEncoding.
-        if ((this.aoyx["/Encoding"] == "/WinAnsiEncoding") ||
+        if ((this.Dictionary["/Encoding"] == "/WinAnsiEncoding") ||
             ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/WinAnsiEncoding")))
         {
             // ToUnicode overrides the WinAnsi table unless the CMap is named "UCS".
@@ -2109,7 +2109,7 @@ internal class PdfFont : PdfDictionary3
             return new ByteBuffer(utf16b, utf16b.Length / 2);
         }
 
-        if ((this.aoyx["/Encoding"] == "/PDFDocEncoding") ||
+        if ((this.Dictionary["/Encoding"] == "/PDFDocEncoding") ||
             ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/PDFDocEncoding")))
         {
             bb = (byte[]) pdfDocTable[b];
@@ -2126,7 +2126,7 @@ internal class PdfFont : PdfDictionary3
             return new ByteBuffer(utf16b, utf16b.Length / 2);
         }
 
-        if ((this.aoyx["/Encoding"] == "/MacRomanEncoding") ||
+        if ((this.Dictionary["/Encoding"] == "/MacRomanEncoding") ||
             ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/MacRomanEncoding")))
         {
             bb = (byte[]) macRomanTable[b];
@@ -2143,7 +2143,7 @@ internal class PdfFont : PdfDictionary3
             return new ByteBuffer(utf16b, utf16b.Length / 2);
         }
 
-        if ((this.aoyx["/Encoding"] == "/MacExpertEncoding") ||
+        if ((this.Dictionary["/Encoding"] == "/MacExpertEncoding") ||
             ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/MacExpertEncoding")))
         {
             bb = (byte[]) macExpertTable[b];
@@ -2160,7 +2160,7 @@ internal class PdfFont : PdfDictionary3
             return new ByteBuffer(utf16b, utf16b.Length / 2);
         }
 
-        if ((this.aoyx["/Encoding"] == "/StandardEncoding") ||
+        if ((this.Dictionary["/Encoding"] == "/StandardEncoding") ||
             ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/StandardEncoding")))
         {
             bb = (byte[]) standardTable[b];
@@ -2180,14 +2180,14 @@ internal class PdfFont : PdfDictionary3
         // This branch runs only for Identity-H fonts with no encoding dictionary, no ToUnicode, a
         // descendant with CIDSystemInfo and no embedded file. Registry and Ordering are compared
         // with their literal-string parentheses.
-        if ((this.aoyx["/Encoding"] == "/Identity-H") && this.EncodingDict == null && this.toUnicodeCMap == null &&
+        if ((this.Dictionary["/Encoding"] == "/Identity-H") && this.EncodingDict == null && this.toUnicodeCMap == null &&
             this.DescendantFont.HasCidSystemInfo && this.GetFontFileNumber() == -1)
         {
             try
             {
-                string cs = this.DescendantFont.aoyx["/CIDSystemInfo"];
+                string cs = this.DescendantFont.Dictionary["/CIDSystemInfo"];
 
-                PdfDictionary2 cs1 = PdfValueParser.isPDFObject(cs, out int oid) ? this.document.gbl(oid).aoyx : new PdfDictionary2(cs);
+                PdfDictionary2 cs1 = PdfValueParser.isPDFObject(cs, out int oid) ? this.document.gbl(oid).Dictionary : new PdfDictionary2(cs);
                 if ((cs1["/Registry"] == "(Adobe)") && (cs1["/Ordering"] == "(Identity)") &&
                     (cs1["/Supplement"] != null) && (cs1["/Supplement"] == "0"))
                 {
@@ -2206,7 +2206,7 @@ internal class PdfFont : PdfDictionary3
             }
         }
 
-        if ((this.aoyx["/Encoding"] == null) && this.metrics.IsStandardFont(this.aoyx["/BaseFont"]))
+        if ((this.Dictionary["/Encoding"] == null) && this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]))
         {
             if (this.toUnicodeCMap != null)
             {
@@ -2237,7 +2237,7 @@ internal class PdfFont : PdfDictionary3
             return new ByteBuffer(new byte[] {0, ib}, 1);
         }
 
-        if ((this.aoyx["/Encoding"] != null) && (this.aoyx["/Encoding"].IndexOf("/KSC") == 0))
+        if ((this.Dictionary["/Encoding"] != null) && (this.Dictionary["/Encoding"].IndexOf("/KSC") == 0))
             // unicode (assumed) on cid text
             return new ByteBuffer(new byte[] {ib}, 1, true);
 
@@ -2271,7 +2271,7 @@ internal class PdfFont : PdfDictionary3
             }
         }
 
-        if ((this.aoyx["/BaseFont"] != null) && (this.aoyx["/BaseFont"] == "/ZapfDingbats"))
+        if ((this.Dictionary["/BaseFont"] != null) && (this.Dictionary["/BaseFont"] == "/ZapfDingbats"))
         {
             if (DingbatsTable.DingbatsToUnicode.ContainsKey(b))
             {
@@ -2288,7 +2288,7 @@ internal class PdfFont : PdfDictionary3
             // Without ToUnicode, TrueType fonts and non-standard non-Type1 fonts read the byte
             // through the PDFDocEncoding table. Standard or Type1 fonts get the raw byte or the
             // replacement text.
-            if ((!this.metrics.IsStandardFont(this.aoyx["/BaseFont"]) && Type != PDFCore.Font.FontType.Type1 &&
+            if ((!this.metrics.IsStandardFont(this.Dictionary["/BaseFont"]) && Type != PDFCore.Font.FontType.Type1 &&
                  Type != PDFCore.Font.FontType.Type1C) || Type == PDFCore.Font.FontType.TrueType)
             {
                 byte[] cb = (byte[]) pdfDocTable[b];
@@ -2456,42 +2456,42 @@ internal class PdfFont : PdfDictionary3
         if (this.DescendantFont != null)
             return this.DescendantFont.GetUnicodeChar(code);
 
-        if ((this.aoyx["/Encoding"] == "/WinAnsiEncoding") ||
+        if ((this.Dictionary["/Encoding"] == "/WinAnsiEncoding") ||
             ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/WinAnsiEncoding")))
         {
             byte[] bb = (byte[]) winAnsiTable[b];
             if (bb != null)
                 val = Encoding.BigEndianUnicode.GetString(bb)[0];
         }
-        else if ((this.aoyx["/Encoding"] == "/PDFDocEncoding") ||
+        else if ((this.Dictionary["/Encoding"] == "/PDFDocEncoding") ||
                  ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/PDFDocEncoding")))
         {
             byte[] bb = (byte[]) pdfDocTable[b];
             if (bb != null)
                 val = Encoding.BigEndianUnicode.GetString(bb)[0];
         }
-        else if ((this.aoyx["/Encoding"] == "/MacRomanEncoding") ||
+        else if ((this.Dictionary["/Encoding"] == "/MacRomanEncoding") ||
                  ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/MacRomanEncoding")))
         {
             byte[] bb = (byte[]) macRomanTable[b];
             if (bb != null)
                 val = Encoding.BigEndianUnicode.GetString(bb)[0];
         }
-        else if ((this.aoyx["/Encoding"] == "/MacExpertEncoding") ||
+        else if ((this.Dictionary["/Encoding"] == "/MacExpertEncoding") ||
                  ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/MacExpertEncoding")))
         {
             byte[] bb = (byte[]) macExpertTable[b];
             if (bb != null)
                 val = Encoding.BigEndianUnicode.GetString(bb)[0];
         }
-        else if ((this.aoyx["/Encoding"] == "/StandardEncoding") ||
+        else if ((this.Dictionary["/Encoding"] == "/StandardEncoding") ||
                  ((this.EncodingDict != null) && (this.EncodingDict["/BaseEncoding"] == "/StandardEncoding")))
         {
             byte[] bb = (byte[]) standardTable[b];
             if (bb != null)
                 val = Encoding.BigEndianUnicode.GetString(bb)[0];
         }
-        else if (this.IsStandardFont && ((this.aoyx["/Encoding"] == null) && (this.PostScriptName.ToLower().IndexOf("zapfdingbats")
+        else if (this.IsStandardFont && ((this.Dictionary["/Encoding"] == null) && (this.PostScriptName.ToLower().IndexOf("zapfdingbats")
             .Equals(-1) && this.PostScriptName.ToLower().IndexOf("symbol").Equals(-1))))
         {
             byte[] bb = (byte[]) standardTable[b];
@@ -2499,10 +2499,10 @@ internal class PdfFont : PdfDictionary3
             if (bb != null)
                 val = Encoding.BigEndianUnicode.GetString(bb)[0];
         }
-        else if ((this.aoyx["/Encoding"] != null) && (this.aoyx["/Encoding"].IndexOf("/KSC") == 0 ||
-                                                      this.aoyx["/Encoding"].IndexOf("/GB") == 0))
+        else if ((this.Dictionary["/Encoding"] != null) && (this.Dictionary["/Encoding"].IndexOf("/KSC") == 0 ||
+                                                      this.Dictionary["/Encoding"].IndexOf("/GB") == 0))
             val = Convert.ToChar(IntegerMap.Mappings[b]);
-        else if ((this.aoyx["/BaseFont"] != null) && (this.aoyx["/BaseFont"] == "/ZapfDingbats") &&
+        else if ((this.Dictionary["/BaseFont"] != null) && (this.Dictionary["/BaseFont"] == "/ZapfDingbats") &&
                  DingbatsTable.DingbatsToUnicode.ContainsKey(b))
             val = Convert.ToChar(DingbatsTable.DingbatsToUnicode[b]);
         else

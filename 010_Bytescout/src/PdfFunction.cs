@@ -10,7 +10,7 @@ internal class PdfFunction {
     private CurveModel postScriptEngine;
     public PdfDictionary2 FunctionDictionary {
         get {
-            return definition.aoyx;
+            return definition.Dictionary;
         }
     }
     public int FunctionType {
@@ -68,9 +68,9 @@ internal class PdfFunction {
         resolver = owner;
         if (funcString == null) {
             definition = owner.gbl(index);
-            if ((object)definition.aoyx == null || definition.aoyx.Count == 0) {
+            if ((object)definition.Dictionary == null || definition.Dictionary.Count == 0) {
                 PdfDictionary2 dictionary = owner.gbf(index);
-                definition.aoyx = dictionary;
+                definition.Dictionary = dictionary;
             }
             // The decoded stream is cached in aoyy only when aoyy is null. The type-specific
             // readers test it for content before decoding again.
@@ -78,7 +78,7 @@ internal class PdfFunction {
         } else {
             definition = new PdfDictionary3(-1L, -1, new PdfDictionary2(funcString), (byte[])null);
         }
-        if ((object)definition.aoyx == null) throw new ContentParseException("PDFFunction, " + index.ToString() + " failed");
+        if ((object)definition.Dictionary == null) throw new ContentParseException("PDFFunction, " + index.ToString() + " failed");
         ReadCommonEntries();
         switch (functionType) {
         case 0:
@@ -100,42 +100,42 @@ internal class PdfFunction {
     /// </summary>
     private void ReadCommonEntries() {
         try {
-            functionType = PdfValueParser.IntParseFast(definition.aoyx["/FunctionType"]);
+            functionType = PdfValueParser.IntParseFast(definition.Dictionary["/FunctionType"]);
         } catch (System.Exception e) {
-            throw new ContentParseException("PDFFunction: read FunctionType failed, " + e.Message + ", Dictionary: " + definition.aoyx.ToString());
+            throw new ContentParseException("PDFFunction: read FunctionType failed, " + e.Message + ", Dictionary: " + definition.Dictionary.ToString());
         }
         try {
-            string s = definition.aoyx["/Domain"];
+            string s = definition.Dictionary["/Domain"];
             s = resolver.gdh(s);
             domain = PdfValueParser.gob(s);
         } catch (System.Exception e) {
-            throw new ContentParseException("PDFFunction: read Domain failed, " + e.Message + ", Dictionary: " + definition.aoyx.ToString());
+            throw new ContentParseException("PDFFunction: read Domain failed, " + e.Message + ", Dictionary: " + definition.Dictionary.ToString());
         }
         try {
-            if ((object)definition.aoyx["/Range"] != null) {
-                string s = definition.aoyx["/Range"];
+            if ((object)definition.Dictionary["/Range"] != null) {
+                string s = definition.Dictionary["/Range"];
                 s = resolver.gdh(s);
                 range = PdfValueParser.gob(s);
                 // One output per Range pair, e.g. Range [0 1 0 1 0 1] gives 3.
                 outputCount = range.Length / 2;
             }
         } catch (System.Exception e) {
-            throw new ContentParseException("PDFFunction: read Range failed, " + e.Message + ", Dictionary: " + definition.aoyx.ToString());
+            throw new ContentParseException("PDFFunction: read Range failed, " + e.Message + ", Dictionary: " + definition.Dictionary.ToString());
         }
-        if ((functionType == 0 || functionType == 4) && range == null) throw new ContentParseException("PDFFunction: required Range array in Dictionary: " + definition.aoyx.ToString());
+        if ((functionType == 0 || functionType == 4) && range == null) throw new ContentParseException("PDFFunction: required Range array in Dictionary: " + definition.Dictionary.ToString());
     }
     /// <summary>
     /// Encode defaults to [0, Size-1] per input, e.g. Size [256] gives [0 255]. Decode defaults to
     /// Range. A sampled function without stream data throws.
     /// </summary>
     private void ReadSampledEntries() {
-        string source = definition.aoyx["/Size"];
+        string source = definition.Dictionary["/Size"];
         source = resolver.gdh(source);
         size = PdfValueParser.goc(source);
-        bitsPerSample = PdfValueParser.IntParseFast(definition.aoyx["/BitsPerSample"]);
-        if ((object)definition.aoyx["/Order"] != null) order = PdfValueParser.IntParseFast(definition.aoyx["/Order"]);
-        if ((object)definition.aoyx["/Encode"] != null) {
-            source = definition.aoyx["/Encode"];
+        bitsPerSample = PdfValueParser.IntParseFast(definition.Dictionary["/BitsPerSample"]);
+        if ((object)definition.Dictionary["/Order"] != null) order = PdfValueParser.IntParseFast(definition.Dictionary["/Order"]);
+        if ((object)definition.Dictionary["/Encode"] != null) {
+            source = definition.Dictionary["/Encode"];
             source = resolver.gdh(source);
             encode = PdfValueParser.gob(source);
         } else {
@@ -145,8 +145,8 @@ internal class PdfFunction {
                 encode[i * 2 + 1] = size[i] - 1;
             }
         }
-        if ((object)definition.aoyx["/Decode"] != null) {
-            source = definition.aoyx["/Decode"];
+        if ((object)definition.Dictionary["/Decode"] != null) {
+            source = definition.Dictionary["/Decode"];
             source = resolver.gdh(source);
             decode = PdfValueParser.gob(source);
         } else {
@@ -158,22 +158,22 @@ internal class PdfFunction {
             sampleData = StreamFilters.DecodeStream(definition, resolver);
             return;
         }
-        throw new ContentParseException("PDFFunction: required stream in: " + definition.aoyx.ToString());
+        throw new ContentParseException("PDFFunction: required stream in: " + definition.Dictionary.ToString());
     }
     /// <summary>
     /// N is required. Without /C0 and /C1 the defaults [0] and [1] give a single output.
     /// </summary>
     private void ReadExponentialEntries() {
-        exponent = PdfValueParser.FloatParse(definition.aoyx["/N"]);
-        if ((object)definition.aoyx["/C0"] != null) {
-            string source = definition.aoyx["/C0"];
+        exponent = PdfValueParser.FloatParse(definition.Dictionary["/N"]);
+        if ((object)definition.Dictionary["/C0"] != null) {
+            string source = definition.Dictionary["/C0"];
             source = resolver.gdh(source);
             c0 = PdfValueParser.gob(source);
         }
-        if ((object)definition.aoyx["/C1"] == null) {
+        if ((object)definition.Dictionary["/C1"] == null) {
             return;
         }
-        string endSource = definition.aoyx["/C1"];
+        string endSource = definition.Dictionary["/C1"];
         endSource = resolver.gdh(endSource);
         c1 = PdfValueParser.gob(endSource);
     }
@@ -183,7 +183,7 @@ internal class PdfFunction {
     /// the index chosen from Bounds relies on this order.
     /// </summary>
     private void ReadStitchingEntries() {
-        string source = definition.aoyx["/Functions"];
+        string source = definition.Dictionary["/Functions"];
         source = resolver.gdh(source);
         source = PdfValueParser.gny(source);
         source = PdfValueParser.gnx(source);
@@ -201,22 +201,22 @@ internal class PdfFunction {
         // listed there.
         if (references.Length == 1) {
             PdfDictionary3 referenced = resolver.gbl((int)references[0]);
-            if (referenced.aoyx.Contains((object)"/ObjectAsArray")) references = PdfValueParser.grx(referenced.aoyx["/ObjectAsArray"]);
+            if (referenced.Dictionary.Contains((object)"/ObjectAsArray")) references = PdfValueParser.grx(referenced.Dictionary["/ObjectAsArray"]);
         }
         for (int n = 0; n < references.Length; n++) {
             PdfFunction function = new PdfFunction((int)references[n], resolver);
             functions.Add(function);
         }
         subFunctions = functions.ToArray();
-        if ((object)definition.aoyx["/Bounds"] != null) {
-            string boundsSource = definition.aoyx["/Bounds"];
+        if ((object)definition.Dictionary["/Bounds"] != null) {
+            string boundsSource = definition.Dictionary["/Bounds"];
             boundsSource = resolver.gdh(boundsSource);
             bounds = PdfValueParser.gob(boundsSource);
         }
-        if ((object)definition.aoyx["/Encode"] == null) {
+        if ((object)definition.Dictionary["/Encode"] == null) {
             return;
         }
-        string encodeSource = definition.aoyx["/Encode"];
+        string encodeSource = definition.Dictionary["/Encode"];
         encodeSource = resolver.gdh(encodeSource);
         encode = PdfValueParser.gob(encodeSource);
     }
@@ -366,11 +366,11 @@ internal class PdfFunction {
             return subFunctions[setpixel].ToRgb(t);
         }
         case 4: {
-            if (!(definition.aoyx.Contains((object)"/Domain") && definition.aoyx.Contains((object)"/Range")) || definition.aoyy == null) {
+            if (!(definition.Dictionary.Contains((object)"/Domain") && definition.Dictionary.Contains((object)"/Range")) || definition.aoyy == null) {
                 break;
             }
-            string domainSource = definition.aoyx["/Domain"];
-            string rangeSource = definition.aoyx["/Range"];
+            string domainSource = definition.Dictionary["/Domain"];
+            string rangeSource = definition.Dictionary["/Range"];
             string w = PdfValueParser.gox(StreamFilters.DecodeStream(definition, resolver));
             CurveModel pSEngine = new CurveModel();
             pSEngine.SetDomains(domainSource);

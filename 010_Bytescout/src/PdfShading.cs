@@ -23,7 +23,7 @@ internal class PdfShading
         {
             if ((CoordValues == null))
             {
-                string CoordsText = ShadingDictionary.aoyx["/Coords"];
+                string CoordsText = ShadingDictionary.Dictionary["/Coords"];
                 CoordsText = Kernel.gdh(CoordsText);
                 CoordValues = PdfValueParser.gob(CoordsText);
             }
@@ -38,9 +38,9 @@ internal class PdfShading
             if ((ExtendValues == null))
             {
                 ExtendValues = new bool[] {false, false};
-                if ((ShadingDictionary.aoyx["/Extend"] != null))
+                if ((ShadingDictionary.Dictionary["/Extend"] != null))
                 {
-                    string str = ShadingDictionary.aoyx["/Extend"];
+                    string str = ShadingDictionary.Dictionary["/Extend"];
                     str = str.Substring(1, (str.Length - 2)).Trim().ToLower();
                     // Collapses runs of spaces so the second flag is found after the first single
                     // space.
@@ -72,9 +72,9 @@ internal class PdfShading
                 FunctionList = new List<PdfFunction>();
             if ((FunctionList.Count == 0))
             {
-                if ((ShadingDictionary.aoyx["/Function"] != null))
+                if ((ShadingDictionary.Dictionary["/Function"] != null))
                 {
-                    string str = ShadingDictionary.aoyx["/Function"];
+                    string str = ShadingDictionary.Dictionary["/Function"];
                     str = str.Trim();
                     object[] arr = null;
                     if ((str[0] == '[' && str[str.Length - 1] == ']'))
@@ -119,7 +119,7 @@ internal class PdfShading
         {
             if ((ShadingType == ShadingKind.Unspecified))
             {
-                ShadingType = (ShadingKind)PdfValueParser.IntParseFast(ShadingDictionary.aoyx["/ShadingType"]);
+                ShadingType = (ShadingKind)PdfValueParser.IntParseFast(ShadingDictionary.Dictionary["/ShadingType"]);
             }
             return ShadingType;
         }
@@ -149,20 +149,20 @@ internal class PdfShading
         Kernel = document;
         ShadingDictionary = dictionary;
 
-        if (((ShadingDictionary.aoyx["/AntiAlias"] != null) && PdfValueParser.StartsWith(ShadingDictionary.aoyx["/AntiAlias"].ToLower(), "true")))
+        if (((ShadingDictionary.Dictionary["/AntiAlias"] != null) && PdfValueParser.StartsWith(ShadingDictionary.Dictionary["/AntiAlias"].ToLower(), "true")))
             AntiAliasFlag = true;
 
-        if (ShadingDictionary.aoyx["/MyAltColorSpace"] == null && ShadingDictionary.aoyx["/ColorSpace"] != null)
-            ShadingDictionary.aoyx.Add("/MyAltColorSpace", document.gcf(ref ShadingDictionary));
-        if (PdfValueParser.StartsWith(ShadingDictionary.aoyx["/MyAltColorSpace"], "/Separation"))
+        if (ShadingDictionary.Dictionary["/MyAltColorSpace"] == null && ShadingDictionary.Dictionary["/ColorSpace"] != null)
+            ShadingDictionary.Dictionary.Add("/MyAltColorSpace", document.gcf(ref ShadingDictionary));
+        if (PdfValueParser.StartsWith(ShadingDictionary.Dictionary["/MyAltColorSpace"], "/Separation"))
         {
-            Separation = new SeparationColorSpace(ShadingDictionary.aoyx["/MyAltColorSpace"], document);
+            Separation = new SeparationColorSpace(ShadingDictionary.Dictionary["/MyAltColorSpace"], document);
         }
         else
         {
-            if (PdfValueParser.StartsWith(ShadingDictionary.aoyx["/MyAltColorSpace"], "/DeviceN"))
+            if (PdfValueParser.StartsWith(ShadingDictionary.Dictionary["/MyAltColorSpace"], "/DeviceN"))
             {
-                DeviceN = new ColorSpaceConverter(ShadingDictionary.aoyx["/MyAltColorSpace"], document);
+                DeviceN = new ColorSpaceConverter(ShadingDictionary.Dictionary["/MyAltColorSpace"], document);
             }
         }
     }
@@ -192,18 +192,18 @@ internal class PdfShading
                 PointD[] Axial = new PointD[] { new PointD(Coords[0], Coords[1]), new PointD(Coords[2], Coords[3]) };
                 // Direction of the axis from start to end point, less half a turn, converted by
                 // gol; the CTM angle is subtracted next so it follows the transform.
-                double Angle = PdfValueParser.gol(Math.Atan2(Axial[1].apfx - Axial[0].apfx, Axial[1].apfw - Axial[0].apfw) - Math.PI);
+                double Angle = PdfValueParser.gol(Math.Atan2(Axial[1].Y - Axial[0].Y, Axial[1].X - Axial[0].X) - Math.PI);
                 Angle = Angle - CTMMatrix.apel;
                 for (int i = 0; i < Axial.Length; i++)
                 {
                     Axial[i] = CTMMatrix.hka(Axial[i]);
                     // Device space has Y growing downward, so Y is flipped against Height after
                     // removing the translation and then scaled.
-                    Axial[i] = new PointD((Axial[i].apfw - Tx) * ScaleX, (Height - (Axial[i].apfx - Ty)) * ScaleY);
+                    Axial[i] = new PointD((Axial[i].X - Tx) * ScaleX, (Height - (Axial[i].Y - Ty)) * ScaleY);
                 }
 
-                PointF StartPoint = new PointF((float)Math.Round(Axial[0].apfw, 2), (float)Math.Round(Axial[0].apfx, 2));
-                PointF EndPoint = new PointF((float)Math.Round(Axial[1].apfw, 2), (float)Math.Round(Axial[1].apfx, 2));
+                PointF StartPoint = new PointF((float)Math.Round(Axial[0].X, 2), (float)Math.Round(Axial[0].Y, 2));
+                PointF EndPoint = new PointF((float)Math.Round(Axial[1].X, 2), (float)Math.Round(Axial[1].Y, 2));
 
                 // Coincident start and end points after rounding to two decimals give a
                 // zero-length axis, which LinearGradientBrush cannot build, so no brush is
@@ -216,33 +216,33 @@ internal class PdfShading
                 // The top edge of the shading band lies a quarter turn from the axis angle; the
                 // offset below moves the start point 9600 units along that direction.
                 Angle += 90;
-                PointD topStart = new PointD(Axial[0].apfw * 1, Axial[0].apfx * 1);
-                topStart.apfw -= (9600 * PdfValueParser.gok(Angle));
-                topStart.apfx -= (9600 * PdfValueParser.goj(Angle));
+                PointD topStart = new PointD(Axial[0].X * 1, Axial[0].Y * 1);
+                topStart.X -= (9600 * PdfValueParser.gok(Angle));
+                topStart.Y -= (9600 * PdfValueParser.goj(Angle));
                 // Each band edge is parallel to the axis: its end is its start shifted by the axis
                 // vector.
-                PointD Endx = new PointD(topStart.apfw * 1, topStart.apfx * 1);
-                Endx.apfw += (Axial[1].apfw - Axial[0].apfw);
-                Endx.apfx += (Axial[1].apfx - Axial[0].apfx);
+                PointD Endx = new PointD(topStart.X * 1, topStart.Y * 1);
+                Endx.X += (Axial[1].X - Axial[0].X);
+                Endx.Y += (Axial[1].Y - Axial[0].Y);
 
                 // Angle is undone by 90 and negated to find the opposite side, so the top and
                 // bottom edges sit on either side of the axis.
                 Angle -= 90;
                 Angle *= -1;
-                PointD bottomStart = new PointD(Axial[0].apfw * 1, Axial[0].apfx * 1);
-                bottomStart.apfw += (9600 * PdfValueParser.goj(Angle));
-                bottomStart.apfx += (9600 * PdfValueParser.gok(Angle));
-                PointD bottomEnd = new PointD(bottomStart.apfw * 1, bottomStart.apfx * 1);
-                bottomEnd.apfw += (Axial[1].apfw - Axial[0].apfw);
-                bottomEnd.apfx += (Axial[1].apfx - Axial[0].apfx);
+                PointD bottomStart = new PointD(Axial[0].X * 1, Axial[0].Y * 1);
+                bottomStart.X += (9600 * PdfValueParser.goj(Angle));
+                bottomStart.Y += (9600 * PdfValueParser.gok(Angle));
+                PointD bottomEnd = new PointD(bottomStart.X * 1, bottomStart.Y * 1);
+                bottomEnd.X += (Axial[1].X - Axial[0].X);
+                bottomEnd.Y += (Axial[1].Y - Axial[0].Y);
 
                 // Closed quadrilateral covering the band between the two offset edges; callers
                 // read it from ShadingPath after the call.
                 ShadingPath = new GraphicsPath();
-                ShadingPath.AddLine(topStart.hww(), Endx.hww());
-                ShadingPath.AddLine(Endx.hww(), bottomEnd.hww());
-                ShadingPath.AddLine(bottomEnd.hww(), bottomStart.hww());
-                ShadingPath.AddLine(bottomStart.hww(), topStart.hww());
+                ShadingPath.AddLine(topStart.GetPointF(), Endx.GetPointF());
+                ShadingPath.AddLine(Endx.GetPointF(), bottomEnd.GetPointF());
+                ShadingPath.AddLine(bottomEnd.GetPointF(), bottomStart.GetPointF());
+                ShadingPath.AddLine(bottomStart.GetPointF(), topStart.GetPointF());
                 ShadingPath.CloseFigure();
 
                 Blend b = new Blend();
@@ -258,21 +258,21 @@ internal class PdfShading
                 // units outward before building blendBrush.
                 Angle *= -1;
                 Angle += 90;
-                Axial[0].apfw -= (9600 * PdfValueParser.goj(Angle));
-                Axial[0].apfx += (9600 * PdfValueParser.gok(Angle));
+                Axial[0].X -= (9600 * PdfValueParser.goj(Angle));
+                Axial[0].Y += (9600 * PdfValueParser.gok(Angle));
                 Angle -= 90;
                 Angle *= -1;
-                Axial[1].apfw += (9600 * PdfValueParser.gok(Angle));
-                Axial[1].apfx -= (9600 * PdfValueParser.goj(Angle));
+                Axial[1].X += (9600 * PdfValueParser.gok(Angle));
+                Axial[1].Y -= (9600 * PdfValueParser.goj(Angle));
 
                 float Margen = 0.016f;
 
                 // A near-vertical axis, with X spread under 0.016, is widened to that margin so
                 // LinearGradientBrush gets two distinct X values.
-                if ((Math.Abs(Axial[0].apfw - Axial[1].apfw) < Margen))
-                    Axial[1].apfw += ((Axial[1].apfw > Axial[0].apfw) ? Margen : -Margen);
+                if ((Math.Abs(Axial[0].X - Axial[1].X) < Margen))
+                    Axial[1].X += ((Axial[1].X > Axial[0].X) ? Margen : -Margen);
 
-                LinearGradientBrush blendBrush = new LinearGradientBrush(Axial[0].hww(), Axial[1].hww(), startColor, endColor);
+                LinearGradientBrush blendBrush = new LinearGradientBrush(Axial[0].GetPointF(), Axial[1].GetPointF(), startColor, endColor);
                 blendBrush.Blend = b;
                 // The step-blend brush is stored on the Brush field while the plain gradient LGB
                 // is the return value, so callers get two different brushes.
@@ -309,22 +309,22 @@ internal class PdfShading
                 for (int i = 0; i < MyPoint.Length; i++)
                 {
                     MyPoint[i] = CTMMatrix.hka(MyPoint[i]);
-                    MyPoint[i] = new PointD((MyPoint[i].apfw - Tx) * ScaleX, (Height - (MyPoint[i].apfx - Ty)) * ScaleY);
+                    MyPoint[i] = new PointD((MyPoint[i].X - Tx) * ScaleX, (Height - (MyPoint[i].Y - Ty)) * ScaleY);
                 }
 
                 float Margen1 = 0.015f;
 
                 // A rectangle that is too thin or flat in either axis is widened to 0.015 so
                 // AddEllipse and PathGradientBrush receive a non-degenerate shape.
-                if ((Math.Abs(MyPoint[0].apfw - MyPoint[1].apfw) < Margen1))
-                    MyPoint[1].apfw += ((MyPoint[1].apfw > MyPoint[0].apfw) ? Margen1 : -Margen1);
-                if ((Math.Abs(MyPoint[0].apfx - MyPoint[1].apfx) < Margen1))
-                    MyPoint[1].apfx += ((MyPoint[1].apfx > MyPoint[0].apfx) ? Margen1 : -Margen1);
+                if ((Math.Abs(MyPoint[0].X - MyPoint[1].X) < Margen1))
+                    MyPoint[1].X += ((MyPoint[1].X > MyPoint[0].X) ? Margen1 : -Margen1);
+                if ((Math.Abs(MyPoint[0].Y - MyPoint[1].Y) < Margen1))
+                    MyPoint[1].Y += ((MyPoint[1].Y > MyPoint[0].Y) ? Margen1 : -Margen1);
 
                 GraphicsPath A = new GraphicsPath();
-                A.AddEllipse(new RectangleF((float)MyPoint[0].apfw, (float)MyPoint[0].apfx, (float)(MyPoint[1].apfw - MyPoint[0].apfw), (float)(MyPoint[1].apfx - MyPoint[0].apfx)));
+                A.AddEllipse(new RectangleF((float)MyPoint[0].X, (float)MyPoint[0].Y, (float)(MyPoint[1].X - MyPoint[0].X), (float)(MyPoint[1].Y - MyPoint[0].Y)));
                 PathGradientBrush B = new PathGradientBrush(A);
-                B.CenterPoint = new PointF((float)(MyPoint[0].apfw + ((MyPoint[1].apfw - MyPoint[0].apfw) / 2)), (float)(MyPoint[0].apfx + ((MyPoint[1].apfx - MyPoint[0].apfx) / 2)));
+                B.CenterPoint = new PointF((float)(MyPoint[0].X + ((MyPoint[1].X - MyPoint[0].X) / 2)), (float)(MyPoint[0].Y + ((MyPoint[1].Y - MyPoint[0].Y) / 2)));
                 B.CenterColor = startColor;
                 B.SurroundColors = new Color[] { endColor };
                 // Scale stays 0 when the first circle is larger or has radius 0, and then

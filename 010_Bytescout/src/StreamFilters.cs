@@ -21,9 +21,9 @@ class StreamFilters
 
         byte[] d = a.aoyy;
 
-        if (a.aoyx == null) return d;
+        if (a.Dictionary == null) return d;
 
-        string e = b.gct(a.aoyx);
+        string e = b.gct(a.Dictionary);
 
         if (e == null) return d;
 
@@ -35,7 +35,7 @@ class StreamFilters
 
         PdfDictionary2[] g = null;
 
-        string i = a.aoyx["/DecodeParms"];
+        string i = a.Dictionary["/DecodeParms"];
 
         if (i != null)
         {
@@ -54,7 +54,7 @@ class StreamFilters
                 n.Add(m);
                 g = n.ToArray();
             }
-            else g = a.aoyx.aows;
+            else g = a.Dictionary.aows;
         }
         
         PdfDictionary2 _decodeDictionary = (g != null && g.Length > 0) ? g[0] : new PdfDictionary2("<<>>");
@@ -85,7 +85,7 @@ class StreamFilters
             }
             else if (o == "JBIG2Decode" || o == "JBIG2")
             {
-                d = DecodeJbig2(d, _decodeDictionary, b, a.aoyx);
+                d = DecodeJbig2(d, _decodeDictionary, b, a.Dictionary);
             }
             else if (o == "JPXDecode" || o == "JPX")
             {
@@ -103,9 +103,9 @@ class StreamFilters
             }
             else if (o == "DCTDecode" || o == "DCT")
             {
-                if (a.aoyx.aoww == "/DeviceCMYK")
+                if (a.Dictionary.aoww == "/DeviceCMYK")
                 {
-                    d = DecodeDct(d, a.aoyx);
+                    d = DecodeDct(d, a.Dictionary);
                 }
             }
             else if (o == "CCITTFaxDecode" || o == "CCF")
@@ -127,38 +127,38 @@ class StreamFilters
 
             if (g != null && _decodeDictionary.aowt >= 10)
             {
-                int bpc = (_decodeDictionary.ContainsKey("/BitsPerComponent") || _decodeDictionary.ContainsKey("/BPC")) ? _decodeDictionary.aowu : a.aoyx.aowu;
+                int bpc = (_decodeDictionary.ContainsKey("/BitsPerComponent") || _decodeDictionary.ContainsKey("/BPC")) ? _decodeDictionary.aowu : a.Dictionary.aowu;
 
                 int colors = _decodeDictionary.aowv;
 
-                if (colors < 1) colors = a.aoyx.aowv;
+                if (colors < 1) colors = a.Dictionary.aowv;
 
                 // fix for indexed
-                if (a.aoyx["/BitsPerComponent"] != null && a.aoyx["/BitsPerComponent"] == "1" && colors == 1) bpc = 1;
+                if (a.Dictionary["/BitsPerComponent"] != null && a.Dictionary["/BitsPerComponent"] == "1" && colors == 1) bpc = 1;
 
-                if (colors < 1 && !a.aoyx.fwp("/XRef"))
+                if (colors < 1 && !a.Dictionary.fwp("/XRef"))
                 {
-                    if ((a.aoyx.aoww.IndexOf("/Indexed") > -1 || a.aoyx.aoww.IndexOf("/Separation") > -1) || a.aoyx.aoww.IndexOf("/G") > -1) // indexed
+                    if ((a.Dictionary.aoww.IndexOf("/Indexed") > -1 || a.Dictionary.aoww.IndexOf("/Separation") > -1) || a.Dictionary.aoww.IndexOf("/G") > -1) // indexed
                         colors = 1;
-                    else if (a.aoyx.aoww.IndexOf("DeviceRGB") > -1)
+                    else if (a.Dictionary.aoww.IndexOf("DeviceRGB") > -1)
                         colors = 3;
-                    else if (a.aoyx.aoww.IndexOf("DeviceGray") > -1)
+                    else if (a.Dictionary.aoww.IndexOf("DeviceGray") > -1)
                         colors = 1;
-                    else if (a.aoyx.aoww.IndexOf("DeviceCMYK") > -1)
+                    else if (a.Dictionary.aoww.IndexOf("DeviceCMYK") > -1)
                         colors = 4;
                 }
 
-                if (!a.aoyx.fwp("/XRef"))
+                if (!a.Dictionary.fwp("/XRef"))
                 {
                     try
                     {
-                        d = ApplyPredictor(d, b.gcs(a.aoyx), colors, bpc);
+                        d = ApplyPredictor(d, b.gcs(a.Dictionary), colors, bpc);
                     }
                     catch (Exception e2)
                     {
                         if (e2.Message == "invalid predictor type" && colors == 1 && bpc == 1)
                         {
-                            d = ApplyPredictor(d, b.gcs(a.aoyx), 1, 8);
+                            d = ApplyPredictor(d, b.gcs(a.Dictionary), 1, 8);
                         }
                         else if (e2.Message == "invalid predictor type" && _decodeDictionary.aowt == 15)
                         {
@@ -356,14 +356,14 @@ class StreamFilters
 
     private static byte[] DecodeCcitt(byte[] a, PdfDictionary3 b, PdfDictionary2 c, PdfDocument3 e)
     {
-        int T = e.gcs(b.aoyx);
+        int T = e.gcs(b.Dictionary);
 
         if (c.ContainsKey("/Columns"))
         {
             PdfValueParser.TryIntParseFast(c["/Columns"], ref T);
         }
 
-        int R = e.gcr(b.aoyx);
+        int R = e.gcr(b.Dictionary);
         bool d = false;
         bool f = false;
         int g = 0;
@@ -493,29 +493,29 @@ class StreamFilters
 
         PdfDictionary2 _dictionary = null;
 
-        if (a.aoyx.aows != null)
+        if (a.Dictionary.aows != null)
         {
-            _dictionary = a.aoyx.aows[0];
+            _dictionary = a.Dictionary.aows[0];
         }
 
         byte[] decoded = DecodeStream(a, b);
 
         int[] q = null;
 
-        int[] _fieldSize = PdfValueParser.goc(a.aoyx["/W"]);
+        int[] _fieldSize = PdfValueParser.goc(a.Dictionary["/W"]);
 
         int _recordLength = _fieldSize[0] + _fieldSize[1] + _fieldSize[2];
 
-        if (b.gct(a.aoyx) != null && _dictionary != null && _dictionary.aowt >= 10)
+        if (b.gct(a.Dictionary) != null && _dictionary != null && _dictionary.aowt >= 10)
         {
             decoded = ApplyPredictorDefaults(decoded, _recordLength);
         }
 
         int recordCount = _recordLength > 0 ? decoded.Length / _recordLength : 0;
 
-        if (a.aoyx.Contains("/Index"))
+        if (a.Dictionary.Contains("/Index"))
         {
-            int[] index = PdfValueParser.goc(a.aoyx["/Index"]);
+            int[] index = PdfValueParser.goc(a.Dictionary["/Index"]);
 
             if (index.Length % 2 == 0)
             {

@@ -69,7 +69,7 @@ internal partial class TextLayout : IDisposable
                     {
                         if (run.apfq)
                             run.hpk = System.Text.Encoding.GetEncoding(this.CodePage).GetString(System.Text.Encoding.ASCII.GetBytes(run.hpk));
-                        run.apev = System.Text.Encoding.GetEncoding(this.CodePage).GetString(run.hqp.ToArray());
+                        run.Content = System.Text.Encoding.GetEncoding(this.CodePage).GetString(run.hqp.ToArray());
                     }
                 }
             }
@@ -119,7 +119,7 @@ internal partial class TextLayout : IDisposable
 
         foreach (PdfDictionary2 field in fields)
         {
-            if (field.fwq("/Widget"))
+            if (field.IsSubtype("/Widget"))
             {
                 string parentRef = field["/Parent"];
                 PdfDictionary2 parent = null;
@@ -245,7 +245,7 @@ internal partial class TextLayout : IDisposable
                 }
             }
             else
-            if (field.fwq("/Stamp"))
+            if (field.IsSubtype("/Stamp"))
             {
                 if (field["/AP"] != null && this.includeStamps)
                 {
@@ -368,14 +368,14 @@ internal partial class TextLayout : IDisposable
             PointD min = transformed[0], max = transformed[2];
             for (int index = 0; index < transformed.Length; index++)
             {
-                if (min.apfw > transformed[index].apfw)
-                    min.apfw = transformed[index].apfw;
-                if (min.apfx > transformed[index].apfx)
-                    min.apfx = transformed[index].apfx;
-                if (max.apfw < transformed[index].apfw)
-                    max.apfw = transformed[index].apfw;
-                if (max.apfx < transformed[index].apfx)
-                    max.apfx = transformed[index].apfx;
+                if (min.X > transformed[index].X)
+                    min.X = transformed[index].X;
+                if (min.Y > transformed[index].Y)
+                    min.Y = transformed[index].Y;
+                if (max.X < transformed[index].X)
+                    max.X = transformed[index].X;
+                if (max.Y < transformed[index].Y)
+                    max.Y = transformed[index].Y;
             }
 
             string rectText = widget["/Rect"];
@@ -525,7 +525,7 @@ internal partial class TextLayout : IDisposable
             fieldAppearance = parent["/DA"];
 
         string appearance = fieldAppearance;
-        string rectText = this.Source.gas(field["/Rect"]);
+        string rectText = this.Source.StringReader(field["/Rect"]);
         double[] rect = PdfValueParser.gry(rectText);
 
         double left = rect[0] - this.OriginX;
@@ -557,18 +557,18 @@ internal partial class TextLayout : IDisposable
         if (fontSize > 12 * this.FontScale)
             fontSize = (int)(10 * this.FontScale);
 
-        string value = this.Source.gas(field["/V"]);
+        string value = this.Source.StringReader(field["/V"]);
         var appearanceRuns = null as List<TextRun2>;
 
         // Value lookup order: field /V, then field /DV if /V is blank, then parent /DV and parent
         // /V. The result is never null after this block.
         if (value == null || value.Trim().Length == 0)
-            value = this.Source.gas(field["/DV"]);
+            value = this.Source.StringReader(field["/DV"]);
         if (value == null && parent != null)
         {
-            value = this.Source.gas(parent["/DV"]);
+            value = this.Source.StringReader(parent["/DV"]);
             if (value == null || value.Trim().Length == 0)
-                value = this.Source.gas(parent["/V"]);
+                value = this.Source.StringReader(parent["/V"]);
             if (value == null)
                 value = "";
         }
@@ -634,11 +634,11 @@ internal partial class TextLayout : IDisposable
         {
             #region Gestisci ComboBox oppure ListBox
 
-            // The choice value is resolved through gdh and then gas. Options and selected indices
+            // The choice value is resolved through gdh and then StringReader. Options and selected indices
             // stay null when /Opt or /I is missing or empty.
             string currentValue = field["/V"];
             if (currentValue != null)
-                currentValue = this.Source.gas(this.Source.gdh(currentValue));
+                currentValue = this.Source.StringReader(this.Source.gdh(currentValue));
 
             string optionsText = field["/Opt"];
             if (!string.IsNullOrEmpty(optionsText))
@@ -657,7 +657,7 @@ internal partial class TextLayout : IDisposable
             #endregion
         }
 
-        string name = this.Source.gas(field["/T"]) ?? string.Empty;
+        string name = this.Source.StringReader(field["/T"]) ?? string.Empty;
         if (name == string.Empty)
         {
             // Unnamed radio widgets take the /T of their parent, since kids of a radio group
@@ -669,7 +669,7 @@ internal partial class TextLayout : IDisposable
                 {
                     PdfDictionary2 parentField = this.Source.gbg(parentRef);
                     if (parentField != null)
-                        name = this.Source.gas(parentField["/T"]) ?? string.Empty;
+                        name = this.Source.StringReader(parentField["/T"]) ?? string.Empty;
                 }
 
             }
@@ -689,7 +689,7 @@ internal partial class TextLayout : IDisposable
         drawState = new DrawState();
 
         string resourcesText;
-        resourcesText = this.Source.gas(field["/DR"]);
+        resourcesText = this.Source.StringReader(field["/DR"]);
         string fontName = "";
 
         // Field /DR is used only when it is an inline dictionary. Otherwise the fonts of the
@@ -804,7 +804,7 @@ internal partial class TextLayout : IDisposable
             multiSelect, commitOnSelChange, noToggleToOff, radio, pushButton, radiosInUnison;
         multiline = password = fileSelect = doNotSpellCheck = doNotScroll = comb = richText = combo = edit = sort =
         multiSelect = commitOnSelChange = noToggleToOff = radio = pushButton = radiosInUnison = false;
-        string flagsText = this.Source.gas(field["/Ff"]);
+        string flagsText = this.Source.StringReader(field["/Ff"]);
         if (flagsText != null)
         {
             int flags = 0;
@@ -955,7 +955,7 @@ internal partial class TextLayout : IDisposable
                 if (!apia ||
                     (apia && run.apfo.apeg > Margins[0] && run.apfo.apeh > Margins[1] &&
                     run.apfp.apeg < Margins[2] && run.apfp.apeh < Margins[3]))
-                    text.Append(run.apev);
+                    text.Append(run.Content);
         }
 
         string content = text.ToString().Trim();

@@ -91,9 +91,9 @@ internal partial class TextLayout : IDisposable
                 double fontSpaceWidth = Math.Abs((run.apfl.apgr / ohei) * run.apfj.hup / 100 * run.apfj.hus);
                 Matrix3 position = run.apfp.hkb();
                 bool containsSpace = false;
-                for (int i = 0; i < run.apev.Length; i++)
+                for (int i = 0; i < run.Content.Length; i++)
                 {
-                    if (run.apev[i] == ' ')
+                    if (run.Content[i] == ' ')
                     {
                         containsSpace = true;
                         break;
@@ -133,7 +133,7 @@ internal partial class TextLayout : IDisposable
                         {
                             widths.Add(run.hqm[j]);
                             heights.Add(run.hqn[j]);
-                            hs.Append(run.apev[j]);
+                            hs.Append(run.Content[j]);
 
                             // The gap itself becomes a synthetic space whose width is the gap
                             // size, and huv counts each space added this way.
@@ -146,7 +146,7 @@ internal partial class TextLayout : IDisposable
                         {
                             widths.Add(run.hqm[j] - chinWidth);
                             heights.Add(run.hqn[j]);
-                            hs.Append(run.apev[j]);
+                            hs.Append(run.Content[j]);
                         }
                         position = shifted.hkb();
                     }
@@ -170,20 +170,20 @@ internal partial class TextLayout : IDisposable
                             widths.Add(run.hqm[j] - chinWidth);
                         }
                         heights.Add(run.hqn[j]);
-                        hs.Append(run.apev[j]);
+                        hs.Append(run.Content[j]);
                     }
                     else
                     {
                         widths.Add(run.hqm[j] - chinWidth);
                         heights.Add(run.hqn[j]);
-                        hs.Append(run.apev[j]);
+                        hs.Append(run.Content[j]);
                     }
 
                     // When hun is large (more than 0.3 of oWidth), a space is also split off any
                     // character whose width, minus hqn and minus its offset, is greater than
                     // fontSpaceWidth/1.1. The last width is then cut at hqn and the rest is stored
                     // as a space entry.
-                    if (run.apev[j] != ' ' && run.apfj.hun > oWidth*0.3f)
+                    if (run.Content[j] != ' ' && run.apfj.hun > oWidth*0.3f)
                     {
                         double pre = run.hqn[j];
                         if ((run.hqm[j] - pre)/1d - run.hqo[j] > fontSpaceWidth/1.1)
@@ -199,7 +199,7 @@ internal partial class TextLayout : IDisposable
                 }
                 run.hqm = widths;
                 run.hqn = heights;
-                run.apev = hs.ToString();
+                run.Content = hs.ToString();
                 // The end position is moved back by hun, and this happens only for runs that went
                 // through the gap analysis above.
                 run.apfo = run.apfo.hkd(-run.apfj.hun);
@@ -214,7 +214,7 @@ internal partial class TextLayout : IDisposable
             if (run.apfg)
             {
                 // if we want images as text
-                if (run.apfi != -1) run.apev = Source.aoxg + ".object" + run.apfi + "." + Enum.GetName(typeof(PdfValueParser.ImageType), ImageFormat);
+                if (run.apfi != -1) run.Content = Source.aoxg + ".object" + run.apfi + "." + Enum.GetName(typeof(PdfValueParser.ImageType), ImageFormat);
 
                 obj.Add(run);
                 chinPositions.Add(index);
@@ -398,7 +398,7 @@ internal partial class TextLayout : IDisposable
             for (int i = 0; i < doubleDetector.Count - 1; i++)
             {
                 TextRun2 ss1 = doubleDetector[i].Key, ss2 = doubleDetector[i + 1].Key;
-                if (ss1.apev != ss2.apev) continue;
+                if (ss1.Content != ss2.Content) continue;
                 double deltaX = ss2.apfp.apeg - ss1.apfp.apeg;
                 double deltaY = ss2.apfp.apeh - ss1.apfp.apeh;
                 double sizeLetter1 = Math.Round(ss1.apfj.hus*ss1.apfp.apei, 2);
@@ -587,11 +587,11 @@ internal partial class TextLayout : IDisposable
                     if (run.hqo[j] < 0)
                     {
                         Matrix3 k = position.hkd(-run.hqo[j]);
-                        if (run.apev[j] != ' ' && delLimit2 > 0 && delLimit2/minSpace > delLimit)
+                        if (run.Content[j] != ' ' && delLimit2 > 0 && delLimit2/minSpace > delLimit)
                         {
                             widths.Add(run.hqm[j]);
                             heights.Add(run.hqn[j]);
-                            hs.Append(run.apev[j]);
+                            hs.Append(run.Content[j]);
 
                             // Wide gaps give several spaces. For example, a gap of 11 with a
                             // minSpace of 5 gives 2 spaces, each fontSpaceWidth wide.
@@ -609,7 +609,7 @@ internal partial class TextLayout : IDisposable
                         {
                             widths.Add(run.hqm[j] - run.hqo[j]);
                             heights.Add(run.hqn[j]);
-                            hs.Append(run.apev[j]);
+                            hs.Append(run.Content[j]);
                         }
                         position = k.hkb();
                     }
@@ -617,8 +617,8 @@ internal partial class TextLayout : IDisposable
                     {
                         widths.Add(run.hqm[j] - run.hqo[j]);
                         heights.Add(run.hqn[j]);
-                        hs.Append(run.apev[j]);
-                        if (run.apev[j] != ' ' && delLimit2 > 0 && delLimit2/minSpace > delLimit)
+                        hs.Append(run.Content[j]);
+                        if (run.Content[j] != ' ' && delLimit2 > 0 && delLimit2/minSpace > delLimit)
                         {
                             widths.Add(fontSpaceWidth);
                             heights.Add(fontSpaceWidth);
@@ -626,7 +626,7 @@ internal partial class TextLayout : IDisposable
                             run.apfj.huv++;
                         }
                     }
-                    if (run.apev[j] != ' ' && run.apfj.hun > oWidth*0.3f)
+                    if (run.Content[j] != ' ' && run.apfj.hun > oWidth*0.3f)
                     {
                         double pre = run.hqn[j];
                         if ((run.hqm[j] - pre)/1d - run.hqo[j] > fontSpaceWidth/1.1)
@@ -641,7 +641,7 @@ internal partial class TextLayout : IDisposable
                 }
                 run.hqm = widths;
                 run.hqn = heights;
-                run.apev = hs.ToString();
+                run.Content = hs.ToString();
                 run.apfo = run.apfo.hkd(-run.apfj.hun);
             }
 
@@ -652,7 +652,7 @@ internal partial class TextLayout : IDisposable
             if (run.apfg)
             {
                 // if we want images as text
-                if (run.apfi != -1) run.apev = Source.aoxg + ".object" + run.apfi + "." + Enum.GetName(typeof(PdfValueParser.ImageType), ImageFormat);
+                if (run.apfi != -1) run.Content = Source.aoxg + ".object" + run.apfi + "." + Enum.GetName(typeof(PdfValueParser.ImageType), ImageFormat);
 
                 obj.Add(run);
                 chinPositions.Add(index);
@@ -780,7 +780,7 @@ internal partial class TextLayout : IDisposable
             // list.
             for (int w = 0; w < this.Words.Count - 1; w++)
             {
-                if (!this.Words[w].apfg && !this.Words[w].apfh && !this.Words[w + 1].apfg && !this.Words[w + 1].apfh && this.Words[w].apev == this.Words[w + 1].apev)
+                if (!this.Words[w].apfg && !this.Words[w].apfh && !this.Words[w + 1].apfg && !this.Words[w + 1].apfh && this.Words[w].Content == this.Words[w + 1].Content)
                 {
                     double deltaX = this.Words[w + 1].apfp.apeg - this.Words[w].apfp.apeg;
                     double deltaY = this.Words[w + 1].apfp.apeh - this.Words[w].apfp.apeh;
@@ -897,7 +897,7 @@ internal partial class TextLayout : IDisposable
         // replace big spaces with envelope blocks
         List<TextRun2> parts = new List<TextRun2>();
 
-        int spaceIndex = run.apev.IndexOf(" ", StringComparison.Ordinal);
+        int spaceIndex = run.Content.IndexOf(" ", StringComparison.Ordinal);
         int end = -1;
         bool canSplit = spaceIndex > end && run.apew > 1;
         if (canSplit)
@@ -920,19 +920,19 @@ internal partial class TextLayout : IDisposable
             for (int i = lead; i < last; i++)
             {
                 bool hasDraw = false;
-                if (run.apev[i] == ' ')
+                if (run.Content[i] == ' ')
                 {
                     // Earlier consecutive spaces are added to the width being tested, so several
                     // narrow spaces together can still count as a break.
                     if (Sign.iwn == PdfValueParser.gos(run.hqm[i] + hasStrikethrough, spaceLimit, OffsetX2*0.01))
                     {
                         // add space to new char
-                        if (i < last - 1 && run.apev[i + 1] != ' ')
+                        if (i < last - 1 && run.Content[i + 1] != ' ')
                         {
                             if (i > wordStart)
                             {
                                 int len = i - wordStart;
-                                string word = run.apev.Substring(wordStart, len - spaces);
+                                string word = run.Content.Substring(wordStart, len - spaces);
                                 word = word.Trim();
                                 // A short word that matches the start pattern is not split off;
                                 // its characters stay with the next word.
@@ -967,7 +967,7 @@ internal partial class TextLayout : IDisposable
                         if (i > wordStart)
                         {
                             int len = (i + 1) - wordStart;
-                            string word = run.apev.Substring(wordStart, len - spaces);
+                            string word = run.Content.Substring(wordStart, len - spaces);
                             word = word.Trim();
                             if (MatchesStartPattern(word) && !KeepShortWords) goto advance;
                             TextRun2 part = run.hrr();
@@ -1033,7 +1033,7 @@ internal partial class TextLayout : IDisposable
         }
         if (run != null)
         {
-            run.apev = PdfValueParser.gsq(run.apev);
+            run.Content = PdfValueParser.gsq(run.Content);
             parts.Add(run);
         }
 

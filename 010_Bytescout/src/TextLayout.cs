@@ -15,7 +15,7 @@ internal partial class TextLayout : IDisposable
         StringBuilder text = new StringBuilder();
         foreach (PdfDictionary2 field in fieldDictionaries)
         {
-            if (field.fwq("/Widget") && field["/FT"] != null && field["/FT"] == "/Ch")
+            if (field.IsSubtype("/Widget") && field["/FT"] != null && field["/FT"] == "/Ch")
             {
                 List<string> options = new List<string>();
                 if (field["/Opt"] != null)
@@ -29,7 +29,7 @@ internal partial class TextLayout : IDisposable
                     StringBuilder current = new StringBuilder();
                     int index = 0;
                     // Collects each parenthesised literal in the /Opt array. An escaped character
-                    // is kept with its backslash, so an escaped ')' does not end the string. gas
+                    // is kept with its backslash, so an escaped ')' does not end the string. StringReader
                     // decodes the escape below.
                     while (index < optionArray.Length)
                     {
@@ -62,20 +62,20 @@ internal partial class TextLayout : IDisposable
                 }
                 string[] values = new string[options.Count];
                 for (int i = 0; i < options.Count; i += 1)
-                    values[i] = Source.gas("(" + options[i] + ")");
+                    values[i] = Source.StringReader("(" + options[i] + ")");
                 if (AllowForms || AllowCharts || AllowMarks)
                     text.Append("[ComboBox");
                 if (AllowCharts && field["/T"] != null)
                 {
                     text.Append(" ");
-                    text.Append(Source.gas(field["/T"]));
+                    text.Append(Source.StringReader(field["/T"]));
                 }
                 if (AllowForms || AllowCharts || AllowMarks)
                     text.Append("]");
                 if (AllowForms && field["/V"] != null)
                 {
                     text.Append(" ");
-                    text.Append(Source.gas(field["/V"]));
+                    text.Append(Source.StringReader(field["/V"]));
                 }
                 // Selected indices in /I are used only when there is no /V. Each index points into
                 // the options parsed above, in the order they appeared in /Opt.
@@ -181,7 +181,7 @@ internal partial class TextLayout : IDisposable
         // The reference may itself be a form XObject, with /Subtype /Form or a /BBox. It is then
         // parsed directly and gives at most one run list. Otherwise it is treated as a state
         // dictionary and each form it references is parsed.
-        if (dictionary.fwq("/Form") || dictionary["/BBox"] != null)
+        if (dictionary.IsSubtype("/Form") || dictionary["/BBox"] != null)
         {
             AnnotationFactory factory = new AnnotationFactory(SourcePath, IsRotated, Rotation, Width, Height, BoundHeight, OriginX, ExtentX, OriginY, ExtentY, HorizontalScale, ScaleY, ScaleBaseValue, false);
             Dictionary<string, PdfFont> fonts = AnnotationFactory.GetFonts(dictionary, ref Source, SourcePath);
@@ -238,7 +238,7 @@ internal partial class TextLayout : IDisposable
             if (PdfValueParser.TryIntParseFast(entryValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
             {
                 PdfDictionary2 form = Source.gbf(objectNumber);
-                if (form.fwq("/Form"))
+                if (form.IsSubtype("/Form"))
                 {
                     AnnotationFactory factory = new AnnotationFactory(SourcePath, IsRotated, Rotation, Width, Height, BoundHeight, OriginX, ExtentX, OriginY, ExtentY, HorizontalScale, ScaleY, ScaleBaseValue, false);
                     Dictionary<string, PdfFont> fonts = AnnotationFactory.GetFonts(form, ref Source, SourcePath);
@@ -274,7 +274,7 @@ internal partial class TextLayout : IDisposable
         if (parts.Length == 3 && parts[2] == "R")
             richText = Source.gcb(PdfValueParser.IntParseFast(parts[0]));
         if (PdfValueParser.StartsWith(richText, '('))
-            richText = Source.gas(richText).Replace("\r", "").Replace("\n", "").Trim();
+            richText = Source.StringReader(richText).Replace("\r", "").Replace("\n", "").Trim();
         richText = PdfValueParser.grd(richText);
         // Removes spaces inside and around angle brackets so closing tags compare as "/p". For
         // example "< /p >" becomes "</p>".
@@ -315,20 +315,20 @@ internal partial class TextLayout : IDisposable
             return "";
         foreach (PdfDictionary2 annotation in fieldDictionaries)
         {
-            if (annotation.fwq("/Text") || annotation.fwq("/Line") || annotation.fwq("/Square") || annotation.fwq("/Circle") || annotation.fwq("/Polygon") ||
-                annotation.fwq("/PolyLine") || annotation.fwq("/Highlight") || annotation.fwq("/Underline") || annotation.fwq("/Squiggly") || annotation.fwq("/StrikeOut"))
+            if (annotation.IsSubtype("/Text") || annotation.IsSubtype("/Line") || annotation.IsSubtype("/Square") || annotation.IsSubtype("/Circle") || annotation.IsSubtype("/Polygon") ||
+                annotation.IsSubtype("/PolyLine") || annotation.IsSubtype("/Highlight") || annotation.IsSubtype("/Underline") || annotation.IsSubtype("/Squiggly") || annotation.IsSubtype("/StrikeOut"))
             {
                 if (UseTabs || KeepNewlines)
                     text.Append("[Annotation]");
                 if (annotation["/T"] != null && UseTabs)
                 {
                     text.Append(" ");
-                    text.Append(Source.gas(annotation["/T"]));
+                    text.Append(Source.StringReader(annotation["/T"]));
                 }
                 if (annotation["/Contents"] != null)
                 {
                     text.AppendLine();
-                    text.Append(Source.gas(annotation["/Contents"]));
+                    text.Append(Source.StringReader(annotation["/Contents"]));
                 }
                 else
                 if (annotation["/RC"] != null)
@@ -343,7 +343,7 @@ internal partial class TextLayout : IDisposable
                 }
             }
             else
-            if (annotation.fwq("/Link") && annotation["/Dest"] == null)
+            if (annotation.IsSubtype("/Link") && annotation["/Dest"] == null)
             {
                 if (annotation["/A"] != null && AllowItalic)
                 {
@@ -361,10 +361,10 @@ internal partial class TextLayout : IDisposable
                         if (AllowBold && annotation["/T"] != null)
                         {
                             text.Append(" ");
-                            text.Append(Source.gas(annotation["/T"]));
+                            text.Append(Source.StringReader(annotation["/T"]));
                         }
                         text.AppendLine();
-                        text.Append(Source.gas(action["/URI"]));
+                        text.Append(Source.StringReader(action["/URI"]));
                     }
                 }
                 if (annotation["/AP"] != null && AllowUnderline)
@@ -374,19 +374,19 @@ internal partial class TextLayout : IDisposable
                 }
             }
             else
-            if (annotation.fwq("/Stamp"))
+            if (annotation.IsSubtype("/Stamp"))
             {
                 if (UseTabs || KeepNewlines)
                     text.Append("[Stamp]");
                 if (annotation["/T"] != null && UseTabs)
                 {
                     text.Append(" ");
-                    text.Append(Source.gas(annotation["/T"]));
+                    text.Append(Source.StringReader(annotation["/T"]));
                 }
                 if (annotation["/Contents"] != null)
                 {
                     text.AppendLine();
-                    text.Append(Source.gas(annotation["/Contents"]));
+                    text.Append(Source.StringReader(annotation["/Contents"]));
                 }
                 else
                 if (annotation["/Name"] != null)
@@ -431,9 +431,9 @@ internal partial class TextLayout : IDisposable
             return infos.ToArray();
         foreach (PdfDictionary2 annotation in fieldDictionaries)
         {
-            if (annotation.fwq("/Text") || annotation.fwq("/Line") || annotation.fwq("/Square") || annotation.fwq("/Circle") || annotation.fwq("/Polygon") ||
-                annotation.fwq("/PolyLine") || annotation.fwq("/Highlight") || annotation.fwq("/Underline") || annotation.fwq("/Squiggly") || annotation.fwq("/StrikeOut") ||
-                annotation.fwq("/Stamp") || annotation.fwq("/RichMedia"))
+            if (annotation.IsSubtype("/Text") || annotation.IsSubtype("/Line") || annotation.IsSubtype("/Square") || annotation.IsSubtype("/Circle") || annotation.IsSubtype("/Polygon") ||
+                annotation.IsSubtype("/PolyLine") || annotation.IsSubtype("/Highlight") || annotation.IsSubtype("/Underline") || annotation.IsSubtype("/Squiggly") || annotation.IsSubtype("/StrikeOut") ||
+                annotation.IsSubtype("/Stamp") || annotation.IsSubtype("/RichMedia"))
             {
                 AnnotationInfo info = new AnnotationInfo();
                 // The type comes from /Subtype, or from /S when /Subtype is missing. The leading
@@ -444,13 +444,13 @@ internal partial class TextLayout : IDisposable
                 if (info.Type != null)
                     info.Type = info.Type.Substring(1);
                 if (annotation["/NM"] != null)
-                    info.Name = Source.gas(annotation["/NM"]);
+                    info.Name = Source.StringReader(annotation["/NM"]);
                 if (annotation["/T"] != null)
-                    info.apiv = Source.gas(annotation["/T"]);
+                    info.apiv = Source.StringReader(annotation["/T"]);
                 // The description prefers /Contents, then rich text from /RC. Appearance text is
                 // used only when both give nothing.
                 if (annotation["/Contents"] != null)
-                    info.apiw = Source.gas(annotation["/Contents"]);
+                    info.apiw = Source.StringReader(annotation["/Contents"]);
                 else
                 if (annotation["/RC"] != null)
                     info.apiw = ExtractRichText(annotation["/RC"]);
@@ -464,7 +464,7 @@ internal partial class TextLayout : IDisposable
                 infos.Add(info);
             }
             else
-            if (annotation.fwq("/Link"))
+            if (annotation.IsSubtype("/Link"))
             {
                 // Unlike the text output, a /Dest does not exclude a link here, but a link with no
                 // /A is not reported.
@@ -473,7 +473,7 @@ internal partial class TextLayout : IDisposable
                     AnnotationInfo info = new AnnotationInfo();
                     info.Type = "Link";
                     if (annotation["/NM"] != null)
-                        info.Name = Source.gas(annotation["/NM"]);
+                        info.Name = Source.StringReader(annotation["/NM"]);
                     string actionValue = annotation["/A"];
                     PdfDictionary2 action = null;
                     if (PdfValueParser.StartsWith(actionValue, "<<"))
@@ -481,9 +481,9 @@ internal partial class TextLayout : IDisposable
                     else
                         action = Source.gbf(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
                     if (annotation["/T"] != null)
-                        info.apiv = Source.gas(annotation["/T"]);
+                        info.apiv = Source.StringReader(annotation["/T"]);
                     if (action["/URI"] != null)
-                        info.apiw = Source.gas(action["/URI"]);
+                        info.apiw = Source.StringReader(action["/URI"]);
                     if (string.IsNullOrEmpty(info.apiw) && annotation["/AP"] != null)
                         info.apiw = ResolveAppearance(annotation["/AP"]);
                     if (annotation["/Rect"] != null)

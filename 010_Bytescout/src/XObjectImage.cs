@@ -65,17 +65,17 @@ internal partial class XObjectImage : IDisposable {
 		}
 	}
 	public PdfDictionary3 ToImageObject(PdfDictionary3 image, PdfDocument3 doc) {
-		imageWidth = doc.gcs(image.aoyx);
-		imageHeight = doc.gcr(image.aoyx);
+		imageWidth = doc.gcs(image.Dictionary);
+		imageHeight = doc.gcr(image.Dictionary);
 		imageObject = image;
 		document = doc;
 		foreach (PdfDictionary3 x in doc.aoyo) {
 			// The trailing space keeps an /SMask reference to object 120 from matching object 12.
 			// The filter chosen here replaces any filter set in the constructor, and only the
 			// first matching object counts.
-			if ((x.aoyx["/SMask"] != null) && x.aoyx["/SMask"].StartsWith(image.aoyw.ToString() + " ") && PdfValueParser.gqi(x.aoyx["/SMask"], 'R')) {
+			if ((x.Dictionary["/SMask"] != null) && x.Dictionary["/SMask"].StartsWith(image.aoyw.ToString() + " ") && PdfValueParser.gqi(x.Dictionary["/SMask"], 'R')) {
 				hasSoftMask = true;
-				string filters = doc.gct(image.aoyx);
+				string filters = doc.gct(image.Dictionary);
 				// Filters are matched by substring in this order, and an unrecognised filter falls
 				// back to Flate. This branch never yields CcittFax.
 				if (filters == null) {
@@ -96,11 +96,11 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/Mask"] != null && PdfValueParser.StartsWith(image.aoyx["/Mask"], '[')) {
+		if (image.Dictionary["/Mask"] != null && PdfValueParser.StartsWith(image.Dictionary["/Mask"], '[')) {
 			// The mask branches only pick a filter if none was given to the constructor and no
 			// soft mask has already chosen one.
 			if (Filter == ImageFilter.Unspecified) {
-				string filters = doc.gct(image.aoyx);
+				string filters = doc.gct(image.Dictionary);
 				if (filters == null) {
 					Filter = ImageFilter.None;
 				} else if (filters.IndexOf("CCITTFax") > -1) {
@@ -119,10 +119,10 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/ImageMask"] != null && PdfValueParser.StartsWith(image.aoyx["/ImageMask"], "true")) {
+		if (image.Dictionary["/ImageMask"] != null && PdfValueParser.StartsWith(image.Dictionary["/ImageMask"], "true")) {
 			isImageMask = true;
 			if (Filter == ImageFilter.Unspecified) {
-				string filters = doc.gct(image.aoyx);
+				string filters = doc.gct(image.Dictionary);
 				if (filters == null) {
 					Filter = ImageFilter.None;
 				} else if (filters.IndexOf("CCITTFax") > -1) {
@@ -190,51 +190,51 @@ internal partial class XObjectImage : IDisposable {
 		// Attributes of the source image are copied over so the new object keeps its name, masks,
 		// intent and other references.
 		newimg.Save(ms, ImageFormat.Bmp);
-		if (image.aoyx["/Name"] != null)
-			imageDictionary.Add("/Name", image.aoyx["/Name"]);
+		if (image.Dictionary["/Name"] != null)
+			imageDictionary.Add("/Name", image.Dictionary["/Name"]);
 
-		if (image.aoyx["/ImageMask"] != null)
-			imageDictionary.Add("/ImageMask", image.aoyx["/ImageMask"]);
+		if (image.Dictionary["/ImageMask"] != null)
+			imageDictionary.Add("/ImageMask", image.Dictionary["/ImageMask"]);
 
-		if (image.aoyx["/Mask"] != null)
-			imageDictionary.Add("/Mask", image.aoyx["/Mask"]);
+		if (image.Dictionary["/Mask"] != null)
+			imageDictionary.Add("/Mask", image.Dictionary["/Mask"]);
 
-		if (image.aoyx["/SMask"] != null)
-			imageDictionary.Add("/SMask", image.aoyx["/SMask"]);
+		if (image.Dictionary["/SMask"] != null)
+			imageDictionary.Add("/SMask", image.Dictionary["/SMask"]);
 
-		if (image.aoyx["/Intent"] != null)
-			imageDictionary.Add("/Intent", image.aoyx["/Intent"]);
+		if (image.Dictionary["/Intent"] != null)
+			imageDictionary.Add("/Intent", image.Dictionary["/Intent"]);
 
-		if (image.aoyx["/Interpolate"] != null)
-			imageDictionary.Add("/Interpolate", image.aoyx["/Interpolate"]);
+		if (image.Dictionary["/Interpolate"] != null)
+			imageDictionary.Add("/Interpolate", image.Dictionary["/Interpolate"]);
 
-		if (image.aoyx["/Alternates"] != null)
-			imageDictionary.Add("/Alternates", image.aoyx["/Alternates"]);
+		if (image.Dictionary["/Alternates"] != null)
+			imageDictionary.Add("/Alternates", image.Dictionary["/Alternates"]);
 
-		if (image.aoyx["/StructParent"] != null)
-			imageDictionary.Add("/StructParent", image.aoyx["/StructParent"]);
+		if (image.Dictionary["/StructParent"] != null)
+			imageDictionary.Add("/StructParent", image.Dictionary["/StructParent"]);
 
-		if (image.aoyx["/ID"] != null)
-			imageDictionary.Add("/ID", image.aoyx["/ID"]);
+		if (image.Dictionary["/ID"] != null)
+			imageDictionary.Add("/ID", image.Dictionary["/ID"]);
 
-		if (image.aoyx["/OPI"] != null)
-			imageDictionary.Add("/OPI", image.aoyx["/OPI"]);
+		if (image.Dictionary["/OPI"] != null)
+			imageDictionary.Add("/OPI", image.Dictionary["/OPI"]);
 
-		if (image.aoyx["/OC"] != null)
-			imageDictionary.Add("/OC", image.aoyx["/OC"]);
+		if (image.Dictionary["/OC"] != null)
+			imageDictionary.Add("/OC", image.Dictionary["/OC"]);
 
-		if (image.aoyx["/Metadata"] != null)
-			imageDictionary.Add("/Metadata", image.aoyx["/Metadata"]);
+		if (image.Dictionary["/Metadata"] != null)
+			imageDictionary.Add("/Metadata", image.Dictionary["/Metadata"]);
 
-		if (image.aoyx["/Matte"] != null)
-			imageDictionary.Add("/Matte", image.aoyx["/Matte"]);
+		if (image.Dictionary["/Matte"] != null)
+			imageDictionary.Add("/Matte", image.Dictionary["/Matte"]);
 
 		// /Decode is carried over only when the filter resolved to Flate.
-		if (image.aoyx["/Decode"] != null && Filter == ImageFilter.Flate)
-			imageDictionary.Add("/Decode", image.aoyx["/Decode"]);
+		if (image.Dictionary["/Decode"] != null && Filter == ImageFilter.Flate)
+			imageDictionary.Add("/Decode", image.Dictionary["/Decode"]);
 
-		if (image.aoyx["/DecodeParms"] != null)
-			imageDictionary.Add("/DecodeParms", image.aoyx["/DecodeParms"]);
+		if (image.Dictionary["/DecodeParms"] != null)
+			imageDictionary.Add("/DecodeParms", image.Dictionary["/DecodeParms"]);
 
 		// /Height and /Width come from the new bitmap, not from the source entry.
 		byte[] buff = jqj(ref ms, newimg.Width, newimg.Height);
@@ -249,14 +249,14 @@ internal partial class XObjectImage : IDisposable {
 	/// drawing, so the picture, background and overlay are not applied.
 	/// </summary>
 	public PdfDictionary3 ToImageObjectSized(PdfDictionary3 image, PdfDocument3 doc, int width, int height) {
-		imageWidth = doc.gcs(image.aoyx);
-		imageHeight = doc.gcr(image.aoyx);
+		imageWidth = doc.gcs(image.Dictionary);
+		imageHeight = doc.gcr(image.Dictionary);
 		imageObject = image;
 		document = doc;
 		foreach (PdfDictionary3 x in doc.aoyo) {
-			if ((x.aoyx["/SMask"] != null) && x.aoyx["/SMask"].StartsWith(image.aoyw.ToString() + " ") && PdfValueParser.gqi(x.aoyx["/SMask"], 'R')) {
+			if ((x.Dictionary["/SMask"] != null) && x.Dictionary["/SMask"].StartsWith(image.aoyw.ToString() + " ") && PdfValueParser.gqi(x.Dictionary["/SMask"], 'R')) {
 				hasSoftMask = true;
-				string filters = doc.gct(image.aoyx);
+				string filters = doc.gct(image.Dictionary);
 				if (filters == null) {
 					Filter = ImageFilter.None;
 				} else if (filters.IndexOf("RunLength") > -1) {
@@ -275,9 +275,9 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/Mask"] != null && PdfValueParser.StartsWith(image.aoyx["/Mask"], '[')) {
+		if (image.Dictionary["/Mask"] != null && PdfValueParser.StartsWith(image.Dictionary["/Mask"], '[')) {
 			if (Filter == ImageFilter.Unspecified) {
-				string filters = doc.gct(image.aoyx);
+				string filters = doc.gct(image.Dictionary);
 				if (filters == null) {
 					Filter = ImageFilter.None;
 				} else if (filters.IndexOf("CCITTFax") > -1) {
@@ -296,10 +296,10 @@ internal partial class XObjectImage : IDisposable {
 			}
 		}
 
-		if (image.aoyx["/ImageMask"] != null && PdfValueParser.StartsWith(image.aoyx["/ImageMask"], "true")) {
+		if (image.Dictionary["/ImageMask"] != null && PdfValueParser.StartsWith(image.Dictionary["/ImageMask"], "true")) {
 			isImageMask = true;
 			if (Filter == ImageFilter.Unspecified) {
-				string filters = doc.gct(image.aoyx);
+				string filters = doc.gct(image.Dictionary);
 				if (filters == null) {
 					Filter = ImageFilter.None;
 				} else if (filters.IndexOf("CCITTFax") > -1) {
@@ -321,49 +321,49 @@ internal partial class XObjectImage : IDisposable {
 		MemoryStream ms = new MemoryStream();
 		Bitmap newimg = new Bitmap(width, height, PixelFormat.Format24bppRgb);
 		newimg.Save(ms, ImageFormat.Bmp);
-		if (image.aoyx["/Name"] != null)
-			imageDictionary.Add("/Name", image.aoyx["/Name"]);
+		if (image.Dictionary["/Name"] != null)
+			imageDictionary.Add("/Name", image.Dictionary["/Name"]);
 
-		if (image.aoyx["/ImageMask"] != null)
-			imageDictionary.Add("/ImageMask", image.aoyx["/ImageMask"]);
+		if (image.Dictionary["/ImageMask"] != null)
+			imageDictionary.Add("/ImageMask", image.Dictionary["/ImageMask"]);
 
-		if (image.aoyx["/Mask"] != null)
-			imageDictionary.Add("/Mask", image.aoyx["/Mask"]);
+		if (image.Dictionary["/Mask"] != null)
+			imageDictionary.Add("/Mask", image.Dictionary["/Mask"]);
 
-		if (image.aoyx["/SMask"] != null)
-			imageDictionary.Add("/SMask", image.aoyx["/SMask"]);
+		if (image.Dictionary["/SMask"] != null)
+			imageDictionary.Add("/SMask", image.Dictionary["/SMask"]);
 
-		if (image.aoyx["/Intent"] != null)
-			imageDictionary.Add("/Intent", image.aoyx["/Intent"]);
+		if (image.Dictionary["/Intent"] != null)
+			imageDictionary.Add("/Intent", image.Dictionary["/Intent"]);
 
-		if (image.aoyx["/Interpolate"] != null)
-			imageDictionary.Add("/Interpolate", image.aoyx["/Interpolate"]);
+		if (image.Dictionary["/Interpolate"] != null)
+			imageDictionary.Add("/Interpolate", image.Dictionary["/Interpolate"]);
 
-		if (image.aoyx["/Alternates"] != null)
-			imageDictionary.Add("/Alternates", image.aoyx["/Alternates"]);
+		if (image.Dictionary["/Alternates"] != null)
+			imageDictionary.Add("/Alternates", image.Dictionary["/Alternates"]);
 
-		if (image.aoyx["/StructParent"] != null)
-			imageDictionary.Add("/StructParent", image.aoyx["/StructParent"]);
+		if (image.Dictionary["/StructParent"] != null)
+			imageDictionary.Add("/StructParent", image.Dictionary["/StructParent"]);
 
-		if (image.aoyx["/ID"] != null)
-			imageDictionary.Add("/ID", image.aoyx["/ID"]);
+		if (image.Dictionary["/ID"] != null)
+			imageDictionary.Add("/ID", image.Dictionary["/ID"]);
 
-		if (image.aoyx["/OPI"] != null)
-			imageDictionary.Add("/OPI", image.aoyx["/OPI"]);
+		if (image.Dictionary["/OPI"] != null)
+			imageDictionary.Add("/OPI", image.Dictionary["/OPI"]);
 
-		if (image.aoyx["/OC"] != null)
-			imageDictionary.Add("/OC", image.aoyx["/OC"]);
+		if (image.Dictionary["/OC"] != null)
+			imageDictionary.Add("/OC", image.Dictionary["/OC"]);
 
-		if (image.aoyx["/Metadata"] != null)
-			imageDictionary.Add("/Metadata", image.aoyx["/Metadata"]);
+		if (image.Dictionary["/Metadata"] != null)
+			imageDictionary.Add("/Metadata", image.Dictionary["/Metadata"]);
 
-		if (image.aoyx["/Matte"] != null)
-			imageDictionary.Add("/Matte", image.aoyx["/Matte"]);
+		if (image.Dictionary["/Matte"] != null)
+			imageDictionary.Add("/Matte", image.Dictionary["/Matte"]);
 
 		// Unlike ToImageObject, /Decode is copied whatever the filter, and /DecodeParms is not
 		// copied.
-		if (image.aoyx["/Decode"] != null)
-			imageDictionary.Add("/Decode", image.aoyx["/Decode"]);
+		if (image.Dictionary["/Decode"] != null)
+			imageDictionary.Add("/Decode", image.Dictionary["/Decode"]);
 
 		byte[] buff = jqj(ref ms, newimg.Width, newimg.Height);
 		imageDictionary.Add("/Height", newimg.Height.ToString());
