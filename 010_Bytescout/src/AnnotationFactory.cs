@@ -530,7 +530,7 @@ internal partial class AnnotationFactory {
                 if (inlineImagePending) {
                     inlineImagePending = false;
                     inlineImageCount++;
-                    TextRun2 inlineRun = new TextRun2(parser.GetCurrentTransform().hkb(), inlineImage, document.aoxg + ".inlineimage" + inlineImageCount.ToString() + ".", parser.CurrentGraphicsState.hux(), parser.TextState.Clone());
+                    TextRun2 inlineRun = new TextRun2(parser.GetCurrentTransform().newCopy(), inlineImage, document.aoxg + ".inlineimage" + inlineImageCount.ToString() + ".", parser.CurrentGraphicsState.hux(), parser.TextState.Clone());
                     inlineRun.ZOrder = runs.Count;
                     AddRun(runs, inlineRun);
                     operation = ReadNextOperation(ref stream, ref colorSpaces);

@@ -140,7 +140,7 @@ internal class PageRenderer : TextLayout
 
             if (ScaleImagesToFit)
             {
-                Matrix3 ctm = a.Transform.hkb();
+                Matrix3 ctm = a.Transform.newCopy();
                 int w = PdfValueParser.PDFCoordinateRound(ctm.apej * ScaleY);
                 int h = PdfValueParser.PDFCoordinateRound(ctm.apei * HorizontalScale);
                 if (bmp.Width > bmp.Height)
@@ -436,7 +436,7 @@ internal class PageRenderer : TextLayout
     {
         ApplyRenderingHints(g, ClipRegion, CropRegion, TrimRegion);
 
-        Matrix3 ctm = a.Transform.hkb();
+        Matrix3 ctm = a.Transform.newCopy();
         ctm[2, 0] += OffsetX;
         ctm[2, 1] += OffsetY;
 
@@ -569,7 +569,7 @@ internal class PageRenderer : TextLayout
 	
     private string BuildImageElementHtml(TextRun2 a, object data, string file)
     {
-        Matrix3 ctm = a.Transform.hkb();
+        Matrix3 ctm = a.Transform.newCopy();
         int index = a.IsPinned ? a.ZOrder : a.Index;
         ctm[2, 0] += OffsetX;
         ctm[2, 1] += OffsetY;
@@ -669,7 +669,7 @@ internal class PageRenderer : TextLayout
         StringBuilder sb = new StringBuilder();
         if (file != "" && a.Paint != null)
         {
-            if (a.Paint.hid != null && a.Paint.hid.ToLower() == "/none")
+            if (a.Paint.softmask != null && a.Paint.softmask.ToLower() == "/none")
             {
                 sb.AppendFormat(CultureInfo.InvariantCulture, "<div class=\"{0}\" style=\"left:{1:F1}px;top:{2:F1}px;z-index:{3};", typ, headleft, headtop, 100 + a.ZOrder);
             }
@@ -1187,7 +1187,7 @@ internal class PageRenderer : TextLayout
             if (a.Font.DescendantFont != null)
                 ft = a.Font.DescendantFont.Type;
 
-        Matrix3 tmul = a.Font.FontMatrix.hkb();
+        Matrix3 tmul = a.Font.FontMatrix.newCopy();
         if (a.Font.AverageWidth > 1 && a.Font.AverageWidth < 160 && ft == FontType.Type3)
         {
             tmul[0, 0] *= 100;
@@ -1556,7 +1556,7 @@ internal class PageRenderer : TextLayout
 			cff = fontRegistry.jey.GetFont(a.Font.aoyw);
 		}
 
-		Matrix3 ctm = a.Transform.hkb();
+		Matrix3 ctm = a.Transform.newCopy();
 		if (a.Font.IsVertical)
 		{
 			double bla1 = Math.Round(1 / a.Font.FontMatrix[0, 0], 4);
@@ -1594,7 +1594,7 @@ internal class PageRenderer : TextLayout
             else
                 ch = Convert.ToChar(a.RawBytes[i]);
 
-            Matrix3 ctm2 = ctm.hkb();
+            Matrix3 ctm2 = ctm.newCopy();
 			double scx = a.CharWidths[i] == -1 ? 0 : Math.Abs(a.CharWidths[i]);
             if (a.Font.PostScriptName == "/HYGoThic-Medium" && a.CharWidths[i] == 0 || a.Font.PostScriptName == "ZapfDingbats" && a.CharWidths[i] <= 0)
                 scx = a.Font.AverageWidth * a.Style.hus * a.Font.FontMatrix[0, 0];
@@ -1647,8 +1647,8 @@ internal class PageRenderer : TextLayout
                     AnnotationFactory p = new AnnotationFactory(SourcePath, false, Rotation, Width, Height, BoundHeight, OriginX, ExtentX, OriginY, ExtentY, HorizontalScale, ScaleY, ScaleBaseValue, false);
                     PdfDictionary2 d = new PdfDictionary2("<</Resources <<>>>>");
                     d.Add("/Contents", ("[" + byteInDecimal + " 0 obj]"));
-                    Matrix3 ctmt = a.Transform.hkb();
-                    Matrix3 ctm3 = a.Font.FontMatrix.hkb();
+                    Matrix3 ctmt = a.Transform.newCopy();
+                    Matrix3 ctm3 = a.Font.FontMatrix.newCopy();
                     ctm3[0, 0] *= (a.Style.hus * (a.Style.hup / 100));
                     ctm3[1, 1] *= a.Style.hus;
 
@@ -2467,7 +2467,7 @@ internal class PageRenderer : TextLayout
                 }
                 else if (!cont && IncludeAllRuns)
                 {
-                    Matrix3 bca = a.Transform.hkb();
+                    Matrix3 bca = a.Transform.newCopy();
                     double sax = a.Transform[2, 0];
                     double say = a.Transform[2, 1];
                     ivp(Rotation, a, ref sax, ref say);
@@ -2479,24 +2479,24 @@ internal class PageRenderer : TextLayout
                         if (bca[2, 0] >= minX && bca[2, 0] <= maxX && say >= dminY && bca[2, 1] <= dmaxY) va = true;
                         else if (fla2)
                         {
-                            a.SecondTransform = bca.hkb();
+                            a.SecondTransform = bca.newCopy();
                             break;
                         }
 
-                        Matrix3 dom = bca.hkb();
+                        Matrix3 dom = bca.newCopy();
                         bca = bca.hkd(a.CharWidths[ic]);
                         if ((va && bca[2, 0] >= minX && bca[2, 0] <= maxX && say >= dminY && bca[2, 1] <= dmaxY))
                         {
                             if (!fla2)
                             {
                                 fla2 = true;
-                                a.Transform = dom.hkb();
+                                a.Transform = dom.newCopy();
                             }
                             visible.Append(a.TextBuilder[ic]);
                         }
                         else if (fla2)
                         {
-                            a.SecondTransform = dom.hkb();
+                            a.SecondTransform = dom.newCopy();
                             break;
                         }
                     }
@@ -2692,7 +2692,7 @@ internal class PageRenderer : TextLayout
         Bitmap yje = RenderImage(a);
         if (yje == null) return null;
 
-        Matrix3 ctm = a.Transform.hkb();
+        Matrix3 ctm = a.Transform.newCopy();
         double scale = 1;
         if (yje.Width > ctm.apei)
             scale = yje.Width / ctm.apei;
@@ -2741,12 +2741,12 @@ internal class PageRenderer : TextLayout
         }
         if (a.Font.Type == FontType.Type3)
         {
-            Matrix3 ctm = a.Transform.hkb();
+            Matrix3 ctm = a.Transform.newCopy();
             if (Math.Abs(a.Font.FontMatrix[0, 0]) == 1 && Math.Abs(a.Font.FontMatrix[1, 1]) == 1)
                 ctm = a.Font.FontMatrix * ctm;
             for (int i = 0; i < Math.Min(a.RawBytes.Count, a.CharWidths.Count); i++)
             {
-                Matrix3 ctm2 = ctm.hkb();
+                Matrix3 ctm2 = ctm.newCopy();
                 ctm = ctm.hkd(a.CharWidths[i]);
                 if (a.Font.GlyphNames[(object)Convert.ToInt32(a.RawBytes[i])] != null)
                 {
@@ -2755,8 +2755,8 @@ internal class PageRenderer : TextLayout
                     AnnotationFactory p = new AnnotationFactory(SourcePath, false, Rotation, Width, Height, BoundHeight, OriginX, ExtentX, OriginY, ExtentY, HorizontalScale, ScaleY, ScaleBaseValue, false);
                     PdfDictionary2 d = new PdfDictionary2("<</Resources <<>>>>");
                     d.Add("/Contents", ("[" + byteInDecimal + " 0 obj]"));
-                    Matrix3 ctmt = a.Transform.hkb();
-                    Matrix3 ctm3 = a.Font.FontMatrix.hkb();
+                    Matrix3 ctmt = a.Transform.newCopy();
+                    Matrix3 ctm3 = a.Font.FontMatrix.newCopy();
                     ctm3[0, 0] *= (a.Style.hus * (a.Style.hup / 100));
                     ctm3[1, 1] *= a.Style.hus;
                     if (!(Math.Abs(ctm3[0, 0]) == 1 && Math.Abs(ctm3[1, 1]) == 1 && ctm3[0, 1] == 0 && ctm3[1, 0] == 0))
@@ -2819,7 +2819,7 @@ internal class PageRenderer : TextLayout
         }
         if (PreserveTextRuns)
         {
-            Matrix3 ctm = a.Transform.hkb();
+            Matrix3 ctm = a.Transform.newCopy();
             if (a.Style.hus < 0)
             {
                 Matrix3 flip = new Matrix3();
@@ -2830,7 +2830,7 @@ internal class PageRenderer : TextLayout
             for (int i = 0; i < a.CharWidths.Count; i++)
             {
 				bool check1 = ctm[2, 0] >= ClipLeft && ctm[2, 0] <= ClipRight && ctm[2, 1] >= ClipBottom && ctm[2, 1] <= ClipTop;
-				Matrix3 ctm2 = ctm.hkb();
+				Matrix3 ctm2 = ctm.newCopy();
 				ctm = ctm.hkd(a.CharWidths[i]);
 				if (!IncludeAllRuns || (check1 && ctm[2, 0] >= ClipLeft && ctm[2, 0] <= ClipRight && ctm[2, 1] >= ClipBottom && ctm[2, 1] <= ClipTop))
                 {
@@ -2979,7 +2979,7 @@ internal class PageRenderer : TextLayout
     {
         if (b.Font == null || b.Font.FontMatrix == null)
             return string.Empty;
-        Matrix3 val = b.Font.FontMatrix.hkb();
+        Matrix3 val = b.Font.FontMatrix.newCopy();
         if (b.Font.AverageWidth > 1 && b.Font.AverageWidth < 160 && b.Font.Type == FontType.Type3)
         {
             val[0, 0] *= 100;
@@ -2992,7 +2992,7 @@ internal class PageRenderer : TextLayout
         }
         val[0, 0] *= b.Style.hus * (b.Style.hup / 100);
         val[1, 1] *= b.Style.hus;
-        Matrix3 ctm = val * a.hkb();
+        Matrix3 ctm = val * a.newCopy();
         double wod = GetFontSize(b);
         double ent = (c[2, 0] - a[2, 0]) * HorizontalScale;
         double ght = (c[2, 1] - a[2, 1]) * ScaleY;

@@ -275,7 +275,7 @@ internal class PatternColorSpace
 				Region oldClip = aenCleanPatG.Clip.Clone();
 
 				if (gR.apfg && gR.apfi > 0) {
-					Matrix3 gMtrx = gR.apfp.hkb();
+					Matrix3 gMtrx = gR.apfp.newCopy();
 					double txx = 
                     gMtrx.apej,
                     tyy = 
@@ -644,7 +644,7 @@ internal class PatternColorSpace
             }
             // A copy is returned, so callers cannot change the cached matrix through this
             // property.
-            return aenNMatrix.hkb();
+            return aenNMatrix.newCopy();
         }
     }
 

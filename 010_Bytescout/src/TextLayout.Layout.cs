@@ -89,7 +89,7 @@ internal partial class TextLayout : IDisposable
                 double ohei = Math.Round((double)1 / run.apfl.hzx[0, 0], 4);
                 double oWidth = run.apfj.hus * (run.apfl.apgw / ohei) * run.apfj.hup / 100;
                 double fontSpaceWidth = Math.Abs((run.apfl.apgr / ohei) * run.apfj.hup / 100 * run.apfj.hus);
-                Matrix3 position = run.apfp.hkb();
+                Matrix3 position = run.apfp.newCopy();
                 bool containsSpace = false;
                 for (int i = 0; i < run.Content.Length; i++)
                 {
@@ -148,7 +148,7 @@ internal partial class TextLayout : IDisposable
                             heights.Add(run.hqn[j]);
                             hs.Append(run.Content[j]);
                         }
-                        position = shifted.hkb();
+                        position = shifted.newCopy();
                     }
                     else if (run.hqo[j] > 0)
                     {
@@ -574,7 +574,7 @@ internal partial class TextLayout : IDisposable
                 double ohei = Math.Round((double)1 / run.apfl.hzx[0, 0], 4);
                 double oWidth = run.apfj.hus * (run.apfl.apgw / ohei) * run.apfj.hup / 100;
                 double fontSpaceWidth = Math.Abs((run.apfl.apgr / ohei) * run.apfj.hup / 100 * run.apfj.hus);
-                Matrix3 position = run.apfp.hkb();
+                Matrix3 position = run.apfp.newCopy();
                 // A gap becomes spaces when it is more than 0.6 of minSpace after hun has been
                 // taken off. minSpace falls back to oWidth, or to half of oWidth, when the font's
                 // space width is no smaller than oWidth.
@@ -611,7 +611,7 @@ internal partial class TextLayout : IDisposable
                             heights.Add(run.hqn[j]);
                             hs.Append(run.Content[j]);
                         }
-                        position = k.hkb();
+                        position = k.newCopy();
                     }
                     else
                     {
@@ -903,14 +903,14 @@ internal partial class TextLayout : IDisposable
         if (canSplit)
         {
             double spaceLimit = run.htd() * this.CharSpacing;
-            Matrix3 start = run.apfp.hkb();
+            Matrix3 start = run.apfp.newCopy();
             int lead = run.hti();
             int trail = run.hth();
             if (lead > 0)
             {
                 start = start.hkd(run.hsx());
             }
-            Matrix3 pos = start.hkb();
+            Matrix3 pos = start.newCopy();
             // For vertical runs the end position supplies the start's apeh.
             if (run.hpj == Action.iqs) pos.apeh = run.apfo.apeh; // use altitude for vertical text
             double hasStrikethrough = 0;
@@ -939,8 +939,8 @@ internal partial class TextLayout : IDisposable
                                 if (MatchesStartPattern(word) && !KeepShortWords) goto countSpace;
                                 TextRun2 part = run.hrr();
                                 part.hrj(wordStart, len - spaces);
-                                part.apfp = start.hkb();
-                                part.apfo = pos.hkb();
+                                part.apfp = start.newCopy();
+                                part.apfo = pos.newCopy();
                                 if (spaces > 0)
                                 {
                                     // The end is pulled back by the width of the trailing spaces,
@@ -972,8 +972,8 @@ internal partial class TextLayout : IDisposable
                             if (MatchesStartPattern(word) && !KeepShortWords) goto advance;
                             TextRun2 part = run.hrr();
                             part.hrj(wordStart, len - spaces);
-                            part.apfp = start.hkb();
-                            part.apfo = pos.hkb();
+                            part.apfp = start.newCopy();
+                            part.apfo = pos.newCopy();
                             if (spaces > 0)
                             {
                                 part.apfo = part.apfo.hkd(-hasStrikethrough);
@@ -1015,7 +1015,7 @@ internal partial class TextLayout : IDisposable
                         pos = pos.hkd(Math.Abs(run.hqm[i]));
                 }
                 if (hasDraw)
-                    start = pos.hkb();
+                    start = pos.newCopy();
             }
             // wordStart is 0 only when lead was 0 and nothing was split.
             if (wordStart == 0)
@@ -1025,8 +1025,8 @@ internal partial class TextLayout : IDisposable
             if (trail < run.apew)
             {
                 run.hrj(wordStart, run.apew - wordStart - trail);
-                run.apfp = start.hkb();
-                run.apfo = pos.hkb();
+                run.apfp = start.newCopy();
+                run.apfo = pos.newCopy();
             }
             else
                 run = null;

@@ -753,14 +753,14 @@ internal partial class TextLayout : IDisposable
             runs.AddRange(childRuns.ToArray());
         // A soft mask other than /None is given either as an object number or as an inline
         // dictionary.
-        if (parser.TextState.hid != null && parser.TextState.hid.ToLower() != "/none")
+        if (parser.TextState.softmask != null && parser.TextState.softmask.ToLower() != "/none")
         {
             int maskNumber = 0;
             PdfDictionary2 softMask = null;
-            if (PdfValueParser.isPDFObject(parser.TextState.hid, out maskNumber))
+            if (PdfValueParser.isPDFObject(parser.TextState.softmask, out maskNumber))
                 softMask = document.gbf(maskNumber);
             else
-                softMask = new PdfDictionary2(parser.TextState.hid);
+                softMask = new PdfDictionary2(parser.TextState.softmask);
             if (PdfValueParser.isPDFObject(softMask["/G"], out maskNumber))
             {
                 layout = Create(maskNumber, ref document, HorizontalScale, ScaleY, bounds);

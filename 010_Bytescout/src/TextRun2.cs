@@ -209,7 +209,7 @@ internal class TextRun2 : System.IComparable
         // GetImage return Resource.
         index = int.MaxValue;
         IsPinned = true;
-        transform = p.hkb();
+        transform = p.newCopy();
         Text = t;
 
         Resource = resource;
@@ -238,7 +238,7 @@ internal class TextRun2 : System.IComparable
         style = s;
         isSegment = true;
         index = funcChainIndex;
-        transform = p.hkb();
+        transform = p.newCopy();
         Text = t;
     }
 
@@ -248,8 +248,8 @@ internal class TextRun2 : System.IComparable
     public TextRun2(Matrix3 mat, Matrix3 d, string t, DrawState s, GraphicsState2 g, PdfFont f, System.Collections.Generic.List<double> x, System.Collections.Generic.List<double> y, System.Collections.Generic.List<byte> c)
     {
         paint = g.Clone();
-        transform = mat.hkb();
-        secondTransform = d.hkb();
+        transform = mat.newCopy();
+        secondTransform = d.newCopy();
         Text = t;
         CharWidths = new System.Collections.Generic.List<double>();
         CharWidths.AddRange(x.ToArray());
@@ -280,7 +280,7 @@ internal class TextRun2 : System.IComparable
     /// </summary>
     public TextRun2(Matrix3 mat, GraphicsState2 g, DrawState s, string t, PdfValueParser.FontFlags st)
     {
-        transform = mat.hkb();
+        transform = mat.newCopy();
         paint = g.Clone();
         Text = t;
         style = s.Clone();
@@ -297,7 +297,7 @@ internal class TextRun2 : System.IComparable
     {
         Shading = shdng;
 
-        transform = mat.hkb();
+        transform = mat.newCopy();
         paint = g.Clone();
         Text = t;
         style = s.Clone();
@@ -313,7 +313,7 @@ internal class TextRun2 : System.IComparable
     /// <param name="img"></param>
     public TextRun2(Matrix3 mat, System.Drawing.Bitmap img)
     {
-        transform = mat.hkb();
+        transform = mat.newCopy();
         IsBitmap = true;
         // The Bitmap(Image) constructor makes a new bitmap, so the caller may dispose img.
         Image = new System.Drawing.Bitmap(img);
@@ -925,7 +925,7 @@ internal class TextRun2 : System.IComparable
         // -1 is returned without being cached, so the next call tries again.
         if (Font == null)
             return -1;
-        Matrix3 matrix = Font.FontMatrix.hkb();
+        Matrix3 matrix = Font.FontMatrix.newCopy();
         // Type3 fonts with AverageWidth above 1 use the icj() factor. Other fonts above 160 are
         // scaled by 1000.
         if (Font.Type == PDFCore.Font.FontType.Type3 && Font.AverageWidth > 1)
@@ -1117,7 +1117,7 @@ internal class TextRun2 : System.IComparable
         double size = Style.ScaleX * Style.ScalePercent / 100d;
         if (Font == null || Font.FontMatrix == null)
             return size;
-        Matrix3 matrix = Font.FontMatrix.hkb();
+        Matrix3 matrix = Font.FontMatrix.newCopy();
         // Type3 fonts here get a fixed factor of 100, unlike icj() in GetScale. AverageWidth of
         // exactly 160 gets no factor.
         if (Font.AverageWidth > 1 && Font.AverageWidth < 160 && Font.Type == PDFCore.Font.FontType.Type3)
@@ -1246,7 +1246,7 @@ internal class TextRun2 : System.IComparable
     {
         if (totalLengthCache > -0.01f)
             return totalLengthCache;
-        Matrix3 m = Transform.hkb();
+        Matrix3 m = Transform.newCopy();
         foreach (double w in CharWidths)
             m = m.hkd(w);
         totalLengthCache = m.apeg - Transform.apeg;
