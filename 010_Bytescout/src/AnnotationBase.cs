@@ -5,23 +5,23 @@ internal abstract class AnnotationBase : Annotation {
 	private ReferenceTarget popup;
 	public Brush2 StrokeColor {
 		get {
-			if (asoo[StringDecryptor.DecryptString("", 61980)] == null) {
+			if (dictionary[StringDecryptor.DecryptString("", 61980)] == null) {
 				return null;
 			}
-			return PdfEnumMapper.ArrayToPdfColor(asoo[StringDecryptor.DecryptString("", 61980)] as PdfArray);
+			return PdfEnumMapper.ArrayToPdfColor(dictionary[StringDecryptor.DecryptString("", 61980)] as PdfArray);
 		}
 		set {
 			if (value == null) {
-				asoo.amty(StringDecryptor.DecryptString("", 59022));
+				dictionary.amty(StringDecryptor.DecryptString("", 59022));
 			} else {
-				asoo.amtv(StringDecryptor.DecryptString("", 59022), PdfEnumMapper.PdfColorToArray(value));
+				dictionary.amtv(StringDecryptor.DecryptString("", 59022), PdfEnumMapper.PdfColorToArray(value));
 			}
 			ResetCache();
 		}
 	}
 	public string Contents {
 		get {
-			var text = asoo[StringDecryptor.DecryptString("", 62468)] as PdfString;
+			var text = dictionary[StringDecryptor.DecryptString("", 62468)] as PdfString;
 			if (text != null) {
 				return text.DecodeText();
 			}
@@ -29,16 +29,16 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (string.IsNullOrEmpty(value)) {
-				asoo.amty(StringDecryptor.DecryptString("", 62409));
+				dictionary.amty(StringDecryptor.DecryptString("", 62409));
 			} else {
-				asoo.amtv(StringDecryptor.DecryptString("", 62409), new PdfString(value, false));
+				dictionary.amtv(StringDecryptor.DecryptString("", 62409), new PdfString(value, false));
 			}
 			ResetCache();
 		}
 	}
 	public DateTime ModifiedDate {
 		get {
-			var text = asoo[StringDecryptor.DecryptString("", 58691)] as PdfString;
+			var text = dictionary[StringDecryptor.DecryptString("", 58691)] as PdfString;
 			if (text == null) {
 				return DateTime.Today;
 			}
@@ -46,12 +46,12 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			string date = TextHelpers.FormatIso8601(value);
-			asoo.amtv(StringDecryptor.DecryptString("", 62802), new PdfString(Encoding.ASCII.GetBytes(date), false));
+			dictionary.amtv(StringDecryptor.DecryptString("", 62802), new PdfString(Encoding.ASCII.GetBytes(date), false));
 		}
 	}
 	public string Name {
 		get {
-			var text = asoo[StringDecryptor.DecryptString("", 62934)] as PdfString;
+			var text = dictionary[StringDecryptor.DecryptString("", 62934)] as PdfString;
 			if (text == null) {
 				return "";
 			}
@@ -61,12 +61,12 @@ internal abstract class AnnotationBase : Annotation {
 			if (value == null) {
 				value = "";
 			}
-			asoo.amtv(StringDecryptor.DecryptString("", 62202), new PdfString(value, false));
+			dictionary.amtv(StringDecryptor.DecryptString("", 62202), new PdfString(value, false));
 		}
 	}
 	public string Subject {
 		get {
-			var text = asoo[StringDecryptor.DecryptString("", 58703)] as PdfString;
+			var text = dictionary[StringDecryptor.DecryptString("", 58703)] as PdfString;
 			if (text != null) {
 				return text.DecodeText();
 			}
@@ -74,15 +74,15 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (string.IsNullOrEmpty(value)) {
-				asoo.amty(StringDecryptor.DecryptString("", 60325));
+				dictionary.amty(StringDecryptor.DecryptString("", 60325));
 				return;
 			}
-			asoo.amtv(StringDecryptor.DecryptString("", 60325), new PdfString(value, false));
+			dictionary.amtv(StringDecryptor.DecryptString("", 60325), new PdfString(value, false));
 		}
 	}
 	public float Opacity {
 		get {
-			var number = asoo[StringDecryptor.DecryptString("", 63048)] as PdfNumber;
+			var number = dictionary[StringDecryptor.DecryptString("", 63048)] as PdfNumber;
 			if (number != null) {
 				return (float)(number.amvh() * 100d);
 			}
@@ -92,13 +92,13 @@ internal abstract class AnnotationBase : Annotation {
 			if (value < 0f || value > 100f) {
 				throw new InvalidOpacityException();
 			}
-			asoo.amtv(StringDecryptor.DecryptString("", 59615), new PdfNumber(value / 100f));
+			dictionary.amtv(StringDecryptor.DecryptString("", 59615), new PdfNumber(value / 100f));
 			ResetCache();
 		}
 	}
 	public DateTime CreationDate {
 		get {
-			var text = asoo[StringDecryptor.DecryptString("", 59797)] as PdfString;
+			var text = dictionary[StringDecryptor.DecryptString("", 59797)] as PdfString;
 			if (text == null) {
 				return DateTime.Today;
 			}
@@ -106,12 +106,12 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			string date = TextHelpers.FormatIso8601(value);
-			asoo.amtv(StringDecryptor.DecryptString("", 60946), new PdfString(Encoding.ASCII.GetBytes(date), false));
+			dictionary.amtv(StringDecryptor.DecryptString("", 60946), new PdfString(Encoding.ASCII.GetBytes(date), false));
 		}
 	}
 	public string Author {
 		get {
-			var text = asoo[StringDecryptor.DecryptString("", 63614)] as PdfString;
+			var text = dictionary[StringDecryptor.DecryptString("", 63614)] as PdfString;
 			if (text != null) {
 				return text.DecodeText();
 			}
@@ -119,10 +119,10 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (string.IsNullOrEmpty(value)) {
-				asoo.amty(StringDecryptor.DecryptString("", 57780));
+				dictionary.amty(StringDecryptor.DecryptString("", 57780));
 				return;
 			}
-			asoo.amtv(StringDecryptor.DecryptString("", 57780), new PdfString(value, false));
+			dictionary.amtv(StringDecryptor.DecryptString("", 57780), new PdfString(value, false));
 		}
 	}
 	internal ReferenceTarget Popup {
@@ -130,7 +130,7 @@ internal abstract class AnnotationBase : Annotation {
 			if (popup != null) {
 				return popup;
 			}
-			var dictionary = asoo[StringDecryptor.DecryptString("", 60477)] as PdfDictionary;
+			var dictionary = this.dictionary[StringDecryptor.DecryptString("", 60477)] as PdfDictionary;
 			if (dictionary != null) {
 				popup = new ReferenceTarget(dictionary, asoq);
 				popup.afqj(asop, false);
@@ -140,16 +140,16 @@ internal abstract class AnnotationBase : Annotation {
 	}
 	internal DisplayMode Visibility {
 		get {
-			return PdfEnumMapper.BuildStreamFilter(asoo[StringDecryptor.DecryptString("", 57674)] as PdfString, asoo[StringDecryptor.DecryptString("", 60685)] as PdfString);
+			return PdfEnumMapper.BuildStreamFilter(dictionary[StringDecryptor.DecryptString("", 57674)] as PdfString, dictionary[StringDecryptor.DecryptString("", 60685)] as PdfString);
 		}
 		set {
 			PdfString data = PdfEnumMapper.StreamFilterToData(value);
-			asoo.amtv(StringDecryptor.DecryptString("", 58200), data);
+			dictionary.amtv(StringDecryptor.DecryptString("", 58200), data);
 			if (value == DisplayMode.Visible || value == DisplayMode.Hidden) {
-				asoo.amtv(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 58147)), false));
+				dictionary.amtv(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 58147)), false));
 				return;
 			}
-			asoo.amtv(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 57611)), false));
+			dictionary.amtv(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 57611)), false));
 		}
 	}
 	internal AnnotationBase(PdfDocument2 document) : base(document) {

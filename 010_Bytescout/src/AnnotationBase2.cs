@@ -32,11 +32,11 @@ internal abstract class AnnotationBase2 : Annotation
    {
       get
       {
-         return asoj;
+         return left;
       }
       set
       {
-         asoj = value;
+         left = value;
       }
    }
 
@@ -44,11 +44,11 @@ internal abstract class AnnotationBase2 : Annotation
    {
       get
       {
-         return asok;
+         return top;
       }
       set
       {
-         asok = value;
+         top = value;
       }
    }
 
@@ -56,11 +56,11 @@ internal abstract class AnnotationBase2 : Annotation
    {
       get
       {
-         return asol;
+         return width;
       }
       set
       {
-         asol = value;
+         width = value;
          BuildAppearance();
       }
    }
@@ -69,11 +69,11 @@ internal abstract class AnnotationBase2 : Annotation
    {
       get
       {
-         return asom;
+         return height;
       }
       set
       {
-         asom = value;
+         height = value;
          BuildAppearance();
       }
    }
@@ -136,7 +136,7 @@ internal abstract class AnnotationBase2 : Annotation
       {
          if (appearanceStream == null)
          {
-            if (asoo[67444276] is PdfDictionary value)
+            if (dictionary[67444276] is PdfDictionary value)
             {
                 appearanceStream = FormNode.Create(value, asoq);
             }
@@ -149,12 +149,12 @@ internal abstract class AnnotationBase2 : Annotation
          if (value != null)
          {
              appearanceStream = value.CopyFor(asoq);
-             asoo.amtv(67444276, appearanceStream.GetDictionary());
+             dictionary.amtv(67444276, appearanceStream.GetDictionary());
          }
          else
          {
              appearanceStream = null;
-             asoo.amty(67444276);
+             dictionary.amty(67444276);
          }
       }
    }
@@ -358,7 +358,7 @@ internal abstract class AnnotationBase2 : Annotation
    internal AnnotationBase2(float left, float top, float width, float height, PdfDocument2 parentPageAnnots)
       : base(left, top, width, height, parentPageAnnots)
    {
-      asoo.amtv("F", new PdfName(0L));
+      dictionary.amtv("F", new PdfName(0L));
    }
 
    internal AnnotationBase2(PdfDictionary dictionary, PdfDocument2 document)
@@ -368,7 +368,7 @@ internal abstract class AnnotationBase2 : Annotation
 
    private void LoadBorder()
    {
-      PdfDictionary dictionary = asoo["BS"] as PdfDictionary;
+      PdfDictionary dictionary = this.dictionary["BS"] as PdfDictionary;
       if (dictionary != null)
       {
          border = new FormFieldState(dictionary);
@@ -376,12 +376,12 @@ internal abstract class AnnotationBase2 : Annotation
       }
 
       border = new FormFieldState();
-      asoo.amtv("BS", border.GetStore());
+      this.dictionary.amtv("BS", border.GetStore());
    }
 
    private void LoadColorSettings()
    {
-      PdfDictionary dictionary = asoo["MK"] as PdfDictionary;
+      PdfDictionary dictionary = this.dictionary["MK"] as PdfDictionary;
       if (dictionary != null)
       {
          colorSettings = new AnnotationState(dictionary);
@@ -389,12 +389,12 @@ internal abstract class AnnotationBase2 : Annotation
       }
 
       colorSettings = new AnnotationState();
-      asoo.amtv("MK", colorSettings.GetStore());
+      this.dictionary.amtv("MK", colorSettings.GetStore());
    }
 
    private void LoadAppearance(string key)
    {
-      if (asoo["AP"] is PdfDictionary appearances && appearances[key] is PdfDictionary entry)
+      if (dictionary["AP"] is PdfDictionary appearances && appearances[key] is PdfDictionary entry)
       {
          SetAppearanceField(FormNode.Create(entry, asoq), key);
       }
@@ -406,22 +406,22 @@ internal abstract class AnnotationBase2 : Annotation
       {
          FormNode copy = node.CopyFor(asoq);
          SetAppearanceField(copy, key);
-         if (!(asoo["AP"] is PdfDictionary))
+         if (!(dictionary["AP"] is PdfDictionary))
          {
-            asoo.amtv("AP", new PdfDictionary());
+            dictionary.amtv("AP", new PdfDictionary());
          }
 
-         ((PdfDictionary)asoo["AP"]).amtv(key, copy.GetDictionary());
+         ((PdfDictionary)dictionary["AP"]).amtv(key, copy.GetDictionary());
       }
       else
       {
          SetAppearanceField(null, key);
-         if (asoo["AP"] is PdfDictionary)
+         if (dictionary["AP"] is PdfDictionary)
          {
-            ((PdfDictionary)asoo["AP"]).amty(key);
-            if (((PdfDictionary)asoo["AP"]).atyd == 0)
+            ((PdfDictionary)dictionary["AP"]).amty(key);
+            if (((PdfDictionary)dictionary["AP"]).atyd == 0)
             {
-               asoo.amty("AP");
+               dictionary.amty("AP");
             }
          }
       }

@@ -12,34 +12,34 @@ internal class CaretAnnotation : AnnotationBase
 
 	public float X
 	{
-		get { return this.asoj; }
-		set { this.asoj = value; }
+		get { return this.left; }
+		set { this.left = value; }
 	}
 
 	public float Y
 	{
-		get { return this.asok; }
-		set { this.asok = value; }
+		get { return this.top; }
+		set { this.top = value; }
 	}
 
 	public float Width
 	{
-		get { return this.asol; }
+		get { return this.width; }
 
 		set
 		{
-			this.asol = value;
+			this.width = value;
 			this.RemoveAppearance();
 		}
 	}
 
 	public float Height
 	{
-		get { return this.asom; }
+		get { return this.height; }
 
 		set
 		{
-			this.asom = value;
+			this.height = value;
 			this.RemoveAppearance();
 		}
 	}
@@ -49,7 +49,7 @@ internal class CaretAnnotation : AnnotationBase
 	{
 		get
 		{
-			var margins = this.asoo[StringDecryptor.DecryptString("", 62029)] as PdfArray;
+			var margins = this.dictionary[StringDecryptor.DecryptString("", 62029)] as PdfArray;
 			if (margins != null)
 			{
 				try
@@ -75,17 +75,17 @@ internal class CaretAnnotation : AnnotationBase
 			margins.amtj(new PdfNumber(this.Height - value.Top));
 			margins.amtj(new PdfNumber(this.Width - (value.Left + value.Width)));
 			margins.amtj(new PdfNumber(value.Bottom));
-			this.asoo.amtv(StringDecryptor.DecryptString("", 57775), margins);
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 57775), margins);
 			this.RemoveAppearance();
 		}
 	}
 
 	public BorderStyle Border
 	{
-		get { return PdfEnumMapper.NameToOnOffState(this.asoo[StringDecryptor.DecryptString("", 59205)] as PdfName); }
+		get { return PdfEnumMapper.NameToOnOffState(this.dictionary[StringDecryptor.DecryptString("", 59205)] as PdfName); }
 		set
 		{
-			this.asoo.amtv(StringDecryptor.DecryptString("", 61645), PdfEnumMapper.OnOffStateToName(value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 61645), PdfEnumMapper.OnOffStateToName(value));
 			this.RemoveAppearance();
 		}
 	}
@@ -93,7 +93,7 @@ internal class CaretAnnotation : AnnotationBase
 	public CaretAnnotation(float x, float y, float width, float height)
 		: base(x, y, width, height, null)
 	{
-		this.asoo.amtv(StringDecryptor.DecryptString("", 59002), new PdfName(StringDecryptor.DecryptString("", 61360)));
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 59002), new PdfName(StringDecryptor.DecryptString("", 61360)));
 		this.StrokeColor = new RgbColor(0, 0, 255);
 	}
 
@@ -116,12 +116,12 @@ internal class CaretAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.asoo);
-		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
+		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var keys = new[] {StringDecryptor.DecryptString("", 59943), StringDecryptor.DecryptString("", 61567)};
 		for (var i = 0; i < keys.Length; i++)
 		{
-			var entry = this.asoo[keys[i]];
+			var entry = this.dictionary[keys[i]];
 			if (entry != null)
 				dictionary.amtv(keys[i], entry.Clone());
 		}
@@ -139,6 +139,6 @@ internal class CaretAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.asoo.amty(StringDecryptor.DecryptString("", 57631));
+		this.dictionary.amty(StringDecryptor.DecryptString("", 57631));
 	}
 }

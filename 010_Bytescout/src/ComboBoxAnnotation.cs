@@ -16,26 +16,26 @@ internal class ComboBoxAnnotation : TextElement
 	{
 		get
 		{
-			var dv = asoo[StringDecryptor.DecryptString("zwGCkzv6Swo=", 62260)];
-			if (dv == null && asoo[StringDecryptor.DecryptString("zwGCkzv3S1T3x4R90g6a", 59544)] != null)
+			var dv = dictionary[StringDecryptor.DecryptString("zwGCkzv6Swo=", 62260)];
+			if (dv == null && dictionary[StringDecryptor.DecryptString("zwGCkzv3S1T3x4R90g6a", 59544)] != null)
 			{
 				// Inherited from field
-				PdfDictionary field = (asoo[StringDecryptor.DecryptString("zwGCkzv3S1T3x4R90g6a", 59544)] as PdfDictionary);
+				PdfDictionary field = (dictionary[StringDecryptor.DecryptString("zwGCkzv3S1T3x4R90g6a", 59544)] as PdfDictionary);
 				while (field[StringDecryptor.DecryptString("zwGCkzv6Swo=", 62260)] == null && field[StringDecryptor.DecryptString("zwGCkzv3S1T3x4R90g6a", 59544)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzv3S1T3x4R90g6a", 59544)] as PdfDictionary);
 				PdfString value = (field[StringDecryptor.DecryptString("zwGCkzf3fI1s", 61817)] as PdfString);
 				return (value != null) ? value.DecodeText() : "";
 			}
-			PdfString sa = (asoo[StringDecryptor.DecryptString("zwGCkzf3fI1s", 61817)] as PdfString);
+			PdfString sa = (dictionary[StringDecryptor.DecryptString("zwGCkzf3fI1s", 61817)] as PdfString);
 			return (sa != null) ? sa.DecodeText() : "";
 		}
 		set
 		{
 			if (value == null)
 				value = "";
-			if (asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9f4ev", 57499)] == null && asoo[StringDecryptor.DecryptString("zwGCkzf3j2vr", 58308)] != null)
+			if (dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9f4ev", 57499)] == null && dictionary[StringDecryptor.DecryptString("zwGCkzf3j2vr", 58308)] != null)
 			{
-				var field = (asoo[StringDecryptor.DecryptString("zwGCkzf3j2vr", 58308)] as PdfDictionary);
+				var field = (dictionary[StringDecryptor.DecryptString("zwGCkzf3j2vr", 58308)] as PdfDictionary);
 				while(field[StringDecryptor.DecryptString("zwGCkzf6Aok9f4ev", 57499)] == null && field[StringDecryptor.DecryptString("zwGCkzf3j2vr", 58308)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzf3j2vr", 58308)] as PdfDictionary);
 				var options = (field[StringDecryptor.DecryptString("zwGCkxz2RQ==", 59292)] as PdfArray);
@@ -104,8 +104,8 @@ internal class ComboBoxAnnotation : TextElement
             		return ;
 				}
 
-				asoo.amtv(StringDecryptor.DecryptString("zwGCkzz7czvrwq4b", 62058), new PdfString(value, false));
-				asoo.amtv(StringDecryptor.DecryptString("zwGCkzz7czvfS1T3", 57648), new PdfString(value, false));
+				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzz7czvrwq4b", 62058), new PdfString(value, false));
+				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzz7czvfS1T3", 57648), new PdfString(value, false));
 			}
 
             base.Font.Engine.__n3f15e80ae00d018fddd50ecb(value);
@@ -120,11 +120,11 @@ internal class ComboBoxAnnotation : TextElement
 	{
 		get
 		{
-			var dv = asoo[StringDecryptor.DecryptString("zwGCkzX3X3T3w3ev", 62010)];
-			if (dv == null && asoo[StringDecryptor.DecryptString("zwGCkzz7RXfFozY4+Sk=", 62628)] != null)
+			var dv = dictionary[StringDecryptor.DecryptString("zwGCkzX3X3T3w3ev", 62010)];
+			if (dv == null && dictionary[StringDecryptor.DecryptString("zwGCkzz7RXfFozY4+Sk=", 62628)] != null)
 			{
 				// Inherited from field
-				PdfDictionary field = (asoo[StringDecryptor.DecryptString("zwGCkzz7RXfFozY4+Sk=", 62628)] as PdfDictionary);
+				PdfDictionary field = (dictionary[StringDecryptor.DecryptString("zwGCkzz7RXfFozY4+Sk=", 62628)] as PdfDictionary);
 				while (field[StringDecryptor.DecryptString("zwGCkzX3X3T3w3ev", 62010)] == null && field[StringDecryptor.DecryptString("zwGCkzz7RXfFozY4+Sk=", 62628)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzz7RXfFozY4+Sk=", 62628)] as PdfDictionary);
 				PdfObject dvo = field[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)];
@@ -135,9 +135,9 @@ internal class ComboBoxAnnotation : TextElement
 						return (int)(t[0] as PdfNumber).amvh();
 				}
 			}
-			else if (asoo[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)] is PdfArray)
+			else if (dictionary[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)] is PdfArray)
 			{
-				PdfArray t = (asoo[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)] as PdfArray);
+				PdfArray t = (dictionary[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)] as PdfArray);
 				if (t.atya > 0)
 					return (int)(t[0] as PdfNumber).amvh();
 			}
@@ -145,11 +145,11 @@ internal class ComboBoxAnnotation : TextElement
 		}
 		set
 		{
-			var dv = asoo[StringDecryptor.DecryptString("zwGCkzW2knvl1qWJBbxF", 60554)];
-			if (dv == null && asoo[StringDecryptor.DecryptString("zwGCkzj54YJxlnU4", 58180)] != null)
+			var dv = dictionary[StringDecryptor.DecryptString("zwGCkzW2knvl1qWJBbxF", 60554)];
+			if (dv == null && dictionary[StringDecryptor.DecryptString("zwGCkzj54YJxlnU4", 58180)] != null)
 			{
 				// Inherited from field
-				PdfDictionary field = (asoo[StringDecryptor.DecryptString("zwGCkzj54YJxlnU4", 58180)] as PdfDictionary);
+				PdfDictionary field = (dictionary[StringDecryptor.DecryptString("zwGCkzj54YJxlnU4", 58180)] as PdfDictionary);
 				while (field[StringDecryptor.DecryptString("zwGCkzW2knvl1qWJBbxF", 60554)] == null && field[StringDecryptor.DecryptString("zwGCkzj54YJxlnU4", 58180)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzj54YJxlnU4", 58180)] as PdfDictionary);
 				var options = (field[StringDecryptor.DecryptString("zwGCkzy3SF94sw==", 58496)] as PdfArray);
@@ -163,7 +163,7 @@ internal class ComboBoxAnnotation : TextElement
 			}
 			var dvarr2 = new PdfArray();
 			dvarr2.amtj(new PdfNumber(value));
-			asoo.amtv(StringDecryptor.DecryptString("zwGCkzN/fyvYzpQB", 60388), dvarr2);
+			dictionary.amtv(StringDecryptor.DecryptString("zwGCkzN/fyvYzpQB", 60388), dvarr2);
 			if (value >= 0 && value < Lines.Count)
 				Value = Lines[value];
 		}
@@ -173,10 +173,10 @@ internal class ComboBoxAnnotation : TextElement
 	{
 		get
 		{
-			var deVal = asoo[StringDecryptor.DecryptString("zwGCkzU+123k0pw4", 58671)];
-			if (deVal == null && asoo[StringDecryptor.DecryptString("zwGCkzU+124Ec=", 60448)] != null)
+			var deVal = dictionary[StringDecryptor.DecryptString("zwGCkzU+123k0pw4", 58671)];
+			if (deVal == null && dictionary[StringDecryptor.DecryptString("zwGCkzU+124Ec=", 60448)] != null)
 			{
-				PdfDictionary field = asoo[StringDecryptor.DecryptString("zwGCkzU+124Ec=", 60448)] as PdfDictionary;
+				PdfDictionary field = dictionary[StringDecryptor.DecryptString("zwGCkzU+124Ec=", 60448)] as PdfDictionary;
 				while (field[StringDecryptor.DecryptString("zwGCkzU+123k0pw4", 58671)] == null && field[StringDecryptor.DecryptString("zwGCkzU+124Ec=", 60448)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzU+124Ec=", 60448)] as PdfDictionary);
 				PdfObject dv = field[StringDecryptor.DecryptString("zwGCkzU+124Ud8uug==", 59545)];
@@ -195,7 +195,7 @@ internal class ComboBoxAnnotation : TextElement
 			}
 			else
 			{
-				var ownVal = asoo[StringDecryptor.DecryptString("zwGCkzU+124Ud8uug==", 59545)];
+				var ownVal = dictionary[StringDecryptor.DecryptString("zwGCkzU+124Ud8uug==", 59545)];
 				if (ownVal != null && ownVal is PdfArray)
 				{
 					PdfArray p = (ownVal as PdfArray);
@@ -211,11 +211,11 @@ internal class ComboBoxAnnotation : TextElement
 		}
 		set
 		{
-			var dv = asoo[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)];
-			if (dv == null && asoo[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
+			var dv = dictionary[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)];
+			if (dv == null && dictionary[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
 			{
 				// Inherited from field
-				PdfDictionary field = (asoo[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
+				PdfDictionary field = (dictionary[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
 				while (field[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)] == null && field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
 				var options = (field[StringDecryptor.DecryptString("zwGCkzQ9+Ag=", 63241)] as PdfArray);
@@ -252,7 +252,7 @@ internal class ComboBoxAnnotation : TextElement
 						field.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
 						field.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
 						
-						var kid = (PdfDictionary)asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
+						var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
 						if (kid != null)
 						{
 							var ap = kid[StringDecryptor.DecryptString("zwGCkA==", 59340)];
@@ -277,7 +277,7 @@ internal class ComboBoxAnnotation : TextElement
 							DrawText(value, writer);
 							writer.agxv();
 							kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 59340), writer.aios());
-							asoo.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
+							dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
 						}
 						// setting other options
 						if (field[StringDecryptor.DecryptString("zwGCkzY9eTf2Pw==", 61754)] != null && asoq is DocumentContext)
@@ -293,16 +293,16 @@ internal class ComboBoxAnnotation : TextElement
 										ComboBoxAnnotation w = (ComboBoxAnnotation)page.Annotations[wkidx];
 										if (w.QualifiedName == QualifiedName)
 										{
-											if (w.asoo[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)] == null && w.asoo[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
+											if (w.dictionary[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)] == null && w.dictionary[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
 											{
-												field = (w.asoo[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
+												field = (w.dictionary[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
 												while (field[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)] == null && field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
 													field = (field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
 												dvarr = new PdfArray();
 												dvarr.amtj(new PdfNumber(index));
 												field.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
 												field.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
-												kid = (PdfDictionary)w.asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
+												kid = (PdfDictionary)w.dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
 												if (kid != null)
 												{
 													var ap = kid[StringDecryptor.DecryptString("zwGCkA==", 59340)];
@@ -327,7 +327,7 @@ internal class ComboBoxAnnotation : TextElement
 													w.DrawText(value, writer);
 													writer.agxv();
 													kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 59340), writer.aios());
-													w.asoo.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
+													w.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
 												}
 											}
 										}
@@ -367,9 +367,9 @@ internal class ComboBoxAnnotation : TextElement
 				// options exporting
 				PdfArray dvarr = new PdfArray();
 				dvarr.amtj(new PdfNumber(ix));
-				asoo.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
-				asoo.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(Lines[ix], false));
-				var kid = (PdfDictionary)asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
+				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
+				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(Lines[ix], false));
+				var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
 				if (kid != null)
 				{
 					var ap = kid[StringDecryptor.DecryptString("zwGCkA==", 59340)];
@@ -395,10 +395,10 @@ internal class ComboBoxAnnotation : TextElement
 	{
 		get
 		{
-			var deVal = asoo[StringDecryptor.DecryptString("zwGCkzb3hYY=", 57475)];
-			if (deVal == null && asoo[StringDecryptor.DecryptString("zwGCkzb3hYPe", 63186)] != null)
+			var deVal = dictionary[StringDecryptor.DecryptString("zwGCkzb3hYY=", 57475)];
+			if (deVal == null && dictionary[StringDecryptor.DecryptString("zwGCkzb3hYPe", 63186)] != null)
 			{
-				PdfDictionary field = asoo[StringDecryptor.DecryptString("zwGCkzb3hYPe", 63186)] as PdfDictionary;
+				PdfDictionary field = dictionary[StringDecryptor.DecryptString("zwGCkzb3hYPe", 63186)] as PdfDictionary;
 				while (field[StringDecryptor.DecryptString("zwGCkzb3hYY=", 57475)] == null && field[StringDecryptor.DecryptString("zwGCkzb3hYPe", 63186)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzb3hYPe", 63186)] as PdfDictionary);
 				PdfObject dv = field[StringDecryptor.DecryptString("zwGCkzb3hYSA68iQ==", 59920)];
@@ -418,7 +418,7 @@ internal class ComboBoxAnnotation : TextElement
 			}
 			else
 			{
-				var ownVal = asoo[StringDecryptor.DecryptString("zwGCkzb3hYSA68iQ==", 59920)];
+				var ownVal = dictionary[StringDecryptor.DecryptString("zwGCkzb3hYSA68iQ==", 59920)];
 				if (ownVal != null && ownVal is PdfArray)
 				{
 					PdfArray p = (ownVal as PdfArray);
@@ -435,11 +435,11 @@ internal class ComboBoxAnnotation : TextElement
 		}
 		set
 		{
-			var dv = asoo[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)];
-			if (dv == null && asoo[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
+			var dv = dictionary[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)];
+			if (dv == null && dictionary[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
 			{
 				// Inherited from field
-				PdfDictionary field = (asoo[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
+				PdfDictionary field = (dictionary[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
 				while (field[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)] == null && field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
 					field = (field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
 				var options = (field[StringDecryptor.DecryptString("zwGCkzvxf+ljlSU=", 63612)] as PdfArray);
@@ -466,7 +466,7 @@ internal class ComboBoxAnnotation : TextElement
 						field.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
 						field.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(coptions[index], false));
 						
-						var kid = (PdfDictionary)asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
+						var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
 						if (kid != null)
 						{
 							var ap = kid[StringDecryptor.DecryptString("zwGCkA==", 61390)];
@@ -491,7 +491,7 @@ internal class ComboBoxAnnotation : TextElement
 							DrawText(value, writer);
 							writer.agxv();
 							kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 61390), writer.aios());
-							asoo.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
+							dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
 						}
 						// setting other options
 						if (field[StringDecryptor.DecryptString("zwGCkzb3hYSQKw==", 60862)] != null && asoq is DocumentContext)
@@ -507,16 +507,16 @@ internal class ComboBoxAnnotation : TextElement
 										ComboBoxAnnotation w = (ComboBoxAnnotation)page.Annotations[wkidx];
 										if (w.QualifiedName == QualifiedName)
 										{
-											if (w.asoo[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)] == null && w.asoo[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
+											if (w.dictionary[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)] == null && w.dictionary[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
 											{
-												field = (w.asoo[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
+												field = (w.dictionary[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
 												while (field[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)] == null && field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
 													field = (field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
 												dvarr = new PdfArray();
 												dvarr.amtj(new PdfNumber(index));
 												field.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
 												field.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(value, false));
-												kid = (PdfDictionary)w.asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
+												kid = (PdfDictionary)w.dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
 												if (kid != null)
 												{
 													var ap = kid[StringDecryptor.DecryptString("zwGCkA==", 61390)];
@@ -541,7 +541,7 @@ internal class ComboBoxAnnotation : TextElement
 													w.DrawText(value, writer);
 													writer.agxv();
 													kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 61390), writer.aios());
-													w.asoo.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
+													w.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
 												}
 											}
 										}
@@ -570,9 +570,9 @@ internal class ComboBoxAnnotation : TextElement
 				// options exporting
 				PdfArray dvarr = new PdfArray();
 				dvarr.amtj(new PdfNumber(ix));
-				asoo.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
-				asoo.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(Lines[ix], false));
-				var kid = (PdfDictionary)asoo[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
+				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
+				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(Lines[ix], false));
+				var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
 				if (kid != null)
 				{
 					var ap = kid[StringDecryptor.DecryptString("zwGCkA==", 61390)];
@@ -598,9 +598,9 @@ internal class ComboBoxAnnotation : TextElement
     {
         if (base.asop != null)
         {
-            PdfDictionary wdg = DictionaryCloner.afqo(this.asoo);
-			ConnectorShape.CopyPropertiesTo(this.asoo, wdg);
-			TextElement.CopyStandardEntries(this.asoo, wdg);
+            PdfDictionary wdg = DictionaryCloner.afqo(this.dictionary);
+			ConnectorShape.CopyPropertiesTo(this.dictionary, wdg);
+			TextElement.CopyStandardEntries(this.dictionary, wdg);
 			ComboBoxAnnotation comboBox = new ComboBoxAnnotation(wdg, document);
 			comboBox.afqj(this.asop, false);
 			comboBox.afqj(page, true);
@@ -663,7 +663,7 @@ internal class ComboBoxAnnotation : TextElement
         AppearanceBuilder bcv = bcp;
         DrawContent(bcv);
         appDict.amtv(StringDecryptor.DecryptString("zwGCkzr1g19X2Z8IrQ==", 60919), bcp.aios());
-        this.asoo.amtv(StringDecryptor.DecryptString("zwGCkzr0ykA=", 58303), appDict);
+        this.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzr0ykA=", 58303), appDict);
     }
 
 	private void DrawContent(AppearanceBuilder writer)
@@ -692,8 +692,8 @@ internal class ComboBoxAnnotation : TextElement
 			Font.Size = found.Size;
 
 			// clearing DA
-            if (asoo[StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958)] != null)
-                asoo.amty(StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958));
+            if (dictionary[StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958)] != null)
+                dictionary.amty(StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958));
 		}
 		var f = new Settings();
 		f.Fill = VerticalAlignment.Middle;
@@ -741,6 +741,6 @@ internal class ComboBoxAnnotation : TextElement
 		DrawText(StringDecryptor.DecryptString("zwGCkxp4mloper5364U8niE=", 58675), caWriter);
 		caWriter.agxv();
 		caAppDict.amtv(StringDecryptor.DecryptString("zwGCkzfcMfIneVI=", 61001), caWriter.aios());
-        this.asoo.amtv(StringDecryptor.DecryptString("zwGCkzv7VnnGGfpj", 63231), caAppDict);
+        this.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzv7VnnGGfpj", 63231), caAppDict);
 	}
 }

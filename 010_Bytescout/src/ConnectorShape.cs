@@ -31,7 +31,7 @@ internal abstract class ConnectorShape : AnnotationBase2
     {
         get
         {
-            return asoo["N"] is PdfString name ? name.DecodeText() : "";
+            return dictionary["N"] is PdfString name ? name.DecodeText() : "";
         }
 
         internal set
@@ -41,7 +41,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 return;
             }
 
-            asoo.amtv("N", new PdfString(value, false));
+            dictionary.amtv("N", new PdfString(value, false));
         }
     }
 
@@ -50,7 +50,7 @@ internal abstract class ConnectorShape : AnnotationBase2
         get
         {
             StringBuilder stringBuilder = new StringBuilder();
-            PdfString text = asoo["T"] as PdfString;
+            PdfString text = dictionary["T"] as PdfString;
             if (text != null)
             {
                 stringBuilder.Append(text.DecodeText());
@@ -60,7 +60,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 stringBuilder.Append((this as RadioButtonAnnotation).ExportValue);
             }
 
-            PdfDictionary parent = asoo["Parent"] as PdfDictionary;
+            PdfDictionary parent = dictionary["Parent"] as PdfDictionary;
             while (parent != null)
             {
                 text = parent["T"] as PdfString;
@@ -83,25 +83,25 @@ internal abstract class ConnectorShape : AnnotationBase2
                 if (array[array.Length - 1] != "")
                 {
                     string text3 = "";
-                    if (asoo["T"] != null && asoo["TU"] != null)
+                    if (dictionary["T"] != null && dictionary["TU"] != null)
                     {
-                        string text = asoo["T"].ToString();
-                        string text2 = asoo["TU"].ToString();
+                        string text = dictionary["T"].ToString();
+                        string text2 = dictionary["TU"].ToString();
                         text3 = text2.Replace(text, "");
                     }
 
-                    asoo.amtv("T", new PdfString(array[array.Length - 1], false));
-                    if (asoo["TU"] != null)
+                    dictionary.amtv("T", new PdfString(array[array.Length - 1], false));
+                    if (dictionary["TU"] != null)
                     {
-                        asoo.amtv("TU", new PdfString(array[array.Length - 1] + text3, false));
+                        dictionary.amtv("TU", new PdfString(array[array.Length - 1] + text3, false));
                     }
                 }
                 else
                 {
-                    asoo.amty("T");
+                    dictionary.amty("T");
                 }
 
-                PdfDictionary parent = asoo["Parent"] as PdfDictionary;
+                PdfDictionary parent = dictionary["Parent"] as PdfDictionary;
                 for (var num = array.Length - 2; num >= 0 && parent != null; num--)
                 {
                     parent.amtv("T", new PdfString(array[num], false));
@@ -115,7 +115,7 @@ internal abstract class ConnectorShape : AnnotationBase2
     {
         get
         {
-            return asoo["A"] is PdfString text ? text.DecodeText() : "";
+            return dictionary["A"] is PdfString text ? text.DecodeText() : "";
         }
 
         set
@@ -125,7 +125,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 value = "";
             }
 
-            asoo.amtv("A", new PdfString(value, false));
+            dictionary.amtv("A", new PdfString(value, false));
         }
     }
 
@@ -244,7 +244,7 @@ internal abstract class ConnectorShape : AnnotationBase2
     {
         get
         {
-            return asoo["MK"] is PdfString comment ? comment.DecodeText() : "";
+            return dictionary["MK"] is PdfString comment ? comment.DecodeText() : "";
         }
 
         set
@@ -254,7 +254,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 return;
             }
 
-            asoo.amtv("MK", new PdfString(value, false));
+            dictionary.amtv("MK", new PdfString(value, false));
         }
     }
 
@@ -262,10 +262,10 @@ internal abstract class ConnectorShape : AnnotationBase2
     {
         get
         {
-            PdfNumber flags = asoo["F"] as PdfNumber;
-            if (flags == null && asoo["Parent"] != null)
+            PdfNumber flags = dictionary["F"] as PdfNumber;
+            if (flags == null && dictionary["Parent"] != null)
             {
-                PdfDictionary parent = asoo["Parent"] as PdfDictionary;
+                PdfDictionary parent = dictionary["Parent"] as PdfDictionary;
                 while (parent["F"] == null && parent["Parent"] != null)
                 {
                     parent = parent["Parent"] as PdfDictionary;
@@ -279,7 +279,7 @@ internal abstract class ConnectorShape : AnnotationBase2
 
         set
         {
-            asoo.amtv("F", new PdfNumber(value));
+            dictionary.amtv("F", new PdfNumber(value));
         }
     }
 
@@ -423,7 +423,7 @@ internal abstract class ConnectorShape : AnnotationBase2
 
     private void LoadAppearance(string key)
     {
-        PdfDictionary appearances = asoo["AP"] as PdfDictionary;
+        PdfDictionary appearances = dictionary["AP"] as PdfDictionary;
         if (appearances == null)
         {
             return;
@@ -440,12 +440,12 @@ internal abstract class ConnectorShape : AnnotationBase2
         if (node == null)
         {
             StoreAppearance(null, key);
-            if (asoo["AP"] is PdfDictionary)
+            if (dictionary["AP"] is PdfDictionary)
             {
-                (asoo["AP"] as PdfDictionary).amty(key);
-                if ((asoo["AP"] as PdfDictionary).atyd == 0)
+                (dictionary["AP"] as PdfDictionary).amty(key);
+                if ((dictionary["AP"] as PdfDictionary).atyd == 0)
                 {
-                    asoo.amty("AP");
+                    dictionary.amty("AP");
                 }
             }
 
@@ -454,12 +454,12 @@ internal abstract class ConnectorShape : AnnotationBase2
 
         TextNode2 copy = (TextNode2)node.CopyFor(asoq);
         StoreAppearance(copy, key);
-        if ((asoo["AP"] as PdfDictionary) == null)
+        if ((dictionary["AP"] as PdfDictionary) == null)
         {
-            asoo.amtv("AP", new PdfDictionary());
+            dictionary.amtv("AP", new PdfDictionary());
         }
 
-        (asoo["AP"] as PdfDictionary).amtv(key, copy.GetDictionary());
+        (dictionary["AP"] as PdfDictionary).amtv(key, copy.GetDictionary());
     }
 
     private void StoreAppearance(TextNode2 node, string key)

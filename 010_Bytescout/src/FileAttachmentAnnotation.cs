@@ -16,44 +16,44 @@ internal class FileAttachmentAnnotation : AnnotationBase
 
 	public float X
 	{
-		get { return this.asoj; }
-		set { this.asoj = value; }
+		get { return this.left; }
+		set { this.left = value; }
 	}
 
 	public float Y
 	{
-		get { return this.asok; }
-		set { this.asok = value; }
+		get { return this.top; }
+		set { this.top = value; }
 	}
 
 	public float Width
 	{
-		get { return this.asol; }
+		get { return this.width; }
 
 		set
 		{
-			this.asol = value;
+			this.width = value;
 			this.RemoveAppearance();
 		}
 	}
 
 	public float Height
 	{
-		get { return this.asom; }
+		get { return this.height; }
 
 		set
 		{
-			this.asom = value;
+			this.height = value;
 			this.RemoveAppearance();
 		}
 	}
 
 	public FileAttachmentIcon Icon
 	{
-		get { return PdfEnumMapper.NameToOptionMode(this.asoo[StringDecryptor.DecryptString("", 62432)] as PdfName); }
+		get { return PdfEnumMapper.NameToOptionMode(this.dictionary[StringDecryptor.DecryptString("", 62432)] as PdfName); }
 		set
 		{
-			this.asoo.amtv(StringDecryptor.DecryptString("", 58437), PdfEnumMapper.OptionModeToName(value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 58437), PdfEnumMapper.OptionModeToName(value));
 			this.RemoveAppearance();
 		}
 	}
@@ -73,7 +73,7 @@ internal class FileAttachmentAnnotation : AnnotationBase
 		{
 			if (this.fileSpec == null)
 			{
-				var dictionary = this.asoo[StringDecryptor.DecryptString("", 59198)] as PdfDictionary;
+				var dictionary = this.dictionary[StringDecryptor.DecryptString("", 59198)] as PdfDictionary;
 				if (dictionary == null)
 					return null;
 				this.fileSpec = new FieldSource(dictionary);
@@ -134,12 +134,12 @@ internal class FileAttachmentAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.asoo);
-		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
-		var first = this.asoo[StringDecryptor.DecryptString("", 58811)];
+		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
+		var first = this.dictionary[StringDecryptor.DecryptString("", 58811)];
 		if (first != null)
 			dictionary.amtv(StringDecryptor.DecryptString("", 58811), first.Clone());
-		var second = this.asoo[StringDecryptor.DecryptString("", 58692)];
+		var second = this.dictionary[StringDecryptor.DecryptString("", 58692)];
 		if (second != null)
 			dictionary.amtv(StringDecryptor.DecryptString("", 58692), second.Clone());
 		var copy = new FileAttachmentAnnotation(dictionary, document);
@@ -155,7 +155,7 @@ internal class FileAttachmentAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.asoo.amty(StringDecryptor.DecryptString("", 63247));
+		this.dictionary.amty(StringDecryptor.DecryptString("", 63247));
 	}
 
 	private void WriteEmbeddedFile(Stream output)
@@ -176,8 +176,8 @@ internal class FileAttachmentAnnotation : AnnotationBase
 
 	private void SetFileSpec(FieldSource spec)
 	{
-		this.asoo.amtv(StringDecryptor.DecryptString("", 59304), new PdfName(StringDecryptor.DecryptString("", 57542)));
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 59304), new PdfName(StringDecryptor.DecryptString("", 57542)));
 		this.fileSpec = spec;
-		this.asoo.amtv(StringDecryptor.DecryptString("", 63648), this.fileSpec.ajlk());
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 63648), this.fileSpec.ajlk());
 	}
 }

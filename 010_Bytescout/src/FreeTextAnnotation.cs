@@ -20,34 +20,34 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 	public float X
 	{
-		get { return this.asoj; }
-		set { this.asoj = value; }
+		get { return this.left; }
+		set { this.left = value; }
 	}
 
 	public float Y
 	{
-		get { return this.asok; }
-		set { this.asok = value; }
+		get { return this.top; }
+		set { this.top = value; }
 	}
 
 	public float Width
 	{
-		get { return this.asol; }
+		get { return this.width; }
 
 		set
 		{
-			this.asol = value;
+			this.width = value;
 			this.RemoveAppearance();
 		}
 	}
 
 	public float Height
 	{
-		get { return this.asom; }
+		get { return this.height; }
 
 		set
 		{
-			this.asom = value;
+			this.height = value;
 			this.RemoveAppearance();
 		}
 	}
@@ -88,13 +88,13 @@ internal partial class FreeTextAnnotation : AnnotationBase
 	{
 		get
 		{
-			var number = this.asoo[StringDecryptor.DecryptString("", 63116)] as PdfNumber;
+			var number = this.dictionary[StringDecryptor.DecryptString("", 63116)] as PdfNumber;
 			return number == null ? TextAlignment.Left : PdfEnumMapper.NumberToScaleMode(number);
 		}
 
 		set
 		{
-			this.asoo.amtv(StringDecryptor.DecryptString("", 61165), new PdfNumber((int) value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 61165), new PdfNumber((int) value));
 			this.RemoveAppearance();
 		}
 	}
@@ -105,11 +105,11 @@ internal partial class FreeTextAnnotation : AnnotationBase
 		{
 			if (this.border == null)
 			{
-				var dictionary = this.asoo[StringDecryptor.DecryptString("", 61934)] as PdfDictionary;
+				var dictionary = this.dictionary[StringDecryptor.DecryptString("", 61934)] as PdfDictionary;
 				if (dictionary == null)
 				{
 					this.border = new FormFieldState();
-					this.asoo.amtv(StringDecryptor.DecryptString("", 61934), this.border.GetStore());
+					this.dictionary.amtv(StringDecryptor.DecryptString("", 61934), this.border.GetStore());
 				}
 				else
 					this.border = new FormFieldState(dictionary);
@@ -126,11 +126,11 @@ internal partial class FreeTextAnnotation : AnnotationBase
 		{
 			if (this.action == null)
 			{
-				var dictionary = this.asoo[StringDecryptor.DecryptString("", 63711)] as PdfDictionary;
+				var dictionary = this.dictionary[StringDecryptor.DecryptString("", 63711)] as PdfDictionary;
 				if (dictionary == null)
 				{
 					this.action = new DocumentState();
-					this.asoo.amtv(StringDecryptor.DecryptString("", 63711), this.action.GetStore());
+					this.dictionary.amtv(StringDecryptor.DecryptString("", 63711), this.action.GetStore());
 				}
 				else
 					this.action = new DocumentState(dictionary);
@@ -146,7 +146,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 	{
 		get
 		{
-			var margins = this.asoo[StringDecryptor.DecryptString("", 61810)] as PdfArray;
+			var margins = this.dictionary[StringDecryptor.DecryptString("", 61810)] as PdfArray;
 			if (margins != null)
 			{
 				try
@@ -172,7 +172,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 			margins.amtj(new PdfNumber(this.Height - value.Top));
 			margins.amtj(new PdfNumber(this.Width - (value.Left + value.Width)));
 			margins.amtj(new PdfNumber(value.Bottom));
-			this.asoo.amtv(StringDecryptor.DecryptString("", 62021), margins);
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 62021), margins);
 			this.RemoveAppearance();
 		}
 	}
@@ -180,7 +180,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 	public FreeTextAnnotation(float x, float y, float width, float height)
 		: base(x, y, width, height, null)
 	{
-		this.asoo.amtv(StringDecryptor.DecryptString("", 60010), new PdfName(StringDecryptor.DecryptString("", 57890)));
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 60010), new PdfName(StringDecryptor.DecryptString("", 57890)));
 		this.font = new Font2(StandardFonts.Helvetica, 12);
 		this.font.Changed += this.OnFontChanged;
 		this.textColor = new RgbColor(0, 0, 0);
@@ -212,8 +212,8 @@ internal partial class FreeTextAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.asoo);
-		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
+		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var keys = new[]
 		{
 			StringDecryptor.DecryptString("", 62052), StringDecryptor.DecryptString("", 61022),
@@ -223,15 +223,15 @@ internal partial class FreeTextAnnotation : AnnotationBase
 		};
 		for (var i = 0; i < keys.Length; i++)
 		{
-			var entry = this.asoo[keys[i]];
+			var entry = this.dictionary[keys[i]];
 			if (entry != null)
 				dictionary.amtv(keys[i], entry.Clone());
 		}
 
-		var margins = this.asoo[StringDecryptor.DecryptString("", 62944)] as PdfArray;
+		var margins = this.dictionary[StringDecryptor.DecryptString("", 62944)] as PdfArray;
 		if (margins != null)
 			dictionary.amtv(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.anmd(margins, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
-		var borderDictionary = this.asoo[StringDecryptor.DecryptString("", 59037)] as PdfDictionary;
+		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 59037)] as PdfDictionary;
 		if (borderDictionary != null)
 			dictionary.amtv(StringDecryptor.DecryptString("", 59037), FormFieldState.CopyEntries(borderDictionary));
 		var copy = new FreeTextAnnotation(dictionary, document, false);
@@ -252,7 +252,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.asoo.amty(StringDecryptor.DecryptString("", 63159));
+		this.dictionary.amty(StringDecryptor.DecryptString("", 63159));
 	}
 
 	private void UpdateDefaultAppearance()
@@ -276,7 +276,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 						break;
 				}
 
-				this.asoo.amtv(StringDecryptor.DecryptString("", 59448), new PdfString(Encoding.ASCII.GetBytes(appearance), false));
+				this.dictionary.amtv(StringDecryptor.DecryptString("", 59448), new PdfString(Encoding.ASCII.GetBytes(appearance), false));
 			}
 		}
 	}
@@ -291,7 +291,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 	{
 		if (this.asoq != null)
 		{
-			var appearance = this.asoo[StringDecryptor.DecryptString("", 59498)] as PdfString;
+			var appearance = this.dictionary[StringDecryptor.DecryptString("", 59498)] as PdfString;
 			byte[] data = null;
 			if (appearance != null)
 				data = appearance.GetBytes();

@@ -18,11 +18,11 @@ internal class InkAnnotation : AnnotationBase
 		{
 			if (this.strokes == null)
 			{
-				var coordinates = this.asoo[StringDecryptor.DecryptString("", 59909)] as PdfArray;
+				var coordinates = this.dictionary[StringDecryptor.DecryptString("", 59909)] as PdfArray;
 				if (coordinates == null)
 				{
 					coordinates = new PdfArray();
-					this.asoo.amtv(StringDecryptor.DecryptString("", 59909), coordinates);
+					this.dictionary.amtv(StringDecryptor.DecryptString("", 59909), coordinates);
 				}
 
 				this.strokes = new PolylineCollection(coordinates, this.asop);
@@ -58,10 +58,10 @@ internal class InkAnnotation : AnnotationBase
 		else
 			this.strokes = strokes;
 		this.strokes.Changed += this.OnStrokesChanged;
-		this.asoo.amtv(StringDecryptor.DecryptString("", 58171), new PdfName(StringDecryptor.DecryptString("", 62069)));
-		this.asoo.amtv(StringDecryptor.DecryptString("", 62523), this.strokes.Coordinates);
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 58171), new PdfName(StringDecryptor.DecryptString("", 62069)));
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 62523), this.strokes.Coordinates);
 		this.border = new FormFieldState();
-		this.asoo.amtv(StringDecryptor.DecryptString("", 61581), this.border.GetStore());
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 61581), this.border.GetStore());
 		this.StrokeColor = new RgbColor(0, 0, 0);
 	}
 
@@ -89,12 +89,12 @@ internal class InkAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.asoo);
-		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
-		var borderDictionary = this.asoo[StringDecryptor.DecryptString("", 60157)] as PdfDictionary;
+		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
+		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 60157)] as PdfDictionary;
 		if (borderDictionary != null)
 			dictionary.amtv(StringDecryptor.DecryptString("", 60157), FormFieldState.CopyEntries(borderDictionary));
-		var inkList = this.asoo[StringDecryptor.DecryptString("", 61948)] as PdfArray;
+		var inkList = this.dictionary[StringDecryptor.DecryptString("", 61948)] as PdfArray;
 		if (inkList != null)
 		{
 			var copiedList = new PdfArray();
@@ -121,18 +121,18 @@ internal class InkAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.asoo.amty(StringDecryptor.DecryptString("", 60417));
+		this.dictionary.amty(StringDecryptor.DecryptString("", 60417));
 	}
 
 	private void LoadBorder()
 	{
-		var dictionary = this.asoo[StringDecryptor.DecryptString("", 63704)] as PdfDictionary;
+		var dictionary = this.dictionary[StringDecryptor.DecryptString("", 63704)] as PdfDictionary;
 		if (dictionary != null)
 			this.border = new FormFieldState(dictionary);
 		else
 		{
 			this.border = new FormFieldState();
-			this.asoo.amtv(StringDecryptor.DecryptString("", 63704), this.border.GetStore());
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 63704), this.border.GetStore());
 		}
 
 		this.border.Modified += this.OnBorderChanged;

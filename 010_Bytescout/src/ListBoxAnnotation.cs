@@ -69,7 +69,7 @@ class ListBoxAnnotation : TextElement
 	/// </summary>
 	public int[] SelectedIndices {
 		get {
-			PdfObject x = asoo["I"];
+			PdfObject x = dictionary["I"];
 			if (x is PdfArray) {
 				PdfArray xx = (PdfArray)x;
 				int[] retVal = new int[xx.atya];
@@ -83,8 +83,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
-				asoo.amty("I");
-				asoo.amty("V");
+				dictionary.amty("I");
+				dictionary.amty("V");
 			} else {
 				PdfArray v = new PdfArray();
 				PdfArray opts = new PdfArray();
@@ -94,8 +94,8 @@ class ListBoxAnnotation : TextElement
 						opts.amtj(new PdfString(Lines[value[i]], false));
 					}
 				}
-				asoo.amtv("I", v);
-				asoo.amtv("V", opts);
+				dictionary.amtv("I", v);
+				dictionary.amtv("V", opts);
 			}
 			RebuildAppearance();
 		}
@@ -103,7 +103,7 @@ class ListBoxAnnotation : TextElement
 	
 	public string[] SelectedItems {
 		get {
-			PdfObject x = asoo["Opt"];
+			PdfObject x = dictionary["Opt"];
 			if (x is PdfArray) {
 				PdfArray xx = (PdfArray)x;
 				string[] retVal = new string[xx.atya];
@@ -120,8 +120,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
-				asoo.amty("V");
-				asoo.amty("Opt");
+				dictionary.amty("V");
+				dictionary.amty("Opt");
 			} else {
 				int[] indexes = new int[value.Length];
 				for (int i=0; i<value.Length; i++) {
@@ -151,8 +151,8 @@ class ListBoxAnnotation : TextElement
 						opts.amtj(new PdfString(Lines[indexes[i]], false));
 					}
 				}
-				asoo.amtv("V", v);
-				asoo.amtv("Opt", opts);
+				dictionary.amtv("V", v);
+				dictionary.amtv("Opt", opts);
 			}
 			RebuildAppearance();
 		}
@@ -160,7 +160,7 @@ class ListBoxAnnotation : TextElement
 	
 	public string[] ExportValues {
 		get {
-			PdfObject x = asoo["Opt"];
+			PdfObject x = dictionary["Opt"];
 			if (x is PdfArray) {
 				PdfArray xx = (PdfArray)x;
 				string[] retVal = new string[xx.atya];
@@ -176,8 +176,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
-				asoo.amty("I");
-				asoo.amty("Opt");
+				dictionary.amty("I");
+				dictionary.amty("Opt");
 			} else {
 				int[] indexes = new int[value.Length];
 				for (int i=0; i<value.Length; i++) {
@@ -199,8 +199,8 @@ class ListBoxAnnotation : TextElement
 						opts.amtj(new PdfString(Lines[indexes[i]], false));
 					}
 				}
-				asoo.amtv("I", v);
-				asoo.amtv("Opt", opts);
+				dictionary.amtv("I", v);
+				dictionary.amtv("Opt", opts);
 			}
 			RebuildAppearance();
 		}
@@ -218,16 +218,16 @@ class ListBoxAnnotation : TextElement
 			DrawItems(cont);
 			
 		mk.amtv("N", cont.aios());
-		asoo.amtv("AP", mk);
+		dictionary.amtv("AP", mk);
 	}
 
     internal override Annotation Duplicate(PdfDocument2 doc, PdfPage page)
 	{
 		if (asop == null) {
-			PdfDictionary c = DictionaryCloner.afqo(asoo);
+			PdfDictionary c = DictionaryCloner.afqo(dictionary);
 
-			ConnectorShape.CopyPropertiesTo(asoo, c);
-			TextElement.CopyStandardEntries(asoo, c);
+			ConnectorShape.CopyPropertiesTo(dictionary, c);
+			TextElement.CopyStandardEntries(dictionary, c);
 			
 			ListBoxAnnotation ret = new ListBoxAnnotation(c, doc);
 			ret.afqj(asop, false);
@@ -310,7 +310,7 @@ class ListBoxAnnotation : TextElement
 
 		stream.agxq(1, 0, 0, 1, 0, Height);
 
-		PdfObject selObject = asoo["I"];
+		PdfObject selObject = dictionary["I"];
 		
 		if (selObject != null)
 		if (selObject is PdfArray) {

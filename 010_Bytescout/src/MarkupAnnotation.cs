@@ -15,10 +15,10 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 	public Polyline Vertices {
 		get {
 			if (vertices == null) {
-				var array = asoo[StringDecryptor.DecryptString("", 62149)] as PdfArray;
+				var array = dictionary[StringDecryptor.DecryptString("", 62149)] as PdfArray;
 				if (array == null) {
 					array = new PdfArray();
-					asoo.amtv(StringDecryptor.DecryptString("", 62149), array);
+					dictionary.amtv(StringDecryptor.DecryptString("", 62149), array);
 				}
 				vertices = new Polyline(array, asop);
 				vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
@@ -28,16 +28,16 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 	}
 	public Brush2 FillColor {
 		get {
-			if (asoo[StringDecryptor.DecryptString("", 60199)] == null) {
+			if (dictionary[StringDecryptor.DecryptString("", 60199)] == null) {
 				return null;
 			}
-			return PdfEnumMapper.ArrayToPdfColor(asoo[StringDecryptor.DecryptString("", 60199)] as PdfArray);
+			return PdfEnumMapper.ArrayToPdfColor(dictionary[StringDecryptor.DecryptString("", 60199)] as PdfArray);
 		}
 		set {
 			if (value == null) {
-				asoo.amty(StringDecryptor.DecryptString("", 63165));
+				dictionary.amty(StringDecryptor.DecryptString("", 63165));
 			} else {
-				asoo.amtv(StringDecryptor.DecryptString("", 63165), PdfEnumMapper.PdfColorToArray(value));
+				dictionary.amtv(StringDecryptor.DecryptString("", 63165), PdfEnumMapper.PdfColorToArray(value));
 			}
 			ResetCache();
 		}
@@ -53,7 +53,7 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 			vertices = points;
 		}
 		vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
-		asoo.amtv(StringDecryptor.DecryptString("", 62274), vertices.Coordinates);
+		dictionary.amtv(StringDecryptor.DecryptString("", 62274), vertices.Coordinates);
 		base.StrokeColor = new RgbColor(0, 0, 0);
 	}
 	internal MarkupAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
@@ -86,10 +86,10 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 		}
 	}
 	private void LoadAppearance() {
-		var dictionary = asoo[StringDecryptor.DecryptString("", 62008)] as PdfDictionary;
+		var dictionary = this.dictionary[StringDecryptor.DecryptString("", 62008)] as PdfDictionary;
 		if (dictionary == null) {
 			appearance = new FormFieldState();
-			asoo.amtv(StringDecryptor.DecryptString("", 62008), appearance.GetStore());
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 62008), appearance.GetStore());
 		} else {
 			appearance = new FormFieldState(dictionary);
 		}

@@ -389,21 +389,21 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			if (this.asoo[StringDecryptor.DecryptString("", 60639)] == null)
+			if (this.dictionary[StringDecryptor.DecryptString("", 60639)] == null)
 			{
 				return null;
 			}
-			return PdfEnumMapper.ArrayToPdfColor(this.asoo[StringDecryptor.DecryptString("", 60639)] as PdfArray);
+			return PdfEnumMapper.ArrayToPdfColor(this.dictionary[StringDecryptor.DecryptString("", 60639)] as PdfArray);
 		}
 		set
 		{
 			if (value != null)
 			{
-				this.asoo.amtv(StringDecryptor.DecryptString("", 59076), PdfEnumMapper.PdfColorToArray(value));
+				this.dictionary.amtv(StringDecryptor.DecryptString("", 59076), PdfEnumMapper.PdfColorToArray(value));
 				this.ResetAppearance();
 				return;
 			}
-			this.asoo.amty(StringDecryptor.DecryptString("", 59076));
+			this.dictionary.amty(StringDecryptor.DecryptString("", 59076));
 			this.ResetAppearance();
 		}
 	}
@@ -414,12 +414,12 @@ internal class LineAnnotation : AnnotationBase
 		{
 			if (this.border == null)
 			{
-				PdfObject entry = this.asoo[StringDecryptor.DecryptString("", 63739)];
+				PdfObject entry = this.dictionary[StringDecryptor.DecryptString("", 63739)];
 				PdfDictionary dictionary = entry as PdfDictionary;
 				if (dictionary == null)
 				{
 					this.border = new FormFieldState();
-					this.asoo.amtv(StringDecryptor.DecryptString("", 63739), this.border.GetStore());
+					this.dictionary.amtv(StringDecryptor.DecryptString("", 63739), this.border.GetStore());
 				}
 				else
 				{
@@ -461,7 +461,7 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			PdfBoolean flag = this.asoo[StringDecryptor.DecryptString("", 61440)] as PdfBoolean;
+			PdfBoolean flag = this.dictionary[StringDecryptor.DecryptString("", 61440)] as PdfBoolean;
 			if (flag == null)
 			{
 				return false;
@@ -470,7 +470,7 @@ internal class LineAnnotation : AnnotationBase
 		}
 		set
 		{
-			this.asoo.amtv(StringDecryptor.DecryptString("", 62652), new PdfBoolean(value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 62652), new PdfBoolean(value));
 			this.ResetAppearance();
 		}
 	}
@@ -479,7 +479,7 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			PdfName name = this.asoo[StringDecryptor.DecryptString("", 58985)] as PdfName;
+			PdfName name = this.dictionary[StringDecryptor.DecryptString("", 58985)] as PdfName;
 			if (name == null)
 			{
 				return LineCaptionType.Inline;
@@ -488,7 +488,7 @@ internal class LineAnnotation : AnnotationBase
 		}
 		set
 		{
-			this.asoo.amtv(StringDecryptor.DecryptString("", 61073), new PdfName(value.ToString()));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 61073), new PdfName(value.ToString()));
 			this.ResetAppearance();
 		}
 	}
@@ -497,7 +497,7 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			PdfArray array = this.asoo[StringDecryptor.DecryptString("", 63304)] as PdfArray;
+			PdfArray array = this.dictionary[StringDecryptor.DecryptString("", 63304)] as PdfArray;
 			if (array == null)
 			{
 				return new PointF(0f, 0f);
@@ -525,7 +525,7 @@ internal class LineAnnotation : AnnotationBase
 			PdfArray array = new PdfArray();
 			array.amtj(new PdfNumber((double)value.X));
 			array.amtj(new PdfNumber((double)value.Y));
-			this.asoo.amtv(StringDecryptor.DecryptString("", 57677), array);
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 57677), array);
 			this.ResetAppearance();
 		}
 	}
@@ -534,7 +534,7 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			PdfNumber number = this.asoo[StringDecryptor.DecryptString("", 63332)] as PdfNumber;
+			PdfNumber number = this.dictionary[StringDecryptor.DecryptString("", 63332)] as PdfNumber;
 			if (number == null)
 			{
 				return 0f;
@@ -543,7 +543,7 @@ internal class LineAnnotation : AnnotationBase
 		}
 		set
 		{
-			this.asoo.amtv(StringDecryptor.DecryptString("", 61374), new PdfNumber((double)value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 61374), new PdfNumber((double)value));
 			this.ResetAppearance();
 		}
 	}
@@ -552,7 +552,7 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			PdfNumber number = this.asoo[StringDecryptor.DecryptString("", 61078)] as PdfNumber;
+			PdfNumber number = this.dictionary[StringDecryptor.DecryptString("", 61078)] as PdfNumber;
 			if (number == null)
 			{
 				return 0f;
@@ -565,7 +565,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				throw new ArgumentException();
 			}
-			this.asoo.amtv(StringDecryptor.DecryptString("", 61452), new PdfNumber((double)value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 61452), new PdfNumber((double)value));
 			this.ResetAppearance();
 		}
 	}
@@ -574,7 +574,7 @@ internal class LineAnnotation : AnnotationBase
 	{
 		get
 		{
-			PdfNumber number = this.asoo[StringDecryptor.DecryptString("", 60630)] as PdfNumber;
+			PdfNumber number = this.dictionary[StringDecryptor.DecryptString("", 60630)] as PdfNumber;
 			if (number == null)
 			{
 				return 0f;
@@ -587,7 +587,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				throw new ArgumentException();
 			}
-			this.asoo.amtv(StringDecryptor.DecryptString("", 62368), new PdfNumber((double)value));
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 62368), new PdfNumber((double)value));
 			this.ResetAppearance();
 		}
 	}
@@ -598,11 +598,11 @@ internal class LineAnnotation : AnnotationBase
 		{
 			if (this.lineEndings == null)
 			{
-				PdfArray entries = this.asoo[StringDecryptor.DecryptString("", 61038)] as PdfArray;
+				PdfArray entries = this.dictionary[StringDecryptor.DecryptString("", 61038)] as PdfArray;
 				if (entries == null)
 				{
 					this.lineEndings = new LineEndings();
-					this.asoo.amtv(StringDecryptor.DecryptString("", 61038), this.lineEndings.Entries);
+					this.dictionary.amtv(StringDecryptor.DecryptString("", 61038), this.lineEndings.Entries);
 				}
 				else
 				{
@@ -615,11 +615,11 @@ internal class LineAnnotation : AnnotationBase
 
 	public LineAnnotation(float x1, float y1, float x2, float y2) : base(null)
 	{
-		this.asoo.amtv(StringDecryptor.DecryptString("", 59597), new PdfName(StringDecryptor.DecryptString("", 62653)));
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 59597), new PdfName(StringDecryptor.DecryptString("", 62653)));
 		this.points = new Polyline();
 		this.points.AddPoint(new PointF(x1, y1));
 		this.points.AddPoint(new PointF(x2, y2));
-		this.asoo.amtv(StringDecryptor.DecryptString("", 61372), this.points.Coordinates);
+		this.dictionary.amtv(StringDecryptor.DecryptString("", 61372), this.points.Coordinates);
 		this.StrokeColor = new RgbColor(0, 0, 0);
 	}
 
@@ -647,8 +647,8 @@ internal class LineAnnotation : AnnotationBase
 			this.points.AddPoints(array);
 			return this;
 		}
-		PdfDictionary dictionary = DictionaryCloner.afqo(this.asoo);
-		AnnotationCopier.CopyCommonEntries(this.asoo, dictionary);
+		PdfDictionary dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		string[] keys = new string[]
 		{
 			StringDecryptor.DecryptString("", 61739),
@@ -663,13 +663,13 @@ internal class LineAnnotation : AnnotationBase
 		};
 		for (int i = 0; i < keys.Length; i++)
 		{
-			PdfObject entry = this.asoo[keys[i]];
+			PdfObject entry = this.dictionary[keys[i]];
 			if (entry != null)
 			{
 				dictionary.amtv(keys[i], entry.__nfb997c4b738466221b33d922());
 			}
 		}
-		PdfArray array2 = this.asoo[StringDecryptor.DecryptString("", 59201)] as PdfArray;
+		PdfArray array2 = this.dictionary[StringDecryptor.DecryptString("", 59201)] as PdfArray;
 		if (array2 != null)
 		{
 			RectangleF bounds;
@@ -683,12 +683,12 @@ internal class LineAnnotation : AnnotationBase
 			}
 			dictionary.amtv(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.anmd(array2, bounds, page.Bounds, this.asop == null));
 		}
-		PdfDictionary borderDictionary = this.asoo[StringDecryptor.DecryptString("", 58745)] as PdfDictionary;
+		PdfDictionary borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 58745)] as PdfDictionary;
 		if (borderDictionary != null)
 		{
 			dictionary.amtv(StringDecryptor.DecryptString("", 58745), FormFieldState.CopyEntries(borderDictionary));
 		}
-		PdfDictionary itemsDictionary = this.asoo[StringDecryptor.DecryptString("", 58479)] as PdfDictionary;
+		PdfDictionary itemsDictionary = this.dictionary[StringDecryptor.DecryptString("", 58479)] as PdfDictionary;
 		if (itemsDictionary != null)
 		{
 			dictionary.amtv(StringDecryptor.DecryptString("", 58479), ItemCollectionReader.ExtractItems(itemsDictionary));
@@ -705,7 +705,7 @@ internal class LineAnnotation : AnnotationBase
 
 	internal override void ResetAppearance()
 	{
-		this.asoo.amty(StringDecryptor.DecryptString("", 62744));
+		this.dictionary.amty(StringDecryptor.DecryptString("", 62744));
 	}
 
 	private LineCaptionType ParseCaptionType(string value)
@@ -728,7 +728,7 @@ internal class LineAnnotation : AnnotationBase
 	private void LoadPoints()
 	{
 		this.points = new Polyline();
-		PdfArray array = this.asoo[StringDecryptor.DecryptString("", 60148)] as PdfArray;
+		PdfArray array = this.dictionary[StringDecryptor.DecryptString("", 60148)] as PdfArray;
 		if (array == null)
 		{
 			this.points.AddPoint(new PointF(0f, 0f));
@@ -739,7 +739,7 @@ internal class LineAnnotation : AnnotationBase
 		{
 			this.points.AddPoint(new PointF(0f, 0f));
 			this.points.AddPoint(new PointF(0f, 0f));
-			this.asoo.amtv(StringDecryptor.DecryptString("", 60148), this.points.Coordinates);
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 60148), this.points.Coordinates);
 			return;
 		}
 		this.points = new Polyline(array, this.asop);

@@ -854,28 +854,28 @@ internal class PdfPage
             {
                 if (annotation is LinkAnnotation)
                 {
-                    float oldLeft = annotation.asoj, oldTop = annotation.asok, oldWidth = annotation.asol, oldHeight = annotation.asom;
+                    float oldLeft = annotation.left, oldTop = annotation.top, oldWidth = annotation.width, oldHeight = annotation.height;
                     float scaleX = width / Width, scaleY = height / Height;
-                    float left = x + annotation.asoj * scaleX, top = y + annotation.asok * scaleY;
-                    float right = left + annotation.asol * scaleX, bottom = top + annotation.asom * scaleY;
+                    float left = x + annotation.left * scaleX, top = y + annotation.top * scaleY;
+                    float right = left + annotation.width * scaleX, bottom = top + annotation.height * scaleY;
                     switch (rotation)
                     {
                         case ShapeType.Rotate0:
-                            annotation.asoj = left; annotation.asok = top; annotation.asol = right - left; annotation.asom = bottom - top; break;
+                            annotation.left = left; annotation.top = top; annotation.width = right - left; annotation.height = bottom - top; break;
                         case ShapeType.Rotate90:
-                            annotation.asoj = Height - bottom; annotation.asok = left; annotation.asol = bottom - top; annotation.asom = right - left; break;
+                            annotation.left = Height - bottom; annotation.top = left; annotation.width = bottom - top; annotation.height = right - left; break;
                         case ShapeType.Rotate180:
-                            annotation.asoj = Width - right; annotation.asok = Height - bottom; annotation.asol = right - left; annotation.asom = bottom - top; break;
+                            annotation.left = Width - right; annotation.top = Height - bottom; annotation.width = right - left; annotation.height = bottom - top; break;
                         case ShapeType.Rotate270:
-                            annotation.asoj = top; annotation.asok = Width - right; annotation.asol = bottom - top; annotation.asom = right - left; break;
+                            annotation.left = top; annotation.top = Width - right; annotation.width = bottom - top; annotation.height = right - left; break;
                         default:
-                            annotation.asoj = left; annotation.asok = top; annotation.asol = right - left; annotation.asom = bottom - top; break;
+                            annotation.left = left; annotation.top = top; annotation.width = right - left; annotation.height = bottom - top; break;
                     }
                     page.Annotations.Add(annotation);
-                    annotation.asoj = oldLeft;
-                    annotation.asok = oldTop;
-                    annotation.asol = oldWidth;
-                    annotation.asom = oldHeight;
+                    annotation.left = oldLeft;
+                    annotation.top = oldTop;
+                    annotation.width = oldWidth;
+                    annotation.height = oldHeight;
                 }
             }
             if (identifier != null) page.identifier = identifier;

@@ -29,18 +29,18 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 	internal LineEndings LineEndings {
 		get {
 			if (lineEndings == null) {
-				var array = asoo[StringDecryptor.DecryptString("", 57994)] as PdfArray;
+				var array = dictionary[StringDecryptor.DecryptString("", 57994)] as PdfArray;
 				if (array != null) {
 					lineEndings = new LineEndings(array);
 				} else {
 					lineEndings = new LineEndings();
-					asoo.amtv(StringDecryptor.DecryptString("", 57994), lineEndings.Entries);
+					dictionary.amtv(StringDecryptor.DecryptString("", 57994), lineEndings.Entries);
 				}
 			}
 			return lineEndings;
 		}
 	}
-	public PolyLineAnnotation(Polyline points) : base(points, (PdfDocument2)null) => asoo.amtv(StringDecryptor.DecryptString("", 61697), new PdfName(StringDecryptor.DecryptString("", 60185)));
+	public PolyLineAnnotation(Polyline points) : base(points, (PdfDocument2)null) => dictionary.amtv(StringDecryptor.DecryptString("", 61697), new PdfName(StringDecryptor.DecryptString("", 60185)));
 	internal PolyLineAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
 	}
 	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
@@ -53,9 +53,9 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 			base.Vertices.AddPoints(points);
 			return this;
 		}
-		var dictionary = DictionaryCloner.afqo(asoo);
-		AnnotationCopier.CopyCommonEntries(asoo, dictionary);
-		MarkupAnnotation.CopyMarkupEntries(asoo, dictionary, asop, page);
+		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
+		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, asop, page);
 		var copy = new PolyLineAnnotation(dictionary, document);
 		copy.afqj(asop, false);
 		copy.afqj(page, true);
@@ -65,6 +65,6 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 		asoq = document;
 	}
 	internal override void ResetCache() {
-		asoo.amty(StringDecryptor.DecryptString("", 59360));
+		dictionary.amty(StringDecryptor.DecryptString("", 59360));
 	}
 }

@@ -16,7 +16,7 @@ internal class PolygonAnnotation : MarkupAnnotation {
 			return polygon;
 		}
 	}
-	public PolygonAnnotation(Polyline points) : base(points, (PdfDocument2)null) => asoo.amtv(StringDecryptor.DecryptString("", 57724), new PdfName(StringDecryptor.DecryptString("", 58237)));
+	public PolygonAnnotation(Polyline points) : base(points, (PdfDocument2)null) => dictionary.amtv(StringDecryptor.DecryptString("", 57724), new PdfName(StringDecryptor.DecryptString("", 58237)));
 	internal PolygonAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
 	}
 	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
@@ -29,9 +29,9 @@ internal class PolygonAnnotation : MarkupAnnotation {
 			Vertices.AddPoints(points);
 			return this;
 		}
-		var dictionary = DictionaryCloner.afqo(asoo);
-		AnnotationCopier.CopyCommonEntries(asoo, dictionary);
-		MarkupAnnotation.CopyMarkupEntries(asoo, dictionary, asop, page);
+		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
+		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, asop, page);
 		var copy = new PolygonAnnotation(dictionary, document);
 		copy.afqj(asop, false);
 		copy.afqj(page, true);
@@ -41,13 +41,13 @@ internal class PolygonAnnotation : MarkupAnnotation {
 		asoq = document;
 	}
 	internal override void ResetCache() {
-		asoo.amty(StringDecryptor.DecryptString("", 59610));
+		dictionary.amty(StringDecryptor.DecryptString("", 59610));
 	}
 	private void LoadPolygon() {
-		var dictionary = asoo[StringDecryptor.DecryptString("", 62684)] as PdfDictionary;
+		var dictionary = this.dictionary[StringDecryptor.DecryptString("", 62684)] as PdfDictionary;
 		if (dictionary == null) {
 			polygon = new DocumentState();
-			asoo.amtv(StringDecryptor.DecryptString("", 62684), polygon.GetStore());
+			this.dictionary.amtv(StringDecryptor.DecryptString("", 62684), polygon.GetStore());
 		} else {
 			polygon = new DocumentState(dictionary);
 		}

@@ -31,23 +31,23 @@ internal class SignatureAnnotation : ConnectorShape
    public SignatureAnnotation(string value, PdfDictionary dictionary)
       : base(0f, 0f, 0f, 0f, value, (PdfDocument2)null)
    {
-      asoo.amtv("Subtype", new PdfName("Widget"));
+      this.dictionary.amtv("Subtype", new PdfName("Widget"));
       ason = 132u;
       BuildAppearance();
-      asoo.amtv("FT", dictionary);
+      this.dictionary.amtv("FT", dictionary);
    }
 
    public SignatureAnnotation(float left, float top, float width, float height, string value, PdfDictionary dictionary)
       : base(left, top, width, height, value, (PdfDocument2)null)
    {
-      asoo.amtv("Subtype", new PdfName("Widget"));
+      this.dictionary.amtv("Subtype", new PdfName("Widget"));
       ason = 132u;
       drawContent = true;
       font = new Font2(StandardFonts.Helvetica, 12f);
       textColor = new RgbColor(0, 0, 0);
       BorderColor = new RgbColor(0, 0, 0);
       BuildAppearance();
-      asoo.amtv("FT", dictionary);
+      this.dictionary.amtv("FT", dictionary);
    }
 
    public SignatureAnnotation(float left, float top, float width, float height, string value, PdfDictionary dictionary, string lockVerb, string reason, string location)
@@ -58,7 +58,7 @@ internal class SignatureAnnotation : ConnectorShape
    public SignatureAnnotation(float left, float top, float width, float height, string value, PdfDictionary dictionary, string lockVerb, string reason, string location, DateTime? date)
       : base(left, top, width, height, value, (PdfDocument2)null)
    {
-      asoo.amtv("Subtype", new PdfName("Widget"));
+      this.dictionary.amtv("Subtype", new PdfName("Widget"));
       ason = 132u;
       PdfString nameString = (PdfString)dictionary["FT"];
       if (nameString != null)
@@ -78,7 +78,7 @@ internal class SignatureAnnotation : ConnectorShape
       textColor = new RgbColor(0, 0, 0);
       BorderColor = new RgbColor(0, 0, 0);
       BuildAppearance();
-      asoo.amtv("FT", dictionary);
+      this.dictionary.amtv("FT", dictionary);
    }
 
    internal SignatureAnnotation(PdfDictionary dictionary, PdfDocument2 document)
@@ -95,8 +95,8 @@ internal class SignatureAnnotation : ConnectorShape
          return this;
       }
 
-      PdfDictionary dictionary = DictionaryCloner.afqo(asoo);
-      ConnectorShape.CopyPropertiesTo(asoo, dictionary);
+      PdfDictionary dictionary = DictionaryCloner.afqo(this.dictionary);
+      ConnectorShape.CopyPropertiesTo(this.dictionary, dictionary);
       SignatureAnnotation result = new SignatureAnnotation(dictionary, document);
       result.afqj(asop, false);
       result.afqj(page, true);
@@ -197,7 +197,7 @@ internal class SignatureAnnotation : ConnectorShape
       }
 
       appearance.amtv("N", builder.aios());
-      asoo.amtv("AP", appearance);
+      dictionary.amtv("AP", appearance);
    }
 
    private void DrawBackground(AppearanceBuilder builder)
