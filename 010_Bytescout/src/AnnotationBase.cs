@@ -12,9 +12,9 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (value == null) {
-				dictionary.amty(StringDecryptor.DecryptString("", 59022));
+				dictionary.Remove(StringDecryptor.DecryptString("", 59022));
 			} else {
-				dictionary.amtv(StringDecryptor.DecryptString("", 59022), PdfEnumMapper.PdfColorToArray(value));
+				dictionary.Set(StringDecryptor.DecryptString("", 59022), PdfEnumMapper.PdfColorToArray(value));
 			}
 			ResetCache();
 		}
@@ -29,9 +29,9 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (string.IsNullOrEmpty(value)) {
-				dictionary.amty(StringDecryptor.DecryptString("", 62409));
+				dictionary.Remove(StringDecryptor.DecryptString("", 62409));
 			} else {
-				dictionary.amtv(StringDecryptor.DecryptString("", 62409), new PdfString(value, false));
+				dictionary.Set(StringDecryptor.DecryptString("", 62409), new PdfString(value, false));
 			}
 			ResetCache();
 		}
@@ -46,7 +46,7 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			string date = TextHelpers.FormatIso8601(value);
-			dictionary.amtv(StringDecryptor.DecryptString("", 62802), new PdfString(Encoding.ASCII.GetBytes(date), false));
+			dictionary.Set(StringDecryptor.DecryptString("", 62802), new PdfString(Encoding.ASCII.GetBytes(date), false));
 		}
 	}
 	public string Name {
@@ -61,7 +61,7 @@ internal abstract class AnnotationBase : Annotation {
 			if (value == null) {
 				value = "";
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 62202), new PdfString(value, false));
+			dictionary.Set(StringDecryptor.DecryptString("", 62202), new PdfString(value, false));
 		}
 	}
 	public string Subject {
@@ -74,10 +74,10 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (string.IsNullOrEmpty(value)) {
-				dictionary.amty(StringDecryptor.DecryptString("", 60325));
+				dictionary.Remove(StringDecryptor.DecryptString("", 60325));
 				return;
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 60325), new PdfString(value, false));
+			dictionary.Set(StringDecryptor.DecryptString("", 60325), new PdfString(value, false));
 		}
 	}
 	public float Opacity {
@@ -92,7 +92,7 @@ internal abstract class AnnotationBase : Annotation {
 			if (value < 0f || value > 100f) {
 				throw new InvalidOpacityException();
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 59615), new PdfNumber(value / 100f));
+			dictionary.Set(StringDecryptor.DecryptString("", 59615), new PdfNumber(value / 100f));
 			ResetCache();
 		}
 	}
@@ -106,7 +106,7 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			string date = TextHelpers.FormatIso8601(value);
-			dictionary.amtv(StringDecryptor.DecryptString("", 60946), new PdfString(Encoding.ASCII.GetBytes(date), false));
+			dictionary.Set(StringDecryptor.DecryptString("", 60946), new PdfString(Encoding.ASCII.GetBytes(date), false));
 		}
 	}
 	public string Author {
@@ -119,10 +119,10 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			if (string.IsNullOrEmpty(value)) {
-				dictionary.amty(StringDecryptor.DecryptString("", 57780));
+				dictionary.Remove(StringDecryptor.DecryptString("", 57780));
 				return;
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 57780), new PdfString(value, false));
+			dictionary.Set(StringDecryptor.DecryptString("", 57780), new PdfString(value, false));
 		}
 	}
 	internal ReferenceTarget Popup {
@@ -144,12 +144,12 @@ internal abstract class AnnotationBase : Annotation {
 		}
 		set {
 			PdfString data = PdfEnumMapper.StreamFilterToData(value);
-			dictionary.amtv(StringDecryptor.DecryptString("", 58200), data);
+			dictionary.Set(StringDecryptor.DecryptString("", 58200), data);
 			if (value == DisplayMode.Visible || value == DisplayMode.Hidden) {
-				dictionary.amtv(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 58147)), false));
+				dictionary.Set(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 58147)), false));
 				return;
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 57611)), false));
+			dictionary.Set(StringDecryptor.DecryptString("", 61487), new PdfString(Encoding.ASCII.GetBytes(StringDecryptor.DecryptString("", 57611)), false));
 		}
 	}
 	internal AnnotationBase(PdfDocument2 document) : base(document) {

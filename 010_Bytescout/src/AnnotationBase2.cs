@@ -149,12 +149,12 @@ internal abstract class AnnotationBase2 : Annotation
          if (value != null)
          {
              appearanceStream = value.CopyFor(asoq);
-             dictionary.amtv(67444276, appearanceStream.GetDictionary());
+             dictionary.Set(67444276, appearanceStream.GetDictionary());
          }
          else
          {
              appearanceStream = null;
-             dictionary.amty(67444276);
+             dictionary.Remove(67444276);
          }
       }
    }
@@ -358,7 +358,7 @@ internal abstract class AnnotationBase2 : Annotation
    internal AnnotationBase2(float left, float top, float width, float height, PdfDocument2 parentPageAnnots)
       : base(left, top, width, height, parentPageAnnots)
    {
-      dictionary.amtv("F", new PdfName(0L));
+      dictionary.Set("F", new PdfName(0L));
    }
 
    internal AnnotationBase2(PdfDictionary dictionary, PdfDocument2 document)
@@ -376,7 +376,7 @@ internal abstract class AnnotationBase2 : Annotation
       }
 
       border = new FormFieldState();
-      this.dictionary.amtv("BS", border.GetStore());
+      this.dictionary.Set("BS", border.GetStore());
    }
 
    private void LoadColorSettings()
@@ -389,7 +389,7 @@ internal abstract class AnnotationBase2 : Annotation
       }
 
       colorSettings = new AnnotationState();
-      this.dictionary.amtv("MK", colorSettings.GetStore());
+      this.dictionary.Set("MK", colorSettings.GetStore());
    }
 
    private void LoadAppearance(string key)
@@ -408,20 +408,20 @@ internal abstract class AnnotationBase2 : Annotation
          SetAppearanceField(copy, key);
          if (!(dictionary["AP"] is PdfDictionary))
          {
-            dictionary.amtv("AP", new PdfDictionary());
+            dictionary.Set("AP", new PdfDictionary());
          }
 
-         ((PdfDictionary)dictionary["AP"]).amtv(key, copy.GetDictionary());
+         ((PdfDictionary)dictionary["AP"]).Set(key, copy.GetDictionary());
       }
       else
       {
          SetAppearanceField(null, key);
          if (dictionary["AP"] is PdfDictionary)
          {
-            ((PdfDictionary)dictionary["AP"]).amty(key);
+            ((PdfDictionary)dictionary["AP"]).Remove(key);
             if (((PdfDictionary)dictionary["AP"]).atyd == 0)
             {
-               dictionary.amty("AP");
+               dictionary.Remove("AP");
             }
          }
       }

@@ -8,7 +8,7 @@ internal class AnnotationDictionaryFilter
       {
          if (source[key] is PdfDictionary value)
          {
-            result.amtv(key, ResourceCopier.CopyResources(value));
+            result.Set(key, ResourceCopier.CopyResources(value));
          }
       }
 

@@ -23,8 +23,8 @@ class AppearanceNode : FormNode
                 throw new System.ArgumentNullException();
             dict = new PdfDictionary();
 
-            dict.amtv("Type", new PdfName("Annot"));
-            dict.amtv(StringDecryptor.DecryptString("", 58637), new PdfName(StringDecryptor.DecryptString("", 60606)));
+            dict.Set("Type", new PdfName("Annot"));
+            dict.Set(StringDecryptor.DecryptString("", 58637), new PdfName(StringDecryptor.DecryptString("", 60606)));
             break;
         }
         Appearance = a;
@@ -39,11 +39,11 @@ class AppearanceNode : FormNode
     internal override FormNode CopyFor(PdfDocument2 a)
     {
         PdfDictionary b = new PdfDictionary();
-        b.amtv("Type", new PdfName("Annot"));
+        b.Set("Type", new PdfName("Annot"));
         AppearanceNode info;
         for (;;)
         {
-            b.amtv("Subtype", new PdfName("/Link"));
+            b.Set("Subtype", new PdfName("/Link"));
             for (;;)
             {
                 info = new AppearanceNode(b, a);
@@ -73,7 +73,7 @@ class AppearanceNode : FormNode
         if (a == null)
             throw new System.NullReferenceException();
 
-        dict.amtv("P", a.GetOperands());
+        dict.Set("P", a.GetOperands());
         appearance = a;
     }
 

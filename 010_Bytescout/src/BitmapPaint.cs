@@ -242,7 +242,7 @@ internal class BitmapPaint : PaintBase2
         if (!opacity.Equals(paint.Opacity / 100f))
         {
             PdfDictionary dictionary = new PdfDictionary();
-            dictionary.amtv(StringDecryptor.DecryptString("Bytescout.PDFRenderer", 60259), new PdfNumber(paint.Opacity / 100f));
+            dictionary.Set(StringDecryptor.DecryptString("Bytescout.PDFRenderer", 60259), new PdfNumber(paint.Opacity / 100f));
             string name = manager.AddObject(ResourceKind.ExtGState, dictionary);
             ContentOperation stateOp = new ResourceNameOp(name);
             stateOp.__nc5fac057f999ea320baaf605(stream);

@@ -76,7 +76,7 @@ internal class BoundingBox
 		{
 			state.RenderingIntent = value;
 			PdfDictionary dictionary = new PdfDictionary();
-			dictionary.amtv(StringDecryptor.DecryptString("", 60906), new PdfName(PdfEnumMapper.ProcessingModeToString(state.RenderingIntent)));
+			dictionary.Set(StringDecryptor.DecryptString("", 60906), new PdfName(PdfEnumMapper.ProcessingModeToString(state.RenderingIntent)));
 			string name = manager.AddObject(ResourceKind.ExtGState, dictionary);
 			Emit(new ResourceNameOp(name));
 		}

@@ -75,7 +75,7 @@ internal class CaretAnnotation : AnnotationBase
 			margins.amtj(new PdfNumber(this.Height - value.Top));
 			margins.amtj(new PdfNumber(this.Width - (value.Left + value.Width)));
 			margins.amtj(new PdfNumber(value.Bottom));
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 57775), margins);
+			this.dictionary.Set(StringDecryptor.DecryptString("", 57775), margins);
 			this.RemoveAppearance();
 		}
 	}
@@ -85,7 +85,7 @@ internal class CaretAnnotation : AnnotationBase
 		get { return PdfEnumMapper.NameToOnOffState(this.dictionary[StringDecryptor.DecryptString("", 59205)] as PdfName); }
 		set
 		{
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 61645), PdfEnumMapper.OnOffStateToName(value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 61645), PdfEnumMapper.OnOffStateToName(value));
 			this.RemoveAppearance();
 		}
 	}
@@ -93,7 +93,7 @@ internal class CaretAnnotation : AnnotationBase
 	public CaretAnnotation(float x, float y, float width, float height)
 		: base(x, y, width, height, null)
 	{
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 59002), new PdfName(StringDecryptor.DecryptString("", 61360)));
+		this.dictionary.Set(StringDecryptor.DecryptString("", 59002), new PdfName(StringDecryptor.DecryptString("", 61360)));
 		this.StrokeColor = new RgbColor(0, 0, 255);
 	}
 
@@ -123,7 +123,7 @@ internal class CaretAnnotation : AnnotationBase
 		{
 			var entry = this.dictionary[keys[i]];
 			if (entry != null)
-				dictionary.amtv(keys[i], entry.Clone());
+				dictionary.Set(keys[i], entry.Clone());
 		}
 
 		var copy = new CaretAnnotation(dictionary, document);
@@ -139,6 +139,6 @@ internal class CaretAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.dictionary.amty(StringDecryptor.DecryptString("", 57631));
+		this.dictionary.Remove(StringDecryptor.DecryptString("", 57631));
 	}
 }

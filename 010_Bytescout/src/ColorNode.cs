@@ -9,16 +9,16 @@ class ColorNode : FormNode
 	public ColorValue Color
 	{
 		get { return PdfEnumMapper.NameToSymbolKind(dictionary[StringDecryptor.DecryptString("", 58573)] as PdfName); }
-		set { dictionary.amtv(StringDecryptor.DecryptString("", 61490), PdfEnumMapper.SymbolKindToName(value)); }
+		set { dictionary.Set(StringDecryptor.DecryptString("", 61490), PdfEnumMapper.SymbolKindToName(value)); }
 	}
 
 	public ColorNode(ColorSource bounds, ColorValue color) : base(null)
 	{
 		if (bounds == null) throw new System.ArgumentNullException("Bounds");
 		dictionary = new PdfDictionary();
-		dictionary.amtv("Subtype", new PdfName("Square"));
-		dictionary.amtv("CA", new PdfName("C"));
-		dictionary.amtv("Rect", bounds.asoo);
+		dictionary.Set("Subtype", new PdfName("Square"));
+		dictionary.Set("CA", new PdfName("C"));
+		dictionary.Set("Rect", bounds.asoo);
 		Color = color;
 	}
 
@@ -27,10 +27,10 @@ class ColorNode : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv("Type", new PdfName("Annot"));
-		w.amtv("Subtype", new PdfName("Square"));
+		w.Set("Type", new PdfName("Annot"));
+		w.Set("Subtype", new PdfName("Square"));
 		PdfDictionary reference = dictionary[StringDecryptor.DecryptString("", 62582)] as PdfDictionary;
-		if (reference != null) w.amtv(StringDecryptor.DecryptString("", 62582), reference);
+		if (reference != null) w.Set(StringDecryptor.DecryptString("", 62582), reference);
 		string[] keys = new string[]
 		{
 			StringDecryptor.DecryptString("", 63725),
@@ -39,7 +39,7 @@ class ColorNode : FormNode
 		for (int k = 0; k < keys.Length; k++)
 		{
 			PdfObject value = dictionary[keys[k]];
-			if (value != null) w.amtv(keys[k], value.Clone());
+			if (value != null) w.Set(keys[k], value.Clone());
 		}
 		ColorNode h = new ColorNode(w, document);
 		if (dictionary[StringDecryptor.DecryptString("", 62546)] != null)

@@ -72,7 +72,7 @@ internal class ComboBoxAnnotation : TextElement
 					}
 				}
 
-				field.amtv(StringDecryptor.DecryptString("zwGCkzz7czvrwq4b", 62058), new PdfString(value, false));
+				field.Set(StringDecryptor.DecryptString("zwGCkzz7czvrwq4b", 62058), new PdfString(value, false));
 			}
 			else
 			{
@@ -104,8 +104,8 @@ internal class ComboBoxAnnotation : TextElement
             		return ;
 				}
 
-				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzz7czvrwq4b", 62058), new PdfString(value, false));
-				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzz7czvfS1T3", 57648), new PdfString(value, false));
+				dictionary.Set(StringDecryptor.DecryptString("zwGCkzz7czvrwq4b", 62058), new PdfString(value, false));
+				dictionary.Set(StringDecryptor.DecryptString("zwGCkzz7czvfS1T3", 57648), new PdfString(value, false));
 			}
 
             base.Font.Engine.__n3f15e80ae00d018fddd50ecb(value);
@@ -163,7 +163,7 @@ internal class ComboBoxAnnotation : TextElement
 			}
 			var dvarr2 = new PdfArray();
 			dvarr2.amtj(new PdfNumber(value));
-			dictionary.amtv(StringDecryptor.DecryptString("zwGCkzN/fyvYzpQB", 60388), dvarr2);
+			dictionary.Set(StringDecryptor.DecryptString("zwGCkzN/fyvYzpQB", 60388), dvarr2);
 			if (value >= 0 && value < Lines.Count)
 				Value = Lines[value];
 		}
@@ -249,8 +249,8 @@ internal class ComboBoxAnnotation : TextElement
 						// options exporting
 						PdfArray dvarr = new PdfArray();
 						dvarr.amtj(new PdfNumber(index));
-						field.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
-						field.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
+						field.Set(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
+						field.Set(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
 						
 						var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
 						if (kid != null)
@@ -276,8 +276,8 @@ internal class ComboBoxAnnotation : TextElement
 							writer.agxq(1, 0, 0, 1, 0, base.Height);
 							DrawText(value, writer);
 							writer.agxv();
-							kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 59340), writer.aios());
-							dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
+							kid.Set(StringDecryptor.DecryptString("zwGCkA==", 59340), writer.aios());
+							dictionary.Set(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
 						}
 						// setting other options
 						if (field[StringDecryptor.DecryptString("zwGCkzY9eTf2Pw==", 61754)] != null && asoq is DocumentContext)
@@ -300,8 +300,8 @@ internal class ComboBoxAnnotation : TextElement
 													field = (field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
 												dvarr = new PdfArray();
 												dvarr.amtj(new PdfNumber(index));
-												field.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
-												field.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
+												field.Set(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
+												field.Set(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
 												kid = (PdfDictionary)w.dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
 												if (kid != null)
 												{
@@ -326,8 +326,8 @@ internal class ComboBoxAnnotation : TextElement
 													writer.agxq(1, 0, 0, 1, 0, w.Height);
 													w.DrawText(value, writer);
 													writer.agxv();
-													kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 59340), writer.aios());
-													w.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
+													kid.Set(StringDecryptor.DecryptString("zwGCkA==", 59340), writer.aios());
+													w.dictionary.Set(StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013), kid);
 												}
 											}
 										}
@@ -367,8 +367,8 @@ internal class ComboBoxAnnotation : TextElement
 				// options exporting
 				PdfArray dvarr = new PdfArray();
 				dvarr.amtj(new PdfNumber(ix));
-				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
-				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(Lines[ix], false));
+				dictionary.Set(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
+				dictionary.Set(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(Lines[ix], false));
 				var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
 				if (kid != null)
 				{
@@ -463,8 +463,8 @@ internal class ComboBoxAnnotation : TextElement
 						// options exporting
 						PdfArray dvarr = new PdfArray();
 						dvarr.amtj(new PdfNumber(index));
-						field.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
-						field.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(coptions[index], false));
+						field.Set(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
+						field.Set(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(coptions[index], false));
 						
 						var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
 						if (kid != null)
@@ -490,8 +490,8 @@ internal class ComboBoxAnnotation : TextElement
 							writer.agxq(1, 0, 0, 1, 0, base.Height);
 							DrawText(value, writer);
 							writer.agxv();
-							kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 61390), writer.aios());
-							dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
+							kid.Set(StringDecryptor.DecryptString("zwGCkA==", 61390), writer.aios());
+							dictionary.Set(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
 						}
 						// setting other options
 						if (field[StringDecryptor.DecryptString("zwGCkzb3hYSQKw==", 60862)] != null && asoq is DocumentContext)
@@ -514,8 +514,8 @@ internal class ComboBoxAnnotation : TextElement
 													field = (field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
 												dvarr = new PdfArray();
 												dvarr.amtj(new PdfNumber(index));
-												field.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
-												field.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(value, false));
+												field.Set(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
+												field.Set(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(value, false));
 												kid = (PdfDictionary)w.dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
 												if (kid != null)
 												{
@@ -540,8 +540,8 @@ internal class ComboBoxAnnotation : TextElement
 													writer.agxq(1, 0, 0, 1, 0, w.Height);
 													w.DrawText(value, writer);
 													writer.agxv();
-													kid.amtv(StringDecryptor.DecryptString("zwGCkA==", 61390), writer.aios());
-													w.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
+													kid.Set(StringDecryptor.DecryptString("zwGCkA==", 61390), writer.aios());
+													w.dictionary.Set(StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752), kid);
 												}
 											}
 										}
@@ -570,8 +570,8 @@ internal class ComboBoxAnnotation : TextElement
 				// options exporting
 				PdfArray dvarr = new PdfArray();
 				dvarr.amtj(new PdfNumber(ix));
-				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
-				dictionary.amtv(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(Lines[ix], false));
+				dictionary.Set(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
+				dictionary.Set(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(Lines[ix], false));
 				var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
 				if (kid != null)
 				{
@@ -662,8 +662,8 @@ internal class ComboBoxAnnotation : TextElement
         var bcp = new AppearanceBuilder(base.Width, base.Height);
         AppearanceBuilder bcv = bcp;
         DrawContent(bcv);
-        appDict.amtv(StringDecryptor.DecryptString("zwGCkzr1g19X2Z8IrQ==", 60919), bcp.aios());
-        this.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzr0ykA=", 58303), appDict);
+        appDict.Set(StringDecryptor.DecryptString("zwGCkzr1g19X2Z8IrQ==", 60919), bcp.aios());
+        this.dictionary.Set(StringDecryptor.DecryptString("zwGCkzr0ykA=", 58303), appDict);
     }
 
 	private void DrawContent(AppearanceBuilder writer)
@@ -693,7 +693,7 @@ internal class ComboBoxAnnotation : TextElement
 
 			// clearing DA
             if (dictionary[StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958)] != null)
-                dictionary.amty(StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958));
+                dictionary.Remove(StringDecryptor.DecryptString("zwGCkzz7RUs=", 61958));
 		}
 		var f = new Settings();
 		f.Fill = VerticalAlignment.Middle;
@@ -740,7 +740,7 @@ internal class ComboBoxAnnotation : TextElement
 		caWriter.agxq(1, 0, 0, 1, 0, base.Height);
 		DrawText(StringDecryptor.DecryptString("zwGCkxp4mloper5364U8niE=", 58675), caWriter);
 		caWriter.agxv();
-		caAppDict.amtv(StringDecryptor.DecryptString("zwGCkzfcMfIneVI=", 61001), caWriter.aios());
-        this.dictionary.amtv(StringDecryptor.DecryptString("zwGCkzv7VnnGGfpj", 63231), caAppDict);
+		caAppDict.Set(StringDecryptor.DecryptString("zwGCkzfcMfIneVI=", 61001), caWriter.aios());
+        this.dictionary.Set(StringDecryptor.DecryptString("zwGCkzv7VnnGGfpj", 63231), caAppDict);
 	}
 }

@@ -41,7 +41,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 return;
             }
 
-            dictionary.amtv("N", new PdfString(value, false));
+            dictionary.Set("N", new PdfString(value, false));
         }
     }
 
@@ -90,21 +90,21 @@ internal abstract class ConnectorShape : AnnotationBase2
                         text3 = text2.Replace(text, "");
                     }
 
-                    dictionary.amtv("T", new PdfString(array[array.Length - 1], false));
+                    dictionary.Set("T", new PdfString(array[array.Length - 1], false));
                     if (dictionary["TU"] != null)
                     {
-                        dictionary.amtv("TU", new PdfString(array[array.Length - 1] + text3, false));
+                        dictionary.Set("TU", new PdfString(array[array.Length - 1] + text3, false));
                     }
                 }
                 else
                 {
-                    dictionary.amty("T");
+                    dictionary.Remove("T");
                 }
 
                 PdfDictionary parent = dictionary["Parent"] as PdfDictionary;
                 for (var num = array.Length - 2; num >= 0 && parent != null; num--)
                 {
-                    parent.amtv("T", new PdfString(array[num], false));
+                    parent.Set("T", new PdfString(array[num], false));
                     parent = parent["Parent"] as PdfDictionary;
                 }
             }
@@ -125,7 +125,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 value = "";
             }
 
-            dictionary.amtv("A", new PdfString(value, false));
+            dictionary.Set("A", new PdfString(value, false));
         }
     }
 
@@ -254,7 +254,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 return;
             }
 
-            dictionary.amtv("MK", new PdfString(value, false));
+            dictionary.Set("MK", new PdfString(value, false));
         }
     }
 
@@ -279,7 +279,7 @@ internal abstract class ConnectorShape : AnnotationBase2
 
         set
         {
-            dictionary.amtv("F", new PdfNumber(value));
+            dictionary.Set("F", new PdfNumber(value));
         }
     }
 
@@ -307,23 +307,23 @@ internal abstract class ConnectorShape : AnnotationBase2
             PdfObject entry = source[key];
             if (entry != null)
             {
-                target.amtv(key, entry.Clone());
+                target.Set(key, entry.Clone());
             }
         }
 
         if (source["Kids"] is PdfDictionary kids)
         {
-            target.amtv("Kids", kids);
+            target.Set("Kids", kids);
         }
 
         if (source["Opt"] is PdfDictionary options)
         {
-            target.amtv("Opt", FormFieldState.CopyEntries(options));
+            target.Set("Opt", FormFieldState.CopyEntries(options));
         }
 
         if (source["TI"] is PdfDictionary topIndex)
         {
-            target.amtv("TI", AnnotationState.ExtractProperties(topIndex));
+            target.Set("TI", AnnotationState.ExtractProperties(topIndex));
         }
     }
 
@@ -442,10 +442,10 @@ internal abstract class ConnectorShape : AnnotationBase2
             StoreAppearance(null, key);
             if (dictionary["AP"] is PdfDictionary)
             {
-                (dictionary["AP"] as PdfDictionary).amty(key);
+                (dictionary["AP"] as PdfDictionary).Remove(key);
                 if ((dictionary["AP"] as PdfDictionary).atyd == 0)
                 {
-                    dictionary.amty("AP");
+                    dictionary.Remove("AP");
                 }
             }
 
@@ -456,10 +456,10 @@ internal abstract class ConnectorShape : AnnotationBase2
         StoreAppearance(copy, key);
         if ((dictionary["AP"] as PdfDictionary) == null)
         {
-            dictionary.amtv("AP", new PdfDictionary());
+            dictionary.Set("AP", new PdfDictionary());
         }
 
-        (dictionary["AP"] as PdfDictionary).amtv(key, copy.GetDictionary());
+        (dictionary["AP"] as PdfDictionary).Set(key, copy.GetDictionary());
     }
 
     private void StoreAppearance(TextNode2 node, string key)

@@ -33,7 +33,7 @@ internal class CookieHelper
             {
                 text = "";
             }
-            this.store.amtv(StringDecryptor.DecryptString("", 58703), new PdfString(text, false));
+            this.store.Set(StringDecryptor.DecryptString("", 58703), new PdfString(text, false));
         }
     }
 
@@ -59,7 +59,7 @@ internal class CookieHelper
             {
                 text = "";
             }
-            this.store.amtv(StringDecryptor.DecryptString("", 59373), new PdfString(text, false));
+            this.store.Set(StringDecryptor.DecryptString("", 59373), new PdfString(text, false));
         }
     }
 
@@ -85,7 +85,7 @@ internal class CookieHelper
             {
                 text = "";
             }
-            this.store.amtv(StringDecryptor.DecryptString("", 62183), new PdfString(text, false));
+            this.store.Set(StringDecryptor.DecryptString("", 62183), new PdfString(text, false));
         }
     }
 
@@ -111,7 +111,7 @@ internal class CookieHelper
             {
                 text = "";
             }
-            this.store.amtv(StringDecryptor.DecryptString("", 59238), new PdfString(text, false));
+            this.store.Set(StringDecryptor.DecryptString("", 59238), new PdfString(text, false));
         }
     }
 
@@ -137,7 +137,7 @@ internal class CookieHelper
             {
                 text = "";
             }
-            this.store.amtv(StringDecryptor.DecryptString("", 61716), new PdfString(text, false));
+            this.store.Set(StringDecryptor.DecryptString("", 61716), new PdfString(text, false));
         }
     }
 
@@ -163,7 +163,7 @@ internal class CookieHelper
             {
                 text = "";
             }
-            this.store.amtv(StringDecryptor.DecryptString("", 61673), new PdfString(text, false));
+            this.store.Set(StringDecryptor.DecryptString("", 61673), new PdfString(text, false));
         }
     }
 
@@ -181,7 +181,7 @@ internal class CookieHelper
         set
         {
             string text = TextHelpers.FormatIso8601(value);
-            this.store.amtv(StringDecryptor.DecryptString("", 62973), new PdfString(Encoding.ASCII.GetBytes(text), false));
+            this.store.Set(StringDecryptor.DecryptString("", 62973), new PdfString(Encoding.ASCII.GetBytes(text), false));
         }
     }
 
@@ -212,7 +212,7 @@ internal class CookieHelper
         set
         {
             string text = TextHelpers.FormatIso8601(value);
-            this.store.amtv(StringDecryptor.DecryptString("", 63506), new PdfString(Encoding.ASCII.GetBytes(text), false));
+            this.store.Set(StringDecryptor.DecryptString("", 63506), new PdfString(Encoding.ASCII.GetBytes(text), false));
         }
     }
 
@@ -258,7 +258,7 @@ internal class CookieHelper
 
     internal void SetBothValues(string value)
     {
-        this.store.amtv(StringDecryptor.DecryptString("", 57542), new PdfString(value, false));
-        this.store.amtv(StringDecryptor.DecryptString("", 62712), new PdfString(value, false));
+        this.store.Set(StringDecryptor.DecryptString("", 57542), new PdfString(value, false));
+        this.store.Set(StringDecryptor.DecryptString("", 62712), new PdfString(value, false));
     }
 }

@@ -15,11 +15,11 @@ class DictionaryNode : FormNode
     internal override FormNode CopyFor(PdfDocument2 a)
     {
         PdfDictionary b = new PdfDictionary();
-        b.amtv("Type", new PdfName("Widget"));
+        b.Set("Type", new PdfName("Widget"));
         DictionaryNode info;
         for (;;)
         {
-            b.amtv("R", new PdfName("/Off"));
+            b.Set("R", new PdfName("/Off"));
             for (;;)
             {
                 string[] keys = { "H", "D" };
@@ -27,7 +27,7 @@ class DictionaryNode : FormNode
                 {
                     PdfObject val = dict[keys[i]];
                     if (val != null)
-                        b.amtv(keys[i], val.__nfb997c4b738466221b33d922());
+                        b.Set(keys[i], val.__nfb997c4b738466221b33d922());
                 }
 
                 info = new DictionaryNode(b, a);

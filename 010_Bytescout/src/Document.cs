@@ -21,13 +21,13 @@ internal class Document
     private TextNode2 actionMap;
     public PageList Pages { get { if (pages == null) LoadPages(); return pages; } }
     public bool IsDirty { get { return isDirty; } set { isDirty = value; } }
-    public DocumentWrapper DocumentInfo { get { if (documentInfo == null) { var infoDictionary = dictionary[StringDecryptor.DecryptString("", 58088)] as PdfDictionary; if (infoDictionary != null) documentInfo = new DocumentWrapper(infoDictionary); else { documentInfo = new DocumentWrapper(); dictionary.amtv(StringDecryptor.DecryptString("", 58088), documentInfo.GetStore()); } } return documentInfo; } }
+    public DocumentWrapper DocumentInfo { get { if (documentInfo == null) { var infoDictionary = dictionary[StringDecryptor.DecryptString("", 58088)] as PdfDictionary; if (infoDictionary != null) documentInfo = new DocumentWrapper(infoDictionary); else { documentInfo = new DocumentWrapper(); dictionary.Set(StringDecryptor.DecryptString("", 58088), documentInfo.GetStore()); } } return documentInfo; } }
     public AnnotationSettings Outlines { get { if (annotationSettings == null) LoadAnnotationSettings(); return annotationSettings; } }
     public OutlineCollection FormFields { get { if (outlineCollection == null) LoadOutlineCollection(); return outlineCollection; } }
     internal PageLabelCollection Viewer { get { if (pageLabels == null) LoadPageLabels(); return pageLabels; } }
-    public PenCap Author { get { return PdfEnumMapper.NameToDirection(dictionary[StringDecryptor.DecryptString("", 59791)] as PdfName); } set { dictionary.amtv(StringDecryptor.DecryptString("", 59481), PdfEnumMapper.DirectionToName(value)); } }
-    public ColorSpace2 Keywords { get { return PdfEnumMapper.NameToLayoutMode(dictionary[StringDecryptor.DecryptString("", 59557)] as PdfName); } set { dictionary.amtv(StringDecryptor.DecryptString("", 58948), PdfEnumMapper.LayoutModeToName(value)); } }
-    public FormNode Contents { get { if (contents == null) LoadContents(); return contents; } set { if (value == null) { dictionary.amty(StringDecryptor.DecryptString("", 62101)); contents = null; } else dictionary.amtv(StringDecryptor.DecryptString("", 62101), (contents = value.CopyFor(context)).GetDictionary()); } }
+    public PenCap Author { get { return PdfEnumMapper.NameToDirection(dictionary[StringDecryptor.DecryptString("", 59791)] as PdfName); } set { dictionary.Set(StringDecryptor.DecryptString("", 59481), PdfEnumMapper.DirectionToName(value)); } }
+    public ColorSpace2 Keywords { get { return PdfEnumMapper.NameToLayoutMode(dictionary[StringDecryptor.DecryptString("", 59557)] as PdfName); } set { dictionary.Set(StringDecryptor.DecryptString("", 58948), PdfEnumMapper.LayoutModeToName(value)); } }
+    public FormNode Contents { get { if (contents == null) LoadContents(); return contents; } set { if (value == null) { dictionary.Remove(StringDecryptor.DecryptString("", 62101)); contents = null; } else dictionary.Set(StringDecryptor.DecryptString("", 62101), (contents = value.CopyFor(context)).GetDictionary()); } }
     public TextNode2 OpenAction { get { if (openAction == null) LoadAction(StringDecryptor.DecryptString("", 58188)); return openAction; } set { SetAction(value, StringDecryptor.DecryptString("", 62416)); } }
     public TextNode2 AdditionalActions { get { if (additionalActions == null) LoadAction(StringDecryptor.DecryptString("", 60415)); return additionalActions; } set { SetAction(value, StringDecryptor.DecryptString("", 63212)); } }
     public TextNode2 NamedActions { get { if (namedActions == null) LoadAction(StringDecryptor.DecryptString("", 60180)); return namedActions; } set { SetAction(value, StringDecryptor.DecryptString("", 62832)); } }
@@ -60,7 +60,7 @@ internal class Document
     internal Document()
     {
         dictionary = new PdfDictionary();
-        dictionary.amtv(StringDecryptor.DecryptString("", 58209), new PdfName(StringDecryptor.DecryptString("", 59134)));
+        dictionary.Set(StringDecryptor.DecryptString("", 58209), new PdfName(StringDecryptor.DecryptString("", 59134)));
         context = new DocumentContext(this);
     }
     internal Document(PdfDictionary source)
@@ -83,12 +83,12 @@ internal class Document
     private void LoadPages()
     {
         PdfDictionary pagesDictionary = dictionary[StringDecryptor.DecryptString("", 59894)] as PdfDictionary;
-        if (pagesDictionary != null) pages = new PageList(pagesDictionary, (PdfDocument2)context); else { pages = new PageList((PdfDocument2)context); dictionary.amtv(StringDecryptor.DecryptString("", 59894), pages.afnr()); }
+        if (pagesDictionary != null) pages = new PageList(pagesDictionary, (PdfDocument2)context); else { pages = new PageList((PdfDocument2)context); dictionary.Set(StringDecryptor.DecryptString("", 59894), pages.afnr()); }
     }
     private void LoadAnnotationSettings()
     {
         PdfDictionary settingsDictionary = dictionary[StringDecryptor.DecryptString("", 58903)] as PdfDictionary;
-        if (settingsDictionary != null) annotationSettings = new AnnotationSettings(settingsDictionary); else { annotationSettings = new AnnotationSettings(); dictionary.amtv(StringDecryptor.DecryptString("", 58903), annotationSettings.GetDictionary()); }
+        if (settingsDictionary != null) annotationSettings = new AnnotationSettings(settingsDictionary); else { annotationSettings = new AnnotationSettings(); dictionary.Set(StringDecryptor.DecryptString("", 58903), annotationSettings.GetDictionary()); }
     }
     private void LoadOutlineCollection()
     {
@@ -98,7 +98,7 @@ internal class Document
         else
         {
             outlineCollection = new OutlineCollection((PdfDocument2)context);
-            dictionary.amtv(StringDecryptor.DecryptString("", 58770), outlineCollection.GetItemStore());
+            dictionary.Set(StringDecryptor.DecryptString("", 58770), outlineCollection.GetItemStore());
         }
     }
     private void LoadPageLabels()
@@ -109,7 +109,7 @@ internal class Document
         else
         {
             pageLabels = new PageLabelCollection();
-            dictionary.amtv(StringDecryptor.DecryptString("", 60504), pageLabels.GetTreeDictionary());
+            dictionary.Set(StringDecryptor.DecryptString("", 60504), pageLabels.GetTreeDictionary());
         }
     }
     private void LoadResources()
@@ -118,7 +118,7 @@ internal class Document
         if (resourceDictionary == null)
         {
             resources = new ResourceSet();
-            dictionary.amtv(StringDecryptor.DecryptString("", 58320), resources.Dictionary);
+            dictionary.Set(StringDecryptor.DecryptString("", 58320), resources.Dictionary);
             return;
         }
         resources = new ResourceSet(resourceDictionary);
@@ -130,7 +130,7 @@ internal class Document
         if (rootDictionary == null)
         {
             documentRoot = new DocumentCatalog();
-            dictionary.amtv(StringDecryptor.DecryptString("", 58216), documentRoot.afeu());
+            dictionary.Set(StringDecryptor.DecryptString("", 58216), documentRoot.afeu());
             return;
         }
         documentRoot = new DocumentCatalog(rootDictionary);
@@ -158,7 +158,7 @@ internal class Document
             default:
                 return;
         }
-        dictionary.amtv(StringDecryptor.DecryptString("", 58486), contents.GetDictionary());
+        dictionary.Set(StringDecryptor.DecryptString("", 58486), contents.GetDictionary());
     }
 
     private void LoadAction(string key)
@@ -178,17 +178,17 @@ internal class Document
             StoreAction(null, key);
             if ((dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary) is PdfDictionary)
             {
-                (dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary).amty(key);
+                (dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary).Remove(key);
                 if ((dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary).atyd == 0)
-                    dictionary.amty(StringDecryptor.DecryptString("", 58849));
+                    dictionary.Remove(StringDecryptor.DecryptString("", 58849));
             }
             return;
         }
         TextNode2 copy = (TextNode2)value.CopyFor(context);
         StoreAction(copy, key);
         if ((dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary) == null)
-            dictionary.amtv(StringDecryptor.DecryptString("", 58849), new PdfDictionary());
-        (dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary).amtv(key, copy.GetDictionary());
+            dictionary.Set(StringDecryptor.DecryptString("", 58849), new PdfDictionary());
+        (dictionary[StringDecryptor.DecryptString("", 58849)] as PdfDictionary).Set(key, copy.GetDictionary());
     }
 
     private void StoreAction(TextNode2 value, string key)
@@ -272,7 +272,7 @@ internal class EmbeddedFileCollection : System.Collections.Generic.IEnumerable<E
     {
         owner = resourceSet;
         dictionary = new PdfDictionary();
-        dictionary.amtv(StringDecryptor.DecryptString("", 61712), names);
+        dictionary.Set(StringDecryptor.DecryptString("", 61712), names);
     }
     internal EmbeddedFileCollection(PdfDictionary source, ResourceSet resourceSet)
     {
@@ -350,7 +350,7 @@ internal class ResourceSet
         if (filesDictionary == null)
         {
             embeddedFiles = new EmbeddedFileCollection(this);
-            dictionary.amtv(StringDecryptor.DecryptString("", 63265), embeddedFiles.GetDictionary());
+            dictionary.Set(StringDecryptor.DecryptString("", 63265), embeddedFiles.GetDictionary());
             return;
         }
         embeddedFiles = new EmbeddedFileCollection(filesDictionary, this);

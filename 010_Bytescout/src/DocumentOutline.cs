@@ -65,9 +65,9 @@ internal class NodeWrapper
         set
         {
             if (string.IsNullOrEmpty(value))
-                this.dictionary.amty(StringDecryptor.DecryptString("", 61576));
+                this.dictionary.Remove(StringDecryptor.DecryptString("", 61576));
             else
-                this.dictionary.amtv(StringDecryptor.DecryptString("", 61576), new PdfString(value, false));
+                this.dictionary.Set(StringDecryptor.DecryptString("", 61576), new PdfString(value, false));
         }
     }
 
@@ -77,16 +77,16 @@ internal class NodeWrapper
         set
         {
             if (string.IsNullOrEmpty(value))
-                this.dictionary.amty(StringDecryptor.DecryptString("", 59732));
+                this.dictionary.Remove(StringDecryptor.DecryptString("", 59732));
             else
-                this.dictionary.amtv(StringDecryptor.DecryptString("", 59732), new PdfString(value, false));
+                this.dictionary.Set(StringDecryptor.DecryptString("", 59732), new PdfString(value, false));
         }
     }
 
     public csn Details
     {
         get => PdfEnumMapper.NameToTextJustification(this.dictionary[StringDecryptor.DecryptString("", 62727)] as PdfName);
-        set => this.dictionary.amtv(StringDecryptor.DecryptString("", 59844), PdfEnumMapper.TextJustificationToName(value));
+        set => this.dictionary.Set(StringDecryptor.DecryptString("", 59844), PdfEnumMapper.TextJustificationToName(value));
     }
 
     public LayerCollection Primary
@@ -133,7 +133,7 @@ internal class NodeWrapper
         if (array == null)
         {
             array = new PdfArray();
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 61862), array);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 61862), array);
         }
         this.primary = new LayerCollection(array);
     }
@@ -144,7 +144,7 @@ internal class NodeWrapper
         if (array == null)
         {
             array = new PdfArray();
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 60564), array);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 60564), array);
         }
         this.secondary = new LayerCollection(array);
     }
@@ -155,7 +155,7 @@ internal class NodeWrapper
         if (array == null)
         {
             array = new PdfArray();
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 58797), array);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 58797), array);
         }
         this.tertiary = new NodeList(array);
     }
@@ -198,7 +198,7 @@ internal class DocumentWrapper
         if (child == null)
         {
             child = new PdfDictionary();
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 61206), child);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 61206), child);
         }
         this.secondary = new NodeWrapper(child);
     }
@@ -209,7 +209,7 @@ internal class DocumentWrapper
         if (array == null)
         {
             array = new PdfArray();
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 61201), array);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 61201), array);
         }
         this.primary = new LayerCollection(array);
     }

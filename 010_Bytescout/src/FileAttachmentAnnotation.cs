@@ -53,7 +53,7 @@ internal class FileAttachmentAnnotation : AnnotationBase
 		get { return PdfEnumMapper.NameToOptionMode(this.dictionary[StringDecryptor.DecryptString("", 62432)] as PdfName); }
 		set
 		{
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 58437), PdfEnumMapper.OptionModeToName(value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 58437), PdfEnumMapper.OptionModeToName(value));
 			this.RemoveAppearance();
 		}
 	}
@@ -138,10 +138,10 @@ internal class FileAttachmentAnnotation : AnnotationBase
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var first = this.dictionary[StringDecryptor.DecryptString("", 58811)];
 		if (first != null)
-			dictionary.amtv(StringDecryptor.DecryptString("", 58811), first.Clone());
+			dictionary.Set(StringDecryptor.DecryptString("", 58811), first.Clone());
 		var second = this.dictionary[StringDecryptor.DecryptString("", 58692)];
 		if (second != null)
-			dictionary.amtv(StringDecryptor.DecryptString("", 58692), second.Clone());
+			dictionary.Set(StringDecryptor.DecryptString("", 58692), second.Clone());
 		var copy = new FileAttachmentAnnotation(dictionary, document);
 		copy.afqj(this.asop, false);
 		copy.afqj(page, true);
@@ -155,7 +155,7 @@ internal class FileAttachmentAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.dictionary.amty(StringDecryptor.DecryptString("", 63247));
+		this.dictionary.Remove(StringDecryptor.DecryptString("", 63247));
 	}
 
 	private void WriteEmbeddedFile(Stream output)
@@ -176,8 +176,8 @@ internal class FileAttachmentAnnotation : AnnotationBase
 
 	private void SetFileSpec(FieldSource spec)
 	{
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 59304), new PdfName(StringDecryptor.DecryptString("", 57542)));
+		this.dictionary.Set(StringDecryptor.DecryptString("", 59304), new PdfName(StringDecryptor.DecryptString("", 57542)));
 		this.fileSpec = spec;
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 63648), this.fileSpec.ajlk());
+		this.dictionary.Set(StringDecryptor.DecryptString("", 63648), this.fileSpec.ajlk());
 	}
 }

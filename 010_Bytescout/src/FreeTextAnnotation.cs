@@ -94,7 +94,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 		set
 		{
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 61165), new PdfNumber((int) value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 61165), new PdfNumber((int) value));
 			this.RemoveAppearance();
 		}
 	}
@@ -109,7 +109,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 				if (dictionary == null)
 				{
 					this.border = new FormFieldState();
-					this.dictionary.amtv(StringDecryptor.DecryptString("", 61934), this.border.GetStore());
+					this.dictionary.Set(StringDecryptor.DecryptString("", 61934), this.border.GetStore());
 				}
 				else
 					this.border = new FormFieldState(dictionary);
@@ -130,7 +130,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 				if (dictionary == null)
 				{
 					this.action = new DocumentState();
-					this.dictionary.amtv(StringDecryptor.DecryptString("", 63711), this.action.GetStore());
+					this.dictionary.Set(StringDecryptor.DecryptString("", 63711), this.action.GetStore());
 				}
 				else
 					this.action = new DocumentState(dictionary);
@@ -172,7 +172,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 			margins.amtj(new PdfNumber(this.Height - value.Top));
 			margins.amtj(new PdfNumber(this.Width - (value.Left + value.Width)));
 			margins.amtj(new PdfNumber(value.Bottom));
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 62021), margins);
+			this.dictionary.Set(StringDecryptor.DecryptString("", 62021), margins);
 			this.RemoveAppearance();
 		}
 	}
@@ -180,7 +180,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 	public FreeTextAnnotation(float x, float y, float width, float height)
 		: base(x, y, width, height, null)
 	{
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 60010), new PdfName(StringDecryptor.DecryptString("", 57890)));
+		this.dictionary.Set(StringDecryptor.DecryptString("", 60010), new PdfName(StringDecryptor.DecryptString("", 57890)));
 		this.font = new Font2(StandardFonts.Helvetica, 12);
 		this.font.Changed += this.OnFontChanged;
 		this.textColor = new RgbColor(0, 0, 0);
@@ -225,15 +225,15 @@ internal partial class FreeTextAnnotation : AnnotationBase
 		{
 			var entry = this.dictionary[keys[i]];
 			if (entry != null)
-				dictionary.amtv(keys[i], entry.Clone());
+				dictionary.Set(keys[i], entry.Clone());
 		}
 
 		var margins = this.dictionary[StringDecryptor.DecryptString("", 62944)] as PdfArray;
 		if (margins != null)
-			dictionary.amtv(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.anmd(margins, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
+			dictionary.Set(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.anmd(margins, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
 		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 59037)] as PdfDictionary;
 		if (borderDictionary != null)
-			dictionary.amtv(StringDecryptor.DecryptString("", 59037), FormFieldState.CopyEntries(borderDictionary));
+			dictionary.Set(StringDecryptor.DecryptString("", 59037), FormFieldState.CopyEntries(borderDictionary));
 		var copy = new FreeTextAnnotation(dictionary, document, false);
 		copy.afqj(this.asop, false);
 		copy.afqj(page, true);
@@ -252,7 +252,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.dictionary.amty(StringDecryptor.DecryptString("", 63159));
+		this.dictionary.Remove(StringDecryptor.DecryptString("", 63159));
 	}
 
 	private void UpdateDefaultAppearance()
@@ -276,7 +276,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 						break;
 				}
 
-				this.dictionary.amtv(StringDecryptor.DecryptString("", 59448), new PdfString(Encoding.ASCII.GetBytes(appearance), false));
+				this.dictionary.Set(StringDecryptor.DecryptString("", 59448), new PdfString(Encoding.ASCII.GetBytes(appearance), false));
 			}
 		}
 	}

@@ -222,7 +222,7 @@ internal class ImageSaver
         this.imageStream = new PdfStream(new PdfDictionary(), new MemoryStream());
       this.format = value;
       if (value == CompressionType.Jpeg)
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 58126), new PdfName(StringDecryptor.DecryptString("", 60552)));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58126), new PdfName(StringDecryptor.DecryptString("", 60552)));
     }
   }
 
@@ -308,10 +308,10 @@ internal class ImageSaver
     this.width = ((Image) bitmap).Width;
     this.height = ((Image) bitmap).Height;
     this.imageStream = new PdfStream(new PdfDictionary(), new MemoryStream());
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60619), new PdfName(StringDecryptor.DecryptString("", 59226)));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60874), new PdfName(StringDecryptor.DecryptString("", 60923)));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 58485), new PdfNumber(((Image) bitmap).Width));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 59774), new PdfNumber(((Image) bitmap).Height));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60619), new PdfName(StringDecryptor.DecryptString("", 59226)));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60874), new PdfName(StringDecryptor.DecryptString("", 60923)));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58485), new PdfNumber(((Image) bitmap).Width));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 59774), new PdfNumber(((Image) bitmap).Height));
     this.WritePixels(bitmap);
   }
 
@@ -366,8 +366,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] numArray = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, numArray, 0, numArray.Length);
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 63503), new PdfNumber(8d));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 62942), new PdfName(StringDecryptor.DecryptString("", 59456)));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63503), new PdfNumber(8d));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 62942), new PdfName(StringDecryptor.DecryptString("", 59456)));
     this.imageStream.amuv().Write(numArray, 0, numArray.Length);
     bitmap.UnlockBits(bits);
   }
@@ -377,11 +377,11 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 59668), new PdfNumber(8d));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 61328), new PdfName(StringDecryptor.DecryptString("", 59459)));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 59668), new PdfNumber(8d));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 61328), new PdfName(StringDecryptor.DecryptString("", 59459)));
     PdfStream mask = new PdfStream(new PdfDictionary(), new MemoryStream());
     this.SetupSoftMask(mask);
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 57471), mask);
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57471), mask);
     this.hasAlpha = true;
     MemoryStream memoryStream1 = this.imageStream.amuv();
     memoryStream1.SetLength((long) array.Length);
@@ -403,8 +403,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 63109), new PdfNumber(8d));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 63144), new PdfName(StringDecryptor.DecryptString("", 63002)));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63109), new PdfNumber(8d));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63144), new PdfName(StringDecryptor.DecryptString("", 63002)));
     MemoryStream memoryStream = this.imageStream.amuv();
     memoryStream.SetLength((long) array.Length);
     int index1 = 0;
@@ -423,8 +423,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60523), new PdfNumber(8d));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 58605), new PdfName(StringDecryptor.DecryptString("", 62333)));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60523), new PdfNumber(8d));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58605), new PdfName(StringDecryptor.DecryptString("", 62333)));
     MemoryStream output = this.imageStream.amuv();
     output.SetLength((long) array.Length);
     int index1 = 0;
@@ -448,16 +448,16 @@ internal class ImageSaver
     {
       case PixelFormat.Format1bppIndexed:
         pixelsPerWord /= 1;
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60841), new PdfNumber(1d));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(1d));
         break;
       case PixelFormat.Format4bppIndexed:
         pixelsPerWord /= 4;
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60841), new PdfNumber(4d));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(4d));
         break;
       case PixelFormat.Indexed:
       case PixelFormat.Format8bppIndexed:
         pixelsPerWord /= 8;
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60841), new PdfNumber(8d));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(8d));
         break;
     }
     PdfArray colorSpace = new PdfArray();
@@ -489,7 +489,7 @@ internal class ImageSaver
       colorSpace.amtj(new PdfNumber(entries.Length - 1));
       colorSpace.amtj(new PdfString(palette, true));
     }
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 58427), colorSpace);
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58427), colorSpace);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
@@ -508,12 +508,12 @@ internal class ImageSaver
 
   private void SetupSoftMask(PdfStream mask)
   {
-    mask.atyh.amtv(StringDecryptor.DecryptString("", 58709), new PdfName(StringDecryptor.DecryptString("", 57794)));
-    mask.atyh.amtv(StringDecryptor.DecryptString("", 63081), new PdfName(StringDecryptor.DecryptString("", 59830)));
-    mask.atyh.amtv(StringDecryptor.DecryptString("", 63259), new PdfNumber(this.width));
-    mask.atyh.amtv(StringDecryptor.DecryptString("", 60121), new PdfNumber(this.height));
-    mask.atyh.amtv(StringDecryptor.DecryptString("", 57592), new PdfNumber(8d));
-    mask.atyh.amtv(StringDecryptor.DecryptString("", 63175), new PdfName(StringDecryptor.DecryptString("", 60769)));
+    mask.atyh.Set(StringDecryptor.DecryptString("", 58709), new PdfName(StringDecryptor.DecryptString("", 57794)));
+    mask.atyh.Set(StringDecryptor.DecryptString("", 63081), new PdfName(StringDecryptor.DecryptString("", 59830)));
+    mask.atyh.Set(StringDecryptor.DecryptString("", 63259), new PdfNumber(this.width));
+    mask.atyh.Set(StringDecryptor.DecryptString("", 60121), new PdfNumber(this.height));
+    mask.atyh.Set(StringDecryptor.DecryptString("", 57592), new PdfNumber(8d));
+    mask.atyh.Set(StringDecryptor.DecryptString("", 63175), new PdfName(StringDecryptor.DecryptString("", 60769)));
   }
 
   private void WriteWithColorProfile(Bitmap bitmap)
@@ -559,8 +559,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, lockFormat);
     byte[] numArray = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, numArray, 0, numArray.Length);
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 59468), new PdfNumber(8d));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 60262), profile);
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 59468), new PdfNumber(8d));
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60262), profile);
     MemoryStream output = this.imageStream.amuv();
     if (profile.aszc == 4)
     {
@@ -617,16 +617,16 @@ internal class ImageSaver
     {
       case PixelFormat.Format1bppIndexed:
         pixelsPerWord /= 1;
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 57754), new PdfNumber(1d));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(1d));
         break;
       case PixelFormat.Format4bppIndexed:
         pixelsPerWord /= 4;
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 57754), new PdfNumber(4d));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(4d));
         break;
       case PixelFormat.Indexed:
       case PixelFormat.Format8bppIndexed:
         pixelsPerWord /= 8;
-        this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 57754), new PdfNumber(8d));
+        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(8d));
         break;
     }
     Color[] entries = ((Image) bitmap).Palette.Entries;
@@ -657,7 +657,7 @@ internal class ImageSaver
     colorSpace.amtj(profile);
     colorSpace.amtj(new PdfNumber(entries.Length - 1));
     colorSpace.amtj(new PdfString(palette, true));
-    this.imageStream.atyh.amtv(StringDecryptor.DecryptString("", 63580), colorSpace);
+    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63580), colorSpace);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] pixels = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, pixels, 0, pixels.Length);

@@ -22,7 +22,7 @@ internal class InkAnnotation : AnnotationBase
 				if (coordinates == null)
 				{
 					coordinates = new PdfArray();
-					this.dictionary.amtv(StringDecryptor.DecryptString("", 59909), coordinates);
+					this.dictionary.Set(StringDecryptor.DecryptString("", 59909), coordinates);
 				}
 
 				this.strokes = new PolylineCollection(coordinates, this.asop);
@@ -58,10 +58,10 @@ internal class InkAnnotation : AnnotationBase
 		else
 			this.strokes = strokes;
 		this.strokes.Changed += this.OnStrokesChanged;
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 58171), new PdfName(StringDecryptor.DecryptString("", 62069)));
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 62523), this.strokes.Coordinates);
+		this.dictionary.Set(StringDecryptor.DecryptString("", 58171), new PdfName(StringDecryptor.DecryptString("", 62069)));
+		this.dictionary.Set(StringDecryptor.DecryptString("", 62523), this.strokes.Coordinates);
 		this.border = new FormFieldState();
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 61581), this.border.GetStore());
+		this.dictionary.Set(StringDecryptor.DecryptString("", 61581), this.border.GetStore());
 		this.StrokeColor = new RgbColor(0, 0, 0);
 	}
 
@@ -93,7 +93,7 @@ internal class InkAnnotation : AnnotationBase
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 60157)] as PdfDictionary;
 		if (borderDictionary != null)
-			dictionary.amtv(StringDecryptor.DecryptString("", 60157), FormFieldState.CopyEntries(borderDictionary));
+			dictionary.Set(StringDecryptor.DecryptString("", 60157), FormFieldState.CopyEntries(borderDictionary));
 		var inkList = this.dictionary[StringDecryptor.DecryptString("", 61948)] as PdfArray;
 		if (inkList != null)
 		{
@@ -105,7 +105,7 @@ internal class InkAnnotation : AnnotationBase
 					copiedList.amtj(AnnotationSerializer.anmd(path, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
 			}
 
-			dictionary.amtv(StringDecryptor.DecryptString("", 61948), copiedList);
+			dictionary.Set(StringDecryptor.DecryptString("", 61948), copiedList);
 		}
 
 		var copy = new InkAnnotation(dictionary, document);
@@ -121,7 +121,7 @@ internal class InkAnnotation : AnnotationBase
 
 	internal override void RemoveAppearance()
 	{
-		this.dictionary.amty(StringDecryptor.DecryptString("", 60417));
+		this.dictionary.Remove(StringDecryptor.DecryptString("", 60417));
 	}
 
 	private void LoadBorder()
@@ -132,7 +132,7 @@ internal class InkAnnotation : AnnotationBase
 		else
 		{
 			this.border = new FormFieldState();
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 63704), this.border.GetStore());
+			this.dictionary.Set(StringDecryptor.DecryptString("", 63704), this.border.GetStore());
 		}
 
 		this.border.Modified += this.OnBorderChanged;

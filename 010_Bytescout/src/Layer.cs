@@ -19,9 +19,9 @@ class Layer
         set
         {
             if ( string.IsNullOrEmpty(value) )
-                layer.amtv(StringDecryptor.DecryptString("OBFUSCATED", 60533), new PdfString("OBFUSCATED", false));
+                layer.Set(StringDecryptor.DecryptString("OBFUSCATED", 60533), new PdfString("OBFUSCATED", false));
             else
-                layer.amtv(StringDecryptor.DecryptString("OBFUSCATED", 60533), new PdfString(value, false));
+                layer.Set(StringDecryptor.DecryptString("OBFUSCATED", 60533), new PdfString(value, false));
         }
     }
     
@@ -31,8 +31,8 @@ class Layer
             throw new NullReferenceException();
 
         layer = new PdfDictionary();
-        layer.amtv(StringDecryptor.DecryptString("OBFUSCATED", 59806), new PdfString(name, false));
-        layer.amtv(StringDecryptor.DecryptString("OBFUSCATED", 58226), new PdfName(StringDecryptor.DecryptString("OBFUSCATED", 61050)));
+        layer.Set(StringDecryptor.DecryptString("OBFUSCATED", 59806), new PdfString(name, false));
+        layer.Set(StringDecryptor.DecryptString("OBFUSCATED", 58226), new PdfName(StringDecryptor.DecryptString("OBFUSCATED", 61050)));
 
         layer.Tag = this;
     }

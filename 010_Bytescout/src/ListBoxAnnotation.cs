@@ -83,8 +83,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
-				dictionary.amty("I");
-				dictionary.amty("V");
+				dictionary.Remove("I");
+				dictionary.Remove("V");
 			} else {
 				PdfArray v = new PdfArray();
 				PdfArray opts = new PdfArray();
@@ -94,8 +94,8 @@ class ListBoxAnnotation : TextElement
 						opts.amtj(new PdfString(Lines[value[i]], false));
 					}
 				}
-				dictionary.amtv("I", v);
-				dictionary.amtv("V", opts);
+				dictionary.Set("I", v);
+				dictionary.Set("V", opts);
 			}
 			RebuildAppearance();
 		}
@@ -120,8 +120,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
-				dictionary.amty("V");
-				dictionary.amty("Opt");
+				dictionary.Remove("V");
+				dictionary.Remove("Opt");
 			} else {
 				int[] indexes = new int[value.Length];
 				for (int i=0; i<value.Length; i++) {
@@ -151,8 +151,8 @@ class ListBoxAnnotation : TextElement
 						opts.amtj(new PdfString(Lines[indexes[i]], false));
 					}
 				}
-				dictionary.amtv("V", v);
-				dictionary.amtv("Opt", opts);
+				dictionary.Set("V", v);
+				dictionary.Set("Opt", opts);
 			}
 			RebuildAppearance();
 		}
@@ -176,8 +176,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
-				dictionary.amty("I");
-				dictionary.amty("Opt");
+				dictionary.Remove("I");
+				dictionary.Remove("Opt");
 			} else {
 				int[] indexes = new int[value.Length];
 				for (int i=0; i<value.Length; i++) {
@@ -199,8 +199,8 @@ class ListBoxAnnotation : TextElement
 						opts.amtj(new PdfString(Lines[indexes[i]], false));
 					}
 				}
-				dictionary.amtv("I", v);
-				dictionary.amtv("Opt", opts);
+				dictionary.Set("I", v);
+				dictionary.Set("Opt", opts);
 			}
 			RebuildAppearance();
 		}
@@ -217,8 +217,8 @@ class ListBoxAnnotation : TextElement
 			DrawOutline(cont);
 			DrawItems(cont);
 			
-		mk.amtv("N", cont.aios());
-		dictionary.amtv("AP", mk);
+		mk.Set("N", cont.aios());
+		dictionary.Set("AP", mk);
 	}
 
     internal override Annotation Duplicate(PdfDocument2 doc, PdfPage page)

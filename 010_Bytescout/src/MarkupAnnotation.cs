@@ -18,7 +18,7 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 				var array = dictionary[StringDecryptor.DecryptString("", 62149)] as PdfArray;
 				if (array == null) {
 					array = new PdfArray();
-					dictionary.amtv(StringDecryptor.DecryptString("", 62149), array);
+					dictionary.Set(StringDecryptor.DecryptString("", 62149), array);
 				}
 				vertices = new Polyline(array, asop);
 				vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
@@ -35,9 +35,9 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 		}
 		set {
 			if (value == null) {
-				dictionary.amty(StringDecryptor.DecryptString("", 63165));
+				dictionary.Remove(StringDecryptor.DecryptString("", 63165));
 			} else {
-				dictionary.amtv(StringDecryptor.DecryptString("", 63165), PdfEnumMapper.PdfColorToArray(value));
+				dictionary.Set(StringDecryptor.DecryptString("", 63165), PdfEnumMapper.PdfColorToArray(value));
 			}
 			ResetCache();
 		}
@@ -53,7 +53,7 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 			vertices = points;
 		}
 		vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
-		dictionary.amtv(StringDecryptor.DecryptString("", 62274), vertices.Coordinates);
+		dictionary.Set(StringDecryptor.DecryptString("", 62274), vertices.Coordinates);
 		base.StrokeColor = new RgbColor(0, 0, 0);
 	}
 	internal MarkupAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
@@ -68,28 +68,28 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 		for (int i = 0; i < keys.Length; i++) {
 			PdfObject value = source[keys[i]];
 			if (value != null) {
-				target.amtv(keys[i], value.Clone());
+				target.Set(keys[i], value.Clone());
 			}
 		}
 		var appearanceEntries = source[StringDecryptor.DecryptString("", 58844)] as PdfDictionary;
 		if (appearanceEntries != null) {
-			target.amtv(StringDecryptor.DecryptString("", 58844), FormFieldState.CopyEntries(appearanceEntries));
+			target.Set(StringDecryptor.DecryptString("", 58844), FormFieldState.CopyEntries(appearanceEntries));
 		}
 		var rectangle = source[StringDecryptor.DecryptString("", 62641)] as PdfArray;
 		if (rectangle != null) {
 			RectangleF sourceBounds = sourcePage != null ? sourcePage.Bounds : default(RectangleF);
-			target.amtv(StringDecryptor.DecryptString("", 62641), AnnotationSerializer.anmd(rectangle, sourceBounds, targetPage.Bounds, sourcePage == null));
+			target.Set(StringDecryptor.DecryptString("", 62641), AnnotationSerializer.anmd(rectangle, sourceBounds, targetPage.Bounds, sourcePage == null));
 		}
 		var items = source[StringDecryptor.DecryptString("", 62954)] as PdfDictionary;
 		if (items != null) {
-			target.amtv(StringDecryptor.DecryptString("", 62954), ItemCollectionReader.ExtractItems(items));
+			target.Set(StringDecryptor.DecryptString("", 62954), ItemCollectionReader.ExtractItems(items));
 		}
 	}
 	private void LoadAppearance() {
 		var dictionary = this.dictionary[StringDecryptor.DecryptString("", 62008)] as PdfDictionary;
 		if (dictionary == null) {
 			appearance = new FormFieldState();
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 62008), appearance.GetStore());
+			this.dictionary.Set(StringDecryptor.DecryptString("", 62008), appearance.GetStore());
 		} else {
 			appearance = new FormFieldState(dictionary);
 		}

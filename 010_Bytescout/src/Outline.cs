@@ -26,7 +26,7 @@ internal class Outline
 			{
 				value = "";
 			}
-			store.amtv(StringDecryptor.DecryptString("", 57981), new PdfString(value, false));
+			store.Set(StringDecryptor.DecryptString("", 57981), new PdfString(value, false));
 		}
 	}
 
@@ -45,11 +45,11 @@ internal class Outline
 		{
 			if (value)
 			{
-				store.amtv(StringDecryptor.DecryptString("", 57959), new PdfNumber(this.Children.Count));
+				store.Set(StringDecryptor.DecryptString("", 57959), new PdfNumber(this.Children.Count));
 			}
 			else
 			{
-				store.amtv(StringDecryptor.DecryptString("", 57959), new PdfNumber(-1.0));
+				store.Set(StringDecryptor.DecryptString("", 57959), new PdfNumber(-1.0));
 			}
 		}
 	}
@@ -99,14 +99,14 @@ internal class Outline
 		{
 			if (value == null)
 			{
-				store.amty(StringDecryptor.DecryptString("", 61649));
+				store.Remove(StringDecryptor.DecryptString("", 61649));
 				return;
 			}
 			PdfArray array = new PdfArray();
 			array.amtj(new PdfNumber((float)value.Red * 1f / 255f));
 			array.amtj(new PdfNumber((float)value.Green * 1f / 255f));
 			array.amtj(new PdfNumber((float)value.Blue * 1f / 255f));
-			store.amtv(StringDecryptor.DecryptString("", 61649), array);
+			store.Set(StringDecryptor.DecryptString("", 61649), array);
 		}
 	}
 
@@ -171,7 +171,7 @@ internal class Outline
 		}
 		set
 		{
-			store.amtv(StringDecryptor.DecryptString("", 63213), new PdfNumber(value));
+			store.Set(StringDecryptor.DecryptString("", 63213), new PdfNumber(value));
 		}
 	}
 
@@ -183,7 +183,7 @@ internal class Outline
 		}
 		set
 		{
-			store.amtv(StringDecryptor.DecryptString("", 58776), value);
+			store.Set(StringDecryptor.DecryptString("", 58776), value);
 		}
 	}
 
@@ -195,7 +195,7 @@ internal class Outline
 		}
 		set
 		{
-			store.amtv(StringDecryptor.DecryptString("", 59532), value);
+			store.Set(StringDecryptor.DecryptString("", 59532), value);
 		}
 	}
 
@@ -207,7 +207,7 @@ internal class Outline
 		}
 		set
 		{
-			store.amtv(StringDecryptor.DecryptString("", 59633), value);
+			store.Set(StringDecryptor.DecryptString("", 59633), value);
 		}
 	}
 
@@ -219,7 +219,7 @@ internal class Outline
 		}
 		set
 		{
-			store.amtv(StringDecryptor.DecryptString("", 59524), value);
+			store.Set(StringDecryptor.DecryptString("", 59524), value);
 		}
 	}
 
@@ -231,7 +231,7 @@ internal class Outline
 		}
 		set
 		{
-			store.amtv(StringDecryptor.DecryptString("", 61237), value);
+			store.Set(StringDecryptor.DecryptString("", 61237), value);
 		}
 	}
 
@@ -242,7 +242,7 @@ internal class Outline
 			title = "";
 		}
 		store = new PdfDictionary();
-		store.amtv(StringDecryptor.DecryptString("", 58379), new PdfString(title, false));
+		store.Set(StringDecryptor.DecryptString("", 58379), new PdfString(title, false));
 	}
 
 	public Outline(string title, Appearance destination)
@@ -256,7 +256,7 @@ internal class Outline
 			title = "";
 		}
 		store = new PdfDictionary();
-		store.amtv(StringDecryptor.DecryptString("", 60008), new PdfString(title, false));
+		store.Set(StringDecryptor.DecryptString("", 60008), new PdfString(title, false));
 		this.Destination = destination;
 	}
 
@@ -271,7 +271,7 @@ internal class Outline
 			title = "";
 		}
 		store = new PdfDictionary();
-		store.amtv(StringDecryptor.DecryptString("", 62666), new PdfString(title, false));
+		store.Set(StringDecryptor.DecryptString("", 62666), new PdfString(title, false));
 		this.Action = action;
 	}
 
@@ -311,27 +311,27 @@ internal class Outline
 		PdfName name = source[StringDecryptor.DecryptString("", 61919)] as PdfName;
 		if (name != null)
 		{
-			result.amtv(StringDecryptor.DecryptString("", 61919), name.Clone());
+			result.Set(StringDecryptor.DecryptString("", 61919), name.Clone());
 		}
 		PdfNumber number = source[StringDecryptor.DecryptString("", 62169)] as PdfNumber;
 		if (number != null)
 		{
-			result.amtv(StringDecryptor.DecryptString("", 62169), number.Clone());
+			result.Set(StringDecryptor.DecryptString("", 62169), number.Clone());
 		}
 		PdfString text = source[StringDecryptor.DecryptString("", 61314)] as PdfString;
 		if (text != null)
 		{
-			result.amtv(StringDecryptor.DecryptString("", 61314), text.Clone());
+			result.Set(StringDecryptor.DecryptString("", 61314), text.Clone());
 		}
 		PdfArray array = source[StringDecryptor.DecryptString("", 62959)] as PdfArray;
 		if (array != null)
 		{
-			result.amtv(StringDecryptor.DecryptString("", 62959), array.Clone());
+			result.Set(StringDecryptor.DecryptString("", 62959), array.Clone());
 		}
 		PdfNumber number2 = source[StringDecryptor.DecryptString("", 62025)] as PdfNumber;
 		if (number2 != null)
 		{
-			result.amtv(StringDecryptor.DecryptString("", 62025), number2.Clone());
+			result.Set(StringDecryptor.DecryptString("", 62025), number2.Clone());
 		}
 		return result;
 	}
@@ -358,12 +358,12 @@ internal class Outline
 		if (value == null)
 		{
 			this.destination = null;
-			this.GetStore().amty(StringDecryptor.DecryptString("", 60450));
+			this.GetStore().Remove(StringDecryptor.DecryptString("", 60450));
 			return;
 		}
 		this.destination = value;
 		this.Action = null;
-		this.GetStore().amtv(StringDecryptor.DecryptString("", 60450), value.GetOperands());
+		this.GetStore().Set(StringDecryptor.DecryptString("", 60450), value.GetOperands());
 	}
 
 	private void SetAction(FormNode value)
@@ -371,12 +371,12 @@ internal class Outline
 		if (value == null)
 		{
 			this.action = null;
-			this.GetStore().amty(StringDecryptor.DecryptString("", 59061));
+			this.GetStore().Remove(StringDecryptor.DecryptString("", 59061));
 			return;
 		}
 		this.action = value.CopyFor(this.document);
 		this.Destination = null;
-		this.store.amtv(StringDecryptor.DecryptString("", 59061), this.action.GetDictionary());
+		this.store.Set(StringDecryptor.DecryptString("", 59061), this.action.GetDictionary());
 	}
 
 	private void LoadDestination()
@@ -402,7 +402,7 @@ internal class Outline
 		}
 		catch (InvalidMatrixException)
 		{
-			this.GetStore().amty(StringDecryptor.DecryptString("", 59100));
+			this.GetStore().Remove(StringDecryptor.DecryptString("", 59100));
 		}
 	}
 }

@@ -13,7 +13,7 @@ internal class OutlineCollection : IEnumerable<Outline>
 	{
 		this.document = document;
 		store = new PdfDictionary();
-		store.amtv(StringDecryptor.DecryptString("", 58615), new PdfNumber(0.0));
+		store.Set(StringDecryptor.DecryptString("", 58615), new PdfNumber(0.0));
 	}
 
 	internal OutlineCollection(PdfDictionary store, PdfDocument2 document)
@@ -67,13 +67,13 @@ internal class OutlineCollection : IEnumerable<Outline>
 		items.RemoveAt(index);
 		if (index == 0)
 		{
-			store.amtv(StringDecryptor.DecryptString("", 61319), items[0].GetStore());
-			items[0].GetStore().amty(StringDecryptor.DecryptString("", 61961));
+			store.Set(StringDecryptor.DecryptString("", 61319), items[0].GetStore());
+			items[0].GetStore().Remove(StringDecryptor.DecryptString("", 61961));
 		}
 		else if (index == Count)
 		{
-			store.amtv(StringDecryptor.DecryptString("", 58992), items[Count - 1].GetStore());
-			items[Count - 1].GetStore().amty(StringDecryptor.DecryptString("", 59961));
+			store.Set(StringDecryptor.DecryptString("", 58992), items[Count - 1].GetStore());
+			items[Count - 1].GetStore().Remove(StringDecryptor.DecryptString("", 59961));
 		}
 		else
 		{
@@ -85,8 +85,8 @@ internal class OutlineCollection : IEnumerable<Outline>
 
 	public void Clear()
 	{
-		this.GetItemStore().amty(StringDecryptor.DecryptString("", 59094));
-		this.GetItemStore().amty(StringDecryptor.DecryptString("", 62325));
+		this.GetItemStore().Remove(StringDecryptor.DecryptString("", 59094));
+		this.GetItemStore().Remove(StringDecryptor.DecryptString("", 62325));
 		items.Clear();
 		UpdateCount();
 	}
@@ -109,11 +109,11 @@ internal class OutlineCollection : IEnumerable<Outline>
 		Outline copy = outline.Clone(this.document);
 		if (index == 0)
 		{
-			this.store.amtv(StringDecryptor.DecryptString("", 58060), copy.GetStore());
+			this.store.Set(StringDecryptor.DecryptString("", 58060), copy.GetStore());
 		}
 		if (index == Count)
 		{
-			store.amtv(StringDecryptor.DecryptString("", 59411), copy.GetStore());
+			store.Set(StringDecryptor.DecryptString("", 59411), copy.GetStore());
 		}
 		if (index != Count)
 		{
@@ -153,7 +153,7 @@ internal class OutlineCollection : IEnumerable<Outline>
 		PdfNumber count = this.store[StringDecryptor.DecryptString("", 60675)] as PdfNumber;
 		if (count == null || count.amvh() >= 0.0)
 		{
-			store.amtv(StringDecryptor.DecryptString("", 60675), new PdfNumber(Count));
+			store.Set(StringDecryptor.DecryptString("", 60675), new PdfNumber(Count));
 		}
 	}
 

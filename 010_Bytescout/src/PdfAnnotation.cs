@@ -399,11 +399,11 @@ internal class LineAnnotation : AnnotationBase
 		{
 			if (value != null)
 			{
-				this.dictionary.amtv(StringDecryptor.DecryptString("", 59076), PdfEnumMapper.PdfColorToArray(value));
+				this.dictionary.Set(StringDecryptor.DecryptString("", 59076), PdfEnumMapper.PdfColorToArray(value));
 				this.ResetAppearance();
 				return;
 			}
-			this.dictionary.amty(StringDecryptor.DecryptString("", 59076));
+			this.dictionary.Remove(StringDecryptor.DecryptString("", 59076));
 			this.ResetAppearance();
 		}
 	}
@@ -419,7 +419,7 @@ internal class LineAnnotation : AnnotationBase
 				if (dictionary == null)
 				{
 					this.border = new FormFieldState();
-					this.dictionary.amtv(StringDecryptor.DecryptString("", 63739), this.border.GetStore());
+					this.dictionary.Set(StringDecryptor.DecryptString("", 63739), this.border.GetStore());
 				}
 				else
 				{
@@ -470,7 +470,7 @@ internal class LineAnnotation : AnnotationBase
 		}
 		set
 		{
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 62652), new PdfBoolean(value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 62652), new PdfBoolean(value));
 			this.ResetAppearance();
 		}
 	}
@@ -488,7 +488,7 @@ internal class LineAnnotation : AnnotationBase
 		}
 		set
 		{
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 61073), new PdfName(value.ToString()));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 61073), new PdfName(value.ToString()));
 			this.ResetAppearance();
 		}
 	}
@@ -525,7 +525,7 @@ internal class LineAnnotation : AnnotationBase
 			PdfArray array = new PdfArray();
 			array.amtj(new PdfNumber((double)value.X));
 			array.amtj(new PdfNumber((double)value.Y));
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 57677), array);
+			this.dictionary.Set(StringDecryptor.DecryptString("", 57677), array);
 			this.ResetAppearance();
 		}
 	}
@@ -543,7 +543,7 @@ internal class LineAnnotation : AnnotationBase
 		}
 		set
 		{
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 61374), new PdfNumber((double)value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 61374), new PdfNumber((double)value));
 			this.ResetAppearance();
 		}
 	}
@@ -565,7 +565,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				throw new ArgumentException();
 			}
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 61452), new PdfNumber((double)value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 61452), new PdfNumber((double)value));
 			this.ResetAppearance();
 		}
 	}
@@ -587,7 +587,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				throw new ArgumentException();
 			}
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 62368), new PdfNumber((double)value));
+			this.dictionary.Set(StringDecryptor.DecryptString("", 62368), new PdfNumber((double)value));
 			this.ResetAppearance();
 		}
 	}
@@ -602,7 +602,7 @@ internal class LineAnnotation : AnnotationBase
 				if (entries == null)
 				{
 					this.lineEndings = new LineEndings();
-					this.dictionary.amtv(StringDecryptor.DecryptString("", 61038), this.lineEndings.Entries);
+					this.dictionary.Set(StringDecryptor.DecryptString("", 61038), this.lineEndings.Entries);
 				}
 				else
 				{
@@ -615,11 +615,11 @@ internal class LineAnnotation : AnnotationBase
 
 	public LineAnnotation(float x1, float y1, float x2, float y2) : base(null)
 	{
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 59597), new PdfName(StringDecryptor.DecryptString("", 62653)));
+		this.dictionary.Set(StringDecryptor.DecryptString("", 59597), new PdfName(StringDecryptor.DecryptString("", 62653)));
 		this.points = new Polyline();
 		this.points.AddPoint(new PointF(x1, y1));
 		this.points.AddPoint(new PointF(x2, y2));
-		this.dictionary.amtv(StringDecryptor.DecryptString("", 61372), this.points.Coordinates);
+		this.dictionary.Set(StringDecryptor.DecryptString("", 61372), this.points.Coordinates);
 		this.StrokeColor = new RgbColor(0, 0, 0);
 	}
 
@@ -666,7 +666,7 @@ internal class LineAnnotation : AnnotationBase
 			PdfObject entry = this.dictionary[keys[i]];
 			if (entry != null)
 			{
-				dictionary.amtv(keys[i], entry.__nfb997c4b738466221b33d922());
+				dictionary.Set(keys[i], entry.__nfb997c4b738466221b33d922());
 			}
 		}
 		PdfArray array2 = this.dictionary[StringDecryptor.DecryptString("", 59201)] as PdfArray;
@@ -681,17 +681,17 @@ internal class LineAnnotation : AnnotationBase
 			{
 				bounds = this.asop.Bounds;
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.anmd(array2, bounds, page.Bounds, this.asop == null));
+			dictionary.Set(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.anmd(array2, bounds, page.Bounds, this.asop == null));
 		}
 		PdfDictionary borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 58745)] as PdfDictionary;
 		if (borderDictionary != null)
 		{
-			dictionary.amtv(StringDecryptor.DecryptString("", 58745), FormFieldState.CopyEntries(borderDictionary));
+			dictionary.Set(StringDecryptor.DecryptString("", 58745), FormFieldState.CopyEntries(borderDictionary));
 		}
 		PdfDictionary itemsDictionary = this.dictionary[StringDecryptor.DecryptString("", 58479)] as PdfDictionary;
 		if (itemsDictionary != null)
 		{
-			dictionary.amtv(StringDecryptor.DecryptString("", 58479), ItemCollectionReader.ExtractItems(itemsDictionary));
+			dictionary.Set(StringDecryptor.DecryptString("", 58479), ItemCollectionReader.ExtractItems(itemsDictionary));
 		}
 		LineAnnotation clone = new LineAnnotation(dictionary, document);
 		clone.afqj(page, true);
@@ -705,7 +705,7 @@ internal class LineAnnotation : AnnotationBase
 
 	internal override void ResetAppearance()
 	{
-		this.dictionary.amty(StringDecryptor.DecryptString("", 62744));
+		this.dictionary.Remove(StringDecryptor.DecryptString("", 62744));
 	}
 
 	private LineCaptionType ParseCaptionType(string value)
@@ -739,7 +739,7 @@ internal class LineAnnotation : AnnotationBase
 		{
 			this.points.AddPoint(new PointF(0f, 0f));
 			this.points.AddPoint(new PointF(0f, 0f));
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 60148), this.points.Coordinates);
+			this.dictionary.Set(StringDecryptor.DecryptString("", 60148), this.points.Coordinates);
 			return;
 		}
 		this.points = new Polyline(array, this.asop);

@@ -71,7 +71,7 @@ internal class PdfPage
 		}
 		set
 		{
-			dictionary.amtv(StringDecryptor.DecryptString("", 62348), PdfEnumMapper.PageRotationToNumber(value));
+			dictionary.Set(StringDecryptor.DecryptString("", 62348), PdfEnumMapper.PageRotationToNumber(value));
 		}
 	}
 
@@ -102,7 +102,7 @@ internal class PdfPage
         private set
         {
             annotations = value;
-            dictionary.amtv(StringDecryptor.DecryptString("", 58950), value.GetNodes());
+            dictionary.Set(StringDecryptor.DecryptString("", 58950), value.GetNodes());
         }
     }
 
@@ -121,11 +121,11 @@ internal class PdfPage
             content = value;
             if (content == null)
             {
-                dictionary.amty(StringDecryptor.DecryptString("", 62438));
+                dictionary.Remove(StringDecryptor.DecryptString("", 62438));
             }
             else
             {
-                dictionary.amtv(StringDecryptor.DecryptString("", 62438), content.GetContainer());
+                dictionary.Set(StringDecryptor.DecryptString("", 62438), content.GetContainer());
             }
         }
     }
@@ -160,7 +160,7 @@ internal class PdfPage
     }
     internal PageList PageLabel
     {
-        set { dictionary.amtv(StringDecryptor.DecryptString("", 62853), value.afnr()); }
+        set { dictionary.Set(StringDecryptor.DecryptString("", 62853), value.afnr()); }
     }
 
     //
@@ -311,7 +311,7 @@ internal class PdfPage
                 left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
-        dictionary.amtv(StringDecryptor.DecryptString("", 59881), ToArray(box));
+        dictionary.Set(StringDecryptor.DecryptString("", 59881), ToArray(box));
     }
     internal RectangleF TrimBox
     {
@@ -427,7 +427,7 @@ internal class PdfPage
                 left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
-        dictionary.amtv(StringDecryptor.DecryptString("", 63536), ToArray(box));
+        dictionary.Set(StringDecryptor.DecryptString("", 63536), ToArray(box));
     }
 
     internal RectangleF ArtBox
@@ -544,7 +544,7 @@ internal class PdfPage
                 left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
-        dictionary.amtv(StringDecryptor.DecryptString("", 58907), ToArray(box));
+        dictionary.Set(StringDecryptor.DecryptString("", 58907), ToArray(box));
     }
 
     internal RectangleF BleedBox
@@ -661,7 +661,7 @@ internal class PdfPage
                 left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
-        dictionary.amtv(StringDecryptor.DecryptString("", 63430), ToArray(box));
+        dictionary.Set(StringDecryptor.DecryptString("", 63430), ToArray(box));
     }
 
     internal FormState FormState
@@ -694,8 +694,8 @@ internal class PdfPage
             throw new ArgumentOutOfRangeException(StringDecryptor.DecryptString("", 57734));
         }
         dictionary = new PdfDictionary();
-        dictionary.amtv(StringDecryptor.DecryptString("", 62829), new PdfName(StringDecryptor.DecryptString("", 63362)));
-        dictionary.amtv(StringDecryptor.DecryptString("", 58781), ToArray(0f, 0f, width, height));
+        dictionary.Set(StringDecryptor.DecryptString("", 62829), new PdfName(StringDecryptor.DecryptString("", 63362)));
+        dictionary.Set(StringDecryptor.DecryptString("", 58781), ToArray(0f, 0f, width, height));
         Group = new GraphicsList();
     }
 
@@ -759,8 +759,8 @@ internal class PdfPage
                 break;
         }
         dictionary = new PdfDictionary();
-        dictionary.amtv(StringDecryptor.DecryptString("", 58113), new PdfName(StringDecryptor.DecryptString("", 58448)));
-        dictionary.amtv(StringDecryptor.DecryptString("", 61403), ToArray(0f, 0f, pointWidth, pointHeight));
+        dictionary.Set(StringDecryptor.DecryptString("", 58113), new PdfName(StringDecryptor.DecryptString("", 58448)));
+        dictionary.Set(StringDecryptor.DecryptString("", 61403), ToArray(0f, 0f, pointWidth, pointHeight));
         Group = new GraphicsList();
     }
 
@@ -776,8 +776,8 @@ internal class PdfPage
     public PdfPage(ErrorCode size, PageMargins orientation)
     {
         dictionary = new PdfDictionary();
-        dictionary.amtv(StringDecryptor.DecryptString("", 57771), new PdfName(StringDecryptor.DecryptString("", 59295)));
-        dictionary.amtv(StringDecryptor.DecryptString("", 59198), ToArray(PageGeometry.GetPaperBounds(size, orientation)));
+        dictionary.Set(StringDecryptor.DecryptString("", 57771), new PdfName(StringDecryptor.DecryptString("", 59295)));
+        dictionary.Set(StringDecryptor.DecryptString("", 59198), ToArray(PageGeometry.GetPaperBounds(size, orientation)));
         Group = new GraphicsList();
     }
 
@@ -954,7 +954,7 @@ internal class PdfPage
             this.InsertSaveState(array);
             array.amtj(contents);
             this.AppendEditorStream(array);
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 58611), array);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 58611), array);
             return;
         }
         PdfArray newArray = new PdfArray();
@@ -964,7 +964,7 @@ internal class PdfPage
         memoryStream.WriteByte((byte)13);
         memoryStream.WriteByte((byte)81);
         newArray.amtj(stream);
-        this.dictionary.amtv(StringDecryptor.DecryptString("", 58611), newArray);
+        this.dictionary.Set(StringDecryptor.DecryptString("", 58611), newArray);
         this.editor = new BoundingBox(memoryStream, this.Resources, Bounds);
         this.editor.agtt = this;
         this.editor.Drawn += this.OnEditorChanged;
@@ -992,7 +992,7 @@ internal class PdfPage
         if (resourceDictionary == null)
         {
             this.resources = new AcroFormManager();
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 57914), this.resources.Root);
+            this.dictionary.Set(StringDecryptor.DecryptString("", 57914), this.resources.Root);
             return;
         }
         this.resources = new AcroFormManager(resourceDictionary);
@@ -1007,7 +1007,7 @@ internal class PdfPage
             return;
         }
         this.annotations = new AnnotationCollection(this.document, this);
-        this.dictionary.amtv(StringDecryptor.DecryptString("", 60182), this.annotations.GetNodes());
+        this.dictionary.Set(StringDecryptor.DecryptString("", 60182), this.annotations.GetNodes());
     }
 
     private void LoadFormState()
@@ -1019,7 +1019,7 @@ internal class PdfPage
             return;
         }
         this.formState = new FormState();
-        this.dictionary.amtv(StringDecryptor.DecryptString("", 58762), this.formState.aita());
+        this.dictionary.Set(StringDecryptor.DecryptString("", 58762), this.formState.aita());
     }
 
     private void ResizeWidth(float width)
@@ -1027,9 +1027,9 @@ internal class PdfPage
         RectangleF rectangleF = Bounds;
         if (dictionary[StringDecryptor.DecryptString("", 61826)] is PdfArray)
         {
-            dictionary.amtv(StringDecryptor.DecryptString("", 61826), ToArray(rectangleF.Left, rectangleF.Top, width, rectangleF.Height));
+            dictionary.Set(StringDecryptor.DecryptString("", 61826), ToArray(rectangleF.Left, rectangleF.Top, width, rectangleF.Height));
         }
-        dictionary.amtv(StringDecryptor.DecryptString("", 58202), ToArray(rectangleF.Left, rectangleF.Top, width, rectangleF.Height));
+        dictionary.Set(StringDecryptor.DecryptString("", 58202), ToArray(rectangleF.Left, rectangleF.Top, width, rectangleF.Height));
         if (editor == null)
         {
             return;
@@ -1042,9 +1042,9 @@ internal class PdfPage
         RectangleF rectangleF = Bounds;
         if (dictionary[StringDecryptor.DecryptString("", 60929)] is PdfArray)
         {
-            dictionary.amtv(StringDecryptor.DecryptString("", 60929), ToArray(rectangleF.Left, rectangleF.Bottom - height, rectangleF.Width, height));
+            dictionary.Set(StringDecryptor.DecryptString("", 60929), ToArray(rectangleF.Left, rectangleF.Bottom - height, rectangleF.Width, height));
         }
-        dictionary.amtv(StringDecryptor.DecryptString("", 62396), ToArray(rectangleF.Left, rectangleF.Bottom - height, rectangleF.Width, height));
+        dictionary.Set(StringDecryptor.DecryptString("", 62396), ToArray(rectangleF.Left, rectangleF.Bottom - height, rectangleF.Width, height));
         if (editor == null)
         {
             return;
@@ -1112,10 +1112,10 @@ internal class PdfPage
             this.CacheAction(null, key);
             if (this.dictionary[StringDecryptor.DecryptString("", 63699)] is PdfDictionary)
             {
-                (this.dictionary[StringDecryptor.DecryptString("", 63699)] as PdfDictionary).amty(key);
+                (this.dictionary[StringDecryptor.DecryptString("", 63699)] as PdfDictionary).Remove(key);
                 if ((this.dictionary[StringDecryptor.DecryptString("", 63699)] as PdfDictionary).atyd == 0)
                 {
-                    this.dictionary.amty(StringDecryptor.DecryptString("", 63699));
+                    this.dictionary.Remove(StringDecryptor.DecryptString("", 63699));
                 }
             }
             return;
@@ -1124,9 +1124,9 @@ internal class PdfPage
         this.CacheAction(copy, key);
         if (!(this.dictionary[StringDecryptor.DecryptString("", 63699)] is PdfDictionary))
         {
-            this.dictionary.amtv(StringDecryptor.DecryptString("", 63699), new PdfDictionary());
+            this.dictionary.Set(StringDecryptor.DecryptString("", 63699), new PdfDictionary());
         }
-        (this.dictionary[StringDecryptor.DecryptString("", 63699)] as PdfDictionary).amtv(key, copy.GetDictionary());
+        (this.dictionary[StringDecryptor.DecryptString("", 63699)] as PdfDictionary).Set(key, copy.GetDictionary());
     }
 
     private void CacheAction(FormNode action, string key)

@@ -34,13 +34,13 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 					lineEndings = new LineEndings(array);
 				} else {
 					lineEndings = new LineEndings();
-					dictionary.amtv(StringDecryptor.DecryptString("", 57994), lineEndings.Entries);
+					dictionary.Set(StringDecryptor.DecryptString("", 57994), lineEndings.Entries);
 				}
 			}
 			return lineEndings;
 		}
 	}
-	public PolyLineAnnotation(Polyline points) : base(points, (PdfDocument2)null) => dictionary.amtv(StringDecryptor.DecryptString("", 61697), new PdfName(StringDecryptor.DecryptString("", 60185)));
+	public PolyLineAnnotation(Polyline points) : base(points, (PdfDocument2)null) => dictionary.Set(StringDecryptor.DecryptString("", 61697), new PdfName(StringDecryptor.DecryptString("", 60185)));
 	internal PolyLineAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
 	}
 	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
@@ -65,6 +65,6 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 		asoq = document;
 	}
 	internal override void ResetCache() {
-		dictionary.amty(StringDecryptor.DecryptString("", 59360));
+		dictionary.Remove(StringDecryptor.DecryptString("", 59360));
 	}
 }

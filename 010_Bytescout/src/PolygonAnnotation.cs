@@ -16,7 +16,7 @@ internal class PolygonAnnotation : MarkupAnnotation {
 			return polygon;
 		}
 	}
-	public PolygonAnnotation(Polyline points) : base(points, (PdfDocument2)null) => dictionary.amtv(StringDecryptor.DecryptString("", 57724), new PdfName(StringDecryptor.DecryptString("", 58237)));
+	public PolygonAnnotation(Polyline points) : base(points, (PdfDocument2)null) => dictionary.Set(StringDecryptor.DecryptString("", 57724), new PdfName(StringDecryptor.DecryptString("", 58237)));
 	internal PolygonAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
 	}
 	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
@@ -41,13 +41,13 @@ internal class PolygonAnnotation : MarkupAnnotation {
 		asoq = document;
 	}
 	internal override void ResetCache() {
-		dictionary.amty(StringDecryptor.DecryptString("", 59610));
+		dictionary.Remove(StringDecryptor.DecryptString("", 59610));
 	}
 	private void LoadPolygon() {
 		var dictionary = this.dictionary[StringDecryptor.DecryptString("", 62684)] as PdfDictionary;
 		if (dictionary == null) {
 			polygon = new DocumentState();
-			this.dictionary.amtv(StringDecryptor.DecryptString("", 62684), polygon.GetStore());
+			this.dictionary.Set(StringDecryptor.DecryptString("", 62684), polygon.GetStore());
 		} else {
 			polygon = new DocumentState(dictionary);
 		}

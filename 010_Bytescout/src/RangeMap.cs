@@ -124,7 +124,7 @@ internal class RangeMap : ResolverBase
 		PdfArray nums = new PdfArray();
 		nums.amtj(key);
 		nums.amtj(value);
-		node.amtv(afid, nums);
+		node.Set(afid, nums);
 	}
 
 	private void InsertMapping(PdfArray nums, PdfObject key, PdfObject value)

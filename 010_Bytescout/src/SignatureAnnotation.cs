@@ -31,23 +31,23 @@ internal class SignatureAnnotation : ConnectorShape
    public SignatureAnnotation(string value, PdfDictionary dictionary)
       : base(0f, 0f, 0f, 0f, value, (PdfDocument2)null)
    {
-      this.dictionary.amtv("Subtype", new PdfName("Widget"));
+      this.dictionary.Set("Subtype", new PdfName("Widget"));
       ason = 132u;
       BuildAppearance();
-      this.dictionary.amtv("FT", dictionary);
+      this.dictionary.Set("FT", dictionary);
    }
 
    public SignatureAnnotation(float left, float top, float width, float height, string value, PdfDictionary dictionary)
       : base(left, top, width, height, value, (PdfDocument2)null)
    {
-      this.dictionary.amtv("Subtype", new PdfName("Widget"));
+      this.dictionary.Set("Subtype", new PdfName("Widget"));
       ason = 132u;
       drawContent = true;
       font = new Font2(StandardFonts.Helvetica, 12f);
       textColor = new RgbColor(0, 0, 0);
       BorderColor = new RgbColor(0, 0, 0);
       BuildAppearance();
-      this.dictionary.amtv("FT", dictionary);
+      this.dictionary.Set("FT", dictionary);
    }
 
    public SignatureAnnotation(float left, float top, float width, float height, string value, PdfDictionary dictionary, string lockVerb, string reason, string location)
@@ -58,7 +58,7 @@ internal class SignatureAnnotation : ConnectorShape
    public SignatureAnnotation(float left, float top, float width, float height, string value, PdfDictionary dictionary, string lockVerb, string reason, string location, DateTime? date)
       : base(left, top, width, height, value, (PdfDocument2)null)
    {
-      this.dictionary.amtv("Subtype", new PdfName("Widget"));
+      this.dictionary.Set("Subtype", new PdfName("Widget"));
       ason = 132u;
       PdfString nameString = (PdfString)dictionary["FT"];
       if (nameString != null)
@@ -78,7 +78,7 @@ internal class SignatureAnnotation : ConnectorShape
       textColor = new RgbColor(0, 0, 0);
       BorderColor = new RgbColor(0, 0, 0);
       BuildAppearance();
-      this.dictionary.amtv("FT", dictionary);
+      this.dictionary.Set("FT", dictionary);
    }
 
    internal SignatureAnnotation(PdfDictionary dictionary, PdfDocument2 document)
@@ -196,8 +196,8 @@ internal class SignatureAnnotation : ConnectorShape
          DrawText(builder);
       }
 
-      appearance.amtv("N", builder.aios());
-      dictionary.amtv("AP", appearance);
+      appearance.Set("N", builder.aios());
+      dictionary.Set("AP", appearance);
    }
 
    private void DrawBackground(AppearanceBuilder builder)

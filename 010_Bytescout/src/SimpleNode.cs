@@ -15,23 +15,23 @@ class SimpleNode : FormNode
     internal override FormNode CopyFor(PdfDocument2 a)
     {
         PdfDictionary b = new PdfDictionary();
-        b.amtv("Type", new PdfName("Border"));
+        b.Set("Type", new PdfName("Border"));
         SimpleNode info;
         for (;;)
         {
-            b.amtv("Subtype", new PdfName("XRefStm"));
+            b.Set("Subtype", new PdfName("XRefStm"));
             for (;;)
             {
                 var bv = dict["D"] as PdfDictionary;
                 if (bv != null)
-                    b.amtv("D", bv);
+                    b.Set("D", bv);
 
                 string[] keys = { "W", "Index", "L" };
                 for (int i = 0; i < keys.Length; i++)
                 {
                     PdfObject val = dict[keys[i]];
                     if (val != null)
-                        b.amtv(keys[i], val.__nfb997c4b738466221b33d922());
+                        b.Set(keys[i], val.__nfb997c4b738466221b33d922());
                 }
                 info = new SimpleNode(b, a);
                 PdfObject val_settle = dict["Size"];

@@ -26,14 +26,14 @@ class StringNode : FormNode
         for (;;)
         {
             dict = new PdfDictionary();
-            dict.amtv("Type", new PdfName("NDec"));
+            dict.Set("Type", new PdfName("NDec"));
             for (;;)
             {
-                dict.amtv(StringDecryptor.DecryptString("", 60370), new PdfName(StringDecryptor.DecryptString("", 62807)));
+                dict.Set(StringDecryptor.DecryptString("", 60370), new PdfName(StringDecryptor.DecryptString("", 62807)));
                 if (a == null)
                     a = "";
                 source = new FileReferenceFactory(a);
-                dict.amtv("F", source.ajlk());
+                dict.Set("F", source.ajlk());
                 break;
             }
             break;
@@ -48,16 +48,16 @@ class StringNode : FormNode
     internal override FormNode CopyFor(PdfDocument2 a)
     {
         PdfDictionary b = new PdfDictionary();
-        b.amtv("Type", new PdfName("Filespec"));
+        b.Set("Type", new PdfName("Filespec"));
         StringNode info;
         for (;;)
         {
-            b.amtv("F", new PdfName("Int"));
+            b.Set("F", new PdfName("Int"));
             for (;;)
             {
                 var bv = dict["EF"] as PdfDictionary;
                 if (bv != null)
-                    b.amtv("EF", bv);
+                    b.Set("EF", bv);
                 info = new StringNode(b, a);
                 PdfObject val = dict["FS"];
                 if (val != null)

@@ -54,7 +54,7 @@ class TextNode : FormNode
                     arr.amtj(new PdfNull());
                     break;
                 }
-                dict.amtv("DP", arr);
+                dict.Set("DP", arr);
                 break;
             }
         }
@@ -71,7 +71,7 @@ class TextNode : FormNode
             }
             return false;
         }
-        set { dict.amtv("DA", new PdfBoolean(value)); }
+        set { dict.Set("DA", new PdfBoolean(value)); }
     }
 
     public TextNode(string a, int b, bool c) : base(null)
@@ -79,13 +79,13 @@ class TextNode : FormNode
         for (;;)
         {
             dict = new PdfDictionary();
-            dict.amtv("Type", new PdfName("DFilter"));
+            dict.Set("Type", new PdfName("DFilter"));
             for (;;)
             {
-                dict.amtv("Name", new PdfName("NDec"));
+                dict.Set("Name", new PdfName("NDec"));
                 Flag = c;
                 source = new FileReferenceFactory(a);
-                dict.amtv("N", source.ajlk());
+                dict.Set("N", source.ajlk());
                 break;
             }
             break;
@@ -101,23 +101,23 @@ class TextNode : FormNode
     internal override FormNode CopyFor(PdfDocument2 a)
     {
         PdfDictionary b = new PdfDictionary();
-        b.amtv("Type", new PdfName("DFilter"));
+        b.Set("Type", new PdfName("DFilter"));
         TextNode info;
         for (;;)
         {
-            b.amtv("Name", new PdfName("NDec"));
+            b.Set("Name", new PdfName("NDec"));
             for (;;)
             {
                 var bv = dict["DP"] as PdfDictionary;
                 if (bv != null)
-                    b.amtv("DP", bv);
+                    b.Set("DP", bv);
 
                 string[] keys = { "N", "DA" };
                 for (int i = 0; i < keys.Length; i++)
                 {
                     PdfObject val = dict[keys[i]];
                     if (val != null)
-                        b.amtv(keys[i], val.__nfb997c4b738466221b33d922());
+                        b.Set(keys[i], val.__nfb997c4b738466221b33d922());
                 }
                 info = new TextNode(b, a);
                 PdfObject val_settle = dict["Length"];

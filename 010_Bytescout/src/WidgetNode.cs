@@ -19,7 +19,7 @@ class WidgetNode : FormNode
             }
             return true;
         }
-        set { dict.amtv("V", new PdfBoolean(value)); }
+        set { dict.Set("V", new PdfBoolean(value)); }
     }
 
     public FieldList Widget
@@ -32,8 +32,8 @@ class WidgetNode : FormNode
         for (;;)
         {
             dict = new PdfDictionary();
-            dict.amtv("Type", new PdfName("F"));
-            dict.amtv("Subtype", new PdfName("BBox"));
+            dict.Set("Type", new PdfName("F"));
+            dict.Set("Subtype", new PdfName("BBox"));
             break;
         }
         Enabled = a;
@@ -47,16 +47,16 @@ class WidgetNode : FormNode
     internal override FormNode CopyFor(PdfDocument2 a)
     {
         PdfDictionary b = new PdfDictionary();
-        b.amtv("Type", new PdfName("F"));
+        b.Set("Type", new PdfName("F"));
         WidgetNode info;
         for (;;)
         {
-            b.amtv("Subtype", new PdfName("BBox"));
+            b.Set("Subtype", new PdfName("BBox"));
             for (;;)
             {
                 PdfObject copied = dict[StringDecryptor.DecryptString("", 61534)];
                 if (copied != null)
-                    b.amtv(StringDecryptor.DecryptString("", 61534), copied.__nfb997c4b738466221b33d922());
+                    b.Set(StringDecryptor.DecryptString("", 61534), copied.__nfb997c4b738466221b33d922());
 
                 info = new WidgetNode(b, a);
                 info.Enabled = Enabled;

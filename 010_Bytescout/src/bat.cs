@@ -40,15 +40,15 @@ class TextNode2 : FormNode
 			{
 				value = "";
 			}
-			dictionary.amtv("V", new PdfString(value, false));
+			dictionary.Set("V", new PdfString(value, false));
 		}
 	}
 
 	public TextNode2(string text) : base(null)
 	{
 		dictionary = new PdfDictionary();
-		dictionary.amtv("Subtype", new PdfName("Tx"));
-		dictionary.amtv("FT", new PdfName("Ch"));
+		dictionary.Set("Subtype", new PdfName("Tx"));
+		dictionary.Set("FT", new PdfName("Ch"));
 		Text = text;
 	}
 
@@ -57,11 +57,11 @@ class TextNode2 : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv("Type", new PdfName("Annot"));
-		w.amtv("Subtype", new PdfName("Widget"));
+		w.Set("Type", new PdfName("Annot"));
+		w.Set("Subtype", new PdfName("Widget"));
 		{
 			PdfObject reshook0 = dictionary["RC"];
-			if (reshook0 != null) w.amtv("RC", reshook0.Clone());
+			if (reshook0 != null) w.Set("RC", reshook0.Clone());
 		}
 		TextNode2 r = new TextNode2(w, document);
 		{
@@ -114,7 +114,7 @@ class PathNode : FormNode
 		}
 		set
 		{
-			dictionary.amtv(StringDecryptor.DecryptString("", 62751), new PdfBoolean(value));
+			dictionary.Set(StringDecryptor.DecryptString("", 62751), new PdfBoolean(value));
 		}
 	}
 
@@ -122,10 +122,10 @@ class PathNode : FormNode
 	{
 		if (path == null) path = "";
 		dictionary = new PdfDictionary();
-		dictionary.amtv(StringDecryptor.DecryptString("", 63514), new PdfName(StringDecryptor.DecryptString("", 62098)));
-		dictionary.amtv(StringDecryptor.DecryptString("", 59526), new PdfName(StringDecryptor.DecryptString("", 61511)));
+		dictionary.Set(StringDecryptor.DecryptString("", 63514), new PdfName(StringDecryptor.DecryptString("", 62098)));
+		dictionary.Set(StringDecryptor.DecryptString("", 59526), new PdfName(StringDecryptor.DecryptString("", 61511)));
 		source = new FileReferenceFactory(path);
-		dictionary.amtv(StringDecryptor.DecryptString("", 57347), source.ajlk());
+		dictionary.Set(StringDecryptor.DecryptString("", 57347), source.ajlk());
 	}
 
 	internal PathNode(PdfDictionary dictionary, PdfDocument2 document) : base(document) { this.dictionary = dictionary; }
@@ -133,10 +133,10 @@ class PathNode : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv(StringDecryptor.DecryptString("", 62483), new PdfName(StringDecryptor.DecryptString("", 62950)));
-		w.amtv(StringDecryptor.DecryptString("", 61344), new PdfName(StringDecryptor.DecryptString("", 59659)));
+		w.Set(StringDecryptor.DecryptString("", 62483), new PdfName(StringDecryptor.DecryptString("", 62950)));
+		w.Set(StringDecryptor.DecryptString("", 61344), new PdfName(StringDecryptor.DecryptString("", 59659)));
 		PdfDictionary reference = dictionary[StringDecryptor.DecryptString("", 60428)] as PdfDictionary;
-		if (reference != null) w.amtv(StringDecryptor.DecryptString("", 60428), reference);
+		if (reference != null) w.Set(StringDecryptor.DecryptString("", 60428), reference);
 		string[] keys = new string[]
 		{
 			StringDecryptor.DecryptString("", 63155),
@@ -147,7 +147,7 @@ class PathNode : FormNode
 		for (int k = 0; k < keys.Length; k++)
 		{
 			PdfObject value = dictionary[keys[k]];
-			if (value != null) w.amtv(keys[k], value.Clone());
+			if (value != null) w.Set(keys[k], value.Clone());
 		}
 		PathNode r = new PathNode(w, document);
 		if (dictionary[StringDecryptor.DecryptString("", 63061)] != null)

@@ -9,14 +9,14 @@ class ReferenceNode : FormNode
 	public SizeValue Size
 	{
 		get { return PdfEnumMapper.NameToPdfAnchor(dictionary["Q"] as PdfName); }
-		set { dictionary.amtv("Q", PdfEnumMapper.PdfAnchorToName(value)); }
+		set { dictionary.Set("Q", PdfEnumMapper.PdfAnchorToName(value)); }
 	}
 
 	public ReferenceNode(SizeValue size) : base(null)
 	{
 		dictionary = new PdfDictionary();
-		dictionary.amtv(StringDecryptor.DecryptString("", 58710), new PdfName(StringDecryptor.DecryptString("", 63406)));
-		dictionary.amtv(StringDecryptor.DecryptString("", 60438), new PdfName(StringDecryptor.DecryptString("", 59960)));
+		dictionary.Set(StringDecryptor.DecryptString("", 58710), new PdfName(StringDecryptor.DecryptString("", 63406)));
+		dictionary.Set(StringDecryptor.DecryptString("", 60438), new PdfName(StringDecryptor.DecryptString("", 59960)));
 		Size = size;
 	}
 
@@ -25,10 +25,10 @@ class ReferenceNode : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv(StringDecryptor.DecryptString("", 63253), new PdfName(StringDecryptor.DecryptString("", 61992)));
-		w.amtv(StringDecryptor.DecryptString("", 61283), new PdfName(StringDecryptor.DecryptString("", 59357)));
+		w.Set(StringDecryptor.DecryptString("", 63253), new PdfName(StringDecryptor.DecryptString("", 61992)));
+		w.Set(StringDecryptor.DecryptString("", 61283), new PdfName(StringDecryptor.DecryptString("", 59357)));
 		PdfObject c = dictionary[StringDecryptor.DecryptString("", 60865)];
-		if (c != null) w.amtv(StringDecryptor.DecryptString("", 60865), c.Clone());
+		if (c != null) w.Set(StringDecryptor.DecryptString("", 60865), c.Clone());
 		ReferenceNode m = new ReferenceNode(w, document);
 		if (dictionary[StringDecryptor.DecryptString("", 58494)] != null)
 		{
@@ -52,8 +52,8 @@ class GroupNode : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv(StringDecryptor.DecryptString("", 63621), new PdfName(StringDecryptor.DecryptString("", 63285)));
-		w.amtv(StringDecryptor.DecryptString("", 62969), new PdfName(StringDecryptor.DecryptString("", 60336)));
+		w.Set(StringDecryptor.DecryptString("", 63621), new PdfName(StringDecryptor.DecryptString("", 63285)));
+		w.Set(StringDecryptor.DecryptString("", 62969), new PdfName(StringDecryptor.DecryptString("", 60336)));
 		string[] keys = new string[]
 		{
 			StringDecryptor.DecryptString("", 60034),
@@ -64,7 +64,7 @@ class GroupNode : FormNode
 		for (int k = 0; k < keys.Length; k++)
 		{
 			PdfObject value = dictionary[keys[k]];
-			if (value != null) w.amtv(keys[k], value.Clone());
+			if (value != null) w.Set(keys[k], value.Clone());
 		}
 		GroupNode m = new GroupNode(w, document);
 		if (dictionary[StringDecryptor.DecryptString("", 58002)] != null)

@@ -22,10 +22,10 @@ class ShapeNode : FormNode
 		{
 			if (value)
 			{
-				dictionary.amtv(StringDecryptor.DecryptString("", 62640), new PdfNumber(1d));
+				dictionary.Set(StringDecryptor.DecryptString("", 62640), new PdfNumber(1d));
 				return;
 			}
-			dictionary.amtv(StringDecryptor.DecryptString("", 62640), new PdfNumber(0d));
+			dictionary.Set(StringDecryptor.DecryptString("", 62640), new PdfNumber(0d));
 		}
 	}
 
@@ -44,8 +44,8 @@ class ShapeNode : FormNode
 	public ShapeNode() : base(null)
 	{
 		dictionary = new PdfDictionary();
-		dictionary.amtv(StringDecryptor.DecryptString("", 60922), new PdfName(StringDecryptor.DecryptString("", 60174)));
-		dictionary.amtv(StringDecryptor.DecryptString("", 59159), new PdfName(StringDecryptor.DecryptString("", 62692)));
+		dictionary.Set(StringDecryptor.DecryptString("", 60922), new PdfName(StringDecryptor.DecryptString("", 60174)));
+		dictionary.Set(StringDecryptor.DecryptString("", 59159), new PdfName(StringDecryptor.DecryptString("", 62692)));
 	}
 
 	internal ShapeNode(PdfDictionary dictionary, PdfDocument2 document) : base(document) { this.dictionary = dictionary; }
@@ -53,8 +53,8 @@ class ShapeNode : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv(StringDecryptor.DecryptString("", 57976), new PdfName(StringDecryptor.DecryptString("", 60480)));
-		w.amtv(StringDecryptor.DecryptString("", 62567), new PdfName(StringDecryptor.DecryptString("", 61787)));
+		w.Set(StringDecryptor.DecryptString("", 57976), new PdfName(StringDecryptor.DecryptString("", 60480)));
+		w.Set(StringDecryptor.DecryptString("", 62567), new PdfName(StringDecryptor.DecryptString("", 61787)));
 		string[] keys = new string[]
 		{
 			StringDecryptor.DecryptString("", 63230),
@@ -63,7 +63,7 @@ class ShapeNode : FormNode
 		for (int k = 0; k < keys.Length; k++)
 		{
 			PdfObject value = dictionary[keys[k]];
-			if (value != null) w.amtv(keys[k], value.Clone());
+			if (value != null) w.Set(keys[k], value.Clone());
 		}
 		ShapeNode j = new ShapeNode(w, document);
 		if (dictionary[StringDecryptor.DecryptString("", 59778)] != null)
@@ -97,8 +97,8 @@ class EmptyNode : FormNode
 	internal override FormNode CopyFor(PdfDocument2 document)
 	{
 		PdfDictionary w = new PdfDictionary();
-		w.amtv(StringDecryptor.DecryptString("", 63137), new PdfName(StringDecryptor.DecryptString("", 57763)));
-		w.amtv(StringDecryptor.DecryptString("", 57918), new PdfName(StringDecryptor.DecryptString("", 57537)));
+		w.Set(StringDecryptor.DecryptString("", 63137), new PdfName(StringDecryptor.DecryptString("", 57763)));
+		w.Set(StringDecryptor.DecryptString("", 57918), new PdfName(StringDecryptor.DecryptString("", 57537)));
 		string[] keys = new string[]
 		{
 			StringDecryptor.DecryptString("", 62528),
@@ -107,7 +107,7 @@ class EmptyNode : FormNode
 		for (int k = 0; k < keys.Length; k++)
 		{
 			PdfObject value = dictionary[keys[k]];
-			if (value != null) w.amtv(keys[k], value.Clone());
+			if (value != null) w.Set(keys[k], value.Clone());
 		}
 		EmptyNode j = new EmptyNode(w, document);
 		if (dictionary[StringDecryptor.DecryptString("", 59351)] != null)
