@@ -2,7 +2,7 @@
     {
 
         static readonly ushort[] classTable;
-        public int Classify(char b)
+        public int GetCharWidth(char b)
         {
             // Indexed by char code, so the table needs 65536 entries.
             return classTable[b];

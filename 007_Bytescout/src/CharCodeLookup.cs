@@ -10,5 +10,5 @@ internal partial class CharCodeLookup : ICharClassifier
     /// </summary>
     /// <param name="b">character to look up</param>
     /// <returns>classification code for the character</returns>
-    public int Classify(char b) { return charCodes[b]; }
+    public int GetCharWidth(char b) { return charCodes[b]; }
 }

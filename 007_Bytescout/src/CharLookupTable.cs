@@ -6,7 +6,7 @@ internal partial class CharLookupTable : ICharClassifier
     {
     }
 
-    public int Classify(char c)
+    public int GetCharWidth(char c)
     {
         // Indexes by char code, so the table must cover all 65536 values.
         return classTable[c];

@@ -3,7 +3,7 @@ internal partial class CharTable : ICharClassifier {
     /// <summary>
     /// Indexes by char code, so table must hold all 65536 entries.
     /// </summary>
-    public int Classify(char c) {
+    public int GetCharWidth(char c) {
         return table[c];
     }
     public CharTable() {

@@ -2,7 +2,7 @@ internal partial class CharValueLookup : ICharClassifier
 {
 	private static readonly ushort[] CharValues;
 
-	public int Classify(char b)
+	public int GetCharWidth(char b)
 	{
 		// Table needs 65536 entries, or higher chars throw IndexOutOfRangeException.
 		return CharValueLookup.CharValues[b];

@@ -572,7 +572,7 @@ internal struct ValidityInfo
 
 internal interface ICharClassifier
 {
-	int Classify(char value);
+	int GetCharWidth(char value);
 }
 
 /// <summary>

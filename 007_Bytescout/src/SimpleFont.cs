@@ -175,7 +175,7 @@ internal class SimpleFont : FontBackend
 			int j = 0;
 			while (j < text.Length)
 			{
-				total += metrics.Classify(text[j]);
+				total += metrics.GetCharWidth(text[j]);
 				j++;
 			}
 			return total * size / 1000f;
@@ -206,7 +206,7 @@ internal class SimpleFont : FontBackend
 			if (TryGetStandardFont(out StandardFonts font))
 			{
 				ICharClassifier metrics = GetStandardMetrics(font);
-				return metrics.Classify(c) * size / 1000f;
+				return metrics.GetCharWidth(c) * size / 1000f;
 			}
 		}
 		return 0f;

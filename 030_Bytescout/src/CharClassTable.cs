@@ -5,7 +5,7 @@ internal partial class CharClassTable : ICharClassifier
 	/// </summary>
 	private static readonly ushort[] classTable;
 
-	public int Classify(char a)
+	public int GetCharWidth(char a)
 	{
 		// Char converts to 0..65535; a shorter table throws IndexOutOfRangeException.
 		return CharClassTable.classTable[a];

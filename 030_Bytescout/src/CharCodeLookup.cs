@@ -2,7 +2,7 @@ internal partial class CharCodeLookup : ICharClassifier
 {
     private static readonly ushort[] codeTable;
 
-    public int Classify(char a)
+    public int GetCharWidth(char a)
     {
         ushort[] array = codeTable;
         // Indexed by the char's code unit, so the table needs 65536 entries.

@@ -3,7 +3,7 @@ internal partial class CharLookup :
 {
     private static readonly ushort[] ClassTable;
 
-    public int Classify(char a)
+    public int GetCharWidth(char a)
     {
         // The char value indexes the table directly, so ClassTable needs 65536 entries.
         return ClassTable[a];

@@ -2,7 +2,7 @@ internal partial class CharacterWidthLookup : ICharClassifier {
 
     private static readonly ushort[] widthTable;
 
-    public int Classify(char a)
+    public int GetCharWidth(char a)
     {
         // Any char indexes directly, so widthTable must hold 65536 entries.
         return widthTable[(int)a];

@@ -762,7 +762,7 @@ internal struct ResultInfo
 }
 internal interface ICharClassifier
 {
-	int Classify(char p0);
+	int GetCharWidth(char p0);
 }
 /// <summary>
 /// Field order and types must match the native structure this is marshalled to, because Sequential
