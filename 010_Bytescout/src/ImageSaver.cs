@@ -169,9 +169,9 @@ internal class ImageSaver
     if (stream == null)
       throw new UnsupportedFormatException();
     this.imageStream = stream;
-    this.width = (int) (stream.atyh[StringDecryptor.DecryptString("", 63250)] as PdfNumber).amvh();
-    this.height = (int) (stream.atyh[StringDecryptor.DecryptString("", 58280)] as PdfNumber).amvh();
-    this.hasAlpha = stream.atyh[StringDecryptor.DecryptString("", 63379)] != null;
+    this.width = (int) (stream.Dictionary[StringDecryptor.DecryptString("", 63250)] as PdfNumber).amvh();
+    this.height = (int) (stream.Dictionary[StringDecryptor.DecryptString("", 58280)] as PdfNumber).amvh();
+    this.hasAlpha = stream.Dictionary[StringDecryptor.DecryptString("", 63379)] != null;
   }
 
   internal void Save2(
@@ -222,7 +222,7 @@ internal class ImageSaver
         this.imageStream = new PdfStream(new PdfDictionary(), new MemoryStream());
       this.format = value;
       if (value == CompressionType.Jpeg)
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58126), new PdfName(StringDecryptor.DecryptString("", 60552)));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 58126), new PdfName(StringDecryptor.DecryptString("", 60552)));
     }
   }
 
@@ -242,7 +242,7 @@ internal class ImageSaver
     Bitmap bitmap = new Bitmap(this.width, this.height, PixelFormat.Format24bppRgb);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadWrite, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
-    int bitsPerComponent = (int) (this.imageStream.atyh[StringDecryptor.DecryptString("", 60516)] as PdfNumber).amvh();
+    int bitsPerComponent = (int) (this.imageStream.Dictionary[StringDecryptor.DecryptString("", 60516)] as PdfNumber).amvh();
     this.imageStream.amuv().Position = 0L;
     ByteStreamReader reader = new ByteStreamReader(this.imageStream.amuv());
     for (int y = 0; y < this.height; ++y)
@@ -282,7 +282,7 @@ internal class ImageSaver
 
   private string GetFilterName()
   {
-    PdfName filter = this.imageStream.atyh[StringDecryptor.DecryptString("", 63654)] as PdfName;
+    PdfName filter = this.imageStream.Dictionary[StringDecryptor.DecryptString("", 63654)] as PdfName;
     if (filter != null)
       return filter.amve();
     throw new UnsupportedFormatException();
@@ -308,10 +308,10 @@ internal class ImageSaver
     this.width = ((Image) bitmap).Width;
     this.height = ((Image) bitmap).Height;
     this.imageStream = new PdfStream(new PdfDictionary(), new MemoryStream());
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60619), new PdfName(StringDecryptor.DecryptString("", 59226)));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60874), new PdfName(StringDecryptor.DecryptString("", 60923)));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58485), new PdfNumber(((Image) bitmap).Width));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 59774), new PdfNumber(((Image) bitmap).Height));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60619), new PdfName(StringDecryptor.DecryptString("", 59226)));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60874), new PdfName(StringDecryptor.DecryptString("", 60923)));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 58485), new PdfNumber(((Image) bitmap).Width));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 59774), new PdfNumber(((Image) bitmap).Height));
     this.WritePixels(bitmap);
   }
 
@@ -366,8 +366,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] numArray = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, numArray, 0, numArray.Length);
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63503), new PdfNumber(8d));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 62942), new PdfName(StringDecryptor.DecryptString("", 59456)));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 63503), new PdfNumber(8d));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 62942), new PdfName(StringDecryptor.DecryptString("", 59456)));
     this.imageStream.amuv().Write(numArray, 0, numArray.Length);
     bitmap.UnlockBits(bits);
   }
@@ -377,11 +377,11 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 59668), new PdfNumber(8d));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 61328), new PdfName(StringDecryptor.DecryptString("", 59459)));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 59668), new PdfNumber(8d));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 61328), new PdfName(StringDecryptor.DecryptString("", 59459)));
     PdfStream mask = new PdfStream(new PdfDictionary(), new MemoryStream());
     this.SetupSoftMask(mask);
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57471), mask);
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 57471), mask);
     this.hasAlpha = true;
     MemoryStream memoryStream1 = this.imageStream.amuv();
     memoryStream1.SetLength((long) array.Length);
@@ -403,8 +403,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63109), new PdfNumber(8d));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63144), new PdfName(StringDecryptor.DecryptString("", 63002)));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 63109), new PdfNumber(8d));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 63144), new PdfName(StringDecryptor.DecryptString("", 63002)));
     MemoryStream memoryStream = this.imageStream.amuv();
     memoryStream.SetLength((long) array.Length);
     int index1 = 0;
@@ -423,8 +423,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60523), new PdfNumber(8d));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58605), new PdfName(StringDecryptor.DecryptString("", 62333)));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60523), new PdfNumber(8d));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 58605), new PdfName(StringDecryptor.DecryptString("", 62333)));
     MemoryStream output = this.imageStream.amuv();
     output.SetLength((long) array.Length);
     int index1 = 0;
@@ -448,16 +448,16 @@ internal class ImageSaver
     {
       case PixelFormat.Format1bppIndexed:
         pixelsPerWord /= 1;
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(1d));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(1d));
         break;
       case PixelFormat.Format4bppIndexed:
         pixelsPerWord /= 4;
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(4d));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(4d));
         break;
       case PixelFormat.Indexed:
       case PixelFormat.Format8bppIndexed:
         pixelsPerWord /= 8;
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(8d));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60841), new PdfNumber(8d));
         break;
     }
     PdfArray colorSpace = new PdfArray();
@@ -489,7 +489,7 @@ internal class ImageSaver
       colorSpace.amtj(new PdfNumber(entries.Length - 1));
       colorSpace.amtj(new PdfString(palette, true));
     }
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 58427), colorSpace);
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 58427), colorSpace);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, array, 0, array.Length);
@@ -508,12 +508,12 @@ internal class ImageSaver
 
   private void SetupSoftMask(PdfStream mask)
   {
-    mask.atyh.Set(StringDecryptor.DecryptString("", 58709), new PdfName(StringDecryptor.DecryptString("", 57794)));
-    mask.atyh.Set(StringDecryptor.DecryptString("", 63081), new PdfName(StringDecryptor.DecryptString("", 59830)));
-    mask.atyh.Set(StringDecryptor.DecryptString("", 63259), new PdfNumber(this.width));
-    mask.atyh.Set(StringDecryptor.DecryptString("", 60121), new PdfNumber(this.height));
-    mask.atyh.Set(StringDecryptor.DecryptString("", 57592), new PdfNumber(8d));
-    mask.atyh.Set(StringDecryptor.DecryptString("", 63175), new PdfName(StringDecryptor.DecryptString("", 60769)));
+    mask.Dictionary.Set(StringDecryptor.DecryptString("", 58709), new PdfName(StringDecryptor.DecryptString("", 57794)));
+    mask.Dictionary.Set(StringDecryptor.DecryptString("", 63081), new PdfName(StringDecryptor.DecryptString("", 59830)));
+    mask.Dictionary.Set(StringDecryptor.DecryptString("", 63259), new PdfNumber(this.width));
+    mask.Dictionary.Set(StringDecryptor.DecryptString("", 60121), new PdfNumber(this.height));
+    mask.Dictionary.Set(StringDecryptor.DecryptString("", 57592), new PdfNumber(8d));
+    mask.Dictionary.Set(StringDecryptor.DecryptString("", 63175), new PdfName(StringDecryptor.DecryptString("", 60769)));
   }
 
   private void WriteWithColorProfile(Bitmap bitmap)
@@ -559,8 +559,8 @@ internal class ImageSaver
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, lockFormat);
     byte[] numArray = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, numArray, 0, numArray.Length);
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 59468), new PdfNumber(8d));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 60262), profile);
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 59468), new PdfNumber(8d));
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 60262), profile);
     MemoryStream output = this.imageStream.amuv();
     if (profile.aszc == 4)
     {
@@ -617,16 +617,16 @@ internal class ImageSaver
     {
       case PixelFormat.Format1bppIndexed:
         pixelsPerWord /= 1;
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(1d));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(1d));
         break;
       case PixelFormat.Format4bppIndexed:
         pixelsPerWord /= 4;
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(4d));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(4d));
         break;
       case PixelFormat.Indexed:
       case PixelFormat.Format8bppIndexed:
         pixelsPerWord /= 8;
-        this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(8d));
+        this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 57754), new PdfNumber(8d));
         break;
     }
     Color[] entries = ((Image) bitmap).Palette.Entries;
@@ -657,7 +657,7 @@ internal class ImageSaver
     colorSpace.amtj(profile);
     colorSpace.amtj(new PdfNumber(entries.Length - 1));
     colorSpace.amtj(new PdfString(palette, true));
-    this.imageStream.atyh.Set(StringDecryptor.DecryptString("", 63580), colorSpace);
+    this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 63580), colorSpace);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] pixels = new byte[bits.Stride * bits.Height];
     Marshal.Copy(bits.Scan0, pixels, 0, pixels.Length);
