@@ -84,7 +84,7 @@ internal abstract class AnnotationBase : Annotation {
 		get {
 			var number = dictionary[StringDecryptor.DecryptString("", 63048)] as PdfNumber;
 			if (number != null) {
-				return (float)(number.amvh() * 100d);
+				return (float)(number.GetValue() * 100d);
 			}
 			return 100f;
 		}

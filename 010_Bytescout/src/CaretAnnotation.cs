@@ -54,10 +54,10 @@ internal class CaretAnnotation : AnnotationBase
 			{
 				try
 				{
-					var left = (float) ((PdfNumber) margins[0]).amvh();
-					var top = (float) ((PdfNumber) margins[1]).amvh();
-					var right = (float) ((PdfNumber) margins[2]).amvh();
-					var bottom = (float) ((PdfNumber) margins[3]).amvh();
+					var left = (float) ((PdfNumber) margins[0]).GetValue();
+					var top = (float) ((PdfNumber) margins[1]).GetValue();
+					var right = (float) ((PdfNumber) margins[2]).GetValue();
+					var bottom = (float) ((PdfNumber) margins[3]).GetValue();
 					return new RectangleF(left, this.Height - top, this.Width - right - left, bottom - (this.Height - top));
 				}
 				catch

@@ -132,14 +132,14 @@ internal class ComboBoxAnnotation : TextElement
 				{
 					PdfArray t = (dvo as PdfArray);
 					if (t.atya > 0)
-						return (int)(t[0] as PdfNumber).amvh();
+						return (int)(t[0] as PdfNumber).GetValue();
 				}
 			}
 			else if (dictionary[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)] is PdfArray)
 			{
 				PdfArray t = (dictionary[StringDecryptor.DecryptString("zwGCkzf8Tg5sckA9Gz7YZw==", 58685)] as PdfArray);
 				if (t.atya > 0)
-					return (int)(t[0] as PdfNumber).amvh();
+					return (int)(t[0] as PdfNumber).GetValue();
 			}
 			return 0;
 		}
@@ -187,7 +187,7 @@ internal class ComboBoxAnnotation : TextElement
 					{
 						PdfArray options = field[StringDecryptor.DecryptString("zwGCkzU+123Qww", 57574)] as PdfArray;
 						TextLineCollection copts = new TextLineCollection(options);
-						int i = (int)(t[0] as PdfNumber).amvh();
+						int i = (int)(t[0] as PdfNumber).GetValue();
 						if (i >= 0 && i < copts.Count)
 							return copts[i];
 					}
@@ -201,7 +201,7 @@ internal class ComboBoxAnnotation : TextElement
 					PdfArray p = (ownVal as PdfArray);
 					if (p.atya > 0)
 					{
-						int i = (int)(p[0] as PdfNumber).amvh();
+						int i = (int)(p[0] as PdfNumber).GetValue();
 						if (i >= 0 && i < Lines.Count)
 							return Lines[i];
 					}
@@ -409,7 +409,7 @@ internal class ComboBoxAnnotation : TextElement
 					{
 						var tmp = field[StringDecryptor.DecryptString("zwGCkzb3hYSQ3w==", 63716)] as PdfArray;
 						var tmpArr = new TextLineCollection(tmp);
-						int i = (int)(t[0] as PdfNumber).amvh();
+						int i = (int)(t[0] as PdfNumber).GetValue();
 						if (i >= 0 && i < tmpArr.Count && (tmpArr.GetLineText(i) == SelectedText || tmpArr[i] == SelectedText))
 							return tmpArr.GetLineText(i) + StringDecryptor.DecryptString("yqqO", 63091) + i.ToString();
 						return SelectedText + StringDecryptor.DecryptString("yqqO", 63091) + i.ToString();
@@ -424,7 +424,7 @@ internal class ComboBoxAnnotation : TextElement
 					PdfArray p = (ownVal as PdfArray);
 					if (p.atya > 0)
 					{
-						int i = (int)(p[0] as PdfNumber).amvh();
+						int i = (int)(p[0] as PdfNumber).GetValue();
 						if (i >= 0 && i < Lines.Count && (Lines.GetLineText(i) == SelectedText || Lines[i] == SelectedText))
 							return Lines.GetLineText(i) + StringDecryptor.DecryptString("yqqO", 63091) + i.ToString();
 						return SelectedText + StringDecryptor.DecryptString("yqqO", 63091) + i.ToString();

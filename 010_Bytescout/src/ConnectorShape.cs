@@ -274,7 +274,7 @@ internal abstract class ConnectorShape : AnnotationBase2
                 flags = parent["F"] as PdfNumber;
             }
 
-            return flags == null ? 0u : (uint)flags.amvh();
+            return flags == null ? 0u : (uint)flags.GetValue();
         }
 
         set

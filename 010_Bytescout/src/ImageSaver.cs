@@ -169,8 +169,8 @@ internal class ImageSaver
     if (stream == null)
       throw new UnsupportedFormatException();
     this.imageStream = stream;
-    this.width = (int) (stream.Dictionary[StringDecryptor.DecryptString("", 63250)] as PdfNumber).amvh();
-    this.height = (int) (stream.Dictionary[StringDecryptor.DecryptString("", 58280)] as PdfNumber).amvh();
+    this.width = (int) (stream.Dictionary[StringDecryptor.DecryptString("", 63250)] as PdfNumber).GetValue();
+    this.height = (int) (stream.Dictionary[StringDecryptor.DecryptString("", 58280)] as PdfNumber).GetValue();
     this.hasAlpha = stream.Dictionary[StringDecryptor.DecryptString("", 63379)] != null;
   }
 
@@ -242,7 +242,7 @@ internal class ImageSaver
     Bitmap bitmap = new Bitmap(this.width, this.height, PixelFormat.Format24bppRgb);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadWrite, ((Image) bitmap).PixelFormat);
     byte[] array = new byte[bits.Stride * bits.Height];
-    int bitsPerComponent = (int) (this.imageStream.Dictionary[StringDecryptor.DecryptString("", 60516)] as PdfNumber).amvh();
+    int bitsPerComponent = (int) (this.imageStream.Dictionary[StringDecryptor.DecryptString("", 60516)] as PdfNumber).GetValue();
     this.imageStream.amuv().Position = 0L;
     ByteStreamReader reader = new ByteStreamReader(this.imageStream.amuv());
     for (int y = 0; y < this.height; ++y)

@@ -75,7 +75,7 @@ class ListBoxAnnotation : TextElement
 				int[] retVal = new int[xx.atya];
 				for (int i=0; i<xx.atya; i++)
 					if (xx[i] is PdfNumber)
-						retVal[i] = (int)((PdfNumber)(xx[i])).amvh();
+						retVal[i] = (int)((PdfNumber)(xx[i])).GetValue();
 				
 				return retVal;
 			}
@@ -109,7 +109,7 @@ class ListBoxAnnotation : TextElement
 				string[] retVal = new string[xx.atya];
 				for (int i=0; i<xx.atya; i++) {
 					if (xx[i] is PdfNumber) {
-						int index = (int)((PdfNumber)(xx[i])).amvh();
+						int index = (int)((PdfNumber)(xx[i])).GetValue();
 						retVal[i] = Lines[index];
 					}
 				}
@@ -166,7 +166,7 @@ class ListBoxAnnotation : TextElement
 				string[] retVal = new string[xx.atya];
 				for (int i=0; i<xx.atya; i++) {
 					if (xx[i] is PdfNumber) {
-						int index = (int)((PdfNumber)(xx[i])).amvh();
+						int index = (int)((PdfNumber)(xx[i])).GetValue();
 						retVal[i] = Lines.agkr(index) + " " + index.ToString();
 					}
 				}
@@ -322,7 +322,7 @@ class ListBoxAnnotation : TextElement
 				PaintBase selColor = new TintedColor(new RgbColor(153, 193, 218));
 			for (int v=0; v<selIndices.atya; v++) {
 				if (selIndices[v] is PdfNumber) {
-					int index = (int)((PdfNumber)(selIndices[v])).amvh();
+					int index = (int)((PdfNumber)(selIndices[v])).GetValue();
 							
 					stream.agvx(selColor, Border.asox, upperpos + (spacing + 1.2f) * index, Width - borderWidth, spacing);
 				}

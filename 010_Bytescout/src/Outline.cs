@@ -35,7 +35,7 @@ internal class Outline
 		get
 		{
 			PdfNumber count = store[StringDecryptor.DecryptString("", 59368)] as PdfNumber;
-			if (count == null || count.amvh() < 0.0)
+			if (count == null || count.GetValue() < 0.0)
 			{
 				return false;
 			}
@@ -83,15 +83,15 @@ internal class Outline
 			byte num4 = 0;
 			if (red != null)
 			{
-				num2 = (byte)(red.amvh() * 255.0);
+				num2 = (byte)(red.GetValue() * 255.0);
 			}
 			if (green != null)
 			{
-				num3 = (byte)(green.amvh() * 255.0);
+				num3 = (byte)(green.GetValue() * 255.0);
 			}
 			if (blue != null)
 			{
-				num4 = (byte)(blue.amvh() * 255.0);
+				num4 = (byte)(blue.GetValue() * 255.0);
 			}
 			return new RgbColor(num2, num3, num4);
 		}
@@ -167,7 +167,7 @@ internal class Outline
 			{
 				return 0u;
 			}
-			return (uint)flags.amvh();
+			return (uint)flags.GetValue();
 		}
 		set
 		{

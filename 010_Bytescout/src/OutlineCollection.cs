@@ -151,7 +151,7 @@ internal class OutlineCollection : IEnumerable<Outline>
 	private void UpdateCount()
 	{
 		PdfNumber count = this.store[StringDecryptor.DecryptString("", 60675)] as PdfNumber;
-		if (count == null || count.amvh() >= 0.0)
+		if (count == null || count.GetValue() >= 0.0)
 		{
 			store.Set(StringDecryptor.DecryptString("", 60675), new PdfNumber(Count));
 		}

@@ -160,8 +160,8 @@ internal class Polyline
 			{
 				y = new PdfNumber(0.0);
 			}
-			float num = (float)x.amvh();
-			float num2 = (float)y.amvh();
+			float num = (float)x.GetValue();
+			float num2 = (float)y.GetValue();
 			if (this.page != null)
 			{
 				num -= this.page.Bounds.Left;
@@ -518,7 +518,7 @@ internal class LineAnnotation : AnnotationBase
 				array.amtj(new PdfNumber(0.0));
 				return new PointF(0f, 0f);
 			}
-			return new PointF((float)x.amvh(), (float)y.amvh());
+			return new PointF((float)x.GetValue(), (float)y.GetValue());
 		}
 		set
 		{
@@ -539,7 +539,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				return 0f;
 			}
-			return (float)number.amvh();
+			return (float)number.GetValue();
 		}
 		set
 		{
@@ -557,7 +557,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				return 0f;
 			}
-			return (float)number.amvh();
+			return (float)number.GetValue();
 		}
 		set
 		{
@@ -579,7 +579,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				return 0f;
 			}
-			return (float)number.amvh();
+			return (float)number.GetValue();
 		}
 		set
 		{

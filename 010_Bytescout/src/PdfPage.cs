@@ -1060,10 +1060,10 @@ internal class PdfPage
         }
         try
         {
-            float left = (float)((PdfNumber)array[0]).amvh();
-            float top = (float)((PdfNumber)array[1]).amvh();
-            float right = (float)((PdfNumber)array[2]).amvh();
-            float bottom = (float)((PdfNumber)array[3]).amvh();
+            float left = (float)((PdfNumber)array[0]).GetValue();
+            float top = (float)((PdfNumber)array[1]).GetValue();
+            float right = (float)((PdfNumber)array[2]).GetValue();
+            float bottom = (float)((PdfNumber)array[3]).GetValue();
             return new RectangleF(left, top, right - left, bottom - top);
         }
         catch

@@ -41,8 +41,8 @@ internal class RangeMap : ResolverBase
 		PdfNumber upper = limits[1] as PdfNumber;
 		if (lower != null && upper != null)
 		{
-			int num2 = ((int)lower.amvh()).CompareTo(num);
-			int num3 = ((int)upper.amvh()).CompareTo(num);
+			int num2 = ((int)lower.GetValue()).CompareTo(num);
+			int num3 = ((int)upper.GetValue()).CompareTo(num);
 			return num2 <= 0 && num3 >= 0;
 		}
 		return false;
@@ -62,12 +62,12 @@ internal class RangeMap : ResolverBase
 			if (i + 2 < nums.atya)
 			{
 				PdfNumber number2 = nums[i + 2] as PdfNumber;
-				if (number != null && number2 != null && (int)number.amvh() <= num && num < (int)number2.amvh())
+				if (number != null && number2 != null && (int)number.GetValue() <= num && num < (int)number2.GetValue())
 				{
 					return nums[i + 1];
 				}
 			}
-			else if (number != null && (int)number.amvh() <= num)
+			else if (number != null && (int)number.GetValue() <= num)
 			{
 				return nums[i + 1];
 			}
@@ -83,7 +83,7 @@ internal class RangeMap : ResolverBase
 		{
 			for (int i = 0; i < nums.atya; i += 2)
 			{
-				int num = (int)(nums[i] as PdfNumber).amvh();
+				int num = (int)(nums[i] as PdfNumber).GetValue();
 				PdfDictionary dictionary = nums[i + 1] as PdfDictionary;
 				ranges.Add(new PageLabel(num, dictionary));
 			}
@@ -133,7 +133,7 @@ internal class RangeMap : ResolverBase
 		{
 			return;
 		}
-		int num = (int)(key as PdfNumber).amvh();
+		int num = (int)(key as PdfNumber).GetValue();
 		int i = 0;
 		while (i < nums.atya)
 		{
@@ -141,7 +141,7 @@ internal class RangeMap : ResolverBase
 			if (i + 2 < nums.atya)
 			{
 				PdfNumber number2 = nums[i + 2] as PdfNumber;
-				if (number != null && number2 != null && (int)number.amvh() <= num && num < (int)number2.amvh())
+				if (number != null && number2 != null && (int)number.GetValue() <= num && num < (int)number2.GetValue())
 				{
 					nums.amtl(i + 2, key);
 					nums.amtl(i + 3, value);
@@ -150,7 +150,7 @@ internal class RangeMap : ResolverBase
 			}
 			else
 			{
-				if (number != null && !((int)number.amvh() > num))
+				if (number != null && !((int)number.GetValue() > num))
 				{
 					nums.amtj(key);
 					nums.amtj(value);
@@ -201,12 +201,12 @@ internal class RangeMap : ResolverBase
 		{
 			return;
 		}
-		int num = (int)(key as PdfNumber).amvh();
+		int num = (int)(key as PdfNumber).GetValue();
 		int i = 0;
 		while (i < nums.atya)
 		{
 			PdfNumber number = nums[i] as PdfNumber;
-			if (number != null && (int)number.amvh() == num)
+			if (number != null && (int)number.GetValue() == num)
 			{
 				nums.amtk(i + 1);
 				nums.amtk(i);

@@ -30,7 +30,7 @@ class TextNode : FormNode
                     switch (arr[0])
                     {
                         case PdfNumber integer:
-                            return (int)integer.amvh();
+                            return (int)integer.GetValue();
                     }
                     break;
             }

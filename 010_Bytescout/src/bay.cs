@@ -12,7 +12,7 @@ class ShapeNode : FormNode
 		get
 		{
 			PdfNumber number = dictionary[StringDecryptor.DecryptString("", 60451)] as PdfNumber;
-			if (number == null || number.amvh() == 0d)
+			if (number == null || number.GetValue() == 0d)
 			{
 				return false;
 			}
