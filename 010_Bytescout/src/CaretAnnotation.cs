@@ -71,10 +71,10 @@ internal class CaretAnnotation : AnnotationBase
 		set
 		{
 			var margins = new PdfArray();
-			margins.amtj(new PdfNumber(value.Left));
-			margins.amtj(new PdfNumber(this.Height - value.Top));
-			margins.amtj(new PdfNumber(this.Width - (value.Left + value.Width)));
-			margins.amtj(new PdfNumber(value.Bottom));
+			margins.Add(new PdfNumber(value.Left));
+			margins.Add(new PdfNumber(this.Height - value.Top));
+			margins.Add(new PdfNumber(this.Width - (value.Left + value.Width)));
+			margins.Add(new PdfNumber(value.Bottom));
 			this.dictionary.Set(StringDecryptor.DecryptString("", 57775), margins);
 			this.RemoveAppearance();
 		}

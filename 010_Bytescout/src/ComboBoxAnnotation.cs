@@ -162,7 +162,7 @@ internal class ComboBoxAnnotation : TextElement
 				return ;
 			}
 			var dvarr2 = new PdfArray();
-			dvarr2.amtj(new PdfNumber(value));
+			dvarr2.Add(new PdfNumber(value));
 			dictionary.Set(StringDecryptor.DecryptString("zwGCkzN/fyvYzpQB", 60388), dvarr2);
 			if (value >= 0 && value < Lines.Count)
 				Value = Lines[value];
@@ -248,7 +248,7 @@ internal class ComboBoxAnnotation : TextElement
 					{
 						// options exporting
 						PdfArray dvarr = new PdfArray();
-						dvarr.amtj(new PdfNumber(index));
+						dvarr.Add(new PdfNumber(index));
 						field.Set(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
 						field.Set(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
 						
@@ -299,7 +299,7 @@ internal class ComboBoxAnnotation : TextElement
 												while (field[StringDecryptor.DecryptString("zwGCkzU8Ww==", 60073)] == null && field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] != null)
 													field = (field[StringDecryptor.DecryptString("zwGCkzQ9+A==", 57522)] as PdfDictionary);
 												dvarr = new PdfArray();
-												dvarr.amtj(new PdfNumber(index));
+												dvarr.Add(new PdfNumber(index));
 												field.Set(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
 												field.Set(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(value, false));
 												kid = (PdfDictionary)w.dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
@@ -366,7 +366,7 @@ internal class ComboBoxAnnotation : TextElement
 			{
 				// options exporting
 				PdfArray dvarr = new PdfArray();
-				dvarr.amtj(new PdfNumber(ix));
+				dvarr.Add(new PdfNumber(ix));
 				dictionary.Set(StringDecryptor.DecryptString("zwGCkzU+125Q", 63526), dvarr);
 				dictionary.Set(StringDecryptor.DecryptString("zwGCkzQ9Ag==", 62621), new PdfString(Lines[ix], false));
 				var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 60013)];
@@ -462,7 +462,7 @@ internal class ComboBoxAnnotation : TextElement
 					{
 						// options exporting
 						PdfArray dvarr = new PdfArray();
-						dvarr.amtj(new PdfNumber(index));
+						dvarr.Add(new PdfNumber(index));
 						field.Set(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
 						field.Set(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(coptions[index], false));
 						
@@ -513,7 +513,7 @@ internal class ComboBoxAnnotation : TextElement
 												while (field[StringDecryptor.DecryptString("zwGCkzvxf+s5boo=", 62052)] == null && field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] != null)
 													field = (field[StringDecryptor.DecryptString("zwGCkzvxf+k=", 61200)] as PdfDictionary);
 												dvarr = new PdfArray();
-												dvarr.amtj(new PdfNumber(index));
+												dvarr.Add(new PdfNumber(index));
 												field.Set(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
 												field.Set(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(value, false));
 												kid = (PdfDictionary)w.dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];
@@ -569,7 +569,7 @@ internal class ComboBoxAnnotation : TextElement
 			{
 				// options exporting
 				PdfArray dvarr = new PdfArray();
-				dvarr.amtj(new PdfNumber(ix));
+				dvarr.Add(new PdfNumber(ix));
 				dictionary.Set(StringDecryptor.DecryptString("zwGCkzb3hYQ=", 57949), dvarr);
 				dictionary.Set(StringDecryptor.DecryptString("zwGCkzf3dRs=", 58229), new PdfString(Lines[ix], false));
 				var kid = (PdfDictionary)dictionary[StringDecryptor.DecryptString("zwGCkzf6Aok9", 62752)];

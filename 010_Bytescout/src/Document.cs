@@ -294,8 +294,8 @@ internal class EmbeddedFileCollection : System.Collections.Generic.IEnumerable<E
         names.amtm();
         foreach (System.Collections.Generic.KeyValuePair<string, EmbeddedFile> entry in files)
         {
-            names.amtj(new PdfString(entry.Key, true));
-            names.amtj(entry.Value.Source.ajlk());
+            names.Add(new PdfString(entry.Key, true));
+            names.Add(entry.Value.Source.ajlk());
         }
     }
     public void Reset()

@@ -461,7 +461,7 @@ internal class ImageSaver
         break;
     }
     PdfArray colorSpace = new PdfArray();
-    colorSpace.amtj(new PdfName(StringDecryptor.DecryptString("", 63326)));
+    colorSpace.Add(new PdfName(StringDecryptor.DecryptString("", 63326)));
     if (((Image) bitmap).PixelFormat == PixelFormat.Format1bppIndexed)
     {
       Color[] entries = ((Image) bitmap).Palette.Entries;
@@ -471,9 +471,9 @@ internal class ImageSaver
         (byte) (flag ? 0 : byte.MaxValue),
         (byte) (flag ? byte.MaxValue : 0)
       };
-      colorSpace.amtj(new PdfName(StringDecryptor.DecryptString("", 63364)));
-      colorSpace.amtj(new PdfNumber(1d));
-      colorSpace.amtj(new PdfString(palette, true));
+      colorSpace.Add(new PdfName(StringDecryptor.DecryptString("", 63364)));
+      colorSpace.Add(new PdfNumber(1d));
+      colorSpace.Add(new PdfString(palette, true));
     }
     else
     {
@@ -485,9 +485,9 @@ internal class ImageSaver
         palette[index * 3 + 1] = entries[index].G;
         palette[index * 3 + 2] = entries[index].B;
       }
-      colorSpace.amtj(new PdfName(StringDecryptor.DecryptString("", 63599)));
-      colorSpace.amtj(new PdfNumber(entries.Length - 1));
-      colorSpace.amtj(new PdfString(palette, true));
+      colorSpace.Add(new PdfName(StringDecryptor.DecryptString("", 63599)));
+      colorSpace.Add(new PdfNumber(entries.Length - 1));
+      colorSpace.Add(new PdfString(palette, true));
     }
     this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 58427), colorSpace);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
@@ -653,10 +653,10 @@ internal class ImageSaver
       }
     }
     PdfArray colorSpace = new PdfArray();
-    colorSpace.amtj(new PdfName(StringDecryptor.DecryptString("", 61965)));
-    colorSpace.amtj(profile);
-    colorSpace.amtj(new PdfNumber(entries.Length - 1));
-    colorSpace.amtj(new PdfString(palette, true));
+    colorSpace.Add(new PdfName(StringDecryptor.DecryptString("", 61965)));
+    colorSpace.Add(profile);
+    colorSpace.Add(new PdfNumber(entries.Length - 1));
+    colorSpace.Add(new PdfString(palette, true));
     this.imageStream.Dictionary.Set(StringDecryptor.DecryptString("", 63580), colorSpace);
     BitmapData bits = bitmap.LockBits(new Rectangle(0, 0, ((Image) bitmap).Width, ((Image) bitmap).Height), ImageLockMode.ReadOnly, ((Image) bitmap).PixelFormat);
     byte[] pixels = new byte[bits.Stride * bits.Height];

@@ -102,7 +102,7 @@ internal class InkAnnotation : AnnotationBase
 			{
 				var path = inkList[i] as PdfArray;
 				if (path != null)
-					copiedList.amtj(AnnotationSerializer.anmd(path, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
+					copiedList.Add(AnnotationSerializer.anmd(path, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
 			}
 
 			dictionary.Set(StringDecryptor.DecryptString("", 61948), copiedList);

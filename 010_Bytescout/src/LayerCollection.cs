@@ -34,7 +34,7 @@ class LayerCollection : System.Collections.Generic.IEnumerable<Layer>
             throw new NullReferenceException();
 
         layersCollection.Add(layer);
-        cData.amtj(layer.GetBag());
+        cData.Add(layer.GetBag());
     }
 
     public void Insert(int index, Layer layer)

@@ -21,7 +21,7 @@ internal class LineEndings {
 				ResetEntries();
 			}
 			entries.amtk(1);
-			entries.amtj(PdfEnumMapper.LineEndingStyleToName(value));
+			entries.Add(PdfEnumMapper.LineEndingStyleToName(value));
 		}
 	}
 	internal PdfArray Entries {
@@ -31,18 +31,18 @@ internal class LineEndings {
 	}
 	public LineEndings() {
 		entries = new PdfArray();
-		entries.amtj(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
-		entries.amtj(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
+		entries.Add(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
+		entries.Add(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
 	}
 	public LineEndings(Bytescout.PDF.LineEndingStyle start, Bytescout.PDF.LineEndingStyle end) {
 		entries = new PdfArray();
-		entries.amtj(new PdfName(start.ToString()));
-		entries.amtj(new PdfName(end.ToString()));
+		entries.Add(new PdfName(start.ToString()));
+		entries.Add(new PdfName(end.ToString()));
 	}
 	internal LineEndings(PdfArray array) => entries = array;
 	private void ResetEntries() {
 		entries.amtm();
-		entries.amtj(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
-		entries.amtj(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
+		entries.Add(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
+		entries.Add(new PdfName(Bytescout.PDF.LineEndingStyle.None.ToString()));
 	}
 }

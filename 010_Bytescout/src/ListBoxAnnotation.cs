@@ -90,8 +90,8 @@ class ListBoxAnnotation : TextElement
 				PdfArray opts = new PdfArray();
 				for (int i=0; i<value.Length; i++) {
 					if (value[i] < Lines.asvu) {
-						v.amtj(new PdfNumber(value[i]));
-						opts.amtj(new PdfString(Lines[value[i]], false));
+						v.Add(new PdfNumber(value[i]));
+						opts.Add(new PdfString(Lines[value[i]], false));
 					}
 				}
 				dictionary.Set("I", v);
@@ -147,8 +147,8 @@ class ListBoxAnnotation : TextElement
 				PdfArray opts = new PdfArray();
 				for (int i=0; i<indexes.Length; i++) {
 					if (indexes[i] > -1) {
-						v.amtj(new PdfNumber(indexes[i]));
-						opts.amtj(new PdfString(Lines[indexes[i]], false));
+						v.Add(new PdfNumber(indexes[i]));
+						opts.Add(new PdfString(Lines[indexes[i]], false));
 					}
 				}
 				dictionary.Set("V", v);
@@ -195,8 +195,8 @@ class ListBoxAnnotation : TextElement
 				PdfArray opts = new PdfArray();
 				for (int i=0; i<indexes.Length; i++) {
 					if (indexes[i] > -1) {
-						v.amtj(new PdfNumber(indexes[i]));
-						opts.amtj(new PdfString(Lines[indexes[i]], false));
+						v.Add(new PdfNumber(indexes[i]));
+						opts.Add(new PdfString(Lines[indexes[i]], false));
 					}
 				}
 				dictionary.Set("I", v);

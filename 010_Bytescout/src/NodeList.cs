@@ -39,7 +39,7 @@ internal class NodeList : NodeItem
         if (item == null)
             throw new ArgumentNullException();
         this.items.Add(item);
-        this.array.amtj(item.GetNode());
+        this.array.Add(item.GetNode());
     }
 
     public void InsertAt(int index, NodeItem item)

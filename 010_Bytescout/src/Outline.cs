@@ -103,9 +103,9 @@ internal class Outline
 				return;
 			}
 			PdfArray array = new PdfArray();
-			array.amtj(new PdfNumber((float)value.Red * 1f / 255f));
-			array.amtj(new PdfNumber((float)value.Green * 1f / 255f));
-			array.amtj(new PdfNumber((float)value.Blue * 1f / 255f));
+			array.Add(new PdfNumber((float)value.Red * 1f / 255f));
+			array.Add(new PdfNumber((float)value.Green * 1f / 255f));
+			array.Add(new PdfNumber((float)value.Blue * 1f / 255f));
 			store.Set(StringDecryptor.DecryptString("", 61649), array);
 		}
 	}

@@ -62,7 +62,7 @@ internal class PolylineCollection
 		{
 			while (enumerator.MoveNext())
 			{
-				this.coordinates.amtj(enumerator.Current.Coordinates);
+				this.coordinates.Add(enumerator.Current.Coordinates);
 				this.polylines.Add(enumerator.Current);
 				enumerator.Current.Changed += this.OnPolylineChanged;
 			}
@@ -93,7 +93,7 @@ internal class PolylineCollection
 		};
 		copy.AddPoints(polyline.ToArray());
 		copy.Changed += this.OnPolylineChanged;
-		this.coordinates.amtj(copy.Coordinates);
+		this.coordinates.Add(copy.Coordinates);
 		this.polylines.Add(copy);
 		if (this.Changed != null)
 		{
@@ -238,8 +238,8 @@ internal class Polyline
 			while (enumerator.MoveNext())
 			{
 				PointF pointF = enumerator.Current;
-				this.coordinates.amtj(new PdfNumber((double)pointF.X));
-				this.coordinates.amtj(new PdfNumber((double)pointF.Y));
+				this.coordinates.Add(new PdfNumber((double)pointF.X));
+				this.coordinates.Add(new PdfNumber((double)pointF.Y));
 			}
 		}
 	}
@@ -252,16 +252,16 @@ internal class Polyline
 
 	public void AddPointXY(float x, float y)
 	{
-		this.coordinates.amtj(new PdfNumber(0.0));
-		this.coordinates.amtj(new PdfNumber(0.0));
+		this.coordinates.Add(new PdfNumber(0.0));
+		this.coordinates.Add(new PdfNumber(0.0));
 		this[this.PointCount - 1] = new PointF(x, y);
 	}
 
 	[ComVisible(false)]
 	public void AddPoint(PointF point)
 	{
-		this.coordinates.amtj(new PdfNumber(0.0));
-		this.coordinates.amtj(new PdfNumber(0.0));
+		this.coordinates.Add(new PdfNumber(0.0));
+		this.coordinates.Add(new PdfNumber(0.0));
 		this[this.PointCount - 1] = point;
 	}
 
@@ -505,8 +505,8 @@ internal class LineAnnotation : AnnotationBase
 			if (array.atya != 2)
 			{
 				array.amtm();
-				array.amtj(new PdfNumber(0.0));
-				array.amtj(new PdfNumber(0.0));
+				array.Add(new PdfNumber(0.0));
+				array.Add(new PdfNumber(0.0));
 				return new PointF(0f, 0f);
 			}
 			PdfNumber x = array[0] as PdfNumber;
@@ -514,8 +514,8 @@ internal class LineAnnotation : AnnotationBase
 			if (x == null || y == null)
 			{
 				array.amtm();
-				array.amtj(new PdfNumber(0.0));
-				array.amtj(new PdfNumber(0.0));
+				array.Add(new PdfNumber(0.0));
+				array.Add(new PdfNumber(0.0));
 				return new PointF(0f, 0f);
 			}
 			return new PointF((float)x.GetValue(), (float)y.GetValue());
@@ -523,8 +523,8 @@ internal class LineAnnotation : AnnotationBase
 		set
 		{
 			PdfArray array = new PdfArray();
-			array.amtj(new PdfNumber((double)value.X));
-			array.amtj(new PdfNumber((double)value.Y));
+			array.Add(new PdfNumber((double)value.X));
+			array.Add(new PdfNumber((double)value.Y));
 			this.dictionary.Set(StringDecryptor.DecryptString("", 57677), array);
 			this.ResetAppearance();
 		}

@@ -933,7 +933,7 @@ internal class PdfPage
         memoryStream.WriteByte((byte)81);
         PdfDictionary streamDictionary = new PdfDictionary();
         PdfStream stream = new PdfStream(streamDictionary, memoryStream);
-        array.amtj(stream);
+        array.Add(stream);
         this.editor = new BoundingBox(memoryStream, this.Resources, Bounds);
         this.editor.agtt = this;
         this.editor.Drawn += this.OnEditorChanged;
@@ -952,7 +952,7 @@ internal class PdfPage
         {
             PdfArray array = new PdfArray();
             this.InsertSaveState(array);
-            array.amtj(contents);
+            array.Add(contents);
             this.AppendEditorStream(array);
             this.dictionary.Set(StringDecryptor.DecryptString("", 58611), array);
             return;
@@ -963,7 +963,7 @@ internal class PdfPage
         memoryStream.WriteByte((byte)113);
         memoryStream.WriteByte((byte)13);
         memoryStream.WriteByte((byte)81);
-        newArray.amtj(stream);
+        newArray.Add(stream);
         this.dictionary.Set(StringDecryptor.DecryptString("", 58611), newArray);
         this.editor = new BoundingBox(memoryStream, this.Resources, Bounds);
         this.editor.agtt = this;
@@ -1075,20 +1075,20 @@ internal class PdfPage
     private static PdfArray ToArray(float x, float y, float width, float height)
     {
         PdfArray array = new PdfArray();
-        array.amtj(new PdfNumber(x));
-        array.amtj(new PdfNumber(y));
-        array.amtj(new PdfNumber(x + width));
-        array.amtj(new PdfNumber(y + height));
+        array.Add(new PdfNumber(x));
+        array.Add(new PdfNumber(y));
+        array.Add(new PdfNumber(x + width));
+        array.Add(new PdfNumber(y + height));
         return array;
     }
 
     private static PdfArray ToArray(RectangleF rectangle)
     {
         PdfArray array = new PdfArray();
-        array.amtj(new PdfNumber(rectangle.X));
-        array.amtj(new PdfNumber(rectangle.Y));
-        array.amtj(new PdfNumber(rectangle.Right));
-        array.amtj(new PdfNumber(rectangle.Bottom));
+        array.Add(new PdfNumber(rectangle.X));
+        array.Add(new PdfNumber(rectangle.Y));
+        array.Add(new PdfNumber(rectangle.Right));
+        array.Add(new PdfNumber(rectangle.Bottom));
         return array;
     }
 

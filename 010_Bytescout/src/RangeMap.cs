@@ -122,8 +122,8 @@ internal class RangeMap : ResolverBase
 	private void CreateMappings(PdfDictionary node, PdfObject key, PdfObject value)
 	{
 		PdfArray nums = new PdfArray();
-		nums.amtj(key);
-		nums.amtj(value);
+		nums.Add(key);
+		nums.Add(value);
 		node.Set(afid, nums);
 	}
 
@@ -152,8 +152,8 @@ internal class RangeMap : ResolverBase
 			{
 				if (number != null && !((int)number.GetValue() > num))
 				{
-					nums.amtj(key);
-					nums.amtj(value);
+					nums.Add(key);
+					nums.Add(value);
 					return;
 				}
 				nums.amtl(i, key);

@@ -39,19 +39,19 @@ class TextNode : FormNode
         set
         {
             var arr = new PdfArray();
-            arr.amtj(new PdfNumber(value));
+            arr.Add(new PdfNumber(value));
             for (;;)
             {
-                arr.amtj(new PdfName("NDec"));
+                arr.Add(new PdfName("NDec"));
                 for (;;)
                 {
-                    arr.amtj(new PdfNull());
+                    arr.Add(new PdfNull());
                     for (;;)
                     {
-                        arr.amtj(new PdfNull());
+                        arr.Add(new PdfNull());
                         break;
                     }
-                    arr.amtj(new PdfNull());
+                    arr.Add(new PdfNull());
                     break;
                 }
                 dict.Set("DP", arr);
