@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// Options of a preprocessing filter (the first commit's 030 parameter classes implement it; their
+/// Options of a preprocessing filter (030's parameter classes implement it; their
 /// filter entry is 030's ImageFilter.cs): <see cref="GetParameters"/> lists them for a profile.
 /// </summary>
 internal interface FilterOptions
