@@ -721,33 +721,33 @@ namespace Bytescout.PDFExtractor
             }
         }
 
-        internal ParameterCollection BuildPageResult(ContentReader emf, PageImages b, int pageIndex)
+        internal ParameterCollection BuildPageResult(ContentReader reader, PageImages b, int pageIndex)
         {
-            PrepareReader(emf);
+            PrepareReader(reader);
 
             bool needsExtraction = ExtractionAreaInternal == Rectangle.Empty;
             if (!needsExtraction)
             {
-                ApplyExtractionArea(emf, ExtractionAreaInternal);
+                ApplyExtractionArea(reader, ExtractionAreaInternal);
             }
             else
             {
                 float x = 0, y = 0;
-                float w = (float)(emf.Right - emf.Left);
-                float h = (float)(emf.Top - emf.Bottom);
-                ApplyExtractionArea(emf, new RectangleF(x, y, w, h));
+                float w = (float)(reader.Right - reader.Left);
+                float h = (float)(reader.Top - reader.Bottom);
+                ApplyExtractionArea(reader, new RectangleF(x, y, w, h));
             }
             if (RequiresProcessing())
             {
-                emf.NeedsRefresh = true;
+                reader.NeedsRefresh = true;
             }
 
             ParameterCollection page = new ParameterCollection();
             page.Add(new JsonEntry("index", pageIndex.ToString()));
             if (this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.LegacyFixed)
             {
-                page.Add(new JsonEntry("width", emf.PageWidthPoints.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-                page.Add(new JsonEntry("height", emf.PageHeightPoints.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                page.Add(new JsonEntry("width", reader.PageWidthPoints.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                page.Add(new JsonEntry("height", reader.PageHeightPoints.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             }
 
             List<ParameterCollection> rows = new List<ParameterCollection>();
@@ -755,28 +755,28 @@ namespace Bytescout.PDFExtractor
             // OVERRIDE COLUMNS CUSTOM PARAMS
             if (CustomExtractionColumns != null && CustomExtractionColumns.Length > 0)
             {
-                emf.presetEdges.Clear();
-                emf.presetEdges.AddRange(CustomExtractionColumns);
+                reader.presetEdges.Clear();
+                reader.presetEdges.AddRange(CustomExtractionColumns);
             }
 
-            emf.IsBuilt = KeepOriginalFontNames;
-            emf.IsValid = AllowStandalonePunctuation;
-            emf.AllowSplit = DetectUnderlineTextStyle;
-            emf.AllowMerge = DetectStrikeoutTextStyle;
+            reader.IsBuilt = KeepOriginalFontNames;
+            reader.IsValid = AllowStandalonePunctuation;
+            reader.AllowSplit = DetectUnderlineTextStyle;
+            reader.AllowMerge = DetectStrikeoutTextStyle;
 
-            emf.TryDetectTable(false);
+            reader.TryDetectTable(false);
 
-            ExtractionColumns = emf.ColumnEdges.ToArray();
-            OCREngineErrorMessage = emf.textRegions;
+            ExtractionColumns = reader.ColumnEdges.ToArray();
+            OCREngineErrorMessage = reader.textRegions;
 
             if (this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.LegacyFixed)
             {
-                page.Add(new JsonEntry("OCRWasPerformed", (emf.Tolerance > 0).ToString()));
-                if (emf.Tolerance > 0)
-                    page.Add(new JsonEntry("OCROverallConfidence", emf.Tolerance.ToString("F", System.Globalization.CultureInfo.InvariantCulture)));
+                page.Add(new JsonEntry("OCRWasPerformed", (reader.Tolerance > 0).ToString()));
+                if (reader.Tolerance > 0)
+                    page.Add(new JsonEntry("OCROverallConfidence", reader.Tolerance.ToString("F", System.Globalization.CultureInfo.InvariantCulture)));
             }
 
-            int rowscount = emf.CellRowCount;
+            int rowscount = reader.CellRowCount;
             bool first = true;
             if (this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.LegacyFixed || this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.OnlyText || this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.FieldValue || this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.OnlyFormFields)
             {
@@ -785,14 +785,14 @@ namespace Bytescout.PDFExtractor
                     ParameterCollection reco = new ParameterCollection();
                     List<ParameterCollection> cols = new List<ParameterCollection>();
                     // horizontal text groups
-                    int colscount = emf.GetCellCount(row);
+                    int colscount = reader.GetCellCount(row);
                     bool any = false;
                     for (int col = 0; col < colscount; col++)
                     {
                         // vertical text groups
-                        CellEntry vgroup = emf.GetItem(row, col);
+                        CellEntry vgroup = reader.GetItem(row, col);
                         bool isControl = false;
-                        string text = emf.GetVerticalGroupText(vgroup, false, false) ?? "";
+                        string text = reader.GetVerticalGroupText(vgroup, false, false) ?? "";
                         if (this.TrimSpaces)
                             text = text.Trim();
                         if (this.NormalizeText)
@@ -821,7 +821,7 @@ namespace Bytescout.PDFExtractor
                                 ParameterCollection tmpObj = new ParameterCollection();
                                 if (text.Length > 0 | isControl)
                                 {
-                                    WriteFieldRect(emf, vgroup, ref tmpObj);
+                                    WriteFieldRect(reader, vgroup, ref tmpObj);
                                     tmpObj.Add(new JsonEntry("text", text));
                                     if (!isControl)
                                     {
@@ -845,7 +845,7 @@ namespace Bytescout.PDFExtractor
                             {
                                 ParameterCollection tmpObj = new ParameterCollection();
                                 if (text.Length > 0 | isControl)
-                                    WriteFieldRect(emf, vgroup, ref tmpObj);
+                                    WriteFieldRect(reader, vgroup, ref tmpObj);
                                 tmpObj.Add(new JsonEntry("text", text));
                                 cols.Add(tmpObj);
                             }
@@ -899,7 +899,7 @@ namespace Bytescout.PDFExtractor
                 if (this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.LegacyFixed || this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.OnlyAnnotations || this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.OnlyLinks)
                 {
                     List<ParameterCollection> annots = new List<ParameterCollection>();
-                    foreach (GraphLayout.Annotation an in emf.GetAnnotations())
+                    foreach (GraphLayout.Annotation an in reader.GetAnnotations())
                     {
                         if (this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.OnlyLinks && an.Type != "Link")
                             continue;
@@ -1027,7 +1027,7 @@ namespace Bytescout.PDFExtractor
                 if (this.OutputStructure == Bytescout.PDFExtractor.OutputStructure.LegacyFixed)
                 {
                     List<ParameterCollection> vecs = new List<ParameterCollection>();
-                    foreach (Band v in emf.CollectCells())
+                    foreach (Band v in reader.CollectCells())
                     {
                         {
                             ParameterCollection vecObj = new ParameterCollection();
@@ -1051,7 +1051,7 @@ namespace Bytescout.PDFExtractor
             return page;
         }
 
-        private void WriteFieldRect(ContentReader emf, CellEntry vgroup, ref ParameterCollection obj)
+        private void WriteFieldRect(ContentReader reader, CellEntry vgroup, ref ParameterCollection obj)
         {
             if (vgroup.Sheet.IsControl)
             {
@@ -1102,27 +1102,27 @@ namespace Bytescout.PDFExtractor
                 }
             }
 
-            string fontName = emf.GetFontName(vgroup);
-            int fontSize = emf.GetFontSize(vgroup);
-            Color color = emf.GetTextColor(vgroup);
-            Color backColor = emf.GetBackColor(vgroup);
-            FontStyle fontStyle = emf.GetFontStyle(vgroup);
+            string fontName = reader.GetFontName(vgroup);
+            int fontSize = reader.GetFontSize(vgroup);
+            Color color = reader.GetTextColor(vgroup);
+            Color backColor = reader.GetBackColor(vgroup);
+            FontStyle fontStyle = reader.GetFontStyle(vgroup);
             Band bounds = vgroup.Target;
             double x = bounds.X;
             double y = bounds.Y;
             if (ExtractionAreaInternal != RectangleF.Empty)
             {
-                x += ExtractionAreaInternal.X + emf.MinGap - emf.Left;
-                if (emf.MaxGap >= 0)
-                    y += ExtractionAreaInternal.Y - emf.MaxGap + emf.Top - emf.PageHeightPoints;
+                x += ExtractionAreaInternal.X + reader.MinGap - reader.Left;
+                if (reader.MaxGap >= 0)
+                    y += ExtractionAreaInternal.Y - reader.MaxGap + reader.Top - reader.PageHeightPoints;
             }
             else
             {
-                x += emf.MinGap - emf.Left;
-                if (emf.MaxGap < 0)
-                    y += emf.PageHeightPoints + emf.MaxGap - emf.Bottom;
+                x += reader.MinGap - reader.Left;
+                if (reader.MaxGap < 0)
+                    y += reader.PageHeightPoints + reader.MaxGap - reader.Bottom;
                 else
-                    y += emf.MaxGap - emf.Bottom;
+                    y += reader.MaxGap - reader.Bottom;
             }
             double width = bounds.Width;
             double height = bounds.Height;
@@ -1151,7 +1151,7 @@ namespace Bytescout.PDFExtractor
             }
             if (this.OCRMode != Bytescout.PDFExtractor.OCRMode.Off)
             {
-                float confidence = emf.GetOCRConfidence(vgroup);
+                float confidence = reader.GetOCRConfidence(vgroup);
                 if (confidence > float.Epsilon)
                     obj.Add(new JsonEntry("OCRConfidence", confidence.ToString("F", System.Globalization.CultureInfo.InvariantCulture)));
             }

@@ -88,28 +88,28 @@ namespace Bytescout.PDFExtractor
             List<ImageLineRemover.LineInfo> verLines = (lineOrientations == LineOrientationsToFind.OnlyVertical || lineOrientations == LineOrientationsToFind.HorizontalAndVertical) ? new List<ImageLineRemover.LineInfo>() : null;
 
             ImageLineRemover.DetectLines(ref bmp, ref horLines, ref verLines);
-            FoundLinesCollection rv = new FoundLinesCollection();
-            List<FoundLine> rv2 = rv.GetLineList();
+            FoundLinesCollection result = new FoundLinesCollection();
+            List<FoundLine> lines = result.GetLineList();
             if (horLines != null)
             {
                 horLines = ImageLineRemover.RemoveContinuedLines(horLines);
-                foreach (var linfo in horLines)
+                foreach (var line in horLines)
                 {
-                    PointF p1 = new PointF(linfo.p1.X * scale, linfo.p1.Y * scale);
-                    PointF p2 = new PointF(linfo.p2.X * scale, linfo.p2.Y * scale);
-                    float w = linfo.width * scale;
-                    rv2.Add(new FoundLine() { LineOrientation = LineOrientation.Horizontal, From = p1, To = p2, Width = w });
+                    PointF p1 = new PointF(line.p1.X * scale, line.p1.Y * scale);
+                    PointF p2 = new PointF(line.p2.X * scale, line.p2.Y * scale);
+                    float w = line.width * scale;
+                    lines.Add(new FoundLine() { LineOrientation = LineOrientation.Horizontal, From = p1, To = p2, Width = w });
                 }
             }
             if (verLines != null)
             {
                 verLines = ImageLineRemover.RemoveContinuedLines(verLines);
-                foreach (var linfo in verLines)
+                foreach (var line in verLines)
                 {
-                    PointF p1 = new PointF(linfo.p1.X * scale, linfo.p1.Y * scale);
-                    PointF p2 = new PointF(linfo.p2.X * scale, linfo.p2.Y * scale);
-                    float w = linfo.width * scale;
-                    rv2.Add(new FoundLine() { LineOrientation = LineOrientation.Vertical, From = p1, To = p2, Width = w });
+                    PointF p1 = new PointF(line.p1.X * scale, line.p1.Y * scale);
+                    PointF p2 = new PointF(line.p2.X * scale, line.p2.Y * scale);
+                    float w = line.width * scale;
+                    lines.Add(new FoundLine() { LineOrientation = LineOrientation.Vertical, From = p1, To = p2, Width = w });
                 }
             }
             bmp.Dispose();
@@ -117,7 +117,7 @@ namespace Bytescout.PDFExtractor
             OcrSessionState.AddUsage(1L);
             OcrSessionState.SetPending(0L);
 
-            return rv;
+            return result;
         }
     }
 }

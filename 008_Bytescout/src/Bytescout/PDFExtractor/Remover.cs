@@ -924,10 +924,10 @@ namespace Bytescout.PDFExtractor
 						{
 							(obj as StreamObject).Unpack();
 
-							Stream pdcs = (obj as StreamObject).GetDataStream();
-							pdcs.Seek(placement.Column, SeekOrigin.Begin);
+							Stream contentStream = (obj as StreamObject).GetDataStream();
+							contentStream.Seek(placement.Column, SeekOrigin.Begin);
 							for (int k = placement.Column; k < placement.Span - 1; k++)
-								pdcs.WriteByte(0);
+								contentStream.WriteByte(0);
 						}
 					}
 
@@ -1039,10 +1039,10 @@ namespace Bytescout.PDFExtractor
 					{
 						(obj as StreamObject).Unpack();
 
-						Stream pdcs = (obj as StreamObject).GetDataStream();
-						pdcs.Seek(placement.Column, SeekOrigin.Begin);
+						Stream contentStream = (obj as StreamObject).GetDataStream();
+						contentStream.Seek(placement.Column, SeekOrigin.Begin);
 						for (int k = placement.Column; k < placement.Span - 1; k++)
-							pdcs.WriteByte(0);
+							contentStream.WriteByte(0);
 					}
 				}
 		}

@@ -606,10 +606,10 @@ namespace Bytescout.PDFExtractor
 
             for (int j = startPageIndex; j <= stopPageIndex; j++)
             {
-                var cv = _te.GetPageGraphicsInArea(j);
+                var pageGraphics = _te.GetPageGraphicsInArea(j);
                 if (!_vectorsToRemove.ContainsKey(j))
                     _vectorsToRemove.Add(j, new List<PageGraphics>());
-                _vectorsToRemove[j].Add(cv);
+                _vectorsToRemove[j].Add(pageGraphics);
             }
         }
 
@@ -742,32 +742,32 @@ namespace Bytescout.PDFExtractor
                                         foreach (ISearchResult searchResult in _textToRemove[i])
                                         {
                                             RectangleF maskRect = RectangleF.Inflate(searchResult.Bounds, 1, 2);
-                                            Rectangle pmr = new Rectangle(
+                                            Rectangle pixelRect = new Rectangle(
                                                 (int)(maskRect.Left / 72f * RenderingResolution),
                                                 (int)(maskRect.Top / 72f * RenderingResolution),
                                                 (int)(maskRect.Width / 72f * RenderingResolution),
                                                 (int)(maskRect.Height / 72f * RenderingResolution)
                                                 );
-                                            g.FillRectangle(mask, pmr);
+                                            g.FillRectangle(mask, pixelRect);
                                         }
                                 if (_areasToRemove.ContainsKey(i))
                                     using (var g = Graphics.FromImage(img))
                                         foreach (RectangleF rectangle in _areasToRemove[i])
                                         {
                                             RectangleF maskRect = RectangleF.Inflate(rectangle, 1, 2);
-                                            Rectangle pmr = new Rectangle(
+                                            Rectangle pixelRect = new Rectangle(
                                                 (int)(maskRect.Left / 72f * RenderingResolution),
                                                 (int)(maskRect.Top / 72f * RenderingResolution),
                                                 (int)(maskRect.Width / 72f * RenderingResolution),
                                                 (int)(maskRect.Height / 72f * RenderingResolution)
                                                 );
-                                            g.FillRectangle(mask, pmr);
+                                            g.FillRectangle(mask, pixelRect);
                                         }
                                 if (MaskRemovedText)
                                     mask.Dispose();
                                 var page = new PdfPage(image.pageWidth, image.pageHeight);
-                                ImageResource ia = ImageFormat == EmbeddedImageFormat.JPEG ? new ImageResource(img, ImageCompression.Jpeg, JPEGQuality) : new ImageResource(img);
-                                page.Graphics.AddImage(ia, 0, 0, image.pageWidth, image.pageHeight);
+                                ImageResource imageResource = ImageFormat == EmbeddedImageFormat.JPEG ? new ImageResource(img, ImageCompression.Jpeg, JPEGQuality) : new ImageResource(img);
+                                page.Graphics.AddImage(imageResource, 0, 0, image.pageWidth, image.pageHeight);
                                 bmpWriter.Pages.RemoveAt(i);
                                 bmpWriter.Pages.Insert(i, page);
                             }
@@ -820,8 +820,8 @@ namespace Bytescout.PDFExtractor
                     }
 
                     foreach (int i in _vectorsToRemove.Keys)
-                        foreach (PageGraphics cv in _vectorsToRemove[i])
-                            Remover.BlankVectorObjects(pdfWriter, cv);
+                        foreach (PageGraphics pageGraphics in _vectorsToRemove[i])
+                            Remover.BlankVectorObjects(pdfWriter, pageGraphics);
 
                     foreach (int i in _imagesToRemove.Keys)
                         foreach (CellPlacement ci in _imagesToRemove[i])

@@ -149,30 +149,30 @@ namespace Bytescout.PDFExtractor
     List<TextCell> GetTextCells(int pageIndex)
     {
       var q = new List<TextCell>();
-      var bn = (ContentReader)PageItems[pageIndex];
+      var reader = (ContentReader)PageItems[pageIndex];
 
-      this.PrepareReader(bn);
+      this.PrepareReader(reader);
 
       if (this.ExtractionAreaInternal != RectangleF.Empty)
       {
-        this.ApplyExtractionArea(bn, this.ExtractionAreaInternal);
+        this.ApplyExtractionArea(reader, this.ExtractionAreaInternal);
       }
       else
       {
-        var rectangleF = new RectangleF(0f, 0f, (float)(bn.Right - bn.Left), (float)(bn.Top - bn.Bottom));
-        this.ApplyExtractionArea(bn, rectangleF);
+        var rectangleF = new RectangleF(0f, 0f, (float)(reader.Right - reader.Left), (float)(reader.Top - reader.Bottom));
+        this.ApplyExtractionArea(reader, rectangleF);
       }
       if (this.RequiresProcessing())
-        bn.NeedsRefresh = true;
-      bn.TryDetectTable(false);
+        reader.NeedsRefresh = true;
+      reader.TryDetectTable(false);
 
-      for (var i = 0; i < bn.CellRowCount; i++)
+      for (var i = 0; i < reader.CellRowCount; i++)
       {
-        var rowsCount = bn.GetCellCount(i);
+        var rowsCount = reader.GetCellCount(i);
         for (var j = 0; j < rowsCount; j++)
         {
-          var cell = bn.GetItem(i, j);
-          var textInCell = bn.GetVerticalGroupText(cell, false, false) ?? "";
+          var cell = reader.GetItem(i, j);
+          var textInCell = reader.GetVerticalGroupText(cell, false, false) ?? "";
           textInCell = textInCell.Trim();
 
           if (cell != null && cell.Sheet.IsControl == false && textInCell.Length > 0)
@@ -184,17 +184,17 @@ namespace Bytescout.PDFExtractor
 
             if (this.ExtractionAreaInternal != RectangleF.Empty)
             {
-              x += this.ExtractionAreaInternal.X + bn.MinGap - bn.Left;
-              if (bn.MaxGap >= 0)
-                y += this.ExtractionAreaInternal.Y - bn.MaxGap + bn.Top - bn.PageHeightPoints;
+              x += this.ExtractionAreaInternal.X + reader.MinGap - reader.Left;
+              if (reader.MaxGap >= 0)
+                y += this.ExtractionAreaInternal.Y - reader.MaxGap + reader.Top - reader.PageHeightPoints;
             }
             else
             {
-              x += bn.MinGap - bn.Left;
-              if (bn.MaxGap < 0)
-                y += bn.PageHeightPoints + bn.MaxGap - bn.Bottom;
+              x += reader.MinGap - reader.Left;
+              if (reader.MaxGap < 0)
+                y += reader.PageHeightPoints + reader.MaxGap - reader.Bottom;
               else
-                y += bn.MaxGap - bn.Bottom;
+                y += reader.MaxGap - reader.Bottom;
             }
 
             if (x < 0 || y < 0)
