@@ -19,8 +19,8 @@ internal class CellEntry
     {
         this.Anchor = bounds;
         this.Target = renderingCell;
-        // Sheet holds the result of info.vfr(), not info itself, so info must be non-null.
-        this.Sheet = info.vfr();
+        // Sheet holds the result of info.GetGrid(), not info itself, so info must be non-null.
+        this.Sheet = info.GetGrid();
         this.Index = -1;
     }
 

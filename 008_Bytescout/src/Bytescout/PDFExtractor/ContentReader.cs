@@ -152,7 +152,7 @@ internal partial class Grid
 		Group = group;
 	}
 
-	internal Grid vfr() { return this; }
+	internal Grid GetGrid() { return this; }
 
 	private PDFRenderingSnapshot Snapshot { get { return Group.Snapshot; } }
 
