@@ -295,9 +295,9 @@ namespace Bytescout.PDF2HTML
 
             if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
                 throw new ArgumentOutOfRangeException(ResourceKeys.akuy("", 59941), ResourceKeys.akuy("", 59043));
-            PDFConverterBase dps = Pages[pageIndex];
+            PDFConverterBase page = Pages[pageIndex];
 
-            RectangleF cb = dps.ActualBox(ignoreCropBox);
+            RectangleF cb = page.ActualBox(ignoreCropBox);
             return new RectangleF(0, 0, (float)Math.Round(cb.Width, 2), (float)Math.Round(cb.Height, 2));
         }
 

@@ -363,15 +363,15 @@ namespace Bytescout.PDF2HTML
         {
             if (_mupdfPages != null)
             {
-                foreach (PDFHTMLConverter ppp in _mupdfPages)
-                    if (ppp != null) ppp.Dispose();
+                foreach (PDFHTMLConverter htmlPage in _mupdfPages)
+                    if (htmlPage != null) htmlPage.Dispose();
                 _mupdfPages = null;
             }
 
             if (_oldMupdfPages != null)
             {
-                foreach (PDFCSSConverter ppp in _oldMupdfPages)
-                    if (ppp != null) ppp.Dispose();
+                foreach (PDFCSSConverter cssPage in _oldMupdfPages)
+                    if (cssPage != null) cssPage.Dispose();
                 _oldMupdfPages = null;
             }
 
@@ -457,12 +457,12 @@ namespace Bytescout.PDF2HTML
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                PDFHTMLConverter pm = (PDFHTMLConverter)Pages[pageIndex];
-                return PDFUtils.PDFCoordinateRound(pm.Height * ((float)this.OutputPageWidth / pm.Width));
+                PDFHTMLConverter htmlPage = (PDFHTMLConverter)Pages[pageIndex];
+                return PDFUtils.PDFCoordinateRound(htmlPage.Height * ((float)this.OutputPageWidth / htmlPage.Width));
             }
 
-            PDFCSSConverter opm = (PDFCSSConverter)Pages[pageIndex];
-            return PDFUtils.PDFCoordinateRound(opm.Height * ((float)this.OutputPageWidth / opm.Width));
+            PDFCSSConverter cssPage = (PDFCSSConverter)Pages[pageIndex];
+            return PDFUtils.PDFCoordinateRound(cssPage.Height * ((float)this.OutputPageWidth / cssPage.Width));
         }
 
         /// <summary>
@@ -478,12 +478,12 @@ namespace Bytescout.PDF2HTML
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                PDFHTMLConverter pm = (PDFHTMLConverter)Pages[pageIndex];
-                return PDFUtils.PDFCoordinateRound(pm.Height);
+                PDFHTMLConverter htmlPage = (PDFHTMLConverter)Pages[pageIndex];
+                return PDFUtils.PDFCoordinateRound(htmlPage.Height);
             }
 
-            PDFCSSConverter opm = (PDFCSSConverter)Pages[pageIndex];
-            return PDFUtils.PDFCoordinateRound(opm.Height);
+            PDFCSSConverter cssPage = (PDFCSSConverter)Pages[pageIndex];
+            return PDFUtils.PDFCoordinateRound(cssPage.Height);
         }
 
         /// <summary>
@@ -499,12 +499,12 @@ namespace Bytescout.PDF2HTML
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
             {
-                PDFHTMLConverter pm = (PDFHTMLConverter)Pages[pageIndex];
-                return PDFUtils.PDFCoordinateRound(pm.Width);
+                PDFHTMLConverter htmlPage = (PDFHTMLConverter)Pages[pageIndex];
+                return PDFUtils.PDFCoordinateRound(htmlPage.Width);
             }
 
-            PDFCSSConverter opm = (PDFCSSConverter)Pages[pageIndex];
-            return PDFUtils.PDFCoordinateRound(opm.Width);
+            PDFCSSConverter cssPage = (PDFCSSConverter)Pages[pageIndex];
+            return PDFUtils.PDFCoordinateRound(cssPage.Width);
         }
 
         /// <summary>
