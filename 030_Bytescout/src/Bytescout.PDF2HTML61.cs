@@ -13,7 +13,7 @@ internal class TextUtils
 {
     #region -- Public Utility begin region --
 
-	#region -- IsOutOfRange() method --
+	#region -- IsInRange() method --
 
 	/// <summary>
 	/// Returns true if index is valid for collection
@@ -22,7 +22,7 @@ internal class TextUtils
 	/// <param name="index">Zero based index.</param>
 	/// <returns>true if given index within range of given <see cref="IList"/> collection; otherwise, false</returns>
 	/// <exception cref="ArgumentException"><paramref name="collection"/> is <see langword="null"/>.</exception>
-	public static bool IsOutOfRange(IList collection, int index)
+	public static bool IsInRange(IList collection, int index)
     {
         if (collection == null)
             throw new ArgumentException(@"Collection must not be null", nameof(collection));
@@ -30,7 +30,7 @@ internal class TextUtils
             return false;
         return true;
     }
-	#endregion -- IsOutOfRange() method --
+	#endregion -- IsInRange() method --
 
 
 	#region -- Swap() method --

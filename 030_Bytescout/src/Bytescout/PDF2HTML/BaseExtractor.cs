@@ -293,7 +293,7 @@ namespace Bytescout.PDF2HTML
             if (parser == null)
                 throw new PDF2HTMLException(ResourceKeys.akuy("", 63276));
 
-            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
+            if (!TextUtils.IsInRange(parser.Pages, pageIndex))
                 throw new ArgumentOutOfRangeException(ResourceKeys.akuy("", 59941), ResourceKeys.akuy("", 59043));
             PDFConverterBase page = Pages[pageIndex];
 

@@ -452,7 +452,7 @@ namespace Bytescout.PDF2HTML
             if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
-            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
+            if (!TextUtils.IsInRange(parser.Pages, pageIndex))
                 throw new IndexOutOfRangeException("Page index is out of range");
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
@@ -473,7 +473,7 @@ namespace Bytescout.PDF2HTML
             if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
-            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
+            if (!TextUtils.IsInRange(parser.Pages, pageIndex))
                 throw new IndexOutOfRangeException("Page index is out of range");
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
@@ -494,7 +494,7 @@ namespace Bytescout.PDF2HTML
             if (parser == null)
                 throw new PDF2HTMLException("No file has been loaded");
 
-            if (!TextUtils.IsOutOfRange(parser.Pages, pageIndex))
+            if (!TextUtils.IsInRange(parser.Pages, pageIndex))
                 throw new IndexOutOfRangeException("Page index is out of range");
 
             if (ExtractionMode == HTMLExtractionMode.PlainHTML)
