@@ -4,19 +4,19 @@ using System.Collections.Generic;
 internal class BookmarkExtractor : IBookmarkExtractor, System.IDisposable
 {
   private readonly DocumentSource settings;
-  private readonly BookmarkEngine cs;
+  private readonly BookmarkEngine engine;
 
   public BookmarkExtractor(DocumentSource settings)
   {
     this.settings = settings;
-    this.cs = new BookmarkEngine();
-    this.cs.Password = this.settings.Password;
-    this.cs.UsePageCache = false;
+    this.engine = new BookmarkEngine();
+    this.engine.Password = this.settings.Password;
+    this.engine.UsePageCache = false;
   }
 
   public void Dispose()
   {
-    this.cs.Dispose();
+    this.engine.Dispose();
   }
 
   public System.Collections.Generic.List<RecentDocument> GetAttachments()
@@ -24,27 +24,27 @@ internal class BookmarkExtractor : IBookmarkExtractor, System.IDisposable
     System.Collections.Generic.List<RecentDocument> info = null;
     try
     {
-      if (!this.cs.IsDocumentLoaded)
+      if (!this.engine.IsDocumentLoaded)
       {
-        this.cs.Password = this.settings.Password;
+        this.engine.Password = this.settings.Password;
         if (this.settings.FilePath != null)
         {
-          this.cs.LoadDocumentFromFile(this.settings.FilePath);
+          this.engine.LoadDocumentFromFile(this.settings.FilePath);
         }
         else
         {
           if (this.settings.Stream != null)
-            this.cs.LoadDocumentFromStream(this.settings.Stream);
+            this.engine.LoadDocumentFromStream(this.settings.Stream);
           else
             return null;
         }
       }
-      if (this.cs.BookmarkCount > 0)
+      if (this.engine.BookmarkCount > 0)
       {
         info = new List<RecentDocument>();
-        for (int i = 0; i < this.cs.BookmarkCount; i++)
+        for (int i = 0; i < this.engine.BookmarkCount; i++)
         {
-          BookmarkItem bm = this.cs.GetBookmark(i);
+          BookmarkItem bm = this.engine.GetBookmark(i);
           RecentDocument s = new RecentDocument();
           s.Title = bm.Title;
           s.FilePath = bm.FilePath;
@@ -60,11 +60,11 @@ internal class BookmarkExtractor : IBookmarkExtractor, System.IDisposable
 
   public void AddBookmark(int pageNo, string outputFilePath)
   {
-    this.cs.AddBookmark(pageNo, outputFilePath);
+    this.engine.AddBookmark(pageNo, outputFilePath);
   }
 
   public void Reset()
   {
-    this.cs.Reset();
+    this.engine.Reset();
   }
 }
