@@ -18,31 +18,31 @@ internal class LineSeries : ChartSeriesBase
         minimums = new float[] { 0f };
         maximums = new float[] { 1f };
         width = 2f;
-        node.ajag(ResourceKeys.akuy("", 63542), new FlagSet((double)AlignmentKind.Exponential));
+        node.ajag(ResourceKeys.GetString("", 63542), new FlagSet((double)AlignmentKind.Exponential));
         for (int i = 0; i < xs.Length; i++)
         {
             list.aizv(new FlagSet(xs[i]));
         }
-        node.ajag(ResourceKeys.akuy("", 58108), list);
+        node.ajag(ResourceKeys.GetString("", 58108), list);
         list = new ElementList();
         for (int i = 0; i < ys.Length; i++)
         {
             list.aizv(new FlagSet(ys[i]));
         }
-        if (list.aqcx != 0) node.ajag(ResourceKeys.akuy("", 58526), list);
+        if (list.aqcx != 0) node.ajag(ResourceKeys.GetString("", 58526), list);
         list = new ElementList();
         for (int i = 0; i < minimums.Length; i++)
         {
             list.aizv(new FlagSet(minimums[i]));
         }
-        node.ajag(ResourceKeys.akuy("", 58674), list);
+        node.ajag(ResourceKeys.GetString("", 58674), list);
         list = new ElementList();
         for (int i = 0; i < maximums.Length; i++)
         {
             list.aizv(new FlagSet(maximums[i]));
         }
-        node.ajag(ResourceKeys.akuy("", 59620), list);
-        node.ajag(ResourceKeys.akuy("", 60988), new FlagSet(width));
+        node.ajag(ResourceKeys.GetString("", 59620), list);
+        node.ajag(ResourceKeys.GetString("", 60988), new FlagSet(width));
     }
 
     public override AlignmentKind Kind
@@ -60,7 +60,7 @@ internal class LineSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(xs[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 59404), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 59404), items);
         }
         get
         {
@@ -78,7 +78,7 @@ internal class LineSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(ys[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 61589), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 61589), items);
         }
         get
         {
@@ -101,7 +101,7 @@ internal class LineSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(minimums[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 62341), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 62341), items);
         }
         get
         {
@@ -120,7 +120,7 @@ internal class LineSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(maximums[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 63488), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 63488), items);
         }
         get
         {
@@ -133,7 +133,7 @@ internal class LineSeries : ChartSeriesBase
         set
         {
             width = value;
-            data.aqde.ajag(ResourceKeys.akuy("", 59722), new FlagSet(width));
+            data.aqde.ajag(ResourceKeys.GetString("", 59722), new FlagSet(width));
         }
         get
         {

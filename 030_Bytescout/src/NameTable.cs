@@ -56,7 +56,7 @@ class NameTable : SubtableBase
 			tableText = s;
 			return;
 		}
-		tableText = ResourceKeys.akuy("Charset_Symbol", 58920);
+		tableText = ResourceKeys.GetString("Charset_Symbol", 58920);
 	}
 
 	private string ReadTableText(ushort PlatformID, ushort EncodingID, ushort LanguageID, ByteStream bytes, long fpos)

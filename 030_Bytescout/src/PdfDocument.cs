@@ -553,15 +553,15 @@ internal class PdfDocument : IDisposable
 
 	private void FlattenMethodAnnotation(MethodAnnotation annotation, LoadContext page)
 	{
-		ElementNode characteristics = annotation.aoub[ResourceKeys.akuy("", 62036)] as ElementNode;
-		bool useState = annotation.apao && (characteristics == null || characteristics[ResourceKeys.akuy("", 57703)] == null);
+		ElementNode characteristics = annotation.aoub[ResourceKeys.GetString("", 62036)] as ElementNode;
+		bool useState = annotation.apao && (characteristics == null || characteristics[ResourceKeys.GetString("", 57703)] == null);
 		if (useState)
 		{
-			FontNameRecord state = annotation.aoub[ResourceKeys.akuy("", 57703)] as FontNameRecord;
-			ElementNode appearances = annotation.aoub[ResourceKeys.akuy("", 59594)] as ElementNode;
+			FontNameRecord state = annotation.aoub[ResourceKeys.GetString("", 57703)] as FontNameRecord;
+			ElementNode appearances = annotation.aoub[ResourceKeys.GetString("", 59594)] as ElementNode;
 			if (state != null && appearances != null)
 			{
-				ElementNode normal = appearances[ResourceKeys.akuy("", 57925)] as ElementNode;
+				ElementNode normal = appearances[ResourceKeys.GetString("", 57925)] as ElementNode;
 				if (normal != null)
 				{
 					TableData stream = normal[state.ajbp()] as TableData;
@@ -594,9 +594,9 @@ internal class PdfDocument : IDisposable
 							int markSize = (int)(annotation.apcs - 2 * margin);
 							int offset = (int)((annotation.apcr - markSize) / 2f);
 							var markRect = new RectangleF(annotation.apcp + offset, annotation.apcq + margin, annotation.apcr - offset, annotation.apcs - margin);
-							var markFont = new Font2(ResourceKeys.akuy("", 57601), (float)markSize);
+							var markFont = new Font2(ResourceKeys.GetString("", 57601), (float)markSize);
 							var markStyle = new CellStyle();
-							page.appz.DrawTextInRectWithPenOptions(ResourceKeys.akuy("", 63249), markFont, new Paint(), markRect, markStyle);
+							page.appz.DrawTextInRectWithPenOptions(ResourceKeys.GetString("", 63249), markFont, new Paint(), markRect, markStyle);
 						}
 					}
 				}
@@ -607,11 +607,11 @@ internal class PdfDocument : IDisposable
 		{
 			return;
 		}
-		FontNameRecord caption = characteristics[ResourceKeys.akuy("", 57703)] as FontNameRecord;
-		ElementNode captionAppearances = annotation.aoub[ResourceKeys.akuy("", 59594)] as ElementNode;
+		FontNameRecord caption = characteristics[ResourceKeys.GetString("", 57703)] as FontNameRecord;
+		ElementNode captionAppearances = annotation.aoub[ResourceKeys.GetString("", 59594)] as ElementNode;
 		if (caption != null && captionAppearances != null)
 		{
-			ElementNode captionNormal = captionAppearances[ResourceKeys.akuy("", 57925)] as ElementNode;
+			ElementNode captionNormal = captionAppearances[ResourceKeys.GetString("", 57925)] as ElementNode;
 			if (captionNormal != null)
 			{
 				TableData captionStream = captionNormal[caption.ajbp()] as TableData;
@@ -830,7 +830,7 @@ internal class PdfDocument : IDisposable
 	public void AddText(string trackingId, string customerId)
 	{
 		tracking = new cng(trackingId, customerId);
-		trackingKey = ResourceKeys.akuy("", 61663);
+		trackingKey = ResourceKeys.GetString("", 61663);
 		var api = new cev(tracking);
 		var box = new EventAnnotation(trackingKey, api.afqu());
 		Objects[0].apqa.Add(box);
@@ -839,7 +839,7 @@ internal class PdfDocument : IDisposable
 	public void AddText(string trackingId, string customerId, RectangleF rect, string htmlBeforeBox, string htmlAfterBox, string htmlBetweenBox)
 	{
 		tracking = new cng(trackingId, customerId);
-		trackingKey = ResourceKeys.akuy("", 62145);
+		trackingKey = ResourceKeys.GetString("", 62145);
 		cev api = new cev(tracking, htmlBeforeBox, htmlAfterBox, htmlBetweenBox);
 		EventAnnotation box = new EventAnnotation(rect.Left, rect.Top, rect.Width, rect.Height, trackingKey, api.afqu(),
 			htmlBeforeBox, htmlAfterBox, htmlBetweenBox);
@@ -848,7 +848,7 @@ internal class PdfDocument : IDisposable
 	public void AddText(string trackingId, string customerId, float left, float top, float width, float height, string htmlBeforeBox, string htmlAfterBox, string htmlBetweenBox)
 	{
 		tracking = new cng(trackingId, customerId);
-		trackingKey = ResourceKeys.akuy("", 61265);
+		trackingKey = ResourceKeys.GetString("", 61265);
 		cev api = new cev(tracking, htmlBeforeBox, htmlAfterBox, htmlBetweenBox);
 		EventAnnotation box = new EventAnnotation(left, top, width, height, trackingKey, api.afqu(),
 			htmlBeforeBox, htmlAfterBox, htmlBetweenBox);
@@ -1092,7 +1092,7 @@ internal class PdfDocument : IDisposable
 				angle = -(float)(Math.Atan2(height, width) / 0.017453292519943295);
 				break;
 			default:
-				throw new ArgumentOutOfRangeException(ResourceKeys.akuy("", 59038), kind, null);
+				throw new ArgumentOutOfRangeException(ResourceKeys.GetString("", 59038), kind, null);
 		}
 		float margin = width * 0.03f;
 		RectangleF area = new RectangleF(10f + margin / 2f, 10f, width - margin, height);
@@ -1190,7 +1190,7 @@ internal class PdfDocument : IDisposable
 	{
 		for (int page = 0; page < Objects.Count; page++)
 		{
-			if (Objects[page].afhg()[ResourceKeys.akuy("", 59603)] != null)
+			if (Objects[page].afhg()[ResourceKeys.GetString("", 59603)] != null)
 			{
 				AnnotationCollection pageAnnotations = Objects[page].apqa;
 				for (int i = 0; i < pageAnnotations.Count; i++)
@@ -1284,7 +1284,7 @@ internal class PdfDocument : IDisposable
 	}
 	private void FixOutlines()
 	{
-		if (root.abxi()[ResourceKeys.akuy("", 58120)] != null)
+		if (root.abxi()[ResourceKeys.GetString("", 58120)] != null)
 		{
 			for (int i = 0; i < Images.aosu; i++)
 			{
@@ -1327,7 +1327,7 @@ internal class PdfDocument : IDisposable
 	public void CheckFileNotExists(string path)
 	{
 		if (!File.Exists(path))
-			throw new ArgumentException(ResourceKeys.akuy("", 61964), ResourceKeys.akuy("", 59094));
+			throw new ArgumentException(ResourceKeys.GetString("", 61964), ResourceKeys.GetString("", 59094));
 	}
 	public void Reserved1(string path)
 	{

@@ -23,7 +23,7 @@ internal class PdfDocumentBuilder
 
             ccw.aemn(runs,
                 new float[] { 1f, 0f, 0f, 1f, 0f, 0f },
-                a.Objects[i].afhg()[ResourceKeys.akuy("", 59154)] as cyy,
+                a.Objects[i].afhg()[ResourceKeys.GetString("", 59154)] as cyy,
                 a.Objects[i].apqg);
 
             for (int text = 0; text < runs.Count; text++)
@@ -55,7 +55,7 @@ internal class PdfDocumentBuilder
         Font2 smallFont = new Font2(Bytescout.PDF.StandardFonts.CourierBold, 6f);
 
         FontBase fontBase = font.aqaa;
-        string text = ResourceKeys.akuy("", 58076);
+        string text = ResourceKeys.GetString("", 58076);
 
         fontBase.aqad(text);
 
@@ -71,27 +71,27 @@ internal class PdfDocumentBuilder
 
         // create pdf
         canvas.WriteOperator(new LeadingOperator(font.aiha()));
-        canvas.WriteOperator(new cbs(font.aqaa.aqag(ResourceKeys.akuy("", 58076))));
+        canvas.WriteOperator(new cbs(font.aqaa.aqag(ResourceKeys.GetString("", 58076))));
         canvas.WriteOperator(new EndTextOperator());
         canvas.WriteOperator(new LineWidthOperator(0.001f));
-        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.akuy("", 61880)), canvas.Height));
-        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.akuy("", 61880)), 0f));
+        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.GetString("", 61880)), canvas.Height));
+        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.GetString("", 61880)), 0f));
         canvas.WriteOperator(new FillAndStrokeOperator());
-        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.akuy("", 62655)), canvas.Height));
-        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.akuy("", 62655)), 0f));
+        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.GetString("", 62655)), canvas.Height));
+        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.GetString("", 62655)), 0f));
         canvas.WriteOperator(new FillAndStrokeOperator());
-        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.akuy("", 61806)), canvas.Height));
-        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.akuy("", 61806)), 0f));
+        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.GetString("", 61806)), canvas.Height));
+        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.GetString("", 61806)), 0f));
         canvas.WriteOperator(new FillAndStrokeOperator());
-        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.akuy("", 58539)), canvas.Height));
-        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.akuy("", 58539)), 0f));
+        canvas.WriteOperator(new MoveToOperator(font.aihb(ResourceKeys.GetString("", 58539)), canvas.Height));
+        canvas.WriteOperator(new LineToOperator(font.aihb(ResourceKeys.GetString("", 58539)), 0f));
         canvas.WriteOperator(new FillAndStrokeOperator());
 
         //  save to file
-        document.Save(ResourceKeys.akuy("", 60255));
+        document.Save(ResourceKeys.GetString("", 60255));
 
         // open pdf/html app
-        Process.Start(ResourceKeys.akuy("", 60255));
+        Process.Start(ResourceKeys.GetString("", 60255));
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ internal class PdfDocumentBuilder
 
         Font2 font = new Font2(Bytescout.PDF.StandardFonts.Helvetica, 12f);
 
-        string text = ResourceKeys.akuy("", 62462);
+        string text = ResourceKeys.GetString("", 62462);
 
         canvas.WriteOperator(new NoopOperator());
 
@@ -122,10 +122,10 @@ internal class PdfDocumentBuilder
         canvas.WriteOperator(new EndTextOperator());
 
         //  save to file
-        document.Save(fileName + ResourceKeys.akuy("", 61282));
+        document.Save(fileName + ResourceKeys.GetString("", 61282));
 
         // open pdf/html app
         if (open)
-            Process.Start(fileName + ResourceKeys.akuy("", 61282));
+            Process.Start(fileName + ResourceKeys.GetString("", 61282));
     }
 }

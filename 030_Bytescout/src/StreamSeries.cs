@@ -30,7 +30,7 @@ internal class StreamSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(xs[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 63067), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 63067), items);
         }
         get
         {
@@ -48,7 +48,7 @@ internal class StreamSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(ys[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 59100), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 59100), items);
         }
         get
         {
@@ -66,7 +66,7 @@ internal class StreamSeries : ChartSeriesBase
         set
         {
             scale = value;
-            data.aqde.ajag(ResourceKeys.akuy("", 63258), new FlagSet(scale));
+            data.aqde.ajag(ResourceKeys.GetString("", 63258), new FlagSet(scale));
         }
         get
         {
@@ -84,7 +84,7 @@ internal class StreamSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(counts[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 58965), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 58965), items);
         }
         get
         {
@@ -97,7 +97,7 @@ internal class StreamSeries : ChartSeriesBase
         set
         {
             repeat = value;
-            data.aqde.ajag(ResourceKeys.akuy("", 61811), new FlagSet(repeat));
+            data.aqde.ajag(ResourceKeys.GetString("", 61811), new FlagSet(repeat));
         }
         get
         {
@@ -115,7 +115,7 @@ internal class StreamSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(ranges[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 59707), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 59707), items);
         }
         get
         {
@@ -133,7 +133,7 @@ internal class StreamSeries : ChartSeriesBase
             {
                 items.aizv(new FlagSet(weights[i]));
             }
-            data.aqde.ajag(ResourceKeys.akuy("", 63133), items);
+            data.aqde.ajag(ResourceKeys.GetString("", 63133), items);
         }
         get
         {
@@ -196,14 +196,14 @@ internal class StreamSeries : ChartSeriesBase
         ElementNode node = data.aqde;
         ElementList list = new ElementList();
 
-        node.ajag(ResourceKeys.akuy("", 63017), new FlagSet((double)AlignmentKind.Sampled));
+        node.ajag(ResourceKeys.GetString("", 63017), new FlagSet((double)AlignmentKind.Sampled));
 
         for (var iLoop = 0; iLoop < xs.Length; iLoop++)
         {
             list.aizv(new FlagSet(xs[iLoop]));
         }
 
-        node.ajag(ResourceKeys.akuy("", 57689), list);
+        node.ajag(ResourceKeys.GetString("", 57689), list);
         list = new ElementList();
 
         for (int i = 0; i < ys.Length; i++)
@@ -211,7 +211,7 @@ internal class StreamSeries : ChartSeriesBase
             list.aizv(new FlagSet(ys[i]));
         }
 
-        node.ajag(ResourceKeys.akuy("", 60682), list);
+        node.ajag(ResourceKeys.GetString("", 60682), list);
         list = new ElementList();
 
         for (int i = 0; i < counts.Length; i++)
@@ -219,9 +219,9 @@ internal class StreamSeries : ChartSeriesBase
             list.aizv(new FlagSet(counts[i]));
         }
 
-        node.ajag(ResourceKeys.akuy("", 62926), list);
-        node.ajag(ResourceKeys.akuy("", 63734), new FlagSet(scale));
-        node.ajag(ResourceKeys.akuy("", 58903), new FlagSet(repeat));
+        node.ajag(ResourceKeys.GetString("", 62926), list);
+        node.ajag(ResourceKeys.GetString("", 63734), new FlagSet(scale));
+        node.ajag(ResourceKeys.GetString("", 58903), new FlagSet(repeat));
         list = new ElementList();
 
         for (int i = 0; i < ranges.Length; i++)
@@ -229,7 +229,7 @@ internal class StreamSeries : ChartSeriesBase
             list.aizv(new FlagSet(ranges[i]));
         }
 
-        node.ajag(ResourceKeys.akuy("", 59728), list);
+        node.ajag(ResourceKeys.GetString("", 59728), list);
         list = new ElementList();
 
         for (int i = 0; i < weights.Length; i++)
@@ -237,6 +237,6 @@ internal class StreamSeries : ChartSeriesBase
             list.aizv(new FlagSet(weights[i]));
         }
 
-        node.ajag(ResourceKeys.akuy("", 60860), list);
+        node.ajag(ResourceKeys.GetString("", 60860), list);
     }
 }

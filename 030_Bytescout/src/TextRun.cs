@@ -48,11 +48,11 @@ internal class TextRun
 
     public override string ToString()
     {
-        return ResourceKeys.akuy("", 61096) +
+        return ResourceKeys.GetString("", 61096) +
                 text?.ToString() +
-                 ResourceKeys.akuy("", 60180) +
+                 ResourceKeys.GetString("", 60180) +
                  location.ToString() +
-                 ResourceKeys.akuy("", 62022) +
+                 ResourceKeys.GetString("", 62022) +
                  index.ToString();
     }
 }

@@ -3,7 +3,7 @@
 // made from the id ("#" + id). Nothing is decoded, so messages and profile keys show as placeholders.
 internal static class ResourceKeys
 {
-	internal static string akuy(string text, int id)
+	internal static string GetString(string text, int id)
 	{
 		return string.IsNullOrEmpty(text) ? "#" + id : text;
 	}

@@ -120,7 +120,7 @@ namespace Bytescout.PDF2HTML
 		protected BaseExtractor()
 		{
 			if (SingleInstance.IsAlreadyRunning(GetType().FullName))
-				throw new PDF2HTMLException(ResourceKeys.akuy("", 59953));
+				throw new PDF2HTMLException(ResourceKeys.GetString("", 59953));
 
             profilesManager = new ProfileManager(this);
         }
@@ -193,7 +193,7 @@ namespace Bytescout.PDF2HTML
             }
             catch (Exception ex)
             {
-                throw new PDF2HTMLException(ResourceKeys.akuy("", 57816) + ex.Message, ex);
+                throw new PDF2HTMLException(ResourceKeys.GetString("", 57816) + ex.Message, ex);
             }            
         }
 
@@ -213,7 +213,7 @@ namespace Bytescout.PDF2HTML
                 }
                 catch (InvalidPasswordException)
                 {
-                    string strInvalidPasswordException = ResourceKeys.akuy("", 62018);
+                    string strInvalidPasswordException = ResourceKeys.GetString("", 62018);
 
                     if (PasswordRequired != null)
                     {
@@ -240,16 +240,16 @@ namespace Bytescout.PDF2HTML
                 if (parser.Encrypted)
                 {
                     if (CheckPermissions && !parser.CanCopy)
-                        throw new PDF2HTMLPermissionsException(ResourceKeys.akuy("", 63705));
+                        throw new PDF2HTMLPermissionsException(ResourceKeys.GetString("", 63705));
                 }
             }
             catch (DocumentParseException ex)
             {
-                throw new PDF2HTMLDamagedDocumentException(ResourceKeys.akuy("", 57689) + ex.Message, ex);
+                throw new PDF2HTMLDamagedDocumentException(ResourceKeys.GetString("", 57689) + ex.Message, ex);
             }
             catch (PDFException ex)
             {
-                throw new PDF2HTMLDamagedDocumentException(ResourceKeys.akuy("", 57689) + ex.Message, ex);
+                throw new PDF2HTMLDamagedDocumentException(ResourceKeys.GetString("", 57689) + ex.Message, ex);
             }
         }
 
@@ -261,7 +261,7 @@ namespace Bytescout.PDF2HTML
         public int GetPageCount()
         {
             if (parser == null)
-                throw new PDF2HTMLException(ResourceKeys.akuy("", 60481));
+                throw new PDF2HTMLException(ResourceKeys.GetString("", 60481));
 
             return parser.Pages.Count;
         }
@@ -291,10 +291,10 @@ namespace Bytescout.PDF2HTML
         public RectangleF GetPageRectangle(int pageIndex, bool ignoreCropBox)
         {
             if (parser == null)
-                throw new PDF2HTMLException(ResourceKeys.akuy("", 63276));
+                throw new PDF2HTMLException(ResourceKeys.GetString("", 63276));
 
             if (!TextUtils.IsInRange(parser.Pages, pageIndex))
-                throw new ArgumentOutOfRangeException(ResourceKeys.akuy("", 59941), ResourceKeys.akuy("", 59043));
+                throw new ArgumentOutOfRangeException(ResourceKeys.GetString("", 59941), ResourceKeys.GetString("", 59043));
             PDFConverterBase page = Pages[pageIndex];
 
             RectangleF cb = page.ActualBox(ignoreCropBox);
@@ -500,7 +500,7 @@ namespace Bytescout.PDF2HTML
         public void LoadProfiles(string fileName)
         {
             if (!File.Exists(fileName))
-                throw new ArgumentException(ResourceKeys.akuy("", 63732), ResourceKeys.akuy("", 61433));
+                throw new ArgumentException(ResourceKeys.GetString("", 63732), ResourceKeys.GetString("", 61433));
             profilesManager.LoadFile(fileName);
         }
 
@@ -530,13 +530,13 @@ namespace Bytescout.PDF2HTML
             var options = new JsonObject();
 
             if (!string.IsNullOrEmpty(Password))
-                options.Add(ResourceKeys.akuy("", 61666), (JsonValue)Password);
+                options.Add(ResourceKeys.GetString("", 61666), (JsonValue)Password);
 
             if (!CheckPermissions)
-                options.Add(ResourceKeys.akuy("", 59484), (JsonValue)CheckPermissions);
+                options.Add(ResourceKeys.GetString("", 59484), (JsonValue)CheckPermissions);
 
             if (ExtractionAreaRect != RectangleF.Empty)
-                options.Add(ResourceKeys.akuy("", 61426), new JsonArray(ExtractionArea));
+                options.Add(ResourceKeys.GetString("", 61426), new JsonArray(ExtractionArea));
 
             return options;
         }
@@ -572,7 +572,7 @@ namespace Bytescout.PDF2HTML
 
             JsonObject profile;
             if (!simplifiedProfile)
-                profile = new JsonObject { new JsonProperty(ResourceKeys.akuy("", 58617), new JsonArray { new JsonObject { new JsonProperty(profileName, options) } }) };
+                profile = new JsonObject { new JsonProperty(ResourceKeys.GetString("", 58617), new JsonArray { new JsonObject { new JsonProperty(profileName, options) } }) };
             else
                 profile = options;
 
