@@ -12,42 +12,42 @@ internal class SettingsForm : Form
 {
 	private List<string[]> cultures = new List<string[]>
 	{
-		new string[] { StringTable.tq(13189), StringTable.tq(13199) },
-		new string[] { StringTable.tq(13205), StringTable.tq(13215) },
-		new string[] { StringTable.tq(13295), StringTable.tq(13297) },
-		new string[] { StringTable.tq(13253), StringTable.tq(13263) },
-		new string[] { StringTable.tq(13278), StringTable.tq(12832) },
-		new string[] { StringTable.tq(12842), StringTable.tq(12844) },
-		new string[] { StringTable.tq(12800), StringTable.tq(12810) },
-		new string[] { StringTable.tq(12830), StringTable.tq(12896) },
-		new string[] { StringTable.tq(12919), StringTable.tq(12921) },
-		new string[] { StringTable.tq(12873), StringTable.tq(12883) },
-		new string[] { StringTable.tq(12967), StringTable.tq(12969) },
-		new string[] { StringTable.tq(12980), StringTable.tq(12990) },
-		new string[] { StringTable.tq(12950), StringTable.tq(12952) },
-		new string[] { StringTable.tq(13024), StringTable.tq(13034) },
-		new string[] { StringTable.tq(13050), StringTable.tq(13052) },
-		new string[] { StringTable.tq(13004), StringTable.tq(13014) },
-		new string[] { StringTable.tq(13023), StringTable.tq(13601) },
-		new string[] { StringTable.tq(13611), StringTable.tq(13613) },
-		new string[] { StringTable.tq(13623), StringTable.tq(13625) },
-		new string[] { StringTable.tq(13569), StringTable.tq(13579) },
-		new string[] { StringTable.tq(13586), StringTable.tq(13588) },
-		new string[] { StringTable.tq(13597), StringTable.tq(13671) },
-		new string[] { StringTable.tq(13672), StringTable.tq(13682) },
-		new string[] { StringTable.tq(13688), StringTable.tq(13634) },
-		new string[] { StringTable.tq(13643), StringTable.tq(13645) },
-		new string[] { StringTable.tq(13729), StringTable.tq(13739) },
-		new string[] { StringTable.tq(13757), StringTable.tq(13703) },
-		new string[] { StringTable.tq(13711), StringTable.tq(13713) },
-		new string[] { StringTable.tq(13722), StringTable.tq(13724) },
-		new string[] { StringTable.tq(13811), StringTable.tq(13813) },
-		new string[] { StringTable.tq(13765), StringTable.tq(13775) },
-		new string[] { StringTable.tq(13778), StringTable.tq(13780) },
-		new string[] { StringTable.tq(13788), StringTable.tq(13350) }
+		new string[] { StringTable.GetString(13189), StringTable.GetString(13199) },
+		new string[] { StringTable.GetString(13205), StringTable.GetString(13215) },
+		new string[] { StringTable.GetString(13295), StringTable.GetString(13297) },
+		new string[] { StringTable.GetString(13253), StringTable.GetString(13263) },
+		new string[] { StringTable.GetString(13278), StringTable.GetString(12832) },
+		new string[] { StringTable.GetString(12842), StringTable.GetString(12844) },
+		new string[] { StringTable.GetString(12800), StringTable.GetString(12810) },
+		new string[] { StringTable.GetString(12830), StringTable.GetString(12896) },
+		new string[] { StringTable.GetString(12919), StringTable.GetString(12921) },
+		new string[] { StringTable.GetString(12873), StringTable.GetString(12883) },
+		new string[] { StringTable.GetString(12967), StringTable.GetString(12969) },
+		new string[] { StringTable.GetString(12980), StringTable.GetString(12990) },
+		new string[] { StringTable.GetString(12950), StringTable.GetString(12952) },
+		new string[] { StringTable.GetString(13024), StringTable.GetString(13034) },
+		new string[] { StringTable.GetString(13050), StringTable.GetString(13052) },
+		new string[] { StringTable.GetString(13004), StringTable.GetString(13014) },
+		new string[] { StringTable.GetString(13023), StringTable.GetString(13601) },
+		new string[] { StringTable.GetString(13611), StringTable.GetString(13613) },
+		new string[] { StringTable.GetString(13623), StringTable.GetString(13625) },
+		new string[] { StringTable.GetString(13569), StringTable.GetString(13579) },
+		new string[] { StringTable.GetString(13586), StringTable.GetString(13588) },
+		new string[] { StringTable.GetString(13597), StringTable.GetString(13671) },
+		new string[] { StringTable.GetString(13672), StringTable.GetString(13682) },
+		new string[] { StringTable.GetString(13688), StringTable.GetString(13634) },
+		new string[] { StringTable.GetString(13643), StringTable.GetString(13645) },
+		new string[] { StringTable.GetString(13729), StringTable.GetString(13739) },
+		new string[] { StringTable.GetString(13757), StringTable.GetString(13703) },
+		new string[] { StringTable.GetString(13711), StringTable.GetString(13713) },
+		new string[] { StringTable.GetString(13722), StringTable.GetString(13724) },
+		new string[] { StringTable.GetString(13811), StringTable.GetString(13813) },
+		new string[] { StringTable.GetString(13765), StringTable.GetString(13775) },
+		new string[] { StringTable.GetString(13778), StringTable.GetString(13780) },
+		new string[] { StringTable.GetString(13788), StringTable.GetString(13350) }
 	};
 
-	private readonly List<string> ocrLanguages = LanguageCatalog.ks();
+	private readonly List<string> ocrLanguages = LanguageCatalog.GetOcrLanguages();
 
 	private readonly Template template;
 
@@ -92,9 +92,9 @@ internal class SettingsForm : Form
 		cultureComboBox.Format += (sender, args) =>
 		{
 			string[] item = (string[])args.ListItem;
-			args.Value = item[0] + StringTable.tq(14007) + item[1];
+			args.Value = item[0] + StringTable.GetString(14007) + item[1];
 		};
-		string culture = Template.Culture ?? StringTable.tq(12980);
+		string culture = Template.Culture ?? StringTable.GetString(12980);
 		// FindIndex returns -1 when the template's culture is not in the list; setting
 		// SelectedIndex to -1 then leaves the combo with no selection and clears its text, so the
 		// culture is put back as typed text, which is what gets saved.
@@ -111,15 +111,15 @@ internal class SettingsForm : Form
 		// Options may be null and OcrMode unset, so both fall back to an empty string, which
 		// matches none of the modes and selects the first item.
 		string ocrMode = (Template.Options?.OcrMode ?? "").ToLower();
-		if (ocrMode == StringTable.tq(13363))
+		if (ocrMode == StringTable.GetString(13363))
 		{
 			ocrModeComboBox.SelectedIndex = 0;
 		}
-		else if (ocrMode == StringTable.tq(13366))
+		else if (ocrMode == StringTable.GetString(13366))
 		{
 			ocrModeComboBox.SelectedIndex = 1;
 		}
-		else if (ocrMode == StringTable.tq(13375))
+		else if (ocrMode == StringTable.GetString(13375))
 		{
 			ocrModeComboBox.SelectedIndex = 2;
 		}
@@ -132,11 +132,11 @@ internal class SettingsForm : Form
 		{
 			// Items are added in the same order as ocrLanguages, so a combo index maps straight
 			// back to the catalog entry.
-			ocrLanguageComboBox.Items.Add(LanguageCatalog.kq(language));
+			ocrLanguageComboBox.Items.Add(LanguageCatalog.GetLanguageName(language));
 		}
 		// IndexOf gives -1 for a language not in the catalog, which clears the selection; on OK
 		// the template's language is then left unchanged.
-		ocrLanguageComboBox.SelectedIndex = ocrLanguages.IndexOf(Template.Options?.OcrLanguage ?? StringTable.tq(13323));
+		ocrLanguageComboBox.SelectedIndex = ocrLanguages.IndexOf(Template.Options?.OcrLanguage ?? StringTable.GetString(13323));
 	}
 
 	private void SettingsForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -196,13 +196,13 @@ internal class SettingsForm : Form
 		switch (ocrModeComboBox.SelectedIndex)
 		{
 			case 0:
-				Template.Options.OcrMode = StringTable.tq(13327);
+				Template.Options.OcrMode = StringTable.GetString(13327);
 				break;
 			case 1:
-				Template.Options.OcrMode = StringTable.tq(13330);
+				Template.Options.OcrMode = StringTable.GetString(13330);
 				break;
 			case 2:
-				Template.Options.OcrMode = StringTable.tq(13339);
+				Template.Options.OcrMode = StringTable.GetString(13339);
 				break;
 		}
 
@@ -250,33 +250,33 @@ internal class SettingsForm : Form
 		ocrLanguageComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 		ocrLanguageComboBox.FormattingEnabled = true;
 		ocrLanguageComboBox.Location = new Point(106, 119);
-		ocrLanguageComboBox.Name = StringTable.tq(13415);
+		ocrLanguageComboBox.Name = StringTable.GetString(13415);
 		ocrLanguageComboBox.Size = new Size(222, 21);
 		ocrLanguageComboBox.TabIndex = 2;
 
 		ocrLanguageLabel.AutoSize = true;
 		ocrLanguageLabel.Location = new Point(12, 122);
-		ocrLanguageLabel.Name = StringTable.tq(13424);
+		ocrLanguageLabel.Name = StringTable.GetString(13424);
 		ocrLanguageLabel.Size = new Size(77, 13);
 		ocrLanguageLabel.TabIndex = 3;
-		ocrLanguageLabel.Text = StringTable.tq(13433);
+		ocrLanguageLabel.Text = StringTable.GetString(13433);
 
 		cancelButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 		cancelButton.DialogResult = DialogResult.Cancel;
 		cancelButton.Location = new Point(259, 249);
-		cancelButton.Name = StringTable.tq(13380);
+		cancelButton.Name = StringTable.GetString(13380);
 		cancelButton.Size = new Size(75, 23);
 		cancelButton.TabIndex = 4;
-		cancelButton.Text = StringTable.tq(13394);
+		cancelButton.Text = StringTable.GetString(13394);
 		cancelButton.UseVisualStyleBackColor = true;
 
 		okButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 		okButton.DialogResult = DialogResult.OK;
 		okButton.Location = new Point(177, 249);
-		okButton.Name = StringTable.tq(13403);
+		okButton.Name = StringTable.GetString(13403);
 		okButton.Size = new Size(75, 23);
 		okButton.TabIndex = 3;
-		okButton.Text = StringTable.tq(13405);
+		okButton.Text = StringTable.GetString(13405);
 		okButton.UseVisualStyleBackColor = true;
 		okButton.Click += new EventHandler(okButton_Click);
 
@@ -288,66 +288,66 @@ internal class SettingsForm : Form
 		keywordsGroupBox.Controls.Add(keyword2TextBox);
 		keywordsGroupBox.Controls.Add(keyword1TextBox);
 		keywordsGroupBox.Location = new Point(12, 150);
-		keywordsGroupBox.Name = StringTable.tq(13474);
+		keywordsGroupBox.Name = StringTable.GetString(13474);
 		keywordsGroupBox.Size = new Size(321, 97);
 		keywordsGroupBox.TabIndex = 14;
 		keywordsGroupBox.TabStop = false;
-		keywordsGroupBox.Text = StringTable.tq(13480);
-		toolTip.SetToolTip(keywordsGroupBox, StringTable.tq(13501));
+		keywordsGroupBox.Text = StringTable.GetString(13480);
+		toolTip.SetToolTip(keywordsGroupBox, StringTable.GetString(13501));
 		keywordsGroupBox.Visible = false;
 
 		keyword3Label.AutoSize = true;
 		keyword3Label.Location = new Point(5, 74);
-		keyword3Label.Name = StringTable.tq(14129);
+		keyword3Label.Name = StringTable.GetString(14129);
 		keyword3Label.Size = new Size(57, 13);
 		keyword3Label.TabIndex = 17;
-		keyword3Label.Text = StringTable.tq(14138);
+		keyword3Label.Text = StringTable.GetString(14138);
 
 		keyword2Label.AutoSize = true;
 		keyword2Label.Location = new Point(5, 48);
-		keyword2Label.Name = StringTable.tq(14080);
+		keyword2Label.Name = StringTable.GetString(14080);
 		keyword2Label.Size = new Size(57, 13);
 		keyword2Label.TabIndex = 16;
-		keyword2Label.Text = StringTable.tq(14089);
+		keyword2Label.Text = StringTable.GetString(14089);
 
 		keyword1Label.AutoSize = true;
 		keyword1Label.Location = new Point(5, 22);
-		keyword1Label.Name = StringTable.tq(14103);
+		keyword1Label.Name = StringTable.GetString(14103);
 		keyword1Label.Size = new Size(57, 13);
 		keyword1Label.TabIndex = 15;
-		keyword1Label.Text = StringTable.tq(14104);
+		keyword1Label.Text = StringTable.GetString(14104);
 
 		keyword3TextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 		keyword3TextBox.Location = new Point(96, 71);
-		keyword3TextBox.Name = StringTable.tq(14182);
+		keyword3TextBox.Name = StringTable.GetString(14182);
 		keyword3TextBox.Size = new Size(220, 20);
 		keyword3TextBox.TabIndex = 8;
-		toolTip.SetToolTip(keyword3TextBox, StringTable.tq(13501));
+		toolTip.SetToolTip(keyword3TextBox, StringTable.GetString(13501));
 
 		keyword2TextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 		keyword2TextBox.Location = new Point(96, 45);
-		keyword2TextBox.Name = StringTable.tq(14202);
+		keyword2TextBox.Name = StringTable.GetString(14202);
 		keyword2TextBox.Size = new Size(220, 20);
 		keyword2TextBox.TabIndex = 7;
-		toolTip.SetToolTip(keyword2TextBox, StringTable.tq(13501));
+		toolTip.SetToolTip(keyword2TextBox, StringTable.GetString(13501));
 
 		keyword1TextBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 		keyword1TextBox.Location = new Point(96, 19);
-		keyword1TextBox.Name = StringTable.tq(14158);
+		keyword1TextBox.Name = StringTable.GetString(14158);
 		keyword1TextBox.Size = new Size(220, 20);
 		keyword1TextBox.TabIndex = 6;
-		toolTip.SetToolTip(keyword1TextBox, StringTable.tq(13501));
+		toolTip.SetToolTip(keyword1TextBox, StringTable.GetString(13501));
 
 		cultureComboBox.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 		cultureComboBox.FormattingEnabled = true;
 		cultureComboBox.Location = new Point(106, 65);
-		cultureComboBox.Name = StringTable.tq(14242);
+		cultureComboBox.Name = StringTable.GetString(14242);
 		cultureComboBox.Size = new Size(222, 21);
 		cultureComboBox.TabIndex = 15;
-		toolTip.SetToolTip(cultureComboBox, StringTable.tq(14254));
+		toolTip.SetToolTip(cultureComboBox, StringTable.GetString(14254));
 
 		versionTextBox.Location = new Point(106, 13);
-		versionTextBox.Name = StringTable.tq(14329);
+		versionTextBox.Name = StringTable.GetString(14329);
 		versionTextBox.ReadOnly = true;
 		versionTextBox.Size = new Size(50, 20);
 		versionTextBox.TabIndex = 0;
@@ -355,45 +355,45 @@ internal class SettingsForm : Form
 		versionLabel.AutoSize = true;
 		versionLabel.ForeColor = SystemColors.ControlDark;
 		versionLabel.Location = new Point(12, 16);
-		versionLabel.Name = StringTable.tq(14287);
+		versionLabel.Name = StringTable.GetString(14287);
 		versionLabel.Size = new Size(88, 13);
 		versionLabel.TabIndex = 9;
-		versionLabel.Text = StringTable.tq(14288);
+		versionLabel.Text = StringTable.GetString(14288);
 
 		priorityLabel.AutoSize = true;
 		priorityLabel.ForeColor = SystemColors.ControlDark;
 		priorityLabel.Location = new Point(12, 42);
-		priorityLabel.Name = StringTable.tq(13863);
+		priorityLabel.Name = StringTable.GetString(13863);
 		priorityLabel.Size = new Size(84, 13);
 		priorityLabel.TabIndex = 11;
-		priorityLabel.Text = StringTable.tq(13864);
+		priorityLabel.Text = StringTable.GetString(13864);
 
 		priorityTextBox.Location = new Point(106, 39);
-		priorityTextBox.Name = StringTable.tq(13886);
+		priorityTextBox.Name = StringTable.GetString(13886);
 		priorityTextBox.Size = new Size(50, 20);
 		priorityTextBox.TabIndex = 0;
 
 		ocrModeComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 		ocrModeComboBox.FormattingEnabled = true;
-		ocrModeComboBox.Items.AddRange(new object[] { StringTable.tq(13843), StringTable.tq(13846), StringTable.tq(13855) });
+		ocrModeComboBox.Items.AddRange(new object[] { StringTable.GetString(13843), StringTable.GetString(13846), StringTable.GetString(13855) });
 		ocrModeComboBox.Location = new Point(106, 92);
-		ocrModeComboBox.Name = StringTable.tq(13930);
+		ocrModeComboBox.Name = StringTable.GetString(13930);
 		ocrModeComboBox.Size = new Size(222, 21);
 		ocrModeComboBox.TabIndex = 1;
 
 		ocrModeLabel.AutoSize = true;
 		ocrModeLabel.Location = new Point(12, 95);
-		ocrModeLabel.Name = StringTable.tq(13943);
+		ocrModeLabel.Name = StringTable.GetString(13943);
 		ocrModeLabel.Size = new Size(59, 13);
 		ocrModeLabel.TabIndex = 13;
-		ocrModeLabel.Text = StringTable.tq(13944);
+		ocrModeLabel.Text = StringTable.GetString(13944);
 
 		cultureLabel.AutoSize = true;
 		cultureLabel.Location = new Point(12, 68);
-		cultureLabel.Name = StringTable.tq(13895);
+		cultureLabel.Name = StringTable.GetString(13895);
 		cultureLabel.Size = new Size(40, 13);
 		cultureLabel.TabIndex = 16;
-		cultureLabel.Text = StringTable.tq(13896);
+		cultureLabel.Text = StringTable.GetString(13896);
 
 		AcceptButton = okButton;
 		AutoScaleDimensions = new SizeF(6f, 13f);
@@ -415,11 +415,11 @@ internal class SettingsForm : Form
 		Controls.Add(ocrLanguageComboBox);
 		MaximizeBox = false;
 		MinimizeBox = false;
-		Name = StringTable.tq(13904);
+		Name = StringTable.GetString(13904);
 		ShowIcon = false;
 		ShowInTaskbar = false;
 		StartPosition = FormStartPosition.CenterParent;
-		Text = StringTable.tq(13984);
+		Text = StringTable.GetString(13984);
 		FormClosing += new FormClosingEventHandler(SettingsForm_FormClosing);
 		keywordsGroupBox.ResumeLayout(false);
 		keywordsGroupBox.PerformLayout();
