@@ -187,81 +187,81 @@ namespace LibJpeg
 		public byte[] ConvertCMYKROW(byte[] ba, int samples)
 		{
 			byte[] a = new byte[samples * 8];
-			byte[] array = new byte[samples * 8];
+			byte[] cmyk = new byte[samples * 8];
 			for (int i = 0; i < samples; i++)
 			{
-				array[i * 8 + 1] = (byte)(255 - ba[i * 4]);
-				array[i * 8 + 3] = (byte)(255 - ba[i * 4 + 1]);
-				array[i * 8 + 5] = (byte)(255 - ba[i * 4 + 2]);
-				array[i * 8 + 7] = (byte)(255 - ba[i * 4 + 3]);
+				cmyk[i * 8 + 1] = (byte)(255 - ba[i * 4]);
+				cmyk[i * 8 + 3] = (byte)(255 - ba[i * 4 + 1]);
+				cmyk[i * 8 + 5] = (byte)(255 - ba[i * 4 + 2]);
+				cmyk[i * 8 + 7] = (byte)(255 - ba[i * 4 + 3]);
 			}
-			ICCConverter.tagPROFILE profile;
-			profile.dwType = 2;
-			IntPtr intPtr = Marshal.AllocHGlobal(this.monitorProfile.Length);
-			Marshal.Copy(this.monitorProfile, 0, intPtr, this.monitorProfile.Length);
-			profile.pProfileData = intPtr;
-			profile.cbDataSize = this.monitorProfile.Length;
-			IntPtr intPtr2 = ICCConverter.OpenColorProfile(ref profile, 1u, 1u, 3u);
-			ICCConverter.tagPROFILE profile2;
-			profile2.dwType = 2;
-			IntPtr intPtr3 = Marshal.AllocHGlobal(this.imageProfile.Length);
-			Marshal.Copy(this.imageProfile, 0, intPtr3, this.imageProfile.Length);
-			profile2.pProfileData = intPtr3;
-			profile2.cbDataSize = this.imageProfile.Length;
-			IntPtr intPtr4 = ICCConverter.OpenColorProfile(ref profile2, 1u, 1u, 3u);
-			IntPtr intPtr5 = ICCConverter.CreateColorTransform(ref ICCConverter.profileHeader, intPtr2, intPtr4, 131075u);
-			IntPtr intPtr6 = Marshal.AllocHGlobal(array.Length);
-			IntPtr intPtr7 = Marshal.AllocHGlobal(a.Length);
-			Marshal.Copy(array, 0, intPtr6, array.Length);
-			ICCConverter.TranslateColors(intPtr5, intPtr6, (uint)samples, ICCConverter.COLORTYPE.COLOR_CMYK, intPtr7, ICCConverter.COLORTYPE.COLOR_RGB);
-			Marshal.Copy(intPtr7, a, 0, a.Length);
-			Marshal.FreeHGlobal(intPtr6);
-			Marshal.FreeHGlobal(intPtr7);
-			byte[] array2 = new byte[samples * 3];
+			ICCConverter.tagPROFILE monitorProfileInfo;
+			monitorProfileInfo.dwType = 2;
+			IntPtr monitorProfileData = Marshal.AllocHGlobal(this.monitorProfile.Length);
+			Marshal.Copy(this.monitorProfile, 0, monitorProfileData, this.monitorProfile.Length);
+			monitorProfileInfo.pProfileData = monitorProfileData;
+			monitorProfileInfo.cbDataSize = this.monitorProfile.Length;
+			IntPtr monitorProfileHandle = ICCConverter.OpenColorProfile(ref monitorProfileInfo, 1u, 1u, 3u);
+			ICCConverter.tagPROFILE imageProfileInfo;
+			imageProfileInfo.dwType = 2;
+			IntPtr imageProfileData = Marshal.AllocHGlobal(this.imageProfile.Length);
+			Marshal.Copy(this.imageProfile, 0, imageProfileData, this.imageProfile.Length);
+			imageProfileInfo.pProfileData = imageProfileData;
+			imageProfileInfo.cbDataSize = this.imageProfile.Length;
+			IntPtr imageProfileHandle = ICCConverter.OpenColorProfile(ref imageProfileInfo, 1u, 1u, 3u);
+			IntPtr transform = ICCConverter.CreateColorTransform(ref ICCConverter.profileHeader, monitorProfileHandle, imageProfileHandle, 131075u);
+			IntPtr cmykBuffer = Marshal.AllocHGlobal(cmyk.Length);
+			IntPtr rgbBuffer = Marshal.AllocHGlobal(a.Length);
+			Marshal.Copy(cmyk, 0, cmykBuffer, cmyk.Length);
+			ICCConverter.TranslateColors(transform, cmykBuffer, (uint)samples, ICCConverter.COLORTYPE.COLOR_CMYK, rgbBuffer, ICCConverter.COLORTYPE.COLOR_RGB);
+			Marshal.Copy(rgbBuffer, a, 0, a.Length);
+			Marshal.FreeHGlobal(cmykBuffer);
+			Marshal.FreeHGlobal(rgbBuffer);
+			byte[] rgb = new byte[samples * 3];
 			for (int i = 0; i < samples; i++)
 			{
-				array2[i * 3] = a[i * 8 + 5];
-				array2[i * 3 + 1] = a[i * 8 + 3];
-				array2[i * 3 + 2] = a[i * 8 + 1];
+				rgb[i * 3] = a[i * 8 + 5];
+				rgb[i * 3 + 1] = a[i * 8 + 3];
+				rgb[i * 3 + 2] = a[i * 8 + 1];
 			}
-			ICCConverter.DeleteColorTransform(intPtr5);
-			ICCConverter.CloseColorProfile(intPtr2);
-			ICCConverter.CloseColorProfile(intPtr4);
-			Marshal.FreeHGlobal(intPtr);
-			Marshal.FreeHGlobal(intPtr3);
-			return array2;
+			ICCConverter.DeleteColorTransform(transform);
+			ICCConverter.CloseColorProfile(monitorProfileHandle);
+			ICCConverter.CloseColorProfile(imageProfileHandle);
+			Marshal.FreeHGlobal(monitorProfileData);
+			Marshal.FreeHGlobal(imageProfileData);
+			return rgb;
 		}
 
 		public static byte[] Convert(byte[] imageFile, byte[] fromProfile, byte[] toProfile)
 		{
-			ICCConverter.tagPROFILE profile;
-			profile.dwType = 2;
-			GCHandle gCHandle = GCHandle.Alloc(toProfile, GCHandleType.Pinned);
-			profile.pProfileData = gCHandle.AddrOfPinnedObject();
-			profile.cbDataSize = toProfile.Length;
-			IntPtr intPtr = ICCConverter.OpenColorProfile(ref profile, 1u, 1u, 3u);
-			ICCConverter.tagPROFILE profile2;
-			profile2.dwType = 2;
-			GCHandle gCHandle2 = GCHandle.Alloc(fromProfile, GCHandleType.Pinned);
-			profile2.pProfileData = gCHandle2.AddrOfPinnedObject();
-			profile2.cbDataSize = fromProfile.Length;
-			IntPtr intPtr2 = ICCConverter.OpenColorProfile(ref profile2, 1u, 1u, 3u);
-			IntPtr intPtr3 = ICCConverter.CreateColorTransform(ref ICCConverter.profileHeader, intPtr, IntPtr.Zero, 3u);
-			if (!(intPtr3 == IntPtr.Zero))
+			ICCConverter.tagPROFILE toProfileInfo;
+			toProfileInfo.dwType = 2;
+			GCHandle toProfilePin = GCHandle.Alloc(toProfile, GCHandleType.Pinned);
+			toProfileInfo.pProfileData = toProfilePin.AddrOfPinnedObject();
+			toProfileInfo.cbDataSize = toProfile.Length;
+			IntPtr toProfileHandle = ICCConverter.OpenColorProfile(ref toProfileInfo, 1u, 1u, 3u);
+			ICCConverter.tagPROFILE fromProfileInfo;
+			fromProfileInfo.dwType = 2;
+			GCHandle fromProfilePin = GCHandle.Alloc(fromProfile, GCHandleType.Pinned);
+			fromProfileInfo.pProfileData = fromProfilePin.AddrOfPinnedObject();
+			fromProfileInfo.cbDataSize = fromProfile.Length;
+			IntPtr fromProfileHandle = ICCConverter.OpenColorProfile(ref fromProfileInfo, 1u, 1u, 3u);
+			IntPtr transform = ICCConverter.CreateColorTransform(ref ICCConverter.profileHeader, toProfileHandle, IntPtr.Zero, 3u);
+			if (!(transform == IntPtr.Zero))
 			{
 				Bitmap bitmap = (Bitmap)Bitmap.FromStream(new MemoryStream(imageFile), false, false);
-				Bitmap bitmap2 = new Bitmap(bitmap);
+				Bitmap converted = new Bitmap(bitmap);
 				bitmap.Dispose();
-				BitmapData bitmapData = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-				ICCConverter.TranslateBitmapBits(intPtr3, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Stride, null, 0);
-				bitmap2.UnlockBits(bitmapData);
+				BitmapData bitmapData = converted.LockBits(new Rectangle(0, 0, converted.Width, converted.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+				ICCConverter.TranslateBitmapBits(transform, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Stride, null, 0);
+				converted.UnlockBits(bitmapData);
 				MemoryStream memoryStream = new MemoryStream();
-				bitmap2.Save(memoryStream, ImageFormat.Bmp);
-				ICCConverter.DeleteColorTransform(intPtr3);
-				ICCConverter.CloseColorProfile(intPtr);
-				ICCConverter.CloseColorProfile(intPtr2);
-				gCHandle2.Free();
-				gCHandle.Free();
+				converted.Save(memoryStream, ImageFormat.Bmp);
+				ICCConverter.DeleteColorTransform(transform);
+				ICCConverter.CloseColorProfile(toProfileHandle);
+				ICCConverter.CloseColorProfile(fromProfileHandle);
+				fromProfilePin.Free();
+				toProfilePin.Free();
 				return memoryStream.ToArray();
 			}
 			int lastWin32Error = Marshal.GetLastWin32Error();
@@ -270,40 +270,40 @@ namespace LibJpeg
 
 		public static byte[] Convert2(byte[] imageFile, byte[] fromProfile, byte[] toProfile)
 		{
-			ICCConverter.HPROFILE hPROFILE = default(ICCConverter.HPROFILE);
-			hPROFILE.lcsSignature = 1347637059u;
-			hPROFILE.lcsIntent = 4;
-			hPROFILE.lcsCSType = 1934772034;
-			hPROFILE.lcsVersion = 1024u;
-			hPROFILE.lcsSize = (uint)Marshal.SizeOf(hPROFILE);
-			ICCConverter.tagPROFILE profile;
-			profile.dwType = 2;
-			GCHandle gCHandle = GCHandle.Alloc(toProfile, GCHandleType.Pinned);
-			profile.pProfileData = gCHandle.AddrOfPinnedObject();
-			profile.cbDataSize = toProfile.Length;
-			IntPtr intPtr = ICCConverter.OpenColorProfile(ref profile, 1u, 1u, 3u);
-			ICCConverter.tagPROFILE profile2;
-			profile2.dwType = 2;
-			GCHandle gCHandle2 = GCHandle.Alloc(fromProfile, GCHandleType.Pinned);
-			profile2.pProfileData = gCHandle2.AddrOfPinnedObject();
-			profile2.cbDataSize = fromProfile.Length;
-			IntPtr intPtr2 = ICCConverter.OpenColorProfile(ref profile2, 1u, 1u, 3u);
-			IntPtr intPtr3 = ICCConverter.CreateColorTransform(ref hPROFILE, intPtr, intPtr2, 3u);
-			if (!(intPtr3 == IntPtr.Zero))
+			ICCConverter.HPROFILE header = default(ICCConverter.HPROFILE);
+			header.lcsSignature = 1347637059u;
+			header.lcsIntent = 4;
+			header.lcsCSType = 1934772034;
+			header.lcsVersion = 1024u;
+			header.lcsSize = (uint)Marshal.SizeOf(header);
+			ICCConverter.tagPROFILE toProfileInfo;
+			toProfileInfo.dwType = 2;
+			GCHandle toProfilePin = GCHandle.Alloc(toProfile, GCHandleType.Pinned);
+			toProfileInfo.pProfileData = toProfilePin.AddrOfPinnedObject();
+			toProfileInfo.cbDataSize = toProfile.Length;
+			IntPtr toProfileHandle = ICCConverter.OpenColorProfile(ref toProfileInfo, 1u, 1u, 3u);
+			ICCConverter.tagPROFILE fromProfileInfo;
+			fromProfileInfo.dwType = 2;
+			GCHandle fromProfilePin = GCHandle.Alloc(fromProfile, GCHandleType.Pinned);
+			fromProfileInfo.pProfileData = fromProfilePin.AddrOfPinnedObject();
+			fromProfileInfo.cbDataSize = fromProfile.Length;
+			IntPtr fromProfileHandle = ICCConverter.OpenColorProfile(ref fromProfileInfo, 1u, 1u, 3u);
+			IntPtr transform = ICCConverter.CreateColorTransform(ref header, toProfileHandle, fromProfileHandle, 3u);
+			if (!(transform == IntPtr.Zero))
 			{
 				Bitmap bitmap = (Bitmap)Bitmap.FromStream(new MemoryStream(imageFile), false, false);
-				Bitmap bitmap2 = new Bitmap(bitmap);
+				Bitmap converted = new Bitmap(bitmap);
 				bitmap.Dispose();
-				BitmapData bitmapData = bitmap2.LockBits(new Rectangle(0, 0, bitmap2.Width, bitmap2.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-				ICCConverter.TranslateBitmapBits(intPtr3, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Stride, null, 0);
-				bitmap2.UnlockBits(bitmapData);
+				BitmapData bitmapData = converted.LockBits(new Rectangle(0, 0, converted.Width, converted.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+				ICCConverter.TranslateBitmapBits(transform, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Width, bitmapData.Height, bitmapData.Stride, bitmapData.Scan0, ICCConverter.BMFORMAT.BM_BGRTRIPLETS, bitmapData.Stride, null, 0);
+				converted.UnlockBits(bitmapData);
 				MemoryStream memoryStream = new MemoryStream();
-				bitmap2.Save(memoryStream, ImageFormat.Bmp);
-				ICCConverter.CloseColorProfile(intPtr);
-				ICCConverter.DeleteColorTransform(intPtr3);
-				ICCConverter.CloseColorProfile(intPtr2);
-				gCHandle2.Free();
-				gCHandle.Free();
+				converted.Save(memoryStream, ImageFormat.Bmp);
+				ICCConverter.CloseColorProfile(toProfileHandle);
+				ICCConverter.DeleteColorTransform(transform);
+				ICCConverter.CloseColorProfile(fromProfileHandle);
+				fromProfilePin.Free();
+				toProfilePin.Free();
 				return memoryStream.ToArray();
 			}
 			int lastWin32Error = Marshal.GetLastWin32Error();
