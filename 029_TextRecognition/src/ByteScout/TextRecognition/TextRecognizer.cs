@@ -729,13 +729,13 @@ namespace ByteScout.TextRecognition
                             }
                         }
 
-                        int horizontalSpace2 = (int)(recognizedLine.X / space);
+                        int leadingSpace = (int)(recognizedLine.X / space);
                         string text = recognizedLine.Text;
 
                         if (currentRow.Length == 0)
                         {
-                            if (horizontalSpace2 > 0)
-                                currentRow.Append(' ', horizontalSpace2 - 1);
+                            if (leadingSpace > 0)
+                                currentRow.Append(' ', leadingSpace - 1);
 
                             currentRow.Append(text);
                         }
@@ -808,52 +808,52 @@ namespace ByteScout.TextRecognition
                 }
             }
 
-            string text2 = builder.ToString().TrimEnd();
+            string result = builder.ToString().TrimEnd();
             foreach (var correction in this.Corrections)
             {
-                text2 = correction.IsRegex ? Regex.Replace(text2, correction.SearchString, correction.ReplacementString, correction.RegexOptions) : text2.Replace(correction.SearchString, correction.ReplacementString);
+                result = correction.IsRegex ? Regex.Replace(result, correction.SearchString, correction.ReplacementString, correction.RegexOptions) : result.Replace(correction.SearchString, correction.ReplacementString);
             }
 
             if (this.KeepTextFormatting && this.TrimLeadingSpaces)
             {
                 int minLeadingSpaces = int.MaxValue;
 
-                using (StringReader reader = new StringReader(text2))
+                using (StringReader reader = new StringReader(result))
                 {
-                    string linea;
-                    while ((linea = reader.ReadLine()) != null)
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
                     {
-                        if (linea.Length > 0)
+                        if (line.Length > 0)
                         {
-                            minLeadingSpaces = Math.Min(minLeadingSpaces, CountLeadingSpaces(linea));
+                            minLeadingSpaces = Math.Min(minLeadingSpaces, CountLeadingSpaces(line));
                         }
                     }
                 }
 
                 if (minLeadingSpaces > 0)
                 {
-                    StringBuilder builder2 = new StringBuilder();
-                    using (StringReader reader = new StringReader(text2))
+                    StringBuilder unindented = new StringBuilder();
+                    using (StringReader reader = new StringReader(result))
                     {
-                        string linea;
-                        while ((linea = reader.ReadLine()) != null)
+                        string line;
+                        while ((line = reader.ReadLine()) != null)
                         {
-                            if (linea.Length > 0)
+                            if (line.Length > 0)
                             {
-                                builder2.AppendLine(linea.Substring(minLeadingSpaces));
+                                unindented.AppendLine(line.Substring(minLeadingSpaces));
                             }
                             else
                             {
-                                builder2.AppendLine();
+                                unindented.AppendLine();
                             }
                         }
                     }
 
-                    text2 = builder2.ToString();
+                    result = unindented.ToString();
                 }
             }
 
-            return text2;
+            return result;
         }
 
         /// <summary>
@@ -1023,18 +1023,18 @@ namespace ByteScout.TextRecognition
                     var info = (FitFilter)filter.Parameters;
                     if (pageBitmap.Width > info.MaxSideLength || pageBitmap.Height > info.MaxSideLength)
                     {
-                        double scale2;
+                        double fitScale;
                         if (pageBitmap.Width > pageBitmap.Height)
                         {
-                            scale2 = ((float)info.MaxSideLength) / (float)pageBitmap.Width;
+                            fitScale = ((float)info.MaxSideLength) / (float)pageBitmap.Width;
                         }
                         else
                         {
-                            scale2 = ((float)info.MaxSideLength) / (float)pageBitmap.Height;
+                            fitScale = ((float)info.MaxSideLength) / (float)pageBitmap.Height;
                         }
 
-                        if (Math.Abs(scale2 - 1) > double.Epsilon)
-                            ScaleTool.Scale(ref pageBitmap, scale2, ((FitFilter)filter.Parameters).InterpolationMode);
+                        if (Math.Abs(fitScale - 1) > double.Epsilon)
+                            ScaleTool.Scale(ref pageBitmap, fitScale, ((FitFilter)filter.Parameters).InterpolationMode);
                     }
 
                     break;
