@@ -16,16 +16,12 @@ internal abstract class BufferWriter
     /// </summary>
     public virtual bool WriteByte(int a)
     {
-        byte[] array = this.buffer;
-        int num = this.position;
-        byte b = (byte)a;
-        array[num] = b;
+        this.buffer[this.position] = (byte)a;
         this.position++;
-        int num2 = this.remaining - 1;
-        this.remaining = num2;
+        this.remaining--;
         // Flush is asked for exactly when the last free slot fills, so a buffer with no room left
         // is never written to again without a new SetBuffer.
-        if (num2 == 0)
+        if (this.remaining == 0)
         {
             return this.TryFlush();
         }
