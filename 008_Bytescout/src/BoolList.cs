@@ -95,12 +95,12 @@ class BoolList
 		if (i < length)
 		{
 			// Doubles the length, so 10 becomes 20, then 40; a zero-length array restarts at ten.
-			int num = ((items.Length != 0) ? (items.Length * 2) : 10);
-			if (num < length)
+			int newCapacity = ((items.Length != 0) ? (items.Length * 2) : 10);
+			if (newCapacity < length)
 			{
-				num = length;
+				newCapacity = length;
 			}
-			Capacity=num;
+			Capacity=newCapacity;
 		}
 	}
 

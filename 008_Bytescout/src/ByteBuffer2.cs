@@ -162,12 +162,12 @@ class ByteBuffer2
 		{
 			// Growth doubles, but a single large request jumps straight to the needed length, e.g.
 			// 10 slots plus 25 bytes gives 35.
-			int num = ((items.Length != 0) ? (items.Length * 2) : 10);
-			if (num < length)
+			int newCapacity = ((items.Length != 0) ? (items.Length * 2) : 10);
+			if (newCapacity < length)
 			{
-				num = length;
+				newCapacity = length;
 			}
-			Capacity=num;
+			Capacity=newCapacity;
 		}
 	}
 

@@ -111,12 +111,12 @@ class DoubleList
 		{
 			// Doubles the current length, or the request if larger: 10 slots plus 15 values gives
 			// 25.
-			int num = ((items.Length != 0) ? (items.Length * 2) : 10);
-			if (num < length)
+			int newCapacity = ((items.Length != 0) ? (items.Length * 2) : 10);
+			if (newCapacity < length)
 			{
-				num = length;
+				newCapacity = length;
 			}
-			Capacity=num;
+			Capacity=newCapacity;
 		}
 	}
 
