@@ -56,28 +56,28 @@ namespace Bytescout.PDFExtractor
 		{
 			add
 			{
-				BaseExtractor.ProgressEventHandler progressEventHandler2;
-				BaseExtractor.ProgressEventHandler progressEventHandler = _progressChanged;
+				BaseExtractor.ProgressEventHandler expected;
+				BaseExtractor.ProgressEventHandler current = _progressChanged;
 				do
 				{
-					progressEventHandler2 = progressEventHandler;
-					BaseExtractor.ProgressEventHandler value2 = (BaseExtractor.ProgressEventHandler)Delegate.Combine(progressEventHandler2, value);
-					progressEventHandler = Interlocked.CompareExchange(ref _progressChanged, value2, progressEventHandler2);
+					expected = current;
+					BaseExtractor.ProgressEventHandler updated = (BaseExtractor.ProgressEventHandler)Delegate.Combine(expected, value);
+					current = Interlocked.CompareExchange(ref _progressChanged, updated, expected);
 				}
-				while ((object)progressEventHandler != progressEventHandler2);
+				while ((object)current != expected);
 			}
 
 			remove
 			{
-				BaseExtractor.ProgressEventHandler progressEventHandler2;
-				BaseExtractor.ProgressEventHandler progressEventHandler = _progressChanged;
+				BaseExtractor.ProgressEventHandler expected;
+				BaseExtractor.ProgressEventHandler current = _progressChanged;
 				do
 				{
-					progressEventHandler2 = progressEventHandler;
-					BaseExtractor.ProgressEventHandler value2 = (BaseExtractor.ProgressEventHandler)Delegate.Remove(progressEventHandler2, value);
-					progressEventHandler = Interlocked.CompareExchange(ref _progressChanged, value2, progressEventHandler2);
+					expected = current;
+					BaseExtractor.ProgressEventHandler updated = (BaseExtractor.ProgressEventHandler)Delegate.Remove(expected, value);
+					current = Interlocked.CompareExchange(ref _progressChanged, updated, expected);
 				}
-				while ((object)progressEventHandler != progressEventHandler2);
+				while ((object)current != expected);
 			}
 		}
 
@@ -409,13 +409,13 @@ namespace Bytescout.PDFExtractor
 		[ComVisible(false)]
 		private byte[][] Split(Stream stream, string searchString, bool caseSensitive, bool useRegex, bool excludePageWithFoundText, out string ranges)
 		{
-			int[] array = SearchText(stream, searchString, caseSensitive, useRegex);
-			if (array.Length == 0)
+			int[] foundPages = SearchText(stream, searchString, caseSensitive, useRegex);
+			if (foundPages.Length == 0)
 			{
 				ranges = null;
 				return null;
 			}
-			ranges = MakeRanges(array, textExtractor.GetPageCount(), excludePageWithFoundText);
+			ranges = MakeRanges(foundPages, textExtractor.GetPageCount(), excludePageWithFoundText);
 			DocumentSplitter documentSplitter = new DocumentSplitter(RegistrationName, RegistrationKey);
 			documentSplitter.OptimizeSplittedDocuments = OptimizeSplittedDocuments;
 			documentSplitter.PasswordRequired += textExtractor_PasswordRequired;
@@ -439,26 +439,26 @@ namespace Bytescout.PDFExtractor
 			{
 				return null;
 			}
-			object[] array = new object[value.Length];
-			value.CopyTo(array, 0);
-			return array;
+			object[] copy = new object[value.Length];
+			value.CopyTo(copy, 0);
+			return copy;
 		}
 
 		public object SplitToVariant(object sourceDocument, string searchString, bool caseSensitive, bool useRegex, bool excludePageWithFoundText)
 		{
 			using (MemoryStream memoryStream = new MemoryStream(ByteArrayConverter.PdfGetBufferFromVariant(sourceDocument)))
 			{
-				byte[][] array = Split(memoryStream, searchString, caseSensitive, useRegex, excludePageWithFoundText);
-				if (array == null)
+				byte[][] parts = Split(memoryStream, searchString, caseSensitive, useRegex, excludePageWithFoundText);
+				if (parts == null)
 				{
 					return null;
 				}
-				object[] array2 = new object[array.Length];
-				for (int i = 0; i < array.Length; i++)
+				object[] variants = new object[parts.Length];
+				for (int i = 0; i < parts.Length; i++)
 				{
-					array2[i] = ByteArrayConverter.PdfGetVariantFromBuffer(array[i]);
+					variants[i] = ByteArrayConverter.PdfGetVariantFromBuffer(parts[i]);
 				}
-				return array2;
+				return variants;
 			}
 		}
 
