@@ -30,25 +30,25 @@ internal class ImageButtonControl : System.Windows.Forms.UserControl
   {
     add
     {
-      EventHandler handler2;
-      EventHandler handler = this.pressedHandler;
+      EventHandler expected;
+      EventHandler current = this.pressedHandler;
       do
       {
-        handler2 = handler;
-        EventHandler value2 = (EventHandler)System.Delegate.Combine(handler2, value);
-        handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.pressedHandler, value2, handler2);
-      } while (handler != handler2);
+        expected = current;
+        EventHandler updated = (EventHandler)System.Delegate.Combine(expected, value);
+        current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.pressedHandler, updated, expected);
+      } while (current != expected);
     }
     remove
     {
-      EventHandler handler2;
-      EventHandler handler = this.pressedHandler;
+      EventHandler expected;
+      EventHandler current = this.pressedHandler;
       do
       {
-        handler2 = handler;
-        EventHandler value2 = (EventHandler)System.Delegate.Remove(handler2, value);
-        handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.pressedHandler, value2, handler2);
-      } while (handler != handler2);
+        expected = current;
+        EventHandler updated = (EventHandler)System.Delegate.Remove(expected, value);
+        current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.pressedHandler, updated, expected);
+      } while (current != expected);
     }
   }
 
