@@ -977,7 +977,7 @@ namespace ByteScout.InvoiceParser
                     if (FallbackToGenericTemplate || !template.TemplateId.StartsWith("auto", StringComparison.OrdinalIgnoreCase))
                     {
                         int[] indexes = new int[1];
-                        int[] indexes2 = new int[1];
+                        int[] pageIndexes = new int[1];
                         if (template.DocumentStart != null)
                         {
                             var splitPositions = Regex.Matches(text, ExpandMacros(template.DocumentStart, macros, culture),
@@ -985,11 +985,11 @@ namespace ByteScout.InvoiceParser
                             if (splitPositions.Count > 0)
                             {
                                 indexes = new int[splitPositions.Count];
-                                indexes2 = new int[splitPositions.Count];
+                                pageIndexes = new int[splitPositions.Count];
                                 for (int i = 0; i < splitPositions.Count; i++)
                                 {
                                     indexes[i] = splitPositions[i].Index;
-                                    indexes2[i] = FindPageInDocument(pageBreakIndexes, splitPositions[i].Index);
+                                    pageIndexes[i] = FindPageInDocument(pageBreakIndexes, splitPositions[i].Index);
                                 }
                             }
                         }
@@ -1005,8 +1005,8 @@ namespace ByteScout.InvoiceParser
                             };
                             int from = indexes[subdoc];
                             int to = subdoc < indexes.Length - 1 ? indexes[subdoc + 1] : text.Length - 1;
-                            int fromPage = indexes2[subdoc];
-                            int toPage = subdoc < indexes2.Length - 1 ? indexes2[subdoc + 1] : pageCount - 1;
+                            int fromPage = pageIndexes[subdoc];
+                            int toPage = subdoc < pageIndexes.Length - 1 ? pageIndexes[subdoc + 1] : pageCount - 1;
                             startSearch = -1;
                             foreach (KeyValuePair<string, TemplateField> templateField in template.Fields)
                             {
@@ -1447,13 +1447,13 @@ namespace ByteScout.InvoiceParser
                 }
 
                 searchFrom = match.Index + match.Length;
-                Match match2 = endRegex.Match(text, searchFrom, bottom - searchFrom);
-                if (!match2.Success)
+                Match endMatch = endRegex.Match(text, searchFrom, bottom - searchFrom);
+                if (!endMatch.Success)
                 {
                     break;
                 }
 
-                int bottomEndIndex = match2.Index;
+                int bottomEndIndex = endMatch.Index;
                 var subTableIndex = new List<int[]>();
                 string[] subRowFrom =
                 {
@@ -1471,21 +1471,21 @@ namespace ByteScout.InvoiceParser
                     int from = searchFrom;
                     while (true)
                     {
-                        Match match3 = subItemFromRegex.Match(text, from, bottomEndIndex - from);
-                        if (!match3.Success)
+                        Match subItemFromMatch = subItemFromRegex.Match(text, from, bottomEndIndex - from);
+                        if (!subItemFromMatch.Success)
                         {
                             break;
                         }
 
-                        from = match3.Index + match3.Length;
-                        Match match4 = subItemToRegex.Match(text, from, bottomEndIndex - from);
-                        if (!match4.Success)
+                        from = subItemFromMatch.Index + subItemFromMatch.Length;
+                        Match subItemToMatch = subItemToRegex.Match(text, from, bottomEndIndex - from);
+                        if (!subItemToMatch.Success)
                         {
                             break;
                         }
 
-                        subTableIndex.Add(new[] {match3.Index, match4.Index + match4.Length});
-                        from = match4.Index + match4.Length;
+                        subTableIndex.Add(new[] {subItemFromMatch.Index, subItemToMatch.Index + subItemToMatch.Length});
+                        from = subItemToMatch.Index + subItemToMatch.Length;
                     }
 
                     if (subTableIndex.Count > 0)
@@ -1497,13 +1497,13 @@ namespace ByteScout.InvoiceParser
                             string[] groupNames = itemRegex.GetGroupNames();
                             var resultItems = new List<Dictionary<string, ResultEntry>>();
                             var rowRanges = new List<int[]>();
-                            int start2 = subTableRange[0];
+                            int rowStart = subTableRange[0];
                             var doc = new Dictionary<string, ResultEntry>();
                             if (middle != null)
                             {
                                 var middleMatch = new Regex(middle, RegexOptions.Multiline);
                                 string[] middleColumnNames = middleMatch.GetGroupNames();
-                                Match foundMiddle = middleMatch.Match(text, start2, subTableRange[1] - start2);
+                                Match foundMiddle = middleMatch.Match(text, rowStart, subTableRange[1] - rowStart);
                                 if (foundMiddle.Success)
                                 {
                                     for (int middleColumnIx = 1; middleColumnIx < foundMiddle.Groups.Count; middleColumnIx++)
@@ -1529,7 +1529,7 @@ namespace ByteScout.InvoiceParser
 
                             while (true)
                             {
-                                Match rowMatch = itemRegex.Match(text, start2, subTableRange[1] - start2);
+                                Match rowMatch = itemRegex.Match(text, rowStart, subTableRange[1] - rowStart);
                                 if (!rowMatch.Success)
                                 {
                                     break;
@@ -1596,7 +1596,7 @@ namespace ByteScout.InvoiceParser
 
                                 resultItems.Add(fields);
                                 rowRanges.Add(new[] {rowMatch.Index, rowMatch.Index + rowMatch.Length});
-                                start2 = rowMatch.Index + rowMatch.Length;
+                                rowStart = rowMatch.Index + rowMatch.Length;
                             }
 
                             if (rowRanges.Count > 0 & hasSubexpression)
@@ -1615,10 +1615,10 @@ namespace ByteScout.InvoiceParser
 
                                         var subRowItemRegex = new Regex(rowSubRegexText, RegexOptions.Multiline);
                                         string[] subRowItemGroupNames = subRowItemRegex.GetGroupNames();
-                                        start2 = rowRanges[rowIx][1];
+                                        rowStart = rowRanges[rowIx][1];
                                         while (true)
                                         {
-                                            Match rowMatch = subRowItemRegex.Match(text, start2, to - start2);
+                                            Match rowMatch = subRowItemRegex.Match(text, rowStart, to - rowStart);
                                             if (!rowMatch.Success)
                                             {
                                                 break;
@@ -1683,7 +1683,7 @@ namespace ByteScout.InvoiceParser
                                                 }
                                             }
 
-                                            start2 = rowMatch.Index + rowMatch.Length;
+                                            rowStart = rowMatch.Index + rowMatch.Length;
                                         }
                                     }
                                 }
@@ -1901,7 +1901,7 @@ namespace ByteScout.InvoiceParser
                 }
 
                 subtables.Add(subTable);
-                searchFrom = match2.Index + match2.Length;
+                searchFrom = endMatch.Index + endMatch.Length;
             }
 
             return subtables;
@@ -2240,10 +2240,10 @@ namespace ByteScout.InvoiceParser
             } else if (dataType.StartsWith("integer", StringComparison.OrdinalIgnoreCase))
             {
                 CultureInfo integerCulture = GetCultureInfoFromString(dataType);
-                int i2;
-                if (IntTryParseWithCurrencySign(@string, integerCulture ?? culture, out i2))
+                int intValue;
+                if (IntTryParseWithCurrencySign(@string, integerCulture ?? culture, out intValue))
                 {
-                    return i2;
+                    return intValue;
                 }
             } else if (dataType.StartsWith("date", StringComparison.OrdinalIgnoreCase))
             {
