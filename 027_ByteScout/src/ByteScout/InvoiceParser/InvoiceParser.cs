@@ -1396,9 +1396,7 @@ namespace ByteScout.InvoiceParser
             int i;
             for (i = 0; i < array.Length; i++)
             {
-                int ptr2 = ptr;
-                int a = array[i];
-                if (ptr2 < a)
+                if (ptr < array[i])
                 {
                     return i;
                 }
