@@ -205,19 +205,19 @@ namespace ByteScout.InvoiceParser
                 }
 
                 // Try V1.
-                bool success1 = false;
-                ByteScout.InvoiceParser.V1.Template[] oldTemplates1 = null;
+                bool loadedV1 = false;
+                ByteScout.InvoiceParser.V1.Template[] v1Templates = null;
                 try
                 {
-                    oldTemplates1 = ByteScout.InvoiceParser.V1.Template.LoadFromString(templateString, templateId);
-                    success1 = true;
+                    v1Templates = ByteScout.InvoiceParser.V1.Template.LoadFromString(templateString, templateId);
+                    loadedV1 = true;
                 }
                 catch (Exception)
                 {
                 }
-                if (success1)
+                if (loadedV1)
                 {
-                    return ConvertV1Template(oldTemplates1);
+                    return ConvertV1Template(v1Templates);
                 }
 
                 throw new ParserException("Could not load template.\n" + ex.Message + "\n" + ex.InnerException?.Message, ex);
