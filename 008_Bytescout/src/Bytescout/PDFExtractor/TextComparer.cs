@@ -5,13 +5,11 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Web;
+using DiffPlex;
+using DiffPlex.DiffBuilder;
+using DiffPlex.DiffBuilder.Model;
 using DiffChangeType = DiffPlex.DiffBuilder.Model.ChangeType;
 using DiffLine = DiffPlex.DiffBuilder.Model.DiffPiece;
-using DiffOptions = DiffPlex.Differ;
-using LineDiffer = DiffPlex.DiffBuilder.InlineDiffBuilder;
-using LineDiffResult = DiffPlex.DiffBuilder.Model.DiffPaneModel;
-using PageDiffResult = DiffPlex.DiffBuilder.Model.SideBySideDiffModel;
-using SideBySideDiffer = DiffPlex.DiffBuilder.SideBySideDiffBuilder;
 
 namespace Bytescout.PDFExtractor
 {
@@ -68,8 +66,8 @@ namespace Bytescout.PDFExtractor
             }
         }
 
-        private List<KeyValuePair<int, PageDiffResult>> _diffs;
-        private List<KeyValuePair<int, LineDiffResult>> _lineDiffs;
+        private List<KeyValuePair<int, SideBySideDiffModel>> _diffs;
+        private List<KeyValuePair<int, DiffPaneModel>> _lineDiffs;
         private readonly DocumentFinisher _license = new DocumentFinisher();
 
         internal DocumentFinisher License
@@ -148,8 +146,8 @@ namespace Bytescout.PDFExtractor
             FirstFileName = null;
             SecondFileName = null;
 
-            _diffs = new List<KeyValuePair<int, PageDiffResult>>();
-            _lineDiffs = new List<KeyValuePair<int, LineDiffResult>>();
+            _diffs = new List<KeyValuePair<int, SideBySideDiffModel>>();
+            _lineDiffs = new List<KeyValuePair<int, DiffPaneModel>>();
 
             LinesRemovedCount = 0;
             LinesAddedCount = 0;
@@ -305,10 +303,10 @@ namespace Bytescout.PDFExtractor
             {
                 int linesRemoved, linesAdded, linesChanged;
 
-                percents += this.Compare(GetTextFromDocument(firstDocument, i), GetTextFromDocument(secondDocument, i), out PageDiffResult pageDiff, out LineDiffResult lineDiff, out linesRemoved, out linesAdded, out linesChanged);
+                percents += this.Compare(GetTextFromDocument(firstDocument, i), GetTextFromDocument(secondDocument, i), out SideBySideDiffModel pageDiff, out DiffPaneModel lineDiff, out linesRemoved, out linesAdded, out linesChanged);
 
-                _diffs.Add(new KeyValuePair<int, PageDiffResult>(i, pageDiff));
-                _lineDiffs.Add(new KeyValuePair<int, LineDiffResult>(i, lineDiff));
+                _diffs.Add(new KeyValuePair<int, SideBySideDiffModel>(i, pageDiff));
+                _lineDiffs.Add(new KeyValuePair<int, DiffPaneModel>(i, lineDiff));
 
                 totalLinesRemoved += linesRemoved;
                 totalLinesAdded += linesAdded;
@@ -337,12 +335,12 @@ namespace Bytescout.PDFExtractor
             throw new PDFExtractorException("Can not extract text. Type " + document.GetType().Name + " can only be opened.");
         }
 
-        private decimal Compare(string firstText, string secondText, out PageDiffResult pageDiff, out LineDiffResult lineDiff, out int linesRemoved, out int linesAdded, out int linesChanged)
+        private decimal Compare(string firstText, string secondText, out SideBySideDiffModel pageDiff, out DiffPaneModel lineDiff, out int linesRemoved, out int linesAdded, out int linesChanged)
         {
-            var sideBySideDiffer = new SideBySideDiffer(new DiffOptions());
+            var sideBySideDiffer = new SideBySideDiffBuilder(new Differ());
             pageDiff = sideBySideDiffer.BuildDiffModel(firstText, secondText);
 
-            var lineDiffer = new LineDiffer(new DiffOptions());
+            var lineDiffer = new InlineDiffBuilder(new Differ());
             lineDiff = lineDiffer.BuildDiffModel(firstText, secondText);
 
             int removedCount = pageDiff.OldText.Lines.Count(o => o.Type == DiffChangeType.Deleted)
@@ -381,7 +379,7 @@ namespace Bytescout.PDFExtractor
             template.AppendLine("				</div>");
             template.AppendLine("		</div>");
 
-            foreach (KeyValuePair<int, PageDiffResult> pageDiff in _diffs)
+            foreach (KeyValuePair<int, SideBySideDiffModel> pageDiff in _diffs)
             {
                 int pageNumber = pageDiff.Key;
 
