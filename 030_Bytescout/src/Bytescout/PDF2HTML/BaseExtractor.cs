@@ -6,6 +6,8 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Reflection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using PDFCore;
 using PDFCore.Converter;
 using PDFCore.Utils;
@@ -525,18 +527,18 @@ namespace Bytescout.PDF2HTML
             profilesField = string.Join("; ", profileNames.ToArray());
         }
 
-        internal virtual JsonObject BuildProfileNodes()
+        internal virtual JObject BuildProfileNodes()
         {
-            var options = new JsonObject();
+            var options = new JObject();
 
             if (!string.IsNullOrEmpty(Password))
-                options.Add(ResourceKeys.GetString("", 61666), (JsonValue)Password);
+                options.Add(ResourceKeys.GetString("", 61666), (JValue)Password);
 
             if (!CheckPermissions)
-                options.Add(ResourceKeys.GetString("", 59484), (JsonValue)CheckPermissions);
+                options.Add(ResourceKeys.GetString("", 59484), (JValue)CheckPermissions);
 
             if (ExtractionAreaRect != RectangleF.Empty)
-                options.Add(ResourceKeys.GetString("", 61426), new JsonArray(ExtractionArea));
+                options.Add(ResourceKeys.GetString("", 61426), new JArray(ExtractionArea));
 
             return options;
         }
@@ -568,11 +570,11 @@ namespace Bytescout.PDF2HTML
         public string CreateProfile(string profileName,
             bool indented = false, bool singleQuotes = false, bool simplifiedProfile = false)
         {
-            JsonObject options = BuildProfileNodes();
+            JObject options = BuildProfileNodes();
 
-            JsonObject profile;
+            JObject profile;
             if (!simplifiedProfile)
-                profile = new JsonObject { new JsonProperty(ResourceKeys.GetString("", 58617), new JsonArray { new JsonObject { new JsonProperty(profileName, options) } }) };
+                profile = new JObject { new JProperty(ResourceKeys.GetString("", 58617), new JArray { new JObject { new JProperty(profileName, options) } }) };
             else
                 profile = options;
 
@@ -580,7 +582,7 @@ namespace Bytescout.PDF2HTML
             using (StringWriter sw = new StringWriter(sb))
             using (JsonTextWriter writer = new JsonTextWriter(sw))
             {
-                writer.Formatting = indented ? JsonFormatting.Indented : JsonFormatting.None;
+                writer.Formatting = indented ? Formatting.Indented : Formatting.None;
                 writer.Culture = CultureInfo.InvariantCulture;
                 if (singleQuotes)
                     writer.QuoteChar = '\'';

@@ -8,6 +8,7 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
 using PDFCore.Converter;
 using PDFCore.Utils;
 
@@ -1000,57 +1001,57 @@ namespace Bytescout.PDF2HTML
                 FontSubstitutionMap[(string)pair.Key] = (string)pair.Value;
         }
 
-        internal override JsonObject BuildProfileNodes()
+        internal override JObject BuildProfileNodes()
         {
             var fields = base.BuildProfileNodes();
 
             if (ExtractColumnByColumn)
-                fields.Add("extractColumnByColumn", (JsonValue)ExtractColumnByColumn);
+                fields.Add("extractColumnByColumn", (JValue)ExtractColumnByColumn);
 
             if (!ExtractAnnotations)
-                fields.Add("extractAnnotations", (JsonValue)ExtractAnnotations);
+                fields.Add("extractAnnotations", (JValue)ExtractAnnotations);
 
             if (!ExtractShadowLikeText)
-                fields.Add("extractShadowLikeText", (JsonValue)ExtractShadowLikeText);
+                fields.Add("extractShadowLikeText", (JValue)ExtractShadowLikeText);
 
             if (!ExtractInvisibleText)
-                fields.Add("extractInvisibleText", (JsonValue)ExtractInvisibleText);
+                fields.Add("extractInvisibleText", (JValue)ExtractInvisibleText);
 
             if (OutputImageFormat != default(OutputImageFormat))
-                fields.Add("outputImageFormat", (JsonValue)OutputImageFormat.ToString());
+                fields.Add("outputImageFormat", (JValue)OutputImageFormat.ToString());
 
             if (KeepOriginalFontNames)
-                fields.Add("keepOriginalFontNames", (JsonValue)KeepOriginalFontNames);
+                fields.Add("keepOriginalFontNames", (JValue)KeepOriginalFontNames);
 
             if (ExtractionMode != HTMLExtractionMode.HTMLWithCSS)
-                fields.Add("extractionMode", (JsonValue)ExtractionMode.ToString());
+                fields.Add("extractionMode", (JValue)ExtractionMode.ToString());
 
             if (!OptimizeImages)
-                fields.Add("optimizeImages", (JsonValue)OptimizeImages);
+                fields.Add("optimizeImages", (JValue)OptimizeImages);
 
             if (SaveImages != ImageHandling.OuterFile)
-                fields.Add("saveImages", (JsonValue)SaveImages.ToString());
+                fields.Add("saveImages", (JValue)SaveImages.ToString());
 
             if (OutputPageWidth != 1024)
-                fields.Add("outputPageWidth", (JsonValue)OutputPageWidth);
+                fields.Add("outputPageWidth", (JValue)OutputPageWidth);
 
             if (HighPrecisionTextPositioning)
-                fields.Add("highPrecisionTextPositioning", (JsonValue)HighPrecisionTextPositioning);
+                fields.Add("highPrecisionTextPositioning", (JValue)HighPrecisionTextPositioning);
 
             if (!AddFontStyleHTMLTagsToText)
-                fields.Add("addFontStyleHTMLTagsToText", (JsonValue)AddFontStyleHTMLTagsToText);
+                fields.Add("addFontStyleHTMLTagsToText", (JValue)AddFontStyleHTMLTagsToText);
 
             if (ControlsAsText)
-                fields.Add("controlsAsText", (JsonValue)ControlsAsText);
+                fields.Add("controlsAsText", (JValue)ControlsAsText);
 
             if (!DetectHyperLinks)
-                fields.Add("detectHyperLinks", (JsonValue)DetectHyperLinks);
+                fields.Add("detectHyperLinks", (JValue)DetectHyperLinks);
 
             if (DetectUnderlineTextStyle)
-                fields.Add("detectUnderlineTextStyle", (JsonValue)DetectUnderlineTextStyle);
+                fields.Add("detectUnderlineTextStyle", (JValue)DetectUnderlineTextStyle);
 
             if (DetectStrikeoutTextStyle)
-                fields.Add("detectStrikeoutTextStyle", (JsonValue)DetectStrikeoutTextStyle);
+                fields.Add("detectStrikeoutTextStyle", (JValue)DetectStrikeoutTextStyle);
 
             return fields;
         }
