@@ -7,6 +7,10 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using YamlDotNet.Core;
+using YamlDotNet.Core.Events;
+using YamlDotNet.Serialization;
 
 namespace ByteScout.InvoiceParser
 {
@@ -136,12 +140,12 @@ namespace ByteScout.InvoiceParser
                     {
                         var reader = new StringReader(templateString);
                         IDeserializer serializer = new DeserializerBuilder().WithNamingConvention(new YamlConfig()).Build();
-                        YamlParser parser = new YamlParser(reader);
-                        YamlParserExtensions.Consume<ParserSkipRule>(parser);
+                        Parser parser = new Parser(reader);
+                        YamlParserExtensions.Consume<StreamStart>(parser);
 
                         List<Template> templates = new List<Template>();
                         int i = 0;
-                        while (YamlParserExtensions.Accept<DocumentStartEvent>(parser))
+                        while (YamlParserExtensions.Accept<DocumentStart>(parser))
                         {
                             var template = serializer.Deserialize<Template>(parser);
                             if (template.TemplateVersion != ACTUAL_TEMPLATE_VERSION)
@@ -159,7 +163,7 @@ namespace ByteScout.InvoiceParser
                 {
                     if (isSequence)
                     {
-                        tt = JsonBridge.DeserializeObject<Template[]>(
+                        tt = JsonConvert.DeserializeObject<Template[]>(
                             templateString, 
                             new JsonSerializerSettings()
                             {
@@ -173,7 +177,7 @@ namespace ByteScout.InvoiceParser
                     }
                     else
                     {
-                        var t = JsonBridge.DeserializeObject<Template>(
+                        var t = JsonConvert.DeserializeObject<Template>(
                             templateString, 
                             new JsonSerializerSettings()
                             {
@@ -228,7 +232,7 @@ namespace ByteScout.InvoiceParser
         {
             if (outputFormat == OutputFormat.YAML)
             {
-                return new YamlSerializer()
+                return new SerializerBuilder()
                     .WithNamingConvention(new YamlConfig())
                     .WithTypeInspector<YamlTypeMapper>(
                         x => new YamlTypeMapper(x)
@@ -239,8 +243,8 @@ namespace ByteScout.InvoiceParser
             }
             else
             {
-                return JsonBridge.SerializeObject(
-                    template, JsonFormatting.Indented, new JsonSerializerSettings()
+                return JsonConvert.SerializeObject(
+                    template, Formatting.Indented, new JsonSerializerSettings()
                     {
                         ContractResolver = new JsonConverterSet()
                     });

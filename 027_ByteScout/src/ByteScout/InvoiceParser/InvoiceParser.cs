@@ -12,6 +12,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
+using Newtonsoft.Json;
+using YamlDotNet.Serialization;
 
 namespace ByteScout.InvoiceParser
 {
@@ -476,13 +478,13 @@ namespace ByteScout.InvoiceParser
 
         internal static string ToJson(object result)
         {
-            return JsonBridge.SerializeObject(result, JsonFormatting.Indented,
+            return JsonConvert.SerializeObject(result, Newtonsoft.Json.Formatting.Indented,
                 new JsonSerializerSettings { ContractResolver = new JsonConverterSet() });
         }
 
         internal static string ToYaml(object result)
         {
-            return new YamlSerializer()
+            return new SerializerBuilder()
                 .WithNamingConvention(new YamlConfig())
                 .WithTypeInspector<YamlTypeMapper>(inner => new YamlTypeMapper(inner))
                 .Build()
@@ -491,8 +493,8 @@ namespace ByteScout.InvoiceParser
 
         internal static string ToXml(object result)
         {
-            XmlDocument xmlDocument = JsonBridge.DeserializeXmlNode(
-                JsonBridge.SerializeObject(result, JsonFormatting.Indented,
+            XmlDocument xmlDocument = JsonConvert.DeserializeXmlNode(
+                JsonConvert.SerializeObject(result, Newtonsoft.Json.Formatting.Indented,
                     new JsonSerializerSettings { ContractResolver = new JsonConverterSet() }), "Result");
 
             using (var sw = new StringWriter())

@@ -1,14 +1,5 @@
-// The template and result classes name the JSON (Newtonsoft.Json) and YAML (YamlDotNet) libraries
-// under other names: the aliases and small classes below put those names on the real libraries.
-global using JsonBridge = Newtonsoft.Json.JsonConvert;
-global using JsonFormatting = Newtonsoft.Json.Formatting;
-global using JsonSerializerSettings = Newtonsoft.Json.JsonSerializerSettings;
-global using YamlSerializer = YamlDotNet.Serialization.SerializerBuilder;
-global using DeserializerBuilder = YamlDotNet.Serialization.DeserializerBuilder;
-global using IDeserializer = YamlDotNet.Serialization.IDeserializer;
-global using YamlParser = YamlDotNet.Core.Parser;
-global using DocumentStartEvent = YamlDotNet.Core.Events.DocumentStart;
-global using ParserSkipRule = YamlDotNet.Core.Events.StreamStart;
+// The template and result classes use the JSON (Newtonsoft.Json) and YAML (YamlDotNet) libraries
+// through the small classes below.
 
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
+using Newtonsoft.Json;
+using YamlDotNet.Core;
+using YamlDotNet.Core.Events;
+using YamlDotNet.Serialization;
 
 namespace ByteScout.InvoiceParser.V2
 {
@@ -69,13 +73,13 @@ namespace ByteScout.InvoiceParser.V2
 
 				StringReader reader = new StringReader(templateString);
 				IDeserializer deserializer = new DeserializerBuilder().WithNamingConvention(new YamlConfig()).Build();
-				YamlParser parser = new YamlParser(reader);
-				YamlParserExtensions.Consume<ParserSkipRule>(parser);
+				Parser parser = new Parser(reader);
+				YamlParserExtensions.Consume<StreamStart>(parser);
 
 				List<Template> templates = new List<Template>();
 				int index = 0;
 
-				while (YamlParserExtensions.Accept<DocumentStartEvent>(parser))
+				while (YamlParserExtensions.Accept<DocumentStart>(parser))
 				{
 					Template template = deserializer.Deserialize<Template>(parser);
 					index++;
@@ -88,10 +92,10 @@ namespace ByteScout.InvoiceParser.V2
 
 			if (isArray)
 			{
-				return JsonBridge.DeserializeObject<Template[]>(templateString, new JsonSerializerSettings { ContractResolver = new JsonConverterSet() });
+				return JsonConvert.DeserializeObject<Template[]>(templateString, new JsonSerializerSettings { ContractResolver = new JsonConverterSet() });
 			}
 
-			return new Template[] { JsonBridge.DeserializeObject<Template>(templateString, new JsonSerializerSettings { ContractResolver = new JsonConverterSet() }) };
+			return new Template[] { JsonConvert.DeserializeObject<Template>(templateString, new JsonSerializerSettings { ContractResolver = new JsonConverterSet() }) };
 		}
 	}
 
