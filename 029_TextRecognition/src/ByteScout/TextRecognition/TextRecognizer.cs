@@ -10,6 +10,9 @@ namespace ByteScout.TextRecognition
     using System.Text.RegularExpressions;
     using System.Xml;
 
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Serialization;
+
     using PDFCore.Converter;
 
     using Tesseract;
@@ -196,16 +199,16 @@ namespace ByteScout.TextRecognition
 
         internal static string ToJson(object input)
         {
-            return Serializer.SerializeObject(input, SerializerFormat.Indented, new SerializerSettings { ContractResolver = new SerializerConverter() });
+            return JsonConvert.SerializeObject(input, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings { ContractResolver = new DefaultContractResolver() });
         }
 
         internal static string ToXml(object input)
         {
             var jsonDoc =
-             Serializer.DeserializeXmlNode(
-                    Serializer.SerializeObject(input, SerializerFormat.Indented, new SerializerSettings
+             JsonConvert.DeserializeXmlNode(
+                    JsonConvert.SerializeObject(input, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings
                     {
-                        ContractResolver = new SerializerConverter()
+                        ContractResolver = new DefaultContractResolver()
                     }),
                     "OCRObject");
             using (StringWriter stringWriter = new StringWriter())
