@@ -266,7 +266,7 @@ internal abstract class DocumentBase2 : IOcrDocument, IDisposable, IDrawingSurfa
     }
 
     public
-      bool ShowProgress2
+      bool CheckPermissions
       {
           get
           {
@@ -375,7 +375,7 @@ internal abstract class DocumentBase2 : IOcrDocument, IDisposable, IDrawingSurfa
             currentDocument.bebe = false;
             currentDocument.adxb(FontWarnings.aerh);
           }
-          if (ShowProgress2 && !currentDocument.bebt)
+          if (CheckPermissions && !currentDocument.bebt)
             throw new egf(EmbeddedStringDecoder.DecodeString("", 57814));
           Document document = (Document) null;
           try

@@ -102,7 +102,7 @@ namespace ByteScout.InvoiceParser
         /// <summary>
         /// Whether the document's security settings are honoured.
         /// </summary>
-        public bool ShowProgress2
+        public bool CheckPermissions
         {
             get { return Extractor.CheckPermissions; }
             set { Extractor.CheckPermissions = value; }

@@ -553,8 +553,8 @@ namespace ByteScout.InvoiceParser
             {
                 _pdf.Start();
                 _csv.Start();
-                _pdf.ShowProgress2 = !IgnorePDFPermissions;
-                _csv.ShowProgress2 = !IgnorePDFPermissions;
+                _pdf.CheckPermissions = !IgnorePDFPermissions;
+                _csv.CheckPermissions = !IgnorePDFPermissions;
                 _pdf.Load(inputStream);
                 _csv.Load(inputStream);
                 switch (OCRMode)
