@@ -36,11 +36,11 @@ namespace ByteScout.InvoiceParser
     }
 
     /// <summary>
-    /// The sender of the engines' password event: the handler puts the password in Caption.
+    /// The sender of the engines' password event: the handler sets its Password.
     /// </summary>
     internal interface PasswordRequest
     {
-        string Caption { get; set; }
+        string Password { get; set; }
     }
 
     /// <summary>
@@ -83,15 +83,15 @@ namespace ByteScout.InvoiceParser
 
         protected EngineAdapter()
         {
-            Extractor.PasswordRequired += (sender, e) => Retrying?.Invoke(this, e);
+            Extractor.PasswordRequired += (sender, e) => PasswordRequired?.Invoke(this, e);
         }
 
         /// <summary>
         /// Asks for the password of an encrypted document (sender: this engine, a <see cref="PasswordRequest"/>).
         /// </summary>
-        public event EventHandler Retrying;
+        public event EventHandler PasswordRequired;
 
-        public string Caption
+        public string Password
         {
             get { return Extractor.Password; }
             set { Extractor.Password = value; }
@@ -108,7 +108,7 @@ namespace ByteScout.InvoiceParser
             set { Extractor.CheckPermissions = value; }
         }
 
-        public OcrLevel SpacingStrategy
+        public OcrLevel OcrLevel
         {
             get
             {
@@ -144,13 +144,13 @@ namespace ByteScout.InvoiceParser
             }
         }
 
-        public string WorkingDirectory
+        public string OCRLanguageDataFolder
         {
             get { return Extractor.OCRLanguageDataFolder; }
             set { Extractor.OCRLanguageDataFolder = value; }
         }
 
-        public string LanguageCodes
+        public string OCRLanguage
         {
             get { return Extractor.OCRLanguage; }
             set { Extractor.OCRLanguage = value; }
@@ -162,13 +162,13 @@ namespace ByteScout.InvoiceParser
             set { Extractor.OCRResolution = value; }
         }
 
-        public bool ApplyCorrections
+        public bool OCRDetectPageRotation
         {
             get { return Extractor.OCRDetectPageRotation; }
             set { Extractor.OCRDetectPageRotation = value; }
         }
 
-        public bool EnableSpellCheck
+        public bool OCRMaximizeCPUUtilization
         {
             get { return Extractor.OCRMaximizeCPUUtilization; }
             set { Extractor.OCRMaximizeCPUUtilization = value; }
@@ -177,7 +177,7 @@ namespace ByteScout.InvoiceParser
         /// <summary>
         /// Releases the previous document before the next one is loaded.
         /// </summary>
-        public void Start()
+        public void Reset()
         {
             Extractor.Reset();
         }
@@ -198,7 +198,7 @@ namespace ByteScout.InvoiceParser
             return Extractor.GetPageCount();
         }
 
-        public void DrawRegion(RectangleF rectangle)
+        public void SetExtractionArea(RectangleF rectangle)
         {
             Extractor.SetExtractionArea(rectangle);
         }
@@ -206,7 +206,7 @@ namespace ByteScout.InvoiceParser
         /// <summary>
         /// Reads the whole page again.
         /// </summary>
-        public void Reset()
+        public void ResetExtractionArea()
         {
             Extractor.ResetExtractionArea();
         }
@@ -229,12 +229,12 @@ namespace ByteScout.InvoiceParser
             return Extractor.GetText();
         }
 
-        public string ReadLine(int pageIndex)
+        public string GetTextFromPage(int pageIndex)
         {
             return Extractor.GetTextFromPage(pageIndex);
         }
 
-        public RectangleF GetPageBounds(int pageIndex)
+        public RectangleF GetPageRectangle(int pageIndex)
         {
             return Extractor.GetPageRectangle(pageIndex);
         }
@@ -264,7 +264,7 @@ namespace ByteScout.InvoiceParser
 
         public ColumnKind LineGroupingMode { get; set; }
 
-        public bool KeepLayoutOrder
+        public bool PreserveFormattingOnTextExtraction
         {
             get { return Extractor.PreserveFormattingOnTextExtraction; }
             set { Extractor.PreserveFormattingOnTextExtraction = value; }
@@ -273,7 +273,7 @@ namespace ByteScout.InvoiceParser
         /// <summary>
         /// A scanned page (OCR recommended) has no text lines to merge.
         /// </summary>
-        public bool IsPageEnabled(int pageIndex)
+        public bool IsOCRRecommendedForPage(int pageIndex)
         {
             return Extractor.IsOCRRecommendedForPage(pageIndex);
         }

@@ -229,8 +229,8 @@ namespace ByteScout.InvoiceParser
                 throw new ParserException(StringDecoder.DecodeString("", 62269));
             }
 
-            _pdf.Retrying += ShowPasswordDialog;
-            _csv.Retrying += ShowPasswordDialog;
+            _pdf.PasswordRequired += ShowPasswordDialog;
+            _csv.PasswordRequired += ShowPasswordDialog;
             ReadDefaultTemplates();
             _registry.Validate(_registrationName, _registrationKey);
         }
@@ -254,10 +254,10 @@ namespace ByteScout.InvoiceParser
         {
             EnvironmentGuard.Release();
 
-            _pdf.Retrying -= ShowPasswordDialog;
+            _pdf.PasswordRequired -= ShowPasswordDialog;
             _pdf.Dispose();
 
-            _csv.Retrying -= ShowPasswordDialog;
+            _csv.PasswordRequired -= ShowPasswordDialog;
             _csv.Dispose();
 
             if (!string.IsNullOrEmpty(_tempDir))
@@ -281,7 +281,7 @@ namespace ByteScout.InvoiceParser
             {
                 string password;
                 ev(this, out password);
-                ((PasswordRequest)sender).Caption = password;
+                ((PasswordRequest)sender).Password = password;
             }
         }
 
@@ -551,8 +551,8 @@ namespace ByteScout.InvoiceParser
             cacheTableData.Clear();
             try
             {
-                _pdf.Start();
-                _csv.Start();
+                _pdf.Reset();
+                _csv.Reset();
                 _pdf.CheckPermissions = !IgnorePDFPermissions;
                 _csv.CheckPermissions = !IgnorePDFPermissions;
                 _pdf.Load(inputStream);
@@ -560,16 +560,16 @@ namespace ByteScout.InvoiceParser
                 switch (OCRMode)
                 {
                     case OCRMode.Disabled:
-                        _pdf.SpacingStrategy = OcrLevel.No;
-                        _csv.SpacingStrategy = OcrLevel.No;
+                        _pdf.OcrLevel = OcrLevel.No;
+                        _csv.OcrLevel = OcrLevel.No;
                         break;
                     case OCRMode.Auto:
-                        _pdf.SpacingStrategy = OcrLevel.Detect;
-                        _csv.SpacingStrategy = OcrLevel.Detect;
+                        _pdf.OcrLevel = OcrLevel.Detect;
+                        _csv.OcrLevel = OcrLevel.Detect;
                         break;
                     case OCRMode.Forced:
-                        _pdf.SpacingStrategy = OcrLevel.Force;
-                        _csv.SpacingStrategy = OcrLevel.Force;
+                        _pdf.OcrLevel = OcrLevel.Force;
+                        _csv.OcrLevel = OcrLevel.Force;
                         break;
                 }
                 if (OCRMode != OCRMode.Disabled)
@@ -585,23 +585,23 @@ namespace ByteScout.InvoiceParser
                             _tempDir = ExtractOcrData();
                         }
 
-                        _pdf.WorkingDirectory = _tempDir;
-                        _csv.WorkingDirectory = _tempDir;
+                        _pdf.OCRLanguageDataFolder = _tempDir;
+                        _csv.OCRLanguageDataFolder = _tempDir;
                     }
                     else
                     {
-                        _pdf.WorkingDirectory = OCRLanguageDataFolder;
-                        _csv.WorkingDirectory = OCRLanguageDataFolder;
+                        _pdf.OCRLanguageDataFolder = OCRLanguageDataFolder;
+                        _csv.OCRLanguageDataFolder = OCRLanguageDataFolder;
                     }
                 }
-                _pdf.LanguageCodes = OCRLanguage;
-                _csv.LanguageCodes = OCRLanguage;
+                _pdf.OCRLanguage = OCRLanguage;
+                _csv.OCRLanguage = OCRLanguage;
                 _pdf.Resolution = OCRResolution;
                 _csv.Resolution = OCRResolution;
-                _pdf.ApplyCorrections = OCRDetectPageRotation;
-                _csv.ApplyCorrections = OCRDetectPageRotation;
-                _pdf.EnableSpellCheck = OCRMaximizeCPUUtilization;
-                _csv.EnableSpellCheck = OCRMaximizeCPUUtilization;
+                _pdf.OCRDetectPageRotation = OCRDetectPageRotation;
+                _csv.OCRDetectPageRotation = OCRDetectPageRotation;
+                _pdf.OCRMaximizeCPUUtilization = OCRMaximizeCPUUtilization;
+                _csv.OCRMaximizeCPUUtilization = OCRMaximizeCPUUtilization;
                 return ProcessTemplates();
             }
             catch (PasswordFailure)
@@ -634,26 +634,26 @@ namespace ByteScout.InvoiceParser
 
         private string ParsePdfText(RectangleF rect, int pageIndexBegin, OcrLevel? ocrLevel, string ocrLanguage)
         {
-            _pdf.DrawRegion(rect);
+            _pdf.SetExtractionArea(rect);
             _pdf.Replacements.Clear();
             _pdf.Replacements.GetEntries().AddRange(OCRImagePreprocessingFilters.GetFilters());
-            _pdf.LanguageCodes = ocrLanguage;
-            OcrLevel save = _pdf.SpacingStrategy;
+            _pdf.OCRLanguage = ocrLanguage;
+            OcrLevel save = _pdf.OcrLevel;
             if (ocrLevel.HasValue)
             {
-                _pdf.SpacingStrategy = ocrLevel.Value;
+                _pdf.OcrLevel = ocrLevel.Value;
             }
 
             string res;
             if (pageIndexBegin != -1)
             {
-                res = _pdf.ReadLine(pageIndexBegin).Replace(StringDecoder.DecodeString("", 58949), "");
+                res = _pdf.GetTextFromPage(pageIndexBegin).Replace(StringDecoder.DecodeString("", 58949), "");
             }
             else
             {
                 res = _pdf.GetText().Replace(StringDecoder.DecodeString("", 58949), "");
             }
-            _pdf.SpacingStrategy = save;
+            _pdf.OcrLevel = save;
             return res;
         }
         
@@ -667,19 +667,19 @@ namespace ByteScout.InvoiceParser
 
             if (rect.IsEmpty)
             {
-                _csv.Reset();
+                _csv.ResetExtractionArea();
             }
             else
             {
-                _csv.DrawRegion(rect);
+                _csv.SetExtractionArea(rect);
             }
             _csv.Replacements.Clear();
             _csv.Replacements.GetEntries().AddRange(OCRImagePreprocessingFilters.GetFilters());
-            _csv.LanguageCodes = ocrLanguage;
-            OcrLevel save = _csv.SpacingStrategy;
+            _csv.OCRLanguage = ocrLanguage;
+            OcrLevel save = _csv.OcrLevel;
             if (ocrLevel.HasValue)
             {
-                _csv.SpacingStrategy = ocrLevel.Value;
+                _csv.OcrLevel = ocrLevel.Value;
             }
             if (columns != null)
             {
@@ -697,13 +697,13 @@ namespace ByteScout.InvoiceParser
             {
                 _csv.LineGroupingMode = ColumnKind.SameRow;
             }
-            if (_csv.IsPageEnabled(pageIx) && columns == null)
+            if (_csv.IsOCRRecommendedForPage(pageIx) && columns == null)
             {
                 _csv.LineGroupingMode = ColumnKind.SameRow;
             }
             if (_csv.LineGroupingMode != ColumnKind.SameRow)
             {
-                _csv.KeepLayoutOrder = true;
+                _csv.PreserveFormattingOnTextExtraction = true;
             }
             _csv.GetCsvInitialize(pageIx);
             int rows = _csv.GetCsvRowCount(pageIx);
@@ -718,7 +718,7 @@ namespace ByteScout.InvoiceParser
                 }
                 data[r] = row;
             }
-            _csv.SpacingStrategy = save;
+            _csv.OcrLevel = save;
             if (rect.IsEmpty)
             {
                 cacheTableData[pageIx] = data;
@@ -758,18 +758,18 @@ namespace ByteScout.InvoiceParser
             var pdfTemp = new PdfEngine();
             try
             {
-                pdfTemp.Retrying += ShowPasswordDialog;
+                pdfTemp.PasswordRequired += ShowPasswordDialog;
                 pdfTemp.Load(source);
                 switch (OCRMode)
                 {
                     case OCRMode.Disabled:
-                        pdfTemp.SpacingStrategy = OcrLevel.No;
+                        pdfTemp.OcrLevel = OcrLevel.No;
                         break;
                     case OCRMode.Auto:
-                        pdfTemp.SpacingStrategy = OcrLevel.Detect;
+                        pdfTemp.OcrLevel = OcrLevel.Detect;
                         break;
                     case OCRMode.Forced:
-                        pdfTemp.SpacingStrategy = OcrLevel.Force;
+                        pdfTemp.OcrLevel = OcrLevel.Force;
                         break;
                 }
                 if (OCRMode != OCRMode.Disabled)
@@ -785,20 +785,20 @@ namespace ByteScout.InvoiceParser
                             _tempDir = ExtractOcrData();
                         }
 
-                        pdfTemp.WorkingDirectory = _tempDir;
+                        pdfTemp.OCRLanguageDataFolder = _tempDir;
                     }
                     else
                     {
-                        pdfTemp.WorkingDirectory = OCRLanguageDataFolder;
+                        pdfTemp.OCRLanguageDataFolder = OCRLanguageDataFolder;
                     }
                 }
-                pdfTemp.LanguageCodes = OCRLanguage;
+                pdfTemp.OCRLanguage = OCRLanguage;
                 pdfTemp.Resolution = OCRResolution;
-                pdfTemp.ApplyCorrections = OCRDetectPageRotation;
-                pdfTemp.EnableSpellCheck = OCRMaximizeCPUUtilization;
-                pdfTemp.Reset();
+                pdfTemp.OCRDetectPageRotation = OCRDetectPageRotation;
+                pdfTemp.OCRMaximizeCPUUtilization = OCRMaximizeCPUUtilization;
+                pdfTemp.ResetExtractionArea();
                 pdfTemp.Replacements.GetEntries().AddRange(OCRImagePreprocessingFilters.GetFilters());
-                string text = page != -1 ? pdfTemp.ReadLine(page) : pdfTemp.GetText();
+                string text = page != -1 ? pdfTemp.GetTextFromPage(page) : pdfTemp.GetText();
                 text = text.Replace(StringDecoder.DecodeString("", 62881), "");
                 return text;
             }
@@ -820,7 +820,7 @@ namespace ByteScout.InvoiceParser
             }
             finally
             {
-                pdfTemp.Retrying -= ShowPasswordDialog;
+                pdfTemp.PasswordRequired -= ShowPasswordDialog;
                 pdfTemp.Dispose();
             }
         }
@@ -1408,7 +1408,7 @@ namespace ByteScout.InvoiceParser
 
         private AnchorResult FindPositionTable(int startPage, int endPage, string regex)
         {
-            _pdf.Reset();
+            _pdf.ResetExtractionArea();
             for (int page = startPage; page <= endPage; ++page)
             {
                 if (_pdf.Find(page, regex, RegexOptions.Multiline))
@@ -1964,7 +1964,7 @@ namespace ByteScout.InvoiceParser
                 
                 if (!float.IsNaN(tableStart))
                 {
-                    RectangleF pageSize = _pdf.GetPageBounds(tableStartPage);
+                    RectangleF pageSize = _pdf.GetPageRectangle(tableStartPage);
                     if (float.IsNaN(tableEnd))
                     {
                         tableEnd = pageSize.Bottom;
