@@ -115,9 +115,9 @@ internal partial class GraphLayout : IDisposable
 
 	protected internal ExtractorKind Painter;
 
-	public bool AllowSplit;
+	public bool DetectUnderlineTextStyle;
 
-	public bool AllowMerge;
+	public bool DetectStrikeoutTextStyle;
 
 	internal const int RowLimit = 50;
 
@@ -189,9 +189,9 @@ internal partial class GraphLayout : IDisposable
 
 	private double[] gapWidths;
 
-	public bool IsBuilt;
+	public bool KeepOriginalFontNames;
 
-	public bool IsValid;
+	public bool AllowStandalonePunctuation;
 
 	internal bool HasRuling;
 

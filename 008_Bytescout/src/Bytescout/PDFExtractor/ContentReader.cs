@@ -38,7 +38,7 @@ internal class ContentReader : GraphLayout
 	internal string textRegions;
 	internal double Left, Bottom, Right, Top;
 	internal double MinGap, MaxGap;
-	internal bool NeedsRefresh, IsBuilt, IsValid, AllowSplit, AllowMerge;
+	internal bool NeedsRefresh, KeepOriginalFontNames, AllowStandalonePunctuation, DetectUnderlineTextStyle, DetectStrikeoutTextStyle;
 	private bool tableReady;
 
 	internal ContentReader(PDFConverterBase page)

@@ -759,10 +759,10 @@ namespace Bytescout.PDFExtractor
                 reader.presetEdges.AddRange(CustomExtractionColumns);
             }
 
-            reader.IsBuilt = KeepOriginalFontNames;
-            reader.IsValid = AllowStandalonePunctuation;
-            reader.AllowSplit = DetectUnderlineTextStyle;
-            reader.AllowMerge = DetectStrikeoutTextStyle;
+            reader.KeepOriginalFontNames = KeepOriginalFontNames;
+            reader.AllowStandalonePunctuation = AllowStandalonePunctuation;
+            reader.DetectUnderlineTextStyle = DetectUnderlineTextStyle;
+            reader.DetectStrikeoutTextStyle = DetectStrikeoutTextStyle;
 
             reader.TryDetectTable(false);
 

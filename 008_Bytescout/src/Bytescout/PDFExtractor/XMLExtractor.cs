@@ -55,10 +55,10 @@ namespace Bytescout.PDFExtractor
 			extractor.ApplyExtractionArea(page, extractor.ExtractionAreaInternal.IsEmpty
 				? new System.Drawing.RectangleF(0, 0, (float)page.PageWidthPoints, (float)page.PageHeightPoints)
 				: extractor.ExtractionAreaInternal);
-			page.IsBuilt = keepOriginalFontNames;
-			page.IsValid = allowStandalonePunctuation;
-			page.AllowSplit = detectUnderline;
-			page.AllowMerge = detectStrikeout;
+			page.KeepOriginalFontNames = keepOriginalFontNames;
+			page.AllowStandalonePunctuation = allowStandalonePunctuation;
+			page.DetectUnderlineTextStyle = detectUnderline;
+			page.DetectStrikeoutTextStyle = detectStrikeout;
 			page.TryDetectTable(false);
 
 			XmlElement pageElem = document.CreateElement("page");
