@@ -1387,20 +1387,20 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		}
 		try
 		{
-			byte[] array = null;
+			byte[] codewords = null;
 			switch (Options.MaxiCodeMode)
 			{
 			case 2:
 			case 3:
-				array = EncodeStructuredCarrierMessage(text);
+				codewords = EncodeStructuredCarrierMessage(text);
 				break;
 			case 4:
 			case 5:
 			case 6:
-				array = EncodeMessage(text);
+				codewords = EncodeMessage(text);
 				break;
 			}
-			AddErrorCorrection(array);
+			AddErrorCorrection(codewords);
 		}
 		catch (Exception)
 		{
@@ -1509,16 +1509,16 @@ internal class MaxiCodeBarcode : SymbologyBase2
 		{
 			if (char.IsDigit(message[i]) && i + 9 < message.Length)
 			{
-				bool flag = true;
+				bool nineDigits = true;
 				for (int j = 1; j < 9; j++)
 				{
 					if (!char.IsDigit(message[i + j]))
 					{
-						flag = false;
+						nineDigits = false;
 						break;
 					}
 				}
-				if (flag)
+				if (nineDigits)
 				{
 					string digitBits = Convert.ToString(int.Parse(message.Substring(i, 9)), 2);
 					while (digitBits.Length < 30)
@@ -1817,10 +1817,10 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			stringBuilder.Append(countryBits.Substring(0, 2));
 			stringBuilder.Append(serviceBits.Substring(0, 6));
 			string primaryBits = stringBuilder.ToString();
-			byte[] array = new byte[PrimaryDataCodewords];
-			for (int l = 0; l < array.Length; l++)
+			byte[] primaryCodewords = new byte[PrimaryDataCodewords];
+			for (int l = 0; l < primaryCodewords.Length; l++)
 			{
-				array[l] = Convert.ToByte(primaryBits.Substring(l * 6, 6), 2);
+				primaryCodewords[l] = Convert.ToByte(primaryBits.Substring(l * 6, 6), 2);
 			}
 			string remainder;
 			if (hasHeader)
@@ -1833,7 +1833,7 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			}
 			byte[] bytes = EncodeMessage(remainder);
 			ByteCollection codewords = new ByteCollection();
-			codewords.AddRange(array);
+			codewords.AddRange(primaryCodewords);
 			codewords.AddRange(bytes);
 			result = codewords.ToByteArray();
 		}
@@ -1858,17 +1858,17 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			throw new BarcodeException(ResourceStrings.akef("", 63152));
 		}
 		ByteCollection codewords = new ByteCollection();
-		byte[] array = new byte[PrimaryDataCodewords];
+		byte[] primaryData = new byte[PrimaryDataCodewords];
 		for (int i = 0; i < PrimaryDataCodewords; i++)
 		{
 			codewords.Add(codewordOutputBuffer[i]);
-			array[i] = codewordOutputBuffer[i];
+			primaryData[i] = codewordOutputBuffer[i];
 		}
 		ReedSolomonEncoder encoder = new ReedSolomonEncoder(67);
-		int[] array2 = encoder.ComputeRemainder(array, 10);
-		for (int j = array2.Length - 1; j >= 0; j--)
+		int[] primaryEcc = encoder.ComputeRemainder(primaryData, 10);
+		for (int j = primaryEcc.Length - 1; j >= 0; j--)
 		{
-			codewords.Add((byte)array2[j]);
+			codewords.Add((byte)primaryEcc[j]);
 		}
 		ByteCollection oddCodewords = new ByteCollection();
 		ByteCollection evenCodewords = new ByteCollection();
@@ -1884,21 +1884,21 @@ internal class MaxiCodeBarcode : SymbologyBase2
 				oddCodewords.Add(codewordOutputBuffer[k]);
 			}
 		}
-		int num;
+		int secondaryEccCount;
 		if (Options.MaxiCodeMode == 5)
 		{
-			num = 28;
+			secondaryEccCount = 28;
 		}
 		else
 		{
-			num = 20;
+			secondaryEccCount = 20;
 		}
-		int[] array3 = encoder.ComputeRemainder(oddCodewords.ToByteArray(), num);
-		int[] array4 = encoder.ComputeRemainder(evenCodewords.ToByteArray(), num);
-		for (int l = array3.Length - 1; l >= 0; l--)
+		int[] oddEcc = encoder.ComputeRemainder(oddCodewords.ToByteArray(), secondaryEccCount);
+		int[] evenEcc = encoder.ComputeRemainder(evenCodewords.ToByteArray(), secondaryEccCount);
+		for (int l = oddEcc.Length - 1; l >= 0; l--)
 		{
-			codewords.Add((byte)array4[l]);
-			codewords.Add((byte)array3[l]);
+			codewords.Add((byte)evenEcc[l]);
+			codewords.Add((byte)oddEcc[l]);
 		}
 		return codewords.ToByteArray();
 	}
@@ -1930,21 +1930,21 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			resolutionY = (int)Math.Round((double)g.DpiY);
 			NarrowBarWidth = (int)Math.Round(resolutionX / 29.0);
 		}
-		int num = NarrowBarWidth;
-		symbolWidth = num * 29;
-		int num2 = (int)Math.Round(resolutionY * 0.039817259944112122);
-		int num3 = (int)Math.Round(resolutionY * 0.029862944958084092);
-		double num4;
+		int moduleWidth = NarrowBarWidth;
+		symbolWidth = moduleWidth * 29;
+		int moduleHeight = (int)Math.Round(resolutionY * 0.039817259944112122);
+		int roundedRowPitch = (int)Math.Round(resolutionY * 0.029862944958084092);
+		double rowPitch;
 		if (resolutionY < 150)
 		{
-			num4 = resolutionY * 0.029862944958084092;
+			rowPitch = resolutionY * 0.029862944958084092;
 		}
 		else
 		{
-			num4 = num3;
+			rowPitch = roundedRowPitch;
 		}
-		symbolHeight = (int)Math.Round(num4 * 33.3333333);
-		num4 = symbolHeight / 33.3333333;
+		symbolHeight = (int)Math.Round(rowPitch * 33.3333333);
+		rowPitch = symbolHeight / 33.3333333;
 		modulePolygons = new ArrayList();
 		for (int i = 0; i < codewordBuffer.Length; i++)
 		{
@@ -1953,34 +1953,34 @@ internal class MaxiCodeBarcode : SymbologyBase2
 			{
 				stringBuilder.Insert(0, ResourceStrings.akef("", 59310));
 			}
-			Point[] array = CodewordModules[i];
+			Point[] modulePositions = CodewordModules[i];
 			for (int j = 0; j < stringBuilder.Length; j++)
 			{
 				if (stringBuilder[j] == '1')
 				{
-					int y = num * array[j].Y;
-					int x = (int)Math.Round(num4 * array[j].X);
-					if (array[j].X % 2 != 0)
+					int y = moduleWidth * modulePositions[j].Y;
+					int x = (int)Math.Round(rowPitch * modulePositions[j].X);
+					if (modulePositions[j].X % 2 != 0)
 					{
-						y += (int)Math.Round(num * 0.5);
+						y += (int)Math.Round(moduleWidth * 0.5);
 					}
-					modulePolygons.Add(CreateModulePoints(y, x, num, num2));
+					modulePolygons.Add(CreateModulePoints(y, x, moduleWidth, moduleHeight));
 				}
 			}
 		}
 		for (int k = 0; k < OrientationModules.Length; k++)
 		{
-			int y2 = num * OrientationModules[k].Y;
-			int x2 = (int)Math.Round(num4 * OrientationModules[k].X);
+			int y2 = moduleWidth * OrientationModules[k].Y;
+			int x2 = (int)Math.Round(rowPitch * OrientationModules[k].X);
 			if (OrientationModules[k].X % 2 != 0)
 			{
-				y2 += (int)Math.Round(num * 0.5);
+				y2 += (int)Math.Round(moduleWidth * 0.5);
 			}
-			modulePolygons.Add(CreateModulePoints(y2, x2, num, num2));
+			modulePolygons.Add(CreateModulePoints(y2, x2, moduleWidth, moduleHeight));
 		}
 		return new Size
 		{
-			Width = num * 30,
+			Width = moduleWidth * 30,
 			Height = symbolHeight
 		};
 	}
@@ -2040,38 +2040,38 @@ internal class MaxiCodeBarcode : SymbologyBase2
 
 	protected Point[] CreateModulePoints(int X, int Y, int yFactor, int xFactor)
 	{
-		double num = yFactor * 0.5;
-		int num2 = (int)Math.Round(xFactor * 0.25);
-		int num3 = (int)Math.Round(xFactor * 0.75);
-		Point[] array;
+		double halfWidth = yFactor * 0.5;
+		int quarterHeight = (int)Math.Round(xFactor * 0.25);
+		int threeQuarterHeight = (int)Math.Round(xFactor * 0.75);
+		Point[] points;
 		if (yFactor % 2 == 0)
 		{
-			array = new Point[8];
+			points = new Point[8];
 		}
 		else
 		{
-			array = new Point[6];
+			points = new Point[6];
 		}
-		array[0] = new Point(X, Y + num2);
-		if (array.Length == 6)
+		points[0] = new Point(X, Y + quarterHeight);
+		if (points.Length == 6)
 		{
-			array[1] = new Point(X + (int)num, Y);
-			array[2] = new Point(X + yFactor - 1, Y + num2);
-			array[3] = new Point(X + yFactor - 1, Y + num3);
-			array[4] = new Point(X + (int)num, Y + xFactor);
-			array[5] = new Point(X, Y + num3);
+			points[1] = new Point(X + (int)halfWidth, Y);
+			points[2] = new Point(X + yFactor - 1, Y + quarterHeight);
+			points[3] = new Point(X + yFactor - 1, Y + threeQuarterHeight);
+			points[4] = new Point(X + (int)halfWidth, Y + xFactor);
+			points[5] = new Point(X, Y + threeQuarterHeight);
 		}
 		else
 		{
-			array[1] = new Point(X + (int)Math.Floor(num - 1.0), Y);
-			array[2] = new Point(X + (int)Math.Ceiling(num), Y);
-			array[3] = new Point(X + yFactor - 1, Y + num2);
-			array[4] = new Point(X + yFactor - 1, Y + num3 - 1);
-			array[5] = new Point(X + (int)Math.Ceiling(num), Y + xFactor - 1);
-			array[6] = new Point(X + (int)Math.Floor(num - 1.0), Y + xFactor - 1);
-			array[7] = new Point(X, Y + num3 - 1);
+			points[1] = new Point(X + (int)Math.Floor(halfWidth - 1.0), Y);
+			points[2] = new Point(X + (int)Math.Ceiling(halfWidth), Y);
+			points[3] = new Point(X + yFactor - 1, Y + quarterHeight);
+			points[4] = new Point(X + yFactor - 1, Y + threeQuarterHeight - 1);
+			points[5] = new Point(X + (int)Math.Ceiling(halfWidth), Y + xFactor - 1);
+			points[6] = new Point(X + (int)Math.Floor(halfWidth - 1.0), Y + xFactor - 1);
+			points[7] = new Point(X, Y + threeQuarterHeight - 1);
 		}
-		return array;
+		return points;
 	}
 
 	private struct SymbolCharacter
