@@ -61,23 +61,23 @@ internal class IdentcodeSymbology : NumericBarcodeBase
 
     protected override char ComputeCheckDigit(string data)
     {
-        int num = 0;
+        int sum = 0;
         for (int i = data.Length - 1; i >= 0; i--)
         {
             if ((i) % 2 == 0)
             {
-                num += 4 * NumericBarcodeBase.DigitValue(data[i]);
+                sum += 4 * NumericBarcodeBase.DigitValue(data[i]);
             }
             else
             {
-                num += 9 * NumericBarcodeBase.DigitValue(data[i]);
+                sum += 9 * NumericBarcodeBase.DigitValue(data[i]);
             }
         }
-        int num2 = 10 - (num % 10);
-        if (num2 == 10)
+        int checkDigit = 10 - (sum % 10);
+        if (checkDigit == 10)
         {
-            num2 = 0;
+            checkDigit = 0;
         }
-        return NumericBarcodeBase.DigitChars[num2];
+        return NumericBarcodeBase.DigitChars[checkDigit];
     }
 }

@@ -90,10 +90,10 @@ internal class OpticalProductBarcode : NumericBarcodeBase
             else
                 sum += (value / 10) + (value % 10);
         }
-        int num = 10 - sum % 10;
-        if (num == 10)
-            num = 0;
-        return _numDigitCodes[num];
+        int checkDigit = 10 - sum % 10;
+        if (checkDigit == 10)
+            checkDigit = 0;
+        return _numDigitCodes[checkDigit];
 
     }
 }
