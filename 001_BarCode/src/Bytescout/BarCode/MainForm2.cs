@@ -246,8 +246,8 @@ namespace Bytescout.BarCode
 		{
 			MainProperties p = MainProps[this.currentSymbology];
 
-            bool c1 = this.addChecksumCheck.Checked;
-			p.AddChecksum = c1;
+            bool addChecksum = this.addChecksumCheck.Checked;
+			p.AddChecksum = addChecksum;
             this.checksumInCaptionCheck.Enabled = this.addChecksumCheck.Checked;
 
 			this.UpdatePreview();
@@ -257,8 +257,8 @@ namespace Bytescout.BarCode
 		{
 			MainProperties p = MainProps[this.currentSymbology];
 
-            bool c2 = this.checksumInCaptionCheck.Checked;
-			p.AddChecksumToCaption = c2;
+            bool addChecksumToCaption = this.checksumInCaptionCheck.Checked;
+			p.AddChecksumToCaption = addChecksumToCaption;
 			if (this.checksumInCaptionCheck.Checked)
 				this.addChecksumCheck.Checked = true;
 
@@ -268,8 +268,8 @@ namespace Bytescout.BarCode
 		private void OnLeftMarginValidated(object sender, EventArgs e)
 		{
 			int i;
-            bool b = int.TryParse(this.leftMarginTextBox.Text, out i);
-			if (b)
+            bool parsed = int.TryParse(this.leftMarginTextBox.Text, out i);
+			if (parsed)
 			{
 				MainProps[this.currentSymbology].Margins.Left = i;
 				this.UpdatePreview();
@@ -279,8 +279,8 @@ namespace Bytescout.BarCode
 		private void OnTopMarginValidated(object sender, EventArgs e)
 		{
 			int i;
-            bool b2 = int.TryParse(this.topMarginTextBox.Text, out i);
-			if (b2)
+            bool parsed = int.TryParse(this.topMarginTextBox.Text, out i);
+			if (parsed)
 			{
 				MainProps[this.currentSymbology].Margins.Top = i;
 				this.UpdatePreview();
@@ -290,8 +290,8 @@ namespace Bytescout.BarCode
 		private void OnRightMarginValidated(object sender, EventArgs e)
 		{
 			int i;
-            bool b3 = int.TryParse(this.rightMarginTextBox.Text, out i);
-			if (b3)
+            bool parsed = int.TryParse(this.rightMarginTextBox.Text, out i);
+			if (parsed)
 			{
 				MainProps[this.currentSymbology].Margins.Right = i;
 				this.UpdatePreview();
@@ -301,8 +301,8 @@ namespace Bytescout.BarCode
 		private void OnBottomMarginValidated(object sender, EventArgs e)
 		{
 			int i;
-            bool b4 = int.TryParse(this.bottomMarginTextBox.Text, out i);
-			if (b4)
+            bool parsed = int.TryParse(this.bottomMarginTextBox.Text, out i);
+			if (parsed)
 			{
 				MainProps[this.currentSymbology].Margins.Bottom = i;
 				this.UpdatePreview();
