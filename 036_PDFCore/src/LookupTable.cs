@@ -71,17 +71,17 @@ internal class LookupTable
 		short[][][] table = new short[TableCount][][];
 		for (int n = 0; n < TableCount; n++)
 		{
-			int num = int.Parse(txt.ReadLine());
-			table[n] = new short[num][];
-			for (int i = 0; i < num; i++)
+			int size = int.Parse(txt.ReadLine());
+			table[n] = new short[size][];
+			for (int i = 0; i < size; i++)
 			{
-				table[n][i] = new short[num];
+				table[n][i] = new short[size];
 			}
-			for (int j = num-1; j >= 0; j--)
+			for (int j = size-1; j >= 0; j--)
 			{
 				string line = txt.ReadLine();
 				string[] values = line.Split(' ');
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < size; i++)
 				{
 					table[n][j][i] = short.Parse(values[i]);
 				}

@@ -30,20 +30,20 @@ internal class ParameterSet {
     public ParameterSet Duplicate() {
         // Every field is a value type, so this copy shares nothing with the original. A field
         // added to the class stays at its default here unless it is copied too.
-        ParameterSet obj = new ParameterSet();
-        obj.Override = this.Override;
-        obj.Enabled = this.Enabled;
-        obj.Start = this.Start;
-        obj.End = this.End;
-        obj.Step = this.Step;
-        obj.Limit = this.Limit;
-        obj.Bias = this.Bias;
-        obj.Threshold = this.Threshold;
-        obj.Scale = this.Scale;
-        obj.Factor = this.Factor;
-        obj.Weight = this.Weight;
-        obj.Level = this.Level;
-        obj.Tolerance = this.Tolerance;
-        return obj;
+        ParameterSet copy = new ParameterSet();
+        copy.Override = this.Override;
+        copy.Enabled = this.Enabled;
+        copy.Start = this.Start;
+        copy.End = this.End;
+        copy.Step = this.Step;
+        copy.Limit = this.Limit;
+        copy.Bias = this.Bias;
+        copy.Threshold = this.Threshold;
+        copy.Scale = this.Scale;
+        copy.Factor = this.Factor;
+        copy.Weight = this.Weight;
+        copy.Level = this.Level;
+        copy.Tolerance = this.Tolerance;
+        return copy;
     } // Duplicate
 }
