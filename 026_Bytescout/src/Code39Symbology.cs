@@ -218,9 +218,7 @@ internal class Code39Symbology : BarcodeSymbology
         int i;
         for (i = 0; i < CharacterSet.Length; i++)
         {
-            char c2 = CharacterSet[i];
-            char c3 = c;
-            if (c2 == c3)
+            if (CharacterSet[i] == c)
             {
                 return i;
             }
