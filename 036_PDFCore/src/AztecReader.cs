@@ -51,7 +51,7 @@ internal class AztecReader : RecognizerBase
 			bool flag = false;
 			foreach (ContourResult existing in dest)
 			{
-				if (existing.bmsr.IntersectsWith(result.bmsr))
+				if (existing.Bounds.IntersectsWith(result.Bounds))
 				{
 					flag = true;
 					break;

@@ -63,10 +63,10 @@ class BlockPairScanner : dzv
     left++;
     bbbx(bits, ref left, 1, false, false);
     bbbx(bits, ref right, 2, true, true);
-    result.bmsr = new Rectangle(left, row, right - left, 1);
-    result.bmsp = bbbw(Convert.ToString(value));
-    result.bmsv = (36F - distance)/36F;
-    result.bmsq = bbcb(candidates, best);
+    result.Bounds = new Rectangle(left, row, right - left, 1);
+    result.Text = bbbw(Convert.ToString(value));
+    result.Confidence = (36F - distance)/36F;
+    result.RawData = bbcb(candidates, best);
     return result;
 }
 }

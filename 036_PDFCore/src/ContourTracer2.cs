@@ -282,16 +282,16 @@ internal class ContourTracer2 {
         if (strokes != null) {
             foreach (CurveCandidate pat in strokes) {
                 ContourResult pattern = new ContourResult();
-                pattern.bmst = ShapeKind.bmth;
-                pattern.bmsp = "";
+                pattern.Kind = ShapeKind.bmth;
+                pattern.Text = "";
                 if (pat.bctz != null) {
                     foreach (Annotation2 coord in pat.bctz) {
-                        pattern.bmsp += coord.ToString();
+                        pattern.Text += coord.ToString();
                     }
                 }
-                pattern.bmsu = Color.Blue;
+                pattern.Color = Color.Blue;
                 // making a closed loop
-                pattern.bmss = new Point[] {
+                pattern.Points = new Point[] {
                     (Point)pat.bctr,
                     (Point)pat.bcts,
                     (Point)pat.bctu,
@@ -300,11 +300,11 @@ internal class ContourTracer2 {
                 };
 
                 byte[] types = new byte[] { (byte)PathPointType.Start, (byte)PathPointType.Line, (byte)PathPointType.Line, (byte)PathPointType.Line, (byte)PathPointType.Line };
-                GraphicsPath path = new GraphicsPath(pattern.bmss, types);
-                pattern.bmsr = Rectangle.Round(path.GetBounds());
-                pattern.bmsv = pat.bcua;
+                GraphicsPath path = new GraphicsPath(pattern.Points, types);
+                pattern.Bounds = Rectangle.Round(path.GetBounds());
+                pattern.Confidence = pat.bcua;
 
-                if (!(pat.bcua < 0.001f) || pattern.bmsp.Length >= 2) {
+                if (!(pat.bcua < 0.001f) || pattern.Text.Length >= 2) {
                     resultPatterns.Add(pattern);
                 }
             }

@@ -92,10 +92,10 @@ class PairCodeScanner : dzr
     start++;
     bbbx(bits, ref start, 1, false, false);
     bbbx(bits, ref end, 2, true, true);
-    result.bmsr = new Rectangle(start, row, end - start, 1);
-    result.bmsp = bbbw(Convert.ToString(value));
-    result.bmsv = (39F - distance)/39F;
-    result.bmsq = bbcb(candidates, best);
+    result.Bounds = new Rectangle(start, row, end - start, 1);
+    result.Text = bbbw(Convert.ToString(value));
+    result.Confidence = (39F - distance)/39F;
+    result.RawData = bbcb(candidates, best);
     return result;
 }
     protected override ArrayList bbbs(int[] widths, dzq direction)

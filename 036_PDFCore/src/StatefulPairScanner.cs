@@ -80,10 +80,10 @@ class StatefulPairScanner : dzv
     left++;
     bbbx(bits, ref left, 1, false, false);
     bbbx(bits, ref right, 2, true, true);
-    result.bmsr = new Rectangle(left, top, right - left, height);
-    result.bmsp = bbbw(Convert.ToString(value));
-    result.bmsv = (36F - distance)/36F;
-    result.bmsq = bbcb(rowCandidates, best);
+    result.Bounds = new Rectangle(left, top, right - left, height);
+    result.Text = bbbw(Convert.ToString(value));
+    result.Confidence = (36F - distance)/36F;
+    result.RawData = bbcb(rowCandidates, best);
     spansRows = false;
     return result;
 }

@@ -50,17 +50,17 @@ internal class StitchPlanner : RecognizerBase {
             int index = 0;
             foreach(CurveCandidate shape in shapes) {
                 ContourResult result = new ContourResult();
-                result.bmst = ShapeKind.BarCode_QR;
-                result.bmss = new System.Drawing.Point[] { (System.Drawing.Point)shape.bctr, (System.Drawing.Point)shape.bcts, (System.Drawing.Point)shape.bctt, (System.Drawing.Point)shape.bctu, (System.Drawing.Point)shape.bctr };
-                result.bmsu = System.Drawing.Color.Blue;
-                System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.bmss, new byte[] { (byte)System.Drawing.Drawing2D.PathPointType.Start
+                result.Kind = ShapeKind.BarCode_QR;
+                result.Points = new System.Drawing.Point[] { (System.Drawing.Point)shape.bctr, (System.Drawing.Point)shape.bcts, (System.Drawing.Point)shape.bctt, (System.Drawing.Point)shape.bctu, (System.Drawing.Point)shape.bctr };
+                result.Color = System.Drawing.Color.Blue;
+                System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.Points, new byte[] { (byte)System.Drawing.Drawing2D.PathPointType.Start
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line });
-                result.bmsr = System.Drawing.Rectangle.Round(path.GetBounds());
-                result.bmsp = shape.bctz != null ? shape.bctz[0].ToString() : StringTable.bfya("", 58357);
-                result.bmsv = shape.bcua;
+                result.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
+                result.Text = shape.bctz != null ? shape.bctz[0].ToString() : StringTable.bfya("", 58357);
+                result.Confidence = shape.bcua;
                 results[index++] = result;
             }
             return results;

@@ -109,7 +109,7 @@ internal class StrokeRecognizer : RecognizerBase
         foreach (CurveCandidate candidate in foundCandidates)
         {
             ContourResult result = new ContourResult();
-            result.bmst = ShapeKind.azml;
+            result.Kind = ShapeKind.azml;
             string val = "";
             if (candidate.bctz != null)
             {
@@ -118,19 +118,19 @@ internal class StrokeRecognizer : RecognizerBase
                     val += digit.ToString();
                 }
             }
-            result.bmsp = val;
-            result.bmss = new System.Drawing.Point[]{ 
+            result.Text = val;
+            result.Points = new System.Drawing.Point[]{ 
                 (System.Drawing.Point)candidate.bctr,
                 (System.Drawing.Point)candidate.bcts,
                 (System.Drawing.Point)candidate.bctu,
                 (System.Drawing.Point)candidate.bctt,
                 (System.Drawing.Point)candidate.bctr
             };
-            result.bmsu = System.Drawing.Color.Blue;
+            result.Color = System.Drawing.Color.Blue;
             byte[] types = new byte[] { 0, 1, 1, 1, 1 };
-            System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.bmss, types);
-            result.bmsr = System.Drawing.Rectangle.Round(path.GetBounds());
-            result.bmsv = candidate.bcua;
+            System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.Points, types);
+            result.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
+            result.Confidence = candidate.bcua;
             al.Add(result);
         }
 

@@ -72,12 +72,12 @@ namespace Bytescout.BarCodeReader
 #if READER_ENGINE
         internal FoundBarcode(ContourResult src)
         {
-            Value = src.bmsp;
-            RawData = src.bmsq;
-            Type = (SymbologyType)src.bmst;
-            Points = src.bmss;
-            Bounds = src.bmsr;
-            Confidence = src.bmsv;
+            Value = src.Text;
+            RawData = src.RawData;
+            Type = (SymbologyType)src.Kind;
+            Points = src.Points;
+            Bounds = src.Bounds;
+            Confidence = src.Confidence;
             Tag = src.Tag;
         }
 #endif
