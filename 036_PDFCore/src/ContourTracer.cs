@@ -50,9 +50,9 @@ internal class ContourTracer : RecognizerBase
 		{
 			rows[j] = this.Image.GetRow(j);
 		}
-		bool flag;
-		this.ScanRows(rows, out flag);
-		if (this.mergeEnabled && flag)
+		bool changed;
+		this.ScanRows(rows, out changed);
+		if (this.mergeEnabled && changed)
 		{
 			for (int l = 0; l < rows.Length; l++)
 			{
@@ -63,7 +63,7 @@ internal class ContourTracer : RecognizerBase
 			{
 				candidate.KeepCoordinates = true;
 			}
-			this.ScanRows(rows, out flag);
+			this.ScanRows(rows, out changed);
 			foreach (CurveCandidate candidate2 in this.candidates)
 			{
 				if (!candidate2.KeepCoordinates)
@@ -95,10 +95,10 @@ internal class ContourTracer : RecognizerBase
 						stringBuilder.Append(text);
 						if (text.StartsWith(StringTable.Get("", 62693)))
 						{
-							int num3 = text.IndexOf(StringTable.Get("", 62189));
-							int num4 = text.IndexOf(StringTable.Get("", 58325));
-							result.SegmentIndex = Convert.ToInt32(text.Substring(6, num3 - 6));
-							result.SegmentCount = Convert.ToInt32(text.Substring(num3 + 4, num4 - (num3 + 4)));
+							int indexEnd = text.IndexOf(StringTable.Get("", 62189));
+							int countEnd = text.IndexOf(StringTable.Get("", 58325));
+							result.SegmentIndex = Convert.ToInt32(text.Substring(6, indexEnd - 6));
+							result.SegmentCount = Convert.ToInt32(text.Substring(indexEnd + 4, countEnd - (indexEnd + 4)));
 						}
 					}
 				}
@@ -159,46 +159,46 @@ internal class ContourTracer : RecognizerBase
 					list2.Add(result2);
 				}
 			}
-			foreach (ContourResult[] array2 in sortedDictionary.Values)
+			foreach (ContourResult[] segments in sortedDictionary.Values)
 			{
-				bool flag2 = true;
-				foreach (ContourResult result3 in array2)
+				bool complete = true;
+				foreach (ContourResult result3 in segments)
 				{
 					if (result3 == null)
 					{
-						flag2 = false;
+						complete = false;
 					}
 				}
-				if (flag2)
+				if (complete)
 				{
 					ContourResult merged = new ContourResult();
-					int num5 = int.MaxValue;
-					int num6 = int.MaxValue;
-					int num7 = int.MinValue;
-					int num8 = int.MinValue;
+					int minX = int.MaxValue;
+					int minY = int.MaxValue;
+					int maxX = int.MinValue;
+					int maxY = int.MinValue;
 					merged.Text = "";
 					merged.Confidence = 1f;
-					foreach (ContourResult part in array2)
+					foreach (ContourResult part in segments)
 					{
-						int num9 = part.Text.IndexOf(StringTable.Get("", 58325));
-						merged.Text += part.Text.Substring(num9 + 9);
-						this.ExtendBounds(part.Points, ref num5, ref num6, ref num7, ref num8);
+						int markerIndex = part.Text.IndexOf(StringTable.Get("", 58325));
+						merged.Text += part.Text.Substring(markerIndex + 9);
+						this.ExtendBounds(part.Points, ref minX, ref minY, ref maxX, ref maxY);
 						merged.Confidence *= part.Confidence;
 					}
 					merged.Points = new Point[]
 					{
-						new Point(num5, num6),
-						new Point(num7, num6),
-						new Point(num7, num8),
-						new Point(num5, num8),
-						new Point(num5, num6)
+						new Point(minX, minY),
+						new Point(maxX, minY),
+						new Point(maxX, maxY),
+						new Point(minX, maxY),
+						new Point(minX, minY)
 					};
 					merged.Color = Color.Blue;
 					list2.Add(merged);
 				}
 				else
 				{
-					foreach (ContourResult result5 in array2)
+					foreach (ContourResult result5 in segments)
 					{
 						if (result5 != null)
 						{
@@ -215,16 +215,16 @@ internal class ContourTracer : RecognizerBase
 	private void ScanRows(BitRow[] rows, out bool changed)
 	{
 		bool found = false;
-		bool flag2 = this.Image.UseParallel;
-		int num = this.height / this.stepLength;
+		bool useParallel = this.Image.UseParallel;
+		int rowCount = this.height / this.stepLength;
 		int num2 = 30;
 		int num3 = -1;
-		if (!flag2)
+		if (!useParallel)
 		{
 			num3 = 1;
 			num2 = int.MaxValue;
 		}
-		Parallel.For(0, num, num3, num2, delegate(Parallel.Range range)
+		Parallel.For(0, rowCount, num3, num2, delegate(Parallel.Range range)
 		{
 			CurveTracer tracer = new CurveTracer(this.grid, this.Image, this.candidates, (this.DefaultSettings != this.Settings) ? this.Settings : null);
 			for (int i = Math.Max(0, range.Start - 5); i < range.End; i++)
@@ -273,27 +273,27 @@ internal class ContourTracer : RecognizerBase
 		return point;
 	}
 
-	private void ExtendBounds(Point[] a, ref int b, ref int c, ref int d, ref int e)
+	private void ExtendBounds(Point[] points, ref int minX, ref int minY, ref int maxX, ref int maxY)
 	{
-		foreach (Point point in a)
+		foreach (Point point in points)
 		{
-			int num = b;
+			int num = minX;
 			int x = point.X;
 			if (num > x)
 			{
-				b = point.X;
+				minX = point.X;
 			}
-			if (c > point.Y)
+			if (minY > point.Y)
 			{
-				c = point.Y;
+				minY = point.Y;
 			}
-			if (d < point.X)
+			if (maxX < point.X)
 			{
-				d = point.X;
+				maxX = point.X;
 			}
-			if (e < point.Y)
+			if (maxY < point.Y)
 			{
-				e = point.Y;
+				maxY = point.Y;
 			}
 		}
 	}
