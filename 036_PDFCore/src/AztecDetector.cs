@@ -177,8 +177,8 @@ internal class AztecDetector
 				{
 					return new CurveCandidate(p1, p2, p3, p4)
 					{
-						bctz = segments,
-						bcua = chunk.Score
+						Annotations = segments,
+						Confidence = chunk.Score
 					};
 				}
 			}

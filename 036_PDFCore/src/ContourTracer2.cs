@@ -284,8 +284,8 @@ internal class ContourTracer2 {
                 ContourResult pattern = new ContourResult();
                 pattern.Kind = ShapeKind.bmth;
                 pattern.Text = "";
-                if (pat.bctz != null) {
-                    foreach (Annotation2 coord in pat.bctz) {
+                if (pat.Annotations != null) {
+                    foreach (Annotation2 coord in pat.Annotations) {
                         pattern.Text += coord.ToString();
                     }
                 }
@@ -302,9 +302,9 @@ internal class ContourTracer2 {
                 byte[] types = new byte[] { (byte)PathPointType.Start, (byte)PathPointType.Line, (byte)PathPointType.Line, (byte)PathPointType.Line, (byte)PathPointType.Line };
                 GraphicsPath path = new GraphicsPath(pattern.Points, types);
                 pattern.Bounds = Rectangle.Round(path.GetBounds());
-                pattern.Confidence = pat.bcua;
+                pattern.Confidence = pat.Confidence;
 
-                if (!(pat.bcua < 0.001f) || pattern.Text.Length >= 2) {
+                if (!(pat.Confidence < 0.001f) || pattern.Text.Length >= 2) {
                     resultPatterns.Add(pattern);
                 }
             }

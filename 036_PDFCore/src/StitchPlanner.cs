@@ -38,7 +38,7 @@ internal class StitchPlanner : RecognizerBase {
                     Edge2 closed = (Edge2) edge;
                     if(closed.bcmk - closed.bcmr > minHeight && (float)(closed.bcmk - closed.bcmr) / (float)(closed.bcmq - closed.bcmp) > minAspect && IsClean(closed)) {
                         CurveCandidate candidate = new CurveCandidate((FloatPoint)new GridPoint(closed.bcmp, closed.bcmr), (FloatPoint)new GridPoint(closed.bcmq, closed.bcmr), (FloatPoint)new GridPoint(closed.bcmj, closed.bcmk), (FloatPoint)new GridPoint(closed.bcmi, closed.bcmk));
-                        candidate.bctz = new Annotation2[] { new ByteSegment(labels[closed.bcmo]) };
+                        candidate.Annotations = new Annotation2[] { new ByteSegment(labels[closed.bcmo]) };
                         shapes.AddLast(candidate);
                     }
                     if (azyp()) {
@@ -59,8 +59,8 @@ internal class StitchPlanner : RecognizerBase {
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line });
                 result.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
-                result.Text = shape.bctz != null ? shape.bctz[0].ToString() : StringTable.bfya("", 58357);
-                result.Confidence = shape.bcua;
+                result.Text = shape.Annotations != null ? shape.Annotations[0].ToString() : StringTable.bfya("", 58357);
+                result.Confidence = shape.Confidence;
                 results[index++] = result;
             }
             return results;

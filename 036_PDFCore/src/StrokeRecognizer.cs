@@ -111,9 +111,9 @@ internal class StrokeRecognizer : RecognizerBase
             ContourResult result = new ContourResult();
             result.Kind = ShapeKind.azml;
             string val = "";
-            if (candidate.bctz != null)
+            if (candidate.Annotations != null)
             {
-                foreach (Annotation2 digit in candidate.bctz)
+                foreach (Annotation2 digit in candidate.Annotations)
                 {
                     val += digit.ToString();
                 }
@@ -130,7 +130,7 @@ internal class StrokeRecognizer : RecognizerBase
             byte[] types = new byte[] { 0, 1, 1, 1, 1 };
             System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.Points, types);
             result.Bounds = System.Drawing.Rectangle.Round(path.GetBounds());
-            result.Confidence = candidate.bcua;
+            result.Confidence = candidate.Confidence;
             al.Add(result);
         }
 
@@ -521,8 +521,8 @@ internal class StrokeRecognizer : RecognizerBase
 
                 if (cw == null) continue;
 
-                r.bctz = cw;
-                r.bcua = s;
+                r.Annotations = cw;
+                r.Confidence = s;
                 foundCandidates.AddLast(r);
                 acceptedCandidates.AddLast(r);
                 return true;
