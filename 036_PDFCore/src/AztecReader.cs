@@ -21,7 +21,7 @@ internal class AztecReader : RecognizerBase
 
 	protected override ContourResult[] DecodeAll()
 	{
-		Grid grid = new Grid(this.bmuc);
+		Grid grid = new Grid(this.Image);
 		AztecDetector detector = new AztecDetector(grid, this.bmuj, this.tryHarder);
 		ContourResult[] array = new ContourResult[0];
 		if (this.azyp())
@@ -37,7 +37,7 @@ internal class AztecReader : RecognizerBase
 		builder.MaxResults = this.bmug;
 		builder.MinSegmentCount = this.maxSize;
 		builder.deadline = this.azxv;
-		ContourResult[] first = builder.Trace(this.bmuc, detector, this.bmue, this.bmuf);
+		ContourResult[] first = builder.Trace(this.Image, detector, this.bmue, this.bmuf);
 		array = this.MergeResults(array, first);
 		return array;
 	}

@@ -77,8 +77,8 @@ internal class ContourTracer2 {
         source = image;
         sampler = detector;
 
-        crossLimit = image.bmsh;
-        levelLimit = image.bmsi;
+        crossLimit = image.Width;
+        levelLimit = image.Height;
         int height = crossLimit >= levelLimit ? levelLimit : crossLimit;
 
         MinStrokeLength = height * topRange / 100;
@@ -102,10 +102,10 @@ internal class ContourTracer2 {
         Reset();
 
         #region First pass
-        BitRow lowerResult1 = source.azpy(0);
-        BitRow upperResult1 = source.azpy(1);
+        BitRow lowerResult1 = source.GetRow(0);
+        BitRow upperResult1 = source.GetRow(1);
         for (int x = 2; x < levelLimit; x += Step) {
-            BitRow lastRow = source.azpy(x);
+            BitRow lastRow = source.GetRow(x);
             ScanSegments(x - 1, lowerResult1, upperResult1, lastRow, true);
             lowerResult1 = upperResult1;
             upperResult1 = lastRow;
@@ -116,10 +116,10 @@ internal class ContourTracer2 {
         #endregion
 
         #region second pass
-        BitRow lowerResult2 = source.azqh(0);
-        BitRow upperResult2 = source.azqh(1);
+        BitRow lowerResult2 = source.GetColumn(0);
+        BitRow upperResult2 = source.GetColumn(1);
         for (int x = 2; x < crossLimit; x += Step) {
-            BitRow lastRow = source.azqh(x);
+            BitRow lastRow = source.GetColumn(x);
             ScanSegments(x - 1, lowerResult2, upperResult2, lastRow, false);
             lowerResult2 = upperResult2;
             upperResult2 = lastRow;
@@ -198,7 +198,7 @@ internal class ContourTracer2 {
                             continue;
                         }
 
-                        GridPoint center = GridPoint.bmtu;
+                        GridPoint center = GridPoint.Empty;
                         GridPoint a1 = center, b1 = center, a2 = center;
 
                         #region find correspondence points

@@ -28,8 +28,8 @@ internal class RegionLabeler
     }
     public System.Collections.ArrayList Select(BinaryImage image)
     {
-        width = image.bmsh;
-        height = image.bmsi;
+        width = image.Width;
+        height = image.Height;
         for (int row = 0; row < gap; row++)
         {
             previousRows[row] = new int[width];
@@ -42,7 +42,7 @@ internal class RegionLabeler
         regions = new System.Collections.ArrayList();
         for (int y = 0; y < height; y++)
         {
-            ProcessRow(y, image.azpy(y));
+            ProcessRow(y, image.GetRow(y));
         }
         System.Collections.ArrayList result = new System.Collections.ArrayList();
         foreach (Region region in regions)
@@ -231,7 +231,7 @@ internal class Region : IComparable
         int y;
         for (y = top; y <= bottom; y++)
         {
-            BitRow line = image.azpy(y);
+            BitRow line = image.GetRow(y);
             bool current = line[left];
             int x;
             for (x = left + 1; x <= right; x++)
@@ -250,7 +250,7 @@ internal class Region : IComparable
         int columnTransitions = 0;
         for (int column = left; column <= right; column++)
         {
-            BitRow line = image.azqh(column);
+            BitRow line = image.GetColumn(column);
             bool current = line[top];
             for (int row = top + 1; row <= bottom; row++)
             {
@@ -550,7 +550,7 @@ internal class EdgePair : CurveCandidate
     {
         GridPoint upper = seed;
         GridPoint lower = seed;
-        top = bottom = GridPoint.bmtu;
+        top = bottom = GridPoint.Empty;
         int span = end.azvm - start.azvm;
         BitRow column = span < 350 || !parameters.bacq() ? grid.bciw(seed.azvm) : grid.bciw(seed.azvm - span / 7);
         span = ((int)(span * parameters.bacn())) + 1;

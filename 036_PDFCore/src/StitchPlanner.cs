@@ -4,17 +4,17 @@ internal class StitchPlanner : RecognizerBase {
 			return ShapeKind.BarCode_QR;
 		}
 		protected override ContourResult[] BuildShapes() {
-			grid = new Grid(bmuc);
+			grid = new Grid(Image);
             float threshold = 0.5f;
             PathWalker walker = new ForwardPathWalker(patterns, true, true, 2, -1f, threshold);
             System.Collections.Generic.LinkedList<Edge> edges = new System.Collections.Generic.LinkedList<Edge>();
             System.Collections.Generic.LinkedList<Edge> closedEdges;
             System.Collections.Generic.LinkedList<CurveCandidate> shapes = new System.Collections.Generic.LinkedList<CurveCandidate>();
-            for(int row = 0; row < bmuc.bmsi; row += bmud) {
+            for(int row = 0; row < Image.Height; row += bmud) {
                 if (azyp()) {
                     throw new AbortException();
                 }
-                BitRow bits = bmuc.azpy(row);
+                BitRow bits = Image.GetRow(row);
                 walker.bcor(bits);
                 Cell cell;
                 while ((cell = walker.bcos()) != null)

@@ -26,8 +26,8 @@ internal class StrokeRecognizer : RecognizerBase
     protected override ContourResult[] BuildResults()
     {
         // recalc window size
-        imageWidth = bmuc.bmsh;
-        imageHeight = bmuc.bmsi;
+        imageWidth = Image.Width;
+        imageHeight = Image.Height;
         // analize
         return Analyze();
     }
@@ -55,10 +55,10 @@ internal class StrokeRecognizer : RecognizerBase
     /// </summary>
     private ContourResult[] Analyze()
     {
-        grid = new Grid(bmuc);
+        grid = new Grid(Image);
         pathWalker = new ForwardPathWalker(RecognizerConfig.bakt, true, true, 2, -1f, -1f);
-        forwardSearcher = new EdgeSearcher(bmuc, RecognizerConfig.baku, true, 2);
-        backwardSearcher = new EdgeSearcher(bmuc, RecognizerConfig.bakv, false, 2);
+        forwardSearcher = new EdgeSearcher(Image, RecognizerConfig.baku, true, 2);
+        backwardSearcher = new EdgeSearcher(Image, RecognizerConfig.bakv, false, 2);
 
         foundCandidates = new LinkedList<CurveCandidate>();
         acceptedCandidates = new LinkedList<CurveCandidate>();
@@ -73,7 +73,7 @@ internal class StrokeRecognizer : RecognizerBase
             if (bmug > 0 && foundCandidates.Count >= bmug) break;
 
             // if no scan aborted begin analisis lines from j to j + indent
-            BitRow row = bmuc.azpy(j);
+            BitRow row = Image.GetRow(j);
             ScanRow(j, row);
             if (azyp()) throw new AbortException();
         }
@@ -92,7 +92,7 @@ internal class StrokeRecognizer : RecognizerBase
                 if (bmug > 0 && foundCandidates.Count >= bmug) break;
 
                 // if no scan was aborted begin analisis lines from j to j + indent
-                BitRow column = bmuc.azqh(j);
+                BitRow column = Image.GetColumn(j);
                 ScanColumn(j, column);
                 if (azyp()) throw new AbortException();
             }
@@ -647,7 +647,7 @@ internal class StrokeRecognizer : RecognizerBase
 
                     FloatPoint p = a01;
                     GridPoint j1freal = csr.bans(p);
-                    if (j1freal == GridPoint.bmtu) j1freal = (GridPoint)p;
+                    if (j1freal == GridPoint.Empty) j1freal = (GridPoint)p;
 
                     Vector a123 = (a23 - a01).bmto;
                     float stepSize = moduleWidth * 17;
@@ -657,7 +657,7 @@ internal class StrokeRecognizer : RecognizerBase
                         p = dewarp ? dewarper.bcgj((Y + 1) * 17 + 0.5f, X + adv) : (FloatPoint)j1freal + a123 * stepSize;
                         GridPoint j1freal2 = csr.bans(p);
 
-                        if (j1freal2 == GridPoint.bmtu) j1freal2 = (GridPoint)p;
+                        if (j1freal2 == GridPoint.Empty) j1freal2 = (GridPoint)p;
 
                         if (Y > 1)
                         {
@@ -719,7 +719,7 @@ internal class StrokeRecognizer : RecognizerBase
         GridPoint[][] rrb = BuildGrid(candidate, moduleWidth, columns, rows);
         Vector a123 = (candidate.bctr - candidate.bctt) / columns;
 
-        Probe csr = new Probe(grid, (FloatPoint)GridPoint.bmtu, (FloatPoint)GridPoint.bmtu, 8, true, false, moduleWidth);
+        Probe csr = new Probe(grid, (FloatPoint)GridPoint.Empty, (FloatPoint)GridPoint.Empty, 8, true, false, moduleWidth);
         Hashtable[] seg = new Hashtable[columns * rows];
         for (int i = 0; i < seg.Length; i++) seg[i] = new Hashtable();
         float[] advs = { 0.6f, 0.4f, 0.5f };
@@ -829,7 +829,7 @@ internal class StrokeRecognizer : RecognizerBase
 
         GridPoint[][] rrb = BuildProfileGrid(candidate, ref moduleWidth, columns, rows);
 
-        Probe csr = new Probe(grid, (FloatPoint)GridPoint.bmtu, (FloatPoint)GridPoint.bmtu, 8, true, false, moduleWidth);
+        Probe csr = new Probe(grid, (FloatPoint)GridPoint.Empty, (FloatPoint)GridPoint.Empty, 8, true, false, moduleWidth);
         Hashtable[] seg = new Hashtable[columns * rows];
         for (int i = 0; i < seg.Length; i++) seg[i] = new Hashtable();
 
@@ -845,9 +845,9 @@ internal class StrokeRecognizer : RecognizerBase
                 int seq = X * 3;
 
                 GridPoint kk = csr.bans((FloatPoint)cur1);
-                if (kk != GridPoint.bmtu) cur1 = kk;
+                if (kk != GridPoint.Empty) cur1 = kk;
                 kk = csr.bans((FloatPoint)cur2);
-                if (kk != GridPoint.bmtu) cur2 = kk;
+                if (kk != GridPoint.Empty) cur2 = kk;
 
                 LinkedList<int[]> visible = csr.baoa(cur1, cur2, 0.5f);
                 int bpos = -1;
@@ -955,7 +955,7 @@ internal class StrokeRecognizer : RecognizerBase
 
             FloatPoint p = a01;
             GridPoint j1freal = csr.bans(p);
-            if (j1freal == GridPoint.bmtu) j1freal = (GridPoint)p;
+            if (j1freal == GridPoint.Empty) j1freal = (GridPoint)p;
 
             Vector a123 = (a23 - a01).bmto;
 
@@ -965,7 +965,7 @@ internal class StrokeRecognizer : RecognizerBase
                 p = dewarp ? dewarper.bcgj((Y + 1) * 17 + 0.5f, X + adv) : (FloatPoint)j1freal + a123 * stepsize;
                 GridPoint j1freal2 = csr.bans(p);
 
-                if (j1freal2 == GridPoint.bmtu) j1freal2 = (GridPoint)p;
+                if (j1freal2 == GridPoint.Empty) j1freal2 = (GridPoint)p;
 
                 if (Y > 1)
                 {
