@@ -115,11 +115,11 @@ internal class AztecDecoder
 						FloatPoint point;
 						if (flag)
 						{
-							point = mapper.bcgj(columnPositions[origin.azvm + m] + 0.5f, rowPositions[origin.azvn + l] + 0.5f);
+							point = mapper.bcgj(columnPositions[origin.X + m] + 0.5f, rowPositions[origin.Y + l] + 0.5f);
 						}
 						else
 						{
-							point = mapper.bcgi(origin.azvm + m, origin.azvn + l);
+							point = mapper.bcgi(origin.X + m, origin.Y + l);
 						}
 						float value = this.grid.bcjd(point, 0f);
 						samples[l][m] = value;
@@ -160,8 +160,8 @@ internal class AztecDecoder
 			{
 				if (!placement[i][j].bmtt)
 				{
-					int index = placement[i][j].azvm;
-					int bit = placement[i][j].azvn;
+					int index = placement[i][j].X;
+					int bit = placement[i][j].Y;
 					byte value = (byte)(this.modules[i][j] ? 1 : 0);
 					chunk.Values[index] |= value << bit;
 				}

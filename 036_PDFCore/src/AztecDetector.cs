@@ -148,7 +148,7 @@ internal class AztecDetector
 		CurveMapper mapper = new CurveMapper(columns, rows, p1, p3, p2, p4, true);
 		FloatPoint farCorner = mapper.bcgi(columns - 1, rows - 1);
 		GridPoint farModule = (GridPoint)farCorner;
-		bool codewordMode = !this.grid.bciy(farModule.azvm, farModule.azvn);
+		bool codewordMode = !this.grid.bciy(farModule.X, farModule.Y);
 		foreach (ebi layout in ebi.bbmx(width, height, codewordMode))
 		{
 			CurveMapper[][] mappers = new CurveMapper[1][];
@@ -238,10 +238,10 @@ internal class AztecDetector
 		if (!walker.bbzq())
 		{
 			bool current;
-			bool first = current = this.grid.bciy(walker.Current.azvm, walker.Current.azvn);
+			bool first = current = this.grid.bciy(walker.Current.X, walker.Current.Y);
 			while (!walker.bbzq())
 			{
-				bool value = this.grid.bciy(walker.Current.azvm, walker.Current.azvn);
+				bool value = this.grid.bciy(walker.Current.X, walker.Current.Y);
 				if (value != current)
 				{
 					if (value == first)

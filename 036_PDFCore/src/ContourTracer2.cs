@@ -486,9 +486,9 @@ internal class ContourTracer2 {
 
         LinkedList<ContourSegment> tmp = new LinkedList<ContourSegment>();
         foreach (ContourSegment i in pendingSegments) {
-            if (horizontal && (row == occupancy.bmym - 2 || i.End.azvn < row - 3)) {
+            if (horizontal && (row == occupancy.bmym - 2 || i.End.Y < row - 3)) {
                 tmp.AddLast(i);
-            } else if (!horizontal && (row == occupancy.bmyl - 2 || i.End.azvm < row - 3)) {
+            } else if (!horizontal && (row == occupancy.bmyl - 2 || i.End.X < row - 3)) {
                 tmp.AddLast(i);
             }
         }
@@ -559,12 +559,12 @@ internal class ContourTracer2 {
                 return -1;
             }
 
-            int advance = horizontal ? p.azvn - this.End.azvn : p.azvm - this.End.azvm;
+            int advance = horizontal ? p.Y - this.End.Y : p.X - this.End.X;
             if (advance <= 0) {
                 return -1;
             }
 
-            int d1 = horizontal ? p.azvm - this.End.azvm : p.azvn - this.End.azvn;
+            int d1 = horizontal ? p.X - this.End.X : p.Y - this.End.Y;
             if (d1 < 0) {
                 d1 = -d1;
             }
@@ -604,7 +604,7 @@ internal class ContourTracer2 {
         }
 
         public int Length(bool isHorizontal) {
-            return isHorizontal ? this.End.azvn - this.Start.azvn : this.End.azvm - this.Start.azvm;
+            return isHorizontal ? this.End.Y - this.Start.Y : this.End.X - this.Start.X;
         }
 
         public float GetLength() {
@@ -648,7 +648,7 @@ internal class ContourTracer2 {
                 return -1;
             }
 
-            int d1 = (isHorizontal ? l2.End.azvm - this.Start.azvm : l2.End.azvn - this.Start.azvn);
+            int d1 = (isHorizontal ? l2.End.X - this.Start.X : l2.End.Y - this.Start.Y);
             if (d1 < 0) {
                 d1 = -d1;
             }

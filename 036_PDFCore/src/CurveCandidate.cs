@@ -161,8 +161,8 @@ internal class Region : IComparable
     private System.Collections.Generic.LinkedList<GridPoint> runs;
     public Region(GridPoint start, bool keepRuns)
     {
-        left = right = start.azvm;
-        top = bottom = start.azvn;
+        left = right = start.X;
+        top = bottom = start.Y;
         runCount = 1;
         if (keepRuns)
         {
@@ -551,27 +551,27 @@ internal class EdgePair : CurveCandidate
         GridPoint upper = seed;
         GridPoint lower = seed;
         top = bottom = GridPoint.Empty;
-        int span = end.azvm - start.azvm;
-        BitRow column = span < 350 || !parameters.bacq() ? grid.bciw(seed.azvm) : grid.bciw(seed.azvm - span / 7);
+        int span = end.X - start.X;
+        BitRow column = span < 350 || !parameters.bacq() ? grid.bciw(seed.X) : grid.bciw(seed.X - span / 7);
         span = ((int)(span * parameters.bacn())) + 1;
-        int from = seed.azvn - span;
+        int from = seed.Y - span;
         if (from < 0)
         {
             from = 0;
         }
-        int to = seed.azvn + span;
+        int to = seed.Y + span;
         int minRun = span / parameters.bacp() / 3;
-        walker.bcor(column, from, to, 1, minRun > 0 ? minRun : -1);
+        walker.Begin(column, from, to, 1, minRun > 0 ? minRun : -1);
         int best = int.MaxValue;
-        while (walker.bcos() != null)
+        while (walker.Next() != null)
         {
-            upper.azvn = walker.bmyz;
-            lower.azvn = walker.bmza;
-            float width = end.azvm - start.azvm;
-            float height = lower.azvn - upper.azvn;
+            upper.Y = walker.Start;
+            lower.Y = walker.End;
+            float width = end.X - start.X;
+            float height = lower.Y - upper.Y;
             if (FloatMath.bcab(width / height, 1f, RatioEpsilon))
             {
-                int offset = walker.bmzb - start.azvn;
+                int offset = walker.bmzb - start.Y;
                 if (offset < 0)
                 {
                     offset = -offset;
@@ -584,7 +584,7 @@ internal class EdgePair : CurveCandidate
                 }
             }
         }
-        return best <= (end.azvm - start.azvm) / parameters.baco();
+        return best <= (end.X - start.X) / parameters.baco();
     }
     public static EdgePair FromCorners(Grid grid, GridPoint first, GridPoint second, GridPoint third, GridPoint fourth, Parameters parameters)
     {
@@ -593,7 +593,7 @@ internal class EdgePair : CurveCandidate
         Direction firstStep, secondStep;
         if (horizontal)
         {
-            if (first.azvm < second.azvm)
+            if (first.X < second.X)
             {
                 firstStep = new Direction(-1, 0);
                 secondStep = new Direction(0, -1);
@@ -606,7 +606,7 @@ internal class EdgePair : CurveCandidate
         }
         else
         {
-            if (first.azvn < second.azvn)
+            if (first.Y < second.Y)
             {
                 firstStep = new Direction(0, -1);
                 secondStep = new Direction(1, 0);

@@ -15,29 +15,29 @@ internal class StitchPlanner : RecognizerBase {
                     throw new AbortException();
                 }
                 BitRow bits = Image.GetRow(row);
-                walker.bcor(bits);
+                walker.Begin(bits);
                 Cell cell;
-                while ((cell = walker.bcos()) != null)
+                while ((cell = walker.Next()) != null)
                 {
-                    GridPoint start = new GridPoint(walker.bmyz, row);
-                    GridPoint end = new GridPoint(walker.bmza, row);
-                    Edge probe = new Edge(cell, start.azvm, end.azvm, row);
+                    GridPoint start = new GridPoint(walker.Start, row);
+                    GridPoint end = new GridPoint(walker.End, row);
+                    Edge probe = new Edge(cell, start.X, end.X, row);
                     System.Collections.Generic.LinkedListNode<Edge> found = edges.Find(probe);
                     if (found != null) {
-                        if (found.Value.bcmk != row) {
+                        if (found.Value.Row != row) {
                             Edge2 existing = (Edge2) found.Value;
-                            existing.bcmv(start.azvm, end.azvm, row);
+                            existing.Extend(start.X, end.X, row);
                         }
                     } else {
-                        Edge2 added = new Edge2(cell, start.azvm, end.azvm, row);
+                        Edge2 added = new Edge2(cell, start.X, end.X, row);
                         edges.AddLast(added);
                     }
                 }
                 closedEdges = Edge.bcmm(edges, row);
                 foreach(Edge edge in closedEdges) {
                     Edge2 closed = (Edge2) edge;
-                    if(closed.bcmk - closed.bcmr > minHeight && (float)(closed.bcmk - closed.bcmr) / (float)(closed.bcmq - closed.bcmp) > minAspect && IsClean(closed)) {
-                        CurveCandidate candidate = new CurveCandidate((FloatPoint)new GridPoint(closed.bcmp, closed.bcmr), (FloatPoint)new GridPoint(closed.bcmq, closed.bcmr), (FloatPoint)new GridPoint(closed.bcmj, closed.bcmk), (FloatPoint)new GridPoint(closed.bcmi, closed.bcmk));
+                    if(closed.Row - closed.bcmr > minHeight && (float)(closed.Row - closed.bcmr) / (float)(closed.bcmq - closed.bcmp) > minAspect && IsClean(closed)) {
+                        CurveCandidate candidate = new CurveCandidate((FloatPoint)new GridPoint(closed.bcmp, closed.bcmr), (FloatPoint)new GridPoint(closed.bcmq, closed.bcmr), (FloatPoint)new GridPoint(closed.bcmj, closed.Row), (FloatPoint)new GridPoint(closed.bcmi, closed.Row));
                         candidate.Annotations = new Annotation2[] { new ByteSegment(labels[closed.bcmo]) };
                         shapes.AddLast(candidate);
                     }
@@ -97,12 +97,12 @@ internal class StitchPlanner : RecognizerBase {
 		
 		private int CountOutside(GridPoint point, int step, int reach) {
             int count = 0;
-			point.azvm = point.azvm + step;
+			point.X = point.X + step;
 			while (grid.bchr(point) && reach > 0) {
 				if (grid.bchs(point)) {
 					count++;
 				}
-				point.azvm = point.azvm + step;
+				point.X = point.X + step;
 				reach--;
 			}
 			return count;

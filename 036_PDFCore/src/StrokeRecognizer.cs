@@ -148,28 +148,28 @@ internal class StrokeRecognizer : RecognizerBase
     /// </summary>
     private void ScanRow(int row, BitRow bits)
     {
-        pathWalker.bcor(bits);
-        for (Cell cell = pathWalker.bcos(); cell != null; cell = pathWalker.bcos())
+        pathWalker.Begin(bits);
+        for (Cell cell = pathWalker.Next(); cell != null; cell = pathWalker.Next())
         {
-            int x1 = pathWalker.bmyz;
+            int x1 = pathWalker.Start;
             int y1 = row;
 
-            int x2 = pathWalker.bmza;
+            int x2 = pathWalker.End;
             int y2 = row;
 
             GridPoint start = new GridPoint(x1, y1);
             GridPoint end = new GridPoint(x2, y2);
-            Edge probe = new Edge(cell, start.azvm, end.azvm, row);
+            Edge probe = new Edge(cell, start.X, end.X, row);
             LinkedListNode<Edge> node = activeEdges.Find(probe);
             if (node != null)
             {
-                if (node.Value.bcmk == row) continue;
+                if (node.Value.Row == row) continue;
                 Edge2 existing = (Edge2)node.Value;
-                existing.bcmv(start.azvm, end.azvm, row);
+                existing.Extend(start.X, end.X, row);
             }
             else
             {
-                Edge2 created = new Edge2(cell, start.azvm, end.azvm, row);
+                Edge2 created = new Edge2(cell, start.X, end.X, row);
                 activeEdges.AddLast(created);
             }
         }
@@ -179,7 +179,7 @@ internal class StrokeRecognizer : RecognizerBase
         foreach (Edge closed in closedEdges)
         {
             Edge2 edge = (Edge2)closed;
-            if (edge.bcmk - edge.bcmr > minElementLength)
+            if (edge.Row - edge.bcmr > minElementLength)
             {
                 ProcessEdge(edge, true);
             }
@@ -191,28 +191,28 @@ internal class StrokeRecognizer : RecognizerBase
     /// </summary>
     private void ScanColumn(int column, BitRow bits)
     {
-        pathWalker.bcor(bits);
-        for (Cell cell = pathWalker.bcos(); cell != null; cell = pathWalker.bcos())
+        pathWalker.Begin(bits);
+        for (Cell cell = pathWalker.Next(); cell != null; cell = pathWalker.Next())
         {
             int x1 = column;
-            int y1 = pathWalker.bmyz;
+            int y1 = pathWalker.Start;
 
             int x2 = column;
-            int y2 = pathWalker.bmza;
+            int y2 = pathWalker.End;
 
             GridPoint start = new GridPoint(x1, y1);
             GridPoint end = new GridPoint(x2, y2);
-            Edge probe = new Edge(cell, start.azvn, end.azvn, column);
+            Edge probe = new Edge(cell, start.Y, end.Y, column);
             LinkedListNode<Edge> node = activeEdges.Find(probe);
             if (node != null)
             {
-                if (node.Value.bcmk == column) continue;
+                if (node.Value.Row == column) continue;
                 Edge2 existing = (Edge2)node.Value;
-                existing.bcmv(start.azvn, end.azvn, column);
+                existing.Extend(start.Y, end.Y, column);
             }
             else
             {
-                Edge2 created = new Edge2(cell, start.azvn, end.azvn, column);
+                Edge2 created = new Edge2(cell, start.Y, end.Y, column);
                 activeEdges.AddLast(created);
             }
         }
@@ -222,7 +222,7 @@ internal class StrokeRecognizer : RecognizerBase
         foreach (Edge closed in closedEdges)
         {
             Edge2 edge = (Edge2)closed;
-            if (edge.bcmk - edge.bcmr > minElementLength)
+            if (edge.Row - edge.bcmr > minElementLength)
             {
                 ProcessEdge(edge, false);
             }
@@ -242,18 +242,18 @@ internal class StrokeRecognizer : RecognizerBase
 
         if (!fromLeft)
         {
-            nearPoint = new GridPoint(nearPoint.azvn, nearPoint.azvm);
+            nearPoint = new GridPoint(nearPoint.Y, nearPoint.X);
         }
 
         GridPoint checkPoint = nearPoint;
             
         if (fromLeft)
         {
-            checkPoint.azvm += (int)edge.bcmy();
+            checkPoint.X += (int)edge.bcmy();
         }
         else
         {
-            checkPoint.azvn += (int)edge.bcmy();
+            checkPoint.Y += (int)edge.bcmy();
         }
 
         // process line row from checkPoint on
@@ -1160,7 +1160,7 @@ internal class StrokeRecognizer : RecognizerBase
             bool last = false;
             while (!walker.bbzq())
             {
-                bool current = grid.bciy(walker.Current.azvm, walker.Current.azvn);
+                bool current = grid.bciy(walker.Current.X, walker.Current.Y);
                 if (last != current)
                 {
                     int positionInImg = width * (vectors - walker.bmxi) / vectors; // get distance to the top border
@@ -1227,7 +1227,7 @@ internal class StrokeRecognizer : RecognizerBase
             bool last = false;
             while (!walker.bbzq())
             {
-                bool current = grid.bciy(walker.Current.azvm, walker.Current.azvn);
+                bool current = grid.bciy(walker.Current.X, walker.Current.Y);
                 if (!last)
                 {
                     if (current)
