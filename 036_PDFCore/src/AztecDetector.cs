@@ -15,9 +15,9 @@ internal class AztecDetector
 	{
 		FloatPoint corner = p1;
 		Vector span = p2 - p3;
-		Vector stepAlong = span.bmto;
+		Vector stepAlong = span.Unit;
 		span = p4 - p3;
-		Vector stepAcross = span.bmto;
+		Vector stepAcross = span.Unit;
 		if (stepAlong.azvb() || stepAcross.azvb())
 		{
 			return null;

@@ -321,38 +321,38 @@ internal class ContourTracer2 {
         GridPoint intersect1 = first.GetAnchorPoint();
 
         Direction dir = first.Start - first.End;
-        Direction normal = dir.azun() ? new Direction(0, first.Polarity ? -1 : 1) : new Direction(first.Polarity ? -1 : 1, 0);
-        lineScanner.bcdh(intersect1, normal, 3, true);
-        FloatPoint pos11 = lineScanner.bcdj(0);
-        FloatPoint pos21 = lineScanner.bcdl(0);
-        pos21 = pos21 - ((Vector)dir).bmto;
+        Direction normal = dir.IsHorizontal() ? new Direction(0, first.Polarity ? -1 : 1) : new Direction(first.Polarity ? -1 : 1, 0);
+        lineScanner.Trace(intersect1, normal, 3, true);
+        FloatPoint pos11 = lineScanner.GetStart(0);
+        FloatPoint pos21 = lineScanner.GetEnd(0);
+        pos21 = pos21 - ((Vector)dir).Unit;
 
-        if (pos11.bmtr || pos21.bmtr) {
+        if (pos11.IsInvalid || pos21.IsInvalid) {
             return;
         }
 
-        CurvePath line1 = lineScanner.bcdm();
+        CurvePath line1 = lineScanner.GetPath();
 
         IntersectionFinder lineScanner2 = new IntersectionFinder(occupancy);
         GridPoint intersect2 = second.GetAnchorPoint();
 
         dir = second.Start - second.End;
-        normal = dir.azun() ? new Direction(0, second.Polarity ? -1 : 1) : new Direction(second.Polarity ? -1 : 1, 0);
-        lineScanner2.bcdh(intersect2, normal, 3, true);
-        FloatPoint pos12 = lineScanner2.bcdj(0);
-        FloatPoint pos22 = lineScanner2.bcdl(0);
+        normal = dir.IsHorizontal() ? new Direction(0, second.Polarity ? -1 : 1) : new Direction(second.Polarity ? -1 : 1, 0);
+        lineScanner2.Trace(intersect2, normal, 3, true);
+        FloatPoint pos12 = lineScanner2.GetStart(0);
+        FloatPoint pos22 = lineScanner2.GetEnd(0);
 
-        if (pos12.bmtr || pos22.bmtr) {
+        if (pos12.IsInvalid || pos22.IsInvalid) {
             return;
         }
 
-        pos22 = pos22 - ((Vector)dir).bmto;
+        pos22 = pos22 - ((Vector)dir).Unit;
 
-        CurvePath line2 = lineScanner2.bcdm();
+        CurvePath line2 = lineScanner2.GetPath();
 
-        FloatPoint result = line1.bcxa(line2);
+        FloatPoint result = line1.Intersect(line2);
 
-        if (result.bmtq) {
+        if (result.IsUndefined) {
             return;
         }
 
@@ -379,7 +379,7 @@ internal class ContourTracer2 {
         Vector intersect1AndResult = intersection1 - result;
         Vector intersect2AndResult = intersection2 - result;
 
-        float crossProd = intersect1AndResult.azuq * intersect2AndResult.azur - intersect1AndResult.azur * intersect2AndResult.azuq;
+        float crossProd = intersect1AndResult.X * intersect2AndResult.Y - intersect1AndResult.Y * intersect2AndResult.X;
 
         if (crossProd > 0) {
             FloatPoint swap;
@@ -399,8 +399,8 @@ internal class ContourTracer2 {
         Vector side2 = c - a;
         float offset = side1.Length * SpacingRatio;
 
-        Vector side1Step = side1.bmto * offset;
-        Vector side2Step = side2.bmto * offset;
+        Vector side1Step = side1.Unit * offset;
+        Vector side2Step = side2.Unit * offset;
 
         for (int count = 0; count <= MaxProbeSteps; count++) {
             FloatPoint A = a;

@@ -454,7 +454,7 @@ internal class ScanlineProjector
     public float Cross(FloatPoint point)
     {
         Vector offset = point - origin;
-        return offset.azuq * axis.azur - offset.azur * axis.azuq;
+        return offset.X * axis.Y - offset.Y * axis.X;
     }
     public float CrossRange()
     {
@@ -472,7 +472,7 @@ internal class ScanlineProjector
         {
             maxAlong = along;
         }
-        float across = offset.azuq * axis.azur - offset.azur * axis.azuq;
+        float across = offset.X * axis.Y - offset.Y * axis.X;
         if (across < minAcross || first)
         {
             minAcross = across;
@@ -589,7 +589,7 @@ internal class EdgePair : CurveCandidate
     public static EdgePair FromCorners(Grid grid, GridPoint first, GridPoint second, GridPoint third, GridPoint fourth, Parameters parameters)
     {
         Direction side = second - first;
-        bool horizontal = side.azun();
+        bool horizontal = side.IsHorizontal();
         Direction firstStep, secondStep;
         if (horizontal)
         {
@@ -627,7 +627,7 @@ internal class EdgePair : CurveCandidate
         FloatPoint corner2;
         FloatPoint corner3;
         IntersectCorners(firstPath, secondPath, out corner0, out corner1, out corner2, out corner3);
-        if (corner0.bmtq || corner1.bmtq || corner2.bmtq || corner3.bmtq)
+        if (corner0.IsUndefined || corner1.IsUndefined || corner2.IsUndefined || corner3.IsUndefined)
         {
             return null;
         }
@@ -657,10 +657,10 @@ internal class EdgePair : CurveCandidate
         CurvePath firstEnd = first.bnaf;
         CurvePath secondStart = second.bnae;
         CurvePath secondEnd = second.bnaf;
-        corner0 = firstStart.bcxa(secondEnd);
-        corner1 = secondEnd.bcxa(firstEnd);
-        corner2 = firstStart.bcxa(secondStart);
-        corner3 = secondStart.bcxa(firstEnd);
+        corner0 = firstStart.Intersect(secondEnd);
+        corner1 = secondEnd.Intersect(firstEnd);
+        corner2 = firstStart.Intersect(secondStart);
+        corner3 = secondStart.Intersect(firstEnd);
     }
     public static EdgePair FitSegment(Grid grid, GridPoint start, GridPoint end, EdgeSearcher searcher, Parameters parameters)
     {
@@ -702,8 +702,8 @@ internal class EdgePair : CurveCandidate
         float length = side.Length / parameters.bacp();
         bool inverted = grid.bchs(start);
         IntersectionFinder finder = new IntersectionFinder(grid);
-        finder.bcdh(start, step, length, inverted);
-        Vector normal = finder.bcdm().bcwz().bmto;
+        finder.Trace(start, step, length, inverted);
+        Vector normal = finder.GetPath().bcwz().Unit;
         float projection = normal * ((Vector)(step));
         if (projection > 0f)
         {
@@ -741,8 +741,8 @@ internal class EdgePair : CurveCandidate
     {
         LengthX = ((first - second).Length + (third - fourth).Length) / 2f;
         LengthY = ((first - third).Length + (second - fourth).Length) / 2f;
-        AxisX = (second - first).bmto;
-        AxisY = (first - third).bmto;
+        AxisX = (second - first).Unit;
+        AxisY = (first - third).Unit;
         StepX = LengthX / cells;
         StepY = LengthY / cells;
         ScaledAxisX = AxisX * StepX;

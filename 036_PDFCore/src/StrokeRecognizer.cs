@@ -273,21 +273,21 @@ internal class StrokeRecognizer : RecognizerBase
         float moduleSize = RecognizerConfig.bakx(edge.bcmy());
 
         IntersectionFinder finder = new IntersectionFinder(grid);
-        finder.bcdh(nearPoint, fromLeft ? new Direction(-1, 0) : new Direction(0, -1), moduleSize, true);
+        finder.Trace(nearPoint, fromLeft ? new Direction(-1, 0) : new Direction(0, -1), moduleSize, true);
 
         // move to the found pdf417 border
         FloatPoint top = finder.bcdi();
         FloatPoint bottom = finder.bcdk();
 
-        if (top.bmtq || bottom.bmtq)
+        if (top.IsUndefined || bottom.IsUndefined)
         {
             return;
         }
 
         Vector direction = top - bottom;
-        direction = direction.bmto;
+        direction = direction.Unit;
         Vector perpendicular;
-        perpendicular = new Vector(-direction.azur, direction.azuq);
+        perpendicular = new Vector(-direction.Y, direction.X);
         FloatPoint[] starts = { top * 0.5f + bottom * 0.5f };
         foreach (FloatPoint start in starts)
         {
@@ -316,7 +316,7 @@ internal class StrokeRecognizer : RecognizerBase
 
                         IntersectionFinder sameFinder = finder;
                         GridPoint scanStart = scanPoint;
-                        sameFinder.bcdh(scanStart, fromLeft ? new Direction(-1, 0) : new Direction(0, -1), moduleSize, edge.bcmo == 0);
+                        sameFinder.Trace(scanStart, fromLeft ? new Direction(-1, 0) : new Direction(0, -1), moduleSize, edge.bcmo == 0);
 
                         otherTop = finder.bcdi();
                         otherBottom = finder.bcdk();
@@ -324,8 +324,8 @@ internal class StrokeRecognizer : RecognizerBase
                         if (edge.bcmo == 0)
                         {
                             float shift = (searcher.bmyv - searcher.bmyu).Length;
-                            otherTop += (otherTop - top).bmto * shift;
-                            otherBottom += (otherBottom - bottom).bmto * shift;
+                            otherTop += (otherTop - top).Unit * shift;
+                            otherBottom += (otherBottom - bottom).Unit * shift;
                         }
                     }
                     else
@@ -342,8 +342,8 @@ internal class StrokeRecognizer : RecognizerBase
                         if (edge.bcmo == 0)
                         {                            
                             float shift = (searcher.bmyv - searcher.bmyu).Length;
-                            otherTop = leftTop + (leftTop - top).bmto * shift; // just to skip first point
-                            otherBottom = leftBottom + (leftBottom - bottom).bmto * shift; // just to skip first point
+                            otherTop = leftTop + (leftTop - top).Unit * shift; // just to skip first point
+                            otherBottom = leftBottom + (leftBottom - bottom).Unit * shift; // just to skip first point
                         }
                         else
                         {
@@ -367,7 +367,7 @@ internal class StrokeRecognizer : RecognizerBase
                         }
                         else
                         {
-                            perpendicular = (otherTop - top).bmto;
+                            perpendicular = (otherTop - top).Unit;
                             top -= perpendicular;
                             bottom -= perpendicular;
                             System.Console.WriteLine(StringTable.bfya("", 61279), top, bottom, otherTop, otherBottom);
@@ -391,11 +391,11 @@ internal class StrokeRecognizer : RecognizerBase
     {
         Vector p1p2 = topStart - bottomStart;
         Vector leftDir;
-        leftDir = p1p2.bmto;
-        Vector perpendicular = new Vector(-leftDir.azur, leftDir.azuq);
+        leftDir = p1p2.Unit;
+        Vector perpendicular = new Vector(-leftDir.Y, leftDir.X);
 
         Vector p3p4 = topEnd - bottomEnd;
-        Vector rightDir = p3p4.bmto;
+        Vector rightDir = p3p4.Unit;
         float length = p1p2.Length;
 
         float offset = moduleSize / 2;
@@ -649,7 +649,7 @@ internal class StrokeRecognizer : RecognizerBase
                     GridPoint j1freal = csr.bans(p);
                     if (j1freal == GridPoint.Empty) j1freal = (GridPoint)p;
 
-                    Vector a123 = (a23 - a01).bmto;
+                    Vector a123 = (a23 - a01).Unit;
                     float stepSize = moduleWidth * 17;
 
                     for (int Y = 0; Y < rows + 2; Y++)
@@ -957,7 +957,7 @@ internal class StrokeRecognizer : RecognizerBase
             GridPoint j1freal = csr.bans(p);
             if (j1freal == GridPoint.Empty) j1freal = (GridPoint)p;
 
-            Vector a123 = (a23 - a01).bmto;
+            Vector a123 = (a23 - a01).Unit;
 
             float stepsize = moduleWidth * 17;
             for (int Y = 0; Y < rows + 2; Y++)
