@@ -292,11 +292,11 @@ internal class ContourTracer2 {
                 pattern.Color = Color.Blue;
                 // making a closed loop
                 pattern.Points = new Point[] {
-                    (Point)pat.bctr,
-                    (Point)pat.bcts,
-                    (Point)pat.bctu,
-                    (Point)pat.bctt,
-                    (Point)pat.bctr
+                    (Point)pat.BottomLeft,
+                    (Point)pat.BottomRight,
+                    (Point)pat.TopRight,
+                    (Point)pat.TopLeft,
+                    (Point)pat.BottomLeft
                 };
 
                 byte[] types = new byte[] { (byte)PathPointType.Start, (byte)PathPointType.Line, (byte)PathPointType.Line, (byte)PathPointType.Line, (byte)PathPointType.Line };

@@ -750,16 +750,16 @@ internal class EdgePair : CurveCandidate
     }
     public FloatPoint Center()
     {
-        FloatPoint center = ((bctr + bcts) / 2f + (bctt + bctu) / 2f) / 2f;
+        FloatPoint center = ((BottomLeft + BottomRight) / 2f + (TopLeft + TopRight) / 2f) / 2f;
         return center;
     }
     public void Rotate()
     {
-        FloatPoint saved = bctr;
-        bctr = bcts;
-        bcts = bctu;
-        bctu = bctt;
-        bctt = saved;
+        FloatPoint saved = BottomLeft;
+        BottomLeft = BottomRight;
+        BottomRight = TopRight;
+        TopRight = TopLeft;
+        TopLeft = saved;
         float length = LengthX;
         LengthX = LengthY;
         LengthY = length;

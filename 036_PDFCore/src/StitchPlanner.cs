@@ -51,7 +51,7 @@ internal class StitchPlanner : RecognizerBase {
             foreach(CurveCandidate shape in shapes) {
                 ContourResult result = new ContourResult();
                 result.Kind = ShapeKind.BarCode_QR;
-                result.Points = new System.Drawing.Point[] { (System.Drawing.Point)shape.bctr, (System.Drawing.Point)shape.bcts, (System.Drawing.Point)shape.bctt, (System.Drawing.Point)shape.bctu, (System.Drawing.Point)shape.bctr };
+                result.Points = new System.Drawing.Point[] { (System.Drawing.Point)shape.BottomLeft, (System.Drawing.Point)shape.BottomRight, (System.Drawing.Point)shape.TopLeft, (System.Drawing.Point)shape.TopRight, (System.Drawing.Point)shape.BottomLeft };
                 result.Color = System.Drawing.Color.Blue;
                 System.Drawing.Drawing2D.GraphicsPath path = new System.Drawing.Drawing2D.GraphicsPath(result.Points, new byte[] { (byte)System.Drawing.Drawing2D.PathPointType.Start
                 , (byte)System.Drawing.Drawing2D.PathPointType.Line

@@ -120,11 +120,11 @@ internal class StrokeRecognizer : RecognizerBase
             }
             result.Text = val;
             result.Points = new System.Drawing.Point[]{ 
-                (System.Drawing.Point)candidate.bctr,
-                (System.Drawing.Point)candidate.bcts,
-                (System.Drawing.Point)candidate.bctu,
-                (System.Drawing.Point)candidate.bctt,
-                (System.Drawing.Point)candidate.bctr
+                (System.Drawing.Point)candidate.BottomLeft,
+                (System.Drawing.Point)candidate.BottomRight,
+                (System.Drawing.Point)candidate.TopRight,
+                (System.Drawing.Point)candidate.TopLeft,
+                (System.Drawing.Point)candidate.BottomLeft
             };
             result.Color = System.Drawing.Color.Blue;
             byte[] types = new byte[] { 0, 1, 1, 1, 1 };
@@ -624,11 +624,11 @@ internal class StrokeRecognizer : RecognizerBase
         {
             int[] bufferd = new int[columns * rows];
 
-            CurveMapper dewarper = new CurveMapper((rows + 4) * 17 + 2, columns, candidate.bctt, candidate.bctr,
-                candidate.bctu, candidate.bcts, true);
+            CurveMapper dewarper = new CurveMapper((rows + 4) * 17 + 2, columns, candidate.TopLeft, candidate.BottomLeft,
+                candidate.TopRight, candidate.BottomRight, true);
 
-            Vector topstep = (candidate.bctr - candidate.bctt) / columns;
-            Vector bottomstep = (candidate.bcts - candidate.bctu) / columns;
+            Vector topstep = (candidate.BottomLeft - candidate.TopLeft) / columns;
+            Vector bottomstep = (candidate.BottomRight - candidate.TopRight) / columns;
 
             float[] advs = { 0.5f, 0.3f, 0.7f }; // basic version - multiplier 1
 
@@ -640,8 +640,8 @@ internal class StrokeRecognizer : RecognizerBase
 
                 for (int X = 0; X < columns; X++)
                 {
-                    FloatPoint a01 = candidate.bctt + topstep * (X + adv);
-                    FloatPoint a23 = candidate.bctu + bottomstep * (X + adv);
+                    FloatPoint a01 = candidate.TopLeft + topstep * (X + adv);
+                    FloatPoint a23 = candidate.TopRight + bottomstep * (X + adv);
 
                     Probe csr = new Probe(grid, a01, a23, 8, true, false, moduleWidth);
 
@@ -717,7 +717,7 @@ internal class StrokeRecognizer : RecognizerBase
         AssignmentSolver frm = new AssignmentSolver();
 
         GridPoint[][] rrb = BuildGrid(candidate, moduleWidth, columns, rows);
-        Vector a123 = (candidate.bctr - candidate.bctt) / columns;
+        Vector a123 = (candidate.BottomLeft - candidate.TopLeft) / columns;
 
         Probe csr = new Probe(grid, (FloatPoint)GridPoint.Empty, (FloatPoint)GridPoint.Empty, 8, true, false, moduleWidth);
         Hashtable[] seg = new Hashtable[columns * rows];
@@ -938,18 +938,18 @@ internal class StrokeRecognizer : RecognizerBase
 
         int[] seg = new int[columns * rows];
         for (int i = 0; i < seg.Length; i++) seg[i] = -1;
-        CurveMapper dewarper = new CurveMapper((rows + 4) * 17 + 2, columns, candidate.bctt, candidate.bctr,
-            candidate.bctu, candidate.bcts, true);
+        CurveMapper dewarper = new CurveMapper((rows + 4) * 17 + 2, columns, candidate.TopLeft, candidate.BottomLeft,
+            candidate.TopRight, candidate.BottomRight, true);
 
-        Vector topstep = (candidate.bctr - candidate.bctt) / columns;
-        Vector bottomstep = (candidate.bcts - candidate.bctu) / columns;
+        Vector topstep = (candidate.BottomLeft - candidate.TopLeft) / columns;
+        Vector bottomstep = (candidate.BottomRight - candidate.TopRight) / columns;
 
         float adv = 0.5f;
 
         for (int X = 0; X < columns; X++)
         {
-            FloatPoint a01 = candidate.bctt + topstep * (X + adv);
-            FloatPoint a23 = candidate.bctu + bottomstep * (X + adv);
+            FloatPoint a01 = candidate.TopLeft + topstep * (X + adv);
+            FloatPoint a23 = candidate.TopRight + bottomstep * (X + adv);
 
             Probe csr = new Probe(grid, a01, a23, 8, true, false, moduleWidth);
 
@@ -1031,16 +1031,16 @@ internal class StrokeRecognizer : RecognizerBase
     {
         GridPoint[][] points = new GridPoint[columns][];
 
-        Vector topstep = (candidate.bctr - candidate.bctt) / columns;
-        Vector bottomstep = (candidate.bcts - candidate.bctu) / columns;
+        Vector topstep = (candidate.BottomLeft - candidate.TopLeft) / columns;
+        Vector bottomstep = (candidate.BottomRight - candidate.TopRight) / columns;
 
         Probe[] probes = new Probe[columns];
         float[][] elements = new float[columns][];
 
         for (int i = 0; i < columns; i++)
         {
-            FloatPoint p1 = candidate.bctt + topstep * (i + (float)0.5);
-            FloatPoint p2 = candidate.bctu + bottomstep * (i + (float)0.5);
+            FloatPoint p1 = candidate.TopLeft + topstep * (i + (float)0.5);
+            FloatPoint p2 = candidate.TopRight + bottomstep * (i + (float)0.5);
 
             probes[i] = new Probe(grid, p1,
                     p2, 8, true, false, moduleWidth);
@@ -1084,8 +1084,8 @@ internal class StrokeRecognizer : RecognizerBase
     {
         GridPoint[][] points = new GridPoint[columns][];
 
-        Vector topstep = candidate.bctr - candidate.bctt;
-        Vector bottomstep = candidate.bcts - candidate.bctu;
+        Vector topstep = candidate.BottomLeft - candidate.TopLeft;
+        Vector bottomstep = candidate.BottomRight - candidate.TopRight;
 
         float[] j4 = FindRowPositions(candidate, rows);
 
@@ -1109,8 +1109,8 @@ internal class StrokeRecognizer : RecognizerBase
 
                 float pc = rs[i];
 
-                FloatPoint p1 = candidate.bctt + topstep * pc;
-                FloatPoint p2 = candidate.bctu + bottomstep * pc;
+                FloatPoint p1 = candidate.TopLeft + topstep * pc;
+                FloatPoint p2 = candidate.TopRight + bottomstep * pc;
 
                 points[i][k] = (GridPoint)FloatPoint.azvj(p1, p2, j4[k]);
 
@@ -1133,10 +1133,10 @@ internal class StrokeRecognizer : RecognizerBase
     {
         float[] positions = new float[columns];
 
-        FloatPoint p1st = FloatPoint.azvj(candidate.bctt, candidate.bctu, start);
-        FloatPoint p2st = FloatPoint.azvj(candidate.bctt, candidate.bctu, start + span);
-        FloatPoint p1 = FloatPoint.azvj(candidate.bctr, candidate.bcts, start);
-        FloatPoint p2 = FloatPoint.azvj(candidate.bctr, candidate.bcts, start + span);
+        FloatPoint p1st = FloatPoint.azvj(candidate.TopLeft, candidate.TopRight, start);
+        FloatPoint p2st = FloatPoint.azvj(candidate.TopLeft, candidate.TopRight, start + span);
+        FloatPoint p1 = FloatPoint.azvj(candidate.BottomLeft, candidate.BottomRight, start);
+        FloatPoint p2 = FloatPoint.azvj(candidate.BottomLeft, candidate.BottomRight, start + span);
 
         Vector tt = p1 - p1st;
         Vector tb = p2st - p1st;
@@ -1205,11 +1205,11 @@ internal class StrokeRecognizer : RecognizerBase
 
     private float[] FindRowPositions(CurveCandidate candidate, int rows)
     {
-        Vector top = candidate.bctr - candidate.bctt;
-        Vector bottom = candidate.bcts - candidate.bctu;
-        Vector left = candidate.bctu - candidate.bctt;
+        Vector top = candidate.BottomLeft - candidate.TopLeft;
+        Vector bottom = candidate.BottomRight - candidate.TopRight;
+        Vector left = candidate.TopRight - candidate.TopLeft;
         int lc = (int)left.Length;
-        Vector right = candidate.bctr - candidate.bctt;
+        Vector right = candidate.BottomLeft - candidate.TopLeft;
 
         int rc = (int)right.Length;
 
@@ -1219,8 +1219,8 @@ internal class StrokeRecognizer : RecognizerBase
         for (int x = 0; x < rc; x += 2) // step
         {
             float k = 1.0f * x / rc;
-            FloatPoint p1 = candidate.bctt + top * k;
-            FloatPoint p2 = candidate.bctu + bottom * k;
+            FloatPoint p1 = candidate.TopLeft + top * k;
+            FloatPoint p2 = candidate.TopRight + bottom * k;
 
             LineWalker walker = new LineWalker((GridPoint)p1, (GridPoint)p2);
             int vectors = walker.bmxi;
