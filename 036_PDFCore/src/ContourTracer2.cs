@@ -282,7 +282,7 @@ internal class ContourTracer2 {
         if (strokes != null) {
             foreach (CurveCandidate pat in strokes) {
                 ContourResult pattern = new ContourResult();
-                pattern.Kind = ShapeKind.bmth;
+                pattern.Kind = ShapeKind.Aztec;
                 pattern.Text = "";
                 if (pat.Annotations != null) {
                     foreach (Annotation2 coord in pat.Annotations) {
