@@ -24,7 +24,7 @@ internal class AztecReader : RecognizerBase
 		Grid grid = new Grid(this.Image);
 		AztecDetector detector = new AztecDetector(grid, this.bmuj, this.tryHarder);
 		ContourResult[] array = new ContourResult[0];
-		if (this.azyp())
+		if (this.IsAborted())
 		{
 			throw new AbortException();
 		}

@@ -10,8 +10,8 @@ internal class StitchPlanner : RecognizerBase {
             System.Collections.Generic.LinkedList<Edge> edges = new System.Collections.Generic.LinkedList<Edge>();
             System.Collections.Generic.LinkedList<Edge> closedEdges;
             System.Collections.Generic.LinkedList<CurveCandidate> shapes = new System.Collections.Generic.LinkedList<CurveCandidate>();
-            for(int row = 0; row < Image.Height; row += bmud) {
-                if (azyp()) {
+            for(int row = 0; row < Image.Height; row += stepLength) {
+                if (IsAborted()) {
                     throw new AbortException();
                 }
                 BitRow bits = Image.GetRow(row);
@@ -33,7 +33,7 @@ internal class StitchPlanner : RecognizerBase {
                         edges.AddLast(added);
                     }
                 }
-                closedEdges = Edge.bcmm(edges, row);
+                closedEdges = Edge.TakeCompleted(edges, row);
                 foreach(Edge edge in closedEdges) {
                     Edge2 closed = (Edge2) edge;
                     if(closed.Row - closed.bcmr > minHeight && (float)(closed.Row - closed.bcmr) / (float)(closed.bcmq - closed.bcmp) > minAspect && IsClean(closed)) {
@@ -41,7 +41,7 @@ internal class StitchPlanner : RecognizerBase {
                         candidate.Annotations = new Annotation2[] { new ByteSegment(labels[closed.bcmo]) };
                         shapes.AddLast(candidate);
                     }
-                    if (azyp()) {
+                    if (IsAborted()) {
                         throw new AbortException();
                     }
                 }

@@ -75,13 +75,13 @@ internal class StrokeRecognizer : RecognizerBase
             // if no scan aborted begin analisis lines from j to j + indent
             BitRow row = Image.GetRow(j);
             ScanRow(j, row);
-            if (azyp()) throw new AbortException();
+            if (IsAborted()) throw new AbortException();
         }
 
         foreach (Edge2 edge in activeEdges)
         {
             ProcessEdge(edge, true);
-            if (azyp()) throw new AbortException();
+            if (IsAborted()) throw new AbortException();
         }
 
         if (searchAll)
@@ -94,13 +94,13 @@ internal class StrokeRecognizer : RecognizerBase
                 // if no scan was aborted begin analisis lines from j to j + indent
                 BitRow column = Image.GetColumn(j);
                 ScanColumn(j, column);
-                if (azyp()) throw new AbortException();
+                if (IsAborted()) throw new AbortException();
             }
 
             foreach (Edge2 edge in activeEdges)
             {
                 ProcessEdge(edge, false);
-                if (azyp()) throw new AbortException();
+                if (IsAborted()) throw new AbortException();
             }
         }
 
@@ -174,7 +174,7 @@ internal class StrokeRecognizer : RecognizerBase
             }
         }
 
-        closedEdges = Edge.bcmm(activeEdges, row);
+        closedEdges = Edge.TakeCompleted(activeEdges, row);
 
         foreach (Edge closed in closedEdges)
         {
@@ -217,7 +217,7 @@ internal class StrokeRecognizer : RecognizerBase
             }
         }
 
-        closedEdges = Edge.bcmm(activeEdges, column);
+        closedEdges = Edge.TakeCompleted(activeEdges, column);
 
         foreach (Edge closed in closedEdges)
         {
