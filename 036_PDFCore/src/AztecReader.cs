@@ -23,7 +23,7 @@ internal class AztecReader : RecognizerBase
 	{
 		Grid grid = new Grid(this.Image);
 		AztecDetector detector = new AztecDetector(grid, this.bmuj, this.tryHarder);
-		ContourResult[] array = new ContourResult[0];
+		ContourResult[] results = new ContourResult[0];
 		if (this.IsAborted())
 		{
 			throw new AbortException();
@@ -38,8 +38,8 @@ internal class AztecReader : RecognizerBase
 		builder.MinSegmentCount = this.maxSize;
 		builder.deadline = this.azxv;
 		ContourResult[] first = builder.Trace(this.Image, detector, this.bmue, this.bmuf);
-		array = this.MergeResults(array, first);
-		return array;
+		results = this.MergeResults(results, first);
+		return results;
 	}
 
 	private ContourResult[] MergeResults(ContourResult[] dest, ContourResult[] src)
@@ -48,16 +48,16 @@ internal class AztecReader : RecognizerBase
 		for (int i = 0; i < src.Length; i++)
 		{
 			ContourResult result = src[i];
-			bool flag = false;
+			bool overlaps = false;
 			foreach (ContourResult existing in dest)
 			{
 				if (existing.Bounds.IntersectsWith(result.Bounds))
 				{
-					flag = true;
+					overlaps = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!overlaps)
 			{
 				list.Add(result);
 			}

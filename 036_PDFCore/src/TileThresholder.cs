@@ -92,10 +92,10 @@ internal class TileThresholder : ImageTileBase
 	{
 		int width = source.bmtf;
 		int height = source.bmtg;
-		int[][] array = new int[tilesY][];
-		for (int i = 0; i < array.Length; i++)
+		int[][] thresholds = new int[tilesY][];
+		for (int i = 0; i < thresholds.Length; i++)
 		{
-			array[i] = new int[tilesX];
+			thresholds[i] = new int[tilesX];
 		}
 		for (int j = 0; j < tilesY; j++)
 		{
@@ -131,17 +131,17 @@ internal class TileThresholder : ImageTileBase
 				// gets max*2+1, e.g. 81 for max 40, so every pixel is set. Otherwise it gets about
 				// half the minimum, so no pixel is set. Other tiles use the mean of their 64
 				// pixels.
-				array[j][k] = ((max - min <= 24) ? ((max < 50) ? (max * 2 + 1) : ((min <= 200) ? (min >> 1) : (min / 2 - 1))) : (sum >> 6));
+				thresholds[j][k] = ((max - min <= 24) ? ((max < 50) ? (max * 2 + 1) : ((min <= 200) ? (min >> 1) : (min / 2 - 1))) : (sum >> 6));
 			}
 		}
-		return array;
+		return thresholds;
 	}
 
 	private void ApplySmoothedThresholds(int tilesX, int tilesY, int[][] tileThresholds)
 	{
 		int width = source.bmtf;
 		int height = source.bmtg;
-		int[,] array = new int[tilesY, tilesX];
+		int[,] averages = new int[tilesY, tilesX];
 		int[,] blocks = new int[tilesY / 6 + 1, tilesX / 6 + 1];
 		for (int i = 0; i < tilesY; i++)
 		{
@@ -167,21 +167,21 @@ internal class TileThresholder : ImageTileBase
 					}
 				}
 				int average = sum / 25;
-				array[i, j] = average;
+				averages[i, j] = average;
 			}
 		}
 		int blocksY = tilesY / 6;
 		int blocksX = tilesX / 6;
 		// Block averaging needs more than two 6x6-tile blocks each way, which means at least 18
 		// tiles (144 pixels).
-		bool flag = blocksY > 2 && blocksX > 2;
-		if (flag)
+		bool useBlocks = blocksY > 2 && blocksX > 2;
+		if (useBlocks)
 		{
 			for (int l = 0; l < tilesY; l++)
 			{
 				for (int m = 0; m < tilesX; m++)
 				{
-					int value = array[l, m];
+					int value = averages[l, m];
 					int blockX = m / 6;
 					int blockY = l / 6;
 					blocks[blockY, blockX] += value;
@@ -209,8 +209,8 @@ internal class TileThresholder : ImageTileBase
 				{
 					left = width - 8;
 				}
-				int threshold = array[tileY, tileX];
-				if (flag)
+				int threshold = averages[tileY, tileX];
+				if (useBlocks)
 				{
 					int blockX = tileX / 6;
 					int blockY = tileY / 6;
