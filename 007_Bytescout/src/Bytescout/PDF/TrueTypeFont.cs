@@ -47,12 +47,12 @@ namespace Bytescout.PDF
 		internal override float GetTextHeight(float fontSize)
 		{
 			Rectangle box = BoundingBox;
-			float num = box.Height;
-			if (num == 0f)
+			float height = box.Height;
+			if (height == 0f)
 			{
-				num = GetDescriptorHeight();
+				height = GetDescriptorHeight();
 			}
-			return num * fontSize / 1000f;
+			return height * fontSize / 1000f;
 		}
 
 		internal override float MeasureWidth(string text, float fontSize)
@@ -117,14 +117,14 @@ namespace Bytescout.PDF
 			StringBuilder builder = new StringBuilder(array.Length / 2 + 1);
 			for (int i = 0; i < array.Length - 1; i += 2)
 			{
-				ushort num = (ushort)(array[i] * 256 + array[i + 1]);
-				char c = _toUnicode.GetCharForCode(num);
+				ushort code = (ushort)(array[i] * 256 + array[i + 1]);
+				char c = _toUnicode.GetCharForCode(code);
 				if (c == '\0')
 				{
-					string str = _toUnicode.GetStringForCode(num);
+					string str = _toUnicode.GetStringForCode(code);
 					if (str == null)
 					{
-						c = _encoding.GetChar(num);
+						c = _encoding.GetChar(code);
 						if (c != 0)
 						{
 							builder.Append(c);
@@ -220,12 +220,12 @@ namespace Bytescout.PDF
 					PdfNumber widthValue = widths[i + 2] as PdfNumber;
 					if (widthValue != null)
 					{
-						ushort num = (ushort)widthValue.GetValue();
-						ushort num2 = (ushort)first.GetValue();
-						while (num2 <= (ushort)((PdfNumber)next).GetValue())
+						ushort width = (ushort)widthValue.GetValue();
+						ushort code = (ushort)first.GetValue();
+						while (code <= (ushort)((PdfNumber)next).GetValue())
 						{
-							_widths.Add(num2, num);
-							num2 = (ushort)(num2 + 1);
+							_widths.Add(code, width);
+							code = (ushort)(code + 1);
 						}
 					}
 					i += 2;
@@ -235,14 +235,14 @@ namespace Bytescout.PDF
 				{
 					continue;
 				}
-				ushort num3 = (ushort)first.GetValue();
+				ushort firstCode = (ushort)first.GetValue();
 				PdfArray list = (PdfArray)next;
-				for (ushort num4 = 0; num4 < list.Count; num4 = (ushort)(num4 + 1))
+				for (ushort offset = 0; offset < list.Count; offset = (ushort)(offset + 1))
 				{
-					PdfNumber value = list[num4] as PdfNumber;
+					PdfNumber value = list[offset] as PdfNumber;
 					if (value != null)
 					{
-						_widths.Add((ushort)(num3 + num4), (ushort)value.GetValue());
+						_widths.Add((ushort)(firstCode + offset), (ushort)value.GetValue());
 					}
 				}
 				i++;
@@ -333,25 +333,25 @@ namespace Bytescout.PDF
 		internal static CmapTable ReadCmapTable(ByteTextReader reader)
 		{
 			reader.Position = 4;
-			ushort num = (ushort)reader.ReadUInt16();
+			ushort tableCount = (ushort)reader.ReadUInt16();
 			_ = (ushort)reader.ReadUInt16();
 			_ = (ushort)reader.ReadUInt16();
 			_ = (ushort)reader.ReadUInt16();
-			int num2 = -1;
-			int num3 = -1;
-			for (int i = 0; i < num; i++)
+			int tableOffset = -1;
+			int tableLength = -1;
+			for (int i = 0; i < tableCount; i++)
 			{
 				TableRecord record = new TableRecord();
 				record.Read(reader);
 				if (record.Tag == "head")
 				{
-					num2 = (int)record.Offset;
-					num3 = (int)record.Length;
+					tableOffset = (int)record.Offset;
+					tableLength = (int)record.Length;
 					break;
 				}
 			}
 			CmapTable table = new CmapTable();
-			table.Load(reader, num2, num3);
+			table.Load(reader, tableOffset, tableLength);
 			return table;
 		}
 	}
@@ -500,60 +500,60 @@ namespace Bytescout.PDF
 		{
 			List<char> chars = map.Chars;
 			chars.Sort();
-			List<ushort> list = new List<ushort>();
-			List<ushort> list2 = new List<ushort>();
-			List<ushort> list3 = new List<ushort>();
-			List<ushort> list4 = new List<ushort>();
+			List<ushort> endCodes = new List<ushort>();
+			List<ushort> startCodes = new List<ushort>();
+			List<ushort> idDeltas = new List<ushort>();
+			List<ushort> idRangeOffsets = new List<ushort>();
 			for (int i = 0; i < chars.Count; i++)
 			{
-				ushort num = (ushort)(map.GetGlyph(chars[i]) - chars[i] + 65536);
-				list2.Add(chars[i]);
-				list3.Add(num);
-				list4.Add(0);
+				ushort delta = (ushort)(map.GetGlyph(chars[i]) - chars[i] + 65536);
+				startCodes.Add(chars[i]);
+				idDeltas.Add(delta);
+				idRangeOffsets.Add(0);
 				int j = i;
 				for (; j < chars.Count; j++)
 				{
-					if (j == chars.Count - 1 || chars[j] + 1 != chars[j + 1] || num != map.GetGlyph(chars[j + 1]) - chars[j + 1] + 65536)
+					if (j == chars.Count - 1 || chars[j] + 1 != chars[j + 1] || delta != map.GetGlyph(chars[j + 1]) - chars[j + 1] + 65536)
 					{
 						break;
 					}
 				}
 				i = j;
-				list.Add(chars[i]);
+				endCodes.Add(chars[i]);
 			}
-			list.Add(ushort.MaxValue);
-			list2.Add(ushort.MaxValue);
-			list3.Add(1);
-			list4.Add(0);
-			ushort num2 = (ushort)(list.Count * 2);
-			ushort b = 0;
-			ushort num3 = GetLargestPowerOfTwo((ushort)(num2 / 2), ref b);
-			ushort num4 = (ushort)(2 * num3);
-			ushort num5 = b;
-			ushort num6 = (ushort)(num2 - num4);
+			endCodes.Add(ushort.MaxValue);
+			startCodes.Add(ushort.MaxValue);
+			idDeltas.Add(1);
+			idRangeOffsets.Add(0);
+			ushort segCountX2 = (ushort)(endCodes.Count * 2);
+			ushort exponent = 0;
+			ushort powerOfTwo = GetLargestPowerOfTwo((ushort)(segCountX2 / 2), ref exponent);
+			ushort searchRange = (ushort)(2 * powerOfTwo);
+			ushort entrySelector = exponent;
+			ushort rangeShift = (ushort)(segCountX2 - searchRange);
 			byte[] result;
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
-				memoryStream.Write(BigEndianConverter.GetBytesUInt16(num2), 0, 2);
-				memoryStream.Write(BigEndianConverter.GetBytesUInt16(num4), 0, 2);
-				memoryStream.Write(BigEndianConverter.GetBytesUInt16(num5), 0, 2);
-				memoryStream.Write(BigEndianConverter.GetBytesUInt16(num6), 0, 2);
-				for (int k = 0; k < list.Count; k++)
+				memoryStream.Write(BigEndianConverter.GetBytesUInt16(segCountX2), 0, 2);
+				memoryStream.Write(BigEndianConverter.GetBytesUInt16(searchRange), 0, 2);
+				memoryStream.Write(BigEndianConverter.GetBytesUInt16(entrySelector), 0, 2);
+				memoryStream.Write(BigEndianConverter.GetBytesUInt16(rangeShift), 0, 2);
+				for (int k = 0; k < endCodes.Count; k++)
 				{
-					memoryStream.Write(BigEndianConverter.GetBytesUInt16(list[k]), 0, 2);
+					memoryStream.Write(BigEndianConverter.GetBytesUInt16(endCodes[k]), 0, 2);
 				}
 				memoryStream.Write(BigEndianConverter.GetBytesUInt16(0), 0, 2);
-				for (int l = 0; l < list2.Count; l++)
+				for (int l = 0; l < startCodes.Count; l++)
 				{
-					memoryStream.Write(BigEndianConverter.GetBytesUInt16(list2[l]), 0, 2);
+					memoryStream.Write(BigEndianConverter.GetBytesUInt16(startCodes[l]), 0, 2);
 				}
-				for (int m = 0; m < list3.Count; m++)
+				for (int m = 0; m < idDeltas.Count; m++)
 				{
-					memoryStream.Write(BigEndianConverter.GetBytesUInt16(list3[m]), 0, 2);
+					memoryStream.Write(BigEndianConverter.GetBytesUInt16(idDeltas[m]), 0, 2);
 				}
-				for (int n = 0; n < list4.Count; n++)
+				for (int n = 0; n < idRangeOffsets.Count; n++)
 				{
-					memoryStream.Write(BigEndianConverter.GetBytesUInt16(list4[n]), 0, 2);
+					memoryStream.Write(BigEndianConverter.GetBytesUInt16(idRangeOffsets[n]), 0, 2);
 				}
 				result = new byte[memoryStream.Length];
 				memoryStream.Position = 0L;
@@ -569,33 +569,33 @@ namespace Bytescout.PDF
 			_searchRange = (ushort)reader.ReadUInt16();
 			_entrySelector = (ushort)reader.ReadUInt16();
 			_rangeShift = (ushort)reader.ReadUInt16();
-			int num = _segCountX2 / 2;
-			for (int i = 0; i < num; i++)
+			int segCount = _segCountX2 / 2;
+			for (int i = 0; i < segCount; i++)
 			{
 				_endCodes.Add((ushort)reader.ReadUInt16());
 			}
 			_reservedPad = (ushort)reader.ReadUInt16();
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < segCount; j++)
 			{
 				_startCodes.Add((ushort)reader.ReadUInt16());
 			}
-			for (int k = 0; k < num; k++)
+			for (int k = 0; k < segCount; k++)
 			{
 				_idDeltas.Add((ushort)reader.ReadUInt16());
 			}
-			for (int l = 0; l < num; l++)
+			for (int l = 0; l < segCount; l++)
 			{
 				_idRangeOffsets.Add((ushort)reader.ReadUInt16());
 			}
-			int num2 = 0;
-			for (int m = 0; m < num - 1; m++)
+			int glyphIdCount = 0;
+			for (int m = 0; m < segCount - 1; m++)
 			{
 				if (_idRangeOffsets[m] != 0)
 				{
-					num2 += _endCodes[m] - _startCodes[m] + 1;
+					glyphIdCount += _endCodes[m] - _startCodes[m] + 1;
 				}
 			}
-			for (int n = 0; n < num2; n++)
+			for (int n = 0; n < glyphIdCount; n++)
 			{
 				_glyphIds.Add((ushort)reader.ReadUInt16());
 			}
@@ -607,28 +607,28 @@ namespace Bytescout.PDF
 			{
 				return 0;
 			}
-			int num = _segCountX2 / 2;
+			int segCount = _segCountX2 / 2;
 			try
 			{
-				ushort num2 = FindSegment(code);
-				if (_startCodes[num2] > code)
+				ushort segment = FindSegment(code);
+				if (_startCodes[segment] > code)
 				{
 					return 0;
 				}
-				ushort b = 0;
-				if (_idRangeOffsets[num2] == 0)
+				ushort glyph = 0;
+				if (_idRangeOffsets[segment] == 0)
 				{
-					b = (ushort)(code + _idDeltas[num2]);
+					glyph = (ushort)(code + _idDeltas[segment]);
 				}
 				else
 				{
-					int num3 = _idRangeOffsets[num2] + (code - _startCodes[num2]) * 2;
-					int num4 = (num - num2) * 2;
-					num3 -= num4;
-					int index = num3 / 2;
-					b = (ushort)(_glyphIds[index] + _idDeltas[num2]);
+					int glyphOffset = _idRangeOffsets[segment] + (code - _startCodes[segment]) * 2;
+					int bytesToGlyphIds = (segCount - segment) * 2;
+					glyphOffset -= bytesToGlyphIds;
+					int index = glyphOffset / 2;
+					glyph = (ushort)(_glyphIds[index] + _idDeltas[segment]);
 				}
-				return b;
+				return glyph;
 			}
 			catch
 			{
@@ -638,21 +638,21 @@ namespace Bytescout.PDF
 
 		private static ushort GetLargestPowerOfTwo(ushort value, ref ushort exponent)
 		{
-			ushort num = 1;
-			ushort num2 = 0;
-			while (num <= value)
+			ushort power = 1;
+			ushort count = 0;
+			while (power <= value)
 			{
-				num = (ushort)(num * 2);
-				num2 = (ushort)(num2 + 1);
+				power = (ushort)(power * 2);
+				count = (ushort)(count + 1);
 			}
-			exponent = (ushort)(num2 - 1);
-			return (ushort)(num / 2);
+			exponent = (ushort)(count - 1);
+			return (ushort)(power / 2);
 		}
 
 		private ushort FindSegment(ushort code)
 		{
-			int num = _segCountX2 / 2;
-			for (int i = 0; i < num; i++)
+			int segCount = _segCountX2 / 2;
+			for (int i = 0; i < segCount; i++)
 			{
 				if (_endCodes[i] >= code)
 				{
@@ -675,17 +675,17 @@ namespace Bytescout.PDF
 			MemoryStream memoryStream = new MemoryStream();
 			List<char> chars = map.Chars;
 			chars.Sort();
-			ushort num = chars[0];
-			memoryStream.Write(BigEndianConverter.GetBytesUInt16(num), 0, 2);
-			ushort num2 = (ushort)(chars[chars.Count - 1] - chars[0] + 1);
-			memoryStream.Write(BigEndianConverter.GetBytesUInt16(num2), 0, 2);
-			ushort num3 = 0;
-			for (int num4 = 0; num4 < num2; num4++)
+			ushort firstCode = chars[0];
+			memoryStream.Write(BigEndianConverter.GetBytesUInt16(firstCode), 0, 2);
+			ushort entryCount = (ushort)(chars[chars.Count - 1] - chars[0] + 1);
+			memoryStream.Write(BigEndianConverter.GetBytesUInt16(entryCount), 0, 2);
+			ushort charIndex = 0;
+			for (int offset = 0; offset < entryCount; offset++)
 			{
-				if (num4 + num == chars[num3])
+				if (offset + firstCode == chars[charIndex])
 				{
-					memoryStream.Write(BigEndianConverter.GetBytesUInt16(map.GetGlyph(chars[num3])), 0, 2);
-					num3 = (ushort)(num3 + 1);
+					memoryStream.Write(BigEndianConverter.GetBytesUInt16(map.GetGlyph(chars[charIndex])), 0, 2);
+					charIndex = (ushort)(charIndex + 1);
 				}
 				else
 				{
@@ -703,7 +703,7 @@ namespace Bytescout.PDF
 			base.ReadHeader(reader);
 			_firstCode = (ushort)reader.ReadUInt16();
 			_entryCount = (ushort)reader.ReadUInt16();
-			for (int num = 0; num < _entryCount; num++)
+			for (int i = 0; i < _entryCount; i++)
 			{
 				_glyphIds.Add((ushort)reader.ReadUInt16());
 			}
@@ -711,12 +711,12 @@ namespace Bytescout.PDF
 
 		public override ushort GetGlyphIndex(ushort code)
 		{
-			ushort num = GetIndex(code);
-			if (num >= _entryCount)
+			ushort index = GetIndex(code);
+			if (index >= _entryCount)
 			{
 				return 0;
 			}
-			return _glyphIds[num];
+			return _glyphIds[index];
 		}
 
 		private ushort GetIndex(ushort code)
