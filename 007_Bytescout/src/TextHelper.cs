@@ -22,22 +22,22 @@ internal static class TextHelper
 				break;
 			}
 		}
-		int num = (int)(buf.Position - position);
-		if (num == 0)
+		int length = (int)(buf.Position - position);
+		if (length == 0)
 			return null;
-		byte[] array = new byte[num];
+		byte[] array = new byte[length];
 		buf.Seek(position, SeekOrigin.Begin);
-		buf.Read(array, 0, num);
-		return ASCIIEncoding.ASCII.GetString(array, 0, num);
+		buf.Read(array, 0, length);
+		return ASCIIEncoding.ASCII.GetString(array, 0, length);
 	}
 
 	public static void WriteDouble(double doubleValue, Stream fileStream)
 	{
-		long num = (long)doubleValue;
-		int num2 = (int)((doubleValue - num) * 1E+08);
-		num = AbsoluteLong(num);
-		num2 = AbsoluteInt(num2);
-		if (num == 0L && num2 == 0)
+		long integerPart = (long)doubleValue;
+		int fraction = (int)((doubleValue - integerPart) * 1E+08);
+		integerPart = AbsoluteLong(integerPart);
+		fraction = AbsoluteInt(fraction);
+		if (integerPart == 0L && fraction == 0)
 		{
 			fileStream.WriteByte(48);
 			return;
@@ -46,28 +46,28 @@ internal static class TextHelper
 		int count = 0;
 		if (doubleValue < 0.0)
 			fileStream.WriteByte(45);
-		if (num == 0L)
+		if (integerPart == 0L)
 			fileStream.WriteByte(48);
-		while (num != 0L)
+		while (integerPart != 0L)
 		{
-			arr[count] = (byte)(num % 10L + 48L);
-			num /= 10L;
+			arr[count] = (byte)(integerPart % 10L + 48L);
+			integerPart /= 10L;
 			count++;
 		}
 		for (int i = 0; i < count; i++)
 			fileStream.WriteByte(arr[count - i - 1]);
-		if (num2 == 0)
+		if (fraction == 0)
 			return;
 		fileStream.WriteByte(46);
 		for (int i = 0; i < 8; i++)
 		{
-			arr[i] = (byte)(num2 % 10 + 48);
-			num2 /= 10;
+			arr[i] = (byte)(fraction % 10 + 48);
+			fraction /= 10;
 		}
-		int num4 = 0;
+		int trailingZeros = 0;
 		for (int i = 0; i < 8 && arr[i] == 48; i++)
-			num4++;
-		for (int j = 0; j < 8 - num4; j++)
+			trailingZeros++;
+		for (int j = 0; j < 8 - trailingZeros; j++)
 			fileStream.WriteByte(arr[7 - j]);
 	}
 
@@ -80,20 +80,20 @@ internal static class TextHelper
 
 	public static string FormatBytePair(ushort ucValue)
 	{
-		byte b = (byte)(ucValue / 256);
-		byte b2 = (byte)(ucValue - b * 256);
-		string text2 = "";
-		string text3 = b.ToString(StringLookup.agku("öÈ", 62552));
-		if (text3.Length == 1)
-			text2 = text2 + StringLookup.agku("¨", 62952) + text3;
+		byte high = (byte)(ucValue / 256);
+		byte low = (byte)(ucValue - high * 256);
+		string result = "";
+		string digits = high.ToString(StringLookup.agku("öÈ", 62552));
+		if (digits.Length == 1)
+			result = result + StringLookup.agku("¨", 62952) + digits;
 		else
-			text2 += text3;
-		text3 = b2.ToString(StringLookup.agku("öÈ", 62552));
-		if (text3.Length == 1)
-			text2 = text2 + StringLookup.agku("¨", 62952) + text3;
+			result += digits;
+		digits = low.ToString(StringLookup.agku("öÈ", 62552));
+		if (digits.Length == 1)
+			result = result + StringLookup.agku("¨", 62952) + digits;
 		else
-			text2 += text3;
-		return text2;
+			result += digits;
+		return result;
 	}
 
 	public static DateTime ParseDate(string value)
@@ -176,18 +176,18 @@ internal static class TextHelper
 		return text;
 	}
 
-	private static int AbsoluteInt(int num)
+	private static int AbsoluteInt(int value)
 	{
-		if (num < 0)
-			return -num;
-		return num;
+		if (value < 0)
+			return -value;
+		return value;
 	}
 
-	private static long AbsoluteLong(long kllValue)
+	private static long AbsoluteLong(long value)
 	{
-		if (kllValue < 0)
-			return -kllValue;
-		return kllValue;
+		if (value < 0)
+			return -value;
+		return value;
 	}
 
 	public static bool RewriteFileContent(PdfStream buf, string newVal, float tefValue, float harfNumber = -1f)
@@ -299,16 +299,16 @@ internal static class TextHelper
 		return Enumerable.Any<char>(chrStr, (char chr) => chr > '\u00ff');
 	}
 
-	public static int CountChar(string path, char thpChr)
+	public static int CountChar(string path, char ch)
 	{
-		int num = 0;
+		int count = 0;
 		string text = path;
 		for (int i = 0; i < text.Length; i++)
 		{
 			char c = text[i];
-			if (thpChr == c)
-				num++;
+			if (ch == c)
+				count++;
 		}
-		return num;
+		return count;
 	}
 }

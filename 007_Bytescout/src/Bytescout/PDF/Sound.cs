@@ -18,9 +18,9 @@ namespace Bytescout.PDF
 			get
 			{
 				PdfNumber pdfNumber = this.sound_.Dictionary[StringLookup.Get("", 58849)] as PdfNumber;
-				bool flag = pdfNumber == null;
+				bool missing = pdfNumber == null;
 				float result;
-				if (flag)
+				if (missing)
 				{
 					result = 8000f;
 				}
@@ -44,9 +44,9 @@ namespace Bytescout.PDF
 			get
 			{
 				PdfNumber pdfNumber = this.sound_.Dictionary[StringLookup.Get("", 62567)] as PdfNumber;
-				bool flag = pdfNumber == null;
+				bool missing = pdfNumber == null;
 				int result;
-				if (flag)
+				if (missing)
 				{
 					result = 1;
 				}
@@ -70,9 +70,9 @@ namespace Bytescout.PDF
 			get
 			{
 				PdfNumber pdfNumber = this.sound_.Dictionary[StringLookup.Get("", 59039)] as PdfNumber;
-				bool flag = pdfNumber == null;
+				bool missing = pdfNumber == null;
 				int result;
-				if (flag)
+				if (missing)
 				{
 					result = 8;
 				}
@@ -182,18 +182,18 @@ namespace Bytescout.PDF
 				throw new PDFUnsupportedSoundFormatException();
 			}
 			stm.Position += 4L;
-			byte[] array2 = new byte[2];
-			stm.Read(array2, 0, array2.Length);
-			this.Swap(array2);
-			sound.Dictionary.Set(StringLookup.Get("", 57903), new PdfNumber(BitConverter.ToInt16(array2, 0)));
+			byte[] valueBytes = new byte[2];
+			stm.Read(valueBytes, 0, valueBytes.Length);
+			this.Swap(valueBytes);
+			sound.Dictionary.Set(StringLookup.Get("", 57903), new PdfNumber(BitConverter.ToInt16(valueBytes, 0)));
 			stm.Position += 4L;
-			stm.Read(array2, 0, array2.Length);
-			this.Swap(array2);
-			int bits = BitConverter.ToInt16(array2, 0);
+			stm.Read(valueBytes, 0, valueBytes.Length);
+			this.Swap(valueBytes);
+			int bits = BitConverter.ToInt16(valueBytes, 0);
 			sound.Dictionary.Set(StringLookup.Get("", 57773), new PdfNumber(bits));
-			array2 = new byte[10];
-			stm.Read(array2, 0, array2.Length);
-			sound.Dictionary.Set(StringLookup.Get("", 63679), new PdfNumber((float)BigEndianConverter.ToDouble(array2)));
+			valueBytes = new byte[10];
+			stm.Read(valueBytes, 0, valueBytes.Length);
+			sound.Dictionary.Set(StringLookup.Get("", 63679), new PdfNumber((float)BigEndianConverter.ToDouble(valueBytes)));
 			stm.Read(array, 0, array.Length);
 			if (!(ByteStringConverter.GetString(array) == StringLookup.Get("", 61189)))
 			{
@@ -223,19 +223,19 @@ namespace Bytescout.PDF
 			stm.Read(array, 0, array.Length);
 			this.Swap(array);
 			long chunkEnd = BitConverter.ToInt32(array, 0) + stm.Position;
-			byte[] array2 = new byte[2];
-			stm.Read(array2, 0, array2.Length);
-			this.Swap(array2);
-			int channels = BitConverter.ToInt16(array2, 0);
+			byte[] valueBytes = new byte[2];
+			stm.Read(valueBytes, 0, valueBytes.Length);
+			this.Swap(valueBytes);
+			int channels = BitConverter.ToInt16(valueBytes, 0);
 			sound.Dictionary.Set(StringLookup.Get("", 57909), new PdfNumber(channels));
 			stm.Position += 4L;
-			stm.Read(array2, 0, array2.Length);
-			this.Swap(array2);
-			int bits = BitConverter.ToInt16(array2, 0);
+			stm.Read(valueBytes, 0, valueBytes.Length);
+			this.Swap(valueBytes);
+			int bits = BitConverter.ToInt16(valueBytes, 0);
 			sound.Dictionary.Set(StringLookup.Get("", 59391), new PdfNumber(bits));
-			array2 = new byte[10];
-			stm.Read(array2, 0, array2.Length);
-			sound.Dictionary.Set(StringLookup.Get("", 62702), new PdfNumber((float)BigEndianConverter.ToDouble(array2)));
+			valueBytes = new byte[10];
+			stm.Read(valueBytes, 0, valueBytes.Length);
+			sound.Dictionary.Set(StringLookup.Get("", 62702), new PdfNumber((float)BigEndianConverter.ToDouble(valueBytes)));
 			stm.Read(array, 0, array.Length);
 			if (ByteStringConverter.GetString(array) == StringLookup.Get("", 63000) && channels >= 2)
 			{
@@ -377,13 +377,13 @@ namespace Bytescout.PDF
 
 		private void Swap(byte[] value)
 		{
-			int num = 0;
-			while (num < value.Length / 2)
+			int i = 0;
+			while (i < value.Length / 2)
 			{
-				byte b = value[num];
-				value[num] = value[value.Length - num - 1];
-				value[value.Length - num - 1] = b;
-				num++;
+				byte b = value[i];
+				value[i] = value[value.Length - i - 1];
+				value[value.Length - i - 1] = b;
+				i++;
 			}
 		}
 
