@@ -125,13 +125,13 @@ namespace Bytescout.PDF
 
 		private void ParseNotice(ByteTextReader b)
 		{
-			int num = b.IndexOfRange(StringLookup.agku("⅗ࢁ⍍㉔", 61448), 0, eexecStart);
-			if (num <= 0)
+			int keyIndex = b.IndexOfRange(StringLookup.agku("⅗ࢁ⍍㉔", 61448), 0, eexecStart);
+			if (keyIndex <= 0)
 			{
 				notice = StringLookup.agku("ֳࢱञ⁕⨶", 62405);
 				return;
 			}
-			b.Position = num + 9;
+			b.Position = keyIndex + 9;
 			b.SkipWhitespace();
 			if (b.PeekByte() != 40)
 			{
@@ -149,26 +149,26 @@ namespace Bytescout.PDF
 
 		private void ParseLineThickness(ByteTextReader b)
 		{
-			int num = b.IndexOfRange(StringLookup.agku("࣏ᦦ⏱㉐", 58187), 0, eexecStart);
-			if (num <= 0)
+			int keyIndex = b.IndexOfRange(StringLookup.agku("࣏ᦦ⏱㉐", 58187), 0, eexecStart);
+			if (keyIndex <= 0)
 			{
 				return;
 			}
-			b.Position = num + 12;
+			b.Position = keyIndex + 12;
 			b.SkipWhitespace();
 			b.ReadToken();
-			float num3 = (float)b.TokenSink.ParseDouble(out bool b2);
-			lineThickness = (int)num3;
+			float thickness = (float)b.TokenSink.ParseDouble(out bool parsed);
+			lineThickness = (int)thickness;
 		}
 
 		private void ParseFontBBox(ByteTextReader b)
 		{
-			int num = b.IndexOfRange(StringLookup.agku("⅛⁉ᶗ㉅", 60524), 0, eexecStart);
-			if (num <= 0)
+			int keyIndex = b.IndexOfRange(StringLookup.agku("⅛⁉ᶗ㉅", 60524), 0, eexecStart);
+			if (keyIndex <= 0)
 			{
 				return;
 			}
-			b.Position = num + 9;
+			b.Position = keyIndex + 9;
 			b.SkipWhitespace();
 			if (b.PeekByte() != 123 && b.PeekByte() != 91)
 			{
@@ -176,39 +176,39 @@ namespace Bytescout.PDF
 			}
 			b.Position++;
 			b.ReadToken();
-			int x = (int)b.TokenSink.ParseDouble(out bool b2);
+			int x = (int)b.TokenSink.ParseDouble(out bool parsed);
 			b.ReadToken();
-			int y = (int)b.TokenSink.ParseDouble(out b2);
+			int y = (int)b.TokenSink.ParseDouble(out parsed);
 			b.ReadToken();
-			int width = (int)b.TokenSink.ParseDouble(out b2);
+			int width = (int)b.TokenSink.ParseDouble(out parsed);
 			b.ReadToken();
-			int height = (int)b.TokenSink.ParseDouble(out b2);
+			int height = (int)b.TokenSink.ParseDouble(out parsed);
 			fontBBox = new Rectangle(x, y, width, height);
 		}
 
 		private void ParseEncoding(ByteTextReader b)
 		{
-			int num = b.IndexOfRange(StringLookup.agku("⁝ᦦᜱ᯳", 63704), 0, eexecStart);
-			if (num <= 0)
+			int keyIndex = b.IndexOfRange(StringLookup.agku("⁝ᦦᜱ᯳", 63704), 0, eexecStart);
+			if (keyIndex <= 0)
 			{
 				throw new PDFWrongFontFileException();
 			}
-			b.Position = num + 9;
+			b.Position = keyIndex + 9;
 			b.SkipWhitespace();
 			b.ReadToken();
 			ByteNumberSpan token = b.TokenSink;
-			token.ParseInteger(out bool b2);
-			if (!b2)
+			token.ParseInteger(out bool isNumber);
+			if (!isNumber)
 			{
 				fontName = token.ToString();
 				return;
 			}
 			b.ReadToken();
-			int num2 = b.Position;
+			int savedPosition = b.Position;
 			b.ReadToken();
 			if (token.MatchesText(StringLookup.agku("ג㌲ज᝸⁙", 57722)))
 			{
-				b.Position = num2;
+				b.Position = savedPosition;
 			}
 			else
 			{
@@ -244,8 +244,8 @@ namespace Bytescout.PDF
 				}
 				b.SkipWhitespace();
 				b.ReadToken();
-				int num4 = token.ParseInteger(out bool b3);
-				if (!b3)
+				int code = token.ParseInteger(out bool parsed);
+				if (!parsed)
 				{
 					throw new PDFWrongFontFileException();
 				}
@@ -264,7 +264,7 @@ namespace Bytescout.PDF
 					throw new PDFWrongFontFileException();
 				}
 				b.SkipWhitespace();
-				encoding.Add(new KeyValuePair<ushort, string>((ushort)num4, value));
+				encoding.Add(new KeyValuePair<ushort, string>((ushort)code, value));
 			}
 		}
 
@@ -284,12 +284,12 @@ namespace Bytescout.PDF
 				{
 					Decrypt(ReadHexByte(b), ref key);
 				}
-				int i2 = 0;
+				int index = 0;
 				while (b.Position <= eexecStart + eexecLength)
 				{
 					byte value = ReadHexByte(b);
-					array[i2] = Decrypt(value, ref key);
-					i2++;
+					array[index] = Decrypt(value, ref key);
+					index++;
 				}
 			}
 			else
@@ -332,10 +332,10 @@ namespace Bytescout.PDF
 				}
 				reader.Position++;
 				reader.ReadToken();
-				string text = reader.TokenSink.ToString();
+				string glyphName = reader.TokenSink.ToString();
 				reader.ReadToken();
-				int num = reader.TokenSink.ParseInteger(out bool b2);
-				if (!b2)
+				int length = reader.TokenSink.ParseInteger(out bool parsed);
+				if (!parsed)
 				{
 					return false;
 				}
@@ -345,9 +345,9 @@ namespace Bytescout.PDF
 					return false;
 				}
 				reader.Position++;
-				int i2 = 0;
-				ReadGlyphWidth(reader, num, ref i2);
-				charStrings.Add(text, i2);
+				int width = 0;
+				ReadGlyphWidth(reader, length, ref width);
+				charStrings.Add(glyphName, width);
 				reader.SkipWhitespace();
 				reader.ReadToken();
 				if (!reader.TokenSink.MatchesText(StringLookup.agku("ג᝷ⅱ᙮", 62449)) && !reader.TokenSink.MatchesText(StringLookup.agku("ג᝷ⅱ᙮", 62133)))
@@ -358,12 +358,12 @@ namespace Bytescout.PDF
 			}
 		}
 
-		private bool ReadGlyphWidth(ByteTextReader b, int i, ref int k)
+		private bool ReadGlyphWidth(ByteTextReader b, int length, ref int width)
 		{
-			return ReadGlyphWidth(b, i, ref k, 0);
+			return ReadGlyphWidth(b, length, ref width, 0);
 		}
 
-		private bool ReadGlyphWidth(ByteTextReader b, int i, ref int k, int depth)
+		private bool ReadGlyphWidth(ByteTextReader b, int length, ref int width, int depth)
 		{
 			if (depth > 10)
 			{
@@ -374,40 +374,40 @@ namespace Bytescout.PDF
 			{
 				Decrypt(b.ReadByte(), ref key);
 			}
-			int num2 = 0;
-			for (int num3 = 4; num3 < i; num3++)
+			int number = 0;
+			for (int offset = 4; offset < length; offset++)
 			{
-				byte b2 = Decrypt(b.ReadByte(), ref key);
-				if (b2 >= 32)
+				byte code = Decrypt(b.ReadByte(), ref key);
+				if (code >= 32)
 				{
-					num2 = DecodeNumber(b2, ref key, b, ref num3);
+					number = DecodeNumber(code, ref key, b, ref offset);
 				}
-				else if (b2 == 10)
+				else if (code == 10)
 				{
 					int position = b.Position;
 					if (subroutines == null)
 					{
 						ReadSubroutines(b);
 					}
-					if (num2 < 0 || num2 >= subroutines.Length)
+					if (number < 0 || number >= subroutines.Length)
 					{
 						throw new PDFWrongFontFileException();
 					}
-					Subroutine subroutine = subroutines[num2];
+					Subroutine subroutine = subroutines[number];
 					b.Position = subroutine.Offset;
-					if (ReadGlyphWidth(b, subroutine.Length, ref num2, depth + 1))
+					if (ReadGlyphWidth(b, subroutine.Length, ref number, depth + 1))
 					{
-						k = num2;
+						width = number;
 						b.Position = position;
-						b.Position += i - num3;
+						b.Position += length - offset;
 						return true;
 					}
 					b.Position = position;
 				}
-				else if (b2 == 13)
+				else if (code == 13)
 				{
-					b.Position += i - num3;
-					k = num2;
+					b.Position += length - offset;
+					width = number;
 					return true;
 				}
 			}
@@ -417,12 +417,12 @@ namespace Bytescout.PDF
 		private bool SeekCharStrings(ByteTextReader b)
 		{
 			b.Position = 0;
-			int num2 = b.IndexOf(StringLookup.agku("ג⌲ᝡ″", 59134));
-			if (num2 <= 0)
+			int keyIndex = b.IndexOf(StringLookup.agku("ג⌲ᝡ″", 59134));
+			if (keyIndex <= 0)
 			{
 				return false;
 			}
-			b.Position = num2 + 12;
+			b.Position = keyIndex + 12;
 			while (true)
 			{
 				b.ReadToken();
@@ -439,32 +439,32 @@ namespace Bytescout.PDF
 			return true;
 		}
 
-		private int DecodeNumber(byte b, ref ushort i, ByteTextReader k, ref int o)
+		private int DecodeNumber(byte b, ref ushort key, ByteTextReader reader, ref int offset)
 		{
-			int num;
+			int value;
 			if (b >= 32 && b <= 246)
 			{
-				num = b - 139;
+				value = b - 139;
 			}
 			else if (b >= 247 && b <= 250)
 			{
-				num = (b - 247) * 256 + 108 + Decrypt(k.ReadByte(), ref i);
-				o++;
+				value = (b - 247) * 256 + 108 + Decrypt(reader.ReadByte(), ref key);
+				offset++;
 			}
 			else if (b >= 251 && b <= 254)
 			{
-				num = -(b - 251) * 256 - 108 - Decrypt(k.ReadByte(), ref i);
-				o++;
+				value = -(b - 251) * 256 - 108 - Decrypt(reader.ReadByte(), ref key);
+				offset++;
 			}
 			else
 			{
-				num = (Decrypt(k.ReadByte(), ref i) & 0xFF) << 24;
-				num |= (Decrypt(k.ReadByte(), ref i) & 0xFF) << 16;
-				num |= (Decrypt(k.ReadByte(), ref i) & 0xFF) << 8;
-				num |= (Decrypt(k.ReadByte(), ref i) & 0xFF);
-				o += 4;
+				value = (Decrypt(reader.ReadByte(), ref key) & 0xFF) << 24;
+				value |= (Decrypt(reader.ReadByte(), ref key) & 0xFF) << 16;
+				value |= (Decrypt(reader.ReadByte(), ref key) & 0xFF) << 8;
+				value |= (Decrypt(reader.ReadByte(), ref key) & 0xFF);
+				offset += 4;
 			}
-			return num;
+			return value;
 		}
 
 		private byte ReadHexByte(ByteTextReader b)
@@ -473,8 +473,8 @@ namespace Bytescout.PDF
 			{
 				b.Position++;
 			}
-			byte b2 = (byte)b.ReadByte();
-			if (!IsHexDigit(b2))
+			byte high = (byte)b.ReadByte();
+			if (!IsHexDigit(high))
 			{
 				throw new PDFWrongFontFileException();
 			}
@@ -482,20 +482,20 @@ namespace Bytescout.PDF
 			{
 				b.Position++;
 			}
-			byte b3 = (byte)b.ReadByte();
-			if (!IsHexDigit(b3))
+			byte low = (byte)b.ReadByte();
+			if (!IsHexDigit(low))
 			{
 				throw new PDFWrongFontFileException();
 			}
-			byte b4 = HexValue(b2);
-			byte b5 = HexValue(b3);
-			return (byte)(b4 * 16 + b5);
+			byte highValue = HexValue(high);
+			byte lowValue = HexValue(low);
+			return (byte)(highValue * 16 + lowValue);
 		}
 
-		private byte Decrypt(int b, ref ushort i)
+		private byte Decrypt(int b, ref ushort key)
 		{
-			byte result = (byte)(b ^ (i >> 8));
-			i = (ushort)((b + i) * 52845 + 22719);
+			byte result = (byte)(b ^ (key >> 8));
+			key = (ushort)((b + key) * 52845 + 22719);
 			return result;
 		}
 
@@ -536,13 +536,13 @@ namespace Bytescout.PDF
 		private void ReadSubroutines(ByteTextReader b)
 		{
 			b.Position = 0;
-			int num = b.IndexOf(StringLookup.agku("྆ϴ᙮Ⅻ㉅", 60426));
-			b.Position = num + 6;
+			int keyIndex = b.IndexOf(StringLookup.agku("྆ϴ᙮Ⅻ㉅", 60426));
+			b.Position = keyIndex + 6;
 			b.SkipWhitespace();
 			ByteNumberSpan token = b.TokenSink;
 			b.ReadToken();
-			int num2 = token.ParseInteger(out bool b2);
-			if (!b2 || num2 < 0 || num2 > b.Length)
+			int count = token.ParseInteger(out bool parsed);
+			if (!parsed || count < 0 || count > b.Length)
 			{
 				throw new PDFWrongFontFileException();
 			}
@@ -552,8 +552,8 @@ namespace Bytescout.PDF
 				throw new PDFWrongFontFileException();
 			}
 			b.SkipWhitespace();
-			subroutines = new Subroutine[num2];
-			for (int i = 0; i < num2; i++)
+			subroutines = new Subroutine[count];
+			for (int i = 0; i < count; i++)
 			{
 				b.ReadToken();
 				if (!token.MatchesText(StringLookup.agku("⅐ᅱ⁗", 59767)))
@@ -561,23 +561,23 @@ namespace Bytescout.PDF
 					throw new PDFWrongFontFileException();
 				}
 				b.ReadToken();
-				int num3 = token.ParseInteger(out b2);
-				if (!b2 || num3 != i)
+				int index = token.ParseInteger(out parsed);
+				if (!parsed || index != i)
 				{
 					throw new PDFWrongFontFileException();
 				}
 				b.SkipWhitespace();
 				b.ReadToken();
-				int num4 = token.ParseInteger(out b2);
-				if (!b2)
+				int length = token.ParseInteger(out parsed);
+				if (!parsed)
 				{
 					throw new PDFWrongFontFileException();
 				}
 				b.SkipWhitespace();
 				b.ReadToken();
 				b.SkipWhitespace();
-				subroutines[i] = new Subroutine(b.Position, num4);
-				b.Position += num4;
+				subroutines[i] = new Subroutine(b.Position, length);
+				b.Position += length;
 				b.ReadToken();
 				b.SkipWhitespace();
 			}
