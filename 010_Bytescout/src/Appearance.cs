@@ -285,13 +285,13 @@ public class Destination
 
 	private void BuildOperands()
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float pageLeft = 0f;
+		float pageBottom = 0f;
 		if (page != null)
 		{
 			RectangleF bounds = page.PageBox;
-			num = bounds.Left;
-			num2 = bounds.Bottom;
+			pageLeft = bounds.Left;
+			pageBottom = bounds.Bottom;
 		}
 		if (operands == null)
 		{
@@ -316,29 +316,29 @@ public class Destination
 			return;
 		case ZoomMode.FitBoundingHorizontal:
 			operands.Add(new PdfName2(StringLookup.Get("RRK", 62520)));
-			operands.Add(new PdfNumber(num2 - offsetY));
+			operands.Add(new PdfNumber(pageBottom - offsetY));
 			return;
 		case ZoomMode.FitBoundingVertical:
 			operands.Add(new PdfName2(StringLookup.Get("SKG", 61272)));
-			operands.Add(new PdfNumber(offsetX + num));
+			operands.Add(new PdfNumber(offsetX + pageLeft));
 			return;
 		case ZoomMode.FitHorizontal:
 			operands.Add(new PdfName2(StringLookup.Get("RPK", 62607)));
-			operands.Add(new PdfNumber(num2 - offsetY));
+			operands.Add(new PdfNumber(pageBottom - offsetY));
 			return;
 		case ZoomMode.FitPage:
 			operands.Add(new PdfName2(StringLookup.Get("RTP", 59237)));
 			return;
 		case ZoomMode.FitRectangle:
 			operands.Add(new PdfName2(StringLookup.Get("QKP", 61598)));
-			operands.Add(new PdfNumber(offsetX + num));
-			operands.Add(new PdfNumber(num2 - offsetY - boxHeight));
-			operands.Add(new PdfNumber(offsetX + num + boxWidth));
-			operands.Add(new PdfNumber(num2 - offsetY));
+			operands.Add(new PdfNumber(offsetX + pageLeft));
+			operands.Add(new PdfNumber(pageBottom - offsetY - boxHeight));
+			operands.Add(new PdfNumber(offsetX + pageLeft + boxWidth));
+			operands.Add(new PdfNumber(pageBottom - offsetY));
 			return;
 		case ZoomMode.FitVertical:
 			operands.Add(new PdfName2(StringLookup.Get("SKG", 61272)));
-			operands.Add(new PdfNumber(offsetX + num));
+			operands.Add(new PdfNumber(offsetX + pageLeft));
 			return;
 		case ZoomMode.FitXYZ:
 			operands.Add(new PdfName2(StringLookup.Get("QUV", 58089)));
@@ -346,29 +346,29 @@ public class Destination
 			{
 				if (page.RotationAngle == RotationAngle.Rotate90)
 				{
-					operands.Add(new PdfNumber(offsetX + num));
-					operands.Add(new PdfNumber(num2 - offsetY));
+					operands.Add(new PdfNumber(offsetX + pageLeft));
+					operands.Add(new PdfNumber(pageBottom - offsetY));
 				}
 				else if (page.RotationAngle == RotationAngle.Rotate180)
 				{
-					operands.Add(new PdfNumber(offsetX + num));
-					operands.Add(new PdfNumber(num2 - offsetY));
+					operands.Add(new PdfNumber(offsetX + pageLeft));
+					operands.Add(new PdfNumber(pageBottom - offsetY));
 				}
 				else if (page.RotationAngle == RotationAngle.Rotate270)
 				{
-					operands.Add(new PdfNumber(num2 - offsetY));
-					operands.Add(new PdfNumber(offsetX + num));
+					operands.Add(new PdfNumber(pageBottom - offsetY));
+					operands.Add(new PdfNumber(offsetX + pageLeft));
 				}
 				else
 				{
-					operands.Add(new PdfNumber(offsetX + num));
-					operands.Add(new PdfNumber(offsetY - num2));
+					operands.Add(new PdfNumber(offsetX + pageLeft));
+					operands.Add(new PdfNumber(offsetY - pageBottom));
 				}
 			}
 			else
 			{
-				operands.Add(new PdfNumber(offsetX + num));
-				operands.Add(new PdfNumber(num2 - offsetY));
+				operands.Add(new PdfNumber(offsetX + pageLeft));
+				operands.Add(new PdfNumber(pageBottom - offsetY));
 			}
 			break;
 		default:
@@ -431,13 +431,13 @@ public class Destination
 
 	private void ReadPosition(PdfArray array, IDocumentAccessor document)
 	{
-		float num = 0f;
-		float num2 = 0f;
+		float pageLeft = 0f;
+		float pageBottom = 0f;
 		if (page != null)
 		{
 			RectangleF bounds = page.PageBox;
-			num = bounds.Left;
-			num2 = bounds.Bottom;
+			pageLeft = bounds.Left;
+			pageBottom = bounds.Bottom;
 		}
 		switch (style)
 		{
@@ -447,7 +447,7 @@ public class Destination
 			PdfNumber left = array[2] as PdfNumber;
 			if (left != null)
 			{
-				offsetX = (float)left.GetValue() - num;
+				offsetX = (float)left.GetValue() - pageLeft;
 			}
 			break;
 		}
@@ -457,7 +457,7 @@ public class Destination
 			PdfNumber top = array[2] as PdfNumber;
 			if (top != null)
 			{
-				offsetY = num2 - (float)top.GetValue();
+				offsetY = pageBottom - (float)top.GetValue();
 			}
 			break;
 		}
@@ -466,22 +466,22 @@ public class Destination
 			PdfNumber left = array[2] as PdfNumber;
 			if (left != null)
 			{
-				offsetX = (float)left.GetValue() - num;
+				offsetX = (float)left.GetValue() - pageLeft;
 			}
 			PdfNumber top = array[5] as PdfNumber;
 			if (top != null)
 			{
-				offsetY = num2 - (float)top.GetValue();
+				offsetY = pageBottom - (float)top.GetValue();
 			}
 			PdfNumber bottom = array[3] as PdfNumber;
 			PdfNumber right = array[4] as PdfNumber;
 			if (bottom != null)
 			{
-				boxHeight = num2 - offsetY - (float)bottom.GetValue();
+				boxHeight = pageBottom - offsetY - (float)bottom.GetValue();
 			}
 			if (right != null)
 			{
-				boxWidth = (float)right.GetValue() - (offsetX + num);
+				boxWidth = (float)right.GetValue() - (offsetX + pageLeft);
 			}
 			break;
 		}
@@ -490,12 +490,12 @@ public class Destination
 			PdfNumber left = array[2] as PdfNumber;
 			if (left != null)
 			{
-				offsetX = (float)left.GetValue() - num;
+				offsetX = (float)left.GetValue() - pageLeft;
 			}
 			PdfNumber top = array[3] as PdfNumber;
 			if (top != null)
 			{
-				offsetY = num2 - (float)top.GetValue();
+				offsetY = pageBottom - (float)top.GetValue();
 			}
 			PdfNumber zoom = array[4] as PdfNumber;
 			if (zoom != null)
