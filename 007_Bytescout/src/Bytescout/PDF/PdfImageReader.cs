@@ -256,12 +256,12 @@ namespace Bytescout.PDF
             colorSpace.Add(atributesDict);
         }
 
-        private void ReadGrayImage(FileStream stream, long num)
+        private void ReadGrayImage(FileStream stream, long transparencyPosition)
         {
-            if (num != 0L)
+            if (transparencyPosition != 0L)
             {
                 long pos = stream.Position;
-                stream.Position = num;
+                stream.Position = transparencyPosition;
                 byte[] buffer2 = new byte[4];
                 stream.Read(buffer2, 0, buffer2.Length);
                 stream.Position += 4L;
@@ -288,12 +288,12 @@ namespace Bytescout.PDF
             this.WriteImageData(stream, "DeviceGray", 1);
         }
 
-        private void ReadRgbImage(FileStream stream, long num)
+        private void ReadRgbImage(FileStream stream, long transparencyPosition)
         {
-            if (num != 0L)
+            if (transparencyPosition != 0L)
             {
                 long pos = stream.Position;
-                stream.Position = num;
+                stream.Position = transparencyPosition;
                 byte[] buffer2 = new byte[4];
                 stream.Read(buffer2, 0, buffer2.Length);
                 stream.Position += 4L;
@@ -320,12 +320,12 @@ namespace Bytescout.PDF
             this.WriteImageData(stream, "DeviceRGB", 3);
         }
 
-        private void ReadIndexedImage(FileStream stream, long num)
+        private void ReadIndexedImage(FileStream stream, long transparencyPosition)
         {
-            if (num != 0L)
+            if (transparencyPosition != 0L)
             {
                 long pos = stream.Position;
-                stream.Position = num;
+                stream.Position = transparencyPosition;
                 byte[] buffer2 = new byte[4];
                 stream.Read(buffer2, 0, buffer2.Length);
                 stream.Position += 4L;
@@ -416,20 +416,20 @@ namespace Bytescout.PDF
             do
             {
                 input.Read(buffer, 0, buffer.Length);
-                int num1 = this.ReadBigEndianInt32(buffer);
+                int chunkLength = this.ReadBigEndianInt32(buffer);
                 input.Read(buffer, 0, buffer.Length);
                 chunkType = ByteStringConverter.GetString(buffer);
-                this.CheckChunkLength(input, num1);
+                this.CheckChunkLength(input, chunkLength);
                 if (chunkType == "IDAT")
                 {
-                    byte[] buffer2 = new byte[num1];
+                    byte[] buffer2 = new byte[chunkLength];
                     input.Read(buffer2, 0, buffer2.Length);
                     output.Write(buffer2, 0, buffer2.Length);
                     input.Position += 4;
                 }
                 else
                 {
-                    input.Position += 4 + num1;
+                    input.Position += 4 + chunkLength;
                 }
             }
             while (chunkType != "IEND");
@@ -546,15 +546,15 @@ namespace Bytescout.PDF
             int i = 0;
             while (i < bytes.Length / 2)
             {
-                byte num1 = bytes[i];
+                byte front = bytes[i];
                 byte[] buffer = bytes;
                 int index = i;
-                byte num2 = bytes[bytes.Length - i - 1];
-                buffer[index] = num2;
+                byte back = bytes[bytes.Length - i - 1];
+                buffer[index] = back;
                 byte[] buffer2 = bytes;
                 int index2 = bytes.Length - i - 1;
-                byte num3 = num1;
-                buffer2[index2] = num3;
+                byte frontValue = front;
+                buffer2[index2] = frontValue;
                 i++;
             }
 
@@ -563,29 +563,29 @@ namespace Bytescout.PDF
 
         private int CountPassRows(int step, int start)
         {
-            int num = 0;
+            int rows = 0;
 
             if (height >= start)
             {
-                num += (this.height - start + 1) / step;
+                rows += (this.height - start + 1) / step;
                 if ((this.height - start + 1) % step != 0)
-                    num++;
+                    rows++;
             }
 
-            return num;
+            return rows;
         }
 
         private int CountPassColumns(int step, int start)
         {
-            int num = 0;
+            int columns = 0;
             if (this.width >= start)
             {
-                num += (this.width - start + 1) / step;
+                columns += (this.width - start + 1) / step;
                 if ((this.width - start + 1) % step != 0)
-                    num++;
+                    columns++;
             }
 
-            return num;
+            return columns;
         }
 
         private int GetImageSize()
@@ -699,13 +699,13 @@ namespace Bytescout.PDF
 
         private byte PaethPredictor(byte left, byte up, byte upLeft)
         {
-            int num1 = left + up - upLeft;
-            int num2 = Math.Abs(num1 - left);
-            int num3 = Math.Abs(num1 - up);
-            int num4 = Math.Abs(num1 - upLeft);
-            if (num2 <= num3 && num2 <= num4)
+            int estimate = left + up - upLeft;
+            int leftDistance = Math.Abs(estimate - left);
+            int upDistance = Math.Abs(estimate - up);
+            int upLeftDistance = Math.Abs(estimate - upLeft);
+            if (leftDistance <= upDistance && leftDistance <= upLeftDistance)
                 return left;
-            if (num3 <= num4)
+            if (upDistance <= upLeftDistance)
                 return up;
             else
                 return upLeft;
