@@ -838,22 +838,22 @@ internal static class PdfEnumMapper
                 PdfNumber red = color[0] as PdfNumber;
                 PdfNumber green = color[1] as PdfNumber;
                 PdfNumber blue = color[2] as PdfNumber;
-                byte b = 0;
-                byte b2 = 0;
-                byte b3 = 0;
+                byte redByte = 0;
+                byte greenByte = 0;
+                byte blueByte = 0;
                 if (red != null)
                 {
-                    b = (byte)(red.GetValue() * 255.0);
+                    redByte = (byte)(red.GetValue() * 255.0);
                 }
                 if (green != null)
                 {
-                    b2 = (byte)(green.GetValue() * 255.0);
+                    greenByte = (byte)(green.GetValue() * 255.0);
                 }
                 if (blue != null)
                 {
-                    b3 = (byte)(blue.GetValue() * 255.0);
+                    blueByte = (byte)(blue.GetValue() * 255.0);
                 }
-                return new ColorRGB(b, b2, b3);
+                return new ColorRGB(redByte, greenByte, blueByte);
             }
             default:
             {
@@ -861,27 +861,27 @@ internal static class PdfEnumMapper
                 PdfNumber magenta = color[1] as PdfNumber;
                 PdfNumber yellow = color[2] as PdfNumber;
                 PdfNumber black = color[3] as PdfNumber;
-                byte b4 = 0;
-                byte b5 = 0;
-                byte b6 = 0;
-                byte b7 = 0;
+                byte cyanByte = 0;
+                byte magentaByte = 0;
+                byte yellowByte = 0;
+                byte blackByte = 0;
                 if (cyan != null)
                 {
-                    b4 = (byte)(cyan.GetValue() * 255.0);
+                    cyanByte = (byte)(cyan.GetValue() * 255.0);
                 }
                 if (magenta != null)
                 {
-                    b5 = (byte)(magenta.GetValue() * 255.0);
+                    magentaByte = (byte)(magenta.GetValue() * 255.0);
                 }
                 if (yellow != null)
                 {
-                    b6 = (byte)(yellow.GetValue() * 255.0);
+                    yellowByte = (byte)(yellow.GetValue() * 255.0);
                 }
                 if (black != null)
                 {
-                    b7 = (byte)(black.GetValue() * 255.0);
+                    blackByte = (byte)(black.GetValue() * 255.0);
                 }
-                return new ColorCMYK(b4, b5, b6, b7);
+                return new ColorCMYK(cyanByte, magentaByte, yellowByte, blackByte);
             }
         }
     }
@@ -1791,16 +1791,16 @@ internal static class PdfEnumMapper
     {
         if (number != null)
         {
-            int num = (int)number.GetValue() % 360;
-            if (num == 90 || num == -270)
+            int degrees = (int)number.GetValue() % 360;
+            if (degrees == 90 || degrees == -270)
             {
                 return RotationAngle.Rotate90;
             }
-            if (num == 180 || num == -180)
+            if (degrees == 180 || degrees == -180)
             {
                 return RotationAngle.Rotate180;
             }
-            if (num == 270 || num == -90)
+            if (degrees == 270 || degrees == -90)
             {
                 return RotationAngle.Rotate270;
             }

@@ -23,9 +23,9 @@ namespace Bytescout.PDF
 
 		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
-			bool flag = this.linkedPage != null;
+			bool onPage = this.linkedPage != null;
 			Annotation result;
-			if (flag)
+			if (onPage)
 			{
 				PdfDictionary2 pdfDictionary = DictionaryCloner.Clone(this.dictionary);
 				AnnotationDictionaryWriter.CopyEntries(this.dictionary, pdfDictionary);
@@ -61,8 +61,8 @@ namespace Bytescout.PDF
 		private void InitializeBorderEffect()
 		{
 			PdfDictionary2 pdfDictionary = this.dictionary[StringLookup.Get("", 61621)] as PdfDictionary2;
-			bool flag = pdfDictionary == null;
-			if (flag)
+			bool noBorderEffect = pdfDictionary == null;
+			if (noBorderEffect)
 			{
 				this.borderEffect_ = new AnnotationBorderEffect();
 				this.dictionary.Set(StringLookup.Get("", 61621), this.borderEffect_.GetStore());
@@ -97,8 +97,8 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				bool flag = this.borderEffect_ == null;
-				if (flag)
+				bool noBorderEffect = this.borderEffect_ == null;
+				if (noBorderEffect)
 				{
 					this.InitializeBorderEffect();
 				}

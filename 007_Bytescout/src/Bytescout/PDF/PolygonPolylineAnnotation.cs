@@ -13,13 +13,13 @@ namespace Bytescout.PDF
 	{
 		internal PolygonPolylineAnnotation(PointsArray points, IDocumentAccessor document) : base(null)
 		{
-			bool flag = points == null;
-			if (flag)
+			bool noPoints = points == null;
+			if (noPoints)
 			{
 				throw new ArgumentNullException("points");
 			}
-			bool flag2 = points.OwnerPage != null;
-			if (flag2)
+			bool pointsOnPage = points.OwnerPage != null;
+			if (pointsOnPage)
 			{
 				this.vertices_ = new PointsArray();
 				this.vertices_.AddRange(points.ToArray());
@@ -49,28 +49,28 @@ namespace Bytescout.PDF
 			foreach (string text in array)
 			{
 				IChainNode chainNode = src[text];
-				bool flag = chainNode != null;
-				if (flag)
+				bool hasEntry = chainNode != null;
+				if (hasEntry)
 				{
 					dst.Set(text, chainNode.Clone());
 				}
 			}
 			PdfDictionary2 pdfDictionary = src[StringLookup.Get("", 63178)] as PdfDictionary2;
-			bool flag2 = pdfDictionary != null;
-			if (flag2)
+			bool hasBorderStyle = pdfDictionary != null;
+			if (hasBorderStyle)
 			{
 				dst.Set(StringLookup.Get("", 63178), AnnotationBorderStyle.CloneKeys(pdfDictionary));
 			}
 			PdfArray pdfArray = src[StringLookup.Get("", 63212)] as PdfArray;
-			bool flag3 = pdfArray != null;
-			if (flag3)
+			bool hasPoints = pdfArray != null;
+			if (hasPoints)
 			{
 				RectangleF srcBounds = (srcPage == null) ? default(RectangleF) : srcPage.PageBox;
 				dst.Set(StringLookup.Get("", 63212), PathLayout.LayoutPoints(pdfArray, srcBounds, dstPage.PageBox, srcPage == null));
 			}
 			PdfDictionary2 pdfDictionary2 = src[StringLookup.Get("", 59629)] as PdfDictionary2;
-			bool flag4 = pdfDictionary2 == null;
-			if (!flag4)
+			bool noDictionary = pdfDictionary2 == null;
+			if (!noDictionary)
 			{
 				dst.Set(StringLookup.Get("", 59629), NestedCopier.CopyDictionary(pdfDictionary2));
 			}
@@ -79,8 +79,8 @@ namespace Bytescout.PDF
 		private void InitializeBorderStyle()
 		{
 			PdfDictionary2 pdfDictionary = this.dictionary[StringLookup.Get("", 58422)] as PdfDictionary2;
-			bool flag = pdfDictionary == null;
-			if (flag)
+			bool noBorderStyle = pdfDictionary == null;
+			if (noBorderStyle)
 			{
 				this.borderStyle_ = new AnnotationBorderStyle();
 				this.dictionary.Set(StringLookup.Get("", 58422), this.borderStyle_.GetStore());
@@ -109,8 +109,8 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				bool flag = this.borderStyle_ == null;
-				if (flag)
+				bool noBorderStyle = this.borderStyle_ == null;
+				if (noBorderStyle)
 				{
 					this.InitializeBorderStyle();
 				}
@@ -126,12 +126,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				bool flag = this.vertices_ == null;
-				if (flag)
+				bool noVertices = this.vertices_ == null;
+				if (noVertices)
 				{
 					PdfArray pdfArray = this.dictionary[StringLookup.Get("", 61832)] as PdfArray;
-					bool flag2 = pdfArray == null;
-					if (flag2)
+					bool noArray = pdfArray == null;
+					if (noArray)
 					{
 						pdfArray = new PdfArray();
 						this.dictionary.Set(StringLookup.Get("", 61832), pdfArray);
@@ -153,8 +153,8 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				bool flag = this.dictionary[StringLookup.Get("", 59605)] == null;
-				if (flag)
+				bool noColor = this.dictionary[StringLookup.Get("", 59605)] == null;
+				if (noColor)
 				{
 					return null;
 				}
@@ -162,8 +162,8 @@ namespace Bytescout.PDF
 			}
 			set
 			{
-				bool flag = value == null;
-				if (flag)
+				bool noColor = value == null;
+				if (noColor)
 				{
 					this.dictionary.Remove(StringLookup.Get("", 60620));
 				}

@@ -66,12 +66,12 @@ namespace Bytescout.PDF
 		{
 			get
 			{
-				bool flag = this.lineEndings_ == null;
-				if (flag)
+				bool noLineEndings = this.lineEndings_ == null;
+				if (noLineEndings)
 				{
 					PdfArray pdfArray = this.dictionary[StringLookup.Get("", 61404)] as PdfArray;
-					bool flag2 = pdfArray == null;
-					if (flag2)
+					bool noArray = pdfArray == null;
+					if (noArray)
 					{
 						this.lineEndings_ = new LineEndingPair();
 						this.dictionary.Set(StringLookup.Get("", 61404), this.lineEndings_.Array);
@@ -87,9 +87,9 @@ namespace Bytescout.PDF
 
 		internal override Annotation CloneForPage(IDocumentAccessor document, Page page)
 		{
-			bool flag = this.linkedPage != null;
+			bool onPage = this.linkedPage != null;
 			Annotation result;
-			if (flag)
+			if (onPage)
 			{
 				PdfDictionary2 pdfDictionary = DictionaryCloner.Clone(this.dictionary);
 				AnnotationDictionaryWriter.CopyEntries(this.dictionary, pdfDictionary);
