@@ -133,7 +133,7 @@ internal abstract class AnnotationBase : Annotation {
 			var dictionary = this.dictionary[StringDecryptor.DecryptString("", 60477)] as PdfDictionary;
 			if (dictionary != null) {
 				popup = new ReferenceTarget(dictionary, asoq);
-				popup.afqj(asop, false);
+				popup.SetPage(linkedPage, false);
 			}
 			return popup;
 		}

@@ -109,10 +109,10 @@ internal class CaretAnnotation : AnnotationBase
 
 	internal override Annotation CloneWithPage(PdfDocument2 document, PdfPage page)
 	{
-		if (this.asop == null)
+		if (this.linkedPage == null)
 		{
 			this.SetParent(document);
-			this.afqj(page, true);
+			this.SetPage(page, true);
 			return this;
 		}
 
@@ -127,8 +127,8 @@ internal class CaretAnnotation : AnnotationBase
 		}
 
 		var copy = new CaretAnnotation(dictionary, document);
-		copy.afqj(this.asop, false);
-		copy.afqj(page, true);
+		copy.SetPage(this.linkedPage, false);
+		copy.SetPage(page, true);
 		return copy;
 	}
 

@@ -596,20 +596,20 @@ internal class ComboBoxAnnotation : TextElement
 
     internal override Annotation CreateCopy(PdfDocument2 document, PdfPage page)
     {
-        if (base.asop != null)
+        if (base.linkedPage != null)
         {
             PdfDictionary wdg = DictionaryCloner.afqo(this.dictionary);
 			ConnectorShape.CopyPropertiesTo(this.dictionary, wdg);
 			TextElement.CopyStandardEntries(this.dictionary, wdg);
 			ComboBoxAnnotation comboBox = new ComboBoxAnnotation(wdg, document);
-			comboBox.afqj(this.asop, false);
-			comboBox.afqj(page, true);
+			comboBox.SetPage(this.linkedPage, false);
+			comboBox.SetPage(page, true);
 			comboBox.ApplyStyle(this.Font, this.Color);
 			ConnectorShape.CopyFrom(this, comboBox);
 			return comboBox;
         }
         this.AssignPage(document);
-        this.afqj(page, true);
+        this.SetPage(page, true);
         return this;
     }
 

@@ -127,10 +127,10 @@ internal class FileAttachmentAnnotation : AnnotationBase
 
 	internal override Annotation CloneWithPage(PdfDocument2 document, PdfPage page)
 	{
-		if (this.asop == null)
+		if (this.linkedPage == null)
 		{
 			this.SetParent(document);
-			this.afqj(page, true);
+			this.SetPage(page, true);
 			return this;
 		}
 
@@ -143,8 +143,8 @@ internal class FileAttachmentAnnotation : AnnotationBase
 		if (second != null)
 			dictionary.Set(StringDecryptor.DecryptString("", 58692), second.Clone());
 		var copy = new FileAttachmentAnnotation(dictionary, document);
-		copy.afqj(this.asop, false);
-		copy.afqj(page, true);
+		copy.SetPage(this.linkedPage, false);
+		copy.SetPage(page, true);
 		return copy;
 	}
 

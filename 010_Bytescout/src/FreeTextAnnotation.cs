@@ -205,10 +205,10 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 	internal override Annotation CloneWithPage(PdfDocument2 document, PdfPage page)
 	{
-		if (this.asop == null)
+		if (this.linkedPage == null)
 		{
 			this.SetParent(document);
-			this.afqj(page, true);
+			this.SetPage(page, true);
 			return this;
 		}
 
@@ -230,13 +230,13 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 		var margins = this.dictionary[StringDecryptor.DecryptString("", 62944)] as PdfArray;
 		if (margins != null)
-			dictionary.Set(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.anmd(margins, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
+			dictionary.Set(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.anmd(margins, this.linkedPage == null ? RectangleF.Empty : this.linkedPage.Bounds, page.Bounds, this.linkedPage == null));
 		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 59037)] as PdfDictionary;
 		if (borderDictionary != null)
 			dictionary.Set(StringDecryptor.DecryptString("", 59037), FormFieldState.CopyEntries(borderDictionary));
 		var copy = new FreeTextAnnotation(dictionary, document, false);
-		copy.afqj(this.asop, false);
-		copy.afqj(page, true);
+		copy.SetPage(this.linkedPage, false);
+		copy.SetPage(page, true);
 		copy.font = this.font;
 		copy.font.Changed += copy.OnFontChanged;
 		copy.textColor = this.textColor;

@@ -25,7 +25,7 @@ internal class InkAnnotation : AnnotationBase
 					this.dictionary.Set(StringDecryptor.DecryptString("", 59909), coordinates);
 				}
 
-				this.strokes = new PolylineCollection(coordinates, this.asop);
+				this.strokes = new PolylineCollection(coordinates, this.linkedPage);
 				this.strokes.Changed += this.OnStrokesChanged;
 			}
 
@@ -72,11 +72,11 @@ internal class InkAnnotation : AnnotationBase
 
 	internal override Annotation CloneWithPage(PdfDocument2 document, PdfPage page)
 	{
-		if (this.asop == null)
+		if (this.linkedPage == null)
 		{
 			var currentStrokes = this.Strokes;
 			this.SetParent(document);
-			this.afqj(page, true);
+			this.SetPage(page, true);
 			for (var i = 0; i < currentStrokes.Count; i++)
 			{
 				var points = currentStrokes[i].ToArray();
@@ -102,15 +102,15 @@ internal class InkAnnotation : AnnotationBase
 			{
 				var path = inkList[i] as PdfArray;
 				if (path != null)
-					copiedList.Add(AnnotationSerializer.anmd(path, this.asop == null ? RectangleF.Empty : this.asop.Bounds, page.Bounds, this.asop == null));
+					copiedList.Add(AnnotationSerializer.anmd(path, this.linkedPage == null ? RectangleF.Empty : this.linkedPage.Bounds, page.Bounds, this.linkedPage == null));
 			}
 
 			dictionary.Set(StringDecryptor.DecryptString("", 61948), copiedList);
 		}
 
 		var copy = new InkAnnotation(dictionary, document);
-		copy.afqj(this.asop, false);
-		copy.afqj(page, true);
+		copy.SetPage(this.linkedPage, false);
+		copy.SetPage(page, true);
 		return copy;
 	}
 

@@ -223,22 +223,22 @@ class ListBoxAnnotation : TextElement
 
     internal override Annotation Duplicate(PdfDocument2 doc, PdfPage page)
 	{
-		if (asop == null) {
+		if (linkedPage == null) {
 			PdfDictionary c = DictionaryCloner.afqo(dictionary);
 
 			ConnectorShape.CopyPropertiesTo(dictionary, c);
 			TextElement.CopyStandardEntries(dictionary, c);
 			
 			ListBoxAnnotation ret = new ListBoxAnnotation(c, doc);
-			ret.afqj(asop, false);
-			ret.afqj(page, true);
+			ret.SetPage(linkedPage, false);
+			ret.SetPage(page, true);
 
 			ret.ApplyStyle(Font, Color);
 
 			ConnectorShape.CopyFrom(this, ret);
 			return ret;
 		} else {
-			afqj(page, true);
+			SetPage(page, true);
 			ApplyTransform(doc);
 		}
 		

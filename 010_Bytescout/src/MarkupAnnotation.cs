@@ -20,7 +20,7 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 					array = new PdfArray();
 					dictionary.Set(StringDecryptor.DecryptString("", 62149), array);
 				}
-				vertices = new Polyline(array, asop);
+				vertices = new Polyline(array, linkedPage);
 				vertices.Changed += new PointsChangedHandler(OnVerticesChanged);
 			}
 			return vertices;

@@ -633,7 +633,7 @@ internal class LineAnnotation : AnnotationBase
 
 	internal override Annotation CloneForPage(PdfDocument2 document, PdfPage page)
 	{
-		if (this.asop == null)
+		if (this.linkedPage == null)
 		{
 			if (this.points == null)
 			{
@@ -641,7 +641,7 @@ internal class LineAnnotation : AnnotationBase
 			}
 			PointF[] array = this.points.ToArray();
 			this.SetDocument(document);
-			this.afqj(page, true);
+			this.SetPage(page, true);
 			this.points.ClearPoints();
 			this.points.Frame = page;
 			this.points.AddPoints(array);
@@ -673,15 +673,15 @@ internal class LineAnnotation : AnnotationBase
 		if (array2 != null)
 		{
 			RectangleF bounds;
-			if (this.asop == null)
+			if (this.linkedPage == null)
 			{
 				bounds = default(RectangleF);
 			}
 			else
 			{
-				bounds = this.asop.Bounds;
+				bounds = this.linkedPage.Bounds;
 			}
-			dictionary.Set(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.anmd(array2, bounds, page.Bounds, this.asop == null));
+			dictionary.Set(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.anmd(array2, bounds, page.Bounds, this.linkedPage == null));
 		}
 		PdfDictionary borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 58745)] as PdfDictionary;
 		if (borderDictionary != null)
@@ -694,7 +694,7 @@ internal class LineAnnotation : AnnotationBase
 			dictionary.Set(StringDecryptor.DecryptString("", 58479), ItemCollectionReader.ExtractItems(itemsDictionary));
 		}
 		LineAnnotation clone = new LineAnnotation(dictionary, document);
-		clone.afqj(page, true);
+		clone.SetPage(page, true);
 		return clone;
 	}
 
@@ -742,7 +742,7 @@ internal class LineAnnotation : AnnotationBase
 			this.dictionary.Set(StringDecryptor.DecryptString("", 60148), this.points.Coordinates);
 			return;
 		}
-		this.points = new Polyline(array, this.asop);
+		this.points = new Polyline(array, this.linkedPage);
 	}
 
 	private void OnBorderChanged(object sender)

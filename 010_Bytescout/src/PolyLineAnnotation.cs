@@ -44,10 +44,10 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 	internal PolyLineAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
 	}
 	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
-		if (asop == null) {
+		if (linkedPage == null) {
 			PointF[] points = base.Vertices.ToArray();
 			SetPage(document);
-			afqj(page, true);
+			SetPage(page, true);
 			base.Vertices.ClearPoints();
 			base.Vertices.Frame = page;
 			base.Vertices.AddPoints(points);
@@ -55,10 +55,10 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 		}
 		var dictionary = DictionaryCloner.afqo(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
-		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, asop, page);
+		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, linkedPage, page);
 		var copy = new PolyLineAnnotation(dictionary, document);
-		copy.afqj(asop, false);
-		copy.afqj(page, true);
+		copy.SetPage(linkedPage, false);
+		copy.SetPage(page, true);
 		return copy;
 	}
 	internal override void SetPage(PdfDocument2 document) {

@@ -20,10 +20,10 @@ internal class PolygonAnnotation : MarkupAnnotation {
 	internal PolygonAnnotation(PdfDictionary dictionary, PdfDocument2 document) : base(dictionary, document) {
 	}
 	internal override Annotation Rebuild(PdfDocument2 document, PdfPage page) {
-		if (asop == null) {
+		if (linkedPage == null) {
 			PointF[] points = Vertices.ToArray();
 			SetPage(document);
-			afqj(page, true);
+			SetPage(page, true);
 			Vertices.ClearPoints();
 			Vertices.Frame = page;
 			Vertices.AddPoints(points);
@@ -31,10 +31,10 @@ internal class PolygonAnnotation : MarkupAnnotation {
 		}
 		var dictionary = DictionaryCloner.afqo(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
-		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, asop, page);
+		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, linkedPage, page);
 		var copy = new PolygonAnnotation(dictionary, document);
-		copy.afqj(asop, false);
-		copy.afqj(page, true);
+		copy.SetPage(linkedPage, false);
+		copy.SetPage(page, true);
 		return copy;
 	}
 	internal override void SetPage(PdfDocument2 document) {

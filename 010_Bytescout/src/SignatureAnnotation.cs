@@ -88,9 +88,9 @@ internal class SignatureAnnotation : ConnectorShape
 
    internal override Annotation CreateCopy(PdfDocument2 document, PdfPage page)
    {
-      if (asop == null)
+      if (linkedPage == null)
       {
-         afqj(page, false);
+         SetPage(page, false);
          AttachDocument(document);
          return this;
       }
@@ -98,8 +98,8 @@ internal class SignatureAnnotation : ConnectorShape
       PdfDictionary dictionary = DictionaryCloner.afqo(this.dictionary);
       ConnectorShape.CopyPropertiesTo(this.dictionary, dictionary);
       SignatureAnnotation result = new SignatureAnnotation(dictionary, document);
-      result.afqj(asop, false);
-      result.afqj(page, true);
+      result.SetPage(linkedPage, false);
+      result.SetPage(page, true);
       result.font = font;
 
       ConnectorShape.CopyFrom(this, result);
