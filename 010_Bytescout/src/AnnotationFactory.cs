@@ -119,7 +119,7 @@ internal partial class AnnotationFactory {
             if (!PdfValueParser.StartsWith(resourcesValue, '<')) {
                 int resourcesNumber = -1;
                 if (PdfValueParser.isPDFObject(resourcesValue, out resourcesNumber)) {
-                    resources = document.gbf(resourcesNumber);
+                    resources = document.getDictionaryFromID(resourcesNumber);
                 }
             } else resources = new PdfDictionary2(dictionary["/Resources"]);
         } else if (dictionary["/Parent"] != null) {
@@ -130,7 +130,7 @@ internal partial class AnnotationFactory {
                     string parentResources = parent["/Resources"];
                     if (!PdfValueParser.StartsWith(parentResources, '<')) {
                         int parentResourcesNumber = PdfValueParser.getObjectID(parentResources);
-                        resources = document.gbf(parentResourcesNumber);
+                        resources = document.getDictionaryFromID(parentResourcesNumber);
                     } else resources = new PdfDictionary2(parent["/Resources"]);
                     break;
                 }
@@ -148,7 +148,7 @@ internal partial class AnnotationFactory {
             xObjects = new PdfDictionary2(xObjectValue);
         } else {
             int xObjectNumber = PdfValueParser.getObjectID(xObjectValue);
-            xObjects = document.gbf(xObjectNumber);
+            xObjects = document.getDictionaryFromID(xObjectNumber);
         }
         CollectXObjects(ref document, xObjects, ref forms, ref images, -1);
     }
@@ -160,16 +160,16 @@ internal partial class AnnotationFactory {
             if (skipObject > -1 && skipObject == objectNumber) {
                 continue;
             }
-            PdfDictionary2 xObject = document.gbf(objectNumber);
+            PdfDictionary2 xObject = document.getDictionaryFromID(objectNumber);
             if (xObject == null) {
                 continue;
             }
-            if (xObject.aoxa) {
-                PdfDictionary3 form = document.gbl(objectNumber);
+            if (xObject.IsForm) {
+                PdfDictionary3 form = document.getObjectFromID(objectNumber);
                 form.Name = name;
                 forms.Add(form);
-            } else if (xObject.aoxb) {
-                PdfDictionary3 image = document.gbl(objectNumber);
+            } else if (xObject.IsImage) {
+                PdfDictionary3 image = document.getObjectFromID(objectNumber);
                 image.Name = name;
                 images.Add(image);
                 if (xObject["/Mask"] != null) {
@@ -184,7 +184,7 @@ internal partial class AnnotationFactory {
 
     private static PdfDictionary2 ResolveReference(string reference, ref PdfDocument3 document) {
         int objectNumber = PdfValueParser.getObjectID(reference);
-        return document.gbf(objectNumber);
+        return document.getDictionaryFromID(objectNumber);
     }
 
     public static List<string> GetColorSpaceNames(PdfDictionary2 dictionary, PdfDocument3 document) {
@@ -195,7 +195,7 @@ internal partial class AnnotationFactory {
             if (PdfValueParser.StartsWith(resourcesValue, '<')) resources = new PdfDictionary2(resourcesValue); else {
                 int resourcesNumber = -1;
                 if (PdfValueParser.isPDFObject(resourcesValue, out resourcesNumber)) {
-                    resources = document.gbf(resourcesNumber);
+                    resources = document.getDictionaryFromID(resourcesNumber);
                 }
             }
         } else if (dictionary["/Parent"] != null) {
@@ -206,7 +206,7 @@ internal partial class AnnotationFactory {
                     string parentResources = parent["/Resources"];
                     if (PdfValueParser.StartsWith(parentResources, '<')) resources = new PdfDictionary2(parentResources); else {
                         int parentResourcesNumber = PdfValueParser.getObjectID(parentResources);
-                        resources = document.gbf(parentResourcesNumber);
+                        resources = document.getDictionaryFromID(parentResourcesNumber);
                     }
                     break;
                 }
@@ -225,7 +225,7 @@ internal partial class AnnotationFactory {
             colorSpaces = new PdfDictionary2(resources["/ColorSpace"]);
         } else {
             int colorSpaceNumber = PdfValueParser.getObjectID(colorSpaceValue);
-            colorSpaces = document.gbf(colorSpaceNumber);
+            colorSpaces = document.getDictionaryFromID(colorSpaceNumber);
         }
         foreach (DictionaryEntry entry in colorSpaces) {
             string value = (string)entry.Value;
@@ -239,7 +239,7 @@ internal partial class AnnotationFactory {
                 if ((resolved == null || resolved.Length == 0) && referenced.ContainsKey("/ColorSpace")) resolved = referenced["/ColorSpace"];
             } else if (parts[0] == "[/ICCBased" && parts.Length >= 4 && parts[3][0] == 'R') {
                 int profileNumber = PdfValueParser.IntParseFast(parts[1]);
-                PdfDictionary3 profile = document.gbl(profileNumber);
+                PdfDictionary3 profile = document.getObjectFromID(profileNumber);
                 resolved = PdfValueParser.guh(profile.Dictionary);
             } else if (parts[0] == "[/Indexed") {
                 resolved = value;
@@ -268,7 +268,7 @@ internal partial class AnnotationFactory {
             if (PdfValueParser.StartsWith(resourcesValue, '<')) resources = new PdfDictionary2(resourcesValue); else {
                 int resourcesNumber = -1;
                 if (PdfValueParser.isPDFObject(resourcesValue, out resourcesNumber)) {
-                    resources = document.gbf(resourcesNumber);
+                    resources = document.getDictionaryFromID(resourcesNumber);
                 }
             }
         } else if (dictionary["/Parent"] != null) {
@@ -279,7 +279,7 @@ internal partial class AnnotationFactory {
                     string parentResources = parent["/Resources"];
                     if (PdfValueParser.StartsWith(parentResources, '<')) resources = new PdfDictionary2(parentResources); else {
                         int parentResourcesNumber = PdfValueParser.getObjectID(parentResources);
-                        resources = document.gbf(parentResourcesNumber);
+                        resources = document.getDictionaryFromID(parentResourcesNumber);
                     }
                     break;
                 }
@@ -294,7 +294,7 @@ internal partial class AnnotationFactory {
             string fontValue = resources["/Font"];
             if (!PdfValueParser.StartsWith(fontValue, '<')) {
                 int fontNumber = PdfValueParser.getObjectID(fontValue);
-                fontDictionary = document.gbf(fontNumber);
+                fontDictionary = document.getDictionaryFromID(fontNumber);
             } else {
                 fontDictionary = new PdfDictionary2(resources["/Font"]);
             }
@@ -384,7 +384,7 @@ internal partial class AnnotationFactory {
             PdfDictionary3 contentObject = null;
             if (!PdfValueParser.StartsWith(contents, '[')) {
                 int contentNumber = PdfValueParser.getObjectID(contents);
-                contentObject = document.gbl(contentNumber);
+                contentObject = document.getObjectFromID(contentNumber);
                 if (contentObject.Dictionary == null) {
                     contents = PdfValueParser.gox(contentObject.aoyy);
                     contents = PdfValueParser.grg(contents).Trim();
@@ -392,8 +392,8 @@ internal partial class AnnotationFactory {
             }
             List<fs> references = PdfValueParser.gsx(contents, document);
             foreach (fs reference in references) {
-                PdfDictionary3 part = document.gbl(reference.gdp.ger);
-                if (contentObject != null && contentObject.aoyw == reference.gdp.ger) part = contentObject; else part = document.gbl(reference.gdp.ger);
+                PdfDictionary3 part = document.getObjectFromID(reference.gdp.ger);
+                if (contentObject != null && contentObject.aoyw == reference.gdp.ger) part = contentObject; else part = document.getObjectFromID(reference.gdp.ger);
                 if (part.aoyy != null && part.aoyy.Length != 0) {
                     byte[] data = StreamFilters.DecodeStream(part, document);
                     CellLocation segment = new CellLocation(part.aoyw, (int)content.Length, (int)(content.Length + data.Length));
@@ -430,18 +430,18 @@ internal partial class AnnotationFactory {
             string resourcesValue = page["/Resources"];
             PdfDictionary2 resources = null;
             int resourcesNumber = 0;
-            if (resourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.TryIntParseFast(resourcesValue.Split(new char[]{' ', '\n'})[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(page["/Resources"]);
+            if (resourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.TryIntParseFast(resourcesValue.Split(new char[]{' ', '\n'})[0], ref resourcesNumber)) resources = document.getDictionaryFromID(resourcesNumber); else resources = new PdfDictionary2(page["/Resources"]);
             if (resources["/ExtGState"] != null) parser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref document);
             if (resources["/Pattern"] != null) parser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref document);
             if (resources["/Shading"] != null) parser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref document);
         } else if (page["/Parent"] != null) {
             int parentNumber = PdfValueParser.getObjectID(page["/Parent"]);
-            PdfDictionary2 parent = document.gbf(parentNumber);
+            PdfDictionary2 parent = document.getDictionaryFromID(parentNumber);
             if (parent["/Resources"] != null) {
                 string parentResourcesValue = parent["/Resources"];
                 PdfDictionary2 parentResources = null;
                 int parentResourcesNumber = 0;
-                if (parentResourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.TryIntParseFast(parentResourcesValue.Split(new char[]{' ', '\n'})[0], ref parentResourcesNumber)) parentResources = document.gbf(parentResourcesNumber); else parentResources = new PdfDictionary2(parent["/Resources"]);
+                if (parentResourcesValue.Split(new char[]{' ', '\n'}).Length == 3 && PdfValueParser.TryIntParseFast(parentResourcesValue.Split(new char[]{' ', '\n'})[0], ref parentResourcesNumber)) parentResources = document.getDictionaryFromID(parentResourcesNumber); else parentResources = new PdfDictionary2(parent["/Resources"]);
                 if (parentResources["/ExtGState"] != null) parser.PatternResources = PdfValueParser.nameList(parentResources["/ExtGState"], ref document);
                 if (parentResources["/Pattern"] != null) parser.NamedPatterns = PdfValueParser.nameList(parentResources["/Pattern"], ref document);
                 if (parentResources["/Shading"] != null) parser.ShadingResources = PdfValueParser.nameList(parentResources["/Shading"], ref document);
@@ -472,7 +472,7 @@ internal partial class AnnotationFactory {
         PdfDictionary2 extGState = new PdfDictionary2("<<>>");
         foreach (DictionaryEntry entry in extGStates) {
             if (object.Equals(entry.Key, name)) {
-                if (PdfValueParser.StartsWith((string)entry.Value, "<<")) extGState = new PdfDictionary2((string)entry.Value); else extGState = document.gbf(PdfValueParser.getObjectID((string)entry.Value));
+                if (PdfValueParser.StartsWith((string)entry.Value, "<<")) extGState = new PdfDictionary2((string)entry.Value); else extGState = document.getDictionaryFromID(PdfValueParser.getObjectID((string)entry.Value));
                 break;
             }
         }
@@ -775,7 +775,7 @@ internal partial class AnnotationFactory {
                         PdfDictionary2 resources = null;
                         int resourcesNumber = 0;
                         string[] parts = resourcesValue.Split(' ', StringSplitOptions.None);
-                        if (parts.Length == 3 && PdfValueParser.TryIntParseFast(parts[0], ref resourcesNumber)) resources = document.gbf(resourcesNumber); else resources = new PdfDictionary2(form.Dictionary["/Resources"]);
+                        if (parts.Length == 3 && PdfValueParser.TryIntParseFast(parts[0], ref resourcesNumber)) resources = document.getDictionaryFromID(resourcesNumber); else resources = new PdfDictionary2(form.Dictionary["/Resources"]);
                         if (resources["/ExtGState"] != null) formParser.PatternResources = PdfValueParser.nameList(resources["/ExtGState"], ref document);
                         if (resources["/Pattern"] != null) formParser.NamedPatterns = PdfValueParser.nameList(resources["/Pattern"], ref document);
                         if (resources["/Shading"] != null) formParser.ShadingResources = PdfValueParser.nameList(resources["/Shading"], ref document);
@@ -846,7 +846,7 @@ internal partial class AnnotationFactory {
                 if (image.Dictionary["/Mask"] != null) {
                     int maskNumber = -1;
                     if (PdfValueParser.isPDFObject(image.Dictionary["/Mask"], out maskNumber)) {
-                        PdfDictionary3 mask = document.gbl(maskNumber);
+                        PdfDictionary3 mask = document.getObjectFromID(maskNumber);
                         AddRun(runs, new TextRun2(parser.GetCurrentTransform().hkg(pageWidth, pageHeight, rotation), mask.aoyw, "/Mask", parser.CurrentGraphicsState.hux(), parser.TextState.Clone()));
                     }
                 }

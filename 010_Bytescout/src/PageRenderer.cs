@@ -881,7 +881,7 @@ internal class PageRenderer : TextLayout
                     if (PdfValueParser.StartsWith(link, "<<"))
                         acc = new PdfDictionary2(link);
                     else
-                        acc = Source.gbf(PdfValueParser.IntParseFast(link.Split(new[] { ' ', '\n' })[0]));
+                        acc = Source.getDictionaryFromID(PdfValueParser.IntParseFast(link.Split(new[] { ' ', '\n' })[0]));
 
                     if (acc["/URI"] != null && !IsScriptUri(Source.StringReader(acc["/URI"])))
                     {
@@ -924,7 +924,7 @@ internal class PageRenderer : TextLayout
                             {
                                 string opt = bfm["/Opt"];
                                 if (!PdfValueParser.StartsWith(opt, '['))
-                                    opt = Source.gcb(PdfValueParser.IntParseFast(opt.Split(new[] { ' ', '\n' })[0]));
+                                    opt = Source.getObjectAsString(PdfValueParser.IntParseFast(opt.Split(new[] { ' ', '\n' })[0]));
                                 bool recs = false;
                                 string coll = "";
                                 for (int i = 0; i < opt.Length; i++)
@@ -974,7 +974,7 @@ internal class PageRenderer : TextLayout
                             {
                                 string opt = bfm["/I"];
                                 if (!PdfValueParser.StartsWith(opt, '['))
-                                    opt = Source.gcb(PdfValueParser.IntParseFast(opt.Split(new[] { ' ', '\n' })[0]));
+                                    opt = Source.getObjectAsString(PdfValueParser.IntParseFast(opt.Split(new[] { ' ', '\n' })[0]));
                                 opt = opt.Substring(1, opt.Length - 2).Trim();
                                 foreach (string io in (opt.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)))
                                     ints.Add(PdfValueParser.IntParseFast(io));
@@ -1033,7 +1033,7 @@ internal class PageRenderer : TextLayout
                     {
                         string p = bfm["/Parent"];
                         p = p.Split(new[] { ' ', '\n' })[0];
-                        PdfDictionary2 pr = Source.gbf(PdfValueParser.IntParseFast(p));
+                        PdfDictionary2 pr = Source.getDictionaryFromID(PdfValueParser.IntParseFast(p));
                         if (pr["/FT"] == "/Tx")
                         {
                             if ((!(AllowStrike || AllowSubscript)) && (!AllowSuperscript)) continue;

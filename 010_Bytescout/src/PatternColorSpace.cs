@@ -59,7 +59,7 @@ internal class PatternColorSpace
             // Pattern given as an indirect reference.
             if (p[p.Length - 1] == "R" && PdfValueParser.TryIntParseFast(p[p.Length - 3], ref ObjNum))
             {
-                aenPatCS = AltPage.gbl(ObjNum);
+                aenPatCS = AltPage.getObjectFromID(ObjNum);
                 LoadPattern();
             }
             else  // Pattern given as an inline dictionary.
@@ -82,7 +82,7 @@ internal class PatternColorSpace
         // A value starting with '<' is an inline shading dictionary. Any other value is taken as
         // an indirect reference, whose first token is the object number.
         if (aenPatCS.Dictionary["/Shading"] != null && PdfValueParser.StartsWith(aenPatCS.Dictionary["/Shading"], '<')) aenShading = new PdfDictionary3(-1, -1, new PdfDictionary2(aenPatCS.Dictionary["/Shading"]), null);
-        else if (aenPatCS.Dictionary["/Shading"] != null) aenShading = aenNow.gbl(PdfValueParser.IntParseFast(aenPatCS.Dictionary["/Shading"].Split(new char[] { ' ', '\n' })[0]));
+        else if (aenPatCS.Dictionary["/Shading"] != null) aenShading = aenNow.getObjectFromID(PdfValueParser.IntParseFast(aenPatCS.Dictionary["/Shading"].Split(new char[] { ' ', '\n' })[0]));
         else return;
 
         // Get the Alternate and underlying Color Spaces
@@ -332,7 +332,7 @@ internal class PatternColorSpace
                     // row is 40 + y.
                     double tty = aenPatHi - gMtrx[2, 1] + y, ttx = gMtrx[2, 0] + x;
                     /* Draw The PDF Commands */
-                    PdfDictionary3 imgObj = gR.apfi == int.MaxValue ? gR.hpu : aenNow.gbl(gR.apfi);
+                    PdfDictionary3 imgObj = gR.apfi == int.MaxValue ? gR.hpu : aenNow.getObjectFromID(gR.apfi);
                     Bitmap clnBmp = ImageDecoder.jos(imgObj, aenNow);
                     if (clnBmp != null)
                     {
@@ -663,7 +663,7 @@ internal class PatternColorSpace
                     // Only an exact "n g R" string is taken as a reference. Any other value is
                     // parsed as an inline dictionary.
                     bool isRef = (request.Length == 3 && request[2] == "R") && PdfValueParser.TryIntParseFast(request[0], ref objnum);
-                    if (isRef) aenNResources = aenNow.gbf(objnum);
+                    if (isRef) aenNResources = aenNow.getDictionaryFromID(objnum);
                     else aenNResources = new PdfDictionary2(aenPatCS.Dictionary["/Resources"]);
                 }
             }

@@ -467,7 +467,7 @@ internal class PdfFont : PdfDictionary3
 
         if (srcObjId > 0)
         {
-            var srcFontObj = this.document.gbl(srcObjId);
+            var srcFontObj = this.document.getObjectFromID(srcObjId);
             fdata = StreamFilters.DecodeStream(srcFontObj, this.document);
 
             return fdata;
@@ -799,7 +799,7 @@ internal class PdfFont : PdfDictionary3
         if (!PdfValueParser.StartsWith(s, '['))
         {
             objId = PdfValueParser.IntParseFast(s.Split(new char[] {' ', '\n'})[0]);
-            s = this.document.gcb(objId);
+            s = this.document.getObjectAsString(objId);
         }
 
         string temp = s;
@@ -827,7 +827,7 @@ internal class PdfFont : PdfDictionary3
         }
         else
         {
-            tmp = this.document.gbl(objId);
+            tmp = this.document.getObjectFromID(objId);
         }
 
         this.descendantFont = new PdfFont(tmp, this.document, this.replacementText);
@@ -1485,7 +1485,7 @@ internal class PdfFont : PdfDictionary3
                 if (this.fontDescriptor != null && this.fontDescriptor["/FontFile3"] != null)
                 {
                     int fontID = PdfValueParser.IntParseFast(this.fontDescriptor["/FontFile3"].Split(new char[] {' ', '\n'})[0]);
-                    PdfDictionary3 ffile = this.document.gbl(fontID);
+                    PdfDictionary3 ffile = this.document.getObjectFromID(fontID);
                     if ((string) ffile.Dictionary["/Subtype"] == "/Type1C")
                         this.fontType = PDFCore.Font.FontType.Type1C;
                 }
@@ -1566,7 +1566,7 @@ internal class PdfFont : PdfDictionary3
             var uid = 0;
             if (PdfValueParser.TryIntParseFast(z.Split(new char[] {' ', '\n'})[0], ref uid))
             {
-                PdfDictionary3 unobj = p.gbl(uid);
+                PdfDictionary3 unobj = p.getObjectFromID(uid);
                 byte[] unc = StreamFilters.DecodeStream(unobj, p);
                 if (unc != null)
                 {
@@ -1588,7 +1588,7 @@ internal class PdfFont : PdfDictionary3
             if (!PdfValueParser.StartsWith(fd, '<'))
             {
                 int fdid = PdfValueParser.IntParseFast(fd.Split(new char[] {' ', '\n'})[0]);
-                this.fontDescriptor = p.gbf(fdid);
+                this.fontDescriptor = p.getDictionaryFromID(fdid);
             }
             else
                 this.fontDescriptor = new PdfDictionary2(fd);
@@ -1650,7 +1650,7 @@ internal class PdfFont : PdfDictionary3
             if (!PdfValueParser.StartsWith(w, '['))
             {
                 int idw = PdfValueParser.IntParseFast(w.Split(new char[] {' ', '\n'})[0]);
-                w = p.gcb(idw).Trim();
+                w = p.getObjectAsString(idw).Trim();
             }
 
             string temprw = w;
@@ -1702,7 +1702,7 @@ internal class PdfFont : PdfDictionary3
             var charProc = o.Dictionary["/CharProcs"];
             int ct;
             if ((PdfValueParser.isPDFObject(charProc, out temp)))
-                pd = p.gbf(temp);
+                pd = p.getDictionaryFromID(temp);
             else
                 pd = new PdfDictionary2(charProc);
             foreach (System.Collections.DictionaryEntry de in pd)
@@ -1716,7 +1716,7 @@ internal class PdfFont : PdfDictionary3
             var uid = 0;
             if (PdfValueParser.TryIntParseFast(tu.Split(new char[] {' ', '\n'})[0], ref uid))
             {
-                PdfDictionary3 ou = p.gbl(uid);
+                PdfDictionary3 ou = p.getObjectFromID(uid);
                 this.toUnicodeData = StreamFilters.DecodeStream(ou, p);
             }
         }
@@ -1728,7 +1728,7 @@ internal class PdfFont : PdfDictionary3
             var cidtogid = o.Dictionary["/CIDToGIDMap"];
             if (PdfValueParser.EndsWith(cidtogid, " R"))
             {
-                this.CidToGidMap = p.gbl(PdfValueParser.IntParseFast(cidtogid.Split(new char[] {' ', '\n'})[0]));
+                this.CidToGidMap = p.getObjectFromID(PdfValueParser.IntParseFast(cidtogid.Split(new char[] {' ', '\n'})[0]));
                 if (this.CidToGidMap.aoyy != null && this.CidToGidMap.aoyy.Length > 0)
                 {
                     this.CidToGidMap.aoyy = StreamFilters.DecodeStream(this.CidToGidMap, p);
@@ -1756,7 +1756,7 @@ internal class PdfFont : PdfDictionary3
             }
             else if (PdfValueParser.EndsWith(r, " R"))
             {
-                this.EncodingObject = p.gbl(PdfValueParser.IntParseFast(r.Split(new char[] {' ', '\n'})[0]));
+                this.EncodingObject = p.getObjectFromID(PdfValueParser.IntParseFast(r.Split(new char[] {' ', '\n'})[0]));
                 this.EncodingDict = this.EncodingObject.Dictionary;
             }
             else
@@ -1820,7 +1820,7 @@ internal class PdfFont : PdfDictionary3
                     int fdid = -1;
                     if (PdfValueParser.isPDFObject(this.EncodingDict["/CIDSystemInfo"], out fdid))
                     {
-                        PdfDictionary3 fwo = p.gbl(fdid);
+                        PdfDictionary3 fwo = p.getObjectFromID(fdid);
                         this.cidSystemInfo = fwo.Dictionary;
                     }
                     else
@@ -2187,7 +2187,7 @@ internal class PdfFont : PdfDictionary3
             {
                 string cs = this.DescendantFont.Dictionary["/CIDSystemInfo"];
 
-                PdfDictionary2 cs1 = PdfValueParser.isPDFObject(cs, out int oid) ? this.document.gbl(oid).Dictionary : new PdfDictionary2(cs);
+                PdfDictionary2 cs1 = PdfValueParser.isPDFObject(cs, out int oid) ? this.document.getObjectFromID(oid).Dictionary : new PdfDictionary2(cs);
                 if ((cs1["/Registry"] == "(Adobe)") && (cs1["/Ordering"] == "(Identity)") &&
                     (cs1["/Supplement"] != null) && (cs1["/Supplement"] == "0"))
                 {

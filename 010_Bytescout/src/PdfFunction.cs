@@ -67,9 +67,9 @@ internal class PdfFunction {
     protected void Initialize(int index, string funcString, PdfDocument3 owner) {
         resolver = owner;
         if (funcString == null) {
-            definition = owner.gbl(index);
+            definition = owner.getObjectFromID(index);
             if ((object)definition.Dictionary == null || definition.Dictionary.Count == 0) {
-                PdfDictionary2 dictionary = owner.gbf(index);
+                PdfDictionary2 dictionary = owner.getDictionaryFromID(index);
                 definition.Dictionary = dictionary;
             }
             // The decoded stream is cached in aoyy only when aoyy is null. The type-specific
@@ -200,7 +200,7 @@ internal class PdfFunction {
         // A single reference whose object carries /ObjectAsArray is expanded into the references
         // listed there.
         if (references.Length == 1) {
-            PdfDictionary3 referenced = resolver.gbl((int)references[0]);
+            PdfDictionary3 referenced = resolver.getObjectFromID((int)references[0]);
             if (referenced.Dictionary.Contains((object)"/ObjectAsArray")) references = PdfValueParser.grx(referenced.Dictionary["/ObjectAsArray"]);
         }
         for (int n = 0; n < references.Length; n++) {

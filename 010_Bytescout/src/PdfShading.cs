@@ -130,7 +130,7 @@ internal class PdfShading
 
     #region Construtor
 
-    public PdfShading(int objectNumber, ref PdfDocument3 document) : this(document.gbl(objectNumber), ref document)
+    public PdfShading(int objectNumber, ref PdfDocument3 document) : this(document.getObjectFromID(objectNumber), ref document)
     {
     }
 

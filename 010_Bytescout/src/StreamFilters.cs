@@ -49,7 +49,7 @@ class StreamFilters
             if (j.Length == 3 && j[2].ToUpper() == "R")
             {
                 int l = PdfValueParser.IntParseFast(j[0]);
-                PdfDictionary2 m = b.gbf(l);
+                PdfDictionary2 m = b.getDictionaryFromID(l);
                 List<PdfDictionary2> n = new List<PdfDictionary2>();
                 n.Add(m);
                 g = n.ToArray();
@@ -345,7 +345,7 @@ class StreamFilters
         {
             int f = PdfValueParser.getObjectID(b["/JBIG2Globals"]);
             
-            PdfDictionary3 g = c.gbl(f);
+            PdfDictionary3 g = c.getObjectFromID(f);
 
             d = DecodeStream(g, c);
             if (d != null && d.Length == 0) { d = null; }

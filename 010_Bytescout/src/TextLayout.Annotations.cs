@@ -306,7 +306,7 @@ internal partial class TextLayout : IDisposable
             if (PdfValueParser.gsm(normalRef))
                 form = new PdfDictionary2(normalRef);
             else
-                form = this.Source.gbf(PdfValueParser.getObjectID(normalRef));
+                form = this.Source.getDictionaryFromID(PdfValueParser.getObjectID(normalRef));
             normalRef = form["/N"];
 
             if (normalRef == null || normalRef == "null")
@@ -315,7 +315,7 @@ internal partial class TextLayout : IDisposable
             if (PdfValueParser.gsm(normalRef))
                 form = new PdfDictionary2(normalRef);
             else
-                form = this.Source.gbf(PdfValueParser.getObjectID(normalRef));
+                form = this.Source.getDictionaryFromID(PdfValueParser.getObjectID(normalRef));
 
             AnnotationFactory factory = new AnnotationFactory(this.SourcePath, false, apii, apie, apif, apih, this.OriginX, this.ExtentX,
                                         this.OriginY, this.ExtentY, this.HorizontalScale, this.ScaleY, aphy, false);
@@ -414,7 +414,7 @@ internal partial class TextLayout : IDisposable
                 // Anything else is parsed as an inline dictionary.
                 bool isReference = resourcesText.Split(' ').Length == 3;
                 if (isReference && PdfValueParser.TryIntParseFast(resourcesText.Split(new char[] { ' ', '\x0A' })[0], ref objectNumber))
-                    resources = this.Source.gbf(objectNumber);
+                    resources = this.Source.getDictionaryFromID(objectNumber);
                 else
                     resources = new PdfDictionary2(form["/Resources"]);
 
@@ -439,7 +439,7 @@ internal partial class TextLayout : IDisposable
 
             // The stream object number is the first token of the /N reference.
             string[] streamRef = normalRef.Split(new char[] { ' ', '\x0A' }, StringSplitOptions.RemoveEmptyEntries);
-            stream = this.Source.gbl(PdfValueParser.IntParseFast(streamRef[0]));
+            stream = this.Source.getObjectFromID(PdfValueParser.IntParseFast(streamRef[0]));
 
             if (stream.aoyy == null)
                 return null;
@@ -727,7 +727,7 @@ internal partial class TextLayout : IDisposable
         // When the font name resolves to an object number the font is loaded as embedded.
         // Otherwise Times New Roman is used, and "?" is passed in both cases.
         if (PdfValueParser.isPDFObject(fontName, out fontObject))
-            fontDictionary = this.Source.gbl(fontObject);
+            fontDictionary = this.Source.getObjectFromID(fontObject);
 
         bool embedded;
         PdfFont font = null;

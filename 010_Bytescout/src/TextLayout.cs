@@ -24,7 +24,7 @@ internal partial class TextLayout : IDisposable
                     // A /Opt value that is not an inline array is taken as an indirect reference.
                     // Its object number is the first token.
                     if (!PdfValueParser.StartsWith(optionArray, '['))
-                        optionArray = Source.gcb(PdfValueParser.IntParseFast(optionArray.Split(new char[] { ' ', '\n' })[0]));
+                        optionArray = Source.getObjectAsString(PdfValueParser.IntParseFast(optionArray.Split(new char[] { ' ', '\n' })[0]));
                     bool inString = false;
                     StringBuilder current = new StringBuilder();
                     int index = 0;
@@ -83,7 +83,7 @@ internal partial class TextLayout : IDisposable
                 {
                     string selection = field["/I"];
                     if (!PdfValueParser.StartsWith(selection, '['))
-                        selection = Source.gcb(PdfValueParser.IntParseFast(selection.Split(new char[] { ' ', '\n' })[0]));
+                        selection = Source.getObjectAsString(PdfValueParser.IntParseFast(selection.Split(new char[] { ' ', '\n' })[0]));
                     // Strips the surrounding brackets, so the selection must be an array form of
                     // at least two characters. For example "[0 2]" becomes "0 2", and options 0
                     // and 2 are appended.
@@ -197,7 +197,7 @@ internal partial class TextLayout : IDisposable
                 // A three-token value such as "12 0 R" is read as an indirect reference to object
                 // 12. Anything else is parsed as an inline dictionary.
                 if (resourcesValue.Split(' ').Length == 3 && PdfValueParser.TryIntParseFast(resourcesValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
-                    resources = Source.gbf(objectNumber);
+                    resources = Source.getDictionaryFromID(objectNumber);
                 else
                     resources = new PdfDictionary2(dictionary["/Resources"]);
                 if (resources["/ExtGState"] != null)
@@ -215,7 +215,7 @@ internal partial class TextLayout : IDisposable
             AnnotationFactory.CollectXObjectResources(ref dictionary, ref Source, out forms, out images);
             // The stream is looked up by the first token of the reference, so this branch expects
             // an indirect reference and not an inline dictionary.
-            PdfDictionary3 stream = Source.gbl(PdfValueParser.IntParseFast(reference.Split(new char[] { ' ', '\n' })[0]));
+            PdfDictionary3 stream = Source.getObjectFromID(PdfValueParser.IntParseFast(reference.Split(new char[] { ' ', '\n' })[0]));
             byte[] data = StreamFilters.DecodeStream(stream, Source);
             // A stream that does not decode adds no entry, so the result can be empty. The callers
             // handle a zero count.
@@ -237,7 +237,7 @@ internal partial class TextLayout : IDisposable
             int objectNumber = -1;
             if (PdfValueParser.TryIntParseFast(entryValue.Split(new char[] { ' ', '\n' })[0], ref objectNumber))
             {
-                PdfDictionary2 form = Source.gbf(objectNumber);
+                PdfDictionary2 form = Source.getDictionaryFromID(objectNumber);
                 if (form.IsSubtype("/Form"))
                 {
                     AnnotationFactory factory = new AnnotationFactory(SourcePath, IsRotated, Rotation, Width, Height, BoundHeight, OriginX, ExtentX, OriginY, ExtentY, HorizontalScale, ScaleY, ScaleBaseValue, false);
@@ -251,7 +251,7 @@ internal partial class TextLayout : IDisposable
                     if (colorSpaces == null)
                         colorSpaces = AnnotationFactory.GetColorSpaceNames(acroForm, Source);
                     AnnotationFactory.CollectXObjectResources(ref form, ref Source, out forms, out images);
-                    PdfDictionary3 stream = Source.gbl(PdfValueParser.IntParseFast(entryValue.Split(new char[] { ' ', '\n' })[0]));
+                    PdfDictionary3 stream = Source.getObjectFromID(PdfValueParser.IntParseFast(entryValue.Split(new char[] { ' ', '\n' })[0]));
                     byte[] data = StreamFilters.DecodeStream(stream, Source);
                     if (data != null)
                     {
@@ -272,7 +272,7 @@ internal partial class TextLayout : IDisposable
         // A three-part value ending in "R" is an indirect reference and is replaced by the
         // referenced object's text.
         if (parts.Length == 3 && parts[2] == "R")
-            richText = Source.gcb(PdfValueParser.IntParseFast(parts[0]));
+            richText = Source.getObjectAsString(PdfValueParser.IntParseFast(parts[0]));
         if (PdfValueParser.StartsWith(richText, '('))
             richText = Source.StringReader(richText).Replace("\r", "").Replace("\n", "").Trim();
         richText = PdfValueParser.grd(richText);
@@ -354,7 +354,7 @@ internal partial class TextLayout : IDisposable
                     if (PdfValueParser.StartsWith(actionValue, "<<"))
                         action = new PdfDictionary2(actionValue);
                     else
-                        action = Source.gbf(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
+                        action = Source.getDictionaryFromID(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
                     if (action["/URI"] != null)
                     {
                         text.Append("[Link]");
@@ -479,7 +479,7 @@ internal partial class TextLayout : IDisposable
                     if (PdfValueParser.StartsWith(actionValue, "<<"))
                         action = new PdfDictionary2(actionValue);
                     else
-                        action = Source.gbf(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
+                        action = Source.getDictionaryFromID(PdfValueParser.IntParseFast(actionValue.Split(new char[] { ' ', '\n' })[0]));
                     if (annotation["/T"] != null)
                         info.apiv = Source.StringReader(annotation["/T"]);
                     if (action["/URI"] != null)
@@ -758,7 +758,7 @@ internal partial class TextLayout : IDisposable
             int maskNumber = 0;
             PdfDictionary2 softMask = null;
             if (PdfValueParser.isPDFObject(parser.TextState.softmask, out maskNumber))
-                softMask = document.gbf(maskNumber);
+                softMask = document.getDictionaryFromID(maskNumber);
             else
                 softMask = new PdfDictionary2(parser.TextState.softmask);
             if (PdfValueParser.isPDFObject(softMask["/G"], out maskNumber))

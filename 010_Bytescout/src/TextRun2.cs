@@ -226,7 +226,7 @@ internal class TextRun2 : System.IComparable
         if (isPinned)
             return Resource;
 
-        return document.gbl(Index);
+        return document.getObjectFromID(Index);
     }
 
     /// <summary>
