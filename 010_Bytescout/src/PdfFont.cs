@@ -847,7 +847,7 @@ internal class PdfFont : PdfDictionary3
                     {
                         if (this.defaultWidth == 0)
                         {
-                            defaultWidth = this.metrics.GetStandardFont("Times-Roman").ifb();
+                            defaultWidth = this.metrics.GetStandardFont("Times-Roman").AverageWidth();
                         }
 
                         return this.defaultWidth * 1.5f;
@@ -944,7 +944,7 @@ internal class PdfFont : PdfDictionary3
                     {
                         if (this.defaultWidth == 0)
                         {
-                            defaultWidth = this.metrics.GetStandardFont("Times-Roman").ifb();
+                            defaultWidth = this.metrics.GetStandardFont("Times-Roman").AverageWidth();
                         }
 
                         return this.defaultWidth;
@@ -1026,7 +1026,7 @@ internal class PdfFont : PdfDictionary3
                     {
                         if (this.defaultWidth == 0)
                         {
-                            this.defaultWidth = this.metrics.GetStandardFont(temp).ifb();
+                            this.defaultWidth = this.metrics.GetStandardFont(temp).AverageWidth();
                         }
 
                         max_width = this.defaultWidth;
@@ -1135,7 +1135,7 @@ internal class PdfFont : PdfDictionary3
                     {
                         if (this.defaultWidth == 0)
                         {
-                            defaultWidth = this.metrics.GetStandardFont("Times-Roman").ifb();
+                            defaultWidth = this.metrics.GetStandardFont("Times-Roman").AverageWidth();
                         }
                         return this.defaultWidth;
                     }
@@ -1239,9 +1239,9 @@ internal class PdfFont : PdfDictionary3
                         if (this.charCodeNames[cid] != null)
                         {
                             if (this.charCodeNames[cid].GetType() == typeof(string))
-                                val = this.metrics.GetStandardFont(temp).ifa((string) this.charCodeNames[cid]);
+                                val = this.metrics.GetStandardFont(temp).GetWidth((string) this.charCodeNames[cid]);
                             else if (this.charCodeNames[cid].GetType() == typeof(byte[]))
-                                val = this.metrics.GetStandardFont(temp).ifc((byte[]) this.charCodeNames[cid]);
+                                val = this.metrics.GetStandardFont(temp).ResolveWidth((byte[]) this.charCodeNames[cid]);
                         }
                         else
                         {
@@ -1257,7 +1257,7 @@ internal class PdfFont : PdfDictionary3
                             }
 
                             char c1 = this.GetUnicodeChar(Convert.ToChar(cc));
-                            val = this.metrics.GetStandardFont(temp).ifc(Encoding.BigEndianUnicode.GetBytes(c1.ToString()));
+                            val = this.metrics.GetStandardFont(temp).ResolveWidth(Encoding.BigEndianUnicode.GetBytes(c1.ToString()));
                         }
                     }
                 }
