@@ -116,7 +116,7 @@ internal class CaretAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		var dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var keys = new[] {StringDecryptor.DecryptString("", 59943), StringDecryptor.DecryptString("", 61567)};
 		for (var i = 0; i < keys.Length; i++)

@@ -598,7 +598,7 @@ internal class ComboBoxAnnotation : TextElement
     {
         if (base.linkedPage != null)
         {
-            PdfDictionary wdg = DictionaryCloner.afqo(this.dictionary);
+            PdfDictionary wdg = DictionaryCloner.Clone(this.dictionary);
 			ConnectorShape.CopyPropertiesTo(this.dictionary, wdg);
 			TextElement.CopyStandardEntries(this.dictionary, wdg);
 			ComboBoxAnnotation comboBox = new ComboBoxAnnotation(wdg, document);

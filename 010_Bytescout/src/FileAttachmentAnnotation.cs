@@ -134,7 +134,7 @@ internal class FileAttachmentAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		var dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var first = this.dictionary[StringDecryptor.DecryptString("", 58811)];
 		if (first != null)

@@ -212,7 +212,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		var dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var keys = new[]
 		{
@@ -230,7 +230,7 @@ internal partial class FreeTextAnnotation : AnnotationBase
 
 		var margins = this.dictionary[StringDecryptor.DecryptString("", 62944)] as PdfArray;
 		if (margins != null)
-			dictionary.Set(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.anmd(margins, this.linkedPage == null ? RectangleF.Empty : this.linkedPage.Bounds, page.Bounds, this.linkedPage == null));
+			dictionary.Set(StringDecryptor.DecryptString("", 62944), AnnotationSerializer.LayoutPoints(margins, this.linkedPage == null ? RectangleF.Empty : this.linkedPage.Bounds, page.Bounds, this.linkedPage == null));
 		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 59037)] as PdfDictionary;
 		if (borderDictionary != null)
 			dictionary.Set(StringDecryptor.DecryptString("", 59037), FormFieldState.CopyEntries(borderDictionary));

@@ -89,7 +89,7 @@ internal class InkAnnotation : AnnotationBase
 			return this;
 		}
 
-		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		var dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		var borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 60157)] as PdfDictionary;
 		if (borderDictionary != null)
@@ -102,7 +102,7 @@ internal class InkAnnotation : AnnotationBase
 			{
 				var path = inkList[i] as PdfArray;
 				if (path != null)
-					copiedList.Add(AnnotationSerializer.anmd(path, this.linkedPage == null ? RectangleF.Empty : this.linkedPage.Bounds, page.Bounds, this.linkedPage == null));
+					copiedList.Add(AnnotationSerializer.LayoutPoints(path, this.linkedPage == null ? RectangleF.Empty : this.linkedPage.Bounds, page.Bounds, this.linkedPage == null));
 			}
 
 			dictionary.Set(StringDecryptor.DecryptString("", 61948), copiedList);

@@ -224,7 +224,7 @@ class ListBoxAnnotation : TextElement
     internal override Annotation Duplicate(PdfDocument2 doc, PdfPage page)
 	{
 		if (linkedPage == null) {
-			PdfDictionary c = DictionaryCloner.afqo(dictionary);
+			PdfDictionary c = DictionaryCloner.Clone(dictionary);
 
 			ConnectorShape.CopyPropertiesTo(dictionary, c);
 			TextElement.CopyStandardEntries(dictionary, c);

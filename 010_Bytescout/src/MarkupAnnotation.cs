@@ -78,7 +78,7 @@ internal abstract class MarkupAnnotation : AnnotationBase {
 		var rectangle = source[StringDecryptor.DecryptString("", 62641)] as PdfArray;
 		if (rectangle != null) {
 			RectangleF sourceBounds = sourcePage != null ? sourcePage.Bounds : default(RectangleF);
-			target.Set(StringDecryptor.DecryptString("", 62641), AnnotationSerializer.anmd(rectangle, sourceBounds, targetPage.Bounds, sourcePage == null));
+			target.Set(StringDecryptor.DecryptString("", 62641), AnnotationSerializer.LayoutPoints(rectangle, sourceBounds, targetPage.Bounds, sourcePage == null));
 		}
 		var items = source[StringDecryptor.DecryptString("", 62954)] as PdfDictionary;
 		if (items != null) {

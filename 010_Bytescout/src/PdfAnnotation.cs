@@ -647,7 +647,7 @@ internal class LineAnnotation : AnnotationBase
 			this.points.AddPoints(array);
 			return this;
 		}
-		PdfDictionary dictionary = DictionaryCloner.afqo(this.dictionary);
+		PdfDictionary dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		string[] keys = new string[]
 		{
@@ -681,7 +681,7 @@ internal class LineAnnotation : AnnotationBase
 			{
 				bounds = this.linkedPage.Bounds;
 			}
-			dictionary.Set(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.anmd(array2, bounds, page.Bounds, this.linkedPage == null));
+			dictionary.Set(StringDecryptor.DecryptString("", 59201), AnnotationSerializer.LayoutPoints(array2, bounds, page.Bounds, this.linkedPage == null));
 		}
 		PdfDictionary borderDictionary = this.dictionary[StringDecryptor.DecryptString("", 58745)] as PdfDictionary;
 		if (borderDictionary != null)

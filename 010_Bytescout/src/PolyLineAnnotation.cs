@@ -53,7 +53,7 @@ internal class PolyLineAnnotation : MarkupAnnotation {
 			base.Vertices.AddPoints(points);
 			return this;
 		}
-		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		var dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, linkedPage, page);
 		var copy = new PolyLineAnnotation(dictionary, document);

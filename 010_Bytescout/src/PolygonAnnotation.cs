@@ -29,7 +29,7 @@ internal class PolygonAnnotation : MarkupAnnotation {
 			Vertices.AddPoints(points);
 			return this;
 		}
-		var dictionary = DictionaryCloner.afqo(this.dictionary);
+		var dictionary = DictionaryCloner.Clone(this.dictionary);
 		AnnotationCopier.CopyCommonEntries(this.dictionary, dictionary);
 		MarkupAnnotation.CopyMarkupEntries(this.dictionary, dictionary, linkedPage, page);
 		var copy = new PolygonAnnotation(dictionary, document);

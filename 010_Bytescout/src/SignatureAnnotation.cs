@@ -95,7 +95,7 @@ internal class SignatureAnnotation : ConnectorShape
          return this;
       }
 
-      PdfDictionary dictionary = DictionaryCloner.afqo(this.dictionary);
+      PdfDictionary dictionary = DictionaryCloner.Clone(this.dictionary);
       ConnectorShape.CopyPropertiesTo(this.dictionary, dictionary);
       SignatureAnnotation result = new SignatureAnnotation(dictionary, document);
       result.SetPage(linkedPage, false);
