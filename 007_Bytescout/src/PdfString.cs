@@ -28,18 +28,18 @@ internal class PdfString : IChainNode {
     public void Subscribe(WriteContext common) {
         System.IO.Stream output = common.output;
         byte[] array = data;
-        int num = data.Length;
+        int length = data.Length;
         if (common.encryptor != null) {
             MemoryStream memoryStream = common.stringBuffer;
             memoryStream.SetLength(0L);
             common.encryptor.ComputeObjectKey(common.objectNumber, common.generation, ToggleState.String);
             common.encryptor.EncryptStreamForObject(data, 0, data.Length, memoryStream, ToggleState.String);
-            num = (int) memoryStream.Length;
+            length = (int) memoryStream.Length;
             array = memoryStream.GetBuffer();
         }
 
-        if (hexForm) WriteHex(output, array, 0, num);
-        else WriteLiteral(output, array, 0, num);
+        if (hexForm) WriteHex(output, array, 0, length);
+        else WriteLiteral(output, array, 0, length);
     }
 
     public IChainNode Clone() { return new PdfString(data, hexForm); }
@@ -47,9 +47,9 @@ internal class PdfString : IChainNode {
     public byte[] GetBytes() { return data; }
 
     public string GetText() {
-        int num = data.Length;
-        bool flag = num >= 2 && data[0] == 254 && data[1] == byte.MaxValue;
-        if (flag) return Encoding.BigEndianUnicode.GetString(data, 2, data.Length - 2);
+        int length = data.Length;
+        bool hasByteOrderMark = length >= 2 && data[0] == 254 && data[1] == byte.MaxValue;
+        if (hasByteOrderMark) return Encoding.BigEndianUnicode.GetString(data, 2, data.Length - 2);
         return ByteStringConverter.ToText(data);
     }
 
@@ -84,16 +84,16 @@ internal class PdfString : IChainNode {
     private void WriteHex(Stream outStream, byte[] enc, int start, int length) {
         outStream.WriteByte((byte) '<');
         for (int i = start; i < length; i++) {
-            byte b = (byte) (enc[i] / 16);
-            byte b2 = (byte) (enc[i] - b * 16);
-            b += b < 10
+            byte high = (byte) (enc[i] / 16);
+            byte low = (byte) (enc[i] - high * 16);
+            high += high < 10
                 ? (byte) 48
                 : (byte) 55;
-            b2 += b2 < 10
+            low += low < 10
                 ? (byte) 48
                 : (byte) 55;
-            outStream.WriteByte(b);
-            outStream.WriteByte(b2);
+            outStream.WriteByte(high);
+            outStream.WriteByte(low);
         }
 
         outStream.WriteByte((byte) '>');

@@ -127,19 +127,19 @@ internal class SimpleFont : FontBackend
 
 	internal override float MeasureWidth(string text, float size)
 	{
-		float num = 0f;
+		float width = 0f;
 		if (!string.IsNullOrEmpty(text))
 		{
 			for (int i = 0; i < text.Length; i++)
 			{
-				num += GetCharWidth(text[i], size);
+				width += GetCharWidth(text[i], size);
 			}
 		}
 		else
 		{
-			num = 0f;
+			width = 0f;
 		}
-		return num;
+		return width;
 	}
 
 	internal override float MeasureWidth(PdfString value, float size)
@@ -148,7 +148,7 @@ internal class SimpleFont : FontBackend
 		if (widths != null)
 		{
 			byte[] array = value.GetBytes();
-			float num = 0f;
+			float total = 0f;
 			PdfNumber firstChar = GetDictionary()["FirstChar"] as PdfNumber;
 			int first = 0;
 			if (firstChar != null)
@@ -161,11 +161,11 @@ internal class SimpleFont : FontBackend
 				PdfNumber width = widths[array[i] - first] as PdfNumber;
 				if (width != null)
 				{
-					num += (float)width.GetValue();
+					total += (float)width.GetValue();
 				}
 				i++;
 			}
-			return num * size / 1000f;
+			return total * size / 1000f;
 		}
 		if (TryGetStandardFont(out StandardFonts font))
 		{
@@ -371,11 +371,11 @@ internal class SimpleFont : FontBackend
 	private byte EncodeChar(char c)
 	{
 		EnsureEncoding();
-		ushort num = _toUnicode.GetCodeForChar(c);
-		if (num == 0)
+		ushort code = _toUnicode.GetCodeForChar(c);
+		if (code == 0)
 		{
-			num = _decoder.Encode(c);
+			code = _decoder.Encode(c);
 		}
-		return (byte)num;
+		return (byte)code;
 	}
 }

@@ -56,14 +56,14 @@ internal class TextExtractor
 		Multiply(textMatrix, ctm, ref renderMatrix);
 		int index = 0;
 		bool continued = false;
-		IStreamedObject obj;
-		while ((obj = parser.ReadContent()) != null)
+		IStreamedObject op;
+		while ((op = parser.ReadContent()) != null)
 		{
-			switch (obj.Type)
+			switch (op.Type)
 			{
 				case ObjectKind.ConcatMatrix:
 					{
-						ConcatMatrix(ref ctm, (CurveToOperator)obj);
+						ConcatMatrix(ref ctm, (CurveToOperator)op);
 						Multiply(textMatrix, ctm, ref renderMatrix);
 						break;
 					}
@@ -103,7 +103,7 @@ internal class TextExtractor
 					}
 				case ObjectKind.XObject:
 					{
-						PdfStream form = resources.GetResource(((XObjectOperator)obj).Name, ScaleLevel.XObject) as PdfStream;
+						PdfStream form = resources.GetResource(((XObjectOperator)op).Name, ScaleLevel.XObject) as PdfStream;
 						if (form != null && !activeForms.Contains(form))
 						{
 							PdfName2 subtype = form.Dictionary[StringLookup.agku("Subtype", 62575)] as PdfName2;
@@ -165,14 +165,14 @@ internal class TextExtractor
 				case ObjectKind.SetTextMatrix:
 					{
 						continued = false;
-						SetMatrix(ref textMatrix, (SixValueSegment)obj);
+						SetMatrix(ref textMatrix, (SixValueSegment)op);
 						Multiply(textMatrix, ctm, ref renderMatrix);
 						break;
 					}
 				case ObjectKind.MoveText:
 					{
 						continued = false;
-						MoveText(ref textMatrix, (RadiusPairSegment)obj);
+						MoveText(ref textMatrix, (RadiusPairSegment)op);
 						Multiply(textMatrix, ctm, ref renderMatrix);
 						break;
 					}
@@ -186,46 +186,46 @@ internal class TextExtractor
 				case ObjectKind.MoveTextSetLeading:
 					{
 						continued = false;
-						state.Leading = -((OffsetPairSegment)obj).Oy;
-						MoveText(ref textMatrix, (OffsetPairSegment)obj);
+						state.Leading = -((OffsetPairSegment)op).Oy;
+						MoveText(ref textMatrix, (OffsetPairSegment)op);
 						Multiply(textMatrix, ctm, ref renderMatrix);
 						break;
 					}
 				case ObjectKind.SetFont:
 					{
-						SetFont(ref state, resources, (LabelWeightSegment)obj);
+						SetFont(ref state, resources, (LabelWeightSegment)op);
 						break;
 					}
 				case ObjectKind.SetLeading:
 					{
-						state.Leading = ((SweepSegment)obj).Sweep;
+						state.Leading = ((SweepSegment)op).Sweep;
 						break;
 					}
 				case ObjectKind.SetRise:
 					{
-						state.Rise = ((SizeSegment)obj).Size;
+						state.Rise = ((SizeSegment)op).Size;
 						break;
 					}
 				case ObjectKind.SetWordSpacing:
 					{
-						state.WordSpacing = ((ScaleSegment)obj).Scale;
+						state.WordSpacing = ((ScaleSegment)op).Scale;
 						break;
 					}
 				case ObjectKind.SetCharSpacing:
 					{
-						state.CharSpacing = ((RadiusSegment)obj).Radius;
+						state.CharSpacing = ((RadiusSegment)op).Radius;
 						break;
 					}
 				case ObjectKind.SetHorizontalScale:
 					{
-						state.HorizontalScale = ((AngleSegment)obj).Angle;
+						state.HorizontalScale = ((AngleSegment)op).Angle;
 						break;
 					}
 				case ObjectKind.ShowText:
 					{
 						if (state.Font != null)
 						{
-							AddText(elements, renderMatrix, ref index, state, continued, (BlockSegment)obj);
+							AddText(elements, renderMatrix, ref index, state, continued, (BlockSegment)op);
 							continued = true;
 						}
 						break;
@@ -234,7 +234,7 @@ internal class TextExtractor
 					{
 						if (state.Font != null)
 						{
-							AddTextArray(elements, renderMatrix, ref index, state, continued, (ItemsSegment)obj);
+							AddTextArray(elements, renderMatrix, ref index, state, continued, (ItemsSegment)op);
 							continued = true;
 						}
 						break;
@@ -245,7 +245,7 @@ internal class TextExtractor
 						{
 							MoveToNextLine(ref textMatrix, state.Leading);
 							Multiply(textMatrix, ctm, ref renderMatrix);
-							AddNextLineText(elements, renderMatrix, index, state, (InnerBlockSegment)obj);
+							AddNextLineText(elements, renderMatrix, index, state, (InnerBlockSegment)op);
 							index++;
 							continued = true;
 						}
@@ -255,11 +255,11 @@ internal class TextExtractor
 					{
 						if (state.Font != null)
 						{
-							state.CharSpacing = ((TargetSegment)obj).Trail;
-							state.WordSpacing = ((TargetSegment)obj).Lead;
+							state.CharSpacing = ((TargetSegment)op).Trail;
+							state.WordSpacing = ((TargetSegment)op).Lead;
 							MoveToNextLine(ref textMatrix, state.Leading);
 							Multiply(textMatrix, ctm, ref renderMatrix);
-							AddNextLineTextWithSpacing(elements, renderMatrix, index, state, (TargetSegment)obj);
+							AddNextLineTextWithSpacing(elements, renderMatrix, index, state, (TargetSegment)op);
 							index++;
 							continued = true;
 						}
@@ -789,18 +789,18 @@ internal class TextExtractor
 
 	private static void PreMultiply(float[] left, ref float[] matrix)
 	{
-		float num = left[0] * matrix[0] + left[1] * matrix[2];
-		float num2 = left[0] * matrix[1] + left[1] * matrix[3];
-		float num3 = left[2] * matrix[0] + left[3] * matrix[2];
-		float num4 = left[2] * matrix[1] + left[3] * matrix[3];
-		float num5 = left[4] * matrix[0] + left[5] * matrix[2] + matrix[4];
-		float num6 = left[4] * matrix[1] + left[5] * matrix[3] + matrix[5];
-		matrix[0] = num;
-		matrix[1] = num2;
-		matrix[2] = num3;
-		matrix[3] = num4;
-		matrix[4] = num5;
-		matrix[5] = num6;
+		float a = left[0] * matrix[0] + left[1] * matrix[2];
+		float b = left[0] * matrix[1] + left[1] * matrix[3];
+		float c = left[2] * matrix[0] + left[3] * matrix[2];
+		float d = left[2] * matrix[1] + left[3] * matrix[3];
+		float e = left[4] * matrix[0] + left[5] * matrix[2] + matrix[4];
+		float f = left[4] * matrix[1] + left[5] * matrix[3] + matrix[5];
+		matrix[0] = a;
+		matrix[1] = b;
+		matrix[2] = c;
+		matrix[3] = d;
+		matrix[4] = e;
+		matrix[5] = f;
 	}
 
 	private class TextFragmentComparer : IComparer<TextElement>

@@ -260,39 +260,39 @@ class BitmapFilters
     {
         private static Single omegagetter(Int32 m, Int32 n, System.Int32[] his)
         {
-            Int32 num = 0;
+            Int32 sum = 0;
             for (Int32 i = m;
             i <= n;
             ++i)
             {
-                num += his[i];
+                sum += his[i];
             }
-            return num;
+            return sum;
         }
 
         private static Single mugetter(Int32 m, Int32 n, System.Int32[] his)
         {
-            Int32 num = 0;
+            Int32 weightedSum = 0;
             for (Int32 i = m;
             i <= n;
             ++i)
             {
-                num += i * his[i];
+                weightedSum += i * his[i];
             }
-            return num;
+            return weightedSum;
         }
 
         private static Int32 maxsigmaerorflga(Single[] sigmab, Int32 l)
         {
-            Single num = 0;
+            Single max = 0;
             Int32 result = 0;
             for (Int32 i = 1;
             i < l - 1;
             ++i)
             {
-                if (sigmab[i] > num)
+                if (sigmab[i] > max)
                 {
-                    num = sigmab[i];
+                    max = sigmab[i];
                     result = i;
                 }
             }
@@ -319,13 +319,13 @@ class BitmapFilters
         {
             Int32 index = 0;
             System.Int32[] h_p = new System.Int32[256];
-            System.Single[] num = new Single[256];
-            Single[] list = num;
+            System.Single[] sigmas = new Single[256];
+            Single[] list = sigmas;
             System.Int32[] his = h_p;
             System.Drawing.Imaging.BitmapData bitmapData = input.LockBits(new System.Drawing.Rectangle(0, 0, input.Width, input.Height), System.Drawing.Imaging.ImageLockMode.ReadOnly, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-            Int32 num2 = bitmapData.Stride * bitmapData.Height;
-            Byte[] array = new Byte[num2];
-            System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, array, 0, num2);
+            Int32 byteCount = bitmapData.Stride * bitmapData.Height;
+            Byte[] array = new Byte[byteCount];
+            System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, array, 0, byteCount);
             Build_Histogram(array, bitmapData.Width, bitmapData.Height, bitmapData.Stride, his);
             for (Int32 i = 1;
             i != 255;
@@ -352,8 +352,8 @@ class BitmapFilters
         {
             Int32 index = 0;
             System.Int32[] h_p = new System.Int32[256];
-            System.Single[] num = new Single[256];
-            Single[] list = num;
+            System.Single[] sigmas = new Single[256];
+            Single[] list = sigmas;
             System.Int32[] his = h_p;
             Build_Histogram(imageByte, w, h, stride, his);
             for (Int32 i = 1;
