@@ -8,8 +8,8 @@ public class ColorICC : Color
     //
     public ColorICC(ICCBasedColorspace descriptor, DeviceColor color)
     {
-        bool flag = descriptor.N != color.Colorspace.N;
-        if (flag)
+        bool colorspacesDiffer = descriptor.N != color.Colorspace.N;
+        if (colorspacesDiffer)
         {
             throw new PDFNotEqualColorspacesException();
         }
@@ -29,9 +29,9 @@ public class ColorICC : Color
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is ColorICC);
+        Boolean otherType = !(obj is ColorICC);
         bool result;
-        if (flag)
+        if (otherType)
         {
             result = false;
         }

@@ -23,17 +23,17 @@ public class ColorGray : DeviceColor
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is ColorGray);
+        Boolean otherType = !(obj is ColorGray);
         bool result;
-        if (flag)
+        if (otherType)
         {
             result = false;
         }
         else
         {
             ColorGray other = obj as ColorGray;
-            bool flag2 = other.level != this.level;
-            result = !flag2;
+            bool levelDiffers = other.level != this.level;
+            result = !levelDiffers;
         }
         return result;
     }

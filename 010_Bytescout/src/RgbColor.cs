@@ -30,31 +30,31 @@ public class ColorRGB : DeviceColor
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is ColorRGB);
+        Boolean otherType = !(obj is ColorRGB);
         bool result;
-        if (flag)
+        if (otherType)
         {
             result = false;
         }
         else
         {
             ColorRGB other = obj as ColorRGB;
-            bool flag2 = other.red != this.red;
-            if (flag2)
+            bool redDiffers = other.red != this.red;
+            if (redDiffers)
             {
                 result = false;
             }
             else
             {
-                bool flag3 = other.green != this.green;
-                if (flag3)
+                bool greenDiffers = other.green != this.green;
+                if (greenDiffers)
                 {
                     result = false;
                 }
                 else
                 {
-                    bool flag4 = other.blue != this.blue;
-                    result = !flag4;
+                    bool blueDiffers = other.blue != this.blue;
+                    result = !blueDiffers;
                 }
             }
         }

@@ -8,10 +8,10 @@ public class ColorCMYK : DeviceColor
     //
     public ColorCMYK(byte red, byte green, byte blue, byte alpha)
     {
-        this.red = red;
-        this.green = green;
-        this.blue = blue;
-        this.alpha = alpha;
+        this.cyan = red;
+        this.magenta = green;
+        this.yellow = blue;
+        this.black = alpha;
         this.colorspace = new DeviceCMYKColorspace();
     }
     public override object Clone()
@@ -22,20 +22,20 @@ public class ColorCMYK : DeviceColor
     }
     public override string ToString()
     {
-        String text = TextHelper.FormatDecimal(this.red * 1f / 255f)
+        String text = TextHelper.FormatDecimal(this.cyan * 1f / 255f)
             + StringLookup.Get("", 59467)
-            + TextHelper.FormatDecimal(this.green * 1f / 255f)
+            + TextHelper.FormatDecimal(this.magenta * 1f / 255f)
             + StringLookup.Get("", 59467)
-            + TextHelper.FormatDecimal(this.blue * 1f / 255f)
+            + TextHelper.FormatDecimal(this.yellow * 1f / 255f)
             + StringLookup.Get("", 59467)
-            + TextHelper.FormatDecimal(this.alpha * 1f / 255f);
+            + TextHelper.FormatDecimal(this.black * 1f / 255f);
         return text;
     }
     public override bool Equals(object obj)
     {
-        Boolean flag = !(obj is ColorCMYK);
+        Boolean otherType = !(obj is ColorCMYK);
         bool result;
-        if (flag)
+        if (otherType)
         {
             result = false;
         }
@@ -43,28 +43,28 @@ public class ColorCMYK : DeviceColor
         {
             ColorCMYK other = obj as ColorCMYK;
             bool result2;
-            if (other.red != red)
+            if (other.cyan != cyan)
             {
                 result2 = false;
             }
             else
             {
-                bool flag2 = other.green != green;
-                if (flag2)
+                bool magentaDiffers = other.magenta != magenta;
+                if (magentaDiffers)
                 {
                     result2 = false;
                 }
                 else
                 {
-                    bool flag3 = other.blue != blue;
-                    if (flag3)
+                    bool yellowDiffers = other.yellow != yellow;
+                    if (yellowDiffers)
                     {
                         result2 = false;
                     }
                     else
                     {
-                        bool flag4 = other.alpha != alpha;
-                        result2 = !flag4;
+                        bool blackDiffers = other.black != black;
+                        result2 = !blackDiffers;
                     }
                 }
             }
@@ -80,10 +80,10 @@ public class ColorCMYK : DeviceColor
     {
         return new float[]
         {
-            this.red / 255f,
-            this.green / 255f,
-            this.blue / 255f,
-            this.alpha / 255f
+            this.cyan / 255f,
+            this.magenta / 255f,
+            this.yellow / 255f,
+            this.black / 255f
         };
     }
 
@@ -95,28 +95,28 @@ public class ColorCMYK : DeviceColor
     {
         get
         {
-            return this.red;
+            return this.cyan;
         }
     }
     public byte M
     {
         get
         {
-            return this.green;
+            return this.magenta;
         }
     }
     public byte Y
     {
         get
         {
-            return this.blue;
+            return this.yellow;
         }
     }
     public byte K
     {
         get
         {
-            return this.alpha;
+            return this.black;
         }
     }
     public override Colorspace Colorspace
@@ -131,10 +131,10 @@ public class ColorCMYK : DeviceColor
     //
     // Поля
     //
-    private readonly byte red;
-    private readonly byte green;
-    private readonly byte blue;
-    private readonly byte alpha;
+    private readonly byte cyan;
+    private readonly byte magenta;
+    private readonly byte yellow;
+    private readonly byte black;
     private Colorspace colorspace;
 }
 
