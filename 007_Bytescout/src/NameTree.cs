@@ -39,16 +39,16 @@ internal class NameTree : NameTreeBase
         }
 
         string text = (string)key;
-        int num = 0;
-        while (num < names.Count)
+        int index = 0;
+        while (index < names.Count)
         {
-            PdfString name = names[num] as PdfString;
+            PdfString name = names[index] as PdfString;
             if (name != null && name.GetText() == text)
             {
-                return names[num + 1];
+                return names[index + 1];
             }
 
-            num += 2;
+            index += 2;
         }
 
         return null;

@@ -52,10 +52,10 @@ internal abstract class NameTreeBase
 
     protected IChainNode LookupKids(PdfArray kids, object key)
     {
-        int num = 0;
-        while (num < kids.Count)
+        int index = 0;
+        while (index < kids.Count)
         {
-            PdfDictionary2 kid = kids[num] as PdfDictionary2;
+            PdfDictionary2 kid = kids[index] as PdfDictionary2;
             if (kid != null)
             {
                 PdfArray limits = kid["Limits"] as PdfArray;
@@ -65,7 +65,7 @@ internal abstract class NameTreeBase
                 }
             }
 
-            num++;
+            index++;
         }
 
         return null;

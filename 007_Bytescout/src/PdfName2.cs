@@ -27,20 +27,20 @@ internal class PdfName2 : IChainNode {
     public static void WriteName(Stream outStream, string name) {
         outStream.WriteByte((byte) '/');
         byte[] bytes = Encoding.UTF8.GetBytes(name);
-        int num = bytes.Length;
-        for (int i = 0; i < num; i++) {
+        int length = bytes.Length;
+        for (int i = 0; i < length; i++) {
             if (bytes[i] < 33 || bytes[i] == 35 || PdfParser.IsDelimiter(bytes[i])) {
                 outStream.WriteByte((byte) '#');
-                byte b = (byte) (bytes[i] / 16);
-                byte b2 = (byte) (bytes[i] - b * 16);
-                b += b < 10
+                byte high = (byte) (bytes[i] / 16);
+                byte low = (byte) (bytes[i] - high * 16);
+                high += high < 10
                     ? (byte) 48
                     : (byte) 55;
-                b2 += b2 < 10
+                low += low < 10
                     ? (byte) 48
                     : (byte) 55;
-                outStream.WriteByte(b);
-                outStream.WriteByte(b2);
+                outStream.WriteByte(high);
+                outStream.WriteByte(low);
             } else {
                 outStream.WriteByte(bytes[i]);
             }

@@ -7,9 +7,9 @@ internal class StreamHelper
   {
     CompressionWriter writer = new CompressionWriter(destination, -1);
     byte[] buffer = new byte[4096];
-    int num;
-    while ((num = source.Read(buffer, 0, buffer.Length)) > 0)
-      writer.Write(buffer, 0, num);
+    int count;
+    while ((count = source.Read(buffer, 0, buffer.Length)) > 0)
+      writer.Write(buffer, 0, count);
     // Finish flushes the remaining compressed output, so it must run after the last Write.
     writer.Finish();
   }
@@ -40,8 +40,8 @@ internal class TolerantDeflateStream : BaseStreamFilter
     this.inner = new DeflateStream(source, CompressionMode.Decompress, true);
     // A Predictor value of 1 means no prediction; any other value wraps the inflater in
     // PngPredictorStream.
-    int num2 = parameters.Predictor == 1 ? 0 : 1;
-    if (num2 != 0)
+    int usesPredictor = parameters.Predictor == 1 ? 0 : 1;
+    if (usesPredictor != 0)
       this.inner = new PngPredictorStream(this.inner, parameters);
     this.failed = false;
   }

@@ -386,21 +386,21 @@ namespace Bytescout.PDF
 			}
 			if (font != null && fontColor != null)
 			{
-				string text = pageTree.RegisterFont(font);
-				string text2 = StringLookup.agku("", 57922) + text + StringLookup.agku("", 61676) + TextHelper.FormatDecimal(font.Size) + StringLookup.agku("", 63678) + fontColor;
+				string fontName = pageTree.RegisterFont(font);
+				string appearance = StringLookup.agku("", 57922) + fontName + StringLookup.agku("", 61676) + TextHelper.FormatDecimal(font.Size) + StringLookup.agku("", 63678) + fontColor;
 				switch (fontColor.Colorspace.N)
 				{
 				case 1:
-					text2 += StringLookup.agku("", 58372);
+					appearance += StringLookup.agku("", 58372);
 					break;
 				case 3:
-					text2 += StringLookup.agku("", 58902);
+					appearance += StringLookup.agku("", 58902);
 					break;
 				case 4:
-					text2 += StringLookup.agku("", 58401);
+					appearance += StringLookup.agku("", 58401);
 					break;
 				}
-				dictionary.Set(StringLookup.agku("", 60901), new PdfString(Encoding.ASCII.GetBytes(text2), forced: false));
+				dictionary.Set(StringLookup.agku("", 60901), new PdfString(Encoding.ASCII.GetBytes(appearance), forced: false));
 			}
 		}
 
@@ -449,13 +449,13 @@ namespace Bytescout.PDF
 
 		private void ParseFont(System.Collections.Generic.List<IStreamedObject> items)
 		{
-			for (int num = items.Count - 1; num >= 0; num--)
+			for (int i = items.Count - 1; i >= 0; i--)
 			{
-				if (items[num] is LabelWeightSegment segment)
+				if (items[i] is LabelWeightSegment segment)
 				{
-					PdfDictionary2 obj = pageTree.FindPage(segment.Label.Substring(1));
+					PdfDictionary2 fontDictionary = pageTree.FindPage(segment.Label.Substring(1));
 					float size = segment.Weight;
-					font = ((obj != null) ? new Font(FontBackend.FromDictionary(obj)) : new Font(StandardFonts.Helvetica, 12f));
+					font = ((fontDictionary != null) ? new Font(FontBackend.FromDictionary(fontDictionary)) : new Font(StandardFonts.Helvetica, 12f));
 					font.Size = size;
 					break;
 				}
