@@ -1051,10 +1051,10 @@ internal partial class JpegStream : BaseStreamFilter {
 			63
 		};
 		ClampTable = new byte[768];
-		int num = -256;
-		while(num < 0) {
-			ClampTable[256 + num] = 0;
-			num++;
+		int offset = -256;
+		while(offset < 0) {
+			ClampTable[256 + offset] = 0;
+			offset++;
 		}
 		for(int i = 0; i < 256; i++) {
 			ClampTable[256 + i] = (byte)i;

@@ -12,8 +12,8 @@ internal class LineEndingPair
 		}
 		set
 		{
-			bool flag = this.items_.Count != 2;
-			if (flag)
+			bool notAPair = this.items_.Count != 2;
+			if (notAPair)
 			{
 				this.Reset();
 			}
@@ -30,8 +30,8 @@ internal class LineEndingPair
 		}
 		set
 		{
-			bool flag = this.items_.Count != 2;
-			if (flag)
+			bool notAPair = this.items_.Count != 2;
+			if (notAPair)
 			{
 				this.Reset();
 			}

@@ -86,8 +86,8 @@ internal class PdfStream : IChainNode {
 
     public void Subscribe(WriteContext common) {
         streamData.Position = 0L;
-        MemoryStream memoryStream2 = streamData;
-        bool flag = false;
+        MemoryStream data = streamData;
+        bool dataCopied = false;
         bool filterAdded = false;
         if (common.compression == Bytescout.PDF.Compression.Flate) {
             string filterName = "";
@@ -99,53 +99,53 @@ internal class PdfStream : IChainNode {
                 array.Length != 0 &&
                 array[0] == StepKind.RLEEncode
             ) {
-                memoryStream2 = common.streamBuffer;
-                memoryStream2.SetLength(0L);
-                streamData.WriteTo(memoryStream2);
-                flag = true;
+                data = common.streamBuffer;
+                data.SetLength(0L);
+                streamData.WriteTo(data);
+                dataCopied = true;
             }
             else if (common.compression != 0 && GetFilters().Length == 0) {
-                memoryStream2 = common.streamBuffer;
-                memoryStream2.SetLength(0L);
-                StreamHelper.CopyStream(streamData, memoryStream2);
+                data = common.streamBuffer;
+                data.SetLength(0L);
+                StreamHelper.CopyStream(streamData, data);
                 streamDictionary.Set(StringLookup.Get("/Filter", 60751), new PdfName2(StringLookup.Get("FlateDecode", 60165)));
-                flag = true;
+                dataCopied = true;
                 filterAdded = true;
             }
         }
 
         if (common.encryptor != null) {
             common.encryptor.ComputeObjectKey(common.objectNumber, common.generation, ToggleState.Content);
-            if (flag) {
-                byte[] buffer = memoryStream2.GetBuffer();
-                int count = (int) memoryStream2.Length;
-                memoryStream2.SetLength(0L);
-                common.encryptor.EncryptStreamForObject(buffer, 0, count, memoryStream2, ToggleState.Content);
+            if (dataCopied) {
+                byte[] buffer = data.GetBuffer();
+                int count = (int) data.Length;
+                data.SetLength(0L);
+                common.encryptor.EncryptStreamForObject(buffer, 0, count, data, ToggleState.Content);
             }
             else {
-                memoryStream2 = common.streamBuffer;
-                memoryStream2.SetLength(0L);
+                data = common.streamBuffer;
+                data.SetLength(0L);
                 common.encryptor.EncryptStreamForObject(
-                    streamData.GetBuffer(), 0, (int) streamData.Length, memoryStream2,
+                    streamData.GetBuffer(), 0, (int) streamData.Length, data,
                     ToggleState.Content
                 );
             }
         }
 
-        memoryStream2.Position = 0L;
-        streamDictionary.Set(StringLookup.Get("/Length", 57354), new PdfNumber(memoryStream2.Length));
+        data.Position = 0L;
+        streamDictionary.Set(StringLookup.Get("/Length", 57354), new PdfNumber(data.Length));
         streamDictionary.Subscribe(common);
         common.output.Write(StreamKeyword, 0, StreamKeyword.Length);
-        common.output.Write(memoryStream2.GetBuffer(), 0, (int) memoryStream2.Length);
+        common.output.Write(data.GetBuffer(), 0, (int) data.Length);
         common.output.Write(EndStreamKeyword, 0, EndStreamKeyword.Length);
         if (filterAdded) streamDictionary.Remove(StringLookup.Get("/Filter", 60751));
     }
 
     public IChainNode Clone() {
         streamData.Position = 0L;
-        MemoryStream memoryStream2 = new MemoryStream();
-        streamData.WriteTo(memoryStream2);
-        return new PdfStream(streamDictionary.Clone() as PdfDictionary2, memoryStream2);
+        MemoryStream copy = new MemoryStream();
+        streamData.WriteTo(copy);
+        return new PdfStream(streamDictionary.Clone() as PdfDictionary2, copy);
     }
 
     public override string ToString() {

@@ -10,19 +10,19 @@ namespace Bytescout.PDF
 		/// </summary>
 		private void ParseColor(List<IStreamedObject> items)
 		{
-			for (int num = items.Count - 1; num >= 0; num--)
+			for (int i = items.Count - 1; i >= 0; i--)
 			{
-				if (items[num] is SetFillRgb rgb)
+				if (items[i] is SetFillRgb rgb)
 				{
 					fontColor = new ColorRGB((byte)(rgb.Red * 255), (byte)(rgb.Green * 255), (byte)(rgb.Blue * 255));
 					return;
 				}
-				if (items[num] is SetFillGray gray)
+				if (items[i] is SetFillGray gray)
 				{
 					fontColor = new ColorGray((byte)(gray.Gray * 255));
 					return;
 				}
-				if (items[num] is SetFillCmyk cmyk)
+				if (items[i] is SetFillCmyk cmyk)
 				{
 					fontColor = new ColorCMYK((byte)(cmyk.Cyan * 255), (byte)(cmyk.Magenta * 255), (byte)(cmyk.Yellow * 255), (byte)(cmyk.Black * 255));
 					return;

@@ -60,16 +60,16 @@ namespace Bytescout.PDF
         {
             items = new List<Layer>();
             this.array = array;
-            int num = 0;
-            while (num < this.array.Count)
+            int index = 0;
+            while (index < this.array.Count)
             {
-                PdfDictionary2 layerDictionary = this.array[num] as PdfDictionary2;
+                PdfDictionary2 layerDictionary = this.array[index] as PdfDictionary2;
                 if (layerDictionary != null)
                 {
                     items.Add(Layer.FromDictionary(layerDictionary));
                 }
 
-                num++;
+                index++;
             }
         }
 

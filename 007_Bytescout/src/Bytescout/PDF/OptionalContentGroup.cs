@@ -49,10 +49,10 @@ namespace Bytescout.PDF
         {
             this.array = array;
             items = new List<OptionalContentGroupItem>();
-            int num = 0;
-            while (num < array.Count)
+            int index = 0;
+            while (index < array.Count)
             {
-                IChainNode node = array[num];
+                IChainNode node = array[index];
                 if (node is PdfString)
                 {
                     items.Add(new OptionalContentGroupLabel((node as PdfString).GetText()));
@@ -66,7 +66,7 @@ namespace Bytescout.PDF
                     items.Add(new OptionalContentGroup(node as PdfArray));
                 }
 
-                num++;
+                index++;
             }
         }
 
