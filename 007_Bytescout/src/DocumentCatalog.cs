@@ -462,8 +462,8 @@ internal class DocumentCatalog
 	internal PdfStream FindEmbeddedStream(out PdfArray array)
 	{
 		array = null;
-		bool flag = Destinations != null;
-		if (flag)
+		bool hasDestinations = Destinations != null;
+		if (hasDestinations)
 		{
 			PdfDictionary2 formDictionary = _acroForm.GetFormDictionary();
 			PdfArray fields = formDictionary[StringLookup.agku("⓹⓲ⓐ", 58246)] as PdfArray;

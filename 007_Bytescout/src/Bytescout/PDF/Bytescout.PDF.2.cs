@@ -170,13 +170,13 @@ namespace Bytescout.PDF
 			pageTreeDictionary.Set(StringLookup.agku("貃鳅㯇䳉窋硍烏Ꮡᇓ", 59827), new PdfNumber(Count));
 		}
 
-		internal void CopyPagesFrom(Document document, PageCollection source, bool flag)
+		internal void CopyPagesFrom(Document document, PageCollection source, bool mergeSameFields)
 		{
 			if (source == null)
 			{
 				throw new ArgumentNullException(StringLookup.agku("苼賸䒺嵼績签符⍂♄ⵆ泈耊⇌翎翐㍒礔", 62798));
 			}
-			AnnotationCollections.MergePageFields(this, source, document.Form, flag);
+			AnnotationCollections.MergePageFields(this, source, document.Form, mergeSameFields);
 			for (int i = 0; i < source.Count; i++)
 			{
 				Page page = source[i];
