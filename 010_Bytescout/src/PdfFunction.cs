@@ -416,12 +416,12 @@ internal class PdfFunction {
     /// the number of Domain pairs.
     /// </summary>
     public virtual int[] ToRgb(double[] t) {
-        int a = 0;
-        int num = 0;
-        int schema = 0;
-        int num4 = domain.Length / 2;
-        if (!(num4 == t.Length)) throw new ContentParseException("PDFFunction: incorrect number of arguments");
-        for (int j = 0; j < num4; j++) {
+        int r = 0;
+        int g = 0;
+        int b = 0;
+        int numberOfArgs = domain.Length / 2;
+        if (!(numberOfArgs == t.Length)) throw new ContentParseException("PDFFunction: incorrect number of arguments");
+        for (int j = 0; j < numberOfArgs; j++) {
             if (t[j] < domain[j * 2]) t[j] = domain[j * 2];
             if (t[j] > domain[j * 2 + 1]) t[j] = domain[j * 2 + 1];
         }
@@ -436,20 +436,20 @@ internal class PdfFunction {
             }
             switch (outputCount) {
             case 1:
-                a = (int)levels[0];
-                num = (int)levels[0];
-                schema = (int)levels[0];
+                r = (int)levels[0];
+                g = (int)levels[0];
+                b = (int)levels[0];
                 break;
             case 3:
-                a = (int)levels[0];
-                num = (int)levels[1];
-                schema = (int)levels[2];
+                r = (int)levels[0];
+                g = (int)levels[1];
+                b = (int)levels[2];
                 break;
             case 4:
-                int num5 = 255 - (int)levels[3];
-                a = num5 * (int)(255u - levels[0]) / 255;
-                num = num5 * (int)(255u - levels[1]) / 255;
-                schema = num5 * (int)(255u - levels[2]) / 255;
+                int inverseBlack = 255 - (int)levels[3];
+                r = inverseBlack * (int)(255u - levels[0]) / 255;
+                g = inverseBlack * (int)(255u - levels[1]) / 255;
+                b = inverseBlack * (int)(255u - levels[2]) / 255;
                 break;
             }
             break;
@@ -458,11 +458,11 @@ internal class PdfFunction {
             if (t.Length > 1) throw new System.Exception("PDFFunction: for function type 2 must have one input value");
             double[] k = EvaluateExponential(t[0]);
             float[,] right = new float[k.Length, 2];
-            int num6 = 0;
-            while (num6 < k.Length) {
-                right[num6, 0] = 0f;
-                right[num6, 1] = 255f;
-                num6++;
+            int i = 0;
+            while (i < k.Length) {
+                right[i, 0] = 0f;
+                right[i, 1] = 255f;
+                i++;
             }
             if (range != null) {
                 for (int x = 0; x < range.Length / 2; x++) {
@@ -477,29 +477,29 @@ internal class PdfFunction {
             switch (k.Length) {
             case 1:
                 int gray = (int)System.Math.Round(right[0, 0] + k[0] * right[0, 1], 0);
-                schema = gray;
-                num = gray;
-                a = gray;
+                b = gray;
+                g = gray;
+                r = gray;
                 break;
             case 2:
-                a = (int)System.Math.Round(right[0, 0] + k[0] * right[0, 1], 0);
-                num = (int)System.Math.Round(right[1, 0] + k[1] * right[1, 1], 0);
-                schema = 0;
+                r = (int)System.Math.Round(right[0, 0] + k[0] * right[0, 1], 0);
+                g = (int)System.Math.Round(right[1, 0] + k[1] * right[1, 1], 0);
+                b = 0;
                 break;
             case 3:
-                a = (int)System.Math.Round(right[0, 0] + k[0] * right[0, 1], 0);
-                num = (int)System.Math.Round(right[1, 0] + k[1] * right[1, 1], 0);
-                schema = (int)System.Math.Round(right[2, 0] + k[2] * right[2, 1], 0);
+                r = (int)System.Math.Round(right[0, 0] + k[0] * right[0, 1], 0);
+                g = (int)System.Math.Round(right[1, 0] + k[1] * right[1, 1], 0);
+                b = (int)System.Math.Round(right[2, 0] + k[2] * right[2, 1], 0);
                 break;
             case 4:
                 int cyan = (int)System.Math.Round(right[0, 0] + k[0] * right[0, 1], 0);
                 int magenta = (int)System.Math.Round(right[1, 0] + k[1] * right[1, 1], 0);
                 int yellow = (int)System.Math.Round(right[2, 0] + k[2] * right[2, 1], 0);
                 int index = (int)System.Math.Round(right[3, 0] + k[3] * right[3, 1], 0);
-                int num5 = 255 - index;
-                a = num5 * (255 - cyan) / 255;
-                num = num5 * (255 - magenta) / 255;
-                schema = num5 * (255 - yellow) / 255;
+                int inverseBlack = 255 - index;
+                r = inverseBlack * (255 - cyan) / 255;
+                g = inverseBlack * (255 - magenta) / 255;
+                b = inverseBlack * (255 - yellow) / 255;
                 break;
             default:
                 throw new System.Exception("more parameters in function type 2");
@@ -536,29 +536,29 @@ internal class PdfFunction {
             for (int idx = 0; idx < ev.Length; idx++) ev[idx] *= 255d;
             switch (outputCount) {
             case 1:
-                a = (int)ev[0];
-                num = (int)ev[0];
-                schema = (int)ev[0];
+                r = (int)ev[0];
+                g = (int)ev[0];
+                b = (int)ev[0];
                 break;
             case 3:
-                a = (int)ev[0];
-                num = (int)ev[1];
-                schema = (int)ev[2];
+                r = (int)ev[0];
+                g = (int)ev[1];
+                b = (int)ev[2];
                 break;
             case 4:
-                int num5 = 255 - (int)ev[3];
-                a = num5 * (255 - (int)ev[0]) / 255;
-                num = num5 * (255 - (int)ev[1]) / 255;
-                schema = num5 * (255 - (int)ev[2]) / 255;
+                int inverseBlack = 255 - (int)ev[3];
+                r = inverseBlack * (255 - (int)ev[0]) / 255;
+                g = inverseBlack * (255 - (int)ev[1]) / 255;
+                b = inverseBlack * (255 - (int)ev[2]) / 255;
                 break;
             }
             break;
         }
         }
         return new int[]{
-            a,
-            num,
-            schema
+            r,
+            g,
+            b
         };
     }
     /// <summary>
@@ -776,10 +776,10 @@ internal class PdfFunction {
             }
         }
         double[] positions = new double[inputCount];
-        for (int num = 0; num < inputCount; num++) {
-            positions[num] = Interpolate(t[num], domain[num * 2], domain[num * 2 + 1], encode[num * 2], encode[num * 2 + 1]);
-            if (positions[num] < 0d) positions[num] = 0d;
-            if (positions[num] > size[num] - 1) positions[num] = size[num] - 1;
+        for (int input = 0; input < inputCount; input++) {
+            positions[input] = Interpolate(t[input], domain[input * 2], domain[input * 2 + 1], encode[input * 2], encode[input * 2 + 1]);
+            if (positions[input] < 0d) positions[input] = 0d;
+            if (positions[input] > size[input] - 1) positions[input] = size[input] - 1;
         }
         long bitOffset;
         try {
@@ -790,8 +790,8 @@ internal class PdfFunction {
                     // Stride of a dimension is the sample size times the sizes of all lower
                     // dimensions, e.g. size[0]*size[1]*sampleBits for the third input.
                     long stride = size[0] * sampleBits;
-                    for (int num3 = 1; num3 < dimension; num3++) {
-                        stride *= size[num3];
+                    for (int lower = 1; lower < dimension; lower++) {
+                        stride *= size[lower];
                     }
                     bitOffset += stride * (int)positions[dimension];
                 }
