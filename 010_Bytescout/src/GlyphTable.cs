@@ -36,44 +36,44 @@ internal class GlyphTable
 
    public float AverageWidth()
    {
-      float num1 = 0f;
+      float sum = 0f;
       foreach (System.Collections.DictionaryEntry entry in this.widths)
       {
-         num1 = num1 + (int)entry.Value;
+         sum = sum + (int)entry.Value;
       }
       // An empty table gives 0/0, which is NaN for float.
-      return num1 / this.widths.Count;
+      return sum / this.widths.Count;
    }
 
    public float ResolveWidth(byte[] a)
    {
-      byte[] buffer1 = new byte[4];
+      byte[] buffer = new byte[4];
       System.Array.Reverse(a);
       // Right-aligns the big-endian code into a four-byte buffer for a little-endian read, so {
       // 0x01, 0x02 } becomes 0x0201 read as 513. More than four bytes throws; the second Reverse
       // restores the caller's array.
-      System.Array.Copy(a, 0, buffer1, 0, a.Length);
+      System.Array.Copy(a, 0, buffer, 0, a.Length);
       System.Array.Reverse(a);
-      int num1 = System.BitConverter.ToInt32(buffer1, 0);
-      if (this.glyphsByCode[num1] != null && this.widths[(string)this.glyphsByCode[num1]] != null)
+      int code = System.BitConverter.ToInt32(buffer, 0);
+      if (this.glyphsByCode[code] != null && this.widths[(string)this.glyphsByCode[code]] != null)
       {
-         return (float)(int)this.widths[(string)this.glyphsByCode[num1]];
+         return (float)(int)this.widths[(string)this.glyphsByCode[code]];
       }
-      string text1 = FontLookup2.FindPath(a);
-      if (text1 == null)
+      string glyphNames = FontLookup2.FindPath(a);
+      if (glyphNames == null)
       {
          return -1f;
       }
       // Drops the leading '/' so Split does not yield an empty first name; the first listed name
       // with a width wins.
-      text1 = text1.Substring(1);
-      string[] textArray1 = text1.Split(new char[] { '/' });
-      for (int num2 = 0; num2 < textArray1.Length; num2++)
+      glyphNames = glyphNames.Substring(1);
+      string[] names = glyphNames.Split(new char[] { '/' });
+      for (int i = 0; i < names.Length; i++)
       {
-         string text2 = textArray1[num2];
-         if (this.GetWidth("/" + text2) != -1f)
+         string name = names[i];
+         if (this.GetWidth("/" + name) != -1f)
          {
-            return this.GetWidth("/" + text2);
+            return this.GetWidth("/" + name);
          }
       }
       return -1f;
