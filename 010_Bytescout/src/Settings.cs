@@ -13,52 +13,52 @@ public class StringFormat : ICloneable
     /// </summary>
     private static StringFormat instance;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private bool isEnabled;
+    private bool directionRightToLeft;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private float scale;
+    private float leading;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private float origin;
+    private float characterSpacing;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private float minValue;
+    private float wordSpacing;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private float maxValue;
+    private float scaling;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private float offset;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private HorizontalAlign direction;
+    private HorizontalAlign horizontalAlign;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private VerticalAlign fill;
+    private VerticalAlign verticalAlign;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-    private bool isDirty;
+    private bool disableLigatures;
     #endregion
 
     #region Constructors
     public StringFormat()
     {
-        origin = 0.0f;
-        minValue = 0.0f;
-        maxValue = 100.0f;
+        characterSpacing = 0.0f;
+        wordSpacing = 0.0f;
+        scaling = 100.0f;
         offset = 0.0f;
-        // Starts at 1.2 while origin, limits and offset start at zero or 100; WriteChanges does
-        // not compare scale, so it never emits an operation for it.
-        scale = 1.2f;
-        direction = default(HorizontalAlign);
-        fill = default(VerticalAlign);
-        isEnabled = false;
-        isDirty = false;
+        // Starts at 1.2 while characterSpacing, wordSpacing, scaling and offset start at zero or 100; WriteChanges does
+        // not compare leading, so it never emits an operation for it.
+        leading = 1.2f;
+        horizontalAlign = default(HorizontalAlign);
+        verticalAlign = default(VerticalAlign);
+        directionRightToLeft = false;
+        disableLigatures = false;
     }
     #endregion
 
     #region Properties
-    public bool DirectionRightToLeft { get => isEnabled; set => isEnabled = value; }
-    public float Leading { get => scale; set => scale = value; }
-    public float CharacterSpacing { get => origin; set => origin = value; }
-    public float WordSpacing { get => minValue; set => minValue = value; }
-    public float Scaling { get => maxValue; set => maxValue = value; }
+    public bool DirectionRightToLeft { get => directionRightToLeft; set => directionRightToLeft = value; }
+    public float Leading { get => leading; set => leading = value; }
+    public float CharacterSpacing { get => characterSpacing; set => characterSpacing = value; }
+    public float WordSpacing { get => wordSpacing; set => wordSpacing = value; }
+    public float Scaling { get => scaling; set => scaling = value; }
     public float Offset { get => offset; set => offset = value; }
-    public HorizontalAlign HorizontalAlign { get => direction; set => direction = value; }
-    public VerticalAlign VerticalAlign { get => fill; set => fill = value; }
-    public bool DisableLigatures { get => isDirty; set => isDirty = value; }
+    public HorizontalAlign HorizontalAlign { get => horizontalAlign; set => horizontalAlign = value; }
+    public VerticalAlign VerticalAlign { get => verticalAlign; set => verticalAlign = value; }
+    public bool DisableLigatures { get => disableLigatures; set => disableLigatures = value; }
     #endregion
     #region Gets
     internal static StringFormat Instance
@@ -86,20 +86,20 @@ public class StringFormat : ICloneable
     {
         // Float Equals treats NaN as equal to NaN, so a pair of NaN values counts as unchanged;
         // 0.0 and -0.0 are treated as equal too.
-        bool originChanged = origin.Equals(target.origin) == false;
+        bool characterSpacingChanged = characterSpacing.Equals(target.characterSpacing) == false;
         bool offsetChanged = offset.Equals(target.offset) == false;
-        bool maxValueChanged = maxValue.Equals(target.maxValue) == false;
-        bool minValueChanged = minValue.Equals(target.minValue) == false;
-        // Operations take their values from target and are written in a fixed order: origin,
-        // offset, max, min; only fields that differ are written.
-        if (originChanged == true)
-            WriteOperation(new RadiusSegment(target.origin), stream);
+        bool scalingChanged = scaling.Equals(target.scaling) == false;
+        bool wordSpacingChanged = wordSpacing.Equals(target.wordSpacing) == false;
+        // Operations take their values from target and are written in a fixed order: characterSpacing,
+        // offset, scaling, wordSpacing; only fields that differ are written.
+        if (characterSpacingChanged == true)
+            WriteOperation(new RadiusSegment(target.characterSpacing), stream);
         if (offsetChanged == true)
             WriteOperation(new SizeSegment(target.offset), stream);
-        if (maxValueChanged == true)
-            WriteOperation(new AngleSegment(target.maxValue), stream);
-        if (minValueChanged == true)
-            WriteOperation(new ScaleSegment(target.minValue), stream);
+        if (scalingChanged == true)
+            WriteOperation(new AngleSegment(target.scaling), stream);
+        if (wordSpacingChanged == true)
+            WriteOperation(new ScaleSegment(target.wordSpacing), stream);
     }
     private void WriteOperation(IStreamedObject operation, MemoryStream stream)
     {
