@@ -13,7 +13,7 @@ public class FieldCollection
 
 	private string key;
 
-	private IDocumentAccessor parent;
+	private IDocumentAccessor document;
 
 	/// <summary>
 	/// Gets or sets the owning document.
@@ -22,11 +22,11 @@ public class FieldCollection
 	{
 		get
 		{
-			return parent;
+			return document;
 		}
 		set
 		{
-			parent = value;
+			document = value;
 		}
 	}
 
