@@ -1,10 +1,8 @@
-using BindingAttribute = Newtonsoft.Json.JsonConverterAttribute;
-using StyleTarget = Newtonsoft.Json.Converters.StringEnumConverter;
-using SerializationAttribute = Newtonsoft.Json.JsonPropertyAttribute;
-using SerializationMode = Newtonsoft.Json.NullValueHandling;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 
 namespace Bytescout.PDF
 {
@@ -253,7 +251,7 @@ public class DocumentSummary
         }
     }
 
-    [BindingAttribute(typeof(StyleTarget))]
+    [JsonConverter(typeof(StringEnumConverter))]
     public EncryptionAlgorithm EncryptionAlgorithm
     {
         get
@@ -362,7 +360,7 @@ public class DocumentSummary
         }
     }
 
-    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
     public List<KeyValuePair<string, string>> CustomProperties
     {
         get
@@ -375,7 +373,7 @@ public class DocumentSummary
         }
     }
 
-    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
     public FieldsSummary FieldsInfo
     {
         get

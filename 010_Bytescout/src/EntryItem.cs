@@ -1,6 +1,5 @@
-using SerializationAttribute = Newtonsoft.Json.JsonPropertyAttribute;
-using SerializationMode = Newtonsoft.Json.NullValueHandling;
 using System.Diagnostics;
+using Newtonsoft.Json;
 
 namespace Bytescout.PDF
 {
@@ -102,7 +101,7 @@ public class FormFieldSummary
         }
     }
 
-    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
     public string AltValue
     {
         get
@@ -163,7 +162,7 @@ public class FormFieldSummary
         }
     }
 
-    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
     public string[] Items
     {
         get
@@ -176,7 +175,7 @@ public class FormFieldSummary
         }
     }
 
-    [SerializationAttribute(NullValueHandling = SerializationMode.Ignore)]
+    [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
     public string[] AltItems
     {
         get
