@@ -9,7 +9,7 @@ namespace Bytescout.PDF
 public class DocumentSummary
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private int id;
+    private int pageCount;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string title;
@@ -18,7 +18,7 @@ public class DocumentSummary
     private string author;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string publisher;
+    private string producer;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string subject;
@@ -27,71 +27,71 @@ public class DocumentSummary
     private string keywords;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string language;
+    private string creationDate;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string version;
+    private string bookmarks;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string path;
+    private string creator;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isVisible;
+    private bool encrypted;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isLocked;
+    private bool passwordProtected;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private RectangleF bounds;
+    private RectangleF pageRectangle;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string label;
+    private string modificationDate;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private int order;
+    private int attachmentCount;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private EncryptionAlgorithm style;
+    private EncryptionAlgorithm encryptionAlgorithm;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isEnabled;
+    private bool permissionPrinting;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isHidden;
+    private bool permissionModifyDocument;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isSelected;
+    private bool permissionContentExtraction;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isReadOnly;
+    private bool permissionModifyAnnotations;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isDirty;
+    private bool permissionFillForms;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isCollapsed;
+    private bool permissionAccessibility;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isPinned;
+    private bool permissionAssemble;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private bool isExpanded;
+    private bool permissionHighQualityPrint;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private List<KeyValuePair<string, string>> attributes;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private FieldsSummary group;
+    private FieldsSummary fieldsInfo;
 
     public int PageCount
     {
         get
         {
-            return this.id;
+            return this.pageCount;
         }
         set
         {
-            this.id = value;
+            this.pageCount = value;
         }
     }
 
@@ -123,11 +123,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.publisher;
+            return this.producer;
         }
         set
         {
-            this.publisher = value;
+            this.producer = value;
         }
     }
 
@@ -159,11 +159,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.language;
+            return this.creationDate;
         }
         set
         {
-            this.language = value;
+            this.creationDate = value;
         }
     }
 
@@ -171,11 +171,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.version;
+            return this.bookmarks;
         }
         set
         {
-            this.version = value;
+            this.bookmarks = value;
         }
     }
 
@@ -183,11 +183,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.path;
+            return this.creator;
         }
         set
         {
-            this.path = value;
+            this.creator = value;
         }
     }
 
@@ -195,11 +195,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isVisible;
+            return this.encrypted;
         }
         set
         {
-            this.isVisible = value;
+            this.encrypted = value;
         }
     }
 
@@ -207,11 +207,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isLocked;
+            return this.passwordProtected;
         }
         set
         {
-            this.isLocked = value;
+            this.passwordProtected = value;
         }
     }
 
@@ -219,11 +219,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.bounds;
+            return this.pageRectangle;
         }
         set
         {
-            this.bounds = value;
+            this.pageRectangle = value;
         }
     }
 
@@ -231,11 +231,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.label;
+            return this.modificationDate;
         }
         set
         {
-            this.label = value;
+            this.modificationDate = value;
         }
     }
 
@@ -243,11 +243,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.order;
+            return this.attachmentCount;
         }
         set
         {
-            this.order = value;
+            this.attachmentCount = value;
         }
     }
 
@@ -256,11 +256,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.style;
+            return this.encryptionAlgorithm;
         }
         set
         {
-            this.style = value;
+            this.encryptionAlgorithm = value;
         }
     }
 
@@ -268,11 +268,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isEnabled;
+            return this.permissionPrinting;
         }
         set
         {
-            this.isEnabled = value;
+            this.permissionPrinting = value;
         }
     }
 
@@ -280,11 +280,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isHidden;
+            return this.permissionModifyDocument;
         }
         set
         {
-            this.isHidden = value;
+            this.permissionModifyDocument = value;
         }
     }
 
@@ -292,11 +292,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isSelected;
+            return this.permissionContentExtraction;
         }
         set
         {
-            this.isSelected = value;
+            this.permissionContentExtraction = value;
         }
     }
 
@@ -304,11 +304,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isReadOnly;
+            return this.permissionModifyAnnotations;
         }
         set
         {
-            this.isReadOnly = value;
+            this.permissionModifyAnnotations = value;
         }
     }
 
@@ -316,11 +316,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isDirty;
+            return this.permissionFillForms;
         }
         set
         {
-            this.isDirty = value;
+            this.permissionFillForms = value;
         }
     }
 
@@ -328,11 +328,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isCollapsed;
+            return this.permissionAccessibility;
         }
         set
         {
-            this.isCollapsed = value;
+            this.permissionAccessibility = value;
         }
     }
 
@@ -340,11 +340,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isPinned;
+            return this.permissionAssemble;
         }
         set
         {
-            this.isPinned = value;
+            this.permissionAssemble = value;
         }
     }
 
@@ -352,11 +352,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.isExpanded;
+            return this.permissionHighQualityPrint;
         }
         set
         {
-            this.isExpanded = value;
+            this.permissionHighQualityPrint = value;
         }
     }
 
@@ -378,11 +378,11 @@ public class DocumentSummary
     {
         get
         {
-            return this.group;
+            return this.fieldsInfo;
         }
         set
         {
-            this.group = value;
+            this.fieldsInfo = value;
         }
     }
 }

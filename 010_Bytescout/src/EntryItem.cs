@@ -6,50 +6,50 @@ namespace Bytescout.PDF
 public class FormFieldSummary
 {
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private int index;
+    private int pageIndex;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private string type;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string name;
+    private string fieldName;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string unit;
+    private string altFieldName;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string format;
+    private string fieldValue;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string note;
+    private string altValue;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private double minimum;
+    private double left;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private double maximum;
+    private double top;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private double step;
+    private double width;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private double defaultValue;
+    private double height;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string[] tags;
+    private string[] items;
 
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-    private string[] aliases;
+    private string[] altItems;
 
     public int PageIndex
     {
         get
         {
-            return this.index;
+            return this.pageIndex;
         }
         set
         {
-            this.index = value;
+            this.pageIndex = value;
         }
     }
 
@@ -69,11 +69,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.name;
+            return this.fieldName;
         }
         set
         {
-            this.name = value;
+            this.fieldName = value;
         }
     }
 
@@ -81,11 +81,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.unit;
+            return this.altFieldName;
         }
         set
         {
-            this.unit = value;
+            this.altFieldName = value;
         }
     }
 
@@ -93,11 +93,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.format;
+            return this.fieldValue;
         }
         set
         {
-            this.format = value;
+            this.fieldValue = value;
         }
     }
 
@@ -106,11 +106,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.note;
+            return this.altValue;
         }
         set
         {
-            this.note = value;
+            this.altValue = value;
         }
     }
 
@@ -118,11 +118,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.minimum;
+            return this.left;
         }
         set
         {
-            this.minimum = value;
+            this.left = value;
         }
     }
 
@@ -130,11 +130,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.maximum;
+            return this.top;
         }
         set
         {
-            this.maximum = value;
+            this.top = value;
         }
     }
 
@@ -142,11 +142,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.step;
+            return this.width;
         }
         set
         {
-            this.step = value;
+            this.width = value;
         }
     }
 
@@ -154,11 +154,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.defaultValue;
+            return this.height;
         }
         set
         {
-            this.defaultValue = value;
+            this.height = value;
         }
     }
 
@@ -167,11 +167,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.tags;
+            return this.items;
         }
         set
         {
-            this.tags = value;
+            this.items = value;
         }
     }
 
@@ -180,11 +180,11 @@ public class FormFieldSummary
     {
         get
         {
-            return this.aliases;
+            return this.altItems;
         }
         set
         {
-            this.aliases = value;
+            this.altItems = value;
         }
     }
 }
