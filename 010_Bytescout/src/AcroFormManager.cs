@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 
 class AcroFormState :System. ICloneable {
-	private System.Collections.Generic.List<Bytescout.PDF.Image>widgets;
+	private System.Collections.Generic.List<Bytescout.PDF.Image>images;
 	private readonly PdfDictionary2 root;
 	public bool HideAnnotations { set { hideAnnotations=value; } }
 	public PdfDictionary2 Dictionary { get { return root; } }
 
 	public System.Collections.ObjectModel.ReadOnlyCollection<Bytescout.PDF.Image> Images {
 		get {
-			if (widgets == null)
-				LoadWidgets();
-			return widgets.AsReadOnly();
+			if (images == null)
+				LoadImages();
+			return images.AsReadOnly();
 		}
 	}
 
@@ -23,7 +23,7 @@ class AcroFormState :System. ICloneable {
 		if (addProcSet) {
 			AddProcSet();
 		}
-		LoadWidgets();
+		LoadImages();
 	}
 
 	public AcroFormState(PdfDictionary2 dictionary) : this(dictionary, true) { }
@@ -31,7 +31,7 @@ class AcroFormState :System. ICloneable {
 	public AcroFormState(PdfDictionary2 dictionary, bool addProcSet) {
 		if (dictionary == null) throw new System.ArgumentNullException();
 		root=dictionary;
-		LoadWidgets();
+		LoadImages();
 		if (addProcSet) {
 
 			AddProcSet();
@@ -50,7 +50,7 @@ class AcroFormState :System. ICloneable {
 			if (stream != null) {
 				var subtype = stream.Dictionary[StringLookup.Get("", 57897)] as PdfName2;
 				if (subtype != null && subtype.GetValue() == StringLookup.Get("", 60950)) {
-					widgets.Add(new Bytescout.PDF.Image(stream));
+					images.Add(new Bytescout.PDF.Image(stream));
 				}
 			}
 		}
@@ -119,8 +119,8 @@ class AcroFormState :System. ICloneable {
 		}
 	}
 
-	private void LoadWidgets() {
-		widgets = new System.Collections.Generic.List<Bytescout.PDF.Image>();
+	private void LoadImages() {
+		images = new System.Collections.Generic.List<Bytescout.PDF.Image>();
 		var objects = (root[StringLookup.Get("", 63276)] as PdfDictionary2);
 		if (objects != null) {
 			var keys = objects.GetKeys();
@@ -131,7 +131,7 @@ class AcroFormState :System. ICloneable {
 					if (subtype != null) {
 						if (subtype.GetValue() == StringLookup.Get("", 57752)) {
 							try {
-								widgets.Add(new Bytescout.PDF.Image(stream));
+								images.Add(new Bytescout.PDF.Image(stream));
 							}
 							catch (Exception) {
 
