@@ -51,7 +51,7 @@ namespace Bytescout.Spreadsheet
         /// <summary>
         /// Default row height.
         /// </summary>
-        internal ushort dxe = 15;
+        internal ushort xfIndex = 15;
 
         /// <summary>
         /// The font used for the blank rows.

@@ -938,11 +938,11 @@ namespace Bytescout.Spreadsheet
 		internal void WriteHtml( StreamWriter output, string[] imageHyperLinks, string[] imageFilesNames, int currentImage)
 		{
 			bool isSingleBook = false;
-			if ( ( workbook.ecn == null ) && ( workbook.styleTable == null ) )
+			if ( ( workbook.styleFonts == null ) && ( workbook.styleTable == null ) )
 			{
-				workbook.ecn = new FontCollection();
+				workbook.styleFonts = new FontCollection();
 				workbook.styleTable = new FormatRegistry();
-				workbook.RemapStyleIndices( workbook.ecn, workbook.styleTable );
+				workbook.RemapStyleIndices( workbook.styleFonts, workbook.styleTable );
 				isSingleBook = true;
 			}
 			try
@@ -958,7 +958,7 @@ namespace Bytescout.Spreadsheet
 
 				for(int i = 0;i < workbook.styleTable.Count;i++) //write CSS
 				{
-					SpreadsheetFont fnt = workbook.ecn[workbook.styleTable[i].FontIndex];
+					SpreadsheetFont fnt = workbook.styleFonts[workbook.styleTable[i].FontIndex];
 					ExtendedFormat xfx = workbook.styleTable[i];
 					output.WriteLine( cvf.arln("", 57489) + i.ToString( cvf.arln("", 59611) ) + cvf.arln("", 62683) );
 					output.WriteLine( cvf.arln("", 58946) );
@@ -1168,7 +1168,7 @@ namespace Bytescout.Spreadsheet
 			{
 				if ( isSingleBook )
 				{
-					workbook.ecn = null;
+					workbook.styleFonts = null;
 					workbook.styleTable = null;
 				}
 			}
