@@ -611,160 +611,160 @@ internal class SummaryInformationStream : BinaryRecordReader
 		vector.AddRange(BitConverter.GetBytes(561579u));
 		vector.AddRange(BitConverter.GetBytes(3652396843u));
 		vector.AddRange(BitConverter.GetBytes(48u));
-		uint num4 = 0u;
-		num4++;
+		uint propertyCount = 0u;
+		propertyCount++;
 		if (si.Title != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.Subject != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.Author != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.Keywords != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.Comments != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.Template != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.LastAuthor != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.RevisionNumber != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.EditTimeStamp.Row != 0 || si.EditTimeStamp.Column != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.LastPrintedStamp.Row != 0 || si.LastPrintedStamp.Column != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.CreateDateTimeStamp.Row != 0 || si.CreateDateTimeStamp.Column != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.LastSavedDateTimeStamp.Row != 0 || si.LastSavedDateTimeStamp.Column != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.PageCount != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.WordCount != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.CharCount != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.ApplicationName != null)
 		{
-			num4++;
+			propertyCount++;
 		}
 		if (si.Security != 0)
 		{
-			num4++;
+			propertyCount++;
 		}
-		uint num = 8u + 8u * num4;
-		ByteWriter vector2 = new ByteWriter();
-		ByteWriter vector3 = new ByteWriter();
+		uint valuesOffset = 8u + 8u * propertyCount;
+		ByteWriter offsetTable = new ByteWriter();
+		ByteWriter valueTable = new ByteWriter();
 		if (si.Codepage != 0)
 		{
-			BinaryRecordReader.WriteShortValue(vector2, vector3, 1u, num, si.Codepage);
+			BinaryRecordReader.WriteShortValue(offsetTable, valueTable, 1u, valuesOffset, si.Codepage);
 		}
 		else
 		{
-			BinaryRecordReader.WriteShortValue(vector2, vector3, 1u, num, 1252);
+			BinaryRecordReader.WriteShortValue(offsetTable, valueTable, 1u, valuesOffset, 1252);
 			si.Codepage = 1252;
 		}
 		if (si.Title != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 2u, num, si.Title, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 2u, valuesOffset, si.Title, (ushort)si.Codepage);
 		}
 		if (si.Subject != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 3u, num, si.Subject, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 3u, valuesOffset, si.Subject, (ushort)si.Codepage);
 		}
 		if (si.Author != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 4u, num, si.Author, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 4u, valuesOffset, si.Author, (ushort)si.Codepage);
 		}
 		if (si.Keywords != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 5u, num, si.Keywords, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 5u, valuesOffset, si.Keywords, (ushort)si.Codepage);
 		}
 		if (si.Comments != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 6u, num, si.Comments, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 6u, valuesOffset, si.Comments, (ushort)si.Codepage);
 		}
 		if (si.Template != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 7u, num, si.Template, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 7u, valuesOffset, si.Template, (ushort)si.Codepage);
 		}
 		if (si.LastAuthor != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 8u, num, si.LastAuthor, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 8u, valuesOffset, si.LastAuthor, (ushort)si.Codepage);
 		}
 		if (si.RevisionNumber != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 9u, num, si.RevisionNumber, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 9u, valuesOffset, si.RevisionNumber, (ushort)si.Codepage);
 		}
 		if (si.ApplicationName != null)
 		{
-			BinaryRecordReader.WriteStringValue(vector2, vector3, 18u, num, si.ApplicationName, (ushort)si.Codepage);
+			BinaryRecordReader.WriteStringValue(offsetTable, valueTable, 18u, valuesOffset, si.ApplicationName, (ushort)si.Codepage);
 		}
 		if (si.EditTimeStamp.Row != 0 || si.EditTimeStamp.Column != 0)
 		{
-			BinaryRecordReader.WritePairValue(vector2, vector3, 10u, num, si.EditTimeStamp);
+			BinaryRecordReader.WritePairValue(offsetTable, valueTable, 10u, valuesOffset, si.EditTimeStamp);
 		}
 		if (si.LastPrintedStamp.Row != 0 || si.LastPrintedStamp.Column != 0)
 		{
-			BinaryRecordReader.WritePairValue(vector2, vector3, 11u, num, si.LastPrintedStamp);
+			BinaryRecordReader.WritePairValue(offsetTable, valueTable, 11u, valuesOffset, si.LastPrintedStamp);
 		}
 		if (si.CreateDateTimeStamp.Row != 0 || si.CreateDateTimeStamp.Column != 0)
 		{
-			BinaryRecordReader.WritePairValue(vector2, vector3, 12u, num, si.CreateDateTimeStamp);
+			BinaryRecordReader.WritePairValue(offsetTable, valueTable, 12u, valuesOffset, si.CreateDateTimeStamp);
 		}
 		if (si.LastSavedDateTimeStamp.Row != 0 || si.LastSavedDateTimeStamp.Column != 0)
 		{
-			BinaryRecordReader.WritePairValue(vector2, vector3, 13u, num, si.LastSavedDateTimeStamp);
+			BinaryRecordReader.WritePairValue(offsetTable, valueTable, 13u, valuesOffset, si.LastSavedDateTimeStamp);
 		}
 		if (si.PageCount != 0)
 		{
-			BinaryRecordReader.WriteIntValue(vector2, vector3, 14u, num, si.PageCount);
+			BinaryRecordReader.WriteIntValue(offsetTable, valueTable, 14u, valuesOffset, si.PageCount);
 		}
 		if (si.WordCount != 0)
 		{
-			BinaryRecordReader.WriteIntValue(vector2, vector3, 15u, num, si.WordCount);
+			BinaryRecordReader.WriteIntValue(offsetTable, valueTable, 15u, valuesOffset, si.WordCount);
 		}
 		if (si.CharCount != 0)
 		{
-			BinaryRecordReader.WriteIntValue(vector2, vector3, 16u, num, si.CharCount);
+			BinaryRecordReader.WriteIntValue(offsetTable, valueTable, 16u, valuesOffset, si.CharCount);
 		}
 		if (si.Security != 0)
 		{
-			BinaryRecordReader.WriteIntValue(vector2, vector3, 19u, num, si.Security);
+			BinaryRecordReader.WriteIntValue(offsetTable, valueTable, 19u, valuesOffset, si.Security);
 		}
-		vector.AddRange(BitConverter.GetBytes((uint)(vector2.Length + vector3.Length + 8)));
-		vector.AddRange(BitConverter.GetBytes(num4));
-		vector.AddRange(vector2.ToArray());
-		vector.AddRange(vector3.ToArray());
+		vector.AddRange(BitConverter.GetBytes((uint)(offsetTable.Length + valueTable.Length + 8)));
+		vector.AddRange(BitConverter.GetBytes(propertyCount));
+		vector.AddRange(offsetTable.ToArray());
+		vector.AddRange(valueTable.ToArray());
 		return vector.ToArray();
 	}
 }

@@ -129,30 +129,30 @@ internal class XlsxStyleConverter
 		double g = c.G;
 		double b = c.B;
 		double hk = Math.Max(Math.Max(r, g), b);
-		double num = Math.Min(Math.Min(r, g), b);
-		double num2 = ((hk + num) * 255.0 + 255.0) / 510.0;
-		h = num2;
-		if (Math.Abs(hk - num) < double.Epsilon)
+		double min = Math.Min(Math.Min(r, g), b);
+		double lightness = ((hk + min) * 255.0 + 255.0) / 510.0;
+		h = lightness;
+		if (Math.Abs(hk - min) < double.Epsilon)
 		{
 			s = 0.0;
 			doubleValue = 0.0;
 			return;
 		}
-		s = ((!(h <= 127.5)) ? ((hk - num) * 255.0 + 0.5) / (510.0 - hk - num) : ((hk - num) * 255.0 + 0.5) / (hk + num));
-		double num3 = ((hk - r) * 42.5 + 0.5) / (hk - num);
-		double num4 = ((hk - g) * 42.5 + 0.5) / (hk - num);
-		double num5 = ((hk - b) * 42.5 + 0.5) / (hk - num);
+		s = ((!(h <= 127.5)) ? ((hk - min) * 255.0 + 0.5) / (510.0 - hk - min) : ((hk - min) * 255.0 + 0.5) / (hk + min));
+		double redDelta = ((hk - r) * 42.5 + 0.5) / (hk - min);
+		double greenDelta = ((hk - g) * 42.5 + 0.5) / (hk - min);
+		double blueDelta = ((hk - b) * 42.5 + 0.5) / (hk - min);
 		if (Math.Abs(r - hk) < double.Epsilon)
 		{
-			doubleValue = num5 - num4;
+			doubleValue = blueDelta - greenDelta;
 		}
 		else if (Math.Abs(g - hk) < double.Epsilon)
 		{
-			doubleValue = 85.0 + num3 - num5;
+			doubleValue = 85.0 + redDelta - blueDelta;
 		}
 		else
 		{
-			doubleValue = 170.0 + num4 - num3;
+			doubleValue = 170.0 + greenDelta - redDelta;
 		}
 		if (doubleValue < 0.0)
 		{
@@ -835,7 +835,7 @@ internal class XlsxStyleConverter
 			h2,
 			h2 - 0.3333333333333333
 		};
-		double[] array2 = new double[3];
+		double[] channels = new double[3];
 		for (int i = 0; i < 3; i++)
 		{
 			if (array[i] < 0.0)
@@ -848,22 +848,22 @@ internal class XlsxStyleConverter
 			}
 			if (6.0 * array[i] < 1.0)
 			{
-				array2[i] = p + (q - p) * array[i] * 6.0;
+				channels[i] = p + (q - p) * array[i] * 6.0;
 			}
 			else if (2.0 * array[i] < 1.0)
 			{
-				array2[i] = q;
+				channels[i] = q;
 			}
 			else if (3.0 * array[i] < 2.0)
 			{
-				array2[i] = p + (q - p) * (0.6666666666666666 - array[i]) * 6.0;
+				channels[i] = p + (q - p) * (0.6666666666666666 - array[i]) * 6.0;
 			}
 			else
 			{
-				array2[i] = p;
+				channels[i] = p;
 			}
 		}
-		return Color.FromArgb((int)(255.0 * array2[0]), (int)(255.0 * array2[1]), (int)(255.0 * array2[2]));
+		return Color.FromArgb((int)(255.0 * channels[0]), (int)(255.0 * channels[1]), (int)(255.0 * channels[2]));
 	}
 
 	public static Color ParseHexColor(string s)
@@ -935,17 +935,17 @@ internal class XlsxStyleConverter
 		if (iIndex < 702)
 		{
 			iIndex -= 26;
-			int num2 = iIndex % 26;
+			int secondLetter = iIndex % 26;
 			iIndex /= 26;
-			result = result + (char)(iIndex + 65) + (char)(num2 + 65) + Str;
+			result = result + (char)(iIndex + 65) + (char)(secondLetter + 65) + Str;
 		}
 		else if (iIndex < 18278)
 		{
 			iIndex -= 702;
-			int num3 = iIndex % 676;
+			int lastTwoLetters = iIndex % 676;
 			iIndex /= 676;
 			result = result + (char)(iIndex + 65);
-			result = result + (char)(num3 / 26 + 65) + (char)(num3 % 26 + 65) + Str;
+			result = result + (char)(lastTwoLetters / 26 + 65) + (char)(lastTwoLetters % 26 + 65) + Str;
 		}
 		else
 		{
