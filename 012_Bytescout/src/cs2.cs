@@ -64,9 +64,9 @@ internal class SheetFormatXml
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60569), 60462), number.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
-        double num5 = worksheetObject.defaultRowHeight / 20.0;
+        double rowHeight = worksheetObject.defaultRowHeight / 20.0;
 
-        writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59972), 58557), num5.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59972), 58557), rowHeight.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         writer.WriteEndElement();
     }
@@ -79,8 +79,8 @@ internal class SheetProtectionXml
     /// </summary>
     public static void ReadSheetProtection(System.Xml.XmlReader reader, Worksheet worksheetObject)
     {
-        ushort num = 0;
-        ushort num2 = 0;
+        ushort passwordHash = 0;
+        ushort protectionFlag = 0;
         EnhancedSheetProtection protection = EnhancedSheetProtection.SelectLockedCells | EnhancedSheetProtection.SelectUnlockedCells;
         while (reader.MoveToNextAttribute())
         {
@@ -112,20 +112,20 @@ internal class SheetProtectionXml
                 dictionary2.Add(StringDecoder.Decode(XorHelper.XorString("", 61623), 62778), 16);
                 LookupTables.LookupTable38 = dictionary2;
             }
-            int num3;
-            if (LookupTables.LookupTable38.TryGetValue(str, out num3))
+            int attributeIndex;
+            if (LookupTables.LookupTable38.TryGetValue(str, out attributeIndex))
             {
-                switch (num3)
+                switch (attributeIndex)
                 {
                     case 0:
                         if (XlsxStyleConverter.ParseBooleanValue(reader.Value))
                         {
-                            num2 = 1;
+                            protectionFlag = 1;
                         }
                         break;
 
                     case 1:
-                        num = ushort.Parse(reader.Value, System.Globalization.NumberStyles.HexNumber);
+                        passwordHash = ushort.Parse(reader.Value, System.Globalization.NumberStyles.HexNumber);
                         break;
 
                     case 2:
@@ -236,8 +236,8 @@ internal class SheetProtectionXml
             }
         }
         reader.MoveToElement();
-        worksheetObject.protectionFlag = num2;
-        worksheetObject.passwordHash = num;
+        worksheetObject.protectionFlag = protectionFlag;
+        worksheetObject.passwordHash = passwordHash;
         worksheetObject.protectionOptions = protection;
     }
 
@@ -246,14 +246,14 @@ internal class SheetProtectionXml
     /// </summary>
     public static void WriteSheetProtection(System.Xml.XmlWriter writer, Worksheet worksheetObject)
     {
-        ushort num = worksheetObject.protectionFlag;
-        if (num != 0)
+        ushort protectionFlag = worksheetObject.protectionFlag;
+        if (protectionFlag != 0)
         {
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 63043), 60210));
-            ushort num2 = worksheetObject.passwordHash;
-            if (num2 != 0)
+            ushort passwordHash = worksheetObject.passwordHash;
+            if (passwordHash != 0)
             {
-                writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59012), 59463), num2.ToString(StringDecoder.Decode(XorHelper.XorString("", 60343), 59046)));
+                writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59012), 59463), passwordHash.ToString(StringDecoder.Decode(XorHelper.XorString("", 60343), 59046)));
             }
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 63013), 58089), StringDecoder.Decode(XorHelper.XorString("", 60330), 62568));
             if (((ushort)worksheetObject.protectionOptions & 1) == 1)
