@@ -77,20 +77,20 @@ internal class StringRecord3 : WordTripleRecord
 			bool flag = this.IsEnabled;
 			if (flag)
 			{
-				uint num = (uint)(8 + this.CharCount * (((this.ReadByte(8) & 1) == 1) ? 2 : 1) + 3);
+				uint runsOffset = (uint)(8 + this.CharCount * (((this.ReadByte(8) & 1) == 1) ? 2 : 1) + 3);
 				for (int i = 0; i < RunCount; i++)
 				{
 					ushort celRow;
 					ushort celCol;
 					if (this.IsEnabled)
 					{
-						celRow = this.ReadUInt16((int)num + i * 4);
-						celCol = this.ReadUInt16((int)num + i * 4 + 2);
+						celRow = this.ReadUInt16((int)runsOffset + i * 4);
+						celCol = this.ReadUInt16((int)runsOffset + i * 4 + 2);
 					}
 					else
 					{
-						celRow = this.ReadByte((int)num + i * 2);
-						celCol = this.ReadByte((int)num + i * 2 + 1);
+						celRow = this.ReadByte((int)runsOffset + i * 2);
+						celCol = this.ReadByte((int)runsOffset + i * 2 + 1);
 						// In the narrow pair form, second values above 4 are reduced by one.
 						if (celCol > 4)
 						{
@@ -102,27 +102,27 @@ internal class StringRecord3 : WordTripleRecord
 			}
 			else
 			{
-				uint num2 = (uint)(8 + this.CharCount + 1);
+				uint runsOffset = (uint)(8 + this.CharCount + 1);
 				for (int j = 0; j < RunCount; j++)
 				{
 					bool wide = this.IsEnabled;
 					ushort celRow2;
-					ushort num3;
+					ushort celCol2;
 					if (wide)
 					{
-						celRow2 = this.ReadUInt16((int)num2 + j * 4);
-						num3 = this.ReadUInt16((int)num2 + j * 4 + 2);
+						celRow2 = this.ReadUInt16((int)runsOffset + j * 4);
+						celCol2 = this.ReadUInt16((int)runsOffset + j * 4 + 2);
 					}
 					else
 					{
-						celRow2 = this.ReadByte((int)num2 + j * 2);
-						num3 = this.ReadByte((int)num2 + j * 2 + 1);
-						if (num3 > 4)
+						celRow2 = this.ReadByte((int)runsOffset + j * 2);
+						celCol2 = this.ReadByte((int)runsOffset + j * 2 + 1);
+						if (celCol2 > 4)
 						{
-							num3 -= 1;
+							celCol2 -= 1;
 						}
 					}
-					builder.Add(new WordPair(celRow2, num3));
+					builder.Add(new WordPair(celRow2, celCol2));
 				}
 			}
 			return builder.ToArray();

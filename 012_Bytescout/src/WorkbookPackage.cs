@@ -187,13 +187,13 @@ internal class WorkbookPackage {
 
     private void WriteSheets(XmlWriter writer) {
         writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 62589), 63114));
-        int num = 0;
+        int sheetId = 0;
         for (int index = 0; index < this.charts.Count; ++index) {
             ChartSheetPart chartPart = this.charts[index] as ChartSheetPart;
-            ++num;
+            ++sheetId;
             writer.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 63013), 58089));
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 59102), 61134), chartPart.ChartName);
-            writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 63088), 62028), num.ToString());
+            writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 63088), 62028), sheetId.ToString());
             writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 58553), 62553), StringDecoder.Decode(XorHelper.XorString("", 63525), 58314), StringDecoder.Decode(XorHelper.XorString("", 63312), 62865), this.chartRelationIds[index] as string);
             if (chartPart.SheetVisibility != SheetState.visible)
                 writer.WriteAttributeString(StringDecoder.Decode(XorHelper.XorString("", 60378), 59255), XlsxStyleConverter.ToCamelCase(chartPart.SheetVisibility.ToString()));
@@ -270,9 +270,9 @@ internal class WorkbookPackage {
     private void ReadPivotCache(XmlReader reader) {
         if (null == this.pivotCaches)
             this.pivotCaches = new PivotCacheTable();
-        uint num = uint.Parse(reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 61990), 58625)), NumberStyles.Integer);
+        uint cacheId = uint.Parse(reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 61990), 58625)), NumberStyles.Integer);
         string relationshipsId = this.relationships[reader.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 62638), 60986))].Third;
-        this.pivotCaches.Add(num, relationshipsId);
+        this.pivotCaches.Add(cacheId, relationshipsId);
     }
 
     private void Load() {
@@ -285,10 +285,10 @@ internal class WorkbookPackage {
         if (stream == null)
             return;
         this.dataSource = new DataSourceInfo();
-        for (int num1 = 0; num1 < this.package.ZipFile.EntryCount; ++num1) {
-            string fileName = this.package.ZipFile[num1].FileName;
+        for (int entryIndex = 0; entryIndex < this.package.ZipFile.EntryCount; ++entryIndex) {
+            string fileName = this.package.ZipFile[entryIndex].FileName;
             if (fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63696), 59013)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63639), 63706)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 61240), 63703)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 57685), 57738)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 59627), 60805)) > -1 || fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 59673), 63134)) > -1)
-                this.dataSource.Add(this.package.ZipFile[num1]);
+                this.dataSource.Add(this.package.ZipFile[entryIndex]);
             if (fileName.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 62238), 58830)) > -1)
                 ++this.externalCount;
         }
