@@ -72,8 +72,8 @@ internal class AgileEncryptionInfo : BlockChainStream
 			algorithms.Add(StringDecoder.Decode(XorHelper.XorString("", 59956), 60091), 6);
 			LookupTables.LookupTable10 = algorithms;
 		}
-		int num;
-		if (!LookupTables.LookupTable10.TryGetValue(innerText2, out num) || num != 0)
+		int algorithmIndex;
+		if (!LookupTables.LookupTable10.TryGetValue(innerText2, out algorithmIndex) || algorithmIndex != 0)
 		{
 			throw new SpreadsheetProtectionException("Invalid encryption descriptor!");
 		}
@@ -115,8 +115,8 @@ internal class AgileEncryptionInfo : BlockChainStream
 			hashes.Add(StringDecoder.Decode(XorHelper.XorString("", 63462), 57485), 9);
 			LookupTables.LookupTable11 = hashes;
 		}
-		int num2;
-		if (!LookupTables.LookupTable11.TryGetValue(innerText4, out num2) || num2 != 0)
+		int hashIndex;
+		if (!LookupTables.LookupTable11.TryGetValue(innerText4, out hashIndex) || hashIndex != 0)
 		{
 			throw new SpreadsheetProtectionException("Invalid encryption descriptor!");
 		}
@@ -130,23 +130,23 @@ internal class AgileEncryptionInfo : BlockChainStream
 		keyEncryptor.intermediateKey = Convert.FromBase64String(attributes[StringDecoder.Decode(XorHelper.XorString("", 63736), 58234)].InnerText);
 	}
 
-	public AgileEncryptionInfo(UShortPair b, FlagSet c, AgileKeyData g, PasswordKeyEncryptor i)
+	public AgileEncryptionInfo(UShortPair versionInfo, FlagSet flagSet, AgileKeyData keyHeader, PasswordKeyEncryptor encryptor)
 	{
 		isAgile = false;
-		version = b;
-		flags = c;
-		keyData = g;
-		keyEncryptor = i;
-		int num = 32 + keyData.CspName.Length * 2 + 2;
-		int num2 = (keyData.Version == SheetKind.RsaFull) ? 60 : 72;
-		int num3 = 12 + num + num2;
-		cachedData = new byte[num3];
+		version = versionInfo;
+		flags = flagSet;
+		keyData = keyHeader;
+		keyEncryptor = encryptor;
+		int headerSize = 32 + keyData.CspName.Length * 2 + 2;
+		int verifierSize = (keyData.Version == SheetKind.RsaFull) ? 60 : 72;
+		int totalSize = 12 + headerSize + verifierSize;
+		cachedData = new byte[totalSize];
 		BitConverter.GetBytes(version.Major).CopyTo(cachedData, 0);
 		BitConverter.GetBytes(version.Minor).CopyTo(cachedData, 2);
 		BitConverter.GetBytes(flags.Bits).CopyTo(cachedData, 4);
-		BitConverter.GetBytes((uint)num).CopyTo(cachedData, 8);
-		Buffer.BlockCopy(keyData.Data, keyData.Offset, cachedData, 12, num);
-		Buffer.BlockCopy(keyEncryptor.Data, keyEncryptor.Offset, cachedData, 12 + num, num2);
+		BitConverter.GetBytes((uint)headerSize).CopyTo(cachedData, 8);
+		Buffer.BlockCopy(keyData.Data, keyData.Offset, cachedData, 12, headerSize);
+		Buffer.BlockCopy(keyEncryptor.Data, keyEncryptor.Offset, cachedData, 12 + headerSize, verifierSize);
 	}
 
 	public bool IsAgile

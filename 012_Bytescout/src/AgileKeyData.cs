@@ -89,12 +89,12 @@ internal class AgileKeyData
 	{
 		get
 		{
-			uint num = BitConverter.ToUInt32(data, offset + 20);
-			if (num == 1U)
+			uint providerType = BitConverter.ToUInt32(data, offset + 20);
+			if (providerType == 1U)
 			{
 				return SheetKind.RsaFull;
 			}
-			if (num == 24U)
+			if (providerType == 24U)
 			{
 				return SheetKind.RsaAes;
 			}
@@ -110,15 +110,15 @@ internal class AgileKeyData
 	{
 		get
 		{
-			int num = offset + 32;
+			int nameStart = offset + 32;
 			StringBuilder stringBuilder = new StringBuilder();
-			char[] chars = Encoding.Unicode.GetChars(data, num, 2);
-			int num2 = 2;
-			while (chars[0] != '\0' && num + num2 < data.Length - 1)
+			char[] chars = Encoding.Unicode.GetChars(data, nameStart, 2);
+			int position = 2;
+			while (chars[0] != '\0' && nameStart + position < data.Length - 1)
 			{
 				stringBuilder.Append(chars[0]);
-				chars = Encoding.Unicode.GetChars(data, num + num2, 2);
-				num2 += 2;
+				chars = Encoding.Unicode.GetChars(data, nameStart + position, 2);
+				position += 2;
 			}
 			return stringBuilder.ToString();
 		}

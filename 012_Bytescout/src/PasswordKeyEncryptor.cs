@@ -34,9 +34,9 @@ internal class PasswordKeyEncryptor
 	{
 		get
 		{
-			byte[] array = new byte[16];
-			Buffer.BlockCopy(data, offset + 4, array, 0, 16);
-			return array;
+			byte[] salt = new byte[16];
+			Buffer.BlockCopy(data, offset + 4, salt, 0, 16);
+			return salt;
 		}
 		set
 		{
@@ -48,9 +48,9 @@ internal class PasswordKeyEncryptor
 	{
 		get
 		{
-			byte[] array = new byte[16];
-			Buffer.BlockCopy(data, offset + 20, array, 0, 16);
-			return array;
+			byte[] hash = new byte[16];
+			Buffer.BlockCopy(data, offset + 20, hash, 0, 16);
+			return hash;
 		}
 		set
 		{
@@ -74,55 +74,55 @@ internal class PasswordKeyEncryptor
 	{
 		get
 		{
-			int num;
+			int hashSize;
 			if (version == SheetKind.RsaFull)
 			{
-				num = 20;
+				hashSize = 20;
 			}
 			else
 			{
-				num = 32;
+				hashSize = 32;
 			}
-			byte[] array = new byte[num];
-			Buffer.BlockCopy(data, offset + 40, array, 0, num);
-			return array;
+			byte[] hash = new byte[hashSize];
+			Buffer.BlockCopy(data, offset + 40, hash, 0, hashSize);
+			return hash;
 		}
 		set
 		{
-			int num;
+			int hashSize;
 			if (version == SheetKind.RsaFull)
 			{
-				num = 20;
+				hashSize = 20;
 			}
 			else
 			{
-				num = 32;
+				hashSize = 32;
 			}
-			Buffer.BlockCopy(value, 0, data, offset + 40, num);
+			Buffer.BlockCopy(value, 0, data, offset + 40, hashSize);
 		}
 	}
 
-	public PasswordKeyEncryptor(byte[] b, int c, SheetKind g)
+	public PasswordKeyEncryptor(byte[] buffer, int start, SheetKind keyVersion)
 	{
-		data = b;
-		offset = c;
-		version = g;
+		data = buffer;
+		offset = start;
+		version = keyVersion;
 	}
 
-	public PasswordKeyEncryptor(SheetKind b)
+	public PasswordKeyEncryptor(SheetKind keyVersion)
 	{
-		version = b;
-		int num;
+		version = keyVersion;
+		int size;
 		if (version == SheetKind.RsaFull)
 		{
-			num = 60;
+			size = 60;
 		}
 		else
 		{
-			num = 72;
+			size = 72;
 		}
-		int num2 = num;
-		data = new byte[num2];
+		int bufferLength = size;
+		data = new byte[bufferLength];
 		offset = 0;
 	}
 
