@@ -62,8 +62,8 @@ internal class CellReference : ValueRecord
 		set
 		{
 			this.column = value;
-			uint num = (this.ReadUInt16(3) & 65280u) + value;
-			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 3);
+			uint columnField = (this.ReadUInt16(3) & 65280u) + value;
+			BitConverter.GetBytes((ushort)columnField).CopyTo(this.data, this.offset + 3);
 		}
 	}
 
@@ -75,8 +75,8 @@ internal class CellReference : ValueRecord
 		}
 		set
 		{
-			uint num = (this.ReadUInt16(3) & 32767u) + (value ? 32768u : 0u);
-			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 3);
+			uint columnField = (this.ReadUInt16(3) & 32767u) + (value ? 32768u : 0u);
+			BitConverter.GetBytes((ushort)columnField).CopyTo(this.data, this.offset + 3);
 		}
 	}
 
@@ -88,8 +88,8 @@ internal class CellReference : ValueRecord
 		}
 		set
 		{
-			uint num = (this.ReadUInt16(3) & 49151u) + (value ? 16384u : 0u);
-			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 3);
+			uint columnField = (this.ReadUInt16(3) & 49151u) + (value ? 16384u : 0u);
+			BitConverter.GetBytes((ushort)columnField).CopyTo(this.data, this.offset + 3);
 		}
 	}
 
@@ -116,17 +116,17 @@ internal class CellReference : ValueRecord
 
 	public override byte[] GetBytes()
 	{
-		byte[] array = new byte[this.size];
-		byte[] array2 = this.data;
+		byte[] bytes = new byte[this.size];
+		byte[] source = this.data;
 		ushort srcOffset = this.offset;
-		byte[] dst = array;
+		byte[] dst = bytes;
 		int dstOffset = 0;
 		ushort count = this.size;
-		Buffer.BlockCopy(array2, srcOffset, dst, dstOffset, count);
-		BitConverter.GetBytes((ushort)this.row).CopyTo(array, 1);
-		uint num = (this.ReadUInt16(3) & 65280u) + this.column;
-		BitConverter.GetBytes((ushort)num).CopyTo(array, 3);
-		return array;
+		Buffer.BlockCopy(source, srcOffset, dst, dstOffset, count);
+		BitConverter.GetBytes((ushort)this.row).CopyTo(bytes, 1);
+		uint columnField = (this.ReadUInt16(3) & 65280u) + this.column;
+		BitConverter.GetBytes((ushort)columnField).CopyTo(bytes, 3);
+		return bytes;
 	}
 
 	public override string ToString()

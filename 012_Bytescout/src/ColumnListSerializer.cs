@@ -12,36 +12,36 @@ internal class ColumnListSerializer
     public static void WriteColumns(PackageContext p_file, System.Xml.XmlWriter p_xmlWriter, Bytescout.Spreadsheet.Worksheet p_sheet)
     {
         LinkPartList mngDataList = new LinkPartList();
-        for (int num3 = 0; num3 < p_sheet.Columns.columnList.Count; num3++)
+        for (int columnIndex = 0; columnIndex < p_sheet.Columns.columnList.Count; columnIndex++)
         {
-            LinkPart mngColInfo = new LinkPart(p_file, p_sheet, p_sheet.Columns[num3]);
+            LinkPart mngColInfo = new LinkPart(p_file, p_sheet, p_sheet.Columns[columnIndex]);
             if (mngColInfo.FirstIndex != -1 && mngColInfo.LastIndex != -1)
                 mngDataList.Add(mngColInfo);
         }
         if (p_sheet.FontSetting != null && p_sheet.FormatSetting != null)
         {
-            int num9;
+            int firstFreeColumn;
             if (mngDataList.Count > 0)
             {
-                num9 = mngDataList[mngDataList.Count - 1].LastIndex + 1;
+                firstFreeColumn = mngDataList[mngDataList.Count - 1].LastIndex + 1;
             }
             else
             {
-                num9 = 1;
+                firstFreeColumn = 1;
             }
 
-            LinkPart p_item = new LinkPart(p_file, p_sheet, num9);
+            LinkPart p_item = new LinkPart(p_file, p_sheet, firstFreeColumn);
             mngDataList.Add(p_item);
         }
         if (mngDataList.Count <= 0) return;
 
-        double num10 = p_sheet.DefaultColumnWidth / 256.0;
+        double defaultWidth = p_sheet.DefaultColumnWidth / 256.0;
         p_xmlWriter.WriteStartElement(StringDecoder.Decode(XorHelper.XorString("", 57452), 60522));
         for (int i = 0; i < mngDataList.Count; i++)
         {
             LinkPart mngColInfo3 = mngDataList[i];
             if (mngDataList[mngDataList.Count - 1].LastIndex == 16384 ||
-                Math.Abs(mngColInfo3.Width - num10) > 0.0001 || mngColInfo3.Hidden)
+                Math.Abs(mngColInfo3.Width - defaultWidth) > 0.0001 || mngColInfo3.Hidden)
             {
                 mngColInfo3.WriteXml(p_xmlWriter);
             }
@@ -67,9 +67,9 @@ internal class ColumnListSerializer
                 mngDataList.Add(new LinkPart(p_file, p_xmlReader));
             }
         }
-        for (int num = mngDataList.Count - 1; num >= 0; num--)
+        for (int index = mngDataList.Count - 1; index >= 0; index--)
         {
-            LinkPart mngColInfo = mngDataList[num];
+            LinkPart mngColInfo = mngDataList[index];
 
             if (mngColInfo.LastIndex == 16384)
             {

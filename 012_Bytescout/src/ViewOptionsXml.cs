@@ -12,7 +12,7 @@ internal class ViewOptionsXml
 		string activeCell = "A1";
 		string sqref = "A1";
 		PaneTypes pt = PaneTypes.topLeft;
-		uint num = 0u;
+		uint activeCellId = 0u;
 		if (reader.HasAttributes)
 		{
 			while (reader.MoveToNextAttribute())
@@ -37,7 +37,7 @@ internal class ViewOptionsXml
 					activeCell = reader.Value;
 					break;
 				case "activeCellId":
-					num = uint.Parse(reader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
+					activeCellId = uint.Parse(reader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
 					break;
 				case "sqref":
 					sqref = reader.Value;
@@ -66,7 +66,7 @@ internal class ViewOptionsXml
 		CellAddress cellAddress = CellAddress.GetCellAddress(activeCell);
 		paneSettings.SplitRow = cellAddress.Row;
 		paneSettings.SplitColumn = cellAddress.Column;
-		paneSettings.Flags = num;
+		paneSettings.Flags = activeCellId;
 		string[] ranges = sqref.Split(' ');
 		paneSettings.Selection = new CellRangeList();
 		for (int j = 0; j < ranges.Length; j++)
@@ -79,16 +79,16 @@ internal class ViewOptionsXml
 	{
 		string text = XlsxStyleConverter.FormatCellAddress(pane.SplitColumn, pane.SplitRow + 1);
 		StringBuilder stringBuilder = new StringBuilder();
-		int num = 0;
-		while (num < pane.Selection.Count - 1)
+		int index = 0;
+		while (index < pane.Selection.Count - 1)
 		{
-			stringBuilder.Append(pane.Selection[num].ToCellReference());
+			stringBuilder.Append(pane.Selection[index].ToCellReference());
 			stringBuilder.Append(' ');
-			num++;
+			index++;
 		}
-		for (; num < pane.Selection.Count; num++)
+		for (; index < pane.Selection.Count; index++)
 		{
-			stringBuilder.Append(pane.Selection[num].ToCellReference());
+			stringBuilder.Append(pane.Selection[index].ToCellReference());
 		}
 		string s = stringBuilder.ToString();
 		if (text == "A1" && s == "A1" && pane.ActivePane == PaneTypes.topLeft)
