@@ -136,10 +136,10 @@ internal class DocumentSummaryStream : BinaryRecordReader
 		short vt = BitConverter.ToInt16(cachedData, index);
 		index += 4;
 		if (vt != 0x100c) return null;
-		UInt32 num = BitConverter.ToUInt32(cachedData, index) / 2;
+		UInt32 pairCount = BitConverter.ToUInt32(cachedData, index) / 2;
 		index += 4;
-		VtHeadingPair[] heading = new VtHeadingPair[num];
-		for (int i = 0; i < num; i++)
+		VtHeadingPair[] heading = new VtHeadingPair[pairCount];
+		for (int i = 0; i < pairCount; i++)
 		{
 			heading[i] = new VtHeadingPair();
 			UInt16 type = BitConverter.ToUInt16(cachedData, index);
@@ -168,14 +168,14 @@ internal class DocumentSummaryStream : BinaryRecordReader
 	{
 		short vt = BitConverter.ToInt16(cachedData, index);
 		index += 4;
-		UInt32 num = BitConverter.ToUInt32(cachedData, index);
+		UInt32 partCount = BitConverter.ToUInt32(cachedData, index);
 		index += 4;
 
-		string[] parts = new string[num];
+		string[] parts = new string[partCount];
 
 		if (vt == 0x101E)
 		{
-			for(int i=0;i<num;i++)
+			for(int i=0;i<partCount;i++)
 			{
 				UInt32 length = BitConverter.ToUInt32(cachedData, index);
 				index += 4;
@@ -188,7 +188,7 @@ internal class DocumentSummaryStream : BinaryRecordReader
 
 		if (vt != 0x101F) return null;
 
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < partCount; i++)
 		{
 			UInt32 length = BitConverter.ToUInt32(cachedData, index);
 			index += 4;

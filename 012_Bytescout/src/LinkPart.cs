@@ -49,13 +49,13 @@ internal class LinkPart
         if (p_sheet.FontSetting != null && p_sheet.FormatSetting != null)
         {
             CellFormat val = new CellFormat(p_sheet.FormatSetting, p_sheet.FontSetting);
-            int num = file.DefinedNames.CellFormats.IndexOf(val);
-            if (num == -1)
+            int formatIndex = file.DefinedNames.CellFormats.IndexOf(val);
+            if (formatIndex == -1)
             {
                 file.DefinedNames.CellFormats.Append(val);
-                num = file.DefinedNames.CellFormats.Count - 1;
+                formatIndex = file.DefinedNames.CellFormats.Count - 1;
             }
-            styleIndex = num + 1;
+            styleIndex = formatIndex + 1;
         }
     }
 
@@ -182,12 +182,12 @@ internal class LinkPart
     private int GetStyleIndex(Column p_col)
     {
         CellFormat param = new CellFormat(p_col);
-        int num = file.DefinedNames.CellFormats.IndexOf(param);
-        if (num == -1)
+        int formatIndex = file.DefinedNames.CellFormats.IndexOf(param);
+        if (formatIndex == -1)
         {
             file.DefinedNames.CellFormats.Append(param);
-            num = file.DefinedNames.CellFormats.Count - 1;
+            formatIndex = file.DefinedNames.CellFormats.Count - 1;
         }
-        return num + 1;
+        return formatIndex + 1;
     }
 }

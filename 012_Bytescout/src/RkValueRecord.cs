@@ -25,23 +25,23 @@ internal class RkValueRecord : WordTripleRecord
 	/// </summary>
 	public static double DecodeRkValue(uint value)
 	{
-		uint num = value & 2u;
-		double num2;
-		if (num == 2u)
+		uint integerFlag = value & 2u;
+		double result;
+		if (integerFlag == 2u)
 		{
 			// A signed shift keeps the sign of negative integers.
-			num2 = (int)value >> 2;
+			result = (int)value >> 2;
 		}
 		else
 		{
 			ulong bits = (ulong)(value & 4294967292u) << 32;
 			long bits2 = (long)bits;
-			num2 = MathHelper.LongBitsToDouble(bits2);
+			result = MathHelper.LongBitsToDouble(bits2);
 		}
 		if ((value & 1u) == 1u)
 		{
-			num2 /= 100.0;
+			result /= 100.0;
 		}
-		return num2;
+		return result;
 	}
 }

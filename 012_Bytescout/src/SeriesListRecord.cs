@@ -38,20 +38,20 @@ internal class SeriesListRecord : BiffRecord2
 	/// </summary>
 	public static byte[] CreateSeriesListRecord(Chart chart)
 	{
-		ushort num = (ushort)chart.SeriesCollection.Count;
-		int num2 = 2 + num * 2;
-		byte[] array = new byte[4 + num2];
+		ushort seriesCount = (ushort)chart.SeriesCollection.Count;
+		int dataSize = 2 + seriesCount * 2;
+		byte[] record = new byte[4 + dataSize];
 		byte[] bytes = BitConverter.GetBytes((ushort)0x1016);
-		bytes.CopyTo(array, 0);
-		byte[] bytes2 = BitConverter.GetBytes((ushort)num2);
-		bytes2.CopyTo(array, 2);
-		byte[] bytes3 = BitConverter.GetBytes(num);
-		bytes3.CopyTo(array, 4);
-		for (ushort num3 = 0; num3 < num; num3 += 1)
+		bytes.CopyTo(record, 0);
+		byte[] bytes2 = BitConverter.GetBytes((ushort)dataSize);
+		bytes2.CopyTo(record, 2);
+		byte[] bytes3 = BitConverter.GetBytes(seriesCount);
+		bytes3.CopyTo(record, 4);
+		for (ushort index = 0; index < seriesCount; index += 1)
 		{
-			byte[] bytes4 = BitConverter.GetBytes((ushort)(num3 + 1));
-			bytes4.CopyTo(array, 6 + num3 * 2);
+			byte[] bytes4 = BitConverter.GetBytes((ushort)(index + 1));
+			bytes4.CopyTo(record, 6 + index * 2);
 		}
-		return array;
+		return record;
 	}
 }
