@@ -74,8 +74,8 @@ internal class AreaReference : ValueRecord
 		set
 		{
 			this.firstColumn = value;
-			uint num = (this.ReadUInt16(5) & 65280u) + value;
-			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 5);
+			uint firstColumnField = (this.ReadUInt16(5) & 65280u) + value;
+			BitConverter.GetBytes((ushort)firstColumnField).CopyTo(this.data, this.offset + 5);
 		}
 	}
 
@@ -87,8 +87,8 @@ internal class AreaReference : ValueRecord
 		}
 		set
 		{
-			uint num = (this.ReadUInt16(5) & 32767u) + (value ? 32768u : 0u);
-			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 5);
+			uint firstColumnField = (this.ReadUInt16(5) & 32767u) + (value ? 32768u : 0u);
+			BitConverter.GetBytes((ushort)firstColumnField).CopyTo(this.data, this.offset + 5);
 		}
 	}
 
@@ -100,8 +100,8 @@ internal class AreaReference : ValueRecord
 		}
 		set
 		{
-			uint num = (this.ReadUInt16(5) & 49151u) + (value ? 16384u : 0u);
-			BitConverter.GetBytes((ushort)num).CopyTo(this.data, this.offset + 5);
+			uint firstColumnField = (this.ReadUInt16(5) & 49151u) + (value ? 16384u : 0u);
+			BitConverter.GetBytes((ushort)firstColumnField).CopyTo(this.data, this.offset + 5);
 		}
 	}
 

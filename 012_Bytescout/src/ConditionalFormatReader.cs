@@ -83,12 +83,12 @@ internal class ConditionalFormatReader
 								}
 							};
 						}
-						int num = 0;
-						if (!LookupTables.LookupTable17.TryGetValue(value, out num))
+						int operatorIndex = 0;
+						if (!LookupTables.LookupTable17.TryGetValue(value, out operatorIndex))
 						{
 							continue;
 						}
-						switch (num)
+						switch (operatorIndex)
 						{
 							case 0:
 							{
@@ -208,10 +208,10 @@ internal class ConditionalFormatReader
 								}
 							};
 						}
-						int num1 = 0;
-						if (LookupTables.LookupTable18.TryGetValue(value1, out num1))
+						int typeIndex = 0;
+						if (LookupTables.LookupTable18.TryGetValue(value1, out typeIndex))
 						{
-							switch (num1)
+							switch (typeIndex)
 							{
 								case 0:
 								{

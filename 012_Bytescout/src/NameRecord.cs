@@ -25,16 +25,16 @@ internal class NameRecord : BiffRecord2
 
 	public static byte[] CreateNameRecord(string name)
 	{
-		byte[] array = StringCodec.EncodeShortString(name);
-		byte[] array2 = new byte[6 + array.Length];
+		byte[] encodedName = StringCodec.EncodeShortString(name);
+		byte[] record = new byte[6 + encodedName.Length];
 		byte[] bytes = BitConverter.GetBytes((ushort)0x100D);
-		bytes.CopyTo(array2, 0);
+		bytes.CopyTo(record, 0);
 		// The size field covers the 2 leading bytes plus the encoded name.
-		byte[] bytes2 = BitConverter.GetBytes((ushort)(2 + array.Length));
-		bytes2.CopyTo(array2, 2);
+		byte[] bytes2 = BitConverter.GetBytes((ushort)(2 + encodedName.Length));
+		bytes2.CopyTo(record, 2);
 		byte[] bytes3 = BitConverter.GetBytes((ushort)0);
-		bytes3.CopyTo(array2, 4);
-		Array.Copy(array, 0, array2, 6, array.Length);
-		return array2;
+		bytes3.CopyTo(record, 4);
+		Array.Copy(encodedName, 0, record, 6, encodedName.Length);
+		return record;
 	}
 }

@@ -62,13 +62,13 @@ internal class SelectionRecord : BiffRecord2
 	{
 		get
 		{
-			int num = 9;
-			int num2 = RangeCount;
-			CellRangeList list = new CellRangeList(num2);
-			for (int i = 0; i < num2; i++)
+			int position = 9;
+			int rangeCount = RangeCount;
+			CellRangeList list = new CellRangeList(rangeCount);
+			for (int i = 0; i < rangeCount; i++)
 			{
-				list.Add(new CellsRange(this.ReadUInt16(num), this.ReadUInt16(num + 2), this.ReadByte(num + 4), this.ReadByte(num + 5)));
-				num += 6;
+				list.Add(new CellsRange(this.ReadUInt16(position), this.ReadUInt16(position + 2), this.ReadByte(position + 4), this.ReadByte(position + 5)));
+				position += 6;
 			}
 			return list;
 		}

@@ -284,13 +284,13 @@ internal class ShapeItem
         }
 
 
-        int num = p_file.DefinedNames.CellFormats.IndexOf(param);
-        if (num == -1)
+        int formatIndex = p_file.DefinedNames.CellFormats.IndexOf(param);
+        if (formatIndex == -1)
         {
             p_file.DefinedNames.CellFormats.Append(param);
-            num = p_file.DefinedNames.CellFormats.Count - 1;
+            formatIndex = p_file.DefinedNames.CellFormats.Count - 1;
         }
-        return num + 1;
+        return formatIndex + 1;
     }
 
     private static string FormatNumber(Cell p_cell)
@@ -299,8 +299,8 @@ internal class ShapeItem
         double epsilon = double.Epsilon;
         if (abs <= epsilon)
         {
-            double num = MathHelper.Truncate(p_cell.NumericValue);
-            return num.ToString();
+            double integerPart = MathHelper.Truncate(p_cell.NumericValue);
+            return integerPart.ToString();
         }
         return Convert.ToString(p_cell.NumericValue, CultureInfo.InvariantCulture);
     }
