@@ -82,14 +82,14 @@ internal class ByteWriter
 	/// Returns the position the byte was written to. For example, on an empty writer the first call
 	/// returns 0.
 	/// </summary>
-	public int Add(byte b)
+	public int Add(byte value)
 	{
         int cur = length;
 
         if (buffer.Length == length)
             EnsureCapacity(length + 1);
 
-        buffer[length] = b;
+        buffer[length] = value;
         length++;
 
 		return cur;
@@ -98,19 +98,19 @@ internal class ByteWriter
     /// <summary>
     /// Appends by inserting at the end, so nothing needs to be shifted.
     /// </summary>
-    public void AddRange(byte[] b)
+    public void AddRange(byte[] bytes)
 	{
-        InsertRange(length, b);
+        InsertRange(length, bytes);
     }
 
 	/// <summary>
-	/// Copies only b's valid bytes, because b.buffer may have unused space after b.length. The copy
+	/// Copies only other's valid bytes, because other.buffer may have unused space after other.length. The copy
 	/// is made first, so appending a writer to itself adds its old contents once.
 	/// </summary>
-	public void AppendBuffer(ByteWriter b)
+	public void AppendBuffer(ByteWriter other)
 	{
-        byte[] nb = new byte[b.length];
-        Array.Copy(b.buffer, 0, nb, 0, b.length);
+        byte[] nb = new byte[other.length];
+        Array.Copy(other.buffer, 0, nb, 0, other.length);
 
 		InsertRange(length, nb);
 	}
@@ -126,20 +126,20 @@ internal class ByteWriter
 	}
 
 	/// <summary>
-	/// b may equal length, which appends. The tail is shifted right by one before writing.
+	/// index may equal length, which appends. The tail is shifted right by one before writing.
 	/// </summary>
-	public void Insert(int b, byte c)
+	public void Insert(int index, byte value)
 	{
-        if ((b < 0) || (b > length))
+        if ((index < 0) || (index > length))
             throw new ArgumentOutOfRangeException();
         
         if (length == buffer.Length)
             EnsureCapacity(length + 1);
 
-        if (b < length)
-            Array.Copy(buffer, b, buffer, b + 1, length - b);
+        if (index < length)
+            Array.Copy(buffer, index, buffer, index + 1, length - index);
 
-        buffer[b] = c;
+        buffer[index] = value;
         length++;
 	}
 
@@ -147,26 +147,26 @@ internal class ByteWriter
 	/// Array.Copy handles overlapping source and destination, so shifting the tail inside the same
 	/// buffer is correct.
 	/// </summary>
-	public void InsertRange(int b, byte[] c)
+	public void InsertRange(int index, byte[] bytes)
 	{
-		if (c == null)
+		if (bytes == null)
 			throw new ArgumentNullException();
 
-        if ((b < 0) || (b > length))
+        if ((index < 0) || (index > length))
             throw new ArgumentOutOfRangeException();
 		
-		int num = c.Length;
+		int count = bytes.Length;
 
-        if (num > 0)
+        if (count > 0)
         {
-            EnsureCapacity(length + num);
+            EnsureCapacity(length + count);
 
-            if (b < length)
-                Array.Copy(buffer, b, buffer, b + num, length - b);
+            if (index < length)
+                Array.Copy(buffer, index, buffer, index + count, length - index);
 
-            c.CopyTo(buffer, b);
+            bytes.CopyTo(buffer, index);
 
-            length += num;
+            length += count;
         }
 	}
 
@@ -185,9 +185,9 @@ internal class ByteWriter
     /// Doubles the capacity, but never below the needed size. For example, capacity 10 needing 11
     /// grows to 20, and capacity 10 needing 45 grows to 45.
     /// </summary>
-    private void EnsureCapacity(int b)
+    private void EnsureCapacity(int required)
 	{
-        if (buffer.Length >= b)
+        if (buffer.Length >= required)
             return;
 
         int s;
@@ -197,8 +197,8 @@ internal class ByteWriter
 		else
 			s = DefaultCapacity;
 
-        if (s < b)
-			s = b;
+        if (s < required)
+			s = required;
 
         Capacity = s;
     }

@@ -3,41 +3,41 @@ using System.IO;
 
 internal class SectorTable : IAllocationTable
 {
-	public SectorTable(Stream b, CompoundFileHeader c)
+	public SectorTable(Stream baseStream, CompoundFileHeader header)
 	{
-		stream = b;
+		stream = baseStream;
 		lock (stream)
 		{
-			if (c.SectorSize == 0U || c.SectorSize > int.MaxValue)
+			if (header.SectorSize == 0U || header.SectorSize > int.MaxValue)
 			{
 				throw new FormatException("Invalid sector size.");
 			}
-			sectorSize = (int)c.SectorSize;
+			sectorSize = (int)header.SectorSize;
 			long fileSectors = stream.Length / sectorSize;
-			if (c.FatSectorCount > fileSectors || c.DifatSectorCount > fileSectors)
+			if (header.FatSectorCount > fileSectors || header.DifatSectorCount > fileSectors)
 			{
 				throw new FormatException("Invalid sector count.");
 			}
-			masterTable = new IntList((int)c.FatSectorCount);
+			masterTable = new IntList((int)header.FatSectorCount);
 			int i = 0;
-			while (i < (long)((ulong)c.FatSectorCount))
+			while (i < (long)((ulong)header.FatSectorCount))
 			{
 				if (i >= 109)
 				{
 					break;
 				}
-				masterTable.Add(c.GetDifat(i));
+				masterTable.Add(header.GetDifat(i));
 				i++;
 			}
-			uint extraSectors = c.DifatSectorCount;
+			uint extraSectors = header.DifatSectorCount;
 			if (extraSectors != 0U)
 			{
 				if (sectorSize < 512)
 				{
 					throw new FormatException("Invalid sector size.");
 				}
-				uint difatSector = c.FirstDifatSector;
-				byte[] array = new byte[sectorSize];
+				uint difatSector = header.FirstDifatSector;
+				byte[] difatBuffer = new byte[sectorSize];
 				uint lastDifatSector = 0U;
 				while (extraSectors > 0U)
 				{
@@ -47,14 +47,14 @@ internal class SectorTable : IAllocationTable
 						stream.Seek((long)((ulong)(difatSector + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
 					lastDifatSector = difatSector;
-					stream.Read(array, 0, sectorSize);
+					stream.Read(difatBuffer, 0, sectorSize);
 					int offset = 0;
-					uint entry = BitConverter.ToUInt32(array, offset);
+					uint entry = BitConverter.ToUInt32(difatBuffer, offset);
 					while (offset < 508 && entry != uint.MaxValue)
 					{
 						masterTable.Add(entry);
 						offset += 4;
-						entry = BitConverter.ToUInt32(array, offset);
+						entry = BitConverter.ToUInt32(difatBuffer, offset);
 					}
 					if (entry == uint.MaxValue)
 					{
@@ -78,7 +78,7 @@ internal class SectorTable : IAllocationTable
 			}
 			uint sector = 0U;
 			uint lastSector = 0U;
-			byte[] array2 = new byte[sectorSize];
+			byte[] sectorBuffer = new byte[sectorSize];
 			using (MemoryStream memoryStream = new MemoryStream(sectorSize * sectorCount))
 			{
 				for (int j = 0; j < sectorCount; j++)
@@ -93,8 +93,8 @@ internal class SectorTable : IAllocationTable
 						stream.Seek((long)((ulong)(sector + 1U)) * sectorSize, SeekOrigin.Begin);
 					}
 					lastSector = sector;
-					stream.Read(array2, 0, sectorSize);
-					memoryStream.Write(array2, 0, sectorSize);
+					stream.Read(sectorBuffer, 0, sectorSize);
+					memoryStream.Write(sectorBuffer, 0, sectorSize);
 				}
 				memoryStream.Seek(0L, SeekOrigin.Begin);
 				BinaryReader binaryReader = new BinaryReader(memoryStream);
@@ -116,13 +116,13 @@ internal class SectorTable : IAllocationTable
 		table = new IntList();
 	}
 
-	public override uint ReadSector(uint b)
+	public override uint ReadSector(uint sector)
 	{
-		if (table.Count <= (long)((ulong)b))
+		if (table.Count <= (long)((ulong)sector))
 		{
 			throw new ArgumentOutOfRangeException("iSecID");
 		}
-		uint next = table[(int)b];
+		uint next = table[(int)sector];
 		if (next == 4294967293U || next == 4294967292U)
 		{
 			throw new InvalidOperationException("The sector is free or end of chain.");
@@ -130,38 +130,38 @@ internal class SectorTable : IAllocationTable
 		return next;
 	}
 
-	public uint ReadSector(int b)
+	public uint ReadSector(int index)
 	{
-		if (b >= table.Count)
+		if (index >= table.Count)
 		{
 			throw new ArgumentOutOfRangeException("iSecID");
 		}
-		return table[b];
+		return table[index];
 	}
 
-	public override void WriteSector(uint b) => Add(b);
+	public override void WriteSector(uint sector) => Add(sector);
 
-	public override void WriteSector(int b, uint c) => Set(b, c);
+	public override void WriteSector(int index, uint sector) => Set(index, sector);
 
 	public override int GetSectorCount() => Count();
 
-	public void Add(uint b)
+	public void Add(uint sector)
 	{
-		table.Add(b);
+		table.Add(sector);
 	}
 
-	public void Set(int b, uint c)
+	public void Set(int index, uint sector)
 	{
-		int num = b;
-		while (num >= table.Count)
+		int lastIndex = index;
+		while (lastIndex >= table.Count)
 		{
 			table.Add(uint.MaxValue);
-			if (b < table.Count)
+			if (index < table.Count)
 			{
 				break;
 			}
 		}
-		table[b] = c;
+		table[index] = sector;
 		isModified = true;
 	}
 
