@@ -143,9 +143,9 @@ internal class BiffRecord2
 
 	internal byte[] GetData()
 	{
-		byte[] array = new byte[RecordSize];
-		Buffer.BlockCopy(Data, RecordStart, array, 0, RecordSize);
-		return array;
+		byte[] bytes = new byte[RecordSize];
+		Buffer.BlockCopy(Data, RecordStart, bytes, 0, RecordSize);
+		return bytes;
 	}
 
 	public RecordType Type
@@ -209,9 +209,9 @@ internal class BiffRecord2
 
 	public byte[] ReadBytes(int index, int length)
 	{
-		byte[] array = new byte[length];
-		Buffer.BlockCopy(Data, checked(Offset + index), array, 0, length);
-		return array;
+		byte[] bytes = new byte[length];
+		Buffer.BlockCopy(Data, checked(Offset + index), bytes, 0, length);
+		return bytes;
 	}
 
 	public float ReadSingle(int index)
@@ -226,15 +226,15 @@ internal class BiffRecord2
 
 	public string ReadString(int index, bool is16)
 	{
-		ushort num = (is16 ? ReadUInt16(index) : ReadByte(index));
-		int num2 = (is16 ? (Offset + index + 2) : (Offset + index + 1));
-		return Encoding.Default.GetString(Data, num2, num);
+		ushort length = (is16 ? ReadUInt16(index) : ReadByte(index));
+		int start = (is16 ? (Offset + index + 2) : (Offset + index + 1));
+		return Encoding.Default.GetString(Data, start, length);
 	}
 
 	public string ReadStringOfLength(int index, ushort size)
 	{
-		int num = Offset + index;
-		return Encoding.Default.GetString(Data, num, size);
+		int start = Offset + index;
+		return Encoding.Default.GetString(Data, start, size);
 	}
 
 	public void WriteByte(byte data, int index)

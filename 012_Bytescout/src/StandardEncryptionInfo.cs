@@ -7,10 +7,10 @@ internal class StandardEncryptionInfo : BlockChainStream
 	public StandardEncryptionInfo(Stream b, IAllocationTable c, uint g, uint i) : base(b, c, g, i)
 	{
 		header = new PropertyStreamHeader(cachedData);
-		int num = (int)header.TotalSize;
-		verifier = new UInt32Cell(cachedData, num);
-		uint count = BitConverter.ToUInt32(cachedData, num + 4);
-		providerName = Encoding.UTF8.GetString(cachedData, num + 8, (int)count);
+		int verifierStart = (int)header.TotalSize;
+		verifier = new UInt32Cell(cachedData, verifierStart);
+		uint count = BitConverter.ToUInt32(cachedData, verifierStart + 4);
+		providerName = Encoding.UTF8.GetString(cachedData, verifierStart + 8, (int)count);
 	}
 
 	public StandardEncryptionInfo()
@@ -18,8 +18,8 @@ internal class StandardEncryptionInfo : BlockChainStream
 		header = new PropertyStreamHeader();
 		verifier = new UInt32Cell();
 		ByteWriter byteWriter = new ByteWriter();
-		byte[] array = header.GetTruncatedBytes();
-		byteWriter.AddRange(array);
+		byte[] headerBytes = header.GetTruncatedBytes();
+		byteWriter.AddRange(headerBytes);
 		byteWriter.AddRange(verifier.CopyValueBytes());
 		cachedData = byteWriter.ToArray();
 	}

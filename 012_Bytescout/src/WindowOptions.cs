@@ -45,20 +45,20 @@ internal class WindowOptions : BiffRecord2
 
 	public static byte[] CreateRecord(bool option, bool visible, bool selected)
 	{
-		byte[] array = new byte[4 + 4];
-		Array.Copy(BitConverter.GetBytes((ushort)4146), 0, array, 0, 2);
-		Array.Copy(BitConverter.GetBytes((ushort)4), 0, array, 2, 2);
-		Array.Copy(BitConverter.GetBytes((ushort)(option ? 4 : 0)), 0, array, 4, 2);
-		ushort num = 0;
+		byte[] record = new byte[4 + 4];
+		Array.Copy(BitConverter.GetBytes((ushort)4146), 0, record, 0, 2);
+		Array.Copy(BitConverter.GetBytes((ushort)4), 0, record, 2, 2);
+		Array.Copy(BitConverter.GetBytes((ushort)(option ? 4 : 0)), 0, record, 4, 2);
+		ushort flags = 0;
 		if (visible)
 		{
-			num |= 1;
+			flags |= 1;
 		}
 		if (selected)
 		{
-			num |= 2;
+			flags |= 2;
 		}
-		Array.Copy(BitConverter.GetBytes(num), 0, array, 6, 2);
-		return array;
+		Array.Copy(BitConverter.GetBytes(flags), 0, record, 6, 2);
+		return record;
 	}
 }

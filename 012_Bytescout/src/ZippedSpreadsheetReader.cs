@@ -166,10 +166,10 @@ internal class ZippedSpreadsheetReader : IDisposable
                     };
                     LookupTables.LookupTable13 = strs;
                 }
-                int num;
-                if (LookupTables.LookupTable13.TryGetValue(value, out num))
+                int typeIndex;
+                if (LookupTables.LookupTable13.TryGetValue(value, out typeIndex))
                 {
-                    switch (num)
+                    switch (typeIndex)
                     {
                         case 0:
                         {
