@@ -67,10 +67,10 @@ internal class BinaryRecordReader : BlockChainStream
 
         for (int iCharIndex = 0; iCharIndex < charCount - 1; iCharIndex += 2)
         {
-            byte b = cachedData[offset + iCharIndex];
-            byte b1 = cachedData[offset + iCharIndex + 1];
+            byte lowByte = cachedData[offset + iCharIndex];
+            byte highByte = cachedData[offset + iCharIndex + 1];
 
-            if (b == 0 && b1 == 0)
+            if (lowByte == 0 && highByte == 0)
             {
                 break;
             }

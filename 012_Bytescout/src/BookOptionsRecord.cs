@@ -74,12 +74,12 @@ internal class BookOptionsRecord : BiffRecord2
 		bytes3.CopyTo(array, 4);
 		byte[] bytes4 = BitConverter.GetBytes(1);
 		bytes4.CopyTo(array, 6);
-		ushort num = 0;
+		ushort flags = 0;
 		if (isWindowProtected)
 		{
-			num |= 1;
+			flags |= 1;
 		}
-		byte[] bytes5 = BitConverter.GetBytes(num);
+		byte[] bytes5 = BitConverter.GetBytes(flags);
 		bytes5.CopyTo(array, 8);
 		return array;
 	}

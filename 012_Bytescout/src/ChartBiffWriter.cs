@@ -125,9 +125,9 @@ internal class ChartBiffWriter : RecordWriter
 	internal void WriteTitleFrame(ChartTitle title)
 	{
 		// The shadow flag is carried into the frame's window options.
-		bool flag1 = title.Shadow;
+		bool shadow = title.Shadow;
 
-		byte[] tmpbuf = WindowOptions.CreateRecord(flag1, true, true);
+		byte[] tmpbuf = WindowOptions.CreateRecord(shadow, true, true);
 		Append(tmpbuf);
 
 		Append(MarkerRecord.Create());

@@ -30,8 +30,8 @@ internal class ExternalStringRecord : FlaggedRecord
 
 	public static byte[] CreateRecord(string name, RecordType type)
 	{
-		int num = name.Length;
-		if (num <= 255)
+		int nameLength = name.Length;
+		if (nameLength <= 255)
 		{
 			ByteWriter writer = new ByteWriter();
 			writer.AddRange(StringCodec.EncodeShortString(name));

@@ -198,10 +198,10 @@ internal class FontFlagsReader
 						}
 					};
 				}
-				int num = 0;
-				if (LookupTables.LookupTable19.TryGetValue(str, out num))
+				int attributeIndex = 0;
+				if (LookupTables.LookupTable19.TryGetValue(str, out attributeIndex))
 				{
-					switch (num)
+					switch (attributeIndex)
 					{
 						case 0:
 						{

@@ -542,16 +542,16 @@ internal class SheetRecord : BiffRecord2
 			else if (value[0] != '\x0003')
 			{
 				this.kind = OptionFlags.Internal;
-				ushort num = 0;
+				ushort sheetCount = 0;
 				if (worksheet != null)
 				{
-					num = (ushort)worksheet.parentWorkbook.Worksheets.Count;
+					sheetCount = (ushort)worksheet.parentWorkbook.Worksheets.Count;
 				}
 				else if (workbook != null)
 				{
-					num = (ushort)workbook.Worksheets.Count;
+					sheetCount = (ushort)workbook.Worksheets.Count;
 				}
-				writer.AddRange(BitConverter.GetBytes(num));
+				writer.AddRange(BitConverter.GetBytes(sheetCount));
 				writer.AddRange(BitConverter.GetBytes((ushort)1025));
 			}
 			else

@@ -41,8 +41,8 @@ internal class MergedCells : BiffRecord2
 
 	public Bytescout.Spreadsheet.Structures.CellsRange GetRange(int index)
 	{
-		int num = 27 + index * 8;
-		return new Bytescout.Spreadsheet.Structures.CellsRange(this.Bytes, this.DataOffset + num);
+		int rangeOffset = 27 + index * 8;
+		return new Bytescout.Spreadsheet.Structures.CellsRange(this.Bytes, this.DataOffset + rangeOffset);
 	}
 
 	public CellRangeList Ranges
@@ -62,8 +62,8 @@ internal class MergedCells : BiffRecord2
 	{
 		get
 		{
-			uint num = this.ReadUInt32(27 + this.RangeCount * 8);
-			if (num == uint.MaxValue)
+			uint marker = this.ReadUInt32(27 + this.RangeCount * 8);
+			if (marker == uint.MaxValue)
 			{
 				return null;
 			}

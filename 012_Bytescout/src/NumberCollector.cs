@@ -92,20 +92,20 @@ internal class NumberCollector
     /// Always appends at the end, so no shifting is needed. A null array throws, and an empty array
     /// changes nothing.
     /// </summary>
-    public void AddRange(double[] b)
+    public void AddRange(double[] numbers)
     {
-        if (b == null)
+        if (numbers == null)
             throw new ArgumentNullException();
 
-        int num = b.Length;
+        int count = numbers.Length;
         
-        if (num > 0)
+        if (count > 0)
         {
-            EnsureCapacity(length + num);
+            EnsureCapacity(length + count);
 
-            b.CopyTo(values, length);
+            numbers.CopyTo(values, length);
 
-            length += num;
+            length += count;
         }
     }
 

@@ -7,26 +7,26 @@ using System.Globalization;
 
 internal class NumberToken2 : ValuePtgBase
 {
-	internal NumberToken2(byte[] b, ushort c) : base(b, c)
+	internal NumberToken2(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 9;
 	}
 
-	internal NumberToken2(double b) : base(31)
+	internal NumberToken2(double value) : base(31)
 	{
 		base.size = 9;
 		this.data = new byte[size];
 		this.data[0] = 31;
-		BitConverter.GetBytes(b).CopyTo(this.data, 1);
+		BitConverter.GetBytes(value).CopyTo(this.data, 1);
 	}
 
-	internal NumberToken2(string b) : base(31)
+	internal NumberToken2(string text) : base(31)
 	{
 		base.size = 9;
 		this.data = new byte[size];
 		this.data[0] = 31;
-		double num = double.Parse(b);
-		BitConverter.GetBytes(num).CopyTo(this.data, 1);
+		double value = double.Parse(text);
+		BitConverter.GetBytes(value).CopyTo(this.data, 1);
 	}
 
 	internal override object GetValue()

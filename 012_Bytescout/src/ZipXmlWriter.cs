@@ -109,11 +109,11 @@ class ZipXmlWriter : XmlWriter
 
     public void WriteStream(Stream source)
     {
-        int num;
+        int bytesRead;
         byte[] buffer = new byte[4096];
-        while ((num = source.Read(buffer, 0, 4096)) > 0)
+        while ((bytesRead = source.Read(buffer, 0, 4096)) > 0)
         {
-            this.entryStream.Write(buffer, 0, num);
+            this.entryStream.Write(buffer, 0, bytesRead);
         }
     }
 

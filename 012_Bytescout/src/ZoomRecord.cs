@@ -50,10 +50,10 @@ internal class ZoomRecord : BiffRecord2
 		bytes.CopyTo(array, 0);
 		byte[] bytes2 = BitConverter.GetBytes(4);
 		bytes2.CopyTo(array, 2);
-		int num = MathHelper.Gcd((int)percent, 100);
-		byte[] bytes3 = BitConverter.GetBytes((short)(percent / num));
+		int divisor = MathHelper.Gcd((int)percent, 100);
+		byte[] bytes3 = BitConverter.GetBytes((short)(percent / divisor));
 		bytes3.CopyTo(array, 4);
-		byte[] bytes4 = BitConverter.GetBytes((short)(100 / num));
+		byte[] bytes4 = BitConverter.GetBytes((short)(100 / divisor));
 		bytes4.CopyTo(array, 6);
 		return array;
 	}

@@ -473,16 +473,16 @@ namespace Bytescout.Spreadsheet
         {
             get
             {
-                double num;
+                double number;
                 if (!(double.IsNaN(NumericValue)))
                 {
-                    num = NumericValue;
+                    number = NumericValue;
                 }
                 else
                 {
-                    num = Convert.ToDouble(stringValue);
+                    number = Convert.ToDouble(stringValue);
                 }
-                return (int)num;
+                return (int)number;
             }
             set
             {
