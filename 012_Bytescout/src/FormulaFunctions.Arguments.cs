@@ -7,97 +7,97 @@ using Constants = Bytescout.Spreadsheet.Constants;
 
 internal partial class FormulaFunctions {
 
-    internal static object[] PopArguments(ushort b, Stack c, bool g)
+    internal static object[] PopArguments(ushort count, Stack stack, bool reverse)
     {
-        // The ArrayList is preallocated to the count b. With b = 0 the result is an empty array
+        // The ArrayList is preallocated to the count. With count = 0 the result is an empty array
         // and the stack is left untouched. Popping more values than the stack holds throws
         // InvalidOperationException.
-        ArrayList i = new ArrayList(b);
-        for(int r = 0 ; r < b ; r ++)
-            i.Add(c.Pop());
+        ArrayList arguments = new ArrayList(count);
+        for(int index = 0 ; index < count ; index ++)
+            arguments.Add(stack.Pop());
 
-        if(g)
-            i.Reverse();
+        if(reverse)
+            arguments.Reverse();
 
-        return i.ToArray();
+        return arguments.ToArray();
     }
 
-    public static object InvokeFunction(ushort b, Stack c, Cell g)
+    public static object InvokeFunction(ushort functionId, Stack stack, Cell cell)
     {
-        ArgumentSpec i = Entries[b];
+        ArgumentSpec spec = Entries[functionId];
             
-        if(i.ArgType == null)
-            throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, i.Name));
+        if(spec.ArgType == null)
+            throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, spec.Name));
             
         // Only MinArgs values are popped, and they are not reversed, so the handler receives the
         // last operand first. This path suits functions with a fixed argument count.
-        object[] r = PopArguments(i.MinArgs, c, false);
-        return i.ArgType(r, g);            
+        object[] arguments = PopArguments(spec.MinArgs, stack, false);
+        return spec.ArgType(arguments, cell);            
     }
 
-    public static object EvaluateFunctionCall(ushort b, ushort c, Stack g, Cell i)
+    public static object EvaluateFunctionCall(ushort functionId, ushort argumentCount, Stack stack, Cell cell)
     {
-        switch(b)
+        switch(functionId)
         {                
 		    case 255:        // macro-call
 		        {
 		            // Operands were pushed left to right, so popping gives them last first.
-		            // Reversing restores written order. The count is c - 1 because the function
+		            // Reversing restores written order. The count is argumentCount - 1 because the function
 		            // name was pushed before the operands and sits below them on the stack.
-		            object[] id = PopArguments((ushort)(c - 1), g, true);
+		            object[] arguments = PopArguments((ushort)(argumentCount - 1), stack, true);
 
 					// Peek before Pop so that a non-string in the name slot throws without taking
 					// anything off the stack.
-					string s = g.Peek() as string;
-					if(s == null)
+					string functionName = stack.Peek() as string;
+					if(functionName == null)
 						throw new SpreadsheetFormulaException();
 
-					s = (string)g.Pop();
+					functionName = (string)stack.Pop();
 
 					// getting of function
-					CellFunctionHandler x = null;
+					CellFunctionHandler handler = null;
 					// The handler table for the workbook's function kind is searched first, so a
 					// name there overrides the same name in the primary handlers. The primary
 					// table is consulted only when no kind-specific handler is found.
-					if(SumFunctionRegistry.HandlerTablesByKind.ContainsKey(i.worksheet.parentWorkbook.addInFunctionsLocaleId))
+					if(SumFunctionRegistry.HandlerTablesByKind.ContainsKey(cell.worksheet.parentWorkbook.addInFunctionsLocaleId))
 					{
-					    SortedList y = (SortedList)(SumFunctionRegistry.HandlerTablesByKind[i.worksheet.parentWorkbook.addInFunctionsLocaleId]);
+					    SortedList handlers = (SortedList)(SumFunctionRegistry.HandlerTablesByKind[cell.worksheet.parentWorkbook.addInFunctionsLocaleId]);
 
-					    if(y.ContainsKey(s))
-					        x = (CellFunctionHandler)y[s];
+					    if(handlers.ContainsKey(functionName))
+					        handler = (CellFunctionHandler)handlers[functionName];
 					}
 
-					if(x == null)
+					if(handler == null)
 					{
-					    if(SumFunctionRegistry.PrimaryHandlers.ContainsKey(s))
-					        x = (CellFunctionHandler)SumFunctionRegistry.PrimaryHandlers[s];
+					    if(SumFunctionRegistry.PrimaryHandlers.ContainsKey(functionName))
+					        handler = (CellFunctionHandler)SumFunctionRegistry.PrimaryHandlers[functionName];
 					}
 
 					// checking whether function exists
-					if(x == null)
-						throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, s));
+					if(handler == null)
+						throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, functionName));
 
 					// and calling
-					return x(id, i);
+					return handler(arguments, cell);
                 }
 		    default:
                 {
-					ArgumentSpec sup = Entries[b];
+					ArgumentSpec spec = Entries[functionId];
 
-					if(sup.ArgType == null)
-						throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, sup.Name));
+					if(spec.ArgType == null)
+						throw new FuncNotSupportedException(String.Format(ErrorMessages.FunctionNotSupported, spec.Name));
 
-					// Unlike InvokeFunction, the count comes from the caller (c) rather than
+					// Unlike InvokeFunction, the count comes from the caller (argumentCount) rather than
 					// MinArgs, and the arguments are reversed into written order.
-					object[] s = PopArguments(c, g, true);
-					return sup.ArgType(s, i);
+					object[] arguments = PopArguments(argumentCount, stack, true);
+					return spec.ArgType(arguments, cell);
                 }
         }
     }
 
-    private static bool IsNumericCell(Cell b)
+    private static bool IsNumericCell(Cell cell)
     {
-        switch(b.cellKind)
+        switch(cell.cellKind)
         {
             case Constants.CellType.NUMBER:
             case Constants.CellType.RK:
@@ -106,34 +106,34 @@ internal partial class FormulaFunctions {
                 break;
         }
         
-        if(b.cellKind == Constants.CellType.FORMULA)
+        if(cell.cellKind == Constants.CellType.FORMULA)
         {
 			// A formula counts as numeric only when its cached result type is DOUBLE. Boolean,
 			// string or error results are rejected.
-			if(b.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
+			if(cell.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
 				return true;
         }
 
 		return false;
     }
 
-    internal static bool TryGetNumber(Cell b, out double c)
+    internal static bool TryGetNumber(Cell cell, out double result)
     {
-        c = double.NaN;
+        result = double.NaN;
 
-        switch(b.cellKind)
+        switch(cell.cellKind)
         {
             case Constants.CellType.RK:
             case Constants.CellType.NUMBER:
                 {
-                    c = System.Convert.ToDouble(b.Value);
+                    result = System.Convert.ToDouble(cell.Value);
 					return true;
                 }
             case Constants.CellType.FORMULA:
                 {
-					if(b.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
+					if(cell.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
 					{
-						c = System.Convert.ToDouble(b.FormulaResult);
+						result = System.Convert.ToDouble(cell.FormulaResult);
 						return true;
 					}
                     else
@@ -144,30 +144,30 @@ internal partial class FormulaFunctions {
 		return false;
     }
 
-    internal static bool TryConvertToDouble(object b, out double c)
+    internal static bool TryConvertToDouble(object value, out double result)
     {
-        object g = UnwrapNumber(b);
+        object number = UnwrapNumber(value);
         try 
         {
-		    c = System.Convert.ToDouble(g);
+		    result = System.Convert.ToDouble(number);
 		    return true;
         } catch
         {
-            c = System.Double.NaN;
+            result = System.Double.NaN;
 		    return false;
         }
     }
 
-    private static bool TryParseNumericCell(Cell b, out double c)
+    private static bool TryParseNumericCell(Cell cell, out double result)
     {
-        c = double.NaN;
+        result = double.NaN;
 
-        switch(b.cellKind)
+        switch(cell.cellKind)
         {
             case Constants.CellType.NUMBER:
             case Constants.CellType.RK:
                 {
-                    c = System.Convert.ToDouble(b.Value);
+                    result = System.Convert.ToDouble(cell.Value);
 					return true;
                 }
             // Text cells are accepted when their content parses as a number, for example "12.5"
@@ -177,7 +177,7 @@ internal partial class FormulaFunctions {
                 {
                     try
                     {
-                        c = System.Convert.ToDouble(b.Value);
+                        result = System.Convert.ToDouble(cell.Value);
                         return true;
                     }
                     catch
@@ -189,9 +189,9 @@ internal partial class FormulaFunctions {
                 {
                     // BOOLERR holds either a truth value or an error code. Only the truth value
                     // converts, TRUE to 1 and FALSE to 0.
-                    if(b.Value is bool)
+                    if(cell.Value is bool)
                     {
-                        c = System.Convert.ToDouble(b.Value);
+                        result = System.Convert.ToDouble(cell.Value);
 					    return true;
                     }
 
@@ -199,9 +199,9 @@ internal partial class FormulaFunctions {
                 }
             case Constants.CellType.FORMULA:
                 {
-                    if(b.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
+                    if(cell.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
 					{
-						c = System.Convert.ToDouble(b.FormulaResult);
+						result = System.Convert.ToDouble(cell.FormulaResult);
 						return true;
 					}
                     else
@@ -214,30 +214,30 @@ internal partial class FormulaFunctions {
 		return false;
     }
 
-    private static bool TryGetBoolean(Cell b, out bool c)
+    private static bool TryGetBoolean(Cell cell, out bool result)
     {
         // The out value is preset to true, but callers must rely only on the return value, because
-        // on failure c stays true.
-        c = true;
+        // on failure result stays true.
+        result = true;
 
-        switch(b.cellKind)            
+        switch(cell.cellKind)            
         {
             case Constants.CellType.RK:
             case Constants.CellType.NUMBER:
                 {
                     // Any nonzero number is TRUE, so -0.5 gives true and only 0.0 gives false.
-                    if(System.Convert.ToDouble(b.Value) == 0.0)
-                        c = false;
+                    if(System.Convert.ToDouble(cell.Value) == 0.0)
+                        result = false;
                     else
-                        c = true;
+                        result = true;
 
 					return true;
                 }
             case Constants.CellType.BOOLERR:
                 {
-                    if(b.Value is bool)
+                    if(cell.Value is bool)
                     {
-                        c = System.Convert.ToBoolean(b.Value);
+                        result = System.Convert.ToBoolean(cell.Value);
                         return true;
                     }
 
@@ -245,17 +245,17 @@ internal partial class FormulaFunctions {
                 }
             case Constants.CellType.FORMULA:
                 {
-					if(b.valueTypeCode == ((byte)Constants.ValueType.BOOLERR))
+					if(cell.valueTypeCode == ((byte)Constants.ValueType.BOOLERR))
 					{
-						c = System.Convert.ToBoolean(b.FormulaResult);
+						result = System.Convert.ToBoolean(cell.FormulaResult);
 						return true;
 					}
-                    else if(b.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
+                    else if(cell.valueTypeCode == ((byte)Constants.ValueType.DOUBLE))
                     {
-                        if(System.Convert.ToDouble(b.FormulaResult) == 0.0)
-                            c = false;
+                        if(System.Convert.ToDouble(cell.FormulaResult) == 0.0)
+                            result = false;
                         else
-                            c = true;
+                            result = true;
 
                         return true;
                     }
@@ -267,28 +267,28 @@ internal partial class FormulaFunctions {
 		return false;
     }
 
-    private static bool TryGetString(Cell b, out string c)
+    private static bool TryGetString(Cell cell, out string result)
     {
         // Blank cells count as the empty string and succeed. Numeric cells fail here, so callers
         // that need text from numbers must try TryGetNumber next.
-        c = "";
+        result = "";
 
-        switch(b.cellKind)            
+        switch(cell.cellKind)            
         {
             case Constants.CellType.LABELSST:
             case Constants.CellType.LABEL:
                 {
-                    c = System.Convert.ToString(b.Value);
+                    result = System.Convert.ToString(cell.Value);
 					return true;
                 }
             case Constants.CellType.BLANK:
-                c = "";
+                result = "";
                 return true;
             case Constants.CellType.FORMULA:
                 {
-					if(b.valueTypeCode == ((byte)Constants.ValueType.STRING))
+					if(cell.valueTypeCode == ((byte)Constants.ValueType.STRING))
 					{
-						c = System.Convert.ToString(b.FormulaResult);
+						result = System.Convert.ToString(cell.FormulaResult);
 						return true;
 					}
                     else
@@ -299,17 +299,17 @@ internal partial class FormulaFunctions {
 		return false;
     }
 
-    private static bool TryGetError(Cell b, out Constants.FORMULAERROR c)
+    private static bool TryGetError(Cell cell, out Constants.FORMULAERROR result)
     {
-        c = default(Constants.FORMULAERROR);
+        result = default(Constants.FORMULAERROR);
 
-        switch(b.cellKind)            
+        switch(cell.cellKind)            
         {
             case Constants.CellType.BOOLERR:
                 {
-                    if(b.Value is Constants.FORMULAERROR)
+                    if(cell.Value is Constants.FORMULAERROR)
                     {
-                        c = (Constants.FORMULAERROR)b.Value;
+                        result = (Constants.FORMULAERROR)cell.Value;
 					    return true;
 					}                            
 
@@ -317,9 +317,9 @@ internal partial class FormulaFunctions {
                 }
             case Constants.CellType.FORMULA:
                 {
-					if(b.valueTypeCode == ((byte)Constants.ValueType.FORMULAERROR))
+					if(cell.valueTypeCode == ((byte)Constants.ValueType.FORMULAERROR))
 					{
-						c = (Constants.FORMULAERROR)b.FormulaResult;
+						result = (Constants.FORMULAERROR)cell.FormulaResult;
 						return true;
 					}
                     
@@ -330,59 +330,59 @@ internal partial class FormulaFunctions {
 		return false;
     }
 
-    internal static object CoerceToNumber(object b, Cell c)
+    internal static object CoerceToNumber(object value, Cell cell)
     {
-        double i = double.NaN;
+        double number = double.NaN;
 
         // A 3-D area cannot be reduced to a single number here, so it yields #VALUE!.
-        if(b is Area3DPtg)
+        if(value is Area3DPtg)
             return Constants.FORMULAERROR.VALUE;
 
-        if(b is CellReference)
+        if(value is CellReference)
         {
-            CellReference r = (CellReference)b;
-            Constants.FORMULAERROR e;
+            CellReference reference = (CellReference)value;
+            Constants.FORMULAERROR error;
             // The cell is tried as a number first. An error stored in the cell is passed through
             // unchanged, and anything else becomes #VALUE!.
-            if(TryParseNumericCell(r.Sheet[r.Row, r.Column], out i))
-                return i;
-            else if(TryGetError(r.Sheet[r.Row, r.Column], out e))
-                return e;
+            if(TryParseNumericCell(reference.Sheet[reference.Row, reference.Column], out number))
+                return number;
+            else if(TryGetError(reference.Sheet[reference.Row, reference.Column], out error))
+                return error;
             else            
                 return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is ArrayPtg)
+        else if(value is ArrayPtg)
 		{
 			// An array constant contributes only its top-left element [0,0].
-			Object[,] s = (Object[,])((ArrayPtg)b).GetValue();
-            if(CellConversionHelper.IsNumber(s[0,0]))
-				return System.Convert.ToDouble(s[0,0]);
-            else if(s[0,0] is bool)
-                return System.Convert.ToDouble(s[0,0]);
-            else if(s[0,0] is String)
+			Object[,] values = (Object[,])((ArrayPtg)value).GetValue();
+            if(CellConversionHelper.IsNumber(values[0,0]))
+				return System.Convert.ToDouble(values[0,0]);
+            else if(values[0,0] is bool)
+                return System.Convert.ToDouble(values[0,0]);
+            else if(values[0,0] is String)
             {
                 try
                 {
                     // This trial conversion only tests whether the text parses. A failure is
                     // mapped to #VALUE! instead of letting the exception escape.
-                    System.Convert.ToDouble(s[0,0]);
+                    System.Convert.ToDouble(values[0,0]);
                 }
                 catch
                 {
                     return Constants.FORMULAERROR.VALUE;
                 }
 
-                return System.Convert.ToDouble(s[0,0]);
+                return System.Convert.ToDouble(values[0,0]);
             }
             else
                 return Constants.FORMULAERROR.VALUE;
         }
 		else
 		{
-            if(b is ValueRecord)
-                b = ((ValueRecord)b).GetValue();
+            if(value is ValueRecord)
+                value = ((ValueRecord)value).GetValue();
 
-            object x = b;
+            object x = value;
 
             // An error value at this point becomes NaN, not an error code.
             if(x is Constants.FORMULAERROR)
@@ -401,19 +401,19 @@ internal partial class FormulaFunctions {
 		}
 	}
 
-    internal static bool TryParseDate(string b, out DateTime c)
+    internal static bool TryParseDate(string text, out DateTime result)
     {
-        DateTime g = DateTime.MinValue;
-        c = g;
+        DateTime defaultDate = DateTime.MinValue;
+        result = defaultDate;
 
-        IFormatProvider i = System.Globalization.CultureInfo.CurrentCulture;
+        IFormatProvider culture = System.Globalization.CultureInfo.CurrentCulture;
 
         try
         {
             // Parsing uses the current culture, so the same text can parse differently on
             // different machines. NoCurrentDateDefault makes a time-only string fall on 0001-01-01
             // rather than today.
-            c = DateTime.Parse(b, i, DateTimeStyles.NoCurrentDateDefault);
+            result = DateTime.Parse(text, culture, DateTimeStyles.NoCurrentDateDefault);
         }
         catch
         {
@@ -423,318 +423,318 @@ internal partial class FormulaFunctions {
         return true;
     }
 
-    internal static object CoerceToNumberOrDate(object b, Cell c)
+    internal static object CoerceToNumberOrDate(object value, Cell cell)
     {
-        double r = double.NaN;
+        double number = double.NaN;
 
-        if(b is Area3DPtg || b is ExternArea3DPtg)
+        if(value is Area3DPtg || value is ExternArea3DPtg)
             return Constants.FORMULAERROR.VALUE;
 
-        if(b is CellReference)
+        if(value is CellReference)
         {
-            CellReference s = (CellReference)b;
-            Cell x = s.Sheet[s.Row, s.Column];
+            CellReference reference = (CellReference)value;
+            Cell referencedCell = reference.Sheet[reference.Row, reference.Column];
             // Number parsing is tried before date parsing, so numeric text never goes through the
             // date parser. Text cells that fail both checks give #VALUE!.
-            if(TryParseNumericCell(x, out r))
-                return r;
-            else if(x.cellKind == Constants.CellType.LABEL || x.cellKind == Constants.CellType.LABELSST)
+            if(TryParseNumericCell(referencedCell, out number))
+                return number;
+            else if(referencedCell.cellKind == Constants.CellType.LABEL || referencedCell.cellKind == Constants.CellType.LABELSST)
             {
-                DateTime i;
+                DateTime date;
 
-                if(TryParseDate(System.Convert.ToString(x.Value), out i))
-                    return i.ToOADate();
+                if(TryParseDate(System.Convert.ToString(referencedCell.Value), out date))
+                    return date.ToOADate();
             }
             return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is ArrayPtg)
+        else if(value is ArrayPtg)
         {
-            Object[,] y = (Object[,])((ArrayPtg)b).GetValue();
-            if(CellConversionHelper.IsNumber(y[0,0]))
-				return System.Convert.ToDouble(y[0,0]);
-            else if(y[0,0] is bool)
-                return System.Convert.ToDouble(y[0,0]);
-            else if(y[0,0] is String)
+            Object[,] values = (Object[,])((ArrayPtg)value).GetValue();
+            if(CellConversionHelper.IsNumber(values[0,0]))
+				return System.Convert.ToDouble(values[0,0]);
+            else if(values[0,0] is bool)
+                return System.Convert.ToDouble(values[0,0]);
+            else if(values[0,0] is String)
             {
-                DateTime i;
+                DateTime date;
 
                 // A date reading takes priority over a plain number: text accepted by both is
                 // returned as the OLE Automation date serial.
-                if(TryParseDate(System.Convert.ToString(y[0,0]), out i))
-                    return i.ToOADate();
+                if(TryParseDate(System.Convert.ToString(values[0,0]), out date))
+                    return date.ToOADate();
                 else
                 {
                     try
                     {
-                        System.Convert.ToDouble(y[0,0]);
+                        System.Convert.ToDouble(values[0,0]);
                     }
                     catch
                     {
                         return Constants.FORMULAERROR.VALUE;
                     }
 
-                    return System.Convert.ToDouble(y[0,0]);
+                    return System.Convert.ToDouble(values[0,0]);
                 }
             }
             else
                 return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is ValueRecord)
-            b = ((ValueRecord)b).GetValue();
+        else if(value is ValueRecord)
+            value = ((ValueRecord)value).GetValue();
 
-        object g = b;
+        object plainValue = value;
 
-        if(g is Constants.FORMULAERROR)
+        if(plainValue is Constants.FORMULAERROR)
             return double.NaN;
 
-        else if(g is string)
+        else if(plainValue is string)
         {
-            DateTime i;
+            DateTime date;
 
-            if(TryParseDate(System.Convert.ToString(g), out i))
-                return i.ToOADate();
+            if(TryParseDate(System.Convert.ToString(plainValue), out date))
+                return date.ToOADate();
 
             else
             {                
                 try
                 {
-				    System.Convert.ToDouble(g);
+				    System.Convert.ToDouble(plainValue);
                 }
                 catch
                 {
                     return Constants.FORMULAERROR.VALUE;
                 }
 
-			    return System.Convert.ToDouble(g);
+			    return System.Convert.ToDouble(plainValue);
             }
 		}
 		else
 		{
             try
             {
-				System.Convert.ToDouble(g);
+				System.Convert.ToDouble(plainValue);
             }
             catch
             {
                 return Constants.FORMULAERROR.VALUE;
             }
 
-			return System.Convert.ToDouble(g);
+			return System.Convert.ToDouble(plainValue);
 		}
     }
 
-    private static object ResolveNumber(object b)
+    private static object ResolveNumber(object value)
     {
-        double r = double.NaN;
+        double number = double.NaN;
 
-        if(b is CellReference)
+        if(value is CellReference)
         {
-            CellReference s = (CellReference)b;
-            Cell c = s.Sheet[s.Row, s.Column];
-            if(TryGetNumber(c, out r))
-                return r;
-            else if(c.cellKind == Constants.CellType.BOOLERR || c.cellKind == Constants.CellType.FORMULA)
-                return c.Value;
+            CellReference reference = (CellReference)value;
+            Cell referencedCell = reference.Sheet[reference.Row, reference.Column];
+            if(TryGetNumber(referencedCell, out number))
+                return number;
+            else if(referencedCell.cellKind == Constants.CellType.BOOLERR || referencedCell.cellKind == Constants.CellType.FORMULA)
+                return referencedCell.Value;
             else
                 return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is Area3DPtg)
+        else if(value is Area3DPtg)
         {
-            Area3DPtg i = (Area3DPtg)b;
-            if(i.FirstRow != i.LastRow || i.FirstColumn != i.LastColumn)
+            Area3DPtg area = (Area3DPtg)value;
+            if(area.FirstRow != area.LastRow || area.FirstColumn != area.LastColumn)
                 return Constants.FORMULAERROR.VALUE;
 
             // Only the first cell of the area is read.
-            if(TryGetNumber(i.Sheet[i.FirstRow, i.FirstColumn], out r))
-                return r;
+            if(TryGetNumber(area.Sheet[area.FirstRow, area.FirstColumn], out number))
+                return number;
             else
                 return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is ArrayPtg)
+        else if(value is ArrayPtg)
         {
-			Object[,] x = (Object[,])((ArrayPtg)b).GetValue();
-            if(CellConversionHelper.IsNumber(x[0,0]))
-				return System.Convert.ToDouble(x[0,0]);
+			Object[,] values = (Object[,])((ArrayPtg)value).GetValue();
+            if(CellConversionHelper.IsNumber(values[0,0]))
+				return System.Convert.ToDouble(values[0,0]);
             else
                 return Constants.FORMULAERROR.VALUE;
         }
         else
         {
         	// gets value from expression or just value
-			object y = b;			
-			       if(y is ValueRecord)
-			            y = ((ValueRecord)y).GetValue();
+			object plainValue = value;			
+			       if(plainValue is ValueRecord)
+			            plainValue = ((ValueRecord)plainValue).GetValue();
 
-			if(y is double)
-			    return y;
+			if(plainValue is double)
+			    return plainValue;
 
-			if(y is Constants.FORMULAERROR)
-			    return y;
+			if(plainValue is Constants.FORMULAERROR)
+			    return plainValue;
 
-			// The token types are checked on the original b, not on the unwrapped y. A double or
+			// The token types are checked on the original value, not on the unwrapped plainValue. A double or
 			// error coming out of a ValueRecord is returned before these checks.
-			if(b is IntValuePtg)
-			    return System.Convert.ToDouble(((IntValuePtg)b).GetValue());
+			if(value is IntValuePtg)
+			    return System.Convert.ToDouble(((IntValuePtg)value).GetValue());
 
-		    if(b is NumberToken2)
-		        return System.Convert.ToDouble(((NumberToken2)b).GetValue());
+		    if(value is NumberToken2)
+		        return System.Convert.ToDouble(((NumberToken2)value).GetValue());
 
-			if(b is StringToken)
-			    return ((StringToken)b).GetValue();
+			if(value is StringToken)
+			    return ((StringToken)value).GetValue();
 
             return Constants.FORMULAERROR.VALUE;
 		}
     }
 
-    private static object UnwrapNumber(object b)
+    private static object UnwrapNumber(object value)
     {
-        if(b is CellReference)
+        if(value is CellReference)
         {
-            CellReference r = (CellReference)b;
-            return r.Sheet[r.Row, r.Column].Value;
+            CellReference reference = (CellReference)value;
+            return reference.Sheet[reference.Row, reference.Column].Value;
         }
-        else if(b is AreaReference)
+        else if(value is AreaReference)
         {
-            AreaReference s = (AreaReference)b;
+            AreaReference area = (AreaReference)value;
             // Only the first sheet and the top-left cell of the area are used.
-            return s.Sheets[0][s.FirstRow, s.FirstColumn].Value;
+            return area.Sheets[0][area.FirstRow, area.FirstColumn].Value;
         }
         else
         {
         	// gets value from expression or just value
-			object y = b;			
-			       if(y is ValueRecord)
-			            y = ((ValueRecord)y).GetValue();
+			object plainValue = value;			
+			       if(plainValue is ValueRecord)
+			            plainValue = ((ValueRecord)plainValue).GetValue();
 
-            object i = y;
+            object unwrapped = plainValue;
             
             // An int is widened to double so that callers always receive a double for whole
             // numbers.
-            if(i is int)
-                return (double)((int)i);
-			else if(i is double)
-                return i;
-            else if(i is string)
-                return i;
-            else if(i is Constants.FORMULAERROR)
-                return i;
+            if(unwrapped is int)
+                return (double)((int)unwrapped);
+			else if(unwrapped is double)
+                return unwrapped;
+            else if(unwrapped is string)
+                return unwrapped;
+            else if(unwrapped is Constants.FORMULAERROR)
+                return unwrapped;
 
-			if(b is IntValuePtg)
-			    return System.Convert.ToDouble(((IntValuePtg)b).GetValue());
+			if(value is IntValuePtg)
+			    return System.Convert.ToDouble(((IntValuePtg)value).GetValue());
 
-		    if(b is NumberToken2)
-		        return System.Convert.ToDouble(((NumberToken2)b).GetValue());
+		    if(value is NumberToken2)
+		        return System.Convert.ToDouble(((NumberToken2)value).GetValue());
 
-			if(b is StringToken)
-			    return ((StringToken)b).GetValue();
+			if(value is StringToken)
+			    return ((StringToken)value).GetValue();
 
             return Constants.FORMULAERROR.VALUE;
         }
     }
 
-    private static object ToTextValue(object b)
+    private static object ToTextValue(object value)
     {
-        string i = "";
-        double c = double.NaN;
+        string text = "";
+        double number = double.NaN;
         
-        if(b is string)
-            return b;
+        if(value is string)
+            return value;
 
-        if(b is CellReference)
+        if(value is CellReference)
         {
-            CellReference r = (CellReference)b;
-            Cell s = r.Sheet[r.Row, r.Column];
+            CellReference reference = (CellReference)value;
+            Cell referencedCell = reference.Sheet[reference.Row, reference.Column];
             // Conversion order is text, then number via double.ToString (current culture), then
             // the raw boolean or error value, then a recursive call on the formula's value.
-            if(TryGetString(s, out i))
-                return i;
-            else if(TryGetNumber(s, out c))
-                return c.ToString();
-            else if(s.cellKind == Constants.CellType.BOOLERR)
-                return s.Value;
-            else if(s.cellKind == Constants.CellType.FORMULA)
+            if(TryGetString(referencedCell, out text))
+                return text;
+            else if(TryGetNumber(referencedCell, out number))
+                return number.ToString();
+            else if(referencedCell.cellKind == Constants.CellType.BOOLERR)
+                return referencedCell.Value;
+            else if(referencedCell.cellKind == Constants.CellType.FORMULA)
             {
-                return ToTextValue(s.Value);
+                return ToTextValue(referencedCell.Value);
             }
             else
                 return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is AreaReference)
+        else if(value is AreaReference)
         {
-            AreaReference x = (AreaReference)b;
-            Cell y = x.Sheets[0][x.FirstRow, x.FirstColumn];
-            if(TryGetString(y, out i))
-                return i;
-            else if(TryGetNumber(y, out c))
-                return c.ToString();
-            else if(y.cellKind == Constants.CellType.BOOLERR)
-                return y.Value;
-            else if(y.cellKind == Constants.CellType.FORMULA)
+            AreaReference area = (AreaReference)value;
+            Cell firstCell = area.Sheets[0][area.FirstRow, area.FirstColumn];
+            if(TryGetString(firstCell, out text))
+                return text;
+            else if(TryGetNumber(firstCell, out number))
+                return number.ToString();
+            else if(firstCell.cellKind == Constants.CellType.BOOLERR)
+                return firstCell.Value;
+            else if(firstCell.cellKind == Constants.CellType.FORMULA)
             {
-                return ToTextValue(y.Value);
+                return ToTextValue(firstCell.Value);
             }
             else
                 return Constants.FORMULAERROR.VALUE;
         }
-        else if(b is Area3DPtg || b is ExternArea3DPtg)
+        else if(value is Area3DPtg || value is ExternArea3DPtg)
             return Constants.FORMULAERROR.VALUE;            
-        else if (b is ArrayPtg)
+        else if (value is ArrayPtg)
 		{
-			Object[,] g = (Object[,])((ArrayPtg)b).GetValue();
+			Object[,] values = (Object[,])((ArrayPtg)value).GetValue();
 			// Non-string array elements become the empty string, not an error.
-			if(g[0,0] is string)
-			    return System.Convert.ToString(g[0,0]);
+			if(values[0,0] is string)
+			    return System.Convert.ToString(values[0,0]);
 			else
 			    return "";
 		}
         else
         {
         	// gets value from expression or just value
-			object s = b;			
-			       if(s is ValueRecord)
-			            s = ((ValueRecord)s).GetValue();
+			object plainValue = value;			
+			       if(plainValue is ValueRecord)
+			            plainValue = ((ValueRecord)plainValue).GetValue();
 
-            if(s is Constants.FORMULAERROR)
-                return s;
+            if(plainValue is Constants.FORMULAERROR)
+                return plainValue;
 
-			if(b is StringToken)
-			    return System.Convert.ToString(((StringToken)b).GetValue());
+			if(value is StringToken)
+			    return System.Convert.ToString(((StringToken)value).GetValue());
 
-			else if(b is ValuePtgBase)
-			    return System.Convert.ToString(b);
+			else if(value is ValuePtgBase)
+			    return System.Convert.ToString(value);
         }
 
     	// Objects matching no branch end here as #NAME?.
     	return Constants.FORMULAERROR.NAME;
     }
 
-    private static object ResolveText(object b)
+    private static object ResolveText(object value)
     {
-        string i = "";
+        string text = "";
 
-        if(b is string)
-            return b;
-        else if(b is CellReference)
+        if(value is string)
+            return value;
+        else if(value is CellReference)
         {
-            CellReference r = (CellReference)b;
-            if(TryGetString(r.Sheet[r.Row, r.Column], out i))
-                return i;
+            CellReference reference = (CellReference)value;
+            if(TryGetString(reference.Sheet[reference.Row, reference.Column], out text))
+                return text;
             else
-                return b;
+                return value;
         }
-        else if(b is AreaReference)
+        else if(value is AreaReference)
         {
-            AreaReference s = (AreaReference)b;
-            if(TryGetString(s.Sheets[0][s.FirstRow, s.FirstColumn], out i))
-                return i;
+            AreaReference area = (AreaReference)value;
+            if(TryGetString(area.Sheets[0][area.FirstRow, area.FirstColumn], out text))
+                return text;
             else
-                return b;
+                return value;
         }
-        else if(b is StringToken)
-            return System.Convert.ToString(((StringToken)b).GetValue());
-        else if(b is Area3DPtg || b is ExternArea3DPtg)
+        else if(value is StringToken)
+            return System.Convert.ToString(((StringToken)value).GetValue());
+        else if(value is Area3DPtg || value is ExternArea3DPtg)
             return Constants.FORMULAERROR.VALUE;
         else
-            return b;
+            return value;
     }
 }
