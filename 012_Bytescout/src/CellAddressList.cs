@@ -30,18 +30,18 @@ internal class CellAddressList
         }
     }
 
-	public void Add(CellAddress b)
+	public void Add(CellAddress address)
 	{
-        addresses.Add(b);
+        addresses.Add(address);
 	}
 
 	/// <summary>
 	/// Uses CellAddress equality, not reference identity. The check is a linear scan, so adding n
 	/// items costs O(n²).
 	/// </summary>
-	public void AddUnique(CellAddress b)
+	public void AddUnique(CellAddress address)
 	{
-        if (addresses.IndexOf(b) < 0)
-            addresses.Add(b);
+        if (addresses.IndexOf(address) < 0)
+            addresses.Add(address);
 	}
 }

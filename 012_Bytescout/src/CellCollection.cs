@@ -46,66 +46,66 @@ internal class CellCollection : IDisposable
 		return c;
 	}
 
-	internal void Add(Cell b)
+	internal void Add(Cell cell)
 	{
-        cells.Add(b);
+        cells.Add(cell);
 	}
 
 	/// <summary>
 	/// Duplicates are found by Cell equality through a linear scan.
 	/// </summary>
-	internal void AddUnique(Cell b)
+	internal void AddUnique(Cell cell)
 	{
-        if (cells.IndexOf(b) < 0)
-            cells.Add(b);            
+        if (cells.IndexOf(cell) < 0)
+            cells.Add(cell);            
 	}
 
-	internal void AddRange(CellCollection b)
+	internal void AddRange(CellCollection other)
 	{
-        cells.AddRange(b.cells);
+        cells.AddRange(other.cells);
 	}
 	
 	/// <summary>
-	/// Appends the cells of b that are not already present and keeps b's order. The cost is O(n·m).
+	/// Appends the cells of other that are not already present and keeps their order. The cost is O(n·m).
 	/// </summary>
-	internal void MergeMissing(CellCollection b)
+	internal void MergeMissing(CellCollection other)
 	{
-		for (int i = 0; i < b.Count; i++)
-			if (cells.IndexOf(b[i]) < 0)
-				cells.Add(b[i]);
+		for (int i = 0; i < other.Count; i++)
+			if (cells.IndexOf(other[i]) < 0)
+				cells.Add(other[i]);
 	}
 
-	internal int IndexOf(Cell b)
+	internal int IndexOf(Cell cell)
 	{
-        return cells.IndexOf(b);
+        return cells.IndexOf(cell);
 	}
 
-	internal void Insert(int b, Cell c)
+	internal void Insert(int index, Cell cell)
 	{
-        cells.Insert(b, c);
+        cells.Insert(index, cell);
 	}
 
 	/// <summary>
 	/// Matches by row and column, not by reference, and removes only the first match. Nothing
 	/// happens if there is no match.
 	/// </summary>
-	internal void RemoveByPosition(Cell b)
+	internal void RemoveByPosition(Cell cell)
 	{
-        for (int r = 0; r < cells.Count; r++)
+        for (int index = 0; index < cells.Count; index++)
         {
-            Cell f = (Cell)(cells[r]);
+            Cell current = (Cell)(cells[index]);
 
-            if ((f.RowIndex == b.RowIndex) && (f.ColumnIndex == b.ColumnIndex))
+            if ((current.RowIndex == cell.RowIndex) && (current.ColumnIndex == cell.ColumnIndex))
             {
-                cells.RemoveAt(r);
+                cells.RemoveAt(index);
                 break;
             }
         }
 	}
 
-	public void RemoveAt(int b)
+	public void RemoveAt(int index)
 	{
-        cells.RemoveAt(b);
+        cells.RemoveAt(index);
     }
 
     public void Clear()
@@ -113,9 +113,9 @@ internal class CellCollection : IDisposable
         cells.Clear();
     }
     
-    public virtual void Sort(IComparer b)
+    public virtual void Sort(IComparer comparer)
     {
-        cells.Sort(b);
+        cells.Sort(comparer);
     }
 
     /// <summary>

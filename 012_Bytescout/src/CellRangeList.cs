@@ -14,9 +14,9 @@ internal class CellRangeList
         ranges = new ArrayList();
     }
 
-	public CellRangeList(int b)
+	public CellRangeList(int capacity)
 	{
-        ranges = new ArrayList(b);
+        ranges = new ArrayList(capacity);
 	}
 
     public CellsRange this[int index]
@@ -50,45 +50,45 @@ internal class CellRangeList
         return c;
     }
 
-    public void Add(CellsRange b)
+    public void Add(CellsRange range)
 	{
-		ranges.Add(b);
+		ranges.Add(range);
     }
 
 	/// <summary>
 	/// Skips a range equal to one already in the list. The linear scan makes bulk adds quadratic.
 	/// </summary>
-	public void AddUnique(CellsRange b)
+	public void AddUnique(CellsRange range)
 	{
-        if (ranges.IndexOf(b) < 0)
-            ranges.Add(b);
+        if (ranges.IndexOf(range) < 0)
+            ranges.Add(range);
     }
 
-    public void AddRange(CellRangeList b)
+    public void AddRange(CellRangeList other)
     {
-        ranges.AddRange(b.ranges);
+        ranges.AddRange(other.ranges);
     }
 
-	public int IndexOf(CellsRange b)
+	public int IndexOf(CellsRange range)
 	{
-        return ranges.IndexOf(b);
+        return ranges.IndexOf(range);
     }
 
 	/// <summary>
-	/// b may equal Count, which appends.
+	/// index may equal Count, which appends.
 	/// </summary>
-	public void Insert(int b, CellsRange c)
+	public void Insert(int index, CellsRange range)
 	{
-        ranges.Insert(b, c);
+        ranges.Insert(index, range);
     }
 
-	public void Remove(CellsRange b)
+	public void Remove(CellsRange range)
 	{
-        ranges.Remove(b);
+        ranges.Remove(range);
     }
 
-	public void RemoveAt(int b)
+	public void RemoveAt(int index)
 	{
-        ranges.RemoveAt(b);
+        ranges.RemoveAt(index);
 	}
 }

@@ -15,9 +15,9 @@ internal class ChunkList
     /// <summary>
     /// b only sets the starting capacity; the list is still empty.
     /// </summary>
-    public ChunkList(int b)
+    public ChunkList(int capacity)
 	{
-        chunks = new ArrayList(b);
+        chunks = new ArrayList(capacity);
     }
 
     public byte[] this[int index]
@@ -40,9 +40,9 @@ internal class ChunkList
         }
     }
 
-	public void Add(byte[] b)
+	public void Add(byte[] chunk)
     {
-        chunks.Add(b);
+        chunks.Add(chunk);
 	}
 
 	public void Clear()

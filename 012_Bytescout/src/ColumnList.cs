@@ -30,30 +30,30 @@ internal class ColumnList
         }
     }
 
-	public void Add(Column b)
+	public void Add(Column column)
 	{
-        columns.Add(b);
+        columns.Add(column);
     }
 
 	/// <summary>
 	/// Skips a column equal to one already present, using a linear scan.
 	/// </summary>
-	public void AddUnique(Column b)
+	public void AddUnique(Column column)
 	{
-        if (columns.IndexOf(b) < 0)
-            columns.Add(b);
+        if (columns.IndexOf(column) < 0)
+            columns.Add(column);
     }
 
 	/// <summary>
-	/// b may equal Count. Later columns shift up by one.
+	/// index may equal Count. Later columns shift up by one.
 	/// </summary>
-	public void Insert(int b, Column c)
+	public void Insert(int index, Column column)
 	{
-        columns.Insert(b, c);
+        columns.Insert(index, column);
     }
 
-	public void RemoveAt(int b)
+	public void RemoveAt(int index)
 	{
-        columns.RemoveAt(b);
+        columns.RemoveAt(index);
     }
 }

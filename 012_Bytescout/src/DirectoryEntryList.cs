@@ -24,19 +24,19 @@ internal class DirectoryEntryList
         }
     }
 
-	public void Add(DirectoryEntry b)
+	public void Add(DirectoryEntry entry)
 	{
-        entries.Add(b);
+        entries.Add(entry);
 	}
 
 	/// <summary>
 	/// Uses a case-sensitive string comparison and returns the first matching position. Returns -1
 	/// if there is no match.
 	/// </summary>
-	public int IndexOfName(string b)
+	public int IndexOfName(string name)
 	{
         for (int i = 0; i < entries.Count; i++)
-            if (this[i].Name == b)
+            if (this[i].Name == name)
                 return i;
 
         return -1;

@@ -26,9 +26,9 @@ internal class ExtraRecordMap
 	/// <summary>
 	/// Throws ArgumentException if the key already exists.
 	/// </summary>
-	public void Add(int b, RecordList c)
+	public void Add(int key, RecordList list)
 	{
-        records.Add(b, c);
+        records.Add(key, list);
     }
 
     public int Count
@@ -39,19 +39,19 @@ internal class ExtraRecordMap
         }
     }
 
-	public bool ContainsKey(int b)
+	public bool ContainsKey(int key)
 	{
-        return records.ContainsKey(b);
+        return records.ContainsKey(key);
     }
 
-	public RecordList GetByIndex(int b)
+	public RecordList GetByIndex(int index)
 	{
-        return (RecordList)records.GetByIndex(b);
+        return (RecordList)records.GetByIndex(index);
 	}
 
-	public int GetKey(int b)
+	public int GetKey(int index)
 	{
-        return (int)records.GetKey(b);
+        return (int)records.GetKey(index);
 	}
 
 	public virtual ICollection Keys

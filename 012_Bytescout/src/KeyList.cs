@@ -27,8 +27,8 @@ internal class KeyList
         }
     }
 
-	internal void Add(Worksheet2 b)
+	internal void Add(Worksheet2 item)
 	{
-        items.Add(b);
+        items.Add(item);
     }
 }
