@@ -10,14 +10,14 @@ abstract class ComparisonToken : ConstantToken
 {
 	#region constructor
 
-	internal ComparisonToken(byte[] b, ushort offset) : base(b, offset) 
+	internal ComparisonToken(byte[] buffer, ushort offset) : base(buffer, offset) 
 	{
 		options = ViewKind.Operator;
 	}
 
-	internal ComparisonToken(byte b) : base(b) 
+	internal ComparisonToken(byte code) : base(code) 
 	{
-		this.data = new byte[] {b};
+		this.data = new byte[] {code};
 		options = ViewKind.Operator;
 	}
 
@@ -109,7 +109,7 @@ abstract class ComparisonToken : ConstantToken
 #region AddToken
 partial class AddToken : ComparisonToken 
 {
-	internal AddToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal AddToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal AddToken() : base(0x03) 
 	{
 		Precedence = 4;
@@ -124,7 +124,7 @@ partial class AddToken : ComparisonToken
 #region SubtractToken
 partial class SubtractToken : ComparisonToken 
 {
-	internal SubtractToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal SubtractToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal SubtractToken() : base(0x04) 
 	{
 		Precedence = 4;
@@ -139,7 +139,7 @@ partial class SubtractToken : ComparisonToken
 #region DivideToken
 partial class DivideToken : ComparisonToken 
 {
-	internal DivideToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal DivideToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal DivideToken() : base(0x05) 
 	{
 		Precedence = 5;
@@ -154,7 +154,7 @@ partial class DivideToken : ComparisonToken
 #region MultiplyToken
 partial class MultiplyToken : ComparisonToken 
 {
-	internal MultiplyToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal MultiplyToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal MultiplyToken() : base(0x06) 
 	{
 		Precedence = 5;
@@ -169,7 +169,7 @@ partial class MultiplyToken : ComparisonToken
 #region PowerToken
 partial class PowerToken : ComparisonToken 
 {
-	internal PowerToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal PowerToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal PowerToken() : base(7) 
 	{
 		Precedence = 6;
@@ -184,7 +184,7 @@ partial class PowerToken : ComparisonToken
 #region EqualToken
 class EqualToken : ComparisonToken 
 {
-	internal EqualToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal EqualToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal EqualToken() : base(0x0b) 
 	{
 		Precedence = 2;
@@ -231,7 +231,7 @@ class EqualToken : ComparisonToken
 #region LessEqualToken
 class LessEqualToken : ComparisonToken 
 {
-	internal LessEqualToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal LessEqualToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal LessEqualToken() : base(12) 
 	{
 		Precedence = 2;
@@ -250,7 +250,7 @@ class LessEqualToken : ComparisonToken
 #region LessThanToken
 class LessThanToken : ComparisonToken 
 {
-	internal LessThanToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal LessThanToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal LessThanToken() : base(13) 
 	{
 		Precedence = 2;
@@ -269,7 +269,7 @@ class LessThanToken : ComparisonToken
 #region GreaterEqualToken
 class GreaterEqualToken : ComparisonToken 
 {
-	internal GreaterEqualToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal GreaterEqualToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal GreaterEqualToken() : base(0x0a) 
 	{
 		Precedence = 2;
@@ -288,7 +288,7 @@ class GreaterEqualToken : ComparisonToken
 #region GreaterThanToken
 class GreaterThanToken : ComparisonToken 
 {
-	internal GreaterThanToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal GreaterThanToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal GreaterThanToken() : base(0x09) 
 	{
 		Precedence = 2;
@@ -307,7 +307,7 @@ class GreaterThanToken : ComparisonToken
 #region NotEqualToken
 class NotEqualToken : ComparisonToken 
 {
-	internal NotEqualToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal NotEqualToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 	internal NotEqualToken() : base(0x0e) 
 	{
 		Precedence = 2;

@@ -14,7 +14,7 @@ internal class AreaReference : ValueRecord
 
 	private object cachedValue;
 
-	internal AreaReference(byte[] b, ushort c) : base(b, c)
+	internal AreaReference(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 7;
 		this.firstRow = this.ReadUInt16(3);

@@ -15,7 +15,7 @@ internal class CellReference : ValueRecord
 	internal object cachedValue;
 	internal const char CR = '$';
 
-	internal CellReference(byte[] b, ushort c) : base(b, c)
+	internal CellReference(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 5;
 		this.row = this.ReadUInt16(1);

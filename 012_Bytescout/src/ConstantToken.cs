@@ -3,9 +3,9 @@ abstract class ConstantToken : BiffRecord
 {
 	internal int Precedence;
 
-	internal ConstantToken(byte[] b, ushort offset) : base(b, offset) {}
+	internal ConstantToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
 
-	internal ConstantToken(byte b) : base(b) {}
+	internal ConstantToken(byte code) : base(code) {}
 }
 #endregion
 
@@ -17,9 +17,9 @@ class BooleanToken : ConstantToken
 		Precedence = 1;
 	}
 
-	internal BooleanToken(byte b) : base(b) 
+	internal BooleanToken(byte code) : base(code) 
 	{
-		this.data = new byte[] {b};
+		this.data = new byte[] {code};
 	}
 }
 #endregion
@@ -32,9 +32,9 @@ class NumberToken : ConstantToken
 		Precedence = 0;
 	}
 
-	internal NumberToken(byte b) : base(b) 
+	internal NumberToken(byte code) : base(code) 
 	{
-		this.data = new byte[] {b};
+		this.data = new byte[] {code};
 	}
 }
 #endregion

@@ -1,7 +1,7 @@
 internal class ExtendedCellReference : CellReference
 {
 
-	internal ExtendedCellReference(byte[] b, ushort c) : base(b, c)
+	internal ExtendedCellReference(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 }

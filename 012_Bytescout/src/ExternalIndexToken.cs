@@ -4,7 +4,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class ExternalIndexToken : ValueRecord
 {
-	internal ExternalIndexToken(byte[] b, ushort c) : base(b, c)
+	internal ExternalIndexToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 5;
 	}

@@ -4,7 +4,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class IndexPairToken : ValueRecord
 {
-	internal IndexPairToken(byte[] b, ushort c) : base(b, c)
+	internal IndexPairToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 7;
 	}

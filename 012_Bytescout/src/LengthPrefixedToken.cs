@@ -2,7 +2,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class LengthPrefixedToken : ValueRecord
 {
-	internal LengthPrefixedToken(byte[] b, ushort c) : base(b, c)
+	internal LengthPrefixedToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 3;
 	}

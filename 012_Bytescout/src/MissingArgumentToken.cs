@@ -2,7 +2,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class MissingArgumentToken : AttrPtgBase
 {
-	internal MissingArgumentToken(byte[] b, ushort c) : base(b, c)
+	internal MissingArgumentToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

@@ -8,7 +8,7 @@ internal class NameToken : ValueRecord
 
 	private ushort dataOffset;
 
-	internal NameToken(byte[] b, ushort c) : base(b, c)
+	internal NameToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 7;
 	}

@@ -2,7 +2,7 @@ using System;
 
 internal class NegateOperator : UnaryOperator
 {
-	internal NegateOperator(byte[] b, ushort c) : base(b, c)
+	internal NegateOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

@@ -2,7 +2,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class NullValueToken : ValuePtgBase
 {
-	internal NullValueToken(byte[] b, ushort c) : base(b, c)
+	internal NullValueToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

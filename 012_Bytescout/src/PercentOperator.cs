@@ -2,7 +2,7 @@ using System;
 
 internal class PercentOperator : UnaryOperator
 {
-	internal PercentOperator(byte[] b, ushort c) : base(b, c)
+	internal PercentOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

@@ -4,7 +4,7 @@ using Bytescout.Spreadsheet;
 
 internal class RangeIntersectOperator : ComparisonToken
 {
-	internal RangeIntersectOperator(byte[] b, ushort c) : base(b, c)
+	internal RangeIntersectOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

@@ -6,7 +6,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class RangeUnionOperator : ComparisonToken
 {
-	internal RangeUnionOperator(byte[] b, ushort c) : base(b, c)
+	internal RangeUnionOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

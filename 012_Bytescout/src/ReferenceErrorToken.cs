@@ -2,7 +2,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class ReferenceErrorToken : ValueRecord
 {
-	internal ReferenceErrorToken(byte[] b, ushort c) : base(b, c)
+	internal ReferenceErrorToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 5;
 	}

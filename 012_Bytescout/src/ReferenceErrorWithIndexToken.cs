@@ -3,7 +3,7 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class ReferenceErrorWithIndexToken : ValueRecord
 {
-	internal ReferenceErrorWithIndexToken(byte[] b, ushort c) : base(b, c)
+	internal ReferenceErrorWithIndexToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		base.size = 7;
 	}

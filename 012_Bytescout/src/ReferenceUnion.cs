@@ -7,7 +7,7 @@ internal class ReferenceUnion : ComparisonToken
 {
 	private ArrayList references = new ArrayList();
 
-	internal ReferenceUnion(byte[] b, ushort c) : base(b, c)
+	internal ReferenceUnion(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 

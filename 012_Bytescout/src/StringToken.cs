@@ -2,9 +2,9 @@ internal class StringToken : ValuePtgBase
 {
 	private StringRecord stringRecord;
 
-	internal StringToken(byte[] b, ushort c) : base(b, c)
+	internal StringToken(byte[] buffer, ushort position) : base(buffer, position)
 	{
-		this.stringRecord = new StringRecord(b, c + 1u, false);
+		this.stringRecord = new StringRecord(buffer, position + 1u, false);
 		base.size = (ushort)(this.stringRecord.TotalSize + 1u);
 	}
 

@@ -2,16 +2,16 @@ internal abstract class UnaryOperator : ConstantToken
 {
 	internal abstract object Evaluate(object p0);
 
-	internal UnaryOperator(byte[] b, ushort c) : base(b, c)
+	internal UnaryOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{
 		this.options = ViewKind.Default;
 	}
 
-	internal UnaryOperator(byte b) : base(b)
+	internal UnaryOperator(byte code) : base(code)
 	{
 		base.data = new byte[]
 		{
-			b
+			code
 		};
 		this.options = ViewKind.Default;
 	}

@@ -2,7 +2,7 @@ using System;
 
 internal class UnaryPlusOperator : UnaryOperator
 {
-	internal UnaryPlusOperator(byte[] b, ushort c) : base(b, c)
+	internal UnaryPlusOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{
 	}
 
