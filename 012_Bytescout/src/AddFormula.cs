@@ -4,12 +4,12 @@ using Bytescout.Spreadsheet.Constants;
 
 partial class AddToken
 {
-	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
+	internal override object Evaluate(object left, object right,Cell cell)
 	{
 		// Operands are resolved before the checks, so an error held in a referenced cell is seen
 		// and returned unchanged.
-		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
-		right_object = ResolveOperand(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(left,cell);
+		right_object = ResolveOperand(right,cell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -22,7 +22,7 @@ partial class AddToken
 			left_object = 0;
 		if(right_object is string && (right_object as string) == String.Empty)
 			right_object = 0;
-		// obj2 supplies the first operand and obj1 the second; addition gives the same result in
+		// right supplies the first operand and left the second; addition gives the same result in
 		// either order.
 		return Convert.ToDouble(right_object) + Convert.ToDouble(left_object);
 	}

@@ -9,15 +9,15 @@ internal class EqualFormula:FormulaOperator
 		m_return_size = 0x2;
 	}
 
-	internal override object Evaluate(object obj1, object obj2, Cell relativeCell)
+	internal override object Evaluate(object left, object right, Cell cell)
 	{
 		object right_object = null;
-		if(obj1 is CellReference)
-			obj1 = (obj1 as CellReference).GetValue();
+		if(left is CellReference)
+			left = (left as CellReference).GetValue();
 
-		object left_object = obj1;
+		object left_object = left;
 
-		right_object = obj2 is CellReference ? (obj2 as CellReference).GetValue() : obj2;
+		right_object = right is CellReference ? (right as CellReference).GetValue() : right;
 
 		//Comparing two numbers
 		if(NumberChecks.IsNumeric(left_object) && NumberChecks.IsNumeric(right_object))

@@ -10,19 +10,19 @@ internal class GreaterThanFormula:FormulaOperator
 		m_return_size = 0x2;
 	}
 
-	internal override object Evaluate(object obj1, object obj2, Cell relativeCell)
+	internal override object Evaluate(object left, object right, Cell cell)
 	{
 		object right_object = null;
-		if(obj1 is CellReference)
-			obj1 = (obj1 as CellReference).GetValue();
+		if(left is CellReference)
+			left = (left as CellReference).GetValue();
 
-		object left_object = obj1;
+		object left_object = left;
 
 
-		if(obj2 is CellReference)
-			right_object = (obj2 as CellReference).GetValue();
+		if(right is CellReference)
+			right_object = (right as CellReference).GetValue();
 		else
-			right_object = obj2;
+			right_object = right;
 
 
 		if(left_object is string && right_object is string)

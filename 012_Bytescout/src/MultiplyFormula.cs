@@ -4,10 +4,10 @@ using Bytescout.Spreadsheet.Constants;
 
 partial class DivideToken
 {
-	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
+	internal override object Evaluate(object left, object right,Cell cell)
 	{
-		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
-		right_object = ResolveOperand(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(left,cell);
+		right_object = ResolveOperand(right,cell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;

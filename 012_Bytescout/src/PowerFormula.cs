@@ -4,10 +4,10 @@ using Bytescout.Spreadsheet.Constants;
 
 partial class PowerToken
 {
-	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
+	internal override object Evaluate(object left, object right,Cell cell)
 	{
-		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
-		right_object = ResolveOperand(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(left,cell);
+		right_object = ResolveOperand(right,cell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -20,7 +20,7 @@ partial class PowerToken
 		if(right_object is string && (right_object as string) == String.Empty)
 			right_object = 0;
 
-		// obj2 is the base and obj1 the exponent, so 2 and 3 give 8. A blank exponent becomes 0,
+		// right is the base and left the exponent, so 2 and 3 give 8. A blank exponent becomes 0,
 		// so the result is 1.
 		return Math.Pow(Convert.ToDouble(right_object),Convert.ToDouble(left_object));
 	}

@@ -4,10 +4,10 @@ using Bytescout.Spreadsheet.Constants;
 
 partial class SubtractToken
 {
-	internal override object Evaluate(object obj1, object obj2,Cell relativeCell)
+	internal override object Evaluate(object left, object right,Cell cell)
 	{
-		object right_object = null,left_object = ResolveOperand(obj1,relativeCell);
-		right_object = ResolveOperand(obj2,relativeCell);
+		object right_object = null,left_object = ResolveOperand(left,cell);
+		right_object = ResolveOperand(right,cell);
 
 		if(left_object is FORMULAERROR)
 			return left_object;
@@ -19,7 +19,7 @@ partial class SubtractToken
 			left_object = 0;
 		if(right_object is string && (right_object as string) == String.Empty)
 			right_object = 0;
-		// obj2 is the minuend and obj1 the subtrahend, so 10 and 4 give 6; swapping the arguments
+		// right is the minuend and left the subtrahend, so 10 and 4 give 6; swapping the arguments
 		// flips the sign.
 		return Convert.ToDouble(right_object) - Convert.ToDouble(left_object);
 	}
