@@ -11,14 +11,14 @@ internal class NegateOperator : UnaryOperator
 		base.Precedence = 8;
 	}
 
-	internal override object Evaluate(object b)
+	internal override object Evaluate(object operand)
 	{
-		if (b is ValueRecord)
+		if (operand is ValueRecord)
 		{
-			return -(Convert.ToDouble(((ValueRecord)b).GetValue()));
+			return -(Convert.ToDouble(((ValueRecord)operand).GetValue()));
 		}
 
-            return -(Convert.ToDouble(b));
+            return -(Convert.ToDouble(operand));
         }
 
 	public override string ToString()

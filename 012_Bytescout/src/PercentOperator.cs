@@ -11,13 +11,13 @@ internal class PercentOperator : UnaryOperator
 		base.Precedence = 7;
 	}
 
-	internal override object Evaluate(object b)
+	internal override object Evaluate(object operand)
 	{
-		if (b is ValueRecord)
+		if (operand is ValueRecord)
 		{
-			return Convert.ToDouble(((ValueRecord)b).GetValue()) / 100.0;
+			return Convert.ToDouble(((ValueRecord)operand).GetValue()) / 100.0;
 		}
-		return Convert.ToDouble(b) / 100.0;
+		return Convert.ToDouble(operand) / 100.0;
 	}
 
 	public override string ToString()

@@ -8,65 +8,65 @@ internal class RangeIntersectOperator : ComparisonToken
 	{
 	}
 
-	internal override object Evaluate(object b, object c, Cell g)
+	internal override object Evaluate(object left, object right, Cell cell)
 	{
-		ReferenceUnion leftUnion = b as ReferenceUnion;
+		ReferenceUnion leftUnion = left as ReferenceUnion;
 		if (leftUnion != null)
 		{
-			ReferenceUnion rightUnion = c as ReferenceUnion;
+			ReferenceUnion rightUnion = right as ReferenceUnion;
 			if (rightUnion != null)
 			{
 				return null;
 			}
 			for (int i = 0; i < leftUnion.References.Count; i++)
 			{
-				leftUnion.References[i] = this.Intersect(leftUnion.References[i], c);
+				leftUnion.References[i] = this.Intersect(leftUnion.References[i], right);
 			}
 			return leftUnion;
 		}
-		if (c is ReferenceUnion)
+		if (right is ReferenceUnion)
 		{
-			ReferenceUnion union = (ReferenceUnion)c;
+			ReferenceUnion union = (ReferenceUnion)right;
 			for (int x = 0; x < union.References.Count; x++)
 			{
-				union.References[x] = this.Intersect(b, union.References[x]);
+				union.References[x] = this.Intersect(left, union.References[x]);
 			}
 			return union;
 		}
-		return this.Intersect(b, c);
+		return this.Intersect(left, right);
 	}
 
-	private object Intersect(object b, object c)
+	private object Intersect(object left, object right)
 	{
-		ExternArea3DPtg left = b as ExternArea3DPtg;
-		if (left != null && c is ExternArea3DPtg)
+		ExternArea3DPtg leftExtern = left as ExternArea3DPtg;
+		if (leftExtern != null && right is ExternArea3DPtg)
 		{
 			ExternArea3DPtg result = new ExternArea3DPtg();
-			ExternArea3DPtg right = (ExternArea3DPtg)c;
-			result.FirstColumn = right.FirstColumn;
-			result.LastColumn = right.LastColumn;
-			result.FirstRow = right.FirstRow;
-			result.LastRow = right.LastRow;
-			result.Sheets = right.Sheets;
+			ExternArea3DPtg rightExtern = (ExternArea3DPtg)right;
+			result.FirstColumn = rightExtern.FirstColumn;
+			result.LastColumn = rightExtern.LastColumn;
+			result.FirstRow = rightExtern.FirstRow;
+			result.LastRow = rightExtern.LastRow;
+			result.Sheets = rightExtern.Sheets;
 			bool overlaps = false;
-			if (result.Sheets != null && result.Sheets.Length > 0 && left.Sheets != null && left.Sheets.Length > 0)
+			if (result.Sheets != null && result.Sheets.Length > 0 && leftExtern.Sheets != null && leftExtern.Sheets.Length > 0)
 			{
 				SheetList common = new SheetList();
-				for (int s = 0; s < left.Sheets.Length; s++)
+				for (int s = 0; s < leftExtern.Sheets.Length; s++)
 				{
-					if (Array.IndexOf(result.Sheets, left.Sheets[s]) > -1)
+					if (Array.IndexOf(result.Sheets, leftExtern.Sheets[s]) > -1)
 					{
-						common.Add(left.Sheets[s]);
+						common.Add(leftExtern.Sheets[s]);
 					}
 				}
-				if (common.Count > 0 && result.FirstColumn <= left.LastColumn && result.LastColumn >= left.FirstColumn && result.FirstRow <= left.LastRow && result.LastRow >= left.FirstRow)
+				if (common.Count > 0 && result.FirstColumn <= leftExtern.LastColumn && result.LastColumn >= leftExtern.FirstColumn && result.FirstRow <= leftExtern.LastRow && result.LastRow >= leftExtern.FirstRow)
 				{
 					overlaps = true;
 					result.Sheets = common.ToArray();
-					result.FirstColumn = result.FirstColumn > left.FirstColumn ? result.FirstColumn : left.FirstColumn;
-					result.LastColumn = result.LastColumn < left.LastColumn ? result.LastColumn : left.LastColumn;
-					result.FirstRow = result.FirstRow > left.FirstRow ? result.FirstRow : left.FirstRow;
-					result.LastRow = result.LastRow < left.LastRow ? result.LastRow : left.LastRow;
+					result.FirstColumn = result.FirstColumn > leftExtern.FirstColumn ? result.FirstColumn : leftExtern.FirstColumn;
+					result.LastColumn = result.LastColumn < leftExtern.LastColumn ? result.LastColumn : leftExtern.LastColumn;
+					result.FirstRow = result.FirstRow > leftExtern.FirstRow ? result.FirstRow : leftExtern.FirstRow;
+					result.LastRow = result.LastRow < leftExtern.LastRow ? result.LastRow : leftExtern.LastRow;
 				}
 			}
 			if (!overlaps)
@@ -78,7 +78,7 @@ internal class RangeIntersectOperator : ComparisonToken
 			}
 			return result;
 		}
-		if (b is ExternArea3DPtg || c is ExternArea3DPtg)
+		if (left is ExternArea3DPtg || right is ExternArea3DPtg)
 		{
 			Area3DPtg empty = new Area3DPtg();
 			empty.FirstColumn = 1u;
@@ -88,27 +88,27 @@ internal class RangeIntersectOperator : ComparisonToken
 			return empty;
 		}
 		Area3DPtg range = new Area3DPtg();
-		if (c is CellReference)
+		if (right is CellReference)
 		{
-			CellReference rightCell = (CellReference)c;
+			CellReference rightCell = (CellReference)right;
 			range.FirstColumn = rightCell.Column;
 			range.LastColumn = rightCell.Column;
 			range.FirstRow = rightCell.Row;
 			range.LastRow = rightCell.Row;
 			range.Sheet = rightCell.Sheet;
 		}
-		else if (c is Area3DPtg)
+		else if (right is Area3DPtg)
 		{
-			Area3DPtg rightArea = (Area3DPtg)c;
+			Area3DPtg rightArea = (Area3DPtg)right;
 			range.FirstColumn = rightArea.FirstColumn;
 			range.LastColumn = rightArea.LastColumn;
 			range.FirstRow = rightArea.FirstRow;
 			range.LastRow = rightArea.LastRow;
 			range.Sheet = rightArea.Sheet;
 		}
-		if (b is CellReference)
+		if (left is CellReference)
 		{
-			CellReference leftCell = (CellReference)b;
+			CellReference leftCell = (CellReference)left;
 			if (range.FirstColumn > leftCell.Column || range.LastColumn < leftCell.Column || range.FirstRow > leftCell.Row || range.LastRow < leftCell.Row)
 			{
 				range.FirstColumn = 1u;
@@ -124,9 +124,9 @@ internal class RangeIntersectOperator : ComparisonToken
 				range.LastRow = leftCell.Row;
 			}
 		}
-		else if (b is Area3DPtg)
+		else if (left is Area3DPtg)
 		{
-			Area3DPtg leftArea = (Area3DPtg)b;
+			Area3DPtg leftArea = (Area3DPtg)left;
 			if (range.FirstColumn > leftArea.LastColumn || range.LastColumn < leftArea.FirstColumn || range.FirstRow > leftArea.LastRow || range.LastRow < leftArea.FirstRow)
 			{
 				range.FirstColumn = 1u;
@@ -142,9 +142,9 @@ internal class RangeIntersectOperator : ComparisonToken
 				range.LastRow = range.LastRow < leftArea.LastRow ? range.LastRow : leftArea.LastRow;
 			}
 		}
-		if ((b is CellReference || c is CellReference) && range.FirstColumn != 1u && range.LastColumn != 0u)
+		if ((left is CellReference || right is CellReference) && range.FirstColumn != 1u && range.LastColumn != 0u)
 		{
-			return b is CellReference ? b : c;
+			return left is CellReference ? left : right;
 		}
 		return range;
 	}

@@ -15,42 +15,42 @@ internal class RangeUnionOperator : ComparisonToken
 		base.Precedence = 11;
 	}
 
-	internal override object Evaluate(object b, object c, Cell g)
+	internal override object Evaluate(object left, object right, Cell cell)
 	{
-		ReferenceUnion leftUnion = b as ReferenceUnion;
+		ReferenceUnion leftUnion = left as ReferenceUnion;
 		if (leftUnion != null)
 		{
-			ReferenceUnion rightUnion = c as ReferenceUnion;
+			ReferenceUnion rightUnion = right as ReferenceUnion;
 			if (rightUnion != null)
 			{
 				return null;
 			}
-			object result = this.Union(leftUnion.References[0], c);
+			object result = this.Union(leftUnion.References[0], right);
 			for (int i = 1; i < leftUnion.References.Count; i++)
 			{
 				result = this.Union(leftUnion.References[i], result);
 			}
 			return result;
 		}
-		if (c is ReferenceUnion)
+		if (right is ReferenceUnion)
 		{
-			ReferenceUnion union = (ReferenceUnion)c;
-			object obj = this.Union(b, union.References[0]);
+			ReferenceUnion union = (ReferenceUnion)right;
+			object obj = this.Union(left, union.References[0]);
 			for (int index = 1; index < union.References.Count; index++)
 			{
 				obj = this.Union(obj, union.References[index]);
 			}
 			return obj;
 		}
-		return this.Union(b, c);
+		return this.Union(left, right);
 	}
 
-	private object Union(object b, object c)
+	private object Union(object left, object right)
 	{
-		if (b is ExternArea3DPtg || c is ExternArea3DPtg)
+		if (left is ExternArea3DPtg || right is ExternArea3DPtg)
 		{
 			ExternArea3DPtg result = new ExternArea3DPtg();
-			CellReference rightCell = c as CellReference;
+			CellReference rightCell = right as CellReference;
 			if (rightCell != null)
 			{
 				result.FirstColumn = rightCell.Column;
@@ -60,22 +60,22 @@ internal class RangeUnionOperator : ComparisonToken
 			}
 			else
 			{
-				AreaPtgBase rightArea = c as AreaPtgBase;
+				AreaPtgBase rightArea = right as AreaPtgBase;
 				if (rightArea != null)
 				{
 					result.FirstColumn = rightArea.FirstColumn;
 					result.LastColumn = rightArea.LastColumn;
 					result.FirstRow = rightArea.FirstRow;
 					result.LastRow = rightArea.LastRow;
-					if (c is ExternArea3DPtg)
+					if (right is ExternArea3DPtg)
 					{
-						result.Sheets = ((ExternArea3DPtg)c).Sheets;
+						result.Sheets = ((ExternArea3DPtg)right).Sheets;
 					}
 				}
 			}
-			if (b is CellReference)
+			if (left is CellReference)
 			{
-				CellReference leftCell = (CellReference)b;
+				CellReference leftCell = (CellReference)left;
 				if (result.FirstColumn > leftCell.Column)
 				{
 					result.FirstColumn = leftCell.Column;
@@ -95,7 +95,7 @@ internal class RangeUnionOperator : ComparisonToken
 			}
 			else
 			{
-				AreaPtgBase leftArea = b as AreaPtgBase;
+				AreaPtgBase leftArea = left as AreaPtgBase;
 				if (leftArea != null)
 				{
 					if (result.FirstColumn > leftArea.FirstColumn)
@@ -114,9 +114,9 @@ internal class RangeUnionOperator : ComparisonToken
 					{
 						result.LastRow = leftArea.LastRow;
 					}
-					if (b is ExternArea3DPtg)
+					if (left is ExternArea3DPtg)
 					{
-						ExternArea3DPtg leftExtern = (ExternArea3DPtg)b;
+						ExternArea3DPtg leftExtern = (ExternArea3DPtg)left;
 						SheetList sheets;
 						if (result.Sheets != null && result.Sheets.Length > 0)
 						{
@@ -150,7 +150,7 @@ internal class RangeUnionOperator : ComparisonToken
 			return result;
 		}
 		Area3DPtg range = new Area3DPtg();
-		CellReference cell = c as CellReference;
+		CellReference cell = right as CellReference;
 		if (cell != null)
 		{
 			range.FirstColumn = cell.Column;
@@ -161,7 +161,7 @@ internal class RangeUnionOperator : ComparisonToken
 		}
 		else
 		{
-			Area3DPtg area = c as Area3DPtg;
+			Area3DPtg area = right as Area3DPtg;
 			if (area != null)
 			{
 				range.FirstColumn = area.FirstColumn;
@@ -171,9 +171,9 @@ internal class RangeUnionOperator : ComparisonToken
 				range.Sheet = area.Sheet;
 			}
 		}
-		if (b is CellReference)
+		if (left is CellReference)
 		{
-			CellReference otherCell = (CellReference)b;
+			CellReference otherCell = (CellReference)left;
 			if (range.FirstColumn > otherCell.Column)
 			{
 				range.FirstColumn = otherCell.Column;
@@ -193,7 +193,7 @@ internal class RangeUnionOperator : ComparisonToken
 		}
 		else
 		{
-			Area3DPtg otherArea = b as Area3DPtg;
+			Area3DPtg otherArea = left as Area3DPtg;
 			if (otherArea != null)
 			{
 				if (range.FirstColumn > otherArea.FirstColumn)
@@ -214,9 +214,9 @@ internal class RangeUnionOperator : ComparisonToken
 				}
 			}
 		}
-		if ((b is CellReference || c is CellReference) && range.FirstColumn == range.LastColumn && range.FirstRow == range.LastRow)
+		if ((left is CellReference || right is CellReference) && range.FirstColumn == range.LastColumn && range.FirstRow == range.LastRow)
 		{
-			return b;
+			return left;
 		}
 		return range;
 	}

@@ -16,25 +16,25 @@ internal class ReferenceUnion : ComparisonToken
 		base.Precedence = 9;
 	}
 
-	internal override object Evaluate(object b, object c, Cell g)
+	internal override object Evaluate(object left, object right, Cell cell)
 	{
-		ReferenceUnion left = b as ReferenceUnion;
+		ReferenceUnion leftUnion = left as ReferenceUnion;
 
-		if (left != null)
+		if (leftUnion != null)
 		{
-			this.references.AddRange(((ReferenceUnion)b).references);
+			this.references.AddRange(((ReferenceUnion)left).references);
 		}
 		else
 		{
-			this.references.Add(b);
+			this.references.Add(left);
 		}
-		if (c is ReferenceUnion)
+		if (right is ReferenceUnion)
 		{
-			this.references.AddRange(((ReferenceUnion)c).references);
+			this.references.AddRange(((ReferenceUnion)right).references);
 		}
 		else
 		{
-			this.references.Add(c);
+			this.references.Add(right);
 		}
 		return this;
 	}

@@ -1,6 +1,6 @@
 internal abstract class UnaryOperator : ConstantToken
 {
-	internal abstract object Evaluate(object p0);
+	internal abstract object Evaluate(object operand);
 
 	internal UnaryOperator(byte[] buffer, ushort position) : base(buffer, position)
 	{

@@ -11,13 +11,13 @@ internal class UnaryPlusOperator : UnaryOperator
 		base.Precedence = 8;
 	}
 
-	internal override object Evaluate(object b)
+	internal override object Evaluate(object operand)
 	{
-		if (b is ValueRecord)
+		if (operand is ValueRecord)
 		{
-			return Convert.ToDouble(((ValueRecord)b).GetValue());
+			return Convert.ToDouble(((ValueRecord)operand).GetValue());
 		}
-		return b;
+		return operand;
 	}
 
 	public override string ToString()
