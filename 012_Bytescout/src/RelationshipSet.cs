@@ -24,59 +24,59 @@ internal class RelationshipSet
 		this.overrides = new StringTable2();
 	}
 
-	public RelationshipSet(PackageContext b)
+	public RelationshipSet(PackageContext package)
 	{
 		this.defaults = new StringTable2();
 		this.overrides = new StringTable2();
-		Stream stream = b.FindEntryStream(RelationshipSet.relationsPartName);
+		Stream stream = package.FindEntryStream(RelationshipSet.relationsPartName);
 		this.Load(stream);
 	}
 
-	public void WriteTo(XmlWriter b)
+	public void WriteTo(XmlWriter writer)
 	{
-		b.WriteStartDocument(true);
-		b.WriteStartElement("Types", "http://schemas.openxmlformats.org/package/2006/content-types");
+		writer.WriteStartDocument(true);
+		writer.WriteStartElement("Types", "http://schemas.openxmlformats.org/package/2006/content-types");
 		for (int i = 0; i < this.defaults.Count; i++)
 		{
 			string key = this.defaults.KeyAt(i);
-			b.WriteStartElement("Default", "http://schemas.openxmlformats.org/package/2006/content-types");
-			b.WriteAttributeString("Extension", key);
-			b.WriteAttributeString("ContentType", this.defaults[key]);
-			b.WriteEndElement();
+			writer.WriteStartElement("Default", "http://schemas.openxmlformats.org/package/2006/content-types");
+			writer.WriteAttributeString("Extension", key);
+			writer.WriteAttributeString("ContentType", this.defaults[key]);
+			writer.WriteEndElement();
 		}
 		for (int j = 0; j < this.overrides.Count; j++)
 		{
 			string str = this.overrides.KeyAt(j);
-			b.WriteStartElement("Override", "http://schemas.openxmlformats.org/package/2006/content-types");
-			b.WriteAttributeString("PartName", str);
-			b.WriteAttributeString("ContentType", this.overrides[str]);
-			b.WriteEndElement();
+			writer.WriteStartElement("Override", "http://schemas.openxmlformats.org/package/2006/content-types");
+			writer.WriteAttributeString("PartName", str);
+			writer.WriteAttributeString("ContentType", this.overrides[str]);
+			writer.WriteEndElement();
 		}
-		b.WriteEndElement();
-		b.WriteEndDocument();
+		writer.WriteEndElement();
+		writer.WriteEndDocument();
 	}
 
-	public void AddDefault(string b, string c)
+	public void AddDefault(string extension, string contentType)
 	{
-		if (!this.defaults.ContainsKey(b))
+		if (!this.defaults.ContainsKey(extension))
 		{
-			this.defaults.Add(b, c);
+			this.defaults.Add(extension, contentType);
 		}
 	}
 
-	public void AddTarget(string b, string c)
+	public void AddTarget(string partName, string contentType)
 	{
-		string str = b;
-		if (!b.StartsWith("/"))
+		string str = partName;
+		if (!partName.StartsWith("/"))
 		{
-			str = string.Concat("/", b);
+			str = string.Concat("/", partName);
 		}
-		this.overrides.Add(str, c);
+		this.overrides.Add(str, contentType);
 	}
 
-	private void Load(Stream b)
+	private void Load(Stream stream)
 	{
-		XmlTextReader xmlTextReader = new XmlTextReader(b);
+		XmlTextReader xmlTextReader = new XmlTextReader(stream);
 		xmlTextReader.XmlResolver = null;
 		try
 		{
@@ -100,23 +100,23 @@ internal class RelationshipSet
 					string str = xmlTextReader.LocalName;
 					if (str == "Default")
 					{
-						string attribute2 = xmlTextReader.GetAttribute("Extension");
-						string attribute3 = xmlTextReader.GetAttribute("ContentType");
-						if (attribute2 == StringDecoder.Decode(XorHelper.XorString("", 57558), 63451))
+						string extension = xmlTextReader.GetAttribute("Extension");
+						string contentType = xmlTextReader.GetAttribute("ContentType");
+						if (extension == StringDecoder.Decode(XorHelper.XorString("", 57558), 63451))
 						{
-							if (attribute3 == StringDecoder.Decode(XorHelper.XorString("", 59534), 61050) || attribute3 == StringDecoder.Decode(XorHelper.XorString("", 59222), 63346))
+							if (contentType == StringDecoder.Decode(XorHelper.XorString("", 59534), 61050) || contentType == StringDecoder.Decode(XorHelper.XorString("", 59222), 63346))
 							{
-								this.overrides.Add(StringDecoder.Decode(XorHelper.XorString("", 59833), 63377), attribute3);
+								this.overrides.Add(StringDecoder.Decode(XorHelper.XorString("", 59833), 63377), contentType);
 								continue;
 							}
 						}
-						this.defaults.Add(attribute2, attribute3);
+						this.defaults.Add(extension, contentType);
 					}
 					else if (str == "Override")
 					{
-						string attribute = xmlTextReader.GetAttribute("PartName");
-						string attribute1 = xmlTextReader.GetAttribute("ContentType");
-						this.overrides.Add(attribute, attribute1);
+						string partName = xmlTextReader.GetAttribute("PartName");
+						string contentType = xmlTextReader.GetAttribute("ContentType");
+						this.overrides.Add(partName, contentType);
 					}
 				}
 			}
@@ -127,11 +127,11 @@ internal class RelationshipSet
 		}
 	}
 
-	public string GetTarget(string b)
+	public string GetTarget(string contentType)
 	{
-		if (this.overrides.ContainsValue(b))
+		if (this.overrides.ContainsValue(contentType))
 		{
-			string str = this.overrides.FindKey(b);
+			string str = this.overrides.FindKey(contentType);
 			if (str != null)
 			{
 				if (str[0] == '/')
@@ -150,9 +150,9 @@ internal class RelationshipSet
 		return str.Substring(0, str.LastIndexOf("/"));
 	}
 
-	public string GetPartRelationsPath(int b)
+	public string GetPartRelationsPath(int index)
 	{
 		string str = this.GetDirectory();
-		return string.Concat(str, "/", b.ToString(), ".bin");
+		return string.Concat(str, "/", index.ToString(), ".bin");
 	}
 }
