@@ -18,9 +18,9 @@ internal class PropertyStreamHeader
 
 	private uint totalSize;
 
-	public PropertyStreamHeader(byte[] b)
+	public PropertyStreamHeader(byte[] bytes)
 	{
-		data = b;
+		data = bytes;
 		Parse();
 	}
 
@@ -155,10 +155,10 @@ internal class UInt32Cell
 
 	private int offset;
 
-	public UInt32Cell(byte[] b, int c)
+	public UInt32Cell(byte[] buffer, int start)
 	{
-		data = b;
-		offset = c;
+		data = buffer;
+		offset = start;
 	}
 
 	public UInt32Cell()
@@ -191,9 +191,9 @@ internal class FatTable : IAllocationTable
 		table = new IntList();
 	}
 
-	public FatTable(BlockChainStream b)
+	public FatTable(BlockChainStream stream)
 	{
-		MemoryStream memoryStream = new MemoryStream(b.ReadBlockChain());
+		MemoryStream memoryStream = new MemoryStream(stream.ReadBlockChain());
 		BinaryReader binaryReader = new BinaryReader(memoryStream);
 		size = (int)memoryStream.Length / 4;
 		table = new IntList(size);
@@ -293,11 +293,11 @@ internal class DirectoryTree : BlockChainStream
 		}
 	}
 
-	public DirectoryEntry FindEntryByName(string b)
+	public DirectoryEntry FindEntryByName(string name)
 	{
 		for (int i = 0; i < entries.Count; i++)
 		{
-			if (entries[i].Name == b)
+			if (entries[i].Name == name)
 			{
 				return entries[i];
 			}
@@ -349,12 +349,12 @@ internal class DirectoryTree : BlockChainStream
 		}
 	}
 
-	public int AddEntry(BlockChainStream b, string c, StateKind g)
+	public int AddEntry(BlockChainStream content, string name, StateKind objectType)
 	{
 		DirectoryEntry entry = new DirectoryEntry();
-		entry.content = b;
-		entry.Name = c;
-		entry.ObjectType = g;
+		entry.content = content;
+		entry.Name = name;
+		entry.ObjectType = objectType;
 		entries[entries.Count - 1].reserved = entries.Count;
 		entries.Add(entry);
 		return entries.Count - 1;
@@ -437,9 +437,9 @@ internal class NameTable
 
 	private string[] names;
 
-	public NameTable(byte[] b)
+	public NameTable(byte[] bytes)
 	{
-		data = b;
+		data = bytes;
 		ParseNames();
 	}
 
