@@ -9,7 +9,7 @@ using Bytescout.Spreadsheet;
 
 internal class AgileEncryptionInfo : BlockChainStream
 {
-	public AgileEncryptionInfo(Stream b, IAllocationTable c, uint g, uint i, uint r) : base(b, c, g, i)
+	public AgileEncryptionInfo(Stream stream, IAllocationTable provider, uint blockSize, uint startBlock, uint streamSize) : base(stream, provider, blockSize, startBlock)
 	{
 		version = new UShortPair(cachedData, 0);
 		flags = new FlagSet(BitConverter.ToUInt32(cachedData, 4));
@@ -22,7 +22,7 @@ internal class AgileEncryptionInfo : BlockChainStream
 		keyData = new AgileKeyData("");
 		keyEncryptor = new PasswordKeyEncryptor(SheetKind.RsaAes);
 		isAgile = true;
-		string text = Encoding.ASCII.GetString(cachedData, 8, (int)r - 8);
+		string text = Encoding.ASCII.GetString(cachedData, 8, (int)streamSize - 8);
 		XmlDocument xmlDocument = new XmlDocument();
 		xmlDocument.XmlResolver = null;
 		xmlDocument.LoadXml(text);

@@ -4,7 +4,7 @@ using System.Text;
 
 internal class StandardEncryptionInfo : BlockChainStream
 {
-	public StandardEncryptionInfo(Stream b, IAllocationTable c, uint g, uint i) : base(b, c, g, i)
+	public StandardEncryptionInfo(Stream stream, IAllocationTable provider, uint blockSize, uint startBlock) : base(stream, provider, blockSize, startBlock)
 	{
 		header = new PropertyStreamHeader(cachedData);
 		int verifierStart = (int)header.TotalSize;
