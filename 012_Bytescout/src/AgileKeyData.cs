@@ -34,16 +34,16 @@ internal class AgileKeyData
 		}
 	}
 
-	public AgileKeyData(byte[] b, int c)
+	public AgileKeyData(byte[] buffer, int start)
 	{
-		data = b;
-		offset = c;
-		header = new FlagSet(BitConverter.ToUInt32(b, c));
+		data = buffer;
+		offset = start;
+		header = new FlagSet(BitConverter.ToUInt32(buffer, start));
 	}
 
-	public AgileKeyData(string b)
+	public AgileKeyData(string cspName)
 	{
-		byte[] bytes = Encoding.Unicode.GetBytes(b + "\0");
+		byte[] bytes = Encoding.Unicode.GetBytes(cspName + "\0");
 		data = new byte[32 + bytes.Length];
 		Buffer.BlockCopy(bytes, 0, data, 32, bytes.Length);
 		offset = 0;

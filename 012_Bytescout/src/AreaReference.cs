@@ -28,16 +28,16 @@ internal class AreaReference : ValueRecord
 		this.data[0] = 58;
 	}
 
-	internal AreaReference(ushort b, CellAddress c) : base(58)
+	internal AreaReference(ushort sheetIndex, CellAddress address) : base(58)
 	{
 		base.size = 7;
 		this.data = new byte[size];
 		this.data[0] = 58;
-		BitConverter.GetBytes(b).CopyTo(this.data, 1);
-		this.FirstRow = (uint)c.Row;
-		this.FirstColumn = (uint)c.Column;
-		this.IsFirstRowRelative = c.RowRelative;
-		this.IsFirstColumnRelative = c.ColumnRelative;
+		BitConverter.GetBytes(sheetIndex).CopyTo(this.data, 1);
+		this.FirstRow = (uint)address.Row;
+		this.FirstColumn = (uint)address.Column;
+		this.IsFirstRowRelative = address.RowRelative;
+		this.IsFirstColumnRelative = address.ColumnRelative;
 	}
 
 	public ushort SheetIndex
@@ -122,9 +122,9 @@ internal class AreaReference : ValueRecord
 		return this.cachedValue;
 	}
 
-	internal void SetCachedValue(object b)
+	internal void SetCachedValue(object value)
 	{
-		this.cachedValue = b;
+		this.cachedValue = value;
 	}
 
 	public override string ToString()

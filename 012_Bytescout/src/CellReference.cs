@@ -29,15 +29,15 @@ internal class CellReference : ValueRecord
 		this.data[0] = 68;
 	}
 
-	internal CellReference(CellAddress b) : base(68)
+	internal CellReference(CellAddress address) : base(68)
 	{
 		base.size = 5;
 		this.data = new byte[size];
 		this.data[0] = 68;
-		this.Row = (uint)b.Row;
-		this.Column = (uint)b.Column;
-		this.IsRowRelative = b.RowRelative;
-		this.IsColumnRelative = b.ColumnRelative;
+		this.Row = (uint)address.Row;
+		this.Column = (uint)address.Column;
+		this.IsRowRelative = address.RowRelative;
+		this.IsColumnRelative = address.ColumnRelative;
 	}
 
 	public uint Row

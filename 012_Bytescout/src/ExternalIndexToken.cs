@@ -9,12 +9,12 @@ internal class ExternalIndexToken : ValueRecord
 		base.size = 5;
 	}
 
-	internal ExternalIndexToken(ushort b) : base(35)
+	internal ExternalIndexToken(ushort externalIndex) : base(35)
 	{
 		base.size = 5;
 		this.data = new byte[size];
 		this.data[0] = 35;
-		BitConverter.GetBytes(b).CopyTo(this.data, 1);
+		BitConverter.GetBytes(externalIndex).CopyTo(this.data, 1);
 	}
 
 	public ushort ExternalIndex

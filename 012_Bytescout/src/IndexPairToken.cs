@@ -9,13 +9,13 @@ internal class IndexPairToken : ValueRecord
 		base.size = 7;
 	}
 
-	internal IndexPairToken(ushort b, ushort c) : base(57)
+	internal IndexPairToken(ushort firstIndex, ushort lastIndex) : base(57)
 	{
 		base.size = 7;
 		this.data = new byte[size];
 		this.data[0] = 57;
-		BitConverter.GetBytes(b).CopyTo(this.data, 1);
-		BitConverter.GetBytes(c).CopyTo(this.data, 3);
+		BitConverter.GetBytes(firstIndex).CopyTo(this.data, 1);
+		BitConverter.GetBytes(lastIndex).CopyTo(this.data, 3);
 	}
 
 	public ushort FirstIndex

@@ -15,9 +15,9 @@ internal class ReferenceErrorWithIndexToken : ValueRecord
 		this.data[0] = 60;
 	}
 
-	internal ReferenceErrorWithIndexToken(ushort b) : this()
+	internal ReferenceErrorWithIndexToken(ushort index) : this()
 	{
-		BitConverter.GetBytes(b).CopyTo(this.data, 1);
+		BitConverter.GetBytes(index).CopyTo(this.data, 1);
 	}
 
 	public ushort Index

@@ -6,14 +6,14 @@ using Bytescout.Spreadsheet.Constants;
 /// </summary>
 internal class SheetInfo : FlaggedRecord
 {
-	internal SheetInfo(byte[] b, uint c)
+	internal SheetInfo(byte[] buffer, uint position)
 		:
-		base(b, c)
+		base(buffer, position)
 	{
 	}
 
-	internal SheetInfo(byte[] b)
-		: this(b, 0)
+	internal SheetInfo(byte[] buffer)
+		: this(buffer, 0)
 	{
 	}
 

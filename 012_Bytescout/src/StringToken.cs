@@ -8,11 +8,11 @@ internal class StringToken : ValuePtgBase
 		base.size = (ushort)(this.stringRecord.TotalSize + 1u);
 	}
 
-	internal StringToken(string b) : base(23)
+	internal StringToken(string text) : base(23)
 	{
 		ByteWriter writer = new ByteWriter();
 		writer.Add(23);
-		writer.AddRange(StringCodec.EncodeShortString(b));
+		writer.AddRange(StringCodec.EncodeShortString(text));
 		base.size = (ushort)writer.Length;
 		this.data = writer.ToArray();
 	}

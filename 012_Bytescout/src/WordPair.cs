@@ -4,9 +4,9 @@ internal struct WordPair
 
  public ushort High;
 
- public WordPair(ushort b,ushort c)
+ public WordPair(ushort low,ushort high)
  {
-  this.Low=b;
-  this.High=c;
+  this.Low=low;
+  this.High=high;
  }
 }
