@@ -2,11 +2,11 @@ using System;
 
 internal class PathDecoder : StringRecord
 {
- public PathDecoder(byte[] b,uint c) : base(b,c){}
+ public PathDecoder(byte[] data,uint offset) : base(data,offset){}
 
- public PathDecoder(byte[] b,uint c,bool g) : base(b,c,g){}
+ public PathDecoder(byte[] data,uint offset,bool isFormat32) : base(data,offset,isFormat32){}
 
- public PathDecoder(byte[] b,uint c,ushort g) : base(b,c,g){}
+ public PathDecoder(byte[] data,uint offset,ushort cch) : base(data,offset,cch){}
 
  public string DecodedName
  {
@@ -118,7 +118,7 @@ internal class PathDecoder : StringRecord
   }
  }
 
- public string DecodeRelative(string b)
+ public string DecodeRelative(string basePath)
  {
   System.Text.StringBuilder stringBuilder=new System.Text.StringBuilder();
   uint start;
@@ -176,7 +176,7 @@ internal class PathDecoder : StringRecord
      break;
     case 2:
     case 3:
-     stringBuilder.Append(b+"\\");
+     stringBuilder.Append(basePath+"\\");
      break;
     case 4:
      if (stringBuilder.Length > 0)
@@ -185,7 +185,7 @@ internal class PathDecoder : StringRecord
      }
      else
      {
-      stringBuilder.Append(new System.IO.DirectoryInfo(b).Parent.Name);
+      stringBuilder.Append(new System.IO.DirectoryInfo(basePath).Parent.Name);
      }
      break;
     case 5:
@@ -230,7 +230,7 @@ internal class PathDecoder : StringRecord
      }
      else
      {
-      stringBuilder.Append(b+"\\"+@string);
+      stringBuilder.Append(basePath+"\\"+@string);
      }
      break;
     }
@@ -239,52 +239,52 @@ internal class PathDecoder : StringRecord
   return stringBuilder.ToString();
  }
 
- public static byte[] EncodePath(string b)
+ public static byte[] EncodePath(string path)
  {
   new ByteWriter();
   System.Text.StringBuilder stringBuilder=new System.Text.StringBuilder();
   int start=0;
   stringBuilder.Append('\u0001');
-  if (char.IsLetter(b[0]) && b[1]==58 && b[2]==92)
+  if (char.IsLetter(path[0]) && path[1]==58 && path[2]==92)
   {
    stringBuilder.Append('\u0001');
-   stringBuilder.Append(b[0]);
+   stringBuilder.Append(path[0]);
    start=3;
   }
   else
   {
-   if (b[0]=='\\' && b[1]=='\\')
+   if (path[0]=='\\' && path[1]=='\\')
    {
     stringBuilder.Append('\u0001');
-    start=b.IndexOf('\\',2);
-    stringBuilder.Append(b.Substring(2,start-2));
+    start=path.IndexOf('\\',2);
+    stringBuilder.Append(path.Substring(2,start-2));
    }
    else
    {
-    if (b[0]=='\\' || b[0]=='/')
+    if (path[0]=='\\' || path[0]=='/')
     {
      stringBuilder.Append('\u0002');
      start=1;
     }
    }
   }
-  int separatorIndex=b.IndexOf('\\',start);
+  int separatorIndex=path.IndexOf('\\',start);
   while (separatorIndex!=-1)
   {
-   stringBuilder.Append(b.Substring(start,separatorIndex-start));
+   stringBuilder.Append(path.Substring(start,separatorIndex-start));
    stringBuilder.Append('\u0003');
    start=separatorIndex+1;
-   separatorIndex=b.IndexOf('\\',start);
+   separatorIndex=path.IndexOf('\\',start);
   }
-  separatorIndex=b.IndexOf('/',start);
+  separatorIndex=path.IndexOf('/',start);
   while (separatorIndex!=-1)
   {
-   stringBuilder.Append(b.Substring(start,separatorIndex-start));
+   stringBuilder.Append(path.Substring(start,separatorIndex-start));
    stringBuilder.Append('\u0003');
    start=separatorIndex+1;
-   separatorIndex=b.IndexOf('/',start);
+   separatorIndex=path.IndexOf('/',start);
   }
-  stringBuilder.Append(b.Substring(start));
+  stringBuilder.Append(path.Substring(start));
   return StringCodec.EncodeShortString(stringBuilder.ToString());
  }
 }

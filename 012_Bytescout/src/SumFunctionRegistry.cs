@@ -34,46 +34,46 @@ internal partial class SumFunctionRegistry
 		HandlerTablesByKind.Add((ushort)49, TertiaryHandlers);
 	}
 
-	private static object CollectNumbers(object b)
+	private static object CollectNumbers(object operand)
 	{
 		NumberCollector collector = new NumberCollector();
-		double g = double.NaN;
-		Area3DPtg area = b as Area3DPtg;
+		double number = double.NaN;
+		Area3DPtg area = operand as Area3DPtg;
 		if (area != null)
 		{
 			for (int row = (int)area.FirstRow; row <= area.LastRow; row++)
 			{
 				for (int column = (int)area.FirstColumn; column <= area.LastColumn; column++)
 				{
-					if (FormulaFunctions.TryGetNumber(area.Sheet[row, column], out g))
+					if (FormulaFunctions.TryGetNumber(area.Sheet[row, column], out number))
 					{
-						collector.Add(g);
+						collector.Add(number);
 					}
 				}
 			}
 			return collector.ToArray();
 		}
-		if (b is ExternArea3DPtg)
+		if (operand is ExternArea3DPtg)
 		{
-			ExternArea3DPtg externArea = (ExternArea3DPtg)b;
+			ExternArea3DPtg externArea = (ExternArea3DPtg)operand;
 			for (int sheet = 0; sheet < externArea.Sheets.Length; sheet++)
 			{
 				for (int row = (int)externArea.FirstRow; row <= externArea.LastRow; row++)
 				{
 					for (int column = (int)externArea.FirstColumn; column <= externArea.LastColumn; column++)
 					{
-						if (FormulaFunctions.TryGetNumber(externArea.Sheets[sheet][row, column], out g))
+						if (FormulaFunctions.TryGetNumber(externArea.Sheets[sheet][row, column], out number))
 						{
-							collector.Add(g);
+							collector.Add(number);
 						}
 					}
 				}
 			}
 			return collector.ToArray();
 		}
-		if (b is ArrayPtg)
+		if (operand is ArrayPtg)
 		{
-			object[,] array = (object[,])((ArrayPtg)b).GetValue();
+			object[,] array = (object[,])((ArrayPtg)operand).GetValue();
 			for (int i = 0; i < array.GetLength(0); i++)
 			{
 				for (int j = 0; j < array.GetLength(1); j++)
@@ -90,21 +90,21 @@ internal partial class SumFunctionRegistry
 		return FORMULAERROR.NUM;
 	}
 
-	private static object CollectNumbersAndDates(object b)
+	private static object CollectNumbersAndDates(object operand)
 	{
 		NumberCollector collector = new NumberCollector();
-		double g = double.NaN;
+		double number = double.NaN;
 		DateTime dateTime;
-		Area3DPtg area = b as Area3DPtg;
+		Area3DPtg area = operand as Area3DPtg;
 		if (area != null)
 		{
 			for (int row = (int)area.FirstRow; row <= area.LastRow; row++)
 			{
 				for (int column = (int)area.FirstColumn; column <= area.LastColumn; column++)
 				{
-					if (FormulaFunctions.TryGetNumber(area.Sheet[row, column], out g))
+					if (FormulaFunctions.TryGetNumber(area.Sheet[row, column], out number))
 					{
-						collector.Add(g);
+						collector.Add(number);
 					}
 					if (area.Sheet[row, column].cellKind == CellType.LABEL || area.Sheet[row, column].cellKind == CellType.LABELSST)
 					{
@@ -117,20 +117,20 @@ internal partial class SumFunctionRegistry
 			}
 			return collector.ToArray();
 		}
-		if (!(b is ExternArea3DPtg))
+		if (!(operand is ExternArea3DPtg))
 		{
 			return FORMULAERROR.NUM;
 		}
-		ExternArea3DPtg externArea = (ExternArea3DPtg)b;
+		ExternArea3DPtg externArea = (ExternArea3DPtg)operand;
 		for (int sheet = 0; sheet < externArea.Sheets.Length; sheet++)
 		{
 			for (int row = (int)externArea.FirstRow; row <= externArea.LastRow; row++)
 			{
 				for (int column = (int)externArea.FirstColumn; column <= externArea.LastColumn; column++)
 				{
-					if (FormulaFunctions.TryGetNumber(externArea.Sheets[sheet][row, column], out g))
+					if (FormulaFunctions.TryGetNumber(externArea.Sheets[sheet][row, column], out number))
 					{
-						collector.Add(g);
+						collector.Add(number);
 					}
 					if (externArea.Sheets[sheet][row, column].cellKind == CellType.LABEL || externArea.Sheets[sheet][row, column].cellKind == CellType.LABELSST)
 					{
