@@ -14,35 +14,35 @@ internal class ConditionalFormatReader
 		}
 	}
 
-	public ConditionalFormatReader(XmlReader b)
+	public ConditionalFormatReader(XmlReader reader)
 	{
-		if (b != null)
+		if (reader != null)
 		{
-			this.ReadRule(b);
+			this.ReadRule(reader);
 		}
 	}
 
-	private void ReadRule(XmlReader b)
+	private void ReadRule(XmlReader reader)
 	{
-		if (b.LocalName != StringDecoder.Decode(XorHelper.XorString("", 57708), 62676))
+		if (reader.LocalName != StringDecoder.Decode(XorHelper.XorString("", 57708), 62676))
 		{
 			return;
 		}
-		bool hasContent = !b.IsEmptyElement;
+		bool hasContent = !reader.IsEmptyElement;
 		XlFormatConditionType xlFormatConditionTypes = XlFormatConditionType.AboveAverageCondition;
 		XlFormatConditionOperator xlFormatConditionOperator = XlFormatConditionOperator.Between;
 		string empty1 = string.Empty;
 		string empty = string.Empty;
-		int depth = b.Depth;
-		while (b.MoveToNextAttribute())
+		int depth = reader.Depth;
+		while (reader.MoveToNextAttribute())
 		{
-			string name = b.Name;
+			string name = reader.Name;
 			string str = name;
 			if (name != null)
 			{
 				if (str == "operator")
 				{
-					string value = b.Value;
+					string value = reader.Value;
 					if (value != null)
 					{
 						if (LookupTables.LookupTable17 == null)
@@ -143,7 +143,7 @@ internal class ConditionalFormatReader
 				}
 				if (str == "type")
 				{
-					string value1 = b.Value;
+					string value1 = reader.Value;
 					if (value1 != null)
 					{
 						if (LookupTables.LookupTable18 == null)
@@ -295,23 +295,23 @@ internal class ConditionalFormatReader
 		}
 		if (hasContent)
 		{
-			while (b.Read() && b.Depth > depth)
+			while (reader.Read() && reader.Depth > depth)
 			{
-				if (!b.IsStartElement())
+				if (!reader.IsStartElement())
 				{
 					continue;
 				}
-				if (b.LocalName != "formula")
+				if (reader.LocalName != "formula")
 				{
 					continue;
 				}
 				if (empty1 == string.Empty)
 				{
-					empty1 = b.ReadString();
+					empty1 = reader.ReadString();
 				}
 				else
 				{
-					empty = b.ReadString();
+					empty = reader.ReadString();
 				}
 			}
 		}

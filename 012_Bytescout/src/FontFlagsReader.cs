@@ -144,11 +144,11 @@ internal class FontFlagsReader
 		}
 	}
 
-	public FontFlagsReader(XmlReader b)
+	public FontFlagsReader(XmlReader reader)
 	{
-		while (b.MoveToNextAttribute())
+		while (reader.MoveToNextAttribute())
 		{
-			string name = b.Name;
+			string name = reader.Name;
 			string str = name;
 			if (name != null)
 			{
@@ -205,52 +205,52 @@ internal class FontFlagsReader
 					{
 						case 0:
 						{
-							this.Bold = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Bold = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 1:
 						{
-							this.Italic = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Italic = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 2:
 						{
-							this.Underline = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Underline = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 3:
 						{
-							this.Strike = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Strike = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 4:
 						{
-							this.Outline = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Outline = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 5:
 						{
-							this.Shadow = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Shadow = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 6:
 						{
-							this.Condense = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Condense = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 7:
 						{
-							this.Extend = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Extend = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 8:
 						{
-							this.Hidden = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Hidden = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						case 9:
 						{
-							this.Selected = int.Parse(b.Value, CultureInfo.InvariantCulture) == 1;
+							this.Selected = int.Parse(reader.Value, CultureInfo.InvariantCulture) == 1;
 							continue;
 						}
 						default:
@@ -261,6 +261,6 @@ internal class FontFlagsReader
 				}
 			}
 		}
-		b.MoveToElement();
+		reader.MoveToElement();
 	}
 }

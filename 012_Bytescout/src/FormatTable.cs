@@ -13,9 +13,9 @@ internal class FormatTable
     ArrayList formats = new ArrayList();
 	Hashtable lookup = new Hashtable();
 
-	public FormatTable(Workbook b)
+	public FormatTable(Workbook owner)
 	{
-        workbook = b;
+        workbook = owner;
 	}
 
     public ExtendedFormat this[int index]
@@ -36,16 +36,16 @@ internal class FormatTable
 
 	/// <summary>
 	/// Reuse depends on how ExtendedFormat defines Equals and GetHashCode. An equal format returns
-	/// the stored instance, not b.
+	/// the stored instance, not format.
 	/// </summary>
-	public ExtendedFormat GetOrAdd(ExtendedFormat b)
+	public ExtendedFormat GetOrAdd(ExtendedFormat format)
 	{
-        if (lookup.ContainsKey(b))
-			return (ExtendedFormat)formats[(int)lookup[b]];
+        if (lookup.ContainsKey(format))
+			return (ExtendedFormat)formats[(int)lookup[format]];
 
-        lookup.Add(b, formats.Count);
+        lookup.Add(format, formats.Count);
 
-        formats.Add(b);
+        formats.Add(format);
 
         addCount++;
 
@@ -55,21 +55,21 @@ internal class FormatTable
             Compact();
             addCount = 0;
 
-            if (!lookup.ContainsKey(b))
+            if (!lookup.ContainsKey(format))
             {
-                lookup.Add(b, formats.Count);
-                formats.Add(b);
+                lookup.Add(format, formats.Count);
+                formats.Add(format);
             }
         }
 
-		return b;
+		return format;
 	}
 
 	
-	public ExtendedFormat Create(ExtendedFormatRecord b)
+	public ExtendedFormat Create(ExtendedFormatRecord record)
 	{
-		ExtendedFormat c = new ExtendedFormat(b, workbook.Colors);
-		return GetOrAdd(c);
+		ExtendedFormat format = new ExtendedFormat(record, workbook.Colors);
+		return GetOrAdd(format);
     }
 
 	public void Clear()

@@ -31,17 +31,17 @@ internal class PositionReader
 		}
 	}
 
-	public PositionReader(XmlReader b)
+	public PositionReader(XmlReader reader)
 	{
-		while (b.MoveToNextAttribute())
+		while (reader.MoveToNextAttribute())
 		{
-			string name = b.Name;
+			string name = reader.Name;
 			string str = name;
 			if (name != null)
 			{
 				if (str == "ySplit")
 				{
-					this.row = int.Parse(b.Value, CultureInfo.InvariantCulture);
+					this.row = int.Parse(reader.Value, CultureInfo.InvariantCulture);
 				}
 				else
 				{
@@ -49,7 +49,7 @@ internal class PositionReader
 					{
 						continue;
 					}
-					this.column = int.Parse(b.Value, CultureInfo.InvariantCulture);
+					this.column = int.Parse(reader.Value, CultureInfo.InvariantCulture);
 				}
 			}
 		}

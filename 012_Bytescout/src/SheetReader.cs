@@ -72,28 +72,28 @@ internal class SheetReader
 		}
 	}
 
-	public SheetReader(XmlReader b, PackageContext c)
+	public SheetReader(XmlReader reader, PackageContext package)
 	{
-		string attribute = b.GetAttribute("filterMode");
+		string attribute = reader.GetAttribute("filterMode");
 		if (attribute != null)
 		{
 			this.locked = XlsxStyleConverter.ParseBoolean(attribute);
 		}
-		attribute = b.GetAttribute("autoFilterRef");
+		attribute = reader.GetAttribute("autoFilterRef");
 		if (attribute != null)
 		{
 			this.title = attribute;
 		}
-		if (!b.IsEmptyElement)
+		if (!reader.IsEmptyElement)
 		{
-			int depth = b.Depth;
-			while (b.Read() && b.Depth > depth)
+			int depth = reader.Depth;
+			while (reader.Read() && reader.Depth > depth)
 			{
-				if (!b.IsStartElement())
+				if (!reader.IsStartElement())
 				{
 					continue;
 				}
-				string localName = b.LocalName;
+				string localName = reader.LocalName;
 				string str = localName;
 				if (localName == null)
 				{
@@ -101,20 +101,20 @@ internal class SheetReader
 				}
 				if (str == "sortState")
 				{
-					this.header = new ChartSpace(b);
+					this.header = new ChartSpace(reader);
 				}
 				else
 				{
 					if (str == "filterColumn")
 					{
-						this.printSetup = new SheetSettings(b, c);
+						this.printSetup = new SheetSettings(reader, package);
 						continue;
 					}
 					if (str != "customSheetView")
 					{
 						continue;
 					}
-					this.protection = new ReaderStub(b);
+					this.protection = new ReaderStub(reader);
 				}
 			}
 		}

@@ -14,14 +14,14 @@ internal class Worksheet2
 	}
 
 	/// <summary>
-	/// Copies b.Reserved ranges from the record. The default constructor leaves Ranges null.
+	/// Copies record.Reserved ranges from the record. The default constructor leaves Ranges null.
 	/// </summary>
-	internal Worksheet2(MergedCellsRecord b)
+	internal Worksheet2(MergedCellsRecord record)
 	{
         ranges = new CellRangeList();
 
-        for (int i = 0; i < b.Reserved; i++)
-            ranges.Add(b.GetRangeAt(i));
+        for (int i = 0; i < record.Reserved; i++)
+            ranges.Add(record.GetRangeAt(i));
     }
 
 	/// <summary>
@@ -112,9 +112,9 @@ internal class Worksheet2
 		}
     }
 
-	internal void Add(ConditionStyleKey b)
+	internal void Add(ConditionStyleKey key)
     {
-        keys.Add(b);            
+        keys.Add(key);            
 	}
 
     internal CellRangeList Ranges
