@@ -19,9 +19,9 @@ internal class ArgCounter
         }
     }
 
-	public void Push(byte b)
+	public void Push(byte value)
 	{
-        stack.Push(b);
+        stack.Push(value);
     }
 
 	public byte Peek()

@@ -32,8 +32,8 @@ internal class FormatBorder
 	/// <summary>
 	/// Does not check for duplicates or null.
 	/// </summary>
-	internal void Add(Border b)
+	internal void Add(Border border)
 	{
-        borders.Add(b);
+        borders.Add(border);
     }
 }

@@ -75,14 +75,14 @@ internal class NumberCollector
 	/// <summary>
 	/// Returns the position of the value just added.
 	/// </summary>
-	public int Add(double b)
+	public int Add(double value)
 	{
         int cur = length;
 
         if (values.Length == length)
             EnsureCapacity(length + 1);
 
-        values[length] = b;
+        values[length] = value;
         length++;
 
 		return cur;
@@ -124,9 +124,9 @@ internal class NumberCollector
     /// Doubles the capacity, but never below the needed size. For example, capacity 10 needing 25
     /// grows to 25, not 20.
     /// </summary>
-    private void EnsureCapacity(int b)
+    private void EnsureCapacity(int required)
     {
-        if (values.Length >= b)
+        if (values.Length >= required)
             return;
 
         int s;
@@ -136,8 +136,8 @@ internal class NumberCollector
 		else
 			s = DefaultCapacity;
 
-        if (s < b)
-			s = b;
+        if (s < required)
+			s = required;
 
         Capacity = s;
     }		

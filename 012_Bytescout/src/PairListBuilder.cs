@@ -28,9 +28,9 @@ internal class PairListBuilder
         }
     }
 
-	public void Add(WordPair b)
+	public void Add(WordPair pair)
     {
-        pairs.Add(b);
+        pairs.Add(pair);
 	}
 
 	public void Clear()

@@ -31,8 +31,8 @@ internal class ReferenceList3
         }
     }
 
-	public void Add(ValueRecord2 b)
+	public void Add(ValueRecord2 item)
 	{
-        items.Add(b);
+        items.Add(item);
     }
 }

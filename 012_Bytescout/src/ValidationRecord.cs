@@ -192,7 +192,7 @@ internal class ValidationRecord : BiffRecord2
         return new CellsRange(Data, base.DataOffset + start);
     }
 
-    public static Byte[] SerializeValidation(Validation validation, Workbook b)
+    public static Byte[] SerializeValidation(Validation validation, Workbook workbook)
     {
         ByteWriter ret = new ByteWriter();
 

@@ -124,9 +124,9 @@ namespace Bytescout.Spreadsheet
 		private string subAddress;
 		private Guid targetGuid;
 
-		internal HyperlinkObject(byte[] b, int start)
+		internal HyperlinkObject(byte[] bytes, int start)
 		{
-			buffer = b;
+			buffer = bytes;
 			offset = start;
 
 			CheckRange(buffer, offset, 8);
@@ -155,7 +155,7 @@ namespace Bytescout.Spreadsheet
 			{
 				CheckRange(buffer, (long)offset + pos, 16);
 				byte[] guidBytes = new byte[16];
-				System.Array.Copy(b, offset + pos, guidBytes, 0, 16);
+				System.Array.Copy(bytes, offset + pos, guidBytes, 0, 16);
 				targetGuid = new Guid(guidBytes);
 				pos += 16;
 			}
