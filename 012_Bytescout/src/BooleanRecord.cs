@@ -2,13 +2,13 @@ using System;
 
 internal class BooleanRecord : BiffRecord2
 {
-	internal BooleanRecord(byte[] b)
-		: this(b, 0)
+	internal BooleanRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal BooleanRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal BooleanRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -5,11 +5,11 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class CellBlockRecord : FlaggedRecord
 {
-	internal CellBlockRecord(byte[] b) : this(b, 0)
+	internal CellBlockRecord(byte[] data) : this(data, 0)
 	{
 	}
 
-	internal CellBlockRecord(byte[] b, uint pos) : base(b, pos)
+	internal CellBlockRecord(byte[] data, uint pos) : base(data, pos)
 	{
 	}
 

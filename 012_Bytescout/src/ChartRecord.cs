@@ -3,11 +3,11 @@ using Bytescout.Spreadsheet.Charts;
 
 internal class ChartRecord : BiffRecord2
 {
-	internal ChartRecord(byte[] b) : this(b, 0)
+	internal ChartRecord(byte[] data) : this(data, 0)
 	{
 	}
 
-	internal ChartRecord(byte[] b, uint pos) : base(b, pos)
+	internal ChartRecord(byte[] data, uint pos) : base(data, pos)
 	{
 	}
 

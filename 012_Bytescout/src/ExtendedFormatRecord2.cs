@@ -6,13 +6,13 @@ using Bytescout.Spreadsheet.Constants;
 
 internal class ExtendedFormatRecord2 : BiffRecord2
 {
-    internal ExtendedFormatRecord2(Byte[] b)
-        : this(b, 0)
+    internal ExtendedFormatRecord2(Byte[] data)
+        : this(data, 0)
     {
 
     }
-    internal ExtendedFormatRecord2(Byte[] b, UInt32 o)
-       : base(b, o)
+    internal ExtendedFormatRecord2(Byte[] data, UInt32 pos)
+       : base(data, pos)
     {
 
     }

@@ -1,12 +1,12 @@
 internal class FlagRecord2 : BiffRecord2
 {
-	internal FlagRecord2(byte[] b, uint pos)
-		: base(b, pos)
+	internal FlagRecord2(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 
-	internal FlagRecord2(byte[] b)
-		: this(b, 0)
+	internal FlagRecord2(byte[] data)
+		: this(data, 0)
 	{
 	}
 

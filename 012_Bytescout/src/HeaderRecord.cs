@@ -5,13 +5,13 @@ using Bytescout.Spreadsheet;
 
 internal class HeaderRecord : BiffRecord2
 {
-    internal HeaderRecord(Byte[] b)
-        : this(b, 0)
+    internal HeaderRecord(Byte[] data)
+        : this(data, 0)
     {
 
     }
-    internal HeaderRecord(Byte[] b, UInt32 o)
-       : base(b, o)
+    internal HeaderRecord(Byte[] data, UInt32 pos)
+       : base(data, pos)
     {
 
     }

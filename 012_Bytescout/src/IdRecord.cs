@@ -1,10 +1,10 @@
 internal class IdRecord : BiffRecord2
 {
-   internal IdRecord(byte[] b) : this(b, 0)
+   internal IdRecord(byte[] data) : this(data, 0)
    {
    }
 
-   internal IdRecord(byte[] b, uint pos) : base(b, pos)
+   internal IdRecord(byte[] data, uint pos) : base(data, pos)
    {
    }
 

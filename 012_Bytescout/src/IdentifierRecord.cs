@@ -2,13 +2,13 @@ using System;
 
 internal class IdentifierRecord : BiffRecord2
 {
-	internal IdentifierRecord(byte[] b)
-		: this(b, 0)
+	internal IdentifierRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal IdentifierRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal IdentifierRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -2,13 +2,13 @@ using System;
 
 internal class LabelRecord : BiffRecord2
 {
-	internal LabelRecord(byte[] b)
-		: this(b, 0)
+	internal LabelRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal LabelRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal LabelRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -1,10 +1,10 @@
 internal class LengthRecord : BiffRecord2
 {
-   internal LengthRecord(byte[] b) : this(b, 0)
+   internal LengthRecord(byte[] data) : this(data, 0)
    {
    }
 
-   internal LengthRecord(byte[] b, uint pos) : base(b, pos)
+   internal LengthRecord(byte[] data, uint pos) : base(data, pos)
    {
    }
 

@@ -5,13 +5,13 @@ using Bytescout.Spreadsheet;
 
 internal class MarkerRecord2 : BiffRecord2
 {
-    internal MarkerRecord2(Byte[] b)
-        : this(b, 0)
+    internal MarkerRecord2(Byte[] data)
+        : this(data, 0)
     {
 
     }
-    internal MarkerRecord2(Byte[] b, UInt32 o)
-       : base(b, o)
+    internal MarkerRecord2(Byte[] data, UInt32 pos)
+       : base(data, pos)
     {
 
     }

@@ -2,13 +2,13 @@ using Bytescout.Spreadsheet.Structures;
 
 internal class MergedCellsRecord : BiffRecord2
 {
-	internal MergedCellsRecord(byte[] b)
-		: this(b, 0)
+	internal MergedCellsRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal MergedCellsRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal MergedCellsRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -2,11 +2,11 @@ using System;
 
 internal class ModeRecord : BiffRecord2
 {
-   internal ModeRecord(byte[] b) : this(b, 0)
+   internal ModeRecord(byte[] data) : this(data, 0)
    {
    }
 
-   internal ModeRecord(byte[] b, uint pos) : base(b, pos)
+   internal ModeRecord(byte[] data, uint pos) : base(data, pos)
    {
    }
 

@@ -10,13 +10,13 @@ internal class ObjectRecord : FlaggedRecord
 {
     OptionFlags PPCNameArrayUseType;
 
-    internal ObjectRecord(Byte[] b)
-        : this(b, 0)
+    internal ObjectRecord(Byte[] data)
+        : this(data, 0)
     {
 
     }
-    internal ObjectRecord(Byte[] b, UInt32 o)
-       : base(b, o)
+    internal ObjectRecord(Byte[] data, UInt32 pos)
+       : base(data, pos)
     {
     }
 

@@ -1,12 +1,12 @@
 internal class OffsetTable : BiffRecord2
 {
-	internal OffsetTable(byte[] b, uint pos)
-		: base(b, pos)
+	internal OffsetTable(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 
-	internal OffsetTable(byte[] b)
-		: this(b, 0)
+	internal OffsetTable(byte[] data)
+		: this(data, 0)
 	{
 	}
 

@@ -3,13 +3,13 @@ using Bytescout.Spreadsheet;
 
 internal class PassthroughRecord : BiffRecord2
 {
-    internal PassthroughRecord(Byte[] b)
-        : this(b, 0)
+    internal PassthroughRecord(Byte[] data)
+        : this(data, 0)
     {
 
     }
-    internal PassthroughRecord(Byte[] b, UInt32 o)
-       : base(b, o)
+    internal PassthroughRecord(Byte[] data, UInt32 pos)
+       : base(data, pos)
     {
 
     }

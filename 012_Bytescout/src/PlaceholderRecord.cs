@@ -3,13 +3,13 @@
 /// </summary>
 internal class PlaceholderRecord : BiffRecord2
 {
-	internal PlaceholderRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal PlaceholderRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 
-	internal PlaceholderRecord(byte[] b)
-		: this(b, 0)
+	internal PlaceholderRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 }

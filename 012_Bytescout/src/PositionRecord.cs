@@ -2,13 +2,13 @@ using System;
 
 internal class PositionRecord : BiffRecord2
 {
-	internal PositionRecord(byte[] b)
-		: this(b, 0)
+	internal PositionRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal PositionRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal PositionRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

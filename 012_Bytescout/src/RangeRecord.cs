@@ -3,13 +3,13 @@
 /// </summary>
 internal class RangeRecord : BiffRecord2
 {
-	internal RangeRecord(byte[] b)
-		: this(b, 0)
+	internal RangeRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal RangeRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal RangeRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -3,13 +3,13 @@
 /// </summary>
 internal class SizeRecord : BiffRecord2
 {
-	internal SizeRecord(byte[] b)
-		: this(b, 0)
+	internal SizeRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal SizeRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal SizeRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -2,13 +2,13 @@ using System;
 
 internal class SpacerRecord : BiffRecord2
 {
-	internal SpacerRecord(byte[] b)
-		: this(b, 0)
+	internal SpacerRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 
-	internal SpacerRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal SpacerRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 

@@ -10,13 +10,13 @@ using Bytescout.Spreadsheet.Structures;
 
 internal class ValidationRecord : BiffRecord2
 {
-    internal ValidationRecord(Byte[] b)
-        : this(b, 0)
+    internal ValidationRecord(Byte[] data)
+        : this(data, 0)
     {
 
     }
-    internal ValidationRecord(Byte[] b, UInt32 o)
-       : base(b, o)
+    internal ValidationRecord(Byte[] data, UInt32 pos)
+       : base(data, pos)
     {
 
     }

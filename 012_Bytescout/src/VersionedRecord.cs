@@ -2,13 +2,13 @@ using System;
 
 internal class VersionedRecord : FlaggedRecord
 {
-	internal VersionedRecord(byte[] b, uint pos)
-		: base(b, pos)
+	internal VersionedRecord(byte[] data, uint pos)
+		: base(data, pos)
 	{
 	}
 
-	internal VersionedRecord(byte[] b)
-		: this(b, 0)
+	internal VersionedRecord(byte[] data)
+		: this(data, 0)
 	{
 	}
 

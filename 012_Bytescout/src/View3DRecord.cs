@@ -3,11 +3,11 @@ using Bytescout.Spreadsheet.Charts;
 
 internal class View3DRecord : BiffRecord2
 {
-	internal View3DRecord(byte[] b) : this(b, 0)
+	internal View3DRecord(byte[] data) : this(data, 0)
 	{
 	}
 
-	internal View3DRecord(byte[] b, uint pos) : base(b, pos)
+	internal View3DRecord(byte[] data, uint pos) : base(data, pos)
 	{
 	}
 

@@ -3,11 +3,11 @@ using Bytescout.Spreadsheet;
 
 internal class WindowRecord : BiffRecord2
 {
-	internal WindowRecord(byte[] b) : this(b, 0)
+	internal WindowRecord(byte[] data) : this(data, 0)
 	{
 	}
 
-	internal WindowRecord(byte[] b, uint pos) : base(b, pos)
+	internal WindowRecord(byte[] data, uint pos) : base(data, pos)
 	{
 	}
 
