@@ -15,7 +15,7 @@ internal class AgileEncryptionInfo
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private EncryptedKeyEncryptor keyEncryptor;
 
-    private static string xmlNamespace = StringTable3.aorw("", 58709);
+    private static string xmlNamespace = StringTable3.GetString("", 58709);
 
     public byte[] SaltValue
     {
@@ -93,16 +93,16 @@ internal class AgileEncryptionInfo
         context.EncryptionInfo.DataIntegrity = new KeyMaterial();
         CryptoHelpers.aadb(reader, xmlNamespace, "encryption");
         CryptoHelpers.aadd(reader, 0, NullHandlers.NullAttributeHandler ?? (NullHandlers.NullAttributeHandler = new CryptoHelpers.TokenHandler(NullHandlers.Instance.IgnoreAttribute)));
-        CryptoHelpers.aadb(reader, xmlNamespace, StringTable3.aorw("", 62035));
+        CryptoHelpers.aadb(reader, xmlNamespace, StringTable3.GetString("", 62035));
         CryptoHelpers.aadd(reader, 8, new CryptoHelpers.TokenHandler(context.ReadKeyDataAttribute));
         if (context.KeyData.Iterations != context.EncryptionInfo.SaltValue.Length)
         {
-            throw new InvalidDataException(StringTable3.aorw("", 63465));
+            throw new InvalidDataException(StringTable3.GetString("", 63465));
         }
         CryptoHelpers.aadc(reader);
         if (readIntegrity)
         {
-            CryptoHelpers.aadb(reader, xmlNamespace, StringTable3.aorw("", 61211));
+            CryptoHelpers.aadb(reader, xmlNamespace, StringTable3.GetString("", 61211));
             CryptoHelpers.aadd(reader, 2, new CryptoHelpers.TokenHandler(context.ReadDataIntegrityAttribute));
             CryptoHelpers.aadc(reader);
         }

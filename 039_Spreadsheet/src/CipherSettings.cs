@@ -35,7 +35,7 @@ internal class CipherSettings
         }
         else
         {
-            throw new InvalidDataException(StringTable3.aorw("", 60874));
+            throw new InvalidDataException(StringTable3.GetString("", 60874));
         }
 
         return result;

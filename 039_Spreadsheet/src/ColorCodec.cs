@@ -33,11 +33,11 @@ class ColorCodec
         if (value < 0)
         {
             throw new ArgumentOutOfRangeException(StringTable3
-                .aorw("", 61459));
+                .GetString("", 61459));
         }
         else if (value > 1)
             throw new ArgumentOutOfRangeException(StringTable3
-                .aorw("", 61459));
+                .GetString("", 61459));
 
         byte[] result = new byte[] { 0, 0, 0, 0 };
         result[3] = 0x10;

@@ -7,7 +7,7 @@ internal class ColumnLabel
     {
         if (index < 1)
         {
-            throw new FormatException(StringTable3.aorw("", 57524));
+            throw new FormatException(StringTable3.GetString("", 57524));
         }
         
         index--;

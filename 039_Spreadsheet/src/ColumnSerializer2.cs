@@ -25,23 +25,23 @@ internal class ColumnSerializer2
         string adviseValue = reader.GetAttribute(adviseAttribute);
         if (adviseValue != null && adviseValue.Length > 0) advise = StyleConverter.ParseFlag(adviseValue);
 
-        string id = reader.GetAttribute(StringTable3.aorw("", 61359));
+        string id = reader.GetAttribute(StringTable3.GetString("", 61359));
         if (id == null || id.Length == 0)
-            { throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.aorw("", 61359))); }
+            { throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.GetString("", 61359))); }
 
         supBook.ajed.Add(new DefinedNameRecord(id, icon, dvAspect, advise));
     }
 
     public static void WriteColumn(XmlWriter writer, DefinedNameRecord nameRecord)
     {
-        writer.WriteStartElement(StringTable3.aorw("", 59105));
-        writer.WriteAttributeString(StringTable3.aorw("", 62889), nameRecord.Name); // REQUIRED
+        writer.WriteStartElement(StringTable3.GetString("", 59105));
+        writer.WriteAttributeString(StringTable3.GetString("", 62889), nameRecord.Name); // REQUIRED
 
-        if (nameRecord.IsGlobal) writer.WriteAttributeString(StringTable3.aorw("", 61852), StringTable3.aorw("", 58669));
-        if (nameRecord.IsFunction) writer.WriteAttributeString(StringTable3.aorw("", 61174), StringTable3.aorw("", 58669));
+        if (nameRecord.IsGlobal) writer.WriteAttributeString(StringTable3.GetString("", 61852), StringTable3.GetString("", 58669));
+        if (nameRecord.IsFunction) writer.WriteAttributeString(StringTable3.GetString("", 61174), StringTable3.GetString("", 58669));
         if (nameRecord.IsCommand)
         {
-            writer.WriteAttributeString(StringTable3.aorw("", 63492), StringTable3.aorw("", 58669));
+            writer.WriteAttributeString(StringTable3.GetString("", 63492), StringTable3.GetString("", 58669));
         }
 
         writer.WriteEndElement();

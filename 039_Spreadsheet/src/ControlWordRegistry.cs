@@ -8,7 +8,7 @@ internal sealed partial class ControlWordRegistry
         try
         {
             if (controlWordHandlers.ContainsKey(ctrlWord)) return (ControlWordHandler)(controlWordHandlers[ctrlWord]);
-            return (ControlWordHandler)(controlWordHandlers[StringTable3.aorw("", 57979)]);
+            return (ControlWordHandler)(controlWordHandlers[StringTable3.GetString("", 57979)]);
         }
         catch { return null; }
     }

@@ -258,7 +258,7 @@ internal static class CsvFile
             settings = CsvOptions.Default;
         string escapeString = settings.Quote.ToString();
         char[] escapeChars = { settings.Delimiter, settings.Quote, '\n' };
-        bool checkForSeperatorString = !(settings.NewLine.Contains(StringTable3.aorw("", 60889)));
+        bool checkForSeperatorString = !(settings.NewLine.Contains(StringTable3.GetString("", 60889)));
         foreach (object val in values)
         {
             if (val == null)

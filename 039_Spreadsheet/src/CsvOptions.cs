@@ -32,7 +32,7 @@ internal class CsvOptions
 
     public static readonly CsvOptions Default = new CsvOptions();
 
-    public static readonly CsvOptions NullValueOptions = new CsvOptions() { UseNullValue = true, NullValue = StringTable3.aorw("", 59478) };
+    public static readonly CsvOptions NullValueOptions = new CsvOptions() { UseNullValue = true, NullValue = StringTable3.GetString("", 59478) };
 
     public static readonly CsvOptions TabOptions = new CsvOptions() { Delimiter = '\t' };
 }

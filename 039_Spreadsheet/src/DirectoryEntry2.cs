@@ -32,7 +32,7 @@ internal class DirectoryEntry2
 			return;
 		}
 
-		throw new XLSInvalidDataException(StringTable3.aorw("", 63368));
+		throw new XLSInvalidDataException(StringTable3.GetString("", 63368));
 	}
 
 	/// <summary>

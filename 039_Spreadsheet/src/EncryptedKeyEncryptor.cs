@@ -20,7 +20,7 @@ internal class EncryptedKeyEncryptor
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private byte[] extraData;
 
-    private static string passwordKeyEncryptorUri = StringTable3.aorw("", 61083);
+    private static string passwordKeyEncryptorUri = StringTable3.GetString("", 61083);
 
     public static string PasswordKeyEncryptorUri
     {
@@ -95,7 +95,7 @@ internal class EncryptedKeyEncryptor
         CryptoHelpers.aadd(reader, 12, new CryptoHelpers.TokenHandler(values.ReadPasswordAttribute));
         if (values.PasswordSettings.Iterations != values.EncryptedValues.SaltValue.Length)
         {
-            throw new InvalidDataException(StringTable3.aorw("", 62266));
+            throw new InvalidDataException(StringTable3.GetString("", 62266));
         }
         if (!reader.IsEmptyElement)
         {

@@ -32,10 +32,10 @@ internal class FormulaGroup
    
     private void Read(XmlReader reader)
     {
-        string firstValue = reader.GetAttribute(StringTable3.aorw("", 61585));
+        string firstValue = reader.GetAttribute(StringTable3.GetString("", 61585));
         if (firstValue != null && firstValue.Length > 0) firstIndex = uint.Parse(firstValue);
 
-        string lastValue = reader.GetAttribute(StringTable3.aorw("", 62133));
+        string lastValue = reader.GetAttribute(StringTable3.GetString("", 62133));
         if (lastValue != null && lastValue.Length > 0) lastIndex = uint.Parse(lastValue);
 
         if (reader.IsEmptyElement)
@@ -46,19 +46,19 @@ internal class FormulaGroup
         int depth = reader.Depth;
         while (reader.Read() && reader.Depth > depth)
         {
-            if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 59709))
+            if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 59709))
                 elements.Add(new FormulaElement(reader));
         }
     }
     public static void WriteFormulaGroup(XmlWriter writer, CellBlock block)
     {
-        writer.WriteStartElement(StringTable3.aorw("", 58441));
+        writer.WriteStartElement(StringTable3.GetString("", 58441));
 
         uint rows = (uint)(block.MaxRow + 1);
-        if (rows != 1) writer.WriteAttributeString(StringTable3.aorw("", 59095), rows.ToString());
+        if (rows != 1) writer.WriteAttributeString(StringTable3.GetString("", 59095), rows.ToString());
 
         uint columns = (uint)(block.MaxColumn + 1);
-        if (columns != 1) writer.WriteAttributeString(StringTable3.aorw("", 58817), columns.ToString());
+        if (columns != 1) writer.WriteAttributeString(StringTable3.GetString("", 58817), columns.ToString());
 
         if (block.Cells != null)
             for (int i = 0; i < block.Cells.Length; ++i)

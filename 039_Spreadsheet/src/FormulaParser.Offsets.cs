@@ -41,7 +41,7 @@ internal partial class FormulaParser
 		CultureInfo locale = Workbook.Locale;
 		try
 		{
-			Workbook.Locale = new CultureInfo(StringTable3.aorw("", 57416));
+			Workbook.Locale = new CultureInfo(StringTable3.GetString("", 57416));
 			bytes.AddRange(CompileFormula(Source, Workbook));
 		}
 		finally
@@ -172,7 +172,7 @@ internal partial class FormulaParser
 			case '"':
 				if (stringBuilder.Length > 0 || !(index + 1 < text.Length))
 				{
-					throw new SpreadsheetFormulaException(StringTable3.aorw("", 62344));
+					throw new SpreadsheetFormulaException(StringTable3.GetString("", 62344));
 				}
 				index++;
 				while (text[index] != '"')
@@ -180,7 +180,7 @@ internal partial class FormulaParser
 					index++;
 					if (!(index < text.Length))
 					{
-						throw new SpreadsheetFormulaException(StringTable3.aorw("", 62344));
+						throw new SpreadsheetFormulaException(StringTable3.GetString("", 62344));
 					}
 				}
 				index++;
@@ -189,7 +189,7 @@ internal partial class FormulaParser
 			case '{':
 				if (stringBuilder.Length > 0 || !(index + 1 < text.Length))
 				{
-					throw new SpreadsheetFormulaException(StringTable3.aorw("", 62344));
+					throw new SpreadsheetFormulaException(StringTable3.GetString("", 62344));
 				}
 				index++;
 				while (text[index] != '}')
@@ -197,7 +197,7 @@ internal partial class FormulaParser
 					index++;
 					if (!(index < text.Length))
 					{
-						throw new SpreadsheetFormulaException(StringTable3.aorw("", 62344));
+						throw new SpreadsheetFormulaException(StringTable3.GetString("", 62344));
 					}
 				}
 				index++;
@@ -206,7 +206,7 @@ internal partial class FormulaParser
 			case '#':
 				if (stringBuilder.Length > 0 || !(index + 1 < text.Length))
 				{
-					throw new SpreadsheetFormulaException(StringTable3.aorw("", 62344));
+					throw new SpreadsheetFormulaException(StringTable3.GetString("", 62344));
 				}
 				for (byte code = 0; code < FormulaErrorConverter.DefaultErrorCode; code++)
 				{
@@ -222,7 +222,7 @@ internal partial class FormulaParser
 					}
 					if (code == FormulaErrorConverter.DefaultErrorCode - 1)
 					{
-						throw new SpreadsheetFormulaException(StringTable3.aorw("", 62344));
+						throw new SpreadsheetFormulaException(StringTable3.GetString("", 62344));
 					}
 				}
 				stringBuilder.Remove(0, stringBuilder.Length);
@@ -465,7 +465,7 @@ internal partial class FormulaParser
 	{
 		if (sheetname.IndexOf('[') <= -1)
 		{
-			throw new SpreadsheetReferenceException(string.Format(StringTable3.aorw("", 59230), sheetname));
+			throw new SpreadsheetReferenceException(string.Format(StringTable3.GetString("", 59230), sheetname));
 		}
 		string sheet = sheetname.Substring(sheetname.IndexOf(']') + 1);
 		if (sheet.IndexOf('\'') > -1)
@@ -543,7 +543,7 @@ internal partial class FormulaParser
 			}
 			return new MultiSheetRange((ushort)entry, CellRangeAddress.GetCellRangeAddress(refname));
 		}
-		throw new SpreadsheetReferenceException(string.Format(StringTable3.aorw("", 59308), sheetname));
+		throw new SpreadsheetReferenceException(string.Format(StringTable3.GetString("", 59308), sheetname));
 	}
 
 	internal static FormulaToken ResolveErrorReference(string sheetname, string refName, Workbook wb)
@@ -580,14 +580,14 @@ internal partial class FormulaParser
 			}
 			return new ErrorToken2((ushort)entry);
 		}
-		throw new SpreadsheetReferenceException(string.Format(StringTable3.aorw("", 62381), sheetname));
+		throw new SpreadsheetReferenceException(string.Format(StringTable3.GetString("", 62381), sheetname));
 	}
 
 	internal static FormulaToken ResolveCellReference(string sheetname, string refname, Workbook wb)
 	{
 		if (sheetname.IndexOf('[') <= -1)
 		{
-			throw new SpreadsheetReferenceException(string.Format(StringTable3.aorw("", 57690), sheetname));
+			throw new SpreadsheetReferenceException(string.Format(StringTable3.GetString("", 57690), sheetname));
 		}
 		string sheet = sheetname.Substring(sheetname.IndexOf(']') + 1);
 		if (sheet.IndexOf('\'') > -1)
@@ -665,7 +665,7 @@ internal partial class FormulaParser
 			}
 			return new Area3DRef((ushort)entry, CellAddress.GetCellAddress(refname));
 		}
-		throw new SpreadsheetReferenceException(string.Format(StringTable3.aorw("", 58193), sheetname));
+		throw new SpreadsheetReferenceException(string.Format(StringTable3.GetString("", 58193), sheetname));
 	}
 
 	internal static byte[] CompileReferenceBytes(string cellformula, Workbook Workbook)
@@ -732,9 +732,9 @@ internal partial class FormulaParser
 				case TokenKind2.Ref3DA:
 				{
 					Area3DRef sheetRef = (Area3DRef)token;
-					stringBuilder.Append(StringTable3.aorw("", 61510));
+					stringBuilder.Append(StringTable3.GetString("", 61510));
 					stringBuilder.Append(extrn[sheetRef.auzu]);
-					stringBuilder.Append(StringTable3.aorw("", 62306));
+					stringBuilder.Append(StringTable3.GetString("", 62306));
 					stringBuilder.Append(sheetRef.ToString());
 					break;
 				}
@@ -743,9 +743,9 @@ internal partial class FormulaParser
 				case TokenKind2.Area3DA:
 				{
 					MultiSheetRange sheetRange = (MultiSheetRange)token;
-					stringBuilder.Append(StringTable3.aorw("", 61510));
+					stringBuilder.Append(StringTable3.GetString("", 61510));
 					stringBuilder.Append(extrn[sheetRange.SheetIndex]);
-					stringBuilder.Append(StringTable3.aorw("", 62306));
+					stringBuilder.Append(StringTable3.GetString("", 62306));
 					stringBuilder.Append(sheetRange.ToString());
 					break;
 				}

@@ -24,7 +24,7 @@ internal partial class FormulaParser {
                         if (definedNameIndex > -1) {
                             return new NameToken2((ushort)(definedNameIndex + 1));
                         }
-                        throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format(StringTable3.aorw("", 58915), (object)cellReference));
+                        throw new Bytescout.Spreadsheet.SpreadsheetReferenceException(string.Format(StringTable3.GetString("", 58915), (object)cellReference));
                     }
                     throw new Bytescout.Spreadsheet.FormulaReferenceException();
                 }
@@ -126,7 +126,7 @@ internal partial class FormulaParser {
             if (definedNameIndex > -1) {
                 return new NameToken2((ushort)(definedNameIndex + 1));
             }
-            throw new Bytescout.Spreadsheet.DefinedNameException(string.Format(StringTable3.aorw("", 58915), (object)cellReference));
+            throw new Bytescout.Spreadsheet.DefinedNameException(string.Format(StringTable3.GetString("", 58915), (object)cellReference));
         }
         FindSheetRangeIndex(localSheet, localSheet, workbook, out foundIndex, out linkIndex);
         if (foundIndex > -1) {
@@ -237,9 +237,9 @@ internal partial class FormulaParser {
             return double.Parse(text);
         } catch (System.Exception) {
             try {
-                return double.Parse(text, (System.IFormatProvider)new System.Globalization.CultureInfo(StringTable3.aorw("", 58620)).NumberFormat);
+                return double.Parse(text, (System.IFormatProvider)new System.Globalization.CultureInfo(StringTable3.GetString("", 58620)).NumberFormat);
             } catch (System.Exception) {
-                throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 57750));
+                throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 57750));
             }
         }
     }
@@ -261,7 +261,7 @@ internal partial class FormulaParser {
                     return true;
                 }
             }
-            if (text == StringTable3.aorw("", 60636)) {
+            if (text == StringTable3.GetString("", 60636)) {
                 token = new BinaryOperandToken();
                 return true;
             }
@@ -269,13 +269,13 @@ internal partial class FormulaParser {
         int bangIndex = text.IndexOf('!');
         if (bangIndex > -1) {
             string tail = text.Substring(bangIndex);
-            if (tail.ToUpper() == StringTable3.aorw("", 59033)) {
+            if (tail.ToUpper() == StringTable3.GetString("", 59033)) {
                 token = ParseExternalSheetReference(text.Substring(0, bangIndex), workbook);
                 return true;
             }
             string sheetPart = text.Substring(0, text.LastIndexOf('!'));
             string cellPart = text.Substring(text.LastIndexOf('!') + 1);
-            cellPart = cellPart.Replace(StringTable3.aorw("", 63233), "");
+            cellPart = cellPart.Replace(StringTable3.GetString("", 63233), "");
             int colonIndex = sheetPart.IndexOf(':');
             if ((colonIndex > -1 && colonIndex > sheetPart.IndexOf('[')) || cellPart.IndexOf(':') > -1) {
                 token = ParseReference(sheetPart, cellPart, workbook);
@@ -288,11 +288,11 @@ internal partial class FormulaParser {
             token = new AbsoluteRangeReference(Bytescout.Spreadsheet.BaseClasses.CellRangeAddress.GetCellRangeAddress(text));
             return true;
         }
-        if (text.ToUpper() == StringTable3.aorw("", 62027)) {
+        if (text.ToUpper() == StringTable3.GetString("", 62027)) {
             token = new BoolToken(false);
             return true;
         }
-        if (text.ToUpper() == StringTable3.aorw("", 62431)) {
+        if (text.ToUpper() == StringTable3.GetString("", 62431)) {
             token = new BoolToken(true);
             return true;
         }
@@ -344,14 +344,14 @@ internal partial class FormulaParser {
             return FormulaParser.OperandKind.Invalid;
         case 'F':
         case 'f':
-            if (text.ToUpper() == StringTable3.aorw("", 62948)) {
+            if (text.ToUpper() == StringTable3.GetString("", 62948)) {
                 value = false;
                 return FormulaParser.OperandKind.Boolean;
             }
             break;
         case 'T':
         case 't':
-            if (text.ToUpper() == StringTable3.aorw("", 58392)) {
+            if (text.ToUpper() == StringTable3.GetString("", 58392)) {
                 value = true;
                 return FormulaParser.OperandKind.Boolean;
             }
@@ -365,7 +365,7 @@ internal partial class FormulaParser {
                         value = double.Parse(text);
                     } catch (System.Exception) {
                         try {
-                            value = double.Parse(text, (System.IFormatProvider)new System.Globalization.CultureInfo(StringTable3.aorw("", 62368)).NumberFormat);
+                            value = double.Parse(text, (System.IFormatProvider)new System.Globalization.CultureInfo(StringTable3.GetString("", 62368)).NumberFormat);
                         } catch (System.Exception) {
                             return FormulaParser.OperandKind.Invalid;
                         }
@@ -406,19 +406,19 @@ internal partial class FormulaParser {
             if (text[text.Length - 1] == '"') {
                 return text.Substring(1, text.Length - 2);
             }
-            throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 62078));
+            throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 62078));
         case 'F':
         case 'f':
-            if (text.ToUpper() == StringTable3.aorw("", 57774)) {
+            if (text.ToUpper() == StringTable3.GetString("", 57774)) {
                 return false;
             }
-            throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 62078));
+            throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 62078));
         case 'T':
         case 't':
-            if (text.ToUpper() == StringTable3.aorw("", 59729)) {
+            if (text.ToUpper() == StringTable3.GetString("", 59729)) {
                 return true;
             }
-            throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 62078));
+            throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 62078));
         case '#':
             return FormulaErrorConverter.ParseFormulaError(text);
         default:
@@ -488,23 +488,23 @@ internal partial class FormulaParser {
                 string content = text.Substring(1, text.Length - 2);
                 bytes.Add(2);
                 bytes.AddRange(StringCodec.EncodeWideString(content));
-            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 58783));
+            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 58783));
             break;
         case 'F':
         case 'f':
-            if (text.ToUpper() == StringTable3.aorw("", 59589)) {
+            if (text.ToUpper() == StringTable3.GetString("", 59589)) {
                 bytes.Add(4);
                 bytes.Add(0);
                 bytes.AddRange(new byte[7]);
-            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 58783));
+            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 58783));
             break;
         case 'T':
         case 't':
-            if (text.ToUpper() == StringTable3.aorw("", 59420)) {
+            if (text.ToUpper() == StringTable3.GetString("", 59420)) {
                 bytes.Add(4);
                 bytes.Add(1);
                 bytes.AddRange(new byte[7]);
-            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 58783));
+            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 58783));
             break;
         case '#':
             byte errorCode = FormulaErrorConverter.TextToFormulaErrorCode(text);
@@ -512,7 +512,7 @@ internal partial class FormulaParser {
                 bytes.Add(16);
                 bytes.Add(errorCode);
                 bytes.AddRange(new byte[7]);
-            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.aorw("", 58783));
+            } else throw new Bytescout.Spreadsheet.SpreadsheetFormulaException(StringTable3.GetString("", 58783));
             break;
         default:
             double number = ParseNumber(text);

@@ -12,11 +12,11 @@ internal partial class FormulaParser
 			ReferenceToken reference = (ReferenceToken)FormulaToken.Create(formulaData, position);
 			uint firstIndex = reference.FirstIndex;
 			uint secondIndex = reference.SecondIndex;
-			if (!cell.worksheet.ahfi.allt(firstIndex + StringTable3.aorw("", 57874) + secondIndex))
+			if (!cell.worksheet.ahfi.allt(firstIndex + StringTable3.GetString("", 57874) + secondIndex))
 			{
 				return null;
 			}
-			data = cell.worksheet.ahfi[firstIndex + StringTable3.aorw("", 57874) + secondIndex].auev;
+			data = cell.worksheet.ahfi[firstIndex + StringTable3.GetString("", 57874) + secondIndex].auev;
 			rowOffset = (int)(cell.RowIndex - firstIndex);
 			columnOffset = (int)(cell.ColIndex - secondIndex);
 			hasOffset = true;
@@ -175,7 +175,7 @@ internal partial class FormulaParser
 				case TokenKind2.NameA:
 				{
 					Bytescout.Spreadsheet.DefinedName definedName = cell.worksheet.parentWorkbook.Names[(int)((NameToken2)token).NameIndex];
-					int prefixIndex = definedName.Name.IndexOf(StringTable3.aorw("", 58262));
+					int prefixIndex = definedName.Name.IndexOf(StringTable3.GetString("", 58262));
 					if (prefixIndex == 0)
 					{
 						stack.Push(definedName.Name.Substring(6));
@@ -210,7 +210,7 @@ internal partial class FormulaParser
 						int separatorIndex = linkText.LastIndexOf('\\');
 						if (separatorIndex >= 0)
 						{
-							linkText = linkText.Replace(StringTable3.aorw("", 60783), StringTable3.aorw("", 60245));
+							linkText = linkText.Replace(StringTable3.GetString("", 60783), StringTable3.GetString("", 60245));
 						}
 						else
 						{
@@ -249,7 +249,7 @@ internal partial class FormulaParser
 								FormulaToken parsed;
 								if (!(colonIndex <= -1 || colonIndex <= sheetPart.IndexOf('[')) || cellPart.IndexOf(':') > -1)
 								{
-									parsed = ParseReference(StringTable3.aorw("", 59818) + filePath + StringTable3.aorw("", 58333) + sheetPart, cellPart, cell.worksheet.parentWorkbook);
+									parsed = ParseReference(StringTable3.GetString("", 59818) + filePath + StringTable3.GetString("", 58333) + sheetPart, cellPart, cell.worksheet.parentWorkbook);
 								}
 								else
 								{
@@ -270,24 +270,24 @@ internal partial class FormulaParser
 					else if (supBook.Kind == NameKind.External)
 					{
 						System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
-						if (supBook.WorkbookPath.Substring(supBook.WorkbookPath.Length - 4).ToLower() == StringTable3.aorw("", 61697))
+						if (supBook.WorkbookPath.Substring(supBook.WorkbookPath.Length - 4).ToLower() == StringTable3.GetString("", 61697))
 						{
 							if (!cell.worksheet.parentWorkbook.ahcg.Options.ThrowExceptionOnCalculateError && alrs == null)
 							{
 								return Bytescout.Spreadsheet.Constants.FORMULAERROR.NAME;
 							}
-							throw new Bytescout.Spreadsheet.FormulaCalculationException(StringTable3.aorw("", 59370));
+							throw new Bytescout.Spreadsheet.FormulaCalculationException(StringTable3.GetString("", 59370));
 						}
 						stringBuilder.Append(supBook.WorkbookPath);
-						stringBuilder.Append(StringTable3.aorw("", 63678));
+						stringBuilder.Append(StringTable3.GetString("", 63678));
 						DefinedNameRecord nameRecord = supBook.GetNameRecord(nameToken.LastCell);
 						if (nameRecord != null)
 						{
 							int sheetIndex = nameRecord.SheetIndex;
 							if (sheetIndex > 0)
 							{
-								stringBuilder.Insert(0, StringTable3.aorw("", 59818));
-								stringBuilder.Insert(stringBuilder.Length - 1, StringTable3.aorw("", 58333));
+								stringBuilder.Insert(0, StringTable3.GetString("", 59818));
+								stringBuilder.Insert(stringBuilder.Length - 1, StringTable3.GetString("", 58333));
 								stringBuilder.Insert(stringBuilder.Length - 1, supBook.GetName(sheetIndex - 1));
 							}
 							stringBuilder.Append(nameRecord.Name);
@@ -487,7 +487,7 @@ internal partial class FormulaParser
 						string rowSpecifier = ((specifiers.Length == 1) ? "" : specifiers[0].Trim(new char[2] { '[', ']' }));
 						string columnSpecifier = ((specifiers.Length != 1) ? specifiers[1] : specifiers[0]);
 						int row = -1;
-						if (rowSpecifier == StringTable3.aorw("", 60718))
+						if (rowSpecifier == StringTable3.GetString("", 60718))
 						{
 							row = cell.RowIndex;
 						}

@@ -27,7 +27,7 @@ internal class HashSettings
 
         if (result.HashSize != HashSize)
         {
-            throw new InvalidDataException(StringTable3.aorw("", 60217));
+            throw new InvalidDataException(StringTable3.GetString("", 60217));
         }
 
         result.Initialize();

@@ -42,12 +42,12 @@ internal class MiniSectorChain : EncryptionContext
 	public override uint GetNextSector(uint index)
 	{
 		if (afme.auwi <= index)
-			throw new ArgumentOutOfRangeException(StringTable3.aorw("", 60566));
+			throw new ArgumentOutOfRangeException(StringTable3.GetString("", 60566));
 
 		uint nextItemIndex = afme[(int)index];
 
 		if (nextItemIndex == 4294967293u || nextItemIndex == 4294967292u)
-			throw new InvalidOperationException(StringTable3.aorw("", 60708));
+			throw new InvalidOperationException(StringTable3.GetString("", 60708));
 
 		return nextItemIndex;
 	}

@@ -15,17 +15,17 @@ internal class NamedRangeSerializer
             {
                 string name = xmlReader.Name;
 
-                if (name == StringTable3.aorw("", 63301))
+                if (name == StringTable3.GetString("", 63301))
                     namedRange.atgu = xmlReader.Value;
-                else if (name == StringTable3.aorw("", 60722))
+                else if (name == StringTable3.GetString("", 60722))
                     namedRange.atgv = xmlReader.Value;
                 else if (name == "name")
                     namedRange.Name = xmlReader.Value;
-                else if (name == StringTable3.aorw("", 60736))
+                else if (name == StringTable3.GetString("", 60736))
                     namedRange.atgw = xmlReader.Value;
-                else if (name == StringTable3.aorw("", 61969))
+                else if (name == StringTable3.GetString("", 61969))
                     namedRange.atgx = uint.Parse(xmlReader.Value, NumberStyles.Integer, CultureInfo.InvariantCulture);
-                else if (name == StringTable3.aorw("", 60739))
+                else if (name == StringTable3.GetString("", 60739))
                 {
                     string[] parts = xmlReader.Value.Split(new char[] { ' ' });
                     CellsRangeList ranges = new CellsRangeList();
@@ -47,7 +47,7 @@ internal class NamedRangeSerializer
 
                 while (xmlReader.Read() && xmlReader.Depth > startDepth)
                 {
-                    if (xmlReader.IsStartElement() && xmlReader.LocalName == StringTable3.aorw("", 63154))
+                    if (xmlReader.IsStartElement() && xmlReader.LocalName == StringTable3.GetString("", 63154))
                     {
                         namedRange.atgz = xmlReader.ReadString();
                     }
@@ -71,30 +71,30 @@ internal class NamedRangeSerializer
                 builder.Append(namedRange.atgy[i].aidx());
 
                 if (i + 1 < namedRange.atgy.Count)
-                    builder.Append(StringTable3.aorw("", 58884));
+                    builder.Append(StringTable3.GetString("", 58884));
             }
 
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 61859), builder.ToString());
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 61859), builder.ToString());
         }
 
         if (namedRange.atgu != null && namedRange.atgu != string.Empty)
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 58361), namedRange.atgu);
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 58361), namedRange.atgu);
 
         if (namedRange.atgv != null && namedRange.atgv != string.Empty)
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 58326), namedRange.atgv);
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 58326), namedRange.atgv);
 
         if (namedRange.Name != null && namedRange.Name != string.Empty)
             xmlWriter.WriteAttributeString("name", namedRange.Name);
 
         if (namedRange.atgw != null && namedRange.atgw != string.Empty)
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 58965), namedRange.atgw);
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 58965), namedRange.atgw);
 
         if (namedRange.atgx != 0)
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 57882), namedRange.atgx.ToString());
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 57882), namedRange.atgx.ToString());
 
         if (namedRange.atgz != null && namedRange.atgz != string.Empty)
         {
-            xmlWriter.WriteStartElement(StringTable3.aorw("", 59886));
+            xmlWriter.WriteStartElement(StringTable3.GetString("", 59886));
             xmlWriter.WriteString(namedRange.atgz);
             xmlWriter.WriteEndElement();
         }

@@ -12,7 +12,7 @@ internal class NamedRangesSerializer
 
             while (xmlReader.Read() && xmlReader.Depth > startDepth)
             {
-                if (xmlReader.IsStartElement() && xmlReader.LocalName == StringTable3.aorw("", 63225))
+                if (xmlReader.IsStartElement() && xmlReader.LocalName == StringTable3.GetString("", 63225))
                 {
                     namedRanges.Add(NamedRangeSerializer.ReadNamedRange(xmlReader));
                 }
@@ -26,7 +26,7 @@ internal class NamedRangesSerializer
     {
         if (namedRanges != null && namedRanges.Count != 0)
         {
-            xmlWriter.WriteStartElement(StringTable3.aorw("", 61304));
+            xmlWriter.WriteStartElement(StringTable3.GetString("", 61304));
 
             for (int i = 0; i < namedRanges.Count; i++)
             {

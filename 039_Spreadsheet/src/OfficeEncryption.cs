@@ -16,7 +16,7 @@ internal class  OfficeEncryption
 	internal static byte[] DecryptStandardPackage(string password, AgileEncryptionInfo2 info, EncryptedPackage2 package)
 	{
 		if ( info.Flags.BitSixteenSet )
-			throw new  SpreadsheetProtectionException( StringTable3.aorw( "", 60625 ) ) ;
+			throw new  SpreadsheetProtectionException( StringTable3.GetString( "", 60625 ) ) ;
 		
 		if ( info.IsAgile )
 		{
@@ -43,7 +43,7 @@ internal class  OfficeEncryption
 			return null ;
 		
 		if ( !VerifyStandardPassword( key , keyBits , encryptedVerifier , encryptedVerifierHash , hashAlgorithm ) )
-			throw new  InvalidPasswordException( StringTable3.aorw( "", 62728 ) ) ;
+			throw new  InvalidPasswordException( StringTable3.GetString( "", 62728 ) ) ;
 		
 		 byte[] decrypted = DecryptAes( package.atdk , keyBits , key );
 		
@@ -101,7 +101,7 @@ internal class  OfficeEncryption
 		
 		package = new EncryptedPackage2( packageData ) ;
 		
-		 EncryptionHeader header = new EncryptionHeader( StringTable3.aorw( "", 59292 ) );
+		 EncryptionHeader header = new EncryptionHeader( StringTable3.GetString( "", 59292 ) );
 		
 		header.atct = new PackedFlags( 36u ) ;
 		
@@ -313,7 +313,7 @@ internal class  OfficeEncryption
 	internal static byte[] DecryptAgilePackage(string password, AgileEncryptionInfo2 info, EncryptedPackage2 package)
 	{
 		if ( info.Flags.BitSixteenSet )
-			throw new  SpreadsheetProtectionException( StringTable3.aorw( "", 60286 ) ) ;
+			throw new  SpreadsheetProtectionException( StringTable3.GetString( "", 60286 ) ) ;
 		
 		 AlgorithmID algorithm = info.PasswordKeyEncryptorInfo.atcu;
 		
@@ -328,7 +328,7 @@ internal class  OfficeEncryption
 		 byte[] iv = DeriveIv( hashAlgorithm , algorithm , keyData.atdd , null , 0 );
 		
 		if ( !VerifyAgilePassword( passwordHash , iv , info ) )
-			throw new  InvalidPasswordException( StringTable3.aorw( "", 63576 ) ) ;
+			throw new  InvalidPasswordException( StringTable3.GetString( "", 63576 ) ) ;
 		
 		 RijndaelManaged rijndael = new RijndaelManaged();
 		
@@ -515,6 +515,6 @@ internal class  OfficeEncryption
 			return 32;
 		}
 		
-		throw new  SpreadsheetProtectionException( StringTable3.aorw( "", 59328 ) ) ;
+		throw new  SpreadsheetProtectionException( StringTable3.GetString( "", 59328 ) ) ;
 	}
 }

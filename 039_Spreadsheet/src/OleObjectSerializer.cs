@@ -15,18 +15,18 @@ internal class OleObjectSerializer
     /// </summary>
     public static void ReadOleObject(XmlReader reader, RelationshipCollection relations, Bytescout.Spreadsheet.Workbook workbook)
     {
-        string relationId = reader.GetAttribute(StringTable3.aorw("", 63081));
+        string relationId = reader.GetAttribute(StringTable3.GetString("", 63081));
 
-        string path = relations[relationId].aupg.Replace(StringTable3.aorw("", 60696), StringTable3.aorw("", 61920));
+        string path = relations[relationId].aupg.Replace(StringTable3.GetString("", 60696), StringTable3.GetString("", 61920));
 
-        string progId = reader.GetAttribute(StringTable3.aorw("", 62973));
+        string progId = reader.GetAttribute(StringTable3.GetString("", 62973));
         if (progId == null || progId.Length == 0)
-            throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.aorw("", 62973)));
+            throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.GetString("", 62973)));
 
         SupBookRecord supBook = new SupBookRecord(progId + path);
 
         //read attributes of oleObject tag
-        string itemsValue = reader.GetAttribute(StringTable3.aorw("", 62577));
+        string itemsValue = reader.GetAttribute(StringTable3.GetString("", 62577));
         if (itemsValue != null)
         {
             if (!reader.IsEmptyElement)
@@ -34,7 +34,7 @@ internal class OleObjectSerializer
                 int depth = reader.Depth;
                 while (reader.Read() && reader.Depth > depth)
                 {
-                    if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 60836))
+                    if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 60836))
                     {
                         ColumnSerializer2.ReadColumn(reader, supBook);
                     }
@@ -63,13 +63,13 @@ internal class OleObjectSerializer
         else
             target = workbookPath;
 
-        writer.WriteStartElement(StringTable3.aorw("", 63275));
-        writer.WriteAttributeString(StringTable3.aorw("", 59685), StringTable3.aorw("", 57395), null, StringTable3.aorw("", 62792));
-        string relationId = relations.Add(StringTable3.aorw("", 62782), target.Replace(StringTable3.aorw("", 59627), StringTable3.aorw("", 59106)), StringTable3.aorw("", 57902));
-        writer.WriteAttributeString(StringTable3.aorw("", 62477), relationId);
-        writer.WriteAttributeString(StringTable3.aorw("", 60791), prefix);
+        writer.WriteStartElement(StringTable3.GetString("", 63275));
+        writer.WriteAttributeString(StringTable3.GetString("", 59685), StringTable3.GetString("", 57395), null, StringTable3.GetString("", 62792));
+        string relationId = relations.Add(StringTable3.GetString("", 62782), target.Replace(StringTable3.GetString("", 59627), StringTable3.GetString("", 59106)), StringTable3.GetString("", 57902));
+        writer.WriteAttributeString(StringTable3.GetString("", 62477), relationId);
+        writer.WriteAttributeString(StringTable3.GetString("", 60791), prefix);
         {
-            writer.WriteStartElement(StringTable3.aorw("", 59157));
+            writer.WriteStartElement(StringTable3.GetString("", 59157));
             for (int i = 0; i < supBook.ajed.auvz; ++i)
             {
                 ColumnSerializer2.WriteColumn(writer, supBook.GetNameRecord((ushort)i));

@@ -19,7 +19,7 @@ internal class PaneRecord2 {
 	public PaneRecord2(PaneTypes pane) {
 		mPane = pane;
 		mCellsRangeList = new CellsRangeList();
-		mCellsRangeList.Add(new CellsRange(StringTable3.aorw("\uEDB6\uEDC6", 60871)));
+		mCellsRangeList.Add(new CellsRange(StringTable3.GetString("\uEDB6\uEDC6", 60871)));
 	}
 
 	/// <summary>

@@ -55,11 +55,11 @@ internal class PictureShapeXml
 				if (reader.IsStartElement())
 				{
 					string localName = reader.LocalName;
-					if (!(localName == StringTable3.aorw("", 63165)))
+					if (!(localName == StringTable3.GetString("", 63165)))
 					{
-						if (!(localName == StringTable3.aorw("", 60682)))
+						if (!(localName == StringTable3.GetString("", 60682)))
 						{
-							if (localName == StringTable3.aorw("", 62917))
+							if (localName == StringTable3.GetString("", 62917))
 							{
 								this.fill = new ObjectImage(reader, context);
 							}
@@ -88,31 +88,31 @@ internal class PictureShapeXml
 
 	public void WriteXml(XmlWriter writer, string relationshipId)
 	{
-		writer.WriteStartElement(StringTable3.aorw("", 61033));
+		writer.WriteStartElement(StringTable3.GetString("", 61033));
 		this.anchor.WriteTo(writer);
 		this.properties.WriteTo(writer, relationshipId);
-		writer.WriteStartElement(StringTable3.aorw("", 58471));
-		writer.WriteAttributeString(StringTable3.aorw("", 60180), StringTable3.aorw("", 62761));
-		writer.WriteStartElement(StringTable3.aorw("", 61833));
+		writer.WriteStartElement(StringTable3.GetString("", 58471));
+		writer.WriteAttributeString(StringTable3.GetString("", 60180), StringTable3.GetString("", 62761));
+		writer.WriteStartElement(StringTable3.GetString("", 61833));
 		writer.WriteEndElement();
-		writer.WriteStartElement(StringTable3.aorw("", 58575));
-		writer.WriteAttributeString(StringTable3.aorw("", 60759), StringTable3.aorw("", 62405));
-		writer.WriteStartElement(StringTable3.aorw("", 59672));
+		writer.WriteStartElement(StringTable3.GetString("", 58575));
+		writer.WriteAttributeString(StringTable3.GetString("", 60759), StringTable3.GetString("", 62405));
+		writer.WriteStartElement(StringTable3.GetString("", 59672));
 		writer.WriteEndElement();
 		writer.WriteEndElement();
 		writer.WriteEndElement();
-		writer.WriteStartElement(StringTable3.aorw("", 63664));
+		writer.WriteStartElement(StringTable3.GetString("", 63664));
 		writer.WriteEndElement();
-		writer.WriteStartElement(StringTable3.aorw("", 58143));
-		writer.WriteAttributeString(StringTable3.aorw("", 59138), StringTable3.aorw("", 60083));
-		writer.WriteStartElement(StringTable3.aorw("", 63664));
+		writer.WriteStartElement(StringTable3.GetString("", 58143));
+		writer.WriteAttributeString(StringTable3.GetString("", 59138), StringTable3.GetString("", 60083));
+		writer.WriteStartElement(StringTable3.GetString("", 63664));
 		writer.WriteEndElement();
-		writer.WriteStartElement(StringTable3.aorw("", 62206));
-		writer.WriteAttributeString(StringTable3.aorw("", 61790), StringTable3.aorw("", 63482));
+		writer.WriteStartElement(StringTable3.GetString("", 62206));
+		writer.WriteAttributeString(StringTable3.GetString("", 61790), StringTable3.GetString("", 63482));
 		writer.WriteEndElement();
-		writer.WriteStartElement(StringTable3.aorw("", 58188));
+		writer.WriteStartElement(StringTable3.GetString("", 58188));
 		writer.WriteEndElement();
-		writer.WriteStartElement(StringTable3.aorw("", 59936));
+		writer.WriteStartElement(StringTable3.GetString("", 59936));
 		writer.WriteEndElement();
 		writer.WriteEndElement();
 		writer.WriteEndElement();

@@ -79,6 +79,6 @@ internal class Point : PointBase
 
     public override string ToString()
     {
-        return base.GetType().Name + StringTable3.aorw("誵㘷纼୉", 62093) + this.Column.ToString() + StringTable3.aorw("誧㘰纼୉", 63709) + this.Row.ToString() + StringTable3.aorw("誥", 62599);
+        return base.GetType().Name + StringTable3.GetString("誵㘷纼୉", 62093) + this.Column.ToString() + StringTable3.GetString("誧㘰纼୉", 63709) + this.Row.ToString() + StringTable3.GetString("誥", 62599);
     }
 }

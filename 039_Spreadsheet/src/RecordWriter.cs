@@ -16,7 +16,7 @@ internal class RecordWriter
             {
                 if (!(b > 0 && b + a.Length < data.Count))
                 {
-                    throw new IndexOutOfRangeException(StringTable3.aorw("", 63467));
+                    throw new IndexOutOfRangeException(StringTable3.GetString("", 63467));
                 }
 
                 for (int d = 0; d < a.Length; d++)

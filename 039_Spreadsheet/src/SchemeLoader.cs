@@ -9,13 +9,13 @@ internal class SchemeLoader
 
 	private EntryList entries = null;
 
-	private string sourcePath = StringTable3.aorw("", 57975);
+	private string sourcePath = StringTable3.GetString("", 57975);
 
 	public SchemeLoader(PackageContext context)
 
 	{
 
-		string path = context.auob.ajzr(StringTable3.aorw("", 61209));
+		string path = context.auob.ajzr(StringTable3.GetString("", 61209));
 
 		if (path != null)
 
@@ -39,13 +39,13 @@ internal class SchemeLoader
 
 				while (reader.Read()) {
 
-					if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 61893)) {
+					if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 61893)) {
 
 						int schemeDepth = reader.Depth;
 
 						while (reader.Read() && reader.Depth > schemeDepth) {
 
-							if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 62007)) {
+							if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 62007)) {
 
 								if (!reader.IsEmptyElement) {
 
@@ -53,7 +53,7 @@ internal class SchemeLoader
 
 									while (reader.Read() && reader.Depth > listDepth) {
 
-										if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 59048)) {
+										if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 59048)) {
 
 											ReadColors(reader);
 
@@ -134,49 +134,49 @@ internal class SchemeLoader
 
 			string kind = reader.LocalName;
 
-			if (kind == StringTable3.aorw("", 59731)) {
+			if (kind == StringTable3.GetString("", 59731)) {
 
-				string value = reader.GetAttribute(StringTable3.aorw("", 62381));
+				string value = reader.GetAttribute(StringTable3.GetString("", 62381));
 
 				entries.Add(new NamedColor(reader.ReadString(), StyleConverter.ParseSystemColor(value)));
 
 			}
 
-			else if (kind == StringTable3.aorw("", 59156)) {
+			else if (kind == StringTable3.GetString("", 59156)) {
 
-				string value = reader.GetAttribute(StringTable3.aorw("", 62381));
+				string value = reader.GetAttribute(StringTable3.GetString("", 62381));
 
 				entries.Add(new NamedColor(reader.ReadString(), StyleConverter.ParseHexColor(value)));
 
 			}
 
-			else if (kind == StringTable3.aorw("", 60454)) {
+			else if (kind == StringTable3.GetString("", 60454)) {
 
-				int red = int.Parse(reader.GetAttribute(StringTable3.aorw("", 58424)));
+				int red = int.Parse(reader.GetAttribute(StringTable3.GetString("", 58424)));
 
-				int green = int.Parse(reader.GetAttribute(StringTable3.aorw("", 61957)));
+				int green = int.Parse(reader.GetAttribute(StringTable3.GetString("", 61957)));
 
-				int blue = int.Parse(reader.GetAttribute(StringTable3.aorw("", 60826)));
+				int blue = int.Parse(reader.GetAttribute(StringTable3.GetString("", 60826)));
 
 				entries.Add(new NamedColor(reader.ReadString(), Color.FromArgb(red, green, blue)));
 
 			}
 
-			else if (kind == StringTable3.aorw("", 57892)) {
+			else if (kind == StringTable3.GetString("", 57892)) {
 
-				string value = reader.GetAttribute(StringTable3.aorw("", 62381));
+				string value = reader.GetAttribute(StringTable3.GetString("", 62381));
 
 				entries.Add(new NamedColor(reader.ReadString(), ParseSchemeColor(value)));
 
 			}
 
-			else if (kind == StringTable3.aorw("", 62332)) {
+			else if (kind == StringTable3.GetString("", 62332)) {
 
-				ushort hue = ushort.Parse(reader.GetAttribute(StringTable3.aorw("", 59581)));
+				ushort hue = ushort.Parse(reader.GetAttribute(StringTable3.GetString("", 59581)));
 
-				ushort saturation = ushort.Parse(reader.GetAttribute(StringTable3.aorw("", 60856)));
+				ushort saturation = ushort.Parse(reader.GetAttribute(StringTable3.GetString("", 60856)));
 
-				ushort luminance = ushort.Parse(reader.GetAttribute(StringTable3.aorw("", 60125)));
+				ushort luminance = ushort.Parse(reader.GetAttribute(StringTable3.GetString("", 60125)));
 
 				entries.Add(new NamedColor(reader.ReadString(), StyleConverter.FromScaledHsl(hue, saturation, luminance)));
 
@@ -196,7 +196,7 @@ internal class SchemeLoader
 
 			StringBuilder b = new StringBuilder();
 
-			b.Append(StringTable3.aorw("", 58075));
+			b.Append(StringTable3.GetString("", 58075));
 
 			b.Append(value.Substring(2));
 
@@ -208,7 +208,7 @@ internal class SchemeLoader
 
 			StringBuilder c = new StringBuilder();
 
-			c.Append(StringTable3.aorw("", 57860));
+			c.Append(StringTable3.GetString("", 57860));
 
 			c.Append(value.Substring(2));
 
@@ -220,7 +220,7 @@ internal class SchemeLoader
 
 			StringBuilder d = new StringBuilder();
 
-			d.Append(StringTable3.aorw("", 61834));
+			d.Append(StringTable3.GetString("", 61834));
 
 			d.Append(value.Substring(3));
 
@@ -238,7 +238,7 @@ internal class SchemeLoader
 
 		foreach (int key in keys) {
 
-			if (name == StringTable3.aorw("", key)) {
+			if (name == StringTable3.GetString("", key)) {
 
 				return true;
 

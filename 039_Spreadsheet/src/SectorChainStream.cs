@@ -153,12 +153,12 @@ internal class SectorChainStream : EncryptionContext
 	public override uint GetNextSector(uint index)
 	{
 		if (afme.auwi <= index)
-			throw new ArgumentOutOfRangeException(StringTable3.aorw("", 58443));
+			throw new ArgumentOutOfRangeException(StringTable3.GetString("", 58443));
 
 		uint nextItemIndex = afme[(int)index];
 
 		if (nextItemIndex == 4294967293u || nextItemIndex == 4294967292u)
-			throw new InvalidOperationException(StringTable3.aorw("", 61309));
+			throw new InvalidOperationException(StringTable3.GetString("", 61309));
 
 		return nextItemIndex;
 	}
@@ -170,7 +170,7 @@ internal class SectorChainStream : EncryptionContext
 	public uint ReadEntry(int entry)
 	{
 		if (entry >= afme.auwi)
-			throw new ArgumentOutOfRangeException(StringTable3.aorw("", 59102));
+			throw new ArgumentOutOfRangeException(StringTable3.GetString("", 59102));
 
 		return afme[entry];
 	}

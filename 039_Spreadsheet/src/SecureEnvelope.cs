@@ -31,30 +31,30 @@ payload=(byte[])keyInfo.EncryptedKeyValue.Clone();}
 
  public static byte[] CreateIv(PasswordKeyDerivation derivation,string password)
  {
-DiagnosticLog.PushScope(StringTable3.aorw("",58289));
+DiagnosticLog.PushScope(StringTable3.GetString("",58289));
 byte[] result=new byte[bms.aaco(derivation.SaltValue.Length,derivation.KeyLengthBytes)];
 using(RandomNumberGenerator rng=RandomNumberGenerator.Create())
 {
  rng.GetBytes(result);}
 
-DiagnosticLog.LogBytes(StringTable3.aorw("",60201),result);
+DiagnosticLog.LogBytes(StringTable3.GetString("",60201),result);
 using(ICryptoTransform transform=bms.aact(derivation,keyBlockKey))
 {
  bms.aacw(transform,result,0,result.Length);
- DiagnosticLog.LogBytes(StringTable3.aorw("",59720),result);}
+ DiagnosticLog.LogBytes(StringTable3.GetString("",59720),result);}
 
 DiagnosticLog.PopScope();
 return result;}
 
  public static byte[] ComputeTag(PasswordKeyDerivation derivation,byte[] data)
  {
-DiagnosticLog.PushScope(StringTable3.aorw("",60577));
+DiagnosticLog.PushScope(StringTable3.GetString("",60577));
 byte[] buffer=(byte[])data.Clone();
 using(ICryptoTransform decryptor=bms.aacv(derivation,checksumBlockKey))
 {
- DiagnosticLog.LogBytes(StringTable3.aorw("",61757),buffer);
+ DiagnosticLog.LogBytes(StringTable3.GetString("",61757),buffer);
  bms.aacw(decryptor,buffer,0,buffer.Length);
- DiagnosticLog.LogBytes(StringTable3.aorw("",59300),buffer);}
+ DiagnosticLog.LogBytes(StringTable3.GetString("",59300),buffer);}
 
 byte[] result;
 int hashLength;
@@ -67,25 +67,25 @@ using(HashAlgorithm hash=derivation.CreateHashAlgorithm())
 
 using(ICryptoTransform encryptor=bms.aact(derivation,keyBlockKey))
 {
- DiagnosticLog.LogBytes(StringTable3.aorw("",59932),result);
+ DiagnosticLog.LogBytes(StringTable3.GetString("",59932),result);
  bms.aacw(encryptor,result,0,result.Length);
- DiagnosticLog.LogBytes(StringTable3.aorw("",63501),result);}
+ DiagnosticLog.LogBytes(StringTable3.GetString("",63501),result);}
 
 DiagnosticLog.PopScope();
 return result;}
 
  public void Seal(string password,byte[] data)
  {
-DiagnosticLog.PushScope(StringTable3.aorw("",60023));
+DiagnosticLog.PushScope(StringTable3.GetString("",60023));
 settings.DeriveKey(password);
 iv=CreateIv(settings,password);
 tag=ComputeTag(settings,iv);
 byte[] buffer=(byte[])data.Clone();
 using(ICryptoTransform encryptor=bms.aact(settings,payloadBlockKey))
 {
- DiagnosticLog.LogBytes(StringTable3.aorw("",59530),buffer);
+ DiagnosticLog.LogBytes(StringTable3.GetString("",59530),buffer);
  bms.aacw(encryptor,buffer,0,buffer.Length);
- DiagnosticLog.LogBytes(StringTable3.aorw("",61525),buffer);}
+ DiagnosticLog.LogBytes(StringTable3.GetString("",61525),buffer);}
 
 payload=buffer;
 DiagnosticLog.PopScope();}
@@ -94,27 +94,27 @@ DiagnosticLog.PopScope();}
  {
 data=null;
 if(iv == null || tag == null)
-{throw new System.InvalidOperationException(StringTable3.aorw("",59148));}
+{throw new System.InvalidOperationException(StringTable3.GetString("",59148));}
 if(payload == null)
-{throw new System.InvalidOperationException(StringTable3.aorw("",59839));}
-DiagnosticLog.PushScope(StringTable3.aorw("",61425));
+{throw new System.InvalidOperationException(StringTable3.GetString("",59839));}
+DiagnosticLog.PushScope(StringTable3.GetString("",61425));
 settings.DeriveKey(password);
 byte[] expected=ComputeTag(settings,iv);
 if(!bms.aacx(expected,tag))
 {
- DiagnosticLog.LogFormat(StringTable3.aorw("",60043),new object[0]);
+ DiagnosticLog.LogFormat(StringTable3.GetString("",60043),new object[0]);
  DiagnosticLog.PopScope();
  return false;}
 
 byte[] buffer=(byte[])payload.Clone();
 using(ICryptoTransform decryptor=bms.aacv(settings,payloadBlockKey))
 {
- DiagnosticLog.LogBytes(StringTable3.aorw("",61973),buffer);
+ DiagnosticLog.LogBytes(StringTable3.GetString("",61973),buffer);
  bms.aacw(decryptor,buffer,0,buffer.Length);
- DiagnosticLog.LogBytes(StringTable3.aorw("",63742),buffer);}
+ DiagnosticLog.LogBytes(StringTable3.GetString("",63742),buffer);}
 
 data=buffer;
-DiagnosticLog.LogFormat(StringTable3.aorw("",61070),new object[0]);
+DiagnosticLog.LogFormat(StringTable3.GetString("",61070),new object[0]);
 DiagnosticLog.PopScope();
 return true;}
 

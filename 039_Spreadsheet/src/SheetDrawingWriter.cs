@@ -22,7 +22,7 @@ class SheetDrawingWriter
     {
         if (index >= this.drawingWriter.ahue.Worksheets.Count)
             throw new SpreadsheetException(StringTable3
-                .aorw("", 63512));
+                .GetString("", 63512));
 
         Worksheet worksheet = this.drawingWriter.ahue.Worksheets[index];
 

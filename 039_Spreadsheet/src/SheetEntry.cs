@@ -28,14 +28,14 @@ internal class SheetEntry
 
     public void WriteXml(System.Xml.XmlWriter xmlWriter)
     {
-        xmlWriter.WriteStartElement(StringTable3.aorw("", 58948));
-        xmlWriter.WriteAttributeString(StringTable3.aorw("", 61122), _name);
-        xmlWriter.WriteAttributeString(StringTable3.aorw("", 62703), _sheetId.ToString());
+        xmlWriter.WriteStartElement(StringTable3.GetString("", 58948));
+        xmlWriter.WriteAttributeString(StringTable3.GetString("", 61122), _name);
+        xmlWriter.WriteAttributeString(StringTable3.GetString("", 62703), _sheetId.ToString());
 
         if (_lockPosition > -1)
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 60642), _lockPosition.ToString());
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 60642), _lockPosition.ToString());
         if (_isFlagged)
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 61945), StringTable3.aorw("", 57846));
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 61945), StringTable3.GetString("", 57846));
         xmlWriter.WriteEndElement();
     }
     #region Private Functions
@@ -51,27 +51,27 @@ internal class SheetEntry
             try
             {
                 keyStr = xmlReader.Name;
-                if (keyStr == StringTable3.aorw("", 57792))
+                if (keyStr == StringTable3.GetString("", 57792))
                 {
                     _lockPosition = ushort.Parse(xmlReader.Value);
                 }
-                else if (keyStr == StringTable3.aorw("", 61697))
+                else if (keyStr == StringTable3.GetString("", 61697))
                 {
-                    _isFlagged = (xmlReader.Value == StringTable3.aorw("", 60994) || xmlReader.Value == StringTable3.aorw("", 57782));
+                    _isFlagged = (xmlReader.Value == StringTable3.GetString("", 60994) || xmlReader.Value == StringTable3.GetString("", 57782));
                 }
-                else if (keyStr == StringTable3.aorw("", 58433))
+                else if (keyStr == StringTable3.GetString("", 58433))
                 {
-                    _isSecondaryFlagged = (xmlReader.Value == StringTable3.aorw("", 60994) || xmlReader.Value == StringTable3.aorw("", 57782));
+                    _isSecondaryFlagged = (xmlReader.Value == StringTable3.GetString("", 60994) || xmlReader.Value == StringTable3.GetString("", 57782));
                 }
-                else if (keyStr == StringTable3.aorw("", 58176))
+                else if (keyStr == StringTable3.GetString("", 58176))
                 {
                     _reservedId = ushort.Parse(xmlReader.Value);
                 }
-                else if (keyStr == StringTable3.aorw("", 62006))
+                else if (keyStr == StringTable3.GetString("", 62006))
                 {
                     _name = xmlReader.Value;
                 }
-                else if (keyStr == StringTable3.aorw("", 59147))
+                else if (keyStr == StringTable3.GetString("", 59147))
                 {
                     _sheetId = ushort.Parse(xmlReader.Value);
                 }

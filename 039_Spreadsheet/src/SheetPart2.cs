@@ -19,7 +19,7 @@ internal class SheetPart2
 
 	#region FIELDS
 
-	private string partUri = StringTable3.aorw("", 60184);
+	private string partUri = StringTable3.GetString("", 60184);
 	private string name;
 	private PackageContext packageContext = null;
 	private RelationshipCollection relationships = null;
@@ -69,7 +69,7 @@ internal class SheetPart2
 	/// <param name="id">Sheet/worksheet ordered number.</param>
 	public SheetPart2(PackageContext package, XmlReader reader, string sheetNodeUri, int id)
 	{
-		partUri = StringTable3.aorw("", 59813);
+		partUri = StringTable3.GetString("", 59813);
 
 		packageContext = null;
 		relationships = null;
@@ -91,8 +91,8 @@ internal class SheetPart2
 		else
 			partUri = sheetNodeUri;
 
-		name = reader.GetAttribute(StringTable3.aorw("", 63691));
-		sheetId = uint.Parse(reader.GetAttribute(StringTable3.aorw("", 62962)), NumberStyles.Integer, CultureInfo.InvariantCulture);
+		name = reader.GetAttribute(StringTable3.GetString("", 63691));
+		sheetId = uint.Parse(reader.GetAttribute(StringTable3.GetString("", 62962)), NumberStyles.Integer, CultureInfo.InvariantCulture);
 		ReadState(reader);
 	}
 
@@ -118,7 +118,7 @@ internal class SheetPart2
 		PrepareFormatRelationships(sourceWorksheet);
 
 		if (sourceWorksheet.atlm != null && sourceWorksheet.atlm.Length > 0)
-			relationships.Add(StringTable3.aorw("", 59163), StringTable3.aorw("", 61609) + sourceWorksheet.atlm);
+			relationships.Add(StringTable3.GetString("", 59163), StringTable3.GetString("", 61609) + sourceWorksheet.atlm);
 	}
 
 	public string Name
@@ -175,7 +175,7 @@ internal class SheetPart2
 		if (worksheet.Pictures.Count > 0 || worksheet.Charts.Count != 0)
 		{
 			drawingPart = new DrawingPart(packageContext, worksheet);
-			relationships.Add(StringTable3.aorw("", 60476), drawingPart.PartName);
+			relationships.Add(StringTable3.GetString("", 60476), drawingPart.PartName);
 			return;
 		}
 
@@ -194,12 +194,12 @@ internal class SheetPart2
 		drawingPath = null;
 
 		{
-			string ruriId = reader.GetAttribute(StringTable3.aorw("", 62802));
+			string ruriId = reader.GetAttribute(StringTable3.GetString("", 62802));
 
 			if (ruriId == null)
 				return;
 
-			partPath = relationships[ruriId].aupg.Replace(StringTable3.aorw("", 59972), StringTable3.aorw("", 62528));
+			partPath = relationships[ruriId].aupg.Replace(StringTable3.GetString("", 59972), StringTable3.GetString("", 62528));
 			drawingPath = partPath;
 		}
 
@@ -226,7 +226,7 @@ internal class SheetPart2
 
 		aggregatePath = null;
 
-		aggregate = reader.GetAttribute(StringTable3.aorw("", 61100));
+		aggregate = reader.GetAttribute(StringTable3.GetString("", 61100));
 
 		if (aggregate == null)
 			return;
@@ -241,7 +241,7 @@ internal class SheetPart2
 
 		for (int i = 0; i < worksheet.atli.Count; i++)
 		{
-			worksheet.atli[i].atfk.aupf = relationships.Add(worksheet.atli[i].atfk.Type, StringTable3.aorw("", 61744) + worksheet.atli[i].atfk.aupg);
+			worksheet.atli[i].atfk.aupf = relationships.Add(worksheet.atli[i].atfk.Type, StringTable3.GetString("", 61744) + worksheet.atli[i].atfk.aupg);
 		}
 	}
 
@@ -257,7 +257,7 @@ internal class SheetPart2
 
 		while (reader.Read() && reader.Depth > eleDepth)
 		{
-			if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 62756))
+			if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 62756))
 			{
 				worksheet.atli.Add(cnm.ajjp(package, relationships, reader));
 			}
@@ -271,8 +271,8 @@ internal class SheetPart2
 			string piExt;
 			StyleConverter.ImageToBytes(worksheet.BackgroundPicture, out piExt, out backgroundImageData);
 
-			backgroundImagePath = string.Format(StringTable3.aorw("", 61225), ++packageContext.auoj, piExt);
-			relationships.Add(StringTable3.aorw("", 58889), backgroundImagePath);
+			backgroundImagePath = string.Format(StringTable3.GetString("", 61225), ++packageContext.auoj, piExt);
+			relationships.Add(StringTable3.GetString("", 58889), backgroundImagePath);
 		}
 	}
 
@@ -281,7 +281,7 @@ internal class SheetPart2
 		backgroundImageData = null;
 		backgroundImagePath = null;
 
-		string ruriId = reader.GetAttribute(StringTable3.aorw("", 59598));
+		string ruriId = reader.GetAttribute(StringTable3.GetString("", 59598));
 
 		if (ruriId == null)
 			return;
@@ -313,7 +313,7 @@ internal class SheetPart2
 			break;
 
 		default:
-			throw new Exception(StringTable3.aorw("", 61756));
+			throw new Exception(StringTable3.GetString("", 61756));
 		}
 	}
 
@@ -321,7 +321,7 @@ internal class SheetPart2
 	{
 		state = SheetState.visible; // default by schema
 
-		string stateValue = reader.GetAttribute(StringTable3.aorw("", 58688));
+		string stateValue = reader.GetAttribute(StringTable3.GetString("", 58688));
 
 		if (stateValue == null)
 			return;
@@ -371,7 +371,7 @@ internal class SheetPart2
 
 		Stream packagePartStream = packageContext.FindEntryStream(partUri);
 		if (packagePartStream == null)
-			throw new OpenXMLParserException(string.Format(StringTable3.aorw("", 62899), name));
+			throw new OpenXMLParserException(string.Format(StringTable3.GetString("", 62899), name));
 
 		XmlTextReader xrpps = new XmlTextReader(packagePartStream);
 		xrpps.XmlResolver = null;
@@ -380,7 +380,7 @@ internal class SheetPart2
 		{
 			while (xrpps.Read())
 			{
-				if (xrpps.IsStartElement() && xrpps.LocalName == StringTable3.aorw("", 58001))
+				if (xrpps.IsStartElement() && xrpps.LocalName == StringTable3.GetString("", 58001))
 				{
 					// make refference to child nodes
 					int wsDepth = xrpps.Depth;
@@ -391,101 +391,101 @@ internal class SheetPart2
 						{
 							string xmlnm = xrpps.LocalName;
 
-							if (xmlnm == StringTable3.aorw("", 62323))
+							if (xmlnm == StringTable3.GetString("", 62323))
 							{
 								PrintSetupSerializer.ReadPrintSetup(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 62934))
+							else if (xmlnm == StringTable3.GetString("", 62934))
 							{
 								rowCount = ReadDimensionRowCount(xrpps);
 							}
-							else if (xmlnm == StringTable3.aorw("", 58157))
+							else if (xmlnm == StringTable3.GetString("", 58157))
 							{
 								SheetViewsSerializer.ReadSheetViews(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 63047))
+							else if (xmlnm == StringTable3.GetString("", 63047))
 							{
 								cqb.ReadSheetFormat(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 62887))
+							else if (xmlnm == StringTable3.GetString("", 62887))
 							{
 								ColumnSerializer.ReadColumns(packageContext, xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 61492))
+							else if (xmlnm == StringTable3.GetString("", 61492))
 							{
 								ReadSheetData(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 59085))
+							else if (xmlnm == StringTable3.GetString("", 59085))
 							{
 								cnn.ajjr(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60546))
+							else if (xmlnm == StringTable3.GetString("", 60546))
 							{
 								SheetProtectionXml.ReadSheetProtection(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60333))
+							else if (xmlnm == StringTable3.GetString("", 60333))
 							{
 								cpd.ajvo(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 58054))
+							else if (xmlnm == StringTable3.GetString("", 58054))
 							{
 								SheetPropertiesSerializer.ReadFromXml(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60805))
+							else if (xmlnm == StringTable3.GetString("", 60805))
 							{
 								if (w.ahfz == null)
 									w.ahfz = new SheetItemList();
 								w.ahfz.Add(RangeGroupSerializer.ReadRangeGroup(xrpps));
 							}
-							else if (xmlnm == StringTable3.aorw("", 59980))
+							else if (xmlnm == StringTable3.GetString("", 59980))
 							{
 								ReadDrawing(xrpps);
 							}
-							else if (xmlnm == StringTable3.aorw("", 58216))
+							else if (xmlnm == StringTable3.GetString("", 58216))
 							{
 								ReadAggregateLink(relationships, xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60759))
+							else if (xmlnm == StringTable3.GetString("", 60759))
 							{
 								ReadBackgroundPicture(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60981))
+							else if (xmlnm == StringTable3.GetString("", 60981))
 							{
 								cnj.ajjj(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 62930))
+							else if (xmlnm == StringTable3.GetString("", 62930))
 							{
 								PageSetupSerializer2.ReadPageSetup(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 59543))
+							else if (xmlnm == StringTable3.GetString("", 59543))
 							{
 								cog.ReadPageSetup(packageContext, relationships, xrpps, w.PageSetup);
 							}
-							else if (xmlnm == StringTable3.aorw("", 57919))
+							else if (xmlnm == StringTable3.GetString("", 57919))
 							{
 								cnf.ajjb(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 62065))
+							else if (xmlnm == StringTable3.GetString("", 62065))
 							{
 								WorksheetHyperlinksSerializer.ReadHyperlinks(relationships, xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 59450))
+							else if (xmlnm == StringTable3.GetString("", 59450))
 							{
 								cnk.ajjl(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 61707))
+							else if (xmlnm == StringTable3.GetString("", 61707))
 							{
 								cmz.ajio(xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 62165))
+							else if (xmlnm == StringTable3.GetString("", 62165))
 							{
 								w.atlj = NamedRangesSerializer.ReadNamedRanges(xrpps);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60159))
+							else if (xmlnm == StringTable3.GetString("", 60159))
 							{
 								ReadFormats(packageContext, xrpps, w);
 							}
-							else if (xmlnm == StringTable3.aorw("", 60807))
+							else if (xmlnm == StringTable3.GetString("", 60807))
 							{
 								ReadUnitReferences(relationships, xrpps, w);
 							}
@@ -501,15 +501,15 @@ internal class SheetPart2
 
 		if (relationships != null)
 		{
-			FormatInfo templatePhisicalName = relationships.FindByType(StringTable3.aorw("", 57945));
+			FormatInfo templatePhisicalName = relationships.FindByType(StringTable3.GetString("", 57945));
 			if (templatePhisicalName != null)
 			{
-				crz templatePart = new crz(packageContext, templatePhisicalName.aupg.Replace(StringTable3.aorw("", 58140), StringTable3.aorw("", 62124)));
+				crz templatePart = new crz(packageContext, templatePhisicalName.aupg.Replace(StringTable3.GetString("", 58140), StringTable3.GetString("", 62124)));
 
 				w.ahga = templatePart.ausc;
 			}
 
-			FormatInfo backgroundPhisicalName = relationships.FindByType(StringTable3.aorw("", 57898));
+			FormatInfo backgroundPhisicalName = relationships.FindByType(StringTable3.GetString("", 57898));
 			if (backgroundPhisicalName != null)
 			{
 				w.atlm = backgroundPhisicalName.aupg;
@@ -524,7 +524,7 @@ internal class SheetPart2
 	{
 		try
 		{
-			string sqref = reader.GetAttribute(StringTable3.aorw("", 58285));
+			string sqref = reader.GetAttribute(StringTable3.GetString("", 58285));
 
 			CellRangeAddress cra = CellRangeAddress.GetCellRangeAddress(sqref);
 
@@ -546,7 +546,7 @@ internal class SheetPart2
 		int id = 0;
 		while (reader.Read() && reader.Depth > cfsDepth)
 		{
-			if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 60402))
+			if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 60402))
 			{
 				cqc.ReadRowElement(packageContext, this, reader, w);
 
@@ -571,7 +571,7 @@ internal class SheetPart2
 
 	private static void ReadAggregateLink(RelationshipCollection rels, XmlReader reader, Worksheet worksheet)
 	{
-		string fl = reader.GetAttribute(StringTable3.aorw("", 59339));
+		string fl = reader.GetAttribute(StringTable3.GetString("", 59339));
 		if (fl == null)
 			return;
 
@@ -583,12 +583,12 @@ internal class SheetPart2
 		int fcsDepth = reader.Depth;
 		while (reader.Read() && reader.Depth > fcsDepth)
 		{
-			if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 61787))
+			if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 61787))
 			{
 				if (worksheet.ahge == null)
 					worksheet.ahge = new List<int>();
 
-				string attrval = reader.GetAttribute(StringTable3.aorw("", 60783));
+				string attrval = reader.GetAttribute(StringTable3.GetString("", 60783));
 				if (attrval != null)
 				{
 					string propval = rels[attrval].aupg;
@@ -608,7 +608,7 @@ internal class SheetPart2
 
 	private void ReadBackgroundPicture(XmlReader reader, Worksheet worksheet)
 	{
-		string uriId = reader.GetAttribute(StringTable3.aorw("", 61336));
+		string uriId = reader.GetAttribute(StringTable3.GetString("", 61336));
 		if (uriId == null)
 			return;
 
@@ -639,14 +639,14 @@ internal class SheetPart2
 		PrepareFormatRelationships(worksheet);
 
 		if (worksheet.atlm != null && worksheet.atlm.Length > 0)
-			relationships.Add(StringTable3.aorw("", 58478), StringTable3.aorw("", 60865) + worksheet.atlm);
+			relationships.Add(StringTable3.GetString("", 58478), StringTable3.GetString("", 60865) + worksheet.atlm);
 
 		printerSettingsId = cog.AddPrinterSettingsPart(packageContext, writer, worksheet.PageSetup);
 
 		writer.StartEntry(PartUri);
 		WriteWorksheetXml(writer.TextWriter, worksheet);
 
-		contentTypes.AddOverride(PartUri, StringTable3.aorw("", 61043));
+		contentTypes.AddOverride(PartUri, StringTable3.GetString("", 61043));
 
 		if (Relationships != null)
 		{
@@ -662,8 +662,8 @@ internal class SheetPart2
 			writer.StartEntry(backgroundImagePath);
 			writer.WriteRawBytes(backgroundImageData);
 
-			contentTypes.AddDefault(StringTable3.aorw("", 61420), StringTable3.aorw("", 58925));
-			contentTypes.AddDefault(StringTable3.aorw("", 62680), StringTable3.aorw("", 59698));
+			contentTypes.AddDefault(StringTable3.GetString("", 61420), StringTable3.GetString("", 58925));
+			contentTypes.AddDefault(StringTable3.GetString("", 62680), StringTable3.GetString("", 59698));
 		}
 
 		if (worksheet.atli == null)
@@ -673,12 +673,12 @@ internal class SheetPart2
 		{
 			if (worksheet.atli[i].atfn != null)
 			{
-				string uriId = worksheet.atli[i].atfk.aupg.Replace(StringTable3.aorw("", 62841), StringTable3.aorw("", 63360));
+				string uriId = worksheet.atli[i].atfk.aupg.Replace(StringTable3.GetString("", 62841), StringTable3.GetString("", 63360));
 
 				writer.StartEntry(uriId);
 				worksheet.atli[i].atfn.afwv(writer.TextWriter);
 
-				contentTypes.AddOverride(uriId, StringTable3.aorw("", 57489));
+				contentTypes.AddOverride(uriId, StringTable3.GetString("", 57489));
 			}
 		}
 	}
@@ -686,17 +686,17 @@ internal class SheetPart2
 	private void WriteWorksheetXml(XmlWriter writer, Worksheet worksheet)
 	{
 		writer.WriteStartDocument(true);
-		writer.WriteStartElement(StringTable3.aorw("", 59434), StringTable3.aorw("", 62435));
+		writer.WriteStartElement(StringTable3.GetString("", 59434), StringTable3.GetString("", 62435));
 
-		writer.WriteAttributeString(StringTable3.aorw("", 61834), StringTable3.aorw("", 58460), null, StringTable3.aorw("", 63140));
+		writer.WriteAttributeString(StringTable3.GetString("", 61834), StringTable3.GetString("", 58460), null, StringTable3.GetString("", 63140));
 
 		if ((aggregatePath != null && aggregatePath.Length > 0) || (worksheet.atli != null && worksheet.atli.Count > 0))
 		{
-			writer.WriteAttributeString(StringTable3.aorw("", 61834), StringTable3.aorw("", 61259), null, StringTable3.aorw("", 58797));
-			writer.WriteAttributeString(StringTable3.aorw("", 61834), StringTable3.aorw("", 58350), null, StringTable3.aorw("", 58411));
-			writer.WriteAttributeString(StringTable3.aorw("", 61834), StringTable3.aorw("", 58537), null, StringTable3.aorw("", 58828));
-			writer.WriteAttributeString(StringTable3.aorw("", 58537), StringTable3.aorw("", 61795), null, StringTable3.aorw("", 59671));
-			writer.WriteAttributeString(StringTable3.aorw("", 61834), StringTable3.aorw("", 59671), null, StringTable3.aorw("", 62674));
+			writer.WriteAttributeString(StringTable3.GetString("", 61834), StringTable3.GetString("", 61259), null, StringTable3.GetString("", 58797));
+			writer.WriteAttributeString(StringTable3.GetString("", 61834), StringTable3.GetString("", 58350), null, StringTable3.GetString("", 58411));
+			writer.WriteAttributeString(StringTable3.GetString("", 61834), StringTable3.GetString("", 58537), null, StringTable3.GetString("", 58828));
+			writer.WriteAttributeString(StringTable3.GetString("", 58537), StringTable3.GetString("", 61795), null, StringTable3.GetString("", 59671));
+			writer.WriteAttributeString(StringTable3.GetString("", 61834), StringTable3.GetString("", 59671), null, StringTable3.GetString("", 62674));
 		}
 
 		// Worksheet parameters
@@ -733,52 +733,52 @@ internal class SheetPart2
 
 		if (drawingPart != null)
 		{
-			writer.WriteStartElement(StringTable3.aorw("", 59912));
+			writer.WriteStartElement(StringTable3.GetString("", 59912));
 			FormatInfo rId = relationships.FindByTarget(drawingPart.PartName);
-			writer.WriteAttributeString(StringTable3.aorw("", 58460), StringTable3.aorw("", 57646), null, rId.aupf);
+			writer.WriteAttributeString(StringTable3.GetString("", 58460), StringTable3.GetString("", 57646), null, rId.aupf);
 			writer.WriteEndElement();
 		}
 		else if (drawingPath != null && drawingPath.Length > 0)
 		{
-			writer.WriteStartElement(StringTable3.aorw("", 59912));
-			string rId = relationships.Add(StringTable3.aorw("", 62027), drawingPath);
-			writer.WriteAttributeString(StringTable3.aorw("", 58460), StringTable3.aorw("", 57646), null, rId);
+			writer.WriteStartElement(StringTable3.GetString("", 59912));
+			string rId = relationships.Add(StringTable3.GetString("", 62027), drawingPath);
+			writer.WriteAttributeString(StringTable3.GetString("", 58460), StringTable3.GetString("", 57646), null, rId);
 			writer.WriteEndElement();
 		}
 
 		if (aggregatePath != null && aggregatePath.Length > 0)
 		{
-			writer.WriteStartElement(StringTable3.aorw("", 63648));
-			string rId = relationships.Add(StringTable3.aorw("", 61565), StringTable3.aorw("", 61944) + aggregatePath);
-			writer.WriteAttributeString(StringTable3.aorw("", 58460), StringTable3.aorw("", 57646), null, rId);
+			writer.WriteStartElement(StringTable3.GetString("", 63648));
+			string rId = relationships.Add(StringTable3.GetString("", 61565), StringTable3.GetString("", 61944) + aggregatePath);
+			writer.WriteAttributeString(StringTable3.GetString("", 58460), StringTable3.GetString("", 57646), null, rId);
 			writer.WriteEndElement();
 		}
 
 		if (backgroundImageData != null)
 		{
-			writer.WriteStartElement(StringTable3.aorw("", 58118));
+			writer.WriteStartElement(StringTable3.GetString("", 58118));
 			FormatInfo p = relationships.FindByTarget(backgroundImagePath);
-			writer.WriteAttributeString(StringTable3.aorw("", 58460), StringTable3.aorw("", 57646), null, p.aupf);
+			writer.WriteAttributeString(StringTable3.GetString("", 58460), StringTable3.GetString("", 57646), null, p.aupf);
 			writer.WriteEndElement();
 		}
 
 		if (worksheet.atli != null && worksheet.atli.Count > 0)
 		{
-			writer.WriteStartElement(StringTable3.aorw("", 63420));
-			writer.WriteAttributeString(StringTable3.aorw("", 59528), StringTable3.aorw("", 58828));
+			writer.WriteStartElement(StringTable3.GetString("", 63420));
+			writer.WriteAttributeString(StringTable3.GetString("", 59528), StringTable3.GetString("", 58828));
 
-			writer.WriteStartElement(StringTable3.aorw("", 62035));
-			writer.WriteAttributeString(StringTable3.aorw("", 60025), StringTable3.aorw("", 58350));
+			writer.WriteStartElement(StringTable3.GetString("", 62035));
+			writer.WriteAttributeString(StringTable3.GetString("", 60025), StringTable3.GetString("", 58350));
 
-			writer.WriteStartElement(StringTable3.aorw("", 63389));
+			writer.WriteStartElement(StringTable3.GetString("", 63389));
 
 			for (int i = 0; i < worksheet.atli.Count; i++)
 			{
-				writer.WriteStartElement(StringTable3.aorw("", 63420));
-				writer.WriteAttributeString(StringTable3.aorw("", 59528), StringTable3.aorw("", 58828));
+				writer.WriteStartElement(StringTable3.GetString("", 63420));
+				writer.WriteAttributeString(StringTable3.GetString("", 59528), StringTable3.GetString("", 58828));
 
-				writer.WriteStartElement(StringTable3.aorw("", 62035));
-				writer.WriteAttributeString(StringTable3.aorw("", 60025), StringTable3.aorw("", 58350));
+				writer.WriteStartElement(StringTable3.GetString("", 62035));
+				writer.WriteAttributeString(StringTable3.GetString("", 60025), StringTable3.GetString("", 58350));
 				cnm.ajjq(writer, worksheet.atli[i]);
 				writer.WriteEndElement();
 
@@ -792,14 +792,14 @@ internal class SheetPart2
 
 		if (worksheet.ahge != null && worksheet.ahge.Count > 0)
 		{
-			writer.WriteStartElement(StringTable3.aorw("", 59275));
-			writer.WriteAttributeString(StringTable3.aorw("", 60857), worksheet.ahge.Count.ToString());
+			writer.WriteStartElement(StringTable3.GetString("", 59275));
+			writer.WriteAttributeString(StringTable3.GetString("", 60857), worksheet.ahge.Count.ToString());
 
 			for (int j = 0; j < worksheet.ahge.Count; j++)
 			{
-				writer.WriteStartElement(StringTable3.aorw("", 63491));
-				string rId = relationships.Add(StringTable3.aorw("", 61663), worksheet.parentWorkbook.ahby[j].atha);
-				writer.WriteAttributeString(StringTable3.aorw("", 58460), StringTable3.aorw("", 57646), null, rId);
+				writer.WriteStartElement(StringTable3.GetString("", 63491));
+				string rId = relationships.Add(StringTable3.GetString("", 61663), worksheet.parentWorkbook.ahby[j].atha);
+				writer.WriteAttributeString(StringTable3.GetString("", 58460), StringTable3.GetString("", 57646), null, rId);
 				writer.WriteEndElement();
 			}
 
@@ -813,7 +813,7 @@ internal class SheetPart2
 
 	private static void WriteSheetData(PackageContext package, XmlWriter writer, Worksheet w)
 	{
-		writer.WriteStartElement(StringTable3.aorw("", 59474));
+		writer.WriteStartElement(StringTable3.GetString("", 59474));
 
 		if (w.NotEmptyRowMin != -1)
 		{

@@ -16,11 +16,11 @@ internal class SheetPropertiesSerializer
             {
                 string name = xmlReader.Name;
 
-                if (name == StringTable3.aorw("", 61591))
+                if (name == StringTable3.GetString("", 61591))
                     sheet.ahfy.IsActive = StyleConverter.ParseFlag(xmlReader.Value);
-                else if (name == StringTable3.aorw("", 61839))
+                else if (name == StringTable3.GetString("", 61839))
                     sheet.ahfy.Offset = uint.Parse(xmlReader.Value, NumberStyles.Integer);
-                else if (name == StringTable3.aorw("", 63708))
+                else if (name == StringTable3.GetString("", 63708))
                     sheet.ahfy.Length = uint.Parse(xmlReader.Value, NumberStyles.Integer);
             }
 
@@ -28,7 +28,7 @@ internal class SheetPropertiesSerializer
             {
                 if (xmlReader.IsStartElement())
                 {
-                    if (xmlReader.LocalName == StringTable3.aorw("", 62385))
+                    if (xmlReader.LocalName == StringTable3.GetString("", 62385))
                     {
                         ChildElementSerializer.ajiv(xmlReader, sheet);
                     }
@@ -41,18 +41,18 @@ internal class SheetPropertiesSerializer
     {
         if (validations != null && validations.Count != 0)
         {
-            xmlWriter.WriteStartElement(StringTable3.aorw("", 62951));
+            xmlWriter.WriteStartElement(StringTable3.GetString("", 62951));
 
-            xmlWriter.WriteAttributeString(StringTable3.aorw("", 57379), validations.Count.ToString(CultureInfo.InvariantCulture));
+            xmlWriter.WriteAttributeString(StringTable3.GetString("", 57379), validations.Count.ToString(CultureInfo.InvariantCulture));
 
             if (validations.IsActive)
-                xmlWriter.WriteAttributeString(StringTable3.aorw("", 58406), StringTable3.aorw("", 58558));
+                xmlWriter.WriteAttributeString(StringTable3.GetString("", 58406), StringTable3.GetString("", 58558));
 
             if (validations.Offset != 0)
-                xmlWriter.WriteAttributeString(StringTable3.aorw("", 60042), validations.Offset.ToString(CultureInfo.InvariantCulture));
+                xmlWriter.WriteAttributeString(StringTable3.GetString("", 60042), validations.Offset.ToString(CultureInfo.InvariantCulture));
 
             if (validations.Length != 0)
-                xmlWriter.WriteAttributeString(StringTable3.aorw("", 60110), validations.Length.ToString(CultureInfo.InvariantCulture));
+                xmlWriter.WriteAttributeString(StringTable3.GetString("", 60110), validations.Length.ToString(CultureInfo.InvariantCulture));
 
             for (int i = 0; i < validations.Count; i++)
             {

@@ -9,13 +9,13 @@ internal class SheetSerializer
 {
     public static void ReadSheet(XmlReader reader, Bytescout.Spreadsheet.Workbook workbook)
     {
-        string service = reader.GetAttribute(StringTable3.aorw("", 58457));
+        string service = reader.GetAttribute(StringTable3.GetString("", 58457));
         if (service == null || service.Length == 0)
-            throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.aorw("", 58457)));
+            throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.GetString("", 58457)));
 
-        string topic = reader.GetAttribute(StringTable3.aorw("", 58594));
+        string topic = reader.GetAttribute(StringTable3.GetString("", 58594));
         if (topic == null || topic.Length == 0)
-            throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.aorw("", 58594)));
+            throw new OpenXMLParserException(string.Format(ResourceStrings.ahit, StringTable3.GetString("", 58594)));
 
         if (reader.IsEmptyElement)
         {
@@ -25,7 +25,7 @@ internal class SheetSerializer
         int depth = reader.Depth;
         while (reader.Read() && reader.Depth > depth)
         {
-            if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 62620))
+            if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 62620))
             {
                 if (reader.IsEmptyElement) continue;
 
@@ -34,7 +34,7 @@ internal class SheetSerializer
 
                 while (reader.Read() && reader.Depth > itemsDepth)
                 {
-                    if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 58219))
+                    if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 58219))
                     {
                         FieldSerializer.ReadField(reader, supBook);
                     }
@@ -60,12 +60,12 @@ internal class SheetSerializer
         else
             topic = workbookPath;
 
-        writer.WriteStartElement(StringTable3.aorw("", 57798));
-        writer.WriteAttributeString(StringTable3.aorw("", 58801), StringTable3.aorw("", 63645), null, StringTable3.aorw("", 62790));
-        writer.WriteAttributeString(StringTable3.aorw("", 61324), service);
-        writer.WriteAttributeString(StringTable3.aorw("", 63109), topic);
+        writer.WriteStartElement(StringTable3.GetString("", 57798));
+        writer.WriteAttributeString(StringTable3.GetString("", 58801), StringTable3.GetString("", 63645), null, StringTable3.GetString("", 62790));
+        writer.WriteAttributeString(StringTable3.GetString("", 61324), service);
+        writer.WriteAttributeString(StringTable3.GetString("", 63109), topic);
 
-        writer.WriteStartElement(StringTable3.aorw("", 61110));
+        writer.WriteStartElement(StringTable3.GetString("", 61110));
 
         for (int i = 0; i < supBook.ajed.auvz; ++i)
         {

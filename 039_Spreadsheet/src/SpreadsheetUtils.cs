@@ -111,7 +111,7 @@ internal class SpreadsheetUtils
 	{
 		if (codePoint < 0 || codePoint > 1114111 || (codePoint >= 55296 && codePoint <= 57343))
 		{
-			throw new ArgumentOutOfRangeException(StringTable3.aorw("", 63283), StringTable3.aorw("", 61162));
+			throw new ArgumentOutOfRangeException(StringTable3.GetString("", 63283), StringTable3.GetString("", 61162));
 		}
 		if (codePoint < 65536)
 		{
@@ -811,7 +811,7 @@ internal class SpreadsheetUtils
 	{
 		if (index < 0)
 		{
-			throw new SpreadsheetReferenceException(StringTable3.aorw("", 60881));
+			throw new SpreadsheetReferenceException(StringTable3.GetString("", 60881));
 		}
 		index++;
 		string text = "";
@@ -832,21 +832,21 @@ internal class SpreadsheetUtils
 	{
 		if (name.Length > 3)
 		{
-			throw new SpreadsheetReferenceException(StringTable3.aorw("", 60502));
+			throw new SpreadsheetReferenceException(StringTable3.GetString("", 60502));
 		}
 		name = name.ToUpper();
 		byte baseChar = 64;
 		ushort result = (byte)((byte)name[name.Length - 1] - baseChar - 1);
 		if (result > 25)
 		{
-			throw new SpreadsheetReferenceException(StringTable3.aorw("", 60502));
+			throw new SpreadsheetReferenceException(StringTable3.GetString("", 60502));
 		}
 		for (int position = name.Length - 1; position > 0; position--)
 		{
 			int digit = (byte)name[position - 1] - baseChar;
 			if (digit > 26)
 			{
-				throw new SpreadsheetReferenceException(StringTable3.aorw("", 60502));
+				throw new SpreadsheetReferenceException(StringTable3.GetString("", 60502));
 			}
 			result += (ushort)(digit * Math.Pow(26.0, name.Length - position));
 		}

@@ -196,37 +196,37 @@ internal class StyleConverter
 
 	public static Color ParseSystemColor(string name)
 	{
-		if (name == StringTable3.aorw("", 57546)) return SystemColors.ControlDark;
-		if (name == StringTable3.aorw("", 60182)) return SystemColors.ControlLight;
-		if (name == StringTable3.aorw("", 60607)) return SystemColors.ActiveBorder;
-		if (name == StringTable3.aorw("", 57811)) return SystemColors.ActiveCaption;
-		if (name == StringTable3.aorw("", 58857)) return SystemColors.AppWorkspace;
-		if (name == StringTable3.aorw("", 62687)) return SystemColors.Desktop;
-		if (name == StringTable3.aorw("", 57503)) return SystemColors.ButtonFace;
-		if (name == StringTable3.aorw("", 57698)) return SystemColors.ButtonHighlight;
-		if (name == StringTable3.aorw("", 60126)) return SystemColors.ButtonShadow;
-		if (name == StringTable3.aorw("", 59155)) return SystemColors.GradientActiveCaption;
-		if (name == StringTable3.aorw("", 58526)) return SystemColors.GradientInactiveCaption;
-		if (name == StringTable3.aorw("", 58026)) return SystemColors.MenuBar;
-		if (name == StringTable3.aorw("", 63105)) return SystemColors.MenuHighlight;
-		if (name == StringTable3.aorw("", 58857)) return SystemColors.ControlText;
-		if (name == StringTable3.aorw("", 61798)) return SystemColors.ControlText;
-		if (name == StringTable3.aorw("", 58849)) return SystemColors.GrayText;
-		if (name == StringTable3.aorw("", 59550)) return SystemColors.Highlight;
-		if (name == StringTable3.aorw("", 62509)) return SystemColors.HighlightText;
-		if (name == StringTable3.aorw("", 59215)) return SystemColors.HotTrack;
-		if (name == StringTable3.aorw("", 60405)) return SystemColors.InactiveBorder;
-		if (name == StringTable3.aorw("", 61726)) return SystemColors.InactiveCaption;
-		if (name == StringTable3.aorw("", 61974)) return SystemColors.InactiveCaptionText;
-		if (name == StringTable3.aorw("", 60136)) return SystemColors.Info;
-		if (name == StringTable3.aorw("", 59358)) return SystemColors.InfoText;
-		if (name == StringTable3.aorw("", 57757)) return SystemColors.Menu;
-		if (name == StringTable3.aorw("", 60085)) return SystemColors.MenuText;
-		if (name == StringTable3.aorw("", 60825)) return SystemColors.ScrollBar;
-		if (name == StringTable3.aorw("", 58799)) return SystemColors.Window;
-		if (name == StringTable3.aorw("", 57900)) return SystemColors.WindowFrame;
-		if (name == StringTable3.aorw("", 59552)) return SystemColors.WindowText;
-		throw new OpenXMLParserException(StringTable3.aorw("", 61088));
+		if (name == StringTable3.GetString("", 57546)) return SystemColors.ControlDark;
+		if (name == StringTable3.GetString("", 60182)) return SystemColors.ControlLight;
+		if (name == StringTable3.GetString("", 60607)) return SystemColors.ActiveBorder;
+		if (name == StringTable3.GetString("", 57811)) return SystemColors.ActiveCaption;
+		if (name == StringTable3.GetString("", 58857)) return SystemColors.AppWorkspace;
+		if (name == StringTable3.GetString("", 62687)) return SystemColors.Desktop;
+		if (name == StringTable3.GetString("", 57503)) return SystemColors.ButtonFace;
+		if (name == StringTable3.GetString("", 57698)) return SystemColors.ButtonHighlight;
+		if (name == StringTable3.GetString("", 60126)) return SystemColors.ButtonShadow;
+		if (name == StringTable3.GetString("", 59155)) return SystemColors.GradientActiveCaption;
+		if (name == StringTable3.GetString("", 58526)) return SystemColors.GradientInactiveCaption;
+		if (name == StringTable3.GetString("", 58026)) return SystemColors.MenuBar;
+		if (name == StringTable3.GetString("", 63105)) return SystemColors.MenuHighlight;
+		if (name == StringTable3.GetString("", 58857)) return SystemColors.ControlText;
+		if (name == StringTable3.GetString("", 61798)) return SystemColors.ControlText;
+		if (name == StringTable3.GetString("", 58849)) return SystemColors.GrayText;
+		if (name == StringTable3.GetString("", 59550)) return SystemColors.Highlight;
+		if (name == StringTable3.GetString("", 62509)) return SystemColors.HighlightText;
+		if (name == StringTable3.GetString("", 59215)) return SystemColors.HotTrack;
+		if (name == StringTable3.GetString("", 60405)) return SystemColors.InactiveBorder;
+		if (name == StringTable3.GetString("", 61726)) return SystemColors.InactiveCaption;
+		if (name == StringTable3.GetString("", 61974)) return SystemColors.InactiveCaptionText;
+		if (name == StringTable3.GetString("", 60136)) return SystemColors.Info;
+		if (name == StringTable3.GetString("", 59358)) return SystemColors.InfoText;
+		if (name == StringTable3.GetString("", 57757)) return SystemColors.Menu;
+		if (name == StringTable3.GetString("", 60085)) return SystemColors.MenuText;
+		if (name == StringTable3.GetString("", 60825)) return SystemColors.ScrollBar;
+		if (name == StringTable3.GetString("", 58799)) return SystemColors.Window;
+		if (name == StringTable3.GetString("", 57900)) return SystemColors.WindowFrame;
+		if (name == StringTable3.GetString("", 59552)) return SystemColors.WindowText;
+		throw new OpenXMLParserException(StringTable3.GetString("", 61088));
 	}
 
 	public static Color ParseNamedColor(string name)
@@ -548,17 +548,17 @@ internal class StyleConverter
 	public static ValueKind ParseBorderStyle(string value)
 	{
 		string lowerValue = value.Trim().ToLower();
-		if (lowerValue == StringTable3.aorw("", 62632)) return ValueKind.None;
-		if (lowerValue == StringTable3.aorw("", 58134)) return ValueKind.Thin;
-		if (lowerValue == StringTable3.aorw("", 62950)) return ValueKind.Medium;
-		if (lowerValue == StringTable3.aorw("", 63630)) return ValueKind.Dashed;
-		if (lowerValue == StringTable3.aorw("", 62765)) return ValueKind.Dotted;
-		if (lowerValue == StringTable3.aorw("", 62047)) return ValueKind.Thick;
-		if (lowerValue == StringTable3.aorw("", 61531)) return ValueKind.Double;
-		if (lowerValue == StringTable3.aorw("", 63548)) return ValueKind.Hair;
-		if (lowerValue == StringTable3.aorw("", 60328)) return ValueKind.MediumDashed;
-		if (lowerValue == StringTable3.aorw("", 63592)) return ValueKind.DashDot;
-		if (lowerValue == StringTable3.aorw("", 57832)) return ValueKind.MediumDashDot;
+		if (lowerValue == StringTable3.GetString("", 62632)) return ValueKind.None;
+		if (lowerValue == StringTable3.GetString("", 58134)) return ValueKind.Thin;
+		if (lowerValue == StringTable3.GetString("", 62950)) return ValueKind.Medium;
+		if (lowerValue == StringTable3.GetString("", 63630)) return ValueKind.Dashed;
+		if (lowerValue == StringTable3.GetString("", 62765)) return ValueKind.Dotted;
+		if (lowerValue == StringTable3.GetString("", 62047)) return ValueKind.Thick;
+		if (lowerValue == StringTable3.GetString("", 61531)) return ValueKind.Double;
+		if (lowerValue == StringTable3.GetString("", 63548)) return ValueKind.Hair;
+		if (lowerValue == StringTable3.GetString("", 60328)) return ValueKind.MediumDashed;
+		if (lowerValue == StringTable3.GetString("", 63592)) return ValueKind.DashDot;
+		if (lowerValue == StringTable3.GetString("", 57832)) return ValueKind.MediumDashDot;
 		throw new InvalidCastException();
 	}
 

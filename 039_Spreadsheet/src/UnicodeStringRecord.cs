@@ -32,7 +32,7 @@ internal class UnicodeStringRecord : ShowFlagRecord
 	{
 		if (text.Length > 255)
 		{
-			throw new SpreadsheetException(StringTable3.aorw("", 61180));
+			throw new SpreadsheetException(StringTable3.GetString("", 61180));
 		}
 		ByteList list = new ByteList();
 		byte[] value = StringCodec.EncodeLengthPrefixed(text);

@@ -56,7 +56,7 @@ internal class WorkbookExporter
 
 			_Charts.Add(chart);
 
-			string id = _XmlParts.Add(StringTable3.aorw("", 60627), chart.PartName);
+			string id = _XmlParts.Add(StringTable3.GetString("", 60627), chart.PartName);
 			_ParentChartsRelationID.Add(id);
 		}
 
@@ -72,18 +72,18 @@ internal class WorkbookExporter
 				SheetPart2 sheet = new SheetPart2(_XlsxFile, ws);
 				_Sheets.Add(sheet);
 
-				string id = _XmlParts.Add(StringTable3.aorw("", 58339), sheet.PartUri);
+				string id = _XmlParts.Add(StringTable3.GetString("", 58339), sheet.PartUri);
 				_ParentSheetsRelationID.Add(id);
 			}
 		}
 
-		_XmlParts.Add(StringTable3.aorw("", 60429), _XlsxFile.auoe.ausu);
+		_XmlParts.Add(StringTable3.GetString("", 60429), _XlsxFile.auoe.ausu);
 
 		if (spreadsheet.Workbook.atlc != null)
 		{
-			_RevisionLogSavedPath = StringTable3.aorw("", 60431);
+			_RevisionLogSavedPath = StringTable3.GetString("", 60431);
 			_RevisionLogStream = spreadsheet.Workbook.atlc;
-			_XmlParts.Add(StringTable3.aorw("", 62400), StringTable3.aorw("", 57986));
+			_XmlParts.Add(StringTable3.GetString("", 62400), StringTable3.GetString("", 57986));
 		}
 
 		if (spreadsheet.Workbook.ahdb != null)
@@ -92,7 +92,7 @@ internal class WorkbookExporter
 
 			for (int i = 0; i < spreadsheet.Workbook.ahdb.Count; i++)
 			{
-				string relID = _XmlParts.Add(StringTable3.aorw("", 57450), spreadsheet.Workbook.ahdb.GetValueAt(i));
+				string relID = _XmlParts.Add(StringTable3.GetString("", 57450), spreadsheet.Workbook.ahdb.GetValueAt(i));
 				_SupportingWorkbookXml.Add(spreadsheet.Workbook.ahdb.GetKeyAt(i), relID);
 			}
 		}
@@ -171,7 +171,7 @@ internal class WorkbookExporter
 		{
 			z.StartEntry(_RevisionLogSavedPath);
 			z.CopyToEntry(_RevisionLogStream);
-			contentTypes.AddOverride(_RevisionLogSavedPath, StringTable3.aorw("", 60097));
+			contentTypes.AddOverride(_RevisionLogSavedPath, StringTable3.GetString("", 60097));
 		}
 
 		if (workbook.externalSheets != null && workbook.externalSheets.Count > 0)
@@ -185,7 +185,7 @@ internal class WorkbookExporter
 				if (workbook.externalSheets[i].auiu == NameKind.External || workbook.externalSheets[i].auiu == NameKind.ExternalDde)
 				{
 					string path = ExternalLinkPart.WriteExternalLink(contentTypes, z, i, workbook.externalSheets[i]);
-					string relID = _XmlParts.Add(StringTable3.aorw("", 60909), path);
+					string relID = _XmlParts.Add(StringTable3.GetString("", 60909), path);
 					_ExternalLinksRelationsID.Add(relID);
 					_DrawingTargets.Add(workbook.externalSheets[i].auiv);
 				}
@@ -216,23 +216,23 @@ internal class WorkbookExporter
 		z.StartEntry(PackagePath);
 		WriteWorkbook(workbook, z.TextWriter);
 
-		if (_XlsxFile.auof.autb != 0) _XmlParts.Add(StringTable3.aorw("", 58107), _XlsxFile.auof.ausz);
+		if (_XlsxFile.auof.autb != 0) _XmlParts.Add(StringTable3.GetString("", 58107), _XlsxFile.auof.ausz);
 
 		z.StartEntry(_XmlParts.PartPath);
 		_XmlParts.WriteRelationships(PackagePath, z.TextWriter);
 
 		if (_RevisionLogStream != null)
-			contentTypes.AddOverride(PackagePath, StringTable3.aorw("", 59657));
+			contentTypes.AddOverride(PackagePath, StringTable3.GetString("", 59657));
 		else
-			contentTypes.AddOverride(PackagePath, StringTable3.aorw("", 58499));
+			contentTypes.AddOverride(PackagePath, StringTable3.GetString("", 58499));
 	}
 
 	private void WriteWorkbook(Bytescout.Spreadsheet.Workbook workbook, XmlWriter w)
 	{
 		w.WriteStartDocument(true);
 
-		w.WriteStartElement("workbook", StringTable3.aorw("", 60937));
-		w.WriteAttributeString("xmlns", "r", null, StringTable3.aorw("", 58187));
+		w.WriteStartElement("workbook", StringTable3.GetString("", 60937));
+		w.WriteAttributeString("xmlns", "r", null, StringTable3.GetString("", 58187));
 
 		WriteFileVersion(w);
 		WorkbookFileSharingSerializer.WriteFileSharing(w, workbook);
@@ -251,11 +251,11 @@ internal class WorkbookExporter
 
 	private void WriteFileVersion(XmlWriter w)
 	{
-		w.WriteStartElement(StringTable3.aorw("", 62714));
-		w.WriteAttributeString(StringTable3.aorw("", 59495), StringTable3.aorw("", 63732));
-		w.WriteAttributeString(StringTable3.aorw("", 63023), StringTable3.aorw("", 59122));
-		w.WriteAttributeString(StringTable3.aorw("", 63597), StringTable3.aorw("", 59122));
-		w.WriteAttributeString(StringTable3.aorw("", 62164), TrialLicense.GetAssemblyVersion());
+		w.WriteStartElement(StringTable3.GetString("", 62714));
+		w.WriteAttributeString(StringTable3.GetString("", 59495), StringTable3.GetString("", 63732));
+		w.WriteAttributeString(StringTable3.GetString("", 63023), StringTable3.GetString("", 59122));
+		w.WriteAttributeString(StringTable3.GetString("", 63597), StringTable3.GetString("", 59122));
+		w.WriteAttributeString(StringTable3.GetString("", 62164), TrialLicense.GetAssemblyVersion());
 		w.WriteEndElement();
 	}
 
@@ -275,7 +275,7 @@ internal class WorkbookExporter
 			writer.WriteAttributeString("sheetId", (++sheetId).ToString());
 
 			string id = _ParentChartsRelationID[c] as string;
-			writer.WriteAttributeString(StringTable3.aorw("", 58810), StringTable3.aorw("", 58867), StringTable3.aorw("", 60824), id);
+			writer.WriteAttributeString(StringTable3.GetString("", 58810), StringTable3.GetString("", 58867), StringTable3.GetString("", 60824), id);
 
 			if (chart.State != Bytescout.Spreadsheet.OpenXML.Types.SheetState.visible)
 				writer.WriteAttributeString("state", StyleConverter.ToCamelCase(chart.State.ToString()));
@@ -291,7 +291,7 @@ internal class WorkbookExporter
 
 			writer.WriteAttributeString("name", sheet.Name);
 			writer.WriteAttributeString("sheetId", sheet.SheetId.ToString());
-			writer.WriteAttributeString(StringTable3.aorw("", 58810), StringTable3.aorw("", 58867), StringTable3.aorw("", 60824), _ParentSheetsRelationID[ws]);
+			writer.WriteAttributeString(StringTable3.GetString("", 58810), StringTable3.GetString("", 58867), StringTable3.GetString("", 60824), _ParentSheetsRelationID[ws]);
 
 			if (sheet.State != Bytescout.Spreadsheet.OpenXML.Types.SheetState.visible)
 				writer.WriteAttributeString("state", StyleConverter.ToCamelCase(sheet.State.ToString()));
@@ -312,7 +312,7 @@ internal class WorkbookExporter
 		{
 			w.WriteStartElement("drawing");
 
-			w.WriteAttributeString("r", "id", StringTable3.aorw("", 58925), _ExternalLinksRelationsID[i]);
+			w.WriteAttributeString("r", "id", StringTable3.GetString("", 58925), _ExternalLinksRelationsID[i]);
 
 			w.WriteEndElement();
 		}
@@ -341,13 +341,13 @@ internal class WorkbookExporter
 	{
 		if (_SupportingWorkbookXml == null || _SupportingWorkbookXml.Count <= 0) return;
 
-		w.WriteStartElement(StringTable3.aorw("", 62739));
+		w.WriteStartElement(StringTable3.GetString("", 62739));
 
 		for (int i = 0; i < _SupportingWorkbookXml.Count; i++)
 		{
-			w.WriteStartElement(StringTable3.aorw("", 60828));
-			w.WriteAttributeString(StringTable3.aorw("", 57572), _SupportingWorkbookXml.GetKeyAt(i).ToString());
-			w.WriteAttributeString(StringTable3.aorw("", 58714), StringTable3.aorw("", 62829), StringTable3.aorw("", 57991), _SupportingWorkbookXml.GetValueAt(i));
+			w.WriteStartElement(StringTable3.GetString("", 60828));
+			w.WriteAttributeString(StringTable3.GetString("", 57572), _SupportingWorkbookXml.GetKeyAt(i).ToString());
+			w.WriteAttributeString(StringTable3.GetString("", 58714), StringTable3.GetString("", 62829), StringTable3.GetString("", 57991), _SupportingWorkbookXml.GetValueAt(i));
 			w.WriteEndElement();
 		}
 
@@ -362,10 +362,10 @@ internal class WorkbookExporter
 
 		while (reader.Read() && reader.Depth > depth)
 		{
-			if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 60568))
+			if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 60568))
 			{
 				string directory = Path.GetDirectoryName(_Path);
-				string target = _XmlParts[reader.GetAttribute(StringTable3.aorw("", 60507))].aupg;
+				string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 60507))].aupg;
 				target = Path.Combine(directory, target);
 				target = target.Replace(Path.DirectorySeparatorChar, '/');
 
@@ -380,8 +380,8 @@ internal class WorkbookExporter
 	{
 		if (_SupportingWorkbookXml == null) _SupportingWorkbookXml = new UintStringMap();
 
-		uint cacheId = uint.Parse(reader.GetAttribute(StringTable3.aorw("", 59583)), NumberStyles.Integer);
-		string target = _XmlParts[reader.GetAttribute(StringTable3.aorw("", 58096))].aupg;
+		uint cacheId = uint.Parse(reader.GetAttribute(StringTable3.GetString("", 59583)), NumberStyles.Integer);
+		string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 58096))].aupg;
 
 		_SupportingWorkbookXml.Add(cacheId, target);
 	}
@@ -390,9 +390,9 @@ internal class WorkbookExporter
 	{
 		_Sheets = new SheetList();
 
-		_Path = _XlsxFile.auob.GetOverride(StringTable3.aorw("", 62658));
+		_Path = _XlsxFile.auob.GetOverride(StringTable3.GetString("", 62658));
 		if (_Path == null)
-			_Path = _XlsxFile.auob.GetOverride(StringTable3.aorw("", 60758));
+			_Path = _XlsxFile.auob.GetOverride(StringTable3.GetString("", 60758));
 
 		_XmlParts = new RelationshipCollection(_XlsxFile, _Path);
 
@@ -406,17 +406,17 @@ internal class WorkbookExporter
 		{
 			string fileName = _XlsxFile.auon[i].FileName;
 
-			if (fileName.IndexOf(StringTable3.aorw("", 57391)) > -1
-				|| fileName.IndexOf(StringTable3.aorw("", 61229)) > -1
-				|| fileName.IndexOf(StringTable3.aorw("", 62694)) > -1
-				|| fileName.IndexOf(StringTable3.aorw("", 57806)) > -1
-				|| fileName.IndexOf(StringTable3.aorw("", 61399)) > -1
-				|| fileName.IndexOf(StringTable3.aorw("", 62506)) > -1)
+			if (fileName.IndexOf(StringTable3.GetString("", 57391)) > -1
+				|| fileName.IndexOf(StringTable3.GetString("", 61229)) > -1
+				|| fileName.IndexOf(StringTable3.GetString("", 62694)) > -1
+				|| fileName.IndexOf(StringTable3.GetString("", 57806)) > -1
+				|| fileName.IndexOf(StringTable3.GetString("", 61399)) > -1
+				|| fileName.IndexOf(StringTable3.GetString("", 62506)) > -1)
 				_Streams.Add(_XlsxFile.auon[i]);
 
-			if (fileName.IndexOf(StringTable3.aorw("", 60007)) > -1) partCount++;
+			if (fileName.IndexOf(StringTable3.GetString("", 60007)) > -1) partCount++;
 
-			if (fileName.IndexOf(StringTable3.aorw("", 57806)) > -1)
+			if (fileName.IndexOf(StringTable3.GetString("", 57806)) > -1)
 			{
 				if (images == null) images = new List<Image>();
 
@@ -432,8 +432,8 @@ internal class WorkbookExporter
 			}
 		}
 
-		_RevisionLogSavedPath = _XlsxFile.auob.GetOverride(StringTable3.aorw("", 59187));
-		_TablePaths = _XlsxFile.auob.GetOverrideList(StringTable3.aorw("", 57640));
+		_RevisionLogSavedPath = _XlsxFile.auob.GetOverride(StringTable3.GetString("", 59187));
+		_TablePaths = _XlsxFile.auob.GetOverrideList(StringTable3.GetString("", 57640));
 
 		XmlTextReader reader = new XmlTextReader(stream);
 		reader.DtdProcessing = DtdProcessing.Ignore;
@@ -445,9 +445,9 @@ internal class WorkbookExporter
 		if (_Streams.ataw > 0) _Workbook.atld = _Streams;
 
 		CultureInfo locale = _Workbook.Locale;
-		_Workbook.Locale = new CultureInfo(StringTable3.aorw("", 62852));
+		_Workbook.Locale = new CultureInfo(StringTable3.GetString("", 62852));
 		CultureInfo functionsLocale = _Workbook.AddInFunctionsNamesLocale;
-		_Workbook.AddInFunctionsNamesLocale = new CultureInfo(StringTable3.aorw("", 62852));
+		_Workbook.AddInFunctionsNamesLocale = new CultureInfo(StringTable3.GetString("", 62852));
 
 		_Workbook.DefaultFont = _XlsxFile.auoe.ausp[0].aumt;
 
@@ -483,7 +483,7 @@ internal class WorkbookExporter
 		{
 			while (reader.Read())
 			{
-				if (!reader.IsStartElement() || reader.LocalName != StringTable3.aorw("", 63242)) continue;
+				if (!reader.IsStartElement() || reader.LocalName != StringTable3.GetString("", 63242)) continue;
 
 				int depth = reader.Depth;
 
@@ -493,28 +493,28 @@ internal class WorkbookExporter
 
 					string name = reader.LocalName;
 
-					if (name == StringTable3.aorw("", 61418))
+					if (name == StringTable3.GetString("", 61418))
 					{
 						WorkbookFileSharingSerializer.ReadFileSharing(reader, _Workbook);
 					}
-					else if (name == StringTable3.aorw("", 59562))
+					else if (name == StringTable3.GetString("", 59562))
 					{
 						WorkbookProtectionXml.ReadWorkbookProtection(reader, _Workbook);
 					}
-					else if (name == StringTable3.aorw("", 61488))
+					else if (name == StringTable3.GetString("", 61488))
 					{
 						WorkbookViewSerializer.ReadWorkbookView(reader, _Workbook.WorkbookView);
 					}
-					else if (name == StringTable3.aorw("", 63435))
+					else if (name == StringTable3.GetString("", 63435))
 					{
 						ReadSheets(reader, sheetIndex);
 						sheetIndex++;
 					}
-					else if (name == StringTable3.aorw("", 60145))
+					else if (name == StringTable3.GetString("", 60145))
 					{
 						autoCalculation = CalcPropertiesSerializer.ReadAutoCalculation(reader);
 					}
-					else if (name == StringTable3.aorw("", 62403))
+					else if (name == StringTable3.GetString("", 62403))
 					{
 						if (!reader.IsEmptyElement)
 						{
@@ -522,14 +522,14 @@ internal class WorkbookExporter
 
 							while (reader.Read() && reader.Depth > namesDepth)
 							{
-								if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 57762))
+								if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 57762))
 								{
 									_Workbook.Names.Add(DefinedNameSerializer.ReadDefinedName(reader, _Workbook));
 								}
 							}
 						}
 					}
-					else if (name == StringTable3.aorw("", 60156))
+					else if (name == StringTable3.GetString("", 60156))
 					{
 						if (!reader.IsEmptyElement)
 						{
@@ -537,10 +537,10 @@ internal class WorkbookExporter
 
 							while (reader.Read() && reader.Depth > linksDepth)
 							{
-								if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 62850))
+								if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 62850))
 								{
 									string directory = Path.GetDirectoryName(_Path);
-									string target = _XmlParts[reader.GetAttribute(StringTable3.aorw("", 63051))].aupg;
+									string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 63051))].aupg;
 									target = Path.Combine(directory, target);
 									target = target.Replace(Path.DirectorySeparatorChar, '/');
 
@@ -549,7 +549,7 @@ internal class WorkbookExporter
 							}
 						}
 					}
-					else if (name == StringTable3.aorw("", 62823))
+					else if (name == StringTable3.GetString("", 62823))
 					{
 						if (!reader.IsEmptyElement)
 						{
@@ -557,7 +557,7 @@ internal class WorkbookExporter
 
 							while (reader.Read() && reader.Depth > cachesDepth)
 							{
-								if (reader.IsStartElement() && reader.LocalName == StringTable3.aorw("", 58231)) ReadCacheReference(reader);
+								if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 58231)) ReadCacheReference(reader);
 							}
 						}
 					}

@@ -12,7 +12,7 @@ namespace Bytescout.Spreadsheet
 
         public void WriteXml(XmlWriter xml_writer)
         {
-            xml_writer.WriteAttributeString(StringTable3.aorw("1#[x89;]z", 61828), StringTable3.aorw("1z7z<14z4z84z", 62698));
+            xml_writer.WriteAttributeString(StringTable3.GetString("1#[x89;]z", 61828), StringTable3.GetString("1z7z<14z4z84z", 62698));
         }
     }
 

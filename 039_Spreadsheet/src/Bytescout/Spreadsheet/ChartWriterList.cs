@@ -19,7 +19,7 @@ namespace Bytescout.Spreadsheet
             for (int i = 0; i < this.writers.Count; i++)
             {
                 ChartWriter2 writer = this.writers[i] as ChartWriter2;
-                xml_writer.WriteStartElement(StringTable3.aorw("1", 60133));
+                xml_writer.WriteStartElement(StringTable3.GetString("1", 60133));
                 writer.WriteXml(xml_writer);
                 xml_writer.WriteEndElement();
             }
