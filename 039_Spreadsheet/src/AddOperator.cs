@@ -36,6 +36,6 @@ internal class AddOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(5520);
+    return StringLookup.GetString(5520);
   }
 }

@@ -34,29 +34,29 @@ internal partial class ArrayConstant : ConstantToken
 	public static ListSeparators GetListSeparators(CultureInfo culture)
 	{
 		ListSeparators offsetInfo = new ListSeparators();
-		offsetInfo.yto = ResourceLookup.abeh(3622);
+		offsetInfo.yto = ResourceLookup.GetString(3622);
 		// ytp goes between columns and yto between rows. The column separator depends on the
 		// culture's decimal separator, so numbers written with that separator stay unambiguous.
-		if (culture.NumberFormat.NumberDecimalSeparator == ResourceLookup.abeh(2925))
+		if (culture.NumberFormat.NumberDecimalSeparator == ResourceLookup.GetString(2925))
 		{
-			offsetInfo.ytp = ResourceLookup.abeh(4435);
+			offsetInfo.ytp = ResourceLookup.GetString(4435);
 		}
 		else
 		{
-			offsetInfo.ytp = ResourceLookup.abeh(2925);
+			offsetInfo.ytp = ResourceLookup.GetString(2925);
 		}
 
-		if (culture.TwoLetterISOLanguageName == ResourceLookup.abeh(170353))
+		if (culture.TwoLetterISOLanguageName == ResourceLookup.GetString(170353))
 		{
-			offsetInfo.ytp = ResourceLookup.abeh(3622);
-			offsetInfo.yto = ResourceLookup.abeh(5518);
+			offsetInfo.ytp = ResourceLookup.GetString(3622);
+			offsetInfo.yto = ResourceLookup.GetString(5518);
 		}
 
 		// The row separator must differ from both the column separator and the decimal separator;
 		// otherwise it is replaced.
 		if (offsetInfo.ytp == offsetInfo.yto || culture.NumberFormat.NumberDecimalSeparator == offsetInfo.yto)
 		{
-			offsetInfo.yto = ResourceLookup.abeh(39393);
+			offsetInfo.yto = ResourceLookup.GetString(39393);
 		}
 
 		return offsetInfo;
@@ -110,7 +110,7 @@ internal partial class ArrayConstant : ConstantToken
 						// Strings have variable length, so the offset advances by the size
 						// ConstantValue reports plus the type byte.
 						ConstantValue form = new ConstantValue(wfu, (uint)(referenceValue + 1));
-						sb.Append(ResourceLookup.abeh(5381) + form.agir + ResourceLookup.abeh(5381));
+						sb.Append(ResourceLookup.GetString(5381) + form.agir + ResourceLookup.GetString(5381));
 						referenceValue += (ushort)(form.agiq + 1);
 						ytt[j, i] = form.agir;
 						break;
@@ -118,12 +118,12 @@ internal partial class ArrayConstant : ConstantToken
 						EnsureAvailable(referenceValue + 1, 1);
 						if (wfu[referenceValue + 1] != 0)
 						{
-							sb.Append(ResourceLookup.abeh(74103));
+							sb.Append(ResourceLookup.GetString(74103));
 							ytt[j, i] = true;
 						}
 						else
 						{
-							sb.Append(ResourceLookup.abeh(74097));
+							sb.Append(ResourceLookup.GetString(74097));
 							ytt[j, i] = false;
 						}
 
@@ -137,8 +137,8 @@ internal partial class ArrayConstant : ConstantToken
 						break;
 					// Unknown types still advance 9 bytes so the following elements stay aligned.
 					default:
-						sb.Append(ResourceLookup.abeh(170356));
-						ytt[j, i] = ResourceLookup.abeh(170356);
+						sb.Append(ResourceLookup.GetString(170356));
+						ytt[j, i] = ResourceLookup.GetString(170356);
 						referenceValue += 9;
 						break;
 				}
@@ -179,6 +179,6 @@ internal partial class ArrayConstant : ConstantToken
 
 	public override string ToString()
 	{
-		return ResourceLookup.abeh(22477) + this.yts + ResourceLookup.abeh(57158);
+		return ResourceLookup.GetString(22477) + this.yts + ResourceLookup.GetString(57158);
 	}
 }

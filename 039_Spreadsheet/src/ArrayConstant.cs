@@ -38,20 +38,20 @@ internal partial class ArrayConstant : ArrayBase
   public static FormatInfo CreateFormatInfo(CultureInfo culture)
   {
     FormatInfo info = default(FormatInfo);
-    info.yve = StringLookup.abga(3622);
-    if (culture.NumberFormat.NumberDecimalSeparator == StringLookup.abga(2925))
-      info.yvf = StringLookup.abga(4435);
+    info.yve = StringLookup.GetString(3622);
+    if (culture.NumberFormat.NumberDecimalSeparator == StringLookup.GetString(2925))
+      info.yvf = StringLookup.GetString(4435);
     else
-      info.yvf = StringLookup.abga(2925);
-    if (culture.TwoLetterISOLanguageName == StringLookup.abga(170453))
+      info.yvf = StringLookup.GetString(2925);
+    if (culture.TwoLetterISOLanguageName == StringLookup.GetString(170453))
     {
-      info.yvf = StringLookup.abga(3622);
-      info.yve = StringLookup.abga(5518);
+      info.yvf = StringLookup.GetString(3622);
+      info.yve = StringLookup.GetString(5518);
     }
     // When the row separator collides with the column or decimal separator, it is replaced by a
     // fallback.
     if (info.yvf == info.yve || culture.NumberFormat.NumberDecimalSeparator == info.yve)
-      info.yve = StringLookup.abga(39393);
+      info.yve = StringLookup.GetString(39393);
     return info;
   }
 
@@ -96,7 +96,7 @@ internal partial class ArrayConstant : ArrayBase
             // length.
             SharedString sharedString = new SharedString(this.bytes, (uint) position + 1U);
             ushort length = (ushort) sharedString.agkh;
-            stringBuilder.Append(StringLookup.abga(5381) + sharedString.agki + StringLookup.abga(5381));
+            stringBuilder.Append(StringLookup.GetString(5381) + sharedString.agki + StringLookup.GetString(5381));
             this.values[row, column] = sharedString.agki;
             position += (int) length + 1;
             break;
@@ -105,12 +105,12 @@ internal partial class ArrayConstant : ArrayBase
             // Any nonzero flag byte means TRUE.
             if (this.bytes[(int) position + 1] == (byte) 0)
             {
-              stringBuilder.Append(StringLookup.abga(74097));
+              stringBuilder.Append(StringLookup.GetString(74097));
               this.values[row, column] = (object) false;
             }
             else
             {
-              stringBuilder.Append(StringLookup.abga(74103));
+              stringBuilder.Append(StringLookup.GetString(74103));
               this.values[row, column] = (object) true;
             }
             position += 9;
@@ -124,8 +124,8 @@ internal partial class ArrayConstant : ArrayBase
           // Unknown type bytes become a placeholder value and text, and are assumed to be 9 bytes
           // long.
           default:
-            stringBuilder.Append(StringLookup.abga(170456));
-            this.values[row, column] = (object) StringLookup.abga(170456);
+            stringBuilder.Append(StringLookup.GetString(170456));
+            this.values[row, column] = (object) StringLookup.GetString(170456);
             position += 9;
             break;
         }
@@ -157,6 +157,6 @@ internal partial class ArrayConstant : ArrayBase
 
   public override string ToString()
   {
-    return StringLookup.abga(22477) + this.text + StringLookup.abga(57158);
+    return StringLookup.GetString(22477) + this.text + StringLookup.GetString(57158);
   }
 }

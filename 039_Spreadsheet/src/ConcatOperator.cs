@@ -33,6 +33,6 @@ internal class ConcatOperator : FormulaToken
 
 	public override string ToString()
 	{
-		return ResourceLookup.abeh(170370);
+		return ResourceLookup.GetString(170370);
 	}
 }

@@ -38,6 +38,6 @@ internal class DivideOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(36955);
+    return StringLookup.GetString(36955);
   }
 }

@@ -46,6 +46,6 @@ internal class EqualOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(158234);
+    return StringLookup.GetString(158234);
   }
 }

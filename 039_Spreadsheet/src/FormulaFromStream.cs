@@ -23,7 +23,7 @@ internal class FormulaFromStream : ExpressionBase
     {
       // Only ex.ToString() is kept, so callers get the cause as text rather than as an inner
       // exception.
-      throw new FormulaException(StringLookup.abga(148792) + ex.ToString());
+      throw new FormulaException(StringLookup.GetString(148792) + ex.ToString());
     }
   }
 }

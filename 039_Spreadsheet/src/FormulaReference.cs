@@ -44,7 +44,7 @@ internal class FormulaReference : FormulaBase
     {
       // Any failure, whether reading bytes, parsing or evaluating, surfaces as one
       // FormulaException that wraps the cause.
-      throw new FormulaException(StringLookup.abga(148731), ex);
+      throw new FormulaException(StringLookup.GetString(148731), ex);
     }
     return result;
   }
@@ -59,7 +59,7 @@ internal class FormulaReference : FormulaBase
     {
       // The original exception's text is appended to the message, so its type and stack trace
       // appear in the message string.
-      throw new EvaluationException(StringLookup.abga(148772) + (object) ex);
+      throw new EvaluationException(StringLookup.GetString(148772) + (object) ex);
     }
   }
 }

@@ -22,6 +22,6 @@ internal class GreaterOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(37803);
+    return StringLookup.GetString(37803);
   }
 }

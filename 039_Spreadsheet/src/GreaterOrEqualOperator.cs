@@ -22,6 +22,6 @@ internal class GreaterOrEqualOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(170236);
+    return StringLookup.GetString(170236);
   }
 }

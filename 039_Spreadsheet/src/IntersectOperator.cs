@@ -186,6 +186,6 @@ internal class IntersectOperator : FormulaToken
 
 	public override string ToString()
 	{
-		return ResourceLookup.abeh(5518);
+		return ResourceLookup.GetString(5518);
 	}
 }

@@ -22,6 +22,6 @@ internal class LessOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(15090);
+    return StringLookup.GetString(15090);
   }
 }

@@ -23,6 +23,6 @@ internal class LessOrEqualOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(170233);
+    return StringLookup.GetString(170233);
   }
 }

@@ -38,6 +38,6 @@ internal class MultiplyOperator : FormulaBase2
     }
     public override string ToString()
     {
-        return StringLookup.abga(9039);
+        return StringLookup.GetString(9039);
     }
 }

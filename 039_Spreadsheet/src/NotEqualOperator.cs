@@ -28,6 +28,6 @@ internal class NotEqualOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(170239);
+    return StringLookup.GetString(170239);
   }
 }

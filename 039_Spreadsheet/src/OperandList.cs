@@ -44,7 +44,7 @@ internal class OperandList : FormulaBase2 {
         }
     }
     public override string ToString() {
-        return StringLookup.abga(4435);
+        return StringLookup.GetString(4435);
     }
     /// <summary>
     /// The text uses the culture's list separator, which is a comma in some locales and a semicolon

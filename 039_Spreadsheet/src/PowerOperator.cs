@@ -38,6 +38,6 @@ internal class PowerOperator : FormulaBase2
     }
     public override string ToString()
     {
-        return StringLookup.abga(170231);
+        return StringLookup.GetString(170231);
     }
 }

@@ -181,6 +181,6 @@ internal class RangeIntersector : FormulaBase2 {
         return result;
     }
     public override string ToString() {
-        return StringLookup.abga(2923);
+        return StringLookup.GetString(2923);
     }
 }

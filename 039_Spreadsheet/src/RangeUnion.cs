@@ -233,6 +233,6 @@ internal class RangeUnion : FormulaBase2 {
         return result;
     }
     public override string ToString() {
-        return StringLookup.abga(5518);
+        return StringLookup.GetString(5518);
     }
 }

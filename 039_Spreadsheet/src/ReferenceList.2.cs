@@ -50,7 +50,7 @@ internal partial class ReferenceList : FormulaToken
 
 	public override string ToString()
 	{
-		return ResourceLookup.abeh(4435);
+		return ResourceLookup.GetString(4435);
 	}
 
 	/// <summary>

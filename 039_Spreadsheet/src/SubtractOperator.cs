@@ -36,6 +36,6 @@ internal class SubtractOperator : FormulaBase2
 
   public override string ToString()
   {
-    return StringLookup.abga(4664);
+    return StringLookup.GetString(4664);
   }
 }

@@ -17,6 +17,6 @@ internal class TextConcatenation : FormulaBase2 {
         return Convert.ToString(secondValue) + Convert.ToString(firstValue);
     }
     public override string ToString() {
-        return StringLookup.abga(170470);
+        return StringLookup.GetString(170470);
     }
 }

@@ -182,6 +182,6 @@ internal class UnionOperator : FormulaToken
 
 	public override string ToString()
 	{
-		return ResourceLookup.abeh(2923);
+		return ResourceLookup.GetString(2923);
 	}
 }

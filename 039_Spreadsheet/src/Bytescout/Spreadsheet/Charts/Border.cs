@@ -59,7 +59,7 @@ namespace Bytescout.Spreadsheet.Charts
                 // Only values above 60 are rejected here.
                 if (value > 60)
                 {
-                    throw new Bytescout.Spreadsheet.Charts.SpreadsheetChartException(string.Format(Bytescout.Spreadsheet.ErrorMessages.yml, value.ToString(), Bytescout.Spreadsheet.ResourceLookup.abeh(47)));
+                    throw new Bytescout.Spreadsheet.Charts.SpreadsheetChartException(string.Format(Bytescout.Spreadsheet.ErrorMessages.InvalidPropertyValue, value.ToString(), Bytescout.Spreadsheet.ResourceLookup.GetString(47)));
                 }
                 this.colorIndex = value;
                 this.color = Bytescout.Spreadsheet.Constants.XLSPallette.cwd(value);
@@ -77,7 +77,7 @@ namespace Bytescout.Spreadsheet.Charts
                 // The constructor skips this check, so these styles can still arrive through it.
                 if (value == Bytescout.Spreadsheet.Constants.BorderLineStyle.Double || value == Bytescout.Spreadsheet.Constants.BorderLineStyle.SlantDashDot)
                 {
-                    throw new Bytescout.Spreadsheet.Charts.SpreadsheetChartException(string.Format(Bytescout.Spreadsheet.ErrorMessages.yml, value.ToString(), Bytescout.Spreadsheet.ResourceLookup.abeh(65)));
+                    throw new Bytescout.Spreadsheet.Charts.SpreadsheetChartException(string.Format(Bytescout.Spreadsheet.ErrorMessages.InvalidPropertyValue, value.ToString(), Bytescout.Spreadsheet.ResourceLookup.GetString(65)));
                 }
                 this.lineStyle = value;
             }
