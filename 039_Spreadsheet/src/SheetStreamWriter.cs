@@ -23,18 +23,18 @@ class SheetStreamWriter : RecordWriter
     private void CopyOriginalRecord(ushort recordType, int startIndex, Worksheet sheet, byte[] originalData)
     {
         int found = -1;
-        for (int i = startIndex; i < sheet.ahed.Count; i++)
+        for (int i = startIndex; i < sheet.recordOffsets.Count; i++)
         {
-            if (sheet.ahed[i].Key == recordType)
+            if (sheet.recordOffsets[i].Key == recordType)
             {
                 found = i;
                 break;
             }
         }
-        if (found > -1 && sheet.ahed[found].Key == recordType)
+        if (found > -1 && sheet.recordOffsets[found].Key == recordType)
         {
-            byte[] record = new byte[sheet.ahed[found + 1].Value - sheet.ahed[found].Value];
-            Array.Copy(originalData, sheet.ahed[found].Value, record, 0, record.Length);
+            byte[] record = new byte[sheet.recordOffsets[found + 1].Value - sheet.recordOffsets[found].Value];
+            Array.Copy(originalData, sheet.recordOffsets[found].Value, record, 0, record.Length);
             this.WriteBytes(record);
         }
     }
@@ -48,7 +48,7 @@ class SheetStreamWriter : RecordWriter
         this.PageContext = workbookStream.FormatResolver;
         this.ObjectWriter = workbookStream.DrawingObjects;
         this.lastRow = ((sheet.UsedRangeRowMax > 65535) ? 65535 : sheet.UsedRangeRowMax);
-        if (originalData != null && sheet.ahed.Count > 0)
+        if (originalData != null && sheet.recordOffsets.Count > 0)
         {
             BiffOutput.Capacity = (int)((double)(sheet.aheg - (long)((ulong)sheet.ahef)) * 1.3);
             int start = 0;
@@ -56,54 +56,54 @@ class SheetStreamWriter : RecordWriter
             int index = 0;
             byte[] chunk;
             bool writeDefaultRowHeight = true;
-            FormatRecord firstRecord = RecordBase.CreateRecord(originalData, (uint)sheet.ahed[0].Value) as FormatRecord;
+            FormatRecord firstRecord = RecordBase.CreateRecord(originalData, (uint)sheet.recordOffsets[0].Value) as FormatRecord;
             if (firstRecord.Type != BofType.Worksheet)
             {
-                start = sheet.ahed[0].Value;
-                while (sheet.ahed[index].Key != 10)
+                start = sheet.recordOffsets[0].Value;
+                while (sheet.recordOffsets[index].Key != 10)
                 {
                     index++;
                 }
-                end = sheet.ahed[index].Value + 4;
+                end = sheet.recordOffsets[index].Value + 4;
                 chunk = new byte[end - start];
                 Array.Copy(originalData, start, chunk, 0, chunk.Length);
                 BiffOutput.AddRange(chunk);
             }
             else
             {
-                while (sheet.ahed[index].Key != 129 && sheet.ahed[index].Key != 27 && sheet.ahed[index].Key != 26 && sheet.ahed[index].Key != 20 && sheet.ahed[index].Key != 21 && sheet.ahed[index].Key != 131 && sheet.ahed[index].Key != 132 && sheet.ahed[index].Key != 38 && sheet.ahed[index].Key != 39 && sheet.ahed[index].Key != 40 && sheet.ahed[index].Key != 41 && sheet.ahed[index].Key != 161 && sheet.ahed[index].Key != 233 && sheet.ahed[index].Key != 18 && sheet.ahed[index].Key != 85 && sheet.ahed[index].Key != 125 && sheet.ahed[index].Key != 144 && sheet.ahed[index].Key != 512)
+                while (sheet.recordOffsets[index].Key != 129 && sheet.recordOffsets[index].Key != 27 && sheet.recordOffsets[index].Key != 26 && sheet.recordOffsets[index].Key != 20 && sheet.recordOffsets[index].Key != 21 && sheet.recordOffsets[index].Key != 131 && sheet.recordOffsets[index].Key != 132 && sheet.recordOffsets[index].Key != 38 && sheet.recordOffsets[index].Key != 39 && sheet.recordOffsets[index].Key != 40 && sheet.recordOffsets[index].Key != 41 && sheet.recordOffsets[index].Key != 161 && sheet.recordOffsets[index].Key != 233 && sheet.recordOffsets[index].Key != 18 && sheet.recordOffsets[index].Key != 85 && sheet.recordOffsets[index].Key != 125 && sheet.recordOffsets[index].Key != 144 && sheet.recordOffsets[index].Key != 512)
                 {
-                    if (sheet.ahed[index].Key == 523)
+                    if (sheet.recordOffsets[index].Key == 523)
                     {
-                        if (sheet.ahed[index + 1].Key == 13)
+                        if (sheet.recordOffsets[index + 1].Key == 13)
                         {
-                            start = sheet.ahed[index + 2].Value;
+                            start = sheet.recordOffsets[index + 2].Value;
                         }
                         else
                         {
-                            start = sheet.ahed[index + 1].Value;
+                            start = sheet.recordOffsets[index + 1].Value;
                         }
                     }
-                    if (sheet.ahed[index].Key == 43)
+                    if (sheet.recordOffsets[index].Key == 43)
                     {
-                        EnabledFlagRecord.WriteEnabledFlag(originalData, sheet.ahed[index].Value, sheet.PageSetup.PrintGridLines);
+                        EnabledFlagRecord.WriteEnabledFlag(originalData, sheet.recordOffsets[index].Value, sheet.PageSetup.PrintGridLines);
                     }
                     index++;
                 }
                 if (start == 0)
                 {
-                    int firstIndex = (sheet.ahed[1].Key == 94) ? 2 : 1;
-                    if (sheet.ahed[firstIndex].Key == 13)
+                    int firstIndex = (sheet.recordOffsets[1].Key == 94) ? 2 : 1;
+                    if (sheet.recordOffsets[firstIndex].Key == 13)
                     {
-                        start = sheet.ahed[firstIndex + 1].Value;
+                        start = sheet.recordOffsets[firstIndex + 1].Value;
                     }
                     else
                     {
-                        start = sheet.ahed[firstIndex].Value;
+                        start = sheet.recordOffsets[firstIndex].Value;
                     }
                 }
                 this.WriteCalcMode(this.SourceSheet.parentWorkbook.AutoCalculation);
-                end = sheet.ahed[index].Value;
+                end = sheet.recordOffsets[index].Value;
                 chunk = new byte[end - start];
                 Array.Copy(originalData, start, chunk, 0, chunk.Length);
                 BiffOutput.AddRange(chunk);
@@ -119,15 +119,15 @@ class SheetStreamWriter : RecordWriter
                 {
                     this.WriteProtection();
                 }
-                for (int recordIndex = index; recordIndex < sheet.ahed.Count; recordIndex++)
+                for (int recordIndex = index; recordIndex < sheet.recordOffsets.Count; recordIndex++)
                 {
-                    if (sheet.ahed[recordIndex].Key == 85)
+                    if (sheet.recordOffsets[recordIndex].Key == 85)
                     {
                         index = recordIndex;
                         break;
                     }
                 }
-                if (sheet.ahed[index].Key == 85)
+                if (sheet.recordOffsets[index].Key == 85)
                 {
                     double width = (double)this.SourceSheet.ahfh / 256.0;
                     if (width == Math.Round(width))
@@ -144,30 +144,30 @@ class SheetStreamWriter : RecordWriter
                 this.WriteColumns();
                 this.CopyOriginalRecord(144, index, sheet, originalData);
                 this.CopyOriginalRecord(157, index, sheet, originalData);
-                while (sheet.ahed[index].Key != 512)
+                while (sheet.recordOffsets[index].Key != 512)
                 {
                     index++;
                 }
                 index++;
                 this.WriteDimensions();
                 this.WriteRows();
-                for (int recordIndex = index; recordIndex < sheet.ahed.Count; recordIndex++)
+                for (int recordIndex = index; recordIndex < sheet.recordOffsets.Count; recordIndex++)
                 {
-                    if (sheet.ahed[recordIndex].Key == 215 || sheet.ahed[recordIndex].Key == 517 || sheet.ahed[recordIndex].Key == 516 || sheet.ahed[recordIndex].Key == 253 || sheet.ahed[recordIndex].Key == 214 || sheet.ahed[recordIndex].Key == 515 || sheet.ahed[recordIndex].Key == 513 || sheet.ahed[recordIndex].Key == 190 || sheet.ahed[recordIndex].Key == 638 || sheet.ahed[recordIndex].Key == 189 || sheet.ahed[recordIndex].Key == 6 || sheet.ahed[recordIndex].Key == 545 || sheet.ahed[recordIndex].Key == 1212)
+                    if (sheet.recordOffsets[recordIndex].Key == 215 || sheet.recordOffsets[recordIndex].Key == 517 || sheet.recordOffsets[recordIndex].Key == 516 || sheet.recordOffsets[recordIndex].Key == 253 || sheet.recordOffsets[recordIndex].Key == 214 || sheet.recordOffsets[recordIndex].Key == 515 || sheet.recordOffsets[recordIndex].Key == 513 || sheet.recordOffsets[recordIndex].Key == 190 || sheet.recordOffsets[recordIndex].Key == 638 || sheet.recordOffsets[recordIndex].Key == 189 || sheet.recordOffsets[recordIndex].Key == 6 || sheet.recordOffsets[recordIndex].Key == 545 || sheet.recordOffsets[recordIndex].Key == 1212)
                     {
                         index = recordIndex + 1;
                     }
-                    if (sheet.ahed[recordIndex].Key == 2057)
+                    if (sheet.recordOffsets[recordIndex].Key == 2057)
                     {
                         break;
                     }
                 }
-                start = sheet.ahed[index].Value;
-                while (sheet.ahed[index].Key != 574)
+                start = sheet.recordOffsets[index].Value;
+                while (sheet.recordOffsets[index].Key != 574)
                 {
                     index++;
                 }
-                end = sheet.ahed[index].Value;
+                end = sheet.recordOffsets[index].Value;
                 if (!sheet.ahez)
                 {
                     chunk = new byte[end - start];
@@ -209,30 +209,30 @@ class SheetStreamWriter : RecordWriter
                     }
                 }
                 index++;
-                start = sheet.ahed[index].Value;
-                for (int recordIndex = index; recordIndex < sheet.ahed.Count; recordIndex++)
+                start = sheet.recordOffsets[index].Value;
+                for (int recordIndex = index; recordIndex < sheet.recordOffsets.Count; recordIndex++)
                 {
-                    if (sheet.ahed[recordIndex].Key == 160 || sheet.ahed[recordIndex].Key == 65 || sheet.ahed[recordIndex].Key == 29)
+                    if (sheet.recordOffsets[recordIndex].Key == 160 || sheet.recordOffsets[recordIndex].Key == 65 || sheet.recordOffsets[recordIndex].Key == 29)
                     {
                         index = recordIndex + 1;
                     }
                 }
-                end = sheet.ahed[index].Value;
+                end = sheet.recordOffsets[index].Value;
                 if (writeDefaultRowHeight)
                 {
                     this.WriteDefaultRowHeight();
                 }
-                for (int recordIndex = 0; recordIndex < sheet.ahed.Count; recordIndex++)
+                for (int recordIndex = 0; recordIndex < sheet.recordOffsets.Count; recordIndex++)
                 {
-                    if (sheet.ahed[recordIndex].Key == 426)
+                    if (sheet.recordOffsets[recordIndex].Key == 426)
                     {
-                        start = sheet.ahed[recordIndex].Value;
+                        start = sheet.recordOffsets[recordIndex].Value;
                         int lastIndex = recordIndex + 1;
-                        while (sheet.ahed[lastIndex].Key != 427 || sheet.ahed[lastIndex + 1].Key == 426)
+                        while (sheet.recordOffsets[lastIndex].Key != 427 || sheet.recordOffsets[lastIndex + 1].Key == 426)
                         {
                             lastIndex++;
                         }
-                        end = sheet.ahed[lastIndex].Value;
+                        end = sheet.recordOffsets[lastIndex].Value;
                         chunk = new byte[end - start];
                         Array.Copy(originalData, start, chunk, 0, chunk.Length);
                         BiffOutput.AddRange(chunk);
@@ -244,33 +244,33 @@ class SheetStreamWriter : RecordWriter
                     }
                 }
                 this.WriteMergedCells();
-                if (sheet.ahed[index].Key == 153)
+                if (sheet.recordOffsets[index].Key == 153)
                 {
                     index++;
                 }
-                if (sheet.ahed[index].Key == 229)
+                if (sheet.recordOffsets[index].Key == 229)
                 {
                     index++;
                 }
-                start = sheet.ahed[index].Value;
-                while (sheet.ahed[index].Key != 2152 && sheet.ahed[index].Key != 10)
+                start = sheet.recordOffsets[index].Value;
+                while (sheet.recordOffsets[index].Key != 2152 && sheet.recordOffsets[index].Key != 10)
                 {
                     index++;
                 }
-                if (sheet.ahed[index].Key == 2152)
+                if (sheet.recordOffsets[index].Key == 2152)
                 {
-                    if (sheet.ahed[index - 1].Key == 2151)
+                    if (sheet.recordOffsets[index - 1].Key == 2151)
                     {
-                        end = sheet.ahed[index - 1].Value;
+                        end = sheet.recordOffsets[index - 1].Value;
                     }
                     else
                     {
-                        end = sheet.ahed[index].Value;
+                        end = sheet.recordOffsets[index].Value;
                     }
                 }
                 else
                 {
-                    end = sheet.ahed[index].Value;
+                    end = sheet.recordOffsets[index].Value;
                 }
                 chunk = new byte[end - start];
                 Array.Copy(originalData, start, chunk, 0, chunk.Length);
@@ -278,46 +278,46 @@ class SheetStreamWriter : RecordWriter
                 if ((ulong)sheet.aheh > 0UL || sheet.ahej != (EnhancedSheetProtection.SelectLockedCells | EnhancedSheetProtection.SelectUnlockedCells))
                 {
                     this.WriteEnhancedProtection();
-                    if (sheet.ahed[index].Key == 2152)
+                    if (sheet.recordOffsets[index].Key == 2152)
                     {
-                        start = sheet.ahed[index].Value;
-                        while (sheet.ahed[index].Key == 2152)
+                        start = sheet.recordOffsets[index].Value;
+                        while (sheet.recordOffsets[index].Key == 2152)
                         {
                             index++;
                         }
-                        end = sheet.ahed[index].Value;
+                        end = sheet.recordOffsets[index].Value;
                         chunk = new byte[end - start];
                         Array.Copy(originalData, start, chunk, 0, chunk.Length);
                         BiffOutput.AddRange(chunk);
                     }
                 }
-                else if (sheet.ahed[index].Key == 2152 && sheet.ahed[index - 1].Key == 2151)
+                else if (sheet.recordOffsets[index].Key == 2152 && sheet.recordOffsets[index - 1].Key == 2151)
                 {
-                    start = sheet.ahed[index - 1].Value;
-                    while (sheet.ahed[index].Key == 2152)
+                    start = sheet.recordOffsets[index - 1].Value;
+                    while (sheet.recordOffsets[index].Key == 2152)
                     {
                         index++;
                     }
-                    end = sheet.ahed[index].Value;
+                    end = sheet.recordOffsets[index].Value;
                     chunk = new byte[end - start];
                     Array.Copy(originalData, start, chunk, 0, chunk.Length);
                     BiffOutput.AddRange(chunk);
                 }
-                while (sheet.ahed[index].Key == 2151 || sheet.ahed[index].Key == 2152)
+                while (sheet.recordOffsets[index].Key == 2151 || sheet.recordOffsets[index].Key == 2152)
                 {
                     index++;
                 }
-                start = sheet.ahed[index].Value;
-                while (sheet.ahed[index].Key != 10)
+                start = sheet.recordOffsets[index].Value;
+                while (sheet.recordOffsets[index].Key != 10)
                 {
                     index++;
                 }
-                end = sheet.ahed[index].Value + 4;
+                end = sheet.recordOffsets[index].Value + 4;
                 chunk = new byte[end - start];
                 Array.Copy(originalData, start, chunk, 0, chunk.Length);
                 BiffOutput.AddRange(chunk);
                 this.WriteIndex();
-                if (sheet.ahed[1].Key == 94)
+                if (sheet.recordOffsets[1].Key == 94)
                 {
                     this.WriteAtStart(new byte[]
                     {
