@@ -103,7 +103,7 @@ internal class DrawingPart
 					if (a.IsStartElement() && a.LocalName == "relationship")
 					{
 						string directoryName = Path.GetDirectoryName(partName);
-						string item = relationships[a.GetAttribute("http://schemas.openxmlformats.org/officeDocument/2006/relationships/drawing")].aupg.Replace("/", "\\");
+						string item = relationships[a.GetAttribute("http://schemas.openxmlformats.org/officeDocument/2006/relationships/drawing")].Third.Replace("/", "\\");
 						if (drawingPaths == null)
 						{
 							drawingPaths = new System.Collections.Generic.List<string>();

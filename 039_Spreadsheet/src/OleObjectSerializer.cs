@@ -17,7 +17,7 @@ internal class OleObjectSerializer
     {
         string relationId = reader.GetAttribute(StringTable3.GetString("", 63081));
 
-        string path = relations[relationId].aupg.Replace(StringTable3.GetString("", 60696), StringTable3.GetString("", 61920));
+        string path = relations[relationId].Third.Replace(StringTable3.GetString("", 60696), StringTable3.GetString("", 61920));
 
         string progId = reader.GetAttribute(StringTable3.GetString("", 62973));
         if (progId == null || progId.Length == 0)

@@ -74,7 +74,7 @@ internal class PageSetupSerializer
 				}
 				case 1368646984u: {
 					if (attributeName != StringTable3.GetString("P>Tkz#|lnK", 63327)) break;
-					string partPath = relationships[reader.Value].aupg.Replace(StringTable3.GetString("_{Y]>}9y{", 62826), StringTable3.GetString("y\u007fmt_x", 58722));
+					string partPath = relationships[reader.Value].Third.Replace(StringTable3.GetString("_{Y]>}9y{", 62826), StringTable3.GetString("y\u007fmt_x", 58722));
 					Stream partStream = package.FindEntryStream(partPath);
 					if (null != partStream) {
 						byte[] partBytes = new byte[partStream.Length];

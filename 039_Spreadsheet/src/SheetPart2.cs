@@ -199,7 +199,7 @@ internal class SheetPart2
 			if (ruriId == null)
 				return;
 
-			partPath = relationships[ruriId].aupg.Replace(StringTable3.GetString("", 59972), StringTable3.GetString("", 62528));
+			partPath = relationships[ruriId].Third.Replace(StringTable3.GetString("", 59972), StringTable3.GetString("", 62528));
 			drawingPath = partPath;
 		}
 
@@ -231,7 +231,7 @@ internal class SheetPart2
 		if (aggregate == null)
 			return;
 
-		aggregatePath = relationships[aggregate].aupg;
+		aggregatePath = relationships[aggregate].Third;
 	}
 
 	private void PrepareFormatRelationships(Worksheet worksheet)
@@ -241,7 +241,7 @@ internal class SheetPart2
 
 		for (int i = 0; i < worksheet.atli.Count; i++)
 		{
-			worksheet.atli[i].atfk.aupf = relationships.Add(worksheet.atli[i].atfk.Type, StringTable3.GetString("", 61744) + worksheet.atli[i].atfk.aupg);
+			worksheet.atli[i].atfk.aupf = relationships.Add(worksheet.atli[i].atfk.Type, StringTable3.GetString("", 61744) + worksheet.atli[i].atfk.Third);
 		}
 	}
 
@@ -288,7 +288,7 @@ internal class SheetPart2
 
 		FormatInfo pq = relationships[ruriId];
 
-		backgroundImagePath = StyleConverter.CombineRelativePath(PartUri, pq.aupg);
+		backgroundImagePath = StyleConverter.CombineRelativePath(PartUri, pq.Third);
 
 		Stream packagePartStream = packageContext.FindEntryStream(backgroundImagePath);
 		backgroundImageData = new byte[packagePartStream.Length];
@@ -504,7 +504,7 @@ internal class SheetPart2
 			FormatInfo templatePhisicalName = relationships.FindByType(StringTable3.GetString("", 57945));
 			if (templatePhisicalName != null)
 			{
-				crz templatePart = new crz(packageContext, templatePhisicalName.aupg.Replace(StringTable3.GetString("", 58140), StringTable3.GetString("", 62124)));
+				crz templatePart = new crz(packageContext, templatePhisicalName.Third.Replace(StringTable3.GetString("", 58140), StringTable3.GetString("", 62124)));
 
 				w.ahga = templatePart.ausc;
 			}
@@ -512,7 +512,7 @@ internal class SheetPart2
 			FormatInfo backgroundPhisicalName = relationships.FindByType(StringTable3.GetString("", 57898));
 			if (backgroundPhisicalName != null)
 			{
-				w.atlm = backgroundPhisicalName.aupg;
+				w.atlm = backgroundPhisicalName.Third;
 			}
 		}
 
@@ -575,7 +575,7 @@ internal class SheetPart2
 		if (fl == null)
 			return;
 
-		worksheet.atll = rels[fl].aupg;
+		worksheet.atll = rels[fl].Third;
 	}
 
 	private static void ReadUnitReferences(RelationshipCollection rels, XmlReader reader, Worksheet worksheet)
@@ -591,7 +591,7 @@ internal class SheetPart2
 				string attrval = reader.GetAttribute(StringTable3.GetString("", 60783));
 				if (attrval != null)
 				{
-					string propval = rels[attrval].aupg;
+					string propval = rels[attrval].Third;
 
 					for (int i = 0; i < worksheet.parentWorkbook.ahby.Count; i++)
 					{
@@ -613,7 +613,7 @@ internal class SheetPart2
 			return;
 
 		FormatInfo pq = relationships[uriId];
-		string pName = StyleConverter.CombineRelativePath(PartUri, pq.aupg);
+		string pName = StyleConverter.CombineRelativePath(PartUri, pq.Third);
 
 		Stream packagePartStream = packageContext.FindEntryStream(pName);
 		byte[] contents = new byte[packagePartStream.Length];
@@ -673,7 +673,7 @@ internal class SheetPart2
 		{
 			if (worksheet.atli[i].atfn != null)
 			{
-				string uriId = worksheet.atli[i].atfk.aupg.Replace(StringTable3.GetString("", 62841), StringTable3.GetString("", 63360));
+				string uriId = worksheet.atli[i].atfk.Third.Replace(StringTable3.GetString("", 62841), StringTable3.GetString("", 63360));
 
 				writer.StartEntry(uriId);
 				worksheet.atli[i].atfn.afwv(writer.TextWriter);

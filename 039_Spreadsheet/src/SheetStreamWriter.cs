@@ -189,23 +189,23 @@ class SheetStreamWriter : RecordWriter
                 }
                 if (sheet.ViewOptions.amjj == 0.0 && sheet.ViewOptions.amjk == 0.0)
                 {
-                    this.WriteSelection(sheet.ViewOptions.amjn(0));
+                    this.WriteSelection(sheet.ViewOptions.GetPane(0));
                 }
                 else
                 {
                     this.WritePaneInfo(sheet.ViewOptions);
-                    this.WriteSelection(sheet.ViewOptions.amjn(0));
+                    this.WriteSelection(sheet.ViewOptions.GetPane(0));
                     if (sheet.ViewOptions.amjj != 0.0)
                     {
-                        this.WriteSelection(sheet.ViewOptions.amjn(1));
+                        this.WriteSelection(sheet.ViewOptions.GetPane(1));
                     }
                     if (sheet.ViewOptions.amjk != 0.0)
                     {
-                        this.WriteSelection(sheet.ViewOptions.amjn(2));
+                        this.WriteSelection(sheet.ViewOptions.GetPane(2));
                     }
                     if (sheet.ViewOptions.amjk != 0.0 && sheet.ViewOptions.amjj != 0.0)
                     {
-                        this.WriteSelection(sheet.ViewOptions.amjn(3));
+                        this.WriteSelection(sheet.ViewOptions.GetPane(3));
                     }
                 }
                 index++;
@@ -377,23 +377,23 @@ class SheetStreamWriter : RecordWriter
             }
             if (sheet.ViewOptions.amjj == 0.0 && sheet.ViewOptions.amjk == 0.0)
             {
-                this.WriteSelection(sheet.ViewOptions.amjn(0));
+                this.WriteSelection(sheet.ViewOptions.GetPane(0));
             }
             else
             {
                 this.WritePaneInfo(sheet.ViewOptions);
-                this.WriteSelection(sheet.ViewOptions.amjn(0));
+                this.WriteSelection(sheet.ViewOptions.GetPane(0));
                 if (sheet.ViewOptions.amjj != 0.0)
                 {
-                    this.WriteSelection(sheet.ViewOptions.amjn(1));
+                    this.WriteSelection(sheet.ViewOptions.GetPane(1));
                 }
                 if (sheet.ViewOptions.amjk != 0.0)
                 {
-                    this.WriteSelection(sheet.ViewOptions.amjn(2));
+                    this.WriteSelection(sheet.ViewOptions.GetPane(2));
                 }
                 if (sheet.ViewOptions.amjk != 0.0 && sheet.ViewOptions.amjj != 0.0)
                 {
-                    this.WriteSelection(sheet.ViewOptions.amjn(3));
+                    this.WriteSelection(sheet.ViewOptions.GetPane(3));
                 }
             }
             this.WriteDefaultRowHeight();

@@ -365,7 +365,7 @@ internal class WorkbookExporter
 			if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 60568))
 			{
 				string directory = Path.GetDirectoryName(_Path);
-				string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 60507))].aupg;
+				string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 60507))].Third;
 				target = Path.Combine(directory, target);
 				target = target.Replace(Path.DirectorySeparatorChar, '/');
 
@@ -381,7 +381,7 @@ internal class WorkbookExporter
 		if (_SupportingWorkbookXml == null) _SupportingWorkbookXml = new UintStringMap();
 
 		uint cacheId = uint.Parse(reader.GetAttribute(StringTable3.GetString("", 59583)), NumberStyles.Integer);
-		string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 58096))].aupg;
+		string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 58096))].Third;
 
 		_SupportingWorkbookXml.Add(cacheId, target);
 	}
@@ -540,7 +540,7 @@ internal class WorkbookExporter
 								if (reader.IsStartElement() && reader.LocalName == StringTable3.GetString("", 62850))
 								{
 									string directory = Path.GetDirectoryName(_Path);
-									string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 63051))].aupg;
+									string target = _XmlParts[reader.GetAttribute(StringTable3.GetString("", 63051))].Third;
 									target = Path.Combine(directory, target);
 									target = target.Replace(Path.DirectorySeparatorChar, '/');
 
