@@ -312,11 +312,11 @@ namespace Bytescout.Spreadsheet
                                     int tmpt = -1;
                                     int t = 0;
 
-                                    while (t < CellRichText.asbd)
+                                    while (t < CellRichText.Count2)
                                     {
                                         if (tmpj + k > CellRichText[t].Length)
                                         {
-                                            if (t == CellRichText.asbd - 1)
+                                            if (t == CellRichText.Count2 - 1)
                                             {
                                                 h += tmph + 1;
                                                 break;

@@ -41,14 +41,14 @@ namespace Bytescout.Spreadsheet.BaseClasses
             {
                 try
                 {
-                    reader.meu(this.DecryptStream(encryptedEntry, cvf.arln("", 60693)));
-                    reader.asme.asod = spreadsheet;
+                    reader.ReadStream(this.DecryptStream(encryptedEntry, cvf.arln("", 60693)));
+                    reader.Workbook.spreadsheet = spreadsheet;
                     reader.Workbook.Password = cvf.arln("", 60693);
                 }
                 catch (InvalidPasswordException)
                 {
-                    reader.meu(this.DecryptStream(encryptedEntry, password));
-                    reader.asme.asod = spreadsheet;
+                    reader.ReadStream(this.DecryptStream(encryptedEntry, password));
+                    reader.Workbook.spreadsheet = spreadsheet;
                     reader.Workbook.Password = password;
                 }
                 decryptedWorkbook = reader.Workbook;
