@@ -267,8 +267,8 @@ internal class DirectoryTree : BlockChainStream
 		entries.Add(root);
 	}
 
-	public DirectoryTree(Stream s, SectorTable fcb, uint sfe, uint ss)
-		: base(s, fcb, sfe, ss)
+	public DirectoryTree(Stream stream, SectorTable fat, uint blockSize, uint startBlock)
+		: base(stream, fat, blockSize, startBlock)
 	{
 		entries = new DirectoryEntryList();
 		for (int i = 0; i < cachedData.Length; i += 128)
@@ -411,8 +411,8 @@ internal class NameTableStream : BlockChainStream
 {
 	private NameTable nameTable;
 
-	public NameTableStream(Stream s, IAllocationTable fat, uint sfe, uint ss)
-		: base(s, fat, sfe, ss)
+	public NameTableStream(Stream stream, IAllocationTable fat, uint blockSize, uint startBlock)
+		: base(stream, fat, blockSize, startBlock)
 	{
 		nameTable = new NameTable(cachedData);
 	}
@@ -511,8 +511,8 @@ internal class NameTable
 }
 internal class SummaryInformationStream : BinaryRecordReader
 {
-	public SummaryInformationStream(Stream s, IAllocationTable fat, uint sfe, uint ss)
-		: base(s, fat, sfe, ss)
+	public SummaryInformationStream(Stream stream, IAllocationTable fat, uint blockSize, uint startBlock)
+		: base(stream, fat, blockSize, startBlock)
 	{
 	}
 
