@@ -10,11 +10,11 @@ internal class StyleTable
     }
 
     /// <summary>
-    /// Copies only the table; the RangeAddressRecord objects are shared with f.
+    /// Copies only the table; the RangeAddressRecord objects are shared with other.
     /// </summary>
-    public StyleTable(StyleTable f)
+    public StyleTable(StyleTable other)
     {
-        table = new Hashtable(f.table);
+        table = new Hashtable(other.table);
     }
 
     /// <summary>
@@ -31,9 +31,9 @@ internal class StyleTable
     /// <summary>
     /// Throws ArgumentException on a duplicate key and ArgumentNullException on a null key.
     /// </summary>
-    public void Add(string f, RangeAddressRecord ch)
+    public void Add(string key, RangeAddressRecord value)
     {
-        table.Add(f, ch);
+        table.Add(key, value);
     }
 
     public bool ContainsKey(string key)

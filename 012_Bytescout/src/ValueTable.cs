@@ -10,11 +10,11 @@ internal class ValueTable
 	}
 
 	/// <summary>
-	/// Copies only the table; the ChartFrameRecord objects are shared with f.
+	/// Copies only the table; the ChartFrameRecord objects are shared with other.
 	/// </summary>
-	public ValueTable(ValueTable f)
+	public ValueTable(ValueTable other)
 	{
-		table = new Hashtable(f.table);
+		table = new Hashtable(other.table);
 	}
 
     /// <summary>
@@ -31,9 +31,9 @@ internal class ValueTable
     /// <summary>
     /// Throws on a duplicate or null key.
     /// </summary>
-    public void Add(string f, ChartFrameRecord ch)
+    public void Add(string key, ChartFrameRecord value)
 	{
-        table.Add(f, ch);
+        table.Add(key, value);
 	}
 
 	public bool ContainsKey(string key)
