@@ -350,7 +350,7 @@ internal partial class FormulaParser
 							}
 						}
 						Bytescout.Spreadsheet.Cell referencedCell = reference3D.Sheets[0][(int)reference3D.Row, (int)reference3D.Column];
-						if (referencedCell.atjc == Bytescout.Spreadsheet.Constants.CellType.FORMULA)
+						if (referencedCell.cellKind == Bytescout.Spreadsheet.Constants.CellType.FORMULA)
 						{
 							referencedCell.Calculate();
 						}

@@ -15,10 +15,10 @@ internal class SpreadsheetPdfExporter {
 
         // try to register workbook fonts
         bool registerWorkbookFonts = false;
-        if (wb.ahcv == null && wb.ahcw == null) {
-            wb.ahcv = new FontList();
-            wb.ahcw = new FormatTable();
-            wb.ahdi(wb.ahcv, wb.ahcw);
+        if (wb.styleFonts == null && wb.styleTable == null) {
+            wb.styleFonts = new FontList();
+            wb.styleTable = new FormatTable();
+            wb.RemapStyleIndices(wb.styleFonts, wb.styleTable);
             registerWorkbookFonts = true;   // font manager will be disposed in "finally" block
         }
         // register system fonts (workbook fonts have a higher priority here)
@@ -26,8 +26,8 @@ internal class SpreadsheetPdfExporter {
             DirectoryInfo windir = Directory.GetParent(Environment.GetFolderPath(Environment.SpecialFolder.System));
             var fontsPath = Path.Combine(windir.FullName, "Fonts");
             var fontsKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Fonts");
-            for (int i = 0; i < wb.ahcv.auvq; i++) {
-                var fontName = wb.ahcv[i].FontName + " (TrueType)";
+            for (int i = 0; i < wb.styleFonts.auvq; i++) {
+                var fontName = wb.styleFonts[i].FontName + " (TrueType)";
                 var fontFile = (string)fontsKey.GetValue(fontName);
                 if (!string.IsNullOrEmpty(fontFile)) {
                     var fontPath = Path.Combine(fontsPath, fontFile);
@@ -131,10 +131,10 @@ internal class SpreadsheetPdfExporter {
         } finally {
             // Dispose workbook fonts
             if (registerWorkbookFonts) {
-                wb.ahcv.alhu();
-                wb.ahcv = null;
-                wb.ahcw.Clear();
-                wb.ahcw = null;
+                wb.styleFonts.alhu();
+                wb.styleFonts = null;
+                wb.styleTable.Clear();
+                wb.styleTable = null;
             }
         }
     }

@@ -238,7 +238,7 @@ namespace Bytescout.Spreadsheet {
                     value = FormatNumber(cell);
                     break;
                 case Constants.DataType.STRING:
-                    if (cell.atjc != Constants.CellType.FORMULA) {
+                    if (cell.cellKind != Constants.CellType.FORMULA) {
                         SharedString siNode = new SharedString(cell);
 
                         int k = context.auof.akxu(siNode);
@@ -253,7 +253,7 @@ namespace Bytescout.Spreadsheet {
                     break;
             }
 
-            if (cell.atjc == Constants.CellType.FORMULA) {
+            if (cell.cellKind == Constants.CellType.FORMULA) {
                 formula = new cpb();
                 formula.aunc = GetFormulaText(cell, context.auod);
 
