@@ -115,7 +115,7 @@ class SheetStreamWriter : RecordWriter
                 {
                     this.WriteBackgroundPicture(sheet);
                 }
-                if ((ulong)sheet.aheh > 0UL)
+                if ((ulong)sheet.protectionFlag > 0UL)
                 {
                     this.WriteProtection();
                 }
@@ -129,7 +129,7 @@ class SheetStreamWriter : RecordWriter
                 }
                 if (sheet.recordOffsets[index].Key == 85)
                 {
-                    double width = (double)this.SourceSheet.ahfh / 256.0;
+                    double width = (double)this.SourceSheet.columnWidthDefault / 256.0;
                     if (width == Math.Round(width))
                     {
                         this.WriteDefaultColumnWidth((ushort)width);
@@ -275,7 +275,7 @@ class SheetStreamWriter : RecordWriter
                 chunk = new byte[end - start];
                 Array.Copy(originalData, start, chunk, 0, chunk.Length);
                 BiffOutput.AddRange(chunk);
-                if ((ulong)sheet.aheh > 0UL || sheet.ahej != (EnhancedSheetProtection.SelectLockedCells | EnhancedSheetProtection.SelectUnlockedCells))
+                if ((ulong)sheet.protectionFlag > 0UL || sheet.protectionOptions != (EnhancedSheetProtection.SelectLockedCells | EnhancedSheetProtection.SelectUnlockedCells))
                 {
                     this.WriteEnhancedProtection();
                     if (sheet.recordOffsets[index].Key == 2152)
@@ -350,11 +350,11 @@ class SheetStreamWriter : RecordWriter
             {
                 this.WriteBackgroundPicture(sheet);
             }
-            if ((ulong)sheet.aheh > 0UL)
+            if ((ulong)sheet.protectionFlag > 0UL)
             {
                 this.WriteProtection();
             }
-            this.WriteDefaultColumnWidth((ushort)(this.SourceSheet.ahfh / 256u));
+            this.WriteDefaultColumnWidth((ushort)(this.SourceSheet.columnWidthDefault / 256u));
             this.WriteColumns();
             this.WriteDimensions();
             this.WriteRows();
@@ -407,7 +407,7 @@ class SheetStreamWriter : RecordWriter
                     this.WriteBytes(DataValidationRecord.BuildValidationBytes(sheet.ahfy[validation], sheet.parentWorkbook));
                 }
             }
-            if ((ulong)sheet.aheh > 0UL)
+            if ((ulong)sheet.protectionFlag > 0UL)
             {
                 this.WriteEnhancedProtection();
             }
@@ -812,11 +812,11 @@ class SheetStreamWriter : RecordWriter
     internal void WriteProtection()
     {
         this.WriteProtectFlag();
-        if ((this.SourceSheet.ahej & EnhancedSheetProtection.Object) != EnhancedSheetProtection.Object)
+        if ((this.SourceSheet.protectionOptions & EnhancedSheetProtection.Object) != EnhancedSheetProtection.Object)
         {
             this.WriteObjectProtect();
         }
-        if ((this.SourceSheet.ahej & EnhancedSheetProtection.Scenario) != EnhancedSheetProtection.Scenario)
+        if ((this.SourceSheet.protectionOptions & EnhancedSheetProtection.Scenario) != EnhancedSheetProtection.Scenario)
         {
             this.WriteScenarioProtect();
         }
@@ -873,7 +873,7 @@ class SheetStreamWriter : RecordWriter
         BitConverter.GetBytes((ushort)2).CopyTo(record, 16);
         BitConverter.GetBytes((short)1).CopyTo(record, 18);
         BitConverter.GetBytes(uint.MaxValue).CopyTo(record, 19);
-        uint flags = (uint)((ushort)this.SourceSheet.ahej & 65532U);
+        uint flags = (uint)((ushort)this.SourceSheet.protectionOptions & 65532U);
         BitConverter.GetBytes(flags).CopyTo(record, 23);
         this.WriteBytes(record);
     }
@@ -888,7 +888,7 @@ class SheetStreamWriter : RecordWriter
             {
                 write = true;
             }
-            else if (this.SourceSheet.Columns[column].agsf == this.SourceSheet.ahfh)
+            else if (this.SourceSheet.Columns[column].agsf == this.SourceSheet.columnWidthDefault)
             {
                 write = this.SourceSheet.Columns[column].Hidden;
             }
@@ -913,7 +913,7 @@ class SheetStreamWriter : RecordWriter
                 BitConverter.GetBytes((ushort)last).CopyTo(record, 6);
                 BitConverter.GetBytes((ushort)this.SourceSheet.Columns[first].agsf).CopyTo(record, 8);
                 BitConverter.GetBytes(this.SourceSheet.Columns[first].agsb).CopyTo(record, 10);
-                if (this.SourceSheet.Columns[column].agsf != this.SourceSheet.ahfh)
+                if (this.SourceSheet.Columns[column].agsf != this.SourceSheet.columnWidthDefault)
                 {
                     BitConverter.GetBytes((ushort)(this.SourceSheet.Columns[first].agsa | 2)).CopyTo(record, 12);
                 }
@@ -1410,7 +1410,7 @@ class SheetStreamWriter : RecordWriter
         byte[] record = new byte[6];
         BitConverter.GetBytes((ushort)153).CopyTo(record, 0);
         BitConverter.GetBytes((ushort)2).CopyTo(record, 2);
-        BitConverter.GetBytes((ushort)this.SourceSheet.ahfh).CopyTo(record, 4);
+        BitConverter.GetBytes((ushort)this.SourceSheet.columnWidthDefault).CopyTo(record, 4);
         this.WriteBytes(record);
     }
 
