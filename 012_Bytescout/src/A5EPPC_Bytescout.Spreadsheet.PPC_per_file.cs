@@ -314,9 +314,9 @@ internal class BiffRecord
 			case 4:
 				return new SubtractToken(data, offset);
 			case 5:
-				return new DivideToken(data, offset);
-			case 6:
 				return new MultiplyToken(data, offset);
+			case 6:
+				return new DivideToken(data, offset);
 			case 7:
 				return new PowerToken(data, offset);
 			case 8:

@@ -136,11 +136,11 @@ partial class SubtractToken : ComparisonToken
 }
 #endregion SubtractToken
 
-#region DivideToken
-partial class DivideToken : ComparisonToken 
+#region MultiplyToken
+partial class MultiplyToken : ComparisonToken 
 {
-	internal DivideToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
-	internal DivideToken() : base(0x05) 
+	internal MultiplyToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
+	internal MultiplyToken() : base(0x05) 
 	{
 		Precedence = 5;
 	}
@@ -149,13 +149,13 @@ partial class DivideToken : ComparisonToken
         return StringDecoder.Decode(XorHelper.XorString("〯૲❶఩ጷ噤", 61017), 61247);
     }
 }
-#endregion DivideToken
+#endregion MultiplyToken
 
-#region MultiplyToken
-partial class MultiplyToken : ComparisonToken 
+#region DivideToken
+partial class DivideToken : ComparisonToken 
 {
-	internal MultiplyToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
-	internal MultiplyToken() : base(0x06) 
+	internal DivideToken(byte[] buffer, ushort offset) : base(buffer, offset) {}
+	internal DivideToken() : base(0x06) 
 	{
 		Precedence = 5;
 	}
@@ -164,7 +164,7 @@ partial class MultiplyToken : ComparisonToken
         return StringDecoder.Decode(XorHelper.XorString("〹૩❾఩ጰ器", 57444), 63265);
     }
 }
-#endregion MultiplyToken
+#endregion DivideToken
 
 #region PowerToken
 partial class PowerToken : ComparisonToken 

@@ -2,7 +2,7 @@ using System;
 using Bytescout.Spreadsheet;
 using Bytescout.Spreadsheet.Constants;
 
-partial class MultiplyToken
+partial class DivideToken
 {
 	internal override object Evaluate(object left, object right,Cell cell)
 	{

@@ -2511,10 +2511,10 @@ internal class FormulaCompiler
                             }
                             break;
                         case '*':
-                            t = new DivideToken();
+                            t = new MultiplyToken();
                             break;
                         case '/':
-                            t = new MultiplyToken();
+                            t = new DivideToken();
                             break;
                         case '^':
                             t = new PowerToken();
