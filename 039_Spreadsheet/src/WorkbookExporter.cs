@@ -77,7 +77,7 @@ internal class WorkbookExporter
 			}
 		}
 
-		_XmlParts.Add(StringTable3.GetString("", 60429), _XlsxFile.auoe.ausu);
+		_XmlParts.Add(StringTable3.GetString("", 60429), _XlsxFile.DefinedNames.StylesPartPath);
 
 		if (spreadsheet.Workbook.atlc != null)
 		{
@@ -449,21 +449,21 @@ internal class WorkbookExporter
 		CultureInfo functionsLocale = _Workbook.AddInFunctionsNamesLocale;
 		_Workbook.AddInFunctionsNamesLocale = new CultureInfo(StringTable3.GetString("", 62852));
 
-		_Workbook.DefaultFont = _XlsxFile.auoe.ausp[0].aumt;
+		_Workbook.DefaultFont = _XlsxFile.DefinedNames.CellFormats[0].Font;
 
-		if (_XlsxFile.auoe.aust != null && _XlsxFile.auoe.aust.Count > 0)
+		if (_XlsxFile.DefinedNames.NumberFormats != null && _XlsxFile.DefinedNames.NumberFormats.Count > 0)
 		{
-			_Workbook.ahbv.atkj = _XlsxFile.auoe.aust;
+			_Workbook.objectTable.CustomLocaleTable = _XlsxFile.DefinedNames.NumberFormats;
 		}
 
-		if (_XlsxFile.auoe.ausv != null)
+		if (_XlsxFile.DefinedNames.Colors != null)
 		{
-			for (int i = 0; i < _XlsxFile.auoe.ausv.Length - 10; i++) _Workbook.Colors[i] = _XlsxFile.auoe.ausv[i + 8];
+			for (int i = 0; i < _XlsxFile.DefinedNames.Colors.Length - 10; i++) _Workbook.Colors[i] = _XlsxFile.DefinedNames.Colors[i + 8];
 		}
 
-		if (_XlsxFile.auoe.ausw != null)
+		if (_XlsxFile.DefinedNames.ausw != null)
 		{
-			_Workbook.ahbz = _XlsxFile.auoe.ausw;
+			_Workbook.ahbz = _XlsxFile.DefinedNames.ausw;
 		}
 
 		if (_TablePaths != null)

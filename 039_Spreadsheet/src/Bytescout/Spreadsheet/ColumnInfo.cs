@@ -50,12 +50,12 @@ namespace Bytescout.Spreadsheet
 
             CellFormat l = new CellFormat(sheet.atlh, sheet.atlg);
 
-            int i = this.context.auoe.ausp.__n275d4f4d8b4ad41b4f85021f(l);
+            int i = this.context.DefinedNames.CellFormats.IndexOf(l);
 
             if (i == -1)
             {
-                this.context.auoe.ausp.Add(l);
-                i = this.context.auoe.ausp.auqy - 1;
+                this.context.DefinedNames.CellFormats.Add(l);
+                i = this.context.DefinedNames.CellFormats.Count - 1;
             }
 
             styleIndex = i + 1;
@@ -81,7 +81,7 @@ namespace Bytescout.Spreadsheet
                 if (styleIndex >= 0)
                     try
                     {
-                        k = context.auoe.ausp[styleIndex];
+                        k = context.DefinedNames.CellFormats[styleIndex];
                     }
                     catch (Exception)
                     {
@@ -90,7 +90,7 @@ namespace Bytescout.Spreadsheet
                 if (k != null)
                 {
                     j.agsd = k.aumz;
-                    j.Font = k.aumt.Font;
+                    j.Font = k.Font.Font;
                 }
             }
         }
@@ -194,13 +194,13 @@ namespace Bytescout.Spreadsheet
         {
             CellFormat l = new CellFormat(column);
 
-            int i = context.auoe.ausp.__n275d4f4d8b4ad41b4f85021f(l);
+            int i = context.DefinedNames.CellFormats.IndexOf(l);
 
             if (i == -1)
             {
-                context.auoe.ausp.Add(l);
+                context.DefinedNames.CellFormats.Add(l);
 
-                i = context.auoe.ausp.auqy - 1;
+                i = context.DefinedNames.CellFormats.Count - 1;
             }
 
             return i + 1;

@@ -26,7 +26,7 @@ namespace Bytescout.Spreadsheet {
 
             if (styleIndex != -1) {
                 try {
-                    format = context.auoe.ausp[styleIndex];
+                    format = context.DefinedNames.CellFormats[styleIndex];
                 }
                 catch (Exception) {
                 }
@@ -34,7 +34,7 @@ namespace Bytescout.Spreadsheet {
 
             if (format != null) {
                 cell.extFormat = sheet.parentWorkbook.formats.Add(format.aumz);
-                cell.cellFont = sheet.parentWorkbook.fonts.Add(format.aumt);
+                cell.cellFont = sheet.parentWorkbook.fonts.Add(format.Font);
             }
 
             cql type = cql.NULLVAL;
@@ -282,11 +282,11 @@ namespace Bytescout.Spreadsheet {
             if (cell.cellFont == cell.worksheet.parentWorkbook.DefaultFont && new cov() == x.aumw && new Fill() == x.aumv &&
                 x.aumy == 0 && new Border2() == x.aumu && new coy() == x.aumx) return -1;
 
-            int i = context.auoe.ausp.__n275d4f4d8b4ad41b4f85021f(x);
+            int i = context.DefinedNames.CellFormats.IndexOf(x);
 
             if (i == -1) {
-                context.auoe.ausp.Add(x);
-                i = context.auoe.ausp.auqy - 1;
+                context.DefinedNames.CellFormats.Add(x);
+                i = context.DefinedNames.CellFormats.Count - 1;
             }
 
             return i + 1;
