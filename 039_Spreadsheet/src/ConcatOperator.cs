@@ -24,10 +24,10 @@ internal class ConcatOperator : FormulaToken
 		ExpressionNode leftNode = left as ExpressionNode;
 		object o1;
 		if(leftNode != null)
-			o1 = ((ExpressionNode)left).__nd3bff2f46df9d97c71c9e1e2();
+			o1 = ((ExpressionNode)left).GetValue();
 		else
 			o1 = left;
-		object o2 = (right is ExpressionNode) ? ((ExpressionNode)right).__nd3bff2f46df9d97c71c9e1e2() : right;
+		object o2 = (right is ExpressionNode) ? ((ExpressionNode)right).GetValue() : right;
 		return Convert.ToString(o2) + Convert.ToString(o1);
 	}
 

@@ -21,8 +21,8 @@ internal class EqualOperator : FormulaBase2
   /// </summary>
   internal override object Evaluate(object first, object second, Cell cell)
   {
-    object value1 = first is CellReference ? ((CellReference) first).__nd3bff2f46df9d97c71c9e1e2() : first;
-    object value2 = second is CellReference ? ((CellReference) second).__nd3bff2f46df9d97c71c9e1e2() : second;
+    object value1 = first is CellReference ? ((CellReference) first).GetValue() : first;
+    object value2 = second is CellReference ? ((CellReference) second).GetValue() : second;
     if (ValueHelper.wwj(value1) && ValueHelper.wwj(value2))
       return (object) (System.Convert.ToDouble(value2) == System.Convert.ToDouble(value1));
     if (value1 is string && value2 is string)

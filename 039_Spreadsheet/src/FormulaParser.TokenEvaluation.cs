@@ -569,7 +569,7 @@ internal partial class FormulaParser
 				break;
 			}
 			case TokenClass.UnaryOperator:
-				stack.Push((token as UnaryOperatorToken).__nfb897b806e833f2fd5dea6e0(stack.Pop()));
+				stack.Push((token as UnaryOperatorToken).Evaluate(stack.Pop()));
 				break;
 			case TokenClass.Function:
 				switch (token.alux)

@@ -21,8 +21,8 @@ internal class NotEqualOperator : FormulaBase2
   /// </summary>
   internal override object Evaluate(object first, object second, Cell cell)
   {
-    object value1 = first is CellReference ? ((CellReference) first).__nd3bff2f46df9d97c71c9e1e2() : first;
-    object value2 = second is CellReference ? ((CellReference) second).__nd3bff2f46df9d97c71c9e1e2() : second;
+    object value1 = first is CellReference ? ((CellReference) first).GetValue() : first;
+    object value2 = second is CellReference ? ((CellReference) second).GetValue() : second;
     return (object) !object.Equals(value2, value1);
   }
 

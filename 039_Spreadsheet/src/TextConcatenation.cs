@@ -10,8 +10,8 @@ internal class TextConcatenation : FormulaBase2 {
         Precedence = 3;
     }
     internal override object Combine(object first, object second, Bytescout.Spreadsheet.Cell cell) {
-        object firstValue = first is CellReference ? ((CellReference)first).__nd3bff2f46df9d97c71c9e1e2() : first;
-        object secondValue = second is CellReference ? ((CellReference)second).__nd3bff2f46df9d97c71c9e1e2() : second;
+        object firstValue = first is CellReference ? ((CellReference)first).GetValue() : first;
+        object secondValue = second is CellReference ? ((CellReference)second).GetValue() : second;
         // The second operand's text comes before the first, so callers pass the right-hand operand
         // as first. Convert.ToString turns null into an empty string.
         return Convert.ToString(secondValue) + Convert.ToString(firstValue);
