@@ -81,7 +81,7 @@ internal class FormatRegistry
 			var worksheet = this.workbook.Worksheets[c];
 			for (int d = 0; d < worksheet.Columns.agsp.auxa; d++)
 			{
-				worksheet.Columns[d].agsd.agtg++;
+				worksheet.Columns[d].ExtFormat.agtg++;
 			}
 			for (int f = 0; f < worksheet.Rows.agyc.auxc; f++)
 			{

@@ -888,7 +888,7 @@ class SheetStreamWriter : RecordWriter
             {
                 write = true;
             }
-            else if (this.SourceSheet.Columns[column].agsf == this.SourceSheet.columnWidthDefault)
+            else if (this.SourceSheet.Columns[column].RawWidth == this.SourceSheet.columnWidthDefault)
             {
                 write = this.SourceSheet.Columns[column].Hidden;
             }
@@ -900,7 +900,7 @@ class SheetStreamWriter : RecordWriter
             {
                 int first = column;
                 int last = column + 1;
-                while (last < columnCount && this.SourceSheet.Columns[first].agsb == this.SourceSheet.Columns[last].agsb && this.SourceSheet.Columns[first].agsf == this.SourceSheet.Columns[last].agsf && this.SourceSheet.Columns[first].agsa == this.SourceSheet.Columns[last].agsa)
+                while (last < columnCount && this.SourceSheet.Columns[first].agsb == this.SourceSheet.Columns[last].agsb && this.SourceSheet.Columns[first].RawWidth == this.SourceSheet.Columns[last].RawWidth && this.SourceSheet.Columns[first].agsa == this.SourceSheet.Columns[last].agsa)
                 {
                     last++;
                 }
@@ -911,9 +911,9 @@ class SheetStreamWriter : RecordWriter
                 BitConverter.GetBytes((ushort)12).CopyTo(record, 2);
                 BitConverter.GetBytes((ushort)first).CopyTo(record, 4);
                 BitConverter.GetBytes((ushort)last).CopyTo(record, 6);
-                BitConverter.GetBytes((ushort)this.SourceSheet.Columns[first].agsf).CopyTo(record, 8);
+                BitConverter.GetBytes((ushort)this.SourceSheet.Columns[first].RawWidth).CopyTo(record, 8);
                 BitConverter.GetBytes(this.SourceSheet.Columns[first].agsb).CopyTo(record, 10);
-                if (this.SourceSheet.Columns[column].agsf != this.SourceSheet.columnWidthDefault)
+                if (this.SourceSheet.Columns[column].RawWidth != this.SourceSheet.columnWidthDefault)
                 {
                     BitConverter.GetBytes((ushort)(this.SourceSheet.Columns[first].agsa | 2)).CopyTo(record, 12);
                 }
@@ -924,7 +924,7 @@ class SheetStreamWriter : RecordWriter
                 this.WriteBytes(record);
             }
         }
-        if (this.SourceSheet.atlg != null && this.SourceSheet.atlh != null && columnCount < 256)
+        if (this.SourceSheet.FontSetting != null && this.SourceSheet.FormatSetting != null && columnCount < 256)
         {
             int firstCol = columnCount;
             int lastCol = 256;

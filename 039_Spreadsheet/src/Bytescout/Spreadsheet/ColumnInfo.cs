@@ -24,11 +24,11 @@ namespace Bytescout.Spreadsheet
             firstColumn = -1;
             lastColumn = -1;
 
-            if (!(column.agsf == sheet.DefaultColumnWidth && !column.Hidden) ||
-                column.agsd != sheet.parentWorkbook.formats[0])
+            if (!(column.RawWidth == sheet.DefaultColumnWidth && !column.Hidden) ||
+                column.ExtFormat != sheet.parentWorkbook.formats[0])
             {
-                firstColumn = column.agrz + 1;
-                lastColumn = column.agrz + 1;
+                firstColumn = column.CellIndex + 1;
+                lastColumn = column.CellIndex + 1;
                 hidden = column.Hidden;
                 width = StyleConverter.FromColumnWidthUnits(column.Width, sheet);
                 customWidth = true;
@@ -46,9 +46,9 @@ namespace Bytescout.Spreadsheet
             styleIndex = -1;
             width = sheet.DefaultColumnWidth/256.0;
 
-            if (sheet.atlg == null || sheet.atlh == null) return;
+            if (sheet.FontSetting == null || sheet.FormatSetting == null) return;
 
-            CellFormat l = new CellFormat(sheet.atlh, sheet.atlg);
+            CellFormat l = new CellFormat(sheet.FormatSetting, sheet.FontSetting);
 
             int i = this.context.DefinedNames.CellFormats.IndexOf(l);
 
@@ -89,7 +89,7 @@ namespace Bytescout.Spreadsheet
 
                 if (k != null)
                 {
-                    j.agsd = k.aumz;
+                    j.ExtFormat = k.ExtendedFormat;
                     j.Font = k.Font.Font;
                 }
             }

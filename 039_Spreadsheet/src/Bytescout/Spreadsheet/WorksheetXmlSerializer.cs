@@ -33,7 +33,7 @@ namespace Bytescout.Spreadsheet {
             }
 
             if (format != null) {
-                cell.extFormat = sheet.parentWorkbook.formats.Add(format.aumz);
+                cell.extFormat = sheet.parentWorkbook.formats.Add(format.ExtendedFormat);
                 cell.cellFont = sheet.parentWorkbook.fonts.Add(format.Font);
             }
 
