@@ -132,7 +132,7 @@ internal class PageSetupSerializer
 			} while (null != writer.GetEntryStream(partPath));
 			writer.StartEntry(partPath);
 			writer.WriteRawBytes(pageSetup.Layout.Data);
-			package.auob.AddTarget(StringTable3.GetString("f1{]\u007f", 59892), StringTable3.GetString("ex_9", 58174));
+			package.Properties.AddTarget(StringTable3.GetString("f1{]\u007f", 59892), StringTable3.GetString("ex_9", 58174));
 			return partPath;
 		}
 		return null;

@@ -15,7 +15,7 @@ internal class SchemeLoader
 
 	{
 
-		string path = context.auob.ajzr(StringTable3.GetString("", 61209));
+		string path = context.Properties.GetTarget(StringTable3.GetString("", 61209));
 
 		if (path != null)
 

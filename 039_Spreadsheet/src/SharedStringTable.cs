@@ -21,7 +21,7 @@ internal class SharedStringTable
 	{
 		partName = "";
 		strings = null;
-		string text = a.auob.GetOverride("http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings");
+		string text = a.Properties.GetOverride("http://schemas.openxmlformats.org/officeDocument/2006/relationships/sharedStrings");
 		Stream stream = a.FindEntryStream(text);
 		if (stream != null)
 		{

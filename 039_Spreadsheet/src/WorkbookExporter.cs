@@ -390,9 +390,9 @@ internal class WorkbookExporter
 	{
 		_Sheets = new SheetList();
 
-		_Path = _XlsxFile.auob.GetOverride(StringTable3.GetString("", 62658));
+		_Path = _XlsxFile.Properties.GetOverride(StringTable3.GetString("", 62658));
 		if (_Path == null)
-			_Path = _XlsxFile.auob.GetOverride(StringTable3.GetString("", 60758));
+			_Path = _XlsxFile.Properties.GetOverride(StringTable3.GetString("", 60758));
 
 		_XmlParts = new RelationshipCollection(_XlsxFile, _Path);
 
@@ -402,9 +402,9 @@ internal class WorkbookExporter
 		List<Image> images = null;
 		_Streams = new FileEntryList();
 
-		for (int i = 0; i < _XlsxFile.auon.EntryCount; i++)
+		for (int i = 0; i < _XlsxFile.ZipFile.EntryCount; i++)
 		{
-			string fileName = _XlsxFile.auon[i].FileName;
+			string fileName = _XlsxFile.ZipFile[i].FileName;
 
 			if (fileName.IndexOf(StringTable3.GetString("", 57391)) > -1
 				|| fileName.IndexOf(StringTable3.GetString("", 61229)) > -1
@@ -412,7 +412,7 @@ internal class WorkbookExporter
 				|| fileName.IndexOf(StringTable3.GetString("", 57806)) > -1
 				|| fileName.IndexOf(StringTable3.GetString("", 61399)) > -1
 				|| fileName.IndexOf(StringTable3.GetString("", 62506)) > -1)
-				_Streams.Add(_XlsxFile.auon[i]);
+				_Streams.Add(_XlsxFile.ZipFile[i]);
 
 			if (fileName.IndexOf(StringTable3.GetString("", 60007)) > -1) partCount++;
 
@@ -422,8 +422,8 @@ internal class WorkbookExporter
 
 				try
 				{
-					_XlsxFile.auon[i].Stream.Position = 0L;
-					Image image = Image.FromStream(_XlsxFile.auon[i].Stream);
+					_XlsxFile.ZipFile[i].Stream.Position = 0L;
+					Image image = Image.FromStream(_XlsxFile.ZipFile[i].Stream);
 					images.Add(image);
 				}
 				catch (Exception)
@@ -432,8 +432,8 @@ internal class WorkbookExporter
 			}
 		}
 
-		_RevisionLogSavedPath = _XlsxFile.auob.GetOverride(StringTable3.GetString("", 59187));
-		_TablePaths = _XlsxFile.auob.GetOverrideList(StringTable3.GetString("", 57640));
+		_RevisionLogSavedPath = _XlsxFile.Properties.GetOverride(StringTable3.GetString("", 59187));
+		_TablePaths = _XlsxFile.Properties.GetOverrideList(StringTable3.GetString("", 57640));
 
 		XmlTextReader reader = new XmlTextReader(stream);
 		reader.DtdProcessing = DtdProcessing.Ignore;
