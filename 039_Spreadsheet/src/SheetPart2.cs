@@ -108,7 +108,7 @@ internal class SheetPart2
 
 		partUri = string.Format(partUri, id + 1);
 		name = sourceWorksheet.Name;
-		sheetId = sourceWorksheet.atln;
+		sheetId = sourceWorksheet.sheetId;
 
 		relationships = new RelationshipCollection(partUri);
 
@@ -365,7 +365,7 @@ internal class SheetPart2
 		w = workbook.Worksheets[name];
 
 		ApplyVisibility(w);
-		w.atln = sheetId;
+		w.sheetId = sheetId;
 
 		relationships = new RelationshipCollection(packageContext, partUri);
 
@@ -629,7 +629,7 @@ internal class SheetPart2
 
 		partUri = string.Format(partUri, index + 1);
 		name = worksheet.Name;
-		sheetId = worksheet.atln;
+		sheetId = worksheet.sheetId;
 
 		relationships = new RelationshipCollection(partUri);
 
