@@ -82,7 +82,7 @@ internal class ColumnListSerializer
                     CellFormat format = null;
                     try
                     {
-                        format = p_file.DefinedNames.CellFormats[mngColInfo.StyleIndex];
+                        format = p_file.Styles.CellFormats[mngColInfo.StyleIndex];
                     }
                     catch (Exception)
                     {

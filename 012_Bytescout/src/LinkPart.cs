@@ -49,11 +49,11 @@ internal class LinkPart
         if (p_sheet.FontSetting != null && p_sheet.FormatSetting != null)
         {
             CellFormat val = new CellFormat(p_sheet.FormatSetting, p_sheet.FontSetting);
-            int formatIndex = file.DefinedNames.CellFormats.IndexOf(val);
+            int formatIndex = file.Styles.CellFormats.IndexOf(val);
             if (formatIndex == -1)
             {
-                file.DefinedNames.CellFormats.Append(val);
-                formatIndex = file.DefinedNames.CellFormats.Count - 1;
+                file.Styles.CellFormats.Append(val);
+                formatIndex = file.Styles.CellFormats.Count - 1;
             }
             styleIndex = formatIndex + 1;
         }
@@ -122,7 +122,7 @@ internal class LinkPart
             {
                 try
                 {
-                    format = file.DefinedNames.CellFormats[styleIndex];
+                    format = file.Styles.CellFormats[styleIndex];
                 }
                 catch (Exception)
                 {
@@ -182,11 +182,11 @@ internal class LinkPart
     private int GetStyleIndex(Column p_col)
     {
         CellFormat param = new CellFormat(p_col);
-        int formatIndex = file.DefinedNames.CellFormats.IndexOf(param);
+        int formatIndex = file.Styles.CellFormats.IndexOf(param);
         if (formatIndex == -1)
         {
-            file.DefinedNames.CellFormats.Append(param);
-            formatIndex = file.DefinedNames.CellFormats.Count - 1;
+            file.Styles.CellFormats.Append(param);
+            formatIndex = file.Styles.CellFormats.Count - 1;
         }
         return formatIndex + 1;
     }

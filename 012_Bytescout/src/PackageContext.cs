@@ -129,7 +129,7 @@ internal class PackageContext: IDisposable
     }
 
 
-    internal StyleSheet DefinedNames
+    internal StyleSheet Styles
     {
         get
         {
@@ -143,7 +143,7 @@ internal class PackageContext: IDisposable
     }
 
 
-    internal SharedStringsPart Styles
+    internal SharedStringsPart SharedStrings
     {
         get
         {

@@ -30,7 +30,7 @@ internal class ShapeItem
         {
             try
             {
-                style = p_file.DefinedNames.CellFormats[styleId];
+                style = p_file.Styles.CellFormats[styleId];
             }
             catch (Exception)
             {
@@ -94,7 +94,7 @@ internal class ShapeItem
                     else if (name == StringDecoder.Decode(XorHelper.XorString("", 57496), 62628))
                     {
                         RichCellText format = new RichCellText(oReader);
-                        int index = p_file.Styles.IndexOf(format);
+                        int index = p_file.SharedStrings.IndexOf(format);
                         if (index != -1)
                             value = index.ToString(CultureInfo.InvariantCulture);
                     }
@@ -121,7 +121,7 @@ internal class ShapeItem
                     break;
                 case CellState.INLINE_STRING:
                 case CellState.INDEX:
-                    RichCellText @string = p_file.Styles[int.Parse(value, CultureInfo.InvariantCulture)];
+                    RichCellText @string = p_file.SharedStrings[int.Parse(value, CultureInfo.InvariantCulture)];
                     if (@string != null)
                     {
                         if (@string.Text == null && @string.Runs != null)
@@ -226,7 +226,7 @@ internal class ShapeItem
                 break;
             case DataType.STRING:
                 RichCellText ft = new RichCellText(p_cell);
-                int styleID = p_file.Styles.IndexOf(ft);
+                int styleID = p_file.SharedStrings.IndexOf(ft);
                 if (styleID != -1)
                 {
                     if (ft.Runs != null)
@@ -284,11 +284,11 @@ internal class ShapeItem
         }
 
 
-        int formatIndex = p_file.DefinedNames.CellFormats.IndexOf(param);
+        int formatIndex = p_file.Styles.CellFormats.IndexOf(param);
         if (formatIndex == -1)
         {
-            p_file.DefinedNames.CellFormats.Append(param);
-            formatIndex = p_file.DefinedNames.CellFormats.Count - 1;
+            p_file.Styles.CellFormats.Append(param);
+            formatIndex = p_file.Styles.CellFormats.Count - 1;
         }
         return formatIndex + 1;
     }

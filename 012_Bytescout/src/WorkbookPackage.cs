@@ -56,7 +56,7 @@ internal class WorkbookPackage {
                 this.sheetRelationIds.Add(relationshipsId);
             }
         }
-        this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 60476), 58722), this.package.DefinedNames.StylesPartPath);
+        this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 60476), 58722), this.package.Styles.StylesPartPath);
         if (spreadsheet.Workbook.DataStream != null) {
             this.dataPartName = StringDecoder.Decode(XorHelper.XorString("", 62545), 61096);
             this.dataStream = spreadsheet.Workbook.DataStream;
@@ -150,8 +150,8 @@ internal class WorkbookPackage {
         }
         writer.StartEntry(this.BasePath);
         this.WriteWorkbookXml(workbook, writer.ActiveWriter);
-        if (this.package.Styles.Count != 0)
-            this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59900), 57379), this.package.Styles.PartName);
+        if (this.package.SharedStrings.Count != 0)
+            this.relationships.AddEntry(StringDecoder.Decode(XorHelper.XorString("", 59900), 57379), this.package.SharedStrings.PartName);
         writer.StartEntry(this.relationships.BasePath);
         this.relationships.WriteXml(this.BasePath, writer.ActiveWriter);
         if (this.dataStream != null)
@@ -302,12 +302,12 @@ internal class WorkbookPackage {
         this.workbook.Locale = new CultureInfo(StringDecoder.Decode(XorHelper.XorString("", 61946), 61917));
         CultureInfo functionsNamesLocale = this.workbook.AddInFunctionsNamesLocale;
         this.workbook.AddInFunctionsNamesLocale = new CultureInfo(StringDecoder.Decode(XorHelper.XorString("", 61946), 61917));
-        this.workbook.DefaultFont = this.package.DefinedNames.CellFormats[0].Font;
-        if (this.package.DefinedNames.NumberFormats != null && this.package.DefinedNames.NumberFormats.Count > 0)
-            this.workbook.objectTable.CustomLocaleTable = this.package.DefinedNames.NumberFormats;
-        if (this.package.DefinedNames.Colors != null) {
-            for (int index = 0; index < this.package.DefinedNames.Colors.Length - 10; ++index)
-                this.workbook.Colors[index] = this.package.DefinedNames.Colors[index + 8];
+        this.workbook.DefaultFont = this.package.Styles.CellFormats[0].Font;
+        if (this.package.Styles.NumberFormats != null && this.package.Styles.NumberFormats.Count > 0)
+            this.workbook.objectTable.CustomLocaleTable = this.package.Styles.NumberFormats;
+        if (this.package.Styles.Colors != null) {
+            for (int index = 0; index < this.package.Styles.Colors.Length - 10; ++index)
+                this.workbook.Colors[index] = this.package.Styles.Colors[index + 8];
         }
         int num2 = 0;
         try {

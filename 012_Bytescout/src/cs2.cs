@@ -378,7 +378,7 @@ internal class SheetDataXml
         {
             try
             {
-                font = theWorkbook.DefinedNames.CellFormats[code];
+                font = theWorkbook.Styles.CellFormats[code];
             }
             catch (Exception)
             {
@@ -473,11 +473,11 @@ internal class SheetDataXml
     private static int FindRowStyleIndex(PackageContext theWorkbook, Row rowObject)
     {
         CellFormat styleInformation = new CellFormat(rowObject);
-        int code = theWorkbook.DefinedNames.CellFormats.IndexOf(styleInformation);
+        int code = theWorkbook.Styles.CellFormats.IndexOf(styleInformation);
         if (code == -1)
         {
-            theWorkbook.DefinedNames.CellFormats.Append(styleInformation);
-            code = theWorkbook.DefinedNames.CellFormats.Count - 1;
+            theWorkbook.Styles.CellFormats.Append(styleInformation);
+            code = theWorkbook.Styles.CellFormats.Count - 1;
         }
         return code + 1;
     }

@@ -77,7 +77,7 @@ internal class WorkbookExporter
 			}
 		}
 
-		_XmlParts.Add(StringTable3.GetString("", 60429), _XlsxFile.DefinedNames.StylesPartPath);
+		_XmlParts.Add(StringTable3.GetString("", 60429), _XlsxFile.Styles.StylesPartPath);
 
 		if (spreadsheet.Workbook.atlc != null)
 		{
@@ -449,21 +449,21 @@ internal class WorkbookExporter
 		CultureInfo functionsLocale = _Workbook.AddInFunctionsNamesLocale;
 		_Workbook.AddInFunctionsNamesLocale = new CultureInfo(StringTable3.GetString("", 62852));
 
-		_Workbook.DefaultFont = _XlsxFile.DefinedNames.CellFormats[0].Font;
+		_Workbook.DefaultFont = _XlsxFile.Styles.CellFormats[0].Font;
 
-		if (_XlsxFile.DefinedNames.NumberFormats != null && _XlsxFile.DefinedNames.NumberFormats.Count > 0)
+		if (_XlsxFile.Styles.NumberFormats != null && _XlsxFile.Styles.NumberFormats.Count > 0)
 		{
-			_Workbook.objectTable.CustomLocaleTable = _XlsxFile.DefinedNames.NumberFormats;
+			_Workbook.objectTable.CustomLocaleTable = _XlsxFile.Styles.NumberFormats;
 		}
 
-		if (_XlsxFile.DefinedNames.Colors != null)
+		if (_XlsxFile.Styles.Colors != null)
 		{
-			for (int i = 0; i < _XlsxFile.DefinedNames.Colors.Length - 10; i++) _Workbook.Colors[i] = _XlsxFile.DefinedNames.Colors[i + 8];
+			for (int i = 0; i < _XlsxFile.Styles.Colors.Length - 10; i++) _Workbook.Colors[i] = _XlsxFile.Styles.Colors[i + 8];
 		}
 
-		if (_XlsxFile.DefinedNames.ausw != null)
+		if (_XlsxFile.Styles.ausw != null)
 		{
-			_Workbook.ahbz = _XlsxFile.DefinedNames.ausw;
+			_Workbook.ahbz = _XlsxFile.Styles.ausw;
 		}
 
 		if (_TablePaths != null)

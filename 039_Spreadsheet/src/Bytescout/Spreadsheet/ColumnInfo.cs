@@ -50,12 +50,12 @@ namespace Bytescout.Spreadsheet
 
             CellFormat l = new CellFormat(sheet.FormatSetting, sheet.FontSetting);
 
-            int i = this.context.DefinedNames.CellFormats.IndexOf(l);
+            int i = this.context.Styles.CellFormats.IndexOf(l);
 
             if (i == -1)
             {
-                this.context.DefinedNames.CellFormats.Add(l);
-                i = this.context.DefinedNames.CellFormats.Count - 1;
+                this.context.Styles.CellFormats.Add(l);
+                i = this.context.Styles.CellFormats.Count - 1;
             }
 
             styleIndex = i + 1;
@@ -81,7 +81,7 @@ namespace Bytescout.Spreadsheet
                 if (styleIndex >= 0)
                     try
                     {
-                        k = context.DefinedNames.CellFormats[styleIndex];
+                        k = context.Styles.CellFormats[styleIndex];
                     }
                     catch (Exception)
                     {
@@ -194,13 +194,13 @@ namespace Bytescout.Spreadsheet
         {
             CellFormat l = new CellFormat(column);
 
-            int i = context.DefinedNames.CellFormats.IndexOf(l);
+            int i = context.Styles.CellFormats.IndexOf(l);
 
             if (i == -1)
             {
-                context.DefinedNames.CellFormats.Add(l);
+                context.Styles.CellFormats.Add(l);
 
-                i = context.DefinedNames.CellFormats.Count - 1;
+                i = context.Styles.CellFormats.Count - 1;
             }
 
             return i + 1;

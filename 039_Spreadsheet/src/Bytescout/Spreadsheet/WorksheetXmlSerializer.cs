@@ -26,7 +26,7 @@ namespace Bytescout.Spreadsheet {
 
             if (styleIndex != -1) {
                 try {
-                    format = context.DefinedNames.CellFormats[styleIndex];
+                    format = context.Styles.CellFormats[styleIndex];
                 }
                 catch (Exception) {
                 }
@@ -282,11 +282,11 @@ namespace Bytescout.Spreadsheet {
             if (cell.cellFont == cell.worksheet.parentWorkbook.DefaultFont && new cov() == x.aumw && new Fill() == x.aumv &&
                 x.aumy == 0 && new Border2() == x.aumu && new coy() == x.aumx) return -1;
 
-            int i = context.DefinedNames.CellFormats.IndexOf(x);
+            int i = context.Styles.CellFormats.IndexOf(x);
 
             if (i == -1) {
-                context.DefinedNames.CellFormats.Add(x);
-                i = context.DefinedNames.CellFormats.Count - 1;
+                context.Styles.CellFormats.Add(x);
+                i = context.Styles.CellFormats.Count - 1;
             }
 
             return i + 1;
