@@ -517,8 +517,8 @@ internal class ImageData
             {
                 continue;
             }
-            LinkInfo link = wb.NameRegistry[id];
-            string path = XlsxStyleConverter.CombineRelativePath(wb.NameRegistry.BasePath, link.Third);
+            LinkInfo link = wb.Relationships[id];
+            string path = XlsxStyleConverter.CombineRelativePath(wb.Relationships.BasePath, link.Third);
             Stream stream = wb.FindEntryStream(path);
             _bytes = new byte[stream.Length];
             stream.Read(_bytes, 0, (int)stream.Length);

@@ -84,7 +84,7 @@ internal class PackageContext: IDisposable
             if (m_zipFile == null)
                 return null;
 
-            m_workbook = FunctionNames.Workbook;
+            m_workbook = WorkbookPart.Workbook;
             return m_workbook;
         }
     }
@@ -106,7 +106,7 @@ internal class PackageContext: IDisposable
     }
 
 
-    internal ResourceIndex NameRegistry
+    internal ResourceIndex Relationships
     {
         get
         {
@@ -115,7 +115,7 @@ internal class PackageContext: IDisposable
     }
 
 
-    internal WorkbookPackage FunctionNames
+    internal WorkbookPackage WorkbookPart
     {
         get
         {
@@ -157,7 +157,7 @@ internal class PackageContext: IDisposable
     }
 
 
-    internal ThemeLoader ExtraParts
+    internal ThemeLoader Theme
     {
         get
         {
@@ -170,7 +170,7 @@ internal class PackageContext: IDisposable
         }
     }
 
-    internal SheetDrawingPart Settings
+    internal SheetDrawingPart Drawing
     {
         get
         {

@@ -240,7 +240,7 @@ internal class ShapeItem
         if (p_cell.CellKind == Bytescout.Spreadsheet.Constants.CellType.FORMULA)
         {
             arrayInfoLocal = new CellEntry();
-            arrayInfoLocal.Text = GetFormulaText(p_cell, p_file.FunctionNames);
+            arrayInfoLocal.Text = GetFormulaText(p_cell, p_file.WorkbookPart);
             if (arrayInfoLocal.Text != null && arrayInfoLocal.Text.Length > 0)
             {
                 if (type == CellState.NONE || text == null)

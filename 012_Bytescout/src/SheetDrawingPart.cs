@@ -68,8 +68,8 @@ internal class SheetDrawingPart
 
 	public void Load(string partName)
 	{
-		SheetDrawingPart originalDrawing = m_oContext.Settings;
-		m_oContext.Settings = this;
+		SheetDrawingPart originalDrawing = m_oContext.Drawing;
+		m_oContext.Drawing = this;
 		m_sCurrentDrawingFileName = partName;
 		m_oDrawingPartRelations = new ResourceIndex(m_oContext, partName);
 		Stream partStream = m_oContext.FindEntryStream(partName);
@@ -80,7 +80,7 @@ internal class SheetDrawingPart
 			ParseWorksheetDrawing(reader);
 		}
 
-		m_oContext.Settings = originalDrawing;
+		m_oContext.Drawing = originalDrawing;
 	}
 
 

@@ -50,7 +50,7 @@ internal class StyleSheet
 			return;
 		}
 		m_path = text;
-		m_palette = context.ExtraParts.Settings;
+		m_palette = context.Theme.Colors;
 		Stream stream = context.FindEntryStream(text);
 		XmlTextReader xmlTextReader = new XmlTextReader(stream);
 		xmlTextReader.XmlResolver = null;

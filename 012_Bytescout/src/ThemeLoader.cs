@@ -44,7 +44,7 @@ class ThemeLoader {
             }
         }
     }
-    public NamedColorList Settings {
+    public NamedColorList Colors {
         get {
             return settings;
         }

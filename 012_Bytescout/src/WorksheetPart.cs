@@ -531,19 +531,19 @@ internal class WorksheetPart
 
 			SheetDataXml.ReadSheetData(this.packageContext, this, reader, worksheet);
 
-			Progress progress = this.packageContext.FunctionNames.Spreadsheet.LoadProgress;
+			Progress progress = this.packageContext.WorkbookPart.Spreadsheet.LoadProgress;
 			if (progress == null)
 				continue;
 
-			if (i % this.packageContext.FunctionNames.Spreadsheet.rowLimit == 0 && this.rowCount != 0)
-				this.packageContext.FunctionNames.Spreadsheet.LoadProgress(((i / (double)this.rowCount) + this.sheetIndex) / this.packageContext.FunctionNames.Workbook.Worksheets.Count / 2.0 * 100.0);
+			if (i % this.packageContext.WorkbookPart.Spreadsheet.rowLimit == 0 && this.rowCount != 0)
+				this.packageContext.WorkbookPart.Spreadsheet.LoadProgress(((i / (double)this.rowCount) + this.sheetIndex) / this.packageContext.WorkbookPart.Workbook.Worksheets.Count / 2.0 * 100.0);
 
 			i++;
 		}
 
 		// if zero rows in worksheet
-		if (this.packageContext.FunctionNames.Spreadsheet.LoadProgress != null && this.rowCount == 0)
-			this.packageContext.FunctionNames.Spreadsheet.LoadProgress((1.0 + this.sheetIndex) / this.packageContext.FunctionNames.Workbook.Worksheets.Count / 2.0 * 100.0);
+		if (this.packageContext.WorkbookPart.Spreadsheet.LoadProgress != null && this.rowCount == 0)
+			this.packageContext.WorkbookPart.Spreadsheet.LoadProgress((1.0 + this.sheetIndex) / this.packageContext.WorkbookPart.Workbook.Worksheets.Count / 2.0 * 100.0);
 	}
 
 	private static void ReadLegacyDrawing(ResourceIndex group, XmlReader reader, Worksheet worksheet)
@@ -635,7 +635,7 @@ internal class WorksheetPart
 		SheetProtectionXml.WriteSheetProtection(writer, worksheet);
 		EntryListXmlCodec.WriteEntries(writer, worksheet.RangeStyleTable);
 		MergeCellsSerializer.WriteMergeCells(writer, worksheet);
-		DataValidationsXml.WriteDataValidations(this.packageContext.FunctionNames, writer, worksheet.validations);
+		DataValidationsXml.WriteDataValidations(this.packageContext.WorkbookPart, writer, worksheet.validations);
 		HyperlinksSerializer.WriteHyperlinks(this.relationships, writer, worksheet);
 		PageSetupXml2.WritePageSetup(writer, worksheet.PageSetup);
 		PageSetupSerializer.WritePageSetup(this.relationships, writer, worksheet.PageSetup, this.printerSettingsId);

@@ -420,8 +420,8 @@ internal class PictureImage
         string relationId = xr.GetAttribute(StringDecoder.Decode(XorHelper.XorString("", 61831), 57373));
         if (relationId != null)
         {
-            LinkInfo info = context.NameRegistry[relationId];
-            string path = XlsxStyleConverter.CombineRelativePath(context.NameRegistry.BasePath, info.Third);
+            LinkInfo info = context.Relationships[relationId];
+            string path = XlsxStyleConverter.CombineRelativePath(context.Relationships.BasePath, info.Third);
             Stream stream = context.FindEntryStream(path);
             Image = new Bitmap(stream);
         }
