@@ -550,21 +550,21 @@ internal class SheetPart2
 			{
 				cqc.ReadRowElement(packageContext, this, reader, w);
 
-				if (packageContext.auod.autf.LoadProgress != null)
+				if (packageContext.WorkbookPart.Spreadsheet.LoadProgress != null)
 				{
-					if (id % packageContext.auod.autf.agzq == 0 && rowCount != 0)
+					if (id % packageContext.WorkbookPart.Spreadsheet.rowLimit == 0 && rowCount != 0)
 					{
-						packageContext.auod.autf.LoadProgress(((double)id / (double)rowCount + sheetIndex) / packageContext.auod.akyw / 2 * 100);
+						packageContext.WorkbookPart.Spreadsheet.LoadProgress(((double)id / (double)rowCount + sheetIndex) / packageContext.WorkbookPart.akyw / 2 * 100);
 					}
 					id++;
 				}
 			}
 		}
-		if (packageContext.auod.autf.LoadProgress != null)
+		if (packageContext.WorkbookPart.Spreadsheet.LoadProgress != null)
 		{
 			if (rowCount == 0)
 			{
-				packageContext.auod.autf.LoadProgress((1 + (double)sheetIndex) / packageContext.auod.akyw / 2 * 100);
+				packageContext.WorkbookPart.Spreadsheet.LoadProgress((1 + (double)sheetIndex) / packageContext.WorkbookPart.akyw / 2 * 100);
 			}
 		}
 	}
@@ -721,7 +721,7 @@ internal class SheetPart2
 			}
 		}
 
-		SheetPropertiesSerializer.WriteToXml(packageContext.auod, writer, worksheet.ahfy);
+		SheetPropertiesSerializer.WriteToXml(packageContext.WorkbookPart, writer, worksheet.validations);
 		WorksheetHyperlinksSerializer.WriteHyperlinks(relationships, writer, worksheet);
 		cnj.ajjk(writer, worksheet.PageSetup);
 		PageSetupSerializer2.WritePageSetup(writer, worksheet.PageSetup);

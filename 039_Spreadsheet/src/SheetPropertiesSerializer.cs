@@ -10,18 +10,18 @@ internal class SheetPropertiesSerializer
         {
             int startDepth = xmlReader.Depth;
 
-            sheet.ahfy = new ValidationList();
+            sheet.validations = new ValidationList();
 
             while (xmlReader.MoveToNextAttribute())
             {
                 string name = xmlReader.Name;
 
                 if (name == StringTable3.GetString("", 61591))
-                    sheet.ahfy.IsActive = StyleConverter.ParseFlag(xmlReader.Value);
+                    sheet.validations.IsActive = StyleConverter.ParseFlag(xmlReader.Value);
                 else if (name == StringTable3.GetString("", 61839))
-                    sheet.ahfy.Offset = uint.Parse(xmlReader.Value, NumberStyles.Integer);
+                    sheet.validations.Offset = uint.Parse(xmlReader.Value, NumberStyles.Integer);
                 else if (name == StringTable3.GetString("", 63708))
-                    sheet.ahfy.Length = uint.Parse(xmlReader.Value, NumberStyles.Integer);
+                    sheet.validations.Length = uint.Parse(xmlReader.Value, NumberStyles.Integer);
             }
 
             while (xmlReader.Read() && xmlReader.Depth > startDepth)

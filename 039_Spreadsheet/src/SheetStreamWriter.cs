@@ -399,12 +399,12 @@ class SheetStreamWriter : RecordWriter
             this.WriteDefaultRowHeight();
             this.WriteMergedCells();
             this.WriteHyperlinks();
-            if (sheet.ahfy != null && sheet.ahfy.auul > 0)
+            if (sheet.validations != null && sheet.validations.auul > 0)
             {
-                this.WriteBytes(SheetViewRecord.BuildSheetViewBytes(sheet.ahfy));
-                for (int validation = 0; validation < sheet.ahfy.auul; validation++)
+                this.WriteBytes(SheetViewRecord.BuildSheetViewBytes(sheet.validations));
+                for (int validation = 0; validation < sheet.validations.auul; validation++)
                 {
-                    this.WriteBytes(DataValidationRecord.BuildValidationBytes(sheet.ahfy[validation], sheet.parentWorkbook));
+                    this.WriteBytes(DataValidationRecord.BuildValidationBytes(sheet.validations[validation], sheet.parentWorkbook));
                 }
             }
             if ((ulong)sheet.protectionFlag > 0UL)

@@ -255,7 +255,7 @@ namespace Bytescout.Spreadsheet {
 
             if (cell.cellKind == Constants.CellType.FORMULA) {
                 formula = new cpb();
-                formula.aunc = GetFormulaText(cell, context.auod);
+                formula.aunc = GetFormulaText(cell, context.WorkbookPart);
 
                 if (formula.aunc != null && formula.aunc.Length != 0) {
                     if (type == cql.NULLVAL || value == null) {
