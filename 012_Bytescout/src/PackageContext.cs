@@ -11,18 +11,18 @@ internal class PackageContext: IDisposable
 {
     private Workbook m_workbook;
     private ZipFile m_zipFile;
-    private ResourceIndex m_krkpackage;
+    private ResourceIndex m_relationships;
     private RelationshipSet m_opcinfo;
-    private WorkbookPackage m_krkfc;
-    private StyleSheet m_krkfi;
-    private SharedStringsPart m_krkfch;
-    private ThemeLoader m_krkglb;
-    private SheetDrawingPart m_frmlconverter;
-    private int m_cnt1;
-    private int m_cnt2;
-    private int m_cnt3;
-    private int m_cnt4;
-    private int m_cnt5;
+    private WorkbookPackage m_workbookPart;
+    private StyleSheet m_styles;
+    private SharedStringsPart m_sharedStrings;
+    private ThemeLoader m_theme;
+    private SheetDrawingPart m_drawing;
+    private int m_namedRangeCount;
+    private int m_listObjectCount;
+    private int m_hyperlinkCount;
+    private int m_mergeCount;
+    private int m_commentCount;
 
     public PackageContext()
     {
@@ -110,7 +110,7 @@ internal class PackageContext: IDisposable
     {
         get
         {
-            return m_krkpackage;
+            return m_relationships;
         }
     }
 
@@ -119,12 +119,12 @@ internal class PackageContext: IDisposable
     {
         get
         {
-            if (m_krkfc == null)
+            if (m_workbookPart == null)
             {
-                m_krkfc = new WorkbookPackage(this);
+                m_workbookPart = new WorkbookPackage(this);
             }
 
-            return m_krkfc;
+            return m_workbookPart;
         }
     }
 
@@ -133,12 +133,12 @@ internal class PackageContext: IDisposable
     {
         get
         {
-            if (m_krkfi == null)
+            if (m_styles == null)
             {
-                m_krkfi = new StyleSheet(this);
+                m_styles = new StyleSheet(this);
             }
 
-            return m_krkfi;
+            return m_styles;
         }
     }
 
@@ -147,12 +147,12 @@ internal class PackageContext: IDisposable
     {
         get
         {
-            if (m_krkfch == null)
+            if (m_sharedStrings == null)
             {
-                m_krkfch = new SharedStringsPart(this);
+                m_sharedStrings = new SharedStringsPart(this);
             }
 
-            return m_krkfch;
+            return m_sharedStrings;
         }
     }
 
@@ -161,12 +161,12 @@ internal class PackageContext: IDisposable
     {
         get
         {
-            if (m_krkglb == null)
+            if (m_theme == null)
             {
-                m_krkglb = new ThemeLoader(this);
+                m_theme = new ThemeLoader(this);
             }
 
-            return m_krkglb;
+            return m_theme;
         }
     }
 
@@ -174,11 +174,11 @@ internal class PackageContext: IDisposable
     {
         get
         {
-            return m_frmlconverter;
+            return m_drawing;
         }
         set
         {
-            m_frmlconverter = value;
+            m_drawing = value;
         }
     }
 
@@ -186,11 +186,11 @@ internal class PackageContext: IDisposable
     {
 		get
 		{
-            return m_cnt1;
+            return m_namedRangeCount;
 		}
 		set
 		{
-            m_cnt1 = value;
+            m_namedRangeCount = value;
 		}
     }
 
@@ -198,11 +198,11 @@ internal class PackageContext: IDisposable
     {
 		get
 		{
-            return m_cnt2;
+            return m_listObjectCount;
 		}
 		set
 		{
-            m_cnt2 = value;
+            m_listObjectCount = value;
 		}
     }
 
@@ -210,11 +210,11 @@ internal class PackageContext: IDisposable
     {
 		get
 		{
-            return m_cnt3;
+            return m_hyperlinkCount;
 		}
 		set
 		{
-            m_cnt3 = value;
+            m_hyperlinkCount = value;
 		}
     }
 
@@ -222,11 +222,11 @@ internal class PackageContext: IDisposable
     {
 		get
 		{
-            return m_cnt4;
+            return m_mergeCount;
 		}
 		set
 		{
-            m_cnt4 = value;
+            m_mergeCount = value;
 		}
     }
 
@@ -234,11 +234,11 @@ internal class PackageContext: IDisposable
     {
 		get
 		{
-            return m_cnt5;
+            return m_commentCount;
 		}
 		set
 		{
-            m_cnt5 = value;
+            m_commentCount = value;
 		}
     }
 
@@ -278,7 +278,7 @@ internal class PackageContext: IDisposable
             throw new Exception(StringDecoder.Decode(XorHelper.XorString("", 63209), 61036));
         }
 
-        m_krkpackage = new ResourceIndex(this, "");
+        m_relationships = new ResourceIndex(this, "");
     }
 
 
@@ -304,12 +304,12 @@ internal class PackageContext: IDisposable
         spreadsheet.Workbook.Locale = new CultureInfo("en-Us");
         
 
-        m_krkpackage = new ResourceIndex("");
-        m_krkfch = new SharedStringsPart();
-        m_krkfi = new StyleSheet();
-        m_krkfc =  new WorkbookPackage(this, spreadsheet);
+        m_relationships = new ResourceIndex("");
+        m_sharedStrings = new SharedStringsPart();
+        m_styles = new StyleSheet();
+        m_workbookPart =  new WorkbookPackage(this, spreadsheet);
     
-        m_krkpackage.AddEntry("user_defined_functions", m_krkfc.BasePath);
+        m_relationships.AddEntry("user_defined_functions", m_workbookPart.BasePath);
 
         spreadsheet.Workbook.AddInFunctionsNamesLocale = ENCulture;
         spreadsheet.Workbook.Locale = saveCulture;
@@ -353,7 +353,7 @@ internal class PackageContext: IDisposable
                         m_opcinfo.AddDefault(StringDecoder.Decode(XorHelper.XorString("", 63636), 59501), StringDecoder.Decode(XorHelper.XorString("", 60371), 63355));
                     else
                         m_opcinfo.AddTarget(name, StringDecoder.Decode(XorHelper.XorString("", 63550), 62629));
-                    m_cnt1++;
+                    m_namedRangeCount++;
                 }
                 else if (name.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63260), 58026)) == 0)
                 {
@@ -363,7 +363,7 @@ internal class PackageContext: IDisposable
                         m_opcinfo.AddDefault(StringDecoder.Decode(XorHelper.XorString("", 60559), 60140), StringDecoder.Decode(XorHelper.XorString("", 61101), 59126));
                     else if (name.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 63199), 59771)) > 0)
                         m_opcinfo.AddDefault(StringDecoder.Decode(XorHelper.XorString("", 60551), 62488), StringDecoder.Decode(XorHelper.XorString("", 59651), 59591));
-                    m_cnt2++;
+                    m_listObjectCount++;
                 }
                 else if (name.IndexOf(StringDecoder.Decode(XorHelper.XorString("", 57855), 61622)) == 0)
                 {
@@ -379,12 +379,12 @@ internal class PackageContext: IDisposable
             }
         }
 
-        m_krkfc.Save(m_opcinfo, workbook, writer);
-        m_krkfi.WriteStyles(m_opcinfo, workbook, writer);
-        m_krkfch.Save(m_opcinfo, writer);
+        m_workbookPart.Save(m_opcinfo, workbook, writer);
+        m_styles.WriteStyles(m_opcinfo, workbook, writer);
+        m_sharedStrings.Save(m_opcinfo, writer);
 
-        writer.StartEntry(m_krkpackage.BasePath);
-        m_krkpackage.WriteXml("", writer.ActiveWriter);
+        writer.StartEntry(m_relationships.BasePath);
+        m_relationships.WriteXml("", writer.ActiveWriter);
 
         writer.StartEntry(RelationshipSet.RelationsPartName);
         m_opcinfo.WriteTo(writer.ActiveWriter);
