@@ -13,8 +13,8 @@ internal class PathBuilder
 		runCopy.asgd = transform;
 		AffineMatrix matrix = new AffineMatrix(run.asgd[0, 0], run.asgd[0, 1], run.asgd[1, 0], run.asgd[1, 1], run.asgd[2, 0], run.asgd[2, 1]);
 		// Position offsets mixed by rotation; at 90 degrees x1 and y1 swap roles.
-		double offsetY = Math.Abs(Math.Cos(PdfUtil.gth(rotation))) * y1 + Math.Abs(Math.Sin(PdfUtil.gth(rotation))) * x1;
-		double offsetX = Math.Abs(Math.Sin(PdfUtil.gth(rotation))) * y1 + Math.Abs(Math.Cos(PdfUtil.gth(rotation))) * x1;
+		double offsetY = Math.Abs(Math.Cos(PdfUtil.DegToRad(rotation))) * y1 + Math.Abs(Math.Sin(PdfUtil.DegToRad(rotation))) * x1;
+		double offsetX = Math.Abs(Math.Sin(PdfUtil.DegToRad(rotation))) * y1 + Math.Abs(Math.Cos(PdfUtil.DegToRad(rotation))) * x1;
 		Point2D current = new Point2D(0.0, 0.0);
 		Point2D start = new Point2D(0.0, 0.0);
 		System.IO.StringReader reader = new System.IO.StringReader(run.asfj);
@@ -43,15 +43,15 @@ internal class PathBuilder
 			{
 				continue;
 			}
-			if (PdfUtil.guz(line, "m"))
+			if (PdfUtil.EndsWithCommand(line, "m"))
 			{
 				string[] parts = line.Split(' ');
 				if (parts.Length < 3)
 				{
 					continue;
 				}
-				double x = PdfUtil.gtv(parts[parts.Length - 3]);
-				double y = PdfUtil.gtv(parts[parts.Length - 2]);
+				double x = PdfUtil.ParseDouble(parts[parts.Length - 3]);
+				double y = PdfUtil.ParseDouble(parts[parts.Length - 2]);
 				Point2D[] points = new Point2D[1]
 				{
 					new Point2D(x, y)
@@ -78,7 +78,7 @@ internal class PathBuilder
 				start = new Point2D(current.asgk * 1.0, current.asgl * 1.0);
 				continue;
 			}
-			if (PdfUtil.guz(line, "v"))
+			if (PdfUtil.EndsWithCommand(line, "v"))
 			{
 				hasSegments = true;
 				string[] parts = line.Split(' ');
@@ -86,10 +86,10 @@ internal class PathBuilder
 				{
 					continue;
 				}
-				double endX = PdfUtil.gtv(parts[parts.Length - 3]);
-				double endY = PdfUtil.gtv(parts[parts.Length - 2]);
-				double controlX = PdfUtil.gtv(parts[parts.Length - 5]);
-				double controlY = PdfUtil.gtv(parts[parts.Length - 4]);
+				double endX = PdfUtil.ParseDouble(parts[parts.Length - 3]);
+				double endY = PdfUtil.ParseDouble(parts[parts.Length - 2]);
+				double controlX = PdfUtil.ParseDouble(parts[parts.Length - 5]);
+				double controlY = PdfUtil.ParseDouble(parts[parts.Length - 4]);
 				Point2D[] points = new Point2D[1]
 				{
 					new Point2D(endX, endY)
@@ -112,7 +112,7 @@ internal class PathBuilder
 				current = endPoint;
 				continue;
 			}
-			if (PdfUtil.guz(line, "y"))
+			if (PdfUtil.EndsWithCommand(line, "y"))
 			{
 				hasSegments = true;
 				string[] parts = line.Split(' ');
@@ -120,12 +120,12 @@ internal class PathBuilder
 				{
 					continue;
 				}
-				double endX = PdfUtil.gtv(parts[parts.Length - 3]);
-				double endY = PdfUtil.gtv(parts[parts.Length - 2]);
+				double endX = PdfUtil.ParseDouble(parts[parts.Length - 3]);
+				double endY = PdfUtil.ParseDouble(parts[parts.Length - 2]);
 				// Indices -5 and -4 are read after only checking for three parts, so a short y
 				// line throws.
-				double controlX = PdfUtil.gtv(parts[parts.Length - 5]);
-				double controlY = PdfUtil.gtv(parts[parts.Length - 4]);
+				double controlX = PdfUtil.ParseDouble(parts[parts.Length - 5]);
+				double controlY = PdfUtil.ParseDouble(parts[parts.Length - 4]);
 				Point2D[] points = new Point2D[1]
 				{
 					new Point2D(endX, endY)
@@ -148,7 +148,7 @@ internal class PathBuilder
 				current = endPoint;
 				continue;
 			}
-			if (PdfUtil.guz(line, "c"))
+			if (PdfUtil.EndsWithCommand(line, "c"))
 			{
 				string[] parts = line.Split(' ');
 				if (parts.Length < 7)
@@ -156,12 +156,12 @@ internal class PathBuilder
 					continue;
 				}
 				hasSegments = true;
-				double endX = PdfUtil.gtv(parts[parts.Length - 3]);
-				double endY = PdfUtil.gtv(parts[parts.Length - 2]);
-				double control2X = PdfUtil.gtv(parts[parts.Length - 5]);
-				double control2Y = PdfUtil.gtv(parts[parts.Length - 4]);
-				double control1X = PdfUtil.gtv(parts[parts.Length - 7]);
-				double control1Y = PdfUtil.gtv(parts[parts.Length - 6]);
+				double endX = PdfUtil.ParseDouble(parts[parts.Length - 3]);
+				double endY = PdfUtil.ParseDouble(parts[parts.Length - 2]);
+				double control2X = PdfUtil.ParseDouble(parts[parts.Length - 5]);
+				double control2Y = PdfUtil.ParseDouble(parts[parts.Length - 4]);
+				double control1X = PdfUtil.ParseDouble(parts[parts.Length - 7]);
+				double control1Y = PdfUtil.ParseDouble(parts[parts.Length - 6]);
 				Point2D[] points = new Point2D[1]
 				{
 					new Point2D(endX, endY)
@@ -189,15 +189,15 @@ internal class PathBuilder
 				current = endPoint;
 				continue;
 			}
-			if (PdfUtil.guz(line, "l"))
+			if (PdfUtil.EndsWithCommand(line, "l"))
 			{
 				string[] parts = line.Split(' ');
 				if (parts.Length < 3)
 				{
 					continue;
 				}
-				double x = PdfUtil.gtv(parts[parts.Length - 3]);
-				double y = PdfUtil.gtv(parts[parts.Length - 2]);
+				double x = PdfUtil.ParseDouble(parts[parts.Length - 3]);
+				double y = PdfUtil.ParseDouble(parts[parts.Length - 2]);
 				Point2D[] points = new Point2D[1]
 				{
 					new Point2D(x, y)
@@ -227,7 +227,7 @@ internal class PathBuilder
 				}
 				current = endPoint;
 			}
-			else if (PdfUtil.gux(line, "h"))
+			else if (PdfUtil.EndsWith(line, "h"))
 			{
 				// Adds a closing segment only when the figure does not already end at its start
 				// point.

@@ -126,14 +126,14 @@ internal partial class PdfContentParser
         if (dictionary["/Resources"] != null)
         {
             string value = dictionary["/Resources"];
-            if (PdfUtil.guk(value, '<'))
+            if (PdfUtil.StartsWith(value, '<'))
             {
                 resources = new PdfDictionary(dictionary["/Resources"]);
             }
             else
             {
                 int objectNumber = -1;
-                if (PdfUtil.gsl(value, out objectNumber))
+                if (PdfUtil.TryParseReference(value, out objectNumber))
                 {
                     resources = document.ggf(objectNumber);
                 }
@@ -148,12 +148,12 @@ internal partial class PdfContentParser
                 if (parentDictionary["/Resources"] != null)
                 {
                     string value = parentDictionary["/Resources"];
-                    if (PdfUtil.guk(value, '<'))
+                    if (PdfUtil.StartsWith(value, '<'))
                     {
                         resources = new PdfDictionary(parentDictionary["/Resources"]);
                         break;
                     }
-                    int objectNumber = PdfUtil.gsn(value);
+                    int objectNumber = PdfUtil.ParseReference(value);
                     resources = document.ggf(objectNumber);
                     break;
                 }
@@ -170,13 +170,13 @@ internal partial class PdfContentParser
         }
         string xobjects = resources["/XObject"];
         PdfDictionary xobjectDictionary;
-        if (PdfUtil.guk(xobjects, '<'))
+        if (PdfUtil.StartsWith(xobjects, '<'))
         {
             xobjectDictionary = new PdfDictionary(xobjects);
         }
         else
         {
-            int objectNumber = PdfUtil.gsn(xobjects);
+            int objectNumber = PdfUtil.ParseReference(xobjects);
             xobjectDictionary = document.ggf(objectNumber);
         }
         CollectXObjects(ref document, xobjectDictionary, ref forms, ref images, -1);
@@ -186,7 +186,7 @@ internal partial class PdfContentParser
     {
         foreach (DictionaryEntry entry in xobjects)
         {
-            int objectNumber = PdfUtil.gsn((string)entry.Value);
+            int objectNumber = PdfUtil.ParseReference((string)entry.Value);
             string name = PdfUtil.gwk((string)entry.Key);
             if (excludedObject > -1 && excludedObject == objectNumber)
             {
@@ -211,7 +211,7 @@ internal partial class PdfContentParser
             PdfObject image = document.ggl(objectNumber);
             image.Name = name;
             images.Add(image);
-            if (xobject["/Mask"] != null && PdfUtil.gsk(xobject["/Mask"]))
+            if (xobject["/Mask"] != null && PdfUtil.IsIndirectReference(xobject["/Mask"]))
             {
                 var mask = new PdfDictionary("<</Mask " + xobject["/Mask"] + ">>");
                 CollectXObjects(ref document, mask, ref forms, ref images, objectNumber);
@@ -221,7 +221,7 @@ internal partial class PdfContentParser
 
     private static PdfDictionary ResolveDictionary(string reference, ref PdfDocument document)
     {
-        int objectNumber = PdfUtil.gsn(reference);
+        int objectNumber = PdfUtil.ParseReference(reference);
         return document.ggf(objectNumber);
     }
 
@@ -232,14 +232,14 @@ internal partial class PdfContentParser
         if (dictionary["/Resources"] != null)
         {
             string value = dictionary["/Resources"];
-            if (PdfUtil.guk(value, '<'))
+            if (PdfUtil.StartsWith(value, '<'))
             {
                 resources = new PdfDictionary(value);
             }
             else
             {
                 int objectNumber = -1;
-                if (PdfUtil.gsl(value, out objectNumber))
+                if (PdfUtil.TryParseReference(value, out objectNumber))
                 {
                     resources = document.ggf(objectNumber);
                 }
@@ -254,12 +254,12 @@ internal partial class PdfContentParser
                 if (parentDictionary["/Resources"] != null)
                 {
                     string value = parentDictionary["/Resources"];
-                    if (PdfUtil.guk(value, '<'))
+                    if (PdfUtil.StartsWith(value, '<'))
                     {
                         resources = new PdfDictionary(value);
                         break;
                     }
-                    int objectNumber = PdfUtil.gsn(value);
+                    int objectNumber = PdfUtil.ParseReference(value);
                     resources = document.ggf(objectNumber);
                     break;
                 }
@@ -280,13 +280,13 @@ internal partial class PdfContentParser
         }
         PdfDictionary colorSpaces;
         string colorSpaceValue = resources["/ColorSpace"];
-        if (PdfUtil.guk(colorSpaceValue, '<'))
+        if (PdfUtil.StartsWith(colorSpaceValue, '<'))
         {
             colorSpaces = new PdfDictionary(resources["/ColorSpace"]);
         }
         else
         {
-            int objectNumber = PdfUtil.gsn(colorSpaceValue);
+            int objectNumber = PdfUtil.ParseReference(colorSpaceValue);
             colorSpaces = document.ggf(objectNumber);
         }
         foreach (DictionaryEntry entry in colorSpaces)
@@ -297,7 +297,7 @@ internal partial class PdfContentParser
             string[] parts = definition.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 3 && parts[2] == "R")
             {
-                int objectNumber = PdfUtil.gsr(parts[0]);
+                int objectNumber = PdfUtil.ParseInt(parts[0]);
                 PdfDictionary objectDictionary = null;
                 space = document.gid(objectNumber, out objectDictionary);
                 if ((space == null || space.Length == 0) && objectDictionary.ContainsKey("/ColorSpace"))
@@ -307,8 +307,8 @@ internal partial class PdfContentParser
             }
             else if (parts[0] == "[/ICCBased" && parts.Length >= 4 && parts[3][0] == 'R')
             {
-                int objectNumber = PdfUtil.gsr(parts[1]);
-                space = PdfUtil.gzh(document.ggl(objectNumber).arzl);
+                int objectNumber = PdfUtil.ParseInt(parts[1]);
+                space = PdfUtil.resolveICCColorSpace(document.ggl(objectNumber).arzl);
             }
             else if (parts[0] == "[/Indexed")
             {
@@ -321,8 +321,8 @@ internal partial class PdfContentParser
             var wrapper = new PdfDictionary("<</ColorSpace " + space + ">>");
             var wrapperObject = new PdfObject(0, 0, wrapper, null);
             string resolved = document.ghf(ref wrapperObject);
-            space = PdfUtil.gsy(space);
-            if (PdfUtil.gui(space, "/Sep") || resolved.Length == 0)
+            space = PdfUtil.StripSquareBrackets(space);
+            if (PdfUtil.StartsWith(space, "/Sep") || resolved.Length == 0)
             {
                 resolved = space;
             }
@@ -349,14 +349,14 @@ internal partial class PdfContentParser
         if (dictionary["/Resources"] != null)
         {
             string value = dictionary["/Resources"];
-            if (PdfUtil.guk(value, '<'))
+            if (PdfUtil.StartsWith(value, '<'))
             {
                 resources = new PdfDictionary(value);
             }
             else
             {
                 int objectNumber = -1;
-                if (PdfUtil.gsl(value, out objectNumber))
+                if (PdfUtil.TryParseReference(value, out objectNumber))
                 {
                     resources = document.ggf(objectNumber);
                 }
@@ -371,12 +371,12 @@ internal partial class PdfContentParser
                 if (parentDictionary["/Resources"] != null)
                 {
                     string value = parentDictionary["/Resources"];
-                    if (PdfUtil.guk(value, '<'))
+                    if (PdfUtil.StartsWith(value, '<'))
                     {
                         resources = new PdfDictionary(value);
                         break;
                     }
-                    int objectNumber = PdfUtil.gsn(value);
+                    int objectNumber = PdfUtil.ParseReference(value);
                     resources = document.ggf(objectNumber);
                     break;
                 }
@@ -395,19 +395,19 @@ internal partial class PdfContentParser
         {
             PdfDictionary fontDictionary;
             string fontValue = resources["/Font"];
-            if (PdfUtil.guk(fontValue, '<'))
+            if (PdfUtil.StartsWith(fontValue, '<'))
             {
                 fontDictionary = new PdfDictionary(resources["/Font"]);
             }
             else
             {
-                int objectNumber = PdfUtil.gsn(fontValue);
+                int objectNumber = PdfUtil.ParseReference(fontValue);
                 fontDictionary = document.ggf(objectNumber);
             }
             foreach (DictionaryEntry entry in fontDictionary)
             {
                 string name = PdfUtil.gwk((string)entry.Key);
-                if (PdfUtil.gui((string)entry.Value, "<<") && PdfUtil.gux((string)entry.Value, ">>"))
+                if (PdfUtil.StartsWith((string)entry.Value, "<<") && PdfUtil.EndsWith((string)entry.Value, ">>"))
                 {
                     var inlineFont = new PdfFont(new PdfObject(0, 0, new PdfDictionary((string)entry.Value), null), document, fontDirectory)
                     {
@@ -523,14 +523,14 @@ internal partial class PdfContentParser
         if (contents != null)
         {
             PdfObject contentObject = null;
-            if (!PdfUtil.guk(contents, '['))
+            if (!PdfUtil.StartsWith(contents, '['))
             {
-                int objectNumber = PdfUtil.gsn(contents);
+                int objectNumber = PdfUtil.ParseReference(contents);
                 contentObject = document.ggl(objectNumber);
                 if (contentObject.arzl == null)
                 {
-                    contents = PdfUtil.gtx(contentObject.arzm);
-                    contents = PdfUtil.gwg(contents).Trim();
+                    contents = PdfUtil.BytestoString(contentObject.arzm);
+                    contents = PdfUtil.ShrinkContinuousSpacesAndNewLines(contents).Trim();
                 }
                 else if (contentObject.arzl["/ObjectAsArray"] != null)
                 {
@@ -541,7 +541,7 @@ internal partial class PdfContentParser
                     contents = "[" + contents + "]";
                 }
             }
-            foreach (PdfObjectRef reference in PdfUtil.gxx(contents, document))
+            foreach (PdfObjectRef reference in PdfUtil.CreatePDFObjectReferencesArrayFromString(contents, document))
             {
                 PdfObject part;
                 if (contentObject != null && contentObject.arzk == reference.gir.gjt)
@@ -598,7 +598,7 @@ internal partial class PdfContentParser
             string value = page["/Resources"];
             PdfDictionary resources = null;
             int objectNumber = 0;
-            if (value.Split(new[] { ' ', '\n' }).Length == 3 && PdfUtil.gst(value.Split(new[] { ' ', '\n' })[0], ref objectNumber))
+            if (value.Split(new[] { ' ', '\n' }).Length == 3 && PdfUtil.TryParseInt(value.Split(new[] { ' ', '\n' })[0], ref objectNumber))
             {
                 resources = document.ggf(objectNumber);
             }
@@ -608,27 +608,27 @@ internal partial class PdfContentParser
             }
             if (resources["/ExtGState"] != null)
             {
-                context.hrj = PdfUtil.gsh(resources["/ExtGState"], ref document);
+                context.hrj = PdfUtil.GetResourceDictionary(resources["/ExtGState"], ref document);
             }
             if (resources["/Pattern"] != null)
             {
-                context.hrl = PdfUtil.gsh(resources["/Pattern"], ref document);
+                context.hrl = PdfUtil.GetResourceDictionary(resources["/Pattern"], ref document);
             }
             if (resources["/Shading"] != null)
             {
-                context.hrk = PdfUtil.gsh(resources["/Shading"], ref document);
+                context.hrk = PdfUtil.GetResourceDictionary(resources["/Shading"], ref document);
             }
         }
         else if (page["/Parent"] != null)
         {
-            int parentNumber = PdfUtil.gsn(page["/Parent"]);
+            int parentNumber = PdfUtil.ParseReference(page["/Parent"]);
             PdfDictionary parent = document.ggf(parentNumber);
             if (parent["/Resources"] != null)
             {
                 string value = parent["/Resources"];
                 PdfDictionary resources = null;
                 int objectNumber = 0;
-                if (value.Split(new[] { ' ', '\n' }).Length == 3 && PdfUtil.gst(value.Split(new[] { ' ', '\n' })[0], ref objectNumber))
+                if (value.Split(new[] { ' ', '\n' }).Length == 3 && PdfUtil.TryParseInt(value.Split(new[] { ' ', '\n' })[0], ref objectNumber))
                 {
                     resources = document.ggf(objectNumber);
                 }
@@ -638,15 +638,15 @@ internal partial class PdfContentParser
                 }
                 if (resources["/ExtGState"] != null)
                 {
-                    context.hrj = PdfUtil.gsh(resources["/ExtGState"], ref document);
+                    context.hrj = PdfUtil.GetResourceDictionary(resources["/ExtGState"], ref document);
                 }
                 if (resources["/Pattern"] != null)
                 {
-                    context.hrl = PdfUtil.gsh(resources["/Pattern"], ref document);
+                    context.hrl = PdfUtil.GetResourceDictionary(resources["/Pattern"], ref document);
                 }
                 if (resources["/Shading"] != null)
                 {
-                    context.hrk = PdfUtil.gsh(resources["/Shading"], ref document);
+                    context.hrk = PdfUtil.GetResourceDictionary(resources["/Shading"], ref document);
                 }
             }
         }
@@ -685,12 +685,12 @@ internal partial class PdfContentParser
             {
                 continue;
             }
-            if (PdfUtil.gui((string)entry.Value, "<<"))
+            if (PdfUtil.StartsWith((string)entry.Value, "<<"))
             {
                 dictionary = new PdfDictionary((string)entry.Value);
                 break;
             }
-            dictionary = document.ggf(PdfUtil.gsn((string)entry.Value));
+            dictionary = document.ggf(PdfUtil.ParseReference((string)entry.Value));
             break;
         }
         ApplyGraphicsStateDictionary(ref state, ref document, dictionary);
@@ -700,10 +700,10 @@ internal partial class PdfContentParser
     {
         if (dictionary["/OP"] != null)
         {
-            state.hnl = PdfUtil.guk(dictionary["/OP"].ToLower(), 't');
+            state.hnl = PdfUtil.StartsWith(dictionary["/OP"].ToLower(), 't');
             if (dictionary["/op"] == null)
             {
-                state.hnm = PdfUtil.guk(dictionary["/OP"].ToLower(), 't');
+                state.hnm = PdfUtil.StartsWith(dictionary["/OP"].ToLower(), 't');
             }
         }
         if (dictionary["/SMask"] != null)
@@ -712,35 +712,35 @@ internal partial class PdfContentParser
         }
         if (dictionary["/op"] != null)
         {
-            state.hnm = PdfUtil.gui(dictionary["/op"].ToLower(), "true");
+            state.hnm = PdfUtil.StartsWith(dictionary["/op"].ToLower(), "true");
         }
         if (dictionary["/OPM"] != null)
         {
-            state.hnk = PdfUtil.gsr(dictionary["/OPM"]);
+            state.hnk = PdfUtil.ParseInt(dictionary["/OPM"]);
         }
         if (dictionary["/CA"] != null)
         {
-            state.aser = PdfUtil.gtv(dictionary["/CA"]);
+            state.aser = PdfUtil.ParseDouble(dictionary["/CA"]);
         }
         if (dictionary["/ca"] != null)
         {
-            state.ases = PdfUtil.gtv(dictionary["/ca"]);
+            state.ases = PdfUtil.ParseDouble(dictionary["/ca"]);
         }
         if (dictionary["/LW"] != null)
         {
-            state.hnv = PdfUtil.gtv(dictionary["/LW"]);
+            state.hnv = PdfUtil.ParseDouble(dictionary["/LW"]);
         }
         if (dictionary["/LC"] != null)
         {
-            state.hnt = PdfUtil.gsr(dictionary["/LC"]);
+            state.hnt = PdfUtil.ParseInt(dictionary["/LC"]);
         }
         if (dictionary["/SA"] != null)
         {
-            state.hnw = PdfUtil.gui(dictionary["/SA"].ToLower(), "true");
+            state.hnw = PdfUtil.StartsWith(dictionary["/SA"].ToLower(), "true");
         }
         if (dictionary["/SM"] != null)
         {
-            state.hny = PdfUtil.gtv(dictionary["/SM"]);
+            state.hny = PdfUtil.ParseDouble(dictionary["/SM"]);
         }
         if (dictionary["/TR"] != null)
         {
@@ -752,18 +752,18 @@ internal partial class PdfContentParser
         }
         if (dictionary["/LJ"] != null)
         {
-            state.hnu = PdfUtil.gsr(dictionary["/LJ"]);
+            state.hnu = PdfUtil.ParseInt(dictionary["/LJ"]);
         }
         if (dictionary["/ML"] != null)
         {
-            state.hnr = PdfUtil.gtv(dictionary["/ML"]);
+            state.hnr = PdfUtil.ParseDouble(dictionary["/ML"]);
         }
         if (dictionary["/D"] != null)
         {
             string dash = dictionary["/D"];
             dash = dash.Substring(1, dash.Length - 2).Trim();
             double phase =
-                PdfUtil.gtv(dash.Substring(dash.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
+                PdfUtil.ParseDouble(dash.Substring(dash.IndexOf("]", StringComparison.Ordinal) + 1).Trim());
             dash = dash.Substring(1, dash.IndexOf("]", StringComparison.Ordinal) - 1).Trim();
             string[] parts = dash.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             state.hns = new float[parts.Length + 1];
@@ -773,7 +773,7 @@ internal partial class PdfContentParser
                 {
                     parts[index] = "1";
                 }
-                state.hns[index] = PdfUtil.gtv(parts[index]);
+                state.hns[index] = PdfUtil.ParseDouble(parts[index]);
             }
             state.hns[parts.Length] = (float)phase;
         }
@@ -824,7 +824,7 @@ internal partial class PdfContentParser
                     }
                     else if (graphicsOperators.hdt(operation.Type))
                     {
-                        operation.asbm = PdfUtil.gwg(operation.asbm).Trim();
+                        operation.asbm = PdfUtil.ShrinkContinuousSpacesAndNewLines(operation.asbm).Trim();
                         try
                         {
                             TextRun run = context.hsn(operation, detailed, topLevel);
@@ -902,7 +902,7 @@ internal partial class PdfContentParser
                         long operationEnd = stream.Position;
                         if (operation != null && operation.asbm != null)
                         {
-                            operation.asbm = PdfUtil.gwg(operation.asbm).Trim();
+                            operation.asbm = PdfUtil.ShrinkContinuousSpacesAndNewLines(operation.asbm).Trim();
                         }
                         string actualText = "";
                         bool hasActualText = false;
@@ -934,7 +934,7 @@ internal partial class PdfContentParser
                                     {
                                         if (entry.StartsWith(name + "/") || entry.StartsWith(name + "["))
                                         {
-                                            string space = PdfUtil.gsy(entry.Substring(name.Length));
+                                            string space = PdfUtil.StripSquareBrackets(entry.Substring(name.Length));
                                             if (operation.Type == OperatorType.SetFillColorSpace)
                                             {
                                                 context.hrm.aseq = space;
@@ -946,7 +946,7 @@ internal partial class PdfContentParser
                                     }
                                 }
                             }
-                            else if (PdfUtil.gui(operation.asbm, "/Span"))
+                            else if (PdfUtil.StartsWith(operation.asbm, "/Span"))
                             {
                                 int textIndex = operation.asbm.IndexOf("/ActualText");
                                 if (textIndex > -1)
@@ -987,7 +987,7 @@ internal partial class PdfContentParser
                                             int stop = text.IndexOf("FFFD", StringComparison.InvariantCultureIgnoreCase);
                                             stop = stop == -1 ? text.Length : stop;
                                             text = text.Substring(4, stop - 4);
-                                            byte[] bytes = PdfUtil.gtp(text);
+                                            byte[] bytes = PdfUtil.HexToBytes(text);
                                             actualText = Encoding.BigEndianUnicode.GetString(bytes);
                                         }
                                         else if (text.IndexOf("FFFE", StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -995,7 +995,7 @@ internal partial class PdfContentParser
                                             int stop = text.IndexOf("FFFD", StringComparison.InvariantCultureIgnoreCase);
                                             stop = stop == -1 ? text.Length : stop;
                                             text = text.Substring(4, stop - 4);
-                                            byte[] bytes = PdfUtil.gtp(text);
+                                            byte[] bytes = PdfUtil.HexToBytes(text);
                                             actualText = Encoding.Unicode.GetString(bytes);
                                         }
                                     }
@@ -1054,7 +1054,7 @@ internal partial class PdfContentParser
                             operationEnd = stream.Position;
                             if (operation != null && operation.asbm != null)
                             {
-                                operation.asbm = PdfUtil.gwi(operation.asbm).Trim();
+                                operation.asbm = PdfUtil.ShrinkContinuousNewLines(operation.asbm).Trim();
                             }
                         }
                         inTextObject = false;
@@ -1172,7 +1172,7 @@ internal partial class PdfContentParser
                     PdfDictionary resources = null;
                     int objectNumber = 0;
                     string[] parts = value.Split(' ');
-                    if (parts.Length == 3 && PdfUtil.gst(parts[0], ref objectNumber))
+                    if (parts.Length == 3 && PdfUtil.TryParseInt(parts[0], ref objectNumber))
                     {
                         resources = document.ggf(objectNumber);
                     }
@@ -1182,15 +1182,15 @@ internal partial class PdfContentParser
                     }
                     if (resources["/ExtGState"] != null)
                     {
-                        formContext.hrj = PdfUtil.gsh(resources["/ExtGState"], ref document);
+                        formContext.hrj = PdfUtil.GetResourceDictionary(resources["/ExtGState"], ref document);
                     }
                     if (resources["/Pattern"] != null)
                     {
-                        formContext.hrl = PdfUtil.gsh(resources["/Pattern"], ref document);
+                        formContext.hrl = PdfUtil.GetResourceDictionary(resources["/Pattern"], ref document);
                     }
                     if (resources["/Shading"] != null)
                     {
-                        formContext.hrk = PdfUtil.gsh(resources["/Shading"], ref document);
+                        formContext.hrk = PdfUtil.GetResourceDictionary(resources["/Shading"], ref document);
                     }
                 }
                 if (form.arzl["/Matrix"] != null)
@@ -1297,7 +1297,7 @@ internal partial class PdfContentParser
                 break;
             }
             int maskNumber = -1;
-            if (!PdfUtil.gsl(image.arzl["/Mask"], out maskNumber))
+            if (!PdfUtil.TryParseReference(image.arzl["/Mask"], out maskNumber))
             {
                 break;
             }
@@ -1417,7 +1417,7 @@ internal partial class PdfContentParser
                                 }
                             }
                             buffer.Append(next);
-                        } while (!PdfUtil.guz(buffer.ToString(), "BMC") && !PdfUtil.guz(buffer.ToString(), "BDC"));
+                        } while (!PdfUtil.EndsWithCommand(buffer.ToString(), "BMC") && !PdfUtil.EndsWithCommand(buffer.ToString(), "BDC"));
                         stream.Seek(-4, SeekOrigin.Current);
                         operation = new jl();
                         operation.asbm = "/Span";
@@ -1430,7 +1430,7 @@ internal partial class PdfContentParser
                         {
                             next = Convert.ToChar(stream.ReadByte());
                             buffer.Append(next);
-                            if (PdfUtil.guz(buffer.ToString(), ">>") && stream.Position < stream.Length)
+                            if (PdfUtil.EndsWithCommand(buffer.ToString(), ">>") && stream.Position < stream.Length)
                             {
                                 byte following = (byte)stream.ReadByte();
                                 if (following == 13 || following == 10)
@@ -1442,7 +1442,7 @@ internal partial class PdfContentParser
                                 next = Convert.ToChar(following);
                                 buffer.Append(next);
                             }
-                        } while (!PdfUtil.guz(buffer.ToString(), ">> BMC") && !PdfUtil.guz(buffer.ToString(), ">> BDC") && !PdfUtil.guz(buffer.ToString(), ">>BMC") && !PdfUtil.guz(buffer.ToString(), ">>BDC"));
+                        } while (!PdfUtil.EndsWithCommand(buffer.ToString(), ">> BMC") && !PdfUtil.EndsWithCommand(buffer.ToString(), ">> BDC") && !PdfUtil.EndsWithCommand(buffer.ToString(), ">>BMC") && !PdfUtil.EndsWithCommand(buffer.ToString(), ">>BDC"));
                         operation = new jl();
                         operation.asbm = buffer.ToString().Trim();
                         return operation;
@@ -1522,13 +1522,13 @@ internal partial class PdfContentParser
                 string text = buffer.ToString();
                 if (!inTextObject)
                 {
-                    if (PdfUtil.guz(text, "BT"))
+                    if (PdfUtil.EndsWithCommand(text, "BT"))
                     {
                         inTextObject = true;
                         operation = new hk();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "BI") && (text.Length == 2 || text.Length > 2 && (char.IsWhiteSpace(text[text.Length - 2]) || char.IsControl(text[text.Length - 2]) || !char.IsLetterOrDigit(text[text.Length - 2]))))
+                    else if (PdfUtil.EndsWithCommand(text, "BI") && (text.Length == 2 || text.Length > 2 && (char.IsWhiteSpace(text[text.Length - 2]) || char.IsControl(text[text.Length - 2]) || !char.IsLetterOrDigit(text[text.Length - 2]))))
                     {
                         inlineImage = hlq(ref stream, ref colorSpaces);
                         inlineImagePending = true;
@@ -1536,7 +1536,7 @@ internal partial class PdfContentParser
                         operation = new hm();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "c"))
+                    else if (PdfUtil.EndsWithCommand(text, "c"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'm')
@@ -1655,17 +1655,17 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "l"))
+                    else if (PdfUtil.EndsWithCommand(text, "l"))
                     {
                         operation = new hq();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "m"))
+                    else if (PdfUtil.EndsWithCommand(text, "m"))
                     {
                         operation = new hp();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "M"))
+                    else if (PdfUtil.EndsWithCommand(text, "M"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1682,27 +1682,27 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "sh"))
+                    else if (PdfUtil.EndsWithCommand(text, "sh"))
                     {
                         operation = new jo();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "re"))
+                    else if (PdfUtil.EndsWithCommand(text, "re"))
                     {
                         operation = new hv();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "v"))
+                    else if (PdfUtil.EndsWithCommand(text, "v"))
                     {
                         operation = new hs();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "y"))
+                    else if (PdfUtil.EndsWithCommand(text, "y"))
                     {
                         operation = new ht();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "d"))
+                    else if (PdfUtil.EndsWithCommand(text, "d"))
                     {
                         if (stream.Position == stream.Length)
                         {
@@ -1730,82 +1730,82 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "w"))
+                    else if (PdfUtil.EndsWithCommand(text, "w"))
                     {
                         operation = new jb();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "J"))
+                    else if (PdfUtil.EndsWithCommand(text, "J"))
                     {
                         operation = new jc();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "j"))
+                    else if (PdfUtil.EndsWithCommand(text, "j"))
                     {
                         operation = new jd();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "CS"))
+                    else if (PdfUtil.EndsWithCommand(text, "CS"))
                     {
                         operation = new hz();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "i"))
+                    else if (PdfUtil.EndsWithCommand(text, "i"))
                     {
                         operation = new jh();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "ri"))
+                    else if (PdfUtil.EndsWithCommand(text, "ri"))
                     {
                         operation = new jg();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "q"))
+                    else if (PdfUtil.EndsWithCommand(text, "q"))
                     {
                         operation = new hw();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Q") || text == "Q")
+                    else if (PdfUtil.EndsWithCommand(text, "Q") || text == "Q")
                     {
                         operation = new hx();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Do"))
+                    else if (PdfUtil.EndsWithCommand(text, "Do"))
                     {
                         operation = new jr();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tc"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tc"))
                     {
                         operation = new js();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tf"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tf"))
                     {
                         operation = new jw();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tr"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tr"))
                     {
                         operation = new jx();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tw"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tw"))
                     {
                         operation = new jt();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tz"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tz"))
                     {
                         operation = new ju();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "TL"))
+                    else if (PdfUtil.EndsWithCommand(text, "TL"))
                     {
                         operation = new jv();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "SC"))
+                    else if (PdfUtil.EndsWithCommand(text, "SC"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1821,7 +1821,7 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "sc"))
+                    else if (PdfUtil.EndsWithCommand(text, "sc"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -1837,27 +1837,27 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "RG"))
+                    else if (PdfUtil.EndsWithCommand(text, "RG"))
                     {
                         operation = new ij();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "rg"))
+                    else if (PdfUtil.EndsWithCommand(text, "rg"))
                     {
                         operation = new ik();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "K"))
+                    else if (PdfUtil.EndsWithCommand(text, "K"))
                     {
                         operation = new il();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "k"))
+                    else if (PdfUtil.EndsWithCommand(text, "k"))
                     {
                         operation = new im();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "g"))
+                    else if (PdfUtil.EndsWithCommand(text, "g"))
                     {
                         value = stream.ReadByte();
                         if (value == -1)
@@ -1876,7 +1876,7 @@ internal partial class PdfContentParser
                         stream.Seek(-1, SeekOrigin.Current);
                         break;
                     }
-                    else if (PdfUtil.guz(text, "G"))
+                    else if (PdfUtil.EndsWithCommand(text, "G"))
                     {
                         value = stream.ReadByte();
                         if (value == -1)
@@ -1894,27 +1894,27 @@ internal partial class PdfContentParser
                         stream.Seek(-1, SeekOrigin.Current);
                         break;
                     }
-                    else if (PdfUtil.guz(text, "BMC"))
+                    else if (PdfUtil.EndsWithCommand(text, "BMC"))
                     {
                         operation = new jl();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "BDC"))
+                    else if (PdfUtil.EndsWithCommand(text, "BDC"))
                     {
                         operation = new jm();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "EMC"))
+                    else if (PdfUtil.EndsWithCommand(text, "EMC"))
                     {
                         operation = new jn();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "BX"))
+                    else if (PdfUtil.EndsWithCommand(text, "BX"))
                     {
                         operation = new kh();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "EX"))
+                    else if (PdfUtil.EndsWithCommand(text, "EX"))
                     {
                         operation = new ki();
                         break;
@@ -1922,142 +1922,142 @@ internal partial class PdfContentParser
                 }
                 else
                 {
-                    if (PdfUtil.guz(text, "ET"))
+                    if (PdfUtil.EndsWithCommand(text, "ET"))
                     {
                         operation = new hl();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "q"))
+                    else if (PdfUtil.EndsWithCommand(text, "q"))
                     {
                         operation = new hw();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Q") || text == "Q")
+                    else if (PdfUtil.EndsWithCommand(text, "Q") || text == "Q")
                     {
                         operation = new hx();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Do"))
+                    else if (PdfUtil.EndsWithCommand(text, "Do"))
                     {
                         operation = new jr();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tm"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tm"))
                     {
                         operation = new kb();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tj"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tj"))
                     {
                         operation = new kd();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "TJ"))
+                    else if (PdfUtil.EndsWithCommand(text, "TJ"))
                     {
                         operation = new ke();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Td"))
+                    else if (PdfUtil.EndsWithCommand(text, "Td"))
                     {
                         operation = new jz();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "TD"))
+                    else if (PdfUtil.EndsWithCommand(text, "TD"))
                     {
                         operation = new ka();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tr"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tr"))
                     {
                         operation = new jx();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tf"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tf"))
                     {
                         operation = new jw();
                         break;
                     }
-                    else if (PdfUtil.gux(text, "T*"))
+                    else if (PdfUtil.EndsWith(text, "T*"))
                     {
                         operation = new kc();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tc"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tc"))
                     {
                         operation = new js();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tw"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tw"))
                     {
                         operation = new jt();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Tz"))
+                    else if (PdfUtil.EndsWithCommand(text, "Tz"))
                     {
                         operation = new ju();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "TL"))
+                    else if (PdfUtil.EndsWithCommand(text, "TL"))
                     {
                         operation = new jv();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "Ts"))
+                    else if (PdfUtil.EndsWithCommand(text, "Ts"))
                     {
                         operation = new jy();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "DP"))
+                    else if (PdfUtil.EndsWithCommand(text, "DP"))
                     {
                         operation = new jk();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "MP"))
+                    else if (PdfUtil.EndsWithCommand(text, "MP"))
                     {
                         operation = new jj();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "BMC"))
+                    else if (PdfUtil.EndsWithCommand(text, "BMC"))
                     {
                         operation = new jl();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "BDC"))
+                    else if (PdfUtil.EndsWithCommand(text, "BDC"))
                     {
                         operation = new jm();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "EMC"))
+                    else if (PdfUtil.EndsWithCommand(text, "EMC"))
                     {
                         operation = new jn();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "SCN"))
+                    else if (PdfUtil.EndsWithCommand(text, "SCN"))
                     {
                         operation = new ic();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "scn"))
+                    else if (PdfUtil.EndsWithCommand(text, "scn"))
                     {
                         operation = new ig();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "w"))
+                    else if (PdfUtil.EndsWithCommand(text, "w"))
                     {
                         operation = new jb();
                         break;
                     }
-                    else if (PdfUtil.gux(text, "'"))
+                    else if (PdfUtil.EndsWith(text, "'"))
                     {
                         operation = new kf();
                         break;
                     }
-                    else if (PdfUtil.gux(text, "\""))
+                    else if (PdfUtil.EndsWith(text, "\""))
                     {
                         operation = new kg();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "c"))
+                    else if (PdfUtil.EndsWithCommand(text, "c"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'm')
@@ -2076,12 +2076,12 @@ internal partial class PdfContentParser
                         operation = new hr();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "CS"))
+                    else if (PdfUtil.EndsWithCommand(text, "CS"))
                     {
                         operation = new hz();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "SC"))
+                    else if (PdfUtil.EndsWithCommand(text, "SC"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -2097,7 +2097,7 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "sc"))
+                    else if (PdfUtil.EndsWithCommand(text, "sc"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == ' ' || next == '\r' || next == '\n')
@@ -2113,27 +2113,27 @@ internal partial class PdfContentParser
                         }
                         stream.Seek(-1, SeekOrigin.Current);
                     }
-                    else if (PdfUtil.guz(text, "RG"))
+                    else if (PdfUtil.EndsWithCommand(text, "RG"))
                     {
                         operation = new ij();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "rg"))
+                    else if (PdfUtil.EndsWithCommand(text, "rg"))
                     {
                         operation = new ik();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "K"))
+                    else if (PdfUtil.EndsWithCommand(text, "K"))
                     {
                         operation = new il();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "k"))
+                    else if (PdfUtil.EndsWithCommand(text, "k"))
                     {
                         operation = new im();
                         break;
                     }
-                    else if (PdfUtil.guz(text, "g"))
+                    else if (PdfUtil.EndsWithCommand(text, "g"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 's')
@@ -2146,7 +2146,7 @@ internal partial class PdfContentParser
                         stream.Seek(-1, SeekOrigin.Current);
                         break;
                     }
-                    else if (PdfUtil.guz(text, "G"))
+                    else if (PdfUtil.EndsWithCommand(text, "G"))
                     {
                         char next = Convert.ToChar(stream.ReadByte());
                         if (next == 'S')

@@ -79,11 +79,11 @@ internal partial class PdfPageRenderer : PdfPageBase
         this.Lines = null;
         this.LeftWords = null;
         this.Widgets = null;
-        PdfUtil.gsf(ref this.textMaskBitmap);
+        PdfUtil.DisposeBitmap(ref this.textMaskBitmap);
         foreach (DictionaryEntry entry in this.imageCache)
         {
             Bitmap bmp = (Bitmap) entry.Value;
-            PdfUtil.gsf(ref bmp);
+            PdfUtil.DisposeBitmap(ref bmp);
         }
         this.imageCache.Clear();
         string name = Assembly.GetExecutingAssembly().GetType().GUID.ToString();
@@ -175,7 +175,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         PdfDictionary group = null;
         string key = b["/Group"];
         int id = 0;
-        if (PdfUtil.gsl(key, out id))
+        if (PdfUtil.TryParseReference(key, out id))
         {
             group = d.ggf(id);
         }
@@ -185,7 +185,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         string fs = b["/BBox"];
         fs = d.gii(fs);
-        double[] coords = PdfUtil.gtb(fs);
+        double[] coords = PdfUtil.ParseDoubleArray(fs);
         if ((coords[0] <= -16384.0) || (coords[0] >= 16383.0))
         {
             coords[0] = e.hqt;
@@ -211,7 +211,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
         {
             int smId = 0;
-            if (PdfUtil.gsl(e.hrm.hnh, out smId))
+            if (PdfUtil.TryParseReference(e.hrm.hnh, out smId))
             {
                 sm = d.ggf(smId);
             }
@@ -236,7 +236,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             int maskId = 0;
             PdfDictionary target = null;
-            if (PdfUtil.gsl(e.hrm.hnh, out maskId))
+            if (PdfUtil.TryParseReference(e.hrm.hnh, out maskId))
             {
                 target = d.ggf(maskId);
             }
@@ -244,7 +244,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 target = new PdfDictionary(e.hrm.hnh);
             }
-            if (PdfUtil.gsl(target["/G"], out maskId))
+            if (PdfUtil.TryParseReference(target["/G"], out maskId))
             {
                 cl.Dispose();
                 cl = CreateWithBounds(maskId, ref d, this.ScaleX, this.ScaleY, coords);
@@ -262,10 +262,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                 Bitmap bitmap2 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppArgb);
                 using (Graphics g = Graphics.FromImage(bitmap2))
                 {
-                    PdfUtil.gxe(g);
+                    PdfUtil.SetupGraphicsHighQuality(g);
                     g.DrawImage(bitmap, 0, 0, bitmap2.Width, bitmap2.Height);
                 }
-                PdfUtil.gsf(ref bitmap);
+                PdfUtil.DisposeBitmap(ref bitmap);
                 bmp = ApplySoftMask(target, d, bitmap2, bmp, flag);
             }
             else
@@ -284,7 +284,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             num2[2, 0] = Math.Min(coords[0], coords[2]) * 1.0;
             num2[2, 1] = Math.Min(coords[1], coords[3]) * 1.0;
             drawPart = new TextRun(num2, bmp);
-            PdfUtil.gsf(ref bmp);
+            PdfUtil.DisposeBitmap(ref bmp);
         }
         if (drawPart != null)
         {
@@ -303,7 +303,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 string hexString = a["/BC"];
                 hexString = doc.gii(hexString);
-                double[] coloArray = PdfUtil.gtb(hexString);
+                double[] coloArray = PdfUtil.ParseDoubleArray(hexString);
                 switch (coloArray.Length)
                 {
                     case 1:
@@ -331,7 +331,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 graphics.Clear(transparent);
                 graphics.DrawImage(maskBitmap, 0, 0);
             }
-            PdfUtil.gsf(ref maskBitmap);
+            PdfUtil.DisposeBitmap(ref maskBitmap);
             maskBitmap = image;
             if (useBackdrop)
             {
@@ -427,8 +427,8 @@ internal partial class PdfPageRenderer : PdfPageBase
             string[] strArray = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (annotation["/AP"] != null)
             {
-                num15 = PdfUtil.gtv(strArray[0]);
-                num16 = PdfUtil.gtv(strArray[1]);
+                num15 = PdfUtil.ParseDouble(strArray[0]);
+                num16 = PdfUtil.ParseDouble(strArray[1]);
                 List<TextRun> aArr = this.CreateAppearance(annotation, num16, num15, null);
                 Region clip = null;
                 double ases = 1.0;
@@ -436,7 +436,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     try
                     {
-                        ases = PdfUtil.gtv(annotation["/CA"]);
+                        ases = PdfUtil.ParseDouble(annotation["/CA"]);
                     }
                     catch
                     {
@@ -476,7 +476,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 string str2 = annotation["/QuadPoints"];
                 str2 = this.ObjectStore.gii(str2);
-                double[] numArray2 = PdfUtil.gtb(str2);
+                double[] numArray2 = PdfUtil.ParseDoubleArray(str2);
                 for (int x = 0; x < numArray2.Length; x += 8)
                 {
                     list.Add(new double[4]);
@@ -491,7 +491,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 string str4 = annotation["/Rect"];
                 str4 = this.ObjectStore.gii(str4);
                 list.Add(new double[4]);
-                list[0] = PdfUtil.gtb(str4);
+                list[0] = PdfUtil.ParseDoubleArray(str4);
             }
             for (int k = 0; k < list.Count; k++)
             {
@@ -541,7 +541,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 double num16 = (this.ScaleX + this.ScaleY) / 2.0;
                 if (num15["/W"] != null)
                 {
-                    num16 = (PdfUtil.gtv(num15["/W"]) * (this.ScaleX + this.ScaleY)) / 2.0;
+                    num16 = (PdfUtil.ParseDouble(num15["/W"]) * (this.ScaleX + this.ScaleY)) / 2.0;
                 }
                 if (num16 == 0.0)
                 {
@@ -551,9 +551,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     string str2 = num1["/Rect"];
                     str2 = this.ObjectStore.gii(str2);
-                    double[] numArray = PdfUtil.gtb(str2);
-                    double num17 = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
-                    double num18 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                    double[] numArray = PdfUtil.ParseDoubleArray(str2);
+                    double num17 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+                    double num18 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
                     Point2D num19 = new Point2D((Math.Min(numArray[0], numArray[2]) - num18) * this.ScaleX, (this.asiv - (Math.Min(numArray[1], numArray[3]) - num17)) * this.ScaleY);
                     SizeF ef = new SizeF((float) (Math.Abs(numArray[0] - numArray[2]) * this.ScaleX), (float) (Math.Abs(numArray[1] - numArray[3]) * this.ScaleY));
                     Pen p = new Pen(Brushes.Black, (float) num16);
@@ -574,7 +574,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 float[] sourceArray;
                                 if (num15["/D"] != null)
                                 {
-                                    sourceArray = PdfUtil.gta(num15["/D"]);
+                                    sourceArray = PdfUtil.PDFArrayToFloatArray(num15["/D"]);
                                 }
                                 else
                                 {
@@ -613,12 +613,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                 double num26 = 0.0;
                 string str3 = num1["/Rect"];
                 str3 = this.ObjectStore.gii(str3).Trim();
-                str3 = PdfUtil.gsy(str3);
+                str3 = PdfUtil.StripSquareBrackets(str3);
                 string[] strArray2 = str3.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 if (num1["/AP"] != null)
                 {
-                    num23 = PdfUtil.gtv(strArray2[0]);
-                    num24 = PdfUtil.gtv(strArray2[1]);
+                    num23 = PdfUtil.ParseDouble(strArray2[0]);
+                    num24 = PdfUtil.ParseDouble(strArray2[1]);
                     List<TextRun> list = this.CreateAppearance(num1, 0.0, 0.0, null);
                     Region region = null;
                     double num27 = 1.0;
@@ -626,7 +626,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         try
                         {
-                            num27 = PdfUtil.gtv(num1["/CA"]);
+                            num27 = PdfUtil.ParseDouble(num1["/CA"]);
                         }
                         catch
                         {
@@ -658,25 +658,25 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
                 else
                 {
-                    if (PdfUtil.gtv(strArray2[0]) < PdfUtil.gtv(strArray2[2]))
+                    if (PdfUtil.ParseDouble(strArray2[0]) < PdfUtil.ParseDouble(strArray2[2]))
                     {
-                        num23 = PdfUtil.gtv(strArray2[0]) - this.BoxLeft;
-                        num25 = (PdfUtil.gtv(strArray2[2]) - PdfUtil.gtv(strArray2[0])) * this.ScaleX;
+                        num23 = PdfUtil.ParseDouble(strArray2[0]) - this.BoxLeft;
+                        num25 = (PdfUtil.ParseDouble(strArray2[2]) - PdfUtil.ParseDouble(strArray2[0])) * this.ScaleX;
                     }
                     else
                     {
-                        num23 = PdfUtil.gtv(strArray2[2]) - this.BoxLeft;
-                        num25 = (PdfUtil.gtv(strArray2[0]) - PdfUtil.gtv(strArray2[2])) * this.ScaleX;
+                        num23 = PdfUtil.ParseDouble(strArray2[2]) - this.BoxLeft;
+                        num25 = (PdfUtil.ParseDouble(strArray2[0]) - PdfUtil.ParseDouble(strArray2[2])) * this.ScaleX;
                     }
-                    if (PdfUtil.gtv(strArray2[1]) < PdfUtil.gtv(strArray2[3]))
+                    if (PdfUtil.ParseDouble(strArray2[1]) < PdfUtil.ParseDouble(strArray2[3]))
                     {
-                        num24 = PdfUtil.gtv(strArray2[1]) - this.BoxBottom;
-                        num26 = (PdfUtil.gtv(strArray2[3]) - PdfUtil.gtv(strArray2[1])) * this.ScaleY;
+                        num24 = PdfUtil.ParseDouble(strArray2[1]) - this.BoxBottom;
+                        num26 = (PdfUtil.ParseDouble(strArray2[3]) - PdfUtil.ParseDouble(strArray2[1])) * this.ScaleY;
                     }
                     else
                     {
-                        num24 = PdfUtil.gtv(strArray2[3]) - this.BoxBottom;
-                        num26 = (PdfUtil.gtv(strArray2[1]) - PdfUtil.gtv(strArray2[3])) * this.ScaleY;
+                        num24 = PdfUtil.ParseDouble(strArray2[3]) - this.BoxBottom;
+                        num26 = (PdfUtil.ParseDouble(strArray2[1]) - PdfUtil.ParseDouble(strArray2[3])) * this.ScaleY;
                     }
                     if (this.ips)
                     {
@@ -701,7 +701,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     if (!string.IsNullOrEmpty(str4))
                     {
                         str4 = this.ObjectStore.gii(str4);
-                        double[] numArray5 = PdfUtil.gtb(str4);
+                        double[] numArray5 = PdfUtil.ParseDoubleArray(str4);
                         num3.asgk += numArray5[0] * this.ScaleX;
                         num25 -= numArray5[0] * this.ScaleX;
                         num3.asgl += numArray5[1] * this.ScaleY;
@@ -713,10 +713,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                     str4 = num1["/CL"];
                     if (!string.IsNullOrEmpty(str4))
                     {
-                        double num33 = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
-                        double num34 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                        double num33 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+                        double num34 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
                         str4 = this.ObjectStore.gii(str4);
-                        double[] numArray6 = PdfUtil.gtb(str4);
+                        double[] numArray6 = PdfUtil.ParseDoubleArray(str4);
                         Point2D start;
                         Point2D end;
                         if (numArray6.Length == 4)
@@ -735,7 +735,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         Point2D[] first = new Point2D[] { new Point2D(start.asgk + (10.0 * this.ScaleX), start.asgl) };
                         double angle = Math.Atan2(end.asgl - start.asgl, end.asgk - start.asgk);
                         AffineMatrix op = new AffineMatrix();
-                        op.ibm(PdfUtil.gtl(angle), start);
+                        op.ibm(PdfUtil.Rad2Deg(angle), start);
                         op.ibq(first);
                         op.ibj();
                         op.ibm(30.0, start);
@@ -756,27 +756,27 @@ internal partial class PdfPageRenderer : PdfPageBase
                     double num36 = 0.0;
                     double num37 = 0.0;
                     string jpg = num1["/Rect"];
-                    if (PdfUtil.gsk(jpg))
+                    if (PdfUtil.IsIndirectReference(jpg))
                     {
                         jpg = this.ObjectStore.gii(jpg).Trim();
                     }
                     jpg = jpg.Substring(1, jpg.Length - 2).Trim();
                     string[] strArray3 = jpg.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (PdfUtil.gtv(strArray3[0]) < PdfUtil.gtv(strArray3[2]))
+                    if (PdfUtil.ParseDouble(strArray3[0]) < PdfUtil.ParseDouble(strArray3[2]))
                     {
-                        num36 = PdfUtil.gtv(strArray3[0]) - this.BoxLeft;
+                        num36 = PdfUtil.ParseDouble(strArray3[0]) - this.BoxLeft;
                     }
                     else
                     {
-                        num36 = PdfUtil.gtv(strArray3[2]) - this.BoxLeft;
+                        num36 = PdfUtil.ParseDouble(strArray3[2]) - this.BoxLeft;
                     }
-                    if (PdfUtil.gtv(strArray3[1]) < PdfUtil.gtv(strArray3[3]))
+                    if (PdfUtil.ParseDouble(strArray3[1]) < PdfUtil.ParseDouble(strArray3[3]))
                     {
-                        num37 = PdfUtil.gtv(strArray3[1]) - this.BoxBottom;
+                        num37 = PdfUtil.ParseDouble(strArray3[1]) - this.BoxBottom;
                     }
                     else
                     {
-                        num37 = PdfUtil.gtv(strArray3[3]) - this.BoxBottom;
+                        num37 = PdfUtil.ParseDouble(strArray3[3]) - this.BoxBottom;
                     }
                     if (this.ips)
                     {
@@ -790,8 +790,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                     num37 = this.asiv - num37;
                     if (num1["/AP"] != null)
                     {
-                        num36 = PdfUtil.gtv(strArray3[0]);
-                        num37 = PdfUtil.gtv(strArray3[1]);
+                        num36 = PdfUtil.ParseDouble(strArray3[0]);
+                        num37 = PdfUtil.ParseDouble(strArray3[1]);
                         List<TextRun> list2 = this.CreateAppearance(num1, num37, num36, null);
                         Region region2 = null;
                         double num40 = 1.0;
@@ -799,7 +799,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                             try
                             {
-                                num40 = PdfUtil.gtv(num1["/CA"]);
+                                num40 = PdfUtil.ParseDouble(num1["/CA"]);
                             }
                             catch
                             {
@@ -842,7 +842,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             else if (num1.gbp("/Text") || num1.gbp("/Line") || num1.gbp("/Square") || num1.gbp("/Circle") || num1.gbp("/Polygon") || num1.gbp("/PolyLine") || num1.gbp("/Underline") || num1.gbp("/Squiggly") || num1.gbp("/StrikeOut") || num1.gbp("/Ink") || num1.gbp("/FileAttachment"))
             {
                 string jpg = num1["/Rect"];
-                if (PdfUtil.gsk(jpg))
+                if (PdfUtil.IsIndirectReference(jpg))
                 {
                     jpg = this.ObjectStore.gii(jpg).Trim();
                 }
@@ -850,21 +850,21 @@ internal partial class PdfPageRenderer : PdfPageBase
                 string[] strArray4 = jpg.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 double num42 = 0.0;
                 double num43 = 0.0;
-                if (PdfUtil.gtv(strArray4[0]) < PdfUtil.gtv(strArray4[2]))
+                if (PdfUtil.ParseDouble(strArray4[0]) < PdfUtil.ParseDouble(strArray4[2]))
                 {
-                    num42 = PdfUtil.gtv(strArray4[0]) - this.BoxLeft;
+                    num42 = PdfUtil.ParseDouble(strArray4[0]) - this.BoxLeft;
                 }
                 else
                 {
-                    num42 = PdfUtil.gtv(strArray4[2]) - this.BoxLeft;
+                    num42 = PdfUtil.ParseDouble(strArray4[2]) - this.BoxLeft;
                 }
-                if (PdfUtil.gtv(strArray4[1]) < PdfUtil.gtv(strArray4[3]))
+                if (PdfUtil.ParseDouble(strArray4[1]) < PdfUtil.ParseDouble(strArray4[3]))
                 {
-                    num43 = PdfUtil.gtv(strArray4[1]) - this.BoxBottom;
+                    num43 = PdfUtil.ParseDouble(strArray4[1]) - this.BoxBottom;
                 }
                 else
                 {
-                    num43 = PdfUtil.gtv(strArray4[3]) - this.BoxBottom;
+                    num43 = PdfUtil.ParseDouble(strArray4[3]) - this.BoxBottom;
                 }
                 if (this.ips)
                 {
@@ -878,8 +878,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 num43 = this.asiv - num43;
                 if (num1["/Subtype"] != null)
                 {
-                    num42 = PdfUtil.gtv(strArray4[0]);
-                    num43 = PdfUtil.gtv(strArray4[1]);
+                    num42 = PdfUtil.ParseDouble(strArray4[0]);
+                    num43 = PdfUtil.ParseDouble(strArray4[1]);
                     string[] strArray5 = null;
                     List<TextRun> list3 = null;
                     if (num1["/AP"] != null)
@@ -899,7 +899,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         try
                         {
-                            num45 = PdfUtil.gtv(num1["/CA"]);
+                            num45 = PdfUtil.ParseDouble(num1["/CA"]);
                         }
                         catch
                         {
@@ -925,8 +925,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 else if (this.ExcludeHidden)
                                 {
                                     a.ResetClip();
-                                    Point2D start = new Point2D(PdfUtil.gtv(strArray5[0]), PdfUtil.gtv(strArray5[1]));
-                                    Point2D end = new Point2D(PdfUtil.gtv(strArray5[2]), PdfUtil.gtv(strArray5[3]));
+                                    Point2D start = new Point2D(PdfUtil.ParseDouble(strArray5[0]), PdfUtil.ParseDouble(strArray5[1]));
+                                    Point2D end = new Point2D(PdfUtil.ParseDouble(strArray5[2]), PdfUtil.ParseDouble(strArray5[3]));
                                     int width = (int) Math.Round(Math.Abs(end.asgk - start.asgk) * this.ScaleX);
                                     int height = (int) Math.Round(Math.Abs(end.asgl - start.asgl) * this.ScaleY);
                                     int left = (int) Math.Round(start.asgk * this.ScaleX);
@@ -970,9 +970,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                         if (num1["/Opt"] != null)
                         {
                             string str2 = num1["/Opt"];
-                            if (!PdfUtil.guk(str2, '['))
+                            if (!PdfUtil.StartsWith(str2, '['))
                             {
-                                str2 = this.ObjectStore.ghb(PdfUtil.gsr(str2.Split(new char[] { ' ', '\n' })[0]));
+                                str2 = this.ObjectStore.ghb(PdfUtil.ParseInt(str2.Split(new char[] { ' ', '\n' })[0]));
                             }
                             bool flag = false;
                             string str3 = "";
@@ -1014,7 +1014,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         if (this.inn || this.inm || this.ino)
                         {
                             string jpg = num1["/Rect"];
-                            if (PdfUtil.gsk(jpg))
+                            if (PdfUtil.IsIndirectReference(jpg))
                             {
                                 jpg = this.ObjectStore.gii(jpg).Trim();
                             }
@@ -1024,25 +1024,25 @@ internal partial class PdfPageRenderer : PdfPageBase
                             double num19 = 0.0;
                             int num20 = 0;
                             int num21 = 0;
-                            if (PdfUtil.gtv(strArray2[0]) < PdfUtil.gtv(strArray2[2]))
+                            if (PdfUtil.ParseDouble(strArray2[0]) < PdfUtil.ParseDouble(strArray2[2]))
                             {
-                                num18 = PdfUtil.gtv(strArray2[0]) - this.BoxLeft;
-                                num20 = (int) Math.Round((PdfUtil.gtv(strArray2[2]) - PdfUtil.gtv(strArray2[0])) * this.ScaleX, 0);
+                                num18 = PdfUtil.ParseDouble(strArray2[0]) - this.BoxLeft;
+                                num20 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[2]) - PdfUtil.ParseDouble(strArray2[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num18 = PdfUtil.gtv(strArray2[2]) - this.BoxLeft;
-                                num20 = (int) Math.Round((PdfUtil.gtv(strArray2[0]) - PdfUtil.gtv(strArray2[2])) * this.ScaleX, 0);
+                                num18 = PdfUtil.ParseDouble(strArray2[2]) - this.BoxLeft;
+                                num20 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[0]) - PdfUtil.ParseDouble(strArray2[2])) * this.ScaleX, 0);
                             }
-                            if (PdfUtil.gtv(strArray2[1]) < PdfUtil.gtv(strArray2[3]))
+                            if (PdfUtil.ParseDouble(strArray2[1]) < PdfUtil.ParseDouble(strArray2[3]))
                             {
-                                num19 = PdfUtil.gtv(strArray2[1]) - this.BoxBottom;
-                                num21 = (int) Math.Round((PdfUtil.gtv(strArray2[3]) - PdfUtil.gtv(strArray2[1])) * this.ScaleY, 0);
+                                num19 = PdfUtil.ParseDouble(strArray2[1]) - this.BoxBottom;
+                                num21 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[3]) - PdfUtil.ParseDouble(strArray2[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num19 = PdfUtil.gtv(strArray2[3]) - this.BoxBottom;
-                                num21 = (int) Math.Round((PdfUtil.gtv(strArray2[1]) - PdfUtil.gtv(strArray2[3])) * this.ScaleY, 0);
+                                num19 = PdfUtil.ParseDouble(strArray2[3]) - this.BoxBottom;
+                                num21 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[1]) - PdfUtil.ParseDouble(strArray2[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
@@ -1079,15 +1079,15 @@ internal partial class PdfPageRenderer : PdfPageBase
                             if (num1["/I"] != null)
                             {
                                 string str7 = num1["/I"];
-                                if (!PdfUtil.guk(str7, '['))
+                                if (!PdfUtil.StartsWith(str7, '['))
                                 {
-                                    str7 = this.ObjectStore.ghb(PdfUtil.gsr(str7.Split(new char[] { ' ', '\n' })[0]));
+                                    str7 = this.ObjectStore.ghb(PdfUtil.ParseInt(str7.Split(new char[] { ' ', '\n' })[0]));
                                 }
                                 str7 = str7.Substring(1, str7.Length - 2).Trim();
                                 string[] strArray3 = str7.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                                 for (int n = 0; n < strArray3.Length; n++)
                                 {
-                                    list2.Add(PdfUtil.gsr(strArray3[n]));
+                                    list2.Add(PdfUtil.ParseInt(strArray3[n]));
                                 }
                             }
                             if (list2.Count > 0)
@@ -1124,7 +1124,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         if (this.ina || this.inb || this.inc)
                         {
                             string rec = num1["/Rect"];
-                            if (PdfUtil.gsk(rec))
+                            if (PdfUtil.IsIndirectReference(rec))
                             {
                                 rec = this.ObjectStore.gii(rec).Trim();
                             }
@@ -1134,25 +1134,25 @@ internal partial class PdfPageRenderer : PdfPageBase
                             double num32 = 0.0;
                             int num33 = 0;
                             int num34 = 0;
-                            if (PdfUtil.gtv(strArray4[0]) < PdfUtil.gtv(strArray4[2]))
+                            if (PdfUtil.ParseDouble(strArray4[0]) < PdfUtil.ParseDouble(strArray4[2]))
                             {
-                                num31 = PdfUtil.gtv(strArray4[0]) - this.BoxLeft;
-                                num33 = (int) Math.Round((PdfUtil.gtv(strArray4[2]) - PdfUtil.gtv(strArray4[0])) * this.ScaleX, 0);
+                                num31 = PdfUtil.ParseDouble(strArray4[0]) - this.BoxLeft;
+                                num33 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[2]) - PdfUtil.ParseDouble(strArray4[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num31 = PdfUtil.gtv(strArray4[2]) - this.BoxLeft;
-                                num33 = (int) Math.Round((PdfUtil.gtv(strArray4[0]) - PdfUtil.gtv(strArray4[2])) * this.ScaleX, 0);
+                                num31 = PdfUtil.ParseDouble(strArray4[2]) - this.BoxLeft;
+                                num33 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[0]) - PdfUtil.ParseDouble(strArray4[2])) * this.ScaleX, 0);
                             }
-                            if (PdfUtil.gtv(strArray4[1]) < PdfUtil.gtv(strArray4[3]))
+                            if (PdfUtil.ParseDouble(strArray4[1]) < PdfUtil.ParseDouble(strArray4[3]))
                             {
-                                num32 = PdfUtil.gtv(strArray4[1]) - this.BoxBottom;
-                                num34 = (int) Math.Round((PdfUtil.gtv(strArray4[3]) - PdfUtil.gtv(strArray4[1])) * this.ScaleY, 0);
+                                num32 = PdfUtil.ParseDouble(strArray4[1]) - this.BoxBottom;
+                                num34 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[3]) - PdfUtil.ParseDouble(strArray4[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num32 = PdfUtil.gtv(strArray4[3]) - this.BoxBottom;
-                                num34 = (int) Math.Round((PdfUtil.gtv(strArray4[1]) - PdfUtil.gtv(strArray4[3])) * this.ScaleY, 0);
+                                num32 = PdfUtil.ParseDouble(strArray4[3]) - this.BoxBottom;
+                                num34 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[1]) - PdfUtil.ParseDouble(strArray4[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
@@ -1184,7 +1184,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                     else if (num1["/FT"] == "/Btn")
                     {
-                        if ((num1["/Ff"] != null) && ((PdfUtil.gsr(num1["/Ff"]) & 0x10000) != 0))
+                        if ((num1["/Ff"] != null) && ((PdfUtil.ParseInt(num1["/Ff"]) & 0x10000) != 0))
                         {
                             if (num1["/MK"] != null)
                             {
@@ -1193,7 +1193,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             if (this.ing || this.inh || this.ini)
                             {
                                 string err = num1["/Rect"];
-                                if (PdfUtil.gsk(err))
+                                if (PdfUtil.IsIndirectReference(err))
                                 {
                                     err = this.ObjectStore.gii(err).Trim();
                                 }
@@ -1203,25 +1203,25 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 double num44 = 0.0;
                                 int num45 = 0;
                                 int num46 = 0;
-                                if (PdfUtil.gtv(strArray5[0]) < PdfUtil.gtv(strArray5[2]))
+                                if (PdfUtil.ParseDouble(strArray5[0]) < PdfUtil.ParseDouble(strArray5[2]))
                                 {
-                                    num43 = PdfUtil.gtv(strArray5[0]) - this.BoxLeft;
-                                    num45 = (int) Math.Round((PdfUtil.gtv(strArray5[2]) - PdfUtil.gtv(strArray5[0])) * this.ScaleX, 0);
+                                    num43 = PdfUtil.ParseDouble(strArray5[0]) - this.BoxLeft;
+                                    num45 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[2]) - PdfUtil.ParseDouble(strArray5[0])) * this.ScaleX, 0);
                                 }
                                 else
                                 {
-                                    num43 = PdfUtil.gtv(strArray5[2]) - this.BoxLeft;
-                                    num45 = (int) Math.Round((PdfUtil.gtv(strArray5[0]) - PdfUtil.gtv(strArray5[2])) * this.ScaleX, 0);
+                                    num43 = PdfUtil.ParseDouble(strArray5[2]) - this.BoxLeft;
+                                    num45 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[0]) - PdfUtil.ParseDouble(strArray5[2])) * this.ScaleX, 0);
                                 }
-                                if (PdfUtil.gtv(strArray5[1]) < PdfUtil.gtv(strArray5[3]))
+                                if (PdfUtil.ParseDouble(strArray5[1]) < PdfUtil.ParseDouble(strArray5[3]))
                                 {
-                                    num44 = PdfUtil.gtv(strArray5[1]) - this.BoxBottom;
-                                    num46 = (int) Math.Round((PdfUtil.gtv(strArray5[3]) - PdfUtil.gtv(strArray5[1])) * this.ScaleY, 0);
+                                    num44 = PdfUtil.ParseDouble(strArray5[1]) - this.BoxBottom;
+                                    num46 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[3]) - PdfUtil.ParseDouble(strArray5[1])) * this.ScaleY, 0);
                                 }
                                 else
                                 {
-                                    num44 = PdfUtil.gtv(strArray5[3]) - this.BoxBottom;
-                                    num46 = (int) Math.Round((PdfUtil.gtv(strArray5[1]) - PdfUtil.gtv(strArray5[3])) * this.ScaleY, 0);
+                                    num44 = PdfUtil.ParseDouble(strArray5[3]) - this.BoxBottom;
+                                    num46 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[1]) - PdfUtil.ParseDouble(strArray5[3])) * this.ScaleY, 0);
                                 }
                                 if (this.ips)
                                 {
@@ -1245,7 +1245,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         else if (this.ind || this.ine || this.inf)
                         {
                             string jpg2 = num1["/Rect"];
-                            if (PdfUtil.gsk(jpg2))
+                            if (PdfUtil.IsIndirectReference(jpg2))
                             {
                                 jpg2 = this.ObjectStore.gii(jpg2).Trim();
                             }
@@ -1283,13 +1283,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     string str12 = num1["/Parent"];
                     str12 = str12.Split(new char[] { ' ', '\n' })[0];
-                    PdfDictionary num65 = this.ObjectStore.ggf(PdfUtil.gsr(str12));
+                    PdfDictionary num65 = this.ObjectStore.ggf(PdfUtil.ParseInt(str12));
                     if (num65["/FT"] == "/Tx")
                     {
                         if (this.ina || this.inb || this.inc)
                         {
                             string rec = num1["/Rect"];
-                            if (PdfUtil.gsk(rec))
+                            if (PdfUtil.IsIndirectReference(rec))
                             {
                                 rec = this.ObjectStore.gii(rec).Trim();
                             }
@@ -1299,25 +1299,25 @@ internal partial class PdfPageRenderer : PdfPageBase
                             double num67 = 0.0;
                             int num68 = 0;
                             int num69 = 0;
-                            if (PdfUtil.gtv(strArray6[0]) < PdfUtil.gtv(strArray6[2]))
+                            if (PdfUtil.ParseDouble(strArray6[0]) < PdfUtil.ParseDouble(strArray6[2]))
                             {
-                                num66 = PdfUtil.gtv(strArray6[0]) - this.BoxLeft;
-                                num68 = (int) Math.Round((PdfUtil.gtv(strArray6[2]) - PdfUtil.gtv(strArray6[0])) * this.ScaleX, 0);
+                                num66 = PdfUtil.ParseDouble(strArray6[0]) - this.BoxLeft;
+                                num68 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[2]) - PdfUtil.ParseDouble(strArray6[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num66 = PdfUtil.gtv(strArray6[2]) - this.BoxLeft;
-                                num68 = (int) Math.Round((PdfUtil.gtv(strArray6[0]) - PdfUtil.gtv(strArray6[2])) * this.ScaleX, 0);
+                                num66 = PdfUtil.ParseDouble(strArray6[2]) - this.BoxLeft;
+                                num68 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[0]) - PdfUtil.ParseDouble(strArray6[2])) * this.ScaleX, 0);
                             }
-                            if (PdfUtil.gtv(strArray6[1]) < PdfUtil.gtv(strArray6[3]))
+                            if (PdfUtil.ParseDouble(strArray6[1]) < PdfUtil.ParseDouble(strArray6[3]))
                             {
-                                num67 = PdfUtil.gtv(strArray6[1]) - this.BoxBottom;
-                                num69 = (int) Math.Round((PdfUtil.gtv(strArray6[3]) - PdfUtil.gtv(strArray6[1])) * this.ScaleY, 0);
+                                num67 = PdfUtil.ParseDouble(strArray6[1]) - this.BoxBottom;
+                                num69 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[3]) - PdfUtil.ParseDouble(strArray6[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num67 = PdfUtil.gtv(strArray6[3]) - this.BoxBottom;
-                                num69 = (int) Math.Round((PdfUtil.gtv(strArray6[1]) - PdfUtil.gtv(strArray6[3])) * this.ScaleY, 0);
+                                num67 = PdfUtil.ParseDouble(strArray6[3]) - this.BoxBottom;
+                                num69 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[1]) - PdfUtil.ParseDouble(strArray6[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
@@ -1347,7 +1347,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                         }
                     }
-                    else if ((num65["/Ff"] != null) && ((PdfUtil.gsr(num65["/Ff"]) & 0x8000) != 0))
+                    else if ((num65["/Ff"] != null) && ((PdfUtil.ParseInt(num65["/Ff"]) & 0x8000) != 0))
                     {
                         if (num1["/MK"] != null)
                         {
@@ -1356,7 +1356,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         if (this.inj || this.ink || this.inl)
                         {
                             string key = num1["/Rect"];
-                            if (PdfUtil.gsk(key))
+                            if (PdfUtil.IsIndirectReference(key))
                             {
                                 key = this.ObjectStore.gii(key).Trim();
                             }
@@ -1366,25 +1366,25 @@ internal partial class PdfPageRenderer : PdfPageBase
                             double num78 = 0.0;
                             int num79 = 0;
                             int num80 = 0;
-                            if (PdfUtil.gtv(strArray7[0]) < PdfUtil.gtv(strArray7[2]))
+                            if (PdfUtil.ParseDouble(strArray7[0]) < PdfUtil.ParseDouble(strArray7[2]))
                             {
-                                num77 = PdfUtil.gtv(strArray7[0]) - this.BoxLeft;
-                                num79 = (int) Math.Round((PdfUtil.gtv(strArray7[2]) - PdfUtil.gtv(strArray7[0])) * this.ScaleX, 0);
+                                num77 = PdfUtil.ParseDouble(strArray7[0]) - this.BoxLeft;
+                                num79 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[2]) - PdfUtil.ParseDouble(strArray7[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num77 = PdfUtil.gtv(strArray7[2]) - this.BoxLeft;
-                                num79 = (int) Math.Round((PdfUtil.gtv(strArray7[0]) - PdfUtil.gtv(strArray7[2])) * this.ScaleX, 0);
+                                num77 = PdfUtil.ParseDouble(strArray7[2]) - this.BoxLeft;
+                                num79 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[0]) - PdfUtil.ParseDouble(strArray7[2])) * this.ScaleX, 0);
                             }
-                            if (PdfUtil.gtv(strArray7[1]) < PdfUtil.gtv(strArray7[3]))
+                            if (PdfUtil.ParseDouble(strArray7[1]) < PdfUtil.ParseDouble(strArray7[3]))
                             {
-                                num78 = PdfUtil.gtv(strArray7[1]) - this.BoxBottom;
-                                num80 = (int) Math.Round((PdfUtil.gtv(strArray7[3]) - PdfUtil.gtv(strArray7[1])) * this.ScaleY, 0);
+                                num78 = PdfUtil.ParseDouble(strArray7[1]) - this.BoxBottom;
+                                num80 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[3]) - PdfUtil.ParseDouble(strArray7[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num78 = PdfUtil.gtv(strArray7[3]) - this.BoxBottom;
-                                num80 = (int) Math.Round((PdfUtil.gtv(strArray7[1]) - PdfUtil.gtv(strArray7[3])) * this.ScaleY, 0);
+                                num78 = PdfUtil.ParseDouble(strArray7[3]) - this.BoxBottom;
+                                num80 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[1]) - PdfUtil.ParseDouble(strArray7[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
@@ -1482,7 +1482,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             Bitmap bmp = null;
             this.RenderElementList(a, b, this.RenderElements, ref item, bmp, tunnel);
             this.textClipPath = null;
-            PdfUtil.gsf(ref this.textMaskBitmap);
+            PdfUtil.DisposeBitmap(ref this.textMaskBitmap);
             if (path != null)
             {
                 this.RenderElementList(a, b, path, ref item, bmp, tunnel);
@@ -1492,7 +1492,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 int num4 = 0;
                 PdfDictionary target = null;
-                if (PdfUtil.gsl(item, out num4))
+                if (PdfUtil.TryParseReference(item, out num4))
                 {
                     target = this.ObjectStore.ggf(num4);
                 }
@@ -1500,7 +1500,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     target = new PdfDictionary(item);
                 }
-                if (target.gbo("/Mask") && PdfUtil.gsl(target["/G"], out num4))
+                if (target.gbo("/Mask") && PdfUtil.TryParseReference(target["/G"], out num4))
                 {
                     double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
                     PdfPageRenderer cl = CreateWithBounds(num4, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
@@ -1518,7 +1518,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     a.CompositingMode = CompositingMode.SourceOver;
                     a.DrawImage(bmp, 0, 0);
                 }
-                PdfUtil.gsf(ref bmp);
+                PdfUtil.DisposeBitmap(ref bmp);
             }
             this.RenderHighlights(a, b);
             this.RenderAnnotations(a);
@@ -1528,11 +1528,11 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             double width = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX;
             double height = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY;
-            int num5 = PdfUtil.gtr(width);
-            int num6 = PdfUtil.gtr(height);
+            int num5 = PdfUtil.RoundToInt(width);
+            int num6 = PdfUtil.RoundToInt(height);
             Bitmap bitmap2 = new Bitmap(num5, num6, b.PixelFormat);
-            double num7 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxBottom) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxLeft);
-            double num11 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxTop);
+            double num7 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxBottom) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxLeft);
+            double num11 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxTop);
             int x = (this.BoundsLeft > 0.0) ? ((int) Math.Abs(Math.Floor((this.BoundsLeft - num7) * this.ScaleX))) : 0;
             int y = (Math.Abs(this.asiw) == 180) ? ((int) Math.Abs(Math.Floor(this.BottomMargin * this.ScaleY))) : ((int) Math.Abs(Math.Floor((num11 - this.BoundsBottom) * this.ScaleY)));
             Graphics graphics = Graphics.FromImage(bitmap2);
@@ -1547,7 +1547,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     graphics.Dispose();
                 }
             }
-            PdfUtil.gsf(ref b);
+            PdfUtil.DisposeBitmap(ref b);
             b = bitmap2;
         }
         this.iyw(100.0);
@@ -1570,8 +1570,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 double y = drawPart.asgd[2, 1];
                 double num6 = drawPart.asgd[2, 0];
                 double num7 = drawPart.asgd[2, 1];
-                double num8 = (PdfUtil.gtj(this.asiw) * y) + (PdfUtil.gtk(this.asiw) * x);
-                double num9 = (PdfUtil.gtj(this.asiw) * x) + (PdfUtil.gtk(this.asiw) * y);
+                double num8 = (PdfUtil.SinDeg(this.asiw) * y) + (PdfUtil.CosDeg(this.asiw) * x);
+                double num9 = (PdfUtil.SinDeg(this.asiw) * x) + (PdfUtil.CosDeg(this.asiw) * y);
                 if (drawPart.asfu)
                 {
                     if ((num8 > this.BoundsRight) && (num9 > this.BoundsBottom) && (drawPart.asfw != -1))
@@ -1592,7 +1592,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         int num10 = 0;
                         PdfDictionary target = null;
-                        if (PdfUtil.gsl(lastSoftmask, out num10))
+                        if (PdfUtil.TryParseReference(lastSoftmask, out num10))
                         {
                             target = this.ObjectStore.ggf(num10);
                         }
@@ -1600,7 +1600,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                             target = new PdfDictionary(lastSoftmask);
                         }
-                        if (PdfUtil.gsl(target["/G"], out num10))
+                        if (PdfUtil.TryParseReference(target["/G"], out num10))
                         {
                             double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
                             PdfPageRenderer cl = CreateWithBounds(num10, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
@@ -1618,9 +1618,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 FormFieldConverter.iyu(graphics, this.asie, this.asif, this.asig);
                                 graphics.DrawImage(bitmap2, 0, 0, bitmap3.Width, bitmap3.Height);
                             }
-                            PdfUtil.gsf(ref bitmap2);
+                            PdfUtil.DisposeBitmap(ref bitmap2);
                             maskBitmap = ApplySoftMask(target, this.ObjectStore, bitmap3, maskBitmap, false);
-                            PdfUtil.gsf(ref bitmap3);
+                            PdfUtil.DisposeBitmap(ref bitmap3);
                         }
                         else
                         {
@@ -1628,13 +1628,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         a.CompositingMode = CompositingMode.SourceOver;
                         a.DrawImage(maskBitmap, 0, 0);
-                        PdfUtil.gsf(ref maskBitmap);
+                        PdfUtil.DisposeBitmap(ref maskBitmap);
                     }
                     if (this.ExcludeHidden && (maskBitmap != null))
                     {
                         a.DrawImage(maskBitmap, 0, 0);
                     }
-                    PdfUtil.gsf(ref maskBitmap);
+                    PdfUtil.DisposeBitmap(ref maskBitmap);
                 }
                 bool applyBlend = true;
                 if ((drawPart.asfy.hnh != null) && (drawPart.asfy.hnh.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.asfy.hnh)))
@@ -1642,7 +1642,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     applyBlend = false;
                     int num12 = 0;
                     PdfDictionary is2 = null;
-                    if (PdfUtil.gsl(drawPart.asfy.hnh, out num12))
+                    if (PdfUtil.TryParseReference(drawPart.asfy.hnh, out num12))
                     {
                         is2 = this.ObjectStore.ggf(num12);
                     }
@@ -1650,7 +1650,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         is2 = new PdfDictionary(drawPart.asfy.hnh);
                     }
-                    if (PdfUtil.gsl(is2["/G"], out num12))
+                    if (PdfUtil.TryParseReference(is2["/G"], out num12))
                     {
                         double[] numArray2 = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
                         PdfPageRenderer cl2 = CreateWithBounds(num12, ref this.ObjectStore, this.ScaleX, this.ScaleY, numArray2);
@@ -1668,8 +1668,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         paramBmp = ApplySoftMask(is2, this.ObjectStore, image, paramBmp, false);
                         a.DrawImage(paramBmp, 0, 0);
-                        PdfUtil.gsf(ref image);
-                        PdfUtil.gsf(ref paramBmp);
+                        PdfUtil.DisposeBitmap(ref image);
+                        PdfUtil.DisposeBitmap(ref paramBmp);
                         if ((is2["/S"] == "/Luminosity") && (is2["/BC"] != null))
                         {
                             continue;
@@ -1685,7 +1685,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             if ((drawPart.asfx != null) && drawPart.asfx.hzo)
             {
                 this.textClipPath = null;
-                PdfUtil.gsf(ref this.textMaskBitmap);
+                PdfUtil.DisposeBitmap(ref this.textMaskBitmap);
             }
             clip = a.Clip;
             if (!TrySetClip(drawPart, this.textClipPath, a))
@@ -1825,8 +1825,8 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private byte[] RenderImageBytes()
     {
-        int width = PdfUtil.gtr(this.asiu * this.ScaleX);
-        int height = PdfUtil.gtr(this.asiv * this.ScaleY);
+        int width = PdfUtil.RoundToInt(this.asiu * this.ScaleX);
+        int height = PdfUtil.RoundToInt(this.asiv * this.ScaleY);
         if (width > this.MaxWidthPixels)
         {
             width = this.MaxWidthPixels;
@@ -1891,8 +1891,8 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 double num5 = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX * this.PageInfo.hsi().asew;
                 double num6 = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY * this.PageInfo.hsi().asex;
-                int num7 = PdfUtil.gtr(num5);
-                int num8 = PdfUtil.gtr(num6);
+                int num7 = PdfUtil.RoundToInt(num5);
+                int num8 = PdfUtil.RoundToInt(num6);
                 if (num7 < 1)
                 {
                     num7 = 1;
@@ -1902,16 +1902,16 @@ internal partial class PdfPageRenderer : PdfPageBase
                     num8 = 1;
                 }
                 Bitmap bitmap2 = new Bitmap(num7, num8);
-                double num9 = (PdfUtil.gtj(this.asiw) * this.BoxBottom) + (PdfUtil.gtk(this.asiw) * this.BoxLeft);
-                double num10 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxLeft) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxBottom);
-                double num13 = Math.Abs(PdfUtil.gtj(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.gtk(this.asiw) * this.BoxTop);
+                double num9 = (PdfUtil.SinDeg(this.asiw) * this.BoxBottom) + (PdfUtil.CosDeg(this.asiw) * this.BoxLeft);
+                double num10 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxLeft) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxBottom);
+                double num13 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxTop);
                 int num14 = (int) Math.Abs(Math.Floor((this.BoundsLeft - num9) * this.ScaleX));
                 int num15 = (int) Math.Abs(Math.Floor(((num13 - num10) - (this.BoundsBottom - num10)) * this.ScaleY));
                 using (Graphics graphics2 = Graphics.FromImage(bitmap2))
                 {
                     graphics2.DrawImageUnscaled(image, -1 * num14, -1 * num15);
                 }
-                PdfUtil.gsf(ref image);
+                PdfUtil.DisposeBitmap(ref image);
                 image = bitmap2;
             }
             this.RenderedBitmap = new Bitmap(image);
@@ -1929,7 +1929,7 @@ internal partial class PdfPageRenderer : PdfPageBase
 
             case PdfUtil.ImageType.jpg:
             {
-                ImageCodecInfo encoder = PdfUtil.gxh("image/jpeg");
+                ImageCodecInfo encoder = PdfUtil.GetEncoderInfo("image/jpeg");
                 EncoderParameters encoderParams = new EncoderParameters(1);
                 encoderParams.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 0x55L);
                 image.Save(ms, encoder, encoderParams);
@@ -1948,7 +1948,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
                 break;
         }
-        PdfUtil.gsf(ref image);
+        PdfUtil.DisposeBitmap(ref image);
         return ms.ToArray();
     }
 
@@ -2014,8 +2014,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         bool flag = drawPart.asfj == "shading";
         if (flag)
         {
-            double num = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
-            double num2 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+            double num = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+            double num2 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
             GraphicsPath shadingPath = null;
             if (drawPart.asfy.hni.Count > 0)
             {
@@ -2048,7 +2048,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         if (((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill) || ((drawPart.asft & PaintMode.Fill) == PaintMode.Fill))
         {
             Brush brush = null;
-            if (PdfUtil.gui(drawPart.asfy.aseq, "/Pattern"))
+            if (PdfUtil.StartsWith(drawPart.asfy.aseq, "/Pattern"))
             {
                 string paramName1 = drawPart.asfy.aseq;
                 string name = paramName1.Substring(paramName1.LastIndexOf("/") + 1);
@@ -2265,8 +2265,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         for (int j = 0; j < 4; j++)
         {
-            bounds[j].asgk = PdfUtil.gtr(bounds[j].asgk * this.ScaleX);
-            bounds[j].asgl = PdfUtil.gtr((bounds[j].asgl * this.ScaleY) + this.asim);
+            bounds[j].asgk = PdfUtil.RoundToInt(bounds[j].asgk * this.ScaleX);
+            bounds[j].asgl = PdfUtil.RoundToInt((bounds[j].asgl * this.ScaleY) + this.asim);
         }
         if (imageOnly)
         {
@@ -2338,8 +2338,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                     b.ResetClip();
                     b.DrawImage(nextBmp, 0, 0);
                 }
-                PdfUtil.gsf(ref this.textMaskBitmap);
-                PdfUtil.gsf(ref nextBmp);
+                PdfUtil.DisposeBitmap(ref this.textMaskBitmap);
+                PdfUtil.DisposeBitmap(ref nextBmp);
             }
             else if (flag5)
             {
@@ -2358,7 +2358,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         catch (Exception)
         {
         }
-        PdfUtil.gsf(ref bmp);
+        PdfUtil.DisposeBitmap(ref bmp);
     }
 
     private void DrawText(TextRun a, ref Graphics b, Bitmap bmp)
@@ -2392,8 +2392,8 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             for (int c = 0; c < 4; c++)
             {
-                corners[c].asgk = PdfUtil.gtr(corners[c].asgk * this.ScaleX);
-                corners[c].asgl = PdfUtil.gtr((corners[c].asgl * this.ScaleY) + this.asim);
+                corners[c].asgk = PdfUtil.RoundToInt(corners[c].asgk * this.ScaleX);
+                corners[c].asgl = PdfUtil.RoundToInt((corners[c].asgl * this.ScaleY) + this.asim);
             }
             SolidBrush background = new SolidBrush(this.iqv ? Color.Black : Color.White);
             b.FillPolygon(background, new PointF[] { corners[0].ica(), corners[1].ica(), corners[2].ica(), corners[3].ica() });
@@ -2444,35 +2444,35 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             if (this.ForceSystemFonts || ((fontFamily == null) && (face == null)))
             {
-                if (PdfUtil.gwc(temp, "bold") > -1)
+                if (PdfUtil.FastIndexOf(temp, "bold") > -1)
                 {
                     str = str + "bold";
                 }
-                if ((PdfUtil.gwc(temp, "oblique") > -1) || (PdfUtil.gwc(temp, "italic") > -1))
+                if ((PdfUtil.FastIndexOf(temp, "oblique") > -1) || (PdfUtil.FastIndexOf(temp, "italic") > -1))
                 {
                     str = str + "italic";
                 }
-                if (PdfUtil.gwc(temp, "symbol") > -1)
+                if (PdfUtil.FastIndexOf(temp, "symbol") > -1)
                 {
                     fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "symbol");
                 }
-                else if (PdfUtil.gwc(temp, "helvetica") > -1)
+                else if (PdfUtil.FastIndexOf(temp, "helvetica") > -1)
                 {
                     fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "arial");
                 }
-                else if (PdfUtil.gwc(temp, "times") > -1)
+                else if (PdfUtil.FastIndexOf(temp, "times") > -1)
                 {
                     fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "times new roman");
                 }
-                else if (PdfUtil.gwc(temp, "courier") > -1)
+                else if (PdfUtil.FastIndexOf(temp, "courier") > -1)
                 {
                     fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "courier new");
                 }
-                else if (PdfUtil.gwc(temp, "zapfdingbats") > -1)
+                else if (PdfUtil.FastIndexOf(temp, "zapfdingbats") > -1)
                 {
                     fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "segoe ui symbol");
                 }
-                else if (PdfUtil.gwc(temp, "zapf") > -1)
+                else if (PdfUtil.FastIndexOf(temp, "zapf") > -1)
                 {
                     fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "wingdings");
                 }
@@ -2509,7 +2509,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         if (this.ObjectStore.aryc)
                         {
-                            if (PdfUtil.gui(exx.Message, "Cannot load face:") || (exx.Message == "FreeType error: Unknown file format."))
+                            if (PdfUtil.StartsWith(exx.Message, "Cannot load face:") || (exx.Message == "FreeType error: Unknown file format."))
                             {
                                 this.ObjectStore.aryd = false;
                                 this.ObjectStore.gei(string.Format(ParseMessages.gqk, current.ToString()));
@@ -2523,7 +2523,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 if ((fontFamily == null) && (a.asfz.asgu != null))
                 {
                     string baseFontLower = a.asfz.asgu;
-                    if (PdfUtil.guk(baseFontLower, '/'))
+                    if (PdfUtil.StartsWith(baseFontLower, '/'))
                     {
                         baseFontLower = baseFontLower.Substring(1);
                     }
@@ -2564,12 +2564,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         baseFontLower2 = baseFontLower2.Substring(0, baseFontLower2.IndexOf('~'));
                     }
-                    if ((PdfUtil.gwc(baseFontLower2, "helvetica") > -1) && (PdfUtil.gwc(str, "condensed") > -1))
+                    if ((PdfUtil.FastIndexOf(baseFontLower2, "helvetica") > -1) && (PdfUtil.FastIndexOf(str, "condensed") > -1))
                     {
                         baseFontLower2 = "arial";
                         str = "narrow";
                     }
-                    else if (PdfUtil.gwc(baseFontLower2, "courier") > -1)
+                    else if (PdfUtil.FastIndexOf(baseFontLower2, "courier") > -1)
                     {
                         baseFontLower2 = "courier";
                     }
@@ -2581,7 +2581,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         foreach (FontFamily family1 in this.fontContext.jjl.Families)
                         {
-                            if (PdfUtil.gwc(family1.GetName(0).ToLower().Replace(" ", ""), baseFontLower2) > -1)
+                            if (PdfUtil.FastIndexOf(family1.GetName(0).ToLower().Replace(" ", ""), baseFontLower2) > -1)
                             {
                                 fontFamily = family1;
                                 break;
@@ -2591,7 +2591,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                             foreach (FontFamily family2 in this.fontContext.jjl.Families)
                             {
-                                if (PdfUtil.gwc(family2.GetName(0).ToLower().Replace(" ", "").Replace("mt", "").Replace("md", ""), baseFontLower2.Replace("mt", "").Replace("md", "")) > -1)
+                                if (PdfUtil.FastIndexOf(family2.GetName(0).ToLower().Replace(" ", "").Replace("mt", "").Replace("md", ""), baseFontLower2.Replace("mt", "").Replace("md", "")) > -1)
                                 {
                                     fontFamily = family2;
                                     break;
@@ -2616,7 +2616,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                             string str3 = family3.GetName(0).ToLower();
                             str3 = str3.Replace(" ", "");
-                            if ((PdfUtil.gwc(str3, baseFontLower2) > -1) && (PdfUtil.gwc(str3, str) > -1))
+                            if ((PdfUtil.FastIndexOf(str3, baseFontLower2) > -1) && (PdfUtil.FastIndexOf(str3, str) > -1))
                             {
                                 fontFamily = family3;
                                 break;
@@ -2627,7 +2627,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         foreach (FontFamily family4 in this.fontContext.jjl.Families)
                         {
-                            if (PdfUtil.gwc(family4.GetName(0).ToLower().Replace(" ", ""), baseFontLower2) > -1)
+                            if (PdfUtil.FastIndexOf(family4.GetName(0).ToLower().Replace(" ", ""), baseFontLower2) > -1)
                             {
                                 fontFamily = family4;
                                 break;
@@ -2673,9 +2673,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
                 if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
                 {
-                    bool paramBold = PdfUtil.gwc(str, "bold") > -1;
-                    bool paramItalic = PdfUtil.gwc(str, "italic") > -1;
-                    string filename = PdfUtil.gsd((fontFamily != null) ? fontFamily.Name : fontName, paramBold, paramItalic);
+                    bool paramBold = PdfUtil.FastIndexOf(str, "bold") > -1;
+                    bool paramItalic = PdfUtil.FastIndexOf(str, "italic") > -1;
+                    string filename = PdfUtil.GetSystemFontFileName((fontFamily != null) ? fontFamily.Name : fontName, paramBold, paramItalic);
                     SharpFont.Face newFace = null;
                     if (filename == "")
                     {
@@ -2697,7 +2697,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             postfix = ".Roboto-Regular.ttf";
                         }
                         string resName = Assembly.GetExecutingAssembly().GetName().Name + postfix;
-                        byte[] font_bytes = PdfUtil.gsa(resName);
+                        byte[] font_bytes = PdfUtil.LoadResourceFile(resName);
                         newFace = new SharpFont.Face(library, font_bytes, 0);
                     }
                     else if (File.Exists(filename))
@@ -2722,7 +2722,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             foreach (PdfUtil.FontFlag flag2 in Enum.GetValues(typeof(PdfUtil.FontFlag)))
             {
-                if (PdfUtil.gsv(a.asfz, flag2))
+                if (PdfUtil.HasFlag(a.asfz, flag2))
                 {
                     if (flag2 == PdfUtil.FontFlag.ForceBold)
                     {
@@ -2734,15 +2734,15 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                 }
             }
-            if ((PdfUtil.gwc(str, "bold") > -1) && (PdfUtil.gwc(str, "italic") > -1))
+            if ((PdfUtil.FastIndexOf(str, "bold") > -1) && (PdfUtil.FastIndexOf(str, "italic") > -1))
             {
                 fontStyle = FontStyle.Bold | FontStyle.Italic;
             }
-            else if (PdfUtil.gwc(str, "bold") > -1)
+            else if (PdfUtil.FastIndexOf(str, "bold") > -1)
             {
                 fontStyle = FontStyle.Bold;
             }
-            else if (PdfUtil.gwc(str, "italic") > -1)
+            else if (PdfUtil.FastIndexOf(str, "italic") > -1)
             {
                 fontStyle = FontStyle.Italic;
             }
@@ -2767,7 +2767,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
             {
-                string filename = PdfUtil.gsd(fontFamily.Name, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic);
+                string filename = PdfUtil.GetSystemFontFileName(fontFamily.Name, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic);
                 SharpFont.Face newFace = new SharpFont.Face(library, filename, 0);
                 int size = (int) fontSize;
                 newFace.SetCharSize(new SharpFont.Fixed26Dot6(0), new SharpFont.Fixed26Dot6(size), 0u, 96u);
@@ -3501,8 +3501,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                             num54 = (-1.0 * charImage.icu) * Math.Sin(num60);
                             num55 = 0.0;
                         }
-                        double num57 = (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxLeft);
-                        double num58 = (Math.Abs(Math.Sin(PdfUtil.gth(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.gth(this.asiw))) * this.BoxLeft);
+                        double num57 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+                        double num58 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
                         posX = ((location.aseu - num58) * this.ScaleX) + num54;
                         double y = ((this.asiv - (location.asev - num57)) * this.ScaleY) + num55 + this.asim;
                         if (source.asey != 0)
@@ -3516,8 +3516,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 b.RotateTransform((float) source.asey, MatrixOrder.Prepend);
                             }
                         }
-                        posX = PdfUtil.gtr(posX);
-                        posY = PdfUtil.gtr(y);
+                        posX = PdfUtil.RoundToInt(posX);
+                        posY = PdfUtil.RoundToInt(y);
                         b.TranslateTransform((float) posX, (float) posY, MatrixOrder.Append);
                         bool drawn = false;
                         if (((a.asfx.hzq == 4.0) || (a.asfx.hzq == 5.0) || (a.asfx.hzq == 6.0) || (a.asfx.hzq == 7.0)) && (bmp != null))
@@ -3699,8 +3699,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         for (int j = 0; j < 4; j++)
         {
-            coordinate[j].asgk = PdfUtil.gtr(coordinate[j].asgk * this.ScaleX);
-            coordinate[j].asgl = PdfUtil.gtr((coordinate[j].asgl * this.ScaleY) + this.asim);
+            coordinate[j].asgk = PdfUtil.RoundToInt(coordinate[j].asgk * this.ScaleX);
+            coordinate[j].asgl = PdfUtil.RoundToInt((coordinate[j].asgl * this.ScaleY) + this.asim);
         }
         coordinate[0].asgl -= 5.0;
         try
@@ -3826,12 +3826,12 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double ProjectX(int x, double y)
     {
-        return (y * PdfUtil.gtj(x));
+        return (y * PdfUtil.SinDeg(x));
     }
 
     protected double ProjectY(int x, double y)
     {
-        return ((-1.0 * y) * PdfUtil.gtk(x));
+        return ((-1.0 * y) * PdfUtil.CosDeg(x));
     }
 
     private void ComputeGlyphPosition(ClipPath location, TextRun drawPart, ClipPath nextLocation, out double y, out double x, double iouLocal, double iovLocal)
@@ -3847,7 +3847,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         drawPart2.asgd[2, 1] = drawPart2.asgd[2, 1] + this.OffsetX;
         drawPart2.asgc[2, 0] = drawPart2.asgc[2, 0] + this.OffsetY;
         drawPart2.asgc[2, 1] = drawPart2.asgc[2, 1] + this.OffsetX;
-        double angle = PdfUtil.gth(this.asiw);
+        double angle = PdfUtil.DegToRad(this.asiw);
         double boxWidth = this.BoxRight - this.BoxLeft;
         double boxHeight = this.BoxTop - this.BoxBottom;
         double num7 = 0.0;

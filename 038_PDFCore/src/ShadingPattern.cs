@@ -57,7 +57,7 @@ internal class ShadingPattern
 			{
 				string text = shadingObject.arzl["/Coords"];
 				text = pdfDocument.gii(text);
-				coords = PdfUtil.gtb(text);
+				coords = PdfUtil.ParseDoubleArray(text);
 			}
 			return coords;
 		}
@@ -86,14 +86,14 @@ internal class ShadingPattern
 				{
 					text = text.Replace("  ", " ");
 				}
-				if (PdfUtil.gui(text, "true"))
+				if (PdfUtil.StartsWith(text, "true"))
 				{
 					extend[0] = true;
 				}
 				// Assumes two tokens; a single-token value has no space and the Substring call
 				// would throw.
 				text = text.Substring(text.IndexOf(" ")).Trim();
-				if (!PdfUtil.gui(text, "true"))
+				if (!PdfUtil.StartsWith(text, "true"))
 				{
 					return extend;
 				}
@@ -125,14 +125,14 @@ internal class ShadingPattern
 					object[] entries = null;
 					if (text[0] == '[' && text[text.Length - 1] == ']')
 					{
-						entries = PdfUtil.gwx(text);
+						entries = PdfUtil.GetObjectsArray(text);
 					}
 					else
 					{
 						int result = 0;
 						// A bare integer is treated as an object number, anything else as inline
 						// function text.
-						entries = ((!PdfUtil.gsl(text, out result)) ? new object[1] { text } : new object[1] { result });
+						entries = ((!PdfUtil.TryParseReference(text, out result)) ? new object[1] { text } : new object[1] { result });
 					}
 					object[] items = entries;
 					for (int i = 0; i < items.Length; i++)
@@ -161,7 +161,7 @@ internal class ShadingPattern
 	/// Unspecified doubles as "not read yet", so a shading type of 0 is looked up again on every
 	/// access.
 	/// </summary>
-	public ShadingKind Type => ((kind == ShadingKind.Unspecified) ? (kind = (ShadingKind)PdfUtil.gsr(shadingObject.arzl["/ShadingType"])) : kind);
+	public ShadingKind Type => ((kind == ShadingKind.Unspecified) ? (kind = (ShadingKind)PdfUtil.ParseInt(shadingObject.arzl["/ShadingType"])) : kind);
 
 	public ShadingPattern(int number, ref PdfDocument document)
 		: this(document.ggl(number), ref document)
@@ -173,7 +173,7 @@ internal class ShadingPattern
 		pdfDocument = document;
 		shadingObject = shading;
 		// AntiAlias is read only from the shading dictionary and only the literal true enables it.
-		if (shadingObject.arzl["/AntiAlias"] != null && PdfUtil.gui(shadingObject.arzl["/AntiAlias"].ToLower(), "true"))
+		if (shadingObject.arzl["/AntiAlias"] != null && PdfUtil.StartsWith(shadingObject.arzl["/AntiAlias"].ToLower(), "true"))
 		{
 			antiAlias = true;
 		}
@@ -183,11 +183,11 @@ internal class ShadingPattern
 		{
 			shadingObject.arzl.Add("/MyAltColorSpace", document.ghf(ref shadingObject));
 		}
-		if (PdfUtil.gui(shadingObject.arzl["/MyAltColorSpace"], "/Separation"))
+		if (PdfUtil.StartsWith(shadingObject.arzl["/MyAltColorSpace"], "/Separation"))
 		{
 			separationSpace = new SeparationSpace(shadingObject.arzl["/MyAltColorSpace"], document);
 		}
-		else if (PdfUtil.gui(shadingObject.arzl["/MyAltColorSpace"], "/DeviceN"))
+		else if (PdfUtil.StartsWith(shadingObject.arzl["/MyAltColorSpace"], "/DeviceN"))
 		{
 			deviceNSpace = new DeviceNSpace(shadingObject.arzl["/MyAltColorSpace"], document);
 		}
@@ -225,7 +225,7 @@ internal class ShadingPattern
 			};
 			// Axis direction in degrees, turned by 180 degrees and then corrected by the clip
 			// rotation.
-			double angle = PdfUtil.gtl(Math.Atan2(axis[1].asgl - axis[0].asgl, axis[1].asgk - axis[0].asgk) - Math.PI);
+			double angle = PdfUtil.Rad2Deg(Math.Atan2(axis[1].asgl - axis[0].asgl, axis[1].asgk - axis[0].asgk) - Math.PI);
 			angle -= clip.asez;
 			for (int i = 0; i < axis.Length; i++)
 			{
@@ -248,16 +248,16 @@ internal class ShadingPattern
 			// perpendicular to it.
 			angle += 90.0;
 			Point2D corner1 = new Point2D(axis[0].asgk * 1.0, axis[0].asgl * 1.0);
-			corner1.asgk -= GradientExtent * PdfUtil.gtk(angle);
-			corner1.asgl -= GradientExtent * PdfUtil.gtj(angle);
+			corner1.asgk -= GradientExtent * PdfUtil.CosDeg(angle);
+			corner1.asgl -= GradientExtent * PdfUtil.SinDeg(angle);
 			Point2D corner2 = new Point2D(corner1.asgk * 1.0, corner1.asgl * 1.0);
 			corner2.asgk += axis[1].asgk - axis[0].asgk;
 			corner2.asgl += axis[1].asgl - axis[0].asgl;
 			angle -= 90.0;
 			angle *= -1.0;
 			Point2D corner3 = new Point2D(axis[0].asgk * 1.0, axis[0].asgl * 1.0);
-			corner3.asgk += GradientExtent * PdfUtil.gtj(angle);
-			corner3.asgl += GradientExtent * PdfUtil.gtk(angle);
+			corner3.asgk += GradientExtent * PdfUtil.SinDeg(angle);
+			corner3.asgl += GradientExtent * PdfUtil.CosDeg(angle);
 			Point2D corner4 = new Point2D(corner3.asgk * 1.0, corner3.asgl * 1.0);
 			corner4.asgk += axis[1].asgk - axis[0].asgk;
 			corner4.asgl += axis[1].asgl - axis[0].asgl;
@@ -277,12 +277,12 @@ internal class ShadingPattern
 			angle *= -1.0;
 			angle += 90.0;
 			// Stretches the FillBrush axis by GradientExtent past both ends.
-			axis[0].asgk -= GradientExtent * PdfUtil.gtj(angle);
-			axis[0].asgl += GradientExtent * PdfUtil.gtk(angle);
+			axis[0].asgk -= GradientExtent * PdfUtil.SinDeg(angle);
+			axis[0].asgl += GradientExtent * PdfUtil.CosDeg(angle);
 			angle -= 90.0;
 			angle *= -1.0;
-			axis[1].asgk += GradientExtent * PdfUtil.gtk(angle);
-			axis[1].asgl -= GradientExtent * PdfUtil.gtj(angle);
+			axis[1].asgk += GradientExtent * PdfUtil.CosDeg(angle);
+			axis[1].asgl -= GradientExtent * PdfUtil.SinDeg(angle);
 			// Keeps the two endpoints from sharing an x closer than minDelta. For example, 10.0
 			// and 10.01 become 10.0 and 10.026.
 			if (Math.Abs(axis[0].asgk - axis[1].asgk) < minDelta)
