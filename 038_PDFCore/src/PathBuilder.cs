@@ -57,7 +57,7 @@ internal class PathBuilder
 					new Point2D(x, y)
 				};
 				matrix.ibq(points);
-				points[0] = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				points[0] = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				if (hasSegments)
 				{
 					// Replay happens only at the next moveto, so the last figure of the text is
@@ -75,7 +75,7 @@ internal class PathBuilder
 				figureText = new StringBuilder(line + "\r\n");
 				hasSegments = false;
 				current = points[0];
-				start = new Point2D(current.asgk * 1.0, current.asgl * 1.0);
+				start = new Point2D(current.X * 1.0, current.Y * 1.0);
 				continue;
 			}
 			if (PdfUtil.EndsWithCommand(line, "v"))
@@ -95,20 +95,20 @@ internal class PathBuilder
 					new Point2D(endX, endY)
 				};
 				matrix.ibq(points);
-				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D endPoint = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				points = new Point2D[1]
 				{
 					new Point2D(controlX, controlY)
 				};
 				matrix.ibq(points);
-				Point2D controlPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D controlPoint = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				if (!isReplay)
 				{
 					// For v, the first control point equals the current point.
-					fillPath.AddBezier(current.ica(), current.ica(), controlPoint.ica(), endPoint.ica());
+					fillPath.AddBezier(current.GetPointF(), current.GetPointF(), controlPoint.GetPointF(), endPoint.GetPointF());
 					figureText.Append(line + "\r\n");
 				}
-				outlinePath.AddBezier(current.ica(), current.ica(), controlPoint.ica(), endPoint.ica());
+				outlinePath.AddBezier(current.GetPointF(), current.GetPointF(), controlPoint.GetPointF(), endPoint.GetPointF());
 				current = endPoint;
 				continue;
 			}
@@ -131,20 +131,20 @@ internal class PathBuilder
 					new Point2D(endX, endY)
 				};
 				matrix.ibq(points);
-				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D endPoint = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				points = new Point2D[1]
 				{
 					new Point2D(controlX, controlY)
 				};
 				matrix.ibq(points);
-				Point2D controlPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D controlPoint = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				if (!isReplay)
 				{
 					// For y, the second control point equals the end point.
-					fillPath.AddBezier(current.ica(), controlPoint.ica(), endPoint.ica(), endPoint.ica());
+					fillPath.AddBezier(current.GetPointF(), controlPoint.GetPointF(), endPoint.GetPointF(), endPoint.GetPointF());
 					figureText.Append(line + "\r\n");
 				}
-				outlinePath.AddBezier(current.ica(), controlPoint.ica(), endPoint.ica(), endPoint.ica());
+				outlinePath.AddBezier(current.GetPointF(), controlPoint.GetPointF(), endPoint.GetPointF(), endPoint.GetPointF());
 				current = endPoint;
 				continue;
 			}
@@ -167,25 +167,25 @@ internal class PathBuilder
 					new Point2D(endX, endY)
 				};
 				matrix.ibq(points);
-				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D endPoint = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				points = new Point2D[1]
 				{
 					new Point2D(control1X, control1Y)
 				};
 				matrix.ibq(points);
-				Point2D control1 = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D control1 = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				points = new Point2D[1]
 				{
 					new Point2D(control2X, control2Y)
 				};
 				matrix.ibq(points);
-				Point2D control2 = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D control2 = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				if (!isReplay)
 				{
-					fillPath.AddBezier(current.ica(), control1.ica(), control2.ica(), endPoint.ica());
+					fillPath.AddBezier(current.GetPointF(), control1.GetPointF(), control2.GetPointF(), endPoint.GetPointF());
 					figureText.Append(line + "\r\n");
 				}
-				outlinePath.AddBezier(current.ica(), control1.ica(), control2.ica(), endPoint.ica());
+				outlinePath.AddBezier(current.GetPointF(), control1.GetPointF(), control2.GetPointF(), endPoint.GetPointF());
 				current = endPoint;
 				continue;
 			}
@@ -203,27 +203,27 @@ internal class PathBuilder
 					new Point2D(x, y)
 				};
 				matrix.ibq(points);
-				Point2D endPoint = new Point2D((points[0].asgk - left) * scaleX, (height - (points[0].asgl - top) + rise) * scaleY);
+				Point2D endPoint = new Point2D((points[0].X - left) * scaleX, (height - (points[0].Y - top) + rise) * scaleY);
 				hasSegments = true;
 				// A zero-length line is drawn as two tiny strokes offset by 0.005 above and below,
 				// so it stays visible when hnt is set; it never reaches the fill path.
-				if (current.asgk == endPoint.asgk && current.asgl == endPoint.asgl && run.asfy.hnt != 0)
+				if (current.X == endPoint.X && current.Y == endPoint.Y && run.asfy.hnt != 0)
 				{
-					Point2D nudged = new Point2D(current.asgk, current.asgl);
-					nudged.asgl -= 0.004999999888241291;
-					outlinePath.AddLine(nudged.ica(), endPoint.ica());
+					Point2D nudged = new Point2D(current.X, current.Y);
+					nudged.Y -= 0.004999999888241291;
+					outlinePath.AddLine(nudged.GetPointF(), endPoint.GetPointF());
 					outlinePath.StartFigure();
-					nudged.asgl += 0.009999999776482582;
-					outlinePath.AddLine(nudged.ica(), endPoint.ica());
+					nudged.Y += 0.009999999776482582;
+					outlinePath.AddLine(nudged.GetPointF(), endPoint.GetPointF());
 				}
 				else
 				{
 					if (!isReplay)
 					{
-						fillPath.AddLine(current.ica(), endPoint.ica());
+						fillPath.AddLine(current.GetPointF(), endPoint.GetPointF());
 						figureText.Append(line + "\r\n");
 					}
-					outlinePath.AddLine(current.ica(), endPoint.ica());
+					outlinePath.AddLine(current.GetPointF(), endPoint.GetPointF());
 				}
 				current = endPoint;
 			}
@@ -231,15 +231,15 @@ internal class PathBuilder
 			{
 				// Adds a closing segment only when the figure does not already end at its start
 				// point.
-				if (hasSegments && (current.asgk != start.asgk || current.asgl != start.asgl))
+				if (hasSegments && (current.X != start.X || current.Y != start.Y))
 				{
 					if (!isReplay)
 					{
-						fillPath.AddLine(current.ica(), start.ica());
+						fillPath.AddLine(current.GetPointF(), start.GetPointF());
 					}
-					outlinePath.AddLine(current.ica(), start.ica());
-					current.asgk = start.asgk * 1.0;
-					current.asgl = start.asgl * 1.0;
+					outlinePath.AddLine(current.GetPointF(), start.GetPointF());
+					current.X = start.X * 1.0;
+					current.Y = start.Y * 1.0;
 				}
 				outlinePath.CloseFigure();
 				fillPath.CloseFigure();

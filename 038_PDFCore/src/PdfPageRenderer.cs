@@ -498,22 +498,22 @@ internal partial class PdfPageRenderer : PdfPageBase
                 double[] rect = list[k];
                 Color highlight = Color.FromArgb(0xff, 0xff, 0xff, 0);
                 Point2D start = new Point2D(Math.Min(rect[0], rect[2]), Math.Max(rect[1], rect[3]));
-                start.asgk -= this.BoxLeft;
-                start.asgl -= this.BoxBottom;
+                start.X -= this.BoxLeft;
+                start.Y -= this.BoxBottom;
                 SizeF size = new SizeF((float) Math.Abs(rect[0] - rect[2]), (float) Math.Abs(rect[1] - rect[3]));
                 if (this.ips)
                 {
                     ClipPath m = new ClipPath();
-                    m[2, 0] = start.asgk;
-                    m[2, 1] = start.asgl;
+                    m[2, 0] = start.X;
+                    m[2, 1] = start.Y;
                     m = m.hpk(this.asis, this.asit, this.asiw);
-                    start.asgk = m[2, 0];
-                    start.asgl = m[2, 1];
+                    start.X = m[2, 0];
+                    start.Y = m[2, 1];
                 }
-                Point2D r = new Point2D(this.ScaleX * (start.asgk + this.OffsetY), (this.ScaleY * ((this.asiv - start.asgl) + this.OffsetX)) + this.asim);
+                Point2D r = new Point2D(this.ScaleX * (start.X + this.OffsetY), (this.ScaleY * ((this.asiv - start.Y) + this.OffsetX)) + this.asim);
                 size.Height *= (float) this.ScaleY;
                 size.Width *= (float) this.ScaleX;
-                a.FillRectangle(new SolidBrush(highlight), new RectangleF(r.ica(), size));
+                a.FillRectangle(new SolidBrush(highlight), new RectangleF(r.GetPointF(), size));
             }
         }
     }
@@ -557,15 +557,15 @@ internal partial class PdfPageRenderer : PdfPageBase
                     Point2D num19 = new Point2D((Math.Min(numArray[0], numArray[2]) - num18) * this.ScaleX, (this.asiv - (Math.Min(numArray[1], numArray[3]) - num17)) * this.ScaleY);
                     SizeF ef = new SizeF((float) (Math.Abs(numArray[0] - numArray[2]) * this.ScaleX), (float) (Math.Abs(numArray[1] - numArray[3]) * this.ScaleY));
                     Pen p = new Pen(Brushes.Black, (float) num16);
-                    Point2D num20 = new Point2D(num19.asgk + ef.Width, num19.asgl);
-                    Point2D num21 = new Point2D(num19.asgk + ef.Width, num19.asgl + ef.Height);
-                    Point2D num22 = new Point2D(num19.asgk, num19.asgl + ef.Height);
+                    Point2D num20 = new Point2D(num19.X + ef.Width, num19.Y);
+                    Point2D num21 = new Point2D(num19.X + ef.Width, num19.Y + ef.Height);
+                    Point2D num22 = new Point2D(num19.X, num19.Y + ef.Height);
                     bool drawBorder = true;
                     switch (num15["/S"])
                     {
                         case "/U":
                             {
-                                a.DrawLine(p, num19.ica(), num20.ica());
+                                a.DrawLine(p, num19.GetPointF(), num20.GetPointF());
                                 drawBorder = false;
                                 break;
                             }
@@ -594,11 +594,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                     if (drawBorder)
                     {
                         GraphicsPath path = new GraphicsPath();
-                        path.AddLine(num19.ica(), num20.ica());
-                        path.AddLine(num20.ica(), num21.ica());
-                        path.AddLine(num21.ica(), num22.ica());
-                        path.AddLine(num22.ica(), num19.ica());
-                        path.AddLine(num19.ica(), num20.ica());
+                        path.AddLine(num19.GetPointF(), num20.GetPointF());
+                        path.AddLine(num20.GetPointF(), num21.GetPointF());
+                        path.AddLine(num21.GetPointF(), num22.GetPointF());
+                        path.AddLine(num22.GetPointF(), num19.GetPointF());
+                        path.AddLine(num19.GetPointF(), num20.GetPointF());
                         a.DrawPath(p, path);
                         path.Dispose();
                     }
@@ -702,14 +702,14 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         str4 = this.ObjectStore.gii(str4);
                         double[] numArray5 = PdfUtil.ParseDoubleArray(str4);
-                        num3.asgk += numArray5[0] * this.ScaleX;
+                        num3.X += numArray5[0] * this.ScaleX;
                         num25 -= numArray5[0] * this.ScaleX;
-                        num3.asgl += numArray5[1] * this.ScaleY;
+                        num3.Y += numArray5[1] * this.ScaleY;
                         num26 -= numArray5[1] * this.ScaleX;
                         num25 -= numArray5[2] * this.ScaleX;
                         num26 -= numArray5[3] * this.ScaleY;
                     }
-                    a.DrawRectangle(pen2, (float) num3.asgk, (float) num3.asgl, (float) num25, (float) num26);
+                    a.DrawRectangle(pen2, (float) num3.X, (float) num3.Y, (float) num25, (float) num26);
                     str4 = num1["/CL"];
                     if (!string.IsNullOrEmpty(str4))
                     {
@@ -729,22 +729,22 @@ internal partial class PdfPageRenderer : PdfPageBase
                             start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.asiv - numArray6[1] - num33) * this.ScaleY);
                             end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.asiv - numArray6[3] - num33) * this.ScaleY);
                             Point2D num35 = new Point2D((numArray6[4] - num34) * this.ScaleX, (this.asiv - numArray6[5] - num33) * this.ScaleY);
-                            a.DrawLine(pen2, end.ica(), num35.ica());
+                            a.DrawLine(pen2, end.GetPointF(), num35.GetPointF());
                         }
-                        a.DrawLine(pen2, start.ica(), end.ica());
-                        Point2D[] first = new Point2D[] { new Point2D(start.asgk + (10.0 * this.ScaleX), start.asgl) };
-                        double angle = Math.Atan2(end.asgl - start.asgl, end.asgk - start.asgk);
+                        a.DrawLine(pen2, start.GetPointF(), end.GetPointF());
+                        Point2D[] first = new Point2D[] { new Point2D(start.X + (10.0 * this.ScaleX), start.Y) };
+                        double angle = Math.Atan2(end.Y - start.Y, end.X - start.X);
                         AffineMatrix op = new AffineMatrix();
                         op.ibm(PdfUtil.Rad2Deg(angle), start);
                         op.ibq(first);
                         op.ibj();
                         op.ibm(30.0, start);
                         op.ibq(first);
-                        a.DrawLine(pen2, start.ica(), first[0].ica());
+                        a.DrawLine(pen2, start.GetPointF(), first[0].GetPointF());
                         op.ibj();
                         op.ibm(-60.0, start);
                         op.ibq(first);
-                        a.DrawLine(pen2, start.ica(), first[0].ica());
+                        a.DrawLine(pen2, start.GetPointF(), first[0].GetPointF());
                     }
                     pen2.Dispose();
                 }
@@ -927,10 +927,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     a.ResetClip();
                                     Point2D start = new Point2D(PdfUtil.ParseDouble(strArray5[0]), PdfUtil.ParseDouble(strArray5[1]));
                                     Point2D end = new Point2D(PdfUtil.ParseDouble(strArray5[2]), PdfUtil.ParseDouble(strArray5[3]));
-                                    int width = (int) Math.Round(Math.Abs(end.asgk - start.asgk) * this.ScaleX);
-                                    int height = (int) Math.Round(Math.Abs(end.asgl - start.asgl) * this.ScaleY);
-                                    int left = (int) Math.Round(start.asgk * this.ScaleX);
-                                    int y = (int) Math.Round((this.asiv - end.asgl) * this.ScaleY);
+                                    int width = (int) Math.Round(Math.Abs(end.X - start.X) * this.ScaleX);
+                                    int height = (int) Math.Round(Math.Abs(end.Y - start.Y) * this.ScaleY);
+                                    int left = (int) Math.Round(start.X * this.ScaleX);
+                                    int y = (int) Math.Round((this.asiv - end.Y) * this.ScaleY);
                                     this.DrawImage(num46, ref a, true, new Rectangle(left, y, width, height));
                                 }
                                 a.ResetTransform();
@@ -2222,11 +2222,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                         for (int i = 0; i < bounds.Length; i++)
                         {
                             ClipPath num9 = new ClipPath();
-                            num9[2, 0] = bounds[i].asgk;
-                            num9[2, 1] = bounds[i].asgl;
+                            num9[2, 0] = bounds[i].X;
+                            num9[2, 1] = bounds[i].Y;
                             num9 = num9.hpk(this.asiu, this.asiv, -this.asiw);
-                            bounds[i].asgk = num9[2, 0];
-                            bounds[i].asgl = num9[2, 1];
+                            bounds[i].X = num9[2, 0];
+                            bounds[i].Y = num9[2, 1];
                         }
                     }
                 }
@@ -2265,8 +2265,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         for (int j = 0; j < 4; j++)
         {
-            bounds[j].asgk = PdfUtil.RoundToInt(bounds[j].asgk * this.ScaleX);
-            bounds[j].asgl = PdfUtil.RoundToInt((bounds[j].asgl * this.ScaleY) + this.asim);
+            bounds[j].X = PdfUtil.RoundToInt(bounds[j].X * this.ScaleX);
+            bounds[j].Y = PdfUtil.RoundToInt((bounds[j].Y * this.ScaleY) + this.asim);
         }
         if (imageOnly)
         {
@@ -2274,25 +2274,25 @@ internal partial class PdfPageRenderer : PdfPageBase
             Point2D ld2 = new Point2D(0.0, 0.0);
             for (int k = 0; k < bounds.Length; k++)
             {
-                if (bounds[k].asgk < ld.asgk)
+                if (bounds[k].X < ld.X)
                 {
-                    ld.asgk = bounds[k].asgk;
+                    ld.X = bounds[k].X;
                 }
-                if (bounds[k].asgk > ld2.asgk)
+                if (bounds[k].X > ld2.X)
                 {
-                    ld2.asgk = bounds[k].asgk;
+                    ld2.X = bounds[k].X;
                 }
-                if (bounds[k].asgl < ld.asgl)
+                if (bounds[k].Y < ld.Y)
                 {
-                    ld.asgl = bounds[k].asgl;
+                    ld.Y = bounds[k].Y;
                 }
-                if (bounds[k].asgl > ld2.asgl)
+                if (bounds[k].Y > ld2.Y)
                 {
-                    ld2.asgl = bounds[k].asgl;
+                    ld2.Y = bounds[k].Y;
                 }
             }
             Point2D ld3 = new Point2D(imagePaintArea.X, imagePaintArea.Y);
-            Point2D ld4 = new Point2D(ld3.asgk + imagePaintArea.Width, ld3.asgl + imagePaintArea.Height);
+            Point2D ld4 = new Point2D(ld3.X + imagePaintArea.Width, ld3.Y + imagePaintArea.Height);
             ClipPath num15 = ClipPath.hpl(ld, ld2, ld3, ld4);
             for (int m = 0; m < bounds.Length; m++)
             {
@@ -2301,7 +2301,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         try
         {
-            bool flag5 = (this.Quality != RenderQuality.em) && ((((bounds[1].asgk - bounds[0].asgk) - bmp.Width) > 1.0) || (((bounds[3].asgl - bounds[1].asgl) - bmp.Height) > 1.0));
+            bool flag5 = (this.Quality != RenderQuality.em) && ((((bounds[1].X - bounds[0].X) - bmp.Width) > 1.0) || (((bounds[3].Y - bounds[1].Y) - bmp.Height) > 1.0));
             if (this.textMaskBitmap != null)
             {
                 PdfUtil.gsg(this.textMaskBitmap);
@@ -2309,15 +2309,15 @@ internal partial class PdfPageRenderer : PdfPageBase
                 Graphics image;
                 if (flag5)
                 {
-                    nextBmp = new Bitmap((int) (bounds[1].asgk - bounds[0].asgk), (int) (bounds[3].asgl - bounds[1].asgl));
+                    nextBmp = new Bitmap((int) (bounds[1].X - bounds[0].X), (int) (bounds[3].Y - bounds[1].Y));
                     image = Graphics.FromImage(nextBmp);
                     image.DrawImage(bmp, 0, 0, nextBmp.Width, nextBmp.Height);
-                    image.DrawImage(this.textMaskBitmap, new RectangleF(0f, 0f, nextBmp.Width, nextBmp.Height), new RectangleF((float) bounds[0].asgk, (float) bounds[1].asgl, (float) (bounds[1].asgk - bounds[0].asgk), (float) (bounds[3].asgl - bounds[1].asgl)), GraphicsUnit.Pixel);
+                    image.DrawImage(this.textMaskBitmap, new RectangleF(0f, 0f, nextBmp.Width, nextBmp.Height), new RectangleF((float) bounds[0].X, (float) bounds[1].Y, (float) (bounds[1].X - bounds[0].X), (float) (bounds[3].Y - bounds[1].Y)), GraphicsUnit.Pixel);
                     nextBmp.MakeTransparent(Color.White);
                     InterpolationMode interpolationMode = b.InterpolationMode;
                     b.InterpolationMode = InterpolationMode.NearestNeighbor;
                     b.ResetClip();
-                    b.DrawImage(nextBmp, new PointF[] { bounds[0].ica(), bounds[1].ica(), bounds[3].ica() });
+                    b.DrawImage(nextBmp, new PointF[] { bounds[0].GetPointF(), bounds[1].GetPointF(), bounds[3].GetPointF() });
                     b.InterpolationMode = interpolationMode;
                 }
                 else
@@ -2345,14 +2345,14 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 InterpolationMode mode2 = b.InterpolationMode;
                 b.InterpolationMode = InterpolationMode.NearestNeighbor;
-                b.DrawImage(bmp, new PointF[] { bounds[0].ica(), bounds[1].ica(), bounds[3].ica() });
+                b.DrawImage(bmp, new PointF[] { bounds[0].GetPointF(), bounds[1].GetPointF(), bounds[3].GetPointF() });
                 b.InterpolationMode = mode2;
             }
             else
             {
                 ImageAttributes imageAttr = new ImageAttributes();
                 imageAttr.SetWrapMode(WrapMode.Tile);
-                b.DrawImage(bmp, new PointF[] { bounds[0].ica(), bounds[1].ica(), bounds[3].ica() }, new RectangleF(0f, 0f, bmp.Width, bmp.Height), GraphicsUnit.Pixel, imageAttr);
+                b.DrawImage(bmp, new PointF[] { bounds[0].GetPointF(), bounds[1].GetPointF(), bounds[3].GetPointF() }, new RectangleF(0f, 0f, bmp.Width, bmp.Height), GraphicsUnit.Pixel, imageAttr);
             }
         }
         catch (Exception)
@@ -2386,17 +2386,17 @@ internal partial class PdfPageRenderer : PdfPageBase
         if (a.hun == ElementKind.TextField)
         {
             Point2D[] corners = this.GetBoxCorners(a);
-            if (((corners[0].asgk < 0.0) && (corners[1].asgk < 0.0) && (corners[3].asgk < 0.0)) || ((corners[0].asgk > this.asiu) && (corners[1].asgk > this.asiu) && (corners[3].asgk > this.asiu)) || ((corners[0].asgl < 0.0) && (corners[1].asgl < 0.0) && (corners[3].asgl < 0.0)) || ((corners[0].asgl > this.asiv) && (corners[1].asgl > this.asiv) && (corners[3].asgl > this.asiv)))
+            if (((corners[0].X < 0.0) && (corners[1].X < 0.0) && (corners[3].X < 0.0)) || ((corners[0].X > this.asiu) && (corners[1].X > this.asiu) && (corners[3].X > this.asiu)) || ((corners[0].Y < 0.0) && (corners[1].Y < 0.0) && (corners[3].Y < 0.0)) || ((corners[0].Y > this.asiv) && (corners[1].Y > this.asiv) && (corners[3].Y > this.asiv)))
             {
                 return;
             }
             for (int c = 0; c < 4; c++)
             {
-                corners[c].asgk = PdfUtil.RoundToInt(corners[c].asgk * this.ScaleX);
-                corners[c].asgl = PdfUtil.RoundToInt((corners[c].asgl * this.ScaleY) + this.asim);
+                corners[c].X = PdfUtil.RoundToInt(corners[c].X * this.ScaleX);
+                corners[c].Y = PdfUtil.RoundToInt((corners[c].Y * this.ScaleY) + this.asim);
             }
             SolidBrush background = new SolidBrush(this.iqv ? Color.Black : Color.White);
-            b.FillPolygon(background, new PointF[] { corners[0].ica(), corners[1].ica(), corners[2].ica(), corners[3].ica() });
+            b.FillPolygon(background, new PointF[] { corners[0].GetPointF(), corners[1].GetPointF(), corners[2].GetPointF(), corners[3].GetPointF() });
         }
         FontFamily fontFamily = null;
         string fontName = null;
@@ -3693,19 +3693,19 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         FormFieldConverter.iyu(b, this.asie, this.asif, this.asig);
         Point2D[] coordinate = this.GetBoxCorners(a);
-        if (((coordinate[0].asgk < 0.0) && (coordinate[1].asgk < 0.0) && (coordinate[3].asgk < 0.0)) || ((coordinate[0].asgk > this.asiu) && (coordinate[1].asgk > this.asiu) && (coordinate[3].asgk > this.asiu)) || ((coordinate[0].asgl < 0.0) && (coordinate[1].asgl < 0.0) && (coordinate[3].asgl < 0.0)) || ((coordinate[0].asgl > this.asiv) && (coordinate[1].asgl > this.asiv) && (coordinate[3].asgl > this.asiv)))
+        if (((coordinate[0].X < 0.0) && (coordinate[1].X < 0.0) && (coordinate[3].X < 0.0)) || ((coordinate[0].X > this.asiu) && (coordinate[1].X > this.asiu) && (coordinate[3].X > this.asiu)) || ((coordinate[0].Y < 0.0) && (coordinate[1].Y < 0.0) && (coordinate[3].Y < 0.0)) || ((coordinate[0].Y > this.asiv) && (coordinate[1].Y > this.asiv) && (coordinate[3].Y > this.asiv)))
         {
             return;
         }
         for (int j = 0; j < 4; j++)
         {
-            coordinate[j].asgk = PdfUtil.RoundToInt(coordinate[j].asgk * this.ScaleX);
-            coordinate[j].asgl = PdfUtil.RoundToInt((coordinate[j].asgl * this.ScaleY) + this.asim);
+            coordinate[j].X = PdfUtil.RoundToInt(coordinate[j].X * this.ScaleX);
+            coordinate[j].Y = PdfUtil.RoundToInt((coordinate[j].Y * this.ScaleY) + this.asim);
         }
-        coordinate[0].asgl -= 5.0;
+        coordinate[0].Y -= 5.0;
         try
         {
-            b.DrawString(str, new Font("Tahoma", (float) (a.hzf() * this.ScaleY)), Brushes.Black, coordinate[0].ica());
+            b.DrawString(str, new Font("Tahoma", (float) (a.hzf() * this.ScaleY)), Brushes.Black, coordinate[0].GetPointF());
         }
         catch (Exception)
         {

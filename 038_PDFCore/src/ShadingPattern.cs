@@ -225,17 +225,17 @@ internal class ShadingPattern
 			};
 			// Axis direction in degrees, turned by 180 degrees and then corrected by the clip
 			// rotation.
-			double angle = PdfUtil.Rad2Deg(Math.Atan2(axis[1].asgl - axis[0].asgl, axis[1].asgk - axis[0].asgk) - Math.PI);
+			double angle = PdfUtil.Rad2Deg(Math.Atan2(axis[1].Y - axis[0].Y, axis[1].X - axis[0].X) - Math.PI);
 			angle -= clip.asez;
 			for (int i = 0; i < axis.Length; i++)
 			{
 				axis[i] = clip.hpe(axis[i]);
 				// Maps to device space: PDF y grows upward, screen y grows downward, so y is
 				// flipped against height.
-				axis[i] = new Point2D((axis[i].asgk - left) * scaleX, (height - (axis[i].asgl - top)) * scaleY);
+				axis[i] = new Point2D((axis[i].X - left) * scaleX, (height - (axis[i].Y - top)) * scaleY);
 			}
-			System.Drawing.PointF startPoint = new System.Drawing.PointF((float)Math.Round(axis[0].asgk, 2), (float)Math.Round(axis[0].asgl, 2));
-			System.Drawing.PointF endPoint = new System.Drawing.PointF((float)Math.Round(axis[1].asgk, 2), (float)Math.Round(axis[1].asgl, 2));
+			System.Drawing.PointF startPoint = new System.Drawing.PointF((float)Math.Round(axis[0].X, 2), (float)Math.Round(axis[0].Y, 2));
+			System.Drawing.PointF endPoint = new System.Drawing.PointF((float)Math.Round(axis[1].X, 2), (float)Math.Round(axis[1].Y, 2));
 			float minDelta = 0.016f;
 			// A zero-length axis after rounding would make LinearGradientBrush throw, so null is
 			// returned instead.
@@ -247,25 +247,25 @@ internal class ShadingPattern
 			// Corners 1 to 4 form a band GradientExtent wide on each side of the axis,
 			// perpendicular to it.
 			angle += 90.0;
-			Point2D corner1 = new Point2D(axis[0].asgk * 1.0, axis[0].asgl * 1.0);
-			corner1.asgk -= GradientExtent * PdfUtil.CosDeg(angle);
-			corner1.asgl -= GradientExtent * PdfUtil.SinDeg(angle);
-			Point2D corner2 = new Point2D(corner1.asgk * 1.0, corner1.asgl * 1.0);
-			corner2.asgk += axis[1].asgk - axis[0].asgk;
-			corner2.asgl += axis[1].asgl - axis[0].asgl;
+			Point2D corner1 = new Point2D(axis[0].X * 1.0, axis[0].Y * 1.0);
+			corner1.X -= GradientExtent * PdfUtil.CosDeg(angle);
+			corner1.Y -= GradientExtent * PdfUtil.SinDeg(angle);
+			Point2D corner2 = new Point2D(corner1.X * 1.0, corner1.Y * 1.0);
+			corner2.X += axis[1].X - axis[0].X;
+			corner2.Y += axis[1].Y - axis[0].Y;
 			angle -= 90.0;
 			angle *= -1.0;
-			Point2D corner3 = new Point2D(axis[0].asgk * 1.0, axis[0].asgl * 1.0);
-			corner3.asgk += GradientExtent * PdfUtil.SinDeg(angle);
-			corner3.asgl += GradientExtent * PdfUtil.CosDeg(angle);
-			Point2D corner4 = new Point2D(corner3.asgk * 1.0, corner3.asgl * 1.0);
-			corner4.asgk += axis[1].asgk - axis[0].asgk;
-			corner4.asgl += axis[1].asgl - axis[0].asgl;
+			Point2D corner3 = new Point2D(axis[0].X * 1.0, axis[0].Y * 1.0);
+			corner3.X += GradientExtent * PdfUtil.SinDeg(angle);
+			corner3.Y += GradientExtent * PdfUtil.CosDeg(angle);
+			Point2D corner4 = new Point2D(corner3.X * 1.0, corner3.Y * 1.0);
+			corner4.X += axis[1].X - axis[0].X;
+			corner4.Y += axis[1].Y - axis[0].Y;
 			ShadingPath = new System.Drawing.Drawing2D.GraphicsPath();
-			ShadingPath.AddLine(corner1.ica(), corner2.ica());
-			ShadingPath.AddLine(corner2.ica(), corner4.ica());
-			ShadingPath.AddLine(corner4.ica(), corner3.ica());
-			ShadingPath.AddLine(corner3.ica(), corner1.ica());
+			ShadingPath.AddLine(corner1.GetPointF(), corner2.GetPointF());
+			ShadingPath.AddLine(corner2.GetPointF(), corner4.GetPointF());
+			ShadingPath.AddLine(corner4.GetPointF(), corner3.GetPointF());
+			ShadingPath.AddLine(corner3.GetPointF(), corner1.GetPointF());
 			ShadingPath.CloseFigure();
 			System.Drawing.Drawing2D.Blend blend = new System.Drawing.Drawing2D.Blend();
 			// The blend steps from start to end colour at the midpoint, giving a hard edge instead
@@ -277,19 +277,19 @@ internal class ShadingPattern
 			angle *= -1.0;
 			angle += 90.0;
 			// Stretches the FillBrush axis by GradientExtent past both ends.
-			axis[0].asgk -= GradientExtent * PdfUtil.SinDeg(angle);
-			axis[0].asgl += GradientExtent * PdfUtil.CosDeg(angle);
+			axis[0].X -= GradientExtent * PdfUtil.SinDeg(angle);
+			axis[0].Y += GradientExtent * PdfUtil.CosDeg(angle);
 			angle -= 90.0;
 			angle *= -1.0;
-			axis[1].asgk += GradientExtent * PdfUtil.CosDeg(angle);
-			axis[1].asgl -= GradientExtent * PdfUtil.SinDeg(angle);
+			axis[1].X += GradientExtent * PdfUtil.CosDeg(angle);
+			axis[1].Y -= GradientExtent * PdfUtil.SinDeg(angle);
 			// Keeps the two endpoints from sharing an x closer than minDelta. For example, 10.0
 			// and 10.01 become 10.0 and 10.026.
-			if (Math.Abs(axis[0].asgk - axis[1].asgk) < minDelta)
+			if (Math.Abs(axis[0].X - axis[1].X) < minDelta)
 			{
-				axis[1].asgk += ((axis[1].asgk > axis[0].asgk) ? minDelta : -minDelta);
+				axis[1].X += ((axis[1].X > axis[0].X) ? minDelta : -minDelta);
 			}
-			FillBrush = new System.Drawing.Drawing2D.LinearGradientBrush(axis[0].ica(), axis[1].ica(), startColor, endColor);
+			FillBrush = new System.Drawing.Drawing2D.LinearGradientBrush(axis[0].GetPointF(), axis[1].GetPointF(), startColor, endColor);
 			((System.Drawing.Drawing2D.LinearGradientBrush)FillBrush).Blend = blend;
 			result = gradientBrush;
 			break;
@@ -333,23 +333,23 @@ internal class ShadingPattern
 			for (int j = 0; j < bounds.Length; j++)
 			{
 				bounds[j] = clip.hpe(bounds[j]);
-				bounds[j] = new Point2D((bounds[j].asgk - left) * scaleX, (height - (bounds[j].asgl - top)) * scaleY);
+				bounds[j] = new Point2D((bounds[j].X - left) * scaleX, (height - (bounds[j].Y - top)) * scaleY);
 			}
 			float minSize = 0.015f;
 			// Width or height below minSize is padded so AddEllipse and PathGradientBrush get a
 			// non-empty rectangle.
-			if (Math.Abs(bounds[0].asgk - bounds[1].asgk) < minSize)
+			if (Math.Abs(bounds[0].X - bounds[1].X) < minSize)
 			{
-				bounds[1].asgk += ((bounds[1].asgk > bounds[0].asgk) ? minSize : -minSize);
+				bounds[1].X += ((bounds[1].X > bounds[0].X) ? minSize : -minSize);
 			}
-			if (Math.Abs(bounds[0].asgl - bounds[1].asgl) < minSize)
+			if (Math.Abs(bounds[0].Y - bounds[1].Y) < minSize)
 			{
-				bounds[1].asgl += ((bounds[1].asgl > bounds[0].asgl) ? minSize : -minSize);
+				bounds[1].Y += ((bounds[1].Y > bounds[0].Y) ? minSize : -minSize);
 			}
 			System.Drawing.Drawing2D.GraphicsPath ellipse = new System.Drawing.Drawing2D.GraphicsPath();
-			ellipse.AddEllipse(new System.Drawing.RectangleF((float)bounds[0].asgk, (float)bounds[0].asgl, (float)(bounds[1].asgk - bounds[0].asgk), (float)(bounds[1].asgl - bounds[0].asgl)));
+			ellipse.AddEllipse(new System.Drawing.RectangleF((float)bounds[0].X, (float)bounds[0].Y, (float)(bounds[1].X - bounds[0].X), (float)(bounds[1].Y - bounds[0].Y)));
 			System.Drawing.Drawing2D.PathGradientBrush radialBrush = new System.Drawing.Drawing2D.PathGradientBrush(ellipse);
-			radialBrush.CenterPoint = new System.Drawing.PointF((float)(bounds[0].asgk + (bounds[1].asgk - bounds[0].asgk) / 2.0), (float)(bounds[0].asgl + (bounds[1].asgl - bounds[0].asgl) / 2.0));
+			radialBrush.CenterPoint = new System.Drawing.PointF((float)(bounds[0].X + (bounds[1].X - bounds[0].X) / 2.0), (float)(bounds[0].Y + (bounds[1].Y - bounds[0].Y) / 2.0));
 			radialBrush.CenterColor = startColor;
 			radialBrush.SurroundColors = new System.Drawing.Color[1] { endColor };
 			if (focusScale > 0.0)
