@@ -62,7 +62,7 @@ internal class PathBuilder
 				{
 					// Replay happens only at the next moveto, so the last figure of the text is
 					// never replayed.
-					if (!isReplay && (run.asfy.hns == null || (run.asfy.hns.Length == 1 && run.asfy.hns[0] == 0f)))
+					if (!isReplay && (run.ColorState.hns == null || (run.ColorState.hns.Length == 1 && run.ColorState.hns[0] == 0f)))
 					{
 						System.IO.StringReader figureReader = new System.IO.StringReader(figureText.ToString());
 						ParsePathCommands(ref run, ref fillPath, ref outlinePath, true, ref figureReader, matrix, current, start, true, rise, left, top, scaleX, scaleY, height);
@@ -207,7 +207,7 @@ internal class PathBuilder
 				hasSegments = true;
 				// A zero-length line is drawn as two tiny strokes offset by 0.005 above and below,
 				// so it stays visible when hnt is set; it never reaches the fill path.
-				if (current.X == endPoint.X && current.Y == endPoint.Y && run.asfy.hnt != 0)
+				if (current.X == endPoint.X && current.Y == endPoint.Y && run.ColorState.hnt != 0)
 				{
 					Point2D nudged = new Point2D(current.X, current.Y);
 					nudged.Y -= 0.004999999888241291;

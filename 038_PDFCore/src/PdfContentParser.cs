@@ -1027,9 +1027,9 @@ internal partial class PdfContentParser
                                     {
                                         if (run.asfj == " " && actualText == "\t")
                                         {
-                                            if (run.asfx.hzr != 0)
+                                            if (run.TextState.hzr != 0)
                                             {
-                                                double shift = run.asfx.hzr * run.asfx.hzt / 100;
+                                                double shift = run.TextState.hzr * run.TextState.hzt / 100;
                                                 context.hrq = context.hrq.hph(shift);
                                                 tabShift += shift;
                                             }
@@ -1131,9 +1131,9 @@ internal partial class PdfContentParser
                         bool matrixApplied = false;
                         foreach (TextRun run in groupRuns)
                         {
-                            if (run.asfy == null)
+                            if (run.ColorState == null)
                             {
-                                run.asfy = state.hol();
+                                run.ColorState = state.hol();
                             }
                             if (!matrixApplied && form.arzl["/Matrix"] != null)
                             {
@@ -1257,7 +1257,7 @@ internal partial class PdfContentParser
                     }
                     for (int index = 0; index < formRuns.Count; index++)
                     {
-                        if (formRuns[index].asfy != null)
+                        if (formRuns[index].ColorState != null)
                         {
                             AddRun(runs, formRuns[index]);
                         }

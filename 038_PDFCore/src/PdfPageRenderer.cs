@@ -457,8 +457,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         else if (num18.asfw < 0)
                         {
-                            num18.asfy.ases = num18.asfy.ases * ases;
-                            num18.asfy.aser = num18.asfy.aser * ases;
+                            num18.ColorState.ases = num18.ColorState.ases * ases;
+                            num18.ColorState.aser = num18.ColorState.aser * ases;
                             this.DrawVectorElement(num18, ref a, b);
                         }
                         else
@@ -643,8 +643,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             else if (num28.asfw < 0)
                             {
-                                num28.asfy.ases = num28.asfy.ases * num27;
-                                num28.asfy.aser = num28.asfy.aser * num27;
+                                num28.ColorState.ases = num28.ColorState.ases * num27;
+                                num28.ColorState.aser = num28.ColorState.aser * num27;
                                 this.DrawVectorElement(num28, ref a, null);
                             }
                             else
@@ -818,8 +818,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     }
                                     else if ((num41.asfw < 0) && (num41.huw == null))
                                     {
-                                        num41.asfy.ases = num41.asfy.ases * num40;
-                                        num41.asfy.aser = num41.asfy.aser * num40;
+                                        num41.ColorState.ases = num41.ColorState.ases * num40;
+                                        num41.ColorState.aser = num41.ColorState.aser * num40;
                                         this.DrawVectorElement(num41, ref a, null);
                                     }
                                     else
@@ -918,8 +918,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 }
                                 else if ((num46.asfw < 0) && (num46.huw == null))
                                 {
-                                    num46.asfy.ases = num46.asfy.ases * num45;
-                                    num46.asfy.aser = num46.asfy.aser * num45;
+                                    num46.ColorState.ases = num46.ColorState.ases * num45;
+                                    num46.ColorState.aser = num46.ColorState.aser * num45;
                                     this.DrawVectorElement(num46, ref a, null);
                                 }
                                 else if (this.ExcludeHidden)
@@ -1421,8 +1421,8 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     public static bool TrySetClip(TextRun a, GraphicsPath b, Graphics c)
     {
-        FieldColors asfy = a.asfy;
-        if (asfy == null)
+        FieldColors colorState = a.ColorState;
+        if (colorState == null)
         {
             return true;
         }
@@ -1431,9 +1431,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             c.Clip = new Region(b);
             return true;
         }
-        for (int num1 = 0; num1 < a.asfy.hni.Count; num1++)
+        for (int num1 = 0; num1 < a.ColorState.hni.Count; num1++)
         {
-            GraphicsPath path2 = a.asfy.hni[num1];
+            GraphicsPath path2 = a.ColorState.hni[num1];
             if (path2.PointCount == 0)
             {
                 return false;
@@ -1584,9 +1584,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                     FormFieldConverter.jaz(this.asiw, drawPart, ref num6, ref num7);
                 }
             }
-            if (drawPart.asfy != null)
+            if (drawPart.ColorState != null)
             {
-                if ((drawPart.asfy.hnh != null) && (drawPart.asfy.hnh != "/None") && (lastSoftmask != null) && (drawPart.asfy.hnh != lastSoftmask))
+                if ((drawPart.ColorState.hnh != null) && (drawPart.ColorState.hnh != "/None") && (lastSoftmask != null) && (drawPart.ColorState.hnh != lastSoftmask))
                 {
                     if (lastSoftmask != null)
                     {
@@ -1637,18 +1637,18 @@ internal partial class PdfPageRenderer : PdfPageBase
                     PdfUtil.DisposeBitmap(ref maskBitmap);
                 }
                 bool applyBlend = true;
-                if ((drawPart.asfy.hnh != null) && (drawPart.asfy.hnh.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.asfy.hnh)))
+                if ((drawPart.ColorState.hnh != null) && (drawPart.ColorState.hnh.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.ColorState.hnh)))
                 {
                     applyBlend = false;
                     int num12 = 0;
                     PdfDictionary is2 = null;
-                    if (PdfUtil.TryParseReference(drawPart.asfy.hnh, out num12))
+                    if (PdfUtil.TryParseReference(drawPart.ColorState.hnh, out num12))
                     {
                         is2 = this.ObjectStore.ggf(num12);
                     }
                     else
                     {
-                        is2 = new PdfDictionary(drawPart.asfy.hnh);
+                        is2 = new PdfDictionary(drawPart.ColorState.hnh);
                     }
                     if (PdfUtil.TryParseReference(is2["/G"], out num12))
                     {
@@ -1676,13 +1676,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                     }
                 }
-                if (applyBlend && (drawPart.asfy.aset == PDFCore.Rendering.PDFBlendModes.Overlay))
+                if (applyBlend && (drawPart.ColorState.aset == PDFCore.Rendering.PDFBlendModes.Overlay))
                 {
                     this.DrawVectorElement(drawPart, ref a, null);
                     continue;
                 }
             }
-            if ((drawPart.asfx != null) && drawPart.asfx.hzo)
+            if ((drawPart.TextState != null) && drawPart.TextState.hzo)
             {
                 this.textClipPath = null;
                 PdfUtil.DisposeBitmap(ref this.textMaskBitmap);
@@ -1812,7 +1812,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         break;
                     }
                 }
-                if (!flag && (num.asfx.hzq != 3.0))
+                if (!flag && (num.TextState.hzq != 3.0))
                 {
                     c.Add(num);
                 }
@@ -2017,14 +2017,14 @@ internal partial class PdfPageRenderer : PdfPageBase
             double num = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
             double num2 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
             GraphicsPath shadingPath = null;
-            if (drawPart.asfy.hni.Count > 0)
+            if (drawPart.ColorState.hni.Count > 0)
             {
-                shadingPath = drawPart.asfy.hni[drawPart.asfy.hni.Count - 1];
+                shadingPath = drawPart.ColorState.hni[drawPart.ColorState.hni.Count - 1];
             }
             if (shadingPath != null)
             {
                 shadingPath.FillMode = FillMode.Winding;
-                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.asiv, num2, num, drawPart.asfy.hnq.A);
+                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.asiv, num2, num, drawPart.ColorState.hnq.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -2048,23 +2048,23 @@ internal partial class PdfPageRenderer : PdfPageBase
         if (((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill) || ((drawPart.asft & PaintMode.Fill) == PaintMode.Fill))
         {
             Brush brush = null;
-            if (PdfUtil.StartsWith(drawPart.asfy.aseq, "/Pattern"))
+            if (PdfUtil.StartsWith(drawPart.ColorState.aseq, "/Pattern"))
             {
-                string paramName1 = drawPart.asfy.aseq;
+                string paramName1 = drawPart.ColorState.aseq;
                 string name = paramName1.Substring(paramName1.LastIndexOf("/") + 1);
                 if (name != "")
                 {
                     PatternBrushFactory pattern = new PatternBrushFactory(name, this.ObjectStore, drawPart.asgd, this);
-                    brush = pattern.jwz(drawPart.asfy.hnp, drawPart.asfy.hnq);
+                    brush = pattern.jwz(drawPart.ColorState.hnp, drawPart.ColorState.hnq);
                 }
                 else
                 {
-                    brush = new SolidBrush(drawPart.asfy.hnp);
+                    brush = new SolidBrush(drawPart.ColorState.hnp);
                 }
             }
             else
             {
-                brush = new SolidBrush(drawPart.asfy.hnp);
+                brush = new SolidBrush(drawPart.ColorState.hnp);
             }
             if ((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill)
             {
@@ -2080,19 +2080,19 @@ internal partial class PdfPageRenderer : PdfPageBase
             Graphics fillGraphics = Graphics.FromImage(bmp2);
             fillGraphics.Clear(this.iqv ? Color.Black : this.backgroundColor);
             fillGraphics.FillPath(brush, coordinate.Fill);
-            Bitmap brush2 = this.BlendBitmaps(bmp, bmp2, drawPart.asfy);
+            Bitmap brush2 = this.BlendBitmaps(bmp, bmp2, drawPart.ColorState);
             g = Graphics.FromImage(brush2);
             brush.Dispose();
         }
         if ((drawPart.asft & PaintMode.Stroke) == PaintMode.Stroke)
         {
-            double num29 = ((drawPart.asfy.hnv * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+            double num29 = ((drawPart.ColorState.hnv * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
             if (num29 < 1.0)
             {
                 num29 = ((0.5109999775886536 * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
             }
-            Pen p = new Pen(drawPart.asfy.hnq, (float) num29);
-            switch (drawPart.asfy.hnt)
+            Pen p = new Pen(drawPart.ColorState.hnq, (float) num29);
+            switch (drawPart.ColorState.hnt)
             {
                 case 0:
                     p.StartCap = LineCap.Flat;
@@ -2112,16 +2112,16 @@ internal partial class PdfPageRenderer : PdfPageBase
                     p.DashCap = DashCap.Flat;
                     break;
             }
-            switch (drawPart.asfy.hnu)
+            switch (drawPart.ColorState.hnu)
             {
                 case 0:
-                    if (drawPart.asfy.hnr == -1.0)
+                    if (drawPart.ColorState.hnr == -1.0)
                     {
                         p.LineJoin = LineJoin.Miter;
                         break;
                     }
                     p.LineJoin = LineJoin.MiterClipped;
-                    p.MiterLimit = (float) ((drawPart.asfy.hnr * (this.ScaleX + this.ScaleY)) / 2.0);
+                    p.MiterLimit = (float) ((drawPart.ColorState.hnr * (this.ScaleX + this.ScaleY)) / 2.0);
                     break;
 
                 case 1:
@@ -2134,12 +2134,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                     p.StartCap = LineCap.Flat;
                     break;
             }
-            if ((drawPart.asfy.hns != null) && (drawPart.asfy.hns.Length > 1))
+            if ((drawPart.ColorState.hns != null) && (drawPart.ColorState.hns.Length > 1))
             {
                 p.DashStyle = DashStyle.Custom;
-                float[] dashes = drawPart.asfy.hns;
+                float[] dashes = drawPart.ColorState.hns;
                 float[] destinationArray = new float[dashes.Length - 1];
-                float dashScale = (float) drawPart.asfy.hnv;
+                float dashScale = (float) drawPart.ColorState.hnv;
                 if (dashScale < 0.6f)
                 {
                     dashScale = 0.511f;
@@ -2373,12 +2373,12 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if (this.ObjectStore.aryc)
         {
-            if ((a.asfx.hzq != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.asfz).arzk))
+            if ((a.TextState.hzq != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.Font).arzk))
             {
-                this.FontsByRef.Add(((PdfObject) a.asfz).arzk, a.asfz);
+                this.FontsByRef.Add(((PdfObject) a.Font).arzk, a.Font);
             }
         }
-        if ((a.asfx.hzq == 3.0) || ((a.asfx.hzq == 0.0) && (a.asfy.hnp.A == 0)) || ((a.asfx.hzq == 1.0) && (a.asfy.hnq.A == 0)) || ((a.asfx.hzq == 2.0) && (a.asfy.hnp.A == 0) && (a.asfy.hnq.A == 0)))
+        if ((a.TextState.hzq == 3.0) || ((a.TextState.hzq == 0.0) && (a.ColorState.hnp.A == 0)) || ((a.TextState.hzq == 1.0) && (a.ColorState.hnq.A == 0)) || ((a.TextState.hzq == 2.0) && (a.ColorState.hnp.A == 0) && (a.ColorState.hnq.A == 0)))
         {
             return;
         }
@@ -2411,35 +2411,35 @@ internal partial class PdfPageRenderer : PdfPageBase
         bool flag = false;
         string str = "";
 
-        key = a.asfz.igv();
-        if (a.asfz.Type == FontType.MMType1)
+        key = a.Font.igv();
+        if (a.Font.Type == FontType.MMType1)
         {
-            if (a.asfz.asgu.IndexOf("Minion") > -1)
+            if (a.Font.asgu.IndexOf("Minion") > -1)
             {
                 fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "times new roman");
             }
-            else if (a.asfz.asgu.IndexOf("Myriad") > -1)
+            else if (a.Font.asgu.IndexOf("Myriad") > -1)
             {
                 fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "arial");
             }
         }
 
-        if (a.asfz.asgv && (key < 0))
+        if (a.Font.asgv && (key < 0))
         {
-            string temp = FontNameResolver.ijw(a.asfz.asgu).ToLower();
+            string temp = FontNameResolver.ijw(a.Font.asgu).ToLower();
             if (PlatformChecker.gml() && !this.ForceSystemFonts)
             {
                 if (library == null)
                 {
                     library = new SharpFont.Library();
                 }
-                if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
+                if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).arzk))
                 {
                     byte[] font_bytes = FontDataLoader.icb(temp);
                     SharpFont.Face newFace = new SharpFont.Face(library, font_bytes, 0);
-                    this.fontContext.jjj.Add(((PdfObject) a.asfz).arzk, newFace);
+                    this.fontContext.jjj.Add(((PdfObject) a.Font).arzk, newFace);
                 }
-                face = this.fontContext.jjj.GetFont(((PdfObject) a.asfz).arzk);
+                face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).arzk);
                 flag = true;
             }
             if (this.ForceSystemFonts || ((fontFamily == null) && (face == null)))
@@ -2484,10 +2484,10 @@ internal partial class PdfPageRenderer : PdfPageBase
             fontName = "";
             if (key > 0)
             {
-                FontType current = a.asfz.Type;
-                if ((current == FontType.Type0) && (a.asfz.ashm != null))
+                FontType current = a.Font.Type;
+                if ((current == FontType.Type0) && (a.Font.ashm != null))
                 {
-                    current = a.asfz.ashm.Type;
+                    current = a.Font.ashm.Type;
                 }
                 if (fontFamily == null)
                 {
@@ -2499,7 +2499,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         if (!this.fontContext.jjj.jjq(key))
                         {
-                            SharpFont.Face item = new SharpFont.Face(library, a.asfz.igw(), 0);
+                            SharpFont.Face item = new SharpFont.Face(library, a.Font.igw(), 0);
                             this.fontContext.jjj.Add(key, item);
                         }
                         face = this.fontContext.jjj.GetFont(key);
@@ -2520,9 +2520,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             if (face == null)
             {
-                if ((fontFamily == null) && (a.asfz.asgu != null))
+                if ((fontFamily == null) && (a.Font.asgu != null))
                 {
-                    string baseFontLower = a.asfz.asgu;
+                    string baseFontLower = a.Font.asgu;
                     if (PdfUtil.StartsWith(baseFontLower, '/'))
                     {
                         baseFontLower = baseFontLower.Substring(1);
@@ -2573,7 +2573,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         baseFontLower2 = "courier";
                     }
-                    if (a.asfz.arzl["/Encoding"] == "/UniKS-UCS2-H")
+                    if (a.Font.arzl["/Encoding"] == "/UniKS-UCS2-H")
                     {
                         baseFontLower2 = "Malgun Gothic";
                     }
@@ -2657,7 +2657,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                     else
                     {
-                        if (a.asfz.arzl["/Encoding"] == "/UniKS-UCS2-H")
+                        if (a.Font.arzl["/Encoding"] == "/UniKS-UCS2-H")
                         {
                             fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "malgun gothic");
                         }
@@ -2671,7 +2671,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     library = new SharpFont.Library();
                 }
-                if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
+                if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).arzk))
                 {
                     bool paramBold = PdfUtil.FastIndexOf(str, "bold") > -1;
                     bool paramItalic = PdfUtil.FastIndexOf(str, "italic") > -1;
@@ -2708,9 +2708,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         throw new LayoutException(string.Format("font file {0} not found", filename));
                     }
-                    this.fontContext.jjj.Add(((PdfObject) a.asfz).arzk, newFace);
+                    this.fontContext.jjj.Add(((PdfObject) a.Font).arzk, newFace);
                 }
-                face = this.fontContext.jjj.GetFont(((PdfObject) a.asfz).arzk);
+                face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).arzk);
             }
         }
         this.ComputeFontSize(a, out width, out height);
@@ -2722,7 +2722,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             foreach (PdfUtil.FontFlag flag2 in Enum.GetValues(typeof(PdfUtil.FontFlag)))
             {
-                if (PdfUtil.HasFlag(a.asfz, flag2))
+                if (PdfUtil.HasFlag(a.Font, flag2))
                 {
                     if (flag2 == PdfUtil.FontFlag.ForceBold)
                     {
@@ -2765,28 +2765,28 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 library = new SharpFont.Library();
             }
-            if (!this.fontContext.jjj.jjq(((PdfObject) a.asfz).arzk))
+            if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).arzk))
             {
                 string filename = PdfUtil.GetSystemFontFileName(fontFamily.Name, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic);
                 SharpFont.Face newFace = new SharpFont.Face(library, filename, 0);
                 int size = (int) fontSize;
                 newFace.SetCharSize(new SharpFont.Fixed26Dot6(0), new SharpFont.Fixed26Dot6(size), 0u, 96u);
-                this.fontContext.jjj.Add(((PdfObject) a.asfz).arzk, newFace);
+                this.fontContext.jjj.Add(((PdfObject) a.Font).arzk, newFace);
             }
-            face = this.fontContext.jjj.GetFont(((PdfObject) a.asfz).arzk);
+            face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).arzk);
         }
         ClipPath source = a.asgd.hpf();
-        if (a.asfz.ashn)
+        if (a.Font.ashn)
         {
-            double num6 = Math.Round(1.0 / a.asfz.ifb[0, 0], 4);
-            double num7 = ((a.asfx.hzw * (a.asfz.ashk / num6)) * (a.asfx.hzt / 100.0)) / 2.0;
-            source = source.hpg(-num7, -a.asfx.hzx * 0.7);
+            double num6 = Math.Round(1.0 / a.Font.ifb[0, 0], 4);
+            double num7 = ((a.TextState.hzw * (a.Font.ashk / num6)) * (a.TextState.hzt / 100.0)) / 2.0;
+            source = source.hpg(-num7, -a.TextState.hzx * 0.7);
         }
-        if ((Math.Abs(a.asfz.ifb[0, 0]) == 1.0) && (Math.Abs(a.asfz.ifb[1, 1]) == 1.0))
+        if ((Math.Abs(a.Font.ifb[0, 0]) == 1.0) && (Math.Abs(a.Font.ifb[1, 1]) == 1.0))
         {
-            source = a.asfz.ifb * source;
+            source = a.Font.ifb * source;
         }
-        if (a.asfx.hzw < 0.0)
+        if (a.TextState.hzw < 0.0)
         {
             ClipPath num8 = new ClipPath();
             num8[0, 0] = -1.0;
@@ -2797,7 +2797,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         double posY = 0.0;
         double posX = 0.0;
-        uint glyphIndex = (uint) ((a.asfz.ashe == -1) ? 0 : (a.asfz.ashe - 1));
+        uint glyphIndex = (uint) ((a.Font.ashe == -1) ? 0 : (a.Font.ashe - 1));
         double num9 = 0.0;
         for (int position2 = 0; position2 < a.hvq.Count; position2++)
         {
@@ -2817,43 +2817,43 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             ClipPath location = source.hpf();
             double horizonalScale = (a.hvq[j] == -1.0) ? 0.0 : Math.Abs(a.hvq[j]);
-            if (((a.asfz.asgu == "/HYGoThic-Medium") && (a.hvq[j] == 0.0)) || ((a.asfz.asgu == "ZapfDingbats") && (a.hvq[j] <= 0.0)))
+            if (((a.Font.asgu == "/HYGoThic-Medium") && (a.hvq[j] == 0.0)) || ((a.Font.asgu == "ZapfDingbats") && (a.hvq[j] <= 0.0)))
             {
-                horizonalScale = a.asfz.ashk * a.asfx.hzw * a.asfz.ifb[0, 0];
+                horizonalScale = a.Font.ashk * a.TextState.hzw * a.Font.ifb[0, 0];
             }
-            FontType type = a.asfz.Type;
+            FontType type = a.Font.Type;
             if ((num9 == 0.0) && (horizonalScale == 0.0) && (type != FontType.Type3))
             {
-                horizonalScale = a.asfx.hzw;
+                horizonalScale = a.TextState.hzw;
             }
             double num15 = 0.0;
             double deltaY = 0.0;
-            if (a.asfx.hzt < 0.0)
+            if (a.TextState.hzt < 0.0)
             {
-                if (a.asfz.ashn)
+                if (a.Font.ashn)
                 {
-                    deltaY = horizonalScale + a.asfx.hzr;
+                    deltaY = horizonalScale + a.TextState.hzr;
                 }
                 else
                 {
-                    num15 = -horizonalScale - a.asfx.hzr;
+                    num15 = -horizonalScale - a.TextState.hzr;
                 }
             }
-            else if (a.asfz.ashn)
+            else if (a.Font.ashn)
             {
-                deltaY = -horizonalScale + a.asfx.hzr;
+                deltaY = -horizonalScale + a.TextState.hzr;
             }
             else
             {
-                num15 = horizonalScale - a.asfx.hzr;
+                num15 = horizonalScale - a.TextState.hzr;
             }
             source = source.hpg(num15, deltaY);
             if (type == FontType.Type0)
             {
-                if (a.asfz.ashm != null)
+                if (a.Font.ashm != null)
                 {
-                    type = a.asfz.ashm.Type;
-                    glyphIndex = (uint) ((a.asfz.ashm.ashe == -1) ? 0 : (a.asfz.ashm.ashe - 1));
+                    type = a.Font.ashm.Type;
+                    glyphIndex = (uint) ((a.Font.ashm.ashe == -1) ? 0 : (a.Font.ashm.ashe - 1));
                 }
                 else
                 {
@@ -2876,19 +2876,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
             if (type == FontType.Type3)
             {
-                if (a.asfz.asgz[Convert.ToInt32(a.hvt[j])] != null)
+                if (a.Font.asgz[Convert.ToInt32(a.hvt[j])] != null)
                 {
-                    int type3Object = (int) a.asfz.ashi[a.asfz.asgz[Convert.ToInt32(a.hvt[j])]];
+                    int type3Object = (int) a.Font.ashi[a.Font.asgz[Convert.ToInt32(a.hvt[j])]];
                     PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.asiw, this.asis, this.asit, this.asiv, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asim, false);
                     PdfDictionary is2 = new PdfDictionary("<</Resources <<>>>>");
                     is2.Add("/Contents", "[" + type3Object.ToString() + " 0 obj]");
                     ClipPath matrix = a.asgd.hpf();
-                    ClipPath firstMatrix = a.asfz.ifb.hpf();
-                    firstMatrix[0, 0] = firstMatrix[0, 0] * (a.asfx.hzw * (a.asfx.hzt / 100.0));
-                    firstMatrix[1, 1] = firstMatrix[1, 1] * a.asfx.hzw;
-                    float[] born = a.asfz.ashj;
+                    ClipPath firstMatrix = a.Font.ifb.hpf();
+                    firstMatrix[0, 0] = firstMatrix[0, 0] * (a.TextState.hzw * (a.TextState.hzt / 100.0));
+                    firstMatrix[1, 1] = firstMatrix[1, 1] * a.TextState.hzw;
+                    float[] born = a.Font.ashj;
                     ClipPath reflectMatrix = new ClipPath();
-                    if ((born != null) && (born[1] > born[3]) && (a.asfz.ifb.asey == -180))
+                    if ((born != null) && (born[1] > born[3]) && (a.Font.ifb.asey == -180))
                     {
                         reflectMatrix[0, 0] = -1.0;
                         reflectMatrix[1, 1] = -1.0;
@@ -2906,11 +2906,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                         matrix[2, 1] = location.asev;
                     }
                     kk.IsDraftMode = true;
-                    List<TextRun> list2 = kk.ParsePageContent(ref is2, ref this.ObjectStore, false, matrix, a.asfy.hnp, a.asfy.hnq, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
+                    List<TextRun> list2 = kk.ParsePageContent(ref is2, ref this.ObjectStore, false, matrix, a.ColorState.hnp, a.ColorState.hnq, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
                     Region clip = null;
                     foreach (TextRun drawPart in list2)
                     {
-                        if ((born != null) && (born[1] > born[3]) && (a.asfz.ifb.asey == -180))
+                        if ((born != null) && (born[1] > born[3]) && (a.Font.ifb.asey == -180))
                         {
                             drawPart.asgd = reflectMatrix * drawPart.asgd;
                         }
@@ -2957,17 +2957,17 @@ internal partial class PdfPageRenderer : PdfPageBase
                             SharpFont.CharMap[] charmaps = face.CharMaps;
                             glyph = null;
                             char ch3 = ch2;
-                            ch2 = a.asfz.iin(ch2);
+                            ch2 = a.Font.iin(ch2);
                             if ((a.hvq.Count * 2) == a.hvt.Count)
                             {
                                 uint code = ((uint) a.hvt[j * 2]) << 8;
                                 code |= a.hvt[(j * 2) + 1];
-                                ch2 = a.asfz.iin((char) code);
+                                ch2 = a.Font.iin((char) code);
                                 glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
                             }
-                            else if ((a.asfz.asgy != null) && (a.asfz.asgy[Convert.ToInt32(ch3)] != null))
+                            else if ((a.Font.asgy != null) && (a.Font.asgy[Convert.ToInt32(ch3)] != null))
                             {
-                                object value = a.asfz.asgy[Convert.ToInt32(ch3)];
+                                object value = a.Font.asgy[Convert.ToInt32(ch3)];
                                 if (value.GetType() == typeof(byte[]))
                                 {
                                     ch2 = System.Text.Encoding.BigEndianUnicode.GetString((byte[]) value)[0];
@@ -3032,9 +3032,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 if ((glyph == null) && (a.asfl[j] != ' '))
                                 {
-                                    if (a.asfz.asgz[Convert.ToInt32(ch2)] != null)
+                                    if (a.Font.asgz[Convert.ToInt32(ch2)] != null)
                                     {
-                                        glyph = FreeTypeGlyphs.getGlyphSlot((string) a.asfz.asgz[Convert.ToInt32(ch2)], face);
+                                        glyph = FreeTypeGlyphs.getGlyphSlot((string) a.Font.asgz[Convert.ToInt32(ch2)], face);
                                     }
                                     if ((glyph == null) && (face.CharMap != null) && (face.CharMap.PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (face.CharMap.EncodingId == 1))
                                     {
@@ -3046,7 +3046,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     }
                                     if (glyph != null)
                                     {
-                                        a.asfz.iez = false;
+                                        a.Font.iez = false;
                                     }
                                 }
                             }
@@ -3081,10 +3081,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 index = a.hvt[j];
                             }
                             PdfObject tFont = null;
-                            tFont = a.asfz.ifr;
-                            if ((tFont == null) && (a.asfz.ashm != null))
+                            tFont = a.Font.ifr;
+                            if ((tFont == null) && (a.Font.ashm != null))
                             {
-                                tFont = a.asfz.ashm.ifr;
+                                tFont = a.Font.ashm.ifr;
                             }
                             if (tFont != null)
                             {
@@ -3109,7 +3109,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 if (index != 0)
                                 {
-                                    if ((a.asfz.asgu == "/AdobeMyungjoStd-Medium") || (a.asfz.asgu == "/HYGoThic-Medium") || (a.asfz.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == 0) || (a.asfz.arzl["/Encoding"].IndexOf("/UniKS-UCS2") == 0))
+                                    if ((a.Font.asgu == "/AdobeMyungjoStd-Medium") || (a.Font.asgu == "/HYGoThic-Medium") || (a.Font.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == 0) || (a.Font.arzl["/Encoding"].IndexOf("/UniKS-UCS2") == 0))
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
                                         if (index == 0x20)
@@ -3117,7 +3117,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                             a.asfl[j] = ' ';
                                         }
                                     }
-                                    else if (a.asfz.asgu == "/STSong-Light")
+                                    else if (a.Font.asgu == "/STSong-Light")
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot(Convert.ToChar(index), face, null);
                                     }
@@ -3126,11 +3126,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                                         ByteBuffer c;
                                         if ((a.hvq.Count * 2) == a.hvt.Count)
                                         {
-                                            c = a.asfz.iii(a.hvt.GetRange(j * 2, 2).ToArray());
+                                            c = a.Font.iii(a.hvt.GetRange(j * 2, 2).ToArray());
                                         }
                                         else
                                         {
-                                            c = a.asfz.iii(a.hvt.GetRange(j, 1).ToArray());
+                                            c = a.Font.iii(a.hvt.GetRange(j, 1).ToArray());
                                         }
                                         if (c != null)
                                         {
@@ -3146,9 +3146,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 }
                                 if (glyph == null)
                                 {
-                                    if ((a.asfj[j] != ' ') || (a.asfz.ashb == null))
+                                    if ((a.asfj[j] != ' ') || (a.Font.ashb == null))
                                     {
-                                        if ((a.asfz.asgu != "/AdobeMyungjoStd-Medium") && (a.asfz.asgu != "/HYGoThic-Medium") && (a.asfz.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == -1))
+                                        if ((a.Font.asgu != "/AdobeMyungjoStd-Medium") && (a.Font.asgu != "/HYGoThic-Medium") && (a.Font.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == -1))
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(index, face);
                                         }
@@ -3198,7 +3198,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     }
                                 }
                             }
-                            if ((glyph == null) && a.asfz.iez && (ch10 != ' '))
+                            if ((glyph == null) && a.Font.iez && (ch10 != ' '))
                             {
                                 int num46 = face.GlyphCount;
                                 uint num47 = ch2;
@@ -3227,7 +3227,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             charmapIndex = FreeTypeGlyphs.FaceSetCharmap(face, charmaps, charmapIndex);
                             face.SetCharSize(new SharpFont.Fixed26Dot6(fontSize * sizeScale * 0.72f), new SharpFont.Fixed26Dot6(fontSize * heightRatio * 0.72f), 96u, 96u);
                             char ch3 = ch2;
-                            if ((a.asfz.asgy != null) && (a.asfz.asgy.Count > 0))
+                            if ((a.Font.asgy != null) && (a.Font.asgy.Count > 0))
                             {
                                 int idx = 0;
                                 if (a.hvq.Count == a.hvt.Count)
@@ -3239,7 +3239,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     byte[] b3 = new byte[] { a.hvt[(j * 2) + 1], a.hvt[j * 2], 0, 0 };
                                     idx = BitConverter.ToInt32(b3, 0);
                                 }
-                                object value = a.asfz.asgy[idx];
+                                object value = a.Font.asgy[idx];
                                 if (value != null)
                                 {
                                     if (value.GetType().Equals(typeof(byte[])))
@@ -3253,12 +3253,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 }
                                 else
                                 {
-                                    ch2 = a.asfz.iin(ch2);
+                                    ch2 = a.Font.iin(ch2);
                                 }
                             }
                             else
                             {
-                                ch2 = a.asfz.iin(ch2);
+                                ch2 = a.Font.iin(ch2);
                             }
                             if ((glyph == null) && (fontName.Length > 0) && (a.asfl[j] != ' '))
                             {
@@ -3280,16 +3280,16 @@ internal partial class PdfPageRenderer : PdfPageBase
                             if (glyph == null)
                             {
                                 charmapIndex = 0;
-                                if (a.asfz.arzl["/ToUnicode"] != null)
+                                if (a.Font.arzl["/ToUnicode"] != null)
                                 {
-                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, a.asfz.arzl["/BaseFont"]);
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, a.Font.arzl["/BaseFont"]);
                                 }
-                                else if ((glyph == null) && (a.asfz.arzl["/Encoding"] == "/WinAnsiEncoding") && (charmapCount > 0))
+                                else if ((glyph == null) && (a.Font.arzl["/Encoding"] == "/WinAnsiEncoding") && (charmapCount > 0))
                                 {
                                     for (; charmapIndex < charmapCount; charmapIndex++)
                                     {
                                         charmapIndex = FreeTypeGlyphs.FaceSetCharmap(face, charmaps, charmapIndex);
-                                        if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.AppleUnicode) && (charmaps[charmapIndex].EncodingId == 3) && ((a.asfz.iga & 0x20) == 0x20))
+                                        if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.AppleUnicode) && (charmaps[charmapIndex].EncodingId == 3) && ((a.Font.iga & 0x20) == 0x20))
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
                                             if (glyph == null)
@@ -3300,7 +3300,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                         }
                                         if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Macintosh) && (charmaps[charmapIndex].EncodingId == 0) && (ch3 != ' '))
                                         {
-                                            if ((a.asfz.iga & 0x20) == 0x20)
+                                            if ((a.Font.iga & 0x20) == 0x20)
                                             {
                                                 uint paramIndexCode = Convert.ToUInt32(ch3) + 1u;
                                                 uint paramCharCode = face.GetCharIndex(paramIndexCode);
@@ -3336,7 +3336,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, null);
                                 }
                             }
-                            if ((glyph == null) && (charmapCount > 0) && (a.asfl[j] != ' ') && !a.asfz.asgv)
+                            if ((glyph == null) && (charmapCount > 0) && (a.asfl[j] != ' ') && !a.Font.asgv)
                             {
                                 charmapIndex = 0;
                                 for (; (glyph == null) && (charmapIndex < charmapCount); charmapIndex++)
@@ -3353,7 +3353,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     face.SetCharmap(charmaps[charmapIndex]);
                                     if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Macintosh) && (charmaps[charmapIndex].EncodingId == 0))
                                     {
-                                        if (a.asfz.arzl["/Encoding"] == "/WinAnsiEncoding")
+                                        if (a.Font.arzl["/Encoding"] == "/WinAnsiEncoding")
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(face.GetCharIndex(Convert.ToUInt32(ch3) + 1u), face);
                                         }
@@ -3364,7 +3364,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     }
                                     else if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 0))
                                     {
-                                        if (a.asfz.arzl["/Encoding"] == "/WinAnsiEncoding")
+                                        if (a.Font.arzl["/Encoding"] == "/WinAnsiEncoding")
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(face.GetCharIndex(Convert.ToUInt32(ch3) + 1u), face);
                                         }
@@ -3375,15 +3375,15 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     }
                                 }
                             }
-                            if ((glyph == null) && (a.asfz.Type == FontType.TrueType))
+                            if ((glyph == null) && (a.Font.Type == FontType.TrueType))
                             {
                                 glyph = FreeTypeGlyphs.getGlyphSlot((char) (0xf000 + ch2), face, null);
                                 if (glyph != null)
                                 {
-                                    a.asfz.ifa = true;
+                                    a.Font.ifa = true;
                                 }
                             }
-                            if ((glyph == null) && a.asfz.iez && (a.asfl[j] != ' ') && !a.asfz.asgv)
+                            if ((glyph == null) && a.Font.iez && (a.asfl[j] != ' ') && !a.Font.asgv)
                             {
                                 uint num25 = 0;
                                 if (a.hvt.Count != (a.hvq.Count * 2))
@@ -3397,23 +3397,23 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     num25 = BitConverter.ToUInt32(buffer25, 0);
                                 }
                                 uint num26 = FreeTypeGlyphs.findIndex(num25, face);
-                                if ((a.asfz.ihz() == 0) && (num26 > 0))
+                                if ((a.Font.ihz() == 0) && (num26 > 0))
                                 {
                                     glyph = FreeTypeGlyphs.getGlyphSlot(num26, face);
                                 }
                                 else
                                 {
-                                    num26 = a.asfz.iib(ch2);
+                                    num26 = a.Font.iib(ch2);
                                     if (num26 > 0)
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot(num26, face);
                                     }
                                     else
                                     {
-                                        uint num27 = a.asfz.ihz();
+                                        uint num27 = a.Font.ihz();
                                         if (glyph != null)
                                         {
-                                            a.asfz.ihy(ch2, num27);
+                                            a.Font.ihy(ch2, num27);
                                         }
                                     }
                                 }
@@ -3423,20 +3423,20 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
                 if (glyph != null)
                 {
-                    Color color = a.asfy.hnp;
-                    Color strokeColor = a.asfy.hnq;
+                    Color color = a.ColorState.hnp;
+                    Color strokeColor = a.ColorState.hnq;
                     if (this.iqv)
                     {
                         color = Color.FromArgb(color.ToArgb() ^ 0xffffff);
                         strokeColor = Color.FromArgb(strokeColor.ToArgb() ^ 0xffffff);
                     }
                     double num49 = 0.0;
-                    if ((a.asfx.hzq == 4.0) || (a.asfx.hzq == 5.0) || (a.asfx.hzq == 6.0) || (a.asfx.hzq == 7.0))
+                    if ((a.TextState.hzq == 4.0) || (a.TextState.hzq == 5.0) || (a.TextState.hzq == 6.0) || (a.TextState.hzq == 7.0))
                     {
                         color = Color.Black;
                     }
-                    double currentSizeMatrix = a.asfx.hzp ? location.asew : location.asex;
-                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.asfx.hzq, a.asfy.hnv * currentSizeMatrix, num49);
+                    double currentSizeMatrix = a.TextState.hzp ? location.asew : location.asex;
+                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.TextState.hzq, a.ColorState.hnv * currentSizeMatrix, num49);
 
                     if (charImage != null)
                     {
@@ -3507,7 +3507,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         double y = ((this.asiv - (location.asev - num57)) * this.ScaleY) + num55 + this.asim;
                         if (source.asey != 0)
                         {
-                            if (a.asfx.hzw < 0.0)
+                            if (a.TextState.hzw < 0.0)
                             {
                                 b.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
                             }
@@ -3520,7 +3520,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         posY = PdfUtil.RoundToInt(y);
                         b.TranslateTransform((float) posX, (float) posY, MatrixOrder.Append);
                         bool drawn = false;
-                        if (((a.asfx.hzq == 4.0) || (a.asfx.hzq == 5.0) || (a.asfx.hzq == 6.0) || (a.asfx.hzq == 7.0)) && (bmp != null))
+                        if (((a.TextState.hzq == 4.0) || (a.TextState.hzq == 5.0) || (a.TextState.hzq == 6.0) || (a.TextState.hzq == 7.0)) && (bmp != null))
                         {
                             Graphics graphics = null;
                             if (this.textMaskBitmap == null)
@@ -3535,7 +3535,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             if (source.asey != 0)
                             {
-                                if (a.asfx.hzw < 0.0)
+                                if (a.TextState.hzw < 0.0)
                                 {
                                     graphics.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
                                 }
@@ -3572,7 +3572,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         {
                             try
                             {
-                                if ((a.asfz.asgu == "/HYGoThic-Medium") && (horizonalScale < charImage.ict.Width))
+                                if ((a.Font.asgu == "/HYGoThic-Medium") && (horizonalScale < charImage.ict.Width))
                                 {
                                     double horizontalScale = (a.hvq[j] + charImage.ict.Width) / 2.0;
                                     b.DrawImage(charImage.ict, 0f, 0f, (float) horizontalScale, (float) charImage.ict.Height);
@@ -3595,10 +3595,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                     glyph = null;
                 }
             }
-            source = source.hph(a.asfx.hzr);
+            source = source.hph(a.TextState.hzr);
             if ((a.hvs != null) && (a.hvs.Count == a.hvq.Count))
             {
-                if (a.asfz.ashn)
+                if (a.Font.ashn)
                 {
                     if ((source[0, 0] * source[1, 1]) < 0.0)
                     {
@@ -3714,19 +3714,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleX(TextRun drawPart)
     {
-        ClipPath num = drawPart.asfz.ifb.hpf();
-        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        ClipPath num = drawPart.Font.ifb.hpf();
+        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             num[0, 0] = num[0, 0] * 100.0;
             num[1, 1] = num[1, 1] * 100.0;
         }
-        else if (drawPart.asfz.ashk > 160.0)
+        else if (drawPart.Font.ashk > 160.0)
         {
             num[0, 0] = num[0, 0] * 1000.0;
             num[1, 1] = num[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * (drawPart.asfx.hzw * (drawPart.asfx.hzt / 100.0));
-        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num[0, 0] = num[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
+        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
         num = num * drawPart.asgd;
         double num8 = num.asew;
         double num9 = num.asex;
@@ -3747,19 +3747,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleY(TextRun drawPart)
     {
-        ClipPath num = drawPart.asfz.ifb.hpf();
-        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        ClipPath num = drawPart.Font.ifb.hpf();
+        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             num[0, 0] = num[0, 0] * 100.0;
             num[1, 1] = num[1, 1] * 100.0;
         }
-        else if (drawPart.asfz.ashk > 160.0)
+        else if (drawPart.Font.ashk > 160.0)
         {
             num[0, 0] = num[0, 0] * 1000.0;
             num[1, 1] = num[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * ((drawPart.asfx.hzw * drawPart.asfx.hzt) / 100.0);
-        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num[0, 0] = num[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
+        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
         num = num * drawPart.asgd;
         double num8 = num.asew;
         double num9 = num.asex;
@@ -3780,19 +3780,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private double ComputeGlyphY(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath num = drawPart.asfz.ifb.hpf();
-        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        ClipPath num = drawPart.Font.ifb.hpf();
+        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             num[0, 0] = num[0, 0] * 100.0;
             num[1, 1] = num[1, 1] * 100.0;
         }
-        else if (drawPart.asfz.ashk > 160.0)
+        else if (drawPart.Font.ashk > 160.0)
         {
             num[0, 0] = num[0, 0] * 1000.0;
             num[1, 1] = num[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * (drawPart.asfx.hzw * (drawPart.asfx.hzt / 100.0));
-        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num[0, 0] = num[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
+        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
         ClipPath num7 = num * source.hpf();
         num7[2, 0] = source[2, 0];
         num7[2, 1] = source[2, 1];
@@ -3803,19 +3803,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private double ComputeGlyphX(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath num = drawPart.asfz.ifb.hpf();
-        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (drawPart.asfz.Type == FontType.Type3))
+        ClipPath num = drawPart.Font.ifb.hpf();
+        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             num[0, 0] = num[0, 0] * 100.0;
             num[1, 1] = num[1, 1] * 100.0;
         }
-        else if (drawPart.asfz.ashk > 160.0)
+        else if (drawPart.Font.ashk > 160.0)
         {
             num[0, 0] = num[0, 0] * 1000.0;
             num[1, 1] = num[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * (drawPart.asfx.hzw * (drawPart.asfx.hzt / 100.0));
-        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num[0, 0] = num[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
+        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
         ClipPath num7 = num * source.hpf();
         num7[2, 0] = source[2, 0];
         num7[2, 1] = source[2, 1];
@@ -3860,17 +3860,17 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private void ComputeFontSize(TextRun drawPart, out double renderWidth, out double renderHeight)
     {
-        FontType type = drawPart.asfz.Type;
+        FontType type = drawPart.Font.Type;
         if (type == FontType.Type0)
         {
-            PdfFont descendant = drawPart.asfz.ashm;
+            PdfFont descendant = drawPart.Font.ashm;
             if (descendant != null)
             {
-                type = drawPart.asfz.ashm.Type;
+                type = drawPart.Font.ashm.Type;
             }
         }
-        ClipPath num = drawPart.asfz.ifb.hpf();
-        if ((drawPart.asfz.ashk > 1.0) && (drawPart.asfz.ashk < 160.0) && (type == FontType.Type3))
+        ClipPath num = drawPart.Font.ifb.hpf();
+        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (type == FontType.Type3))
         {
             num[0, 0] = num[0, 0] * 100.0;
             num[1, 1] = num[1, 1] * 100.0;
@@ -3880,8 +3880,8 @@ internal partial class PdfPageRenderer : PdfPageBase
             num[0, 0] = num[0, 0] * 1000.0;
             num[1, 1] = num[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * ((drawPart.asfx.hzw * drawPart.asfx.hzt) / 100.0);
-        num[1, 1] = num[1, 1] * drawPart.asfx.hzw;
+        num[0, 0] = num[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
+        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
         num = num * drawPart.asgd;
         double width = num.asew;
         double height = num.asex;
