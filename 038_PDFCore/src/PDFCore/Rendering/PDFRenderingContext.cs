@@ -63,7 +63,7 @@ namespace PDFCore.Rendering
         private PDFMatrix renderingMatrix;
 
         public PDFGraphicsState graphicsstate = new PDFGraphicsState();
-        private List<qitem> qstack = new List<qitem>();
+        private List<SavedGraphicsState> qstack = new List<SavedGraphicsState>();
 
         private PDFMatrix CTM = new PDFMatrix();
 
@@ -915,14 +915,14 @@ namespace PDFCore.Rendering
             // them from the top entry, and a Q with an empty stack is ignored.
             if (PDFUtils.EndsWith(s, "q"))
             {
-                qstack.Add(new qitem(CTM.newCopy(), textstate.newCopy(), graphicsstate.newCopy(), font));
+                qstack.Add(new SavedGraphicsState(CTM.newCopy(), textstate.newCopy(), graphicsstate.newCopy(), font));
                 return null;
 
             }
             if (PDFUtils.EndsWith(s, "Q"))
             {
                 if (qstack.Count == 0) return null;
-                qitem lasttm = qstack[qstack.Count - 1];
+                SavedGraphicsState lasttm = qstack[qstack.Count - 1];
                 CTM = lasttm.CTM.newCopy();
                 // The clipping list is copied into a new list, so that clips added after this
                 // point do not change the saved entry.

@@ -4,7 +4,7 @@ using System.Drawing.Drawing2D;
 using PDFCore.Font;
 namespace PDFCore.Rendering {
   ///<summary><para>QEntry for Queue</para></summary>
-  internal class qitem {
+  internal class SavedGraphicsState {
     ///<summary><para>the clipping paths</para></summary>
     public List<GraphicsPath> clippingpaths;
     ///<summary><para>convenience field for BT/ET: only gather for clipping but do not paint</para></summary>
@@ -71,7 +71,7 @@ namespace PDFCore.Rendering {
     /// <summary>
     /// Creates a new Queue Item
     /// </summary>
-    public qitem(PDFMatrix c, PDFRenderingState tst, PDFGraphicsState gst, PDFFont f) {
+    public SavedGraphicsState(PDFMatrix c, PDFRenderingState tst, PDFGraphicsState gst, PDFFont f) {
       // Saved with the rest of the state, so restoring also brings back whether text is gathered
       // only for clipping.
       this.clearclippingtext = tst.clearclippingtext;
