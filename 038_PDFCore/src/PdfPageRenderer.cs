@@ -152,7 +152,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
         }
         this.ImageFormat = c;
-        this.asii = this.iqi / this.asiu;
+        this.asii = this.iqi / this.PageWidth;
     }
 
     private PdfPageRenderer(PdfDictionary a, PdfDocument b, PdfUtil.ImageType c) : base(a, b)
@@ -167,7 +167,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
         }
         this.ImageFormat = c;
-        this.asii = this.iqi / this.asiu;
+        this.asii = this.iqi / this.PageWidth;
     }
 
     internal TextRun[] ParseFormElements(PdfContentParser a, PdfDictionary b, int c, ref PdfDocument d, AppearanceContext e)
@@ -204,8 +204,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         PdfPageRenderer cl = CreateWithBounds(c, ref d, this.ScaleX, this.ScaleY, coords);
         cl.PageInfo = e;
-        cl.asiu = cl.asiu * e.hsi().asew;
-        cl.asiv = cl.asiv * e.hsi().asex;
+        cl.PageWidth = cl.PageWidth * e.hsi().asew;
+        cl.PageHeight = cl.PageHeight * e.hsi().asex;
         PdfDictionary sm = null;
         bool flag = false;
         if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
@@ -253,8 +253,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 cl.BoxRight = Math.Max(coords[0], coords[2]);
                 cl.BoxBottom = Math.Min(coords[1], coords[3]);
                 cl.BoxTop = Math.Max(coords[1], coords[3]);
-                cl.asiu = (cl.BoxRight - cl.BoxLeft) * e.hsi().asew;
-                cl.asiv = (cl.BoxTop - cl.BoxBottom) * e.hsi().asex;
+                cl.PageWidth = (cl.BoxRight - cl.BoxLeft) * e.hsi().asew;
+                cl.PageHeight = (cl.BoxTop - cl.BoxBottom) * e.hsi().asex;
                 cl.iuz();
                 cl.RenderToBytes();
                 Bitmap bitmap = cl.RenderedBitmap;
@@ -506,11 +506,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                     ClipPath m = new ClipPath();
                     m[2, 0] = start.X;
                     m[2, 1] = start.Y;
-                    m = m.hpk(this.asis, this.asit, this.asiw);
+                    m = m.hpk(this.asis, this.asit, this.PageRotation);
                     start.X = m[2, 0];
                     start.Y = m[2, 1];
                 }
-                Point2D r = new Point2D(this.ScaleX * (start.X + this.OffsetY), (this.ScaleY * ((this.asiv - start.Y) + this.OffsetX)) + this.asim);
+                Point2D r = new Point2D(this.ScaleX * (start.X + this.OffsetY), (this.ScaleY * ((this.PageHeight - start.Y) + this.OffsetX)) + this.VerticalOffset);
                 size.Height *= (float) this.ScaleY;
                 size.Width *= (float) this.ScaleX;
                 a.FillRectangle(new SolidBrush(highlight), new RectangleF(r.GetPointF(), size));
@@ -552,9 +552,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                     string str2 = num1["/Rect"];
                     str2 = this.ObjectStore.gii(str2);
                     double[] numArray = PdfUtil.ParseDoubleArray(str2);
-                    double num17 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
-                    double num18 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
-                    Point2D num19 = new Point2D((Math.Min(numArray[0], numArray[2]) - num18) * this.ScaleX, (this.asiv - (Math.Min(numArray[1], numArray[3]) - num17)) * this.ScaleY);
+                    double num17 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                    double num18 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                    Point2D num19 = new Point2D((Math.Min(numArray[0], numArray[2]) - num18) * this.ScaleX, (this.PageHeight - (Math.Min(numArray[1], numArray[3]) - num17)) * this.ScaleY);
                     SizeF ef = new SizeF((float) (Math.Abs(numArray[0] - numArray[2]) * this.ScaleX), (float) (Math.Abs(numArray[1] - numArray[3]) * this.ScaleY));
                     Pen p = new Pen(Brushes.Black, (float) num16);
                     Point2D num20 = new Point2D(num19.X + ef.Width, num19.Y);
@@ -683,19 +683,19 @@ internal partial class PdfPageRenderer : PdfPageBase
                         ClipPath m = new ClipPath();
                         m[2, 0] = num23;
                         m[2, 1] = num24;
-                        ClipPath num29 = m.hpk(this.asis, this.asit, this.asiw);
+                        ClipPath num29 = m.hpk(this.asis, this.asit, this.PageRotation);
                         num23 = num29[2, 0];
                         num24 = num29[2, 1];
                     }
-                    num24 = this.asiv - num24;
-                    int num30 = this.asiw;
+                    num24 = this.PageHeight - num24;
+                    int num30 = this.PageRotation;
                     if (num30 > 90)
                     {
                         num30 -= 360;
                     }
                     double num31 = this.ComputeRotationOffsetX(num30, num25, num26);
                     double num32 = this.ComputeRotationOffsetY(num30, num25, num26);
-                    Point2D num3 = new Point2D((this.ScaleX * (num23 + this.OffsetY)) + num31, (this.ScaleY * (num24 + this.OffsetX)) + num32 + this.asim);
+                    Point2D num3 = new Point2D((this.ScaleX * (num23 + this.OffsetY)) + num31, (this.ScaleY * (num24 + this.OffsetX)) + num32 + this.VerticalOffset);
                     Pen pen2 = new Pen(Brushes.Red, (float) this.ScaleX);
                     string str4 = num1["/RD"];
                     if (!string.IsNullOrEmpty(str4))
@@ -713,22 +713,22 @@ internal partial class PdfPageRenderer : PdfPageBase
                     str4 = num1["/CL"];
                     if (!string.IsNullOrEmpty(str4))
                     {
-                        double num33 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
-                        double num34 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+                        double num33 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double num34 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
                         str4 = this.ObjectStore.gii(str4);
                         double[] numArray6 = PdfUtil.ParseDoubleArray(str4);
                         Point2D start;
                         Point2D end;
                         if (numArray6.Length == 4)
                         {
-                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.asiv - numArray6[1] - num33) * this.ScaleY);
-                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.asiv - numArray6[3] - num33) * this.ScaleY);
+                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.PageHeight - numArray6[1] - num33) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.PageHeight - numArray6[3] - num33) * this.ScaleY);
                         }
                         else
                         {
-                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.asiv - numArray6[1] - num33) * this.ScaleY);
-                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.asiv - numArray6[3] - num33) * this.ScaleY);
-                            Point2D num35 = new Point2D((numArray6[4] - num34) * this.ScaleX, (this.asiv - numArray6[5] - num33) * this.ScaleY);
+                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.PageHeight - numArray6[1] - num33) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.PageHeight - numArray6[3] - num33) * this.ScaleY);
+                            Point2D num35 = new Point2D((numArray6[4] - num34) * this.ScaleX, (this.PageHeight - numArray6[5] - num33) * this.ScaleY);
                             a.DrawLine(pen2, end.GetPointF(), num35.GetPointF());
                         }
                         a.DrawLine(pen2, start.GetPointF(), end.GetPointF());
@@ -783,11 +783,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                         ClipPath m = new ClipPath();
                         m[2, 0] = num36;
                         m[2, 1] = num37;
-                        ClipPath num38 = m.hpk(this.asis, this.asit, this.asiw);
+                        ClipPath num38 = m.hpk(this.asis, this.asit, this.PageRotation);
                         num36 = num38[2, 0];
                         num37 = num38[2, 1];
                     }
-                    num37 = this.asiv - num37;
+                    num37 = this.PageHeight - num37;
                     if (num1["/AP"] != null)
                     {
                         num36 = PdfUtil.ParseDouble(strArray3[0]);
@@ -828,7 +828,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                         int width = Math.Abs((int) Math.Round(num41.asgd[0, 0] * this.ScaleX) + (int) Math.Round(num41.asgd[1, 0] * this.ScaleY));
                                         int height = Math.Abs((int) Math.Round(num41.asgd[1, 1] * this.ScaleY) - (int) Math.Round(num41.asgd[0, 1] * this.ScaleX));
                                         int left = (int) Math.Round(num41.asgd.aseu * this.ScaleX);
-                                        int y = (int) Math.Round(((this.asiv - num41.asgd.asev) * this.ScaleY) - height);
+                                        int y = (int) Math.Round(((this.PageHeight - num41.asgd.asev) * this.ScaleY) - height);
                                         this.DrawImage(num41, ref a, true, new Rectangle(left, y, width, height));
                                     }
                                     a.ResetTransform();
@@ -871,11 +871,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                     ClipPath m = new ClipPath();
                     m[2, 0] = num42;
                     m[2, 1] = num43;
-                    ClipPath num44 = m.hpk(this.asis, this.asit, this.asiw);
+                    ClipPath num44 = m.hpk(this.asis, this.asit, this.PageRotation);
                     num42 = num44[2, 0];
                     num43 = num44[2, 1];
                 }
-                num43 = this.asiv - num43;
+                num43 = this.PageHeight - num43;
                 if (num1["/Subtype"] != null)
                 {
                     num42 = PdfUtil.ParseDouble(strArray4[0]);
@@ -930,7 +930,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     int width = (int) Math.Round(Math.Abs(end.X - start.X) * this.ScaleX);
                                     int height = (int) Math.Round(Math.Abs(end.Y - start.Y) * this.ScaleY);
                                     int left = (int) Math.Round(start.X * this.ScaleX);
-                                    int y = (int) Math.Round((this.asiv - end.Y) * this.ScaleY);
+                                    int y = (int) Math.Round((this.PageHeight - end.Y) * this.ScaleY);
                                     this.DrawImage(num46, ref a, true, new Rectangle(left, y, width, height));
                                 }
                                 a.ResetTransform();
@@ -1049,12 +1049,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = num18;
                                 m[2, 1] = num19;
-                                ClipPath num22 = m.hpk(this.asis, this.asit, this.asiw);
+                                ClipPath num22 = m.hpk(this.asis, this.asit, this.PageRotation);
                                 num18 = num22[2, 0];
                                 num19 = num22[2, 1];
                             }
-                            num19 = this.asiv - num19;
-                            int num23 = this.asiw;
+                            num19 = this.PageHeight - num19;
+                            int num23 = this.PageRotation;
                             if (num23 > 90)
                             {
                                 num23 -= 360;
@@ -1159,12 +1159,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = num31;
                                 m[2, 1] = num32;
-                                ClipPath num35 = m.hpk(this.asis, this.asit, this.asiw);
+                                ClipPath num35 = m.hpk(this.asis, this.asit, this.PageRotation);
                                 num31 = num35[2, 0];
                                 num32 = num35[2, 1];
                             }
-                            num32 = this.asiv - num32;
-                            int num36 = this.asiw;
+                            num32 = this.PageHeight - num32;
+                            int num36 = this.PageRotation;
                             if (num36 > 90)
                             {
                                 num36 -= 360;
@@ -1228,12 +1228,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     ClipPath m = new ClipPath();
                                     m[2, 0] = num43;
                                     m[2, 1] = num44;
-                                    ClipPath num47 = m.hpk(this.asis, this.asit, this.asiw);
+                                    ClipPath num47 = m.hpk(this.asis, this.asit, this.PageRotation);
                                     num43 = num47[2, 0];
                                     num44 = num47[2, 1];
                                 }
-                                num44 = this.asiv - num44;
-                                int num48 = this.asiw;
+                                num44 = this.PageHeight - num44;
+                                int num48 = this.PageRotation;
                                 if (num48 > 90)
                                 {
                                     num48 -= 360;
@@ -1259,12 +1259,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = num55;
                                 m[2, 1] = num56;
-                                ClipPath num59 = m.hpk(this.asis, this.asit, this.asiw);
+                                ClipPath num59 = m.hpk(this.asis, this.asit, this.PageRotation);
                                 num55 = num59[2, 0];
                                 num56 = num59[2, 1];
                             }
-                            num56 = this.asiv - num56;
-                            int num60 = this.asiw;
+                            num56 = this.PageHeight - num56;
+                            int num60 = this.PageRotation;
                             if (num60 > 90)
                             {
                                 num60 -= 360;
@@ -1324,12 +1324,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = num66;
                                 m[2, 1] = num67;
-                                ClipPath num70 = m.hpk(this.asis, this.asit, this.asiw);
+                                ClipPath num70 = m.hpk(this.asis, this.asit, this.PageRotation);
                                 num66 = num70[2, 0];
                                 num67 = num70[2, 1];
                             }
-                            num67 = this.asiv - num67;
-                            int num71 = this.asiw;
+                            num67 = this.PageHeight - num67;
+                            int num71 = this.PageRotation;
                             if (num71 > 90)
                             {
                                 num71 -= 360;
@@ -1391,12 +1391,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = num77;
                                 m[2, 1] = num78;
-                                ClipPath num81 = m.hpk(this.asis, this.asit, this.asiw);
+                                ClipPath num81 = m.hpk(this.asis, this.asit, this.PageRotation);
                                 num77 = num81[2, 0];
                                 num78 = num81[2, 1];
                             }
-                            num78 = this.asiv - num78;
-                            int num82 = this.asiw;
+                            num78 = this.PageHeight - num78;
+                            int num82 = this.PageRotation;
                             if (num82 > 90)
                             {
                                 num82 -= 360;
@@ -1531,10 +1531,10 @@ internal partial class PdfPageRenderer : PdfPageBase
             int num5 = PdfUtil.RoundToInt(width);
             int num6 = PdfUtil.RoundToInt(height);
             Bitmap bitmap2 = new Bitmap(num5, num6, b.PixelFormat);
-            double num7 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxBottom) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxLeft);
-            double num11 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxTop);
+            double num7 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxBottom) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxLeft);
+            double num11 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxTop);
             int x = (this.BoundsLeft > 0.0) ? ((int) Math.Abs(Math.Floor((this.BoundsLeft - num7) * this.ScaleX))) : 0;
-            int y = (Math.Abs(this.asiw) == 180) ? ((int) Math.Abs(Math.Floor(this.BottomMargin * this.ScaleY))) : ((int) Math.Abs(Math.Floor((num11 - this.BoundsBottom) * this.ScaleY)));
+            int y = (Math.Abs(this.PageRotation) == 180) ? ((int) Math.Abs(Math.Floor(this.BottomMargin * this.ScaleY))) : ((int) Math.Abs(Math.Floor((num11 - this.BoundsBottom) * this.ScaleY)));
             Graphics graphics = Graphics.FromImage(bitmap2);
             try
             {
@@ -1570,8 +1570,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 double y = drawPart.asgd[2, 1];
                 double num6 = drawPart.asgd[2, 0];
                 double num7 = drawPart.asgd[2, 1];
-                double num8 = (PdfUtil.SinDeg(this.asiw) * y) + (PdfUtil.CosDeg(this.asiw) * x);
-                double num9 = (PdfUtil.SinDeg(this.asiw) * x) + (PdfUtil.CosDeg(this.asiw) * y);
+                double num8 = (PdfUtil.SinDeg(this.PageRotation) * y) + (PdfUtil.CosDeg(this.PageRotation) * x);
+                double num9 = (PdfUtil.SinDeg(this.PageRotation) * x) + (PdfUtil.CosDeg(this.PageRotation) * y);
                 if (drawPart.asfu)
                 {
                     if ((num8 > this.BoundsRight) && (num9 > this.BoundsBottom) && (drawPart.asfw != -1))
@@ -1581,7 +1581,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
                 else
                 {
-                    FormFieldConverter.jaz(this.asiw, drawPart, ref num6, ref num7);
+                    FormFieldConverter.jaz(this.PageRotation, drawPart, ref num6, ref num7);
                 }
             }
             if (drawPart.ColorState != null)
@@ -1751,7 +1751,7 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     internal void LoadContentElements(bool a)
     {
-        PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.asiw, this.asis, this.asit, this.asiv, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asim, false);
+        PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.PageRotation, this.asis, this.asit, this.PageHeight, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.VerticalOffset, false);
         kk.UseOptionalContent = this.imt;
         try
         {
@@ -1825,8 +1825,8 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private byte[] RenderImageBytes()
     {
-        int width = PdfUtil.RoundToInt(this.asiu * this.ScaleX);
-        int height = PdfUtil.RoundToInt(this.asiv * this.ScaleY);
+        int width = PdfUtil.RoundToInt(this.PageWidth * this.ScaleX);
+        int height = PdfUtil.RoundToInt(this.PageHeight * this.ScaleY);
         if (width > this.MaxWidthPixels)
         {
             width = this.MaxWidthPixels;
@@ -1902,9 +1902,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                     num8 = 1;
                 }
                 Bitmap bitmap2 = new Bitmap(num7, num8);
-                double num9 = (PdfUtil.SinDeg(this.asiw) * this.BoxBottom) + (PdfUtil.CosDeg(this.asiw) * this.BoxLeft);
-                double num10 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxLeft) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxBottom);
-                double num13 = Math.Abs(PdfUtil.SinDeg(this.asiw) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.asiw) * this.BoxTop);
+                double num9 = (PdfUtil.SinDeg(this.PageRotation) * this.BoxBottom) + (PdfUtil.CosDeg(this.PageRotation) * this.BoxLeft);
+                double num10 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxLeft) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxBottom);
+                double num13 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxTop);
                 int num14 = (int) Math.Abs(Math.Floor((this.BoundsLeft - num9) * this.ScaleX));
                 int num15 = (int) Math.Abs(Math.Floor(((num13 - num10) - (this.BoundsBottom - num10)) * this.ScaleY));
                 using (Graphics graphics2 = Graphics.FromImage(bitmap2))
@@ -2014,8 +2014,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         bool flag = drawPart.asfj == "shading";
         if (flag)
         {
-            double num = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
-            double num2 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+            double num = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+            double num2 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
             GraphicsPath shadingPath = null;
             if (drawPart.ColorState.hni.Count > 0)
             {
@@ -2024,7 +2024,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             if (shadingPath != null)
             {
                 shadingPath.FillMode = FillMode.Winding;
-                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.asiv, num2, num, drawPart.ColorState.hnq.A);
+                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.PageHeight, num2, num, drawPart.ColorState.hnq.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -2044,7 +2044,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             return null;
         }
-        PathPair coordinate = PathBuilder.CreateGlyphPaths(ref drawPart, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asiv, this.asiw, this.asim);
+        PathPair coordinate = PathBuilder.CreateGlyphPaths(ref drawPart, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.PageHeight, this.PageRotation, this.VerticalOffset);
         if (((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill) || ((drawPart.asft & PaintMode.Fill) == PaintMode.Fill))
         {
             Brush brush = null;
@@ -2224,7 +2224,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             ClipPath num9 = new ClipPath();
                             num9[2, 0] = bounds[i].X;
                             num9[2, 1] = bounds[i].Y;
-                            num9 = num9.hpk(this.asiu, this.asiv, -this.asiw);
+                            num9 = num9.hpk(this.PageWidth, this.PageHeight, -this.PageRotation);
                             bounds[i].X = num9[2, 0];
                             bounds[i].Y = num9[2, 1];
                         }
@@ -2266,7 +2266,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         for (int j = 0; j < 4; j++)
         {
             bounds[j].X = PdfUtil.RoundToInt(bounds[j].X * this.ScaleX);
-            bounds[j].Y = PdfUtil.RoundToInt((bounds[j].Y * this.ScaleY) + this.asim);
+            bounds[j].Y = PdfUtil.RoundToInt((bounds[j].Y * this.ScaleY) + this.VerticalOffset);
         }
         if (imageOnly)
         {
@@ -2386,14 +2386,14 @@ internal partial class PdfPageRenderer : PdfPageBase
         if (a.hun == ElementKind.TextField)
         {
             Point2D[] corners = this.GetBoxCorners(a);
-            if (((corners[0].X < 0.0) && (corners[1].X < 0.0) && (corners[3].X < 0.0)) || ((corners[0].X > this.asiu) && (corners[1].X > this.asiu) && (corners[3].X > this.asiu)) || ((corners[0].Y < 0.0) && (corners[1].Y < 0.0) && (corners[3].Y < 0.0)) || ((corners[0].Y > this.asiv) && (corners[1].Y > this.asiv) && (corners[3].Y > this.asiv)))
+            if (((corners[0].X < 0.0) && (corners[1].X < 0.0) && (corners[3].X < 0.0)) || ((corners[0].X > this.PageWidth) && (corners[1].X > this.PageWidth) && (corners[3].X > this.PageWidth)) || ((corners[0].Y < 0.0) && (corners[1].Y < 0.0) && (corners[3].Y < 0.0)) || ((corners[0].Y > this.PageHeight) && (corners[1].Y > this.PageHeight) && (corners[3].Y > this.PageHeight)))
             {
                 return;
             }
             for (int c = 0; c < 4; c++)
             {
                 corners[c].X = PdfUtil.RoundToInt(corners[c].X * this.ScaleX);
-                corners[c].Y = PdfUtil.RoundToInt((corners[c].Y * this.ScaleY) + this.asim);
+                corners[c].Y = PdfUtil.RoundToInt((corners[c].Y * this.ScaleY) + this.VerticalOffset);
             }
             SolidBrush background = new SolidBrush(this.iqv ? Color.Black : Color.White);
             b.FillPolygon(background, new PointF[] { corners[0].GetPointF(), corners[1].GetPointF(), corners[2].GetPointF(), corners[3].GetPointF() });
@@ -2879,7 +2879,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 if (a.Font.asgz[Convert.ToInt32(a.hvt[j])] != null)
                 {
                     int type3Object = (int) a.Font.ashi[a.Font.asgz[Convert.ToInt32(a.hvt[j])]];
-                    PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.asiw, this.asis, this.asit, this.asiv, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.asim, false);
+                    PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.PageRotation, this.asis, this.asit, this.PageHeight, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.VerticalOffset, false);
                     PdfDictionary is2 = new PdfDictionary("<</Resources <<>>>>");
                     is2.Add("/Contents", "[" + type3Object.ToString() + " 0 obj]");
                     ClipPath matrix = a.asgd.hpf();
@@ -2923,10 +2923,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             else if (drawPart.asfw < 0)
                             {
-                                int srcAngle = this.asiw;
-                                this.asiw = matrix.asey;
+                                int srcAngle = this.PageRotation;
+                                this.PageRotation = matrix.asey;
                                 this.DrawVectorElement(drawPart, ref b, null);
-                                this.asiw = srcAngle;
+                                this.PageRotation = srcAngle;
                             }
                             else
                             {
@@ -3501,10 +3501,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                             num54 = (-1.0 * charImage.icu) * Math.Sin(num60);
                             num55 = 0.0;
                         }
-                        double num57 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
-                        double num58 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.asiw))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.asiw))) * this.BoxLeft);
+                        double num57 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double num58 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
                         posX = ((location.aseu - num58) * this.ScaleX) + num54;
-                        double y = ((this.asiv - (location.asev - num57)) * this.ScaleY) + num55 + this.asim;
+                        double y = ((this.PageHeight - (location.asev - num57)) * this.ScaleY) + num55 + this.VerticalOffset;
                         if (source.asey != 0)
                         {
                             if (a.TextState.hzw < 0.0)
@@ -3553,7 +3553,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 num61.ibl(source.asez, MatrixOrder.Prepend);
                             }
-                            num61.ibp(posX, posY + this.asim, MatrixOrder.Append);
+                            num61.ibp(posX, posY + this.VerticalOffset, MatrixOrder.Append);
                             num61.ibs(sizeScale, heightRatio, MatrixOrder.Prepend);
                             if (this.textClipPath == null)
                             {
@@ -3693,14 +3693,14 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         FormFieldConverter.iyu(b, this.asie, this.asif, this.asig);
         Point2D[] coordinate = this.GetBoxCorners(a);
-        if (((coordinate[0].X < 0.0) && (coordinate[1].X < 0.0) && (coordinate[3].X < 0.0)) || ((coordinate[0].X > this.asiu) && (coordinate[1].X > this.asiu) && (coordinate[3].X > this.asiu)) || ((coordinate[0].Y < 0.0) && (coordinate[1].Y < 0.0) && (coordinate[3].Y < 0.0)) || ((coordinate[0].Y > this.asiv) && (coordinate[1].Y > this.asiv) && (coordinate[3].Y > this.asiv)))
+        if (((coordinate[0].X < 0.0) && (coordinate[1].X < 0.0) && (coordinate[3].X < 0.0)) || ((coordinate[0].X > this.PageWidth) && (coordinate[1].X > this.PageWidth) && (coordinate[3].X > this.PageWidth)) || ((coordinate[0].Y < 0.0) && (coordinate[1].Y < 0.0) && (coordinate[3].Y < 0.0)) || ((coordinate[0].Y > this.PageHeight) && (coordinate[1].Y > this.PageHeight) && (coordinate[3].Y > this.PageHeight)))
         {
             return;
         }
         for (int j = 0; j < 4; j++)
         {
             coordinate[j].X = PdfUtil.RoundToInt(coordinate[j].X * this.ScaleX);
-            coordinate[j].Y = PdfUtil.RoundToInt((coordinate[j].Y * this.ScaleY) + this.asim);
+            coordinate[j].Y = PdfUtil.RoundToInt((coordinate[j].Y * this.ScaleY) + this.VerticalOffset);
         }
         coordinate[0].Y -= 5.0;
         try
@@ -3798,7 +3798,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         num7[2, 1] = source[2, 1];
         double num9 = this.GetFontScaleY(drawPart);
         double a = this.ProjectY(num7.asey, num9);
-        return ((this.ScaleY * ((iovLocal - iouLocal) - (source[2, 1] - iouLocal))) + this.asim) + a;
+        return ((this.ScaleY * ((iovLocal - iouLocal) - (source[2, 1] - iouLocal))) + this.VerticalOffset) + a;
     }
 
     private double ComputeGlyphX(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
@@ -3847,7 +3847,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         drawPart2.asgd[2, 1] = drawPart2.asgd[2, 1] + this.OffsetX;
         drawPart2.asgc[2, 0] = drawPart2.asgc[2, 0] + this.OffsetY;
         drawPart2.asgc[2, 1] = drawPart2.asgc[2, 1] + this.OffsetX;
-        double angle = PdfUtil.DegToRad(this.asiw);
+        double angle = PdfUtil.DegToRad(this.PageRotation);
         double boxWidth = this.BoxRight - this.BoxLeft;
         double boxHeight = this.BoxTop - this.BoxBottom;
         double num7 = 0.0;
