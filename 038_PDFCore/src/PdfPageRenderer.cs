@@ -420,16 +420,16 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 continue;
             }
-            double num15 = 0.0;
-            double num16 = 0.0;
+            double rectLeft = 0.0;
+            double rectBottom = 0.0;
             string str = annotation["/Rect"];
             str = str.Substring(1, str.Length - 2).Trim();
             string[] strArray = str.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (annotation["/AP"] != null)
             {
-                num15 = PdfUtil.ParseDouble(strArray[0]);
-                num16 = PdfUtil.ParseDouble(strArray[1]);
-                List<TextRun> aArr = this.CreateAppearance(annotation, num16, num15, null);
+                rectLeft = PdfUtil.ParseDouble(strArray[0]);
+                rectBottom = PdfUtil.ParseDouble(strArray[1]);
+                List<TextRun> aArr = this.CreateAppearance(annotation, rectBottom, rectLeft, null);
                 Region clip = null;
                 double ases = 1.0;
                 if (annotation["/CA"] != null)
@@ -446,24 +446,24 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     continue;
                 }
-                foreach (TextRun num18 in aArr)
+                foreach (TextRun run in aArr)
                 {
                     clip = new Region(a.Clip.GetRegionData());
-                    if (TrySetClip(num18, this.textClipPath, a))
+                    if (TrySetClip(run, this.textClipPath, a))
                     {
-                        if (!num18.asfu)
+                        if (!run.asfu)
                         {
-                            this.DrawText(num18, ref a, b);
+                            this.DrawText(run, ref a, b);
                         }
-                        else if (num18.asfw < 0)
+                        else if (run.asfw < 0)
                         {
-                            num18.ColorState.ases = num18.ColorState.ases * ases;
-                            num18.ColorState.aser = num18.ColorState.aser * ases;
-                            this.DrawVectorElement(num18, ref a, b);
+                            run.ColorState.ases = run.ColorState.ases * ases;
+                            run.ColorState.aser = run.ColorState.aser * ases;
+                            this.DrawVectorElement(run, ref a, b);
                         }
                         else
                         {
-                            this.DrawImageElement(num18, ref a);
+                            this.DrawImageElement(run, ref a);
                         }
                         a.ResetTransform();
                         a.Clip = clip;
@@ -529,52 +529,52 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             return;
         }
-        foreach (PdfDictionary num1 in this.ipy)
+        foreach (PdfDictionary annotation in this.ipy)
         {
-            if (num1.gbp("/Link"))
+            if (annotation.gbp("/Link"))
             {
-                if (num1["/BS"] == null)
+                if (annotation["/BS"] == null)
                 {
                     continue;
                 }
-                PdfDictionary num15 = new PdfDictionary(num1["/BS"]);
-                double num16 = (this.ScaleX + this.ScaleY) / 2.0;
-                if (num15["/W"] != null)
+                PdfDictionary borderStyle = new PdfDictionary(annotation["/BS"]);
+                double borderWidth = (this.ScaleX + this.ScaleY) / 2.0;
+                if (borderStyle["/W"] != null)
                 {
-                    num16 = (PdfUtil.ParseDouble(num15["/W"]) * (this.ScaleX + this.ScaleY)) / 2.0;
+                    borderWidth = (PdfUtil.ParseDouble(borderStyle["/W"]) * (this.ScaleX + this.ScaleY)) / 2.0;
                 }
-                if (num16 == 0.0)
+                if (borderWidth == 0.0)
                 {
                     continue;
                 }
-                if (num15["/S"] != null)
+                if (borderStyle["/S"] != null)
                 {
-                    string str2 = num1["/Rect"];
+                    string str2 = annotation["/Rect"];
                     str2 = this.ObjectStore.gii(str2);
                     double[] numArray = PdfUtil.ParseDoubleArray(str2);
-                    double num17 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                    double num18 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                    Point2D num19 = new Point2D((Math.Min(numArray[0], numArray[2]) - num18) * this.ScaleX, (this.PageHeight - (Math.Min(numArray[1], numArray[3]) - num17)) * this.ScaleY);
+                    double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                    double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                    Point2D corner1 = new Point2D((Math.Min(numArray[0], numArray[2]) - offsetX) * this.ScaleX, (this.PageHeight - (Math.Min(numArray[1], numArray[3]) - offsetY)) * this.ScaleY);
                     SizeF ef = new SizeF((float) (Math.Abs(numArray[0] - numArray[2]) * this.ScaleX), (float) (Math.Abs(numArray[1] - numArray[3]) * this.ScaleY));
-                    Pen p = new Pen(Brushes.Black, (float) num16);
-                    Point2D num20 = new Point2D(num19.X + ef.Width, num19.Y);
-                    Point2D num21 = new Point2D(num19.X + ef.Width, num19.Y + ef.Height);
-                    Point2D num22 = new Point2D(num19.X, num19.Y + ef.Height);
+                    Pen p = new Pen(Brushes.Black, (float) borderWidth);
+                    Point2D corner2 = new Point2D(corner1.X + ef.Width, corner1.Y);
+                    Point2D corner3 = new Point2D(corner1.X + ef.Width, corner1.Y + ef.Height);
+                    Point2D corner4 = new Point2D(corner1.X, corner1.Y + ef.Height);
                     bool drawBorder = true;
-                    switch (num15["/S"])
+                    switch (borderStyle["/S"])
                     {
                         case "/U":
                             {
-                                a.DrawLine(p, num19.GetPointF(), num20.GetPointF());
+                                a.DrawLine(p, corner1.GetPointF(), corner2.GetPointF());
                                 drawBorder = false;
                                 break;
                             }
                         case "/D":
                             {
                                 float[] sourceArray;
-                                if (num15["/D"] != null)
+                                if (borderStyle["/D"] != null)
                                 {
-                                    sourceArray = PdfUtil.PDFArrayToFloatArray(num15["/D"]);
+                                    sourceArray = PdfUtil.PDFArrayToFloatArray(borderStyle["/D"]);
                                 }
                                 else
                                 {
@@ -594,62 +594,62 @@ internal partial class PdfPageRenderer : PdfPageBase
                     if (drawBorder)
                     {
                         GraphicsPath path = new GraphicsPath();
-                        path.AddLine(num19.GetPointF(), num20.GetPointF());
-                        path.AddLine(num20.GetPointF(), num21.GetPointF());
-                        path.AddLine(num21.GetPointF(), num22.GetPointF());
-                        path.AddLine(num22.GetPointF(), num19.GetPointF());
-                        path.AddLine(num19.GetPointF(), num20.GetPointF());
+                        path.AddLine(corner1.GetPointF(), corner2.GetPointF());
+                        path.AddLine(corner2.GetPointF(), corner3.GetPointF());
+                        path.AddLine(corner3.GetPointF(), corner4.GetPointF());
+                        path.AddLine(corner4.GetPointF(), corner1.GetPointF());
+                        path.AddLine(corner1.GetPointF(), corner2.GetPointF());
                         a.DrawPath(p, path);
                         path.Dispose();
                     }
                     p.Dispose();
                 }
             }
-            if (num1.gbp("/FreeText") && this.imu)
+            if (annotation.gbp("/FreeText") && this.imu)
             {
-                double num23 = 0.0;
-                double num24 = 0.0;
-                double num25 = 0.0;
-                double num26 = 0.0;
-                string str3 = num1["/Rect"];
+                double boxX = 0.0;
+                double boxY = 0.0;
+                double boxWidth = 0.0;
+                double boxHeight = 0.0;
+                string str3 = annotation["/Rect"];
                 str3 = this.ObjectStore.gii(str3).Trim();
                 str3 = PdfUtil.StripSquareBrackets(str3);
                 string[] strArray2 = str3.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                if (num1["/AP"] != null)
+                if (annotation["/AP"] != null)
                 {
-                    num23 = PdfUtil.ParseDouble(strArray2[0]);
-                    num24 = PdfUtil.ParseDouble(strArray2[1]);
-                    List<TextRun> list = this.CreateAppearance(num1, 0.0, 0.0, null);
+                    boxX = PdfUtil.ParseDouble(strArray2[0]);
+                    boxY = PdfUtil.ParseDouble(strArray2[1]);
+                    List<TextRun> list = this.CreateAppearance(annotation, 0.0, 0.0, null);
                     Region region = null;
-                    double num27 = 1.0;
-                    if (num1["/CA"] != null)
+                    double opacity = 1.0;
+                    if (annotation["/CA"] != null)
                     {
                         try
                         {
-                            num27 = PdfUtil.ParseDouble(num1["/CA"]);
+                            opacity = PdfUtil.ParseDouble(annotation["/CA"]);
                         }
                         catch
                         {
                         }
                     }
-                    foreach (TextRun num28 in list ?? new List<TextRun>())
+                    foreach (TextRun run in list ?? new List<TextRun>())
                     {
                         region = new Region(a.Clip.GetRegionData());
-                        if (TrySetClip(num28, this.textClipPath, a))
+                        if (TrySetClip(run, this.textClipPath, a))
                         {
-                            if (!num28.asfu)
+                            if (!run.asfu)
                             {
-                                this.DrawText(num28, ref a, null);
+                                this.DrawText(run, ref a, null);
                             }
-                            else if (num28.asfw < 0)
+                            else if (run.asfw < 0)
                             {
-                                num28.ColorState.ases = num28.ColorState.ases * num27;
-                                num28.ColorState.aser = num28.ColorState.aser * num27;
-                                this.DrawVectorElement(num28, ref a, null);
+                                run.ColorState.ases = run.ColorState.ases * opacity;
+                                run.ColorState.aser = run.ColorState.aser * opacity;
+                                this.DrawVectorElement(run, ref a, null);
                             }
                             else
                             {
-                                this.DrawImageElement(num28, ref a);
+                                this.DrawImageElement(run, ref a);
                             }
                             a.ResetTransform();
                             a.Clip = region;
@@ -660,76 +660,76 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     if (PdfUtil.ParseDouble(strArray2[0]) < PdfUtil.ParseDouble(strArray2[2]))
                     {
-                        num23 = PdfUtil.ParseDouble(strArray2[0]) - this.BoxLeft;
-                        num25 = (PdfUtil.ParseDouble(strArray2[2]) - PdfUtil.ParseDouble(strArray2[0])) * this.ScaleX;
+                        boxX = PdfUtil.ParseDouble(strArray2[0]) - this.BoxLeft;
+                        boxWidth = (PdfUtil.ParseDouble(strArray2[2]) - PdfUtil.ParseDouble(strArray2[0])) * this.ScaleX;
                     }
                     else
                     {
-                        num23 = PdfUtil.ParseDouble(strArray2[2]) - this.BoxLeft;
-                        num25 = (PdfUtil.ParseDouble(strArray2[0]) - PdfUtil.ParseDouble(strArray2[2])) * this.ScaleX;
+                        boxX = PdfUtil.ParseDouble(strArray2[2]) - this.BoxLeft;
+                        boxWidth = (PdfUtil.ParseDouble(strArray2[0]) - PdfUtil.ParseDouble(strArray2[2])) * this.ScaleX;
                     }
                     if (PdfUtil.ParseDouble(strArray2[1]) < PdfUtil.ParseDouble(strArray2[3]))
                     {
-                        num24 = PdfUtil.ParseDouble(strArray2[1]) - this.BoxBottom;
-                        num26 = (PdfUtil.ParseDouble(strArray2[3]) - PdfUtil.ParseDouble(strArray2[1])) * this.ScaleY;
+                        boxY = PdfUtil.ParseDouble(strArray2[1]) - this.BoxBottom;
+                        boxHeight = (PdfUtil.ParseDouble(strArray2[3]) - PdfUtil.ParseDouble(strArray2[1])) * this.ScaleY;
                     }
                     else
                     {
-                        num24 = PdfUtil.ParseDouble(strArray2[3]) - this.BoxBottom;
-                        num26 = (PdfUtil.ParseDouble(strArray2[1]) - PdfUtil.ParseDouble(strArray2[3])) * this.ScaleY;
+                        boxY = PdfUtil.ParseDouble(strArray2[3]) - this.BoxBottom;
+                        boxHeight = (PdfUtil.ParseDouble(strArray2[1]) - PdfUtil.ParseDouble(strArray2[3])) * this.ScaleY;
                     }
                     if (this.ips)
                     {
                         ClipPath m = new ClipPath();
-                        m[2, 0] = num23;
-                        m[2, 1] = num24;
-                        ClipPath num29 = m.hpk(this.asis, this.asit, this.PageRotation);
-                        num23 = num29[2, 0];
-                        num24 = num29[2, 1];
+                        m[2, 0] = boxX;
+                        m[2, 1] = boxY;
+                        ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                        boxX = rotatedMatrix[2, 0];
+                        boxY = rotatedMatrix[2, 1];
                     }
-                    num24 = this.PageHeight - num24;
-                    int num30 = this.PageRotation;
-                    if (num30 > 90)
+                    boxY = this.PageHeight - boxY;
+                    int rotation = this.PageRotation;
+                    if (rotation > 90)
                     {
-                        num30 -= 360;
+                        rotation -= 360;
                     }
-                    double num31 = this.ComputeRotationOffsetX(num30, num25, num26);
-                    double num32 = this.ComputeRotationOffsetY(num30, num25, num26);
-                    Point2D num3 = new Point2D((this.ScaleX * (num23 + this.OffsetY)) + num31, (this.ScaleY * (num24 + this.OffsetX)) + num32 + this.VerticalOffset);
+                    double rotationOffsetX = this.ComputeRotationOffsetX(rotation, boxWidth, boxHeight);
+                    double rotationOffsetY = this.ComputeRotationOffsetY(rotation, boxWidth, boxHeight);
+                    Point2D position = new Point2D((this.ScaleX * (boxX + this.OffsetY)) + rotationOffsetX, (this.ScaleY * (boxY + this.OffsetX)) + rotationOffsetY + this.VerticalOffset);
                     Pen pen2 = new Pen(Brushes.Red, (float) this.ScaleX);
-                    string str4 = num1["/RD"];
+                    string str4 = annotation["/RD"];
                     if (!string.IsNullOrEmpty(str4))
                     {
                         str4 = this.ObjectStore.gii(str4);
                         double[] numArray5 = PdfUtil.ParseDoubleArray(str4);
-                        num3.X += numArray5[0] * this.ScaleX;
-                        num25 -= numArray5[0] * this.ScaleX;
-                        num3.Y += numArray5[1] * this.ScaleY;
-                        num26 -= numArray5[1] * this.ScaleX;
-                        num25 -= numArray5[2] * this.ScaleX;
-                        num26 -= numArray5[3] * this.ScaleY;
+                        position.X += numArray5[0] * this.ScaleX;
+                        boxWidth -= numArray5[0] * this.ScaleX;
+                        position.Y += numArray5[1] * this.ScaleY;
+                        boxHeight -= numArray5[1] * this.ScaleX;
+                        boxWidth -= numArray5[2] * this.ScaleX;
+                        boxHeight -= numArray5[3] * this.ScaleY;
                     }
-                    a.DrawRectangle(pen2, (float) num3.X, (float) num3.Y, (float) num25, (float) num26);
-                    str4 = num1["/CL"];
+                    a.DrawRectangle(pen2, (float) position.X, (float) position.Y, (float) boxWidth, (float) boxHeight);
+                    str4 = annotation["/CL"];
                     if (!string.IsNullOrEmpty(str4))
                     {
-                        double num33 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        double num34 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
                         str4 = this.ObjectStore.gii(str4);
                         double[] numArray6 = PdfUtil.ParseDoubleArray(str4);
                         Point2D start;
                         Point2D end;
                         if (numArray6.Length == 4)
                         {
-                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.PageHeight - numArray6[1] - num33) * this.ScaleY);
-                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.PageHeight - numArray6[3] - num33) * this.ScaleY);
+                            start = new Point2D((numArray6[0] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[1] - offsetY) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[3] - offsetY) * this.ScaleY);
                         }
                         else
                         {
-                            start = new Point2D((numArray6[0] - num34) * this.ScaleX, (this.PageHeight - numArray6[1] - num33) * this.ScaleY);
-                            end = new Point2D((numArray6[2] - num34) * this.ScaleX, (this.PageHeight - numArray6[3] - num33) * this.ScaleY);
-                            Point2D num35 = new Point2D((numArray6[4] - num34) * this.ScaleX, (this.PageHeight - numArray6[5] - num33) * this.ScaleY);
-                            a.DrawLine(pen2, end.GetPointF(), num35.GetPointF());
+                            start = new Point2D((numArray6[0] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[1] - offsetY) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[3] - offsetY) * this.ScaleY);
+                            Point2D calloutEnd = new Point2D((numArray6[4] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[5] - offsetY) * this.ScaleY);
+                            a.DrawLine(pen2, end.GetPointF(), calloutEnd.GetPointF());
                         }
                         a.DrawLine(pen2, start.GetPointF(), end.GetPointF());
                         Point2D[] first = new Point2D[] { new Point2D(start.X + (10.0 * this.ScaleX), start.Y) };
@@ -749,13 +749,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                     pen2.Dispose();
                 }
             }
-            else if (num1.gbp("/Stamp") || num1.gbp("/RichMedia"))
+            else if (annotation.gbp("/Stamp") || annotation.gbp("/RichMedia"))
             {
                 if (this.imv || this.imu || this.imw)
                 {
-                    double num36 = 0.0;
-                    double num37 = 0.0;
-                    string jpg = num1["/Rect"];
+                    double rectX = 0.0;
+                    double rectY = 0.0;
+                    string jpg = annotation["/Rect"];
                     if (PdfUtil.IsIndirectReference(jpg))
                     {
                         jpg = this.ObjectStore.gii(jpg).Trim();
@@ -764,42 +764,42 @@ internal partial class PdfPageRenderer : PdfPageBase
                     string[] strArray3 = jpg.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                     if (PdfUtil.ParseDouble(strArray3[0]) < PdfUtil.ParseDouble(strArray3[2]))
                     {
-                        num36 = PdfUtil.ParseDouble(strArray3[0]) - this.BoxLeft;
+                        rectX = PdfUtil.ParseDouble(strArray3[0]) - this.BoxLeft;
                     }
                     else
                     {
-                        num36 = PdfUtil.ParseDouble(strArray3[2]) - this.BoxLeft;
+                        rectX = PdfUtil.ParseDouble(strArray3[2]) - this.BoxLeft;
                     }
                     if (PdfUtil.ParseDouble(strArray3[1]) < PdfUtil.ParseDouble(strArray3[3]))
                     {
-                        num37 = PdfUtil.ParseDouble(strArray3[1]) - this.BoxBottom;
+                        rectY = PdfUtil.ParseDouble(strArray3[1]) - this.BoxBottom;
                     }
                     else
                     {
-                        num37 = PdfUtil.ParseDouble(strArray3[3]) - this.BoxBottom;
+                        rectY = PdfUtil.ParseDouble(strArray3[3]) - this.BoxBottom;
                     }
                     if (this.ips)
                     {
                         ClipPath m = new ClipPath();
-                        m[2, 0] = num36;
-                        m[2, 1] = num37;
-                        ClipPath num38 = m.hpk(this.asis, this.asit, this.PageRotation);
-                        num36 = num38[2, 0];
-                        num37 = num38[2, 1];
+                        m[2, 0] = rectX;
+                        m[2, 1] = rectY;
+                        ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                        rectX = rotatedMatrix[2, 0];
+                        rectY = rotatedMatrix[2, 1];
                     }
-                    num37 = this.PageHeight - num37;
-                    if (num1["/AP"] != null)
+                    rectY = this.PageHeight - rectY;
+                    if (annotation["/AP"] != null)
                     {
-                        num36 = PdfUtil.ParseDouble(strArray3[0]);
-                        num37 = PdfUtil.ParseDouble(strArray3[1]);
-                        List<TextRun> list2 = this.CreateAppearance(num1, num37, num36, null);
+                        rectX = PdfUtil.ParseDouble(strArray3[0]);
+                        rectY = PdfUtil.ParseDouble(strArray3[1]);
+                        List<TextRun> list2 = this.CreateAppearance(annotation, rectY, rectX, null);
                         Region region2 = null;
-                        double num40 = 1.0;
-                        if (num1["/CA"] != null)
+                        double opacity = 1.0;
+                        if (annotation["/CA"] != null)
                         {
                             try
                             {
-                                num40 = PdfUtil.ParseDouble(num1["/CA"]);
+                                opacity = PdfUtil.ParseDouble(annotation["/CA"]);
                             }
                             catch
                             {
@@ -807,29 +807,29 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         if (list2 != null)
                         {
-                            foreach (TextRun num41 in list2)
+                            foreach (TextRun run in list2)
                             {
                                 region2 = new Region(a.Clip.GetRegionData());
-                                if (TrySetClip(num41, this.textClipPath, a))
+                                if (TrySetClip(run, this.textClipPath, a))
                                 {
-                                    if (!num41.asfu && (num41.huw == null))
+                                    if (!run.asfu && (run.huw == null))
                                     {
-                                        this.DrawText(num41, ref a, null);
+                                        this.DrawText(run, ref a, null);
                                     }
-                                    else if ((num41.asfw < 0) && (num41.huw == null))
+                                    else if ((run.asfw < 0) && (run.huw == null))
                                     {
-                                        num41.ColorState.ases = num41.ColorState.ases * num40;
-                                        num41.ColorState.aser = num41.ColorState.aser * num40;
-                                        this.DrawVectorElement(num41, ref a, null);
+                                        run.ColorState.ases = run.ColorState.ases * opacity;
+                                        run.ColorState.aser = run.ColorState.aser * opacity;
+                                        this.DrawVectorElement(run, ref a, null);
                                     }
                                     else
                                     {
                                         a.ResetClip();
-                                        int width = Math.Abs((int) Math.Round(num41.asgd[0, 0] * this.ScaleX) + (int) Math.Round(num41.asgd[1, 0] * this.ScaleY));
-                                        int height = Math.Abs((int) Math.Round(num41.asgd[1, 1] * this.ScaleY) - (int) Math.Round(num41.asgd[0, 1] * this.ScaleX));
-                                        int left = (int) Math.Round(num41.asgd.aseu * this.ScaleX);
-                                        int y = (int) Math.Round(((this.PageHeight - num41.asgd.asev) * this.ScaleY) - height);
-                                        this.DrawImage(num41, ref a, true, new Rectangle(left, y, width, height));
+                                        int width = Math.Abs((int) Math.Round(run.asgd[0, 0] * this.ScaleX) + (int) Math.Round(run.asgd[1, 0] * this.ScaleY));
+                                        int height = Math.Abs((int) Math.Round(run.asgd[1, 1] * this.ScaleY) - (int) Math.Round(run.asgd[0, 1] * this.ScaleX));
+                                        int left = (int) Math.Round(run.asgd.aseu * this.ScaleX);
+                                        int y = (int) Math.Round(((this.PageHeight - run.asgd.asev) * this.ScaleY) - height);
+                                        this.DrawImage(run, ref a, true, new Rectangle(left, y, width, height));
                                     }
                                     a.ResetTransform();
                                     a.Clip = region2;
@@ -839,54 +839,54 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                 }
             }
-            else if (num1.gbp("/Text") || num1.gbp("/Line") || num1.gbp("/Square") || num1.gbp("/Circle") || num1.gbp("/Polygon") || num1.gbp("/PolyLine") || num1.gbp("/Underline") || num1.gbp("/Squiggly") || num1.gbp("/StrikeOut") || num1.gbp("/Ink") || num1.gbp("/FileAttachment"))
+            else if (annotation.gbp("/Text") || annotation.gbp("/Line") || annotation.gbp("/Square") || annotation.gbp("/Circle") || annotation.gbp("/Polygon") || annotation.gbp("/PolyLine") || annotation.gbp("/Underline") || annotation.gbp("/Squiggly") || annotation.gbp("/StrikeOut") || annotation.gbp("/Ink") || annotation.gbp("/FileAttachment"))
             {
-                string jpg = num1["/Rect"];
+                string jpg = annotation["/Rect"];
                 if (PdfUtil.IsIndirectReference(jpg))
                 {
                     jpg = this.ObjectStore.gii(jpg).Trim();
                 }
                 jpg = jpg.Substring(1, jpg.Length - 2).Trim();
                 string[] strArray4 = jpg.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                double num42 = 0.0;
-                double num43 = 0.0;
+                double rectX = 0.0;
+                double rectY = 0.0;
                 if (PdfUtil.ParseDouble(strArray4[0]) < PdfUtil.ParseDouble(strArray4[2]))
                 {
-                    num42 = PdfUtil.ParseDouble(strArray4[0]) - this.BoxLeft;
+                    rectX = PdfUtil.ParseDouble(strArray4[0]) - this.BoxLeft;
                 }
                 else
                 {
-                    num42 = PdfUtil.ParseDouble(strArray4[2]) - this.BoxLeft;
+                    rectX = PdfUtil.ParseDouble(strArray4[2]) - this.BoxLeft;
                 }
                 if (PdfUtil.ParseDouble(strArray4[1]) < PdfUtil.ParseDouble(strArray4[3]))
                 {
-                    num43 = PdfUtil.ParseDouble(strArray4[1]) - this.BoxBottom;
+                    rectY = PdfUtil.ParseDouble(strArray4[1]) - this.BoxBottom;
                 }
                 else
                 {
-                    num43 = PdfUtil.ParseDouble(strArray4[3]) - this.BoxBottom;
+                    rectY = PdfUtil.ParseDouble(strArray4[3]) - this.BoxBottom;
                 }
                 if (this.ips)
                 {
                     ClipPath m = new ClipPath();
-                    m[2, 0] = num42;
-                    m[2, 1] = num43;
-                    ClipPath num44 = m.hpk(this.asis, this.asit, this.PageRotation);
-                    num42 = num44[2, 0];
-                    num43 = num44[2, 1];
+                    m[2, 0] = rectX;
+                    m[2, 1] = rectY;
+                    ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                    rectX = rotatedMatrix[2, 0];
+                    rectY = rotatedMatrix[2, 1];
                 }
-                num43 = this.PageHeight - num43;
-                if (num1["/Subtype"] != null)
+                rectY = this.PageHeight - rectY;
+                if (annotation["/Subtype"] != null)
                 {
-                    num42 = PdfUtil.ParseDouble(strArray4[0]);
-                    num43 = PdfUtil.ParseDouble(strArray4[1]);
+                    rectX = PdfUtil.ParseDouble(strArray4[0]);
+                    rectY = PdfUtil.ParseDouble(strArray4[1]);
                     string[] strArray5 = null;
                     List<TextRun> list3 = null;
-                    if (num1["/AP"] != null)
+                    if (annotation["/AP"] != null)
                     {
                         strArray5 = new string[strArray4.Length];
                         strArray4.CopyTo(strArray5, 0);
-                        list3 = this.CreateAppearance(num1, num43, num42, null);
+                        list3 = this.CreateAppearance(annotation, rectY, rectX, null);
                     }
                     else
                     {
@@ -894,12 +894,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                         strArray4.CopyTo(strArray5, 0);
                     }
                     Region region3 = null;
-                    double num45 = 1.0;
-                    if (num1["/CA"] != null)
+                    double opacity = 1.0;
+                    if (annotation["/CA"] != null)
                     {
                         try
                         {
-                            num45 = PdfUtil.ParseDouble(num1["/CA"]);
+                            opacity = PdfUtil.ParseDouble(annotation["/CA"]);
                         }
                         catch
                         {
@@ -907,20 +907,20 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                     if ((list3 != null) && (list3.Count > 0))
                     {
-                        foreach (TextRun num46 in list3)
+                        foreach (TextRun run in list3)
                         {
                             region3 = new Region(a.Clip.GetRegionData());
-                            if (TrySetClip(num46, this.textClipPath, a))
+                            if (TrySetClip(run, this.textClipPath, a))
                             {
-                                if (!num46.asfu && (num46.huw == null))
+                                if (!run.asfu && (run.huw == null))
                                 {
-                                    this.DrawText(num46, ref a, null);
+                                    this.DrawText(run, ref a, null);
                                 }
-                                else if ((num46.asfw < 0) && (num46.huw == null))
+                                else if ((run.asfw < 0) && (run.huw == null))
                                 {
-                                    num46.ColorState.ases = num46.ColorState.ases * num45;
-                                    num46.ColorState.aser = num46.ColorState.aser * num45;
-                                    this.DrawVectorElement(num46, ref a, null);
+                                    run.ColorState.ases = run.ColorState.ases * opacity;
+                                    run.ColorState.aser = run.ColorState.aser * opacity;
+                                    this.DrawVectorElement(run, ref a, null);
                                 }
                                 else if (this.ExcludeHidden)
                                 {
@@ -931,7 +931,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     int height = (int) Math.Round(Math.Abs(end.Y - start.Y) * this.ScaleY);
                                     int left = (int) Math.Round(start.X * this.ScaleX);
                                     int y = (int) Math.Round((this.PageHeight - end.Y) * this.ScaleY);
-                                    this.DrawImage(num46, ref a, true, new Rectangle(left, y, width, height));
+                                    this.DrawImage(run, ref a, true, new Rectangle(left, y, width, height));
                                 }
                                 a.ResetTransform();
                                 a.Clip = region3;
@@ -1490,20 +1490,20 @@ internal partial class PdfPageRenderer : PdfPageBase
             this.imageCache.Clear();
             if (item != null)
             {
-                int num4 = 0;
+                int objectNumber = 0;
                 PdfDictionary target = null;
-                if (PdfUtil.TryParseReference(item, out num4))
+                if (PdfUtil.TryParseReference(item, out objectNumber))
                 {
-                    target = this.ObjectStore.ggf(num4);
+                    target = this.ObjectStore.ggf(objectNumber);
                 }
                 else
                 {
                     target = new PdfDictionary(item);
                 }
-                if (target.gbo("/Mask") && PdfUtil.TryParseReference(target["/G"], out num4))
+                if (target.gbo("/Mask") && PdfUtil.TryParseReference(target["/G"], out objectNumber))
                 {
                     double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
-                    PdfPageRenderer cl = CreateWithBounds(num4, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
+                    PdfPageRenderer cl = CreateWithBounds(objectNumber, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
                     cl.BoxLeft = cl.BoundsLeft = Math.Min(coords[0], coords[2]);
                     cl.BoxRight = cl.BoundsRight = Math.Max(coords[0], coords[2]);
                     cl.BoxBottom = cl.BottomMargin = Math.Min(coords[1], coords[3]);
@@ -1528,13 +1528,13 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             double width = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX;
             double height = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY;
-            int num5 = PdfUtil.RoundToInt(width);
-            int num6 = PdfUtil.RoundToInt(height);
-            Bitmap bitmap2 = new Bitmap(num5, num6, b.PixelFormat);
-            double num7 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxBottom) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxLeft);
-            double num11 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxTop);
-            int x = (this.BoundsLeft > 0.0) ? ((int) Math.Abs(Math.Floor((this.BoundsLeft - num7) * this.ScaleX))) : 0;
-            int y = (Math.Abs(this.PageRotation) == 180) ? ((int) Math.Abs(Math.Floor(this.BottomMargin * this.ScaleY))) : ((int) Math.Abs(Math.Floor((num11 - this.BoundsBottom) * this.ScaleY)));
+            int bitmapWidth = PdfUtil.RoundToInt(width);
+            int bitmapHeight = PdfUtil.RoundToInt(height);
+            Bitmap bitmap2 = new Bitmap(bitmapWidth, bitmapHeight, b.PixelFormat);
+            double rotatedLeft = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxBottom) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxLeft);
+            double rotatedTop = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxTop);
+            int x = (this.BoundsLeft > 0.0) ? ((int) Math.Abs(Math.Floor((this.BoundsLeft - rotatedLeft) * this.ScaleX))) : 0;
+            int y = (Math.Abs(this.PageRotation) == 180) ? ((int) Math.Abs(Math.Floor(this.BottomMargin * this.ScaleY))) : ((int) Math.Abs(Math.Floor((rotatedTop - this.BoundsBottom) * this.ScaleY)));
             Graphics graphics = Graphics.FromImage(bitmap2);
             try
             {
@@ -1556,11 +1556,11 @@ internal partial class PdfPageRenderer : PdfPageBase
     public void RenderElementList(Graphics a, Bitmap b, List<TextRun> objectsToPaint, ref string lastSoftmask, Bitmap maskBitmap, bool useBackdrop)
     {
         Region clip = null;
-        for (int num = 0; num < objectsToPaint.Count; num++)
+        for (int index = 0; index < objectsToPaint.Count; index++)
         {
-            TextRun drawPart = objectsToPaint[num];
-            int num2 = (num / ((int) ((objectsToPaint.Count * 100f) / 40f))) % 100;
-            if (num2 == 0)
+            TextRun drawPart = objectsToPaint[index];
+            int progressStep = (index / ((int) ((objectsToPaint.Count * 100f) / 40f))) % 100;
+            if (progressStep == 0)
             {
                 this.iyv(1.0, 90.0);
             }
@@ -1568,20 +1568,20 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 double x = drawPart.asgd[2, 0];
                 double y = drawPart.asgd[2, 1];
-                double num6 = drawPart.asgd[2, 0];
-                double num7 = drawPart.asgd[2, 1];
-                double num8 = (PdfUtil.SinDeg(this.PageRotation) * y) + (PdfUtil.CosDeg(this.PageRotation) * x);
-                double num9 = (PdfUtil.SinDeg(this.PageRotation) * x) + (PdfUtil.CosDeg(this.PageRotation) * y);
+                double adjustedX = drawPart.asgd[2, 0];
+                double adjustedY = drawPart.asgd[2, 1];
+                double rotatedX = (PdfUtil.SinDeg(this.PageRotation) * y) + (PdfUtil.CosDeg(this.PageRotation) * x);
+                double rotatedY = (PdfUtil.SinDeg(this.PageRotation) * x) + (PdfUtil.CosDeg(this.PageRotation) * y);
                 if (drawPart.asfu)
                 {
-                    if ((num8 > this.BoundsRight) && (num9 > this.BoundsBottom) && (drawPart.asfw != -1))
+                    if ((rotatedX > this.BoundsRight) && (rotatedY > this.BoundsBottom) && (drawPart.asfw != -1))
                     {
                         continue;
                     }
                 }
                 else
                 {
-                    FormFieldConverter.jaz(this.PageRotation, drawPart, ref num6, ref num7);
+                    FormFieldConverter.jaz(this.PageRotation, drawPart, ref adjustedX, ref adjustedY);
                 }
             }
             if (drawPart.ColorState != null)
@@ -1590,20 +1590,20 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     if (lastSoftmask != null)
                     {
-                        int num10 = 0;
+                        int objectNumber = 0;
                         PdfDictionary target = null;
-                        if (PdfUtil.TryParseReference(lastSoftmask, out num10))
+                        if (PdfUtil.TryParseReference(lastSoftmask, out objectNumber))
                         {
-                            target = this.ObjectStore.ggf(num10);
+                            target = this.ObjectStore.ggf(objectNumber);
                         }
                         else
                         {
                             target = new PdfDictionary(lastSoftmask);
                         }
-                        if (PdfUtil.TryParseReference(target["/G"], out num10))
+                        if (PdfUtil.TryParseReference(target["/G"], out objectNumber))
                         {
                             double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
-                            PdfPageRenderer cl = CreateWithBounds(num10, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
+                            PdfPageRenderer cl = CreateWithBounds(objectNumber, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
                             cl.BoxLeft = Math.Min(coords[0], coords[2]);
                             cl.BoxRight = Math.Max(coords[0], coords[2]);
                             cl.BoxBottom = Math.Min(coords[1], coords[3]);
@@ -1640,20 +1640,20 @@ internal partial class PdfPageRenderer : PdfPageBase
                 if ((drawPart.ColorState.hnh != null) && (drawPart.ColorState.hnh.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.ColorState.hnh)))
                 {
                     applyBlend = false;
-                    int num12 = 0;
+                    int maskObjectNumber = 0;
                     PdfDictionary is2 = null;
-                    if (PdfUtil.TryParseReference(drawPart.ColorState.hnh, out num12))
+                    if (PdfUtil.TryParseReference(drawPart.ColorState.hnh, out maskObjectNumber))
                     {
-                        is2 = this.ObjectStore.ggf(num12);
+                        is2 = this.ObjectStore.ggf(maskObjectNumber);
                     }
                     else
                     {
                         is2 = new PdfDictionary(drawPart.ColorState.hnh);
                     }
-                    if (PdfUtil.TryParseReference(is2["/G"], out num12))
+                    if (PdfUtil.TryParseReference(is2["/G"], out maskObjectNumber))
                     {
                         double[] numArray2 = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
-                        PdfPageRenderer cl2 = CreateWithBounds(num12, ref this.ObjectStore, this.ScaleX, this.ScaleY, numArray2);
+                        PdfPageRenderer cl2 = CreateWithBounds(maskObjectNumber, ref this.ObjectStore, this.ScaleX, this.ScaleY, numArray2);
                         cl2.PageInfo = this.PageInfo;
                         cl2.iuz();
                         cl2.RenderToBytes();
@@ -1787,40 +1787,40 @@ internal partial class PdfPageRenderer : PdfPageBase
     {
         b = new ArrayList();
         c = new ArrayList();
-        TextRun num = null;
-        double num2 = this.BoundsLeft;
-        double num3 = this.BoundsRight;
-        double num4 = this.BottomMargin;
-        double num5 = this.BoundsBottom;
+        TextRun run = null;
+        double minX = this.BoundsLeft;
+        double maxX = this.BoundsRight;
+        double minY = this.BottomMargin;
+        double maxY = this.BoundsBottom;
         for (int i = 0; i < a.Count; i++)
         {
-            num = a[i];
-            if (num.asfu)
+            run = a[i];
+            if (run.asfu)
             {
-                b.Add(num);
+                b.Add(run);
                 continue;
             }
-            if ((num.asgd[2, 0] >= num2) && (num.asgd[2, 0] <= num3) && (num.asgd[2, 1] >= num4) && (num.asgd[2, 1] <= num5))
+            if ((run.asgd[2, 0] >= minX) && (run.asgd[2, 0] <= maxX) && (run.asgd[2, 1] >= minY) && (run.asgd[2, 1] <= maxY))
             {
-                bool flag = true;
-                string asfj = num.asfj;
+                bool isBlank = true;
+                string asfj = run.asfj;
                 for (int j = 0; j < asfj.Length; j++)
                 {
                     if (asfj[j] != ' ')
                     {
-                        flag = false;
+                        isBlank = false;
                         break;
                     }
                 }
-                if (!flag && (num.TextState.hzq != 3.0))
+                if (!isBlank && (run.TextState.hzq != 3.0))
                 {
-                    c.Add(num);
+                    c.Add(run);
                 }
             }
         }
         a.Clear();
         a = null;
-        num = null;
+        run = null;
     }
 
     private byte[] RenderImageBytes()
@@ -1889,27 +1889,27 @@ internal partial class PdfPageRenderer : PdfPageBase
             this.RenderContent(ref graphics, ref image);
             if (this.IsRotated)
             {
-                double num5 = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX * this.PageInfo.hsi().asew;
-                double num6 = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY * this.PageInfo.hsi().asex;
-                int num7 = PdfUtil.RoundToInt(num5);
-                int num8 = PdfUtil.RoundToInt(num6);
-                if (num7 < 1)
+                double scaledWidth = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX * this.PageInfo.hsi().asew;
+                double scaledHeight = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY * this.PageInfo.hsi().asex;
+                int bitmapWidth = PdfUtil.RoundToInt(scaledWidth);
+                int bitmapHeight = PdfUtil.RoundToInt(scaledHeight);
+                if (bitmapWidth < 1)
                 {
-                    num7 = 1;
+                    bitmapWidth = 1;
                 }
-                if (num8 < 1)
+                if (bitmapHeight < 1)
                 {
-                    num8 = 1;
+                    bitmapHeight = 1;
                 }
-                Bitmap bitmap2 = new Bitmap(num7, num8);
-                double num9 = (PdfUtil.SinDeg(this.PageRotation) * this.BoxBottom) + (PdfUtil.CosDeg(this.PageRotation) * this.BoxLeft);
-                double num10 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxLeft) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxBottom);
-                double num13 = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxTop);
-                int num14 = (int) Math.Abs(Math.Floor((this.BoundsLeft - num9) * this.ScaleX));
-                int num15 = (int) Math.Abs(Math.Floor(((num13 - num10) - (this.BoundsBottom - num10)) * this.ScaleY));
+                Bitmap bitmap2 = new Bitmap(bitmapWidth, bitmapHeight);
+                double rotatedLeft = (PdfUtil.SinDeg(this.PageRotation) * this.BoxBottom) + (PdfUtil.CosDeg(this.PageRotation) * this.BoxLeft);
+                double rotatedBottom = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxLeft) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxBottom);
+                double rotatedTop = Math.Abs(PdfUtil.SinDeg(this.PageRotation) * this.BoxRight) + Math.Abs(PdfUtil.CosDeg(this.PageRotation) * this.BoxTop);
+                int cropX = (int) Math.Abs(Math.Floor((this.BoundsLeft - rotatedLeft) * this.ScaleX));
+                int cropY = (int) Math.Abs(Math.Floor(((rotatedTop - rotatedBottom) - (this.BoundsBottom - rotatedBottom)) * this.ScaleY));
                 using (Graphics graphics2 = Graphics.FromImage(bitmap2))
                 {
-                    graphics2.DrawImageUnscaled(image, -1 * num14, -1 * num15);
+                    graphics2.DrawImageUnscaled(image, -1 * cropX, -1 * cropY);
                 }
                 PdfUtil.DisposeBitmap(ref image);
                 image = bitmap2;
@@ -2011,11 +2011,11 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected RectangleF[] FillShapeElement(TextRun drawPart, Bitmap bmp, ref Graphics g)
     {
-        bool flag = drawPart.asfj == "shading";
-        if (flag)
+        bool isShading = drawPart.asfj == "shading";
+        if (isShading)
         {
-            double num = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-            double num2 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+            double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+            double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
             GraphicsPath shadingPath = null;
             if (drawPart.ColorState.hni.Count > 0)
             {
@@ -2024,7 +2024,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             if (shadingPath != null)
             {
                 shadingPath.FillMode = FillMode.Winding;
-                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.PageHeight, num2, num, drawPart.ColorState.hnq.A);
+                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.PageHeight, offsetX, offsetY, drawPart.ColorState.hnq.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -2086,12 +2086,12 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if ((drawPart.asft & PaintMode.Stroke) == PaintMode.Stroke)
         {
-            double num29 = ((drawPart.ColorState.hnv * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
-            if (num29 < 1.0)
+            double lineWidth = ((drawPart.ColorState.hnv * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+            if (lineWidth < 1.0)
             {
-                num29 = ((0.5109999775886536 * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+                lineWidth = ((0.5109999775886536 * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
             }
-            Pen p = new Pen(drawPart.ColorState.hnq, (float) num29);
+            Pen p = new Pen(drawPart.ColorState.hnq, (float) lineWidth);
             switch (drawPart.ColorState.hnt)
             {
                 case 0:
@@ -3714,113 +3714,113 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleX(TextRun drawPart)
     {
-        ClipPath num = drawPart.Font.ifb.hpf();
+        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
         if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
-            num[0, 0] = num[0, 0] * 100.0;
-            num[1, 1] = num[1, 1] * 100.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
         else if (drawPart.Font.ashk > 160.0)
         {
-            num[0, 0] = num[0, 0] * 1000.0;
-            num[1, 1] = num[1, 1] * 1000.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
-        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
-        num = num * drawPart.asgd;
-        double num8 = num.asew;
-        double num9 = num.asex;
-        if (num8 == 0.0)
+        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix = fontMatrix * drawPart.asgd;
+        double width = fontMatrix.asew;
+        double height = fontMatrix.asex;
+        if (width == 0.0)
         {
-            num8 = double.MaxValue;
+            width = double.MaxValue;
         }
-        if (num9 == 0.0)
+        if (height == 0.0)
         {
-            num9 = double.MaxValue;
+            height = double.MaxValue;
         }
-        if ((num8 == num9) && (num9 == double.MaxValue))
+        if ((width == height) && (height == double.MaxValue))
         {
-            num8 = num9 = 1.0;
+            width = height = 1.0;
         }
-        return (num8 * this.ScaleX);
+        return (width * this.ScaleX);
     }
 
     protected double GetFontScaleY(TextRun drawPart)
     {
-        ClipPath num = drawPart.Font.ifb.hpf();
+        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
         if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
-            num[0, 0] = num[0, 0] * 100.0;
-            num[1, 1] = num[1, 1] * 100.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
         else if (drawPart.Font.ashk > 160.0)
         {
-            num[0, 0] = num[0, 0] * 1000.0;
-            num[1, 1] = num[1, 1] * 1000.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
-        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
-        num = num * drawPart.asgd;
-        double num8 = num.asew;
-        double num9 = num.asex;
-        if (num8 == 0.0)
+        fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix = fontMatrix * drawPart.asgd;
+        double width = fontMatrix.asew;
+        double height = fontMatrix.asex;
+        if (width == 0.0)
         {
-            num8 = double.MaxValue;
+            width = double.MaxValue;
         }
-        if (num9 == 0.0)
+        if (height == 0.0)
         {
-            num9 = double.MaxValue;
+            height = double.MaxValue;
         }
-        if ((num8 == num9) && (num9 == double.MaxValue))
+        if ((width == height) && (height == double.MaxValue))
         {
-            num8 = num9 = 1.0;
+            width = height = 1.0;
         }
-        return (num9 * this.ScaleY);
+        return (height * this.ScaleY);
     }
 
     private double ComputeGlyphY(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath num = drawPart.Font.ifb.hpf();
+        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
         if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
-            num[0, 0] = num[0, 0] * 100.0;
-            num[1, 1] = num[1, 1] * 100.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
         else if (drawPart.Font.ashk > 160.0)
         {
-            num[0, 0] = num[0, 0] * 1000.0;
-            num[1, 1] = num[1, 1] * 1000.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
-        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
-        ClipPath num7 = num * source.hpf();
-        num7[2, 0] = source[2, 0];
-        num7[2, 1] = source[2, 1];
-        double num9 = this.GetFontScaleY(drawPart);
-        double a = this.ProjectY(num7.asey, num9);
+        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        ClipPath glyphMatrix = fontMatrix * source.hpf();
+        glyphMatrix[2, 0] = source[2, 0];
+        glyphMatrix[2, 1] = source[2, 1];
+        double fontScaleY = this.GetFontScaleY(drawPart);
+        double a = this.ProjectY(glyphMatrix.asey, fontScaleY);
         return ((this.ScaleY * ((iovLocal - iouLocal) - (source[2, 1] - iouLocal))) + this.VerticalOffset) + a;
     }
 
     private double ComputeGlyphX(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath num = drawPart.Font.ifb.hpf();
+        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
         if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
-            num[0, 0] = num[0, 0] * 100.0;
-            num[1, 1] = num[1, 1] * 100.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
         else if (drawPart.Font.ashk > 160.0)
         {
-            num[0, 0] = num[0, 0] * 1000.0;
-            num[1, 1] = num[1, 1] * 1000.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
-        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
-        ClipPath num7 = num * source.hpf();
-        num7[2, 0] = source[2, 0];
-        num7[2, 1] = source[2, 1];
-        double num9 = this.GetFontScaleY(drawPart);
-        double a = this.ProjectX(num7.asey, num9);
+        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        ClipPath glyphMatrix = fontMatrix * source.hpf();
+        glyphMatrix[2, 0] = source[2, 0];
+        glyphMatrix[2, 1] = source[2, 1];
+        double fontScaleY = this.GetFontScaleY(drawPart);
+        double a = this.ProjectX(glyphMatrix.asey, fontScaleY);
         return (this.ScaleX * (source[2, 0] - iouLocal)) + a;
     }
 
@@ -3836,12 +3836,12 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private void ComputeGlyphPosition(ClipPath location, TextRun drawPart, ClipPath nextLocation, out double y, out double x, double iouLocal, double iovLocal)
     {
-        ClipPath num = location.hpf();
-        ClipPath num2 = nextLocation.hpf();
-        num[2, 0] = num[2, 0] + this.OffsetY;
-        num[2, 1] = num[2, 1] + this.OffsetX;
-        num2[2, 0] = num2[2, 0] + this.OffsetY;
-        num2[2, 1] = num2[2, 1] + this.OffsetX;
+        ClipPath current = location.hpf();
+        ClipPath next = nextLocation.hpf();
+        current[2, 0] = current[2, 0] + this.OffsetY;
+        current[2, 1] = current[2, 1] + this.OffsetX;
+        next[2, 0] = next[2, 0] + this.OffsetY;
+        next[2, 1] = next[2, 1] + this.OffsetX;
         TextRun drawPart2 = drawPart.hwv();
         drawPart2.asgd[2, 0] = drawPart2.asgd[2, 0] + this.OffsetY;
         drawPart2.asgd[2, 1] = drawPart2.asgd[2, 1] + this.OffsetX;
@@ -3850,12 +3850,12 @@ internal partial class PdfPageRenderer : PdfPageBase
         double angle = PdfUtil.DegToRad(this.PageRotation);
         double boxWidth = this.BoxRight - this.BoxLeft;
         double boxHeight = this.BoxTop - this.BoxBottom;
-        double num7 = 0.0;
-        double num8 = 0.0;
-        double num9 = (boxHeight * Math.Abs(Math.Sin(angle))) + (boxWidth * Math.Abs(Math.Cos(angle)));
-        double num10 = (boxWidth * Math.Abs(Math.Sin(angle))) + (boxHeight * Math.Abs(Math.Cos(angle)));
-        x = this.ComputeGlyphX(num2, num, drawPart2, num7, num9, iouLocal, iovLocal);
-        y = this.ComputeGlyphY(num2, num, drawPart2, num8, num10, iouLocal, iovLocal);
+        double originX = 0.0;
+        double originY = 0.0;
+        double rotatedWidth = (boxHeight * Math.Abs(Math.Sin(angle))) + (boxWidth * Math.Abs(Math.Cos(angle)));
+        double rotatedHeight = (boxWidth * Math.Abs(Math.Sin(angle))) + (boxHeight * Math.Abs(Math.Cos(angle)));
+        x = this.ComputeGlyphX(next, current, drawPart2, originX, rotatedWidth, iouLocal, iovLocal);
+        y = this.ComputeGlyphY(next, current, drawPart2, originY, rotatedHeight, iouLocal, iovLocal);
     }
 
     private void ComputeFontSize(TextRun drawPart, out double renderWidth, out double renderHeight)
@@ -3869,22 +3869,22 @@ internal partial class PdfPageRenderer : PdfPageBase
                 type = drawPart.Font.ashm.Type;
             }
         }
-        ClipPath num = drawPart.Font.ifb.hpf();
+        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
         if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (type == FontType.Type3))
         {
-            num[0, 0] = num[0, 0] * 100.0;
-            num[1, 1] = num[1, 1] * 100.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
         else
         {
-            num[0, 0] = num[0, 0] * 1000.0;
-            num[1, 1] = num[1, 1] * 1000.0;
+            fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
+            fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        num[0, 0] = num[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
-        num[1, 1] = num[1, 1] * drawPart.TextState.hzw;
-        num = num * drawPart.asgd;
-        double width = num.asew;
-        double height = num.asex;
+        fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix = fontMatrix * drawPart.asgd;
+        double width = fontMatrix.asew;
+        double height = fontMatrix.asex;
         if (width == 0.0)
         {
             width = double.MaxValue;
