@@ -958,33 +958,33 @@ internal partial class PdfPageRenderer : PdfPageBase
         {
             return;
         }
-        foreach (PdfDictionary num1 in this.ipy)
+        foreach (PdfDictionary widget in this.ipy)
         {
-            if (num1.gbp("/Widget"))
+            if (widget.gbp("/Widget"))
             {
-                if (num1["/FT"] != null)
+                if (widget["/FT"] != null)
                 {
-                    if (num1["/FT"] == "/Ch")
+                    if (widget["/FT"] == "/Ch")
                     {
                         ArrayList list = new ArrayList();
-                        if (num1["/Opt"] != null)
+                        if (widget["/Opt"] != null)
                         {
-                            string str2 = num1["/Opt"];
+                            string str2 = widget["/Opt"];
                             if (!PdfUtil.StartsWith(str2, '['))
                             {
                                 str2 = this.ObjectStore.ghb(PdfUtil.ParseInt(str2.Split(new char[] { ' ', '\n' })[0]));
                             }
-                            bool flag = false;
+                            bool inString = false;
                             string str3 = "";
                             for (int j = 0; j < str2.Length; j++)
                             {
                                 char ch = str2[j];
-                                if (!flag && (ch == '('))
+                                if (!inString && (ch == '('))
                                 {
-                                    flag = true;
+                                    inString = true;
                                     continue;
                                 }
-                                if (!flag)
+                                if (!inString)
                                 {
                                     continue;
                                 }
@@ -992,7 +992,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 {
                                     list.Add(str3);
                                     str3 = "";
-                                    flag = false;
+                                    inString = false;
                                 }
                                 else if (ch == '\\')
                                 {
@@ -1013,72 +1013,72 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         if (this.inn || this.inm || this.ino)
                         {
-                            string jpg = num1["/Rect"];
+                            string jpg = widget["/Rect"];
                             if (PdfUtil.IsIndirectReference(jpg))
                             {
                                 jpg = this.ObjectStore.gii(jpg).Trim();
                             }
                             jpg = jpg.Substring(1, jpg.Length - 2).Trim();
                             string[] strArray2 = jpg.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                            double num18 = 0.0;
-                            double num19 = 0.0;
-                            int num20 = 0;
-                            int num21 = 0;
+                            double rectX = 0.0;
+                            double rectY = 0.0;
+                            int rectWidth = 0;
+                            int rectHeight = 0;
                             if (PdfUtil.ParseDouble(strArray2[0]) < PdfUtil.ParseDouble(strArray2[2]))
                             {
-                                num18 = PdfUtil.ParseDouble(strArray2[0]) - this.BoxLeft;
-                                num20 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[2]) - PdfUtil.ParseDouble(strArray2[0])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray2[0]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray2[2]) - PdfUtil.ParseDouble(strArray2[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num18 = PdfUtil.ParseDouble(strArray2[2]) - this.BoxLeft;
-                                num20 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[0]) - PdfUtil.ParseDouble(strArray2[2])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray2[2]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray2[0]) - PdfUtil.ParseDouble(strArray2[2])) * this.ScaleX, 0);
                             }
                             if (PdfUtil.ParseDouble(strArray2[1]) < PdfUtil.ParseDouble(strArray2[3]))
                             {
-                                num19 = PdfUtil.ParseDouble(strArray2[1]) - this.BoxBottom;
-                                num21 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[3]) - PdfUtil.ParseDouble(strArray2[1])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray2[1]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray2[3]) - PdfUtil.ParseDouble(strArray2[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num19 = PdfUtil.ParseDouble(strArray2[3]) - this.BoxBottom;
-                                num21 = (int) Math.Round((PdfUtil.ParseDouble(strArray2[1]) - PdfUtil.ParseDouble(strArray2[3])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray2[3]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray2[1]) - PdfUtil.ParseDouble(strArray2[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
                                 ClipPath m = new ClipPath();
-                                m[2, 0] = num18;
-                                m[2, 1] = num19;
-                                ClipPath num22 = m.hpk(this.asis, this.asit, this.PageRotation);
-                                num18 = num22[2, 0];
-                                num19 = num22[2, 1];
+                                m[2, 0] = rectX;
+                                m[2, 1] = rectY;
+                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                rectX = rotatedMatrix[2, 0];
+                                rectY = rotatedMatrix[2, 1];
                             }
-                            num19 = this.PageHeight - num19;
-                            int num23 = this.PageRotation;
-                            if (num23 > 90)
+                            rectY = this.PageHeight - rectY;
+                            int rotation = this.PageRotation;
+                            if (rotation > 90)
                             {
-                                num23 -= 360;
+                                rotation -= 360;
                             }
-                            double num24 = this.ComputeRotationOffsetX(num23, num20, num21);
-                            double num25 = this.ComputeRotationOffsetY(num23, num20, num21);
-                            int num28 = num21 - 5;
-                            if (num28 > (int) (12.0 * this.FontScale))
+                            double rotationOffsetX = this.ComputeRotationOffsetX(rotation, rectWidth, rectHeight);
+                            double rotationOffsetY = this.ComputeRotationOffsetY(rotation, rectWidth, rectHeight);
+                            int fontSize = rectHeight - 5;
+                            if (fontSize > (int) (12.0 * this.FontScale))
                             {
-                                num28 = (int) (10.0 * this.FontScale);
+                                fontSize = (int) (10.0 * this.FontScale);
                             }
                             string str6 = "";
-                            if (num1["/DV"] != null)
+                            if (widget["/DV"] != null)
                             {
-                                str6 = PdfUtil.gtm(this.ObjectStore.gfs(num1["/DV"]));
+                                str6 = PdfUtil.gtm(this.ObjectStore.gfs(widget["/DV"]));
                             }
-                            if (num1["/V"] != null)
+                            if (widget["/V"] != null)
                             {
-                                str6 = PdfUtil.gtm(this.ObjectStore.gfs(num1["/V"]));
+                                str6 = PdfUtil.gtm(this.ObjectStore.gfs(widget["/V"]));
                             }
                             ArrayList list2 = new ArrayList();
-                            if (num1["/I"] != null)
+                            if (widget["/I"] != null)
                             {
-                                string str7 = num1["/I"];
+                                string str7 = widget["/I"];
                                 if (!PdfUtil.StartsWith(str7, '['))
                                 {
                                     str7 = this.ObjectStore.ghb(PdfUtil.ParseInt(str7.Split(new char[] { ' ', '\n' })[0]));
@@ -1092,23 +1092,23 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             if (list2.Count > 0)
                             {
-                                int num30 = 0;
+                                int optionIndex = 0;
                                 foreach (string str9 in strArray)
                                 {
-                                    str = str + "  <option style=\"font-size:" + num28.ToString() + "px;\"";
-                                    if (list2.Contains(num30))
+                                    str = str + "  <option style=\"font-size:" + fontSize.ToString() + "px;\"";
+                                    if (list2.Contains(optionIndex))
                                     {
                                         str = str + " selected";
                                     }
                                     str = str + " value=\"" + str9 + "\">" + str9 + "</option>\r\n";
-                                    num30++;
+                                    optionIndex++;
                                 }
                             }
                             else
                             {
                                 foreach (string str10 in strArray)
                                 {
-                                    str = str + "  <option style=\"font-size:" + num28.ToString() + "px;\"";
+                                    str = str + "  <option style=\"font-size:" + fontSize.ToString() + "px;\"";
                                     if (str10 == str6)
                                     {
                                         str = str + " selected";
@@ -1119,62 +1119,62 @@ internal partial class PdfPageRenderer : PdfPageBase
                             str = str + "</select></div>\r\n";
                         }
                     }
-                    else if (num1["/FT"] == "/Tx")
+                    else if (widget["/FT"] == "/Tx")
                     {
                         if (this.ina || this.inb || this.inc)
                         {
-                            string rec = num1["/Rect"];
+                            string rec = widget["/Rect"];
                             if (PdfUtil.IsIndirectReference(rec))
                             {
                                 rec = this.ObjectStore.gii(rec).Trim();
                             }
                             rec = rec.Substring(1, rec.Length - 2).Trim();
                             string[] strArray4 = rec.Split(new char[] { ' ', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                            double num31 = 0.0;
-                            double num32 = 0.0;
-                            int num33 = 0;
-                            int num34 = 0;
+                            double rectX = 0.0;
+                            double rectY = 0.0;
+                            int rectWidth = 0;
+                            int rectHeight = 0;
                             if (PdfUtil.ParseDouble(strArray4[0]) < PdfUtil.ParseDouble(strArray4[2]))
                             {
-                                num31 = PdfUtil.ParseDouble(strArray4[0]) - this.BoxLeft;
-                                num33 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[2]) - PdfUtil.ParseDouble(strArray4[0])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray4[0]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray4[2]) - PdfUtil.ParseDouble(strArray4[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num31 = PdfUtil.ParseDouble(strArray4[2]) - this.BoxLeft;
-                                num33 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[0]) - PdfUtil.ParseDouble(strArray4[2])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray4[2]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray4[0]) - PdfUtil.ParseDouble(strArray4[2])) * this.ScaleX, 0);
                             }
                             if (PdfUtil.ParseDouble(strArray4[1]) < PdfUtil.ParseDouble(strArray4[3]))
                             {
-                                num32 = PdfUtil.ParseDouble(strArray4[1]) - this.BoxBottom;
-                                num34 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[3]) - PdfUtil.ParseDouble(strArray4[1])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray4[1]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray4[3]) - PdfUtil.ParseDouble(strArray4[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num32 = PdfUtil.ParseDouble(strArray4[3]) - this.BoxBottom;
-                                num34 = (int) Math.Round((PdfUtil.ParseDouble(strArray4[1]) - PdfUtil.ParseDouble(strArray4[3])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray4[3]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray4[1]) - PdfUtil.ParseDouble(strArray4[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
                                 ClipPath m = new ClipPath();
-                                m[2, 0] = num31;
-                                m[2, 1] = num32;
-                                ClipPath num35 = m.hpk(this.asis, this.asit, this.PageRotation);
-                                num31 = num35[2, 0];
-                                num32 = num35[2, 1];
+                                m[2, 0] = rectX;
+                                m[2, 1] = rectY;
+                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                rectX = rotatedMatrix[2, 0];
+                                rectY = rotatedMatrix[2, 1];
                             }
-                            num32 = this.PageHeight - num32;
-                            int num36 = this.PageRotation;
-                            if (num36 > 90)
+                            rectY = this.PageHeight - rectY;
+                            int rotation = this.PageRotation;
+                            if (rotation > 90)
                             {
-                                num36 -= 360;
+                                rotation -= 360;
                             }
-                            double num37 = this.ComputeRotationOffsetX(num36, num33, num34);
-                            double num38 = this.ComputeRotationOffsetY(num36, num33, num34);
-                            string str11 = this.ObjectStore.gfs(num1["/DV"]);
+                            double rotationOffsetX = this.ComputeRotationOffsetX(rotation, rectWidth, rectHeight);
+                            double rotationOffsetY = this.ComputeRotationOffsetY(rotation, rectWidth, rectHeight);
+                            string str11 = this.ObjectStore.gfs(widget["/DV"]);
                             if ((str11 == null) || (str11.Trim().Length == 0))
                             {
-                                str11 = this.ObjectStore.gfs(num1["/V"]);
+                                str11 = this.ObjectStore.gfs(widget["/V"]);
                             }
                             if (str11 == null)
                             {
@@ -1182,96 +1182,96 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                         }
                     }
-                    else if (num1["/FT"] == "/Btn")
+                    else if (widget["/FT"] == "/Btn")
                     {
-                        if ((num1["/Ff"] != null) && ((PdfUtil.ParseInt(num1["/Ff"]) & 0x10000) != 0))
+                        if ((widget["/Ff"] != null) && ((PdfUtil.ParseInt(widget["/Ff"]) & 0x10000) != 0))
                         {
-                            if (num1["/MK"] != null)
+                            if (widget["/MK"] != null)
                             {
-                                new PdfDictionary(num1["/MK"]);
+                                new PdfDictionary(widget["/MK"]);
                             }
                             if (this.ing || this.inh || this.ini)
                             {
-                                string err = num1["/Rect"];
+                                string err = widget["/Rect"];
                                 if (PdfUtil.IsIndirectReference(err))
                                 {
                                     err = this.ObjectStore.gii(err).Trim();
                                 }
                                 err = err.Substring(1, err.Length - 2).Trim();
                                 string[] strArray5 = err.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                                double num43 = 0.0;
-                                double num44 = 0.0;
-                                int num45 = 0;
-                                int num46 = 0;
+                                double rectX = 0.0;
+                                double rectY = 0.0;
+                                int rectWidth = 0;
+                                int rectHeight = 0;
                                 if (PdfUtil.ParseDouble(strArray5[0]) < PdfUtil.ParseDouble(strArray5[2]))
                                 {
-                                    num43 = PdfUtil.ParseDouble(strArray5[0]) - this.BoxLeft;
-                                    num45 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[2]) - PdfUtil.ParseDouble(strArray5[0])) * this.ScaleX, 0);
+                                    rectX = PdfUtil.ParseDouble(strArray5[0]) - this.BoxLeft;
+                                    rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray5[2]) - PdfUtil.ParseDouble(strArray5[0])) * this.ScaleX, 0);
                                 }
                                 else
                                 {
-                                    num43 = PdfUtil.ParseDouble(strArray5[2]) - this.BoxLeft;
-                                    num45 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[0]) - PdfUtil.ParseDouble(strArray5[2])) * this.ScaleX, 0);
+                                    rectX = PdfUtil.ParseDouble(strArray5[2]) - this.BoxLeft;
+                                    rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray5[0]) - PdfUtil.ParseDouble(strArray5[2])) * this.ScaleX, 0);
                                 }
                                 if (PdfUtil.ParseDouble(strArray5[1]) < PdfUtil.ParseDouble(strArray5[3]))
                                 {
-                                    num44 = PdfUtil.ParseDouble(strArray5[1]) - this.BoxBottom;
-                                    num46 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[3]) - PdfUtil.ParseDouble(strArray5[1])) * this.ScaleY, 0);
+                                    rectY = PdfUtil.ParseDouble(strArray5[1]) - this.BoxBottom;
+                                    rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray5[3]) - PdfUtil.ParseDouble(strArray5[1])) * this.ScaleY, 0);
                                 }
                                 else
                                 {
-                                    num44 = PdfUtil.ParseDouble(strArray5[3]) - this.BoxBottom;
-                                    num46 = (int) Math.Round((PdfUtil.ParseDouble(strArray5[1]) - PdfUtil.ParseDouble(strArray5[3])) * this.ScaleY, 0);
+                                    rectY = PdfUtil.ParseDouble(strArray5[3]) - this.BoxBottom;
+                                    rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray5[1]) - PdfUtil.ParseDouble(strArray5[3])) * this.ScaleY, 0);
                                 }
                                 if (this.ips)
                                 {
                                     ClipPath m = new ClipPath();
-                                    m[2, 0] = num43;
-                                    m[2, 1] = num44;
-                                    ClipPath num47 = m.hpk(this.asis, this.asit, this.PageRotation);
-                                    num43 = num47[2, 0];
-                                    num44 = num47[2, 1];
+                                    m[2, 0] = rectX;
+                                    m[2, 1] = rectY;
+                                    ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                    rectX = rotatedMatrix[2, 0];
+                                    rectY = rotatedMatrix[2, 1];
                                 }
-                                num44 = this.PageHeight - num44;
-                                int num48 = this.PageRotation;
-                                if (num48 > 90)
+                                rectY = this.PageHeight - rectY;
+                                int rotation = this.PageRotation;
+                                if (rotation > 90)
                                 {
-                                    num48 -= 360;
+                                    rotation -= 360;
                                 }
-                                double num49 = this.ComputeRotationOffsetX(num48, num45, num46);
-                                double num50 = this.ComputeRotationOffsetY(num48, num45, num46);
+                                double rotationOffsetX = this.ComputeRotationOffsetX(rotation, rectWidth, rectHeight);
+                                double rotationOffsetY = this.ComputeRotationOffsetY(rotation, rectWidth, rectHeight);
                             }
                         }
                         else if (this.ind || this.ine || this.inf)
                         {
-                            string jpg2 = num1["/Rect"];
+                            string jpg2 = widget["/Rect"];
                             if (PdfUtil.IsIndirectReference(jpg2))
                             {
                                 jpg2 = this.ObjectStore.gii(jpg2).Trim();
                             }
                             double[] numArray2 = PdfUtil.gwy(jpg2);
-                            double num55 = numArray2[0];
-                            double num56 = numArray2[1];
-                            int num57 = (int) numArray2[2];
-                            int num58 = (int) numArray2[3];
+                            double rectX = numArray2[0];
+                            double rectY = numArray2[1];
+                            int rectWidth = (int) numArray2[2];
+                            int rectHeight = (int) numArray2[3];
                             if (this.ips)
                             {
                                 ClipPath m = new ClipPath();
-                                m[2, 0] = num55;
-                                m[2, 1] = num56;
-                                ClipPath num59 = m.hpk(this.asis, this.asit, this.PageRotation);
-                                num55 = num59[2, 0];
-                                num56 = num59[2, 1];
+                                m[2, 0] = rectX;
+                                m[2, 1] = rectY;
+                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                rectX = rotatedMatrix[2, 0];
+                                rectY = rotatedMatrix[2, 1];
                             }
-                            num56 = this.PageHeight - num56;
-                            int num60 = this.PageRotation;
-                            if (num60 > 90)
+                            rectY = this.PageHeight - rectY;
+                            int rotation = this.PageRotation;
+                            if (rotation > 90)
                             {
-                                num60 -= 360;
+                                rotation -= 360;
                             }
-                            double num61 = this.ComputeRotationOffsetX(num60, num57, num58);
-                            double num62 = this.ComputeRotationOffsetY(num60, num57, num58);
-                            if (((num1["/AS"] != null) && (num1["/AS"] != "/Off")) || ((num1["/V"] != null) && (num1["/V"] != "/Off")))
+                            double rotationOffsetX = this.ComputeRotationOffsetX(rotation, rectWidth, rectHeight);
+                            double rotationOffsetY = this.ComputeRotationOffsetY(rotation, rectWidth, rectHeight);
+                            if (((widget["/AS"] != null) && (widget["/AS"] != "/Off")) || ((widget["/V"] != null) && (widget["/V"] != "/Off")))
                             {
                                 str = str + " checked=\"true\"";
                             }
@@ -1279,67 +1279,67 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                     }
                 }
-                else if (num1["/Parent"] != null)
+                else if (widget["/Parent"] != null)
                 {
-                    string str12 = num1["/Parent"];
+                    string str12 = widget["/Parent"];
                     str12 = str12.Split(new char[] { ' ', '\n' })[0];
-                    PdfDictionary num65 = this.ObjectStore.ggf(PdfUtil.ParseInt(str12));
-                    if (num65["/FT"] == "/Tx")
+                    PdfDictionary parentField = this.ObjectStore.ggf(PdfUtil.ParseInt(str12));
+                    if (parentField["/FT"] == "/Tx")
                     {
                         if (this.ina || this.inb || this.inc)
                         {
-                            string rec = num1["/Rect"];
+                            string rec = widget["/Rect"];
                             if (PdfUtil.IsIndirectReference(rec))
                             {
                                 rec = this.ObjectStore.gii(rec).Trim();
                             }
                             rec = rec.Substring(1, rec.Length - 2).Trim();
                             string[] strArray6 = rec.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                            double num66 = 0.0;
-                            double num67 = 0.0;
-                            int num68 = 0;
-                            int num69 = 0;
+                            double rectX = 0.0;
+                            double rectY = 0.0;
+                            int rectWidth = 0;
+                            int rectHeight = 0;
                             if (PdfUtil.ParseDouble(strArray6[0]) < PdfUtil.ParseDouble(strArray6[2]))
                             {
-                                num66 = PdfUtil.ParseDouble(strArray6[0]) - this.BoxLeft;
-                                num68 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[2]) - PdfUtil.ParseDouble(strArray6[0])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray6[0]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray6[2]) - PdfUtil.ParseDouble(strArray6[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num66 = PdfUtil.ParseDouble(strArray6[2]) - this.BoxLeft;
-                                num68 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[0]) - PdfUtil.ParseDouble(strArray6[2])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray6[2]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray6[0]) - PdfUtil.ParseDouble(strArray6[2])) * this.ScaleX, 0);
                             }
                             if (PdfUtil.ParseDouble(strArray6[1]) < PdfUtil.ParseDouble(strArray6[3]))
                             {
-                                num67 = PdfUtil.ParseDouble(strArray6[1]) - this.BoxBottom;
-                                num69 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[3]) - PdfUtil.ParseDouble(strArray6[1])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray6[1]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray6[3]) - PdfUtil.ParseDouble(strArray6[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num67 = PdfUtil.ParseDouble(strArray6[3]) - this.BoxBottom;
-                                num69 = (int) Math.Round((PdfUtil.ParseDouble(strArray6[1]) - PdfUtil.ParseDouble(strArray6[3])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray6[3]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray6[1]) - PdfUtil.ParseDouble(strArray6[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
                                 ClipPath m = new ClipPath();
-                                m[2, 0] = num66;
-                                m[2, 1] = num67;
-                                ClipPath num70 = m.hpk(this.asis, this.asit, this.PageRotation);
-                                num66 = num70[2, 0];
-                                num67 = num70[2, 1];
+                                m[2, 0] = rectX;
+                                m[2, 1] = rectY;
+                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                rectX = rotatedMatrix[2, 0];
+                                rectY = rotatedMatrix[2, 1];
                             }
-                            num67 = this.PageHeight - num67;
-                            int num71 = this.PageRotation;
-                            if (num71 > 90)
+                            rectY = this.PageHeight - rectY;
+                            int rotation = this.PageRotation;
+                            if (rotation > 90)
                             {
-                                num71 -= 360;
+                                rotation -= 360;
                             }
-                            double num72 = this.ComputeRotationOffsetX(num71, num68, num69);
-                            double num73 = this.ComputeRotationOffsetY(num71, num68, num69);
-                            string str14 = this.ObjectStore.gfs(num65["/DV"]);
+                            double rotationOffsetX = this.ComputeRotationOffsetX(rotation, rectWidth, rectHeight);
+                            double rotationOffsetY = this.ComputeRotationOffsetY(rotation, rectWidth, rectHeight);
+                            string str14 = this.ObjectStore.gfs(parentField["/DV"]);
                             if ((str14 == null) || (str14.Trim().Length == 0))
                             {
-                                str14 = this.ObjectStore.gfs(num65["/V"]);
+                                str14 = this.ObjectStore.gfs(parentField["/V"]);
                             }
                             if (str14 == null)
                             {
@@ -1347,63 +1347,63 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                         }
                     }
-                    else if ((num65["/Ff"] != null) && ((PdfUtil.ParseInt(num65["/Ff"]) & 0x8000) != 0))
+                    else if ((parentField["/Ff"] != null) && ((PdfUtil.ParseInt(parentField["/Ff"]) & 0x8000) != 0))
                     {
-                        if (num1["/MK"] != null)
+                        if (widget["/MK"] != null)
                         {
-                            new PdfDictionary(num1["/MK"]);
+                            new PdfDictionary(widget["/MK"]);
                         }
                         if (this.inj || this.ink || this.inl)
                         {
-                            string key = num1["/Rect"];
+                            string key = widget["/Rect"];
                             if (PdfUtil.IsIndirectReference(key))
                             {
                                 key = this.ObjectStore.gii(key).Trim();
                             }
                             key = key.Substring(1, key.Length - 2).Trim();
                             string[] strArray7 = key.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                            double num77 = 0.0;
-                            double num78 = 0.0;
-                            int num79 = 0;
-                            int num80 = 0;
+                            double rectX = 0.0;
+                            double rectY = 0.0;
+                            int rectWidth = 0;
+                            int rectHeight = 0;
                             if (PdfUtil.ParseDouble(strArray7[0]) < PdfUtil.ParseDouble(strArray7[2]))
                             {
-                                num77 = PdfUtil.ParseDouble(strArray7[0]) - this.BoxLeft;
-                                num79 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[2]) - PdfUtil.ParseDouble(strArray7[0])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray7[0]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray7[2]) - PdfUtil.ParseDouble(strArray7[0])) * this.ScaleX, 0);
                             }
                             else
                             {
-                                num77 = PdfUtil.ParseDouble(strArray7[2]) - this.BoxLeft;
-                                num79 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[0]) - PdfUtil.ParseDouble(strArray7[2])) * this.ScaleX, 0);
+                                rectX = PdfUtil.ParseDouble(strArray7[2]) - this.BoxLeft;
+                                rectWidth = (int) Math.Round((PdfUtil.ParseDouble(strArray7[0]) - PdfUtil.ParseDouble(strArray7[2])) * this.ScaleX, 0);
                             }
                             if (PdfUtil.ParseDouble(strArray7[1]) < PdfUtil.ParseDouble(strArray7[3]))
                             {
-                                num78 = PdfUtil.ParseDouble(strArray7[1]) - this.BoxBottom;
-                                num80 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[3]) - PdfUtil.ParseDouble(strArray7[1])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray7[1]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray7[3]) - PdfUtil.ParseDouble(strArray7[1])) * this.ScaleY, 0);
                             }
                             else
                             {
-                                num78 = PdfUtil.ParseDouble(strArray7[3]) - this.BoxBottom;
-                                num80 = (int) Math.Round((PdfUtil.ParseDouble(strArray7[1]) - PdfUtil.ParseDouble(strArray7[3])) * this.ScaleY, 0);
+                                rectY = PdfUtil.ParseDouble(strArray7[3]) - this.BoxBottom;
+                                rectHeight = (int) Math.Round((PdfUtil.ParseDouble(strArray7[1]) - PdfUtil.ParseDouble(strArray7[3])) * this.ScaleY, 0);
                             }
                             if (this.ips)
                             {
                                 ClipPath m = new ClipPath();
-                                m[2, 0] = num77;
-                                m[2, 1] = num78;
-                                ClipPath num81 = m.hpk(this.asis, this.asit, this.PageRotation);
-                                num77 = num81[2, 0];
-                                num78 = num81[2, 1];
+                                m[2, 0] = rectX;
+                                m[2, 1] = rectY;
+                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                rectX = rotatedMatrix[2, 0];
+                                rectY = rotatedMatrix[2, 1];
                             }
-                            num78 = this.PageHeight - num78;
-                            int num82 = this.PageRotation;
-                            if (num82 > 90)
+                            rectY = this.PageHeight - rectY;
+                            int rotation = this.PageRotation;
+                            if (rotation > 90)
                             {
-                                num82 -= 360;
+                                rotation -= 360;
                             }
-                            double num83 = this.ComputeRotationOffsetX(num82, num79, num80);
-                            double num84 = this.ComputeRotationOffsetY(num82, num79, num80);
-                            if (((num1["/AS"] != null) && (num1["/AS"] != "/Off")) || ((num1["/V"] != null) && (num1["/V"] != "/Off")))
+                            double rotationOffsetX = this.ComputeRotationOffsetX(rotation, rectWidth, rectHeight);
+                            double rotationOffsetY = this.ComputeRotationOffsetY(rotation, rectWidth, rectHeight);
+                            if (((widget["/AS"] != null) && (widget["/AS"] != "/Off")) || ((widget["/V"] != null) && (widget["/V"] != "/Off")))
                             {
                                 str = str + " checked=\"true\"";
                             }
