@@ -2720,15 +2720,15 @@ internal partial class PdfPageRenderer : PdfPageBase
         FontStyle fontStyle = FontStyle.Regular;
         if (face == null)
         {
-            foreach (PdfUtil.FontFlag flag2 in Enum.GetValues(typeof(PdfUtil.FontFlag)))
+            foreach (PdfUtil.FontFlag fontFlag in Enum.GetValues(typeof(PdfUtil.FontFlag)))
             {
-                if (PdfUtil.HasFlag(a.Font, flag2))
+                if (PdfUtil.HasFlag(a.Font, fontFlag))
                 {
-                    if (flag2 == PdfUtil.FontFlag.ForceBold)
+                    if (fontFlag == PdfUtil.FontFlag.ForceBold)
                     {
                         fontStyle |= FontStyle.Bold;
                     }
-                    if (flag2 == PdfUtil.FontFlag.Italic)
+                    if (fontFlag == PdfUtil.FontFlag.Italic)
                     {
                         fontStyle |= FontStyle.Italic;
                     }
@@ -2746,18 +2746,18 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 fontStyle = FontStyle.Italic;
             }
-            bool flag4 = fontFamily.IsStyleAvailable(FontStyle.Bold);
-            if (!fontFamily.IsStyleAvailable(fontStyle) & flag4)
+            bool styleAvailable = fontFamily.IsStyleAvailable(FontStyle.Bold);
+            if (!fontFamily.IsStyleAvailable(fontStyle) & styleAvailable)
             {
                 fontStyle = FontStyle.Bold;
             }
-            flag4 = fontFamily.IsStyleAvailable(FontStyle.Italic);
-            if (!fontFamily.IsStyleAvailable(fontStyle) & flag4)
+            styleAvailable = fontFamily.IsStyleAvailable(FontStyle.Italic);
+            if (!fontFamily.IsStyleAvailable(fontStyle) & styleAvailable)
             {
                 fontStyle = FontStyle.Italic;
             }
-            flag4 = fontFamily.IsStyleAvailable(FontStyle.Bold | FontStyle.Italic);
-            if (!fontFamily.IsStyleAvailable(fontStyle) & flag4)
+            styleAvailable = fontFamily.IsStyleAvailable(FontStyle.Bold | FontStyle.Italic);
+            if (!fontFamily.IsStyleAvailable(fontStyle) & styleAvailable)
             {
                 fontStyle = FontStyle.Bold | FontStyle.Italic;
             }
@@ -2788,20 +2788,20 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if (a.TextState.hzw < 0.0)
         {
-            ClipPath num8 = new ClipPath();
-            num8[0, 0] = -1.0;
-            num8[0, 1] = 0.0;
-            num8[1, 0] = 0.0;
-            num8[1, 1] = -1.0;
-            source = num8 * source;
+            ClipPath mirror = new ClipPath();
+            mirror[0, 0] = -1.0;
+            mirror[0, 1] = 0.0;
+            mirror[1, 0] = 0.0;
+            mirror[1, 1] = -1.0;
+            source = mirror * source;
         }
         double posY = 0.0;
         double posX = 0.0;
         uint glyphIndex = (uint) ((a.Font.ashe == -1) ? 0 : (a.Font.ashe - 1));
-        double num9 = 0.0;
+        double advanceSum = 0.0;
         for (int position2 = 0; position2 < a.hvq.Count; position2++)
         {
-            num9 += a.hvq[position2];
+            advanceSum += a.hvq[position2];
         }
 
         for (int j = 0; j < a.hvq.Count; j++)
@@ -2822,11 +2822,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                 horizonalScale = a.Font.ashk * a.TextState.hzw * a.Font.ifb[0, 0];
             }
             FontType type = a.Font.Type;
-            if ((num9 == 0.0) && (horizonalScale == 0.0) && (type != FontType.Type3))
+            if ((advanceSum == 0.0) && (horizonalScale == 0.0) && (type != FontType.Type3))
             {
                 horizonalScale = a.TextState.hzw;
             }
-            double num15 = 0.0;
+            double shiftX = 0.0;
             double deltaY = 0.0;
             if (a.TextState.hzt < 0.0)
             {
@@ -2836,7 +2836,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
                 else
                 {
-                    num15 = -horizonalScale - a.TextState.hzr;
+                    shiftX = -horizonalScale - a.TextState.hzr;
                 }
             }
             else if (a.Font.ashn)
@@ -2845,9 +2845,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             else
             {
-                num15 = horizonalScale - a.TextState.hzr;
+                shiftX = horizonalScale - a.TextState.hzr;
             }
-            source = source.hpg(num15, deltaY);
+            source = source.hpg(shiftX, deltaY);
             if (type == FontType.Type0)
             {
                 if (a.Font.ashm != null)
@@ -3440,71 +3440,71 @@ internal partial class PdfPageRenderer : PdfPageBase
 
                     if (charImage != null)
                     {
-                        double num52 = Math.Round(location.asez, 2);
-                        double num53 = (num52 * 3.141592653589793) / 180.0;
-                        double num54 = charImage.icu;
-                        double num55 = -1.0 * charImage.icv;
+                        double angle = Math.Round(location.asez, 2);
+                        double angleRadians = (angle * 3.141592653589793) / 180.0;
+                        double glyphOffsetX = charImage.icu;
+                        double glyphOffsetY = -1.0 * charImage.icv;
                         bool flag19 = location.asfc;
                         bool flag20 = location.asfb;
-                        if (num52 == 0.0)
+                        if (angle == 0.0)
                         {
                             if (flag19)
                             {
-                                num54 -= charImage.icu;
+                                glyphOffsetX -= charImage.icu;
                             }
                             if (flag20)
                             {
-                                num55 = 0.0;
+                                glyphOffsetY = 0.0;
                             }
                         }
-                        else if ((num52 >= 0.0) && (num52 <= 90.0))
+                        else if ((angle >= 0.0) && (angle <= 90.0))
                         {
                             if (location.asfb)
                             {
-                                num54 -= charImage.icu * Math.Cos(num53);
+                                glyphOffsetX -= charImage.icu * Math.Cos(angleRadians);
                             }
                             else
                             {
-                                num54 = charImage.icv * Math.Sin(num53);
+                                glyphOffsetX = charImage.icv * Math.Sin(angleRadians);
                             }
-                            num55 = (-1.0 * charImage.icv) * Math.Cos(num53);
+                            glyphOffsetY = (-1.0 * charImage.icv) * Math.Cos(angleRadians);
                         }
-                        else if ((num52 < 0.0) && (num52 >= -90.0))
+                        else if ((angle < 0.0) && (angle >= -90.0))
                         {
                             if (location.asfb)
                             {
-                                num54 -= charImage.icu * Math.Cos(num53);
+                                glyphOffsetX -= charImage.icu * Math.Cos(angleRadians);
                             }
                             else
                             {
-                                num54 = charImage.icv * Math.Sin(num53);
+                                glyphOffsetX = charImage.icv * Math.Sin(angleRadians);
                             }
-                            num55 = ((-1.0 * charImage.icv) * Math.Cos(num53)) + (charImage.icu * Math.Sin(num53));
+                            glyphOffsetY = ((-1.0 * charImage.icv) * Math.Cos(angleRadians)) + (charImage.icu * Math.Sin(angleRadians));
                         }
-                        else if ((num52 < -90.0) && (num52 >= -180.0))
+                        else if ((angle < -90.0) && (angle >= -180.0))
                         {
-                            double num59 = ((180.0 + num52) * 3.141592653589793) / 180.0;
-                            num55 = (-1.0 * charImage.icu) * Math.Sin(num59);
-                            num54 = ((-1.0 * charImage.icu) * Math.Cos(num59)) - (charImage.icv * Math.Sin(num59));
+                            double reducedRadians = ((180.0 + angle) * 3.141592653589793) / 180.0;
+                            glyphOffsetY = (-1.0 * charImage.icu) * Math.Sin(reducedRadians);
+                            glyphOffsetX = ((-1.0 * charImage.icu) * Math.Cos(reducedRadians)) - (charImage.icv * Math.Sin(reducedRadians));
                             if (location.asfb)
                             {
-                                num54 += (charImage.icu * Math.Cos(num59)) + (charImage.icv * Math.Sin(num59));
+                                glyphOffsetX += (charImage.icu * Math.Cos(reducedRadians)) + (charImage.icv * Math.Sin(reducedRadians));
                             }
                             if (location.asfc)
                             {
-                                num55 += (charImage.icv * Math.Cos(num59)) - (charImage.icu * Math.Sin(num59));
+                                glyphOffsetY += (charImage.icv * Math.Cos(reducedRadians)) - (charImage.icu * Math.Sin(reducedRadians));
                             }
                         }
-                        else if ((num52 < -180.0) && (num52 >= -270.0))
+                        else if ((angle < -180.0) && (angle >= -270.0))
                         {
-                            double num60 = ((270.0 + num52) * 3.141592653589793) / 180.0;
-                            num54 = (-1.0 * charImage.icu) * Math.Sin(num60);
-                            num55 = 0.0;
+                            double reducedRadians = ((270.0 + angle) * 3.141592653589793) / 180.0;
+                            glyphOffsetX = (-1.0 * charImage.icu) * Math.Sin(reducedRadians);
+                            glyphOffsetY = 0.0;
                         }
-                        double num57 = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        double num58 = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        posX = ((location.aseu - num58) * this.ScaleX) + num54;
-                        double y = ((this.PageHeight - (location.asev - num57)) * this.ScaleY) + num55 + this.VerticalOffset;
+                        double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        posX = ((location.aseu - offsetX) * this.ScaleX) + glyphOffsetX;
+                        double y = ((this.PageHeight - (location.asev - offsetY)) * this.ScaleY) + glyphOffsetY + this.VerticalOffset;
                         if (source.asey != 0)
                         {
                             if (a.TextState.hzw < 0.0)
@@ -3548,19 +3548,19 @@ internal partial class PdfPageRenderer : PdfPageBase
                             graphics.DrawImage(charImage.ict, 0, 0);
                             graphics.ResetTransform();
                             graphics.Dispose();
-                            AffineMatrix num61 = new AffineMatrix();
+                            AffineMatrix glyphTransform = new AffineMatrix();
                             if (source.asey != 0)
                             {
-                                num61.ibl(source.asez, MatrixOrder.Prepend);
+                                glyphTransform.ibl(source.asez, MatrixOrder.Prepend);
                             }
-                            num61.ibp(posX, posY + this.VerticalOffset, MatrixOrder.Append);
-                            num61.ibs(sizeScale, heightRatio, MatrixOrder.Prepend);
+                            glyphTransform.ibp(posX, posY + this.VerticalOffset, MatrixOrder.Append);
+                            glyphTransform.ibs(sizeScale, heightRatio, MatrixOrder.Prepend);
                             if (this.textClipPath == null)
                             {
                                 this.textClipPath = new GraphicsPath();
                             }
                             GraphicsPath path = new GlyphOutlineDecomposer().Decompose(glyph);
-                            path.Transform(num61.ibt());
+                            path.Transform(glyphTransform.ibt());
                             if (path.PointCount > 0)
                             {
                                 this.textClipPath.AddPath(path, false);
