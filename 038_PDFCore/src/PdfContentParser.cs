@@ -308,7 +308,7 @@ internal partial class PdfContentParser
             else if (parts[0] == "[/ICCBased" && parts.Length >= 4 && parts[3][0] == 'R')
             {
                 int objectNumber = PdfUtil.ParseInt(parts[1]);
-                space = PdfUtil.resolveICCColorSpace(document.ggl(objectNumber).arzl);
+                space = PdfUtil.resolveICCColorSpace(document.ggl(objectNumber).Dictionary);
             }
             else if (parts[0] == "[/Indexed")
             {
@@ -450,7 +450,7 @@ internal partial class PdfContentParser
         {
             foreach (var font in fonts.Values)
             {
-                if ((font.Type == FontType.CIDFontType2 && !font.arzl.Contains("/CIDToGIDMap")) || (font.ashm != null && font.ashm.Type == FontType.CIDFontType2 && !font.ashm.arzl.Contains("/CIDToGIDMap")))
+                if ((font.Type == FontType.CIDFontType2 && !font.Dictionary.Contains("/CIDToGIDMap")) || (font.ashm != null && font.ashm.Type == FontType.CIDFontType2 && !font.ashm.Dictionary.Contains("/CIDToGIDMap")))
                 {
                     document.aryd = false;
                     document.gei(ParseMessages.gql);
@@ -459,7 +459,7 @@ internal partial class PdfContentParser
                 {
                     if (font.igk == null)
                     {
-                        if (font.arzl["/Encoding"] != "/Identity-H" && font.arzl["/Encoding"] != "/Identity-V")
+                        if (font.Dictionary["/Encoding"] != "/Identity-H" && font.Dictionary["/Encoding"] != "/Identity-V")
                         {
                             document.aryd = false;
                             document.gei(ParseMessages.gqm);
@@ -485,9 +485,9 @@ internal partial class PdfContentParser
                 }
                 if (font.Type == FontType.Type0 || font.Type == FontType.CIDFontType0 || font.Type == FontType.CIDFontType2)
                 {
-                    if (font.arzm == null)
+                    if (font.Data == null)
                     {
-                        if (font.ashm == null || font.ashm.arzm == null)
+                        if (font.ashm == null || font.ashm.Data == null)
                         {
                             if (font.ashc == null || !font.ashc.Contains("/FontFile") && !font.ashc.Contains("/FontFile2") && !font.ashc.Contains("/FontFile3"))
                             {
@@ -527,14 +527,14 @@ internal partial class PdfContentParser
             {
                 int objectNumber = PdfUtil.ParseReference(contents);
                 contentObject = document.ggl(objectNumber);
-                if (contentObject.arzl == null)
+                if (contentObject.Dictionary == null)
                 {
-                    contents = PdfUtil.BytestoString(contentObject.arzm);
+                    contents = PdfUtil.BytestoString(contentObject.Data);
                     contents = PdfUtil.ShrinkContinuousSpacesAndNewLines(contents).Trim();
                 }
-                else if (contentObject.arzl["/ObjectAsArray"] != null)
+                else if (contentObject.Dictionary["/ObjectAsArray"] != null)
                 {
-                    contents = contentObject.arzl["/ObjectAsArray"];
+                    contents = contentObject.Dictionary["/ObjectAsArray"];
                 }
                 else
                 {
@@ -544,7 +544,7 @@ internal partial class PdfContentParser
             foreach (PdfObjectRef reference in PdfUtil.CreatePDFObjectReferencesArrayFromString(contents, document))
             {
                 PdfObject part;
-                if (contentObject != null && contentObject.arzk == reference.gir.gjt)
+                if (contentObject != null && contentObject.Id == reference.gir.gjt)
                 {
                     part = contentObject;
                 }
@@ -552,10 +552,10 @@ internal partial class PdfContentParser
                 {
                     part = document.ggl(reference.gir.gjt);
                 }
-                if (part.arzm != null && part.arzm.Length > 0)
+                if (part.Data != null && part.Data.Length > 0)
                 {
                     byte[] data = StreamDecoder.gqs(part, document);
-                    var range = new CellLayout(part.arzk, (int)stream.Length, (int)(stream.Length + data.Length));
+                    var range = new CellLayout(part.Id, (int)stream.Length, (int)(stream.Length + data.Length));
                     ranges.Add(range);
                     stream.Write(data, 0, data.Length);
                 }
@@ -1108,21 +1108,21 @@ internal partial class PdfContentParser
             {
                 continue;
             }
-            if (ProcessTransparencyGroups && form.arzl["/Group"] != null)
+            if (ProcessTransparencyGroups && form.Dictionary["/Group"] != null)
             {
                 if (formHandler != null)
                 {
                     FieldColors state = context.hrm.hol();
                     TextRun[] groupRuns = null;
-                    if (activeForms.Add(form.arzk))
+                    if (activeForms.Add(form.Id))
                     {
                         try
                         {
-                            groupRuns = formHandler(this, form.arzl, form.arzk, ref document, context);
+                            groupRuns = formHandler(this, form.Dictionary, form.Id, ref document, context);
                         }
                         finally
                         {
-                            activeForms.Remove(form.arzk);
+                            activeForms.Remove(form.Id);
                         }
                     }
                     if (groupRuns != null)
@@ -1135,10 +1135,10 @@ internal partial class PdfContentParser
                             {
                                 run.ColorState = state.hol();
                             }
-                            if (!matrixApplied && form.arzl["/Matrix"] != null)
+                            if (!matrixApplied && form.Dictionary["/Matrix"] != null)
                             {
                                 matrixApplied = true;
-                                string matrix = form.arzl["/Matrix"];
+                                string matrix = form.Dictionary["/Matrix"];
                                 if (matrix.Length > 2)
                                 {
                                     matrix = matrix.Substring(1, matrix.Length - 2).Trim();
@@ -1158,7 +1158,7 @@ internal partial class PdfContentParser
             }
             else
             {
-                Dictionary<string, PdfFont> formFonts = LoadFonts(form.arzl, ref document, fontDirectory);
+                Dictionary<string, PdfFont> formFonts = LoadFonts(form.Dictionary, ref document, fontDirectory);
                 if (formFonts == null)
                 {
                     formFonts = fonts;
@@ -1166,9 +1166,9 @@ internal partial class PdfContentParser
                 var formContext = new AppearanceContext(ref document, fontDirectory, formFonts, pageRotation, pageWidth, pageHeight, scaleX, scaleY, boxLeft, boxBottom, boxRight, boxTop, offsetX, offsetY, detailed);
                 formContext.hrl = context.hrl;
                 formContext.hrm = context.hrm.hol();
-                if (form.arzl["/Resources"] != null)
+                if (form.Dictionary["/Resources"] != null)
                 {
-                    string value = form.arzl["/Resources"];
+                    string value = form.Dictionary["/Resources"];
                     PdfDictionary resources = null;
                     int objectNumber = 0;
                     string[] parts = value.Split(' ');
@@ -1178,7 +1178,7 @@ internal partial class PdfContentParser
                     }
                     else
                     {
-                        resources = new PdfDictionary(form.arzl["/Resources"]);
+                        resources = new PdfDictionary(form.Dictionary["/Resources"]);
                     }
                     if (resources["/ExtGState"] != null)
                     {
@@ -1193,10 +1193,10 @@ internal partial class PdfContentParser
                         formContext.hrk = PdfUtil.GetResourceDictionary(resources["/Shading"], ref document);
                     }
                 }
-                if (form.arzl["/Matrix"] != null)
+                if (form.Dictionary["/Matrix"] != null)
                 {
                     formContext.hsj(context.hsi());
-                    string matrix = form.arzl["/Matrix"];
+                    string matrix = form.Dictionary["/Matrix"];
                     if (matrix.Length > 2)
                     {
                         matrix = matrix.Substring(1, matrix.Length - 2).Trim();
@@ -1210,12 +1210,12 @@ internal partial class PdfContentParser
                 {
                     formContext.hsj(context.hsi());
                 }
-                PdfDictionary formDictionary = form.arzl;
-                if (form.arzm != null)
+                PdfDictionary formDictionary = form.Dictionary;
+                if (form.Data != null)
                 {
                     List<PdfObject> formImages;
                     List<PdfObject> formForms;
-                    List<string> formColorSpaces = GetColorSpaceNames(form.arzl, document);
+                    List<string> formColorSpaces = GetColorSpaceNames(form.Dictionary, document);
                     if (formColorSpaces == null)
                     {
                         formColorSpaces = colorSpaceNames;
@@ -1231,10 +1231,10 @@ internal partial class PdfContentParser
                     }
                     byte[] data = StreamDecoder.gqs(form, document);
                     var formRanges = new List<CellLayout>();
-                    formRanges.Add(new CellLayout(form.arzk, 0, data.Length));
+                    formRanges.Add(new CellLayout(form.Id, 0, data.Length));
                     var formStream = new MemoryStream(data);
                     List<TextRun> formRuns;
-                    if (activeForms.Add(form.arzk))
+                    if (activeForms.Add(form.Id))
                     {
                         try
                         {
@@ -1242,7 +1242,7 @@ internal partial class PdfContentParser
                         }
                         finally
                         {
-                            activeForms.Remove(form.arzk);
+                            activeForms.Remove(form.Id);
                         }
                     }
                     else
@@ -1278,7 +1278,7 @@ internal partial class PdfContentParser
             {
                 continue;
             }
-            var imageRun = new TextRun(context.hsi().hpk(pageWidth, pageHeight, pageRotation), image.arzk, name, context.hri.iab(), context.hrm.hol());
+            var imageRun = new TextRun(context.hsi().hpk(pageWidth, pageHeight, pageRotation), image.Id, name, context.hri.iab(), context.hrm.hol());
             if (streamRanges != null)
             {
                 for (int index = 0; index < streamRanges.Count; index++)
@@ -1292,17 +1292,17 @@ internal partial class PdfContentParser
             }
             imageRun.hvd = runs.Count;
             AddRun(runs, imageRun);
-            if (image.arzl["/Mask"] == null)
+            if (image.Dictionary["/Mask"] == null)
             {
                 break;
             }
             int maskNumber = -1;
-            if (!PdfUtil.TryParseReference(image.arzl["/Mask"], out maskNumber))
+            if (!PdfUtil.TryParseReference(image.Dictionary["/Mask"], out maskNumber))
             {
                 break;
             }
             PdfObject mask = document.ggl(maskNumber);
-            AddRun(runs, new TextRun(context.hsi().hpk(pageWidth, pageHeight, pageRotation), mask.arzk, "/Mask", context.hri.iab(), context.hrm.hol()));
+            AddRun(runs, new TextRun(context.hsi().hpk(pageWidth, pageHeight, pageRotation), mask.Id, "/Mask", context.hri.iab(), context.hrm.hol()));
             return;
         }
     }

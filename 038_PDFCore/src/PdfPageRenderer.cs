@@ -2202,7 +2202,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 if (a.asfi)
                 {
-                    int key = BitConverter.ToInt32(new MD5CryptoServiceProvider().ComputeHash(paramFlow.arzm), 0);
+                    int key = BitConverter.ToInt32(new MD5CryptoServiceProvider().ComputeHash(paramFlow.Data), 0);
                     Bitmap tempImage = (Bitmap) this.imageCache[key];
                     if (tempImage != null)
                     {
@@ -2238,7 +2238,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     return;
                 }
-                ImageLoader.jth(paramFlow.arzl, this.ObjectStore, ref loaded, a);
+                ImageLoader.jth(paramFlow.Dictionary, this.ObjectStore, ref loaded, a);
                 bmp = loaded;
             }
             catch (Exception ex)
@@ -2373,9 +2373,9 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if (this.ObjectStore.aryc)
         {
-            if ((a.TextState.hzq != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.Font).arzk))
+            if ((a.TextState.hzq != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.Font).Id))
             {
-                this.FontsByRef.Add(((PdfObject) a.Font).arzk, a.Font);
+                this.FontsByRef.Add(((PdfObject) a.Font).Id, a.Font);
             }
         }
         if ((a.TextState.hzq == 3.0) || ((a.TextState.hzq == 0.0) && (a.ColorState.hnp.A == 0)) || ((a.TextState.hzq == 1.0) && (a.ColorState.hnq.A == 0)) || ((a.TextState.hzq == 2.0) && (a.ColorState.hnp.A == 0) && (a.ColorState.hnq.A == 0)))
@@ -2433,13 +2433,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     library = new SharpFont.Library();
                 }
-                if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).arzk))
+                if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).Id))
                 {
                     byte[] font_bytes = FontDataLoader.icb(temp);
                     SharpFont.Face newFace = new SharpFont.Face(library, font_bytes, 0);
-                    this.fontContext.jjj.Add(((PdfObject) a.Font).arzk, newFace);
+                    this.fontContext.jjj.Add(((PdfObject) a.Font).Id, newFace);
                 }
-                face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).arzk);
+                face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).Id);
                 flag = true;
             }
             if (this.ForceSystemFonts || ((fontFamily == null) && (face == null)))
@@ -2573,7 +2573,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         baseFontLower2 = "courier";
                     }
-                    if (a.Font.arzl["/Encoding"] == "/UniKS-UCS2-H")
+                    if (a.Font.Dictionary["/Encoding"] == "/UniKS-UCS2-H")
                     {
                         baseFontLower2 = "Malgun Gothic";
                     }
@@ -2657,7 +2657,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                     else
                     {
-                        if (a.Font.arzl["/Encoding"] == "/UniKS-UCS2-H")
+                        if (a.Font.Dictionary["/Encoding"] == "/UniKS-UCS2-H")
                         {
                             fontFamily = this.FindFontFamily(this.fontContext.jjl.Families, "malgun gothic");
                         }
@@ -2671,7 +2671,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     library = new SharpFont.Library();
                 }
-                if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).arzk))
+                if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).Id))
                 {
                     bool paramBold = PdfUtil.FastIndexOf(str, "bold") > -1;
                     bool paramItalic = PdfUtil.FastIndexOf(str, "italic") > -1;
@@ -2708,9 +2708,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         throw new LayoutException(string.Format("font file {0} not found", filename));
                     }
-                    this.fontContext.jjj.Add(((PdfObject) a.Font).arzk, newFace);
+                    this.fontContext.jjj.Add(((PdfObject) a.Font).Id, newFace);
                 }
-                face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).arzk);
+                face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).Id);
             }
         }
         this.ComputeFontSize(a, out width, out height);
@@ -2765,15 +2765,15 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 library = new SharpFont.Library();
             }
-            if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).arzk))
+            if (!this.fontContext.jjj.jjq(((PdfObject) a.Font).Id))
             {
                 string filename = PdfUtil.GetSystemFontFileName(fontFamily.Name, (fontStyle & FontStyle.Bold) == FontStyle.Bold, (fontStyle & FontStyle.Italic) == FontStyle.Italic);
                 SharpFont.Face newFace = new SharpFont.Face(library, filename, 0);
                 int size = (int) fontSize;
                 newFace.SetCharSize(new SharpFont.Fixed26Dot6(0), new SharpFont.Fixed26Dot6(size), 0u, 96u);
-                this.fontContext.jjj.Add(((PdfObject) a.Font).arzk, newFace);
+                this.fontContext.jjj.Add(((PdfObject) a.Font).Id, newFace);
             }
-            face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).arzk);
+            face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).Id);
         }
         ClipPath source = a.asgd.hpf();
         if (a.Font.ashn)
@@ -3090,10 +3090,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 uint num40 = 0;
                                 long offset = index * 2u;
-                                if (offset < (tFont.arzm.Length - 1))
+                                if (offset < (tFont.Data.Length - 1))
                                 {
-                                    num40 = ((uint) tFont.arzm[offset]) << 8;
-                                    num40 |= tFont.arzm[offset + 1L];
+                                    num40 = ((uint) tFont.Data[offset]) << 8;
+                                    num40 |= tFont.Data[offset + 1L];
                                 }
                                 else
                                 {
@@ -3109,7 +3109,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 if (index != 0)
                                 {
-                                    if ((a.Font.asgu == "/AdobeMyungjoStd-Medium") || (a.Font.asgu == "/HYGoThic-Medium") || (a.Font.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == 0) || (a.Font.arzl["/Encoding"].IndexOf("/UniKS-UCS2") == 0))
+                                    if ((a.Font.asgu == "/AdobeMyungjoStd-Medium") || (a.Font.asgu == "/HYGoThic-Medium") || (a.Font.Dictionary["/Encoding"].IndexOf("/UniCNS-UTF16") == 0) || (a.Font.Dictionary["/Encoding"].IndexOf("/UniKS-UCS2") == 0))
                                     {
                                         glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
                                         if (index == 0x20)
@@ -3148,7 +3148,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 {
                                     if ((a.asfj[j] != ' ') || (a.Font.ashb == null))
                                     {
-                                        if ((a.Font.asgu != "/AdobeMyungjoStd-Medium") && (a.Font.asgu != "/HYGoThic-Medium") && (a.Font.arzl["/Encoding"].IndexOf("/UniCNS-UTF16") == -1))
+                                        if ((a.Font.asgu != "/AdobeMyungjoStd-Medium") && (a.Font.asgu != "/HYGoThic-Medium") && (a.Font.Dictionary["/Encoding"].IndexOf("/UniCNS-UTF16") == -1))
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(index, face);
                                         }
@@ -3280,11 +3280,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                             if (glyph == null)
                             {
                                 charmapIndex = 0;
-                                if (a.Font.arzl["/ToUnicode"] != null)
+                                if (a.Font.Dictionary["/ToUnicode"] != null)
                                 {
-                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, a.Font.arzl["/BaseFont"]);
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(ch3, face, a.Font.Dictionary["/BaseFont"]);
                                 }
-                                else if ((glyph == null) && (a.Font.arzl["/Encoding"] == "/WinAnsiEncoding") && (charmapCount > 0))
+                                else if ((glyph == null) && (a.Font.Dictionary["/Encoding"] == "/WinAnsiEncoding") && (charmapCount > 0))
                                 {
                                     for (; charmapIndex < charmapCount; charmapIndex++)
                                     {
@@ -3353,7 +3353,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     face.SetCharmap(charmaps[charmapIndex]);
                                     if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Macintosh) && (charmaps[charmapIndex].EncodingId == 0))
                                     {
-                                        if (a.Font.arzl["/Encoding"] == "/WinAnsiEncoding")
+                                        if (a.Font.Dictionary["/Encoding"] == "/WinAnsiEncoding")
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(face.GetCharIndex(Convert.ToUInt32(ch3) + 1u), face);
                                         }
@@ -3364,7 +3364,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     }
                                     else if ((charmaps[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmaps[charmapIndex].EncodingId == 0))
                                     {
-                                        if (a.Font.arzl["/Encoding"] == "/WinAnsiEncoding")
+                                        if (a.Font.Dictionary["/Encoding"] == "/WinAnsiEncoding")
                                         {
                                             glyph = FreeTypeGlyphs.getGlyphSlot(face.GetCharIndex(Convert.ToUInt32(ch3) + 1u), face);
                                         }

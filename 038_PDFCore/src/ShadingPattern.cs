@@ -55,7 +55,7 @@ internal class ShadingPattern
 		{
 			if (coords == null)
 			{
-				string text = shadingObject.arzl["/Coords"];
+				string text = shadingObject.Dictionary["/Coords"];
 				text = pdfDocument.gii(text);
 				coords = PdfUtil.ParseDoubleArray(text);
 			}
@@ -74,11 +74,11 @@ internal class ShadingPattern
 			if (extend == null)
 			{
 				extend = new bool[2];
-				if (Functions == null || Functions.Count <= 0 || shadingObject.arzl["/Extend"] == null)
+				if (Functions == null || Functions.Count <= 0 || shadingObject.Dictionary["/Extend"] == null)
 				{
 					return extend;
 				}
-				string text = shadingObject.arzl["/Extend"];
+				string text = shadingObject.Dictionary["/Extend"];
 				// Strips the enclosing brackets and collapses runs of spaces so the two flags
 				// split on a single space.
 				text = text.Substring(1, text.Length - 2).Trim().ToLower();
@@ -119,9 +119,9 @@ internal class ShadingPattern
 			}
 			if (functions.Count == 0)
 			{
-				if (shadingObject.arzl["/Function"] != null)
+				if (shadingObject.Dictionary["/Function"] != null)
 				{
-					string text = shadingObject.arzl["/Function"].Trim();
+					string text = shadingObject.Dictionary["/Function"].Trim();
 					object[] entries = null;
 					if (text[0] == '[' && text[text.Length - 1] == ']')
 					{
@@ -161,7 +161,7 @@ internal class ShadingPattern
 	/// Unspecified doubles as "not read yet", so a shading type of 0 is looked up again on every
 	/// access.
 	/// </summary>
-	public ShadingKind Type => ((kind == ShadingKind.Unspecified) ? (kind = (ShadingKind)PdfUtil.ParseInt(shadingObject.arzl["/ShadingType"])) : kind);
+	public ShadingKind Type => ((kind == ShadingKind.Unspecified) ? (kind = (ShadingKind)PdfUtil.ParseInt(shadingObject.Dictionary["/ShadingType"])) : kind);
 
 	public ShadingPattern(int number, ref PdfDocument document)
 		: this(document.ggl(number), ref document)
@@ -173,23 +173,23 @@ internal class ShadingPattern
 		pdfDocument = document;
 		shadingObject = shading;
 		// AntiAlias is read only from the shading dictionary and only the literal true enables it.
-		if (shadingObject.arzl["/AntiAlias"] != null && PdfUtil.StartsWith(shadingObject.arzl["/AntiAlias"].ToLower(), "true"))
+		if (shadingObject.Dictionary["/AntiAlias"] != null && PdfUtil.StartsWith(shadingObject.Dictionary["/AntiAlias"].ToLower(), "true"))
 		{
 			antiAlias = true;
 		}
 		// The resolved colour space is cached back into the dictionary under /MyAltColorSpace so
 		// it is computed once per object.
-		if (shadingObject.arzl["/MyAltColorSpace"] == null && shadingObject.arzl["/ColorSpace"] != null)
+		if (shadingObject.Dictionary["/MyAltColorSpace"] == null && shadingObject.Dictionary["/ColorSpace"] != null)
 		{
-			shadingObject.arzl.Add("/MyAltColorSpace", document.ghf(ref shadingObject));
+			shadingObject.Dictionary.Add("/MyAltColorSpace", document.ghf(ref shadingObject));
 		}
-		if (PdfUtil.StartsWith(shadingObject.arzl["/MyAltColorSpace"], "/Separation"))
+		if (PdfUtil.StartsWith(shadingObject.Dictionary["/MyAltColorSpace"], "/Separation"))
 		{
-			separationSpace = new SeparationSpace(shadingObject.arzl["/MyAltColorSpace"], document);
+			separationSpace = new SeparationSpace(shadingObject.Dictionary["/MyAltColorSpace"], document);
 		}
-		else if (PdfUtil.StartsWith(shadingObject.arzl["/MyAltColorSpace"], "/DeviceN"))
+		else if (PdfUtil.StartsWith(shadingObject.Dictionary["/MyAltColorSpace"], "/DeviceN"))
 		{
-			deviceNSpace = new DeviceNSpace(shadingObject.arzl["/MyAltColorSpace"], document);
+			deviceNSpace = new DeviceNSpace(shadingObject.Dictionary["/MyAltColorSpace"], document);
 		}
 	}
 
