@@ -135,7 +135,7 @@ internal partial class PdfContentParser
                 int objectNumber = -1;
                 if (PdfUtil.TryParseReference(value, out objectNumber))
                 {
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                 }
             }
         }
@@ -154,7 +154,7 @@ internal partial class PdfContentParser
                         break;
                     }
                     int objectNumber = PdfUtil.ParseReference(value);
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                     break;
                 }
                 if (parentDictionary["/Parent"] == null)
@@ -177,7 +177,7 @@ internal partial class PdfContentParser
         else
         {
             int objectNumber = PdfUtil.ParseReference(xobjects);
-            xobjectDictionary = document.ggf(objectNumber);
+            xobjectDictionary = document.GetDictionary(objectNumber);
         }
         CollectXObjects(ref document, xobjectDictionary, ref forms, ref images, -1);
     }
@@ -192,7 +192,7 @@ internal partial class PdfContentParser
             {
                 continue;
             }
-            PdfDictionary xobject = document.ggf(objectNumber);
+            PdfDictionary xobject = document.GetDictionary(objectNumber);
             if (xobject == null)
             {
                 continue;
@@ -222,7 +222,7 @@ internal partial class PdfContentParser
     private static PdfDictionary ResolveDictionary(string reference, ref PdfDocument document)
     {
         int objectNumber = PdfUtil.ParseReference(reference);
-        return document.ggf(objectNumber);
+        return document.GetDictionary(objectNumber);
     }
 
     public static List<string> GetColorSpaceNames(PdfDictionary dictionary, PdfDocument document)
@@ -241,7 +241,7 @@ internal partial class PdfContentParser
                 int objectNumber = -1;
                 if (PdfUtil.TryParseReference(value, out objectNumber))
                 {
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                 }
             }
         }
@@ -260,7 +260,7 @@ internal partial class PdfContentParser
                         break;
                     }
                     int objectNumber = PdfUtil.ParseReference(value);
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                     break;
                 }
                 if (parentDictionary["/Parent"] == null)
@@ -287,7 +287,7 @@ internal partial class PdfContentParser
         else
         {
             int objectNumber = PdfUtil.ParseReference(colorSpaceValue);
-            colorSpaces = document.ggf(objectNumber);
+            colorSpaces = document.GetDictionary(objectNumber);
         }
         foreach (DictionaryEntry entry in colorSpaces)
         {
@@ -358,7 +358,7 @@ internal partial class PdfContentParser
                 int objectNumber = -1;
                 if (PdfUtil.TryParseReference(value, out objectNumber))
                 {
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                 }
             }
         }
@@ -377,7 +377,7 @@ internal partial class PdfContentParser
                         break;
                     }
                     int objectNumber = PdfUtil.ParseReference(value);
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                     break;
                 }
                 if (parentDictionary["/Parent"] == null)
@@ -402,7 +402,7 @@ internal partial class PdfContentParser
             else
             {
                 int objectNumber = PdfUtil.ParseReference(fontValue);
-                fontDictionary = document.ggf(objectNumber);
+                fontDictionary = document.GetDictionary(objectNumber);
             }
             foreach (DictionaryEntry entry in fontDictionary)
             {
@@ -600,7 +600,7 @@ internal partial class PdfContentParser
             int objectNumber = 0;
             if (value.Split(new[] { ' ', '\n' }).Length == 3 && PdfUtil.TryParseInt(value.Split(new[] { ' ', '\n' })[0], ref objectNumber))
             {
-                resources = document.ggf(objectNumber);
+                resources = document.GetDictionary(objectNumber);
             }
             else
             {
@@ -622,7 +622,7 @@ internal partial class PdfContentParser
         else if (page["/Parent"] != null)
         {
             int parentNumber = PdfUtil.ParseReference(page["/Parent"]);
-            PdfDictionary parent = document.ggf(parentNumber);
+            PdfDictionary parent = document.GetDictionary(parentNumber);
             if (parent["/Resources"] != null)
             {
                 string value = parent["/Resources"];
@@ -630,7 +630,7 @@ internal partial class PdfContentParser
                 int objectNumber = 0;
                 if (value.Split(new[] { ' ', '\n' }).Length == 3 && PdfUtil.TryParseInt(value.Split(new[] { ' ', '\n' })[0], ref objectNumber))
                 {
-                    resources = document.ggf(objectNumber);
+                    resources = document.GetDictionary(objectNumber);
                 }
                 else
                 {
@@ -690,7 +690,7 @@ internal partial class PdfContentParser
                 dictionary = new PdfDictionary((string)entry.Value);
                 break;
             }
-            dictionary = document.ggf(PdfUtil.ParseReference((string)entry.Value));
+            dictionary = document.GetDictionary(PdfUtil.ParseReference((string)entry.Value));
             break;
         }
         ApplyGraphicsStateDictionary(ref state, ref document, dictionary);
@@ -1174,7 +1174,7 @@ internal partial class PdfContentParser
                     string[] parts = value.Split(' ');
                     if (parts.Length == 3 && PdfUtil.TryParseInt(parts[0], ref objectNumber))
                     {
-                        resources = document.ggf(objectNumber);
+                        resources = document.GetDictionary(objectNumber);
                     }
                     else
                     {

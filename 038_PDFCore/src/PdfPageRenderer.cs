@@ -177,7 +177,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         int id = 0;
         if (PdfUtil.TryParseReference(key, out id))
         {
-            group = d.ggf(id);
+            group = d.GetDictionary(id);
         }
         else
         {
@@ -213,7 +213,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             int smId = 0;
             if (PdfUtil.TryParseReference(e.hrm.hnh, out smId))
             {
-                sm = d.ggf(smId);
+                sm = d.GetDictionary(smId);
             }
             else
             {
@@ -238,7 +238,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             PdfDictionary target = null;
             if (PdfUtil.TryParseReference(e.hrm.hnh, out maskId))
             {
-                target = d.ggf(maskId);
+                target = d.GetDictionary(maskId);
             }
             else
             {
@@ -1283,7 +1283,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     string str12 = widget["/Parent"];
                     str12 = str12.Split(new char[] { ' ', '\n' })[0];
-                    PdfDictionary parentField = this.ObjectStore.ggf(PdfUtil.ParseInt(str12));
+                    PdfDictionary parentField = this.ObjectStore.GetDictionary(PdfUtil.ParseInt(str12));
                     if (parentField["/FT"] == "/Tx")
                     {
                         if (this.ina || this.inb || this.inc)
@@ -1494,7 +1494,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 PdfDictionary target = null;
                 if (PdfUtil.TryParseReference(item, out objectNumber))
                 {
-                    target = this.ObjectStore.ggf(objectNumber);
+                    target = this.ObjectStore.GetDictionary(objectNumber);
                 }
                 else
                 {
@@ -1594,7 +1594,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         PdfDictionary target = null;
                         if (PdfUtil.TryParseReference(lastSoftmask, out objectNumber))
                         {
-                            target = this.ObjectStore.ggf(objectNumber);
+                            target = this.ObjectStore.GetDictionary(objectNumber);
                         }
                         else
                         {
@@ -1644,7 +1644,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     PdfDictionary is2 = null;
                     if (PdfUtil.TryParseReference(drawPart.ColorState.hnh, out maskObjectNumber))
                     {
-                        is2 = this.ObjectStore.ggf(maskObjectNumber);
+                        is2 = this.ObjectStore.GetDictionary(maskObjectNumber);
                     }
                     else
                     {
