@@ -99,74 +99,74 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
     }
 
-    public static PdfPageRenderer[] CreateAllPages(PdfDocument b, PdfUtil.ImageType returnType)
+    public static PdfPageRenderer[] CreateAllPages(PdfDocument doc, PdfUtil.ImageType returnType)
     {
         ArrayList list = new ArrayList();
-        for (int i = 0; i < b.aryy.Count; i++)
+        for (int i = 0; i < doc.Pages.Count; i++)
         {
-            list.Add(CreatePage(i, b, returnType));
+            list.Add(CreatePage(i, doc, returnType));
         }
         return (PdfPageRenderer[]) list.ToArray(typeof(PdfPageRenderer));
     }
 
-    public static PdfPageRenderer CreatePage(int a, PdfDocument b, PdfUtil.ImageType c)
+    public static PdfPageRenderer CreatePage(int pageIndex, PdfDocument doc, PdfUtil.ImageType returnType)
     {
-        if (b.aryy[a].arzn != -1)
+        if (doc.Pages[pageIndex].Id != -1)
         {
-            return new PdfPageRenderer(b.aryy[a].arzn, b, c);
+            return new PdfPageRenderer(doc.Pages[pageIndex].Id, doc, returnType);
         }
-        if (b.aryy[a].arzo != null)
+        if (doc.Pages[pageIndex].Dictionary != null)
         {
-            return new PdfPageRenderer(b.aryy[a].arzo, b, c);
+            return new PdfPageRenderer(doc.Pages[pageIndex].Dictionary, doc, returnType);
         }
-        return new PdfPageRenderer(b.aryy[a].arzn, b, c);
+        return new PdfPageRenderer(doc.Pages[pageIndex].Id, doc, returnType);
     }
 
-    public static PdfPageRenderer CreateFromReference(FormFieldConverter a, PdfDocument b, PdfUtil.ImageType c)
+    public static PdfPageRenderer CreateFromReference(FormFieldConverter converter, PdfDocument doc, PdfUtil.ImageType returnType)
     {
-        if (a.asiy != -1)
+        if (converter.asiy != -1)
         {
-            return new PdfPageRenderer(a.asiy, b, c);
+            return new PdfPageRenderer(converter.asiy, doc, returnType);
         }
-        if (a.asiz != null)
+        if (converter.asiz != null)
         {
-            return new PdfPageRenderer(a.asiz, b, c);
+            return new PdfPageRenderer(converter.asiz, doc, returnType);
         }
-        return new PdfPageRenderer(a.asiy, b, c);
+        return new PdfPageRenderer(converter.asiy, doc, returnType);
     }
 
-    public static PdfPageRenderer CreateWithBounds(int a, ref PdfDocument b, double c, double e, double[] f)
+    public static PdfPageRenderer CreateWithBounds(int formId, ref PdfDocument doc, double scaleX, double scaleY, double[] target)
     {
-        return new PdfPageRenderer(a, b, c, e, f);
+        return new PdfPageRenderer(formId, doc, scaleX, scaleY, target);
     }
 
-    internal PdfPageRenderer(int a, PdfDocument b, PdfUtil.ImageType c) : base(a, b)
+    internal PdfPageRenderer(int objectId, PdfDocument doc, PdfUtil.ImageType returnType) : base(objectId, doc)
     {
         this.PageIndex = -1;
-        for (int i = 0; i < b.aryy.Count; i++)
+        for (int i = 0; i < doc.Pages.Count; i++)
         {
-            if (b.aryy[i].arzn == a)
+            if (doc.Pages[i].Id == objectId)
             {
                 this.PageIndex = i;
                 break;
             }
         }
-        this.ImageFormat = c;
+        this.ImageFormat = returnType;
         this.asii = this.iqi / this.PageWidth;
     }
 
-    private PdfPageRenderer(PdfDictionary a, PdfDocument b, PdfUtil.ImageType c) : base(a, b)
+    private PdfPageRenderer(PdfDictionary pageDictionary, PdfDocument doc, PdfUtil.ImageType returnType) : base(pageDictionary, doc)
     {
         this.PageIndex = -1;
-        for (int i = 0; i < b.aryy.Count; i++)
+        for (int i = 0; i < doc.Pages.Count; i++)
         {
-            if (a.Equals(b.aryy[i].arzo))
+            if (pageDictionary.Equals(doc.Pages[i].Dictionary))
             {
                 this.PageIndex = i;
                 break;
             }
         }
-        this.ImageFormat = c;
+        this.ImageFormat = returnType;
         this.asii = this.iqi / this.PageWidth;
     }
 
