@@ -1029,7 +1029,7 @@ internal partial class PdfContentParser
                                         {
                                             if (run.TextState.hzr != 0)
                                             {
-                                                double shift = run.TextState.hzr * run.TextState.hzt / 100;
+                                                double shift = run.TextState.hzr * run.TextState.HorizontalScaling / 100;
                                                 context.hrq = context.hrq.hph(shift);
                                                 tabShift += shift;
                                             }

@@ -1812,7 +1812,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         break;
                     }
                 }
-                if (!isBlank && (run.TextState.hzq != 3.0))
+                if (!isBlank && (run.TextState.RenderingMode != 3.0))
                 {
                     c.Add(run);
                 }
@@ -2373,12 +2373,12 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if (this.ObjectStore.aryc)
         {
-            if ((a.TextState.hzq != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.Font).Id))
+            if ((a.TextState.RenderingMode != 3.0) && !this.FontsByRef.ContainsKey(((PdfObject) a.Font).Id))
             {
                 this.FontsByRef.Add(((PdfObject) a.Font).Id, a.Font);
             }
         }
-        if ((a.TextState.hzq == 3.0) || ((a.TextState.hzq == 0.0) && (a.ColorState.hnp.A == 0)) || ((a.TextState.hzq == 1.0) && (a.ColorState.hnq.A == 0)) || ((a.TextState.hzq == 2.0) && (a.ColorState.hnp.A == 0) && (a.ColorState.hnq.A == 0)))
+        if ((a.TextState.RenderingMode == 3.0) || ((a.TextState.RenderingMode == 0.0) && (a.ColorState.hnp.A == 0)) || ((a.TextState.RenderingMode == 1.0) && (a.ColorState.hnq.A == 0)) || ((a.TextState.RenderingMode == 2.0) && (a.ColorState.hnp.A == 0) && (a.ColorState.hnq.A == 0)))
         {
             return;
         }
@@ -2778,15 +2778,15 @@ internal partial class PdfPageRenderer : PdfPageBase
         ClipPath source = a.asgd.hpf();
         if (a.Font.ashn)
         {
-            double num6 = Math.Round(1.0 / a.Font.ifb[0, 0], 4);
-            double num7 = ((a.TextState.hzw * (a.Font.ashk / num6)) * (a.TextState.hzt / 100.0)) / 2.0;
+            double num6 = Math.Round(1.0 / a.Font.FontMatrix[0, 0], 4);
+            double num7 = ((a.TextState.FontSize * (a.Font.MatrixScale / num6)) * (a.TextState.HorizontalScaling / 100.0)) / 2.0;
             source = source.hpg(-num7, -a.TextState.hzx * 0.7);
         }
-        if ((Math.Abs(a.Font.ifb[0, 0]) == 1.0) && (Math.Abs(a.Font.ifb[1, 1]) == 1.0))
+        if ((Math.Abs(a.Font.FontMatrix[0, 0]) == 1.0) && (Math.Abs(a.Font.FontMatrix[1, 1]) == 1.0))
         {
-            source = a.Font.ifb * source;
+            source = a.Font.FontMatrix * source;
         }
-        if (a.TextState.hzw < 0.0)
+        if (a.TextState.FontSize < 0.0)
         {
             ClipPath mirror = new ClipPath();
             mirror[0, 0] = -1.0;
@@ -2819,16 +2819,16 @@ internal partial class PdfPageRenderer : PdfPageBase
             double horizonalScale = (a.hvq[j] == -1.0) ? 0.0 : Math.Abs(a.hvq[j]);
             if (((a.Font.asgu == "/HYGoThic-Medium") && (a.hvq[j] == 0.0)) || ((a.Font.asgu == "ZapfDingbats") && (a.hvq[j] <= 0.0)))
             {
-                horizonalScale = a.Font.ashk * a.TextState.hzw * a.Font.ifb[0, 0];
+                horizonalScale = a.Font.MatrixScale * a.TextState.FontSize * a.Font.FontMatrix[0, 0];
             }
             FontType type = a.Font.Type;
             if ((advanceSum == 0.0) && (horizonalScale == 0.0) && (type != FontType.Type3))
             {
-                horizonalScale = a.TextState.hzw;
+                horizonalScale = a.TextState.FontSize;
             }
             double shiftX = 0.0;
             double deltaY = 0.0;
-            if (a.TextState.hzt < 0.0)
+            if (a.TextState.HorizontalScaling < 0.0)
             {
                 if (a.Font.ashn)
                 {
@@ -2883,12 +2883,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                     PdfDictionary is2 = new PdfDictionary("<</Resources <<>>>>");
                     is2.Add("/Contents", "[" + type3Object.ToString() + " 0 obj]");
                     ClipPath matrix = a.asgd.hpf();
-                    ClipPath firstMatrix = a.Font.ifb.hpf();
-                    firstMatrix[0, 0] = firstMatrix[0, 0] * (a.TextState.hzw * (a.TextState.hzt / 100.0));
-                    firstMatrix[1, 1] = firstMatrix[1, 1] * a.TextState.hzw;
+                    ClipPath firstMatrix = a.Font.FontMatrix.hpf();
+                    firstMatrix[0, 0] = firstMatrix[0, 0] * (a.TextState.FontSize * (a.TextState.HorizontalScaling / 100.0));
+                    firstMatrix[1, 1] = firstMatrix[1, 1] * a.TextState.FontSize;
                     float[] born = a.Font.ashj;
                     ClipPath reflectMatrix = new ClipPath();
-                    if ((born != null) && (born[1] > born[3]) && (a.Font.ifb.asey == -180))
+                    if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.asey == -180))
                     {
                         reflectMatrix[0, 0] = -1.0;
                         reflectMatrix[1, 1] = -1.0;
@@ -2910,7 +2910,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     Region clip = null;
                     foreach (TextRun drawPart in list2)
                     {
-                        if ((born != null) && (born[1] > born[3]) && (a.Font.ifb.asey == -180))
+                        if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.asey == -180))
                         {
                             drawPart.asgd = reflectMatrix * drawPart.asgd;
                         }
@@ -3431,12 +3431,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                         strokeColor = Color.FromArgb(strokeColor.ToArgb() ^ 0xffffff);
                     }
                     double num49 = 0.0;
-                    if ((a.TextState.hzq == 4.0) || (a.TextState.hzq == 5.0) || (a.TextState.hzq == 6.0) || (a.TextState.hzq == 7.0))
+                    if ((a.TextState.RenderingMode == 4.0) || (a.TextState.RenderingMode == 5.0) || (a.TextState.RenderingMode == 6.0) || (a.TextState.RenderingMode == 7.0))
                     {
                         color = Color.Black;
                     }
                     double currentSizeMatrix = a.TextState.hzp ? location.asew : location.asex;
-                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.TextState.hzq, a.ColorState.hnv * currentSizeMatrix, num49);
+                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.TextState.RenderingMode, a.ColorState.hnv * currentSizeMatrix, num49);
 
                     if (charImage != null)
                     {
@@ -3507,7 +3507,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         double y = ((this.PageHeight - (location.asev - offsetY)) * this.ScaleY) + glyphOffsetY + this.VerticalOffset;
                         if (source.asey != 0)
                         {
-                            if (a.TextState.hzw < 0.0)
+                            if (a.TextState.FontSize < 0.0)
                             {
                                 b.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
                             }
@@ -3520,7 +3520,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         posY = PdfUtil.RoundToInt(y);
                         b.TranslateTransform((float) posX, (float) posY, MatrixOrder.Append);
                         bool drawn = false;
-                        if (((a.TextState.hzq == 4.0) || (a.TextState.hzq == 5.0) || (a.TextState.hzq == 6.0) || (a.TextState.hzq == 7.0)) && (bmp != null))
+                        if (((a.TextState.RenderingMode == 4.0) || (a.TextState.RenderingMode == 5.0) || (a.TextState.RenderingMode == 6.0) || (a.TextState.RenderingMode == 7.0)) && (bmp != null))
                         {
                             Graphics graphics = null;
                             if (this.textMaskBitmap == null)
@@ -3535,7 +3535,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             if (source.asey != 0)
                             {
-                                if (a.TextState.hzw < 0.0)
+                                if (a.TextState.FontSize < 0.0)
                                 {
                                     graphics.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
                                 }
@@ -3714,19 +3714,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleX(TextRun drawPart)
     {
-        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
-        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
-        else if (drawPart.Font.ashk > 160.0)
+        else if (drawPart.Font.MatrixScale > 160.0)
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
-        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         fontMatrix = fontMatrix * drawPart.asgd;
         double width = fontMatrix.asew;
         double height = fontMatrix.asex;
@@ -3747,19 +3747,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleY(TextRun drawPart)
     {
-        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
-        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
-        else if (drawPart.Font.ashk > 160.0)
+        else if (drawPart.Font.MatrixScale > 160.0)
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
-        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.FontSize * drawPart.TextState.HorizontalScaling) / 100.0);
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         fontMatrix = fontMatrix * drawPart.asgd;
         double width = fontMatrix.asew;
         double height = fontMatrix.asex;
@@ -3780,19 +3780,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private double ComputeGlyphY(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
-        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
-        else if (drawPart.Font.ashk > 160.0)
+        else if (drawPart.Font.MatrixScale > 160.0)
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
-        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         ClipPath glyphMatrix = fontMatrix * source.hpf();
         glyphMatrix[2, 0] = source[2, 0];
         glyphMatrix[2, 1] = source[2, 1];
@@ -3803,19 +3803,19 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private double ComputeGlyphX(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
-        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (drawPart.Font.Type == FontType.Type3))
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
         }
-        else if (drawPart.Font.ashk > 160.0)
+        else if (drawPart.Font.MatrixScale > 160.0)
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.hzw * (drawPart.TextState.hzt / 100.0));
-        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         ClipPath glyphMatrix = fontMatrix * source.hpf();
         glyphMatrix[2, 0] = source[2, 0];
         glyphMatrix[2, 1] = source[2, 1];
@@ -3869,8 +3869,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 type = drawPart.Font.ashm.Type;
             }
         }
-        ClipPath fontMatrix = drawPart.Font.ifb.hpf();
-        if ((drawPart.Font.ashk > 1.0) && (drawPart.Font.ashk < 160.0) && (type == FontType.Type3))
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 100.0;
@@ -3880,8 +3880,8 @@ internal partial class PdfPageRenderer : PdfPageBase
             fontMatrix[0, 0] = fontMatrix[0, 0] * 1000.0;
             fontMatrix[1, 1] = fontMatrix[1, 1] * 1000.0;
         }
-        fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.hzw * drawPart.TextState.hzt) / 100.0);
-        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.hzw;
+        fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.FontSize * drawPart.TextState.HorizontalScaling) / 100.0);
+        fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         fontMatrix = fontMatrix * drawPart.asgd;
         double width = fontMatrix.asew;
         double height = fontMatrix.asex;
