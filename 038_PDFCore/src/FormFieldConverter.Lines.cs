@@ -1006,15 +1006,15 @@ internal partial class FormFieldConverter : IDisposable
         array[1] = matrix.Transform(array[1]);
         array[2] = matrix.Transform(array[2]);
         array[3] = matrix.Transform(array[3]);
-        // The box origin is projected for the page rotation. At 0° num is BoxBottom and num2 is
+        // The box origin is projected for the page rotation. At 0° boxOffsetY is BoxBottom and boxOffsetX is
         // BoxLeft. At 90° the two are swapped.
-        double num = Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
-        double num2 = Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
+        double boxOffsetY = Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
+        double boxOffsetX = Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
         for (int i = 0; i < 4; i++)
         {
-            array[i].X -= num2;
+            array[i].X -= boxOffsetX;
             // Y is flipped so it grows downward from the page top.
-            array[i].Y = PageHeight + num - array[i].Y;
+            array[i].Y = PageHeight + boxOffsetY - array[i].Y;
         }
         return array;
     }
@@ -1030,12 +1030,12 @@ internal partial class FormFieldConverter : IDisposable
             new Point2D(end.X, start.Y),
             new Point2D(end.X, end.Y)
         };
-        double num = Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
-        double num2 = Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
+        double boxOffsetY = Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
+        double boxOffsetX = Math.Abs(Math.Sin(PdfUtil.ToRadians(PageRotation))) * BoxBottom + Math.Abs(Math.Cos(PdfUtil.ToRadians(PageRotation))) * BoxLeft;
         for (int i = 0; i < 4; i++)
         {
-            array[i].X -= num2;
-            array[i].Y = PageHeight + num - array[i].Y;
+            array[i].X -= boxOffsetX;
+            array[i].Y = PageHeight + boxOffsetY - array[i].Y;
         }
         return array;
     }
@@ -1065,13 +1065,13 @@ internal partial class FormFieldConverter : IDisposable
         ClipPath endPoint = fontMatrix * end;
         endPoint[2, 0] = end[2, 0] * 1.0;
         endPoint[2, 1] = end[2, 1] * 1.0;
-        double num = GetFontSizeValue(run);
-        double num2 = (endPoint[2, 0] - startPoint[2, 0]) * ScaleX;
-        double num3 = (endPoint[2, 1] - startPoint[2, 1]) * ScaleY;
-        double num4 = Math.Sqrt(Math.Pow(num2, 2.0) + Math.Pow(num3, 2.0));
-        double num5 = ComputeRotationOffsetY(startPoint.Angle, num4, num);
+        double fontSize = GetFontSizeValue(run);
+        double deltaX = (endPoint[2, 0] - startPoint[2, 0]) * ScaleX;
+        double deltaY = (endPoint[2, 1] - startPoint[2, 1]) * ScaleY;
+        double distance = Math.Sqrt(Math.Pow(deltaX, 2.0) + Math.Pow(deltaY, 2.0));
+        double rotationOffset = ComputeRotationOffsetY(startPoint.Angle, distance, fontSize);
         // The baseline terms cancel, so the result is ScaleY × (y − start Y) + TopOffset plus a
         // rotation correction.
-        return ScaleY * (y - baseline - (start[2, 1] - baseline)) + TopOffset + num5;
+        return ScaleY * (y - baseline - (start[2, 1] - baseline)) + TopOffset + rotationOffset;
     }
 }
