@@ -552,9 +552,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                     string str2 = annotation["/Rect"];
                     str2 = this.ObjectStore.gii(str2);
                     double[] numArray = PdfUtil.ParseDoubleArray(str2);
-                    double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                    double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                    Point2D corner1 = new Point2D((Math.Min(numArray[0], numArray[2]) - offsetX) * this.ScaleX, (this.PageHeight - (Math.Min(numArray[1], numArray[3]) - offsetY)) * this.ScaleY);
+                    double boxOffsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                    double boxOffsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                    Point2D corner1 = new Point2D((Math.Min(numArray[0], numArray[2]) - boxOffsetX) * this.ScaleX, (this.PageHeight - (Math.Min(numArray[1], numArray[3]) - boxOffsetY)) * this.ScaleY);
                     SizeF ef = new SizeF((float) (Math.Abs(numArray[0] - numArray[2]) * this.ScaleX), (float) (Math.Abs(numArray[1] - numArray[3]) * this.ScaleY));
                     Pen p = new Pen(Brushes.Black, (float) borderWidth);
                     Point2D corner2 = new Point2D(corner1.X + ef.Width, corner1.Y);
@@ -713,22 +713,22 @@ internal partial class PdfPageRenderer : PdfPageBase
                     str4 = annotation["/CL"];
                     if (!string.IsNullOrEmpty(str4))
                     {
-                        double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double boxOffsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double boxOffsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
                         str4 = this.ObjectStore.gii(str4);
                         double[] numArray6 = PdfUtil.ParseDoubleArray(str4);
                         Point2D start;
                         Point2D end;
                         if (numArray6.Length == 4)
                         {
-                            start = new Point2D((numArray6[0] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[1] - offsetY) * this.ScaleY);
-                            end = new Point2D((numArray6[2] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[3] - offsetY) * this.ScaleY);
+                            start = new Point2D((numArray6[0] - boxOffsetX) * this.ScaleX, (this.PageHeight - numArray6[1] - boxOffsetY) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - boxOffsetX) * this.ScaleX, (this.PageHeight - numArray6[3] - boxOffsetY) * this.ScaleY);
                         }
                         else
                         {
-                            start = new Point2D((numArray6[0] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[1] - offsetY) * this.ScaleY);
-                            end = new Point2D((numArray6[2] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[3] - offsetY) * this.ScaleY);
-                            Point2D calloutEnd = new Point2D((numArray6[4] - offsetX) * this.ScaleX, (this.PageHeight - numArray6[5] - offsetY) * this.ScaleY);
+                            start = new Point2D((numArray6[0] - boxOffsetX) * this.ScaleX, (this.PageHeight - numArray6[1] - boxOffsetY) * this.ScaleY);
+                            end = new Point2D((numArray6[2] - boxOffsetX) * this.ScaleX, (this.PageHeight - numArray6[3] - boxOffsetY) * this.ScaleY);
+                            Point2D calloutEnd = new Point2D((numArray6[4] - boxOffsetX) * this.ScaleX, (this.PageHeight - numArray6[5] - boxOffsetY) * this.ScaleY);
                             a.DrawLine(pen2, end.GetPointF(), calloutEnd.GetPointF());
                         }
                         a.DrawLine(pen2, start.GetPointF(), end.GetPointF());
@@ -2014,8 +2014,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         bool isShading = drawPart.asfj == "shading";
         if (isShading)
         {
-            double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-            double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+            double boxOffsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+            double boxOffsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
             GraphicsPath shadingPath = null;
             if (drawPart.ColorState.hni.Count > 0)
             {
@@ -2024,7 +2024,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             if (shadingPath != null)
             {
                 shadingPath.FillMode = FillMode.Winding;
-                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.PageHeight, offsetX, offsetY, drawPart.ColorState.hnq.A);
+                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.PageHeight, boxOffsetX, boxOffsetY, drawPart.ColorState.hnq.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -3501,10 +3501,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                             glyphOffsetX = (-1.0 * charImage.icu) * Math.Sin(reducedRadians);
                             glyphOffsetY = 0.0;
                         }
-                        double offsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        double offsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        posX = ((location.aseu - offsetX) * this.ScaleX) + glyphOffsetX;
-                        double y = ((this.PageHeight - (location.asev - offsetY)) * this.ScaleY) + glyphOffsetY + this.VerticalOffset;
+                        double boxOffsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        double boxOffsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
+                        posX = ((location.aseu - boxOffsetX) * this.ScaleX) + glyphOffsetX;
+                        double y = ((this.PageHeight - (location.asev - boxOffsetY)) * this.ScaleY) + glyphOffsetY + this.VerticalOffset;
                         if (source.asey != 0)
                         {
                             if (a.TextState.FontSize < 0.0)
