@@ -605,57 +605,57 @@ internal partial class FormFieldConverter : IDisposable
     {
         // The returned value is start + position, taken before position is advanced. The caller
         // gets -1 when the line does not match.
-        int num = start + position;
+        int index = start + position;
         if (CheckOverlap)
         {
-            bool flag = false;
+            bool matches = false;
             CellRenderState state = GetChainAt(position, start);
             if (state == null)
             {
                 return -1;
             }
-            double num2 = state.Cell.Left;
-            double num3 = state.Cell.Right;
-            if (num2 > num3)
+            double cellLeft = state.Cell.Left;
+            double cellRight = state.Cell.Right;
+            if (cellLeft > cellRight)
             {
-                PdfUtil.Swap(ref num2, ref num3);
+                PdfUtil.Swap(ref cellLeft, ref cellRight);
             }
             // A column beyond the known column list always matches.
             if (column > columns.Count - 1)
             {
-                flag = true;
+                matches = true;
             }
             else
             {
-                double num4 = columns[column];
-                double num5 = ((column + 1 <= columns.Count - 1) ? columns[column + 1] : double.MaxValue);
+                double columnStart = columns[column];
+                double columnEnd = ((column + 1 <= columns.Count - 1) ? columns[column + 1] : double.MaxValue);
                 // A line lying wholly left of the column's start also matches.
-                if (num3 < num4)
+                if (cellRight < columnStart)
                 {
-                    flag = true;
+                    matches = true;
                 }
                 else
                 {
                     // A match needs at least MinCharOverlap percent overlap. Overlap to the left
                     // of the column can be added in, and the column's own share of the overlap is
                     // the last test.
-                    int num6 = PdfUtil.OverlapPercent(num2, num3, num4, num5);
-                    flag = num6 >= MinCharOverlap;
-                    if (!flag)
+                    int overlap = PdfUtil.OverlapPercent(cellLeft, cellRight, columnStart, columnEnd);
+                    matches = overlap >= MinCharOverlap;
+                    if (!matches)
                     {
-                        int num7 = PdfUtil.OverlapPercent(num2, num3, 0.0, num4);
-                        flag = num6 + num7 >= MinCharOverlap;
+                        int leftOverlap = PdfUtil.OverlapPercent(cellLeft, cellRight, 0.0, columnStart);
+                        matches = overlap + leftOverlap >= MinCharOverlap;
                     }
-                    if (!flag && num6 > 0)
+                    if (!matches && overlap > 0)
                     {
-                        flag = PdfUtil.OverlapPercent(num4, num5, num2, num3) >= MinCharOverlap;
+                        matches = PdfUtil.OverlapPercent(columnStart, columnEnd, cellLeft, cellRight) >= MinCharOverlap;
                     }
                 }
             }
-            if (flag)
+            if (matches)
             {
                 position++;
-                return num;
+                return index;
             }
             return -1;
         }
@@ -664,7 +664,7 @@ internal partial class FormFieldConverter : IDisposable
         position++;
         if (next != null)
         {
-            return num;
+            return index;
         }
         return -1;
     }
