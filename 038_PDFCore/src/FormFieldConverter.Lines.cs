@@ -856,10 +856,10 @@ internal partial class FormFieldConverter : IDisposable
         ClipPath position = run.StartMatrix.Clone();
         firstIndex = -1;
         visible = false;
-        double num = 0.0;
-        double num2 = run.StartMatrix[2, 0];
-        double num3 = run.StartMatrix[2, 1];
-        AdjustForRotation(PageRotation, run, ref num2, ref num3);
+        double hiddenAdvance = 0.0;
+        double baseX = run.StartMatrix[2, 0];
+        double baseY = run.StartMatrix[2, 1];
+        AdjustForRotation(PageRotation, run, ref baseX, ref baseY);
         StringBuilder stringBuilder = new StringBuilder();
         List<double> list = new List<double>();
         RectangleF rectangleF = RectangleF.FromLTRB((float)BoundsLeft, (float)BottomMargin, (float)BoundsRight, (float)BoundsBottom);
@@ -871,23 +871,23 @@ internal partial class FormFieldConverter : IDisposable
         }
         for (int i = 0; i < run.Widths.Count; i++)
         {
-            bool flag = false;
-            double num4 = position.X;
-            double num5 = position.Y;
+            bool inBounds = false;
+            double glyphLeft = position.X;
+            double glyphTop = position.Y;
             position = position.Translate(run.CharSpacing + Math.Abs(run.Widths[i]));
-            double num6 = position.X;
+            double glyphRight = position.X;
             // The glyph rectangle spans from its own start X and Y to its advanced X and the run's
             // baseline Y.
-            RectangleF glyph = RectangleF.FromLTRB((float)num4, (float)num5, (float)num6, (float)num3);
+            RectangleF glyph = RectangleF.FromLTRB((float)glyphLeft, (float)glyphTop, (float)glyphRight, (float)baseY);
             if (Containment == ContainmentMode.Intersects)
             {
-                flag = glyph.IntersectsWith(rectangleF);
+                inBounds = glyph.IntersectsWith(rectangleF);
             }
             else if (Containment == ContainmentMode.Contains)
             {
-                flag = rectangleF.Contains(glyph);
+                inBounds = rectangleF.Contains(glyph);
             }
-            if (flag)
+            if (inBounds)
             {
                 if (IncludeAllGlyphs || (!IncludeAllGlyphs && Math.Abs(run.Widths[i]) > minWidth))
                 {
@@ -902,12 +902,12 @@ internal partial class FormFieldConverter : IDisposable
             }
             else
             {
-                double num8 = run.CharSpacing + run.Widths[i];
+                double advance = run.CharSpacing + run.Widths[i];
                 // Only the advance of hidden glyphs before the first visible glyph is summed. That
                 // sum shifts the start of the trimmed run.
                 if (list.Count == 0)
                 {
-                    num += num8;
+                    hiddenAdvance += advance;
                 }
             }
         }
@@ -927,7 +927,7 @@ internal partial class FormFieldConverter : IDisposable
         // Only when apply is true is the run itself trimmed to its visible glyphs.
         if (visible & apply)
         {
-            run.StartMatrix = run.StartMatrix.Translate(num);
+            run.StartMatrix = run.StartMatrix.Translate(hiddenAdvance);
             run.Text = stringBuilder.ToString();
             run.Widths.Clear();
             foreach (double item in list)
