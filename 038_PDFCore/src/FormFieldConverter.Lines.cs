@@ -576,13 +576,13 @@ internal partial class FormFieldConverter : IDisposable
                 renderer.IsRotated = false;
                 // Pixel size = points / 72 × dpi, rounded after adding 0.5. For example, 612 pt at
                 // 96 dpi gives 816.5, which rounds to 816 with the default banker's rounding.
-                int num = (int)Math.Round((double)renderer.PageWidth / 72.0 * (double)resolution + 0.5, 0);
-                int num2 = (int)Math.Round((double)renderer.PageHeight / 72.0 * (double)resolution + 0.5, 0);
-                bitmap = new Bitmap(num, num2, PixelFormat.Format24bppRgb);
+                int pixelWidth = (int)Math.Round((double)renderer.PageWidth / 72.0 * (double)resolution + 0.5, 0);
+                int pixelHeight = (int)Math.Round((double)renderer.PageHeight / 72.0 * (double)resolution + 0.5, 0);
+                bitmap = new Bitmap(pixelWidth, pixelHeight, PixelFormat.Format24bppRgb);
                 Graphics graphics = Graphics.FromImage(bitmap);
                 // The bitmap is cleared to white first, because a new 24-bit bitmap starts black.
                 graphics.Clear(Color.White);
-                renderer.OutputWidth = num;
+                renderer.OutputWidth = pixelWidth;
                 renderer.TextRenderFlag = RenderFlag.Disabled;
                 renderer.GraphicsRenderFlag = RenderFlag.Disabled;
                 renderer.OcrMode = OCRMode.Off;
@@ -704,18 +704,18 @@ internal partial class FormFieldConverter : IDisposable
                     {
                         if (SeparateWithSpaces)
                         {
-                            bool flag = false;
+                            bool addSpace = false;
                             if (stringBuilder[stringBuilder.Length - 1] != ' ')
                             {
-                                flag = true;
+                                addSpace = true;
                             }
                             // This test never passes, because the loop runs only while Index is
                             // above -1.
-                            if (flag && state.Index == -1 && part.Length == 1 && char.IsLetter(part[0]))
+                            if (addSpace && state.Index == -1 && part.Length == 1 && char.IsLetter(part[0]))
                             {
-                                flag = false;
+                                addSpace = false;
                             }
-                            if (flag)
+                            if (addSpace)
                             {
                                 stringBuilder.Append(' ');
                             }
