@@ -278,12 +278,12 @@ internal partial class PdfPageRenderer : PdfPageBase
         string groupType = group["/S"];
         if (groupType == "/Transparency")
         {
-            ClipPath num2 = new ClipPath();
-            num2[0, 0] = Math.Abs(coords[0] - coords[2]) * 1.0;
-            num2[1, 1] = Math.Abs(coords[1] - coords[3]) * 1.0;
-            num2[2, 0] = Math.Min(coords[0], coords[2]) * 1.0;
-            num2[2, 1] = Math.Min(coords[1], coords[3]) * 1.0;
-            drawPart = new TextRun(num2, bmp);
+            ClipPath groupMatrix = new ClipPath();
+            groupMatrix[0, 0] = Math.Abs(coords[0] - coords[2]) * 1.0;
+            groupMatrix[1, 1] = Math.Abs(coords[1] - coords[3]) * 1.0;
+            groupMatrix[2, 0] = Math.Min(coords[0], coords[2]) * 1.0;
+            groupMatrix[2, 1] = Math.Min(coords[1], coords[3]) * 1.0;
+            drawPart = new TextRun(groupMatrix, bmp);
             PdfUtil.DisposeBitmap(ref bmp);
         }
         if (drawPart != null)
@@ -1431,9 +1431,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             c.Clip = new Region(b);
             return true;
         }
-        for (int num1 = 0; num1 < a.ColorState.hni.Count; num1++)
+        for (int index = 0; index < a.ColorState.hni.Count; index++)
         {
-            GraphicsPath path2 = a.ColorState.hni[num1];
+            GraphicsPath path2 = a.ColorState.hni[index];
             if (path2.PointCount == 0)
             {
                 return false;
@@ -2221,12 +2221,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         for (int i = 0; i < bounds.Length; i++)
                         {
-                            ClipPath num9 = new ClipPath();
-                            num9[2, 0] = bounds[i].X;
-                            num9[2, 1] = bounds[i].Y;
-                            num9 = num9.hpk(this.PageWidth, this.PageHeight, -this.PageRotation);
-                            bounds[i].X = num9[2, 0];
-                            bounds[i].Y = num9[2, 1];
+                            ClipPath pointMatrix = new ClipPath();
+                            pointMatrix[2, 0] = bounds[i].X;
+                            pointMatrix[2, 1] = bounds[i].Y;
+                            pointMatrix = pointMatrix.hpk(this.PageWidth, this.PageHeight, -this.PageRotation);
+                            bounds[i].X = pointMatrix[2, 0];
+                            bounds[i].Y = pointMatrix[2, 1];
                         }
                     }
                 }
@@ -2293,10 +2293,10 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             Point2D ld3 = new Point2D(imagePaintArea.X, imagePaintArea.Y);
             Point2D ld4 = new Point2D(ld3.X + imagePaintArea.Width, ld3.Y + imagePaintArea.Height);
-            ClipPath num15 = ClipPath.hpl(ld, ld2, ld3, ld4);
+            ClipPath cornerMap = ClipPath.hpl(ld, ld2, ld3, ld4);
             for (int m = 0; m < bounds.Length; m++)
             {
-                bounds[m] = num15.hpe(bounds[m]);
+                bounds[m] = cornerMap.hpe(bounds[m]);
             }
         }
         try
@@ -2778,9 +2778,9 @@ internal partial class PdfPageRenderer : PdfPageBase
         ClipPath source = a.asgd.hpf();
         if (a.Font.ashn)
         {
-            double num6 = Math.Round(1.0 / a.Font.FontMatrix[0, 0], 4);
-            double num7 = ((a.TextState.FontSize * (a.Font.MatrixScale / num6)) * (a.TextState.HorizontalScaling / 100.0)) / 2.0;
-            source = source.hpg(-num7, -a.TextState.hzx * 0.7);
+            double unitsPerEm = Math.Round(1.0 / a.Font.FontMatrix[0, 0], 4);
+            double halfWidth = ((a.TextState.FontSize * (a.Font.MatrixScale / unitsPerEm)) * (a.TextState.HorizontalScaling / 100.0)) / 2.0;
+            source = source.hpg(-halfWidth, -a.TextState.hzx * 0.7);
         }
         if ((Math.Abs(a.Font.FontMatrix[0, 0]) == 1.0) && (Math.Abs(a.Font.FontMatrix[1, 1]) == 1.0))
         {
@@ -3066,8 +3066,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                     case FontType.CIDFontType2:
                         {
                             face.SetCharSize(new SharpFont.Fixed26Dot6(fontSize * sizeScale * 0.75), new SharpFont.Fixed26Dot6(fontSize * heightRatio * 0.75), 96u, 96u);
-                            int num37 = face.CharmapsCount;
-                            int num38 = 0;
+                            int charmapCount = face.CharmapsCount;
+                            int charmapIndex = 0;
                             SharpFont.CharMap[] charmapArray3 = face.CharMaps;
                             glyph = null;
                             uint index = 0;
@@ -3088,18 +3088,18 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             if (tFont != null)
                             {
-                                uint num40 = 0;
+                                uint cidGlyphId = 0;
                                 long offset = index * 2u;
                                 if (offset < (tFont.Data.Length - 1))
                                 {
-                                    num40 = ((uint) tFont.Data[offset]) << 8;
-                                    num40 |= tFont.Data[offset + 1L];
+                                    cidGlyphId = ((uint) tFont.Data[offset]) << 8;
+                                    cidGlyphId |= tFont.Data[offset + 1L];
                                 }
                                 else
                                 {
-                                    num40 = index;
+                                    cidGlyphId = index;
                                 }
-                                glyph = FreeTypeGlyphs.getGlyphSlot(num40, face);
+                                glyph = FreeTypeGlyphs.getGlyphSlot(cidGlyphId, face);
                                 if (glyph == null)
                                 {
                                     glyph = FreeTypeGlyphs.getGlyphSlot((char) index, face, null);
@@ -3134,13 +3134,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                                         }
                                         if (c != null)
                                         {
-                                            uint num42 = c.Data[0];
+                                            uint charCode = c.Data[0];
                                             if (c.Data.Length > 1)
                                             {
-                                                num42 = ((uint) c.Data[0]) << 8;
-                                                num42 |= c.Data[1];
+                                                charCode = ((uint) c.Data[0]) << 8;
+                                                charCode |= c.Data[1];
                                             }
-                                            glyph = FreeTypeGlyphs.getGlyphSlot(num42, face);
+                                            glyph = FreeTypeGlyphs.getGlyphSlot(charCode, face);
                                         }
                                     }
                                 }
@@ -3156,7 +3156,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 }
                             }
                             char ch10 = a.asfj[j];
-                            if ((glyph == null) && (num37 == 0) && (ch10 != ' '))
+                            if ((glyph == null) && (charmapCount == 0) && (ch10 != ' '))
                             {
                                 glyph = FreeTypeGlyphs.getGlyphSlot((char) index, face, null);
                                 if ((glyph == null) && (a.asfl[j] != ' '))
@@ -3170,7 +3170,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             if ((ch10 != ' ') && (glyph == null))
                             {
-                                if ((charmapArray3 != null) && (charmapArray3[num38].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmapArray3[num38].EncodingId == 1))
+                                if ((charmapArray3 != null) && (charmapArray3[charmapIndex].PlatformId == SharpFont.TrueType.PlatformId.Microsoft) && (charmapArray3[charmapIndex].EncodingId == 1))
                                 {
                                     glyph = FreeTypeGlyphs.getGlyphSlot(index, face);
                                     if (glyph == null)
@@ -3187,29 +3187,29 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
                                 }
                             }
-                            if ((glyph == null) && (num37 > 0) && (ch10 != ' '))
+                            if ((glyph == null) && (charmapCount > 0) && (ch10 != ' '))
                             {
-                                for (; (glyph == null) && (num38 < num37); num38++)
+                                for (; (glyph == null) && (charmapIndex < charmapCount); charmapIndex++)
                                 {
-                                    if (charmapArray3[num38].PlatformId != SharpFont.TrueType.PlatformId.AppleUnicode)
+                                    if (charmapArray3[charmapIndex].PlatformId != SharpFont.TrueType.PlatformId.AppleUnicode)
                                     {
-                                        face.SetCharmap(charmapArray3[num38]);
+                                        face.SetCharmap(charmapArray3[charmapIndex]);
                                         glyph = FreeTypeGlyphs.getGlyphSlot(Convert.ToUInt32(ch2) + glyphIndex, face);
                                     }
                                 }
                             }
                             if ((glyph == null) && a.Font.iez && (ch10 != ' '))
                             {
-                                int num46 = face.GlyphCount;
-                                uint num47 = ch2;
-                                for (int num48 = 0; num48 < num46; num48++)
+                                int glyphCount = face.GlyphCount;
+                                uint remaining = ch2;
+                                for (int glyphNumber = 0; glyphNumber < glyphCount; glyphNumber++)
                                 {
-                                    glyph = FreeTypeGlyphs.getGlyphSlot((uint) num48, face);
+                                    glyph = FreeTypeGlyphs.getGlyphSlot((uint) glyphNumber, face);
                                     if (glyph != null)
                                     {
-                                        num47--;
+                                        remaining--;
                                     }
-                                    if (num47 == 0)
+                                    if (remaining == 0)
                                     {
                                         break;
                                     }
@@ -3385,28 +3385,28 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             if ((glyph == null) && a.Font.iez && (a.asfl[j] != ' ') && !a.Font.asgv)
                             {
-                                uint num25 = 0;
+                                uint rawCode = 0;
                                 if (a.hvt.Count != (a.hvq.Count * 2))
                                 {
-                                    num25 = Convert.ToUInt32(a.hvt[j]);
+                                    rawCode = Convert.ToUInt32(a.hvt[j]);
                                 }
                                 else
                                 {
                                     byte[] buffer25 = new byte[] { a.hvt[j * 2], a.hvt[(j * 2) + 1], 0, 0 };
                                     Array.Reverse(buffer25);
-                                    num25 = BitConverter.ToUInt32(buffer25, 0);
+                                    rawCode = BitConverter.ToUInt32(buffer25, 0);
                                 }
-                                uint num26 = FreeTypeGlyphs.findIndex(num25, face);
-                                if ((a.Font.ihz() == 0) && (num26 > 0))
+                                uint glyphId = FreeTypeGlyphs.findIndex(rawCode, face);
+                                if ((a.Font.ihz() == 0) && (glyphId > 0))
                                 {
-                                    glyph = FreeTypeGlyphs.getGlyphSlot(num26, face);
+                                    glyph = FreeTypeGlyphs.getGlyphSlot(glyphId, face);
                                 }
                                 else
                                 {
-                                    num26 = a.Font.iib(ch2);
-                                    if (num26 > 0)
+                                    glyphId = a.Font.iib(ch2);
+                                    if (glyphId > 0)
                                     {
-                                        glyph = FreeTypeGlyphs.getGlyphSlot(num26, face);
+                                        glyph = FreeTypeGlyphs.getGlyphSlot(glyphId, face);
                                     }
                                     else
                                     {
