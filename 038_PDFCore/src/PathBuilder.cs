@@ -9,9 +9,9 @@ internal class PathBuilder
 	public static PathPair CreateGlyphPaths(ref TextRun run, double x1, double x2, double y1, double y2, double scaleX, double scaleY, double height, int rotation, double rise)
 	{
 		TextRun runCopy = run;
-		ClipPath transform = run.asgd.hpk(x2 - x1, y2 - y1, rotation);
-		runCopy.asgd = transform;
-		AffineMatrix matrix = new AffineMatrix(run.asgd[0, 0], run.asgd[0, 1], run.asgd[1, 0], run.asgd[1, 1], run.asgd[2, 0], run.asgd[2, 1]);
+		ClipPath transform = run.StartMatrix.hpk(x2 - x1, y2 - y1, rotation);
+		runCopy.StartMatrix = transform;
+		AffineMatrix matrix = new AffineMatrix(run.StartMatrix[0, 0], run.StartMatrix[0, 1], run.StartMatrix[1, 0], run.StartMatrix[1, 1], run.StartMatrix[2, 0], run.StartMatrix[2, 1]);
 		// Position offsets mixed by rotation; at 90 degrees x1 and y1 swap roles.
 		double offsetY = Math.Abs(Math.Cos(PdfUtil.DegToRad(rotation))) * y1 + Math.Abs(Math.Sin(PdfUtil.DegToRad(rotation))) * x1;
 		double offsetX = Math.Abs(Math.Sin(PdfUtil.DegToRad(rotation))) * y1 + Math.Abs(Math.Cos(PdfUtil.DegToRad(rotation))) * x1;

@@ -1148,7 +1148,7 @@ internal partial class PdfContentParser
                                     context.hsn(concat, false, false);
                                 }
                             }
-                            run.asgd = run.asgd * context.hsi();
+                            run.StartMatrix = run.StartMatrix * context.hsi();
                             run.hvd = order;
                             order++;
                             AddRun(runs, run);

@@ -825,10 +825,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     else
                                     {
                                         a.ResetClip();
-                                        int width = Math.Abs((int) Math.Round(run.asgd[0, 0] * this.ScaleX) + (int) Math.Round(run.asgd[1, 0] * this.ScaleY));
-                                        int height = Math.Abs((int) Math.Round(run.asgd[1, 1] * this.ScaleY) - (int) Math.Round(run.asgd[0, 1] * this.ScaleX));
-                                        int left = (int) Math.Round(run.asgd.aseu * this.ScaleX);
-                                        int y = (int) Math.Round(((this.PageHeight - run.asgd.asev) * this.ScaleY) - height);
+                                        int width = Math.Abs((int) Math.Round(run.StartMatrix[0, 0] * this.ScaleX) + (int) Math.Round(run.StartMatrix[1, 0] * this.ScaleY));
+                                        int height = Math.Abs((int) Math.Round(run.StartMatrix[1, 1] * this.ScaleY) - (int) Math.Round(run.StartMatrix[0, 1] * this.ScaleX));
+                                        int left = (int) Math.Round(run.StartMatrix.aseu * this.ScaleX);
+                                        int y = (int) Math.Round(((this.PageHeight - run.StartMatrix.asev) * this.ScaleY) - height);
                                         this.DrawImage(run, ref a, true, new Rectangle(left, y, width, height));
                                     }
                                     a.ResetTransform();
@@ -1566,10 +1566,10 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             if (!useBackdrop)
             {
-                double x = drawPart.asgd[2, 0];
-                double y = drawPart.asgd[2, 1];
-                double adjustedX = drawPart.asgd[2, 0];
-                double adjustedY = drawPart.asgd[2, 1];
+                double x = drawPart.StartMatrix[2, 0];
+                double y = drawPart.StartMatrix[2, 1];
+                double adjustedX = drawPart.StartMatrix[2, 0];
+                double adjustedY = drawPart.StartMatrix[2, 1];
                 double rotatedX = (PdfUtil.SinDeg(this.PageRotation) * y) + (PdfUtil.CosDeg(this.PageRotation) * x);
                 double rotatedY = (PdfUtil.SinDeg(this.PageRotation) * x) + (PdfUtil.CosDeg(this.PageRotation) * y);
                 if (drawPart.asfu)
@@ -1800,7 +1800,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 b.Add(run);
                 continue;
             }
-            if ((run.asgd[2, 0] >= minX) && (run.asgd[2, 0] <= maxX) && (run.asgd[2, 1] >= minY) && (run.asgd[2, 1] <= maxY))
+            if ((run.StartMatrix[2, 0] >= minX) && (run.StartMatrix[2, 0] <= maxX) && (run.StartMatrix[2, 1] >= minY) && (run.StartMatrix[2, 1] <= maxY))
             {
                 bool isBlank = true;
                 string asfj = run.asfj;
@@ -2024,7 +2024,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             if (shadingPath != null)
             {
                 shadingPath.FillMode = FillMode.Winding;
-                Brush shadingBrush = drawPart.huv.ias(drawPart.asgd, this.ScaleX, this.ScaleY, this.PageHeight, boxOffsetX, boxOffsetY, drawPart.ColorState.hnq.A);
+                Brush shadingBrush = drawPart.huv.ias(drawPart.StartMatrix, this.ScaleX, this.ScaleY, this.PageHeight, boxOffsetX, boxOffsetY, drawPart.ColorState.hnq.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -2054,7 +2054,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 string name = paramName1.Substring(paramName1.LastIndexOf("/") + 1);
                 if (name != "")
                 {
-                    PatternBrushFactory pattern = new PatternBrushFactory(name, this.ObjectStore, drawPart.asgd, this);
+                    PatternBrushFactory pattern = new PatternBrushFactory(name, this.ObjectStore, drawPart.StartMatrix, this);
                     brush = pattern.jwz(drawPart.ColorState.hnp, drawPart.ColorState.hnq);
                 }
                 else
@@ -2086,10 +2086,10 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if ((drawPart.asft & PaintMode.Stroke) == PaintMode.Stroke)
         {
-            double lineWidth = ((drawPart.ColorState.hnv * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+            double lineWidth = ((drawPart.ColorState.hnv * this.asii) * (drawPart.StartMatrix.asew + drawPart.StartMatrix.asex)) / 2.0;
             if (lineWidth < 1.0)
             {
-                lineWidth = ((0.5109999775886536 * this.asii) * (drawPart.asgd.asew + drawPart.asgd.asex)) / 2.0;
+                lineWidth = ((0.5109999775886536 * this.asii) * (drawPart.StartMatrix.asew + drawPart.StartMatrix.asex)) / 2.0;
             }
             Pen p = new Pen(drawPart.ColorState.hnq, (float) lineWidth);
             switch (drawPart.ColorState.hnt)
@@ -2775,7 +2775,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).Id);
         }
-        ClipPath source = a.asgd.hpf();
+        ClipPath source = a.StartMatrix.hpf();
         if (a.Font.ashn)
         {
             double unitsPerEm = Math.Round(1.0 / a.Font.FontMatrix[0, 0], 4);
@@ -2799,25 +2799,25 @@ internal partial class PdfPageRenderer : PdfPageBase
         double posX = 0.0;
         uint glyphIndex = (uint) ((a.Font.ashe == -1) ? 0 : (a.Font.ashe - 1));
         double advanceSum = 0.0;
-        for (int position2 = 0; position2 < a.hvq.Count; position2++)
+        for (int position2 = 0; position2 < a.Widths.Count; position2++)
         {
-            advanceSum += a.hvq[position2];
+            advanceSum += a.Widths[position2];
         }
 
-        for (int j = 0; j < a.hvq.Count; j++)
+        for (int j = 0; j < a.Widths.Count; j++)
         {
             char ch2;
             if (j < a.asfj.Length)
             {
-                ch2 = flag ? Convert.ToChar(a.hvt[j]) : a.asfl[j];
+                ch2 = flag ? Convert.ToChar(a.encodedbytes[j]) : a.asfl[j];
             }
             else
             {
-                ch2 = Convert.ToChar(a.hvt[j]);
+                ch2 = Convert.ToChar(a.encodedbytes[j]);
             }
             ClipPath location = source.hpf();
-            double horizonalScale = (a.hvq[j] == -1.0) ? 0.0 : Math.Abs(a.hvq[j]);
-            if (((a.Font.asgu == "/HYGoThic-Medium") && (a.hvq[j] == 0.0)) || ((a.Font.asgu == "ZapfDingbats") && (a.hvq[j] <= 0.0)))
+            double horizonalScale = (a.Widths[j] == -1.0) ? 0.0 : Math.Abs(a.Widths[j]);
+            if (((a.Font.asgu == "/HYGoThic-Medium") && (a.Widths[j] == 0.0)) || ((a.Font.asgu == "ZapfDingbats") && (a.Widths[j] <= 0.0)))
             {
                 horizonalScale = a.Font.MatrixScale * a.TextState.FontSize * a.Font.FontMatrix[0, 0];
             }
@@ -2866,9 +2866,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             if ((type == FontType.CIDFontType2) || (type == FontType.CIDFontType0))
             {
-                if ((a.hvq.Count * 2) == a.hvt.Count)
+                if ((a.Widths.Count * 2) == a.encodedbytes.Count)
                 {
-                    byte[] bytes = new byte[] { a.hvt[j * 2], a.hvt[(j * 2) + 1] };
+                    byte[] bytes = new byte[] { a.encodedbytes[j * 2], a.encodedbytes[(j * 2) + 1] };
                     ch2 = System.Text.Encoding.BigEndianUnicode.GetString(bytes)[0];
                 }
             }
@@ -2876,13 +2876,13 @@ internal partial class PdfPageRenderer : PdfPageBase
 
             if (type == FontType.Type3)
             {
-                if (a.Font.asgz[Convert.ToInt32(a.hvt[j])] != null)
+                if (a.Font.asgz[Convert.ToInt32(a.encodedbytes[j])] != null)
                 {
-                    int type3Object = (int) a.Font.ashi[a.Font.asgz[Convert.ToInt32(a.hvt[j])]];
+                    int type3Object = (int) a.Font.ashi[a.Font.asgz[Convert.ToInt32(a.encodedbytes[j])]];
                     PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.PageRotation, this.asis, this.asit, this.PageHeight, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.VerticalOffset, false);
                     PdfDictionary is2 = new PdfDictionary("<</Resources <<>>>>");
                     is2.Add("/Contents", "[" + type3Object.ToString() + " 0 obj]");
-                    ClipPath matrix = a.asgd.hpf();
+                    ClipPath matrix = a.StartMatrix.hpf();
                     ClipPath firstMatrix = a.Font.FontMatrix.hpf();
                     firstMatrix[0, 0] = firstMatrix[0, 0] * (a.TextState.FontSize * (a.TextState.HorizontalScaling / 100.0));
                     firstMatrix[1, 1] = firstMatrix[1, 1] * a.TextState.FontSize;
@@ -2912,7 +2912,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.asey == -180))
                         {
-                            drawPart.asgd = reflectMatrix * drawPart.asgd;
+                            drawPart.StartMatrix = reflectMatrix * drawPart.StartMatrix;
                         }
                         clip = new Region(b.Clip.GetRegionData());
                         if (TrySetClip(drawPart, this.textClipPath, b))
@@ -2958,10 +2958,10 @@ internal partial class PdfPageRenderer : PdfPageBase
                             glyph = null;
                             char ch3 = ch2;
                             ch2 = a.Font.iin(ch2);
-                            if ((a.hvq.Count * 2) == a.hvt.Count)
+                            if ((a.Widths.Count * 2) == a.encodedbytes.Count)
                             {
-                                uint code = ((uint) a.hvt[j * 2]) << 8;
-                                code |= a.hvt[(j * 2) + 1];
+                                uint code = ((uint) a.encodedbytes[j * 2]) << 8;
+                                code |= a.encodedbytes[(j * 2) + 1];
                                 ch2 = a.Font.iin((char) code);
                                 glyph = FreeTypeGlyphs.getGlyphSlot(ch2, face, null);
                             }
@@ -3071,14 +3071,14 @@ internal partial class PdfPageRenderer : PdfPageBase
                             SharpFont.CharMap[] charmapArray3 = face.CharMaps;
                             glyph = null;
                             uint index = 0;
-                            if ((a.hvq.Count * 2) == a.hvt.Count)
+                            if ((a.Widths.Count * 2) == a.encodedbytes.Count)
                             {
-                                index = ((uint) a.hvt[j * 2]) << 8;
-                                index |= a.hvt[(j * 2) + 1];
+                                index = ((uint) a.encodedbytes[j * 2]) << 8;
+                                index |= a.encodedbytes[(j * 2) + 1];
                             }
                             else
                             {
-                                index = a.hvt[j];
+                                index = a.encodedbytes[j];
                             }
                             PdfObject tFont = null;
                             tFont = a.Font.ifr;
@@ -3124,13 +3124,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     else
                                     {
                                         ByteBuffer c;
-                                        if ((a.hvq.Count * 2) == a.hvt.Count)
+                                        if ((a.Widths.Count * 2) == a.encodedbytes.Count)
                                         {
-                                            c = a.Font.iii(a.hvt.GetRange(j * 2, 2).ToArray());
+                                            c = a.Font.iii(a.encodedbytes.GetRange(j * 2, 2).ToArray());
                                         }
                                         else
                                         {
-                                            c = a.Font.iii(a.hvt.GetRange(j, 1).ToArray());
+                                            c = a.Font.iii(a.encodedbytes.GetRange(j, 1).ToArray());
                                         }
                                         if (c != null)
                                         {
@@ -3230,13 +3230,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                             if ((a.Font.asgy != null) && (a.Font.asgy.Count > 0))
                             {
                                 int idx = 0;
-                                if (a.hvq.Count == a.hvt.Count)
+                                if (a.Widths.Count == a.encodedbytes.Count)
                                 {
-                                    idx = a.hvt[j];
+                                    idx = a.encodedbytes[j];
                                 }
-                                else if ((a.hvq.Count * 2) == a.hvt.Count)
+                                else if ((a.Widths.Count * 2) == a.encodedbytes.Count)
                                 {
-                                    byte[] b3 = new byte[] { a.hvt[(j * 2) + 1], a.hvt[j * 2], 0, 0 };
+                                    byte[] b3 = new byte[] { a.encodedbytes[(j * 2) + 1], a.encodedbytes[j * 2], 0, 0 };
                                     idx = BitConverter.ToInt32(b3, 0);
                                 }
                                 object value = a.Font.asgy[idx];
@@ -3386,13 +3386,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                             if ((glyph == null) && a.Font.iez && (a.asfl[j] != ' ') && !a.Font.asgv)
                             {
                                 uint rawCode = 0;
-                                if (a.hvt.Count != (a.hvq.Count * 2))
+                                if (a.encodedbytes.Count != (a.Widths.Count * 2))
                                 {
-                                    rawCode = Convert.ToUInt32(a.hvt[j]);
+                                    rawCode = Convert.ToUInt32(a.encodedbytes[j]);
                                 }
                                 else
                                 {
-                                    byte[] buffer25 = new byte[] { a.hvt[j * 2], a.hvt[(j * 2) + 1], 0, 0 };
+                                    byte[] buffer25 = new byte[] { a.encodedbytes[j * 2], a.encodedbytes[(j * 2) + 1], 0, 0 };
                                     Array.Reverse(buffer25);
                                     rawCode = BitConverter.ToUInt32(buffer25, 0);
                                 }
@@ -3574,7 +3574,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 if ((a.Font.asgu == "/HYGoThic-Medium") && (horizonalScale < charImage.ict.Width))
                                 {
-                                    double horizontalScale = (a.hvq[j] + charImage.ict.Width) / 2.0;
+                                    double horizontalScale = (a.Widths[j] + charImage.ict.Width) / 2.0;
                                     b.DrawImage(charImage.ict, 0f, 0f, (float) horizontalScale, (float) charImage.ict.Height);
                                 }
                                 else
@@ -3596,7 +3596,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
             }
             source = source.hph(a.TextState.hzr);
-            if ((a.hvs != null) && (a.hvs.Count == a.hvq.Count))
+            if ((a.hvs != null) && (a.hvs.Count == a.Widths.Count))
             {
                 if (a.Font.ashn)
                 {
@@ -3727,7 +3727,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
-        fontMatrix = fontMatrix * drawPart.asgd;
+        fontMatrix = fontMatrix * drawPart.StartMatrix;
         double width = fontMatrix.asew;
         double height = fontMatrix.asex;
         if (width == 0.0)
@@ -3760,7 +3760,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.FontSize * drawPart.TextState.HorizontalScaling) / 100.0);
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
-        fontMatrix = fontMatrix * drawPart.asgd;
+        fontMatrix = fontMatrix * drawPart.StartMatrix;
         double width = fontMatrix.asew;
         double height = fontMatrix.asex;
         if (width == 0.0)
@@ -3843,10 +3843,10 @@ internal partial class PdfPageRenderer : PdfPageBase
         next[2, 0] = next[2, 0] + this.OffsetY;
         next[2, 1] = next[2, 1] + this.OffsetX;
         TextRun drawPart2 = drawPart.hwv();
-        drawPart2.asgd[2, 0] = drawPart2.asgd[2, 0] + this.OffsetY;
-        drawPart2.asgd[2, 1] = drawPart2.asgd[2, 1] + this.OffsetX;
-        drawPart2.asgc[2, 0] = drawPart2.asgc[2, 0] + this.OffsetY;
-        drawPart2.asgc[2, 1] = drawPart2.asgc[2, 1] + this.OffsetX;
+        drawPart2.StartMatrix[2, 0] = drawPart2.StartMatrix[2, 0] + this.OffsetY;
+        drawPart2.StartMatrix[2, 1] = drawPart2.StartMatrix[2, 1] + this.OffsetX;
+        drawPart2.EndMatrix[2, 0] = drawPart2.EndMatrix[2, 0] + this.OffsetY;
+        drawPart2.EndMatrix[2, 1] = drawPart2.EndMatrix[2, 1] + this.OffsetX;
         double angle = PdfUtil.DegToRad(this.PageRotation);
         double boxWidth = this.BoxRight - this.BoxLeft;
         double boxHeight = this.BoxTop - this.BoxBottom;
@@ -3882,7 +3882,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.FontSize * drawPart.TextState.HorizontalScaling) / 100.0);
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
-        fontMatrix = fontMatrix * drawPart.asgd;
+        fontMatrix = fontMatrix * drawPart.StartMatrix;
         double width = fontMatrix.asew;
         double height = fontMatrix.asex;
         if (width == 0.0)
