@@ -9,7 +9,7 @@ internal class PathBuilder
 	public static PathPair CreateGlyphPaths(ref TextRun run, double x1, double x2, double y1, double y2, double scaleX, double scaleY, double height, int rotation, double rise)
 	{
 		TextRun runCopy = run;
-		ClipPath transform = run.StartMatrix.hpk(x2 - x1, y2 - y1, rotation);
+		ClipPath transform = run.StartMatrix.PageRotate(x2 - x1, y2 - y1, rotation);
 		runCopy.StartMatrix = transform;
 		AffineMatrix matrix = new AffineMatrix(run.StartMatrix[0, 0], run.StartMatrix[0, 1], run.StartMatrix[1, 0], run.StartMatrix[1, 1], run.StartMatrix[2, 0], run.StartMatrix[2, 1]);
 		// Position offsets mixed by rotation; at 90 degrees x1 and y1 swap roles.

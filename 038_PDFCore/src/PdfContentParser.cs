@@ -805,7 +805,7 @@ internal partial class PdfContentParser
                 {
                     inlineImagePending = false;
                     inlineImageCount++;
-                    var imageRun = new TextRun(context.hsi().hpf(), inlineImage, document.arxu + ".inlineimage" + inlineImageCount + ".", context.hri.iab(), context.hrm.hol());
+                    var imageRun = new TextRun(context.hsi().Clone(), inlineImage, document.arxu + ".inlineimage" + inlineImageCount + ".", context.hri.iab(), context.hrm.hol());
                     imageRun.hvd = runs.Count;
                     AddRun(runs, imageRun);
                     operation = ReadOperation(ref stream, ref colorSpaces);
@@ -1278,7 +1278,7 @@ internal partial class PdfContentParser
             {
                 continue;
             }
-            var imageRun = new TextRun(context.hsi().hpk(pageWidth, pageHeight, pageRotation), image.Id, name, context.hri.iab(), context.hrm.hol());
+            var imageRun = new TextRun(context.hsi().PageRotate(pageWidth, pageHeight, pageRotation), image.Id, name, context.hri.iab(), context.hrm.hol());
             if (streamRanges != null)
             {
                 for (int index = 0; index < streamRanges.Count; index++)
@@ -1302,7 +1302,7 @@ internal partial class PdfContentParser
                 break;
             }
             PdfObject mask = document.ggl(maskNumber);
-            AddRun(runs, new TextRun(context.hsi().hpk(pageWidth, pageHeight, pageRotation), mask.Id, "/Mask", context.hri.iab(), context.hrm.hol()));
+            AddRun(runs, new TextRun(context.hsi().PageRotate(pageWidth, pageHeight, pageRotation), mask.Id, "/Mask", context.hri.iab(), context.hrm.hol()));
             return;
         }
     }

@@ -204,8 +204,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         PdfPageRenderer cl = CreateWithBounds(c, ref d, this.ScaleX, this.ScaleY, coords);
         cl.PageInfo = e;
-        cl.PageWidth = cl.PageWidth * e.hsi().asew;
-        cl.PageHeight = cl.PageHeight * e.hsi().asex;
+        cl.PageWidth = cl.PageWidth * e.hsi().Width;
+        cl.PageHeight = cl.PageHeight * e.hsi().Height;
         PdfDictionary sm = null;
         bool flag = false;
         if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
@@ -253,8 +253,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 cl.BoxRight = Math.Max(coords[0], coords[2]);
                 cl.BoxBottom = Math.Min(coords[1], coords[3]);
                 cl.BoxTop = Math.Max(coords[1], coords[3]);
-                cl.PageWidth = (cl.BoxRight - cl.BoxLeft) * e.hsi().asew;
-                cl.PageHeight = (cl.BoxTop - cl.BoxBottom) * e.hsi().asex;
+                cl.PageWidth = (cl.BoxRight - cl.BoxLeft) * e.hsi().Width;
+                cl.PageHeight = (cl.BoxTop - cl.BoxBottom) * e.hsi().Height;
                 cl.iuz();
                 cl.RenderToBytes();
                 Bitmap bitmap = cl.RenderedBitmap;
@@ -506,7 +506,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     ClipPath m = new ClipPath();
                     m[2, 0] = start.X;
                     m[2, 1] = start.Y;
-                    m = m.hpk(this.asis, this.asit, this.PageRotation);
+                    m = m.PageRotate(this.asis, this.asit, this.PageRotation);
                     start.X = m[2, 0];
                     start.Y = m[2, 1];
                 }
@@ -683,7 +683,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         ClipPath m = new ClipPath();
                         m[2, 0] = boxX;
                         m[2, 1] = boxY;
-                        ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                        ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                         boxX = rotatedMatrix[2, 0];
                         boxY = rotatedMatrix[2, 1];
                     }
@@ -783,7 +783,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         ClipPath m = new ClipPath();
                         m[2, 0] = rectX;
                         m[2, 1] = rectY;
-                        ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                        ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                         rectX = rotatedMatrix[2, 0];
                         rectY = rotatedMatrix[2, 1];
                     }
@@ -827,8 +827,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                                         a.ResetClip();
                                         int width = Math.Abs((int) Math.Round(run.StartMatrix[0, 0] * this.ScaleX) + (int) Math.Round(run.StartMatrix[1, 0] * this.ScaleY));
                                         int height = Math.Abs((int) Math.Round(run.StartMatrix[1, 1] * this.ScaleY) - (int) Math.Round(run.StartMatrix[0, 1] * this.ScaleX));
-                                        int left = (int) Math.Round(run.StartMatrix.aseu * this.ScaleX);
-                                        int y = (int) Math.Round(((this.PageHeight - run.StartMatrix.asev) * this.ScaleY) - height);
+                                        int left = (int) Math.Round(run.StartMatrix.X * this.ScaleX);
+                                        int y = (int) Math.Round(((this.PageHeight - run.StartMatrix.Y) * this.ScaleY) - height);
                                         this.DrawImage(run, ref a, true, new Rectangle(left, y, width, height));
                                     }
                                     a.ResetTransform();
@@ -871,7 +871,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     ClipPath m = new ClipPath();
                     m[2, 0] = rectX;
                     m[2, 1] = rectY;
-                    ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                    ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                     rectX = rotatedMatrix[2, 0];
                     rectY = rotatedMatrix[2, 1];
                 }
@@ -1049,7 +1049,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = rectX;
                                 m[2, 1] = rectY;
-                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                                 rectX = rotatedMatrix[2, 0];
                                 rectY = rotatedMatrix[2, 1];
                             }
@@ -1159,7 +1159,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = rectX;
                                 m[2, 1] = rectY;
-                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                                 rectX = rotatedMatrix[2, 0];
                                 rectY = rotatedMatrix[2, 1];
                             }
@@ -1228,7 +1228,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                     ClipPath m = new ClipPath();
                                     m[2, 0] = rectX;
                                     m[2, 1] = rectY;
-                                    ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                    ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                                     rectX = rotatedMatrix[2, 0];
                                     rectY = rotatedMatrix[2, 1];
                                 }
@@ -1259,7 +1259,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = rectX;
                                 m[2, 1] = rectY;
-                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                                 rectX = rotatedMatrix[2, 0];
                                 rectY = rotatedMatrix[2, 1];
                             }
@@ -1324,7 +1324,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = rectX;
                                 m[2, 1] = rectY;
-                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                                 rectX = rotatedMatrix[2, 0];
                                 rectY = rotatedMatrix[2, 1];
                             }
@@ -1391,7 +1391,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                                 ClipPath m = new ClipPath();
                                 m[2, 0] = rectX;
                                 m[2, 1] = rectY;
-                                ClipPath rotatedMatrix = m.hpk(this.asis, this.asit, this.PageRotation);
+                                ClipPath rotatedMatrix = m.PageRotate(this.asis, this.asit, this.PageRotation);
                                 rectX = rotatedMatrix[2, 0];
                                 rectY = rotatedMatrix[2, 1];
                             }
@@ -1889,8 +1889,8 @@ internal partial class PdfPageRenderer : PdfPageBase
             this.RenderContent(ref graphics, ref image);
             if (this.IsRotated)
             {
-                double scaledWidth = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX * this.PageInfo.hsi().asew;
-                double scaledHeight = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY * this.PageInfo.hsi().asex;
+                double scaledWidth = Math.Abs(this.BoundsRight - this.BoundsLeft) * this.ScaleX * this.PageInfo.hsi().Width;
+                double scaledHeight = Math.Abs(this.BoundsBottom - this.BottomMargin) * this.ScaleY * this.PageInfo.hsi().Height;
                 int bitmapWidth = PdfUtil.RoundToInt(scaledWidth);
                 int bitmapHeight = PdfUtil.RoundToInt(scaledHeight);
                 if (bitmapWidth < 1)
@@ -2086,10 +2086,10 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if ((drawPart.asft & PaintMode.Stroke) == PaintMode.Stroke)
         {
-            double lineWidth = ((drawPart.ColorState.hnv * this.asii) * (drawPart.StartMatrix.asew + drawPart.StartMatrix.asex)) / 2.0;
+            double lineWidth = ((drawPart.ColorState.hnv * this.asii) * (drawPart.StartMatrix.Width + drawPart.StartMatrix.Height)) / 2.0;
             if (lineWidth < 1.0)
             {
-                lineWidth = ((0.5109999775886536 * this.asii) * (drawPart.StartMatrix.asew + drawPart.StartMatrix.asex)) / 2.0;
+                lineWidth = ((0.5109999775886536 * this.asii) * (drawPart.StartMatrix.Width + drawPart.StartMatrix.Height)) / 2.0;
             }
             Pen p = new Pen(drawPart.ColorState.hnq, (float) lineWidth);
             switch (drawPart.ColorState.hnt)
@@ -2224,7 +2224,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             ClipPath pointMatrix = new ClipPath();
                             pointMatrix[2, 0] = bounds[i].X;
                             pointMatrix[2, 1] = bounds[i].Y;
-                            pointMatrix = pointMatrix.hpk(this.PageWidth, this.PageHeight, -this.PageRotation);
+                            pointMatrix = pointMatrix.PageRotate(this.PageWidth, this.PageHeight, -this.PageRotation);
                             bounds[i].X = pointMatrix[2, 0];
                             bounds[i].Y = pointMatrix[2, 1];
                         }
@@ -2296,7 +2296,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             ClipPath cornerMap = ClipPath.hpl(ld, ld2, ld3, ld4);
             for (int m = 0; m < bounds.Length; m++)
             {
-                bounds[m] = cornerMap.hpe(bounds[m]);
+                bounds[m] = cornerMap.Transform(bounds[m]);
             }
         }
         try
@@ -2775,12 +2775,12 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             face = this.fontContext.jjj.GetFont(((PdfObject) a.Font).Id);
         }
-        ClipPath source = a.StartMatrix.hpf();
+        ClipPath source = a.StartMatrix.Clone();
         if (a.Font.ashn)
         {
             double unitsPerEm = Math.Round(1.0 / a.Font.FontMatrix[0, 0], 4);
             double halfWidth = ((a.TextState.FontSize * (a.Font.MatrixScale / unitsPerEm)) * (a.TextState.HorizontalScaling / 100.0)) / 2.0;
-            source = source.hpg(-halfWidth, -a.TextState.hzx * 0.7);
+            source = source.Offset(-halfWidth, -a.TextState.hzx * 0.7);
         }
         if ((Math.Abs(a.Font.FontMatrix[0, 0]) == 1.0) && (Math.Abs(a.Font.FontMatrix[1, 1]) == 1.0))
         {
@@ -2815,7 +2815,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 ch2 = Convert.ToChar(a.encodedbytes[j]);
             }
-            ClipPath location = source.hpf();
+            ClipPath location = source.Clone();
             double horizonalScale = (a.Widths[j] == -1.0) ? 0.0 : Math.Abs(a.Widths[j]);
             if (((a.Font.asgu == "/HYGoThic-Medium") && (a.Widths[j] == 0.0)) || ((a.Font.asgu == "ZapfDingbats") && (a.Widths[j] <= 0.0)))
             {
@@ -2847,7 +2847,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             {
                 shiftX = horizonalScale - a.TextState.hzr;
             }
-            source = source.hpg(shiftX, deltaY);
+            source = source.Offset(shiftX, deltaY);
             if (type == FontType.Type0)
             {
                 if (a.Font.ashm != null)
@@ -2882,13 +2882,13 @@ internal partial class PdfPageRenderer : PdfPageBase
                     PdfContentParser kk = new PdfContentParser(this.SourceName, false, this.PageRotation, this.asis, this.asit, this.PageHeight, this.BoxLeft, this.BoxRight, this.BoxBottom, this.BoxTop, this.ScaleX, this.ScaleY, this.VerticalOffset, false);
                     PdfDictionary is2 = new PdfDictionary("<</Resources <<>>>>");
                     is2.Add("/Contents", "[" + type3Object.ToString() + " 0 obj]");
-                    ClipPath matrix = a.StartMatrix.hpf();
-                    ClipPath firstMatrix = a.Font.FontMatrix.hpf();
+                    ClipPath matrix = a.StartMatrix.Clone();
+                    ClipPath firstMatrix = a.Font.FontMatrix.Clone();
                     firstMatrix[0, 0] = firstMatrix[0, 0] * (a.TextState.FontSize * (a.TextState.HorizontalScaling / 100.0));
                     firstMatrix[1, 1] = firstMatrix[1, 1] * a.TextState.FontSize;
                     float[] born = a.Font.ashj;
                     ClipPath reflectMatrix = new ClipPath();
-                    if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.asey == -180))
+                    if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.Rotation == -180))
                     {
                         reflectMatrix[0, 0] = -1.0;
                         reflectMatrix[1, 1] = -1.0;
@@ -2897,20 +2897,20 @@ internal partial class PdfPageRenderer : PdfPageBase
                     matrix = matrix * firstMatrix;
                     if ((Math.Abs(firstMatrix[0, 0]) != 1.0) || (Math.Abs(firstMatrix[1, 1]) != 1.0) || (firstMatrix[0, 1] != 0.0) || (firstMatrix[1, 0] != 0.0))
                     {
-                        matrix[2, 0] = firstMatrix.aseu + location.aseu;
-                        matrix[2, 1] = firstMatrix.asev + location.asev;
+                        matrix[2, 0] = firstMatrix.X + location.X;
+                        matrix[2, 1] = firstMatrix.Y + location.Y;
                     }
                     else
                     {
-                        matrix[2, 0] = location.aseu;
-                        matrix[2, 1] = location.asev;
+                        matrix[2, 0] = location.X;
+                        matrix[2, 1] = location.Y;
                     }
                     kk.IsDraftMode = true;
                     List<TextRun> list2 = kk.ParsePageContent(ref is2, ref this.ObjectStore, false, matrix, a.ColorState.hnp, a.ColorState.hnq, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
                     Region clip = null;
                     foreach (TextRun drawPart in list2)
                     {
-                        if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.asey == -180))
+                        if ((born != null) && (born[1] > born[3]) && (a.Font.FontMatrix.Rotation == -180))
                         {
                             drawPart.StartMatrix = reflectMatrix * drawPart.StartMatrix;
                         }
@@ -2924,7 +2924,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                             else if (drawPart.asfw < 0)
                             {
                                 int srcAngle = this.PageRotation;
-                                this.PageRotation = matrix.asey;
+                                this.PageRotation = matrix.Rotation;
                                 this.DrawVectorElement(drawPart, ref b, null);
                                 this.PageRotation = srcAngle;
                             }
@@ -3435,12 +3435,12 @@ internal partial class PdfPageRenderer : PdfPageBase
                     {
                         color = Color.Black;
                     }
-                    double currentSizeMatrix = a.TextState.hzp ? location.asew : location.asex;
+                    double currentSizeMatrix = a.TextState.hzp ? location.Width : location.Height;
                     GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.TextState.RenderingMode, a.ColorState.hnv * currentSizeMatrix, num49);
 
                     if (charImage != null)
                     {
-                        double angle = Math.Round(location.asez, 2);
+                        double angle = Math.Round(location.RotationAngle, 2);
                         double angleRadians = (angle * 3.141592653589793) / 180.0;
                         double glyphOffsetX = charImage.icu;
                         double glyphOffsetY = -1.0 * charImage.icv;
@@ -3503,17 +3503,17 @@ internal partial class PdfPageRenderer : PdfPageBase
                         }
                         double boxOffsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
                         double boxOffsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
-                        posX = ((location.aseu - boxOffsetX) * this.ScaleX) + glyphOffsetX;
-                        double y = ((this.PageHeight - (location.asev - boxOffsetY)) * this.ScaleY) + glyphOffsetY + this.VerticalOffset;
-                        if (source.asey != 0)
+                        posX = ((location.X - boxOffsetX) * this.ScaleX) + glyphOffsetX;
+                        double y = ((this.PageHeight - (location.Y - boxOffsetY)) * this.ScaleY) + glyphOffsetY + this.VerticalOffset;
+                        if (source.Rotation != 0)
                         {
                             if (a.TextState.FontSize < 0.0)
                             {
-                                b.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
+                                b.RotateTransform((float) (-source.Rotation), MatrixOrder.Prepend);
                             }
                             else
                             {
-                                b.RotateTransform((float) source.asey, MatrixOrder.Prepend);
+                                b.RotateTransform((float) source.Rotation, MatrixOrder.Prepend);
                             }
                         }
                         posX = PdfUtil.RoundToInt(posX);
@@ -3533,15 +3533,15 @@ internal partial class PdfPageRenderer : PdfPageBase
                             {
                                 graphics = Graphics.FromImage(this.textMaskBitmap);
                             }
-                            if (source.asey != 0)
+                            if (source.Rotation != 0)
                             {
                                 if (a.TextState.FontSize < 0.0)
                                 {
-                                    graphics.RotateTransform((float) (-source.asey), MatrixOrder.Prepend);
+                                    graphics.RotateTransform((float) (-source.Rotation), MatrixOrder.Prepend);
                                 }
                                 else
                                 {
-                                    graphics.RotateTransform((float) source.asey, MatrixOrder.Prepend);
+                                    graphics.RotateTransform((float) source.Rotation, MatrixOrder.Prepend);
                                 }
                             }
                             graphics.TranslateTransform((float) posX, (float) posY, MatrixOrder.Append);
@@ -3549,9 +3549,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                             graphics.ResetTransform();
                             graphics.Dispose();
                             AffineMatrix glyphTransform = new AffineMatrix();
-                            if (source.asey != 0)
+                            if (source.Rotation != 0)
                             {
-                                glyphTransform.ibl(source.asez, MatrixOrder.Prepend);
+                                glyphTransform.ibl(source.RotationAngle, MatrixOrder.Prepend);
                             }
                             glyphTransform.ibp(posX, posY + this.VerticalOffset, MatrixOrder.Append);
                             glyphTransform.ibs(sizeScale, heightRatio, MatrixOrder.Prepend);
@@ -3602,11 +3602,11 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     if ((source[0, 0] * source[1, 1]) < 0.0)
                     {
-                        source = source.hpg(0.0, -a.hvs[j]);
+                        source = source.Offset(0.0, -a.hvs[j]);
                     }
                     else
                     {
-                        source = source.hpg(0.0, a.hvs[j]);
+                        source = source.Offset(0.0, a.hvs[j]);
                     }
                 }
                 else if ((source[0, 0] * source[1, 1]) < 0.0)
@@ -3714,7 +3714,7 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleX(TextRun drawPart)
     {
-        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.Clone();
         if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
@@ -3728,8 +3728,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         fontMatrix = fontMatrix * drawPart.StartMatrix;
-        double width = fontMatrix.asew;
-        double height = fontMatrix.asex;
+        double width = fontMatrix.Width;
+        double height = fontMatrix.Height;
         if (width == 0.0)
         {
             width = double.MaxValue;
@@ -3747,7 +3747,7 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     protected double GetFontScaleY(TextRun drawPart)
     {
-        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.Clone();
         if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
@@ -3761,8 +3761,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.FontSize * drawPart.TextState.HorizontalScaling) / 100.0);
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         fontMatrix = fontMatrix * drawPart.StartMatrix;
-        double width = fontMatrix.asew;
-        double height = fontMatrix.asex;
+        double width = fontMatrix.Width;
+        double height = fontMatrix.Height;
         if (width == 0.0)
         {
             width = double.MaxValue;
@@ -3780,7 +3780,7 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private double ComputeGlyphY(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.Clone();
         if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
@@ -3793,17 +3793,17 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
-        ClipPath glyphMatrix = fontMatrix * source.hpf();
+        ClipPath glyphMatrix = fontMatrix * source.Clone();
         glyphMatrix[2, 0] = source[2, 0];
         glyphMatrix[2, 1] = source[2, 1];
         double fontScaleY = this.GetFontScaleY(drawPart);
-        double a = this.ProjectY(glyphMatrix.asey, fontScaleY);
+        double a = this.ProjectY(glyphMatrix.Rotation, fontScaleY);
         return ((this.ScaleY * ((iovLocal - iouLocal) - (source[2, 1] - iouLocal))) + this.VerticalOffset) + a;
     }
 
     private double ComputeGlyphX(ClipPath source, ClipPath dest, TextRun drawPart, double iouLocal, double iovLocal, double iowLocal, double ioxLocal)
     {
-        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.Clone();
         if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (drawPart.Font.Type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
@@ -3816,11 +3816,11 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         fontMatrix[0, 0] = fontMatrix[0, 0] * (drawPart.TextState.FontSize * (drawPart.TextState.HorizontalScaling / 100.0));
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
-        ClipPath glyphMatrix = fontMatrix * source.hpf();
+        ClipPath glyphMatrix = fontMatrix * source.Clone();
         glyphMatrix[2, 0] = source[2, 0];
         glyphMatrix[2, 1] = source[2, 1];
         double fontScaleY = this.GetFontScaleY(drawPart);
-        double a = this.ProjectX(glyphMatrix.asey, fontScaleY);
+        double a = this.ProjectX(glyphMatrix.Rotation, fontScaleY);
         return (this.ScaleX * (source[2, 0] - iouLocal)) + a;
     }
 
@@ -3836,8 +3836,8 @@ internal partial class PdfPageRenderer : PdfPageBase
 
     private void ComputeGlyphPosition(ClipPath location, TextRun drawPart, ClipPath nextLocation, out double y, out double x, double iouLocal, double iovLocal)
     {
-        ClipPath current = location.hpf();
-        ClipPath next = nextLocation.hpf();
+        ClipPath current = location.Clone();
+        ClipPath next = nextLocation.Clone();
         current[2, 0] = current[2, 0] + this.OffsetY;
         current[2, 1] = current[2, 1] + this.OffsetX;
         next[2, 0] = next[2, 0] + this.OffsetY;
@@ -3869,7 +3869,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 type = drawPart.Font.ashm.Type;
             }
         }
-        ClipPath fontMatrix = drawPart.Font.FontMatrix.hpf();
+        ClipPath fontMatrix = drawPart.Font.FontMatrix.Clone();
         if ((drawPart.Font.MatrixScale > 1.0) && (drawPart.Font.MatrixScale < 160.0) && (type == FontType.Type3))
         {
             fontMatrix[0, 0] = fontMatrix[0, 0] * 100.0;
@@ -3883,8 +3883,8 @@ internal partial class PdfPageRenderer : PdfPageBase
         fontMatrix[0, 0] = fontMatrix[0, 0] * ((drawPart.TextState.FontSize * drawPart.TextState.HorizontalScaling) / 100.0);
         fontMatrix[1, 1] = fontMatrix[1, 1] * drawPart.TextState.FontSize;
         fontMatrix = fontMatrix * drawPart.StartMatrix;
-        double width = fontMatrix.asew;
-        double height = fontMatrix.asex;
+        double width = fontMatrix.Width;
+        double height = fontMatrix.Height;
         if (width == 0.0)
         {
             width = double.MaxValue;

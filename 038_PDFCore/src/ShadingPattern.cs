@@ -226,10 +226,10 @@ internal class ShadingPattern
 			// Axis direction in degrees, turned by 180 degrees and then corrected by the clip
 			// rotation.
 			double angle = PdfUtil.Rad2Deg(Math.Atan2(axis[1].Y - axis[0].Y, axis[1].X - axis[0].X) - Math.PI);
-			angle -= clip.asez;
+			angle -= clip.RotationAngle;
 			for (int i = 0; i < axis.Length; i++)
 			{
-				axis[i] = clip.hpe(axis[i]);
+				axis[i] = clip.Transform(axis[i]);
 				// Maps to device space: PDF y grows upward, screen y grows downward, so y is
 				// flipped against height.
 				axis[i] = new Point2D((axis[i].X - left) * scaleX, (height - (axis[i].Y - top)) * scaleY);
@@ -332,7 +332,7 @@ internal class ShadingPattern
 			}
 			for (int j = 0; j < bounds.Length; j++)
 			{
-				bounds[j] = clip.hpe(bounds[j]);
+				bounds[j] = clip.Transform(bounds[j]);
 				bounds[j] = new Point2D((bounds[j].X - left) * scaleX, (height - (bounds[j].Y - top)) * scaleY);
 			}
 			float minSize = 0.015f;
