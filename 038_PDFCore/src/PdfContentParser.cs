@@ -450,12 +450,12 @@ internal partial class PdfContentParser
         {
             foreach (var font in fonts.Values)
             {
-                if ((font.Type == FontType.CIDFontType2 && !font.Dictionary.Contains("/CIDToGIDMap")) || (font.ashm != null && font.ashm.Type == FontType.CIDFontType2 && !font.ashm.Dictionary.Contains("/CIDToGIDMap")))
+                if ((font.Type == FontType.CIDFontType2 && !font.Dictionary.Contains("/CIDToGIDMap")) || (font.DescendantFont != null && font.DescendantFont.Type == FontType.CIDFontType2 && !font.DescendantFont.Dictionary.Contains("/CIDToGIDMap")))
                 {
                     document.aryd = false;
                     document.gei(ParseMessages.gql);
                 }
-                if (font.Type == FontType.CIDFontType0 || font.Type == FontType.CIDFontType2 || (font.ashm != null && (font.ashm.Type == FontType.CIDFontType0 || font.ashm.Type == FontType.CIDFontType2)))
+                if (font.Type == FontType.CIDFontType0 || font.Type == FontType.CIDFontType2 || (font.DescendantFont != null && (font.DescendantFont.Type == FontType.CIDFontType0 || font.DescendantFont.Type == FontType.CIDFontType2)))
                 {
                     if (font.igk == null)
                     {
@@ -487,7 +487,7 @@ internal partial class PdfContentParser
                 {
                     if (font.Data == null)
                     {
-                        if (font.ashm == null || font.ashm.Data == null)
+                        if (font.DescendantFont == null || font.DescendantFont.Data == null)
                         {
                             if (font.ashc == null || !font.ashc.Contains("/FontFile") && !font.ashc.Contains("/FontFile2") && !font.ashc.Contains("/FontFile3"))
                             {
@@ -652,11 +652,11 @@ internal partial class PdfContentParser
         }
         if (secondaryColor != null)
         {
-            context.hrm.hnq = (Color)secondaryColor;
+            context.hrm.StrokeColor = (Color)secondaryColor;
         }
         if (primaryColor != null)
         {
-            context.hrm.hnp = (Color)primaryColor;
+            context.hrm.FillColor = (Color)primaryColor;
         }
         if (RootContext != null)
         {
@@ -708,7 +708,7 @@ internal partial class PdfContentParser
         }
         if (dictionary["/SMask"] != null)
         {
-            state.hnh = dictionary["/SMask"];
+            state.SoftMask = dictionary["/SMask"];
         }
         if (dictionary["/op"] != null)
         {
@@ -728,7 +728,7 @@ internal partial class PdfContentParser
         }
         if (dictionary["/LW"] != null)
         {
-            state.hnv = PdfUtil.ParseDouble(dictionary["/LW"]);
+            state.LineWidth = PdfUtil.ParseDouble(dictionary["/LW"]);
         }
         if (dictionary["/LC"] != null)
         {
@@ -824,7 +824,7 @@ internal partial class PdfContentParser
                     }
                     else if (graphicsOperators.hdt(operation.Type))
                     {
-                        operation.asbm = PdfUtil.ShrinkContinuousSpacesAndNewLines(operation.asbm).Trim();
+                        operation.Str = PdfUtil.ShrinkContinuousSpacesAndNewLines(operation.Str).Trim();
                         try
                         {
                             TextRun run = context.hsn(operation, detailed, topLevel);
@@ -857,7 +857,7 @@ internal partial class PdfContentParser
                     }
                     else if (operation.Type == OperatorType.SetFillColorSpace || operation.Type == OperatorType.SetStrokeColorSpace)
                     {
-                        string name = operation.asbm.Substring(operation.asbm.LastIndexOf("/", StringComparison.Ordinal));
+                        string name = operation.Str.Substring(operation.Str.LastIndexOf("/", StringComparison.Ordinal));
                         name = name.Substring(0, name.IndexOf(" ", StringComparison.Ordinal));
                         if (name == "/Pattern")
                         {
@@ -900,9 +900,9 @@ internal partial class PdfContentParser
                         long operationStart = stream.Position;
                         operation = ReadOperation(ref stream, ref colorSpaces);
                         long operationEnd = stream.Position;
-                        if (operation != null && operation.asbm != null)
+                        if (operation != null && operation.Str != null)
                         {
-                            operation.asbm = PdfUtil.ShrinkContinuousSpacesAndNewLines(operation.asbm).Trim();
+                            operation.Str = PdfUtil.ShrinkContinuousSpacesAndNewLines(operation.Str).Trim();
                         }
                         string actualText = "";
                         bool hasActualText = false;
@@ -915,7 +915,7 @@ internal partial class PdfContentParser
                             }
                             else if (operation.Type == OperatorType.SetFillColorSpace || operation.Type == OperatorType.SetStrokeColorSpace)
                             {
-                                string name = operation.asbm.Substring(operation.asbm.LastIndexOf("/", StringComparison.Ordinal));
+                                string name = operation.Str.Substring(operation.Str.LastIndexOf("/", StringComparison.Ordinal));
                                 name = name.Substring(0, name.IndexOf(" ", StringComparison.Ordinal));
                                 if (name == "/Pattern")
                                 {
@@ -946,13 +946,13 @@ internal partial class PdfContentParser
                                     }
                                 }
                             }
-                            else if (PdfUtil.StartsWith(operation.asbm, "/Span"))
+                            else if (PdfUtil.StartsWith(operation.Str, "/Span"))
                             {
-                                int textIndex = operation.asbm.IndexOf("/ActualText");
+                                int textIndex = operation.Str.IndexOf("/ActualText");
                                 if (textIndex > -1)
                                 {
                                     hasActualText = true;
-                                    string text = operation.asbm.Substring(textIndex + 11);
+                                    string text = operation.Str.Substring(textIndex + 11);
                                     if (text.IndexOf("(") > -1 && text.IndexOf(")") > 0)
                                     {
                                         text = text.Substring(0, text.IndexOf(")"));
@@ -1052,9 +1052,9 @@ internal partial class PdfContentParser
                             operationStart = stream.Position;
                             operation = ReadOperation(ref stream, ref colorSpaces);
                             operationEnd = stream.Position;
-                            if (operation != null && operation.asbm != null)
+                            if (operation != null && operation.Str != null)
                             {
-                                operation.asbm = PdfUtil.ShrinkContinuousNewLines(operation.asbm).Trim();
+                                operation.Str = PdfUtil.ShrinkContinuousNewLines(operation.Str).Trim();
                             }
                         }
                         inTextObject = false;
@@ -1091,7 +1091,7 @@ internal partial class PdfContentParser
 
     private void ProcessXObject(Operation operation, List<TextRun> runs, ref long start, ref long end, AppearanceContext context, List<PdfObject> images, List<PdfObject> forms, PdfDocument document, bool detailed, FormXObjectHandler formHandler, List<CellLayout> streamRanges)
     {
-        string name = operation.asbm.Substring(0, operation.asbm.LastIndexOf(" ", StringComparison.Ordinal)).Trim();
+        string name = operation.Str.Substring(0, operation.Str.LastIndexOf(" ", StringComparison.Ordinal)).Trim();
         int slash = name.LastIndexOf("/", StringComparison.Ordinal);
         if (slash <= -1)
         {
@@ -1144,7 +1144,7 @@ internal partial class PdfContentParser
                                     matrix = matrix.Substring(1, matrix.Length - 2).Trim();
                                     matrix += " cm";
                                     Operation concat = new hy();
-                                    concat.asbm = matrix;
+                                    concat.Str = matrix;
                                     context.hsn(concat, false, false);
                                 }
                             }
@@ -1202,7 +1202,7 @@ internal partial class PdfContentParser
                         matrix = matrix.Substring(1, matrix.Length - 2).Trim();
                         matrix += " cm";
                         Operation concat = new hy();
-                        concat.asbm = matrix;
+                        concat.Str = matrix;
                         formContext.hsn(concat, false, false);
                     }
                 }
@@ -1412,7 +1412,7 @@ internal partial class PdfContentParser
                                 {
                                     buffer.Append(next);
                                     operation = new jl();
-                                    operation.asbm = buffer.ToString().Trim();
+                                    operation.Str = buffer.ToString().Trim();
                                     return operation;
                                 }
                             }
@@ -1420,7 +1420,7 @@ internal partial class PdfContentParser
                         } while (!PdfUtil.EndsWithCommand(buffer.ToString(), "BMC") && !PdfUtil.EndsWithCommand(buffer.ToString(), "BDC"));
                         stream.Seek(-4, SeekOrigin.Current);
                         operation = new jl();
-                        operation.asbm = "/Span";
+                        operation.Str = "/Span";
                         return operation;
                     }
                     if (buffer.ToString() == "/Text")
@@ -1436,7 +1436,7 @@ internal partial class PdfContentParser
                                 if (following == 13 || following == 10)
                                 {
                                     operation = new jl();
-                                    operation.asbm = buffer.ToString().Trim();
+                                    operation.Str = buffer.ToString().Trim();
                                     return operation;
                                 }
                                 next = Convert.ToChar(following);
@@ -1444,7 +1444,7 @@ internal partial class PdfContentParser
                             }
                         } while (!PdfUtil.EndsWithCommand(buffer.ToString(), ">> BMC") && !PdfUtil.EndsWithCommand(buffer.ToString(), ">> BDC") && !PdfUtil.EndsWithCommand(buffer.ToString(), ">>BMC") && !PdfUtil.EndsWithCommand(buffer.ToString(), ">>BDC"));
                         operation = new jl();
-                        operation.asbm = buffer.ToString().Trim();
+                        operation.Str = buffer.ToString().Trim();
                         return operation;
                     }
                     stream.Seek(-1, SeekOrigin.Current);
@@ -2174,7 +2174,7 @@ internal partial class PdfContentParser
                 }
             }
         }
-        operation.asbm = buffer.ToString().Trim();
+        operation.Str = buffer.ToString().Trim();
         return operation;
     }
 }

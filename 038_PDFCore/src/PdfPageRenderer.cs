@@ -208,16 +208,16 @@ internal partial class PdfPageRenderer : PdfPageBase
         cl.PageHeight = cl.PageHeight * e.hsi().Height;
         PdfDictionary sm = null;
         bool flag = false;
-        if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
+        if ((e.hrm.SoftMask != null) && (e.hrm.SoftMask.ToLower() != "/none"))
         {
             int smId = 0;
-            if (PdfUtil.TryParseReference(e.hrm.hnh, out smId))
+            if (PdfUtil.TryParseReference(e.hrm.SoftMask, out smId))
             {
                 sm = d.GetDictionary(smId);
             }
             else
             {
-                sm = new PdfDictionary(e.hrm.hnh);
+                sm = new PdfDictionary(e.hrm.SoftMask);
             }
             if (group.Contains("/I") && (group["/I"] == "true") && group.Contains("/K") && (group["/K"] == "false") && sm.Contains("/S") && (sm["/S"] == "/Luminosity"))
             {
@@ -232,17 +232,17 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         Bitmap bmp = cl.RenderedBitmap;
         cl.RenderedBitmap = null;
-        if ((e.hrm.hnh != null) && (e.hrm.hnh.ToLower() != "/none"))
+        if ((e.hrm.SoftMask != null) && (e.hrm.SoftMask.ToLower() != "/none"))
         {
             int maskId = 0;
             PdfDictionary target = null;
-            if (PdfUtil.TryParseReference(e.hrm.hnh, out maskId))
+            if (PdfUtil.TryParseReference(e.hrm.SoftMask, out maskId))
             {
                 target = d.GetDictionary(maskId);
             }
             else
             {
-                target = new PdfDictionary(e.hrm.hnh);
+                target = new PdfDictionary(e.hrm.SoftMask);
             }
             if (PdfUtil.TryParseReference(target["/G"], out maskId))
             {
@@ -416,7 +416,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         foreach (PdfDictionary annotation in this.ipy)
         {
-            if (!annotation.gbp("/Highlight"))
+            if (!annotation.IsSubtype("/Highlight"))
             {
                 continue;
             }
@@ -531,7 +531,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         foreach (PdfDictionary annotation in this.ipy)
         {
-            if (annotation.gbp("/Link"))
+            if (annotation.IsSubtype("/Link"))
             {
                 if (annotation["/BS"] == null)
                 {
@@ -605,7 +605,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     p.Dispose();
                 }
             }
-            if (annotation.gbp("/FreeText") && this.imu)
+            if (annotation.IsSubtype("/FreeText") && this.imu)
             {
                 double boxX = 0.0;
                 double boxY = 0.0;
@@ -749,7 +749,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     pen2.Dispose();
                 }
             }
-            else if (annotation.gbp("/Stamp") || annotation.gbp("/RichMedia"))
+            else if (annotation.IsSubtype("/Stamp") || annotation.IsSubtype("/RichMedia"))
             {
                 if (this.imv || this.imu || this.imw)
                 {
@@ -839,7 +839,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                     }
                 }
             }
-            else if (annotation.gbp("/Text") || annotation.gbp("/Line") || annotation.gbp("/Square") || annotation.gbp("/Circle") || annotation.gbp("/Polygon") || annotation.gbp("/PolyLine") || annotation.gbp("/Underline") || annotation.gbp("/Squiggly") || annotation.gbp("/StrikeOut") || annotation.gbp("/Ink") || annotation.gbp("/FileAttachment"))
+            else if (annotation.IsSubtype("/Text") || annotation.IsSubtype("/Line") || annotation.IsSubtype("/Square") || annotation.IsSubtype("/Circle") || annotation.IsSubtype("/Polygon") || annotation.IsSubtype("/PolyLine") || annotation.IsSubtype("/Underline") || annotation.IsSubtype("/Squiggly") || annotation.IsSubtype("/StrikeOut") || annotation.IsSubtype("/Ink") || annotation.IsSubtype("/FileAttachment"))
             {
                 string jpg = annotation["/Rect"];
                 if (PdfUtil.IsIndirectReference(jpg))
@@ -960,7 +960,7 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         foreach (PdfDictionary widget in this.ipy)
         {
-            if (widget.gbp("/Widget"))
+            if (widget.IsSubtype("/Widget"))
             {
                 if (widget["/FT"] != null)
                 {
@@ -1431,9 +1431,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             c.Clip = new Region(b);
             return true;
         }
-        for (int index = 0; index < a.ColorState.hni.Count; index++)
+        for (int index = 0; index < a.ColorState.ClipPaths.Count; index++)
         {
-            GraphicsPath path2 = a.ColorState.hni[index];
+            GraphicsPath path2 = a.ColorState.ClipPaths[index];
             if (path2.PointCount == 0)
             {
                 return false;
@@ -1500,7 +1500,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 {
                     target = new PdfDictionary(item);
                 }
-                if (target.gbo("/Mask") && PdfUtil.TryParseReference(target["/G"], out objectNumber))
+                if (target.IsType("/Mask") && PdfUtil.TryParseReference(target["/G"], out objectNumber))
                 {
                     double[] coords = new double[] { this.BoxLeft, this.BoxBottom, this.BoxRight, this.BoxTop };
                     PdfPageRenderer cl = CreateWithBounds(objectNumber, ref this.ObjectStore, this.ScaleX, this.ScaleY, coords);
@@ -1586,7 +1586,7 @@ internal partial class PdfPageRenderer : PdfPageBase
             }
             if (drawPart.ColorState != null)
             {
-                if ((drawPart.ColorState.hnh != null) && (drawPart.ColorState.hnh != "/None") && (lastSoftmask != null) && (drawPart.ColorState.hnh != lastSoftmask))
+                if ((drawPart.ColorState.SoftMask != null) && (drawPart.ColorState.SoftMask != "/None") && (lastSoftmask != null) && (drawPart.ColorState.SoftMask != lastSoftmask))
                 {
                     if (lastSoftmask != null)
                     {
@@ -1637,18 +1637,18 @@ internal partial class PdfPageRenderer : PdfPageBase
                     PdfUtil.DisposeBitmap(ref maskBitmap);
                 }
                 bool applyBlend = true;
-                if ((drawPart.ColorState.hnh != null) && (drawPart.ColorState.hnh.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.ColorState.hnh)))
+                if ((drawPart.ColorState.SoftMask != null) && (drawPart.ColorState.SoftMask.ToLower() != "/none") && ((lastSoftmask == null) || (lastSoftmask != drawPart.ColorState.SoftMask)))
                 {
                     applyBlend = false;
                     int maskObjectNumber = 0;
                     PdfDictionary is2 = null;
-                    if (PdfUtil.TryParseReference(drawPart.ColorState.hnh, out maskObjectNumber))
+                    if (PdfUtil.TryParseReference(drawPart.ColorState.SoftMask, out maskObjectNumber))
                     {
                         is2 = this.ObjectStore.GetDictionary(maskObjectNumber);
                     }
                     else
                     {
-                        is2 = new PdfDictionary(drawPart.ColorState.hnh);
+                        is2 = new PdfDictionary(drawPart.ColorState.SoftMask);
                     }
                     if (PdfUtil.TryParseReference(is2["/G"], out maskObjectNumber))
                     {
@@ -2017,14 +2017,14 @@ internal partial class PdfPageRenderer : PdfPageBase
             double boxOffsetY = (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
             double boxOffsetX = (Math.Abs(Math.Sin(PdfUtil.DegToRad(this.PageRotation))) * this.BoxBottom) + (Math.Abs(Math.Cos(PdfUtil.DegToRad(this.PageRotation))) * this.BoxLeft);
             GraphicsPath shadingPath = null;
-            if (drawPart.ColorState.hni.Count > 0)
+            if (drawPart.ColorState.ClipPaths.Count > 0)
             {
-                shadingPath = drawPart.ColorState.hni[drawPart.ColorState.hni.Count - 1];
+                shadingPath = drawPart.ColorState.ClipPaths[drawPart.ColorState.ClipPaths.Count - 1];
             }
             if (shadingPath != null)
             {
                 shadingPath.FillMode = FillMode.Winding;
-                Brush shadingBrush = drawPart.huv.ias(drawPart.StartMatrix, this.ScaleX, this.ScaleY, this.PageHeight, boxOffsetX, boxOffsetY, drawPart.ColorState.hnq.A);
+                Brush shadingBrush = drawPart.huv.ias(drawPart.StartMatrix, this.ScaleX, this.ScaleY, this.PageHeight, boxOffsetX, boxOffsetY, drawPart.ColorState.StrokeColor.A);
                 if (shadingBrush == null)
                 {
                     return null;
@@ -2055,16 +2055,16 @@ internal partial class PdfPageRenderer : PdfPageBase
                 if (name != "")
                 {
                     PatternBrushFactory pattern = new PatternBrushFactory(name, this.ObjectStore, drawPart.StartMatrix, this);
-                    brush = pattern.jwz(drawPart.ColorState.hnp, drawPart.ColorState.hnq);
+                    brush = pattern.jwz(drawPart.ColorState.FillColor, drawPart.ColorState.StrokeColor);
                 }
                 else
                 {
-                    brush = new SolidBrush(drawPart.ColorState.hnp);
+                    brush = new SolidBrush(drawPart.ColorState.FillColor);
                 }
             }
             else
             {
-                brush = new SolidBrush(drawPart.ColorState.hnp);
+                brush = new SolidBrush(drawPart.ColorState.FillColor);
             }
             if ((drawPart.asft & PaintMode.EvenOddFill) == PaintMode.EvenOddFill)
             {
@@ -2086,12 +2086,12 @@ internal partial class PdfPageRenderer : PdfPageBase
         }
         if ((drawPart.asft & PaintMode.Stroke) == PaintMode.Stroke)
         {
-            double lineWidth = ((drawPart.ColorState.hnv * this.asii) * (drawPart.StartMatrix.Width + drawPart.StartMatrix.Height)) / 2.0;
+            double lineWidth = ((drawPart.ColorState.LineWidth * this.asii) * (drawPart.StartMatrix.Width + drawPart.StartMatrix.Height)) / 2.0;
             if (lineWidth < 1.0)
             {
                 lineWidth = ((0.5109999775886536 * this.asii) * (drawPart.StartMatrix.Width + drawPart.StartMatrix.Height)) / 2.0;
             }
-            Pen p = new Pen(drawPart.ColorState.hnq, (float) lineWidth);
+            Pen p = new Pen(drawPart.ColorState.StrokeColor, (float) lineWidth);
             switch (drawPart.ColorState.hnt)
             {
                 case 0:
@@ -2139,7 +2139,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 p.DashStyle = DashStyle.Custom;
                 float[] dashes = drawPart.ColorState.hns;
                 float[] destinationArray = new float[dashes.Length - 1];
-                float dashScale = (float) drawPart.ColorState.hnv;
+                float dashScale = (float) drawPart.ColorState.LineWidth;
                 if (dashScale < 0.6f)
                 {
                     dashScale = 0.511f;
@@ -2378,7 +2378,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                 this.FontsByRef.Add(((PdfObject) a.Font).Id, a.Font);
             }
         }
-        if ((a.TextState.RenderingMode == 3.0) || ((a.TextState.RenderingMode == 0.0) && (a.ColorState.hnp.A == 0)) || ((a.TextState.RenderingMode == 1.0) && (a.ColorState.hnq.A == 0)) || ((a.TextState.RenderingMode == 2.0) && (a.ColorState.hnp.A == 0) && (a.ColorState.hnq.A == 0)))
+        if ((a.TextState.RenderingMode == 3.0) || ((a.TextState.RenderingMode == 0.0) && (a.ColorState.FillColor.A == 0)) || ((a.TextState.RenderingMode == 1.0) && (a.ColorState.StrokeColor.A == 0)) || ((a.TextState.RenderingMode == 2.0) && (a.ColorState.FillColor.A == 0) && (a.ColorState.StrokeColor.A == 0)))
         {
             return;
         }
@@ -2485,9 +2485,9 @@ internal partial class PdfPageRenderer : PdfPageBase
             if (key > 0)
             {
                 FontType current = a.Font.Type;
-                if ((current == FontType.Type0) && (a.Font.ashm != null))
+                if ((current == FontType.Type0) && (a.Font.DescendantFont != null))
                 {
-                    current = a.Font.ashm.Type;
+                    current = a.Font.DescendantFont.Type;
                 }
                 if (fontFamily == null)
                 {
@@ -2850,10 +2850,10 @@ internal partial class PdfPageRenderer : PdfPageBase
             source = source.Offset(shiftX, deltaY);
             if (type == FontType.Type0)
             {
-                if (a.Font.ashm != null)
+                if (a.Font.DescendantFont != null)
                 {
-                    type = a.Font.ashm.Type;
-                    glyphIndex = (uint) ((a.Font.ashm.ashe == -1) ? 0 : (a.Font.ashm.ashe - 1));
+                    type = a.Font.DescendantFont.Type;
+                    glyphIndex = (uint) ((a.Font.DescendantFont.ashe == -1) ? 0 : (a.Font.DescendantFont.ashe - 1));
                 }
                 else
                 {
@@ -2906,7 +2906,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         matrix[2, 1] = location.Y;
                     }
                     kk.IsDraftMode = true;
-                    List<TextRun> list2 = kk.ParsePageContent(ref is2, ref this.ObjectStore, false, matrix, a.ColorState.hnp, a.ColorState.hnq, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
+                    List<TextRun> list2 = kk.ParsePageContent(ref is2, ref this.ObjectStore, false, matrix, a.ColorState.FillColor, a.ColorState.StrokeColor, false, new PdfContentParser.FormXObjectHandler(this.ParseFormElements), null);
                     Region clip = null;
                     foreach (TextRun drawPart in list2)
                     {
@@ -3082,9 +3082,9 @@ internal partial class PdfPageRenderer : PdfPageBase
                             }
                             PdfObject tFont = null;
                             tFont = a.Font.ifr;
-                            if ((tFont == null) && (a.Font.ashm != null))
+                            if ((tFont == null) && (a.Font.DescendantFont != null))
                             {
-                                tFont = a.Font.ashm.ifr;
+                                tFont = a.Font.DescendantFont.ifr;
                             }
                             if (tFont != null)
                             {
@@ -3423,8 +3423,8 @@ internal partial class PdfPageRenderer : PdfPageBase
                 }
                 if (glyph != null)
                 {
-                    Color color = a.ColorState.hnp;
-                    Color strokeColor = a.ColorState.hnq;
+                    Color color = a.ColorState.FillColor;
+                    Color strokeColor = a.ColorState.StrokeColor;
                     if (this.iqv)
                     {
                         color = Color.FromArgb(color.ToArgb() ^ 0xffffff);
@@ -3436,7 +3436,7 @@ internal partial class PdfPageRenderer : PdfPageBase
                         color = Color.Black;
                     }
                     double currentSizeMatrix = a.TextState.hzp ? location.Width : location.Height;
-                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.TextState.RenderingMode, a.ColorState.hnv * currentSizeMatrix, num49);
+                    GlyphImage charImage = FreeTypeGlyphs.makeDotNetGlyph(library, glyph, color, strokeColor, (int) a.TextState.RenderingMode, a.ColorState.LineWidth * currentSizeMatrix, num49);
 
                     if (charImage != null)
                     {
@@ -3863,10 +3863,10 @@ internal partial class PdfPageRenderer : PdfPageBase
         FontType type = drawPart.Font.Type;
         if (type == FontType.Type0)
         {
-            PdfFont descendant = drawPart.Font.ashm;
+            PdfFont descendant = drawPart.Font.DescendantFont;
             if (descendant != null)
             {
-                type = drawPart.Font.ashm.Type;
+                type = drawPart.Font.DescendantFont.Type;
             }
         }
         ClipPath fontMatrix = drawPart.Font.FontMatrix.Clone();
