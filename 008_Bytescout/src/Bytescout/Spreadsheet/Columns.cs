@@ -486,7 +486,7 @@ namespace Bytescout.Spreadsheet
 			}
 
 			// After the swaps, every cell in the range is stamped with its new column index.
-			// Column ix is updated too when the Column objects were moved.
+			// Column CellIndex is updated too when the Column objects were moved.
 			for (int i = FirstCol; i <= LastCol; i++)
 			{
 				if (resort)
