@@ -506,7 +506,7 @@ internal class BiffStream : BlockChainStream
 		{
 			throw new Exception("Invalid *.xls file.");
 		}
-		worksheet.cellCache.Add(new ExtensionPair((ushort)header.Type, header.RecordStart));
+		worksheet.recordOffsets.Add(new ExtensionPair((ushort)header.Type, header.RecordStart));
 		ushort protectionFlag = 0;
 		uint[] cellBlockOffsets = new uint[0];
 		int offset = header.RecordStart + header.RecordSize;
@@ -522,7 +522,7 @@ internal class BiffStream : BlockChainStream
 			{
 				nestedDepth++;
 			}
-			worksheet.cellCache.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
+			worksheet.recordOffsets.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
 			offset += record.RecordSize;
 			switch (record.Type)
 			{
@@ -855,7 +855,7 @@ internal class BiffStream : BlockChainStream
 		}
 		bool wasEncrypted = this.isEncrypted;
 		this.isEncrypted = false;
-		worksheet.cellCache.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
+		worksheet.recordOffsets.Add(new ExtensionPair((ushort)record.Type, record.RecordStart));
 		if (workbook.Worksheets.Count - 1 == sheetIndex && record.Type == RecordType.Eof)
 		{
 			worksheet.EndOffset = record.RecordStart + 4 + 1;

@@ -57,7 +57,7 @@ namespace Bytescout.Spreadsheet
 		private uint uniqueId;
 		private Cell lastFoundCell;
 
-		internal PairList cellCache = new PairList();
+		internal PairList recordOffsets = new PairList();
 		internal Constants.EnhancedSheetProtection protectionOptions = Constants.EnhancedSheetProtection.SelectLockedCells | Constants.EnhancedSheetProtection.SelectUnlockedCells;
 
 		internal int usedRowMin = -1;
