@@ -2460,13 +2460,13 @@ namespace ByteScout.InvoiceParser
 
         internal static T0 RunWithTimeout<T0>(Func<T0> worker, TimeSpan time)
         {
-            T0 num = default(T0);
+            T0 result = default(T0);
             Exception e = null;
             var thread = new Thread(() =>
             {
                 try
                 {
-                    num = worker();
+                    result = worker();
                 }
                 catch (Exception e2)
                 {
@@ -2490,7 +2490,7 @@ namespace ByteScout.InvoiceParser
                 throw e;
             }
 
-            return num;
+            return result;
         }
 
         internal static string QuoteCsvField(string value, string quote, string separator)
