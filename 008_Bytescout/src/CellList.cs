@@ -1,15 +1,15 @@
 using Bytescout.Spreadsheet;
 
 /// <summary>
-/// Read-only list of rows; only internal code adds.
+/// Read-only list of cells; only internal code can add to it.
 /// </summary>
-class DbdList
+class CellList
 {
-	public Row this[int index]
+	public Cell this[int index]
 	{
 		get
 		{
-			return (Row)items[index];
+			return (Cell)items[index];
 		}
 	}
 
@@ -21,7 +21,7 @@ class DbdList
 		}
 	}
 
-	internal void Add(Row item)
+    internal void Add(Cell item)
 	{
 		items.Add(item);
 	}

@@ -1,15 +1,15 @@
 using Bytescout.Spreadsheet;
 
 /// <summary>
-/// Read-only list of cells; only internal code can add to it.
+/// Read-only list of rows; only internal code adds.
 /// </summary>
-class CixList
+class RowList
 {
-	public Cell this[int index]
+	public Row this[int index]
 	{
 		get
 		{
-			return (Cell)items[index];
+			return (Row)items[index];
 		}
 	}
 
@@ -21,7 +21,7 @@ class CixList
 		}
 	}
 
-    internal void Add(Cell item)
+	internal void Add(Row item)
 	{
 		items.Add(item);
 	}

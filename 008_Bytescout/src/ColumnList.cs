@@ -3,14 +3,14 @@ using Bytescout.Spreadsheet;
 /// <summary>
 /// List of columns.
 /// </summary>
-class ClvList
+class ColumnList
 {
-	public ClvList()
+	public ColumnList()
 	{
 		items = new System.Collections.ArrayList();
 	}
 
-	public ClvList(int capacity)
+	public ColumnList(int capacity)
 	{
 		items = new System.Collections.ArrayList(capacity);
 	}
@@ -35,10 +35,10 @@ class ClvList
 		}
 	}
 
-	public ClvList Clone()
+	public ColumnList Clone()
 	{
 		// Shallow copy: the new list has its own order but shares the same Column objects.
-		return new ClvList() { items = (System.Collections.ArrayList)items.Clone() };
+		return new ColumnList() { items = (System.Collections.ArrayList)items.Clone() };
 	}
 
 	public void Add(Column item)
@@ -57,7 +57,7 @@ class ClvList
 		}
 	}
 
-	public void AddRange(ClvList r)
+	public void AddRange(ColumnList r)
 	{
 		items.AddRange(r.items);
 	}

@@ -3,7 +3,7 @@ using Bytescout.Spreadsheet;
 /// <summary>
 /// List of ranges.
 /// </summary>
-class CmvList
+class RangeList
 {
 	public Range this[int index]
 	{
