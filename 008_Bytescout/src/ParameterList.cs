@@ -1,7 +1,7 @@
 /// <summary>
 /// List of parameters searchable by name.
 /// </summary>
-class ChnList
+class ParameterList
 {
 	public Parameter this[int index]
 	{

@@ -1,7 +1,7 @@
 /// <summary>
 /// List of value records.
 /// </summary>
-class DjqList
+class ValueRecordList
 {
 	public ValueRecord this[int index]
 	{

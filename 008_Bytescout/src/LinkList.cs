@@ -1,7 +1,7 @@
 /// <summary>
 /// List of links.
 /// </summary>
-class CjlList
+class LinkList
 {
 	public Link this[int index]
 	{

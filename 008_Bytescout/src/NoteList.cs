@@ -1,7 +1,7 @@
 /// <summary>
 /// List of notes addressed by position only.
 /// </summary>
-class CjnList
+class NoteList
 {
 	public Note this[int index]
 	{
