@@ -1,7 +1,7 @@
 /// <summary>
 /// Integer-keyed map kept in key order; GetKeyAt and GetValueAt address entries by sorted position.
 /// </summary>
-class SortedCsbMap
+class SortedEntryMap
 {
 	public SortedEntry this[int key]
 	{

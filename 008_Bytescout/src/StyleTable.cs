@@ -1,14 +1,14 @@
 /// <summary>
 /// String-keyed styles table.
 /// </summary>
-class CroTable
+class StyleTable
 {
-	public CroTable()
+	public StyleTable()
 	{
 		table = new System.Collections.Hashtable();
 	}
 
-	public CroTable(CroTable h)
+	public StyleTable(StyleTable h)
 	{
 		// New table with the same entries; Style objects are shared, not copied.
 		table = new System.Collections.Hashtable(h.table);

@@ -1,14 +1,14 @@
 /// <summary>
 /// String-keyed settings table.
 /// </summary>
-class CnbTable
+class SettingTable
 {
-	public CnbTable()
+	public SettingTable()
 	{
 		table = new System.Collections.Hashtable();
 	}
 
-	public CnbTable(CnbTable c)
+	public SettingTable(SettingTable c)
 	{
 		// Copies the entries into a new table; the Setting objects themselves are shared.
 		table = new System.Collections.Hashtable(c.table);
