@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Options of a preprocessing filter (030's parameter classes implement it; their
-/// filter entry is 030's ImageFilter.cs): <see cref="GetParameters"/> lists them for a profile.
+/// filter entry is 030's FilterEntry.cs): <see cref="GetParameters"/> lists them for a profile.
 /// </summary>
 internal interface FilterOptions
 {
