@@ -721,7 +721,7 @@ namespace Bytescout.PDFExtractor
             }
         }
 
-        internal ParameterCollection BuildPageResult(ContentReader reader, PageImages b, int pageIndex)
+        internal ParameterCollection BuildPageResult(ContentReader reader, PageImages pageImages, int pageIndex)
         {
             PrepareReader(reader);
 
@@ -928,17 +928,17 @@ namespace Bytescout.PDFExtractor
                 if (!ExtractionAreaInternal.IsEmpty)
                 {
                     RectangleF rc = ExtractionAreaInternal;
-                    b.SelectArea(rc.Left, rc.Top, rc.Width, rc.Height);
+                    pageImages.SelectArea(rc.Left, rc.Top, rc.Width, rc.Height);
                 }
                 else
-                    b.SelectAll();
+                    pageImages.SelectAll();
 
-                int cc = b.GetImageCount();
+                int cc = pageImages.GetImageCount();
                 List<ParameterCollection> imgs = new List<ParameterCollection>();
                 for (int imgidx = 0; imgidx < cc; imgidx++)
                 {
-                    Bitmap img = b.GetImage(imgidx, false);
-                    RectangleF ir = b.GetImageRect(imgidx, false);
+                    Bitmap img = pageImages.GetImage(imgidx, false);
+                    RectangleF ir = pageImages.GetImageRect(imgidx, false);
 
                     ParameterCollection imgObj = new ParameterCollection();
                     {

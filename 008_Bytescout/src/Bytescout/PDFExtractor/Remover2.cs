@@ -797,25 +797,25 @@ namespace Bytescout.PDFExtractor
                             foreach (ISearchResult searchRes in _textToRemove[i])
                             {
                                 RectangleF rect = RectangleF.Inflate(searchRes.Bounds, 1, 2);
-                                var c = pdfWriter.Pages[i];
-                                c.Graphics.Save();
-                                switch (c.PageOrientation)
+                                var page = pdfWriter.Pages[i];
+                                page.Graphics.Save();
+                                switch (page.PageOrientation)
                                 {
                                     case PageRotation2.vertical90:
-                                        c.Graphics.RotateTransform(-90);
-                                        c.Graphics.TranslateTransform(-c.PageSize.Height, 0);
+                                        page.Graphics.RotateTransform(-90);
+                                        page.Graphics.TranslateTransform(-page.PageSize.Height, 0);
                                         break;
                                     case PageRotation2.vertical180:
-                                        c.Graphics.RotateTransform(180);
-                                        c.Graphics.TranslateTransform(-c.PageSize.Width, -c.PageSize.Height);
+                                        page.Graphics.RotateTransform(180);
+                                        page.Graphics.TranslateTransform(-page.PageSize.Width, -page.PageSize.Height);
                                         break;
                                     case PageRotation2.vertical270:
-                                        c.Graphics.RotateTransform(-270);
-                                        c.Graphics.TranslateTransform(0, -c.PageSize.Width);
+                                        page.Graphics.RotateTransform(-270);
+                                        page.Graphics.TranslateTransform(0, -page.PageSize.Width);
                                         break;
                                 }
-                                c.Graphics.DrawRectangle(pen, rect);
-                                c.Graphics.Restore();
+                                page.Graphics.DrawRectangle(pen, rect);
+                                page.Graphics.Restore();
                             }
                     }
 
@@ -831,25 +831,25 @@ namespace Bytescout.PDFExtractor
                         foreach (RectangleF rectange in _areasToRemove[i])
                         {
                             RectangleF rect = RectangleF.Inflate(rectange, 1, 1);
-                            var c = pdfWriter.Pages[i];
-                            c.Graphics.Save();
-                            switch (c.PageOrientation)
+                            var page = pdfWriter.Pages[i];
+                            page.Graphics.Save();
+                            switch (page.PageOrientation)
                             {
                                 case PageRotation2.vertical90:
-                                    c.Graphics.RotateTransform(-90);
-                                    c.Graphics.TranslateTransform(-c.PageSize.Height, 0);
+                                    page.Graphics.RotateTransform(-90);
+                                    page.Graphics.TranslateTransform(-page.PageSize.Height, 0);
                                     break;
                                 case PageRotation2.vertical180:
-                                    c.Graphics.RotateTransform(180);
-                                    c.Graphics.TranslateTransform(-c.PageSize.Width, -c.PageSize.Height);
+                                    page.Graphics.RotateTransform(180);
+                                    page.Graphics.TranslateTransform(-page.PageSize.Width, -page.PageSize.Height);
                                     break;
                                 case PageRotation2.vertical270:
-                                    c.Graphics.RotateTransform(-270);
-                                    c.Graphics.TranslateTransform(0, -c.PageSize.Width);
+                                    page.Graphics.RotateTransform(-270);
+                                    page.Graphics.TranslateTransform(0, -page.PageSize.Width);
                                     break;
                             }
                             pdfWriter.Pages[i].Graphics.DrawRectangle(pen, rect);
-                            c.Graphics.Restore();
+                            page.Graphics.Restore();
                         }
                     _te.ProgressInfo.SetProgressMaximum(_areasToRemove.Count + _imagesToRemove.Count + _textToRemove.Count + _vectorsToRemove.Count);
                     _te.ProgressInfo.SetProgressValue(0L);
