@@ -1393,12 +1393,12 @@ namespace ByteScout.InvoiceParser
             return builder.ToString();
         }
 
-        private static int FindPageInDocument(int[] array, int ptr)
+        private static int FindPageInDocument(int[] pageBreaks, int position)
         {
             int i;
-            for (i = 0; i < array.Length; i++)
+            for (i = 0; i < pageBreaks.Length; i++)
             {
-                if (ptr < array[i])
+                if (position < pageBreaks[i])
                 {
                     return i;
                 }
