@@ -33,7 +33,7 @@ namespace ByteScout.InvoiceParser
         private readonly LicenseManager _registry = new LicenseManager();
 
         private readonly TemplateList _templates = new TemplateList();
-        private List<string> _demoWords;
+        private List<string> _cultureNames;
         private readonly PdfEngine _pdf = new PdfEngine();
         private readonly ScanEngine _csv = new ScanEngine();
 
@@ -2069,9 +2069,9 @@ namespace ByteScout.InvoiceParser
                 Assembly getResourceStreamAssembly = Assembly.GetExecutingAssembly();
                 var valueSubstituteCultureName = "ByteScout.AiOCR.Resources.CultureList.txt";
 
-                if (_demoWords == null)
+                if (_cultureNames == null)
                 {
-                    _demoWords = new List<string>();
+                    _cultureNames = new List<string>();
                     using (Stream stream =
                                getResourceStreamAssembly.GetManifestResourceStream(valueSubstituteCultureName))
                     {
@@ -2088,16 +2088,16 @@ namespace ByteScout.InvoiceParser
                                 line = line.Trim();
                                 if (line.Length > 0)
                                 {
-                                    _demoWords.Add(line);
+                                    _cultureNames.Add(line);
                                 }
                             }
                         }
                     }
                 }
 
-                foreach (var line2 in _demoWords)
+                foreach (var cultureName in _cultureNames)
                 {
-                    string expression = line2
+                    string expression = cultureName
                         .Replace(StringDecoder.DecodeString("", 60231), StringDecoder.DecodeString("", 61792))
                         .Replace(StringDecoder.DecodeString("", 62846), StringDecoder.DecodeString("", 63733))
                         .Replace(StringDecoder.DecodeString("", 61175), StringDecoder.DecodeString("", 61787))
@@ -2109,8 +2109,8 @@ namespace ByteScout.InvoiceParser
                         .Replace(StringDecoder.DecodeString("", 62001), StringDecoder.DecodeString("", 60069))
                         .Replace(StringDecoder.DecodeString("", 59458), StringDecoder.DecodeString("", 61091))
                         .Replace(StringDecoder.DecodeString("", 59766), StringDecoder.DecodeString("", 60325));
-                    var regex2 = new Regex(@"(^|\s|\n|\r|\f)(" + expression + @")(\s|\n|\r|\f|$)", RegexOptions.IgnoreCase);
-                    Match found = regex2.Match(context, startSearch != -1 ? startSearch : 0);
+                    var cultureRegex = new Regex(@"(^|\s|\n|\r|\f)(" + expression + @")(\s|\n|\r|\f|$)", RegexOptions.IgnoreCase);
+                    Match found = cultureRegex.Match(context, startSearch != -1 ? startSearch : 0);
                     if (found.Success)
                     {
                         if (startSearch == -1)
@@ -2118,12 +2118,12 @@ namespace ByteScout.InvoiceParser
                             startSearch = found.Index + found.Length;
                         }
 
-                        return line2;
+                        return cultureName;
                     }
                 }
 
-                Regex regex1 = new Regex("[A-Z_]+(?=\\b)");
-                Match match = regex1.Match(context, startSearch != -1 ? startSearch : 0);
+                Regex upperCaseWordRegex = new Regex("[A-Z_]+(?=\\b)");
+                Match match = upperCaseWordRegex.Match(context, startSearch != -1 ? startSearch : 0);
                 if (!match.Success)
                 {
                     return null;
