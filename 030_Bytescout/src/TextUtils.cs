@@ -73,8 +73,8 @@ internal class TextUtils
             if (start > end) Swap(ref start, ref end);
             if (start < 0 || end >= pageCount)
                 throw new ArgumentException("Some of ranges set in 'ranges' parameter have invalid bounds or brackets inside paranthesises.");
-            for (int current1 = start; current1 <= end; ++current1) {
-                pageNumbers.Add(current1);
+            for (int pageIndex = start; pageIndex <= end; ++pageIndex) {
+                pageNumbers.Add(pageIndex);
             }
         }
         return pageNumbers.ToArray();
