@@ -344,18 +344,18 @@ namespace ByteScout.TextRecognition
                                     var info = (FitFilter)filter.Parameters;
                                     if (bitmap.Width > info.MaxSideLength || bitmap.Height > info.MaxSideLength)
                                     {
-                                        double scale2;
+                                        double fitScale;
                                         if (bitmap.Width > bitmap.Height)
                                         {
-                                            scale2 = ((float)info.MaxSideLength) / (float)bitmap.Width;
+                                            fitScale = ((float)info.MaxSideLength) / (float)bitmap.Width;
                                         }
                                         else
                                         {
-                                            scale2 = ((float)info.MaxSideLength) / (float)bitmap.Height;
+                                            fitScale = ((float)info.MaxSideLength) / (float)bitmap.Height;
                                         }
 
-                                        if (Math.Abs(scale2 - 1) > double.Epsilon)
-                                            ScaleTool.Scale(ref bitmap, scale2, ((FitFilter)filter.Parameters).InterpolationMode);
+                                        if (Math.Abs(fitScale - 1) > double.Epsilon)
+                                            ScaleTool.Scale(ref bitmap, fitScale, ((FitFilter)filter.Parameters).InterpolationMode);
                                     }
 
                                     break;
