@@ -108,9 +108,9 @@ internal partial class DocumentParserForm : Form
         {
             // A regex timeout arrives wrapped in another exception. Only the pattern is reported,
             // so the template author can find the expression that ran too long.
-            if (ex.InnerException is RegexMatchTimeoutException ex2)
+            if (ex.InnerException is RegexMatchTimeoutException timeout)
             {
-                e.Result = new object[] { null, viewPDFPath, "For regex: " + ex2.Pattern };
+                e.Result = new object[] { null, viewPDFPath, "For regex: " + timeout.Pattern };
             }
             else            
             {

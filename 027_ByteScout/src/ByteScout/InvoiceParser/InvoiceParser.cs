@@ -2468,9 +2468,9 @@ namespace ByteScout.InvoiceParser
                 {
                     result = worker();
                 }
-                catch (Exception e2)
+                catch (Exception ex)
                 {
-                    e = e2;
+                    e = ex;
                 }
             });
 
