@@ -1073,16 +1073,16 @@ namespace ByteScout.TextRecognition
             pageBitmap.Save(fileName, ImageFormat.Png);
         }
 
-        internal static int CountLeadingSpaces(string linea)
+        internal static int CountLeadingSpaces(string line)
         {
-            if (linea == null)
+            if (line == null)
                 return 0;
 
             int spacesCount = 0;
 
-            for (int i = 0; i < linea.Length; ++i)
+            for (int i = 0; i < line.Length; ++i)
             {
-                switch (linea[i])
+                switch (line[i])
                 {
                 case ' ':
                     spacesCount++;
