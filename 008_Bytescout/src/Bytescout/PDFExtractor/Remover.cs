@@ -1230,11 +1230,11 @@ namespace Bytescout.PDFExtractor
 		        (obj as StreamObject).Unpack();
 
 		        MemoryStream ms = (obj as StreamObject).GetDataStream();
-                Stream pdcs = ms;
+                Stream contentStream = ms;
 
-                pdcs.Seek(imageRef.Column, SeekOrigin.Begin);
+                contentStream.Seek(imageRef.Column, SeekOrigin.Begin);
 		        for (int k = imageRef.Column; k < imageRef.Span - 1; k++)
-		            pdcs.WriteByte(0);
+		            contentStream.WriteByte(0);
 		    }
 		}
 	}
