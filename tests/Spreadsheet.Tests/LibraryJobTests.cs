@@ -34,6 +34,7 @@ public class LibraryJobTests
         Spreadsheet document = new Spreadsheet();
         for (int i = 1; i <= 3; i++)
             document.Workbook.Worksheets.Add("S" + i).Cell(0, 0).Value = "value" + i;
+        document.Workbook.Worksheets[1].Cell(1, 0).SetFontProperties("Sans <Light>", false, false, false, 10, 0, 0, 0);
 
         string[] files = document.SaveAsHTML(Path.Combine(dir, "book.html"));
 
@@ -41,6 +42,8 @@ public class LibraryJobTests
         foreach (string file in files)
             Assert.Equal(dir, Path.GetDirectoryName(file));
         Assert.Contains("<td>value2</td>", File.ReadAllText(files[1]));
+        Assert.Contains("font-family: Sans &lt;Light&gt;;", File.ReadAllText(files[1]));
+        Assert.DoesNotContain("<Light>", File.ReadAllText(files[1]));
     }
 
     [Fact]

@@ -979,7 +979,7 @@ namespace Bytescout.Spreadsheet
 					}
 					if( fontStyle != "" ) output.WriteLine( cvf.arln("", 59796) + fontStyle + cvf.arln("", 60978) );
 
-					output.WriteLine( cvf.arln("", 60769) + fnt.FontName + cvf.arln("", 60978) );
+					output.WriteLine( cvf.arln("", 60769) + WebUtility.HtmlEncode( fnt.FontName ) + cvf.arln("", 60978) );
 
 				    switch (xfx.HorizontalAlignment)
 				    {

@@ -1199,7 +1199,7 @@ namespace Bytescout.Spreadsheet
 					if (line_style != "")
 						sw.WriteLine("text-decoration: " + line_style + ";");
 
-					sw.WriteLine("font-family: " + xFont.FontName + ";");
+					sw.WriteLine("font-family: " + HtmlEncode(xFont.FontName) + ";");
 
 					switch (xFormat.HorizontalAlignment)
 					{
