@@ -69,10 +69,8 @@ namespace AccessWritesConsole
                     System.Security.AccessControl.FileSystemRights.AppendData |
                     System.Security.AccessControl.FileSystemRights.ReadExtendedAttributes |
                     System.Security.AccessControl.FileSystemRights.WriteExtendedAttributes |
-                    System.Security.AccessControl.FileSystemRights.ExecuteFile |
                     System.Security.AccessControl.FileSystemRights.ReadAttributes |
                     System.Security.AccessControl.FileSystemRights.WriteAttributes |
-                    System.Security.AccessControl.FileSystemRights.Delete |
                     System.Security.AccessControl.FileSystemRights.ReadPermissions |
                     System.Security.AccessControl.FileSystemRights.Synchronize,
                     System.Security.AccessControl.InheritanceFlags.ContainerInherit |
