@@ -441,7 +441,7 @@ class QrCode
 			if (this.position < this.DataCodewordCount) {
 				int block = this.position % this.Blocks.Length;
 				int index = this.position / this.Blocks.Length;
-				if (index >= this.Blocks[block].Data.Length) {
+				if (index >= this.Blocks[0].Data.Length) {
 					block += this.firstGroupBlocks;
 				}
 				this.position++;
