@@ -171,7 +171,7 @@ internal class ProfileLoader : IDisposable
 
                 if (part.EndsWith("@", StringComparison.Ordinal))
                 {
-                    var methodName = part.Substring(0, part.Length - 2);
+                    var methodName = part.Substring(0, part.Length - 1);
                     if (string.IsNullOrEmpty(pair.Value))
                     {
                         var method = currentType.GetMethod(methodName, BindingFlags.FlattenHierarchy | BindingFlags.IgnoreCase | BindingFlags.Instance | BindingFlags.Public, null, new Type[0], null);

@@ -158,7 +158,7 @@ internal class ProfileReader:IDisposable
 						}
 						if(part.EndsWith(ResourceStrings.GetString("", 61079), StringComparison.Ordinal))
 						{
-							var methodName=part.Substring(0, part.Length-2);
+							var methodName=part.Substring(0, part.Length-ResourceStrings.GetString("", 61079).Length);
 							if(string.IsNullOrEmpty(setting.Value))
 							{
 								var parameterlessMethod=currentType.GetMethod(methodName, BindingFlags.Public|BindingFlags.Instance|BindingFlags.IgnoreCase|BindingFlags.FlattenHierarchy, null, new Type[0], null);

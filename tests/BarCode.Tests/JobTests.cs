@@ -168,6 +168,22 @@ namespace BarCode.Tests
 		}
 
 		[Fact]
+		public void ProfileKeyNamingAMethodCallsIt()
+		{
+			using (Barcode barcode = new Barcode(SymbologyType.Code39))
+			{
+				barcode.Value = "FIT";
+				Size minimal = barcode.GetMinimalSize();
+				barcode.FitInto(minimal.Width * 2, minimal.Height * 2);
+
+				// the method marker is hidden (the stand-in gives ""): the key is the method's whole name
+				barcode.LoadAndApplyProfiles("{\"RevertToNormalSize\":\"\"}");
+				using (Image image = barcode.GetImage())
+					Assert.Equal(minimal, image.Size);
+			}
+		}
+
+		[Fact]
 		public void DrawToImagePutsTheBarcodeOnAPage()
 		{
 			string input = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
