@@ -6,7 +6,7 @@ internal class BarcodeEncoder {
 			for (int ruleIndex = 0; ruleIndex < Rules.Length; ruleIndex++) {
 				int prefixLength = Rules[ruleIndex].Prefix.Length, remaining = text.Length - position;
 				if (prefixLength > remaining) {
-					throw new Bytescout.BarCode.BarcodeException (StringDecoder.DecodeString (@"QRCode expressions problem: can't find another expression at position ", 60904));
+					continue;
 				}
 				if (Rules[ruleIndex].Prefix == text.Substring (position, Rules[ruleIndex].Prefix.Length)) {
 					result.Append ('(');
