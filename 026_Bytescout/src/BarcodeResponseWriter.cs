@@ -15,6 +15,7 @@ class BarcodeResponseWriter
 {
 	int _ImageWidth = 0;
 	int _ImageHeight = 0;
+	const int MaxImageSize = 4096;
 
 	ImageFormat _imageFormat = ImageFormat.Gif;
 	BarcodeHorizontalAlignment _HorizontalAlignment =
@@ -27,6 +28,8 @@ class BarcodeResponseWriter
 	{
 		Barcode barcode = new Barcode();
 		DrawParameters(barcode, r.Params);
+		if (_ImageWidth > MaxImageSize || _ImageHeight > MaxImageSize)
+			throw new HttpException(400, "ImageWidth and ImageHeight may not exceed " + MaxImageSize + " pixels.");
 		barcode.RevertToNormalSize();
 		o.ContentType = "image/" + _imageFormat.ToString().ToLowerInvariant();
 		if (_PreserveMinReadableSize && _ImageWidth > 0 && _ImageHeight > 0)

@@ -58,6 +58,15 @@ namespace BarCode.Tests
 		}
 
 		[Fact]
+		public void HandlerRefusesAnImageSizeBeyondItsLimit()
+		{
+			CapturingWorkerRequest request = new CapturingWorkerRequest("Symbology=QRCode&Value=Hello&ImageFormat=Png&ImageWidth=5000&ImageHeight=5000");
+			HttpException refused = Assert.Throws<HttpException>(() => new BarcodeHandler().ProcessRequest(new HttpContext(request)));
+			Assert.Equal(400, refused.GetHttpCode());
+			Assert.Equal(0, request.Body.Length);
+		}
+
+		[Fact]
 		public void ControlShowsTheBarcodeInAForm()
 		{
 			using (Form form = new Form())
