@@ -16,6 +16,7 @@ namespace Bytescout.BarCode.Internal
 		ImageFormat	    m_outputFormat  = ImageFormat.Gif;
         int m_width;
         int m_height;
+        const int MaxImageSize = 4096;
         BarcodeHorizontalAlignment m_hAlign = BarcodeHorizontalAlignment.Center;
         BarcodeVerticalAlignment m_vAlign = BarcodeVerticalAlignment.Middle;
         bool m_AutoFitToControlSize = true;
@@ -25,6 +26,8 @@ namespace Bytescout.BarCode.Internal
             Barcode barcode     = new Barcode();
 
             parseParams(barcode, request.Params);
+            if (m_width > MaxImageSize || m_height > MaxImageSize)
+                throw new HttpException(400, "width and height may not exceed " + MaxImageSize + " pixels.");
             barcode.RevertToNormalSize();
             response.ContentType = toContentType(m_outputFormat);
 
