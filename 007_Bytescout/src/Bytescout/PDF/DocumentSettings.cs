@@ -3,8 +3,8 @@ using System.Runtime.InteropServices;
 namespace Bytescout.PDF
 {
 	/// <summary>
-	/// Settings of a document's processing: StripAllInfo leaves page links and property values out
-	/// of the document summary.
+	/// Settings of a document's processing: StripAllInfo leaves page links out of the document
+	/// summary.
 	/// </summary>
 	[ClassInterface(ClassInterfaceType.AutoDual)]
 	public class DocumentSettings

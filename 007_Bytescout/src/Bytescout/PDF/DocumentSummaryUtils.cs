@@ -174,7 +174,7 @@ namespace Bytescout.PDF
 
 				string val = DecodeName(keyValue.Value);
 
-				customProperties.Add(new KeyValuePair<string, string>(key, pageUrlBase ?? val));
+				customProperties.Add(new KeyValuePair<string, string>(key, val));
 			}
 
 

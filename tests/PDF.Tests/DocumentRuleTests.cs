@@ -1,0 +1,24 @@
+using System.Reflection;
+using Bytescout.PDF;
+using Xunit;
+
+namespace PDF.Tests
+{
+	/// <summary>
+	/// Rules of a document's parts: the summary gives custom properties their values.
+	/// </summary>
+	public class DocumentRuleTests
+	{
+		[Fact]
+		public void SummaryGivesCustomPropertyValues()
+		{
+			Document document = new Document();
+			// Custom entries have no public setter: they come with a loaded document's information.
+			PdfDictionary2 info = (PdfDictionary2)typeof(Document).GetField("info", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(document);
+			info.Set("Department", new PdfString("Sales"));
+			DocumentSummary summary = DocumentSummaryUtils.ExtractSummaryFromPages(document);
+			Assert.Equal("Department", summary.CustomProperties[0].Key);
+			Assert.Equal("Sales", summary.CustomProperties[0].Value);
+		}
+	}
+}
