@@ -5,7 +5,8 @@ using Xunit;
 namespace PDF.Tests
 {
 	/// <summary>
-	/// Rules of a document's parts: the summary gives custom properties their values.
+	/// Rules of a document's parts: the summary gives custom properties their values and an exported
+	/// form keeps its matrix.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -19,6 +20,15 @@ namespace PDF.Tests
 			DocumentSummary summary = DocumentSummaryUtils.ExtractSummaryFromPages(document);
 			Assert.Equal("Department", summary.CustomProperties[0].Key);
 			Assert.Equal("Sales", summary.CustomProperties[0].Value);
+		}
+
+		[Fact]
+		public void ExportedTemplateKeepsItsMatrix()
+		{
+			GraphicsTemplate template = new GraphicsTemplate(10, 20, new float[] { 1, 0, 0, 1, 5, 6 });
+			PdfArray matrix = GraphicsTemplate.CloneForExport(template.GetContent()).Dictionary["Matrix"] as PdfArray;
+			Assert.NotNull(matrix);
+			Assert.Equal(6, matrix.Count);
 		}
 	}
 }

@@ -73,10 +73,10 @@ namespace Bytescout.PDF
                 if (resoucre_value != null)
                     new_resources.Set(key, resoucre_value.Clone());                    
             }
-            var d  = resources_dict["Matrix"] as PdfDictionary2;
+            var d  = resources_dict["Matrix"] as PdfArray;
             if (d != null)
             {
-                new_resources.Set("Matrix", DictionaryCloner.Clone(d));
+                new_resources.Set("Matrix", d.Clone());
             }
 
             var r = resources_dict["Resources"] as PdfDictionary2;
