@@ -5,8 +5,8 @@ using Xunit;
 namespace PDF.Tests
 {
 	/// <summary>
-	/// Rules of a document's parts: the summary gives custom properties their values and an exported
-	/// form keeps its matrix.
+	/// Rules of a document's parts: the summary gives custom properties their values, an exported form
+	/// keeps its matrix, and the optional content configuration is the document's default one.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -29,6 +29,20 @@ namespace PDF.Tests
 			PdfArray matrix = GraphicsTemplate.CloneForExport(template.GetContent()).Dictionary["Matrix"] as PdfArray;
 			Assert.NotNull(matrix);
 			Assert.Equal(6, matrix.Count);
+		}
+
+		[Fact]
+		public void OptionalContentConfigurationIsTheDefaultOne()
+		{
+			PdfDictionary2 defaultConfiguration = new PdfDictionary2();
+			defaultConfiguration.Set("Name", new PdfString("View"));
+			PdfDictionary2 properties = new PdfDictionary2();
+			properties.Set("D", defaultConfiguration);
+			Assert.Equal("View", new OptionalContents(properties).Configuration.Name);
+
+			OptionalContents created = new OptionalContents();
+			created.Configuration.Name = "Print";
+			Assert.Equal("Print", ((created.GetDictionary()["D"] as PdfDictionary2)["Name"] as PdfString).GetText());
 		}
 	}
 }

@@ -76,11 +76,11 @@ namespace Bytescout.PDF
 
         private void LoadConfiguration()
         {
-            PdfDictionary2 configurationDictionary = dictionary["Configurations"] as PdfDictionary2;
+            PdfDictionary2 configurationDictionary = dictionary["D"] as PdfDictionary2;
             if (configurationDictionary == null)
             {
                 configurationDictionary = new PdfDictionary2();
-                dictionary.Set("Configurations", configurationDictionary);
+                dictionary.Set("D", configurationDictionary);
             }
 
             configuration = new OptionalContentConfiguration(configurationDictionary);
