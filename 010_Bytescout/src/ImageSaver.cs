@@ -113,6 +113,7 @@ internal class ImageSaver
     this.Format = compression;
     if (compression == CompressionType.Jpeg)
     {
+      stream.Position = 0L;
       Image image = Image.FromStream(stream);
       JpegEncoder.ajoq(image, this.imageStream.amuv(), quality);
       image.Dispose();
@@ -120,6 +121,7 @@ internal class ImageSaver
     }
     else if (compression == CompressionType.Lzw)
     {
+      stream.Position = 0L;
       Image image = Image.FromStream(stream);
       LzwEncoder.ajml(image, this.imageStream.amuv());
       image.Dispose();

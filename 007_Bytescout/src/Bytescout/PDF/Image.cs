@@ -144,6 +144,7 @@ namespace Bytescout.PDF
 			Compression = compression;
 			if (compression == ImageCompression.DCT)
 			{
+				stream.Position = 0L;
 				System.Drawing.Image image = System.Drawing.Image.FromStream(stream);
 				JpegImageWriter.SaveJpeg(image, pdfStream.GetStream(), jpegQuality);
 				image.Dispose();
