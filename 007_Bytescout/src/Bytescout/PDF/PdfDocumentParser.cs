@@ -101,7 +101,7 @@ namespace Bytescout.PDF
             for(int i=0; i < objects.Count-1; ++i)
             {
                 long objOffset = parser.FindIndex(StringLookup.agku("۹ۍࠪअ۳۔ࠪअ۞ۑࠪँྲۜࠥअۢࠦअۭۑ۩ۦ૆ࠩढ۝۵ࠫअ", 57795), objects[i], objects[i + 1]);
-                if(objOffset > 0 && !visitedOffsets.Contains((int)objOffset))
+                if(objOffset > 0 && !visitedOffsets.Contains((int)objOffset) && !xrefStreamOffsets.Contains((int)objOffset))
                 {
                     xrefStreamOffsets.Add((int)objOffset);
                 }
@@ -139,10 +139,11 @@ namespace Bytescout.PDF
                 return;
             }
 
+            int recovered = xrefStreamOffsets.Count;
             if (!RecoverXrefStreams())
                 throw new PDFInvalidDocumentException();
 
-            for (int i = 0; i < xrefStreamOffsets.Count; i++)
+            for (int i = recovered; i < xrefStreamOffsets.Count; i++)
                 ReadXref(xrefStreamOffsets[i]);
         }
 
