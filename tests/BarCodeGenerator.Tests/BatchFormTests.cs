@@ -36,17 +36,17 @@ public class BatchFormTests
 			string folder = NewFolder();
 			MainForm2.Config.LastSaveFolder = folder;
 			batch.Show(driver.Form);
-			Field<TextBox>(batch, "m_tbValue").Text = "V%value%";
-			Field<TextBox>(batch, "m_tbOutputValue").Text = "F%value%";
+			// the file name and value patterns keep their defaults; the numbers run to 3, the values take 4 digits
 			Field<NumericUpDown>(batch, "m_nuValueMin").Value = 3;
+			Field<ComboBox>(batch, "m_cbOutputValueEndSelector").Text = "4";
 			Field<ComboBox>(batch, "m_cbExtension").SelectedIndex = 1;
 
 			FormDriver.Answering(dialog => dialog.DialogResult = DialogResult.OK, () => Click(batch, "m_btnGenerateAndCancel_Click"));
 
 			var files = Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(name => name).ToArray();
-			Assert.Equal(new[] { "F00000001.png", "F00000002.png", "F00000003.png" }, files);
-			using (var image = Image.FromFile(Path.Combine(folder, "F00000003.png")))
-				Assert.Equal("V00000003", FormDriver.Decode(image));
+			Assert.Equal(new[] { "00000001.png", "00000002.png", "00000003.png" }, files);
+			using (var image = Image.FromFile(Path.Combine(folder, "00000003.png")))
+				Assert.Equal("PROD10003PROD2", FormDriver.Decode(image));
 		}
 	}
 

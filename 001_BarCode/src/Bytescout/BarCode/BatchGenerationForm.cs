@@ -58,7 +58,7 @@ namespace Bytescout.BarCode
                 return;
             }
             MainForm2.Config.LastSaveFolder = dialog.SelectedPath;
-            string pattern = this.m_tbOutputValue.Text + "." + Convert.ToString(this.m_cbExtension.SelectedItem).ToLower();
+            string pattern = this.m_tbValue.Text + "." + Convert.ToString(this.m_cbExtension.SelectedItem).ToLower();
             uint digitStart = (uint) this.m_nuOutputValueMin.Value;
             uint valueMin = (uint) this.m_nuOutputValueDigitStart.Value;
             uint digitCount = Convert.ToUInt32(this.m_cbOutputValueEndSelector.Text);
@@ -68,7 +68,7 @@ namespace Bytescout.BarCode
             }
             else
             {
-                string outputPattern = MainForm2.ReplaceMacrosToCodes(this.m_tbValue.Text);
+                string outputPattern = MainForm2.ReplaceMacrosToCodes(this.m_tbOutputValue.Text);
                 uint outputValueMin = (uint) this.m_nuValueDigitStart.Value;
                 uint outputValueMax = (uint) this.m_nuOutputValueStep.Value;
                 uint outputValueDigitStart = (uint) this.m_nuValueMin.Value;
@@ -98,9 +98,9 @@ namespace Bytescout.BarCode
                             string outputDigitFormatter = string.Format("{0:D" + outputDigitCount + "}", nextOuputValue);
                             string digitFormatter = string.Format("{0:D" + digitCount + "}", nextProcessingValue);
                             string fullFilePath = Path.Combine(dialog.SelectedPath,
-                                                               pattern.Replace("%value%", digitFormatter));
+                                                               pattern.Replace("%value%", outputDigitFormatter));
                             this.m_pbGenerationProgress.PerformStep();
-                            barcode.Value = outputPattern.Replace("%value%", outputDigitFormatter);
+                            barcode.Value = outputPattern.Replace("%value%", digitFormatter);
                             ((MainForm2) this.Owner).GetImage(barcode).Save(fullFilePath,
                                                                             BarCodeFormatter.GetImageFormatFromPath(fullFilePath));
                             nextProcessingValue += valueMin;
@@ -245,7 +245,7 @@ namespace Bytescout.BarCode
             this.m_tbValue.Name = "m_tbValue";
             this.m_tbValue.Size = new Size(0x18a, 0x1a);
             this.m_tbValue.TabIndex = 0;
-            this.m_tbValue.Text = ".jpg";
+            this.m_tbValue.Text = "%value%";
             //
             // m_nuValueDigitStart
             //
