@@ -73,6 +73,22 @@ public class CodeTabTests
 			Assert.Contains("form.ShowDialog();", vbscript);
 		}
 	}
+
+	[Fact]
+	public void IsbnCaptionTemplateIsAClosedStringInBothSyntaxes()
+	{
+		using (var driver = new FormDriver())
+		{
+			driver.Choose(SymbologyType.ISBN);
+			var syntaxCombo = driver.Get<ComboBox>("syntaxCombo");
+			syntaxCombo.SelectedIndexChanged -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), driver.Form, "OnSyntaxChanged");
+			string line = "barCode.ISBNCaptionTemplate = @\"" + MainForm2.ExtraProps[SymbologyType.ISBN].ISBNCaptionTemplate + "\";" + Environment.NewLine;
+
+			Assert.Contains(line, (string)driver.Call("BuildSettingsReport"));
+			syntaxCombo.SelectedIndex = 1;
+			Assert.Contains(line, (string)driver.Call("BuildSettingsReport"));
+		}
+	}
 }
 
 public class SettingsTests

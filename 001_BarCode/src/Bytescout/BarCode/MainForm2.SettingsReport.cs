@@ -290,7 +290,7 @@ namespace Bytescout.BarCode
 							case SymbologyType.ISBN:
 								sb.AppendLine(@"	barCode.SupplementSpace = " + extra.SupplementSpace);
 								sb.AppendLine(@"	barCode.ISBNAutoCaption = " + BarCodeFormatter.BoolToAltDisplayText(extra.ISBNAutoCaption));
-								sb.AppendLine(@"	barCode.ISBNCaptionTemplate = @""" + extra.ISBNCaptionTemplate);
+								sb.AppendLine(@"	barCode.ISBNCaptionTemplate = @""" + extra.ISBNCaptionTemplate + @""";");
 								break;
 							case SymbologyType.MacroPDF417:
 								sb.AppendLine(@"	barCode.PDF417CreateMacro = " + BarCodeFormatter.BoolToAltDisplayText(extra.PDF417CreateMacro));
