@@ -41,8 +41,8 @@ internal static class BarcodeImageRenderer
                 if (stretch)
                 {
                     Size desiredSize = new Size(width, height);
-                    int minWidth = (int)bc.GetMinimalWidth(UnitOfMeasure.Inch);
-                    int minHeight = (int)bc.GetMinimalHeight(UnitOfMeasure.Inch);
+                    int minWidth = (int)bc.GetMinimalWidth(UnitOfMeasure.Pixel);
+                    int minHeight = (int)bc.GetMinimalHeight(UnitOfMeasure.Pixel);
                     if (width <= 0 || (bc.PreserveMinReadableSize && width < minWidth))
                         desiredSize.Width = minWidth;
                     if (height <= 0 || (bc.PreserveMinReadableSize && height < minHeight))
