@@ -142,7 +142,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnAddChecksumChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.AddChecksum = (bool)y.NewValue;
 			_this.barcode.AddChecksum = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -158,7 +157,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnAddChecksumToCaptionChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.AddChecksumToCaption = (bool)y.NewValue;
 			_this.barcode.AddChecksumToCaption = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -174,7 +172,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnAdditionalCaptionChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.AdditionalCaption = (string)y.NewValue;
 			_this.barcode.AdditionalCaption = (string)y.NewValue;
 			_this.ResetImage();
 		}
@@ -201,7 +198,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnAdditionalCaptionPositionChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.AdditionalCaptionPosition = (CaptionPosition)y.NewValue;
 			_this.barcode.AdditionalCaptionPosition = (CaptionPosition)y.NewValue;
 			_this.ResetImage();
 		}
@@ -217,7 +213,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnAngleChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.Angle = (RotationAngle)y.NewValue;
 			_this.barcode.Angle = (RotationAngle)y.NewValue;
 			_this.ResetImage();
 		}
@@ -233,7 +228,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnBackColorChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.BackColor = (System.Windows.Media.Color)y.NewValue;
 			_this.barcode.BackColor = WpfConverters.ToDrawingColor((System.Windows.Media.Color)y.NewValue);
 			_this.ResetImage();
 		}
@@ -249,7 +243,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnForeColorChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.ForeColor = (System.Windows.Media.Color)y.NewValue;
 			_this.barcode.ForeColor = WpfConverters.ToDrawingColor((System.Windows.Media.Color)y.NewValue);
 			_this.ResetImage();
 		}
@@ -265,7 +258,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnBarHeightChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.BarHeight = (int)y.NewValue;
 			_this.barcode.BarHeight = (int)y.NewValue;
 			_this.ResetImage();
 		}
@@ -281,7 +273,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnCaptionChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.Caption = (string)y.NewValue;
 			_this.barcode.Caption = (string)y.NewValue;
 			_this.ResetImage();
 		}
@@ -308,7 +299,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnCaptionPositionChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.CaptionPosition = (CaptionPosition)y.NewValue;
 			_this.barcode.CaptionPosition = (CaptionPosition)y.NewValue;
 			_this.ResetImage();
 		}
@@ -324,7 +314,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnDrawCaptionChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.DrawCaption = (bool)y.NewValue;
 			_this.barcode.DrawCaption = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -340,7 +329,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnDrawCaptionFor2DBarcodesChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.DrawCaptionFor2DBarcodes = (bool)y.NewValue;
 			_this.barcode.DrawCaptionFor2DBarcodes = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -356,7 +344,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnCutUnusedSpaceChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.CutUnusedSpace = (bool)y.NewValue;
 			_this.barcode.CutUnusedSpace = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -372,7 +359,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnDrawQuietZonesChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.DrawQuietZones = (bool)y.NewValue;
 			_this.barcode.DrawQuietZones = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -401,7 +387,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnNarrowBarWidthChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.NarrowBarWidth = (int)y.NewValue;
 			_this.barcode.NarrowBarWidth = (int)y.NewValue;
 			_this.ResetImage();
 		}
@@ -430,7 +415,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnPreserveMinReadableSizeChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.PreserveMinReadableSize = (bool)y.NewValue;
 			_this.barcode.PreserveMinReadableSize = (bool)y.NewValue;
 			_this.ResetImage();
 		}
@@ -446,7 +430,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnRenderingHintChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.RenderingHint = (BarcodeTextRenderingHint)y.NewValue;
 			_this.barcode.RenderingHint = WpfConverters.ToTextRenderingHint((BarcodeTextRenderingHint)y.NewValue);
 			_this.ResetImage();
 		}
@@ -462,7 +445,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnResolutionXChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.ResolutionX = (float)y.NewValue;
 			_this.barcode.ResolutionX = (float)y.NewValue;
 			_this.ResetImage();
 		}
@@ -478,7 +460,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnResolutionYChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.ResolutionY = (float)y.NewValue;
 			_this.barcode.ResolutionY = (float)y.NewValue;
 			_this.ResetImage();
 		}
@@ -494,7 +475,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnSmoothingModeChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.SmoothingMode = (BarcodeSmoothingMode)y.NewValue;
 			_this.barcode.SmoothingMode = WpfConverters.ToSmoothingMode((BarcodeSmoothingMode)y.NewValue);
 			_this.ResetImage();
 		}
@@ -510,7 +490,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnSupplementValueChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.SupplementValue = (string)y.NewValue;
 			_this.barcode.SupplementValue = (string)y.NewValue;
 			_this.ResetImage();
 		}
@@ -526,7 +505,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnSymbologyChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.Symbology = (SymbologyType)y.NewValue;
 			_this.barcode.Symbology = (SymbologyType)y.NewValue;
 			_this.ResetImage();
 		}
@@ -542,7 +520,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnValueChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.Value = (string)y.NewValue;
 			_this.barcode.Value = (string)y.NewValue;
 			_this.ResetImage();
 		}
@@ -558,7 +535,6 @@ namespace Bytescout.BarCode.WPF {
 		}
 		private static void OnWideToNarrowRatioChanged(System.Windows.DependencyObject x, System.Windows.DependencyPropertyChangedEventArgs y) {
 			BarcodeControl _this = (BarcodeControl)x;
-			_this.WideToNarrowRatio = (int)y.NewValue;
 			_this.barcode.WideToNarrowRatio = (int)y.NewValue;
 			_this.ResetImage();
 		}
