@@ -114,5 +114,24 @@ namespace PDF.Tests
 			MemoryStream image = DecodeHelper.DecodeToMemory(new MemoryStream(System.Convert.FromBase64String(jp2)));
 			Assert.Equal(expected, image.ToArray());
 		}
+
+		[Fact]
+		public void FontCharacterMapIsReadFromItsCmapTable()
+		{
+			// A font file with two tables: cmap (one format 0 subtable mapping 'A' to glyph 5), then head.
+			MemoryStream font = new MemoryStream();
+			System.Action<int, int> put = (value, size) => { for (int i = size - 1; i >= 0; i--) font.WriteByte((byte)(value >> (8 * i))); };
+			put(0x10000, 4); put(2, 2); put(0, 6);
+			font.Write(Encoding.ASCII.GetBytes("cmap"), 0, 4); put(0, 4); put(44, 4); put(274, 4);
+			font.Write(Encoding.ASCII.GetBytes("head"), 0, 4); put(0, 4); put(318, 4); put(54, 4);
+			put(0, 2); put(1, 2); put(3, 2); put(1, 2); put(12, 4);
+			put(0, 2); put(262, 2); put(0, 2);
+			for (int code = 0; code < 256; code++)
+				put(code == 'A' ? 5 : 0, 1);
+			put(0, 54);
+
+			CmapTable table = Bytescout.PDF.FontTableReader.ReadCmapTable(new ByteTextReader(font.ToArray()));
+			Assert.Equal(5, table.GetGlyphIndex('A'));
+		}
 	}
 }

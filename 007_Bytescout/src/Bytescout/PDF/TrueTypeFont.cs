@@ -343,7 +343,7 @@ namespace Bytescout.PDF
 			{
 				TableRecord record = new TableRecord();
 				record.Read(reader);
-				if (record.Tag == "head")
+				if (record.Tag == "cmap")
 				{
 					tableOffset = (int)record.Offset;
 					tableLength = (int)record.Length;
