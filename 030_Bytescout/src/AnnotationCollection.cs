@@ -156,6 +156,7 @@ class AnnotationCollection : IEnumerable<Annotation>, IEnumerable
 
     private void LoadAnnotations()
     {
+        annotations.Clear();
         for (int i = 0; i < elements.Count; i++)
         {
             ElementNode node = elements[i] as ElementNode;

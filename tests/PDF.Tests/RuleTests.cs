@@ -133,5 +133,21 @@ namespace PDF.Tests
 			CmapTable table = Bytescout.PDF.FontTableReader.ReadCmapTable(new ByteTextReader(font.ToArray()));
 			Assert.Equal(5, table.GetGlyphIndex('A'));
 		}
+
+		[Fact]
+		public void MergingPagesKeepsEachAnnotationOnce()
+		{
+			PdfDictionary2 square = new PdfDictionary2();
+			square.Set("Subtype", new PdfName2("Square"));
+			Page page = new Page(new PdfDictionary2(), null);
+			page.Annotations.GetAnnotationArray().Add(square);
+			// The page tree's own keys are hidden strings: put the page in the collection's list.
+			PageCollection pages = new PageCollection(null);
+			((System.Collections.Generic.List<Page>)typeof(PageCollection).GetField("pages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(pages)).Add(page);
+			// The first merge reads the page's annotation array; the second finds no form field either.
+			AnnotationCollections.MergePageFields(new PageCollection(null), pages, null, false);
+			AnnotationCollections.MergePageFields(new PageCollection(null), pages, null, false);
+			Assert.Equal(1, page.Annotations.Count);
+		}
 	}
 }

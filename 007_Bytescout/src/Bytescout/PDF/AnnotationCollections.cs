@@ -221,6 +221,7 @@ namespace Bytescout.PDF
 
 		void ParseAnnotations()
 		{
+			items.Clear();
 			for (int i = 0; i < array.Count; i++)
 			{
 				global::PdfDictionary2 dict = array[i] as global::PdfDictionary2;
