@@ -149,5 +149,34 @@ namespace PDF.Tests
 			AnnotationCollections.MergePageFields(new PageCollection(null), pages, null, false);
 			Assert.Equal(1, page.Annotations.Count);
 		}
+
+		[Fact]
+		public void PageLabelIsAddedAndRemovedInATreeWithLimits()
+		{
+			// A root with one kid whose limits hold the pages; each hidden key is set under every id that the tree reads.
+			PdfArray limits = new PdfArray();
+			limits.Add(new PdfNumber(0));
+			limits.Add(new PdfNumber(100));
+			PdfDictionary2 kid = new PdfDictionary2();
+			kid.Set(StringLookup.agku("", 60200), limits);
+			kid.Set(StringLookup.agku("", 58994), limits);
+			PdfArray numbers = new PdfArray();
+			numbers.Add(new PdfNumber(50));
+			numbers.Add(new PdfDictionary2());
+			kid.Set(StringLookup.agku("", 62580), numbers);
+			PdfArray kids = new PdfArray();
+			kids.Add(kid);
+			PdfDictionary2 root = new PdfDictionary2();
+			root.Set(StringLookup.agku("", 60971), kids);
+			root.Set(StringLookup.agku("", 63394), kids);
+
+			PageLabelsCollection labels = new PageLabelsCollection(root);
+			labels.Add(new PageLabel(0, "A-"));
+			labels.Add(new PageLabel(3, "B-"));
+			Assert.Equal(6, numbers.Count);
+			labels.Remove(0);
+			Assert.Equal(4, numbers.Count);
+			Assert.Equal(3, ((PdfNumber)numbers[0]).GetValue());
+		}
 	}
 }

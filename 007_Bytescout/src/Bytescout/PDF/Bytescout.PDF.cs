@@ -33,9 +33,9 @@ internal class LabelTree : NameTreeBase
 
     protected override bool IsWithinLimits(PdfArray limits, object key)
     {
-        if (key.GetType() != Type.GetType(StringLookup.agku("", 61067)))
+        if (!(key is PdfNumber))
             throw new ArgumentException(StringLookup.agku("", 59936));
-        int number = (int)key;
+        int number = (int)((PdfNumber)key).GetValue();
         PdfNumber lower = limits[0] as PdfNumber;
         PdfNumber upper = limits[1] as PdfNumber;
         if (lower == null || upper == null)
