@@ -178,5 +178,15 @@ namespace PDF.Tests
 			Assert.Equal(4, numbers.Count);
 			Assert.Equal(3, ((PdfNumber)numbers[0]).GetValue());
 		}
+
+		[Fact]
+		public void MovieReadsItsSourceDictionary()
+		{
+			PdfDictionary2 source = new PdfDictionary2();
+			source.Set(StringLookup.Get("", 60998), new PdfNumber(90));
+			Movie movie = new Movie(source);
+			Assert.Equal(RotationAngle.Rotate90, movie.Rotation);
+			Assert.Same(source, movie.GetDictionary());
+		}
 	}
 }

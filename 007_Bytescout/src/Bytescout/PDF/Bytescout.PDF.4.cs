@@ -544,7 +544,7 @@ namespace Bytescout.PDF
 		}
 		internal Movie(PdfDictionary2 source)
 		{
-			this.movieDictionary = new PdfDictionary2();
+			this.movieDictionary = source;
 		}
 		internal PdfDictionary2 GetDictionary()
 		{
