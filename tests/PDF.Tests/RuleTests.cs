@@ -188,5 +188,16 @@ namespace PDF.Tests
 			Assert.Equal(RotationAngle.Rotate90, movie.Rotation);
 			Assert.Same(source, movie.GetDictionary());
 		}
+
+		[Fact]
+		public void ChoiceFieldDefaultAppearanceSeparatesFontAndColor()
+		{
+			ComboBox field = new ComboBox(0, 0, 100, 20, "choice");
+			field.SetDocument(new PageAccessor(new Document().Catalog));
+			ColorRGB color = new ColorRGB(255, 0, 0);
+			field.FontColor = color;
+			string appearance = ((PdfString)field.BaseDictionary["DA"]).GetText();
+			Assert.EndsWith(Encoding.ASCII.GetString(Encoding.ASCII.GetBytes(" Tf " + color + " rg")), appearance);
+		}
 	}
 }

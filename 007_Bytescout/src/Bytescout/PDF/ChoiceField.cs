@@ -184,7 +184,7 @@ namespace Bytescout.PDF
 			if(m_font != null)
 			{
 				string DAFontName = pageTree.RegisterFont(m_font);
-				string daString = "/" + DAFontName + " " + TextHelper.FormatDecimal(m_font.Size) + " Tf" + m_fontColor?.ToString();
+				string daString = "/" + DAFontName + " " + TextHelper.FormatDecimal(m_font.Size) + " Tf " + m_fontColor?.ToString();
 
 				switch(m_fontColor.Colorspace.N)
 				{
