@@ -58,7 +58,7 @@ internal class CaretAnnotation : AnnotationBase
 					var top = (float) ((PdfNumber) margins[1]).GetValue();
 					var right = (float) ((PdfNumber) margins[2]).GetValue();
 					var bottom = (float) ((PdfNumber) margins[3]).GetValue();
-					return new RectangleF(left, this.Height - top, this.Width - right - left, bottom - (this.Height - top));
+					return new RectangleF(left, top, this.Width - right - left, this.Height - bottom - top);
 				}
 				catch
 				{
@@ -72,9 +72,9 @@ internal class CaretAnnotation : AnnotationBase
 		{
 			var margins = new PdfArray();
 			margins.Add(new PdfNumber(value.Left));
-			margins.Add(new PdfNumber(this.Height - value.Top));
+			margins.Add(new PdfNumber(value.Top));
 			margins.Add(new PdfNumber(this.Width - (value.Left + value.Width)));
-			margins.Add(new PdfNumber(value.Bottom));
+			margins.Add(new PdfNumber(this.Height - value.Bottom));
 			this.dictionary.Set(StringDecryptor.DecryptString("", 57775), margins);
 			this.RemoveAppearance();
 		}

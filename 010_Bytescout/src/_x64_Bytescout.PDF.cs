@@ -656,7 +656,7 @@ internal abstract class ShapeAnnotation : AnnotationBase
 			{
 				try
 				{
-					return new RectangleF((float)((PdfNumber)array[0]).GetValue(), Height - (float)((PdfNumber)array[1]).GetValue(), Width - (float)((PdfNumber)array[2]).GetValue() - (float)((PdfNumber)array[0]).GetValue(), (float)((PdfNumber)array[3]).GetValue() - (Height - (float)((PdfNumber)array[1]).GetValue()));
+					return new RectangleF((float)((PdfNumber)array[0]).GetValue(), (float)((PdfNumber)array[1]).GetValue(), Width - (float)((PdfNumber)array[2]).GetValue() - (float)((PdfNumber)array[0]).GetValue(), Height - (float)((PdfNumber)array[3]).GetValue() - (float)((PdfNumber)array[1]).GetValue());
 				}
 				catch
 				{
@@ -668,9 +668,9 @@ internal abstract class ShapeAnnotation : AnnotationBase
 		{
 			PdfArray array = new PdfArray();
 			array.Add(new PdfNumber(value.Left));
-			array.Add(new PdfNumber(Height - value.Top));
+			array.Add(new PdfNumber(value.Top));
 			array.Add(new PdfNumber(Width - (value.Left + value.Width)));
-			array.Add(new PdfNumber(value.Bottom));
+			array.Add(new PdfNumber(Height - value.Bottom));
 			dictionary.SetItem(StringDecryptor.DecryptString("", 59044), array);
 			InvalidateAppearance();
 		}

@@ -1,3 +1,4 @@
+using RectangleF = System.Drawing.RectangleF;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -198,6 +199,29 @@ namespace PDF.Tests
 			field.FontColor = color;
 			string appearance = ((PdfString)field.BaseDictionary["DA"]).GetText();
 			Assert.EndsWith(Encoding.ASCII.GetString(Encoding.ASCII.GetBytes(" Tf " + color + " rg")), appearance);
+		}
+
+		[Fact]
+		public void InnerRectangleReadsAndWritesStandardInsets()
+		{
+			PdfArray insets = new PdfArray();
+			insets.Add(new PdfNumber(0));
+			insets.Add(new PdfNumber(0));
+			insets.Add(new PdfNumber(0));
+			insets.Add(new PdfNumber(0));
+			CaretAnnotation caret = new CaretAnnotation(10, 20, 100, 50);
+			caret.BaseDictionary.Set(StringLookup.agku("", 59664), insets);
+			Assert.Equal(new RectangleF(0, 0, 100, 50), caret.InnerRectangle);
+
+			insets.RemoveAt(1);
+			insets.Insert(1, new PdfNumber(5));
+			insets.RemoveAt(3);
+			insets.Add(new PdfNumber(15));
+			Assert.Equal(new RectangleF(0, 5, 100, 30), caret.InnerRectangle);
+
+			caret.InnerRectangle = new RectangleF(1, 5, 90, 30);
+			PdfArray written = (PdfArray)caret.BaseDictionary[StringLookup.agku("", 60706)];
+			Assert.Equal(new double[] { 1, 5, 9, 15 }, new double[] { ((PdfNumber)written[0]).GetValue(), ((PdfNumber)written[1]).GetValue(), ((PdfNumber)written[2]).GetValue(), ((PdfNumber)written[3]).GetValue() });
 		}
 	}
 }

@@ -430,7 +430,7 @@ public abstract class SquareCircleAnnotation : MarkupAnnotation
 				float irecty = (float)((PdfNumber)irect[1]).GetValue();
 				float irectx2 = (float)((PdfNumber)irect[2]).GetValue();
 				float irecty2 = (float)((PdfNumber)irect[3]).GetValue();
-				return new RectangleF(irectx, this.Height - irecty, this.Width - irectx2 - irectx, irecty2 - (this.Height - irecty));
+				return new RectangleF(irectx, irecty, this.Width - irectx2 - irectx, this.Height - irecty2 - irecty);
 			}
 			catch
 			{ }
@@ -441,9 +441,9 @@ public abstract class SquareCircleAnnotation : MarkupAnnotation
 		{
 			PdfArray irect = new PdfArray();
 			irect.Add(new PdfNumber(value.Left));
-			irect.Add(new PdfNumber(this.Height - value.Top));
+			irect.Add(new PdfNumber(value.Top));
 			irect.Add(new PdfNumber(this.Width - (value.Left + value.Width)));
-			irect.Add(new PdfNumber(value.Bottom));
+			irect.Add(new PdfNumber(this.Height - value.Bottom));
 
 			dictionary.Set(StringLookup.Get("", 62503), irect);
 			

@@ -101,7 +101,7 @@ namespace Bytescout.PDF
 						float top = (float)((PdfNumber)array[1]).GetValue();
 						float right = (float)((PdfNumber)array[2]).GetValue();
 						float bottom = (float)((PdfNumber)array[3]).GetValue();
-						return new RectangleF(left, Height - top, Width - right - left, bottom - (Height - top));
+						return new RectangleF(left, top, Width - right - left, Height - bottom - top);
 					}
 					catch
 					{
@@ -113,9 +113,9 @@ namespace Bytescout.PDF
 			{
 				PdfArray array = new PdfArray();
 				array.Add(new PdfNumber(value.Left));
-				array.Add(new PdfNumber(Height - value.Top));
+				array.Add(new PdfNumber(value.Top));
 				array.Add(new PdfNumber(Width - (value.Left + value.Width)));
-				array.Add(new PdfNumber(value.Bottom));
+				array.Add(new PdfNumber(Height - value.Bottom));
 				dictionary.Set(StringLookup.agku("", 60706), array);
 				this.RefreshAppearance();
 			}
