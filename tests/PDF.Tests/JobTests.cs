@@ -146,6 +146,7 @@ namespace PDF.Tests
 			Assert.Equal("Report", (string)summary["Title"]);
 			Assert.Equal(0, (int)summary["PageCount"]);
 			Assert.Equal(0, (int)summary["AttachmentCount"]);
+			Assert.False((bool)summary["Encrypted"]);
 		}
 	}
 }

@@ -149,7 +149,7 @@ namespace Bytescout.PDF
 			AppendOutlines(document.Outlines, "", builder, pageUrlBase);
 			string bookmarks = builder.ToString();
 
-			bool isEncrypted = security.EncryptionAlgorithm != EncryptionAlgorithm.RC4_40bit;
+			bool isEncrypted = security.EncryptionAlgorithm != EncryptionAlgorithm.None;
 			bool isPasswordProtected = !(security.UserPassword == "" && security.OwnerPassword == "");
 
 
