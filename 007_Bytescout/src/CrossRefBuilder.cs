@@ -116,10 +116,10 @@ class CrossRefBuilder {
 
     trailer.Set(StringLookup.agku("", 61161), BuildFileId());
 
-    trailer.Set(StringLookup.agku("", 60224), new PdfNumber(entries.Count));
-
     if(securityHandler != null)
       trailer.Set(StringLookup.agku("", 60430), BuildEncryptDictionary());
+
+    trailer.Set(StringLookup.agku("", 60224), new PdfNumber(entries.Count));
 
     return trailer;
   }

@@ -30,6 +30,18 @@ namespace PDF.Tests
 			}
 		}
 
+		[Fact]
+		public void EncryptedTrailerSizeCountsTheEncryptionDictionary()
+		{
+			Document document = new Document();
+			document.Security.EncryptionAlgorithm = EncryptionAlgorithm.AES_128bit;
+			MemoryStream stream = new MemoryStream();
+			document.Save(stream);
+			string pdf = Encoding.ASCII.GetString(stream.ToArray());
+			string size = Regex.Match(pdf, "/" + StringLookup.agku("", 60224) + @" (\d+)").Groups[1].Value;
+			Assert.Contains("xref\n0 " + size + " \n", pdf);
+		}
+
 		[Theory]
 		[InlineData(40, 1, 2)]
 		[InlineData(128, 2, 3)]
