@@ -317,8 +317,8 @@ class FontShapingChecks
 				System.UInt16[] trimmedGlyphs = new System.UInt16[glyphCount];
 				System.Array.Copy(glyphs, trimmedGlyphs, glyphCount);
 				glyphs = trimmedGlyphs;
-				System.UInt16[] trimmedClusters = new System.UInt16[glyphCount];
-				System.Array.Copy(clusters, trimmedClusters, glyphCount);
+				System.UInt16[] trimmedClusters = new System.UInt16[length];
+				System.Array.Copy(clusters, trimmedClusters, length);
 				clusters = trimmedClusters;
 				ScriptNative.ScriptVisualAttribute[] trimmedAttributes = new ScriptNative.ScriptVisualAttribute[glyphCount];
 				System.Array.Copy(visualAttributes, trimmedAttributes, glyphCount);

@@ -400,8 +400,8 @@ class FontVerifier
                 Array.Copy(buffer, tmpBuffer, count);
                 buffer = tmpBuffer;
                 ushort[] tmpBuffer_ot;
-                tmpBuffer_ot = new ushort[count];
-                Array.Copy(buffer_ot, tmpBuffer_ot, count);
+                tmpBuffer_ot = new ushort[len];
+                Array.Copy(buffer_ot, tmpBuffer_ot, len);
                 buffer_ot = tmpBuffer_ot;
                 NativeFontApi.cpg[] tmpPositions;
                 tmpPositions = new NativeFontApi.cpg[count];

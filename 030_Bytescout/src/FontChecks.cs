@@ -334,8 +334,8 @@ internal class FontChecks
 					ushort[] trimmedGlyphs = new ushort[glyphCount];
 					Array.Copy(glyphs, trimmedGlyphs, glyphCount);
 					glyphs = trimmedGlyphs;
-					ushort[] trimmedClusters = new ushort[glyphCount];
-					Array.Copy(clusters, trimmedClusters, glyphCount);
+					ushort[] trimmedClusters = new ushort[runLength];
+					Array.Copy(clusters, trimmedClusters, runLength);
 					clusters = trimmedClusters;
 					FontNative.GlyphPosition[] trimmedAttributes = new FontNative.GlyphPosition[glyphCount];
 					Array.Copy(attributes, trimmedAttributes, glyphCount);
