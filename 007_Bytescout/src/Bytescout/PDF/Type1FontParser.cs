@@ -575,7 +575,7 @@ namespace Bytescout.PDF
 				}
 				b.SkipWhitespace();
 				b.ReadToken();
-				b.SkipWhitespace();
+				b.Position++;
 				subroutines[i] = new Subroutine(b.Position, length);
 				b.Position += length;
 				b.ReadToken();
