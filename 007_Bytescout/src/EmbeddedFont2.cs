@@ -197,8 +197,13 @@ internal class EmbeddedFont2 : FontBackend
 				index++;
 			}
 			int width = 0;
+			int firstChar = encoding[index].Key;
 			for (; index < encoding.Count; index++)
 			{
+				while (widths.Count < encoding[index].Key - firstChar)
+				{
+					widths.Add(new PdfNumber(0.0));
+				}
 				if (!charStrings.TryGetValue(encoding[index].Value, out width))
 				{
 					widths.Add(new PdfNumber(0.0));
