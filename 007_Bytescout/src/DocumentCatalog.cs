@@ -479,7 +479,7 @@ internal class DocumentCatalog
 							array = (field[StringLookup.agku("ⓕⓐ", 57373)] as PdfArray);
 						}
 						PdfDictionary2 fileSpec = field[StringLookup.agku("Ⓢⓕ", 58072)] as PdfDictionary2;
-						if (fileSpec[StringLookup.agku("ⓢⓕ", 62016)] != null && fileSpec[StringLookup.agku("ⓢⓕ", 62016)] is PdfStream)
+						if (fileSpec != null && fileSpec[StringLookup.agku("ⓢⓕ", 62016)] != null && fileSpec[StringLookup.agku("ⓢⓕ", 62016)] is PdfStream)
 						{
 							return fileSpec[StringLookup.agku("ⓢⓕ", 62016)] as PdfStream;
 						}

@@ -52,7 +52,7 @@ internal class Document
             if (item[StringDecryptor.DecryptString("", 62901)] != null)
                 array = item[StringDecryptor.DecryptString("", 62901)] as PdfArray;
             PdfDictionary entry = item[StringDecryptor.DecryptString("", 62008)] as PdfDictionary;
-            if (entry[StringDecryptor.DecryptString("", 57582)] != null && entry[StringDecryptor.DecryptString("", 57582)] is PdfStream)
+            if (entry != null && entry[StringDecryptor.DecryptString("", 57582)] != null && entry[StringDecryptor.DecryptString("", 57582)] is PdfStream)
                 return entry[StringDecryptor.DecryptString("", 57582)] as PdfStream;
         }
         return null;

@@ -31,5 +31,19 @@ namespace PDF.Tests
 			Assert.Equal(722, (widths[65 - firstChar] as PdfNumber)?.GetValue());
 			Assert.Equal(0, (widths[64 - firstChar] as PdfNumber)?.GetValue());
 		}
+
+		[Fact]
+		public void EmbeddedStreamLookupPassesOverAFileEntryThatIsNoDictionary()
+		{
+			// A form field of the looked-up type whose file entry is a string; each hidden key is asked with its own text and id.
+			PdfDictionary2 field = new PdfDictionary2();
+			field.Set(StringLookup.agku("⓲ⓑ", 58521), new PdfName2(StringLookup.agku("𕦍\ud89f\udc38\uda62\udd70\uda79\udcd8\ud8da\udc32\ud8c8\udcdf\ud839\udc5c\ud8dd\udc08", 61193)));
+			field.Set(StringLookup.agku("Ⓢⓕ", 58072), new PdfString("file.txt"));
+			PdfArray fields = new PdfArray();
+			fields.Add(field);
+			DocumentCatalog catalog = new Document().Catalog;
+			catalog.Destinations.GetFormDictionary().Set(StringLookup.agku("⓹⓲ⓐ", 58246), fields);
+			Assert.Null(catalog.FindEmbeddedStream(out PdfArray array));
+		}
 	}
 }
