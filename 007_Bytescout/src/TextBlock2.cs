@@ -497,7 +497,7 @@ internal class TextBlock2
     {
         string glyph = new string(new char[] { line[charIndex] });
         PutGlyphString(target, slot * 2, glyph);
-        if (charIndex == lastIndex)
+        if (charIndex != lastIndex)
         {
             if (widths[charIndex] > 0)
             {
