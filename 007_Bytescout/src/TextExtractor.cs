@@ -133,7 +133,7 @@ internal class TextExtractor
 											}
 										}
 									}
-									PreMultiply(ctm, ref formMatrix);
+									Multiply((float[])formMatrix.Clone(), ctm, ref formMatrix);
 									activeForms.Add(form);
 									try
 									{

@@ -86,7 +86,7 @@ internal class TextExtractor
                                 }
                             }
                         }
-                        MultiplyInto(ctm, ref formMatrix);
+                        Multiply((float[])formMatrix.Clone(), ctm, ref formMatrix);
                         try
                         {
                             ProcessContent(runs, formMatrix, form, new ResourceContext(form.Dictionary[ResourceStrings.GetString("", 62125)] as DictionaryObject, false), activeForms);
