@@ -43,11 +43,11 @@ internal class SimpleFont : FontBackend
 		if (GetDictionary()["FontDescriptor"] != null)
 		{
 			PdfDictionary2 descriptor = GetDictionary()["FontDescriptor"] as PdfDictionary2;
-			PdfNumber missingWidth = descriptor["MissingWidth"] as PdfNumber;
+			PdfNumber italicAngle = descriptor["ItalicAngle"] as PdfNumber;
 			PdfNumber capHeight = descriptor["CapHeight"] as PdfNumber;
-			if (missingWidth != null && capHeight != null)
+			if (italicAngle != null && capHeight != null)
 			{
-				result = (float)Math.Abs(capHeight.GetValue() / 1000.0 * Math.Tan(missingWidth.GetValue() * Math.PI / 180.0 / 6.0));
+				result = (float)Math.Abs(capHeight.GetValue() / 1000.0 * Math.Tan(italicAngle.GetValue() * Math.PI / 180.0 / 6.0));
 			}
 		}
 		return result;

@@ -5,7 +5,8 @@ using Font = Bytescout.PDF.Font;
 namespace PDF.Tests
 {
 	/// <summary>
-	/// Rules of text: a right-to-left line gives a glyph for each character and a spacing between each two.
+	/// Rules of text and fonts: a right-to-left line gives a glyph for each character and a spacing
+	/// between each two, and a simple font's character width is slanted only by its italic angle.
 	/// </summary>
 	public class TextRuleTests
 	{
@@ -16,6 +17,23 @@ namespace PDF.Tests
 			object[] objects = block.GetLineObjects(0);
 			Assert.Equal(7, objects.Length);
 			Assert.DoesNotContain(null, objects);
+		}
+
+		[Fact]
+		public void UprightFontWidthIsNotSlantedByItsMissingWidth()
+		{
+			PdfDictionary2 descriptor = new PdfDictionary2();
+			descriptor.Add("MissingWidth", new PdfNumber(250));
+			descriptor.Add("CapHeight", new PdfNumber(700));
+			descriptor.Add("ItalicAngle", new PdfNumber(0));
+			PdfArray widths = new PdfArray();
+			for (int i = 0; i < 256; i++)
+				widths.Add(new PdfNumber(500));
+			PdfDictionary2 font = new PdfDictionary2();
+			font.Add("FontDescriptor", descriptor);
+			font.Add("FirstChar", new PdfNumber(0));
+			font.Add("Widths", widths);
+			Assert.Equal(5f, new SimpleFont(font).GetCharWidth('A', 10f), 3);
 		}
 	}
 }
