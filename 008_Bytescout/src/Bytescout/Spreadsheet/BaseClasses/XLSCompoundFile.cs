@@ -155,11 +155,11 @@ namespace Bytescout.Spreadsheet.BaseClasses
                             int index = Directory.AddEntry(encryptionStream, cvf.arln("", 59522), StateKind.Stream);
                             Directory.Entries[index].ColorFlag = ToggleKind.Black;
                             uint sibling = Directory.RootEntry.ChildId;
-                            while (Directory.Entries[index].LeftSiblingId != uint.MaxValue)
+                            while (Directory.Entries[(int)sibling].LeftSiblingId != uint.MaxValue)
                             {
-                                sibling = Directory.Entries[index].LeftSiblingId;
+                                sibling = Directory.Entries[(int)sibling].LeftSiblingId;
                             }
-                            Directory.Entries[index].LeftSiblingId = (uint)index;
+                            Directory.Entries[(int)sibling].LeftSiblingId = (uint)index;
                         }
                     }
                 }
@@ -175,11 +175,11 @@ namespace Bytescout.Spreadsheet.BaseClasses
                         int index = Directory.AddEntry(new SummaryInformationStream(workbook.Properties), cvf.arln("", 60354), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
                         uint sibling = Directory.RootEntry.ChildId;
-                        while (Directory.Entries[index].LeftSiblingId != uint.MaxValue)
+                        while (Directory.Entries[(int)sibling].LeftSiblingId != uint.MaxValue)
                         {
-                            sibling = Directory.Entries[index].LeftSiblingId;
+                            sibling = Directory.Entries[(int)sibling].LeftSiblingId;
                         }
-                        Directory.Entries[index].LeftSiblingId = (uint)index;
+                        Directory.Entries[(int)sibling].LeftSiblingId = (uint)index;
                     }
                     DirectoryEntry documentSummaryEntry = Directory.NamedEntrySecondary;
                     if (documentSummaryEntry != null)
@@ -191,11 +191,11 @@ namespace Bytescout.Spreadsheet.BaseClasses
                         int index = Directory.AddEntry(new DocumentSummaryStream(workbook.DocumentProperties), cvf.arln("", 57582), StateKind.Stream);
                         Directory.Entries[index].ColorFlag = ToggleKind.Black;
                         uint sibling = Directory.RootEntry.ChildId;
-                        while (Directory.Entries[index].LeftSiblingId != uint.MaxValue)
+                        while (Directory.Entries[(int)sibling].LeftSiblingId != uint.MaxValue)
                         {
-                            sibling = Directory.Entries[index].LeftSiblingId;
+                            sibling = Directory.Entries[(int)sibling].LeftSiblingId;
                         }
-                        Directory.Entries[index].LeftSiblingId = (uint)index;
+                        Directory.Entries[(int)sibling].LeftSiblingId = (uint)index;
                     }
                 }
                 WriteToFile2(stream);

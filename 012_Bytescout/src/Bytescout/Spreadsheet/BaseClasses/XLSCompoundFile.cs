@@ -183,11 +183,13 @@ namespace Bytescout.Spreadsheet.BaseClasses
 							rcf2.WriteData(WorkbookContainer.SerializeWorkbook(doc_));
 							int index2 = Directory.AddEntry(rcf2,StringDecoder.Decode(XorHelper.XorString("",57575),61168),StateKind.Stream);
 							Directory.Entries[index2].ColorFlag = ToggleKind.Black;
-							while(Directory.Entries[index2].LeftSiblingId != uint.MaxValue)
+							uint sibling = Directory.RootEntry.ChildId;
+							while(Directory.Entries[(int)sibling].LeftSiblingId != uint.MaxValue)
 							{
+								sibling = Directory.Entries[(int)sibling].LeftSiblingId;
 							}
 
-							Directory.Entries[index2].LeftSiblingId = (uint)index2;
+							Directory.Entries[(int)sibling].LeftSiblingId = (uint)index2;
 						}
 					}
 					#endregion
@@ -206,10 +208,12 @@ namespace Bytescout.Spreadsheet.BaseClasses
 					{
 						int index = Directory.AddEntry(new SummaryInformationStream(doc_.Properties),StringDecoder.Decode(XorHelper.XorString("",57385),57528),StateKind.Stream);
 						Directory.Entries[index].ColorFlag = ToggleKind.Black;
-						while(Directory.Entries[index].LeftSiblingId != uint.MaxValue)
+						uint sibling = Directory.RootEntry.ChildId;
+						while(Directory.Entries[(int)sibling].LeftSiblingId != uint.MaxValue)
 						{
+							sibling = Directory.Entries[(int)sibling].LeftSiblingId;
 						}
-						Directory.Entries[index].LeftSiblingId = (uint)index;
+						Directory.Entries[(int)sibling].LeftSiblingId = (uint)index;
 					}
 
 					// DocumentSummaryInformationn
@@ -222,10 +226,12 @@ namespace Bytescout.Spreadsheet.BaseClasses
 					{
 						int index = Directory.AddEntry(new DocumentSummaryStream(doc_.DocumentProperties),StringDecoder.Decode(XorHelper.XorString("",57744),58097),StateKind.Stream);
 						Directory.Entries[index].ColorFlag = ToggleKind.Black;
-						while(Directory.Entries[index].LeftSiblingId != uint.MaxValue)
+						uint sibling = Directory.RootEntry.ChildId;
+						while(Directory.Entries[(int)sibling].LeftSiblingId != uint.MaxValue)
 						{
+							sibling = Directory.Entries[(int)sibling].LeftSiblingId;
 						}
-						Directory.Entries[index].LeftSiblingId = (uint)index;
+						Directory.Entries[(int)sibling].LeftSiblingId = (uint)index;
 					}
 					#endregion
 				}
