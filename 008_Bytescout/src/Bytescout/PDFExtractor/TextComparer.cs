@@ -303,7 +303,7 @@ namespace Bytescout.PDFExtractor
             {
                 int linesRemoved, linesAdded, linesChanged;
 
-                percents += this.Compare(GetTextFromDocument(firstDocument, i), GetTextFromDocument(secondDocument, i), out SideBySideDiffModel pageDiff, out DiffPaneModel lineDiff, out linesRemoved, out linesAdded, out linesChanged);
+                percents += this.Compare(GetTextFromDocument(firstDocument, i), i < secondDocument.GetPageCount() ? GetTextFromDocument(secondDocument, i) : string.Empty, out SideBySideDiffModel pageDiff, out DiffPaneModel lineDiff, out linesRemoved, out linesAdded, out linesChanged);
 
                 _diffs.Add(new KeyValuePair<int, SideBySideDiffModel>(i, pageDiff));
                 _lineDiffs.Add(new KeyValuePair<int, DiffPaneModel>(i, lineDiff));
