@@ -39,5 +39,16 @@ namespace PdfSdks.Tests
                 Assert.All(onlyEmail.DetectedItems, i => Assert.Equal("Email", i.Type));
             }
         }
+
+        [Fact]
+        public void EmptyPolicyAndLocaleListsApplyAll()
+        {
+            byte[] pdf = TablePdf.Make(new[] { new[] { "Contact:", "john.doe@example.com" } });
+            using (SensitiveDataDetector detector = new SensitiveDataDetector())
+            {
+                detector.LoadDocumentFromStream(new MemoryStream(pdf));
+                Assert.Contains(detector.PerformDetection(0, -1, "", "").DetectedItems, i => i.Type == "Email");
+            }
+        }
     }
 }

@@ -693,13 +693,13 @@ namespace Bytescout.PDFExtractor
             };
 
             string[] policiesArr = null;
-            if (policies != null)
+            if (!string.IsNullOrEmpty(policies))
             {
                 policiesArr = policies.Split(new[] {','}, StringSplitOptions.RemoveEmptyEntries);    
             }
 
             string[] localesArr = null;
-            if (locales != null)
+            if (!string.IsNullOrEmpty(locales))
             {
                 localesArr = locales.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             }
