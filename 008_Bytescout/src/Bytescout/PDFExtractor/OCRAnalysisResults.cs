@@ -76,7 +76,7 @@ namespace Bytescout.PDFExtractor
 
             if (this.Median)
             {
-                imagePreprocessingFiltersCollection.AddDilate();
+                imagePreprocessingFiltersCollection.AddMedian();
             }
 
             if (!double.IsNaN(this.GammaCorrection))
