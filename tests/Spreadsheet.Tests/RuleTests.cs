@@ -110,4 +110,15 @@ public class RuleTests
         Assert.Null(document.Workbook.Worksheets.ByName("Sheet1"));
         Assert.ThrowsAny<Exception>(() => document.ExportToJSON(3));
     }
+
+    [Fact]
+    public void XlsSaveReportsAColumnPastTheFormatLimit()
+    {
+        Spreadsheet document = new Spreadsheet();
+        document.Options.ThrowExceptionsOnFormatIncompatibilities = true;
+        Worksheet sheet = document.Workbook.Worksheets.Add("Wide");
+        sheet.Cell(0, 0).Value = 1;
+        sheet.Cell(0, 256).Value = 2;
+        Assert.Throws<SpreadsheetProtectionXLSSheetLimitationsException>(() => document.SaveAsXLS(Path.Combine(TestFiles.NewFolder(), "wide.xls")));
+    }
 }

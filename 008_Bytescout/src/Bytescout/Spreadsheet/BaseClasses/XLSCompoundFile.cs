@@ -202,7 +202,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
             }
             for (int i = 0; i < workbook.Worksheets.Count; i++)
             {
-                if (workbook.spreadsheet.Options.ThrowExceptionsOnFormatIncompatibilities && ((workbook.Worksheets[i].UsedRangeRowMax > 0x10000L) || (workbook.Worksheets[i].UsedRangeColumnMin > 0x100L)))
+                if (workbook.spreadsheet.Options.ThrowExceptionsOnFormatIncompatibilities && ((workbook.Worksheets[i].UsedRangeRowMax >= 0x10000L) || (workbook.Worksheets[i].UsedRangeColumnMax >= 0x100L)))
                 {
                     throw new SpreadsheetProtectionXLSSheetLimitationsException(string.Format(ErrorMessages.SheetSizeLimitExceeded, 0x10000u, 0x100u));
                 }

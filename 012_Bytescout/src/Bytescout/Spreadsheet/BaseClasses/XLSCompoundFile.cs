@@ -249,7 +249,7 @@ namespace Bytescout.Spreadsheet.BaseClasses
 				if(doc_.spreadsheet.Options.ThrowExceptionsOnFormatIncompatibilities)
 				{
 
-					if(doc_.Worksheets[index].UsedRangeRowMax>65536 || (doc_.Worksheets[index].UsedRangeColumnMin >256))
+					if(doc_.Worksheets[index].UsedRangeRowMax>=65536 || (doc_.Worksheets[index].UsedRangeColumnMax >=256))
 					{
 						throw new Bytescout.Spreadsheet.SpreadsheetProtectionXLSSheetLimitationsException( 
 							String.Format(ErrorMessages.SheetSizeLimitExceeded
