@@ -235,5 +235,33 @@ namespace PDF.Tests
 			PdfArray written = (PdfArray)caret.BaseDictionary[StringLookup.agku("", 60706)];
 			Assert.Equal(new double[] { 1, 5, 9, 15 }, new double[] { ((PdfNumber)written[0]).GetValue(), ((PdfNumber)written[1]).GetValue(), ((PdfNumber)written[2]).GetValue(), ((PdfNumber)written[3]).GetValue() });
 		}
+
+		[Fact]
+		public void PngImageKeepsItsFirstDataChunk()
+		{
+			// A 2 x 1 grey PNG: IHDR, gAMA, one IDAT and IEND (checksums are not read); the data is copied as it is.
+			MemoryStream png = new MemoryStream();
+			System.Action<string, byte[]> chunk = (type, data) =>
+			{
+				png.Write(new byte[] { 0, 0, 0, (byte)data.Length }, 0, 4);
+				png.Write(Encoding.ASCII.GetBytes(type), 0, 4);
+				png.Write(data, 0, data.Length);
+				png.Write(new byte[4], 0, 4);
+			};
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			chunk("IHDR", new byte[] { 0, 0, 0, 2, 0, 0, 0, 1, 8, 0, 0, 0, 0 });
+			chunk("gAMA", new byte[] { 0, 0, 177, 143 });
+			chunk("IDAT", Encoding.ASCII.GetBytes("pixels"));
+			chunk("IEND", new byte[0]);
+			string path = Path.GetTempFileName();
+			File.WriteAllBytes(path, png.ToArray());
+			PdfImageReader image;
+			using (FileStream stream = File.OpenRead(path))
+				image = new PdfImageReader(stream);
+			File.Delete(path);
+			Assert.Equal("pixels", Encoding.ASCII.GetString(image.GetStream().ToArray()));
+			Assert.Null(image.Dictionary["Decode"]);
+			Assert.Equal("CalGray", ((PdfName2)((PdfArray)image.Dictionary["ColorSpace"])[0]).GetValue());
+		}
 	}
 }

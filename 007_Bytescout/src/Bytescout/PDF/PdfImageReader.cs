@@ -160,7 +160,7 @@ namespace Bytescout.PDF
                         stream.Position += 4;
                         break;
 
-                    case "tRNS":
+                    case "gAMA":
                         data = new byte[count];
                         stream.Read(data, 0, count);
 
@@ -178,11 +178,12 @@ namespace Bytescout.PDF
                         stream.Position += 4;
                         break;
 
-                    case "IDAT":
+                    case "tRNS":
                         transparencyPosition = stream.Position - 8;
                         stream.Position += 4 + count;
                         break;
 
+                    case "IDAT":
                     case "IEND":
                         stream.Position -= 8;
                         break;
@@ -240,7 +241,7 @@ namespace Bytescout.PDF
         private void BuildGrayColorSpace(PdfArray colorSpace, int num)
         {
             PdfDictionary2 atributesDict = new PdfDictionary2();
-            colorSpace.Add(new PdfName2("CalRGB"));
+            colorSpace.Add(new PdfName2("CalGray"));
 
             PdfArray adobe_value = new PdfArray();
 
@@ -251,7 +252,7 @@ namespace Bytescout.PDF
             adobe_value.Add(new PdfNumber(1.0889300107955933)); //z
 
             atributesDict.Set("WhitePoint", adobe_value);
-            atributesDict.Set("White", new PdfNumber(1E+05f / (num)));
+            atributesDict.Set("Gamma", new PdfNumber(1E+05f / (num)));
 
             colorSpace.Add(atributesDict);
         }
