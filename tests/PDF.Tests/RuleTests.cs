@@ -263,5 +263,13 @@ namespace PDF.Tests
 			Assert.Null(image.Dictionary["Decode"]);
 			Assert.Equal("CalGray", ((PdfName2)((PdfArray)image.Dictionary["ColorSpace"])[0]).GetValue());
 		}
+
+		[Fact]
+		public void SavedDocumentEndsWithTheEndOfFileMarker()
+		{
+			MemoryStream stream = new MemoryStream();
+			new Document().Save(stream);
+			Assert.EndsWith("%%EOF\n", Encoding.ASCII.GetString(stream.ToArray()));
+		}
 	}
 }

@@ -62,8 +62,6 @@ namespace Bytescout.PDF
 			{
 				crossRef.Entries[i].Value.Index = -1;
 			}
-			string s = "xref" + "\n";
-			stream.Write(Encoding.ASCII.GetBytes(s), 0, s.Length);
 			if (linearizedPage <= 0 || Document == null)
 			{
 				return;
