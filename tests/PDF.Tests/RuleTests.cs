@@ -271,5 +271,18 @@ namespace PDF.Tests
 			new Document().Save(stream);
 			Assert.EndsWith("%%EOF\n", Encoding.ASCII.GetString(stream.ToArray()));
 		}
+
+		[Fact]
+		public void PenOpacityIsTheStrokingOpacity()
+		{
+			Canvas canvas = new Canvas(100, 100);
+			SolidPen pen = new SolidPen();
+			pen.Opacity = 50;
+			canvas.DrawLine(pen, 0, 0, 10, 10);
+			string name = Regex.Match(Encoding.ASCII.GetString(canvas.ContentStream.ToArray()), @"/(\S+) gs").Groups[1].Value;
+			PdfDictionary2 state = (PdfDictionary2)canvas.Resources.GetResource(name, ScaleLevel.ExtGState);
+			Assert.Equal(0.5, ((PdfNumber)state["CA"]).GetValue(), 3);
+			Assert.Null(state["ca"]);
+		}
 	}
 }

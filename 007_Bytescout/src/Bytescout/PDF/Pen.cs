@@ -274,7 +274,7 @@ namespace Bytescout.PDF
 			if(!opacity.Equals(p.Opacity/100))
 			{
 				PdfDictionary2 dictp = new PdfDictionary2();
-				dictp.Set("ca",new PdfNumber(p.Opacity/100));
+				dictp.Set("CA",new PdfNumber(p.Opacity/100));
 				string s = document.AddResource
 					(ScaleLevel.ExtGState,dictp);
 				IStreamedObject op = new GraphicsStateOperator(s);
@@ -556,7 +556,7 @@ namespace Bytescout.PDF
 			if(!opacity.Equals(p.Opacity/100))
 			{
 				PdfDictionary2 dictp = new PdfDictionary2();
-				dictp.Set("ca",new PdfNumber(p.Opacity/100));
+				dictp.Set("CA",new PdfNumber(p.Opacity/100));
 				string s = document.AddResource(ScaleLevel.ExtGState,dictp);
 				IStreamedObject op = new GraphicsStateOperator(s);
 				op.Deserialize(ms);
