@@ -10,7 +10,8 @@ namespace PDF.Tests
 	/// <summary>
 	/// Rules the jobs rest on: the cross-reference table of a saved file points at its objects, the
 	/// security handler's encryption round-trips and checks the user password, and stream data
-	/// (Flate, ASCII85, ASCIIHex, RunLength, LZW, JPEG 2000) decodes to its bytes.
+	/// (Flate, ASCII85, ASCIIHex, RunLength, LZW, JPEG 2000) decodes to its bytes; a PNG keeps its data chunks,
+	/// a save ends at %%EOF, a pen's opacity strokes, a radio button's export value names its appearance state.
 	/// </summary>
 	public class RuleTests
 	{
@@ -283,6 +284,20 @@ namespace PDF.Tests
 			PdfDictionary2 state = (PdfDictionary2)canvas.Resources.GetResource(name, ScaleLevel.ExtGState);
 			Assert.Equal(0.5, ((PdfNumber)state["CA"]).GetValue(), 3);
 			Assert.Null(state["ca"]);
+		}
+
+		[Fact]
+		public void RadioButtonExportValueRenamesItsAppearanceState()
+		{
+			RadioButton radio = new RadioButton(0, 0, 10, 10, "choice", "A");
+			radio.Checked = true;
+			radio.ExportValue = "B";
+			PdfDictionary2 states = (PdfDictionary2)((PdfDictionary2)radio.BaseDictionary["AP"])["N"];
+			Assert.Equal("B", radio.ExportValue);
+			Assert.NotNull(states["B"]);
+			Assert.Null(states["A"]);
+			Assert.Equal("B", ((PdfName2)radio.BaseDictionary["AS"]).GetValue());
+			Assert.Equal("B", new RadioButton(radio.BaseDictionary, null).ExportValue);
 		}
 	}
 }

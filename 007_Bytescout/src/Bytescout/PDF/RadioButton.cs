@@ -67,8 +67,8 @@ namespace Bytescout.PDF
                     throw new System.ArgumentNullException();
                 try
                 {
-                    PdfDictionary2 _root = dictionary["Parent"] as PdfDictionary2;
-                    PdfDictionary2 kids = _root["Kids"] as PdfDictionary2;
+                    PdfDictionary2 _root = dictionary["AP"] as PdfDictionary2;
+                    PdfDictionary2 kids = _root["N"] as PdfDictionary2;
                     IChainNode oldAp = kids[exportValue];
 
                     kids.Remove(exportValue);
@@ -85,9 +85,9 @@ namespace Bytescout.PDF
                         }
                     }
 
-                    PdfName2 v2 = dictionary["V"] as PdfName2;
+                    PdfName2 v2 = dictionary["AS"] as PdfName2;
                     if (v2 != null && v2.GetValue() == exportValue)
-                        dictionary.Set("V", new PdfName2(value));
+                        dictionary.Set("AS", new PdfName2(value));
 
                     exportValue = value;
 
@@ -134,14 +134,14 @@ namespace Bytescout.PDF
         internal RadioButton(PdfDictionary2 dict, IDocumentAccessor doc)
             : base(dict, doc)
         {
-            PdfDictionary2 d = dict["Parent"] as PdfDictionary2;
+            PdfDictionary2 d = dict["AP"] as PdfDictionary2;
             if (d == null)
             {
                 exportValue = "Yes";
                 return;
             }
 
-            PdfDictionary2 array = d["Kids"] as PdfDictionary2;
+            PdfDictionary2 array = d["N"] as PdfDictionary2;
             if (array == null)
             {
                 exportValue = "Yes";
