@@ -10,8 +10,9 @@ namespace PDF.Tests
 	/// <summary>
 	/// Rules the jobs rest on: the cross-reference table of a saved file points at its objects, the
 	/// security handler's encryption round-trips and checks the user password, and stream data
-	/// (Flate, ASCII85, ASCIIHex, RunLength, LZW, JPEG 2000) decodes to its bytes; a PNG keeps its data chunks,
-	/// a save ends at %%EOF, a pen's opacity strokes, a radio button's export value names its appearance state.
+	/// (Flate, ASCII85, ASCIIHex, RunLength, LZW, JPEG 2000) decodes to its bytes; a PNG keeps its data
+	/// chunks, colour key and predictor, a save ends at %%EOF, a pen's opacity strokes, and a radio
+	/// button's export value names its appearance state.
 	/// </summary>
 	public class RuleTests
 	{
@@ -240,7 +241,7 @@ namespace PDF.Tests
 		[Fact]
 		public void PngImageKeepsItsFirstDataChunk()
 		{
-			// A 2 x 1 grey PNG: IHDR, gAMA, one IDAT and IEND (checksums are not read); the data is copied as it is.
+			// A 2 x 1 grey PNG: IHDR, gAMA, tRNS (grey 7), one IDAT and IEND (checksums are not read); the data is copied as it is.
 			MemoryStream png = new MemoryStream();
 			System.Action<string, byte[]> chunk = (type, data) =>
 			{
@@ -252,6 +253,7 @@ namespace PDF.Tests
 			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
 			chunk("IHDR", new byte[] { 0, 0, 0, 2, 0, 0, 0, 1, 8, 0, 0, 0, 0 });
 			chunk("gAMA", new byte[] { 0, 0, 177, 143 });
+			chunk("tRNS", new byte[] { 0, 7 });
 			chunk("IDAT", Encoding.ASCII.GetBytes("pixels"));
 			chunk("IEND", new byte[0]);
 			string path = Path.GetTempFileName();
@@ -262,6 +264,8 @@ namespace PDF.Tests
 			File.Delete(path);
 			Assert.Equal("pixels", Encoding.ASCII.GetString(image.GetStream().ToArray()));
 			Assert.Null(image.Dictionary["Decode"]);
+			Assert.Equal(7, ((PdfNumber)((PdfArray)image.Dictionary["Mask"])[1]).GetValue());
+			Assert.Equal(15, ((PdfNumber)((PdfDictionary2)image.Dictionary["DecodeParms"])["Predictor"]).GetValue());
 			Assert.Equal("CalGray", ((PdfName2)((PdfArray)image.Dictionary["ColorSpace"])[0]).GetValue());
 		}
 

@@ -281,7 +281,7 @@ namespace Bytescout.PDF
                     colorKey.Add(new PdfNumber(color));
                     colorKey.Add(new PdfNumber(color));
                 }
-                Dictionary.Set("Decode", colorKey);
+                Dictionary.Set("Mask", colorKey);
 
                 stream.Position = pos;
             }
@@ -313,7 +313,7 @@ namespace Bytescout.PDF
                     colorKey.Add(new PdfNumber(color));
                     colorKey.Add(new PdfNumber(color));
                 }
-                Dictionary.Set("Decode", colorKey);
+                Dictionary.Set("Mask", colorKey);
 
                 stream.Position = pos;
             }
@@ -362,11 +362,11 @@ namespace Bytescout.PDF
             {
                 this.CopyImageData(this.GetStream(), stream);
                 PdfDictionary2 decodeParams = new PdfDictionary2();
-                decodeParams.Set("ColorTransform", new PdfNumber(15.0));
+                decodeParams.Set("Predictor", new PdfNumber(15.0));
                 decodeParams.Set("Colors", new PdfNumber(1.0));
                 decodeParams.Set("BitsPerComponent", new PdfNumber(this.bitDepth));
                 decodeParams.Set("Columns", new PdfNumber(this.width));
-                this.Dictionary.Set("Filter", new PdfName2("DCTDecode"));
+                this.Dictionary.Set("Filter", new PdfName2("FlateDecode"));
                 this.Dictionary.Set("DecodeParms", decodeParams);
             }
         }
@@ -401,7 +401,7 @@ namespace Bytescout.PDF
                 this.CopyImageData(this.GetStream(), stream);
 
                 PdfDictionary2 dict = new PdfDictionary2();
-                dict.Set("ColorTransform", new PdfNumber(15.0));
+                dict.Set("Predictor", new PdfNumber(15.0));
                 dict.Set("Colors", new PdfNumber(colors));
                 dict.Set("BitsPerComponent", new PdfNumber(this.bitDepth));
                 dict.Set("Columns", new PdfNumber(this.width));
