@@ -92,7 +92,7 @@ internal class PdfContentParser
                         break;
                 }
             }
-            if (parser.StreamPosition >= parser.Length)
+            if (parser.StreamPosition >= parser.Length && !MoveToNextStream())
             {
                 return null;
             }

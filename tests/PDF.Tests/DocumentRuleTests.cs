@@ -1,4 +1,6 @@
+using System.IO;
 using System.Reflection;
+using System.Text;
 using Bytescout.PDF;
 using Xunit;
 
@@ -6,7 +8,8 @@ namespace PDF.Tests
 {
 	/// <summary>
 	/// Rules of a document's parts: the summary gives custom properties their values, an exported form
-	/// keeps its matrix, and the optional content configuration is the document's default one.
+	/// keeps its matrix, the optional content configuration is the document's default one, and a page's
+	/// content array is read to its last stream.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -43,6 +46,22 @@ namespace PDF.Tests
 			OptionalContents created = new OptionalContents();
 			created.Configuration.Name = "Print";
 			Assert.Equal("Print", ((created.GetDictionary()["D"] as PdfDictionary2)["Name"] as PdfString).GetText());
+		}
+
+		[Fact]
+		public void ContentArrayIsReadToItsLastStream()
+		{
+			PdfStream first = new PdfStream(new PdfDictionary2(), new MemoryStream(Encoding.ASCII.GetBytes("q % first")));
+			PdfStream second = new PdfStream(new PdfDictionary2(), new MemoryStream(Encoding.ASCII.GetBytes("1 0 0 1 5 5 cm Q")));
+			PdfArray contents = new PdfArray();
+			contents.Add(first);
+			contents.Add(second);
+			PdfContentParser parser = new PdfContentParser(contents);
+			// The first stream ends on a comment; no operator yields a result here (hidden operator names).
+			while (parser.ReadContent() != null)
+			{
+			}
+			Assert.Equal(second.GetStream().Length, second.GetStream().Position);
 		}
 	}
 }
