@@ -192,7 +192,7 @@ internal class ProfileLoader : IDisposable
 		string lastElement = ((recursive) ? key.Substring(0, position) : key);
 		string nextElement = ((recursive) ? key.Substring(position + 1) : @"");
 
-		var methodMatch = Regex.Match(lastElement, @"^\s*([a-zA-Z]+)\s*(\(\s*(\d+)\s*\))?\s*$");
+		var methodMatch = Regex.Match(lastElement, @"^\s*(?<Property>[a-zA-Z]+)\s*((?<Method>\(\s*\))|\(\s*(?<Subscript>\d+)\s*\))?\s*$");
 		if (!methodMatch.Success) throw new ProfileException(@"Unexpected .(nextElement) expression, it would get ambiguous.");
 
 		var bIsMethod = methodMatch.Groups[@"Method"].Success;
@@ -463,7 +463,7 @@ internal class ProfileLoader : IDisposable
 	private void initFromCommandString(string data)
 	{
 		var root = JObject.Parse(data);
-		Newtonsoft.Json.Linq.IJEnumerable<JToken> commands = Extensions.Children(root.GetValue(@"commands"));
+		Newtonsoft.Json.Linq.IJEnumerable<JToken> commands = root.GetValue(@"commands")?.Children();
 		if (commands == null)
 		{
 			initCommands(root.Children(), StringLookup.agku("", 57892));
@@ -473,7 +473,7 @@ internal class ProfileLoader : IDisposable
 			foreach (JToken t in commands)
 			{
 				var command = (JProperty)t.First;
-				initCommands(Extensions.Children(command.Value), command.Name);
+				initCommands(command.Value.Children(), command.Name);
 			}
 		}
 	}
@@ -489,7 +489,7 @@ internal class ProfileLoader : IDisposable
 			string key = prop.Name;
 			if (key.ToLower() == StringLookup.agku("", 57489))
 			{
-				Newtonsoft.Json.Linq.IJEnumerable<JToken> items = Extensions.Children(prop.Value);
+				Newtonsoft.Json.Linq.IJEnumerable<JToken> items = prop.Value.Children();
 				foreach (JToken item in items)
 				{
 					cmd.Items.Add(item.ToString());

@@ -8,8 +8,8 @@ namespace PDF.Tests
 {
 	/// <summary>
 	/// Rules of a document's parts: the summary gives custom properties their values, an exported form
-	/// keeps its matrix, the optional content configuration is the document's default one, and a page's
-	/// content array is read to its last stream.
+	/// keeps its matrix, the optional content configuration is the document's default one, a page's
+	/// content array is read to its last stream, and a profile value sets the property it names.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -62,6 +62,16 @@ namespace PDF.Tests
 			{
 			}
 			Assert.Equal(second.GetStream().Length, second.GetStream().Position);
+		}
+
+		[Fact]
+		public void ProfileValueSetsTheNamedProperty()
+		{
+			StringFormat format = new StringFormat();
+			ProfileLoader loader = new ProfileLoader(format);
+			loader.LoadText("{\"commands\":[{\"wide\":{\"CharacterSpacing\":\"2.5\"}}]}");
+			loader.Activate("wide");
+			Assert.Equal(2.5f, format.CharacterSpacing);
 		}
 	}
 }
