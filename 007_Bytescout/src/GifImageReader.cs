@@ -140,9 +140,11 @@ internal class GifImageReader:PdfStream
         SetDecodeParameters(DecodeParim);
 
         Dictionary.Set("DecodeParms", DecodeParim);
-        Dictionary.Set("ColorSpace", new PdfName2("Indexed"));
+        Dictionary.Set("ColorSpace", new PdfName2("DeviceRGB"));
         Bitmap bitmap = new Bitmap(b);
-        BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, Math.Min(width, bitmap.Width), Math.Min(height, bitmap.Height)), ImageLockMode.ReadWrite, bitmap.PixelFormat);
+        BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, Math.Min(width, bitmap.Width), Math.Min(height, bitmap.Height)), ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+        data = new byte[bitmapData.Stride * bitmapData.Height];
+        System.Runtime.InteropServices.Marshal.Copy(bitmapData.Scan0, data, 0, data.Length);
 
         for (int index = 0; index + 3 < data.Length; index += 4)
         {

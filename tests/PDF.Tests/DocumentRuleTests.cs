@@ -9,7 +9,8 @@ namespace PDF.Tests
 	/// <summary>
 	/// Rules of a document's parts: the summary gives custom properties their values, an exported form
 	/// keeps its matrix, the optional content configuration is the document's default one, a page's
-	/// content array is read to its last stream, and a profile value sets the property it names.
+	/// content array is read to its last stream, a profile value sets the property it names, and a GIF
+	/// image holds its bitmap's pixels.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -72,6 +73,25 @@ namespace PDF.Tests
 			loader.LoadText("{\"commands\":[{\"wide\":{\"CharacterSpacing\":\"2.5\"}}]}");
 			loader.Activate("wide");
 			Assert.Equal(2.5f, format.CharacterSpacing);
+		}
+
+		[Fact]
+		public void GifImageHoldsTheBitmapPixels()
+		{
+			string path = Path.GetTempFileName();
+			using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(2, 1))
+			{
+				bitmap.SetPixel(0, 0, System.Drawing.Color.FromArgb(128, 0, 0));
+				bitmap.SetPixel(1, 0, System.Drawing.Color.FromArgb(0, 0, 64));
+				bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Gif);
+			}
+			using (FileStream file = File.OpenRead(path))
+			{
+				GifImageReader image = new GifImageReader(file);
+				Assert.Equal(new byte[] { 128, 0, 0, 0, 0, 64 }, image.GetStream().ToArray());
+				Assert.Equal("DeviceRGB", (image.Dictionary["ColorSpace"] as PdfName2).GetValue());
+			}
+			File.Delete(path);
 		}
 	}
 }
