@@ -54,7 +54,7 @@ internal class CatalogNames
 
     private void LoadNameTree()
     {
-        PdfDictionary2 namesDictionary = dictionary["Names"] as PdfDictionary2;
+        PdfDictionary2 namesDictionary = dictionary["Dests"] as PdfDictionary2;
         nameTree = ((namesDictionary == null) ? new NameTree() : new NameTree(namesDictionary));
     }
 

@@ -10,7 +10,7 @@ internal class NameTree : NameTreeBase
     internal NameTree(PdfDictionary2 dictionary)
         : base(dictionary)
     {
-        searchKey = "Dests";
+        searchKey = "Names";
     }
 
     protected override bool IsWithinLimits(PdfArray limits, object key)

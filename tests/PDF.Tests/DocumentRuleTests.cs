@@ -9,8 +9,8 @@ namespace PDF.Tests
 	/// <summary>
 	/// Rules of a document's parts: the summary gives custom properties their values, an exported form
 	/// keeps its matrix, the optional content configuration is the document's default one, a page's
-	/// content array is read to its last stream, a profile value sets the property it names, and a GIF
-	/// image holds its bitmap's pixels.
+	/// content array is read to its last stream, a profile value sets the property it names, a GIF
+	/// image holds its bitmap's pixels, and a named destination is found in a loaded document's tree.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -92,6 +92,20 @@ namespace PDF.Tests
 				Assert.Equal("DeviceRGB", (image.Dictionary["ColorSpace"] as PdfName2).GetValue());
 			}
 			File.Delete(path);
+		}
+
+		[Fact]
+		public void NamedDestinationIsFoundInTheLoadedTree()
+		{
+			PdfArray destination = new PdfArray();
+			PdfArray names = new PdfArray();
+			names.Add(new PdfString("intro"));
+			names.Add(destination);
+			PdfDictionary2 dests = new PdfDictionary2();
+			dests.Set("Names", names);
+			PdfDictionary2 catalogNames = new PdfDictionary2();
+			catalogNames.Set("Dests", dests);
+			Assert.Same(destination, new CatalogNames(catalogNames).NameTree.Lookup("intro"));
 		}
 	}
 }
