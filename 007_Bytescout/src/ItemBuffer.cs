@@ -50,13 +50,13 @@ class ItemBuffer<T0>
     }
     public override int GetHashCode()
     {
-        return items.GetHashCode();
+        return ((System.Collections.IStructuralEquatable)items).GetHashCode(System.Collections.Generic.EqualityComparer<T0>.Default);
     }
     public static bool operator ==(ItemBuffer<T0> ba1, ItemBuffer<T0> ba2)
     {
         if (ba1.Length != ba2.Length)
             return false;
-        return Object.Equals(ba1.items,ba2.items);
+        return ((System.Collections.IStructuralEquatable)ba1.items).Equals(ba2.items, System.Collections.Generic.EqualityComparer<T0>.Default);
     }
 
     public static bool operator !=(ItemBuffer<T0> ba1, ItemBuffer<T0> ba2)

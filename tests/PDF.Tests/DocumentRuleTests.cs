@@ -10,7 +10,8 @@ namespace PDF.Tests
 	/// Rules of a document's parts: the summary gives custom properties their values, an exported form
 	/// keeps its matrix, the optional content configuration is the document's default one, a page's
 	/// content array is read to its last stream, a profile value sets the property it names, a GIF
-	/// image holds its bitmap's pixels, and a named destination is found in a loaded document's tree.
+	/// image holds its bitmap's pixels, a named destination is found in a loaded document's tree, and
+	/// buffers with equal items are equal.
 	/// </summary>
 	public class DocumentRuleTests
 	{
@@ -106,6 +107,15 @@ namespace PDF.Tests
 			PdfDictionary2 catalogNames = new PdfDictionary2();
 			catalogNames.Set("Dests", dests);
 			Assert.Same(destination, new CatalogNames(catalogNames).NameTree.Lookup("intro"));
+		}
+
+		[Fact]
+		public void BuffersWithEqualItemsAreEqual()
+		{
+			ItemBuffer<byte> first = new ItemBuffer<byte>((byte)1) + (byte)2;
+			ItemBuffer<byte> second = new ItemBuffer<byte>((byte)1) + (byte)2;
+			Assert.True(first == second);
+			Assert.Equal(first.GetHashCode(), second.GetHashCode());
 		}
 	}
 }
