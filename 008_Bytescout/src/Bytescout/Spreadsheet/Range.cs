@@ -947,10 +947,10 @@ namespace Bytescout.Spreadsheet
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.Append(worksheet.Name + "!");
-			sb.Append("A" + AdditionalDataChecker.GetColumnName((uint)fromCol));
-			sb.Append("A" + (fromRow + 1) + ";");
-			sb.Append("A" + AdditionalDataChecker.GetColumnName((uint)toCol));
-			sb.Append("A" + (toRow + 1));
+			sb.Append("$" + AdditionalDataChecker.GetColumnName((uint)fromCol));
+			sb.Append("$" + (fromRow + 1) + ":");
+			sb.Append("$" + AdditionalDataChecker.GetColumnName((uint)toCol));
+			sb.Append("$" + (toRow + 1));
 			
 			return sb.ToString();
 		}

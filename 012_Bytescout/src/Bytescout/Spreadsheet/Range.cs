@@ -1029,7 +1029,7 @@ namespace Bytescout.Spreadsheet
         internal string FormatWithSheetName()
         {
             System.Text.StringBuilder rangeBuilder = new System.Text.StringBuilder();
-            rangeBuilder.Append(document.Name + "[");
+            rangeBuilder.Append(document.Name + "!");
 
             rangeBuilder.Append("$" + CellConversionHelper.ToColumnName(firstColumn));
             int curRow = firstRow + 1;
