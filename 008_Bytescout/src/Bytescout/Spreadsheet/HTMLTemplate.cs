@@ -14,7 +14,7 @@ namespace Bytescout.Spreadsheet
 
 		internal string templateTableHeader="<table>";
 		internal string templateTableFooter="\n</table>";
-		internal string templateCellHeader="<td width=\"{0}\" height=\"{1}\" bgcolor=\"{2}\"; align=\"left\">{3}{{1}}{4}</td>";
+		internal string templateCellHeader="<td width=\"{0}\" height=\"{1}\" bgcolor=\"{2}\" align=\"left\" style=\"color:{3};font-family:{4}\">";
 		internal string templateCellFooter="</td>";
 		internal string templateRowHeader="\n<tr>";
 		internal string templateRowFooter="\n</tr>";
