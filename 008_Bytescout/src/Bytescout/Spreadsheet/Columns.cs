@@ -162,7 +162,7 @@ namespace Bytescout.Spreadsheet
 			{
 				for(int i = 0; i < ColumnCount; i++)
 				{
-					columns.Insert(Index, new Column(this.worksheet, Index));
+					columns.Insert(Index + i, new Column(this.worksheet, Index + i));
 				}
 			}
 

@@ -637,7 +637,7 @@ namespace Bytescout.Spreadsheet
             //Add new cells
             for (int i = 0; i < CellCount; i++)
             {
-                cells.Insert(Index, new Cell(sheet, rowIndex, Index));
+                cells.Insert(Index + i, new Cell(sheet, rowIndex, Index + i));
             }
             //Correct the index in other cells
             for (int i = Index + CellCount; i < cells.Count; i++)

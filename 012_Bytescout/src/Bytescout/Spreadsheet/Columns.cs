@@ -155,7 +155,7 @@ namespace Bytescout.Spreadsheet
             {
                 for (int f = 0; f < ColumnCount; f++)
                 {
-                    columnList.Insert(Index, new Column(xlsWs, Index));
+                    columnList.Insert(Index + f, new Column(xlsWs, Index + f));
                 }
             }
 

@@ -556,7 +556,7 @@ namespace Bytescout.Spreadsheet
 
             for (int i = 0; i < CellCount; i++)
 			{
-                this.cells.Insert(Index, new Cell(this.worksheet, this.rowIndex, Index));
+                this.cells.Insert(Index + i, new Cell(this.worksheet, this.rowIndex, Index + i));
 			}
 			
 			for (int column = (Index + CellCount); column < this.cells.Count; column++)

@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+using Bytescout.Spreadsheet;
+using Xunit;
+
+/// <summary>The rules sheet edits and saves rest on: inserted cells and columns keep their own index.</summary>
+public class SheetRuleTests
+{
+    [Fact]
+    public void InsertingSeveralColumnsGivesEachNewCellAndColumnItsOwnIndex()
+    {
+        Spreadsheet document = new Spreadsheet();
+        Worksheet sheet = document.Workbook.Worksheets.Add("S");
+        for (int c = 0; c < 4; c++)
+            sheet.Cell(0, c).Value = "v" + c;
+        sheet.Columns[3].Width = 90;
+        sheet.Columns.Insert(1, 2);
+        sheet.Range("C1:D1").Merge();
+        Assert.Equal(new[] { false, true, true }, new[] { sheet.Cell(0, 1).Merged, sheet.Cell(0, 2).Merged, sheet.Cell(0, 3).Merged });
+        sheet.Cell(1, 2).Value = "new";
+        Assert.True(sheet.Columns[2].IsNotEmptyCells);
+    }
+}
