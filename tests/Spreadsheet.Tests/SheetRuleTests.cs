@@ -1,9 +1,10 @@
 using System;
 using System.IO;
+using System.Text;
 using Bytescout.Spreadsheet;
 using Xunit;
 
-/// <summary>The rules sheet edits and saves rest on: inserted cells and columns keep their own index.</summary>
+/// <summary>The rules sheet edits and saves rest on: inserted cells and columns keep their own index, an empty sheet saves.</summary>
 public class SheetRuleTests
 {
     [Fact]
@@ -19,5 +20,16 @@ public class SheetRuleTests
         Assert.Equal(new[] { false, true, true }, new[] { sheet.Cell(0, 1).Merged, sheet.Cell(0, 2).Merged, sheet.Cell(0, 3).Merged });
         sheet.Cell(1, 2).Value = "new";
         Assert.True(sheet.Columns[2].IsNotEmptyCells);
+    }
+
+    [Fact]
+    public void EmptySheetSavesAsXmlWithNoRows()
+    {
+        Worksheet sheet = new Spreadsheet().Workbook.Worksheets.Add("Empty");
+        MemoryStream stream = new MemoryStream();
+        sheet.SaveAsXML(stream);
+        string xml = Encoding.UTF8.GetString(stream.ToArray());
+        Assert.Contains("<Table>", xml);
+        Assert.DoesNotContain("<Row>", xml);
     }
 }

@@ -1300,7 +1300,7 @@ namespace Bytescout.Spreadsheet
 			output.Write( cvf.arln("", 63462) );
 			output.WriteLine( cvf.arln("", 58819) + Name + cvf.arln("", 60341) );
 			output.WriteLine( cvf.arln("", 61827) );
-			for ( int r = UsedRangeRowMin; r <= UsedRangeRowMax; r++ )
+			for ( int r = Math.Max( UsedRangeRowMin, 0 ); r <= UsedRangeRowMax; r++ )
 			{
 				output.WriteLine( cvf.arln("", 57422) );
 				if ( rows[r].ColumnMin > -1 )

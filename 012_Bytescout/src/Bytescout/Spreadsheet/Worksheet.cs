@@ -1656,7 +1656,7 @@ namespace Bytescout.Spreadsheet
 			sw.WriteLine("  <Worksheet ss:Name=\"" + HtmlEncode(Name) + "\">");
 			sw.WriteLine("    <Table>");
 
-			for (int row = UsedRangeRowMin; row <= UsedRangeRowMax; ++row)
+			for (int row = Math.Max(UsedRangeRowMin, 0); row <= UsedRangeRowMax; ++row)
 			{
 				sw.WriteLine("      <Row>");
 
