@@ -166,7 +166,7 @@ namespace Bytescout.Spreadsheet
 					if(BitConverter.ToUInt32(b,0) == 0x04034b50)
 					{
 						string ext = Path.GetExtension(FileName).ToLower();
-						if(ext == ".xls" || ext == ".xlt")
+						if(ext == ".xlsx" || ext == ".xls" || ext == ".xlt")
 						{
 							fs.Seek(0, SeekOrigin.Begin);
 							using(XlsxPackage r = new XlsxPackage())
@@ -176,7 +176,7 @@ namespace Bytescout.Spreadsheet
 								_workbook = r.Workbook;
 							}
 						}
-						else if (ext == ".xlsx")
+						else if (ext == ".ods")
 						{
 							ODFFormat.Reader r = new ODFFormat.Reader(fs);
 							r.Spreadsheet = this;
