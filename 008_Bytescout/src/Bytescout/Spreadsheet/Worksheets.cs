@@ -338,7 +338,7 @@ namespace Bytescout.Spreadsheet
 
 			WorksheetCopy.Name = NewSheetName;
 			//set OfficeArtCopy property
-			WorksheetCopy.OfficeArtCopy = !OfficeArtCopy;
+			WorksheetCopy.OfficeArtCopy = OfficeArtCopy;
 
 			//insert the new worksheet at the dest. index
 			InsertWorksheet(DestIndex, WorksheetCopy);
