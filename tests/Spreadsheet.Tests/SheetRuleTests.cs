@@ -4,7 +4,7 @@ using System.Text;
 using Bytescout.Spreadsheet;
 using Xunit;
 
-/// <summary>The rules sheet edits and saves rest on: inserted cells and columns keep their own index, an empty sheet saves.</summary>
+/// <summary>The rules sheet edits and saves rest on: inserted cells and columns keep their own index, an empty sheet auto-fits and saves.</summary>
 public class SheetRuleTests
 {
     [Fact]
@@ -23,9 +23,10 @@ public class SheetRuleTests
     }
 
     [Fact]
-    public void EmptySheetSavesAsXmlWithNoRows()
+    public void EmptySheetAutoFitsRowsAndSavesAsXmlWithNoRows()
     {
         Worksheet sheet = new Spreadsheet().Workbook.Worksheets.Add("Empty");
+        sheet.AutoFitRows();
         MemoryStream stream = new MemoryStream();
         sheet.SaveAsXML(stream);
         string xml = Encoding.UTF8.GetString(stream.ToArray());

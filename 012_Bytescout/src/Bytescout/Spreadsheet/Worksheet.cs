@@ -2195,7 +2195,7 @@ namespace Bytescout.Spreadsheet
 		/// </summary>
 		public void AutoFitRows()
 		{
-			for (int row = this.NotEmptyRowMin; row <= this.NotEmptyRowMax; ++row)
+			for (int row = Math.Max(this.NotEmptyRowMin, 0); row <= this.NotEmptyRowMax; ++row)
 			{
 				if ((this.Rows[row].flags & (1 << 6)) != (1 << 6))
 				{
