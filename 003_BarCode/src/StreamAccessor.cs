@@ -20,7 +20,7 @@ internal class StreamAccessor {
 	}
 
 	public virtual long SeekStream(object target, long position, System.IO.SeekOrigin origin) {
-		if (position == -1) {
+		if (position == -1 && origin == System.IO.SeekOrigin.Begin) {
 			return -1;
 		}
 

@@ -22,7 +22,7 @@ internal class StreamAdapter
 
 	public virtual long SeekPosition(object source, long offset, System.IO.SeekOrigin origin)
 	{
-		if (offset == -1)
+		if (offset == -1 && origin == System.IO.SeekOrigin.Begin)
 		{
 			return -1L;
 		}

@@ -25,7 +25,7 @@ internal class StreamAdapter
 
 	public virtual long Seek( object a, long b, SeekOrigin c )
 	{
-		if (b == -1L)
+		if (b == -1L && c == SeekOrigin.Begin)
 		{
 			return -1L;
 		}

@@ -25,7 +25,7 @@ class StreamProxy
 
     public virtual long SeekStream(object inputStream, long position, SeekOrigin seekOrigin)
     {
-        if (position == -1)
+        if (position == -1 && seekOrigin == SeekOrigin.Begin)
         {
             return -1;
         }

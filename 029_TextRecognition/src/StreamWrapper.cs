@@ -25,7 +25,7 @@ internal class StreamWrapper
 
 	public virtual long Seek(object target, long offset, SeekOrigin origin)
 	{
-		if (offset == -1L)
+		if (offset == -1L && origin == SeekOrigin.Begin)
 		{
 			return -1L;
 		}

@@ -14,7 +14,7 @@ internal class StreamAdapter {
         stream.Write(buffer, offset, count);
     }
     public virtual long SeekStream(object source, long offset, System.IO.SeekOrigin origin) {
-        if (offset == -1L) {
+        if (offset == -1L && origin == System.IO.SeekOrigin.Begin) {
             return -1L;
         }
         System.IO.Stream stream = source as System.IO.Stream;

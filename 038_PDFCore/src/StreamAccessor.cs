@@ -24,7 +24,7 @@ internal class StreamAccessor
 
     public virtual long SeekStream(object source, long position, SeekOrigin origin)
     {
-        if (position == -1L)
+        if (position == -1L && origin == SeekOrigin.Begin)
         {
             return -1L;
         }
