@@ -124,6 +124,7 @@ internal class ImageTextLayerWriter : TextLayerWriterBase, IDisposable
         this.inputImage.Save(memoryStream, this.inputImage.RawFormat);
         if (angle > 0)
         {
+            memoryStream.Position = 0L;
             Image image = Image.FromStream(memoryStream);
             try
             {
