@@ -132,13 +132,13 @@ internal class QuadrantList
             switch(index)
             {
             case 0:
-                return (Quadrant)quadrants[1];
-            case 1:
                 return (Quadrant)quadrants[0];
+            case 1:
+                return (Quadrant)quadrants[1];
             case 2:
-                return (Quadrant)quadrants[3];
-            case 3:
                 return (Quadrant)quadrants[2];
+            case 3:
+                return (Quadrant)quadrants[3];
             default:
                 return (Quadrant)quadrants[index];
             }
