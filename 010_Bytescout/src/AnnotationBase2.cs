@@ -182,14 +182,14 @@ internal abstract class AnnotationBase2 : Annotation
       {
          if (hoverAppearance == null)
          {
-            LoadAppearance("D");
+            LoadAppearance("R");
          }
 
          return hoverAppearance;
       }
       set
       {
-         StoreAppearance(value, "D");
+         StoreAppearance(value, "R");
       }
    }
 
@@ -199,14 +199,14 @@ internal abstract class AnnotationBase2 : Annotation
       {
          if (pressedAppearance == null)
          {
-            LoadAppearance("R");
+            LoadAppearance("D");
          }
 
          return pressedAppearance;
       }
       set
       {
-         StoreAppearance(value, "R");
+         StoreAppearance(value, "D");
       }
    }
 
@@ -432,7 +432,7 @@ internal abstract class AnnotationBase2 : Annotation
       switch (key)
       {
          case "D":
-            hoverAppearance = node;
+            pressedAppearance = node;
             break;
          case "N":
             normalAppearance = node;
@@ -444,7 +444,7 @@ internal abstract class AnnotationBase2 : Annotation
             activeAppearance = node;
             break;
          case "R":
-            pressedAppearance = node;
+            hoverAppearance = node;
             break;
          case "Star":
             indeterminateAppearance = node;
