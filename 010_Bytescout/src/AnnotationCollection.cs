@@ -111,6 +111,7 @@ class AnnotationCollection : IEnumerable<Annotation>, IEnumerable {
         }
     }
     private void LoadAnnotations() {
+        items.Clear();
         for(int index = 0; index < annotsArray.Count; index++) {
             PdfDictionary dictionary = annotsArray[index] as PdfDictionary;
             if(dictionary != null) {
