@@ -43,7 +43,7 @@ class AppearanceNode : FormNode
         AppearanceNode info;
         for (;;)
         {
-            b.Set("Subtype", new PdfName("/Link"));
+            b.Set("Subtype", new PdfName("Link"));
             for (;;)
             {
                 info = new AppearanceNode(b, a);
