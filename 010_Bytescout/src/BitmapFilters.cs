@@ -23,12 +23,12 @@ class BitmapFilters
 
     public static Int32 RoundToInt(Single a)
     {
-        return (Int32)Math.Round(a + 0.5f, 0);
+        return (Int32)Math.Round(a, 0);
     }
 
     public static Int32 RoundToInt(Double a)
     {
-        return (Int32)Math.Round(a + 0.5, 0);
+        return (Int32)Math.Round(a, 0);
     }
 
     static internal System.Drawing.Imaging.ImageCodecInfo FindImageEncoder(String mimeType)

@@ -59,10 +59,15 @@ namespace PDFRenderer.Tests
 		public void SizeGivenInPixelsKeepsThePageAspect()
 		{
 			using (var renderer = Load(TestPdf.TextAndSquare))
-			using (var image = renderer.GetImage(0, 200, 0))
 			{
-				Assert.Equal(new Size(200, 100), image.Size);
-				Assert.Equal(36f, image.HorizontalResolution, 1);
+				using (var image = renderer.GetImage(0, 200, 0))
+				{
+					Assert.Equal(new Size(200, 100), image.Size);
+					Assert.Equal(36f, image.HorizontalResolution, 1);
+				}
+				// a height that comes out whole is kept, not rounded up
+				using (var image = renderer.GetImage(0, 202, 0))
+					Assert.Equal(new Size(202, 101), image.Size);
 			}
 		}
 
