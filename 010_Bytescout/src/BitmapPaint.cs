@@ -196,7 +196,7 @@ internal class BitmapPaint : PaintBase2
             throw new System.ArgumentOutOfRangeException(StringDecryptor.DecryptString("Bytescout.PDFRenderer", 57898));
         }
         pattern = new ShadingPattern(width, height);
-        currentLineWidth = 1f;
+        lineWidth = 1f;
         lineCap = CacheMode.ButtCap;
         lineJoin = ZoomMode.MiterJoin;
         color = new NonNegativeVector();
@@ -247,7 +247,7 @@ internal class BitmapPaint : PaintBase2
             ContentOperation stateOp = new ResourceNameOp(name);
             stateOp.__nc5fac057f999ea320baaf605(stream);
         }
-        if (!currentLineWidth.Equals(paint.LineWidth))
+        if (!lineWidth.Equals(paint.LineWidth))
         {
             ContentOperation widthOp = new LineWidthOp(paint.LineWidth);
             widthOp.__nc5fac057f999ea320baaf605(stream);

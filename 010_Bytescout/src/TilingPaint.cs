@@ -181,7 +181,7 @@ internal class TilingPaint : PaintBase2
             throw new System.ArgumentOutOfRangeException(StringDecryptor.DecryptString("Bytescout.PDFRenderer", 60366));
         }
         pattern = new TilingPattern2(width, height);
-        currentLineWidth = 1f;
+        lineWidth = 1f;
         lineCap = CacheMode.ButtCap;
         lineJoin = ZoomMode.MiterJoin;
         color = new NonNegativeVector();
@@ -232,7 +232,7 @@ internal class TilingPaint : PaintBase2
             ContentOperation stateOp = new ResourceNameOp(name);
             stateOp.__nc5fac057f999ea320baaf605(stream);
         }
-        if (!currentLineWidth.Equals(paint.LineWidth))
+        if (!lineWidth.Equals(paint.LineWidth))
         {
             ContentOperation widthOp = new LineWidthOp(paint.LineWidth);
             widthOp.__nc5fac057f999ea320baaf605(stream);
