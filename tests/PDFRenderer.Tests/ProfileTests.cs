@@ -36,5 +36,19 @@ namespace PDFRenderer.Tests
 				Assert.Throws<PDFRendererProfileException>(() => renderer.Profiles = "missing");
 			}
 		}
+
+		[Fact]
+		public void NamedProfileAppliesItsNestedProfilesAndItsOwnSettings()
+		{
+			using (var renderer = new RasterRenderer())
+			{
+				renderer.LoadProfilesFromString("{'Profiles':[{'night':{'NightMode':true}},{'small':{'nested':['night'],'JPEGQuality':10}}]}");
+				renderer.Profiles = "small";
+
+				string json = renderer.CreateProfile("now");
+				Assert.Contains("\"NightMode\":true", json);
+				Assert.Contains("\"JPEGQuality\":10", json);
+			}
+		}
 	}
 }

@@ -157,8 +157,10 @@ internal class ProfileLoader : IDisposable
 			{
 				setup.IsApplied = true;
 
-				if ( !setup.HasItems )
-					ApplyToTarget( setup, hostObject );
+				if ( setup.HasItems )
+					foreach ( string item in setup.Items )
+						ApplyEntry( item, hostObject );
+				ApplyToTarget( setup, hostObject );
 
 				return;
 			}
