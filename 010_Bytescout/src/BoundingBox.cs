@@ -1430,7 +1430,6 @@ internal class BoundingBox
 		cic layout = new cic(text, font, new SizeF(width, height), settings);
 		WriteTextBlock(text, font, mode, x, y, skewAngle, layout, settings);
 		RestoreState();
-		EndSyntheticStyle(font);
 	}
 
 	private void DrawTextDecorations(string line, Font2 font, float y, float x, Settings settings)

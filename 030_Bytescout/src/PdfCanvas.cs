@@ -1197,7 +1197,6 @@ internal class PdfCanvas
 		TextLayout layout = new TextLayout(text, font, new SizeF(wrapWidth, wrapHeight), tf);
 		this.WriteTextLines(text, font, textType, x, y, num, layout, tf);
 		this.RestoreState();
-		this.EndFontSimulation(font);
 	}
 
 	private void DrawTextDecorations(string s, Font2 font, float y, float x, CellStyle tf)
