@@ -191,8 +191,8 @@ internal class SignatureAnnotation : ConnectorShape
       AppearanceBuilder builder = new AppearanceBuilder(Height, Height == Height ? Height : Height, new float[6] { 1f, 0f, 0f, 1f, 0f, 0f });
       if (drawContent)
       {
-         DrawBorder(builder);
          DrawBackground(builder);
+         DrawBorder(builder);
          DrawText(builder);
       }
 

@@ -470,8 +470,8 @@ namespace Bytescout.PDF
 		{
 			PdfDictionary dictionary = new PdfDictionary();
 			AppearanceBuilder builder = new AppearanceBuilder(GetBoxWidth(), GetBoxHeight(), GetRotationMatrix());
-			DrawBorder(builder);
 			DrawBackground(builder);
+			DrawBorder(builder);
 			DrawText(builder);
 			dictionary.AddItem(StringDecryptor.DecryptString("", 61609), builder.ToStream());
 			Dictionary.AddItem(StringDecryptor.DecryptString("", 57980), dictionary);
@@ -580,8 +580,8 @@ namespace Bytescout.PDF
 			AppearanceBuilder paintBBoxContext = new AppearanceBuilder(GetBoxWidth(), GetBoxHeight(), GetRotationMatrix());
 			AcroFormManager attributes = paintBBoxContext.FormManager;
 			attributes.HideAnnotations = true;
-			DrawBorder(paintBBoxContext);
 			DrawBackground(paintBBoxContext);
+			DrawBorder(paintBBoxContext);
 			DrawText(paintBBoxContext, contents);
 			return paintBBoxContext.ToStream();
 		}
