@@ -195,7 +195,7 @@ internal abstract partial class TextElement : ConnectorShape
                 while (parent[StringDecryptor.DecryptString("", 59663)] == null && parent[StringDecryptor.DecryptString("", 60177)] != null)
                     parent = parent[StringDecryptor.DecryptString("", 60177)] as PdfDictionary;
                 PdfArray inherited = parent[StringDecryptor.DecryptString("", 58342)] as PdfArray;
-                _lines = new TextLineCollection(inherited);
+                _lines = new TextLineCollection(inherited ?? created);
             }
         }
         else
