@@ -313,6 +313,8 @@ internal class EmbeddedFileCollection : System.Collections.Generic.IEnumerable<E
         PdfArray namesArray = dictionary[StringDecryptor.DecryptString("", 58331)] as PdfArray;
         if (namesArray != null)
             names = namesArray;
+        else
+            dictionary.Set(StringDecryptor.DecryptString("", 58331), names);
         for (int index = 0; index < names.atya; index++)
             if (index % 2 == 1)
                 files.Add(names[index - 1].ToString(), new EmbeddedFile(names[index] as PdfDictionary, names));

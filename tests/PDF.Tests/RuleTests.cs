@@ -11,8 +11,8 @@ namespace PDF.Tests
 	/// Rules the jobs rest on: the cross-reference table of a saved file points at its objects, the
 	/// security handler's encryption round-trips and checks the user password, and stream data
 	/// (Flate, ASCII85, ASCIIHex, RunLength, LZW, JPEG 2000) decodes to its bytes; a PNG keeps its data
-	/// chunks, colour key and predictor, a save ends at %%EOF, a pen's opacity strokes, and a radio
-	/// button's export value names its appearance state.
+	/// chunks, colour key and predictor, a save ends at %%EOF, a pen's opacity strokes, a radio
+	/// button's export value names its appearance state, and a file added to loaded attachments is stored.
 	/// </summary>
 	public class RuleTests
 	{
@@ -302,6 +302,17 @@ namespace PDF.Tests
 			Assert.Null(states["A"]);
 			Assert.Equal("B", ((PdfName2)radio.BaseDictionary["AS"]).GetValue());
 			Assert.Equal("B", new RadioButton(radio.BaseDictionary, null).ExportValue);
+		}
+
+		[Fact]
+		public void FileAddedToLoadedAttachmentsWithoutNamesArrayIsStored()
+		{
+			PdfDictionary2 files = new PdfDictionary2();
+			PdfDictionary2 names = new PdfDictionary2();
+			names.Set("EmbeddedFiles", files);
+			new CatalogNames(names).EmbeddedFiles.Add(new EmbeddedFile(new MemoryStream(Encoding.ASCII.GetBytes("data")), "data"));
+			Assert.Equal(1, files.Count);
+			Assert.Equal(2, ((PdfArray)files[files.GetKeys()[0]]).Count);
 		}
 	}
 }

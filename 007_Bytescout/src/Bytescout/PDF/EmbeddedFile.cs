@@ -163,6 +163,10 @@ namespace Bytescout.PDF
 			{
 				_namesArray = namesArray;
 			}
+			else
+			{
+				_dictionary.Set(StringLookup.agku("Ⓝⓐⓜⓔⓢ", 58914), _namesArray);
+			}
 			for (int i = 0; i < _namesArray.Count; i++)
 			{
 				if (i % 2 == 1)
