@@ -301,6 +301,7 @@ internal class EmbeddedFileCollection : System.Collections.Generic.IEnumerable<E
     public void Reset()
     {
         names.amtm();
+        files.Clear();
     }
 
     internal PdfDictionary GetDictionary()
