@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 internal class CurveModel
 {
@@ -108,9 +109,9 @@ internal class CurveModel
         }
         for (int i = 0; i < tokens.Count; i += 2)
         {
-            if (!double.TryParse(tokens[i], out var min))
+            if (!double.TryParse(tokens[i], NumberStyles.Float, CultureInfo.InvariantCulture, out var min))
                 throw new Exception();
-            if (!double.TryParse(tokens[i + 1], out var max))
+            if (!double.TryParse(tokens[i + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out var max))
                 throw new Exception();
             if (min > max)
                 throw new Exception();
