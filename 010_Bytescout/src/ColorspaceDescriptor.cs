@@ -214,7 +214,7 @@ internal class ColorspaceDescriptor : Colorspace
 		details = new string [1];
 
 		byte[] b = new byte[4];
-		stream.Position = 12;
+		stream.Position = 16;
 		stream.Read(b, 0, 4);
 
 		MapStringToColorSpaceCode(ByteDecoder.IntToString(b));
@@ -224,7 +224,7 @@ internal class ColorspaceDescriptor : Colorspace
 
 		n = 0;
 
-		switch(MapStringToAlternateSpaceCode(ByteDecoder.IntToString(b)))
+		switch(MapStringToAlternateSpaceCode(MapCScodeToColorSpaceString(MapStringToColorSpaceCode(ByteDecoder.IntToString(b)))))
 		{
 			case PdfAlternateSpace.DeviceRGB:
 				details[0] = "DeviceRGB";
