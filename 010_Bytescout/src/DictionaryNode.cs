@@ -19,7 +19,7 @@ class DictionaryNode : FormNode
         DictionaryNode info;
         for (;;)
         {
-            b.Set("R", new PdfName("/Off"));
+            b.Set("R", new PdfName("Off"));
             for (;;)
             {
                 string[] keys = { "H", "D" };
