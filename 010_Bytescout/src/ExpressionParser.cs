@@ -17,7 +17,7 @@ internal class ExpressionParser
         while (str.EndsWith('\0')) 
             str = str.TrimEnd(new char[] { '\0' });
 
-        str = BlockRegex.Replace(str,"");
+        str = str.Replace(LBR, " " + LBR + " ").Replace(RBR, " " + RBR + " ");
         str = str.Replace('\0', ' ');
         str = str.Replace('\t', ' ');
 
