@@ -76,14 +76,12 @@ internal class ImageSaver
       Image image = Image.FromFile(path);
       JpegEncoder.ajoq(image, this.imageStream.amuv(), quality);
       image.Dispose();
-      this.LoadFromStream(this.imageStream.amuv());
     }
     else if (compression == CompressionType.Lzw)
     {
       Image image = Image.FromFile(path);
       LzwEncoder.ajml(image, this.imageStream.amuv());
       image.Dispose();
-      this.LoadFromStream(this.imageStream.amuv());
     }
   }
 
@@ -117,7 +115,6 @@ internal class ImageSaver
       Image image = Image.FromStream(stream);
       JpegEncoder.ajoq(image, this.imageStream.amuv(), quality);
       image.Dispose();
-      this.LoadFromStream(this.imageStream.amuv());
     }
     else if (compression == CompressionType.Lzw)
     {
@@ -125,7 +122,6 @@ internal class ImageSaver
       Image image = Image.FromStream(stream);
       LzwEncoder.ajml(image, this.imageStream.amuv());
       image.Dispose();
-      this.LoadFromStream(this.imageStream.amuv());
     }
   }
 
@@ -156,12 +152,10 @@ internal class ImageSaver
     if (compression == CompressionType.Jpeg)
     {
       JpegEncoder.ajoq(image, this.imageStream.amuv(), quality);
-      this.LoadFromStream(this.imageStream.amuv());
     }
     else if (compression == CompressionType.Lzw)
     {
       LzwEncoder.ajml(image, this.imageStream.amuv());
-      this.LoadFromStream(this.imageStream.amuv());
     }
   }
 
