@@ -103,7 +103,7 @@ class ListBoxAnnotation : TextElement
 	
 	public string[] SelectedItems {
 		get {
-			PdfObject x = dictionary["Opt"];
+			PdfObject x = dictionary["I"];
 			if (x is PdfArray) {
 				PdfArray xx = (PdfArray)x;
 				string[] retVal = new string[xx.atya];
@@ -120,8 +120,8 @@ class ListBoxAnnotation : TextElement
 		}
 		set {
 			if (value == null) {
+				dictionary.Remove("I");
 				dictionary.Remove("V");
-				dictionary.Remove("Opt");
 			} else {
 				int[] indexes = new int[value.Length];
 				for (int i=0; i<value.Length; i++) {
@@ -151,8 +151,8 @@ class ListBoxAnnotation : TextElement
 						opts.Add(new PdfString(Lines[indexes[i]], false));
 					}
 				}
-				dictionary.Set("V", v);
-				dictionary.Set("Opt", opts);
+				dictionary.Set("I", v);
+				dictionary.Set("V", opts);
 			}
 			RebuildAppearance();
 		}
