@@ -160,7 +160,7 @@ class ListBoxAnnotation : TextElement
 	
 	public string[] ExportValues {
 		get {
-			PdfObject x = dictionary["Opt"];
+			PdfObject x = dictionary["I"];
 			if (x is PdfArray) {
 				PdfArray xx = (PdfArray)x;
 				string[] retVal = new string[xx.atya];
@@ -177,7 +177,7 @@ class ListBoxAnnotation : TextElement
 		set {
 			if (value == null) {
 				dictionary.Remove("I");
-				dictionary.Remove("Opt");
+				dictionary.Remove("V");
 			} else {
 				int[] indexes = new int[value.Length];
 				for (int i=0; i<value.Length; i++) {
@@ -200,7 +200,7 @@ class ListBoxAnnotation : TextElement
 					}
 				}
 				dictionary.Set("I", v);
-				dictionary.Set("Opt", opts);
+				dictionary.Set("V", opts);
 			}
 			RebuildAppearance();
 		}
