@@ -223,7 +223,7 @@ class ListBoxAnnotation : TextElement
 
     internal override Annotation Duplicate(PdfDocument2 doc, PdfPage page)
 	{
-		if (linkedPage == null) {
+		if (linkedPage != null) {
 			PdfDictionary c = DictionaryCloner.Clone(dictionary);
 
 			ConnectorShape.CopyPropertiesTo(dictionary, c);
