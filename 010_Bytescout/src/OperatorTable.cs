@@ -67,7 +67,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 58999);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 58044), name));
 		}
@@ -86,7 +86,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 58898);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 57951), name));
 		}
@@ -105,7 +105,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 57716);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 61953), name));
 		}
@@ -124,7 +124,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 59868);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 62110), name));
 		}
@@ -143,7 +143,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 61613);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 59312), name));
 		}
@@ -166,7 +166,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 60778);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 57642), name));
 		}
@@ -318,7 +318,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 61198);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 58499), name));
 		}
@@ -343,7 +343,7 @@ static class OperatorTable
 		string name = StringDecryptor.DecryptString("", 60606);
 		Token second = stack.Pop();
 		Token first = stack.Pop();
-		if (first.Type != Direction2.Number && second.Type != Direction2.Number)
+		if (first.Type != Direction2.Number || second.Type != Direction2.Number)
 		{
 			throw new CloneUnsupportedException(string.Format(StringDecryptor.DecryptString("", 60341), name));
 		}
