@@ -321,7 +321,7 @@ class NotEqualToken : ComparisonToken
         if (record != null)
             right = record.GetValue();
 
-		return Compare(right, left, cell) != 0;
+		return !(bool)new EqualToken().Evaluate(left, right, cell);
 	}
     public override string ToString()
     {

@@ -16,14 +16,13 @@ internal class NotEqualOperator : FormulaBase2
   }
 
   /// <summary>
-  /// Unlike EqualOperator, this uses plain object.Equals: no case folding, numeric widening or
-  /// blank-equals-zero rule.
+  /// The negation of EqualOperator, with its case folding, numeric widening and blank rules.
   /// </summary>
   internal override object Evaluate(object first, object second, Cell cell)
   {
     object value1 = first is CellReference ? ((CellReference) first).GetValue() : first;
     object value2 = second is CellReference ? ((CellReference) second).GetValue() : second;
-    return (object) !object.Equals(value2, value1);
+    return (object) !(bool) new EqualOperator().Evaluate(value1, value2, cell);
   }
 
   public override string ToString()

@@ -19,6 +19,7 @@ public class RuleTests
             { "SUMPRODUCT(A1:B1,A1:B1)", 22.25 }, { "MATCH(2.5,A1:B1,0)", 2d }, { "HLOOKUP(2.5,A1:B2,2,FALSE)", "below" },
             { "FLOOR(7,2)", 6d }, { "CEILING(7,2)", 8d }, { "RANK(2.5,A1:B1)", 2d }, { "SUM(A1:B1,10)", 16.5 },
             { "IF(ACOS(2),1,0)", FORMULAERROR.NUM }, { "ISERROR(IF(ACOS(2),1,0))", true }, { "TEXT(1,ACOS(2))", FORMULAERROR.NUM },
+            { "IF(C1<>\"\",1,0)", 0d }, { "IF(\"1\"<>1,1,0)", 1d },
         };
         string dir = TestFiles.NewFolder();
         string path = TestFiles.RawBiff(dir, sheet =>
