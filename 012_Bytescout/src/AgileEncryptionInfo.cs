@@ -27,15 +27,15 @@ internal class AgileEncryptionInfo : BlockChainStream
 		xmlDocument.XmlResolver = null;
 		xmlDocument.LoadXml(text);
 		XmlNamespaceManager nsMgr = new XmlNamespaceManager(xmlDocument.NameTable);
-		nsMgr.AddNamespace("", "http://schemas.microsoft.com/office/2006/encryption");
+		nsMgr.AddNamespace("e", "http://schemas.microsoft.com/office/2006/encryption");
 		nsMgr.AddNamespace("p", "http://schemas.microsoft.com/office/2006/keyEncryptor/password");
-		XmlNode xmlNode = xmlDocument.DocumentElement.SelectSingleNode("./keyData", nsMgr);
+		XmlNode xmlNode = xmlDocument.DocumentElement.SelectSingleNode("./e:keyData", nsMgr);
 		if (xmlNode == null || xmlNode.Attributes.Count == 0)
 		{
 			throw new SpreadsheetProtectionException("Invalid encryption descriptor!");
 		}
 		keyData.saltValue = Convert.FromBase64String(xmlNode.Attributes["saltValue"].InnerText);
-		xmlNode = xmlDocument.DocumentElement.SelectSingleNode("./p:encryptedKey", nsMgr);
+		xmlNode = xmlDocument.DocumentElement.SelectSingleNode("./e:keyEncryptors/e:keyEncryptor/p:encryptedKey", nsMgr);
 		if (xmlNode == null || xmlNode.Attributes.Count == 0)
 		{
 			throw new SpreadsheetProtectionException("Invalid encryption descriptor!");
