@@ -38,7 +38,7 @@ static class SpreadsheetConverter
 		try 
 		{
 			String arg=args[0];
-			if (arg.Contains("?"))
+			if (arg.Contains("?") || arg.Contains("*"))
 			{
 				string strDir = Path.GetDirectoryName(arg);
 				string strFiles = Path.GetFileName(arg);

@@ -93,6 +93,19 @@ public class ProgramTests
     }
 
     [Fact]
+    public void ConvertsEachFileThatAnAsteriskWildcardMatches()
+    {
+        string dir = TestFiles.NewFolder();
+        File.WriteAllText(Path.Combine(dir, "a.csv"), "Widget,3\r\n");
+        File.WriteAllText(Path.Combine(dir, "b.csv"), "Gadget,5\r\n");
+
+        Assert.Equal(0, RunConverter(dir, "*.csv", "-f", "html", "-o", "out", "-y"));
+
+        Assert.Contains("<td>Widget</td>", File.ReadAllText(Path.Combine(dir, "out", "a.html")));
+        Assert.Contains("<td>Gadget</td>", File.ReadAllText(Path.Combine(dir, "out", "b.html")));
+    }
+
+    [Fact]
     public void WritesEachSheetOfAWorkbookIntoASubfolderWithSheetNames()
     {
         string dir = TestFiles.NewFolder();
