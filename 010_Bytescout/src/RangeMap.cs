@@ -32,11 +32,11 @@ internal class RangeMap : ResolverBase
 
 	protected override bool IsMatch(PdfArray limits, object key)
 	{
-		if (key.GetType() != Type.GetType(StringDecryptor.DecryptString("", 62217)))
+		if (!(key is PdfNumber))
 		{
 			throw new ArgumentException(StringDecryptor.DecryptString("", 63496));
 		}
-		int num = (int)key;
+		int num = (int)((PdfNumber)key).GetValue();
 		PdfNumber lower = limits[0] as PdfNumber;
 		PdfNumber upper = limits[1] as PdfNumber;
 		if (lower != null && upper != null)
