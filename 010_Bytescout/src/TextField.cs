@@ -38,7 +38,7 @@ public class URIAction : Action
 			{
 				value = "";
 			}
-			dictionary.Set(StringLookup.Get("PRQPWTQTPQPPTU ", 61085), new PdfString(Encoding.ASCII.GetBytes(value), false));
+			dictionary.Set(StringLookup.Get("PRQPWTQTPQPPTU ", 61085), new PdfString(EscapeUri(value), false));
 		}
 	}
 
@@ -77,7 +77,7 @@ public class URIAction : Action
 		dictionary = new PdfDictionary2();
 		dictionary.Set(StringLookup.Get("POQPY", 60597), new PdfName2(StringLookup.Get("KRQPWP", 59873)));
 		dictionary.Set(StringLookup.Get("KQX\tKQ\n", 62665), new PdfName2(StringLookup.Get("KRQPWR", 62815)));
-		dictionary.Set(StringLookup.Get("KRQPWR", 62815), new PdfString(Encoding.ASCII.GetBytes(nameString), false));
+		dictionary.Set(StringLookup.Get("KRQPWR", 62815), new PdfString(EscapeUri(nameString), false));
 	}
 
 	internal URIAction(PdfDictionary2 dictionary, IDocumentAccessor document)
@@ -119,6 +119,25 @@ public class URIAction : Action
 	internal override PdfDictionary2 GetDictionary()
 	{
 		return dictionary;
+	}
+
+	// A URI is written in 7-bit ASCII: a character outside it becomes the escaped bytes of its
+	// UTF-8 form, as Uri.AbsoluteUri gives them for the Uri constructor.
+	private static byte[] EscapeUri(string text)
+	{
+		StringBuilder uri = new StringBuilder();
+		foreach (byte b in Encoding.UTF8.GetBytes(text))
+		{
+			if (b < 128)
+			{
+				uri.Append((char)b);
+			}
+			else
+			{
+				uri.Append('%').Append(b.ToString("X2"));
+			}
+		}
+		return Encoding.ASCII.GetBytes(uri.ToString());
 	}
 }
 

@@ -6,7 +6,8 @@ namespace PDF.Tests
 {
 	/// <summary>
 	/// Rules of text and fonts: a right-to-left line gives a glyph for each character and a spacing
-	/// between each two, and a simple font's character width is slanted only by its italic angle.
+	/// between each two, a simple font's character width is slanted only by its italic angle, and a
+	/// URI action's text outside ASCII is kept as escaped UTF-8 bytes.
 	/// </summary>
 	public class TextRuleTests
 	{
@@ -34,6 +35,19 @@ namespace PDF.Tests
 			font.Add("FirstChar", new PdfNumber(0));
 			font.Add("Widths", widths);
 			Assert.Equal(5f, new SimpleFont(font).GetCharWidth('A', 10f), 3);
+		}
+
+		[Fact]
+		public void UriActionKeepsLettersOutsideAsciiAsEscapedBytes()
+		{
+			string escaped = new System.Uri("http://example.com/café").AbsoluteUri;
+			URIAction set = new URIAction("http://example.com/");
+			set.Value = "http://example.com/café";
+			foreach (URIAction action in new[] { new URIAction("http://example.com/café"), set })
+			{
+				PdfDictionary2 dictionary = action.GetDictionary();
+				Assert.Contains(escaped, System.Array.ConvertAll(dictionary.GetKeys(), key => (dictionary[key] as PdfString)?.GetText()));
+			}
 		}
 	}
 }
