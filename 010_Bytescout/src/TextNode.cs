@@ -24,7 +24,7 @@ class TextNode : FormNode
     {
         get
         {
-            switch (dict["DL"])
+            switch (dict["DP"])
             {
                 case PdfArray arr:
                     switch (arr[0])
