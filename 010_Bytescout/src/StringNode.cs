@@ -26,7 +26,7 @@ class StringNode : FormNode
         for (;;)
         {
             dict = new PdfDictionary();
-            dict.Set("Type", new PdfName("NDec"));
+            dict.Set("Type", new PdfName("Filespec"));
             for (;;)
             {
                 dict.Set(StringDecryptor.DecryptString("", 60370), new PdfName(StringDecryptor.DecryptString("", 62807)));
