@@ -112,7 +112,7 @@ class TextNode : FormNode
                 if (bv != null)
                     b.Set("DP", bv);
 
-                string[] keys = { "N", "DA" };
+                string[] keys = { "N", "DA", "DP" };
                 for (int i = 0; i < keys.Length; i++)
                 {
                     PdfObject val = dict[keys[i]];
