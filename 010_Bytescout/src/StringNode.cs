@@ -55,9 +55,9 @@ class StringNode : FormNode
             b.Set("F", new PdfName("Int"));
             for (;;)
             {
-                var bv = dict["EF"] as PdfDictionary;
+                var bv = dict["F"] as PdfDictionary;
                 if (bv != null)
-                    b.Set("EF", bv);
+                    b.Set("F", bv);
                 info = new StringNode(b, a);
                 PdfObject val = dict["FS"];
                 if (val != null)
