@@ -234,6 +234,7 @@ internal class SoundFile
 		byte[] array = new byte[4];
 		input.Position = 12L;
 		input.Read(array, 0, array.Length);
+		ReverseBytes(array);
 		int num = BitConverter.ToInt32(array, 0);
 		if (num == 0)
 		{
@@ -248,8 +249,10 @@ internal class SoundFile
 			target.Dictionary.SetItem(StringDecryptor.DecryptString("", 61073), new PdfName(StringDecryptor.DecryptString("", 58516)));
 		}
 		input.Read(array, 0, array.Length);
+		ReverseBytes(array);
 		target.Dictionary.SetItem(StringDecryptor.DecryptString("", 60818), new PdfNumber(BitConverter.ToInt32(array, 0)));
 		input.Read(array, 0, array.Length);
+		ReverseBytes(array);
 		int num2 = BitConverter.ToInt32(array, 0);
 		target.Dictionary.SetItem(StringDecryptor.DecryptString("", 62192), new PdfNumber(num2));
 		target.GetData().SetLength(input.Length);

@@ -273,6 +273,7 @@ namespace Bytescout.PDF
 			byte[] array = new byte[4];
 			stm.Position = 12L;
 			stm.Read(array, 0, array.Length);
+			this.Swap(array);
 			int num = BitConverter.ToInt32(array, 0);
 			if (num == 0)
 			{
@@ -287,8 +288,10 @@ namespace Bytescout.PDF
 				sound.Dictionary.Set(StringLookup.Get("", 62346), new PdfName2(StringLookup.Get("", 63618)));
 			}
 			stm.Read(array, 0, array.Length);
+			this.Swap(array);
 			sound.Dictionary.Set(StringLookup.Get("", 63510), new PdfNumber(BitConverter.ToInt32(array, 0)));
 			stm.Read(array, 0, array.Length);
+			this.Swap(array);
 			int num2 = BitConverter.ToInt32(array, 0);
 			sound.Dictionary.Set(StringLookup.Get("", 61862), new PdfNumber(num2));
 			sound.GetStream().SetLength(stm.Length);
