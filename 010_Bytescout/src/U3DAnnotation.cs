@@ -99,7 +99,7 @@ internal class U3DAnnotation : Annotation
             PdfArray o = _dict[StringDecryptor.DecryptString("", 57669)] as PdfArray;
             if (o == null)
             {
-                return new System.Drawing.RectangleF(-Width / 2, - Height / 2, Width / 2, Height / 2);
+                return System.Drawing.RectangleF.FromLTRB(-Width / 2, - Height / 2, Width / 2, Height / 2);
             }
             float[] f = new float[4];
             for (int i = 0; i < 4; i++)
@@ -108,7 +108,7 @@ internal class U3DAnnotation : Annotation
                 if (n != null)
                     f[i] = (float)n.GetValue();
             }
-            return new System.Drawing.RectangleF(f[0], f[1], f[2], f[3]);
+            return System.Drawing.RectangleF.FromLTRB(f[0], f[1], f[2], f[3]);
         }
         set
         {

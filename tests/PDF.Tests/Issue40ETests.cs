@@ -17,6 +17,22 @@ namespace PDF.Tests
 		private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 
 		[Fact]
+		public void ThreeDViewBoxIsReadFromItsCorners()
+		{
+			// No stored box: the default is the annotation's size centred on the origin.
+			ThreeDAnnotation made = new ThreeDAnnotation(new ThreeDData(new MemoryStream(new byte[] { 0 })), 10, 20, 100, 50);
+			Assert.Equal(new RectangleF(-50, -25, 100, 50), made.BoundingBox);
+
+			// A stored box [10 20 110 70], asked under the getter's hidden key with its own text and id.
+			PdfArray corners = new PdfArray();
+			foreach (float value in new float[] { 10, 20, 110, 70 })
+				corners.Add(new PdfNumber(value));
+			PdfDictionary2 dictionary = new PdfDictionary2();
+			dictionary.Set(StringLookup.agku("硰硲⠴㬶", 63559), corners);
+			Assert.Equal(new RectangleF(10, 20, 100, 50), new ThreeDAnnotation(dictionary, null).BoundingBox);
+		}
+
+		[Fact]
 		public void AuSoundHeaderNumbersAreBigEndian()
 		{
 			// .snd, data offset 24, data size 4, encoding 1 (mu-law), 8000 samples per second, 2 channels, then the data.

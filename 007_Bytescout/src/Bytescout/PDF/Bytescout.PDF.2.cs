@@ -361,7 +361,7 @@ namespace Bytescout.PDF
 				PdfArray array = dictionary[StringLookup.agku("硰硲⠴㬶", 63559)] as PdfArray;
 				if (array == null)
 				{
-					return new RectangleF(-Width / 2f, -Height / 2f, Width / 2f, Height / 2f);
+					return RectangleF.FromLTRB(-Width / 2f, -Height / 2f, Width / 2f, Height / 2f);
 				}
 				float[] values = new float[4];
 				for (int i = 0; i < 4; i++)
@@ -372,7 +372,7 @@ namespace Bytescout.PDF
 						values[i] = (float)number.GetValue();
 					}
 				}
-				return new RectangleF(values[0], values[1], values[2], values[3]);
+				return RectangleF.FromLTRB(values[0], values[1], values[2], values[3]);
 			}
 			set
 			{
