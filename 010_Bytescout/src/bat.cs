@@ -14,7 +14,7 @@ class TextNode2 : FormNode
 	{
 		get
 		{
-			PdfObject c = dictionary["parent"];
+			PdfObject c = dictionary["V"];
 			if (c is PdfString)
 			{
 				return ((PdfString)c).DecodeText();
@@ -60,8 +60,8 @@ class TextNode2 : FormNode
 		w.Set("Type", new PdfName("Annot"));
 		w.Set("Subtype", new PdfName("Widget"));
 		{
-			PdfObject reshook0 = dictionary["RC"];
-			if (reshook0 != null) w.Set("RC", reshook0.Clone());
+			PdfObject reshook0 = dictionary["V"];
+			if (reshook0 != null) w.Set("V", reshook0.Clone());
 		}
 		TextNode2 r = new TextNode2(w, document);
 		{
