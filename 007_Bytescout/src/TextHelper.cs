@@ -220,7 +220,7 @@ internal static class TextHelper
 		if (num == -1)
 			return null;
 		int num2 = text.IndexOf(StringLookup.agku("øÍ®«", 57870), num);
-		int num3 = text.LastIndexOf(StringLookup.agku("áüú", 61903), num2, num2 - num);
+		int num3 = num2 == -1 ? -1 : text.LastIndexOf(StringLookup.agku("áüú", 61903), num2, num2 - num);
 		if (num3 > -1)
 		{
 			int num4 = text.IndexOf('(', num);
@@ -255,7 +255,7 @@ internal static class TextHelper
 			}
 			return textOperand;
 		}
-		int num9 = text.IndexOf(StringLookup.agku("ù­®¶°·²", 57924), num, num2 - num);
+		int num9 = num2 == -1 ? -1 : text.IndexOf(StringLookup.agku("ù­®¶°·²", 57924), num, num2 - num);
 		if (num9 > -1)
 		{
 			int num10 = text.LastIndexOf('[', num9);

@@ -364,7 +364,7 @@ static class TextHelpers
             return null;
 
         var indexIC = text.IndexOf(ImageCommand, indexBIC);
-        var indexEIC = text.LastIndexOf(EndImageCommand, indexIC, indexIC - indexBIC);
+        var indexEIC = indexIC == -1 ? -1 : text.LastIndexOf(EndImageCommand, indexIC, indexIC - indexBIC);
 
         // the inline image string is found replace in it!
         if (indexEIC > -1)
@@ -406,7 +406,7 @@ static class TextHelpers
             return text;
         }
 
-        var imageCByteIndex = text.IndexOf("/Image/Do", indexBIC, indexIC - indexBIC);
+        var imageCByteIndex = indexIC == -1 ? -1 : text.IndexOf("/Image/Do", indexBIC, indexIC - indexBIC);
 
         if (imageCByteIndex > -1)
         {

@@ -45,5 +45,13 @@ namespace PDF.Tests
 			Assert.Equal(2, (target.Dictionary[StringLookup.Get("", 61862)] as PdfNumber)?.GetValue());
 			Assert.NotNull(target.Dictionary[StringLookup.Get("", 62346)]);
 		}
+
+		[Fact]
+		public void TextRewriteLeavesContentWithoutClosingMarker()
+		{
+			// The opening marker (a hidden string, asked with its own text and id), a text, and no closing marker.
+			string content = StringLookup.agku("÷±ü»°", 61256) + " (old) ";
+			Assert.Equal(content, TextHelper.InjectParameterValue(content, "new"));
+		}
 	}
 }
