@@ -12,7 +12,7 @@ namespace PDF.Tests
 	/// appearance stream: a box is read from its corners, the header's big-endian numbers are read as
 	/// such, and a content without the closing marker is left as it is.
 	/// </summary>
-	public class Issue40ETests
+	public class AnnotationAndSoundRuleTests
 	{
 		private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 
