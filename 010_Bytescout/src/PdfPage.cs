@@ -746,8 +746,8 @@ internal class PdfPage
                 pointHeight = height / 120f * 72f;
                 break;
             case MeasureUnit.Twentieth:
-                pointWidth = width / 20f * 72f;
-                pointHeight = height / 20f * 72f;
+                pointWidth = width / 20f;
+                pointHeight = height / 20f;
                 break;
             case MeasureUnit.PrintDot:
                 pointWidth = width / 300f * 72f;

@@ -1,6 +1,7 @@
 using Bitmap = System.Drawing.Bitmap;
 using RectangleF = System.Drawing.RectangleF;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Bytescout.PDF;
@@ -89,6 +90,16 @@ namespace PDF.Tests
 			Page page = new Page(PaperFormat.A4);
 			page.Canvas.DrawRectangle(new SolidPen(), 1, 2, 3, 4);
 			Assert.Contains("1 -6 3 4 re", Content(page.Canvas));
+		}
+
+		[Fact]
+		public void CreatePageInTwips()
+		{
+			// A twip is a twentieth of a point: 1440 twips are one inch, 72 points.
+			PdfDictionary2 page = new Page(1440, 720, UnitOfMeasure.Twip).GetPageDictionary();
+			// The box's key is a hidden string: the box is the page's only array.
+			PdfArray box = System.Array.ConvertAll(page.GetKeys(), key => page[key]).OfType<PdfArray>().Single();
+			Assert.Equal("0 0 72 36", string.Join(" ", Enumerable.Range(0, 4).Select(i => box[i])));
 		}
 
 		[Fact]

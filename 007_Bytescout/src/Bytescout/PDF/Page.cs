@@ -880,8 +880,8 @@ namespace Bytescout.PDF
                     realHeight = height / 120.0f * 72f;
                     break;
                 case UnitOfMeasure.Twip:
-                    realWidth = width / 20.0f * 72f;
-                    realHeight = height / 20.0f * 72f;
+                    realWidth = width / 20.0f;
+                    realHeight = height / 20.0f;
                     break;
                 case UnitOfMeasure.Document:
                     realWidth = width / 300.0f * 72f;
