@@ -173,7 +173,7 @@ internal class ShadingPattern : TilingPatternBase
 
 	public override object Clone()
 	{
-		var obj = MemberwiseClone() as ShadingPattern;
+		var obj = new ShadingPattern(cellWidth, cellHeight) { TilingType = tilingType, XStep = xStep, YStep = yStep, Matrix = (float[])matrixValues.Clone() };
 		if (obj != null) {
 			var res = obj;
 			res.color = color.Clone() as Brush2;

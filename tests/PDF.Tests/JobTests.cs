@@ -103,6 +103,18 @@ namespace PDF.Tests
 		}
 
 		[Fact]
+		public void DrawIntoClonedTilingPen()
+		{
+			UncoloredTilingPen pen = new UncoloredTilingPen(10, 10);
+			pen.Canvas.DrawLine(new SolidPen(), 1, 1, 9, 9);
+			UncoloredTilingPen copy = (UncoloredTilingPen)pen.Clone();
+			copy.Canvas.DrawRectangle(new SolidPen(), 2, 2, 3, 3);
+			Assert.Contains("9 -9 l", Content(copy.Canvas));
+			Assert.Contains("2 -5 3 3 re", Content(copy.Canvas));
+			Assert.DoesNotContain(" re", Content(pen.Canvas));
+		}
+
+		[Fact]
 		public void CreateFormField()
 		{
 			EditBox field = new EditBox(10, 20, 100, 20, "name");

@@ -72,6 +72,11 @@ namespace Bytescout.PDF
 			UncoloredTilingPattern copy = MemberwiseClone() as UncoloredTilingPattern;
 			copy.fillColor = fillColor.Clone() as DeviceColor;
 			copy.matrix = (float[])matrix.Clone();
+			MemoryStream content = new MemoryStream();
+			content.Write(new byte[] { (byte)'q', 0xD }, 0, 2);
+			canvas.ContentStream.WriteTo(content);
+			content.Write(new byte[] { 0xD, (byte)'Q' }, 0, 2);
+			copy.canvas = new Canvas(content, canvas.Resources.Clone() as AcroFormState, canvas.Width, canvas.Height);
 			return copy;
 		}
 
