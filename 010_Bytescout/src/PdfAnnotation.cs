@@ -735,7 +735,7 @@ internal class LineAnnotation : AnnotationBase
 			this.points.AddPoint(new PointF(0f, 0f));
 			return;
 		}
-		if (array.atya != 2)
+		if (array.atya != 4)
 		{
 			this.points.AddPoint(new PointF(0f, 0f));
 			this.points.AddPoint(new PointF(0f, 0f));
