@@ -1039,7 +1039,7 @@ internal class PdfDocument : System.IDisposable
         _signatureSource = new PdfDocumentReader(fileName, password);
         _signatureName = StringDecryptor.DecryptString("", 62944);
         AppearanceBuilder2 builder = new AppearanceBuilder2(_signatureSource, reason, contact, location, date);
-        SignatureAnnotation annotation = new SignatureAnnotation(x, y, width, height, _signatureName, builder.Build(), reason, contact, location, new System.Nullable<System.DateTime>(date.Value));
+        SignatureAnnotation annotation = new SignatureAnnotation(x, y, width, height, _signatureName, builder.Build(), reason, contact, location, date);
         Pages[0].Annotations.Add(annotation);
     }
 
