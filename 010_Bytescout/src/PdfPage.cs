@@ -304,11 +304,11 @@ internal class PdfPage
             case ShapeType.Rotate0:
                 left = cropbox.Left; top = cropbox.Top; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate90:
-                left = cropbox.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = current.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
             case ShapeType.Rotate180:
-                left = cropbox.Width - cropbox.Right; top = cropbox.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
+                left = current.Width - cropbox.Right; top = current.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate270:
-                left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = cropbox.Top; top = current.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
         dictionary.Set(StringDecryptor.DecryptString("", 59881), ToArray(box));
@@ -420,11 +420,11 @@ internal class PdfPage
             case ShapeType.Rotate0:
                 left = cropbox.Left; top = cropbox.Top; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate90:
-                left = cropbox.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = current.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
             case ShapeType.Rotate180:
-                left = cropbox.Width - cropbox.Right; top = cropbox.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
+                left = current.Width - cropbox.Right; top = current.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate270:
-                left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = cropbox.Top; top = current.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
         dictionary.Set(StringDecryptor.DecryptString("", 63536), ToArray(box));
@@ -537,11 +537,11 @@ internal class PdfPage
             case ShapeType.Rotate0:
                 left = cropbox.Left; top = cropbox.Top; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate90:
-                left = cropbox.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = current.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
             case ShapeType.Rotate180:
-                left = cropbox.Width - cropbox.Right; top = cropbox.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
+                left = current.Width - cropbox.Right; top = current.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate270:
-                left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = cropbox.Top; top = current.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
         dictionary.Set(StringDecryptor.DecryptString("", 58907), ToArray(box));
@@ -654,11 +654,11 @@ internal class PdfPage
             case ShapeType.Rotate0:
                 left = cropbox.Left; top = cropbox.Top; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate90:
-                left = cropbox.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = current.Height - cropbox.Bottom; top = cropbox.Left; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
             case ShapeType.Rotate180:
-                left = cropbox.Width - cropbox.Right; top = cropbox.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
+                left = current.Width - cropbox.Right; top = current.Height - cropbox.Bottom; width = cropbox.Right - cropbox.Left; height = cropbox.Bottom - cropbox.Top; break;
             case ShapeType.Rotate270:
-                left = cropbox.Top; top = cropbox.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
+                left = cropbox.Top; top = current.Width - cropbox.Right; width = cropbox.Bottom - cropbox.Top; height = cropbox.Right - cropbox.Left; break;
         }
         RectangleF box = new RectangleF(left, top, width, height);
         dictionary.Set(StringDecryptor.DecryptString("", 63430), ToArray(box));
