@@ -1,5 +1,4 @@
 using System;
-using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -7,7 +6,6 @@ internal class ExpressionParser
 {
     private const string LBR = "{";
     private const string RBR = "}";
-    private static Regex BlockRegex = new Regex(@"{([a-z0-9 ]+)}", RegexOptions.Multiline | RegexOptions.Compiled);
 
     public static List<string> Tokenize(string str)
     {

@@ -284,21 +284,6 @@ internal class ImageSaver
     throw new UnsupportedFormatException();
   }
 
-  private void LoadFromStream(Stream stream)
-  {
-    Bitmap bitmap = (Bitmap) null;
-    try
-    {
-      bitmap = (Bitmap) Image.FromStream(stream, false, false);
-      this.hasAlpha = false;
-      this.LoadBitmap(bitmap);
-    }
-    finally
-    {
-      bitmap?.Dispose();
-    }
-  }
-
   private void LoadBitmap(Bitmap bitmap)
   {
     this.width = ((Image) bitmap).Width;
